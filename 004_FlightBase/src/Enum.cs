@@ -1,0 +1,1242 @@
+using System.ComponentModel;
+using ProtoBuf;
+
+namespace Flight.Base;
+
+/// <summary>
+/// No explicit values, so members are numbered 0, 1, 2 in declaration order. Reordering or
+/// inserting changes the number of every later member wherever it is stored or compared.
+/// </summary>
+public enum TradeLayoutControlType
+{
+    /// <summary>
+    /// 持仓面板
+    /// </summary>
+    PositionBoard,
+    /// <summary>
+    /// 智能交易面板
+    /// </summary>
+    SmartTradeBoard,
+    /// <summary>
+    /// 行情面板
+    /// </summary>
+    QuoteBoard,
+}
+
+/// <summary>
+/// 行情数据类型（预留接口）
+/// </summary>
+public enum RangeType
+{
+    /// <summary>
+    /// 主力合约
+    /// </summary>
+    MainContract = 0,
+    /// <summary>
+    /// 行业板块
+    /// </summary>
+    IndustryCategory = 1,
+    /// <summary>
+    /// 本土期货市场
+    /// </summary>
+    HomeFuturesMarket = 2,
+}
+
+
+/// <summary>
+/// 超价类型
+/// </summary>
+[ProtoContract]
+public enum SlidePriceType
+{
+    /// <summary>
+    /// 非超价类型类型
+    /// </summary>
+    [ProtoEnum(Name = "None")]
+    [Description("非超价类型")] None = -1,
+    /// <summary>
+    /// 直接值浮动(固定点位)
+    /// </summary>
+    [ProtoEnum(Name = "Direct")]
+    [Description("直接值浮动")] Direct = 0,
+    /// <summary>
+    /// 滑点浮动
+    /// </summary>
+    [ProtoEnum(Name = "Slippage")]
+    [Description("滑点浮动")] Slippage = 1,
+}
+
+/// <summary>
+/// 止损单类型
+/// </summary>
+[ProtoContract]
+public enum StopOrderType
+{
+    /// <summary>
+    /// 不设置
+    /// </summary>
+    [ProtoEnum(Name = "None")]
+    [Description("不设置")] None = 0,
+    /// <summary>
+    /// 限价止损止盈
+    /// </summary>
+    [ProtoEnum(Name = "LimitStopOrder")]
+    [Description("限价止损止盈")] LimitStopOrder = 1,
+    /// <summary>
+    /// 限价止损
+    /// </summary>
+    [ProtoEnum(Name = "LimitStopLoss")]
+    [Description("限价止损")] LimitStopLoss = 2,
+    /// <summary>
+    /// 限价止盈
+    /// </summary>
+    [ProtoEnum(Name = "LimitStopProfit")]
+    [Description("限价止盈")] LimitStopProfit = 3,
+    /// <summary>
+    /// 指定价格止损止盈
+    /// </summary>
+    [ProtoEnum(Name = "PriceStopOrder")]
+    [Description("指定价格止损止盈")] PriceStopOrder = 4,
+    /// <summary>
+    /// 指定价格止损
+    /// </summary>
+    [ProtoEnum(Name = "PriceStopLoss")]
+    [Description("指定价格止损")] PriceStopLoss = 5,
+    /// <summary>
+    /// 指定价格止盈
+    /// </summary>
+    [ProtoEnum(Name = "PriceStopProfit")]
+    [Description("指定价格止盈")] PriceStopProfit = 6,
+    /// <summary>
+    /// 动态追踪
+    /// </summary>
+    [ProtoEnum(Name = "DynamicTrack")]
+    [Description("动态追踪")] DynamicTrack = 7,
+}
+
+/// <summary>
+/// 触发价类型
+/// </summary>
+[ProtoContract]
+public enum TriggerPriceType
+{
+    /// <summary>
+    /// 任意价格
+    /// </summary>
+    [ProtoEnum(Name = "AnyPrice")] AnyPrice = 0,
+    /// <summary>
+    /// 限价
+    /// </summary>
+    [ProtoEnum(Name = "LimitPrice")] LimitPrice = 1,
+    /// <summary>
+    /// 动态追踪
+    /// </summary>
+    [ProtoEnum(Name = "DynamicTrack")] DynamicTrack = 2,
+}
+
+/// <summary>
+/// 下单类型
+/// </summary>
+public enum SetCondOrderType
+{
+    /// <summary>
+    /// 创建
+    /// </summary>
+    [Description("创建")] Create = 0,
+    /// <summary>
+    /// 修改
+    /// </summary>
+    [Description("修改")] Modify = 1,
+    /// <summary>
+    /// 激活
+    /// </summary>
+    [Description("激活")] ReActive = 2,
+}
+
+
+/// <summary>
+/// 交易状态
+/// </summary>
+[ProtoContract]
+public enum TradeStatus
+{
+    /// <summary>
+    /// 0 is the default of any enum field, so a status that was never set or received reads as
+    /// None.
+    /// </summary>
+    [ProtoEnum(Name = "None")]
+    [Description("")]
+    None = 0,
+    /// <summary>
+    /// 开盘前
+    /// </summary>
+    [ProtoEnum(Name = "BeforeTrading")]
+    [Description("盘前")]
+    BeforeTrading = 1,
+    /// <summary>
+    /// 非交易
+    /// </summary>
+    [ProtoEnum(Name = "NoTrading")]
+    [Description("休市")]
+    NoTrading = 2,
+    /// <summary>
+    /// 连续交易
+    /// </summary>
+    [ProtoEnum(Name = "Continous")]
+    [Description("盘中")]
+    Continous = 3,
+    /// <summary>
+    /// 集合竞价报单
+    /// </summary>
+    [ProtoEnum(Name = "AuctionOrdering")]
+    [Description("集合竞价报单")]
+    AuctionOrdering = 4,
+    /// <summary>
+    /// 集合竞价价格平衡
+    /// </summary>
+    [ProtoEnum(Name = "AuctionBalance")]
+    [Description("集合竞价")]
+    AuctionBalance = 5,
+    /// <summary>
+    /// 集合竞价撮合
+    /// </summary>
+    [ProtoEnum(Name = "AuctionMatch")]
+    [Description("集合竞价撮合")]
+    AuctionMatch = 6,
+    /// <summary>
+    /// 收盘
+    /// </summary>
+    [ProtoEnum(Name = "Closed")]
+    [Description("闭市")]
+    Closed = 7,
+}
+
+/// <summary>
+/// 交易错误类型
+/// </summary>
+[ProtoContract]
+public enum TradeErrorType
+{
+    /// <summary>
+    /// DisConnectExit and Exit share the value 2. A received or stored 2 compares equal to both,
+    /// and turning it back into a name yields only one of them, so handling code cannot tell the
+    /// two apart by value.
+    /// </summary>
+    [ProtoEnum(Name = "None")]
+    None = 0,
+    /// <summary>
+    /// 实盘主程序第一次断线（警告）
+    /// </summary>
+    [ProtoEnum(Name = "DisConnectWarn")]
+    DisConnectWarn = 1,
+    /// <summary>
+    /// 断线(无法自动恢复交易)
+    /// </summary>
+    [ProtoEnum(Name = "DisConnectExit")]
+    DisConnectExit = 2,
+    /// <summary>
+    /// 遇到错误（退出程序）
+    /// </summary>
+    [ProtoEnum(Name = "Exit")]
+    Exit = 2,
+    /// <summary>
+    /// 询价错误
+    /// </summary>
+    [ProtoEnum(Name = "ForQuote")]
+    ForQuote = 3,
+
+}
+
+
+
+/// <summary>
+/// 交易信息
+/// </summary>
+[ProtoContract]
+public enum TradeMsgType
+{
+    /// <summary>
+    /// 交易信息
+    /// </summary>
+    [ProtoEnum(Name = "TransactionInfo")]
+    TransactionInfo = 1,
+    /// <summary>
+    /// 交易状态
+    /// </summary>
+    [ProtoEnum(Name = "TradeStatus")]
+    TradeStatus = 2,
+}
+/// <summary>
+/// Explicit values 0–2 keep the meaning of a stored or transmitted button type stable if members
+/// are reordered.
+/// </summary>
+public enum TradeButtonType
+{
+    Buy = 0,
+    Sell = 1,
+    Close = 2,
+}
+
+
+/// <summary>
+/// Selects which mouse gesture drives an action. The Description text is the label shown to the
+/// user for each choice.
+/// </summary>
+public enum WheelOperation
+{
+    [Description("鼠标滚轮")]
+    Wheel = 0,
+    [Description("Ctrl+鼠标滚轮")]
+    CtrlWheel = 1,
+}
+
+#region 智能交易
+
+/// <summary>
+/// Records why a smart-trading strategy ended. The type carries no ProtoContract, so only its
+/// numeric value is available when it is passed along with serialized data. Keep the numbers fixed.
+/// </summary>
+public enum StopStrategyMode
+{
+    [Description("手动结束")]
+    Manual = 0,
+    [Description("达到循环次数")]
+    ReachTimes = 1,
+    [Description("触发止损")]
+    StopLoss = 2,
+    [Description("触发止盈")]
+    StopProfit = 3,
+    [Description("超过价格区间")]
+    OverPrice = 4,
+    [Description("闭市结束")]
+    MarketClose = 5,
+    [Description("软件强制关闭")]
+    ForceClose = 6,
+    [Description("异常交易")]
+    TradeError = 7,
+    [Description("断线")]
+    DisConnected = 8,
+}
+
+/// <summary>
+/// The numbers do not follow the lifecycle. Stopping (4) is the transitional state before Stoped
+/// (3), so decide by exact state, not by comparing values with &lt; or &gt;. The numeric values
+/// travel in serialized messages, so keep them fixed.
+/// </summary>
+[ProtoContract]
+public enum StrategyState
+{
+    [Description("未启动")]
+    [ProtoEnum(Name = "NoStart")]
+    NoStart = 0,
+    [Description("运行中")]
+    [ProtoEnum(Name = "Running")]
+    Running = 1,
+
+    [Description("暂停")]
+    [ProtoEnum(Name = "Paused")]
+    Paused = 2,
+
+    [Description("终止")]
+    [ProtoEnum(Name = "Stoped")]
+    Stoped = 3,
+
+    [Description("结束中")]
+    [ProtoEnum(Name = "Stopping")]
+    Stopping = 4,
+}
+
+
+
+
+/// <summary>
+/// 止损止盈类型
+/// </summary>
+public enum StrategyStopType
+{
+    /// <summary>
+    /// 累计盈亏点数
+    /// </summary>
+    [Description("累计盈亏点数")]
+    TotalUnit = 1,
+
+    /// <summary>
+    /// 累计盈亏金额
+    /// </summary>
+    [Description("累计盈亏金额")]
+    TotalAmount = 2,
+
+    /// <summary>
+    /// 固定损盈价格
+    /// </summary>
+    [Description("固定损盈价格")]
+    LimitPrice = 3,
+}
+
+
+#endregion
+
+
+/// <summary>
+/// Values here are explicit and not contiguous, so the number sent between windows and processes is
+/// the value, not the position. The option entries at the end have no explicit value and continue
+/// from ShowStrategyManagement = 611: ShowOrHideStockOptionWindow is 612, ShowStockOptionWindow
+/// 613, and so on up to ChangeStockOptionFlightState = 617. Inserting or reordering anything above
+/// them shifts those numbers. Any new explicit value must also avoid 612–617.
+/// </summary>
+[ProtoContract]
+public enum MsgType
+{
+    /// <summary>
+    /// 无类型
+    /// </summary>
+    [ProtoMember(1)]
+    None = 0,
+
+    /// <summary>
+    /// 显示窗口
+    /// </summary>
+    [ProtoMember(2)]
+    ShowWindow = 10,
+
+    /// <summary>
+    /// 关闭窗口
+    /// </summary>
+    [ProtoMember(3)]
+    CloseWindow = 11,
+
+    /// <summary>
+    /// 显示窗口或隐藏(切换)
+    /// </summary>
+    [ProtoMember(4)]
+    ShowOrHideWindow = 12,
+
+    /// <summary>
+    /// 改变开仓类型
+    /// </summary>
+    [ProtoMember(5)]
+    ChangeStartType = 13,
+
+    /// <summary>
+    /// 链路代码
+    /// </summary>
+    [ProtoMember(6)]
+    LinkCode = 15,
+
+    /// <summary>
+    /// 显示退出对话框
+    /// </summary>
+    [ProtoMember(10)]
+    ShowExitWindow = 24,
+
+    /// <summary>
+    /// 快捷键
+    /// </summary>
+    [ProtoMember(11)]
+    ShortCut = 25,
+
+    /// <summary>
+    /// 公司名称
+    /// </summary>
+    [ProtoMember(12)]
+    CompanyName = 26,
+
+    /// <summary>
+    /// 显示交易窗口
+    /// </summary>
+    [ProtoMember(13)]
+    ShowTradeToolBar = 117,
+
+    /// <summary>
+    /// 显示快捷键窗口
+    /// </summary>
+    [ProtoMember(14)]
+    ShowTradeKeyboardOrder = 118,
+
+    /// <summary>
+    /// 持仓信息请求
+    /// </summary>
+    [ProtoMember(15)]
+    PositionRequest = 200,
+
+    /// <summary>
+    /// 持仓信息传输
+    /// </summary>
+    [ProtoMember(16)]
+    PositionSend = 201,
+
+    /// <summary>
+    /// 报单信息请求
+    /// </summary>
+    [ProtoMember(17)]
+    OpenOrderRequest = 210,
+
+    /// <summary>
+    /// 报单信息传输
+    /// </summary>
+    [ProtoMember(18)]
+    OpenOederSend = 211,
+
+    /// <summary>
+    /// 条件单传输
+    /// </summary>
+    [ProtoMember(19)]
+    ConditionRequest = 220,
+
+    /// <summary>
+    /// 条件单传输
+    /// </summary>
+    [ProtoMember(20)]
+    ConditionLineSend = 221,
+
+    /// <summary>
+    /// 在字典中设置条件单
+    /// </summary>
+    [ProtoMember(21)]
+    ConditionLineSet = 222,
+
+    /// <summary>
+    /// 条件单打开
+    /// </summary>
+    [ProtoMember(22)]
+    ConditionWindow = 223,
+
+    /// <summary>
+    /// 擦除条件单
+    /// </summary>
+    [ProtoMember(23)]
+    ConditionLineEraser = 225,
+
+    /// <summary>
+    /// 设置条件单状态为撤销
+    /// </summary>
+    [ProtoMember(24)]
+    ConditionLineStatusCancel = 226,
+
+    /// <summary>
+    /// 一键下单合约
+    /// </summary>
+    [ProtoMember(25)]
+    ConditionLineCode = 227,
+
+    /// <summary>
+    /// 条件单止盈止损信号
+    /// </summary>
+    [ProtoMember(26)]
+    StopOrderRequest = 252,
+
+    /// <summary>
+    /// 止盈止损揭示
+    /// </summary>
+    [ProtoMember(27)]
+    StopLineSend = 253,
+
+
+
+    /// <summary>
+    /// 嵌入显示
+    /// </summary>
+    [ProtoMember(28)]
+    EmbedShow = 300,
+
+
+    /// <summary>
+    /// 显示填单框
+    /// </summary>
+    [ProtoMember(29)]
+    ShowPriceBox = 400,
+
+    /// <summary>
+    /// 显示双开窗口
+    /// </summary>
+    [ProtoMember(30)]
+    ShowTwoOpenBox = 500,
+
+    /// <summary>
+    /// 显示查询询价窗口
+    /// </summary>
+    [ProtoMember(31)]
+    ShowQryForQuote = 501,
+
+    /// <summary>
+    /// 发送请求询价单
+    /// </summary>
+    [ProtoMember(32)]
+    SendForQuote = 502,
+
+    /// <summary>
+    /// 交易系统连接
+    /// </summary>
+    [ProtoMember(33)]
+    TradeConnected = 510,
+
+    /// <summary>
+    /// 交易系统断开连接
+    /// </summary>
+    [ProtoMember(34)]
+    TradeDisConnected = 511,
+
+    /// <summary>
+    /// 小窗口位置信息
+    /// </summary>
+    [ProtoMember(35)]
+    SmallWindowPosition = 600,
+
+    /// <summary>
+    /// 开启交易主程序
+    /// </summary>
+    [ProtoMember(36)]
+    StartTradeMain = 601,
+
+    /// <summary>
+    /// 终止连接时需要执行的步骤
+    /// </summary>
+    [ProtoMember(37)]
+    ClosingPrivotecWindow = 602,
+
+    /// <summary>
+    /// 切换账户
+    /// </summary>
+    [ProtoMember(38)]
+    ChangeAccout = 603,
+
+    /// <summary>
+    /// 交易功能锁定
+    /// </summary>
+    [ProtoMember(39)]
+    TradeLock = 604,
+
+    /// <summary>
+    /// 显示键盘下单2.0
+    /// </summary>
+    [ProtoMember(40)]
+    ShowKeyBoardOrder = 605,
+
+    /// <summary>
+    /// 显示鼠标下单2.0
+    /// </summary>
+    [ProtoMember(41)]
+    ShowMouseOrder = 606,
+
+    /// <summary>
+    /// 趋势方向指示消息
+    /// </summary>
+    [ProtoMember(42)]
+    TrendBSMark = 607,
+
+    /// <summary>
+    /// K线方向指示消息
+    /// </summary>
+    [ProtoMember(43)]
+    CandleBSMark = 608,
+
+    /// <summary>
+    /// 展开持仓管理
+    /// </summary>
+    [ProtoMember(44)]
+    RePosition = 609,
+
+    /// <summary>
+    /// 展开自定义套利
+    /// </summary>
+    [ProtoMember(45)]
+    ShowDiyArbitrageTrade = 610,
+
+    /// <summary>
+    /// 展开策略管理
+    /// </summary>
+    [ProtoMember(46)]
+    ShowStrategyManagement = 611,
+
+    // ------------------------期权-------------------------------
+    /// <summary>
+    /// 显示或隐藏期权交易窗口
+    /// </summary>
+    ShowOrHideStockOptionWindow,
+
+    /// <summary>
+    /// 显示期权交易窗口
+    /// </summary>
+    ShowStockOptionWindow,
+
+    /// <summary>
+    /// 开启期权交易程序
+    /// </summary>
+    StartStockOptionTradeMain,
+
+    /// <summary>
+    /// 关闭期权交易程序
+    /// </summary>
+    CloseStockOptionWindow,
+
+    /// <summary>
+    /// 显示期权交易关闭窗口
+    /// </summary>
+    StockOptionShowExitWindow,
+
+    /// <summary>
+    /// 改变期权的开启类型
+    /// </summary>
+    ChangeStockOptionFlightState,
+
+}
+
+/// <summary>
+/// 开仓类型
+/// </summary>
+[ProtoContract]
+public enum StartType
+{
+    /// <summary>
+    /// 交易按钮启动
+    /// </summary>
+    [ProtoEnum(Name = "TradeMainWindow")]
+    TradeMainWindow = 1,
+
+    /// <summary>
+    /// 发起银期转账请求
+    /// </summary>
+    [ProtoEnum(Name = "CFMMC")]
+    CFMMC = 2,
+
+    /// <summary>
+    /// 发起点价单
+    /// </summary>
+    [ProtoEnum(Name = "HitPriceOrder")]
+    HitPriceOrder = 3,
+
+    /// <summary>
+    /// 结算单查询修改密码
+    /// </summary>
+    [ProtoEnum(Name = "SettleQryAndMfyPwd")]
+    SettleQryAndMfyPwd = 4,
+
+    /// <summary>
+    /// 发起银期转账请求
+    /// </summary>
+    [ProtoEnum(Name = "TranferAccount")]
+    TranferAccount = 5,
+
+    /// <summary>
+    /// 显示交易控件
+    /// </summary>
+    [ProtoEnum(Name = "TradeToolBar")]
+    TradeToolBar = 6,
+
+    /// <summary>
+    /// 显示双开窗口
+    /// </summary>
+    [ProtoEnum(Name = "TwoOpenOrder")]
+    TwoOpenOrder = 7,
+
+    /// <summary>
+    /// 切换账户
+    /// </summary>
+    [ProtoEnum(Name = "ChangeAccount")]
+    ChangeAccount = 8,
+
+    /// <summary>
+    /// 模拟交易
+    /// </summary>
+    [ProtoEnum(Name = "SimulatedTrade")]
+    SimulatedTrade = 9,
+    /// <summary>
+    /// 请求询价单状态查询
+    /// </summary>
+    [ProtoEnum(Name = "QryForQuote")]
+    QryForQuote = 10,
+    /// <summary>
+    /// 请求询价
+    /// </summary>
+    [ProtoEnum(Name = "ReqForQuote")]
+    ReqForQuote = 11,
+
+    /// <summary>
+    /// 条件单窗口
+    /// </summary>
+    [ProtoEnum(Name = "ConditionLine")]
+    ConditionLine = 13,
+
+    /// <summary>
+    /// 创建自定义交易面板
+    /// </summary>
+    [ProtoEnum(Name = "TradeCustomControl")]
+    TradeCustomControl = 14,
+
+    /// <summary>
+    /// 多账户控制软件
+    /// </summary>
+    [ProtoEnum(Name = "MultiAccountControl")]
+    MultiAccountControl = 15,
+
+    /// <summary>
+    /// 打开键盘下单2.0
+    /// </summary>
+    [ProtoEnum(Name = "KeyBoardOrder")]
+    KeyBoardOrder = 16,
+
+    /// <summary>
+    /// 打开鼠标下单2.0
+    /// </summary>
+    [ProtoEnum(Name = "MouseOrder")]
+    MouseOrder = 17,
+    /// <summary>
+    /// 账户分析
+    /// </summary>
+    [ProtoEnum(Name = "AccountAnalyze")]
+    AccountAnalyze = 18,
+
+    /// <summary>
+    /// 趋势方向指示
+    /// </summary>
+    [ProtoEnum(Name = "TrendBSMark")]
+    TrendBSMark = 19,
+
+    /// <summary>
+    /// K线方向指示
+    /// </summary>
+    [ProtoEnum(Name = "CandleBSMark")]
+    CandleBSMark = 20,
+
+    /// <summary>
+    /// 插入页面调用网址
+    /// </summary>
+    [ProtoEnum(Name = "WebInvoke")]
+    WebInvoke = 21,
+    /// <summary>
+    /// 主客账户切换
+    /// </summary>
+    [ProtoEnum(Name = "MainAccountChange")]
+    MainAccountChange = 22,
+
+    /// <summary>
+    /// 自定义套利工具
+    /// </summary>
+    [ProtoEnum(Name = "DiyArbitrageTrade")]
+    DiyArbitrageTrade = 23,
+
+    /// <summary>
+    /// 策略管理
+    /// </summary>
+    [ProtoEnum(Name = "StrategyManagement")]
+    StrategyManagement = 24,
+
+    /// <summary>
+    /// 1元持仓移仓面板
+    /// </summary>
+    [ProtoEnum(Name = "RePosition")]
+    RePosition = 25,
+
+    // ----------期权--------------
+
+    /// <summary>
+    /// 发起期权银期转账请求
+    /// </summary>
+    [ProtoEnum(Name = "StockOptionCFMMC")]
+    StockOptionCFMMC = 26,
+
+
+    /// <summary>
+    /// 发起期权银期转账请求
+    /// </summary>
+    [ProtoEnum(Name = "StockOptionTranferAccount")]
+    StockOptionTranferAccount = 27,
+
+    /// <summary>
+    /// 期权结算单查询修改密码
+    /// </summary>
+    [ProtoEnum(Name = "StockOptionSettleQryAndMfyPwd")]
+    StockOptionSettleQryAndMfyPwd = 28,
+
+    /// <summary>
+    /// 期权显示交易控件
+    /// </summary>
+    [ProtoEnum(Name = "StockOptionTradeMainWindow")]
+    StockOptionTradeMainWindow = 29,
+}
+
+/// <summary>
+/// 1元持仓管理状态
+/// </summary>
+[ProtoContract]
+public enum RepositionStatus
+{
+    /// <summary>
+    /// 初始化
+    /// </summary>
+    [Description("初始化")]
+    [ProtoEnum(Name = "Init")]
+    Init = 0,
+    /// <summary>
+    /// 计算中
+    /// </summary>
+    [Description("计算中")]
+    [ProtoEnum(Name = "Calculating")]
+    Calculating = 1,
+    /// <summary>
+    /// 信号触发,等待开始
+    /// </summary>
+    [Description("信号触发,等待开始")]
+    [ProtoEnum(Name = "Triggered")]
+    Triggered = 2,
+    /// <summary>
+    /// 已暂停
+    /// </summary>
+    [Description("暂停中")]
+    [ProtoEnum(Name = "Paused")]
+    Paused = 3,
+    /// <summary>
+    /// 执行中
+    /// </summary>
+    [Description("执行中")]
+    [ProtoEnum(Name = "Execution")]
+    Execution = 4,
+    /// <summary>
+    /// 终止
+    /// </summary>
+    [Description("已取消")]
+    [ProtoEnum(Name = "Cancel")]
+    Cancel = 5,
+    /// <summary>
+    /// 执行结束
+    /// </summary>
+    [Description("执行结束")]
+    [ProtoEnum(Name = "End")]
+    End = 6,
+}
+
+/// <summary>
+/// 移仓操作
+/// </summary>
+[ProtoContract]
+public enum RepositionConditionType
+{
+    /// <summary>
+    /// 直接移仓
+    /// </summary>
+    [Description("直接移仓")]
+    [ProtoEnum(Name = "StartStraight")]
+    StartStraight = 0,
+    /// <summary>
+    /// 到期自动移仓
+    /// </summary>
+    [Description("到期自动移仓")]
+    [ProtoEnum(Name = "SetStartDate")]
+    SetStartDate = 1,
+    /// <summary>
+    /// 跟随主力合约切换
+    /// </summary>
+    [Description("跟随主力移仓")]
+    [ProtoEnum(Name = "FollwMainForce")]
+    FollwMainForce = 2,
+    /// <summary>
+    /// 固点点差移仓
+    /// </summary>
+    [Description("固定价差移仓")]
+    [ProtoEnum(Name = "FixedPriceSpread")]
+    FixedPriceSpread = 3,
+}
+
+/// <summary>
+/// 移仓信号条件类型
+/// </summary>
+[ProtoContract]
+public enum RepositionType
+{
+    /// <summary>
+    /// 时间间隔
+    /// </summary>
+    [Description("时间间隔")]
+    [ProtoEnum(Name = "TimeInterval")]
+    TimeInterval = 0,
+    /// <summary>
+    /// 固定价差
+    /// </summary>
+    [Description("固定价差")]
+    [ProtoEnum(Name = "FixedSpread")]
+    FixedSpread = 1,
+}
+
+
+/// <summary>
+/// 止盈止损类型
+/// </summary>
+[ProtoContract]
+public enum StopType
+{
+    /// <summary>
+    /// 止盈
+    /// </summary>
+    [Description("止盈")]
+    [ProtoEnum(Name = "StopProfit")]
+    StopProfit = 1,
+
+    /// <summary>
+    /// 止损
+    /// </summary>
+    [Description("止损")]
+    [ProtoEnum(Name = "StopLoss")]
+    StopLoss = 2,
+
+    /// <summary>
+    /// 保本
+    /// </summary>
+    [Description("保本")]
+    [ProtoEnum(Name = "BreakEvent")]
+    BreakEvent = 3,
+}
+
+/// <summary>
+/// 切换，添加，修改账户的类型
+/// </summary>
+[ProtoContract]
+public enum MutliTradeAccountOperate
+{
+    /// <summary>
+    /// 添加账户
+    /// </summary>
+    [ProtoEnum(Name = "AddAccount")]
+    AddAccount = 0,
+    /// <summary>
+    /// 移除账户
+    /// </summary>
+    [ProtoEnum(Name = "RemoveAccount")]
+    RemoveAccount = 1,
+    /// <summary>
+    /// 修改账户用户名
+    /// </summary>
+    [ProtoEnum(Name = "ModifyAccountUserName")]
+    ModifyAccountUserName = 2,
+    /// <summary>
+    /// 修改账户组
+    /// </summary>
+    [ProtoEnum(Name = "ChangeAccountGroup")]
+    ChangeAccountGroup = 3,
+    /// <summary>
+    /// 账户上调到最上
+    /// </summary>
+    [ProtoEnum(Name = "UpAccountToTop")]
+    UpAccountToTop = 4,
+    /// <summary>
+    /// 设置委托分配数量
+    /// </summary>
+    [ProtoEnum(Name = "SetAccountUserOrderShare")]
+    SetAccountUserOrderShare = 5,
+}
+
+/// <summary>
+/// PageControl  页面索引
+/// </summary>
+[ProtoContract]
+public enum TabPage
+{
+    /// <summary>
+    /// 自定义套利
+    /// </summary>
+    [ProtoEnum(Name = "DiyArbitrage")]
+    DiyArbitrage = 0,
+    /// <summary>
+    /// 智能交易
+    /// </summary>
+    [ProtoEnum(Name = "SmartTrade")]
+    SmartTrade = 1,
+    /// <summary>
+    /// 持仓管理
+    /// </summary>
+    [ProtoEnum(Name = "RePosition")]
+    RePosition = 2,
+}
+
+/// <summary>
+/// 端类型
+/// </summary>
+public enum SourceType
+{
+    /// <summary>
+    /// PC端
+    /// </summary>
+    PC = 0,
+
+    /// <summary>
+    /// app端
+    /// </summary>
+    APP = 1,
+
+    /// <summary>
+    /// SDK端
+    /// </summary>
+    SDK = 2,
+
+    /// <summary>
+    /// trader端
+    /// </summary>
+    Trader = 3,
+
+    /// <summary>
+    /// condition端
+    /// </summary>
+    Condition = 4,
+
+    /// <summary>
+    /// HttpGateway端
+    /// </summary>
+    HttpGateway = 5
+}
+
+/// <summary>
+/// 策略类型
+/// </summary>
+[ProtoContract]
+public enum StrategyType
+{
+    /// <summary>
+    /// 智能交易
+    /// </summary>
+    [Description("智能交易")]
+    [ProtoEnum(Name = "SmartTrade")]
+    SmartTrade = 0,
+    /// <summary>
+    /// 网格策略
+    /// </summary>
+    [Description("网格策略")]
+    [ProtoEnum(Name = "GridStrategy")]
+    GridStrategy = 1,
+
+    /// <summary>
+    /// 移仓助手
+    /// </summary>
+    [Description("移仓助手")]
+    [ProtoEnum(Name = "MovingAssistant")]
+    MovingAssistant = 2,
+
+    /// <summary>
+    /// 自定义套利
+    /// </summary>
+    [Description("自定义套利")]
+    [ProtoEnum(Name = "DiyArbitrage")]
+    DiyArbitrage = 3,
+}
+
+/// <summary>
+/// 方案类型
+/// </summary>
+[ProtoContract]
+public enum ProjectType
+{
+    /// <summary>
+    /// 当前方案
+    /// </summary>
+    [Description("当前方案")]
+    [ProtoEnum(Name = "Current")]
+    Current = 1,
+    /// <summary>
+    /// 上次使用的方案
+    /// </summary>
+    [Description("上次使用的方案")]
+    [ProtoEnum(Name = "LastUsed")]
+    LastUsed = 2,
+    /// <summary>
+    /// 我的方案
+    /// </summary>
+    [Description("我的方案")]
+    [ProtoEnum(Name = "Mine")]
+    Mine = 3,
+}
+
+/// <summary>
+/// 追单策略
+/// </summary>
+public enum UnInitiativeFollowType
+{
+    /// <summary>
+    /// Follow is 0, so a default-initialized setting means immediate follow-up rather than no
+    /// follow-up.
+    /// </summary>
+    [Description("立即追单")]
+    Follow = 0,
+    [Description("条件追单")]
+    FollowConditionally = 1,
+    [Description("不追单")]
+    NoFollow = 2,
+}
+
+/// <summary>
+/// 成员位置（委托组）
+/// </summary>
+[ProtoContract]
+public enum UseTraderMember
+{
+    /// <summary>
+    /// 内置到主程序的交易器
+    /// </summary>
+    [ProtoEnum(Name = "MainTrade")]
+    MainTrade = 0,
+    /// <summary>
+    /// 多账户控制程序的交易器
+    /// </summary>
+    [ProtoEnum(Name = "DiyMultiTrade")]
+    DiyMultiTrade = 1,
+    /// <summary>
+    /// 期权的交易器
+    /// </summary>
+    StockOptionMainTrade = 2,
+    /// <summary>
+    /// 股票
+    /// </summary>
+    Stock = 3,
+    /// <summary>
+    /// Values are sequential, not bit flags. All is the single value 5 and cannot be built by
+    /// combining the other members.
+    /// </summary>
+    [ProtoEnum(Name = "Test")]
+    Test = 4,
+    /// <summary>
+    /// 所有账户
+    /// </summary>
+    [ProtoEnum(Name = "All")]
+    All = 5
+}
+
+
+/// <summary>
+/// 期权虚实值类型
+/// </summary>
+public enum OptionMoneyType
+{
+    /// <summary>
+    /// 虚值
+    /// </summary>
+    [Description("虚值")]
+    OutofTheMoney = 0,
+    /// <summary>
+    /// 平值
+    /// </summary>
+    [Description("平值")]
+    AtTheMoney = 1,
+    /// <summary>
+    /// 实值
+    /// </summary>
+    [Description("实值")]
+    InTheMoney = 2,
+}
+
+/// <summary>
+/// Only the numeric values 0 and 1 identify the side in serialized data. C is 0 and is therefore
+/// also what an unset side reads as.
+/// </summary>
+[ProtoContract]
+public enum OptionSide
+{
+    /// <summary>
+    /// 看涨
+    /// </summary>
+    [Description("看涨")]
+    [ProtoEnum(Name = "C")]
+    C = 0,
+    /// <summary>
+    /// 看跌
+    /// </summary>
+    [Description("看跌")]
+    [ProtoEnum(Name = "p")]
+    P = 1,
+}

@@ -1,0 +1,29 @@
+using System.ComponentModel;
+
+namespace Flight.Base
+{
+    //主动追单方式
+    /// <summary>
+    /// 部分成交是否要追单
+    /// </summary>
+    public enum InitiativeFollowType
+    {
+        /// <summary>
+        /// 部分成交不追单
+        /// </summary>
+        [Description("部分成交不追单")]
+        PartialFillNoFollow,
+
+        /// <summary>
+        /// 部分成交立即追单
+        /// </summary>
+        [Description("部分成交立即追单")]
+        PartialFillFollow,
+
+        /// <summary>
+        /// 不考虑盘口
+        /// </summary>
+        [Description("不考虑盘口")]
+        IgnoreOrder
+    }
+}

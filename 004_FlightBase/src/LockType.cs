@@ -1,0 +1,12 @@
+namespace Flight.Base
+{
+    //平仓类型
+    public enum LockType
+    {
+        //平仓
+        Lock = 0,
+
+        //撤销平仓
+        Unlock = 1,
+    }
+}

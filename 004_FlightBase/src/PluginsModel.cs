@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.Security.AccessControl;
+using System.ComponentModel;
+using System.Security.Cryptography;
+using System.Runtime.CompilerServices;
+
+namespace  Flight.Base
+{
+    /// <summary>
+    /// 公司基础信息
+    /// </summary>
+    public interface ICompany
+    {
+        string Category { get; set; }
+
+        /// <summary>
+        /// 公司ID
+        /// </summary>
+        string CompanyID { get; set; }
+        /// <summary>
+        /// 公司简称
+        /// </summary>
+        string CompanyName { get; set; }
+        /// <summary>
+        /// 柜台范围
+        /// </summary>
+        List<Flight.Base.Counter> CounterList { get; set; }
+
+        /// <summary>
+        /// 应用ID
+        /// </summary>
+        string AppID { get; set; }
+
+        /// <summary>
+        /// Members of CompanyType have fixed explicit values.
+        /// </summary>
+        CompanyType CompanyType { get; set; }
+
+    }
+
+    // 设置公司类型
+    public enum CompanyType
+    {
+        Normal = 0,
+        Crack = 1,
+        Moni = 2,
+    }
+
+    // 设置下单条件权限
+    public enum OrderCommand
+    {
+        /// <summary>
+        /// The first member carries the Description text GFD. Code that reads the Description gets
+        /// GFD, while the member name is Default.
+        /// </summary>
+        [Description("GFD")]
+        Default,
+        [Description("FAK")]
+        FAK,
+        [Description("FOK")]
+        FOK,
+    }
+
+    /// <summary>
+    /// Unknow is 0, so an unset or default OrderSource reads as unknown rather than local.
+    /// </summary>
+    public enum OrderSource
+    {
+        /// <summary>
+        /// 未知  
+        /// </summary>
+        Unknow = 0,
+
+        /// <summary>
+        /// 本地下单  
+        /// </summary>
+        Local = 1,
+
+        /// <summary>
+        /// 其他地方下单  
+        /// </summary>
+        Other = 2,
+    }
+
+
+    public enum TradeGroupStrategy
+    {
+        /// <summary>
+        /// The first three strategies multiply the main account's lot count for each follower. From
+        /// EqualShare on, a total lot count is split across all accounts. The explicit values stay
+        /// fixed if members are reordered.
+        /// </summary>
+        [OrderStrategy("按自定义倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以自定义的“下单倍数”得到相应下单手数。")]
+        CustomMultiple = 0,
+        [OrderStrategy("按账户权益倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以【各账户权益/主账户权益】的倍数得到相应下单手数。")]
+        CurrentBalance = 1,
+        [OrderStrategy("按可用资金倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以【各账户可用资金/主账户可用资金】的倍数得到相应下单手数。")]
+        AvailableFund = 2,       
+        [OrderStrategy("等额分仓", @"下单时设定所有账户的交易手数，平均分配到所有参与下单的账户中。")]
+        EqualShare = 3,
+        [OrderStrategy("自定义份额分仓", @"下单时设定所有账户的交易手数，根据自定义的份额占比分配到所有参与下单的账户中。")]
+        CustomShare =4,
+        [OrderStrategy("按账户权益分仓", @"下单时设定所有账户的交易手数，根据各账户权益比例分配到所有参与下单的账户中。")]
+        BalanceShare = 5,
+
+    }
+
+    /// <summary>
+    /// These numbers are explicit, so stored or exchanged values keep their meaning whatever order
+    /// the members are listed in.
+    /// </summary>
+    public enum TransactionSourceType
+    {
+        SplitCombination = 0, //拆分合约 
+        Common = 1, //普通成交 
+        OptionsExecution = 2, //期权执行 
+        OTC = 3, //OTC成交 
+        EFPDerived = 4,  //期转现衍生成交 
+        CombinationDerived = 5,  //组合衍生成交 
+        BlockTrade = 6,  //大宗交易成交 
+    }
+}

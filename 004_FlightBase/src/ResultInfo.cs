@@ -1,0 +1,79 @@
+namespace Flight.Base
+{
+    /// <summary>
+    /// Call result that carries typed data. ErrorNo 0 means success.
+    /// </summary>
+    public class ResultInfo<T> : ResultInfo
+    {
+        private T m_rData;
+
+        public ResultInfo()
+            : this(0, string.Empty)
+        {
+        }
+
+        /// <summary>
+        /// Data defaults to default(T), so it is null for reference types and zero for numbers.
+        /// </summary>
+        public ResultInfo(int errorNo, string errorMsg, T data=default(T))
+            : base(errorNo, errorMsg)
+        {
+            this.Data = data;
+        }
+
+        /// <summary>
+        /// This hides the base object Data. Code that holds the value as a plain ResultInfo reads
+        /// the base field instead, which this class never sets.
+        /// </summary>
+        public T Data
+        {
+            get { return m_rData; }
+            set { m_rData = value; }
+        }
+    }
+
+    public class ResultInfo
+    {
+        private int m_iErrorNo;
+        private string m_strErrorMsg;
+        private object m_oData;
+
+        public ResultInfo()
+        :this(0,string.Empty)
+        {
+        }
+
+        public ResultInfo(int errorNo, string errorMsg)
+        {
+            this.ErrorNo = errorNo;
+
+            this.ErrorMsg = errorMsg;
+        }
+
+        public int ErrorNo
+        {
+            get { return m_iErrorNo; }
+            set { m_iErrorNo = value; }
+        }
+
+        public string ErrorMsg
+        {
+            get { return m_strErrorMsg; }
+            set { m_strErrorMsg = value; }
+        }
+
+        public object Data
+        {
+            get { return m_oData; }
+            set { m_oData = value; }
+        }
+
+        /// <summary>
+        /// Any non-zero code, negative as well as positive, counts as an error.
+        /// </summary>
+        public bool IsError
+        {
+            get { return (ErrorNo != 0); }
+        }
+    }
+}

@@ -1,0 +1,418 @@
+using System;
+
+namespace Flight.Base
+{
+    /// <summary>
+    /// 交易组的跟单策略
+    /// </summary>
+    public enum TradeGroupStrategy
+    {
+        /// <summary>
+        /// 并行出场
+        /// </summary>
+        [OrderStrategy("并行出场", "首先下单的账户作为主账户，其它账户作为从账户并行提交委托")]
+        ParallelOut = 0,
+
+        /// <summary>
+        /// 等待出场
+        /// </summary>
+        [OrderStrategy("等待出场", "主账户委托成交之后，从账户才提交委托")]
+        WaitingOut,
+
+        /// <summary>
+        /// 亏损出场
+        /// </summary>
+        [OrderStrategy("亏损出场", "主账户成交之后，当前浮动盈亏为负，就往后的账户就下单，否则后面的账户不下单[该策略暂不做]")]
+        LossOut,
+
+        /// <summary>
+        /// 亏损等待出场
+        /// </summary>
+        [OrderStrategy("亏损等待出场", "所有账户的委托并行提交，成交之后当前浮动盈亏为负，后续的账户才下单")]
+        LossWaitingOut,
+
+        /// <summary>
+        /// 超价出场
+        /// </summary>
+        [OrderStrategy("超价出场", "所有账户的委托并行提交，成交之后当前未平仓收益大于设定的值；后续账户才下单")]
+        ExcessOut,
+
+        /// <summary>
+        /// 超价等待出场
+        /// </summary>
+        [OrderStrategy("超价等待出场", "主账户成交之后，当前未平仓收益大于设定的值，后续账户才下单")]
+        ExcessWaitingOut,
+
+        /// <summary>
+        /// 按时间先后
+        /// </summary>
+        [OrderStrategy("按时间并行出场", "首先下单的账户作为主账户，其它账户作为从账户, 并按照时间并行提交")]
+        Appointment,
+
+        /// <summary>
+        /// 按时间等待
+        /// </summary>
+        [OrderStrategy("按时间等待出场", "按时间序列，需要前一个账户出场完成之后，下一个账户出场")]
+        AppointmentWaiting
+    }
+
+    /// <summary>
+    /// 产品类别
+    /// </summary>
+    public enum ProductClass
+    {
+        /// <summary>
+        /// Numbering starts at 1, so default(ProductClass) is 0, an unnamed value; a field left
+        /// unset on PositionDetail or TransactionInfo holds that 0.
+        /// </summary>
+        Futures = 1,
+        Options = 2,
+        CFD = 3,
+        Swap = 4,
+        Spot = 5,
+        FX = 6,
+    }
+
+    /// <summary>
+    /// 委托状态
+    /// </summary>
+    public enum OrderStatus
+    {
+        /// <summary>
+        /// Starts at 1; an unset status reads as 0, which matches no member.
+        /// </summary>
+        Inserted = 1,
+        PartialCancelled,
+        AllCancelled,
+        PartialDealed,
+        AllDealed,
+    }
+
+    /// <summary>
+    /// 投机套保标志
+    /// </summary>
+    public enum HedgeFlag
+    {
+        /// <summary>
+        /// Speculation is 0, so an unset HedgeFlag reads as Speculation.
+        /// </summary>
+        Speculation,
+        Hedge
+    }
+
+    /// <summary>
+    /// 方向
+    /// </summary>
+    public enum OrderSide
+    {
+        /// <summary>
+        /// Starts at 1; an unset OrderSide is 0 and matches no member.
+        /// </summary>
+        Buy = 1,
+        Sell,
+        ETFPurchase,
+        ETFRedemption,
+        Borrow,
+        Lend,
+        CreditPurchase,
+        CreditRedemption
+
+    }
+
+    public enum PosSide
+    {
+        /// <summary>
+        /// Long is 0, so an unset PosSide reads as Long.
+        /// </summary>
+        Long,
+        Short
+    }
+
+    /// <summary>
+    /// 开平标志
+    /// </summary>
+    public enum Offset
+    {
+        /// <summary>
+        /// Starts at 1; an unset Offset on TransactionInfo is 0 and matches no member.
+        /// </summary>
+        Open = 1,
+        Close,
+        CloseToday,
+        CloseYesterday,
+        Execute,
+        Abandon
+    }
+    /// <summary>
+    /// 交易场所
+    /// </summary>
+    public enum Exchange_F
+    {
+        /// <summary>
+        /// Stock venues take 1 to 3; futures and overseas venues start at 101 and count upward, so
+        /// inserting a member mid-list shifts every later value, including any already stored.
+        /// </summary>
+        SZ = 1,
+        SH,
+        eUnknow,
+
+        /// <summary>
+        /// 中金所
+        /// </summary>
+        CFFEX = 101,
+
+        /// <summary>
+        /// 郑州商品交易所
+        /// </summary>
+        CZCE,
+
+        /// <summary>
+        /// 大连商品交易所 
+        /// </summary>
+        DCE,
+
+        /// <summary>
+        /// 上海期货交易所
+        /// </summary>
+        SHFE,
+
+        /// <summary>
+        /// LME期货交易所
+        /// </summary>
+        LME,
+
+        /// <summary>
+        /// 上海离岸期货交易所
+        /// </summary>
+        SGE,
+
+        /// <summary>
+        /// 广州期货交易所
+        /// </summary>
+        GZE,
+
+        /// <summary>
+        /// 香港期货交易所
+        /// </summary>
+        HKFE,
+
+        /// <summary>
+        /// 上海石油天然气交易中心
+        /// </summary>
+        SPGT,
+
+        /// <summary>
+        /// 上海联合产权交易所
+        /// </summary>
+        SUAEE,
+
+        /// <summary>
+        /// 上海票据交易所
+        /// </summary>
+        SBESE,
+
+        /// <summary>
+        /// 纽约证交所
+        /// </summary>
+        NYSE,
+
+        /// <summary>
+        /// 伦敦证券交易所
+        /// </summary>
+        LSE,
+
+        /// <summary>
+        /// 纽约商品交易所
+        /// </summary>
+        NYMEX,
+
+        /// <summary>
+        /// 芝加哥商品交易所
+        /// </summary>
+        CME,
+
+        /// <summary>
+        /// 芝加哥期货交易所
+        /// </summary>
+        CBOT,
+
+        /// <summary>
+        /// 芝加哥期权交易所
+        /// </summary>
+        CBOE,
+
+        /// <summary>
+        /// 纽约期货交易所
+        /// </summary>
+        NYBOT,
+
+        /// <summary>
+        /// 东京穀类交易所
+        /// </summary>
+        TGE,
+
+        /// <summary>
+        /// 东京工业品交易所
+        /// </summary>
+        TOCM,
+
+        /// <summary>
+        /// 富时交易所
+        /// </summary>
+        FTSE,
+
+        /// <summary>
+        /// 香港证券交易所
+        /// </summary>
+        HKEX,
+
+        /// <summary>
+        /// 大阪交易所
+        /// </summary>
+        OSE,
+
+        /// <summary>
+        /// 台湾期货交易所
+        /// </summary>
+        TAIFEX,
+
+        /// <summary>
+        /// 纳斯达克交易所
+        /// </summary>
+        NASDAQ,
+
+        /// <summary>
+        /// 多伦多交易所
+        /// </summary>
+        TSE,
+
+        /// <summary>
+        /// Interactive Brokers官网交易所
+        /// </summary>
+        SMART,
+        /// <summary>
+        /// DME
+        /// </summary>
+        DME,
+        /// <summary>
+        /// 柜台市场，如OTC，直接成交
+        /// </summary>
+        OTCM
+    }
+
+    /// <summary>
+    /// 交易委托的填写类型
+    /// </summary>
+    public enum TradeOrderTakeType
+    {
+        /// <summary>
+        /// Values follow declaration order from 1; inserting a member renumbers the rest.
+        /// </summary>
+        LimitOrder = 1,
+        BestOrder,
+        MarketOrder,
+        PriceInput,
+        PriceType,
+        MatchOrder,
+        FastOrder
+    }
+
+    /// <summary>
+    /// 时间
+    /// </summary>
+    public enum TimeInForce
+    {
+        /// <summary>
+        /// 当日
+        /// </summary>
+        Day = 1,
+
+        /// <summary>
+        /// 指定时间内
+        /// </summary>
+        Date,
+
+        /// <summary>
+        /// 本时段
+        /// </summary>
+        Session,
+
+        /// <summary>
+        /// 成立即取消
+        /// </summary>
+        Fill,
+
+        /// <summary>
+        /// 取消
+        /// </summary>
+        Cancel
+
+    }
+    /// <summary>
+    /// 错单类型
+    /// </summary>
+    public enum ErrOrderType
+    {
+        /// <summary>
+        /// 资金不足 [错误码AccountMoneyNotEnough=12005]
+        /// </summary>
+        AccountMoneyNotEnough = 80,
+
+        /// <summary>
+        /// 持仓不足 [错误码InsufficentPositions=12001]
+        /// </summary>
+        InsufficentPositions = 81,
+
+        /// <summary>
+        /// 未知原因拒绝的订单 [错误码AppRejected=40000]
+        /// </summary>
+        AppRejected = 85
+    }
+
+    /// <summary>
+    /// 交易源类型
+    /// </summary>
+    public enum TransactionSourceType
+    {
+        /// <summary>
+        /// Starts at 1; an unset source type reads as 0.
+        /// </summary>
+        Trader = 1,
+
+        TradeControl,
+
+        System
+    }
+
+    public enum DCECombinationType
+    {
+        SPC,
+        SPD,
+        IPS
+    }
+
+    public enum CompanyType
+    {
+        Simulator = 0,
+        IB
+    }
+
+    /// <summary>
+    /// Only valid on fields, which here are the TradeGroupStrategy members; Name and Description
+    /// are fixed by the constructor and read-only afterward.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public class OrderStrategyAttribute : Attribute
+    {
+        public OrderStrategyAttribute(string name, string description)
+        {
+            this.Name = name;
+            this.Description = description;
+        }
+
+        public string Name { get; private set; }
+
+        public string Description { get; private set; }
+    }
+
+}

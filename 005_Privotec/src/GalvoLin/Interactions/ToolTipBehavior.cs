@@ -1,0 +1,10 @@
+using System.Windows;
+
+
+namespace GalvoLin.Interactions
+{
+    /// <summary>
+    /// LeftEliminate is 0, so it is the default behavior.
+    /// </summary>
+    public enum ToolTipBehavior { LeftEliminate, RightEliminate }
+}

@@ -1,0 +1,15 @@
+namespace Jalsavan.Sdk
+{
+    /// <summary>
+    /// 计算状态
+    /// </summary>
+    public enum CalculateStatus
+    {
+        /// <summary>
+        /// Result of a calculation; Calculating means no result yet.
+        /// </summary>
+        Success,
+        Failed,
+        Calculating,
+    }
+}

@@ -1,0 +1,32 @@
+namespace Jalsavan.Sdk
+{
+    /// <summary>
+    /// 策略属性名
+    /// </summary>
+    public enum DiyArbitrageSettingType
+    {
+        /// <summary>
+        /// Names of the custom arbitrage strategy settings. Default is the fallback entry.
+        /// </summary>
+        OrderConfirm,
+        DoubleClickConfirm,
+        LinkCode,
+        OrderWidgetShowIndependently,
+        AutoOpenClose,
+        DefaultTriggerOrderType,
+        CleanOrderType,
+        MaxFollowCount,
+        KeepFollowSeconds,
+        FollowTickAmount,
+        InitiativeRiskAttach,
+        InitiativeRiskOpen,
+        InitiativeWaitSeconds,
+        UnInitiativeRiskAttach,
+        UnInitiativeRiskAttachType,
+        WaitSecondsForClean,
+        TickOffsetForClean,
+        TickOffsetList,
+        Default,
+
+    }
+}

@@ -1,0 +1,18 @@
+namespace Jalsavan.Sdk
+{
+    /// <summary>
+    /// 被动腿风控附加方式
+    /// </summary>
+    public enum UnInitiativeLegRiskAttachType
+    {
+        /// <summary>
+        /// The numbers are set explicitly, with None as -1. Keep them stable if they are stored or
+        /// sent.
+        /// </summary>
+        None = -1,
+        Time = 0,
+        Offset = 1,
+        TimeOrOffset = 2,
+        TimeAndOffset = 3,
+    }
+}

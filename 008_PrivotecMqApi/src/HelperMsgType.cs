@@ -1,0 +1,31 @@
+namespace Privotec.MqApi
+{
+    /// <summary>
+    /// Numeric values go across the process boundary; keep each number fixed and add new kinds at
+    /// the end.
+    /// </summary>
+    public enum HelperMsgType
+    {
+        /// <summary>
+        /// Zero is the default for an unset kind.
+        /// </summary>
+        None = 0,
+        UserIDName = 1,
+        IsInnerUser = 2,
+        UserTock = 3,
+        Trace = 4,
+        BugReport = 5,
+        QuoteWindowCount = 6,
+        DriveSpaceTip = 7,
+        StartConnectMessage = 8,
+        NotificationVerify = 9,
+        MessageBodyReplay = 10,
+        SwitchMessageServer = 11,
+        CurrentMessageServer = 12,
+        MessageCheckReply = 13,
+        AuthToken = 14,
+        DrawlinePush = 15,
+        CloseHelperProcess = 16,
+        SystemInfo = 17
+    }
+}

@@ -1,0 +1,59 @@
+using System.Windows;
+
+namespace Flight.BusinessModule
+{
+    public class ColumnConfig
+    {
+        public ColumnColorType ColorType;
+
+        public Visibility Visibility;
+
+        public ColumnStyleType ColumnStyle;
+
+        public int ID { get; set; }
+
+        public bool CanEdit { get; set; }
+
+        public string Name { get; set; }
+
+        public int Width { get; set; }
+
+        public ColumnType ColumnType { get; set; }
+
+        /// <summary>
+        /// -1 appears to mark a column with no sequence number set.
+        /// </summary>
+        public int SequenceNumber { get; set; } = -1;
+
+        /// <summary>
+        /// Columns default to right alignment.
+        /// </summary>
+        public HorizontalAlignment Horizontal = HorizontalAlignment.Right;
+    }
+
+    public enum ColumnColorType
+    {
+        Custom = 0,
+        /// <summary>
+        /// Presumably colours a value by its sign relative to zero; the shown code does not read
+        /// this value.
+        /// </summary>
+        RiseByZero = 1,
+    }
+
+    public enum ColumnStyleType
+    {
+        Default = 0,
+        TextLink = 1,
+        ShowTip = 2,
+        Combox = 3,
+    }
+
+    public enum ColumnType
+    {
+        String = 0,
+        Preceise = 1,
+        Number = 2,
+        Percentage = 3,
+    }
+}

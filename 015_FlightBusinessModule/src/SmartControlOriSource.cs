@@ -1,0 +1,27 @@
+namespace Flight.BusinessModule
+{
+    /// <summary>
+    /// Tells which window is hosting a smart order panel. The Description text is shown as the
+    /// caption.
+    /// </summary>
+    public enum SmartControlOriSource
+    {
+        /// <summary>
+        /// 主界面
+        /// </summary>
+        [System.ComponentModel.Description("主界面")]
+        MainTrade,
+
+        /// <summary>
+        /// 旋风下单
+        /// </summary>
+        [System.ComponentModel.Description("旋风下单")]
+        MouseOrder,
+
+        /// <summary>
+        /// Diy has a caption but no summary comment, unlike the members above it.
+        /// </summary>
+        [System.ComponentModel.Description("自定义页面")]
+        Diy
+    }
+}

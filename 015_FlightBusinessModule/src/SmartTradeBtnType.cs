@@ -1,0 +1,59 @@
+namespace Flight.BusinessModule
+{
+    /// <summary>
+    /// Actions offered by the panel buttons. The first four act on one strategy and the All members
+    /// act on every strategy.
+    /// </summary>
+    public enum SmartTradeBtnType
+    {
+        /// <summary>
+        /// 开始
+        /// </summary>
+        [System.ComponentModel.Description("开始")]
+        Start,
+
+        /// <summary>
+        /// 暂停
+        /// </summary>
+        [System.ComponentModel.Description("暂停")]
+        Pause,
+
+        /// <summary>
+        /// 结束
+        /// </summary>
+        [System.ComponentModel.Description("结束")]
+        End,
+
+        /// <summary>
+        /// 删除
+        /// </summary>
+        [System.ComponentModel.Description("删除")]
+        Delete,
+
+
+        /// <summary>
+        /// StartAll has a caption but no summary comment. Its pair for pausing is named StopAll,
+        /// not PauseAll.
+        /// </summary>
+        [System.ComponentModel.Description("开始全部策略")]
+        StartAll,
+
+        /// <summary>
+        /// 暂停全部策略
+        /// </summary>
+        [System.ComponentModel.Description("暂停全部策略")]
+        StopAll,
+
+        /// <summary>
+        /// 结束全部策略
+        /// </summary>
+        [System.ComponentModel.Description("结束全部策略")]
+        EndAll,
+
+        /// <summary>
+        /// 删除全部策略
+        /// </summary>
+        [System.ComponentModel.Description("删除全部策略")]
+        DeleteAll,
+    }
+}

@@ -1,0 +1,137 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.IO;
+
+namespace Privotec.DrawLineTool.Util
+{
+	internal class JsonHelper
+	{
+		public const string STATUSCODE = "status_code";
+
+		public const string DATA = "data";
+
+		public const string LINEID = "line_id";
+
+		public const string VERSION = "version";
+
+		/// <summary>
+		/// Returns null for empty input, and also returns null after logging when parsing fails.
+		/// The input has to be a JSON object, because an array or a scalar fails JObject.Parse.
+		/// </summary>
+		internal static JObject GetJObjectByString(string json)
+		{
+			JObject result;
+			try
+			{
+				if (string.IsNullOrEmpty(json))
+				{
+					result = null;
+				}
+				else
+				{
+					result = JObject.Parse(json);
+				}
+			}
+			catch
+			{
+				LogHelper.Quote.LogError("json字符串转换失败：" + json);
+				result = null;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Empty input and bad JSON both return default(T), which is null for reference types.
+		/// Callers must check for it.
+		/// </summary>
+		internal static T DeserializeObjectByString<T>(string json)
+		{
+			T result;
+			try
+			{
+				if (string.IsNullOrEmpty(json))
+				{
+					result = default(T);
+				}
+				else
+				{
+					result = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json);
+				}
+			}
+			catch
+			{
+				LogHelper.Quote.LogError("json字符串转换失败：" + json);
+				result = default(T);
+			}
+			return result;
+		}
+
+		internal static string SerializeObjectByModel(object t)
+		{
+			string result;
+			try
+			{
+				if (t == null)
+				{
+					result = null;
+				}
+				else
+				{
+					result = Newtonsoft.Json.JsonConvert.SerializeObject(t);
+				}
+			}
+			catch
+			{
+				// t cannot be null at this point, since null input never reaches the serializer.
+				LogHelper.Quote.LogError("对象转json字符串转换失败 类名：" + t.GetType().Name);
+				result = null;
+			}
+			return result;
+		}
+
+		internal static void SaveJsonFile<T>(T obj, string filePath) where T : new()
+		{
+			try
+			{
+				// If serialization fails, null is passed to WriteAllText, which writes an empty
+				// file over the existing one.
+				File.WriteAllText(filePath, JsonHelper.SerializeObjectByModel(obj));
+			}
+			catch (Exception ex)
+			{
+				LogHelper.Quote.LogError(ex.ToString());
+			}
+		}
+
+		/// <summary>
+		/// success is true only when the file exists and was read. The result can still be null if
+		/// the file holds the JSON literal null. A missing or unreadable file yields a new T, never
+		/// null.
+		/// </summary>
+		internal static T ReadJsonFileData<T>(string filePath, out bool success) where T : new()
+		{
+			T result;
+			try
+			{
+				if (File.Exists(filePath))
+				{
+					T t = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(File.ReadAllText(filePath));
+					success = true;
+					result = t;
+				}
+				else
+				{
+					success = false;
+					result = Activator.CreateInstance<T>();
+				}
+			}
+			catch (Exception ex)
+			{
+				LogHelper.Quote.LogError(ex.ToString());
+				success = false;
+				result = Activator.CreateInstance<T>();
+			}
+			return result;
+		}
+	}
+}

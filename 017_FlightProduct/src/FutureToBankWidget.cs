@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Privotec.UI.Controls;
+using Flight.Product.General;
+using Privotec.CompositeControl;
+using Flight.Sdk;
+using Jalsavan.Sdk;
+using Flight.Base;
+using Privotec.Interface;
+using Privotec.CompositeControl.Trade;
+using Privotec.UI;
+
+namespace Flight.Product
+{
+    /// <summary>
+    /// Mirror of the bank-to-brokerage widget for the opposite direction; its query button shows
+    /// the withdrawable amount instead of a bank balance.
+    /// </summary>
+    public class FutureToBankWidget : Controls.Widget
+    {
+        private Button margin_button = new Button()     //查询额度
+        {
+            Content = "可转资金",
+            Width = 86,
+            Height = 30,
+            VerticalAlignment = System.Windows.VerticalAlignment.Center
+        };
+        private OkButton transaction_button = new OkButton()    //转账
+        {
+            Content = "转账",
+            Width = 86,
+            Height = 30,
+            VerticalAlignment = System.Windows.VerticalAlignment.Center
+        };
+
+        private Label message_tip = new Label()
+        {
+            Height = 24,
+            Margin = new Thickness(0, 5, 0, 0),
+            VerticalAlignment = System.Windows.VerticalAlignment.Bottom,
+            HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
+            HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center
+        };
+
+        private StackPanel MainPanel = new StackPanel() { Orientation = Orientation.Vertical };
+        BankAccountTextBox account = new BankAccountTextBox() { Text = "", Margin = new Thickness(11, 11, 0, 0) };
+        WaterMarkPassword traderPassWord = new WaterMarkPassword("密码") { MainHeight = 22, VerticalAlignment = System.Windows.VerticalAlignment.Bottom, Password = "", MaxLength = 50 };
+        TextBox money = new TextBox()    //转账金额
+        {
+            Height = 22,
+            Width = 114,
+            VerticalAlignment = System.Windows.VerticalAlignment.Bottom
+        };
+        WaterMarkPassword bankPassWord = new WaterMarkPassword("密码") { MainHeight = 22, VerticalAlignment = System.Windows.VerticalAlignment.Bottom, Password = "", MaxLength = 50 };
+        public BrokerAccount Account { get; set; }
+
+        public List<ContractBank> BankCardInfos = new List<ContractBank>();
+        public FutureToBankWidget(BrokerAccount brokerAccount)
+        {
+            // Starts empty so the parent's tab switch never passes null before a card is chosen.
+            BankID = string.Empty;
+            this.Account = brokerAccount;
+
+            MainPanel.SetBackgroundKey(BrushKeys.F1);
+            this.UpdateMessageEvent = this.UpdateMessage;
+
+            account.TextBox.TextChanged += TextBox_TextChanged;
+            MainPanel.Children.Add(account);
+            DockPanel tranderPwdP = new DockPanel() { Height = 32 };
+            tranderPwdP.Children.Add(new TextBlock() { VerticalAlignment = System.Windows.VerticalAlignment.Bottom, Text = "资金密码:", Margin = new Thickness(11, 11, 6, 3) });
+            tranderPwdP.Children.Add(traderPassWord);
+            DockPanel bankPwdP = new DockPanel() { Height = 32 };
+            bankPwdP.Children.Add(new TextBlock() { VerticalAlignment = System.Windows.VerticalAlignment.Bottom, Text = "银行密码:", Margin = new Thickness(11, 11, 6, 3) });
+            bankPwdP.Children.Add(bankPassWord);
+            StackPanel moneyP = new StackPanel() { Orientation = Orientation.Horizontal, Height = 32 };
+            moneyP.Children.Add(new TextBlock() { VerticalAlignment = System.Windows.VerticalAlignment.Bottom, Text = "转账金额:", Margin = new Thickness(11, 11, 6, 3) });
+            moneyP.Children.Add(money);
+            moneyP.Children.Add(new TextBlock() { VerticalAlignment = System.Windows.VerticalAlignment.Bottom, Text = "CNY", Margin = new Thickness(11, 11, 6, 3) });
+            // Rows are added after they are built; the order here sets the visual order of
+            // password and amount rows.
+            MainPanel.Children.Add(tranderPwdP);
+            MainPanel.Children.Add(bankPwdP);
+            MainPanel.Children.Add(moneyP);
+
+            message_tip.SetForegroundKey(BrushKeys.Orange7);
+            MainPanel.Children.Add(message_tip);
+            DockPanel buttonP = new DockPanel() { Height = 40, LastChildFill = false };
+            buttonP.AddChildFLight(transaction_button, Dock.Right);
+            transaction_button.Click += TraderToAccount;
+            buttonP.AddChildFLight(margin_button, Dock.Right);
+            margin_button.Click += CheckWithdraw;
+
+            // Simulated accounts get fixed, disabled passwords and a read-only card box, so the
+            // empty-password checks never fire for them.
+            if (CompanyCollection.IsMoNi(this.Account))//模拟交易
+            {
+                account.TextBox.IsReadOnly = true;
+                traderPassWord.Password = "111111";
+                bankPassWord.Password = "111111";
+                traderPassWord.IsEnabled = false;
+                bankPassWord.IsEnabled = false;
+            }
+
+            MainPanel.Children.Add(buttonP);
+            // Subscribes to a static event, so this widget stays referenced by the event until the
+            // handler is removed.
+            CapitalWidget.BankInited += this.CapitalWidget_BankInited;
+            this.Content = MainPanel;
+        }
+        void CapitalWidget_BankInited(List<ContractBank> banks)
+        {
+            this.BankCardInfos = banks;
+            this.DoFillAcountBox();
+        }
+        /// <summary>
+        /// 选择账号是改变TRUE连连
+        /// </summary>
+        private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            // Assumes a card is selected whenever the text changes; an edit without a selection
+            // reaches current_bank as null.
+            this.BankID = account.current_bank.bankId;
+            this.NotifyBankID?.Invoke(this.BankID);
+        }
+
+        public string BankID;
+        public Action<string> NotifyBankID;
+
+        /// <summary>
+        /// 可转资金
+        /// </summary>
+        private async void CheckWithdraw(object obj, RoutedEventArgs e)
+        {
+            message_tip.Content = "";
+            // The refresh must finish before GetAssetInfo, otherwise the previous snapshot would
+            // be shown.
+            await AppService.TradeDataCenter.RequestAssetInfo(this.Account, "BankToTrade", isuploadPosi: false);
+            var asset = AppService.TradeDataCenter.GetAssetInfo(this.Account);
+            // Formats to two decimals, e.g. 800 shows as "800.00".
+            this.UpdateMessage(string.Format("可转资金:{0}", asset.Withdraw.ToString("f2")));
+        }
+        /// <summary>
+        /// 期货账账户
+        /// </summary>
+        private async void TraderToAccount(object obj, RoutedEventArgs e)
+        {
+            message_tip.Content = "";
+            var accountSelect = account.current_bank;
+            if (accountSelect == null)
+            {
+                this.UpdateMessage("请选择一个账号！");
+                return;
+            }
+            var funPassWodIn = traderPassWord.Password;
+            if (string.IsNullOrEmpty(funPassWodIn))
+            {
+                this.UpdateMessage("资金密码不能为空！");
+                return;
+            }
+            // The bank password is not checked for emptiness here; it is sent as entered.
+            var bankPassWodIn = bankPassWord.Password;
+            if (string.IsNullOrEmpty(money.Text))
+            {
+                this.UpdateMessage("请输入金额！");
+                return;
+            }
+            double monInput = 0;
+            // TryParse uses the current culture; zero, negative or unparsable input is rejected.
+            var isDou = double.TryParse(money.Text, out monInput);
+            if (!isDou || monInput <= 0)
+            {
+                this.UpdateMessage("请输入大于0的正确金额！");
+                return;
+            }
+            BankBrokerTransferArg arg = new BankBrokerTransferArg();
+            arg.BankAccount = accountSelect.bankCardId;
+            arg.BankID = accountSelect.bankId;
+            arg.BankPassword = bankPassWodIn;
+            arg.FundPassword = funPassWodIn;
+            arg.TradeAmount = monInput;
+            arg.BrokerAccount = this.Account;
+            var result = await AppService.GetService<ITradeCallerService>().ReqBrokerToBank(arg);
+            if (result.IsError)
+                this.Dispatcher.Invoke(this.UpdateMessageEvent, result.ErrorMsg);
+            else
+                this.Dispatcher.Invoke(this.UpdateMessageEvent, "转账已受理，具体结果请查询！");
+        }
+
+        public Action<string> UpdateMessageEvent;
+        private void UpdateMessage(string tip)
+        {
+            this.message_tip.Content = tip;
+            this.message_tip.ToolTip = tip;
+        }
+
+        #region 填充银行卡控件
+
+        /// <summary>
+        /// 填充银行卡控件
+        /// </summary>
+        private void DoFillAcountBox()
+        {
+            List<BankAccountItem> accounts = new List<BankAccountItem>();
+            foreach (var item in this.BankCardInfos)
+            {
+                accounts.Add(new BankAccountItem()
+                {
+                    bankId = item.BankID,
+                    bankName = item.BankName,
+                    bankCardId = item.BankAccount,
+                });
+            }
+            this.account.MakeUserMenu(accounts);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,31 @@
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using Flight.Base;
+using Flight.API;
+using Privotec.UI;
+using Privotec.CompositeControl;
+using Privotec.Core;
+using System.Windows.Forms;
+using Privotec.Sdk;
+
+namespace Product.Base
+{
+    public class PeriodItem
+    {
+        public QuotationBarCommand Command { get; set; }
+
+
+
+        public string DropdownText { get; set; } = string.Empty;
+
+
+        public string SelectionText { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Defaults to the trend period until a caller assigns another. Both labels start empty
+        /// rather than null.
+        /// </summary>
+        public Period Period { get; set; } = Periods.trend;
+
+    }
+}

@@ -1,0 +1,18 @@
+using Drawing.Abstraction.Interface;
+using Privotec.Api.Quotes;
+using Privotec.Core;
+using Privotec.Core.AppMgt;
+
+namespace Privotec.Interface
+{
+    /// <summary>
+    /// 集合竞价设置
+    /// </summary>
+    public class AuctionSetArgs:ChartEventArgs
+    {
+        /// <summary>
+        /// 集合竞价操作
+        /// </summary>
+        public string AuctionOperation { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+namespace Privotec.Interface
+{
+    /// <summary>
+    /// Kind of page that owns a drawing-line control.
+    /// </summary>
+    public enum DrawLineControlOwnerType
+    {
+        /// <summary>
+        /// 个股界面
+        /// </summary>
+        IndividualStockPage,
+
+        /// <summary>
+        /// 多股界面
+        /// </summary>
+        MultiStockPage,
+
+        /// <summary>
+        /// DIY界面
+        /// </summary>
+        DIYPage,
+    }
+
+    /// <summary>
+    /// What changed on the drawing-line control, as sent in DrawlineControlStateChartEventArgs.
+    /// </summary>
+    public enum DrawlineControlStateType
+    {
+        ButtonDisplayChanged,
+        SelectedChanged,
+        DrawlineVisibleChanged
+    }
+}

@@ -1,0 +1,11 @@
+namespace Privotec.Interface
+{
+    /// <summary>
+    /// Base parameters shared by grid components.
+    /// </summary>
+    public class GridComponentBaseParams
+    {
+
+        public bool IsDiyWidget { get; set; }
+    }
+}

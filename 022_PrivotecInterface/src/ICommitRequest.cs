@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Privotec.Core;
+using Privotec.Core.DataModel;
+
+namespace Privotec.Interface
+{
+    /// <summary>
+    /// OnCommitDataReady fires only when IsCommitRequest is set.
+    /// </summary>
+    public interface ICommitRequest
+    {
+        bool IsCommitRequest { get; set; }
+
+        void OnCommitDataReady(Dictionary<Security, Dictionary<Field, object>> data);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Privotec.Interface
+{
+    public interface IGotoMainWindow
+    {
+        /// <summary>
+        /// Set when the action should go to the main window.
+        /// </summary>
+        bool IsgotoMainWindow { get; set; }
+    }
+}

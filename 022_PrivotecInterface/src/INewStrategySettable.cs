@@ -1,0 +1,13 @@
+namespace Privotec.Interface
+{
+    public interface INewStrategySettable
+    {
+        /// <summary>
+        /// Write-only text for the new strategy button.
+        /// </summary>
+        string SetNewStrategyBtnMsg
+        {
+            set;
+        }
+    }
+}

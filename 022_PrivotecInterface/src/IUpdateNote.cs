@@ -1,0 +1,7 @@
+namespace Privotec.Interface
+{
+    public interface IUpdateNote
+    {
+        void UpdateNote();
+    }
+}

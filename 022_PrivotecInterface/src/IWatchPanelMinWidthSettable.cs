@@ -1,0 +1,7 @@
+namespace Privotec.Interface
+{
+    public interface IWatchPanelMinWidthSettable
+    {
+        double WatchPanelMinWidth { get; set; }
+    }
+}

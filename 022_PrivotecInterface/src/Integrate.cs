@@ -1,0 +1,12 @@
+namespace Privotec.Interface
+{
+    public interface Integrate
+    {
+
+
+        /// <summary>
+        /// Single member that joins the implementer into its host.
+        /// </summary>
+        void IntegrateInto();
+    }
+}

@@ -1,0 +1,12 @@
+namespace Privotec.Interface
+{
+    public enum MouseOrderGridPlusOrReduce
+    {
+        /// <summary>
+        /// None is 0 and means no quantity change is asked for.
+        /// </summary>
+        None     = 0,
+        Plus     = 1,
+        Reduce   = 2,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Privotec.Interface
+{
+    public enum MouseOrderHedgeFlag
+    {
+        /// <summary>
+        /// These values map to the hedge flag sent with the order.
+        /// </summary>
+        Speculation = 0,
+        Hedge       = 1,
+    }
+}

@@ -1,0 +1,160 @@
+using Flight.Base;
+using Privotec.Core.DataModel;
+using ProtoBuf;
+using System.ComponentModel;
+using System.Threading.Tasks;
+
+namespace Privotec.Interface.Rpc
+{
+    /// <summary>
+    /// Opens the trade settings window and the indicator dialog.
+    /// </summary>
+    public interface IWindowManageService
+    {
+        /// <summary>
+        /// Both arguments are optional. A null account and the Basic page are the defaults.
+        /// </summary>
+        void ShowTradeSettingWindow(BrokerAccount brokerAccount = null, SettingType settingType = SettingType.Basic);
+
+        /// <summary>
+        /// 展示指标弹框
+        /// </summary>
+        /// <param name="pageName"></param>
+        /// <param name="period"></param>
+        /// <param name="indicatorId"></param>
+        /// <param name="indicatorBtnList"></param>
+        /// <param name="fromType"></param>
+        /// <param name="security"></param>
+        Task ShowIndicatorWinAsync(string pageName, PeriodDto period, string indicatorId, IndicatorManagerBtnListDto indicatorBtnList, IndicatorManagerFromType fromType, SecurityDto security);
+    }
+
+    /// <summary>
+    /// 指标弹框归属页面类型
+    /// </summary>
+    [ProtoContract]
+    public enum IndicatorManagerFromType
+    {
+        /// <summary>
+        /// 行情页面指标点击
+        /// </summary>
+        [ProtoEnum(Name = "QuotationPage")]
+        QuotationPage = 0,
+        /// <summary>
+        /// 指标选择器详情图标点击
+        /// </summary>
+        [ProtoEnum(Name = "IndicatorSelectorPopoup")]
+        IndicatorSelectorPopoup = 1,
+        /// <summary>
+        /// 策略通知
+        /// </summary>
+        [ProtoEnum(Name = "IndicatorNoticePage")]
+        IndicatorNoticePage = 2,
+        /// <summary>
+        /// 策略广场
+        /// </summary>
+        [ProtoEnum(Name = "IndicatorSquarePage")]
+        IndicatorSquarePage = 3,
+        /// <summary>
+        /// 策略运行
+        /// </summary>
+        [ProtoEnum(Name = "IndicatorStrategyRunPage")]
+        IndicatorStrategyRunPage = 4
+    }
+
+    /// <summary>
+    /// 设置类型
+    /// </summary>
+    [ProtoContract]
+    public enum SettingType
+    {
+        /// <summary>
+        /// 通用设置
+        /// </summary>
+        [Description("通用")]
+        [ProtoEnum(Name = "General")]
+        General = 0,
+        /// <summary>
+        /// 基本
+        /// </summary>
+        [Description("基本设置")]
+        [ProtoEnum(Name = "Basic")]
+        Basic,
+        /// <summary>
+        /// 默认手数
+        /// </summary>
+        [Description("默认手数")]
+        [ProtoEnum(Name = "DefaultLots")]
+        DefaultLots,
+        /// <summary>
+        /// 超价
+        /// </summary>
+        [Description("超价")]
+        [ProtoEnum(Name = "OverPrice")]
+        OverPrice,
+        /// <summary>
+        /// 追价
+        /// </summary>
+        [Description("追价")]
+        [ProtoEnum(Name = "FollowPrice")]
+        FollowPrice,
+        /// <summary>
+        /// 交易安全
+        /// </summary>
+        [Description("交易安全")]
+        [ProtoEnum(Name = "Security")]
+        Security,
+        /// <summary>
+        /// 预埋单
+        /// </summary>
+        [Description("条件单")]
+        [ProtoEnum(Name = "Condition")]
+        Condition = 6,
+        /// <summary>
+        /// 止损止盈
+        /// </summary>
+        [Description("止损止盈")]
+        [ProtoEnum(Name = "StopOrder")]
+        StopOrder = 7,
+        /// <summary>
+        /// 键盘下单
+        /// </summary>
+        [Description("键盘下单")]
+        [ProtoEnum(Name = "KeyBoardOrder")]
+        KeyBoardOrder = 8,
+        /// <summary>
+        /// 鼠标下单
+        /// </summary>
+        [Description("旋风下单")]
+        [ProtoEnum(Name = "MouseOrder")]
+        MouseOrder = 9,
+
+        /// <summary>
+        /// 期货交易
+        /// </summary>
+        [Description("期货交易")]
+        [ProtoEnum(Name = "Future")]
+        Future = 10,
+
+        /// <summary>
+        /// 期权交易
+        /// </summary>
+        [Description("期权交易")]
+        [ProtoEnum(Name = "Option")]
+        Option = 20,
+
+        /// <summary>
+        /// 股票期权交易
+        /// </summary>
+        [Description("股票期权交易")]
+        [ProtoEnum(Name = "StockOption")]
+        StockOption = 21,
+
+        /// <summary>
+        /// 证券现货
+        /// </summary>
+        [Description("证券现货")]
+        [ProtoEnum(Name = "Stock")]
+        Stock = 22
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Privotec.Interface
+{
+   /// <summary>
+   /// Receives the new scroll position.
+   /// </summary>
+   public delegate void ScrollValueChanged(int scrollvalue);
+}

@@ -1,0 +1,63 @@
+using ProtoBuf;
+using System;
+using Privotec.Interface.Rpc;
+
+namespace Privotec.Interface
+{
+    /// <summary>
+    /// No field sets this apart from the other two time-based linkage messages; only the message
+    /// type does.
+    /// </summary>
+    [ProtoContract]
+    public class TimeRangeLinkageEventArgs
+    {
+        [ProtoMember(1)]
+        public string WindowID { get; set; }
+
+        [ProtoMember(2)]
+        public string DiyGroupName { get; set; }
+
+        [ProtoMember(3)]
+        public string DiyGroupID { get; set; }
+
+        [ProtoMember(4)]
+        public int ChartGroupType { get; set; }
+
+        [ProtoMember(5)]
+        public int CandleChartGroupHash { get; set; }
+
+        [ProtoMember(6)]
+        public DateTime BeginTime { get; set; }
+
+        /// <summary>
+        /// Not nullable here, unlike in LocateCandleTimeEventArgs, so an unset value reads back as
+        /// the type default rather than null.
+        /// </summary>
+        [ProtoMember(7)]
+        public DateTime EndTime { get; set; }
+
+        [ProtoMember(8)]
+        public PeriodDto Period { get; set; }
+
+        [ProtoMember(9)]
+        public SecurityDto Security { get; set; }
+
+        [ProtoMember(10)]
+        public double CrossLinePrice { get; set; }
+
+
+        [ProtoMember(11)]
+        public bool MenuIsShowCrossLine { get; set; }
+
+        [ProtoMember(12)]
+        public int DiyPageHashCode { get; set; }
+
+        [ProtoMember(13)]
+        public int DiyContainerHashCode { get; set; }
+
+        [ProtoMember(14)]
+        public string WidgetKey { get; set; }
+
+        
+    }
+}

@@ -1,0 +1,17 @@
+using System.ComponentModel;
+
+namespace Privotec.Interface
+{
+    public enum TradeBoardType
+    {
+        /// <summary>
+        /// NotInit is value 0, so a default value means the board has not been chosen yet.
+        /// </summary>
+        [Description("未初始化")]
+        NotInit,
+        [Description("三键下单")]
+        ThreeKey,
+        [Description("传统下单")]
+        Traditional,
+    }
+}

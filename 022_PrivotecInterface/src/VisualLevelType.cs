@@ -1,0 +1,98 @@
+namespace Privotec.Interface
+{
+    /// <summary>
+    /// Chart drawing layers; the comments say DrawLine must stay on the top layer.
+    /// </summary>
+    public enum VisualLevelType
+    {
+        /// D:
+        /// 坐标背景网格线
+        /// </summary>
+        CoordinateGridLine,
+
+        /// E:
+        /// 坐标轴
+        /// </summary>
+        CoordinateAxis,
+
+        /// L:
+        /// 主图层
+        /// </summary>
+        Main,
+
+        /// J:
+        /// 叠加图
+        /// </summary>
+        OverLap,
+
+        /// B:
+        /// 指标背景
+        /// </summary>
+        IndicatorBackground,
+
+        /// C:
+        /// 指标柱状图
+        /// </summary>
+        IndicatorBarShape,
+
+        /// A:
+        /// 指标
+        /// </summary>
+        Indicator,
+
+        /// F:
+        /// 指标文字
+        /// </summary>
+        IndicatorTextShape,
+
+        //换流站
+        HLZ,
+
+
+        /// N:
+        /// 组件的背景
+        /// </summary>
+        Background,
+
+        /// W:
+        /// 划线图层。这个必须放在最顶层。
+        /// </summary>
+        DrawLine,
+
+        /// Q:
+        /// 封单显示
+        /// </summary>
+        ShowCap,
+
+        /// G
+        /// 倒计时
+        /// </summary>
+        CountDown,
+
+        /// H
+        /// 挂单显示
+        /// </summary> 
+        RestingLine,
+
+        ///I
+        ///区间统计
+        IntervalStatistics,
+
+        //K 最新价的线条
+        LastPriceTag,
+
+        //POP 昨收价格的线条
+        PreCloseLine,
+
+        /// L
+        /// 止损线条提示
+        /// </summary>
+        StopLineDif,
+
+        /// M
+        /// k线定位(需求已经废弃)
+        /// </summary>
+        LocateCandleShadow,
+
+    }
+}

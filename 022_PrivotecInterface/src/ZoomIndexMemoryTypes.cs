@@ -1,0 +1,12 @@
+namespace Privotec.Interface
+{
+    public enum ZoomIndexMemoryTypes
+    {
+        /// <summary>
+        /// How long a zoom index is remembered.
+        /// </summary>
+        Temp,
+        Generic,
+        MultiStock
+    }
+}

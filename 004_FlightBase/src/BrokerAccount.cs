@@ -1,11 +1,14 @@
 using System;
+using ProtoBuf;
 
 namespace Flight.Base
 {
     /// <summary>
     /// Two logins are the same when CompanyID, CounterID and AccountID match. Password, PIN and
-    /// ApiID play no part in equality or hashing.
+    /// ApiID play no part in equality or hashing. All public properties cross processes inside
+    /// the protobuf contracts that carry an account.
     /// </summary>
+    [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public class BrokerAccount
     {
         private string _CompanyID = string.Empty;

@@ -488,7 +488,10 @@ public enum ConditionStatus
     Disabled = 14,
 
     [ProtoEnum(Name = "Deleted")]
-    Deleted = 15
+    Deleted = 15,
+
+    [ProtoEnum(Name = "Unverified")]
+    Unverified
 }
 
 [ProtoContract]

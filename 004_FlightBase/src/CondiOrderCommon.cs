@@ -1,5 +1,3 @@
-using Flight.Base.ExecUnits;
-using Flight.Common;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;

@@ -679,6 +679,14 @@ public enum MsgType
     /// </summary>
     ChangeStockOptionFlightState,
 
+    // ------------------------NormeVik 宿主 (CopyDataAPI sends only values of 5000 and above)----
+    NormeVikLoginResponse = 5000,
+    NormeVikConnectionState = 5001,
+    NormeVikAppExit = 5002,
+    NormeVikShowOrHideWindow = 5003,
+    NormeVikUserList = 5004,
+    NormeVikSencondUserList = 5005,
+
 }
 
 /// <summary>

@@ -44,6 +44,8 @@ namespace  Flight.Base
         Normal = 0,
         Crack = 1,
         Moni = 2,
+        Simulator,
+        IB
     }
 
     // 设置下单条件权限
@@ -87,7 +89,7 @@ namespace  Flight.Base
     {
         /// <summary>
         /// The first three strategies multiply the main account's lot count for each follower. From
-        /// EqualShare on, a total lot count is split across all accounts. The explicit values stay
+        /// EqualShare to BalanceShare, a total lot count is split across all accounts. The explicit values stay
         /// fixed if members are reordered.
         /// </summary>
         [OrderStrategy("按自定义倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以自定义的“下单倍数”得到相应下单手数。")]
@@ -102,6 +104,22 @@ namespace  Flight.Base
         CustomShare =4,
         [OrderStrategy("按账户权益分仓", @"下单时设定所有账户的交易手数，根据各账户权益比例分配到所有参与下单的账户中。")]
         BalanceShare = 5,
+        [OrderStrategy("并行出场", "首先下单的账户作为主账户，其它账户作为从账户并行提交委托")]
+        ParallelOut,
+        [OrderStrategy("等待出场", "主账户委托成交之后，从账户才提交委托")]
+        WaitingOut,
+        [OrderStrategy("亏损出场", "主账户成交之后，当前浮动盈亏为负，就往后的账户就下单，否则后面的账户不下单[该策略暂不做]")]
+        LossOut,
+        [OrderStrategy("亏损等待出场", "所有账户的委托并行提交，成交之后当前浮动盈亏为负，后续的账户才下单")]
+        LossWaitingOut,
+        [OrderStrategy("超价出场", "所有账户的委托并行提交，成交之后当前未平仓收益大于设定的值；后续账户才下单")]
+        ExcessOut,
+        [OrderStrategy("超价等待出场", "主账户成交之后，当前未平仓收益大于设定的值，后续账户才下单")]
+        ExcessWaitingOut,
+        [OrderStrategy("按时间并行出场", "首先下单的账户作为主账户，其它账户作为从账户, 并按照时间并行提交")]
+        Appointment,
+        [OrderStrategy("按时间等待出场", "按时间序列，需要前一个账户出场完成之后，下一个账户出场")]
+        AppointmentWaiting,
 
     }
 
@@ -118,5 +136,8 @@ namespace  Flight.Base
         EFPDerived = 4,  //期转现衍生成交 
         CombinationDerived = 5,  //组合衍生成交 
         BlockTrade = 6,  //大宗交易成交 
+        Trader,
+        TradeControl,
+        System
     }
 }

@@ -3,60 +3,6 @@ using System;
 namespace Flight.Base
 {
     /// <summary>
-    /// 交易组的跟单策略
-    /// </summary>
-    public enum TradeGroupStrategy
-    {
-        /// <summary>
-        /// 并行出场
-        /// </summary>
-        [OrderStrategy("并行出场", "首先下单的账户作为主账户，其它账户作为从账户并行提交委托")]
-        ParallelOut = 0,
-
-        /// <summary>
-        /// 等待出场
-        /// </summary>
-        [OrderStrategy("等待出场", "主账户委托成交之后，从账户才提交委托")]
-        WaitingOut,
-
-        /// <summary>
-        /// 亏损出场
-        /// </summary>
-        [OrderStrategy("亏损出场", "主账户成交之后，当前浮动盈亏为负，就往后的账户就下单，否则后面的账户不下单[该策略暂不做]")]
-        LossOut,
-
-        /// <summary>
-        /// 亏损等待出场
-        /// </summary>
-        [OrderStrategy("亏损等待出场", "所有账户的委托并行提交，成交之后当前浮动盈亏为负，后续的账户才下单")]
-        LossWaitingOut,
-
-        /// <summary>
-        /// 超价出场
-        /// </summary>
-        [OrderStrategy("超价出场", "所有账户的委托并行提交，成交之后当前未平仓收益大于设定的值；后续账户才下单")]
-        ExcessOut,
-
-        /// <summary>
-        /// 超价等待出场
-        /// </summary>
-        [OrderStrategy("超价等待出场", "主账户成交之后，当前未平仓收益大于设定的值，后续账户才下单")]
-        ExcessWaitingOut,
-
-        /// <summary>
-        /// 按时间先后
-        /// </summary>
-        [OrderStrategy("按时间并行出场", "首先下单的账户作为主账户，其它账户作为从账户, 并按照时间并行提交")]
-        Appointment,
-
-        /// <summary>
-        /// 按时间等待
-        /// </summary>
-        [OrderStrategy("按时间等待出场", "按时间序列，需要前一个账户出场完成之后，下一个账户出场")]
-        AppointmentWaiting
-    }
-
-    /// <summary>
     /// 产品类别
     /// </summary>
     public enum ProductClass
@@ -369,32 +315,11 @@ namespace Flight.Base
         AppRejected = 85
     }
 
-    /// <summary>
-    /// 交易源类型
-    /// </summary>
-    public enum TransactionSourceType
-    {
-        /// <summary>
-        /// Starts at 1; an unset source type reads as 0.
-        /// </summary>
-        Trader = 1,
-
-        TradeControl,
-
-        System
-    }
-
     public enum DCECombinationType
     {
         SPC,
         SPD,
         IPS
-    }
-
-    public enum CompanyType
-    {
-        Simulator = 0,
-        IB
     }
 
     /// <summary>

@@ -88,12 +88,11 @@ namespace Flight.Base
 
         /// <summary>
         /// Comparer for trading-day order: it returns a negative number if time1 comes first in the
-        /// trading day. Unlike the sorts above, night needs to be strictly after 20:00 here.
-        /// Exactly 20:00 therefore sorts with the day entries, by clock time.
+        /// trading day. As in the sorts above, entries at or after 20:00 are night entries.
         /// </summary>
         public static int TradeTimeCompare(this DateTime time1, DateTime time2)
         {
-            if (time1.TimeOfDay > new TimeSpan(20, 0, 0))
+            if (time1.TimeOfDay >= new TimeSpan(20, 0, 0))
             {
                 // Night comes before day. For example, 21:00 compared with 09:00 gives -1.
                 if (time2.TimeOfDay < new TimeSpan(20, 0, 0))
@@ -103,7 +102,7 @@ namespace Flight.Base
                 return time1.TimeOfDay.CompareTo(time2.TimeOfDay);
             }
             // time1 is a day entry and time2 is a night entry, so time1 comes after time2.
-            if (time2.TimeOfDay > new TimeSpan(20, 0, 0))
+            if (time2.TimeOfDay >= new TimeSpan(20, 0, 0))
             {
                 return 1;
             }

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using Flight.CommonProgram;
+using Flight.Base;
 
 using System.Windows.Interop;
 

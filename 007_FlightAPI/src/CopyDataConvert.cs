@@ -1,5 +1,5 @@
 using Flight.API;
-using Flight.CommonProgram;
+using Flight.Base;
 using System;
 
 namespace Flight.API

@@ -1,3 +1,5 @@
+using Flight.Base;
+
 namespace Flight.API
 {
     /// <summary>

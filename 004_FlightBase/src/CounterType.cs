@@ -1,0 +1,9 @@
+namespace Flight.Base
+{
+    /// <summary>
+    /// 柜台类型
+    /// </summary>
+    public enum CounterType
+    {
+    }
+}

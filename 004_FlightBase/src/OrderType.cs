@@ -1,0 +1,17 @@
+using System.ComponentModel;
+
+namespace Flight.Base
+{
+    /// <summary>
+    /// 委托价格类型. The descriptions are the texts CondiOrderData shows for each type.
+    /// </summary>
+    public enum OrderType
+    {
+        [Description("指定价")] LMT,
+        [Description("对手价")] CPT,
+        [Description("最新价")] LAST,
+        [Description("排队价")] LINE,
+        [Description("市价")] MKT,
+        [Description("超价")] OVER
+    }
+}

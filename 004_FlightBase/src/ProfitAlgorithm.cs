@@ -1,0 +1,11 @@
+namespace Flight.Base
+{
+    /// <summary>
+    /// 持仓计算盈亏的算法. None is the zero value an unset field holds.
+    /// </summary>
+    public enum ProfitAlgorithm
+    {
+        None,
+        OnlyLost
+    }
+}

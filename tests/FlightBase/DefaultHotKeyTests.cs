@@ -1,0 +1,14 @@
+using Flight.Base;
+using Xunit;
+
+public class DefaultHotKeyTests
+{
+    [Fact]
+    public void DefaultsComeFromTheHotkeyAttributes()
+    {
+        var config = MyHotKeyModel.CreatDefaultHotKeyConfig().HotKeyConfig;
+        Assert.Equal("Alt+Z", config.BossKey.Value);
+        Assert.Equal("Ctrl+W", config.FullScreenDisplay.Value);
+        Assert.Equal("Esc(Backspace)", config.GroupReturnBackList.Value);
+    }
+}

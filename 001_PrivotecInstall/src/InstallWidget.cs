@@ -12,6 +12,7 @@ using System.Timers;
 using System.Diagnostics;
 using System.IO;
 using Microsoft.Win32;
+using SharpCompress.Readers;
 
 namespace PrivotecInstall
 {

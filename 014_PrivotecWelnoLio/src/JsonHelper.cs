@@ -4,16 +4,16 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Encodings.Web;
 
-namespace Privotec.WelnoLio
+namespace Privotec.Util
 {
     /// <summary>
-    /// Lenient JSON helper. Both methods log errors and return a default instead of throwing.
+    /// Lenient JSON helper. Its methods log errors and return a default instead of throwing.
     /// </summary>
-    public class JsonHelper
+    public class JsonParser
     {
-        private static volatile JsonHelper _instanse = null;
+        private static volatile JsonParser _instanse = null;
 
-        public static JsonHelper Instanse
+        public static JsonParser Instanse
         {
             get
             {
@@ -25,7 +25,7 @@ namespace Privotec.WelnoLio
                     {
                         if (_instanse == null)
                         {
-                            _instanse = new JsonHelper();
+                            _instanse = new JsonParser();
                         }
                     }
                 }
@@ -63,7 +63,17 @@ namespace Privotec.WelnoLio
             Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
         };
 
-        public JsonHelper()
+        /// <summary>
+        /// As SerializerOptions, but NaN and infinities are written as "NaN", "Infinity".
+        /// </summary>
+        private JsonSerializerOptions NaNSerializerOptions { get; } = new JsonSerializerOptions
+        {
+            IncludeFields = true,
+            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
+            NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals
+        };
+
+        public JsonParser()
         {
             // The string converter is registered for reading only. Writing uses plain default
             // string output.
@@ -81,7 +91,7 @@ namespace Privotec.WelnoLio
             }
             catch (Exception ex)
             {
-                Logger.LogError($"DeserializeToStr.JsonParser, Json String Convert Error：{json},error:{ex}");
+                LogHelper.Quote.LogError($"DeserializeToStr.JsonParser, Json String Convert Error：{json},error:{ex}");
                 return default(T);
             }
         }
@@ -95,7 +105,23 @@ namespace Privotec.WelnoLio
             catch (Exception ex)
             {
                 // If value is null, this line throws from inside the catch.
-                Logger.LogError("Serialize.JsonParser, Json String Convert Error And Class Name：" + value.GetType().Name);
+                LogHelper.Quote.LogError("Serialize.JsonParser, Json String Convert Error And Class Name：" + value.GetType().Name);
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Serialize for values that may hold NaN or infinite doubles, which Serialize refuses.
+        /// </summary>
+        public string AllowNaNSerialize(object value)
+        {
+            try
+            {
+                return JsonSerializer.Serialize(value, NaNSerializerOptions);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Quote.LogError("AllowNaNSerialize.JsonParser, Json String Convert Error And Class Name：" + value?.GetType().Name + "," + ex);
                 return string.Empty;
             }
         }

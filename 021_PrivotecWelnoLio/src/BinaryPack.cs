@@ -1,6 +1,6 @@
 using System;
 
-namespace Privotec.WelnoLio
+namespace Privotec.Core.Protocols
 {
     /// <summary>
     /// Message made of a fixed 13-byte head followed by a body; bytes 4 to 11 of the head hold the

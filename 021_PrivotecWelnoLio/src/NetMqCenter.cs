@@ -1,6 +1,4 @@
 using Privotec.WelnoLio.GMSClientSDK;
-using Privotec.WelnoLio.Log;
-using Privotec.WelnoLio.WPFUI;
 using NetMQ;
 using NetMQ.Sockets;
 using System;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Privotec.Core.Protocols;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;

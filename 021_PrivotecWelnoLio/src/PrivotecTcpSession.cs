@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Privotec.Core.Protocols;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;

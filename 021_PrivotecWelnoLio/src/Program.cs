@@ -1,7 +1,5 @@
 using Privotec.MqApi;
 using Privotec.WelnoLio.GMSClientSDK;
-using Privotec.WelnoLio.Log;
-using Privotec.WelnoLio.WPFUI;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;

@@ -1,5 +1,4 @@
 using Privotec.MqApi;
-using Privotec.WelnoLio.WPFUI;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
-using Privotec.DrawLineTool.Util;
+using Privotec.Util;
 using System.IO;
 using System.Xml;
 using System.Reflection;

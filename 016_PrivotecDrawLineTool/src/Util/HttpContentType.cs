@@ -1,4 +1,4 @@
-namespace Privotec.DrawLineTool.Util
+namespace Privotec.Util
 {
     /// <summary>
     /// Content-Type values passed to HttpWebRequest.ContentType.

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Cache;
 using System.Net.Http;
@@ -10,7 +11,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Privotec.DrawLineTool.Manager;
 
-namespace Privotec.DrawLineTool.Util
+namespace Privotec.Util
 {
     /// <summary>
     /// Static helper for GET, POST, PUT and DELETE calls. Each string and byte entry point tries
@@ -79,10 +80,24 @@ namespace Privotec.DrawLineTool.Util
         }
 
         /// <summary>
-        /// Returns null when the main host and every backup fail. The backids list is consumed in
-        /// place: each attempt removes its first entry, so a caller's list is emptied.
+        /// GET with a cookie (and headers) and no backup list.
         /// </summary>
-        public static async Task<String> HttpGetStringAsync(string url, string contentType = HttpContentType.URLENCODED, int timeout = TIMEOUT, Encoding encoding = null, List<string> backids = null, string cookie = null, Dictionary<string, string> headers = null)
+        public static async Task<string> HttpGetStringAsync(string url, string contentType, int timeout, Encoding encoding, string cookie)
+        {
+            return await HttpGetStringAsync(url, contentType, timeout, encoding, null, cookie);
+        }
+
+        public static async Task<string> HttpGetStringAsync(string url, string contentType, int timeout, Encoding encoding, string cookie, Dictionary<string, string> headers)
+        {
+            return await HttpGetStringAsync(url, contentType, timeout, encoding, null, cookie, headers);
+        }
+
+        /// <summary>
+        /// Returns null when the main host and every backup fail. The backids list is consumed in
+        /// place: each attempt removes its first entry, so a caller's list is emptied. urlVersion
+        /// names the API version the URL belongs to; the request is the same for every version.
+        /// </summary>
+        public static async Task<String> HttpGetStringAsync(string url, string contentType = HttpContentType.URLENCODED, int timeout = TIMEOUT, Encoding encoding = null, List<string> backids = null, string cookie = null, Dictionary<string, string> headers = null, int urlVersion = 0)
         {
             try
             {
@@ -153,7 +168,12 @@ namespace Privotec.DrawLineTool.Util
         /// Same fallback scheme as HttpGetStringAsync, but it returns the raw response bytes, or
         /// null when all hosts fail.
         /// </summary>
-        public static async Task<byte[]> HttpByteArrayAsync(string url, List<string> backids = null, string contentType = HttpContentType.URLENCODED, int timeout = TIMEOUT)
+        public static async Task<byte[]> HttpByteArrayAsync(string url, int timeout)
+        {
+            return await HttpByteArrayAsync(url, null, HttpContentType.URLENCODED, timeout);
+        }
+
+        public static async Task<byte[]> HttpByteArrayAsync(string url, List<string> backids = null, string contentType = HttpContentType.URLENCODED, int timeout = TIMEOUT, int urlVersion = 0)
         {
             try
             {
@@ -280,6 +300,34 @@ namespace Privotec.DrawLineTool.Util
             return await HttpGetStringAsync(url, contentType, timeOut, encoding, null, null);
         }
 
+        /// <summary>
+        /// GET that also returns the cookies the server set for the URL. Null when the request
+        /// fails or times out.
+        /// </summary>
+        public static async Task<(string Content, Dictionary<string, string> Cookies)?> HttpGetWithCookiesAsync(string url, int timeout = TIMEOUT)
+        {
+            try
+            {
+                var cookieContainer = new CookieContainer();
+                using (var handler = new HttpClientHandler { CookieContainer = cookieContainer })
+                using (var client = new HttpClient(handler) { Timeout = TimeSpan.FromMilliseconds(timeout) })
+                {
+                    string content = await client.GetStringAsync(url);
+                    var cookies = new Dictionary<string, string>();
+                    foreach (Cookie cookie in cookieContainer.GetCookies(new Uri(url)))
+                    {
+                        cookies[cookie.Name] = cookie.Value;
+                    }
+                    return (content, cookies);
+                }
+            }
+            catch (Exception e)
+            {
+                LogHelper.Quote.LogError(e.ToString());
+                return null;
+            }
+        }
+
         public static async Task<String> PostStringAsync(string url, string data, string contentType = HttpContentType.URLENCODED)
         {
             return await HttpPostStringAsync(url, data, contentType, TIMEOUT, null);
@@ -305,9 +353,43 @@ namespace Privotec.DrawLineTool.Util
             return await HttpPostStringAsync(url, data, contentType, timeout, null, encoding, cookie, headers);
         }
 
+        /// <summary>
+        /// POST with a cookie and no backup list.
+        /// </summary>
+        public static async Task<string> HttpPostStringAsync(string url, string data, string contentType, int timeout, Encoding encoding, string cookie, Dictionary<string, string> headers)
+        {
+            return await CommonHettpRequestAsync(HttpHelper.Method.POST, url, data, contentType, timeout, null, encoding, cookie, headers);
+        }
+
+        /// <summary>
+        /// Blocking POST. The request runs on the thread pool, so a caller on the UI thread does
+        /// not wait on its own dispatcher.
+        /// </summary>
+        public static string HttpPostString(string url, string data, string contentType = HttpContentType.URLENCODED, int timeout = TIMEOUT, Encoding encoding = null, string cookie = null, Dictionary<string, string> headers = null)
+        {
+            return Task.Run(() => CommonHettpRequestAsync(HttpHelper.Method.POST, url, data, contentType, timeout, null, encoding, cookie, headers)).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// POSTs the fields as a form body, each key and value URL-encoded.
+        /// </summary>
+        public static async Task<string> PostStringAsync(string url, Dictionary<string, string> data)
+        {
+            string body = string.Join("&", data.Select(kv => Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value ?? string.Empty)));
+            return await HttpPostStringAsync(url, body, HttpContentType.URLENCODED, TIMEOUT, null);
+        }
+
         public static async Task<String> HttpPostStringAsync(string url, string data, string contentType = HttpContentType.URLENCODED, int timeout = TIMEOUT, List<string> backids = null, Encoding encoding = null, string cookie = null, Dictionary<string, string> headers = null)
         {
             return await CommonHettpRequestAsync(HttpHelper.Method.POST, url, data, contentType, timeout, backids, encoding, cookie, headers);
+        }
+
+        /// <summary>
+        /// POSTs bytes with a cookie and no backup list.
+        /// </summary>
+        public static async Task<string> HttpPostByteAsync(string url, byte[] data, string contentType, int timeout, Encoding encoding, string cookie)
+        {
+            return await HttpPostByteAsync(url, data, contentType, timeout, null, encoding, cookie);
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Net;
 using System.Text;
 
-namespace Privotec.DrawLineTool.Util
+namespace Privotec.Util
 {
     /// <summary>
     /// Holds a fully read response body. Text is decoded as UTF-8 unless a caller passes another

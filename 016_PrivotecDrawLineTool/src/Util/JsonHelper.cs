@@ -2,9 +2,9 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 
-namespace Privotec.DrawLineTool.Util
+namespace Privotec.Util
 {
-	internal class JsonHelper
+	public class JsonHelper
 	{
 		public const string STATUSCODE = "status_code";
 
@@ -18,7 +18,7 @@ namespace Privotec.DrawLineTool.Util
 		/// Returns null for empty input, and also returns null after logging when parsing fails.
 		/// The input has to be a JSON object, because an array or a scalar fails JObject.Parse.
 		/// </summary>
-		internal static JObject GetJObjectByString(string json)
+		public static JObject GetJObjectByString(string json)
 		{
 			JObject result;
 			try
@@ -42,9 +42,10 @@ namespace Privotec.DrawLineTool.Util
 
 		/// <summary>
 		/// Empty input and bad JSON both return default(T), which is null for reference types.
-		/// Callers must check for it.
+		/// Callers must check for it. isLog false leaves a parse failure out of the log, for
+		/// replies that may not be JSON.
 		/// </summary>
-		internal static T DeserializeObjectByString<T>(string json)
+		public static T DeserializeObjectByString<T>(string json, bool isLog = true)
 		{
 			T result;
 			try
@@ -60,13 +61,16 @@ namespace Privotec.DrawLineTool.Util
 			}
 			catch
 			{
-				LogHelper.Quote.LogError("json字符串转换失败：" + json);
+				if (isLog)
+				{
+					LogHelper.Quote.LogError("json字符串转换失败：" + json);
+				}
 				result = default(T);
 			}
 			return result;
 		}
 
-		internal static string SerializeObjectByModel(object t)
+		public static string SerializeObjectByModel(object t)
 		{
 			string result;
 			try
@@ -89,7 +93,7 @@ namespace Privotec.DrawLineTool.Util
 			return result;
 		}
 
-		internal static void SaveJsonFile<T>(T obj, string filePath) where T : new()
+		public static void SaveJsonFile<T>(T obj, string filePath) where T : new()
 		{
 			try
 			{
@@ -108,7 +112,23 @@ namespace Privotec.DrawLineTool.Util
 		/// the file holds the JSON literal null. A missing or unreadable file yields a new T, never
 		/// null.
 		/// </summary>
-		internal static T ReadJsonFileData<T>(string filePath, out bool success) where T : new()
+		/// <summary>
+		/// SaveJsonFile for any value, such as a plain string, that has no parameterless
+		/// constructor.
+		/// </summary>
+		public static void SaveJsonFileAllType<T>(T obj, string filePath)
+		{
+			try
+			{
+				File.WriteAllText(filePath, JsonHelper.SerializeObjectByModel(obj));
+			}
+			catch (Exception ex)
+			{
+				LogHelper.Quote.LogError(ex.ToString());
+			}
+		}
+
+		public static T ReadJsonFileData<T>(string filePath, out bool success) where T : new()
 		{
 			T result;
 			try

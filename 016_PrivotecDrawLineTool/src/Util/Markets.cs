@@ -1,4 +1,4 @@
-namespace Privotec.DrawLineTool.Util
+namespace Privotec.Core
 {
 	/// <summary>
 	/// Fixed market codes, parsed once when the class is first used. Several fields share a code,
@@ -453,6 +453,44 @@ namespace Privotec.DrawLineTool.Util
 		/// 创业板主板
 		/// </summary>
 		public static readonly Core.Market UZKM = Privotec.Core.Market.Parse("UZKM");
+
+		/// <summary>
+		/// 郑州商品系列期权
+		/// </summary>
+		public static readonly Core.Market ZZSOption = Privotec.Core.Market.Parse("UZSO");
+
+		/// <summary>
+		/// 大连商品系列期权
+		/// </summary>
+		public static readonly Core.Market DLSOption = Privotec.Core.Market.Parse("UDSO");
+
+		/// <summary>
+		/// 大连均价期货
+		/// </summary>
+		public static readonly Core.Market DaLianAvgFutures = Privotec.Core.Market.Parse("UDAF");
+
+		/// <summary>
+		/// 期权组合策略
+		/// </summary>
+		public static readonly Core.Market OptionStrategy = Privotec.Core.Market.Parse("UOPS");
+
+		/// <summary>
+		/// 广期所套利
+		/// </summary>
+		public static readonly Core.Market UGAM = Privotec.Core.Market.Parse("UGAM");
+
+		/// <summary>
+		/// CME实时行情
+		/// </summary>
+		public static readonly Core.Market UCTF = Privotec.Core.Market.Parse("UCTF");
+		public static readonly Core.Market UCXF = Privotec.Core.Market.Parse("UCXF");
+		public static readonly Core.Market UMEF = Privotec.Core.Market.Parse("UMEF");
+		public static readonly Core.Market UNXF = Privotec.Core.Market.Parse("UNXF");
+
+		/// <summary>
+		/// 自定义套利
+		/// </summary>
+		public static readonly Core.Market UUAM = Privotec.Core.Market.Parse("UUAM");
 
 		#endregion
 

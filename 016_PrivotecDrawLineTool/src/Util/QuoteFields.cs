@@ -1,11 +1,9 @@
-using Privotec.Core;
-
-namespace Privotec.DrawLineTool.Util
+namespace Privotec.Core
 {
     /// <summary>
     /// 行情相关RealDate字段.
     /// </summary>
-    static class QuoteFields
+    public static partial class QuoteFields
     {
         /// <summary>
         /// Field descriptors for real-time quote data. The first constructor argument is the field

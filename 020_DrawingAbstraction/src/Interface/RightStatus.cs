@@ -1,4 +1,4 @@
-namespace Drawing.Abstraction.Interface
+namespace Privotec.Core
 {
     /// <summary>
     /// 复权状态
@@ -11,6 +11,9 @@ namespace Drawing.Abstraction.Interface
         /// </summary>
         Exclude,    //不复权
         Forward,    //前复权
-        Backward    //后复权
+        Backward,   //后复权
+
+        /// <summary>Old name of Exclude.</summary>
+        NoRight = Exclude
     };
 }

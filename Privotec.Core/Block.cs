@@ -1,0 +1,32 @@
+namespace Privotec.Core
+{
+    /// <summary>
+    /// A block (sector, watchlist, market list) of the quote server, named by its id. Blocks
+    /// compare by id.
+    /// </summary>
+    public class Block : IEquatable<Block>
+    {
+        public Block(int id, string name)
+        {
+            this.id = id;
+            this.name = name ?? string.Empty;
+        }
+
+        public readonly int id;
+
+        public readonly string name;
+
+        /// <summary>A block with id 0 names nothing.</summary>
+        public bool IsBad => id == 0;
+
+        public static bool IsNullOrBad(Block block) => block == null || block.IsBad;
+
+        public bool Equals(Block other) => !ReferenceEquals(other, null) && id == other.id;
+
+        public override bool Equals(object obj) => Equals(obj as Block);
+
+        public override int GetHashCode() => id;
+
+        public override string ToString() => name;
+    }
+}

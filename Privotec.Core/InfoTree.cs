@@ -1,0 +1,28 @@
+namespace Privotec.Core
+{
+    /// <summary>The info tree: its root nodes, with every node findable by id.</summary>
+    public class InfoTree
+    {
+        public InfoTree(IEnumerable<InfoTreeNode> roots)
+        {
+            Roots = roots?.Where(n => n != null).ToList() ?? new List<InfoTreeNode>();
+        }
+
+        public List<InfoTreeNode> Roots { get; }
+
+        /// <summary>The node with <paramref name="id"/> anywhere in the tree, or null.</summary>
+        public InfoTreeNode GetTreeNode(int id)
+        {
+            var pending = new Stack<InfoTreeNode>(Roots);
+            while (pending.Count > 0)
+            {
+                InfoTreeNode node = pending.Pop();
+                if (node.Id == id)
+                    return node;
+                foreach (InfoTreeNode child in node.Children)
+                    pending.Push(child);
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Privotec.Core.Protocols
+{
+    /// <summary>An ini section's values by key.</summary>
+    public class IniSection : Dictionary<string, string>
+    {
+    }
+}

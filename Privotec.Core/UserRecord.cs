@@ -1,0 +1,45 @@
+namespace Privotec.Core
+{
+    /// <summary>
+    /// A login remembered on this machine: the user name as typed, the saved password (empty when
+    /// it is not saved), and how it was saved.
+    /// </summary>
+    public class UserRecord
+    {
+        /// <summary>The user name of a guest login.</summary>
+        public const string GuestUserName = "guest";
+
+        public UserRecord()
+        {
+        }
+
+        public UserRecord(string inputedUserName, string savedPassword, bool isPasswordSaved, bool isPasswordUnchanged, long expireTimestamp, bool isSaltAuth)
+        {
+            InputedUserName = inputedUserName ?? string.Empty;
+            SavedPassword = savedPassword ?? string.Empty;
+            IsPasswordSaved = isPasswordSaved;
+            IsPasswordUnchanged = isPasswordUnchanged;
+            ExpireTimestamp = expireTimestamp;
+            IsSaltAuth = isSaltAuth;
+        }
+
+        public string InputedUserName { get; set; } = string.Empty;
+
+        public string SavedPassword { get; set; } = string.Empty;
+
+        public bool IsPasswordSaved { get; set; }
+
+        /// <summary>True when the saved password was used as it was, not typed anew.</summary>
+        public bool IsPasswordUnchanged { get; set; }
+
+        /// <summary>Unix time (seconds) when the saved login expires.</summary>
+        public long ExpireTimestamp { get; set; }
+
+        public bool IsSaltAuth { get; set; }
+
+        /// <summary>A record without a user name is bad.</summary>
+        public bool IsBad() => string.IsNullOrWhiteSpace(InputedUserName);
+
+        public bool IsGuest() => string.Equals(InputedUserName, GuestUserName, StringComparison.OrdinalIgnoreCase);
+    }
+}

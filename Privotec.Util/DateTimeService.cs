@@ -1,0 +1,24 @@
+using System;
+using System.Threading;
+
+namespace Privotec.Util
+{
+    /// <summary>
+    /// 服务器时间. Raises DataTimeChange once a second with the current time, for the checks that
+    /// run on the clock (idle lock, hourly refreshes).
+    /// </summary>
+    public static class DateTimeService
+    {
+        private static readonly Timer _timer = new Timer(_ => DataTimeChange?.Invoke(ServerTime), null, 1000, 1000);
+
+        /// <summary>
+        /// 当前服务器时间; the machine clock, as no server offset is known to this library.
+        /// </summary>
+        public static DateTime ServerTime => DateTime.Now;
+
+        /// <summary>
+        /// Raised every second on a pool thread with ServerTime.
+        /// </summary>
+        public static event Action<DateTime> DataTimeChange;
+    }
+}

@@ -133,7 +133,7 @@ namespace Flight.TradeCore
         /// Expands CZCE three-digit months to four digits, e.g. "SR505" becomes "SR2505". Other
         /// exchanges and empty symbols are returned unchanged.
         /// </summary>
-        public static string ConvertToFourSymbol(string symbol, Exchange_F exchange, DateTime tradeTime)
+        public static string ConvertToFourSymbol(this string symbol, Exchange_F exchange, DateTime tradeTime)
         {
             if (string.IsNullOrEmpty(symbol) || exchange != Exchange_F.CZCE)
             {

@@ -5,6 +5,7 @@ namespace Flight.TradeCore
     using System.Collections.Generic;
     using System.Globalization;
     using System.Text.RegularExpressions;
+    using Privotec.Util;
 
     /// <summary>
     /// Two-way mappings between gateway code strings or chars and the app's enums. Unmatched input

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using Flight.Base;
+using Flight.Quote;
 using hundsun.t2sdk;
 using Privotec.Util;
 

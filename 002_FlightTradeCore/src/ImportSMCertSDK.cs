@@ -280,10 +280,9 @@ namespace Flight.TradeCore
                     for (var i = 0; i < cnt; ++i)
                     {
                         // Records are read as a contiguous native array, each
-                        // Marshal.SizeOf(SMCertInfo_s) bytes apart. ToInt32 keeps only a 32-bit
-                        // address, so this arithmetic assumes a 32-bit process.
+                        // Marshal.SizeOf(SMCertInfo_s) bytes apart.
                         var curCert = (SMCertInfo_s)Marshal.PtrToStructure(
-                            new IntPtr(certInfosPtr.ToInt32() + i * Marshal.SizeOf(typeof(SMCertInfo_s))), typeof(SMCertInfo_s));
+                            new IntPtr(certInfosPtr.ToInt64() + i * Marshal.SizeOf(typeof(SMCertInfo_s))), typeof(SMCertInfo_s));
 
                         var certInfo = new SMCertInfo()
                         {

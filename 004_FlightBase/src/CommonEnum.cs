@@ -557,7 +557,13 @@ public enum ExecOrderStatus
     /// 执行成功
     /// </summary>
     [Description("执行成功"), ProtoEnum(Name = "OK")]
-    OK
+    OK,
+
+    /// <summary>
+    /// 已过期
+    /// </summary>
+    [Description("已过期"), ProtoEnum(Name = "Expired")]
+    Expired
 }
 
 /// <summary>
@@ -661,7 +667,10 @@ public enum ActionType
     /// 放弃
     /// </summary>
     [Description("放弃"), ProtoEnum(Name = "Abandon")]
-    Abandon = 2
+    Abandon = 2,
+
+    // names the simulation counter's converter uses
+    [Description("执行")] Exec = Execute, [Description("放弃")] Abd = Abandon
 }
 
 /// <summary>

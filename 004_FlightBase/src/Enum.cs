@@ -861,6 +861,11 @@ public enum StartType
     /// </summary>
     [ProtoEnum(Name = "StockOptionTradeMainWindow")]
     StockOptionTradeMainWindow = 29,
+
+    // names callers use: the plain start, the trader station, the stock-option main window
+    NormalMode = 0,
+    TraderStation = 30,
+    StockOption = StockOptionTradeMainWindow,
 }
 
 /// <summary>
@@ -1053,6 +1058,8 @@ public enum TabPage
     /// </summary>
     [ProtoEnum(Name = "RePosition")]
     RePosition = 2,
+
+    SmartOrder = SmartTrade,
 }
 
 /// <summary>

@@ -10,5 +10,55 @@ namespace Flight.Base
         public string ConfirmID { get; set; }
 
         public DateTime OrderTime { get; set; }
+
+        public string OrderID { get; set; }
+
+        public string ParentOrderID { get; set; }
+
+        public string Symbol { get; set; }
+
+        public Exchange_F Exchange { get; set; }
+
+        public double Price { get; set; }
+
+        public int Quantity { get; set; }
+
+        /// <summary>
+        /// 已成交数量
+        /// </summary>
+        public int Filled { get; set; }
+
+        public Offset Offset { get; set; }
+
+        public OrderSide OrderSide { get; set; }
+
+        public OrderType OrderType { get; set; }
+
+        public OrderCommand Command { get; set; }
+
+        public OrderStatus Status { get; set; }
+
+        public HedgeFlag HedgeFlag { get; set; }
+
+        public OrderSource OrderSource { get; set; }
+
+        public ProductClass ProductClass { get; set; }
+
+        /// <summary>
+        /// 状态信息
+        /// </summary>
+        public string Note { get; set; }
+
+        public string ReportID { get; set; }
+
+        public int FrontID { get; set; }
+
+        public string SessionID { get; set; }
+
+        public string OrderRef { get; set; }
+
+        public DateTime TradingDay { get; set; }
+
+        public BrokerAccount BrokerAccount { get; set; }
     }
 }

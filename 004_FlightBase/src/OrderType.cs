@@ -12,6 +12,8 @@ namespace Flight.Base
         [Description("最新价")] LAST,
         [Description("排队价")] LINE,
         [Description("市价")] MKT,
-        [Description("超价")] OVER
+        [Description("超价")] OVER,
+        // names the adapters spell differently
+        [Description("指定价")] Limit = LMT, [Description("市价")] Market = MKT,
     }
 }

@@ -61,6 +61,9 @@ namespace  Flight.Base
         FAK,
         [Description("FOK")]
         FOK,
+        // names the adapters spell differently
+        [Description("GFD")] GFD = Default, [Description("GFD")] Submit = Default, [Description("FAK")] Fak = FAK, [Description("FOK")] Fok = FOK,
+        Combine = 3, Cancel = 4, Modify = 5,
     }
 
     /// <summary>
@@ -82,6 +85,9 @@ namespace  Flight.Base
         /// 其他地方下单  
         /// </summary>
         Other = 2,
+        // names the adapters spell differently
+        Unknown = Unknow, LocalOwn = Local, U = Local, LtpOrder = Local,
+        Outside = Other, OutSide = Other, Traded = Other, BEFORE = Other,
     }
 
 

@@ -6,6 +6,7 @@ namespace Flight.Base
     public enum ProfitAlgorithm
     {
         None,
-        OnlyLost
+        OnlyLost,
+        All, AllAsPosi, AllButNet, AllButNetForCZCE, AllCost, AnyConditionByPosition, ByFIFO, FemasDefault, ProfitByEcach, Futures, Stock
     }
 }

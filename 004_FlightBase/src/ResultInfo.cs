@@ -34,6 +34,11 @@ namespace Flight.Base
 
     public class ResultInfo
     {
+        /// <summary>
+        /// The ErrorNo of a successful call.
+        /// </summary>
+        public const int SuccessNo = 0;
+
         private int m_iErrorNo;
         private string m_strErrorMsg;
         private object m_oData;

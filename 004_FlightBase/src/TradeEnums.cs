@@ -17,6 +17,13 @@ namespace Flight.Base
         Swap = 4,
         Spot = 5,
         FX = 6,
+        // names the adapters spell differently
+        All = 0, None = 0, Unknown = 0,
+        Future = Futures, F = Futures,
+        Option = Options,
+        Combination = 7, Arbitrage = Combination,
+        Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
+        futures = Futures, Stock = 13, Index = 14, Fund = 15,
     }
 
     /// <summary>
@@ -32,6 +39,17 @@ namespace Flight.Base
         AllCancelled,
         PartialDealed,
         AllDealed,
+        // names the adapters spell differently
+        None = 0, Unknow = 0, Unknown = 0,
+        Open = Inserted, Accepted = Inserted, Active = Inserted, Queued = Inserted, NoTradeQueueing = Inserted, NoTradeQueuing = Inserted,
+        PartCancel = PartialCancelled,
+        Canceled = AllCancelled, Cancelled = AllCancelled, Cancled = AllCancelled, Cancel = AllCancelled, ExchCancelled = AllCancelled,
+        PartiallyFilled = PartialDealed, PartialFilled = PartialDealed, PartFill = PartialDealed, PartTraded = PartialDealed, PartTradedQueueing = PartialDealed, QuotePartialFilled = PartialDealed,
+        Filled = AllDealed, AllTraded = AllDealed, QuoteFilled = AllDealed, Executed = AllDealed,
+        Rejected = 6, PartRejected = Rejected,
+        PendingCancel = 7, Canceling = PendingCancel, Cancelling = PendingCancel, ExchCancelling = PendingCancel,
+        New = 8, PendingNew = New, Pending = New, Sended = New, NotSend = New, Init = New, Create = New, Started = New,
+        UnReported = Inserted,
     }
 
     /// <summary>
@@ -43,7 +61,11 @@ namespace Flight.Base
         /// Speculation is 0, so an unset HedgeFlag reads as Speculation.
         /// </summary>
         Speculation,
-        Hedge
+        Hedge,
+        // names the adapters spell differently
+        Speculate = Speculation, Invester = Speculation, Futures = Speculation,
+        Arbitrage = 2, MarketMaker = 3, Market = MarketMaker, Covered = 4, Cover = Covered,
+        Option = 5, Combine = 6, Unknow = 7,
     }
 
     /// <summary>
@@ -61,8 +83,9 @@ namespace Flight.Base
         Borrow,
         Lend,
         CreditPurchase,
-        CreditRedemption
-
+        CreditRedemption,
+        // names the adapters spell differently
+        Bid = Buy, Ask = Sell,
     }
 
     public enum PosSide
@@ -71,7 +94,10 @@ namespace Flight.Base
         /// Long is 0, so an unset PosSide reads as Long.
         /// </summary>
         Long,
-        Short
+        Short,
+        // names the adapters spell differently
+        Buy = Long, LONG = Long, Sell = Short, SHORT = Short,
+        Net = 2, NetPos = Net, Flat = 3, Unknow = Flat,
     }
 
     /// <summary>
@@ -87,7 +113,11 @@ namespace Flight.Base
         CloseToday,
         CloseYesterday,
         Execute,
-        Abandon
+        Abandon,
+        // names the adapters spell differently
+        None = 0, Unknow = 0, Unknown = 0,
+        ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
+        ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
     }
     /// <summary>
     /// 交易场所
@@ -243,7 +273,10 @@ namespace Flight.Base
         /// <summary>
         /// 柜台市场，如OTC，直接成交
         /// </summary>
-        OTCM
+        OTCM,
+        // names the adapters spell differently
+        NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0,
+        SSE = SH, INE = 130, GFEX = 131,
     }
 
     /// <summary>

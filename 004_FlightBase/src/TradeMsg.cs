@@ -19,8 +19,13 @@ namespace Flight.Base
         /// <summary>
         /// 消息数据
         /// </summary>
+        public object Data { set; get; }
+
+        /// <summary>
+        /// Data on the wire: only a ContractStatusClass travels; transactions go as TransactionTradeMsg.
+        /// </summary>
         [ProtoMember(2)]
-        public ContractStatusClass Data { set; get; }
+        private ContractStatusClass ContractStatus { get => Data as ContractStatusClass; set => Data = value; }
 
         /// <summary>
         /// 消息ID，对应的请求ID

@@ -162,5 +162,32 @@ namespace Flight.Base
         /// </summary>
         [ProtoMember(6)]
         public bool IsFens { set; get; }
+
+        /// <summary>
+        /// FIX 接入的连接用户、密码，应用名、版本，缺省用户、委托方式、源与目的营业部代码
+        /// </summary>
+        [ProtoMember(7)]
+        public string ConnectUser { set; get; }
+
+        [ProtoMember(8)]
+        public string ConnectPassword { set; get; }
+
+        [ProtoMember(9)]
+        public string PszAppName { set; get; }
+
+        [ProtoMember(10)]
+        public string PszVersion { set; get; }
+
+        [ProtoMember(11)]
+        public string PszUser { set; get; }
+
+        [ProtoMember(12)]
+        public string PszWTFS { set; get; }
+
+        [ProtoMember(13)]
+        public string SourceFBDM { set; get; }
+
+        [ProtoMember(14)]
+        public string DestFBDM { set; get; }
     }
 }

@@ -74,5 +74,6 @@ namespace Flight.API
         /// 期权穿仓明细
         /// </summary>
         StockOptionCFMMC,
+        FuncPageGroup,
     }
 }

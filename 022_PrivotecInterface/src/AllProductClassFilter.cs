@@ -5,9 +5,9 @@ namespace Privotec.Interface
 {
     public class AllProductClassFilter : IPositionFilter
     {
-        private static readonly AllProductClassFilter _instance;
+        private static readonly AllProductClassFilter _instance = new AllProductClassFilter();
 
-        private static readonly ProductClass[] AllClasses;
+        private static readonly ProductClass[] AllClasses = ((ProductClass[])Enum.GetValues(typeof(ProductClass))).Distinct().ToArray();
 
         public static AllProductClassFilter Instance => _instance;
 

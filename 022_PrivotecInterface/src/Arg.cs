@@ -1,7 +1,6 @@
 using System;
 using Flight.Base;
 using Privotec.Core;
-using Privotec.Core.MarketData;
 using ProtoBuf;
 using Privotec.Interface.Rpc;
 

@@ -12,6 +12,9 @@ namespace Privotec.Interface
         /// <summary>
         /// 向下
         /// </summary>
-        Down
+        Down,
+
+        // Callers' names for the members above.
+        up = Up
     }
 }

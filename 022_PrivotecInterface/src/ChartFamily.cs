@@ -18,6 +18,13 @@ namespace Privotec.Interface
         /// <summary>
         /// 点结构表格
         /// </summary>
-        Tick
+        Tick,
+
+        // Callers' names for the members above.
+        Tick_ = Tick,
+        day = Candle,
+        minute = Trend,
+        trend = Trend,
+        workspace = Candle
     }
 }

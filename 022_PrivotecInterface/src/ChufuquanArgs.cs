@@ -1,3 +1,4 @@
+using Privotec.Core;
 using Drawing.Abstraction.Interface;
 
 namespace Privotec.Interface

@@ -17,6 +17,10 @@ namespace Privotec.Interface
         /// 基础预警
         /// </summary>
         [ProtoEnum(Name = "BASIC")]
-        BASIC = 1
+        BASIC = 1,
+
+        // Callers' names for the members above.
+        Indicator = INDICATOR,
+        Condition = BASIC
     }
 }

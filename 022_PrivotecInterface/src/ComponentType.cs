@@ -129,5 +129,34 @@ namespace Privotec.Interface
 
         //数据类型最小时间标识
         TrendTimeMark,
+
+       // Names callers use that match no member above.
+       Line,
+       PriceVolume,
+       Distribution,
+       PriceClose,
+       Pressure,
+       Average,
+       PriceVolumeIncreace,
+       PriceVolumeAverage,
+       ScrollJobber,
+       FiveOrders,
+       MainAccurateBuySell,
+       NewLineChart,
+       KLineChart,
+       KSmoothLineChart,
+       RSRSChart,
+       Statistics,
+       SimpleBB,
+       CirclePainting,
+       IntelligentChange,
+       WVAD,
+       TwoLineChart,
+       DeepTwoLineChart,
+       TwoLineChartForBand,
+       crosshair,
+       option_indicator_setter,
+       future_indicator_switcher,
+       fushing_ten
     }
 }

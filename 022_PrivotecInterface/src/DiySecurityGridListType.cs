@@ -12,6 +12,9 @@ namespace Privotec.Interface
         /// <summary>
         /// 板块对应的品种列表
         /// </summary>
-        Block
+        Block,
+
+        // Names callers use that match no member above.
+        InContract
     }
 }

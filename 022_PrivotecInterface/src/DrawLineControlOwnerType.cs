@@ -19,6 +19,10 @@ namespace Privotec.Interface
         /// DIY界面
         /// </summary>
         DIYPage,
+
+        // Callers' names for the members above.
+        MainChart = IndividualStockPage,
+        UserDefine = DIYPage
     }
 
     /// <summary>

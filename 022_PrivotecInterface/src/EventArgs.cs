@@ -1,5 +1,4 @@
 using Privotec.Core;
-using Privotec.Core.Interface;
 using Privotec.Interface;
 using System;
 using System.Collections.Generic;

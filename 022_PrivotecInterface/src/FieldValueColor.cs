@@ -38,6 +38,10 @@ namespace Privotec.Interface
         green,
         blue,
         black,
-        notify
+        notify,
+
+        // Names callers use that match no member above.
+        Null,
+        PreCloseForZero
     }
 }

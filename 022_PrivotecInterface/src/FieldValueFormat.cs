@@ -58,6 +58,13 @@ namespace Privotec.Interface
         money,     //金额
         money_precise, //金额
         RiseUpLimitState,//连涨板状态
-        RiseUpLimitType //连涨板类型
+        RiseUpLimitType, //连涨板类型
+
+        // Names callers use that match no member above.
+        Default,
+        LatestPrice,
+        PercentMaxDecimal2,
+        ValueAdaptiveAlign,
+        ValueAdaptiveAlignWithTag
     }
 }

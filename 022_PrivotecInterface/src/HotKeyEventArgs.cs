@@ -1,3 +1,4 @@
+using Flight.Base;
 using Drawing.Abstraction.Interface;
 
 namespace Privotec.Interface

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Interface.DataProvider;
 
 namespace Privotec.Interface

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 
 namespace Privotec.Interface
 {

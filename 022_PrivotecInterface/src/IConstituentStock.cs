@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Privotec.Core.Revision;
 
 namespace Privotec.Interface
 {

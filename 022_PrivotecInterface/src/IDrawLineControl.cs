@@ -1,5 +1,4 @@
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using Flight.Base;
-using Privotec.Interface.Model.Entities;
 
 namespace Privotec.Interface
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Flight.Base;
 using Privotec.Core;
-using Privotec.UI.TechnicalIndicator;
 
 namespace Privotec.Interface
 {

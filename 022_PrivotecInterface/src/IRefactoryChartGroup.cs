@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Flight.Base;
-using Privotec.UI.TechnicalIndicator;
 
 namespace Privotec.Interface
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Privotec.Core;
 using Privotec.Interface.Axis;
-using Privotec.Interface.Chart;
 using Privotec.Interface.DataProvider;
 
 using Privotec.UI;

@@ -1,6 +1,5 @@
 using Drawing.Abstraction.Interface;
 using Privotec.Api.Quotes;
-using PK.DataModel;
 using System.Collections.Generic;
 
 namespace Privotec.Interface

@@ -1,7 +1,6 @@
 using Drawing.Abstraction.Interface;
 using Privotec.Api.Quotes;
 using Privotec.Core;
-using Privotec.Core.AppMgt;
 using System.Windows;
 
 namespace Privotec.Interface

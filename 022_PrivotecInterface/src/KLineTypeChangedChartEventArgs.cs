@@ -1,5 +1,4 @@
 using Drawing.Abstraction.Interface;
-using Privotec.DrawObject.Flags;
 
 namespace Privotec.Interface
 {

@@ -34,8 +34,22 @@ namespace Privotec.Interface
         /// </summary>
         [Description("撤最早一笔")] CancelLastOrders,
 
+        // Names callers use that match no member above.
+        BuyOpen,
+        SellOpen,
+        BuyClose,
+        SellClose,
+        BuyOpenByOppsoitPrice,
+        SellOpenByOppsoitPrice,
+        BuyCloseByOppsoitPrice,
+        SellCloseByOppsoitPrice,
 
-
+        // Callers' names for the members above.
+        [Description("限价买入")] Purchaselimit = LimitPurchase,
+        [Description("手数增减")] ChangeHandsNumber = HandPlusOrReduce,
+        [Description("指定手数")] Hand = SpecifiedQuantity,
+        [Description("一键平仓")] CloseAll = OneKeyClosePosition,
+        [Description("全部撤单")] CancelAll = CancelAllOrders
     }
 
     //键盘下单价格类型
@@ -50,6 +64,15 @@ namespace Privotec.Interface
         [Description("最新价")] LAST,
         [Description("排队价")] LINE,
         [Description("市价")] MKT,
-        [Description("超价")] OVER
+        [Description("超价")] OVER,
+
+        // Names callers use that match no member above.
+        SX,
+        YI,
+        EE,
+        SI,
+
+        // Callers' names for the members above.
+        [Description("超价")] Over = OVER
     }
 }

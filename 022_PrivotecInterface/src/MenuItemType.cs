@@ -41,6 +41,42 @@ namespace Privotec.Interface
         /// These items drive the history replay drag and the strategy backtest actions.
         /// </summary>
         ReplayTimeJump,//历史回放拖拽
-        StrategyBacktesting // 策略模拟
+        StrategyBacktesting, // 策略模拟
+
+        // Names callers use that match no member above.
+        add_self_bx,
+        adjust_fq,
+        adjust_k_line,
+        child_frame,
+        enable_focus_on_new_bar,
+        enable_indicator_panel,
+        enable_show_full_chart_chb,
+        enable_zooming,
+        export_data,
+        gallery,
+        goto_f9,
+        keyboard_elf,
+        layout,
+        magnifier,
+        msg_share,
+        n_period,
+        new_specific_bar_autofocus,
+        outside_disk_abnormity,
+        period_link,
+        refresh_data,
+        restore_chart,
+        restore_default_chart,
+        set_current_to_default,
+        set_enable_cross_line,
+        set_statistic_line,
+        setting,
+        show_period_standard_valuation_table,
+        stop_portfolio_linkage,
+        time_jump_all,
+        time_jump_current,
+        windowpage_max,
+
+        // Callers' names for the members above.
+        separator = Separator
     }
 }

@@ -12,5 +12,11 @@ namespace Privotec.Interface
         Number = 4,
         Volumn = 5,
         Last = 6,
+
+        // Names callers use that match no member above.
+        VolumnPrice,
+
+        // Callers' names for the members above.
+        LastDeal = Last
     }
 }

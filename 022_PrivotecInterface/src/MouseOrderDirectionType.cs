@@ -19,5 +19,9 @@ namespace Privotec.Interface
         /// 平仓
         /// </summary>
         Close = 2,
+
+        // Names callers use that match no member above.
+        Order,
+        Unknown
     }
 }

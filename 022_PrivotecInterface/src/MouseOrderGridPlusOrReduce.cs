@@ -8,5 +8,9 @@ namespace Privotec.Interface
         None     = 0,
         Plus     = 1,
         Reduce   = 2,
+
+        // Callers' names for the members above.
+        Up = Plus,
+        Down = Reduce
     }
 }

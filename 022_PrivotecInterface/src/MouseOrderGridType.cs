@@ -9,5 +9,14 @@ namespace Privotec.Interface
         ModeTwo             = 1,        //5*4的表
         ModeThree           = 2,        //22*5的表
         ModeFour            = 3,        //22*4的表
+
+        // Names callers use that match no member above.
+        Younger,
+        Small,
+        NormalMode,
+        Elder,
+        ThinTick,
+        VeryThinkTick,
+        VeryThinTickStop
     }
 }

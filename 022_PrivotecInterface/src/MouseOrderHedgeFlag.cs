@@ -7,5 +7,8 @@ namespace Privotec.Interface
         /// </summary>
         Speculation = 0,
         Hedge       = 1,
+
+        // Callers' names for the members above.
+        Hedging = Hedge
     }
 }

@@ -15,5 +15,8 @@ namespace Privotec.Interface
         FOK = 1,
         FAK = 2,
         GIS = 3,
+
+        // Names callers use that match no member above.
+        None
     }
 }

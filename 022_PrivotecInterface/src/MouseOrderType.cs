@@ -58,5 +58,21 @@ namespace Privotec.Interface
         /// 锁仓
         /// </summary>
         [Description("锁仓")] LockPosition,
+
+        // Names callers use that match no member above.
+        BuyOneClose,
+        SellOneClose,
+
+        // Callers' names for the members above.
+        [Description("反手")] BackHand = Backhand,
+        [Description("反手")] BackhandPing = Backhand,
+        [Description("全部撤单")] CancelAll = CancelAllOrders,
+        [Description("平买仓")] CloseLong = CloseBuyPosition,
+        [Description("平卖仓")] CloseShort = CloseSellPosition,
+        [Description("全平")] CloseOrder = CloseAllPosition,
+        [Description("平净持仓")] ClosePosition = CloseNetPosition,
+        [Description("平净持仓")] FlatNetPosition = CloseNetPosition,
+        [Description("锁仓")] OneKeyLock = LockPosition,
+        [Description("改价")] OrderFollowHandle = UpdatePrice
     }
 }

@@ -11,5 +11,9 @@ namespace Privotec.Interface
         [Description("自动")] Auto,
         [Description("开仓")] Open,
         [Description("平仓")] Close,
+
+        // Names callers use that match no member above.
+        LimitOpen,
+        PartOpen
     }
 }

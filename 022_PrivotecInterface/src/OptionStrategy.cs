@@ -1,5 +1,4 @@
 using Privotec.Core;
-using Privotec.Core.Extension;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -16,5 +16,8 @@ namespace Privotec.Interface
         Double,
         [ProtoMember(2)]
         Latest,
+
+        // Names callers use that match no member above.
+        LimitPrice
     }
 }

@@ -5,9 +5,9 @@ namespace Privotec.Interface
 {
     public class PassThroughFilter : IPositionFilter
     {
-        private static readonly PassThroughFilter _instance;
+        private static readonly PassThroughFilter _instance = new PassThroughFilter();
 
-        private static readonly ProductClass[] AllClasses;
+        private static readonly ProductClass[] AllClasses = ((ProductClass[])Enum.GetValues(typeof(ProductClass))).Distinct().ToArray();
 
         public static PassThroughFilter Instance => _instance;
 

@@ -13,5 +13,10 @@ namespace Privotec.Interface
         ThreeKey,
         [Description("传统下单")]
         Traditional,
+
+        // Callers' names for the members above.
+        [Description("未初始化")] None = NotInit,
+        [Description("三键下单")] CustomBoard = ThreeKey,
+        [Description("传统下单")] TraditionalBoard = Traditional
     }
 }

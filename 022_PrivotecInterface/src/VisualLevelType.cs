@@ -94,5 +94,27 @@ namespace Privotec.Interface
         /// </summary>
         LocateCandleShadow,
 
+        // Names callers use that match no member above.
+        unknow,
+        cover_api,
+        cover_api_none_ahead,
+        cover_index,
+        cover_light,
+        cross,
+        adornment,
+        ground_detect_dispose,
+        ground_index_boll,
+        ground_index_kdj,
+        ground_index_macd,
+        ground_index_rsi,
+        ground_index_sar,
+        ground_k,
+        ground_ma,
+        ground_others,
+        mouse_guide,
+        tip,
+
+        // Callers' names for the members above.
+        background = Background
     }
 }

@@ -219,5 +219,7 @@ namespace Privotec.Interface
         [ProtoBuf.ProtoEnum(Name = "All")]
         All,
 
+        // Callers' names for the members above.
+        AlertCenter = All
     }
 }

@@ -17,5 +17,11 @@ namespace Privotec.Interface
         [Description("自定义套利")]
         DiyArbitrageList, //转至自定义套利自选页
 
+        // Names callers use that match no member above.
+        InContract,
+
+        // Callers' names for the members above.
+        Futures = FuturesWatchList,
+        Stock = StockWatchList
     }
 }

@@ -39,5 +39,8 @@ namespace Privotec.Interface
         IsFromArbitrageSelfCode, //套利自选股
         IsFromVolumeStatistics, //来源于量能走势统计
         IsFromeKeyBoardBlock,//三键模式下切换板块
+
+        // Names callers use that match no member above.
+        where_from_else
     }
 }

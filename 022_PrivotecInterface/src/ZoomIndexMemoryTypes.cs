@@ -7,6 +7,11 @@ namespace Privotec.Interface
         /// </summary>
         Temp,
         Generic,
-        MultiStock
+        MultiStock,
+
+        // Names callers use that match no member above.
+        ForMultiPeriod,
+        Quote,
+        TrendAndCandle
     }
 }

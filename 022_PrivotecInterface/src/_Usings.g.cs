@@ -1,16 +1,12 @@
 #pragma warning disable CS8019
-global using Privotec.Core.DataModel;
-global using Privotec.Core.Services;
 global using Privotec.Interface;
 global using Privotec.Interface.Rpc;
 global using Privotec.UI;
 global using Privotec.Util;
-global using Privotec.Util.RpcGlobal;
 global using System;
 global using System.Collections.Generic;
 global using System.ComponentModel;
 global using System.Data;
-global using System.Drawing;
 global using System.IO;
 global using System.Linq;
 global using System.Threading;

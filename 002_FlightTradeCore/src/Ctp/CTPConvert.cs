@@ -219,7 +219,7 @@ namespace Flight.TradeCore.Ctp
         /// </summary>
         /// <param name="offset"></param>
         /// <returns></returns>
-        public static EnumOffsetFlagType ToOffset(Offset offset)
+        public static EnumOffsetFlagType ToOffset(this Offset offset)
         {
             // Values without a case, including Offset.None, are sent as Open.
             EnumOffsetFlagType offsetflag = EnumOffsetFlagType.Open;
@@ -339,7 +339,7 @@ namespace Flight.TradeCore.Ctp
             }
             return productType;
         }
-        public static EnumPosiDirectionType ToPosSide(PosSide arg)
+        public static EnumPosiDirectionType ToPosSide(this PosSide arg)
         {
             // Unmatched values default to Long.
             EnumPosiDirectionType productType = EnumPosiDirectionType.Long;
@@ -465,7 +465,7 @@ namespace Flight.TradeCore.Ctp
             return productType;
         }
 
-        public static EnumHedgeFlagType ToHedgeFlag(HedgeFlag arg)
+        public static EnumHedgeFlagType ToHedgeFlag(this HedgeFlag arg)
         {
             // Unmatched values are sent as Speculation.
             EnumHedgeFlagType hedge = EnumHedgeFlagType.Speculation;
@@ -527,7 +527,7 @@ namespace Flight.TradeCore.Ctp
         /// </summary>
         /// <param name="actionType"></param>
         /// <returns></returns>
-        public static EnumActionType ToActionType(ActionType actionType)
+        public static EnumActionType ToActionType(this ActionType actionType)
         {
             // Every action other than Execute is sent as Abandon.
             if (actionType == ActionType.Execute)

@@ -1,6 +1,6 @@
 using Ctp.Core;
+using Exchange = Flight.Base.Exchange_F;
 using Flight.Base;
-using Flight.Base.ModelEx;
 using Privotec.Util;
 using System;
 using System.Collections.Concurrent;
@@ -303,7 +303,7 @@ namespace Flight.TradeCore.Ctp
                 RegisterOption();
                 trader.RegisterFront(AdapterCfg.Address);
                 // At most two extra fronts are registered besides the main address.
-                foreach (string address in AdapterCfg.OtherAddresses.Take(2))
+                foreach (string address in AdapterCfg.BackupAddresses.Take(2))
                 {
                     trader.RegisterFront(address);
                 }

@@ -7,7 +7,6 @@ using Flight.TradeCore.Ctp;
 using Privotec.Util;
 using Flight.Base;
 using System.Threading;
-using Flight.TradeCore.XOneApi;
 using System.Threading.Tasks;
 
 namespace Flight.TradeCore.Simulation

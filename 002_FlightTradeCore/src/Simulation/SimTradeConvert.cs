@@ -532,7 +532,7 @@ namespace Flight.TradeCore.Simulation
         public static string DecodeBase64(string encodeText)
         {
             int resultLen = 0;
-            var result = (new Privotec.Util.Cryptography()).HexinBase64Decode(encodeText, ref resultLen);
+            var result = Privotec.Util.CryptoUtil.Cryptography.GarvitiaBase64Decode(encodeText, ref resultLen);
             return Encoding.UTF8.GetString(result, 0, resultLen);
         }
 

@@ -1,5 +1,6 @@
 using Privotec.DrawLineTool.Log;
 using Privotec.DrawLineTool.Util;
+using Flight.Base;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -2,12 +2,12 @@ using System;
 using System.ComponentModel;
 using System.Collections.Generic;
 
-namespace Privotec.DrawLineTool.Util
+namespace Flight.Base
 {
     /// <summary>
     /// 绘图工具类数据格式处理
     /// </summary>
-    internal static class DrawLineDataExtension
+    public static class Extension
     {
         #region 格式化处理
 
@@ -18,7 +18,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="value"></param>
         /// <param name="defaultValue"></param>
         /// <returns></returns>
-        internal static double ToDouble(this string value, double defaultValue = 0)
+        public static double ToDouble(this string value, double defaultValue = 0)
         {
             // Parses with the current culture, so the decimal separator follows the user's locale;
             // null or bad text gives defaultValue.
@@ -31,7 +31,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="value"></param>
         /// <param name="defaultValue"></param>
         /// <returns></returns>
-        internal static int ToInt(this string value, int defaultValue = 0)
+        public static int ToInt(this string value, int defaultValue = 0)
         {
             int result;
             return int.TryParse(value, out result) ? result : defaultValue;
@@ -42,7 +42,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="value"></param>
         /// <param name="defaultValue"></param>
         /// <returns></returns>
-        internal static long ToLong(this string value, long defaultValue = 0)
+        public static long ToLong(this string value, long defaultValue = 0)
         {
             long result;
 
@@ -56,7 +56,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="divisor">除数</param>
         /// <param name="defaultValue">默认值，当除数为0时，返回默认值</param>
         /// <returns></returns>
-        internal static float Divide(this float dividend, float divisor, float defaultValue = 0)
+        public static float Divide(this float dividend, float divisor, float defaultValue = 0)
         {
             // Exact comparison with zero; a tiny nonzero divisor still divides.
             if (divisor == 0)
@@ -75,7 +75,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="divisor">除数</param>
         /// <param name="defaultValue">默认值，当除数为0时，返回默认值</param>
         /// <returns></returns>
-        internal static double Divide(this double dividend, double divisor, double defaultValue = 0)
+        public static double Divide(this double dividend, double divisor, double defaultValue = 0)
         {
             if (divisor == 0)
             {
@@ -93,7 +93,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="divisor">除数</param>
         /// <param name="defaultValue">默认值，当除数为0时，返回默认值</param>
         /// <returns></returns>
-        internal static decimal Divide(this decimal dividend, decimal divisor, decimal defaultValue = 0)
+        public static decimal Divide(this decimal dividend, decimal divisor, decimal defaultValue = 0)
         {
             if (divisor == 0)
             {
@@ -111,7 +111,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="divisor">除数</param>
         /// <param name="defaultValue">默认值，当除数为0时，返回默认值</param>
         /// <returns></returns>
-        internal static int Divide(this int dividend, int divisor, int defaultValue = 0)
+        public static int Divide(this int dividend, int divisor, int defaultValue = 0)
         {
             if (divisor == 0)
             {
@@ -131,7 +131,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="compare">比较大小，如value相对于pre increase，则compare=pre, value = (cur-pre)/pre </param>
         /// <param name="format">输出格式，eg.0.00</param>
         /// <returns></returns>
-        internal static string Format(this float value, float compare, string format)
+        public static string Format(this float value, float compare, string format)
         {
             // Only a result greater than compare gets an added "+". The "-" is added only when
             // value is below compare and still zero or more, e.g. value 0.5 with compare 1 gives
@@ -155,7 +155,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="compare">比较大小，如value相对于pre increase，则compare=pre, value = (cur-pre)/pre </param>
         /// <param name="format"></param>
         /// <returns></returns>
-        internal static string Format(this decimal value, decimal compare, string format)
+        public static string Format(this decimal value, decimal compare, string format)
         {
             string func = string.Empty;
             if (value > compare)
@@ -175,7 +175,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="compare">比较大小，如value相对于pre increase，则compare=pre, value = (cur-pre)/pre </param>
         /// <param name="format"></param>
         /// <returns></returns>
-        internal static string Format(this double value, double compare, string format)
+        public static string Format(this double value, double compare, string format)
         {
             string func = string.Empty;
             if (value > compare)
@@ -194,7 +194,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="value"></param>
         /// <param name="compare">比较大小，如value相对于pre increase，则compare=pre, value = (cur-pre)/pre </param>
         /// <returns></returns>
-        internal static string Format(this int value, double compare)
+        public static string Format(this int value, double compare)
         {
             // Only a "+" is ever added; values at or below compare print with their own sign.
             string func = string.Empty;
@@ -210,7 +210,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="value"></param>
         /// <param name="compare">比较大小，如value相对于pre increase，则compare=pre, value = (cur-pre)/pre </param>
         /// <returns></returns>
-        internal static string Format(this long value, double compare)
+        public static string Format(this long value, double compare)
         {
             string func = string.Empty;
             if (value > compare)
@@ -226,7 +226,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="value"></param>
         /// <param name="formart">输出格式</param>
         /// <returns></returns>
-        internal static string FormatPercent(this double value, string formart = "0.00")
+        public static string FormatPercent(this double value, string formart = "0.00")
         {
             // Value is a ratio: 0.1234 becomes "12.34%" with the default format.
             return (value * 100).ToString(formart) + "%";
@@ -238,7 +238,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="value"></param>
         /// <param name="formart">输出格式</param>
         /// <returns></returns>
-        internal static string FormatPercent(this float value, string formart = "0.00")
+        public static string FormatPercent(this float value, string formart = "0.00")
         {
             return (value * 100).ToString(formart) + "%";
         }
@@ -249,7 +249,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="value"></param>
         /// <param name="formart">输出格式</param>
         /// <returns></returns>
-        internal static string FormatPercent(this decimal value, string formart = "0.00")
+        public static string FormatPercent(this decimal value, string formart = "0.00")
         {
             return (value * 100).ToString(formart) + "%";
         }
@@ -260,7 +260,7 @@ namespace Privotec.DrawLineTool.Util
         /// </summary>
         /// <param name="enumValue"></param>
         /// <returns></returns>
-        internal static string GetEnumDescription(this Enum enumValue)
+        public static string GetEnumDescription(this Enum enumValue)
         {
             // Flags combinations or undefined numbers have no matching field, so GetField returns
             // null and the next call throws.
@@ -280,7 +280,7 @@ namespace Privotec.DrawLineTool.Util
         /// <typeparam name="T"></typeparam>
         /// <param name="enumValue"></param>
         /// <returns></returns>
-        internal static T GetEnumAttributes<T>(this Enum enumValue)
+        public static T GetEnumAttributes<T>(this Enum enumValue)
         {
             string value = enumValue.ToString();
             var field = enumValue.GetType().GetField(value);
@@ -295,7 +295,7 @@ namespace Privotec.DrawLineTool.Util
         /// A null dictionary is treated as empty and yields defaultValue. A null key still reaches
         /// TryGetValue.
         /// </summary>
-        internal static object GetValueOrDefault(this Dictionary<string, Object> dict, String key, Object defaultValue)
+        public static object GetValueOrDefault(this Dictionary<string, Object> dict, String key, Object defaultValue)
         {
             if (dict == null) return defaultValue;
             Object result;
@@ -306,7 +306,7 @@ namespace Privotec.DrawLineTool.Util
             return defaultValue;
         }
 
-        internal static string SafeToString(this object obj)
+        public static string SafeToString(this object obj)
         {
             if (obj == null)
             {
@@ -320,7 +320,7 @@ namespace Privotec.DrawLineTool.Util
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        internal static int GetDecimalNumber(this double value)
+        public static int GetDecimalNumber(this double value)
         {
             // NaN has no digits to count, so it reports zero.
             if (double.IsNaN(value))
@@ -343,7 +343,7 @@ namespace Privotec.DrawLineTool.Util
         /// <param name="txt"></param>
         /// <param name="value"></param>
         /// <returns></returns>
-        internal static bool ValidAsDouble(this string txt, out double value)
+        public static bool ValidAsDouble(this string txt, out double value)
         {
             // Infinity parses and is accepted; only NaN is rejected here.
             if (Double.TryParse(txt, out value))
@@ -362,7 +362,7 @@ namespace Privotec.DrawLineTool.Util
             }
         }
 
-        internal static decimal ToDecimal(this double dValue)
+        public static decimal ToDecimal(this double dValue)
         {
             decimal value;
             // Goes through the current-culture string; if parsing fails, e.g. for NaN, infinity or

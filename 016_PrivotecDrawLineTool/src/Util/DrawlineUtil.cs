@@ -694,8 +694,8 @@ namespace Privotec.DrawLineTool.Util
         /// </summary>
         public static decimal GetNearestPrice(double price, double priceStep, bool isBuy)
         {
-            var curPriceDec = DrawLineDataExtension.ToDecimal(price);
-            var stepDec = DrawLineDataExtension.ToDecimal(priceStep);
+            var curPriceDec = Flight.Base.Extension.ToDecimal(price);
+            var stepDec = Flight.Base.Extension.ToDecimal(priceStep);
             if (stepDec == 0)
             {
                 return curPriceDec;

@@ -11,7 +11,10 @@ namespace Drawing.Abstraction.DrawLineToolInterface
     {
         IndividualStockPage, //个股tab
         MultiStockPage,      //多股同列tab
-        DIYPage              //定制tab
+        DIYPage,             //定制tab
+        K线图,
+        分时图,
+        Default = IndividualStockPage
     }
 
     public interface IDrawLineControl

@@ -40,6 +40,10 @@ namespace Drawing.Abstraction.Interface
         MeasurementTool,
         CandleMark,
         TrendBuySellMark,
-        CandleBuySellMark
+        CandleBuySellMark,
+
+        // The tools' names for the components above.
+        DrawLine = DrawLineEditor,
+        MeasureTool = MeasurementTool
     }
 }

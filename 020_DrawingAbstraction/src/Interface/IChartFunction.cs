@@ -157,6 +157,8 @@ namespace Drawing.Abstraction.Interface
     public enum CurdType
     {
         Add,
-        Remove
+        Remove,
+        Create = Add,
+        Delete = Remove
     }
 }

@@ -94,6 +94,8 @@ namespace Drawing.Abstraction.Interface
         /// 止损线 pointCT的那些颜色
         /// </summary>
         StopLineDif,
+        HistoryTool,
+        Middle = DrawLine,
     }
 
     /// <summary>
@@ -140,6 +142,8 @@ namespace Drawing.Abstraction.Interface
         /// <summary>
         /// Last member, so it draws above every other visual type.
         /// </summary>
-        ViceCustomIndicator
+        ViceCustomIndicator,
+        Grip,
+        DrawingVisual = DrawLine
     }
 }

@@ -69,7 +69,13 @@ namespace Drawing.Abstraction.Manager
             Drawline,
             IntervalStatistics,
             Measurement,
-            DragYAxis
+            DragYAxis,
+            ElementToolTip,
+            EmptyChartFunction = None,
+            CrossTool = None,
+            DrawLine = Drawline,
+            DrawLineChartFunction = Drawline,
+            MeasurementTool = Measurement
         }
     }
 }

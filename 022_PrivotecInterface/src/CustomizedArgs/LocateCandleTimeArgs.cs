@@ -1,3 +1,4 @@
+using Drawing.Abstraction.Interface;
 using System;
 
 namespace Privotec.Interface.CustomizedArgs

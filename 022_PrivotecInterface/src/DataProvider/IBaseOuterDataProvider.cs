@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Privotec.Core;
 using Privotec.UI;
 using Privotec.Interface.Axis;
-using Privotec.Interface.Chart;
 
 namespace Privotec.Interface.DataProvider
 {

@@ -23,5 +23,8 @@ namespace Privotec.Interface.Rpc
 
         [ProtoEnum(Name = "everyDayShow")]
         everyDayShow = 4,
+
+        // Names callers use that match no member above.
+        Page
     }
 }

@@ -19,5 +19,14 @@ namespace Privotec.Interface.Rpc
 
         [ProtoEnum(Name = "qhtprojiaoyidengluwenzi")]
         qhtprojiaoyidengluwenzi = 3,
+
+        // Names callers use that match no member above.
+        TrayList,
+        LoginBox,
+        InvestClass,
+        LoginBoxPicture,
+
+        // Callers' names for the members above.
+        Login = qhtprodenglu
     }
 }

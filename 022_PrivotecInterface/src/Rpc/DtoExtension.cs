@@ -42,12 +42,12 @@ namespace Privotec.Interface.Rpc
         }
 
         /// <summary>
-        /// Dereferences dto directly, so a null dto throws here, unlike the other ToModel
-        /// overloads.
+        /// A null dto (what ToDto gives for a bad period) or a missing name yields the shared
+        /// _bad_value sentinel, like the other ToModel overloads.
         /// </summary>
         public static Period ToModel(this PeriodDto dto)
         {
-            if (string.IsNullOrEmpty(dto.Name))
+            if (string.IsNullOrEmpty(dto?.Name))
             {
                 return Period._bad_value;
             }

@@ -1,5 +1,4 @@
 using Flight.Base;
-using Privotec.Core.DataModel;
 using ProtoBuf;
 using System.ComponentModel;
 using System.Threading.Tasks;
@@ -154,7 +153,9 @@ namespace Privotec.Interface.Rpc
         /// </summary>
         [Description("证券现货")]
         [ProtoEnum(Name = "Stock")]
-        Stock = 22
+        Stock = 22,
 
+        // Names callers use that match no member above.
+        预下单设置
     }
 }

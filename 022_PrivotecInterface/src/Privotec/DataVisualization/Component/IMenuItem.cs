@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Privotec.Core;
-using Privotec.Shared.SystemLog;
-using Privotec.WPF.Control.Share;
 
 #endregion
 

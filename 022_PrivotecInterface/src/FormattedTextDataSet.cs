@@ -1,0 +1,6 @@
+namespace Privotec.Interface
+{
+    public class FormattedTextDataSet
+    {
+    }
+}

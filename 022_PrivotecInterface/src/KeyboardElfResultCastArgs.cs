@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Privotec.Core;
+
+namespace Privotec.Interface
+{
+    /// <summary>
+    /// What the keyboard helper (keyboard elf) hands on: the chosen security and, for list results,
+    /// the securities of that list.
+    /// </summary>
+    public class KeyboardElfResultCastArgs
+    {
+        public Security NewSecurity { get; set; }
+
+        public List<Security> ListSecurity { get; set; }
+    }
+}

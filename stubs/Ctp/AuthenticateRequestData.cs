@@ -1,0 +1,12 @@
+// Stand-in for the CTP managed trading API (Ctp.Core): a field record as the API passes it; public fields like the vendor's.
+namespace Ctp.Core
+{
+    public class AuthenticateRequestData
+    {
+        public string AppID;
+        public string AuthCode;
+        public string BrokerID;
+        public string UserID;
+        public string UserProductInfo;
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the CTP managed trading API (Ctp.Core): a value set of the API.
+namespace Ctp.Core
+{
+    public enum EnumContingentConditionType : sbyte
+    {
+        Immediately = (sbyte)'1',
+        Touch = (sbyte)'2',
+        TouchProfit = (sbyte)'3',
+        ParkedOrder = (sbyte)'4',
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the CTP managed trading API (Ctp.Core): a value set of the API.
+namespace Ctp.Core
+{
+    public enum EnumExecOrderPositionFlagType : sbyte
+    {
+        Reserve = (sbyte)'0',
+        UnReserve = (sbyte)'1',
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the CTP managed trading API (Ctp.Core): a field record as the API passes it; public fields like the vendor's.
+namespace Ctp.Core
+{
+    public class InputExecOrderActionReq
+    {
+        public sbyte ActionFlag;
+        public string BrokerID;
+        public string ExchangeID;
+        public string ExecOrderSysID;
+        public string InstrumentID;
+        public string InvestorID;
+        public int RequestID;
+    }
+}

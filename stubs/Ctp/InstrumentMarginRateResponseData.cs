@@ -1,0 +1,13 @@
+// Stand-in for the CTP managed trading API (Ctp.Core): a field record as the API passes it; public fields like the vendor's.
+namespace Ctp.Core
+{
+    public class InstrumentMarginRateResponseData
+    {
+        public string ExchangeID;
+        public string InstrumentID;
+        public double LongMarginRatioByMoney;
+        public double LongMarginRatioByVolume;
+        public double ShortMarginRatioByMoney;
+        public double ShortMarginRatioByVolume;
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the CTP managed trading API (Ctp.Core): a field record as the API passes it; public fields like the vendor's.
+namespace Ctp.Core
+{
+    public class OptionInstrTradeCostRspData
+    {
+        public string ExchangeID;
+        public double FixedMargin;
+        public sbyte HedgeFlag;
+        public string InstrumentID;
+        public double MiniMargin;
+        public double Royalty;
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the CTP managed trading API (Ctp.Core): a field record as the API passes it; public fields like the vendor's.
+namespace Ctp.Core
+{
+    public class TradeResponseData
+    {
+        public sbyte Direction;
+        public string ExchangeID;
+        public sbyte HedgeFlag;
+        public string InstrumentID;
+        public sbyte OffsetFlag;
+        public string OrderSysID;
+        public double Price;
+        public string TradeID;
+        public string TradeTime;
+        public string TradingDay;
+        public int Volume;
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the CTP managed trading API (Ctp.Core): a field record as the API passes it; public fields like the vendor's.
+namespace Ctp.Core
+{
+    public class TradingAccountPasswordUpdateRequestData
+    {
+        public string AccountID;
+        public string BrokerID;
+        public string CurrencyID;
+        public string NewPassword;
+        public string OldPassword;
+    }
+}

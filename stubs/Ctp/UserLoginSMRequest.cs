@@ -1,0 +1,15 @@
+// Stand-in for the CTP managed trading API (Ctp.Core): a field record as the API passes it; public fields like the vendor's.
+namespace Ctp.Core
+{
+    public class UserLoginSMRequest
+    {
+        public string AppID;
+        public string AuthCode;
+        public string BrokerID;
+        public string BrokerName;
+        public string PIN;
+        public string Password;
+        public string UserID;
+        public string UserProductInfo;
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Femas.EnumResumeType (Femas trading API wrapper): how a topic is resumed.
+namespace Femas
+{
+    public enum EnumResumeType
+    {
+        Restart = 0,
+        Resume = 1,
+        Quick = 2
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using Flight.Base;
+using Flight.TradeCore.Fix;
+using Xunit;
+
+/// <summary>
+/// The FIX adapter as TradeCaller creates it (new FIXTradeAdapter, AdapterCfg as LoginTrader fills
+/// it), through FixDLLImport against the FIX API stand-in (libFixApi.so) and its in-memory counter.
+/// </summary>
+public class FixTradeAdapterTests : IDisposable
+{
+    private static int _lastAccount;
+    private readonly BlockingCollection<OrderInfo> _orders = new BlockingCollection<OrderInfo>();
+    private readonly BlockingCollection<TransactionInfo> _trades = new BlockingCollection<TransactionInfo>();
+    private FIXTradeAdapter _adapter;
+
+    private ResultInfo Login(string account, string password)
+    {
+        _adapter = new FIXTradeAdapter();
+        _adapter.AdapterCfg = new TradeAdapterCfg
+        {
+            Address = "127.0.0.1@9102/tcp", BrokerAccount = account, Password = password, BrokerID = "9999",
+            AppID = "client_pc_1.0", AuthCode = "0000000000000001",
+        };
+        _adapter.OnOrderChanged += _orders.Add;
+        _adapter.OnTransactionChanged += _trades.Add;
+        return _adapter.Init();
+    }
+
+    private static string NewAccount() => "8200" + Interlocked.Increment(ref _lastAccount);
+
+    private static SendOrderArg Order(OrderType type) => new SendOrderArg
+    {
+        Symbol = "IF2612", Exchange = Exchange_F.CFFEX, OrderSide = OrderSide.Sell, Offset = Offset.Open,
+        HedgeFlag = HedgeFlag.Speculation, OrderType = type, Price = 4000.2, Quantity = 1,
+    };
+
+    private static T Next<T>(BlockingCollection<T> reports, Func<T, bool> match)
+    {
+        while (reports.TryTake(out var item, 5000))
+            if (match(item))
+                return item;
+        throw new TimeoutException("no matching report");
+    }
+
+    [Fact]
+    public void LoginOpensTheSessionAndLoadsTheContracts()
+    {
+        var result = Login(NewAccount(), "111111");
+
+        Assert.False(result.IsError, result.ErrorMsg);
+        var contracts = _adapter.GetContractInfo(new GetContractArg { ProductClass = ProductClass.F });
+        Assert.False(contracts.IsError, contracts.ErrorMsg);
+        Assert.Contains(contracts.Data, c => c.Symbol.Contains("IF2612") && c.Exchange == Exchange_F.CFFEX);
+    }
+
+    [Fact]
+    public void LoginWithAnotherPasswordIsRefused()
+    {
+        var account = NewAccount();
+        Assert.False(Login(account, "111111").IsError);
+        _adapter.Dispose();
+
+        var result = Login(account, "222222");
+
+        Assert.True(result.IsError);
+        Assert.Contains("密码错误", result.ErrorMsg);
+    }
+
+    [Fact]
+    public void MarketOrderFillsAndIsReported()
+    {
+        Login(NewAccount(), "111111");
+
+        var sent = _adapter.SendOrder(Order(OrderType.Market));
+
+        Assert.False(sent.IsError, sent.ErrorMsg);
+        Assert.Equal(1, Next(_orders, o => o.OrderID == sent.Data && o.Filled == 1).Quantity);
+        Assert.Equal(1, Next(_trades, t => t.OrderID == sent.Data).Volume);
+        Assert.Single(_adapter.GetTransactionInfo().Data);
+    }
+
+    [Fact]
+    public void RestingOrderIsCancelledOnceAndThenRefused()
+    {
+        Login(NewAccount(), "111111");
+        var sent = _adapter.SendOrder(Order(OrderType.Limit));
+        Assert.False(sent.IsError, sent.ErrorMsg);
+
+        var cancel = _adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "IF2612", Exchange = Exchange_F.CFFEX });
+
+        Assert.False(cancel.IsError, cancel.ErrorMsg);
+        var cancelled = Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Cancelled);
+        Assert.Equal(4000.2, cancelled.Price);
+        Assert.True(_adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "IF2612", Exchange = Exchange_F.CFFEX }).IsError);
+    }
+
+    [Fact]
+    public void OrderAndAssetQueriesAnswerFromTheCounter()
+    {
+        var account = NewAccount();
+        Login(account, "111111");
+        var sent = _adapter.SendOrder(Order(OrderType.Limit));
+
+        var orders = _adapter.GetOrderInfo();
+        var asset = _adapter.GetAssestInfo();
+
+        Assert.Equal(OrderSource.U, orders.Data.Single(o => o.OrderID == sent.Data).OrderSource);
+        Assert.Equal(OrderStatus.Queued, orders.Data.Single().Status);
+        Assert.Equal(1000000 - 4000.2 * 0.1, asset.Data.Available, 6);
+    }
+
+    public void Dispose()
+    {
+        _adapter?.Dispose();
+    }
+}

@@ -178,8 +178,10 @@ public class CtpAdapterTests
         Assert.Equal(35000, adapter.GetBankBalance(new GetBankBalanceArg { BankID = "1", BankAccount = bank.BankAccount, BankPassword = "bank1", FundPassword = "pw1" }).Data, 6);
 
         var serials = adapter.GetTransferSerial(new GetTransferSerialArg { BankID = "1" }).Data;
-        Assert.Equal(new[] { TransferType.BankToFuture, TransferType.FutureToBank }, serials.Select(s => s.TransferType).ToArray());
-        Assert.Equal(20000, serials[0].TradeAmount, 6);
+        // Newest first; both may fall in the same second.
+        Assert.Equal(new[] { TransferType.BankToFuture, TransferType.FutureToBank }, serials.Select(s => s.TransferType).OrderBy(t => t).ToArray());
+        Assert.True(serials[0].TradeTime >= serials[1].TradeTime);
+        Assert.Equal(20000, serials.Single(s => s.TransferType == TransferType.BankToFuture).TradeAmount, 6);
         Assert.Equal(1015000, adapter.GetAssestInfo().Data.CurrentBalance, 6);
 
         arg.BankPassword = "wrong";

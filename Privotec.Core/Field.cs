@@ -6,27 +6,27 @@ namespace Privotec.Core
     /// </summary>
     public class Field : IEquatable<Field>
     {
-        public Field(int id, string name, FieldDataType dataType)
+        public Field(uint id, string name, FieldDataType dataType)
         {
             FieldID = id;
             Name = name ?? string.Empty;
             DataType = dataType;
         }
 
-        public int FieldID { get; }
+        public uint FieldID { get; }
 
         public string Name { get; }
 
         public FieldDataType DataType { get; }
 
-        /// <summary>A field with id 0 or below names no data.</summary>
-        public bool IsBad => FieldID <= 0;
+        /// <summary>A field with id 0 names no data.</summary>
+        public bool IsBad => FieldID == 0;
 
         public bool Equals(Field other) => !ReferenceEquals(other, null) && FieldID == other.FieldID;
 
         public override bool Equals(object obj) => Equals(obj as Field);
 
-        public override int GetHashCode() => FieldID;
+        public override int GetHashCode() => unchecked((int)FieldID);
 
         public override string ToString() => FieldID.ToString();
     }

@@ -19,6 +19,15 @@ namespace Privotec.Core
 
         public static string ValueAsString(this object value) => ToText(value);
 
+        /// <summary>A raw value is bad under the rule of <see cref="FieldValue.IsBad"/>.</summary>
+        public static bool IsBad(this object value) => new FieldValue(value).IsBad;
+
+        /// <summary>
+        /// A pushed number that carries no new value (NaN or infinite, as a bad value reads): the
+        /// receiver keeps the value it had.
+        /// </summary>
+        public static bool IsPushNoUpdate(this double value) => double.IsNaN(value) || double.IsInfinity(value);
+
         internal static double ToDouble(object value)
         {
             if (value is FieldValue fv)

@@ -15,6 +15,17 @@ namespace Privotec.Core
             return !Market.IsNullOrBad(market) && (market.Info == null || market.Info.OldID == 0);
         }
 
+        /// <summary>
+        /// The markets of the futures trading module: domestic futures, the options traded through
+        /// the futures counter and exchange arbitrage.
+        /// </summary>
+        public static readonly List<Market> FlightMarketList = new List<Market>
+        {
+            Markets.IndexFuture, Markets.ShangHaiFutures, Markets.DaLianFutures, Markets.ZhengZhouFutures, Markets.GuangZhouFutures,
+            Markets.DLOption, Markets.SHOption, Markets.ZZOption, Markets.IndexOption, Markets.GZOption, Markets.ZZSOption, Markets.DLSOption,
+            Markets.UDFM, Markets.UZFM, Markets.UGAM,
+        };
+
         /// <summary>Index futures (CFFEX).</summary>
         public static bool IsIndexFuture(this Market market) => market.IsOneOf(Markets.IndexFuture);
 

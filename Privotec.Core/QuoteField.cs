@@ -6,7 +6,7 @@ namespace Privotec.Core
     /// </summary>
     public class QuoteField : Field
     {
-        public QuoteField(int id, string name, FieldDataType dataType, int valueCount)
+        public QuoteField(uint id, string name, FieldDataType dataType, int valueCount)
             : base(id, name, dataType)
         {
             ValueCount = valueCount;

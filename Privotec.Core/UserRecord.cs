@@ -13,13 +13,13 @@ namespace Privotec.Core
         {
         }
 
-        public UserRecord(string inputedUserName, string savedPassword, bool isPasswordSaved, bool isPasswordUnchanged, long expireTimestamp, bool isSaltAuth)
+        public UserRecord(string inputedUserName, string savedPassword, bool isPasswordSaved, bool isPasswordUnchanged, string expireTimestamp, bool isSaltAuth)
         {
             InputedUserName = inputedUserName ?? string.Empty;
             SavedPassword = savedPassword ?? string.Empty;
             IsPasswordSaved = isPasswordSaved;
             IsPasswordUnchanged = isPasswordUnchanged;
-            ExpireTimestamp = expireTimestamp;
+            ExpireTimestamp = expireTimestamp ?? string.Empty;
             IsSaltAuth = isSaltAuth;
         }
 
@@ -32,8 +32,8 @@ namespace Privotec.Core
         /// <summary>True when the saved password was used as it was, not typed anew.</summary>
         public bool IsPasswordUnchanged { get; set; }
 
-        /// <summary>Unix time (seconds) when the saved login expires.</summary>
-        public long ExpireTimestamp { get; set; }
+        /// <summary>Unix time (seconds) when the saved login expires, as text; empty when the password is not saved.</summary>
+        public string ExpireTimestamp { get; set; } = string.Empty;
 
         public bool IsSaltAuth { get; set; }
 

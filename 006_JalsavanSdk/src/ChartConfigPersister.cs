@@ -4,7 +4,6 @@ using System;
 using System.Linq;
 using Privotec.Cbas;
 using System.IO;
-using Privotec.Api.QuotePush;
 
 namespace Jalsavan.Sdk
 {

@@ -10,7 +10,6 @@ using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.UI;
 using Privotec.Util;
-using Privotec.Util.Helper;
 using Jalsavan.Sdk;
 using Binding = System.Windows.Data.Binding;
 

@@ -3,7 +3,6 @@ using Privotec.Core;
 using Privotec.UI.Localize;
 using Privotec.Util;
 using Privotec.Util.PinYin;
-using Privotec.Util.Security;
 using System.Text.RegularExpressions;
 
 #nullable enable

@@ -1,9 +1,7 @@
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Util;
 using System;
 using System.Linq;
-using static Privotec.Core.Constants;
 using Jalsavan.Sdk.DiyArbitrage;
 
 namespace Jalsavan.Sdk

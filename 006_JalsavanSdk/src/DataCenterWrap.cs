@@ -8,7 +8,6 @@ using Snappy;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 namespace Jalsavan.Sdk;
 public static class DataCenterWrap

@@ -1,5 +1,3 @@
-using Privotec.Core.DataModel;
-using Privotec.Util.Data;
 
 namespace Jalsavan.Sdk
 {

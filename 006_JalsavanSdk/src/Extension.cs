@@ -1,12 +1,10 @@
 using Privotec.Core.Protocols;
 using Privotec.Interface;
-using Privotec.Util.OSServices;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reflection;
 using Privotec.Util;
-using Privotec.Core.DataModel;
 namespace Jalsavan.Sdk
 {
     /// <summary>

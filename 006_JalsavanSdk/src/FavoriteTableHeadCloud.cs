@@ -9,7 +9,6 @@ using Privotec.Api.Web.JalsavanCloud;
 using System.Threading;
 using Privotec.Util;
 using Google.Protobuf;
-using Privotec.Util.AsynHelper;
 using Newtonsoft.Json.Linq;
 using Privotec.Core;
 

@@ -1,4 +1,3 @@
-using Privotec.Core.DataModel;
 using System.Collections.Generic;
 using System.Windows.Input;
 namespace Jalsavan.Sdk

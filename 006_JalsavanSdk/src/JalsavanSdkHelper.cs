@@ -10,7 +10,6 @@ using Privotec.Watch;
 using Privotec.UI.Floater;
 using Privotec.UI.Compute;
 using System.Net.NetworkInformation;
-using Privotec.Core.DataModel;
 using System.Windows;
 using Flight.API;
 using System.Windows.Controls;

@@ -4,7 +4,6 @@ using Flight.Base;
 using Flight.FlightConnection;
 using Google.Protobuf;
 using Privotec.Core;
-using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Interface.Rpc;
 using Privotec.Util;

@@ -29,7 +29,7 @@ public static class SecurityHelper
 	}
 
 	//禁止增量期货下单，返回升级之后的主力合约
-	public static bool IsForbidFutOrder(Security security, out Security convertSecurity)
+	public static bool IsForbidFutOrder(this Security security, out Security convertSecurity)
 	{
 		convertSecurity = security;
 		var ret = IsForbidFutOrder(security, true, true, true, true);
@@ -130,7 +130,7 @@ public static class SecurityHelper
 	/// </summary>
 	/// <param name="security"></param>
 	/// <returns></returns>
-	public static bool IsFuturesDIYIndex(Security security)
+	public static bool IsFuturesDIYIndex(this Security security)
 	{
 		if (security.Market.IsOneOf(Markets.ZhengZhouFutures, Markets.GuangZhouFutures, Markets.ShangHaiFutures,
 			    Markets.DaLianFutures, Markets.DaLianAvgFutures))

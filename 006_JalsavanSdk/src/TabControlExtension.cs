@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using Privotec.Core.DataModel;
 using Privotec.Util;
 
 namespace Jalsavan.Sdk

@@ -3,7 +3,6 @@ using Flight.DataAccessor;
 using Flight.Util;
 using Privotec;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 using Privotec.Data;
 using Privotec.Util;

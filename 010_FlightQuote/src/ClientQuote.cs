@@ -3,8 +3,6 @@ using Flight.Base;
 using Flight.Sdk;
 using Privotec.Api.Quotes;
 using Privotec.Core;
-using Privotec.Core.DataModel;
-using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using System;

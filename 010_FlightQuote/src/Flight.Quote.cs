@@ -1,7 +1,6 @@
 using Ctp.Core.Quote;
 using hundsun.t2sdk;
 using Flight.Base;
-using Privotec.Core.DataModel;
 using Privotec.Sdk;
 using Privotec.Util;
 using System;

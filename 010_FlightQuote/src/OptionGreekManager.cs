@@ -1,6 +1,5 @@
 using Flight.Base;
 using Privotec.Core;
-using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using Privotec.Util;

@@ -3,7 +3,6 @@ using Flight.API;
 using Flight.Base;
 using Privotec.Api.Quotes;
 using Privotec.Core;
-using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using Privotec.Util;

@@ -2,7 +2,6 @@ using Flight.API;
 using Flight.Base;
 using Privotec.Api.Quotes;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Sdk;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.NewProtocol;

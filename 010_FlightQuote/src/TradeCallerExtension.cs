@@ -3,10 +3,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
-using Privotec.Api;
 using Privotec.Api.Quotes;
 using Privotec.Interface;
-using Privotec.Api.Entity;
 using System.Collections.Concurrent;
 using Privotec.Base;
 

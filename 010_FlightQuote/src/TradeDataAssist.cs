@@ -1,5 +1,4 @@
 using Flight.Base;
-using Privotec.Api;
 using Privotec.Api.Quotes;
 using Privotec.Interface;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Privotec.Core.DataModel;
 using Flight.Base;
 
 namespace Flight.Quote

@@ -1,4 +1,5 @@
 using Flight.Base;
+using Privotec.Util.CryptoUtil;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -18,7 +18,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Privotec.Sdk.IntelligenceTrade;
 using Drawing.Abstraction;
-using Privotec.Api.Quotes.Charts;
 using Jalsavan.Sdk;
 
 namespace Product.IntelligenceTrade

@@ -14,7 +14,6 @@ using Flight.Sdk.Manager;
 using Flight.API;
 using Privotec.Sdk.FlightFunctionController;
 using System.Diagnostics;
-using Privotec.Core.DataModel;
 using Jalsavan.Sdk;
 using Flight.Sdk.LogEnum;
 

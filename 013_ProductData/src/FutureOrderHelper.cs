@@ -3,7 +3,6 @@ using Flight.Base;
 using Flight.BusinessModule.Views;
 using Privotec.BusinessModule;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.DataVisualization.Component;
 using Privotec.Extend;
 using Privotec.Interface.Composite;

@@ -7,7 +7,6 @@ using System.Timers;
 using System.Windows;
 using Privotec.Api.Web.JalsavanCloud;
 using Privotec.Core;
-using Privotec.Core.Extension;
 using Privotec.Sdk;
 using Jalsavan.Sdk;
 using Privotec.Core.Protocols;

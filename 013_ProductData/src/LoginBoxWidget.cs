@@ -17,7 +17,6 @@ using Privotec.BusinessModule;
 using Privotec.CompositeControl;
 using Privotec.Core;
 using Privotec.Cbas;
-using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Core.Proxy;
 using Privotec.Interface;

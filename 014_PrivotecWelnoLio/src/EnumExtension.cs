@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Privotec.WelnoLio
+namespace Privotec.Util
 {
     public static class EnumExtension
     {

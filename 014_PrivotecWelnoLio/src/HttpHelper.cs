@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.IO.Compression;
 using System.Collections.Generic;
+using Privotec.Util;
 
 namespace Privotec.WelnoLio
 {

@@ -37,7 +37,7 @@ namespace Privotec.Util
         /// Accepts case-insensitive names, quoted numbers, comments, trailing commas and public
         /// fields.
         /// </summary>
-        private JsonSerializerOptions DeserializerOptions { get; } = new JsonSerializerOptions
+        public JsonSerializerOptions DeserializerOptions { get; } = new JsonSerializerOptions
         {
             //默认不区分大小写
             PropertyNameCaseInsensitive = true,

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Linq;
 using System.Text.Json.Nodes;
+using Privotec.Util;
 
 namespace Privotec.WelnoLio
 {

@@ -3,8 +3,6 @@ using Flight.Quote;
 using Flight.TradeCenter;
 using Jalsavan.Sdk;
 using Privotec.Core;
-using Privotec.Core.Extension;
-using Privotec.Core.QuoteApi;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using Flight.Base;
 using Flight.Sdk;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.UI.Main.ViewModels;
 using Privotec.UI.TradePresentation.OrderWidget;

@@ -1,6 +1,5 @@
 using Flight.Base;
 using Flight.Sdk;
-using Privotec.Util.JsonConfiguration;
 using System;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using Flight.Base;
 using Flight.TradeCenter;
 using Flight.TradeCenter.DataCenter;
-using Privotec.Api.Quotes.HttpApi;
 using Privotec.Sdk;
 using Privotec.Util;
 using System;

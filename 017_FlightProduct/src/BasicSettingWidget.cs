@@ -12,7 +12,6 @@ using System.Linq;
 using Privotec.UI.JalsavanResx;
 using System.Windows;
 using Privotec.Api.Quotes;
-using Privotec.Api;
 using Flight.Sdk.Interface;
 using Jalsavan.Sdk.AppService;
 using System.Windows.Controls;

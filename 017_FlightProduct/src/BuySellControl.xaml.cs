@@ -1,7 +1,6 @@
 using Flight.Sdk;
 using Flight.Sdk.API;
 using Flight.Sdk.Business;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.UI;

@@ -1,9 +1,7 @@
 using Flight.BusinessModule;
 using Flight.Base;
 using Flight.Sdk.Business;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
-using Privotec.Core.DataModel.Trade;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using System.Windows;

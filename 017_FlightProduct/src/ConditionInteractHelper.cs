@@ -18,8 +18,6 @@ using Privotec.UI;
 using Flight.API;
 using Flight.Sdk;
 using Privotec.Util;
-using Privotec.Core.DataModel;
-using Privotec.Util.Queue;
 
 namespace Flight.Product
 {

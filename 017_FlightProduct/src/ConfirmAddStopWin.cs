@@ -4,7 +4,6 @@ using Flight.BusinessModule;
 using Flight.Product.MultiTrade;
 using Flight.Sdk;
 using Flight.Sdk.Base;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk.ModuleModel.CommandBindings;

@@ -22,7 +22,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Privotec.Core.DataModel;
 using Jalsavan.Sdk;
 
 namespace Flight.Product

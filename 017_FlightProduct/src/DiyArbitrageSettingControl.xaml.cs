@@ -1,7 +1,6 @@
 using Flight.API;
 using Flight.Base;
 using Flight.Sdk.Business;
-using Privotec.Core.Themes;
 using Privotec.CompositeControl;
 using Privotec.UI.StandardWindows;
 using System;

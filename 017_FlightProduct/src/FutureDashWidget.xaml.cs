@@ -2,8 +2,6 @@ using Flight.Base;
 using Flight.Quote;
 using Privotec.Api.Quotes;
 using Privotec.Core;
-using Privotec.Core.DataModel;
-using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Interface;
 using Privotec.Sdk;

@@ -1,4 +1,3 @@
-using Privotec.Core.DataModel;
 
 namespace Flight.Product
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Privotec.Core.DataModel;
 
 namespace Flight.Product
 {

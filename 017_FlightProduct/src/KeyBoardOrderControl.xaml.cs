@@ -12,7 +12,6 @@ using Jalsavan.Sdk;
 using Privotec.Sdk;
 
 using Privotec.Interface;
-using Privotec.Core.DataModel;
 using Flight.Sdk;
 using Flight.BusinessModule;
 using Flight.Base;

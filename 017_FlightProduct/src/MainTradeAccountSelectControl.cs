@@ -5,7 +5,6 @@ using Flight.Sdk;
 using Flight.Sdk.Logging;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.DiyArbitrage;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.UI;

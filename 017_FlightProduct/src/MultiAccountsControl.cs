@@ -7,7 +7,6 @@ using Flight.Sdk;
 using Flight.Sdk.Business;
 using Flight.TCTrader;
 using Flight.TradeCenter.ConstantManager;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.Sdk;
 using System;

@@ -1,6 +1,5 @@
 using Flight.API;
 using Flight.Base;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.UI;
 using Privotec.UI.Controls;

@@ -8,7 +8,6 @@ using Privotec.Base;
 using Jalsavan.Sdk;
 using Privotec.Interface;
 using Privotec.UI.Tools;
-using Privotec.Core.DataModel;
 using Privotec.UI.StandardWindows;
 using Flight.Sdk.Base;
 using Flight.BusinessModule;

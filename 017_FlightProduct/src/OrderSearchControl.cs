@@ -1,14 +1,11 @@
 using Flight.Base;
 using Flight.Sdk.Business;
-using Privotec.Core.DataModel;
-using Privotec.Core.DataModel.Trade;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Privotec.Core.DataModel.Enums;
 using Flight.BusinessModule;
 
 namespace Flight.Product

@@ -9,7 +9,6 @@ using Privotec.Base;
 using Privotec.Base.Event;
 using Privotec.BusinessModule.Login;
 using Privotec.CompositeControl;
-using Privotec.Core.Resource;
 using Privotec.UI;
 using Privotec.Util;
 using Flight.BusinessModule;

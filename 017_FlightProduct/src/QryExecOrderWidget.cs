@@ -4,7 +4,6 @@ using Flight.Product;
 using Flight.Product.Controls;
 using Flight.Sdk;
 using Privotec.CompositeControl;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.UI;
 using Privotec.Util;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Flight.BusinessModule;
 using Flight.Product.Client.Caller;
 using Flight.Product.Controls;
-using Privotec.Core.DataModel;
 using System;
 using System.Runtime.CompilerServices;
 using System.Windows;

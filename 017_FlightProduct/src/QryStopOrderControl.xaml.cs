@@ -9,7 +9,6 @@ using Flight.Quote;
 using Flight.Sdk;
 using Flight.Sdk.Business;
 using Flight.Sdk.Monitor;
-using Privotec.Api;
 using Privotec.Api.Quotes;
 using Privotec.BusinessModule.OrderView.AddOrderView;
 using Privotec.BusinessModule.OrderView.ConditionalOrder.ModifyCondition;

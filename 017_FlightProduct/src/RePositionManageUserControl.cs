@@ -19,11 +19,9 @@ using Jalsavan.Sdk;
 using Privotec.CompositeControl;
 using Flight.BusinessModule;
 using Privotec.Interface;
-using Privotec.Core.DataModel;
 using Flight.Sdk.Business;
 using Privotec.Interface.Rpc;
 using Flight.Api.Trade;
-using Privotec.Util.Reflection;
 using System.Globalization;
 using Flight.Sdk.Quotes2;
 

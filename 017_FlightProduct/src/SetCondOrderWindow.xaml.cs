@@ -9,7 +9,6 @@ using Flight.Sdk;
 using Flight.Sdk.Business;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.FlightMultiAccounts;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;

@@ -6,7 +6,6 @@ using Flight.Sdk;
 using Flight.Sdk.Business;
 using Flight.TradeCenter;
 using Privotec.CompositeControl;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk.OperationUI;

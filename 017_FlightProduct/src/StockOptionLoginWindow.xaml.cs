@@ -9,7 +9,6 @@ using Flight.TradeCenter.Code;
 using Flight.UC;
 using Flight.UI;
 using Privotec.Api.Quotes;
-using Privotec.Core.DataModel;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.Trade;
 using Privotec.Interface;

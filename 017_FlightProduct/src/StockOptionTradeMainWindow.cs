@@ -6,7 +6,6 @@ using Flight.Product.DIPublicFunction;
 using Flight.Sdk;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.Util;

@@ -4,7 +4,6 @@ using Privotec.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Privotec.Core.DataModel.Trade;
 
 namespace Flight.Product
 {

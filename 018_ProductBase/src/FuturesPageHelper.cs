@@ -5,7 +5,6 @@ using Jalsavan.Sdk;
 using Jalsavan.Sdk.UI;
 using Privotec.Interface;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
 

@@ -24,7 +24,6 @@ using Privotec.Sdk.QuoteReplay;
 using Privotec.Cbas.Configuration;
 using Privotec.Interface.Rpc;
 using Privotec.CompositeControl.ContextMenu;
-using Privotec.Core.DataModel;
 using Flight.API;
 
 namespace Product.Base

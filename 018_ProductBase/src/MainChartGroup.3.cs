@@ -5,8 +5,6 @@ using Flight.Trade.Impl;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.DataModel;
 using Privotec.Core;
-using Privotec.Core.BaseQuotes;
-using Privotec.Core.DataModel;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.Sdk.DataModel.FormulaLan;

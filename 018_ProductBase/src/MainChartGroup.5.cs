@@ -10,7 +10,6 @@ using Privotec.Core;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
 using Privotec.Cbas;
-using Privotec.Core.DataModel;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.Interface;

@@ -17,11 +17,9 @@ using Privotec.Sdk.ModuleModel;
 using Privotec.UI;
 using Privotec.UI.Theme;
 using Privotec.Util;
-using Privotec.Util.WPF;
 using static Privotec.Sdk.ModuleModel.DataFeedSetting;
 using Jalsavan.Sdk;
 using Privotec.UI.MultiScreen;
-using Privotec.Core.Utility;
 using Privotec.Component.PrivotecLog;
 
 namespace Product.Base

@@ -22,7 +22,6 @@ using Flight.Base;
 using System.IO;
 using Privotec.UI.Theming;
 using Privotec.CompositeControl;
-using Privotec.Util.Abstractions;
 using Privotec.Core.Protocols;
 #nullable disable
 namespace Product.Base

@@ -1,6 +1,5 @@
 using Flight.Base;
 using Privotec.Core;
-using Privotec.Core.Datas.Settings;
 using Privotec.Sdk;
 using Privotec.Util;
 using Jalsavan.Sdk;

@@ -15,7 +15,6 @@ using Privotec.Api.Quotes;
 using Privotec.Cbas;
 using Privotec.CompositeControl;
 using Privotec.Core;
-using Privotec.Core.Extension;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;

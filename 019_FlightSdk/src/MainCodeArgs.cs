@@ -1,5 +1,4 @@
 using Flight.Base;
-using Privotec.Util.Consts;
 using Jalsavan.Sdk;
 
 namespace Flight.Sdk

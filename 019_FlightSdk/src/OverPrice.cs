@@ -1,5 +1,4 @@
 using Privotec.Util;
-using Privotec.Util.Consts;
 
 namespace Flight.Sdk
 {

@@ -3,7 +3,6 @@ using Flight.Base;
 using Privotec.Sdk.FuturePro;
 using Privotec.Sdk.StockNameQuery;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using Privotec.Util;

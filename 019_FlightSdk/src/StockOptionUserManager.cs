@@ -4,7 +4,6 @@ using Flight.Base;
 using Privotec.Interface;
 using Jalsavan.Sdk;
 using Privotec.Util;
-using Privotec.Util.Consts;
 using System;
 using System.Collections.Generic;
 using System.Linq;

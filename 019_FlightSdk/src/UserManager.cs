@@ -5,7 +5,6 @@ using Jalsavan.Sdk;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Util;
-using Privotec.Util.Consts;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Privotec.WelnoLio
+namespace Privotec.Util
 {
     /// <summary>
     /// Async mutex over a one-slot SemaphoreSlim; dispose the result of LockAsync exactly once to

@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Cache;
 using System.Text;
 using System.Threading.Tasks;
+using Privotec.Util;
 
 namespace Privotec.WelnoLio
 {

@@ -7,6 +7,7 @@ using Privotec.Core.Protocols;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Privotec.Util;
 
 namespace Privotec.WelnoLio
 {

@@ -1,5 +1,4 @@
 #pragma warning disable CS8019
-global using Privotec.Core.DataModel;
 global using ProtoBuf;
 global using System;
 global using System.Collections.Generic;

@@ -5,9 +5,9 @@ namespace Privotec.Core.Data
     /// <summary>Lookups of the quote data model by the numeric ids the server sends.</summary>
     public static class DataModelConstants
     {
-        private static readonly Lazy<Dictionary<int, QuoteField>> _fieldsById = new Lazy<Dictionary<int, QuoteField>>(() =>
+        private static readonly Lazy<Dictionary<uint, QuoteField>> _fieldsById = new Lazy<Dictionary<uint, QuoteField>>(() =>
         {
-            var map = new Dictionary<int, QuoteField>();
+            var map = new Dictionary<uint, QuoteField>();
             const BindingFlags flags = BindingFlags.Public | BindingFlags.Static;
             IEnumerable<QuoteField> known = typeof(QuoteFields).GetFields(flags).Where(f => f.FieldType == typeof(QuoteField)).Select(f => (QuoteField)f.GetValue(null))
                 .Concat(typeof(QuoteFields).GetProperties(flags).Where(p => p.PropertyType == typeof(QuoteField)).Select(p => (QuoteField)p.GetValue(null)));
@@ -26,9 +26,9 @@ namespace Privotec.Core.Data
         /// </summary>
         public static QuoteField GetQuoteField(uint id, int valueCount)
         {
-            if (id <= int.MaxValue && _fieldsById.Value.TryGetValue((int)id, out QuoteField field))
+            if (_fieldsById.Value.TryGetValue(id, out QuoteField field))
                 return field;
-            return new QuoteField(unchecked((int)id), id.ToString(), FieldDataType.Double, valueCount);
+            return new QuoteField(id, id.ToString(), FieldDataType.Double, valueCount);
         }
     }
 }

@@ -46,6 +46,17 @@ namespace Privotec.Core.Protocols
             return DateTime.SpecifyKind(time, DateTimeKind.Unspecified);
         }
 
+        /// <summary>
+        /// The Unix seconds of a wall-clock time of a market's zone, the inverse of
+        /// <see cref="ToDateTime(long, int, bool)"/>.
+        /// </summary>
+        public static long ToTimeStamp(this DateTime time, int timeZoneOffset, bool isDaylight)
+        {
+            if (isDaylight)
+                time = time.AddHours(-1);
+            return (long)Math.Floor((DateTime.SpecifyKind(time, DateTimeKind.Utc).AddSeconds(timeZoneOffset) - UnixEpoch).TotalSeconds);
+        }
+
         /// <summary>The text of an HTML fragment: tags dropped, entities decoded, trimmed.</summary>
         public static string GetPlainHtmlValue(string html)
         {

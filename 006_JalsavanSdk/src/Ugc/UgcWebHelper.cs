@@ -1,5 +1,4 @@
 using Flight.Base;
-using Privotec.Core.DataModel;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Privotec.Core.DataModel.Interface;
 using Privotec.DrawLineTool.Graphics;
 using Privotec.DrawLineTool.Util;
 using System.Collections.Generic;

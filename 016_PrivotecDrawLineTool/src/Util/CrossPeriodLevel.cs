@@ -1,5 +1,4 @@
 using Drawing.Abstraction.DrawLineToolInterface;
-using Privotec.Core.DataModel.Enums;
 using Privotec.DrawLineTool.Model;
 
 namespace Privotec.DrawLineTool.Util

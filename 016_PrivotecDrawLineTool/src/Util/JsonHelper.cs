@@ -1,6 +1,7 @@
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
 
 namespace Privotec.Util
 {
@@ -16,11 +17,11 @@ namespace Privotec.Util
 
 		/// <summary>
 		/// Returns null for empty input, and also returns null after logging when parsing fails.
-		/// The input has to be a JSON object, because an array or a scalar fails JObject.Parse.
+		/// The input has to be a JSON object, because an array or a scalar fails AsObject.
 		/// </summary>
-		public static JObject GetJObjectByString(string json)
+		public static JsonObject GetJObjectByString(string json)
 		{
-			JObject result;
+			JsonObject result;
 			try
 			{
 				if (string.IsNullOrEmpty(json))
@@ -29,7 +30,7 @@ namespace Privotec.Util
 				}
 				else
 				{
-					result = JObject.Parse(json);
+					result = JsonNode.Parse(json).AsObject();
 				}
 			}
 			catch

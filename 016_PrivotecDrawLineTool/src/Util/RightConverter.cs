@@ -1,4 +1,5 @@
 using Drawing.Abstraction.Interface;
+using Privotec.Core;
 using System;
 
 namespace Privotec.DrawLineTool.Util

@@ -2,12 +2,12 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace Privotec.DrawLineTool.Util
+namespace Privotec.Util
 {
     /// <summary>
     /// Help You to get the working screen rectangle.
     /// </summary>
-    class ScreenHelper
+    public class ScreenHelper
     {
         /// <summary>
         /// Dpi can affect the Screen.xxx.Width,Screen.xxx.WorkingArea.width, and need to multiply dpi.

@@ -2,7 +2,6 @@ using CefSharp;
 using CefSharp.Wpf.Experimental;
 using Flight.Base;
 using Flight.Sdk.Business.AccountAnalyze;
-using Privotec.Api.JigsawService;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.WebIntegration;
 using Privotec.Interface;
@@ -18,7 +17,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
 using Jalsavan.Sdk;
-using QuoteExRespPayload = Privotec.Api.Quotes.QuoteExRespPayload;
 
 namespace Flight.Product.AccountAnalyze
 {

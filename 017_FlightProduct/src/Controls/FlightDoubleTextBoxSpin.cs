@@ -5,8 +5,6 @@ using Flight.Quote;
 using Flight.Sdk;
 using Flight.Sdk.Business;
 using Flight.TradeCenter;
-using Privotec.Api.Quotes.Flight.Info.Instrument;
-using Privotec.Core.DataModel;
 using Privotec.CompositeControl;
 using Privotec.Util;
 using System;

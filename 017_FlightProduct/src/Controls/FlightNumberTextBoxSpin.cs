@@ -2,7 +2,6 @@ using Flight.API;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Sdk.Business;
-using Privotec.Core.DataModel;
 using Privotec.CompositeControl;
 using System;
 using System.Threading.Tasks;

@@ -1,7 +1,6 @@
 using Flight.API;
 using Flight.Base;
 using Flight.BusinessModule;
-using Privotec.Api.Security;
 using Privotec.Core;
 using Privotec.Interface;
 using Privotec.Sdk;

@@ -6,7 +6,6 @@ using Privotec.CompositeControl.Trade;
 using Privotec.CompositeControl.WebIntegration;
 using Privotec.Core;
 using Privotec.Core.Auth.V1;
-using Privotec.Core.Extension;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;
 using Privotec.UI.Controls;

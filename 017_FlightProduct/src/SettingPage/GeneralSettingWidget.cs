@@ -12,7 +12,6 @@ using Flight.Product.Utility;
 using Flight.Product.TradeCtrl;
 using Flight.Base;
 using Flight.Product.BusinessCtrl;
-using Privotec.Core.Hooking;
 using Flight.Sdk;
 using Flight.BusinessModule;
 using Privotec.Util;

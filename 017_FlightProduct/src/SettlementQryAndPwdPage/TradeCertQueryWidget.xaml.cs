@@ -4,7 +4,6 @@ namespace Flight.Product.SettlementQryAndPwdPage
   using Flight.Base;
   using Flight.Sdk;
   using Privotec.CompositeControl;
-  using Privotec.Core.DataModel.Controller;
   using Privotec.Interface;
   using Privotec.Sdk;
   using Privotec.Sdk.ModuleModel;

@@ -7,8 +7,6 @@ using Flight.Product.Controls;
 using Flight.Sdk.SupportModels;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.Core.ComponentModel;
-using Privotec.Core.DataModel;
 using Flight.Sdk.Utils;
 
 namespace Flight.Product.TradeToolBar

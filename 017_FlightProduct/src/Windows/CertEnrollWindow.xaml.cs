@@ -2,7 +2,6 @@ using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Sdk;
 using Flight.Sdk.Business;
-using Privotec.Core.DataModel;
 using Privotec.CompositeControl;
 using Privotec.Interface;
 using Privotec.UI;

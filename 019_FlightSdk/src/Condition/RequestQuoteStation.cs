@@ -2,7 +2,6 @@ using Flight.API;
 using Flight.Base;
 using Privotec.Core;
 using Privotec.Core.Auth.V1;
-using Privotec.Core.DataModel;
 using Privotec.Sdk;
 using Newtonsoft.Json;
 using System;

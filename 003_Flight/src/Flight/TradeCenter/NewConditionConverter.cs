@@ -399,7 +399,7 @@ namespace Flight.TradeCenter
             int len = 0;
             // The decoder reports the usable length in len; only the first len bytes are turned
             // into text, so any extra bytes in the returned array are ignored.
-            var bytes = Cryptography.GarvitiaBase64Decode(encodeText, out len);
+            var bytes = Cryptography.GarvitiaBase64Decode(encodeText, ref len);
             return Encoding.UTF8.GetString(bytes, 0, len);
         }
 

@@ -5,6 +5,7 @@ using Flight.Sdk;
 using Flight.Sdk.Condition;
 using Flight.TradeCore;
 using Privotec.Util;
+using Privotec.Util.CryptoUtil;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

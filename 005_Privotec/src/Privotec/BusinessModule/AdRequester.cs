@@ -13,7 +13,6 @@ using System.Text.Json;
 using Privotec.Sdk;
 using Privotec.Cbas;
 using Jalsavan.Sdk;
-using Privotec.Core.DataModel;
 using Privotec.Sdk.WebIntegration;
 using Privotec.UI.Controls;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Flight.Base;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 using Privotec.Interface;
 using Privotec.Sdk;

@@ -2,8 +2,6 @@ using CefSharp;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.WebIntegration;
 using Privotec.Core;
-using Privotec.Core.Accessment;
-using Privotec.Core.InfoServer.ConceptAndIndustry;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using Privotec.UI;

@@ -1,4 +1,3 @@
-using Privotec.Core.DataModel.Interface;
 
 namespace Privotec.BusinessModule
 {

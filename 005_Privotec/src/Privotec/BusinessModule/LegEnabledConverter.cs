@@ -1,6 +1,5 @@
 using Flight.Base;
 using Privotec.Core;
-using Privotec.Core.Extension;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -5,7 +5,6 @@ using Jalsavan.Sdk;
 using System.Threading;
 
 using Privotec.Api.Quotes;
-using Privotec.Api;
 using System.Windows;
 using Privotec.UI.Controls;
 using System.Windows.Controls;

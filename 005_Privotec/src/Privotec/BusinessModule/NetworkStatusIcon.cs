@@ -1,6 +1,5 @@
 using Flight.Base;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.Util;

@@ -3,7 +3,6 @@ using System.Runtime.Serialization.Json;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Windows;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 using Privotec.CTradeSdk.TradeObject;
 using Privotec.On;

@@ -6,7 +6,6 @@ using Privotec.UI.Controls;
 using Privotec.UI;
 using System.Windows;
 using Privotec.UI.Theme;
-using Privotec.Core.Logging;
 using Privotec.CompositeControl;
 using Privotec.Sdk;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Threading;
 using System.Threading.Tasks;
 using Privotec.Util;
-using Privotec.Core.Auth;
 using Privotec.Sdk;
 using Privotec.UI.Controls;
 using Privotec.UI;

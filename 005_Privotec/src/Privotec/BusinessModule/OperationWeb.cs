@@ -2,7 +2,6 @@ using Privotec.Api.Internet;
 using Privotec.Core.Auth;
 using Privotec.Core.Auth.User;
 using Privotec.Util;
-using Privotec.Util.Protocol;
 using Privotec.Sdk;
 using System;
 using System.Net.Http;

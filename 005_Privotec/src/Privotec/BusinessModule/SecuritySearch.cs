@@ -1,6 +1,5 @@
 using Privotec.CompositeControl;
 using Privotec.Core;
-using Privotec.Core.Extension;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.UI.Controls;

@@ -1,5 +1,4 @@
 using Privotec.Core;
-using Privotec.Core.Expanddomain;
 using Privotec.Quote.Quote;
 using Privotec.Sdk;
 using ServiceDemo;

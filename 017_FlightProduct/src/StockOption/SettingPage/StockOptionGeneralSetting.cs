@@ -3,7 +3,6 @@ namespace Flight.Product.StockOption.SettingPage
 {
   using Flight.Sdk;
   using Privotec.Api.Quotes;
-  using Privotec.Core.DataModel.Controller;
   using Privotec.Sdk;
   using System;
   using System.Reflection;

@@ -5,15 +5,15 @@ namespace Privotec.Core
     {
         public InfoTree(IEnumerable<InfoTreeNode> roots)
         {
-            Roots = roots?.Where(n => n != null).ToList() ?? new List<InfoTreeNode>();
+            _roots = roots?.Where(n => n != null).ToList() ?? new List<InfoTreeNode>();
         }
 
-        public List<InfoTreeNode> Roots { get; }
+        private readonly List<InfoTreeNode> _roots;
 
         /// <summary>The node with <paramref name="id"/> anywhere in the tree, or null.</summary>
         public InfoTreeNode GetTreeNode(int id)
         {
-            var pending = new Stack<InfoTreeNode>(Roots);
+            var pending = new Stack<InfoTreeNode>(_roots);
             while (pending.Count > 0)
             {
                 InfoTreeNode node = pending.Pop();

@@ -22,7 +22,7 @@ namespace Privotec.Core
                 Register(new MarketInfo(m, 0, 3, 100));
         }
 
-        public MarketInfo(string market, int oldId, uint decimalDigits, uint shareCountPerUnit)
+        private MarketInfo(string market, int oldId, uint decimalDigits, uint shareCountPerUnit)
         {
             Market = market;
             OldID = oldId;
@@ -30,7 +30,7 @@ namespace Privotec.Core
             ShareCountPerUnit = shareCountPerUnit;
         }
 
-        public string Market { get; }
+        private string Market { get; }
 
         /// <summary>The market's numeric id in the old quote protocol; 0 when it has none.</summary>
         public int OldID { get; }
@@ -42,7 +42,7 @@ namespace Privotec.Core
         public uint ShareCountPerUnit { get; }
 
         /// <summary>Adds or replaces a market's properties.</summary>
-        public static void Register(MarketInfo info)
+        private static void Register(MarketInfo info)
         {
             lock (_infos)
             {

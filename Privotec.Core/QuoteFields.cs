@@ -1,10 +1,10 @@
 namespace Privotec.Core
 {
     /// <summary>
-    /// The quote server's field descriptors, by the names the quote requests and replies use. The
-    /// descriptors that the PascalCase properties also hold (latest, open, high, low, prev_close,
-    /// transaction_amount) carry the same ids, so both find the same values. <see cref="zero"/> is
-    /// the empty field (id 0): no sort, no data.
+    /// The quote server's field descriptors, by the names the quote requests and replies use.
+    /// prev_close, open, high, low, latest and transaction_amount are the descriptors of the
+    /// PascalCase properties under their request names. <see cref="zero"/> is the empty field
+    /// (id 0): no sort, no data.
     /// </summary>
     public static partial class QuoteFields
     {
@@ -24,22 +24,22 @@ namespace Privotec.Core
         public static readonly QuoteField original_code = new QuoteField(4, "original_code", FieldDataType.STRING, 1);
 
         /// <summary>昨收</summary>
-        public static readonly QuoteField prev_close = new QuoteField(6, "prev_close", FieldDataType.Double, 1);
+        public static QuoteField prev_close => PrevClose;
 
         /// <summary>开盘价</summary>
-        public static readonly QuoteField open = new QuoteField(7, "open", FieldDataType.Double, 1);
+        public static QuoteField open => Open;
 
         /// <summary>最高价</summary>
-        public static readonly QuoteField high = new QuoteField(8, "high", FieldDataType.Double, 1);
+        public static QuoteField high => High;
 
         /// <summary>最低价</summary>
-        public static readonly QuoteField low = new QuoteField(9, "low", FieldDataType.Double, 1);
+        public static QuoteField low => Low;
 
         /// <summary>最新价</summary>
-        public static readonly QuoteField latest = new QuoteField(10, "latest", FieldDataType.Double, 1);
+        public static QuoteField latest => Latest;
 
         /// <summary>成交额</summary>
-        public static readonly QuoteField transaction_amount = new QuoteField(19, "transaction_amount", FieldDataType.Double, 1);
+        public static QuoteField transaction_amount => TransactionAmount;
 
         /// <summary>涨停价</summary>
         public static readonly QuoteField upperlim = new QuoteField(20, "upperlim", FieldDataType.Double, 1);

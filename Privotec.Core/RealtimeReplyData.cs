@@ -59,6 +59,6 @@ namespace Privotec.Core
         public Dictionary<Security, Dictionary<Field, object>> data { get; } = new Dictionary<Security, Dictionary<Field, object>>();
 
         /// <summary>A reply set that gave no security is bad.</summary>
-        public bool IsBad => data.Count == 0;
+        public bool IsBad() => data.Count == 0;
     }
 }

@@ -12,10 +12,5 @@ namespace Privotec.Core
             : base(responses, securities, fields)
         {
         }
-
-        public SensitiveParameterReplyData(DataResponseV2 response, IEnumerable<Security> securities, IEnumerable<QuoteField> fields)
-            : base(response == null ? null : new[] { response }, securities, fields)
-        {
-        }
     }
 }

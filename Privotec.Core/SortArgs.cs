@@ -7,11 +7,6 @@ namespace Privotec.Core
     /// </summary>
     public class SortArgs
     {
-        public SortArgs()
-            : this(0, 0, SortOrder.None, QuoteFields.zero)
-        {
-        }
-
         public SortArgs(int begin, int count, SortOrder order, Field sort_by)
         {
             this.begin = begin;

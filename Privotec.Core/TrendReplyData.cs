@@ -1,22 +1,7 @@
-using Privotec.Core.Protocols;
-
 namespace Privotec.Core
 {
-    /// <summary>
-    /// A security's intraday trend: its samples in time order. A bad or missing reply gives no
-    /// samples.
-    /// </summary>
+    /// <summary>A security's intraday trend, as the trend data providers hand it on.</summary>
     public class TrendReplyData
     {
-        public TrendReplyData()
-        {
-        }
-
-        public TrendReplyData(DataResponseV2 response)
-        {
-            data = ReplyItems.ToTrendItems(response, false);
-        }
-
-        public List<TrendReplyDataItem> data { get; } = new List<TrendReplyDataItem>();
     }
 }

@@ -7,18 +7,13 @@ namespace Privotec.Core
     public class UserRecord
     {
         /// <summary>The user name of a guest login.</summary>
-        public const string GuestUserName = "guest";
-
-        public UserRecord()
-        {
-        }
+        private const string GuestUserName = "guest";
 
         public UserRecord(string inputedUserName, string savedPassword, bool isPasswordSaved, bool isPasswordUnchanged, string expireTimestamp, bool isSaltAuth)
         {
             InputedUserName = inputedUserName ?? string.Empty;
             SavedPassword = savedPassword ?? string.Empty;
             IsPasswordSaved = isPasswordSaved;
-            IsPasswordUnchanged = isPasswordUnchanged;
             ExpireTimestamp = expireTimestamp ?? string.Empty;
             IsSaltAuth = isSaltAuth;
         }
@@ -28,9 +23,6 @@ namespace Privotec.Core
         public string SavedPassword { get; set; } = string.Empty;
 
         public bool IsPasswordSaved { get; set; }
-
-        /// <summary>True when the saved password was used as it was, not typed anew.</summary>
-        public bool IsPasswordUnchanged { get; set; }
 
         /// <summary>Unix time (seconds) when the saved login expires, as text; empty when the password is not saved.</summary>
         public string ExpireTimestamp { get; set; } = string.Empty;

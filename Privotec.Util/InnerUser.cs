@@ -7,8 +7,6 @@ namespace Privotec.Util
     {
         private static string _userId;
 
-        private static string _userName;
-
         private static string _account;
 
         /// <summary>
@@ -17,7 +15,6 @@ namespace Privotec.Util
         public static void Init(string userId, string userName, string account)
         {
             _userId = userId;
-            _userName = userName;
             _account = account;
         }
 

@@ -10,15 +10,15 @@ namespace PrivotecControl
     /// </summary>
     public class InstallConfig : Dictionary<string, string>
     {
-        public const string FILE_NAME = "InstallConfig.ini";
+        const string FILE_NAME = "InstallConfig.ini";
 
         public static InstallConfig Current { get; } = Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FILE_NAME));
 
-        public InstallConfig() : base(StringComparer.OrdinalIgnoreCase)
+        private InstallConfig() : base(StringComparer.OrdinalIgnoreCase)
         {
         }
 
-        public static InstallConfig Load(string path)
+        static InstallConfig Load(string path)
         {
             var config = new InstallConfig();
             try

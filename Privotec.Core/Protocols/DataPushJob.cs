@@ -6,23 +6,10 @@ namespace Privotec.Core.Protocols
     /// </summary>
     public class DataPushJob
     {
-        private readonly Action<DataPushJob> _onStop;
-
         /// <summary>A job with a new id, whose subclass does the unsubscribing in <see cref="Stop"/>.</summary>
         public DataPushJob()
-            : this(Guid.NewGuid().ToString("D"), null)
         {
-        }
-
-        public DataPushJob(Action<DataPushJob> onStop)
-            : this(Guid.NewGuid().ToString("D"), onStop)
-        {
-        }
-
-        public DataPushJob(string id, Action<DataPushJob> onStop)
-        {
-            ID = id ?? string.Empty;
-            _onStop = onStop;
+            ID = Guid.NewGuid().ToString("D");
         }
 
         public string ID { get; }
@@ -30,7 +17,7 @@ namespace Privotec.Core.Protocols
         /// <summary>A job without an id never pushes.</summary>
         public bool IsBad => string.IsNullOrEmpty(ID);
 
-        public bool IsStopped { get; private set; }
+        private bool IsStopped { get; set; }
 
         public event Action<DataPushJob, DataResponse> Pushed;
 
@@ -48,7 +35,6 @@ namespace Privotec.Core.Protocols
             if (IsStopped)
                 return;
             IsStopped = true;
-            _onStop?.Invoke(this);
         }
     }
 }

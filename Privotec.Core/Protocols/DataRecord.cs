@@ -6,17 +6,6 @@ namespace Privotec.Core.Protocols
     /// </summary>
     public class DataRecord
     {
-        public DataRecord()
-        {
-        }
-
-        public DataRecord(Security security, DateTime time, Dictionary<Field, object> values)
-        {
-            Security = security ?? Security.BadSecurity;
-            Time = time;
-            Values = values ?? new Dictionary<Field, object>();
-        }
-
         public Security Security { get; set; } = Security.BadSecurity;
 
         /// <summary>The time point of a series record; default for a security's snapshot.</summary>

@@ -7,7 +7,7 @@ namespace Privotec.Core.Protocols
     public class DataResponse
     {
         /// <summary>The error code of a request that got no reply in time.</summary>
-        public const int TimeOutErrorCode = -1;
+        private const int TimeOutErrorCode = -1;
 
         public int ErrorCode { get; set; }
 

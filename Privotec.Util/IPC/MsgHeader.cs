@@ -13,8 +13,6 @@ namespace Privotec.Util.IPC
         /// <summary>Process id of the sender; replies go back to it.</summary>
         public int SrcPID { get; set; }
 
-        public int DstPID { get; set; }
-
         /// <summary>The sender waits for a reply with the same RequestID.</summary>
         public bool IsRequest { get; set; }
     }

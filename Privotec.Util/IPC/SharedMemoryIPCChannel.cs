@@ -131,7 +131,6 @@ namespace Privotec.Util.IPC
                 DataType = (int)request.DataType,
                 RequestID = request.RequestID,
                 SrcPID = request.DstID,
-                DstPID = _currentPid,
             },
             IsTimeOutResponse = true,
         };
@@ -306,7 +305,6 @@ namespace Privotec.Util.IPC
                                 DataType = BitConverter.ToInt32(frame, 0),
                                 RequestID = BitConverter.ToInt32(frame, 4),
                                 SrcPID = BitConverter.ToInt32(frame, 8),
-                                DstPID = BitConverter.ToInt32(frame, 12),
                                 IsRequest = frame[16] != 0,
                             },
                             Body = new ArraySegment<byte>(frame, HeaderSize, length - HeaderSize),

@@ -40,11 +40,10 @@ namespace Privotec.Util.Logs
                 if (!_loggers.TryGetValue(category, out var result))
                 {
                     result = new LoggerConfiguration()
-                        .MinimumLevel.Is(CurrentLoggerModel.MinimumLevel)
+                        .MinimumLevel.Verbose()
                         .WriteTo.File(Path.Combine(path, category + "_.log"), LogEventLevel.Verbose,
                             "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}",
                             rollingInterval: RollingInterval.Day,
-                            retainedFileCountLimit: CurrentLoggerModel.RetainedFileCountLimit,
                             shared: true)
                         .CreateLogger();
                     _loggers[category] = result;

@@ -20,7 +20,7 @@ namespace Ctp.Core
 
         public int FrontID { get; } = 1;
 
-        public string TradingDay { get; set; } = DateTime.Now.ToString("yyyyMMdd");
+        public string TradingDay { get; } = DateTime.Now.ToString("yyyyMMdd");
 
         public Dictionary<string, CtpInvestor> Investors { get; } = new Dictionary<string, CtpInvestor>();
 
@@ -68,12 +68,9 @@ namespace Ctp.Core
             return this;
         }
 
-        public void Add(CtpInstrument instrument)
+        private void Add(CtpInstrument instrument)
         {
-            lock (this)
-            {
-                Instruments[instrument.InstrumentID] = instrument;
-            }
+            Instruments[instrument.InstrumentID] = instrument;
         }
 
         internal int NewSession() => ++sessionSeq;
@@ -127,7 +124,7 @@ namespace Ctp.Core
         {
             sbyte closingDirection = posiDirection == (sbyte)'2' ? (sbyte)'1' : (sbyte)'0';
             return investor.Orders.Where(o => o.InstrumentID == instrumentID && o.Direction == closingDirection
-                && o.CombOffsetFlag != "0" && IsQueued(o)).Sum(o => o.VolumeTotal);
+                && o.CombOffsetFlag != "0" && IsQueued(o)).Sum(o => o.VolumeTotalOriginal);
         }
 
         internal static bool IsQueued(RtnOrderResponseData o) => o.OrderStatus == (sbyte)'3' || o.OrderStatus == (sbyte)'1';
@@ -138,7 +135,7 @@ namespace Ctp.Core
             double frozen = investor.Orders.Where(o => IsQueued(o) && o.CombOffsetFlag == "0").Sum(o =>
             {
                 var ins = Instrument(o.InstrumentID);
-                return ins == null ? 0 : o.LimitPrice * o.VolumeTotal * ins.VolumeMultiple * ins.MarginRatio;
+                return ins == null ? 0 : o.LimitPrice * o.VolumeTotalOriginal * ins.VolumeMultiple * ins.MarginRatio;
             });
             double profit = investor.Details.Sum(PositionProfit);
             double balance = investor.PreBalance + investor.Deposit - investor.Withdraw + investor.CloseProfit + profit - investor.Commission;
@@ -176,10 +173,8 @@ namespace Ctp.Core
                     ExchangeID = ins?.ExchangeID,
                     HedgeFlag = g.Key.HedgeFlag,
                     PosiDirection = posi,
-                    PositionDate = (sbyte)'1',
                     Position = g.Sum(d => d.Volume),
                     TodayPosition = g.Where(d => d.OpenDate == TradingDay).Sum(d => d.Volume),
-                    YdPosition = g.Where(d => d.OpenDate != TradingDay).Sum(d => d.Volume),
                     OpenCost = g.Sum(d => d.OpenPrice * d.Volume * mult),
                     PositionCost = g.Sum(d => d.OpenPrice * d.Volume * mult),
                     UseMargin = g.Sum(Margin),

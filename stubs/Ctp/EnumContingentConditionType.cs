@@ -4,8 +4,5 @@ namespace Ctp.Core
     public enum EnumContingentConditionType : sbyte
     {
         Immediately = (sbyte)'1',
-        Touch = (sbyte)'2',
-        TouchProfit = (sbyte)'3',
-        ParkedOrder = (sbyte)'4',
     }
 }

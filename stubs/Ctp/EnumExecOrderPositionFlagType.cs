@@ -4,6 +4,5 @@ namespace Ctp.Core
     public enum EnumExecOrderPositionFlagType : sbyte
     {
         Reserve = (sbyte)'0',
-        UnReserve = (sbyte)'1',
     }
 }

@@ -6,8 +6,5 @@ namespace Ctp.Core
         FUTURES = (sbyte)'1',
         OPTIONS = (sbyte)'2',
         Combination = (sbyte)'3',
-        Spot = (sbyte)'4',
-        EFP = (sbyte)'5',
-        SpotOption = (sbyte)'6',
     }
 }

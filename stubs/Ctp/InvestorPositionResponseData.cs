@@ -20,7 +20,5 @@ namespace Ctp.Core
         public double TasPositionCost;
         public int TodayPosition;
         public double UseMargin;
-        public int YdPosition;
-        public sbyte PositionDate;
     }
 }

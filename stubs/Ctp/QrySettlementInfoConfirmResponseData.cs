@@ -5,6 +5,5 @@ namespace Ctp.Core
     {
         public string ConfirmTime;
         public int SettlementID;
-        public string ConfirmDate;
     }
 }

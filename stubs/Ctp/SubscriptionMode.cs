@@ -4,7 +4,6 @@ namespace Ctp.Core
     public enum SubscriptionMode
     {
         Restart = 0,
-        Resume = 1,
         Quick = 2,
     }
 }

@@ -23,14 +23,6 @@ namespace Ctp.Core
 
         public Trader(string flowPath)
         {
-            FlowPath = flowPath;
-        }
-
-        public string FlowPath { get; }
-
-        public void Dispose()
-        {
-            Release();
         }
 
         public void SubscribePrivateTopic(SubscriptionMode mode)
@@ -72,7 +64,7 @@ namespace Ctp.Core
         /// <summary>
         /// Drops the connection as the front does: FrontDisconnected with a network reason.
         /// </summary>
-        public void Release()
+        public void Dispose()
         {
             var b = broker;
             broker = null;
@@ -155,7 +147,6 @@ namespace Ctp.Core
 
         public class RspOnRtnTradingNoticeEventArgs : EventArgs
         {
-            public TradingNoticeResponseData TradingNoticeData { get; set; }
         }
 
         public class QryAccountResEventArgs : EventArgs

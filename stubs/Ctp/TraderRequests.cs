@@ -85,27 +85,24 @@ namespace Ctp.Core
         private void DoReqUserPasswordUpdate(UserPasswordUpdateRequestData data, int requestID)
         {
             if (!LoggedIn(requestID)) return;
-            var rsp = new UserPasswordUpdateResponseData();
-            if (Investor.Password != data.OldPassword)
-            {
-                RaiseOnRspUserPasswordUpdate(rsp, Error(131, "CTP:原口令不匹配"), requestID, true);
-                return;
-            }
-            Investor.Password = data.NewPassword;
-            RaiseOnRspUserPasswordUpdate(rsp, Ok(), requestID, true);
+            ChangePassword<UserPasswordUpdateResponseData>(ref Investor.Password, data.OldPassword, data.NewPassword, requestID, RaiseOnRspUserPasswordUpdate);
         }
 
         private void DoReqTradingAccountPasswordUpdate(TradingAccountPasswordUpdateRequestData data, int requestID)
         {
             if (!LoggedIn(requestID)) return;
-            var rsp = new TradingAccountPasswordUpdateResponseData();
-            if (Investor.AccountPassword != data.OldPassword)
+            ChangePassword<TradingAccountPasswordUpdateResponseData>(ref Investor.AccountPassword, data.OldPassword, data.NewPassword, requestID, RaiseOnRspQryTradingAccountPasswordUpdate);
+        }
+
+        private void ChangePassword<T>(ref string password, string oldPassword, string newPassword, int requestID, Action<T, ResponseInformation, int, bool> raise) where T : new()
+        {
+            if (password != oldPassword)
             {
-                RaiseOnRspQryTradingAccountPasswordUpdate(rsp, Error(131, "CTP:原口令不匹配"), requestID, true);
+                raise(new T(), Error(131, "CTP:原口令不匹配"), requestID, true);
                 return;
             }
-            Investor.AccountPassword = data.NewPassword;
-            RaiseOnRspQryTradingAccountPasswordUpdate(rsp, Ok(), requestID, true);
+            password = newPassword;
+            raise(new T(), Ok(), requestID, true);
         }
 
         #endregion
@@ -168,7 +165,6 @@ namespace Ctp.Core
                 TimeCondition = data.TimeCondition,
                 LimitPrice = data.LimitPrice,
                 VolumeTotalOriginal = data.VolumeTotalOriginal,
-                VolumeTotal = data.VolumeTotalOriginal,
                 InsertDate = Today(),
                 InsertTime = Now(),
                 TradingDay = broker.TradingDay,
@@ -202,7 +198,7 @@ namespace Ctp.Core
 
         private void Fill(RtnOrderResponseData order, CtpInstrument ins)
         {
-            int volume = order.VolumeTotal;
+            int volume = order.VolumeTotalOriginal;
             double price = ins.LastPrice;
             var trade = new RtnTradeResponseData
             {
@@ -261,7 +257,6 @@ namespace Ctp.Core
                 }
             }
             order.VolumeTraded += volume;
-            order.VolumeTotal = 0;
             order.OrderStatus = (sbyte)'0';
             order.StatusMsg = "全部成交";
             Report(order);
@@ -310,17 +305,8 @@ namespace Ctp.Core
         private void DoReqQryOrder(QryOrderRequestData data, int requestID)
         {
             if (!LoggedIn(requestID)) return;
-            var rows = Investor.Orders.ToList();
-            if (rows.Count == 0)
-            {
-                Post(() => OnRspQryOrder?.Invoke(new RspQryOrderEventArgs { ResponseInfo = Ok(), RequestID = requestID, IsLast = true }));
-            }
-            for (int i = 0; i < rows.Count; i++)
-            {
-                var row = rows[i];
-                bool isLast = i == rows.Count - 1;
-                Post(() => OnRspQryOrder?.Invoke(new RspQryOrderEventArgs { QryOrderResData = row, ResponseInfo = Ok(), RequestID = requestID, IsLast = isLast }));
-            }
+            Rows(Investor.Orders.ToList(), requestID, (row, info, id, isLast) =>
+                Post(() => OnRspQryOrder?.Invoke(new RspQryOrderEventArgs { QryOrderResData = row, ResponseInfo = info, RequestID = id, IsLast = isLast })));
         }
 
         private void DoReqQryTrade(TradeRequestData data, int requestID)
@@ -423,7 +409,14 @@ namespace Ctp.Core
         private void DoReqQryInstrumentCommissionRate(InstrumentCommissionRateRequestData data, int requestID)
         {
             if (!LoggedIn(requestID)) return;
-            var rows = Asked(data.InstrumentID).Select(i => new InstrumentCommissionRateResponseData
+            Rows(Rates<InstrumentCommissionRateResponseData>(Asked(data.InstrumentID)), requestID, RaiseOnRspQryInstrumentCommissionRate);
+        }
+
+        /// <summary>
+        /// The commission rates of the instruments, as futures and option rate queries answer them.
+        /// </summary>
+        private static List<T> Rates<T>(IEnumerable<CtpInstrument> instruments) where T : InstrumentCommissionRateResponseData, new() =>
+            instruments.Select(i => new T
             {
                 InstrumentID = i.InstrumentID,
                 ExchangeID = i.ExchangeID,
@@ -434,8 +427,6 @@ namespace Ctp.Core
                 CloseTodayRatioByMoney = i.CloseTodayRatioByMoney,
                 CloseTodayRatioByVolume = i.CloseTodayRatioByVolume,
             }).ToList();
-            Rows(rows, requestID, RaiseOnRspQryInstrumentCommissionRate);
-        }
 
         private void DoReqQryInvestor(InvestorRequestData data, int requestID)
         {
@@ -491,7 +482,7 @@ namespace Ctp.Core
         {
             if (!LoggedIn(requestID)) return;
             var row = Investor.ConfirmDate == broker.TradingDay
-                ? new QrySettlementInfoConfirmResponseData { ConfirmDate = Investor.ConfirmDate, ConfirmTime = Investor.ConfirmTime, SettlementID = 1 }
+                ? new QrySettlementInfoConfirmResponseData { ConfirmTime = Investor.ConfirmTime, SettlementID = 1 }
                 : null;
             RaiseOnRspQrySettlementInfoConfirm(row, Ok(), requestID, true);
         }
@@ -525,18 +516,24 @@ namespace Ctp.Core
         }
 
         /// <summary>
-        /// Checks the account and bank passwords; a refused transfer is answered on the request,
-        /// a done one by the transfer report only.
+        /// Checks the login, the account and the bank passwords; a refused transfer or bank query
+        /// is answered on the request, a done one by its report only.
         /// </summary>
-        private ResponseInformation CheckTransfer(string bankID, string password, string bankPassword)
+        private bool Refused<T>(BankFutureRequestData data, int requestID, Action<T, ResponseInformation, int, bool> raise) where T : new()
         {
-            if (string.IsNullOrEmpty(Investor.BankAccount) || bankID != Investor.BankID)
-                return Error(128, "CTP:未签约银行");
-            if (password != Investor.AccountPassword)
-                return Error(131, "CTP:资金密码错误");
-            if (bankPassword != Investor.BankPassword)
-                return Error(132, "CTP:银行密码错误");
-            return null;
+            if (!LoggedIn(requestID)) return true;
+            ResponseInformation refused = null;
+            if (string.IsNullOrEmpty(Investor.BankAccount) || data.BankID != Investor.BankID)
+                refused = Error(128, "CTP:未签约银行");
+            else if (data.Password != Investor.AccountPassword)
+                refused = Error(131, "CTP:资金密码错误");
+            else if (data.BankPassWord != Investor.BankPassword)
+                refused = Error(132, "CTP:银行密码错误");
+            if (refused != null)
+            {
+                raise(new T(), refused, requestID, true);
+            }
+            return refused != null;
         }
 
         private void Transfer(string tradeCode, double amount, int requestID, int requestSession, Action<RtnBankFutureTransferResponseData> raise)
@@ -580,37 +577,19 @@ namespace Ctp.Core
 
         private void DoReqFromBankToFutureByFuture(FromBankToFutureByFutureRequestData data, int requestID)
         {
-            if (!LoggedIn(requestID)) return;
-            var refused = CheckTransfer(data.BankID, data.Password, data.BankPassWord);
-            if (refused != null)
-            {
-                RaiseOnRspQryFromBankToFutureByFuture(new FromBankToFutureByFutureResponseData(), refused, requestID, true);
-                return;
-            }
+            if (Refused<FromBankToFutureByFutureResponseData>(data, requestID, RaiseOnRspQryFromBankToFutureByFuture)) return;
             Transfer("202001", data.TradeAmount, data.RequestID, data.SessionID, r => OnRtnFromBankToFutureByFuture?.Invoke(r));
         }
 
         private void DoReqFromFutureToBankByFuture(FromFutureToBankByFutureRequestData data, int requestID)
         {
-            if (!LoggedIn(requestID)) return;
-            var refused = CheckTransfer(data.BankID, data.Password, data.BankPassWord);
-            if (refused != null)
-            {
-                RaiseOnRspQryFromFutureToBankByFuture(new FromFutureToBankByFutureResponseData(), refused, requestID, true);
-                return;
-            }
+            if (Refused<FromFutureToBankByFutureResponseData>(data, requestID, RaiseOnRspQryFromFutureToBankByFuture)) return;
             Transfer("202002", data.TradeAmount, data.RequestID, data.SessionID, r => OnRtnFromFutureToBankByFuture?.Invoke(r));
         }
 
         private void DoReqQueryBankAccountMoneyByFuture(QueryBankAccountMoneyByFutureRequestData data, int requestID)
         {
-            if (!LoggedIn(requestID)) return;
-            var refused = CheckTransfer(data.BankID, data.Password, data.BankPassWord);
-            if (refused != null)
-            {
-                RaiseOnRspQryQueryBankAccountMoneyByFuture(new QueryBankAccountMoneyByFutureResponseData(), refused, requestID, true);
-                return;
-            }
+            if (Refused<QueryBankAccountMoneyByFutureResponseData>(data, requestID, RaiseOnRspQryQueryBankAccountMoneyByFuture)) return;
             var rtn = new RtnNotifyQueryAccountFieldResponseData { RequestID = data.RequestID, ErrorID = 0, ErrorMsg = "正确", BankFetchAmount = Investor.BankBalance };
             Post(() => OnRtnNotifyQueryAccountField?.Invoke(rtn));
         }
@@ -663,17 +642,7 @@ namespace Ctp.Core
         private void DoReqQryOptionInstrCommRate(QryOptionInstrCommRateReq data, int requestID)
         {
             if (!LoggedIn(requestID)) return;
-            var rows = Asked(data.InstrumentID).Where(i => i.ProductClass == (sbyte)'2').Select(i => new OptionInstrCommRateRspData
-            {
-                InstrumentID = i.InstrumentID,
-                ExchangeID = i.ExchangeID,
-                OpenRatioByMoney = i.OpenRatioByMoney,
-                OpenRatioByVolume = i.OpenRatioByVolume,
-                CloseRatioByMoney = i.CloseRatioByMoney,
-                CloseRatioByVolume = i.CloseRatioByVolume,
-                CloseTodayRatioByMoney = i.CloseTodayRatioByMoney,
-                CloseTodayRatioByVolume = i.CloseTodayRatioByVolume,
-            }).ToList();
+            var rows = Rates<OptionInstrCommRateRspData>(Asked(data.InstrumentID).Where(i => i.ProductClass == (sbyte)'2'));
             Rows(rows, requestID, RaiseOnRspQryOptionInstrCommRate);
         }
 

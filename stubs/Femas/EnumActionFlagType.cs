@@ -4,9 +4,6 @@ namespace Femas
 {
     public enum EnumActionFlagType : sbyte
     {
-        DELETE = (sbyte)'0',
-        SUSPEND = (sbyte)'1',
-        ACTIVE = (sbyte)'2',
-        MODIFY = (sbyte)'3'
+        DELETE = (sbyte)'0'
     }
 }

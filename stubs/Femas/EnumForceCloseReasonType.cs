@@ -4,9 +4,6 @@ namespace Femas
 {
     public enum EnumForceCloseReasonType : sbyte
     {
-        NOT_FORCE_CLOSE = (sbyte)'0',
-        LACK_DEPOSIT = (sbyte)'1',
-        CLIENT_OVER_POSITION_LIMIT = (sbyte)'2',
-        OTHER = (sbyte)'6'
+        NOT_FORCE_CLOSE = (sbyte)'0'
     }
 }

@@ -6,7 +6,6 @@ namespace Femas
     {
         AnyPrice = (sbyte)'1',
         LimitPrice = (sbyte)'2',
-        LIMIT = (sbyte)'2',
-        BestPrice = (sbyte)'3'
+        LIMIT = (sbyte)'2'
     }
 }

@@ -4,7 +4,6 @@ namespace Femas
     public enum EnumResumeType
     {
         Restart = 0,
-        Resume = 1,
         Quick = 2
     }
 }

@@ -7,9 +7,6 @@ namespace Femas
         IOC = (sbyte)'1',
         IMMEDIATE = (sbyte)'1',
         GFS = (sbyte)'2',
-        GFD = (sbyte)'3',
-        GTD = (sbyte)'4',
-        GTC = (sbyte)'5',
-        GFA = (sbyte)'6'
+        GFD = (sbyte)'3'
     }
 }

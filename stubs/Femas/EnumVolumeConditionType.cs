@@ -5,7 +5,6 @@ namespace Femas
     public enum EnumVolumeConditionType : sbyte
     {
         AV = (sbyte)'1',
-        MV = (sbyte)'2',
         CV = (sbyte)'3'
     }
 }

@@ -63,15 +63,6 @@ public class CtpAdapterTests
         return adapter;
     }
 
-    private OrderInfo NextOrder(Func<OrderInfo, bool> match)
-    {
-        while (orders.TryTake(out var o, 5000))
-        {
-            if (match(o)) return o;
-        }
-        throw new TimeoutException("no matching order report");
-    }
-
     private static SendOrderArg Order(string symbol, OrderSide side, Offset offset, double price, int quantity) =>
         new SendOrderArg { Symbol = symbol, Exchange = Exchange_F.SHFE, OrderSide = side, Offset = offset, Price = price, Quantity = quantity, OrderType = OrderType.Limit };
 
@@ -104,12 +95,12 @@ public class CtpAdapterTests
         var sent = adapter.SendOrder(Order("rb2610", OrderSide.Buy, Offset.Open, 3400, 2));
         Assert.Equal(0, sent.ErrorNo);
         Assert.EndsWith("-SHFE", sent.Data);
-        var queued = NextOrder(o => o.OrderID == sent.Data);
+        var queued = Reports.Next(orders, o => o.OrderID == sent.Data);
         Assert.Equal(OrderStatus.Open, queued.Status);
         Assert.Equal(OrderSource.Local, queued.OrderSource);
 
         Assert.Equal(0, adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "rb2610", Exchange = Exchange_F.SHFE }).ErrorNo);
-        Assert.Equal(OrderStatus.Canceled, NextOrder(o => o.OrderID == sent.Data && o.Status != OrderStatus.Open).Status);
+        Assert.Equal(OrderStatus.Canceled, Reports.Next(orders, o => o.OrderID == sent.Data && o.Status != OrderStatus.Open).Status);
 
         var unknown = adapter.CancelOrder(new CancelOrderArg { OrderID = "99999-SHFE", Symbol = "rb2610", Exchange = Exchange_F.SHFE });
         Assert.Equal(-1, unknown.ErrorNo);
@@ -122,7 +113,7 @@ public class CtpAdapterTests
         var adapter = LoggedIn(NewInvestor());
         var sent = adapter.SendOrder(Order("rb2610", OrderSide.Buy, Offset.Open, 3500, 3));
         Assert.Equal(0, sent.ErrorNo);
-        Assert.Equal(OrderStatus.Filled, NextOrder(o => o.OrderID == sent.Data && o.Status == OrderStatus.Filled).Status);
+        Assert.Equal(OrderStatus.Filled, Reports.Next(orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Filled).Status);
         Assert.True(trades.TryTake(out var fill, 5000));
         Assert.Equal(sent.Data, fill.OrderID);
         Assert.Equal(3, fill.Volume);
@@ -205,7 +196,7 @@ public class CtpAdapterTests
         var adapter = LoggedIn(NewInvestor());
         var bought = adapter.SendOrder(new SendOrderArg { Symbol = "m2609-C-3000", Exchange = Exchange_F.DCE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 80, Quantity = 2, OrderType = OrderType.Limit });
         Assert.Equal(0, bought.ErrorNo);
-        NextOrder(o => o.OrderID == bought.Data && o.Status == OrderStatus.Filled);
+        Reports.Next(orders, o => o.OrderID == bought.Data && o.Status == OrderStatus.Filled);
 
         var exec = new SendExecOrderArg { Symbol = "m2609-C-3000", Exchange = Exchange_F.DCE, Quantity = 2, Offset = Offset.Close, ActionType = ActionType.Execute, PosSide = PosSide.Long };
         var execID = adapter.SendExecOrder(exec);

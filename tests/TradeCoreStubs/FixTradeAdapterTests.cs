@@ -38,14 +38,6 @@ public class FixTradeAdapterTests : IDisposable
         HedgeFlag = HedgeFlag.Speculation, OrderType = type, Price = 4000.2, Quantity = 1,
     };
 
-    private static T Next<T>(BlockingCollection<T> reports, Func<T, bool> match)
-    {
-        while (reports.TryTake(out var item, 5000))
-            if (match(item))
-                return item;
-        throw new TimeoutException("no matching report");
-    }
-
     [Fact]
     public void LoginOpensTheSessionAndLoadsTheContracts()
     {
@@ -78,8 +70,8 @@ public class FixTradeAdapterTests : IDisposable
         var sent = _adapter.SendOrder(Order(OrderType.Market));
 
         Assert.False(sent.IsError, sent.ErrorMsg);
-        Assert.Equal(1, Next(_orders, o => o.OrderID == sent.Data && o.Filled == 1).Quantity);
-        Assert.Equal(1, Next(_trades, t => t.OrderID == sent.Data).Volume);
+        Assert.Equal(1, Reports.Next(_orders, o => o.OrderID == sent.Data && o.Filled == 1).Quantity);
+        Assert.Equal(1, Reports.Next(_trades, t => t.OrderID == sent.Data).Volume);
         Assert.Single(_adapter.GetTransactionInfo().Data);
     }
 
@@ -93,7 +85,7 @@ public class FixTradeAdapterTests : IDisposable
         var cancel = _adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "IF2612", Exchange = Exchange_F.CFFEX });
 
         Assert.False(cancel.IsError, cancel.ErrorMsg);
-        var cancelled = Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Cancelled);
+        var cancelled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Cancelled);
         Assert.Equal(4000.2, cancelled.Price);
         Assert.True(_adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "IF2612", Exchange = Exchange_F.CFFEX }).IsError);
     }

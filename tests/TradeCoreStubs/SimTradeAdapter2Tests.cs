@@ -9,35 +9,23 @@ using Xunit;
 /// </summary>
 public class SimTradeAdapter2Tests
 {
-    private static SimTradeAdapter2 Create(string account) => new SimTradeAdapter2
-    {
-        AdapterCfg = new TradeAdapterCfg { Address = "tcp://127.0.0.1:9103", BrokerAccount = account, Password = "111111" },
-    };
-
     [Fact]
-    public void LoginIsRefusedBehindTheSoftwareLicence()
+    public void LoginAndOrdersAreRefusedBehindTheSoftwareLicence()
     {
-        var adapter = Create("sim0001");
+        var adapter = new SimTradeAdapter2
+        {
+            AdapterCfg = new TradeAdapterCfg { Address = "tcp://127.0.0.1:9103", BrokerAccount = "sim0001", Password = "111111" },
+        };
 
         var result = adapter.Init();
 
         Assert.Equal(-1, result.ErrorNo);
         Assert.Contains("软件许可", result.ErrorMsg);
-        adapter.Dispose();
-    }
-
-    [Fact]
-    public void OrderWithoutALicensedLoginIsRefused()
-    {
-        var adapter = Create("sim0002");
-        adapter.Init();
-
         var sent = adapter.SendOrder(new SendOrderArg
         {
             Symbol = "rb2612", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open,
             OrderType = OrderType.Limit, Price = 3500, Quantity = 1,
         });
-
         Assert.True(sent.IsError);
         adapter.Dispose();
     }

@@ -46,14 +46,6 @@ public class UfxTradeAdapterTests : IDisposable
         HedgeFlag = HedgeFlag.Speculation, OrderType = type, Price = 3500, Quantity = 2,
     };
 
-    private static T Next<T>(BlockingCollection<T> reports, Func<T, bool> match)
-    {
-        while (reports.TryTake(out var item, 5000))
-            if (match(item))
-                return item;
-        throw new TimeoutException("no matching report");
-    }
-
     [Fact]
     public void LoginKeepsTheCountersSession()
     {
@@ -85,9 +77,9 @@ public class UfxTradeAdapterTests : IDisposable
         var sent = _adapter.SendOrder(Order(OrderType.Market));
 
         Assert.False(sent.IsError, sent.ErrorMsg);
-        var filled = Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllTraded);
+        var filled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllTraded);
         Assert.Equal(2, filled.Filled);
-        var trade = Next(_trades, t => t.OrderID == sent.Data);
+        var trade = Reports.Next(_trades, t => t.OrderID == sent.Data);
         Assert.Equal(2, trade.Volume);
         Assert.Equal(3500, trade.Price);
         Assert.Equal("rb2612", _adapter.GetTransactionInfo().Data.Single().Symbol);
@@ -98,12 +90,12 @@ public class UfxTradeAdapterTests : IDisposable
     {
         Login(NewAccount(), "111111");
         var sent = _adapter.SendOrder(Order(OrderType.Limit));
-        Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Accepted);
+        Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Accepted);
 
         var cancel = _adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "rb2612", Exchange = Exchange_F.SHFE });
 
         Assert.False(cancel.IsError, cancel.ErrorMsg);
-        Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Canceled);
+        Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Canceled);
         Assert.Equal(OrderStatus.Canceled, _adapter.GetOrderInfo().Data.Single().Status);
         Assert.True(_adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "rb2612", Exchange = Exchange_F.SHFE }).IsError);
         Assert.True(_adapter.CancelOrder(new CancelOrderArg { OrderID = "99999", Symbol = "rb2612", Exchange = Exchange_F.SHFE }).IsError);

@@ -109,11 +109,6 @@ namespace Privotec.Util
 		}
 
 		/// <summary>
-		/// success is true only when the file exists and was read. The result can still be null if
-		/// the file holds the JSON literal null. A missing or unreadable file yields a new T, never
-		/// null.
-		/// </summary>
-		/// <summary>
 		/// SaveJsonFile for any value, such as a plain string, that has no parameterless
 		/// constructor.
 		/// </summary>
@@ -129,6 +124,11 @@ namespace Privotec.Util
 			}
 		}
 
+		/// <summary>
+		/// success is true only when the file exists and was read. The result can still be null if
+		/// the file holds the JSON literal null. A missing or unreadable file yields a new T, never
+		/// null.
+		/// </summary>
 		public static T ReadJsonFileData<T>(string filePath, out bool success) where T : new()
 		{
 			T result;

@@ -18,7 +18,7 @@ namespace Privotec.Api.Web.JalsavanCloud
         {
         }
 
-        public EntityFile(EntityFile other)
+        private EntityFile(EntityFile other)
         {
             id_ = other.id_;
             value_ = other.value_;

@@ -9,13 +9,11 @@ namespace Privotec.Api.Web.JalsavanCloud
     /// </summary>
     public sealed class EntityFileId : IMessage<EntityFileId>
     {
-        public static MessageParser<EntityFileId> Parser { get; } = new MessageParser<EntityFileId>(() => new EntityFileId());
-
         public EntityFileId()
         {
         }
 
-        public EntityFileId(EntityFileId other)
+        private EntityFileId(EntityFileId other)
         {
             Sn = other.Sn;
         }

@@ -10,8 +10,6 @@ namespace Privotec.Api.Web.JalsavanCloud
     /// </summary>
     public sealed class EntityFileValue : IMessage<EntityFileValue>
     {
-        public static MessageParser<EntityFileValue> Parser { get; } = new MessageParser<EntityFileValue>(() => new EntityFileValue());
-
         private string ln_ = string.Empty;
         private string xn_ = string.Empty;
         private string context_ = string.Empty;
@@ -20,7 +18,7 @@ namespace Privotec.Api.Web.JalsavanCloud
         {
         }
 
-        public EntityFileValue(EntityFileValue other)
+        private EntityFileValue(EntityFileValue other)
         {
             ln_ = other.ln_;
             xn_ = other.xn_;

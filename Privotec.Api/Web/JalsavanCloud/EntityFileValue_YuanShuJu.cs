@@ -9,15 +9,13 @@ namespace Privotec.Api.Web.JalsavanCloud
     /// </summary>
     public sealed class EntityFileValue_YuanShuJu : IMessage<EntityFileValue_YuanShuJu>
     {
-        public static MessageParser<EntityFileValue_YuanShuJu> Parser { get; } = new MessageParser<EntityFileValue_YuanShuJu>(() => new EntityFileValue_YuanShuJu());
-
         private string sortstr_ = string.Empty;
 
         public EntityFileValue_YuanShuJu()
         {
         }
 
-        public EntityFileValue_YuanShuJu(EntityFileValue_YuanShuJu other)
+        private EntityFileValue_YuanShuJu(EntityFileValue_YuanShuJu other)
         {
             sortstr_ = other.sortstr_;
         }

@@ -10,8 +10,6 @@ namespace Privotec.Api.Web.JalsavanCloud
     /// </summary>
     public sealed class UploadRequest : IMessage<UploadRequest>
     {
-        public static MessageParser<UploadRequest> Parser { get; } = new MessageParser<UploadRequest>(() => new UploadRequest());
-
         private static readonly FieldCodec<EntityFile> _repeated_file_codec = FieldCodec.ForMessage(10, EntityFile.Parser);
 
         private readonly RepeatedField<EntityFile> file_ = new RepeatedField<EntityFile>();
@@ -20,7 +18,7 @@ namespace Privotec.Api.Web.JalsavanCloud
         {
         }
 
-        public UploadRequest(UploadRequest other)
+        private UploadRequest(UploadRequest other)
         {
             file_ = other.file_.Clone();
         }

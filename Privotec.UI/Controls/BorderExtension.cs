@@ -1,0 +1,20 @@
+using System.Windows.Controls;
+
+namespace Privotec.UI.Controls
+{
+    /// <summary>
+    /// Theme resource keys set on a border.
+    /// </summary>
+    public static class BorderExtension
+    {
+        public static void SetBackgroundKey(this Border border, string backgroundKey)
+        {
+            border.SetResourceReference(Border.BackgroundProperty, backgroundKey);
+        }
+
+        public static void SetBorderBrushKey(this Border border, string borderBrushKey)
+        {
+            border.SetResourceReference(Border.BorderBrushProperty, borderBrushKey);
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Privotec.UI.Controls
+{
+    /// <summary>
+    /// Building grids in code: rows and columns of the given heights and widths, children placed in
+    /// a cell (spanning rows and columns) in one call.
+    /// </summary>
+    public static class GridExtension
+    {
+        public static void AddRows(this Grid grid, params GridLength[] heights)
+        {
+            foreach (var height in heights)
+            {
+                grid.RowDefinitions.Add(new RowDefinition { Height = height });
+            }
+        }
+
+        public static void AddColumns(this Grid grid, params GridLength[] widths)
+        {
+            foreach (var width in widths)
+            {
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = width });
+            }
+        }
+
+        public static void AddChild(this Grid grid, UIElement element, int row, int column = 0, int rowSpan = 1, int columnSpan = 1)
+        {
+            Grid.SetRow(element, row);
+            Grid.SetColumn(element, column);
+            Grid.SetRowSpan(element, rowSpan);
+            Grid.SetColumnSpan(element, columnSpan);
+            grid.Children.Add(element);
+        }
+
+        public static void AddChildFLight(this Grid grid, UIElement element, int row, int column = 0, int rowSpan = 1, int columnSpan = 1)
+        {
+            grid.AddChild(element, row, column, rowSpan, columnSpan);
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+
+namespace Privotec.UI.Controls
+{
+    /// <summary>
+    /// A popup above every window (a tip or a small panel). Given a content and brush keys it shows
+    /// the content in a themed border. IsActiovePop: whether opening it may take the focus.
+    /// </summary>
+    public class TopMostPopup : Popup
+    {
+        public TopMostPopup() : this(true)
+        {
+        }
+
+        public TopMostPopup(bool isActiovePop)
+        {
+            IsActiovePop = isActiovePop;
+            AllowsTransparency = true;
+            Topmost = true;
+            Placement = PlacementMode.Bottom;
+        }
+
+        public TopMostPopup(UIElement content, string backgroundKey, string borderBrushKey, string foregroundKey, bool isActiovePop = true) : this(isActiovePop)
+        {
+            var border = new Border { Child = content, BorderThickness = new Thickness(1), Padding = new Thickness(6, 3, 6, 3) };
+            border.SetResourceReference(Border.BackgroundProperty, backgroundKey);
+            border.SetResourceReference(Border.BorderBrushProperty, borderBrushKey);
+            border.SetResourceReference(TextBlock.ForegroundProperty, foregroundKey);
+            Child = border;
+        }
+
+        public static readonly DependencyProperty TopmostProperty = DependencyProperty.Register(
+            nameof(Topmost), typeof(bool), typeof(TopMostPopup), new PropertyMetadata(true));
+
+        public bool IsActiovePop { get; set; }
+
+        /// <summary>
+        /// Whether the popup is meant to stay above every window (WPF popups do).
+        /// </summary>
+        public bool Topmost
+        {
+            get => (bool)GetValue(TopmostProperty);
+            set => SetValue(TopmostProperty, value);
+        }
+
+        protected override void OnOpened(System.EventArgs e)
+        {
+            base.OnOpened(e);
+            if (IsActiovePop)
+            {
+                Child?.Focus();
+            }
+        }
+    }
+}

@@ -31,6 +31,11 @@ namespace Privotec.UI
         /// </summary>
         public static ThemeResource<double> Fonts { get; } = new ThemeResource<double>();
 
+        /// <summary>
+        /// The theme's font family (FontKeys.Family); the system's when there is none.
+        /// </summary>
+        public static FontFamily DefaultFontFamily => Application.Current?.TryFindResource(FontKeys.Family) as FontFamily ?? SystemFonts.MessageFontFamily;
+
         public static ThemeResource<double> Doubles { get; } = new ThemeResource<double>();
 
         /// <summary>

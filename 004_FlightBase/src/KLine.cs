@@ -74,5 +74,9 @@ namespace Flight.Base
         /// </summary>
         HeghestLowsetCloseBy3, //(最高价 + 最低价 + 收盘价) / 3.0f
         HeghestLowsetCloseOpenBy4, // (最高价 + 最低价 + 收盘价 + 开盘价) / 4.0f 
+        // The chart visuals' spellings; HLOC4, a second name of the four-price average that a
+        // switch lists beside OHLC4, takes a value of its own.
+        CLOSE = ClosePrice, HIGH = HighestPrice, LOW = LowestPrice, OPEN = OpenPrice,
+        HL2 = HeghestLowsetBy2, HLC3 = HeghestLowsetCloseBy3, OHLC4 = HeghestLowsetCloseOpenBy4, HLOC4,
     }
 }

@@ -6,7 +6,8 @@ namespace Privotec.UI.Controls
 {
     /// <summary>
     /// A tab control whose header row (HeaderBorder) holds the tab headers on the left and an
-    /// optional element (RightSettingContent) on the right; the selected tab's content shows below.
+    /// optional element (RightSettingContent) on the right; the selected tab's content shows below,
+    /// in the template part "contentPanel".
     /// </summary>
     public class PrivotecTabControl : TabControl
     {
@@ -50,22 +51,14 @@ namespace Privotec.UI.Controls
             }
         }
 
-        /// <summary>
-        /// Hides the header row (or shows it again with <paramref name="hide"/> false).
-        /// </summary>
-        public void HideHeader(bool hide = true)
-        {
-            HeaderBorder.Visibility = hide ? Visibility.Collapsed : Visibility.Visible;
-        }
-
         private static ControlTemplate MakeTemplate()
         {
             var right = new FrameworkElementFactory(typeof(ContentPresenter));
             right.SetValue(DockPanel.DockProperty, Dock.Right);
             right.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(RightSettingContentProperty));
-            var headers = new FrameworkElementFactory(typeof(TabPanel));
+            var headers = new FrameworkElementFactory(typeof(TabPanel), "PART_Headers");
             headers.SetValue(Panel.IsItemsHostProperty, true);
-            var headerRow = new FrameworkElementFactory(typeof(DockPanel));
+            var headerRow = new FrameworkElementFactory(typeof(DockPanel), "PART_HeaderRow");
             headerRow.AppendChild(right);
             headerRow.AppendChild(headers);
             var headerBorder = new FrameworkElementFactory(typeof(Border), "PART_HeaderBorder");
@@ -73,10 +66,12 @@ namespace Privotec.UI.Controls
             headerBorder.AppendChild(headerRow);
             var content = new FrameworkElementFactory(typeof(ContentPresenter));
             content.SetValue(ContentPresenter.ContentSourceProperty, "SelectedContent");
+            var contentPanel = new FrameworkElementFactory(typeof(Border), "contentPanel");
+            contentPanel.AppendChild(content);
             var root = new FrameworkElementFactory(typeof(DockPanel));
             root.SetValue(Panel.BackgroundProperty, new TemplateBindingExtension(BackgroundProperty));
             root.AppendChild(headerBorder);
-            root.AppendChild(content);
+            root.AppendChild(contentPanel);
             var template = new ControlTemplate(typeof(PrivotecTabControl)) { VisualTree = root };
             template.Seal();
             return template;

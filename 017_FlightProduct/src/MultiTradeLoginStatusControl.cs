@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media.Animation;
 using Privotec.UI;
-using Privotec.Base;
 using Jalsavan.Sdk;
 using Privotec.Interface;
 using Privotec.UI.Tools;

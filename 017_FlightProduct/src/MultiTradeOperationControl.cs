@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Privotec.UI;
-using Privotec.Base;
 using Jalsavan.Sdk;
 using Privotec.Interface;
 using Privotec.UI.Tools;

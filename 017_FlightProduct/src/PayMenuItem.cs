@@ -5,8 +5,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Auxiliary;
 using Flight.Base;
-using Privotec.Base;
-using Privotec.Base.Event;
 using Privotec.BusinessModule.Login;
 using Privotec.CompositeControl;
 using Privotec.UI;

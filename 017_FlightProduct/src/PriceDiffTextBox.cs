@@ -4,8 +4,6 @@ using Flight.Module.ApplicationStartup;
 using Flight.PartialSource.Entrusts;
 using Flight.Product.Controls;
 using Privotec.Api.Quotes;
-using Privotec.Base;
-using Privotec.Base.DataModel;
 using Privotec.CompositeControl;
 using Privotec.DataModel;
 using Privotec.Interface;

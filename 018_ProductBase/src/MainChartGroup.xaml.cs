@@ -1,8 +1,6 @@
 using Flight.API;
 using Flight.Base;
 using Privotec.BusinessModule;
-using Privotec.chart;
-using Privotec.chartgroup.GroupManager;
 using Privotec.Chat;
 using Privotec.Command;
 using Privotec.Common;

@@ -1,6 +1,5 @@
 using Flight.API;
 using Flight.Base;
-using Privotec.Base;
 using Privotec.Cbas;
 using Privotec.Core;
 using Privotec.Interface;

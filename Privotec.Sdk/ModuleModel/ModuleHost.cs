@@ -41,9 +41,17 @@ namespace Privotec.Sdk.ModuleModel
             return FindModule(key)?.CreateObject(owner);
         }
 
+        /// <summary>
+        /// The layout widget of the module registered under key, marked with that key.
+        /// </summary>
         public static Widget CreateWidget(string key, Window owner = null)
         {
-            return (FindModule(key) as ViewableModule)?.CreateWidget();
+            var widget = (FindModule(key) as ViewableModule)?.CreateWidget();
+            if (widget != null)
+            {
+                widget.WidgetKey = key;
+            }
+            return widget;
         }
 
         /// <summary>

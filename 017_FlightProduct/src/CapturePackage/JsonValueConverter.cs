@@ -1,4 +1,3 @@
-using Privotec.Base;
 using Privotec.Lib;
 using Privotec.UI.StyleEdit;
 using ICSharpCode.AvalonEdit;

@@ -15,7 +15,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Jalsavan.Sdk;
-using Privotec.Base;
 using Privotec.Sdk;
 
 namespace Flight.Product.Controls

@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Jalsavan.Sdk;
-using Privotec.Base;
 using Privotec.Sdk;
 
 namespace Flight.Product.Controls

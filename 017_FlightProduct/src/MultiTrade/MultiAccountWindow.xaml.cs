@@ -4,8 +4,6 @@ using Flight.Base;
 using Flight.QuoteDm.Service;
 using Flight.Sdk;
 using Flight.Sdk.Util;
-using Privotec.Base;
-using Privotec.Base.DC;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.SystemSetting;
 using Privotec.Interface;

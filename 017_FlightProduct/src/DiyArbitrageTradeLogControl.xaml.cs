@@ -329,7 +329,7 @@ namespace Flight.Product
 			menu.Placement = PlacementMode.Bottom;
 			menu.IsOpen = true;
 
-			Jalsavan.Sdk.CbasControl.SendActionAnywhere(24834, "DiyArbitrageTrade", CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.Enter, null, "交易日志", "筛选");
+			Privotec.Cbas.CbasControl.SendActionAnywhere(24834, "DiyArbitrageTrade", CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.Enter, null, "交易日志", "筛选");
 		}
 
 		private void MenuItem_Click(object sender, RoutedEventArgs e)

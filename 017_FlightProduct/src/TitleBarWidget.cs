@@ -212,23 +212,23 @@ namespace Flight.Product
                     //嵌入快捷键
                     if (AppManager.GetInstance().IsEmbeding) return;
                     this.EmbedButton_Click();
-                    Jalsavan.Sdk.CbasControl.SendActionAnywhere(81, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.A }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "嵌入", "标题栏" });
+                    Privotec.Cbas.CbasControl.SendActionAnywhere(81, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.A }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "嵌入", "标题栏" });
                     break;
                 case Flight.Base.HotkeyEnum.Layout:
                     //布局快捷键
                     if (AppManager.GetInstance().Embed) return;
                     this.LayoutForShortCuts();
-                    Jalsavan.Sdk.CbasControl.SendActionAnywhere(82, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.B }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "布局", "标题栏" });
+                    Privotec.Cbas.CbasControl.SendActionAnywhere(82, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.B }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "布局", "标题栏" });
                     break;
                 case Flight.Base.HotkeyEnum.ReFresh:
                     //刷新
                     this.RefreshBarDataForShortCuts();
-                    Jalsavan.Sdk.CbasControl.SendActionAnywhere(83, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.C }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "刷新", "标题栏" });
+                    Privotec.Cbas.CbasControl.SendActionAnywhere(83, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.C }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "刷新", "标题栏" });
                     break;
                 case Flight.Base.HotkeyEnum.SetWindow:
                     //设置界面快捷键
                     this.ShowSetPageForShortCuts();
-                    Jalsavan.Sdk.CbasControl.SendActionAnywhere(84, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.D }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "设置", "标题栏" });
+                    Privotec.Cbas.CbasControl.SendActionAnywhere(84, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.D }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "设置", "标题栏" });
                     break;
                 case Flight.Base.HotkeyEnum.Close:
                     //关闭快捷键
@@ -240,7 +240,7 @@ namespace Flight.Product
                     this._gp.CloseButton?.RaiseEvent(mouseButtonEventArgsPress);
                     this._gp.CloseButton?.RaiseEvent(mouseButtonEventArgsClick);
 
-                    Jalsavan.Sdk.CbasControl.SendActionAnywhere(85, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Key_value = (int)System.Windows.Forms.Keys.Space }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "关闭交易界面", "标题栏" });
+                    Privotec.Cbas.CbasControl.SendActionAnywhere(85, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Key_value = (int)System.Windows.Forms.Keys.Space }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "关闭交易界面", "标题栏" });
                     break;
                 case Flight.Base.HotkeyEnum.AccountBalance:
                     this.ShowCapitalWindow(null, null);
@@ -672,7 +672,7 @@ namespace Flight.Product
             var win = AppManager.GetInstance().GetOpenedWin<Flight.Product.TranferAccountWindow>();
             if (win == null)
             {
-                Jalsavan.Sdk.CbasControl.SendActionAnywhere(87, "Product.FutureTrade", Privotec.Cbas.CbasKeyInput.NoneKey, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "银期转账", "标题栏" });
+                Privotec.Cbas.CbasControl.SendActionAnywhere(87, "Product.FutureTrade", Privotec.Cbas.CbasKeyInput.NoneKey, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "银期转账", "标题栏" });
                 win = new Flight.Product.TranferAccountWindow(AppManager.GetInstance().ParentWindow, AppService.GetService<Privotec.Interface.ITradeCallerManagerService>().GetMainBrokerAccount());
                 win.Show();
             }
@@ -699,7 +699,7 @@ namespace Flight.Product
         private async void RefreshBarData(object obj, EventArgs e)
         {
             await AppService.GetService<Privotec.Interface.ITradeDataCenterService>().RequestAssetInfo(AppService.GetService<Privotec.Interface.ITradeCallerManagerService>().GetMainBrokerAccount(), "RefreshBar");
-            Jalsavan.Sdk.CbasControl.SendActionAnywhere(6, "Product.FutureTrade", Privotec.Cbas.CbasKeyInput.NoneKey, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "刷新", "标题栏" });
+            Privotec.Cbas.CbasControl.SendActionAnywhere(6, "Product.FutureTrade", Privotec.Cbas.CbasKeyInput.NoneKey, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "刷新", "标题栏" });
         }
 
         private Privotec.UI.Controls.FlightTransparentButton GetAccountButton()
@@ -779,7 +779,7 @@ namespace Flight.Product
 
             this.CloseAutoStopTip();
 
-            Jalsavan.Sdk.CbasControl.SendActionAnywhere(4, "Product.FutureTrade", Privotec.Cbas.CbasKeyInput.NoneKey, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "设置", "标题栏" });
+            Privotec.Cbas.CbasControl.SendActionAnywhere(4, "Product.FutureTrade", Privotec.Cbas.CbasKeyInput.NoneKey, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "设置", "标题栏" });
 
         }
 

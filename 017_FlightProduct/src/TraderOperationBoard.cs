@@ -765,7 +765,7 @@ namespace Flight.Product
             if (this.IsVisible && cutType == HotkeyEnum.SetMainDefaultLots)
             {
                 RefreshVolume();
-                CbasControl.SendActionAnywhere(87, "Product.FutureTrade",
+                Privotec.Cbas.CbasControl.SendActionAnywhere(87, "Product.FutureTrade",
                     new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = 82 },
                     Privotec.Cbas.CbasMouseInput.LeftButtonDown,
                     default(Privotec.Cbas.CbasBurying),
@@ -776,7 +776,7 @@ namespace Flight.Product
             {
                 searchBox.SendLock();
 
-                CbasControl.SendActionAnywhere(88, "Product.FutureTrade",
+                Privotec.Cbas.CbasControl.SendActionAnywhere(88, "Product.FutureTrade",
                     new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = 70 },
                     Privotec.Cbas.CbasMouseInput.LeftButtonDown,
                     default(Privotec.Cbas.CbasBurying),

@@ -21,7 +21,6 @@ using Privotec.UI;
 using Privotec.UI.StandardWindows;
 using Flight.Base;
 using Privotec.Sdk.QuoteReplay;
-using Privotec.Cbas.Configuration;
 using Privotec.Interface.Rpc;
 using Privotec.CompositeControl.ContextMenu;
 using Flight.API;

@@ -1177,7 +1177,7 @@ namespace Product.Base
 
         private void SendAction(string param1, string param2)
         {
-            Jalsavan.Sdk.CbasControl.SendActionAnywhere(25109, Jalsavan.Sdk.PageNames.FavouritesPage, Privotec.Cbas.CbasKeyInput.NoneKey, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.Default, null, "多周期图", param1, param2);
+            Privotec.Cbas.CbasControl.SendActionAnywhere(25109, Jalsavan.Sdk.PageNames.FavouritesPage, Privotec.Cbas.CbasKeyInput.NoneKey, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.Default, null, "多周期图", param1, param2);
         }
         /// <summary>
         /// 提前请求交易日数据

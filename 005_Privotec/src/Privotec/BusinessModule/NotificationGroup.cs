@@ -213,7 +213,7 @@ namespace Privotec.BusinessModule
             NotificationManager.ClearData?.Invoke(this, NotificationManager.Current.HasMessage());
 
 
-            Jalsavan.Sdk.CbasControl.SendActionAnywhere(24935, Jalsavan.Sdk.PageNames.GlobalPage, Cbas.CbasKeyInput.NoneKey, Cbas.CbasMouseInput.LeftButtonDown, Cbas.CbasBurying.None, null, "清空", NotificationTypeManager.Instance.GetKeyName(GropuType), "消息中心");
+            Privotec.Cbas.CbasControl.SendActionAnywhere(24935, Jalsavan.Sdk.PageNames.GlobalPage, Cbas.CbasKeyInput.NoneKey, Cbas.CbasMouseInput.LeftButtonDown, Cbas.CbasBurying.None, null, "清空", NotificationTypeManager.Instance.GetKeyName(GropuType), "消息中心");
         }
 
         /// <summary>

@@ -7,6 +7,9 @@ namespace Privotec.Core
     {
         macro,
         environment,
-        newsletterbig
+        newsletterbig,
+
+        /// <summary>The tree of the info kinds, asked for with no security.</summary>
+        info_tree
     }
 }

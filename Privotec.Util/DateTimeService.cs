@@ -11,10 +11,19 @@ namespace Privotec.Util
     {
         private static readonly Timer _timer = new Timer(_ => DataTimeChange?.Invoke(ServerTime), null, 1000, 1000);
 
+        private static TimeSpan _serverOffset;
+
         /// <summary>
-        /// 当前服务器时间; the machine clock, as no server offset is known to this library.
+        /// 当前服务器时间: the machine clock moved by the server's offset, as the quote server told
+        /// it at login (the machine clock until then).
         /// </summary>
-        public static DateTime ServerTime => DateTime.Now;
+        public static DateTime ServerTime => DateTime.Now + _serverOffset;
+
+        /// <summary>Takes the server's clock (local time) as it is now.</summary>
+        public static void SetServerTime(DateTime serverTime)
+        {
+            _serverOffset = serverTime - DateTime.Now;
+        }
 
         /// <summary>
         /// Raised every second on a pool thread with ServerTime.

@@ -12,6 +12,12 @@ namespace Privotec.Core.Protocols
             ID = Guid.NewGuid().ToString("D");
         }
 
+        /// <summary>A job with the given id; an empty id makes a bad job, which never pushes.</summary>
+        protected DataPushJob(string id)
+        {
+            ID = id;
+        }
+
         public string ID { get; }
 
         /// <summary>A job without an id never pushes.</summary>

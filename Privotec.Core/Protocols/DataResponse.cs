@@ -41,5 +41,26 @@ namespace Privotec.Core.Protocols
         protected virtual void WriteBody(BinaryWriter writer)
         {
         }
+
+        /// <summary>Reads the content that <see cref="WriteBody"/> wrote.</summary>
+        protected virtual void ReadBody(BinaryReader reader)
+        {
+        }
+
+        /// <summary>
+        /// Fills a reply from the body of a pack that <see cref="ExportBinaryPack"/> made (the bytes
+        /// after the pack's head).
+        /// </summary>
+        public static T FromBody<T>(byte[] body) where T : DataResponse, new()
+        {
+            var response = new T();
+            using (var reader = new BinaryReader(new MemoryStream(body ?? new byte[0]), System.Text.Encoding.UTF8))
+            {
+                response.ErrorCode = reader.ReadInt32();
+                response.ErrorMessage = reader.ReadString();
+                response.ReadBody(reader);
+            }
+            return response;
+        }
     }
 }

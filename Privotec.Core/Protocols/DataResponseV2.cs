@@ -28,6 +28,12 @@ namespace Privotec.Core.Protocols
         /// <summary>For a push: the fields that changed, by security.</summary>
         public Dictionary<Security, List<Field>> Changed { get; set; } = new Dictionary<Security, List<Field>>();
 
+        /// <summary>The raw bytes of a reply that carries a binary file (stock names); empty otherwise.</summary>
+        public byte[] DecompressedBytes { get; set; } = new byte[0];
+
+        /// <summary>What the request was made for (a market, ...), set by the requester to tell replies apart.</summary>
+        public object requestInfo { get; set; }
+
         public string AsString() => Text ?? string.Empty;
 
         /// <summary>Drops the content once it has been read, to free it early.</summary>
@@ -62,6 +68,8 @@ namespace Privotec.Core.Protocols
         {
             writer.Write(TotalCount);
             writer.Write(Text ?? string.Empty);
+            writer.Write(DecompressedBytes?.Length ?? 0);
+            writer.Write(DecompressedBytes ?? new byte[0]);
             writer.Write(Records.Count);
             foreach (DataRecord record in Records)
             {
@@ -74,6 +82,33 @@ namespace Privotec.Core.Protocols
                     writer.Write(pair.Key.FieldID);
                     WriteValue(writer, pair.Value);
                 }
+            }
+        }
+
+        protected override void ReadBody(BinaryReader reader)
+        {
+            TotalCount = reader.ReadInt32();
+            Text = reader.ReadString();
+            DecompressedBytes = reader.ReadBytes(reader.ReadInt32());
+            for (int count = reader.ReadInt32(); count > 0; count--)
+            {
+                var record = new DataRecord
+                {
+                    Security = new Security(reader.ReadString(), reader.ReadString()),
+                    Time = new DateTime(reader.ReadInt64()),
+                };
+                for (int values = reader.ReadInt32(); values > 0; values--)
+                {
+                    var field = new Field(reader.ReadUInt32(), string.Empty, FieldDataType.Double);
+                    switch (reader.ReadByte())
+                    {
+                        case 1: record.Values[field] = reader.ReadDouble(); break;
+                        case 2: record.Values[field] = reader.ReadInt64(); break;
+                        case 3: record.Values[field] = reader.ReadString(); break;
+                        default: record.Values[field] = null; break;
+                    }
+                }
+                Records.Add(record);
             }
         }
 

@@ -13,5 +13,10 @@ namespace Privotec.Core.Protocols
         {
             writer.Write(Text ?? string.Empty);
         }
+
+        protected override void ReadBody(BinaryReader reader)
+        {
+            Text = reader.ReadString();
+        }
     }
 }

@@ -1,0 +1,15 @@
+namespace Privotec.Core.Auth.V1
+{
+    /// <summary>
+    /// A user's login at the auth server: the server's public key, the session it opened and the
+    /// session's passport. Each part may be bad; the login holds only when none is.
+    /// </summary>
+    public class AuthTokenV1
+    {
+        public AuthPublicKey AuthPublicKey { get; set; }
+
+        public AuthSessionInfo Info { get; set; }
+
+        public AuthPassport AuthPassport { get; set; }
+    }
+}

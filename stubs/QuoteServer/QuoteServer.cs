@@ -1,0 +1,318 @@
+// Stand-in for the quote server and the auth server that Privotec.Core's DataCenter and
+// AuthCenter talk to (the real ones can't be had). One loopback TCP server speaking the data
+// centre's packets (QuotePacket: a BinaryPack head, the packet number, the kind, the payload):
+// - auth: its RSA public key; a login of an account of accounts.csv (password sent under the
+//   key), which opens a session; the session's passport (no paid rights: Level-2 always off);
+// - quote: a session login with the auth session's id; snapshots (id=202), market lists (id=6),
+//   searches (id=8) answered from the market data of quotes.csv; subscriptions (id=10001) pushed
+//   to when a tick is fed (FeedTick, or "tick" on the console); other request ids are refused;
+// - notices to every logged-in session (kick, market initialised, code update).
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using Privotec.Core;
+using Privotec.Core.Protocols;
+
+namespace QuoteServer
+{
+    public class QuoteServer : IDisposable
+    {
+        private readonly TcpListener _listener;
+        private readonly RSACryptoServiceProvider _rsa = new RSACryptoServiceProvider(1024);
+        private readonly ConcurrentDictionary<Security, ConcurrentDictionary<Field, object>> _quotes = new ConcurrentDictionary<Security, ConcurrentDictionary<Field, object>>();
+        private readonly List<Security> _order = new List<Security>();
+        private readonly Dictionary<string, string[]> _accounts = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
+        private readonly ConcurrentDictionary<string, string> _sessions = new ConcurrentDictionary<string, string>();
+        private readonly ConcurrentDictionary<Connection, bool> _connections = new ConcurrentDictionary<Connection, bool>();
+
+        /// <summary>A server on a loopback port (0: any free one) with the data files of <paramref name="dataDirectory"/>.</summary>
+        public QuoteServer(int port = 0, string dataDirectory = null)
+        {
+            dataDirectory = dataDirectory ?? Path.GetDirectoryName(typeof(QuoteServer).Assembly.Location);
+            LoadQuotes(Path.Combine(dataDirectory, "quotes.csv"));
+            foreach (string[] account in ReadCsv(Path.Combine(dataDirectory, "accounts.csv")).Skip(1))
+                _accounts[account[0]] = account;
+            _listener = new TcpListener(IPAddress.Loopback, port);
+            _listener.Start();
+            _ = AcceptAsync();
+        }
+
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+        /// <summary>Sets fields of a security and pushes them to its subscriptions.</summary>
+        public void FeedTick(Security security, IDictionary<QuoteField, object> values)
+        {
+            ConcurrentDictionary<Field, object> quote = _quotes.GetOrAdd(security, s => new ConcurrentDictionary<Field, object>());
+            foreach (var pair in values)
+                quote[pair.Key] = pair.Value;
+            foreach (Connection connection in _connections.Keys)
+            {
+                foreach (var subscription in connection.Subscriptions)
+                {
+                    if (subscription.Value.Market != security.Market || !subscription.Value.Codes.Contains(security.Code.ToString()))
+                        continue;
+                    var changed = values.Keys.Cast<Field>().Where(subscription.Value.Fields.Contains).Concat(new[] { (Field)QuoteFields.full_code }).Distinct().ToList();
+                    var push = new DataResponseV2 { Records = { Record(security, changed) } };
+                    _ = connection.SendAsync(new QuotePacket(subscription.Key, QuotePacketKind.Push, push));
+                }
+            }
+        }
+
+        /// <summary>Sends a notice (kick, market initialised, code update) to every logged-in session.</summary>
+        public void Notice(QuotePacketKind kind, string text)
+        {
+            foreach (Connection connection in _connections.Keys.Where(c => c.UserId != null))
+                _ = connection.SendAsync(new QuotePacket(0, kind, new DataResponseV2 { Text = text }));
+        }
+
+        public void Dispose()
+        {
+            _listener.Stop();
+            foreach (Connection connection in _connections.Keys)
+                connection.Client.Close();
+        }
+
+        private async Task AcceptAsync()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try
+                {
+                    client = await _listener.AcceptTcpClientAsync().ConfigureAwait(false);
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                var connection = new Connection(client);
+                _connections[connection] = true;
+                _ = ServeAsync(connection);
+            }
+        }
+
+        private async Task ServeAsync(Connection connection)
+        {
+            try
+            {
+                QuotePacket packet;
+                while ((packet = await QuotePacket.ReadFromAsync(connection.Stream).ConfigureAwait(false)) != null)
+                {
+                    DataResponse reply = Answer(connection, packet);
+                    if (reply != null)
+                        await connection.SendAsync(new QuotePacket(packet.Number, QuotePacketKind.Reply, reply)).ConfigureAwait(false);
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidDataException)
+            {
+            }
+            _connections.TryRemove(connection, out _);
+            connection.Client.Close();
+        }
+
+        private DataResponse Answer(Connection connection, QuotePacket packet)
+        {
+            Dictionary<string, string> request = ParseKeyValues(packet.Text);
+            switch (packet.Kind)
+            {
+                case QuotePacketKind.AuthPublicKey:
+                    return Text("key=" + Uri.EscapeDataString(_rsa.ToXmlString(false)));
+                case QuotePacketKind.AuthLogin:
+                    return AuthLogin(request);
+                case QuotePacketKind.AuthPassport:
+                    if (!_sessions.TryGetValue(Value(request, "sessionid"), out string owner) || owner != Value(request, "userid"))
+                        return Error(-103, "session not found");
+                    return Text("userid=" + owner + "&signvalid=" + DateTime.Now.AddDays(1).ToString("yyyyMMddHH") +
+                                "&level2=0&indexfuturelevel2=0&dlfuturelevel2=0&zzfuturelevel2=0&gzfuturelevel2=0");
+                case QuotePacketKind.Login:
+                    if (!_sessions.TryGetValue(Value(request, "sessionid"), out string user) || user != Value(request, "userid"))
+                        return Error(-101, "invalid token");
+                    connection.UserId = user;
+                    return Text("servertime=" + PrivotecHelper.DateTimeToUnixTimeStamp(DateTime.Now));
+            }
+            if (connection.UserId == null)
+                return packet.Kind == QuotePacketKind.Unsubscribe ? null : (DataResponse)Error(-102, "not logged in");
+            switch (packet.Kind)
+            {
+                case QuotePacketKind.RequestV2:
+                    return RequestV2(request);
+                case QuotePacketKind.SubscribeV2 when Value(request, "id") == "10001":
+                    connection.Subscriptions[packet.Number] = new Subscription
+                    {
+                        Market = Market.Parse(Value(request, "market")),
+                        Codes = new HashSet<string>(List(request, "codelist")),
+                        Fields = new HashSet<Field>(List(request, "datatype").Select(ToField)),
+                    };
+                    return new DataResponseV2();
+                case QuotePacketKind.Unsubscribe:
+                    connection.Subscriptions.TryRemove(int.TryParse(packet.Text, out int number) ? number : 0, out _);
+                    return null;
+                default:
+                    return packet.Kind == QuotePacketKind.RequestV3 ? new DataResponseV3 { ErrorCode = -404, ErrorMessage = "unknown request" } : (DataResponse)Error(-404, "unknown request");
+            }
+        }
+
+        private DataResponse AuthLogin(Dictionary<string, string> request)
+        {
+            string password;
+            try
+            {
+                password = Encoding.UTF8.GetString(_rsa.Decrypt(Convert.FromBase64String(Value(request, "password")), false));
+            }
+            catch (Exception)
+            {
+                return Error(-2, "password not readable");
+            }
+            if (!_accounts.TryGetValue(Value(request, "user"), out string[] account) ||
+                password != (Value(request, "salt") == "1" ? Md5Hex(account[1]) : account[1]))
+                return Error(-1, "wrong user name or password");
+            string sessionId = Guid.NewGuid().ToString("N");
+            _sessions[sessionId] = account[2];
+            return Text($"userid={account[2]}&account={Uri.EscapeDataString(account[0])}&sessionid={sessionId}");
+        }
+
+        private DataResponse RequestV2(Dictionary<string, string> request)
+        {
+            switch (Value(request, "id"))
+            {
+                case "202":
+                    Market market = Market.Parse(Value(request, "market"));
+                    List<Field> fields = List(request, "datatype").Select(ToField).ToList();
+                    var snapshot = new DataResponseV2();
+                    foreach (string code in List(request, "codelist"))
+                    {
+                        var security = new Security(market, code);
+                        if (_quotes.ContainsKey(security))
+                            snapshot.Records.Add(Record(security, fields));
+                    }
+                    return snapshot;
+                case "6":
+                    Field sortBy = ToField(Value(request, "sortid"));
+                    var listed = _order.Where(s => s.Market == Market.Parse(Value(request, "market")))
+                        .OrderBy(s => _quotes[s].TryGetValue(sortBy, out object v) ? v as IComparable : null).ToList();
+                    if (Value(request, "sortorder") == "D")
+                        listed.Reverse();
+                    int.TryParse(Value(request, "sortbegin"), out int begin);
+                    int.TryParse(Value(request, "sortcount"), out int count);
+                    IEnumerable<Security> page = listed.Skip(begin);
+                    var list = new DataResponseV2 { TotalCount = listed.Count };
+                    list.Records.AddRange((count > 0 ? page.Take(count) : page).Select(s => Record(s, new List<Field> { sortBy })));
+                    return list;
+                case "8":
+                    string pattern = Value(request, "pattern");
+                    var found = new DataResponseV2();
+                    found.Records.AddRange(_order.Where(s => s.Code.ToString().IndexOf(pattern, StringComparison.OrdinalIgnoreCase) >= 0 ||
+                                                             (_quotes[s].TryGetValue(QuoteFields.security_name, out object name) && name.ToString().Contains(pattern)))
+                        .Select(s => Record(s, new List<Field> { QuoteFields.security_name })));
+                    return found;
+                default:
+                    return Error(-404, "unknown request id " + Value(request, "id"));
+            }
+        }
+
+        private DataRecord Record(Security security, IEnumerable<Field> fields)
+        {
+            var record = new DataRecord { Security = security };
+            ConcurrentDictionary<Field, object> quote = _quotes[security];
+            foreach (Field field in fields)
+            {
+                if (field.Equals(QuoteFields.full_code))
+                    record.Values[field] = security.ToString();
+                else if (quote.TryGetValue(field, out object value))
+                    record.Values[field] = value;
+            }
+            return record;
+        }
+
+        private void LoadQuotes(string path)
+        {
+            List<string[]> rows = ReadCsv(path);
+            QuoteField[] columns = rows[0].Select(FieldByName).ToArray();
+            foreach (string[] row in rows.Skip(1))
+            {
+                var security = new Security(row[0], row[1]);
+                var quote = new ConcurrentDictionary<Field, object>();
+                for (int i = 2; i < row.Length; i++)
+                    quote[columns[i]] = columns[i].DataType == FieldDataType.STRING ? row[i] : (object)double.Parse(row[i], System.Globalization.CultureInfo.InvariantCulture);
+                _quotes[security] = quote;
+                _order.Add(security);
+            }
+        }
+
+        /// <summary>The QuoteFields member of a name (a data-file column or a console tick).</summary>
+        public static QuoteField FieldByName(string name)
+        {
+            var property = typeof(QuoteFields).GetProperty(name);
+            return (QuoteField)(property != null ? property.GetValue(null) : typeof(QuoteFields).GetField(name)?.GetValue(null));
+        }
+
+        private static Field ToField(string id) => new Field(uint.TryParse(id, out uint value) ? value : 0, string.Empty, FieldDataType.Double);
+
+        private static List<string[]> ReadCsv(string path) =>
+            File.ReadAllLines(path, Encoding.UTF8).Where(l => l.Trim().Length > 0).Select(l => l.Split(',').Select(c => c.Trim()).ToArray()).ToList();
+
+        private static Dictionary<string, string> ParseKeyValues(string text) =>
+            text.Split('&').Select(p => p.Split(new[] { '=' }, 2)).Where(p => p.Length == 2).GroupBy(p => p[0]).ToDictionary(g => g.Key, g => Uri.UnescapeDataString(g.Last()[1]));
+
+        private static string Value(Dictionary<string, string> request, string key) => request.TryGetValue(key, out string value) ? value : string.Empty;
+
+        private static IEnumerable<string> List(Dictionary<string, string> request, string key) => Value(request, key).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+
+        private static DataResponseV2 Text(string text) => new DataResponseV2 { Text = text };
+
+        private static DataResponseV2 Error(int code, string message) => new DataResponseV2 { ErrorCode = code, ErrorMessage = message };
+
+        private static string Md5Hex(string text)
+        {
+            using (var md5 = MD5.Create())
+                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
+        }
+
+        private class Subscription
+        {
+            public Market Market { get; set; }
+
+            public HashSet<string> Codes { get; set; }
+
+            public HashSet<Field> Fields { get; set; }
+        }
+
+        private class Connection
+        {
+            private readonly SemaphoreSlim _writeLock = new SemaphoreSlim(1, 1);
+
+            public Connection(TcpClient client)
+            {
+                Client = client;
+                Stream = client.GetStream();
+            }
+
+            public TcpClient Client { get; }
+
+            public Stream Stream { get; }
+
+            /// <summary>The user the session logged in as; null before the login.</summary>
+            public string UserId { get; set; }
+
+            public ConcurrentDictionary<int, Subscription> Subscriptions { get; } = new ConcurrentDictionary<int, Subscription>();
+
+            public async Task SendAsync(QuotePacket packet)
+            {
+                await _writeLock.WaitAsync().ConfigureAwait(false);
+                try
+                {
+                    await packet.WriteToAsync(Stream).ConfigureAwait(false);
+                }
+                catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
+                {
+                }
+                finally
+                {
+                    _writeLock.Release();
+                }
+            }
+        }
+    }
+}

@@ -371,7 +371,9 @@ public enum ClosePositionVolumeType
     AllAvaliable,
 
     [Description("该合约默认手数")]
-    Default
+    Default,
+    [Description("该合约全部可用持仓")] AvailableVolume = AllAvaliable,
+    [Description("该合约默认手数")] HoldingVolume = Default,
 }
 
 /// <summary>

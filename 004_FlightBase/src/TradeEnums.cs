@@ -24,6 +24,7 @@ namespace Flight.Base
         Combination = 7, Arbitrage = Combination,
         Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
         futures = Futures, Stock = 13, Index = 14, Fund = 15,
+        Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock,
     }
 
     /// <summary>
@@ -66,6 +67,7 @@ namespace Flight.Base
         Speculate = Speculation, Invester = Speculation, Futures = Speculation,
         Arbitrage = 2, MarketMaker = 3, Market = MarketMaker, Covered = 4, Cover = Covered,
         Option = 5, Combine = 6, Unknow = 7,
+        ArbitrageSpeculation = Arbitrage,
     }
 
     /// <summary>

@@ -38,6 +38,9 @@ namespace Flight.Base
             set { type = value; }
         }
 
+        /// <summary>Exchange's own variety code, as the variety list gives it.</summary>
+        public string ExchangeType { get; set; }
+
         /// <summary>
         /// 品种名称
         /// </summary>

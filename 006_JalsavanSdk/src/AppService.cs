@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Util.IPC;
@@ -41,7 +42,7 @@ namespace Jalsavan.Sdk
             // The branch runs once, in the static constructor, so the set of implementations is
             // fixed per process for its lifetime; a process whose id matches the data process id
             // gets the local handlers, every other process gets proxies and thin local handlers.
-            if(IPCMessageDispatcher.DataAppPID == Environment.ProcessId)
+            if(IPCMessageDispatcher.DataAppPID == Process.GetCurrentProcess().Id)
             {
                 RegisterDpHandler(serviceCollection);
             }

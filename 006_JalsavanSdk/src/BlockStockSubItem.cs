@@ -1,5 +1,4 @@
 using Flight.Base;
-using Flight.Util;
 using Privotec;
 using Privotec.Core;
 using System;

@@ -433,7 +433,7 @@ namespace Jalsavan.Sdk
 
                         // For these arbitrage markets the variety is "TYPE legs": the type keeps
                         // its case and the legs are lowered.
-                        string[] vArrary = variety.Split(" ");
+                        string[] vArrary = variety.Split(' ');
                         if (vArrary.Count() > 1)
                         {
                             varityCode = vArrary[0] + " " + vArrary[1].ToLower();
@@ -465,7 +465,7 @@ namespace Jalsavan.Sdk
 
                 double.TryParse(reader["ExecutePrice"]?.ToString(), out double executePrice);
                 // Any value other than "1", including an empty one, is read as a put.
-                OptionSide optionSide = reader["OptionSide"]?.ToString() == "1" ? OptionSide.Call : OptionSide.Put;
+                OptionSide optionSide = reader["OptionSide"]?.ToString() == "1" ? OptionSide.C : OptionSide.P;
                 double.TryParse(reader["TradeAmount"]?.ToString(), out double tradeAmount);
                 string allPinyin = reader["AllPinyin"]?.ToString();
 

@@ -73,7 +73,7 @@ namespace Jalsavan.Sdk
 				// #V 550080177:10005207
 				if (!string.IsNullOrEmpty(security.Code.ToString()))
 				{
-					var tempList = security.Code.ToString().Split(":");
+					var tempList = security.Code.ToString().Split(':');
 					if (tempList.Length >= 2)
 					{
 						var baseMarket = tempList[0];

@@ -302,7 +302,7 @@ namespace Jalsavan.Sdk
                         ExecutePrice = v;
                     }
 
-                    OptionSide = c == 'C' ? OptionSide.CALL : OptionSide.PUT;
+                    OptionSide = c == 'C' ? OptionSide.C : OptionSide.P;
                 }
                 else if ((c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z'))
                 {

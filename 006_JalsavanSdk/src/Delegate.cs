@@ -1,4 +1,5 @@
 
+using Flight.Sdk;
 namespace Jalsavan.Sdk
 {
     /// <summary>

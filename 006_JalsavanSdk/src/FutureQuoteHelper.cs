@@ -55,7 +55,7 @@ namespace Jalsavan.Sdk
         {
             try
             {
-                var responseStr = await Jalsavan.Sdk.FuturePro.FuturesWebDataHelper.GetFuturesDataAsStringAsync(HttpManager.GetReplaceUrl(Privotec.Util.UrlType.Main_CategoryApi), Jalsavan.Sdk.FuturePro.FuturesDataType.OPTION);
+                var responseStr = await Jalsavan.Sdk.FuturePro.FuturesWebDataHelper.GetFuturesDataAsStringAsync(HttpManager.GetReplaceUrl(UrlType.Main_CategoryApi), Jalsavan.Sdk.FuturePro.FuturesDataType.OPTION);
                 if (string.IsNullOrEmpty(responseStr))
                 {
                     return;

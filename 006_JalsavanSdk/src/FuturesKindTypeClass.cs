@@ -148,7 +148,7 @@ namespace Jalsavan.Sdk
         {
             // Takes the part after the first colon, so "DCE:IF" becomes "IF". An input of only
             // colons leaves no parts, and temps[0] throws.
-            var temps = str.Split(':', StringSplitOptions.RemoveEmptyEntries);
+            var temps = str.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
             if (temps.Length > 1)
             {
                 str = temps[1];

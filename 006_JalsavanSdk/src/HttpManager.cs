@@ -738,6 +738,62 @@ namespace Jalsavan.Sdk
         /// </summary>
         [System.ComponentModel.Description("交易日交易时间")]
         TradeDayAndTimeUrl,
+
+        [System.ComponentModel.Description("期货公司列表")]
+        COMPANY_LIST,
+
+        [System.ComponentModel.Description("主力合约明细")]
+        CP_VOP_MAINCONTRACT_DETAIL,
+
+        [System.ComponentModel.Description("全部品种信息")]
+        CombineVarieties,
+
+        [System.ComponentModel.Description("强制获取Cookie")]
+        Cookie,
+
+        [System.ComponentModel.Description("用户配置查询")]
+        FUTURES_UGC_QUERY,
+
+        [System.ComponentModel.Description("用户配置修改")]
+        FUTURES_UGC_MODIFY,
+
+        [System.ComponentModel.Description("期货公司版本")]
+        FuturesCompanyVersion,
+
+        [System.ComponentModel.Description("期货品种分类")]
+        FuturesKindType,
+
+        [System.ComponentModel.Description("可交易合约")]
+        GET_TRADE_CONTRACT,
+
+        [System.ComponentModel.Description("非实时合约")]
+        GET_NON_LIVE_CONTRACT,
+
+        [System.ComponentModel.Description("全量码表")]
+        QuotesAllCode,
+
+        [System.ComponentModel.Description("码表增量更新")]
+        QuotesCodeUpdateUrl,
+
+        [System.ComponentModel.Description("码表下载地址")]
+        QuotesCodeUrl,
+
+        [System.ComponentModel.Description("敏感词检测")]
+        SensitiveNewsDetection,
+
+        [System.ComponentModel.Description("期货公司公告")]
+        TradeBrokerNotice,
+
+        // Names callers spell for endpoints listed above under another name: each is the same value.
+        Operation = OperationUrl,
+        CP_VOP_MAINCONTRACT = MaincontractUrl,
+        GET_FILE_INFO = UrlGetFileInfo,
+        FUTURES_DOWNLOAD = UrlFileInfoDownloadV2,
+        KConditionSupport = UrlGetConditionSDKSupport,
+        GetFirstUploadDate = AccountAnalyzeFirstUploadDate,
+        GET_FUTURES_COMPANY = UrlFuturesCompanyDetail,
+        Main_CategoryApi = OptionKindInfoUrl,
+        CompanyNotifyUrl = TradeBrokerNotice,
     }
 
     /// <summary>

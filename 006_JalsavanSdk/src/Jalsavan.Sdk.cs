@@ -801,6 +801,21 @@ namespace Jalsavan.Sdk
 
             //交易时间
             PrivotecHttpReplaceUrl.ReplaceUrls.Add(UrlType.TradeDayAndTimeUrl, PrivotecHttpReplaceUrl.TradeDayAndTimeUrl);
+            ReplaceUrls.Add(UrlType.COMPANY_LIST, "https://ftapi.finportal.example/futgwapi/api/trade/v1/futures/company/list");
+            ReplaceUrls.Add(UrlType.CP_VOP_MAINCONTRACT_DETAIL, "https://hevofuture.finportal.example/v2/api/maincontract/detail");
+            ReplaceUrls.Add(UrlType.CombineVarieties, "https://ftapi.finportal.example/ljapi/futures/contract/basic/");
+            ReplaceUrls.Add(UrlType.Cookie, "https://upass.finportal.example/docookie2.php?userid=");
+            ReplaceUrls.Add(UrlType.FUTURES_UGC_QUERY, "https://ftapi.finportal.example/futgwapi/api/ugc/v1/query?biz_type={0}");
+            ReplaceUrls.Add(UrlType.FUTURES_UGC_MODIFY, "https://ftapi.finportal.example/futgwapi/api/ugc/v1/modify?biz_type={0}");
+            ReplaceUrls.Add(UrlType.FuturesCompanyVersion, "https://hevofuture.finportal.example/v1/api/version/CompanyModification");
+            ReplaceUrls.Add(UrlType.FuturesKindType, "https://hevofuture.finportal.example/v1/api/kindtype");
+            ReplaceUrls.Add(UrlType.GET_TRADE_CONTRACT, "https://hevofuture.finportal.example/v1/api/contract/trade");
+            ReplaceUrls.Add(UrlType.GET_NON_LIVE_CONTRACT, "https://hevofuture.finportal.example/v1/api/contract/nonlive");
+            ReplaceUrls.Add(UrlType.QuotesAllCode, "https://hevofuture.finportal.example/v1/api/code/all");
+            ReplaceUrls.Add(UrlType.QuotesCodeUpdateUrl, "https://hevofuture.finportal.example/v1/api/code/update?time={0}&version={1}");
+            ReplaceUrls.Add(UrlType.QuotesCodeUrl, "https://hevofuture.finportal.example/v1/api/code/url");
+            ReplaceUrls.Add(UrlType.SensitiveNewsDetection, "https://ftapi.finportal.example/futgwapi/api/security/v1/sensitive_word/check");
+            ReplaceUrls.Add(UrlType.TradeBrokerNotice, "https://ftapi.finportal.example/ljapi/futures/notice/recent/?qsid={0}&wtid=6675&platform=pc");
         }
     }
 }

@@ -1,5 +1,4 @@
 using Privotec.Core.Protocols;
-using Privotec.Interface.WHServices;
 using System.Collections.Generic;
 using System.Linq;
 

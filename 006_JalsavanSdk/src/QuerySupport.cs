@@ -1,7 +1,5 @@
 using Flight.API;
-using Flight.ApDefine;
 using Flight.Base;
-using Flight.FlightConnection;
 using Google.Protobuf;
 using Privotec.Core;
 using Privotec.Core.Protocols;
@@ -1127,7 +1125,7 @@ namespace Jalsavan.Sdk
             // Both sides go through Path.GetFullPath, so ".." segments are resolved before the
             // prefix test. An empty base or path resolves against the current directory.
             string root = Path.GetFullPath(string.IsNullOrEmpty(baseDir) ? "." : baseDir);
-            if (!Path.EndsInDirectorySeparator(root))
+            if (!root.EndsWith("" + Path.DirectorySeparatorChar))
             {
                 root += Path.DirectorySeparatorChar;
             }

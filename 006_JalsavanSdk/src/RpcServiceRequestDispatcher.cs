@@ -40,7 +40,7 @@ namespace Jalsavan.Sdk {
 				rpcRequest.ArgumentTypeNames = rpcRequest.ArgumentTypeNames ?? new List<string>();
 				var serviceType = ResolveType(rpcRequest.InterfaceName);
 				var serviceInstance = _container.GetService(serviceType);
-				var methodKey = $"{rpcRequest.InterfaceName}+{rpcRequest.MethodName}+{string.Join(',', rpcRequest.ArgumentTypeNames)}";
+				var methodKey = $"{rpcRequest.InterfaceName}+{rpcRequest.MethodName}+{string.Join(",", rpcRequest.ArgumentTypeNames)}";
 				if (!_dicMethod.TryGetValue(methodKey, out var methodCache)) {
 					methodCache = this.BuildMethodCacheEntry(serviceInstance.GetType(), rpcRequest);
 					this._dicMethod[methodKey] = methodCache;
@@ -83,7 +83,7 @@ namespace Jalsavan.Sdk {
 			for (int i = 0; i < parameterTypes.Length; i++) parameterTypes[i] = this.ResolveType(rpcRequest.ArgumentTypeNames[i]);
 			var methodInfo = serviceType.GetMethod(rpcRequest.MethodName, parameterTypes);
 			if (methodInfo == null) {
-				var methodSignature = $"{rpcRequest.MethodName}({string.Join(',', rpcRequest.ArgumentTypeNames)})";
+				var methodSignature = $"{rpcRequest.MethodName}({string.Join(",", rpcRequest.ArgumentTypeNames)})";
 				throw new MissingMethodException($"Method '{methodSignature}' not found.");
 			}
 			return new MethodCacheEntry { Method = methodInfo, ParameterTypes = parameterTypes, Invoker = BuildInvoker(methodInfo), TaskResultProperty = typeof(Task).IsAssignableFrom(methodInfo.ReturnType) && methodInfo.ReturnType != typeof(Task) ? methodInfo.ReturnType.GetProperty("Result") : null };

@@ -21,7 +21,7 @@ namespace Jalsavan.Sdk {
         public static async Task<bool> SensitiveWordCheckAsync(SecurityCheckAccessEnum appID, string content) {
             var sensitiveDataModel = new { appid = (int)appID, text = content };
             string sensitiveDataString = JsonHelper.SerializeObjectByModel(sensitiveDataModel);
-            string conversionActiveUrl = await HttpHelper.HttpPostStringAsync(HttpManager.GetReplaceUrl(Privotec.Util.UrlType.SensitiveNewsDetection),sensitiveDataString,"application/json",1000);
+            string conversionActiveUrl = await HttpHelper.HttpPostStringAsync(HttpManager.GetReplaceUrl(UrlType.SensitiveNewsDetection),sensitiveDataString,"application/json",1000);
             if(!string.IsNullOrEmpty(conversionActiveUrl)) {
                 SecurityCheckAccessResult result = JsonHelper.DeserializeObjectByString<SecurityCheckAccessResult>(conversionActiveUrl);
                 if(result != null && result.Data != null && result.Data.Result == false) {

@@ -1,6 +1,5 @@
 using Privotec.Core;
 using Privotec.Util;
-using Jalsavan.Sdk.Feature;
 
 namespace Jalsavan.Sdk;
 

@@ -133,7 +133,7 @@ namespace Jalsavan.Sdk
 
             if (ipcTimeMs > 1000 || serializeTimeMs > 100 || deserializeTimeMs > 100)
             {
-                string typeList = string.Join('|', rpcRequest.ArgumentTypeNames);
+                string typeList = string.Join("|", rpcRequest.ArgumentTypeNames);
                 LogHelper.Quote.LogWarn($"ServiceProxy breakdown:{_interfaceFullName},{method.Name},{typeList},serialize:{serializeTimeMs}ms,ipc:{ipcTimeMs}ms,deserialize:{deserializeTimeMs}ms, RequestID:{dataRequest.RequestID}, window={IPCMessageDispatcher.CurrentWindowId}, dst=happ:{DstPID}:data");
             }
 

@@ -1,10 +1,7 @@
 using Flight.Base;
-using Flight.DataAccessor;
-using Flight.Util;
 using Privotec;
 using Privotec.Core;
 using Privotec.Core.Protocols;
-using Privotec.Data;
 using Privotec.Util;
 using System;
 using System.Collections.Concurrent;

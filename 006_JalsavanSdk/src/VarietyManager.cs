@@ -7,7 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Jalsavan.Sdk.FuturePro;
-using URLTYPE = Privotec.Util.UrlType;
+using URLTYPE = Jalsavan.Sdk.UrlType;
 namespace Jalsavan.Sdk
 {
     /// <summary>
@@ -302,7 +302,7 @@ namespace Jalsavan.Sdk
             {
                 // Only the first two space-separated parts are kept, e.g. "SP A" becomes "SP a";
                 // any further parts are dropped.
-                var strs = variety.Type.Split(" ");
+                var strs = variety.Type.Split(' ');
                 if (strs.Count() > 1)
                 {
                     variety.Type = strs[0] + " " + strs[1].ToLower();

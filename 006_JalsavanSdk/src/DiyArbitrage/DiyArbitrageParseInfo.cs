@@ -143,11 +143,11 @@ namespace Jalsavan.Sdk.DiyArbitrage
                 List<string> prefixKeys = new List<string>();
                 ExpressionParse.GetPrefixOrder(treeNode, prefixKeys);
                 // Tokens are joined with commas, the same separator LoadData splits on.
-                return string.Join(',', prefixKeys);
+                return string.Join(",", prefixKeys);
             }
             catch (Exception ex)
             {
-                APMLogger.AddQuoteExceptionAndLocal(ex, $"{nameof(DiyArbitrageParseInfo)}.{nameof(GetPrefixRequestArg)}", string.Join(' ', expInfixs));
+                APMLogger.AddQuoteExceptionAndLocal(ex, $"{nameof(DiyArbitrageParseInfo)}.{nameof(GetPrefixRequestArg)}", string.Join(" ", expInfixs));
             }
             // Null means the expression could not be built; callers must check for it.
             return null;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
-using Newtonsoft.Json.Linq;
 using Privotec.Util;
 using Xunit;
 
@@ -13,7 +12,7 @@ namespace CoreTests
     /// <summary>
     /// The shipped workspace\HttpReplaceConfig.json, read as HttpManager reads it, sends the
     /// program's URLs to the web-services stand-in (started here on a free port, which the file's
-    /// URLs are moved to).
+    /// URLs are moved to): the operation switches load from it.
     /// </summary>
     public class HttpReplaceTests
     {
@@ -28,10 +27,10 @@ namespace CoreTests
                     config.NewUrlString = config.NewUrlString.Replace("127.0.0.1:9702", "127.0.0.1:" + web.Port);
                 HttpManager.HttpReplaceConfig = shipped;
 
-                string reply = await HttpHelper.HttpGetStringAsync(HttpManager.GetReplaceUrl(UrlType.OperationUrl), "application/x-www-form-urlencoded", 4000);
-                JObject operations = JObject.Parse(reply);
-                Assert.Equal("0", (string)operations["code"]);
-                Assert.Contains(operations["data"], o => (string)o["Type"] == "DiyArbitrageQuote");
+                await OperationManager.Getinstance().InitOperationUrl();
+                OperationConfig hedge = await OperationManager.Getinstance().GetOperationConfig(FutureOperationType.IsShowHedge);
+
+                Assert.Equal("1", hedge?.Value);
             }
         }
     }

@@ -43,6 +43,23 @@ namespace Privotec.Core
             }
         }
 
+        /// <summary>The password of a guest account the auth server opens; null when it opens none.</summary>
+        public static async Task<string> RegisterGuestAsync()
+        {
+            DataSession session = await ConnectAsync().ConfigureAwait(false);
+            if (session == null)
+                return null;
+            try
+            {
+                DataResponseV2 guest = await session.RequestAsync<DataResponseV2>(QuotePacketKind.AuthRegisterGuest, string.Empty).ConfigureAwait(false);
+                return guest.IsBad ? null : new AuthReply(guest.AsString(), 0, null).GetValue("password", null);
+            }
+            finally
+            {
+                session.Close();
+            }
+        }
+
         private static async Task<AuthTokenV1> LoginAsync(string user, string password, bool isB2C)
         {
             DataSession session = await ConnectAsync().ConfigureAwait(false);

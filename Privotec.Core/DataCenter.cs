@@ -216,6 +216,13 @@ namespace Privotec.Core
         public Task<DataResponseV2> RequestQuerySecuritiesV2(string query_key)
             => RequestDataV2Async(DataCenterExtension.JoinKeyValuesV2("id=8", "pattern=" + query_key));
 
+        /// <summary>Makes the subscriptions of a market again (after it was initialised for a new day).</summary>
+        internal void Resubscribe(string market)
+        {
+            foreach (DataSession session in CurrentAllSessions.Cast<DataSession>())
+                session.Resubscribe(text => text.Split('&').Contains("market=" + market));
+        }
+
         private static string SortKeys(int begin, int count, Field sort_by, SortOrder order)
             => DataCenterExtension.JoinKeyValuesV2("sortbegin=" + begin, "sortcount=" + count, "sortid=" + sort_by?.FieldID, "sortorder=" + (order == SortOrder.desc ? "D" : "A"));
 

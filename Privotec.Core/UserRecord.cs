@@ -29,6 +29,12 @@ namespace Privotec.Core
 
         public bool IsSaltAuth { get; set; }
 
+        /// <summary>The user confirms the kind of login at the next login.</summary>
+        public bool IsNeedConfirmAuthType { get; set; }
+
+        /// <summary>The user is asked to change the password at the next login.</summary>
+        public bool NeetPromptChangePassword { get; set; }
+
         /// <summary>A record without a user name is bad.</summary>
         public bool IsBad() => string.IsNullOrWhiteSpace(InputedUserName);
 

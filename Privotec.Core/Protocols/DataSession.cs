@@ -140,6 +140,16 @@ namespace Privotec.Core.Protocols
             return job;
         }
 
+        /// <summary>Ends the matching subscriptions at the server and makes them again, for fresh data.</summary>
+        public void Resubscribe(Func<string, bool> match)
+        {
+            foreach (SessionPushJob job in _jobs.Values.Where(j => match(j.Text)).ToList())
+            {
+                Unsubscribe(job);
+                SendSubscribe(job);
+            }
+        }
+
         private void SendSubscribe(SessionPushJob job)
         {
             job.Number = Interlocked.Increment(ref _number);

@@ -20,6 +20,8 @@ namespace Privotec.Core.Protocols
         AuthLogin = 17,
         /// <summary>Asks the auth server for the passport of a session.</summary>
         AuthPassport = 18,
+        /// <summary>Asks the auth server for a guest account of this machine; the answer holds its password.</summary>
+        AuthRegisterGuest = 19,
         /// <summary>The answer to the client packet of the same number.</summary>
         Reply = 128,
         /// <summary>A push of the subscription opened by the client packet of the same number.</summary>

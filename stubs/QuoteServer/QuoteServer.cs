@@ -2,7 +2,8 @@
 // AuthCenter talk to (the real ones can't be had). One loopback TCP server speaking the data
 // centre's packets (QuotePacket: a BinaryPack head, the packet number, the kind, the payload):
 // - auth: its RSA public key; a login of an account of accounts.csv (password sent under the
-//   key), which opens a session; the session's passport (no paid rights: Level-2 always off);
+//   key) or of a guest it registered, which opens a session; the session's passport (no paid
+//   rights: Level-2 always off);
 // - quote: a session login with the auth session's id; snapshots (id=202), market lists (id=6),
 //   searches (id=8) answered from the market data of quotes.csv; subscriptions (id=10001) pushed
 //   to when a tick is fed (FeedTick, or "tick" on the console); other request ids are refused;
@@ -25,6 +26,7 @@ namespace QuoteServer
         private readonly List<Security> _order = new List<Security>();
         private readonly Dictionary<string, string[]> _accounts = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
         private readonly ConcurrentDictionary<string, string> _sessions = new ConcurrentDictionary<string, string>();
+        private readonly ConcurrentDictionary<string, string> _guests = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<Connection, bool> _connections = new ConcurrentDictionary<Connection, bool>();
 
         /// <summary>A server on a loopback port (0: any free one) with the data files of <paramref name="dataDirectory"/>.</summary>
@@ -119,6 +121,10 @@ namespace QuoteServer
             {
                 case QuotePacketKind.AuthPublicKey:
                     return Text("key=" + Uri.EscapeDataString(_rsa.ToXmlString(false)));
+                case QuotePacketKind.AuthRegisterGuest:
+                    string guestPassword = Guid.NewGuid().ToString("N").Substring(0, 12);
+                    _guests[guestPassword] = (90000 + _guests.Count + 1).ToString();
+                    return Text("user=guest&password=" + guestPassword);
                 case QuotePacketKind.AuthLogin:
                     return AuthLogin(request);
                 case QuotePacketKind.AuthPassport:
@@ -165,12 +171,20 @@ namespace QuoteServer
             {
                 return Error(-2, "password not readable");
             }
-            if (!_accounts.TryGetValue(Value(request, "user"), out string[] account) ||
-                password != (Value(request, "salt") == "1" ? Md5Hex(account[1]) : account[1]))
+            string user = Value(request, "user");
+            string userId;
+            if (user == "guest")
+            {
+                if (!_guests.TryGetValue(password, out userId))
+                    return Error(-1, "wrong user name or password");
+            }
+            else if (_accounts.TryGetValue(user, out string[] account) && password == (Value(request, "salt") == "1" ? Md5Hex(account[1]) : account[1]))
+                userId = account[2];
+            else
                 return Error(-1, "wrong user name or password");
             string sessionId = Guid.NewGuid().ToString("N");
-            _sessions[sessionId] = account[2];
-            return Text($"userid={account[2]}&account={Uri.EscapeDataString(account[0])}&sessionid={sessionId}");
+            _sessions[sessionId] = userId;
+            return Text($"userid={userId}&account={Uri.EscapeDataString(user)}&sessionid={sessionId}");
         }
 
         private DataResponse RequestV2(Dictionary<string, string> request)

@@ -1,4 +1,3 @@
-using Drawing.Abstraction.Interface;
 using Privotec.Core;
 using System;
 

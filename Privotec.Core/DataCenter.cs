@@ -275,7 +275,8 @@ namespace Privotec.Core
             if (info == null || info.IsBad)
                 return new DataSessionLoginResult { ErrorCode = -100, ErrorMessage = "not authenticated" };
             DataSessionLoginResult result = await session.LoginAsync(
-                $"userid={Uri.EscapeDataString(info.UserID)}&sessionid={Uri.EscapeDataString(info.SessionID)}", endPoint).ConfigureAwait(false);
+                $"userid={Uri.EscapeDataString(info.UserID)}&sessionid={Uri.EscapeDataString(info.SessionID)}&product={Uri.EscapeDataString(UserToken.ProductValue ?? string.Empty)}",
+                endPoint).ConfigureAwait(false);
             if (result.IsSuccess && long.TryParse(new AuthReply(result.Text, 0, null).GetValue("servertime", string.Empty), out long serverTime))
                 DateTimeService.SetServerTime(serverTime.UnixTimeStampToDateTime());
             return result;

@@ -16,6 +16,8 @@ namespace Privotec.Core.Auth.V1
 
         public string SessionID => GetValue("sessionid", string.Empty);
 
+        public string UserAvatarUrl => GetValue("avatar", string.Empty);
+
         /// <summary>The user name as the user typed it.</summary>
         public string InputUserName { get; }
 

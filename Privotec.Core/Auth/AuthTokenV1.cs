@@ -11,5 +11,13 @@ namespace Privotec.Core.Auth.V1
         public AuthSessionInfo Info { get; set; }
 
         public AuthPassport AuthPassport { get; set; }
+
+        public string UserId => Info?.UserID ?? string.Empty;
+
+        /// <summary>A login of the machine's guest account.</summary>
+        public bool IsGuest => Info?.InputUserName == "guest";
+
+        /// <summary>The product the token logs in to the quote servers for; sent with the session login when set.</summary>
+        public string ProductValue { get; set; } = string.Empty;
     }
 }

@@ -37,6 +37,9 @@ namespace Flight.Base
             set { m_QuoteIP = value; }
         }
 
+        /// <summary>Address of the gateway's query service.</summary>
+        public string QueryIp { get; set; }
+
         public string DisplayIP
         {
             get { return m_DisplayIP; }

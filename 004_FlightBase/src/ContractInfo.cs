@@ -11,6 +11,12 @@ namespace Flight.Base
         /// </summary>
         public string Symbol { get { return _Symbol; } set { _Symbol = value; } }
 
+        /// <summary>The quote side's code, market, display code and variety of the contract (code DB).</summary>
+        public string Code { get; set; }
+        public string MarketCode { get; set; }
+        public string DisplayCode { get; set; }
+        public string VarietyCode { get; set; }
+
         private Exchange_F _Exchange;
         /// <summary>
         /// 交易所

@@ -679,6 +679,9 @@ public enum MsgType
     /// </summary>
     ChangeStockOptionFlightState,
 
+    /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
+    BrokerAccountArchNotice = 700,
+
     // ------------------------NormeVik 宿主 (CopyDataAPI sends only values of 5000 and above)----
     NormeVikLoginResponse = 5000,
     NormeVikConnectionState = 5001,

@@ -4,12 +4,13 @@ using System.Net.Http;
 using System.Runtime.InteropServices.ComTypes;
 using System.Text;
 using System.Text.Json;
-using Google.Protobuf;
 using Privotec.Api.Web.JalsavanCloud;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.UI;
 using Privotec.Util;
+using Google.Protobuf;
+using JsonParser = Privotec.Util.JsonParser;
 using Jalsavan.Sdk;
 using Binding = System.Windows.Data.Binding;
 

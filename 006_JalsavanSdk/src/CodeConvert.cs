@@ -1,6 +1,6 @@
 using Flight.Base;
 using Privotec.Core;
-using Privotec.UI.Localize;
+
 using Privotec.Util;
 using Privotec.Util.PinYin;
 using System.Text.RegularExpressions;

@@ -5,6 +5,7 @@ using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Util;
 using Snappy;
+using Privotec.DrawLineTool.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Flight.API;
 using Flight.Base;
-using Privotec.UI.EmptyUI;
 using Privotec.Util;
 using System;
 using System.Linq;
@@ -29,14 +28,14 @@ namespace Jalsavan.Sdk
                             // A trailing arrow marks the sorted column; it is stripped from
                             // SortHead and ColumnOrder, but ColumnWidths keeps the header with its
                             // arrow.
-                            if (header.EndsWith('↑'))
+                            if (header.EndsWith("↑"))
                             {
                                 datagridConfig.SortHead = header.TrimEnd(new char[] { '↑', '↓' });
                                 datagridConfig.SortMemberPath = column.SortMemberPath;
                                 datagridConfig.IsDescending = false;
                             }
 
-                            if (header.EndsWith('↓'))
+                            if (header.EndsWith("↓"))
                             {
                                 datagridConfig.SortHead = header.TrimEnd(new char[] { '↑', '↓' });
                                 datagridConfig.SortMemberPath = column.SortMemberPath;

@@ -1,22 +1,14 @@
 using System;
 using Privotec.Core;
-using Privotec.Base.Setting;
-using Flight.UI;
 using Privotec.UI;
-using Level2DataInt64NoneNamespace;
 #if !SE
-using Privotec.Watch;
 #endif
-using Privotec.UI.Floater;
-using Privotec.UI.Compute;
 using System.Net.NetworkInformation;
 using System.Windows;
 using Flight.API;
 using System.Windows.Controls;
-using Flight.View.UI;
 using Privotec.Util;
 using System.Collections.Concurrent;
-using Privotec.Dialogs;
 
 namespace Jalsavan.Sdk
 {

@@ -1,6 +1,5 @@
 using Flight.API;
 using Flight.Base;
-using Google.Protobuf;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Interface.Rpc;

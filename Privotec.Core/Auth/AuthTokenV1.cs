@@ -11,5 +11,8 @@ namespace Privotec.Core.Auth.V1
         public AuthSessionInfo Info { get; set; }
 
         public AuthPassport AuthPassport { get; set; }
+
+        /// <summary>The login is the guest account's (user name "guest"), as UserRecord.IsGuest tells.</summary>
+        public bool IsGuest => string.Equals(Info?.InputUserName, "guest", StringComparison.OrdinalIgnoreCase);
     }
 }

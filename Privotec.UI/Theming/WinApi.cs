@@ -11,6 +11,10 @@ namespace Privotec.UI.Theming
     {
         public const uint MONITOR_DEFAULTTONEAREST = 2;
 
+        /// <summary>Sets a cookie for a URL in the system's internet settings (wininet).</summary>
+        [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern bool InternetSetCookie(string lpszUrlName, string lpszCookieName, string lpszCookieData);
+
         [StructLayout(LayoutKind.Sequential)]
         public struct RECT
         {

@@ -22,6 +22,7 @@ namespace Jalsavan.Sdk.DiyArbitrage
         /// 系数
         /// </summary>
         Coefficient = 2,
+        OperatorType = Operator, SecurityType = Security, CoefficientType = Coefficient,
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using ext_t2sdkEx;
 using Flight.Base;
 using Privotec.Core;
 using System;

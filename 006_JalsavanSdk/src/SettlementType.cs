@@ -33,6 +33,7 @@ namespace Jalsavan.Sdk
         /// Unlike the other members, this one has no Description, so it has no query key of its
         /// own.
         /// </summary>
-        AccountNew
+        AccountNew,
+        [Description("yhzh_info")] TYPE_ASSET = Asset, [Description("zjmx")] TYPE_BANKSERIAL = BankFuturesSerial, [Description("yhpc_info")] TYPE_CLOSEPOSITION = ClosePosition, [Description("cjjl")] TYPE_TRADE = TradeDetail, [Description("yhcs_info")] TYPE_POSITION_DETAIL = PositionDetail,
     }
 }

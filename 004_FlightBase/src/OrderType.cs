@@ -15,5 +15,6 @@ namespace Flight.Base
         [Description("超价")] OVER,
         // names the adapters spell differently
         [Description("指定价")] Limit = LMT, [Description("市价")] Market = MKT,
+        [Description("对手价")] Aggressive = CPT,
     }
 }

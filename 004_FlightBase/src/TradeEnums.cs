@@ -17,6 +17,7 @@ namespace Flight.Base
         Swap = 4,
         Spot = 5,
         FX = 6,
+        FutureTrade = Futures,
         // names the adapters spell differently
         All = 0, None = 0, Unknown = 0,
         Future = Futures, F = Futures,

@@ -19,7 +19,9 @@ namespace Flight.API
         /// <summary>
         /// 智能交易版
         /// </summary>
-        IntelligenceTrade
+        IntelligenceTrade,
+        // products that 010 and 019 tell apart
+        BossClient, CloudBossClient, TradeClient, Stk, QQH, Stock, MarketSdk, PLUS,
     }
 
     public class ApiController

@@ -41,7 +41,7 @@ public class CbasCenter
     {
         // The trade type suffix is added here so that SendCbas and direct callers both get it.
         string[] nameWithTradeType = AppendTradeTypeSuffix(type_name);
-        CbasControl.SendActionAnywhere(id, DefaultPage, ToCbasKeyInput(cbasKey), ToCbasMouseInput(cbasMouse), fBurying, null, nameWithTradeType);
+        CbasControl.SendActionAnywhere(id, DefaultPage, ToCbasKeyInput(cbasKey), ToCbasMouseInput(cbasMouse), ToCbasBurying(fBurying), null, nameWithTradeType);
     }
 
     /// <summary>
@@ -67,6 +67,20 @@ public class CbasCenter
         }
 
         return list.ToArray();
+    }
+
+    /// <summary>
+    /// A status event is sent as Status and a shown one as Exposure; an action, or a view that
+    /// disappears, as a plain event.
+    /// </summary>
+    private static CbasBurying ToCbasBurying(FBurying fBurying)
+    {
+        return fBurying switch
+        {
+            FBurying.status => CbasBurying.Status,
+            FBurying.show => CbasBurying.Exposure,
+            _ => CbasBurying.None
+        };
     }
 
     /// <summary>

@@ -14,7 +14,10 @@
  * - cancel (16153/16117): cancels a resting order by local number (681), refuses an unknown or
  *   finished one; orders (16151) and trades (16161) are answered from what it holds;
  * - contracts (16203): a short fixed list; positions (16154): no rows; other functions refuse.
- * Every call that needs an account (605) refuses until that account has logged in. */
+ * Every call that needs an account (605) refuses until that account has logged in.
+ * Quotes: Fix_SubscribeQuote takes a ";"-separated symbol list (none: every symbol);
+ * FixStub_FeedQuote("719=rb2610;729=3520;...") publishes a quote record to the quote
+ * subscribers of its symbol (719), from the report thread; Fix_Unsubscibe ends a subscription. */
 #include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -87,6 +90,17 @@ static acct *find_acct(const char *account)
     return NULL;
 }
 
+enum { SUB_QUOTE = 4 };
+static char quote_filter[64][1024];
+/* A quote goes to a quote subscription whose list is empty or names its symbol. */
+static int quote_wanted(int slot, const push *p)
+{
+    if (p->kind != SUB_QUOTE || !quote_filter[slot][0]) return 1;
+    char list[1026]; snprintf(list, sizeof list, ";%s;", quote_filter[slot]);
+    char key[VLEN + 2]; snprintf(key, sizeof key, ";%s;", rget(&p->r, 719));
+    return strstr(list, key) != NULL;
+}
+
 /* Report thread: hands each queued order/fill report to the subscribers of its kind, in the
  * order the counter produced them, outside the counter's lock. */
 static void *report_loop(void *arg)
@@ -98,7 +112,7 @@ static void *report_loop(void *arg)
         push p = queue[0];
         memmove(queue, queue + 1, sizeof(push) * (nqueue - 1)); nqueue--;
         sub targets[64]; int nt = 0;
-        for (int i = 0; i < 64; i++) if (subs[i].used && subs[i].kind == p.kind) targets[nt++] = subs[i];
+        for (int i = 0; i < 64; i++) if (subs[i].used && subs[i].kind == p.kind && quote_wanted(i, &p)) targets[nt++] = subs[i];
         int hs[64];
         for (int i = 0; i < nt; i++) { hs[i] = sess_new(targets[i].conn); addrow(sess_get(hs[i]), &p.r); }
         pthread_mutex_unlock(&mu);
@@ -371,4 +385,36 @@ int GetSystemInfo(char *info, int infoSize, char *infoInt, int infoIntSize)
     if (info && infoSize > 0) snprintf(info, infoSize, "%s", "OS=Linux@stand-in");
     if (infoInt && infoIntSize > 0) snprintf(infoInt, infoIntSize, "%s", "0");
     return 0;
+}
+
+int Fix_SubscribeQuote(int conn, cb_t fn, void *data, const char *market, const char *symbols)
+{
+    int id = subscribe(SUB_QUOTE, conn, fn, data);
+    pthread_mutex_lock(&mu);
+    for (int i = 0; i < 64; i++)
+        if (id && subs[i].used && subs[i].id == id) snprintf(quote_filter[i], sizeof quote_filter[i], "%s", symbols ? symbols : "");
+    pthread_mutex_unlock(&mu);
+    return id;
+}
+int Fix_Unsubscibe(int conn, int id)
+{
+    pthread_mutex_lock(&mu);
+    int ok = 0;
+    for (int i = 0; i < 64; i++)
+        if (subs[i].used && subs[i].conn == conn && subs[i].id == id) { subs[i].used = 0; ok = 1; }
+    pthread_mutex_unlock(&mu);
+    return ok;
+}
+int FixStub_FeedQuote(const char *fields)
+{
+    rec r = {0};
+    char buf[4096]; snprintf(buf, sizeof buf, "%s", fields ? fields : "");
+    for (char *save = NULL, *f = strtok_r(buf, ";", &save); f; f = strtok_r(NULL, ";", &save)) {
+        char *eq = strchr(f, '=');
+        if (eq) { *eq = 0; rset(&r, atoi(f), eq + 1); }
+    }
+    pthread_mutex_lock(&mu);
+    enqueue(SUB_QUOTE, &r);
+    pthread_mutex_unlock(&mu);
+    return 1;
 }

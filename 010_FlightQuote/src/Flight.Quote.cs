@@ -1,4 +1,4 @@
-using Ctp.Core.Quote;
+using Flight.TradeCore;
 using hundsun.t2sdk;
 using Flight.Base;
 using Privotec.Sdk;
@@ -105,7 +105,7 @@ namespace Flight.Quote
         /// <param name="systemNo"></param>
         /// <param name="timeout"></param>
         /// <returns></returns>
-        public ResultInfo<List<Dictionary<string, object>>> CallService(int funcid, IEnumerable<RequestField> fields, int? systemNo = null, int timeout = 6000)
+        public unsafe ResultInfo<List<Dictionary<string, object>>> CallService(int funcid, IEnumerable<RequestField> fields, int? systemNo = null, int timeout = 6000)
         {
             // Once Dispose() has run, every request returns code 1 instead of reconnecting. This
             // makes a logged-out caller distinguishable from a connection error, which returns -1.
@@ -223,7 +223,7 @@ namespace Flight.Quote
         /// <param name="systemNo"></param>
         /// <param name="timeout"></param>
         /// <returns></returns>
-        public ResultInfo<List<Dictionary<string, object>>> Subscribe(int funcid, int issueType, List<IEnumerable<RequestField>> fields, int? systemNo = null, int timeout = 6000)
+        public unsafe ResultInfo<List<Dictionary<string, object>>> Subscribe(int funcid, int issueType, List<IEnumerable<RequestField>> fields, int? systemNo = null, int timeout = 6000)
         {
             if (_isDisposed)
             {

@@ -72,7 +72,7 @@ namespace hundsun.t2sdk
         {
             if (_counter == null)
                 return _lastError = -3;
-            var answer = _counter.Handle(this, lpMsg);
+            var answer = UfxQuoteBoard.Handle(_servers, this, lpMsg) ?? _counter.Handle(this, lpMsg);
             if (nAsy != 0 || answer == null)
                 return 0;
             var handle = System.Threading.Interlocked.Increment(ref _lastHandle);
@@ -95,6 +95,7 @@ namespace hundsun.t2sdk
             if (counter != null)
             {
                 counter.Detach(this);
+                UfxQuoteBoard.Detach(_servers, this);
                 _callback?.OnClose(this);
             }
             return 0;

@@ -7,6 +7,7 @@ namespace Flight.Base
     {
         None,
         OnlyLost,
-        All, AllAsPosi, AllButNet, AllButNetForCZCE, AllCost, AnyConditionByPosition, ByFIFO, FemasDefault, ProfitByEcach, Futures, Stock
+        All, AllAsPosi, AllButNet, AllButNetForCZCE, AllCost, AnyConditionByPosition, ByFIFO, FemasDefault, ProfitByEcach, Futures, Stock,
+        逐日盯市 = All, 持仓盯市 = OnlyLost, 逐笔对冲 = None,
     }
 }

@@ -64,6 +64,7 @@ namespace Flight.Base
         Hedge,
         // names the adapters spell differently
         Speculate = Speculation, Invester = Speculation, Futures = Speculation,
+        Implus = Hedge, Uncover = MarketMaker,
         Arbitrage = 2, MarketMaker = 3, Market = MarketMaker, Covered = 4, Cover = Covered,
         Option = 5, Combine = 6, Unknow = 7,
     }

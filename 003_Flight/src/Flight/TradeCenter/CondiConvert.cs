@@ -4,6 +4,10 @@ using Flight.Base;
 using Jalsavan.Sdk;
 using Flight.Sdk;
 using Privotec.Util;
+using VarietyInfo = Flight.Base.VarietyInfo;
+using RepositionConditionType = Flight.Base.RepositionConditionType;
+using RepositionStatus = Flight.Base.RepositionStatus;
+using RepositionType = Flight.Base.RepositionType;
 
 namespace Flight.TradeCenter
 {

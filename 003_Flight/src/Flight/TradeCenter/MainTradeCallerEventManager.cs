@@ -4,6 +4,7 @@ using Flight.TradeCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ResponseArg = Flight.Base.ResponseArg;
 
 namespace Flight.TradeCenter
 {

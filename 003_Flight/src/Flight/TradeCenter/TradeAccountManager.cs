@@ -14,11 +14,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
-using Jalsavan.Sdk.Interface.Gw;
-using Jalsavan.Sdk.Models.Base;
-using Jalsavan.Sdk.Models.Gw;
-using Jalsavan.Sdk.Models.Response;
-using Jalsavan.Sdk.TraderGw;
 
 namespace Flight.TradeCenter
 {

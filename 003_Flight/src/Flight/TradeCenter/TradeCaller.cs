@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
+using ResponseArg = Flight.Base.ResponseArg;
 
 namespace Flight.TradeCenter
 {
@@ -438,7 +439,7 @@ namespace Flight.TradeCenter
         /// 查询合约信息
         /// </summary>
         /// <returns></returns>
-        public async Task<ResultInfo<List<ContractInfo>>> GetContractInfo(Flight.TradeCore.GetContractArg arg)
+        public async Task<ResultInfo<List<ContractInfo>>> GetContractInfo(Flight.Base.GetContractArg arg)
         {
             if (adapter == null || isStoped)
             {

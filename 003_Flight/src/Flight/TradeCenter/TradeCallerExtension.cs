@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
+using VarietyInfo = Flight.Base.VarietyInfo;
 
 namespace Flight.TradeCenter
 {

@@ -1,5 +1,4 @@
 using Flight.Base;
-using Flight.TradeCenter.Helpers;
 using Privotec.Util;
 using System.Collections.Concurrent;
 

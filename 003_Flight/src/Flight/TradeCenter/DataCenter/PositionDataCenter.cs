@@ -10,6 +10,7 @@ using Flight.Quote;
 using Privotec.Util;
 using Flight.Sdk.Condition;
 using Flight.Sdk;
+using VarietyInfo = Flight.Base.VarietyInfo;
 
 namespace Flight.TradeCenter.DataCenter
 {

@@ -1,7 +1,6 @@
 #region [[ Referenced Namespaces ]]
 
 using Flight.Base;
-using Flight.Sdk.API;
 using Flight.TradeCore;
 using Privotec.Util;
 using System;

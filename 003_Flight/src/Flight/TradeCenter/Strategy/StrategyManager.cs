@@ -1,6 +1,4 @@
 using Flight.Base;
-using Flight.Sdk.Strategy;
-using Flight.TradeCenter.Strategy.StrategyClass.TWAP;
 using Privotec.Util;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

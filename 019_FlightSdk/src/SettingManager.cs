@@ -1,0 +1,103 @@
+using Flight.Base;
+using Privotec.Util;
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Xml;
+
+namespace Flight.Sdk
+{
+    /// <summary>
+    /// The trading settings kept in users\setting.xml: one element under the root per key
+    /// ("Basic-SoundNotify", "OverPrice-Future-BasicPrice", ...), its text the value. A key that
+    /// names a product ("-Future-" or "-Option-", ConfigureKeys.CurrentProduct) is read and written
+    /// for the product class the caller gives.
+    /// </summary>
+    public class SettingManager
+    {
+        private static readonly Lazy<SettingManager> _instance = new Lazy<SettingManager>(() => new SettingManager(Path.Combine(ApplicationHelper.BaseDirectory, "users", "setting.xml")));
+
+        public static SettingManager Instance => _instance.Value;
+
+        private readonly object _lock = new object();
+        private readonly string _filePath;
+        private XmlDocument _doc;
+
+        public SettingManager(string filePath)
+        {
+            _filePath = filePath;
+        }
+
+        /// <summary>
+        /// The key's value, or defaultValue when it is not set; isReload reads the file again first.
+        /// </summary>
+        public string GetValue(string k, string defaultValue = "", bool isReload = false)
+        {
+            lock (_lock)
+            {
+                if (isReload)
+                {
+                    _doc = null;
+                }
+                return Document().DocumentElement.SelectSingleNode(k)?.InnerText ?? defaultValue;
+            }
+        }
+
+        /// <summary>
+        /// The value of the key for the product class (options or futures); empty when not set.
+        /// </summary>
+        public string GetValue(string key, ProductClass productClass)
+        {
+            return GetValue(ForProduct(key, productClass));
+        }
+
+        public void SetValue(string key, string value)
+        {
+            lock (_lock)
+            {
+                var doc = Document();
+                var node = doc.DocumentElement.SelectSingleNode(key);
+                if (node == null)
+                {
+                    node = doc.DocumentElement.AppendChild(doc.CreateElement(key));
+                }
+                node.InnerText = value ?? string.Empty;
+                Directory.CreateDirectory(Path.GetDirectoryName(_filePath));
+                doc.Save(_filePath);
+            }
+        }
+
+        public void SetValue(string key, string value, ProductClass productClass)
+        {
+            SetValue(ForProduct(key, productClass), value);
+        }
+
+        /// <summary>
+        /// Puts the product's settings name (as ConfigureKeys.SetBasicSettingssProduct names it) in
+        /// place of the one the key was built with.
+        /// </summary>
+        private static string ForProduct(string key, ProductClass productClass)
+        {
+            string product = productClass == ProductClass.Option ? "Option" : "Future";
+            return Regex.Replace(key, "-(Future|Option)-", "-" + product + "-");
+        }
+
+        private XmlDocument Document()
+        {
+            if (_doc == null)
+            {
+                var doc = new XmlDocument();
+                if (File.Exists(_filePath))
+                {
+                    doc.Load(_filePath);
+                }
+                else
+                {
+                    doc.AppendChild(doc.CreateElement("setting"));
+                }
+                _doc = doc;
+            }
+            return _doc;
+        }
+    }
+}

@@ -319,7 +319,9 @@ public enum ChartConfigEunm
     /// <summary>
     /// Explicit 101, set well apart from the chart option values below 71.
     /// </summary>
-    IndicatorPanel = 101
+    IndicatorPanel = 101,
+    // the price mode the quote hub follows: rise and fall against the previous settlement or close
+    BOSS_PriceAxisMode = RiseAndFallMode,
 }
 
 

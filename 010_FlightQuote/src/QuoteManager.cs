@@ -4,7 +4,6 @@ using Privotec.Api.Quotes;
 using Privotec.Core;
 using Privotec.Sdk;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.NewProtocol;
 using Privotec.Util;
 using System;
 using System.Collections.Concurrent;
@@ -87,8 +86,8 @@ namespace Flight.Quote
             this.clientQuote.OnQuoteReceived += new Action<string, QuoteInfo>(this.HandleClienHqMessage);
             this.clientQuote.GetOldQuoteFunc += ClientGetOldQuote;
 
-            DataCenter.Onlined += this.DataCenter_Onlined;
-            DataService.MarketChanged += this.DataService_MarketChanged;
+            NewProtocol.DataCenter.Onlined += this.DataCenter_Onlined;
+            DistributedEventBus.Instance.Subscribe<MarketChangedArg>(this.DataService_MarketChanged);
 
             ChartConfigManager.SubscribeChartConfigEvent(this.PirceModeChanged, new ChartConfigEunm[]
             {
@@ -508,14 +507,14 @@ namespace Flight.Quote
         /// Only two-character market codes are handled. A market matches when its name contains the
         /// code starting at index 1, so code "AB" matches a name such as "XAB".
         /// </summary>
-        private void DataService_MarketChanged(object sender, MarketChangedEventArgs e)
+        private void DataService_MarketChanged(MarketChangedArg e)
         {
-            if (e.market.Length != 2)
+            if (e.MarketString.Length != 2)
                 return;
 
             foreach (var market in MarketTypeExtension.FlightMarketList)
             {
-                if (market.ToString().IndexOf(e.market) == 1)
+                if (market.ToString().IndexOf(e.MarketString) == 1)
                 {
                     this.clientQuote.RequestQuoteByMarket(this.serverCodes, market);
                 }
@@ -548,8 +547,8 @@ namespace Flight.Quote
                 this.QuoterAdapter.Dispose();
             }
 
-            DataCenter.Onlined -= this.DataCenter_Onlined;
-            DataService.MarketChanged -= this.DataService_MarketChanged;
+            NewProtocol.DataCenter.Onlined -= this.DataCenter_Onlined;
+            DistributedEventBus.Instance.Unsubscribe<MarketChangedArg>(this.DataService_MarketChanged);
 
             ChartConfigManager.StopSubscribeChartConfigEvent(this.PirceModeChanged, new ChartConfigEunm[]
             {

@@ -794,6 +794,7 @@ namespace Jalsavan.Sdk
         GET_FUTURES_COMPANY = UrlFuturesCompanyDetail,
         Main_CategoryApi = OptionKindInfoUrl,
         CompanyNotifyUrl = TradeBrokerNotice,
+        QueryUserAuth = AccountAnalyzeAuth, GetCalculateStatus = AccountAnalyzeCalculateStatus, UploadToCapital = AccountAnalyzeUploadCapital,
     }
 
     /// <summary>

@@ -115,7 +115,7 @@ namespace Flight.Quote
             foreach (var code in codeList)
             {
                 // Contracts with no market mapping are dropped silently and never get values.
-                if (QuerySupport.GetJALSAVANMarketCode(code, ref market, ref codeName))
+                if (QuerySupport.GetJALSAVANMarketCode(code, out market, out codeName))
                 {
                     var security = new Security(market, codeName);
                     securities.Add(security);

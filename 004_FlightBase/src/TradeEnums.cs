@@ -50,6 +50,7 @@ namespace Flight.Base
         PendingCancel = 7, Canceling = PendingCancel, Cancelling = PendingCancel, ExchCancelling = PendingCancel,
         New = 8, PendingNew = New, Pending = New, Sended = New, NotSend = New, Init = New, Create = New, Started = New,
         UnReported = Inserted,
+        InTrade = Inserted,
     }
 
     /// <summary>

@@ -156,3 +156,22 @@ int ExecOrderInsert_C(int requestId, uint64_t investorKey, const char *instrumen
 int ExecOrderCancel_C(int requestId, uint64_t investorKey, const char *instrument, const char *exchange, const char *orderId) { return -1; }
 int QueryExecOrder_C(int requestId, uint64_t investorKey, const char *instrument, const char *exchange) { return -1; }
 int QueryOptionCost_C(int requestId, uint64_t investorKey, const char *instrument, const char *exchange, double price) { return -1; }
+
+/* The exports SimTradeAdapter (v1) declares in TradeImport. Initialize is where its software
+ * licence is checked, and it is refused (-1) like SetSoftwareLicense_C's, so no account is ever
+ * connected and every request that would need one is refused at once (-1). */
+int Initialize(const char *address, const char *account) { return -1; }
+int SubTradePush(void *onRspNotify, void *onRspRow) { return -1; }
+void CloseT(void) {}
+int QryAsset(int requestId) { return -1; }
+int QryOrder(int requestId) { return -1; }
+int QryPosition(int requestId) { return -1; }
+int QryTrade(int requestId) { return -1; }
+int QryContract(int requestId, const char *symbol) { return -1; }
+int QryBank(int requestId) { return -1; }
+int QryTransfer(int requestId) { return -1; }
+int QryBankBalance(int requestId) { return -1; }
+int SendOrder(int requestId, const char *symbol, const char *side, int offset, double price, int quantity, int orderType) { return -1; }
+int CancelOrder(int requestId, const char *orderId, const char *symbol, const char *exchange) { return -1; }
+int ReqBankToBroker(int requestId, double amount) { return -1; }
+int ReqBrokerToBank(int requestId, double amount) { return -1; }

@@ -44,5 +44,18 @@ public class CounterAdapterTests
     public void KingstarLogsInOrdersAndCancels() => LogsInOrdersAndCancels(new KSFTTradeAdapter(), "tcp://127.0.0.1:41301");
 
     [Fact]
+    public void TheFirstSimulationCounterStaysBehindItsRefusedLicence()
+    {
+        var adapter = new Flight.TradeCore.Simulation.SimTradeAdapter
+        {
+            AdapterCfg = new TradeAdapterCfg { Address = "tcp://127.0.0.1:41303", BrokerAccount = "7001", Password = "pw" }
+        };
+        var result = adapter.Init();
+        Assert.Equal(-1, result.ErrorNo);
+        Assert.Equal("模拟交易初始化失败", result.ErrorMsg);
+        adapter.Dispose();
+    }
+
+    [Fact]
     public void XOneLogsInOrdersAndCancels() => LogsInOrdersAndCancels(new XOneTradeAdapter(), "tcp://127.0.0.1:41302");
 }

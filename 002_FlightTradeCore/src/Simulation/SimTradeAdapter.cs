@@ -400,6 +400,11 @@ namespace Flight.TradeCore.Simulation
             return rets;
         }
 
+        public ResultInfo<List<PositionDetail>> GetPositionDetail(bool isNeedArbitrage)
+        {
+            return new ResultInfo<List<PositionDetail>>(-1, "模拟交易不支持查询持仓明细", null);
+        }
+
         public ResultInfo<List<TransactionInfo>> GetTransactionInfo()
         {
             if (_isStopped)

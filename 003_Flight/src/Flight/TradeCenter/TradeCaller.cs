@@ -687,7 +687,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.PositionInfo, adapter.GetPositionInfo);
+                return CommonCallService(BusinessType.PositionInfo, () => adapter.GetPositionInfo(false));
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -732,7 +732,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.PositionDetailInfo, () => adapter.GetPositionDetailInfo(isRequestArbitrage));
+                return CommonCallService(BusinessType.PositionDetailInfo, () => adapter.GetPositionDetail(isRequestArbitrage));
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -752,7 +752,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.CombinePositionInfo, adapter.GetCombinePositionInfo);
+                return CommonCallService(BusinessType.CombinePositionInfo, () => adapter.GetPositionInfo(true));
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }

@@ -69,6 +69,16 @@ namespace Flight.Base
 
         public double MortgageOut { get; set; }
 
+        /// <summary>
+        /// 期权市值
+        /// </summary>
+        public double OptionBalance { get; set; }
+
+        /// <summary>
+        /// 资产总值
+        /// </summary>
+        public double MarketValue { get; set; }
+
         public BrokerAccount BrokerAccount { get; set; }
     }
 }

@@ -563,7 +563,8 @@ public enum ExecOrderStatus
     /// 已过期
     /// </summary>
     [Description("已过期"), ProtoEnum(Name = "Expired")]
-    Expired
+    Expired,
+    Done = OK, Done_Fail = Rejected,
 }
 
 /// <summary>
@@ -1062,7 +1063,15 @@ public enum BusinessType
     /// 备兑期权持仓锁定
     /// </summary>
     [Description("备兑锁定")]
-    CoverLock = 63
+    CoverLock = 63,
+
+    // names TradeCaller's capture records use
+    AssetInfo = GetAssestInfo, OrderInfo = GetOrderInfo, PositionInfo = GetPosition, PositionDetailInfo = GetPositionDetail,
+    CombinePositionInfo = GetPosition, TransactionInfo = GetTradeInfo, NoticeInfo = GetNoticeInfo, SettlementInfo = GetSettlementInfo,
+    BankBalance = GetBankBalance, ContractBank = GetContractBanks, TransferSerial = GetTransferSerial, InvestorInfo = GetInvestorInfo,
+    BankToBroker = ReqBankToBroker, BrokerToBank = ReqBrokerToBank, CFMMCTradingAccount = GetCFMMCTradingAccountToken,
+    ExecOrder = GetExecOrder, ForQuote = GetForQuote,
+    SmcInfoOperation = 64, TradeLoginInfo = 65,
 }
 
 

@@ -42,6 +42,34 @@ namespace Flight.Base
         }
 
         /// <summary>
+        /// A stock account trades on a stock counter.
+        /// </summary>
+        public static bool IsStockAccount(BrokerAccount account)
+        {
+            var type = GetCounter(account)?.CounterType;
+            return type == CounterType.沪深股票柜台 || type == CounterType.HXStock || type == CounterType.XTP;
+        }
+
+        /// <summary>
+        /// A stock-option account trades on a stock-option counter.
+        /// </summary>
+        public static bool IsStockOptionAccount(BrokerAccount account)
+        {
+            var type = GetCounter(account)?.CounterType;
+            return type == CounterType.证券期权柜台 || type == CounterType.个股期权 || type == CounterType.个股期权1
+                || type == CounterType.StockOption || type == CounterType.LTS;
+        }
+
+        /// <summary>
+        /// A futures account is one whose counter is known and is neither a stock nor a
+        /// stock-option counter.
+        /// </summary>
+        public static bool IsFutureAccount(BrokerAccount account)
+        {
+            return GetCounter(account) != null && !IsStockAccount(account) && !IsStockOptionAccount(account);
+        }
+
+        /// <summary>
         /// A null account is never treated as simulated.
         /// </summary>
         public static bool IsMoNi(BrokerAccount account)

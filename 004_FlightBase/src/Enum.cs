@@ -209,6 +209,7 @@ public enum TradeStatus
     [ProtoEnum(Name = "Closed")]
     [Description("闭市")]
     Closed = 7,
+    NotTrading = NoTrading,
 }
 
 /// <summary>
@@ -245,6 +246,10 @@ public enum TradeErrorType
     [ProtoEnum(Name = "ForQuote")]
     ForQuote = 3,
 
+    /// <summary>
+    /// The name TradeCaller checks for a connection that will not come back.
+    /// </summary>
+    AccountNotLogin = DisConnectExit,
 }
 
 
@@ -265,6 +270,7 @@ public enum TradeMsgType
     /// </summary>
     [ProtoEnum(Name = "TradeStatus")]
     TradeStatus = 2,
+    QryInstrumentStatus = TradeStatus, OnTransaction = TransactionInfo,
 }
 /// <summary>
 /// Explicit values 0–2 keep the meaning of a stored or transmitted button type stable if members
@@ -678,6 +684,11 @@ public enum MsgType
     /// 改变期权的开启类型
     /// </summary>
     ChangeStockOptionFlightState,
+
+    /// <summary>
+    /// 当前柜台编号
+    /// </summary>
+    CounterID,
 
     // ------------------------NormeVik 宿主 (CopyDataAPI sends only values of 5000 and above)----
     NormeVikLoginResponse = 5000,
@@ -1209,7 +1220,8 @@ public enum UseTraderMember
     /// 所有账户
     /// </summary>
     [ProtoEnum(Name = "All")]
-    All = 5
+    All = 5,
+    MethodModule = 6,
 }
 
 

@@ -60,5 +60,23 @@ namespace Flight.Base
         public DateTime TradingDay { get; set; }
 
         public BrokerAccount BrokerAccount { get; set; }
+
+        /// <summary>
+        /// True while the order still works: created or sent, queued, part filled, or being
+        /// cancelled.
+        /// </summary>
+        public bool IsOpen()
+        {
+            return Status == OrderStatus.Inserted || Status == OrderStatus.PartialDealed || Status == OrderStatus.New
+                || Status == OrderStatus.PendingCancel || Status == OrderStatus.Submit || Status == OrderStatus.Wait;
+        }
+
+        /// <summary>
+        /// Every field is a value or a string; BrokerAccount is shared with the source.
+        /// </summary>
+        public OrderInfo DeepCopy()
+        {
+            return (OrderInfo)MemberwiseClone();
+        }
     }
 }

@@ -7,6 +7,8 @@ namespace Flight.Base
     [ProtoContract]
     public class PositionArbitrageInfo
     {
+        internal object Copy() { return MemberwiseClone(); }
+
         /// <summary>
         /// Starts as NaN rather than 0, and DefaultValue matches that start. System.Text.Json
         /// leaves this field out.

@@ -72,5 +72,16 @@ namespace Flight.Base
         public int ArbitragePosition { get => PosArbiInfo.ArbitragePosition; set => PosArbiInfo.ArbitragePosition = value; }
 
         public BrokerAccount BrokerAccount { get; set; }
+
+        /// <summary>
+        /// PositionInfoEx and PosArbiInfo are copied too; BrokerAccount is shared with the source.
+        /// </summary>
+        public PositionInfo DeepCopy()
+        {
+            var copy = (PositionInfo)MemberwiseClone();
+            copy.PositionInfoEx = (PositionInfoEx)PositionInfoEx?.Copy();
+            copy.PosArbiInfo = (PositionArbitrageInfo)PosArbiInfo?.Copy();
+            return copy;
+        }
     }
 }

@@ -6,6 +6,8 @@ namespace Flight.Base
     /// </summary>
     public class PositionInfoEx
     {
+        internal object Copy() { return MemberwiseClone(); }
+
         private double profitUnit;
         private double profitRatio;
         private double fundRatio;

@@ -67,6 +67,15 @@ namespace Flight.Base
             set { m_strErrorMsg = value; }
         }
 
+        /// <summary>
+        /// ErrorMsg under the name some callers set it by.
+        /// </summary>
+        public string ErrorInfo
+        {
+            get { return ErrorMsg; }
+            set { ErrorMsg = value; }
+        }
+
         public object Data
         {
             get { return m_oData; }

@@ -24,6 +24,7 @@ namespace Flight.Base
         Combination = 7, Arbitrage = Combination,
         Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
         futures = Futures, Stock = 13, Index = 14, Fund = 15,
+        Adjustable = Combination, SpecialOption = 16,
     }
 
     /// <summary>
@@ -51,6 +52,8 @@ namespace Flight.Base
         New = 8, PendingNew = New, Pending = New, Sended = New, NotSend = New, Init = New, Create = New, Started = New,
         UnReported = Inserted,
         InTrade = Inserted,
+        Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
+        Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
     }
 
     /// <summary>
@@ -120,6 +123,7 @@ namespace Flight.Base
         None = 0, Unknow = 0, Unknown = 0,
         ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
         ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
+        OPEN = Open, OpenByCombine = 11,
     }
     /// <summary>
     /// 交易场所
@@ -277,7 +281,7 @@ namespace Flight.Base
         /// </summary>
         OTCM,
         // names the adapters spell differently
-        NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0,
+        NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0, ALL = 0,
         SSE = SH, INE = 130, GFEX = 131,
     }
 

@@ -5,5 +5,21 @@ namespace Flight.Base
     /// </summary>
     public enum TradeType
     {
+        Normal,
+        List,
+        TradeCenter,
+        FastTrade,
+        TwoKey,
+        ThreeKey,
+        CancelOrder,
+        ModifyPrice,
+        Open,
+        Order,
+        Sell,
+        StockTrade,
+        AutoOpenAndClose,
+        Robot,
+        STRATEGY,
+        Strategy = STRATEGY,
     }
 }

@@ -689,6 +689,8 @@ public enum MsgType
     /// 当前柜台编号
     /// </summary>
     CounterID,
+    /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
+    BrokerAccountArchNotice = 700,
 
     // ------------------------NormeVik 宿主 (CopyDataAPI sends only values of 5000 and above)----
     NormeVikLoginResponse = 5000,

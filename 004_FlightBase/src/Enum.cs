@@ -209,6 +209,7 @@ public enum TradeStatus
     [ProtoEnum(Name = "Closed")]
     [Description("闭市")]
     Closed = 7,
+    NotTrading = NoTrading,
 }
 
 /// <summary>
@@ -245,6 +246,10 @@ public enum TradeErrorType
     [ProtoEnum(Name = "ForQuote")]
     ForQuote = 3,
 
+    /// <summary>
+    /// The name TradeCaller checks for a connection that will not come back.
+    /// </summary>
+    AccountNotLogin = DisConnectExit,
 }
 
 
@@ -265,6 +270,7 @@ public enum TradeMsgType
     /// </summary>
     [ProtoEnum(Name = "TradeStatus")]
     TradeStatus = 2,
+    QryInstrumentStatus = TradeStatus, OnTransaction = TransactionInfo,
 }
 /// <summary>
 /// Explicit values 0–2 keep the meaning of a stored or transmitted button type stable if members
@@ -679,6 +685,10 @@ public enum MsgType
     /// </summary>
     ChangeStockOptionFlightState,
 
+    /// <summary>
+    /// 当前柜台编号
+    /// </summary>
+    CounterID,
     /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
     BrokerAccountArchNotice = 700,
 
@@ -1212,7 +1222,8 @@ public enum UseTraderMember
     /// 所有账户
     /// </summary>
     [ProtoEnum(Name = "All")]
-    All = 5
+    All = 5,
+    MethodModule = 6,
 }
 
 

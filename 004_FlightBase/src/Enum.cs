@@ -1222,6 +1222,10 @@ public enum UseTraderMember
     [ProtoEnum(Name = "All")]
     All = 5,
     MethodModule = 6,
+    // the other modules that hold a trade connection, as their callers name them
+    ALL = All, Condi, Trade, StockOption, Future, Show, DealCenter, MultiTrade, ProUI, TradeAndStockOption, Aggregation, Quote,
+    TopScriptTrader, UseTraderUI, AccountInfo, FullBroker, FutOrder, GridStrategy, Login, Member, MultitTradeContr, OnlyStockFuture,
+    Operation, TradeCall, TradePrefund, TradeTerminal, Window,
 }
 
 

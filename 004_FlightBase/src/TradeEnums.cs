@@ -281,7 +281,7 @@ namespace Flight.Base
         /// </summary>
         OTCM,
         // names the adapters spell differently
-        NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0, ALL = 0,
+        NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0, ALL = 0, 中金所 = CFFEX,
         SSE = SH, INE = 130, GFEX = 131,
     }
 

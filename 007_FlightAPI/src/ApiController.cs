@@ -19,7 +19,12 @@ namespace Flight.API
         /// <summary>
         /// 智能交易版
         /// </summary>
-        IntelligenceTrade
+        IntelligenceTrade,
+        /// <summary>
+        /// 模拟版 (contracts come from the quote service, not the counter)
+        /// </summary>
+        pnet模拟,
+        pnet法米特模拟,
     }
 
     public class ApiController

@@ -22,6 +22,7 @@ namespace Flight.Sdk
         none,
         up_roll,
         down_roll,
+        TradeList,
     }
     /// <summary>
     /// 键盘按键动作
@@ -30,6 +31,7 @@ namespace Flight.Sdk
     {
         Ctrl,
         Shift,
-        Alt, none
+        Alt, none,
+        TradeCenter,
     }
 }

@@ -16,6 +16,16 @@ namespace Flight.TradeCenter
         private const string DllName = "ConditionCppWrap.dll";
 
         /// <summary>
+        /// Which callback SubRspMethod registers.
+        /// </summary>
+        public enum DllCallBackType
+        {
+            ON_FRONT_CONNECTED = 1,
+            ON_FRONT_DISCONNECTED = 2,
+            COMMON = 3,
+        }
+
+        /// <summary>
         /// Callback signatures are marked Cdecl to match the native side. Delegate instances passed
         /// to native code must be kept referenced by the caller, or the GC can collect them while
         /// native code still holds the pointer.

@@ -14,6 +14,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
 using ResponseArg = Flight.Base.ResponseArg;
+using NotifyCommands = Flight.Sdk.NotifyCommands;
 
 namespace Flight.TradeCenter
 {
@@ -90,6 +91,11 @@ namespace Flight.TradeCenter
         public event Action<BrokerAccount, ExecOrderInfo> OnExecOrderChanged;
 
         public event Action<BrokerAccount, TradeMsg> Notify;
+
+        /// <summary>
+        /// 备兑锁定委托变化 (no counter adapter reports cover locks yet)
+        /// </summary>
+        public event Action<BrokerAccount, CoverLockInfo> CoverLockOrderChanged;
 
         /// <summary>
         /// 业务请求捕获事件
@@ -542,13 +548,15 @@ namespace Flight.TradeCenter
                 // Each margin the adapter reports is cached by symbol as it arrives. The last
                 // report for a symbol replaces the earlier one. The cache is emptied only by
                 // Dispose.
-                return adapter.GetContractMargin(arg, x =>
+                var result = adapter.GetContractMargin(arg);
+                result.Data?.ForEach(x =>
                 {
                     marginDict.AddOrUpdate(x.Symbol, x, (key, value) =>
                     {
                         return x;
                     });
                 });
+                return result;
             }).ConfigureAwait(false);
         }
 
@@ -564,7 +572,7 @@ namespace Flight.TradeCenter
 
             return await Task.Run(() =>
             {
-                return optAdapter.GetOptionMargin(arg);
+                return optAdapter.GetOptionTradeCost(arg);
             }).ConfigureAwait(false);
         }
 

@@ -182,12 +182,12 @@ namespace Flight.TradeCenter
                 return new MarginInfo();
             }
             QuoteInfo quote = default(QuoteInfo);
-            if (!QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, ref quote))
+            if (!QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, out quote))
             {
                 return new MarginInfo();
             }
             QuoteInfo futureQuote = default(QuoteInfo);
-            if (!QuoteManager.Instance.GetQuoteInfo(code.TargetContract.InstrumentId, ref futureQuote))
+            if (!QuoteManager.Instance.GetQuoteInfo(code.TargetContract.InstrumentId, out futureQuote))
             {
                 return new MarginInfo();
             }
@@ -277,7 +277,7 @@ namespace Flight.TradeCenter
         private static async Task<MarginInfo> CalSimCFFEXOptionMargin(TradeCaller tradeCaller, Code_F code, VarietyInfo variety, double orderPrice)
         {
             QuoteInfo quote = default(QuoteInfo);
-            if (!QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, ref quote))
+            if (!QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, out quote))
             {
                 return new MarginInfo();
             }
@@ -288,7 +288,7 @@ namespace Flight.TradeCenter
             double outValue;
 
             QuoteInfo futureQuote = default(QuoteInfo);
-            if (!QuoteManager.Instance.GetQuoteInfo(code.TargetContract.InstrumentId, ref futureQuote))
+            if (!QuoteManager.Instance.GetQuoteInfo(code.TargetContract.InstrumentId, out futureQuote))
             {
                 // Without a quote for the underlying, only the long margin is known and the short
                 // margin stays 0.

@@ -36,6 +36,19 @@ namespace Flight.TradeCenter.DataCenter
             AssestCenter.UnRegister(caller);
             TradeCenter.UnRegister(caller);
         }
+        /// <summary>
+        /// Asks every centre to query the caller's account again, as when the account in use
+        /// changes. The requests are not awaited.
+        /// </summary>
+        public static void RefreshData(ITradeCaller caller, string source)
+        {
+            var account = caller.BrokerAccount;
+            _ = OrderCenter.Request(account, source);
+            _ = PositionCenter.Request(account, source);
+            _ = AssestCenter.Request(account, source);
+            _ = TradeCenter.Request(account, source);
+        }
+
         public static void Close()
         {
             // Only the position centre is disposed on close.

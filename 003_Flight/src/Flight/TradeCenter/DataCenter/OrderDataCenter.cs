@@ -2,6 +2,7 @@ using Flight.Base;
 using Flight.Quote;
 using Flight.TradeCore;
 using Jalsavan.Sdk;
+using NotifyCommands = Flight.Sdk.NotifyCommands;
 using Privotec.Util;
 using System;
 using System.Collections.Concurrent;

@@ -22,6 +22,11 @@ namespace Flight.API
         IntelligenceTrade,
         // products that 010 and 019 tell apart
         BossClient, CloudBossClient, TradeClient, Stk, QQH, Stock, MarketSdk, PLUS,
+        /// <summary>
+        /// 模拟版 (contracts come from the quote service, not the counter)
+        /// </summary>
+        pnet模拟,
+        pnet法米特模拟,
     }
 
     public class ApiController

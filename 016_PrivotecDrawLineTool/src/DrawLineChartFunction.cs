@@ -1,4 +1,3 @@
-using Drawing.Abstraction.Helper;
 using Drawing.Abstraction.Interface;
 using Drawing.Abstraction.Manager;
 using Privotec.Core;
@@ -12,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -1,5 +1,5 @@
 using Privotec.DrawLineTool.UI;
-using Privotec.DrawLineTool.UI.Theme;
+using static Privotec.DrawLineTool.UI.Theme;
 using Privotec.DrawLineTool.Util;
 using System;
 using System.Collections.Generic;

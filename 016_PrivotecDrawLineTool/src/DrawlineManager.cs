@@ -1,14 +1,9 @@
-using Drawing.Abstraction.Controls;
-using Drawing.Abstraction.Controls.InfoDisplayer;
-using Drawing.Abstraction.ElementContainers;
 using Drawing.Abstraction.Manager;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Windows;
 using Privotec.Core;
-using Privotec.DrawLineTool.Configuration;
-using Privotec.DrawLineTool.Converter;
 using Privotec.DrawLineTool.Graphics;
 using Privotec.DrawLineTool.Manager;
 using Privotec.DrawLineTool.Model;

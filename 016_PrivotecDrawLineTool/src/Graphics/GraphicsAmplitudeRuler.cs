@@ -1,6 +1,4 @@
-using Privotec.DrawLineTool.Data;
 using Privotec.DrawLineTool.UI;
-using Privotec.DrawLineTool.UI.BrushConvert;
 using Privotec.DrawLineTool.Util;
 using System.Windows;
 using System.Windows.Media;

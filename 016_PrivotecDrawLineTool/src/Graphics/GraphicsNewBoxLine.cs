@@ -6,19 +6,14 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Privotec.Core;
-using GalvoLin.Abstraction.Interface;
-using Privotec.DrawLineTool.Data;
-using Privotec.DrawLineTool.Headles;
 using Privotec.DrawLineTool.Model;
 using Privotec.DrawLineTool.Util;
-using Privotec.DrawLineTool.ChartManager;
 using Privotec.DrawLineTool.Graphics;
 using System.Collections.Generic;
 using Privotec.DrawLineTool.UI;
 using Privotec.DrawLineTool;
 using Privotec.Core;
 using Drawing.Abstraction.Interface;
-using Privotec.DrawLineTool.Properties;
 
 namespace Privotec.DrawLineTool.Graphics
 {

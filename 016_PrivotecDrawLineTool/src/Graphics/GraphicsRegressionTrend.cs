@@ -1,9 +1,7 @@
 using Drawing.Abstraction.Interface;
 using Privotec.Core;
-using Privotec.DrawLineTool.Data;
 using Privotec.DrawLineTool.Model;
 using Privotec.DrawLineTool.UI;
-using Privotec.DrawLineTool.UI.BrushConvert;
 using Privotec.DrawLineTool.Util;
 using System;
 using System.Collections.Generic;

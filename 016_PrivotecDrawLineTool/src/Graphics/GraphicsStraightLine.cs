@@ -1,5 +1,3 @@
-using Privotec.DrawLineTool.Data;
-using Privotec.DrawLineTool.UI.BrushConvert;
 using Privotec.DrawLineTool.Util;
 using System.Windows;
 using System.Windows.Media;

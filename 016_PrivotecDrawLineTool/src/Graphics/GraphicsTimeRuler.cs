@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using Privotec.DrawLineTool.Util;
 using Privotec.DrawLineTool.Model;
-using Privotec.DrawLineTool.Reflection;
 using Privotec.DrawLineTool.UI;
 using System.Text;
 

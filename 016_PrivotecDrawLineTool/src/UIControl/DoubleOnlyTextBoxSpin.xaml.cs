@@ -1,4 +1,3 @@
-using Privotec.DrawLineTool.Log;
 using Privotec.DrawLineTool.Util;
 using Flight.Base;
 using System;

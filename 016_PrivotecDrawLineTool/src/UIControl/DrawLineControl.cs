@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Ellipse = System.Windows.Shapes.Ellipse;
 
 using Privotec.DrawLineTool.Graphics;
 using Privotec.DrawLineTool.MeasurementTool;

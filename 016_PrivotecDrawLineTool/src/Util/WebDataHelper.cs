@@ -1,4 +1,3 @@
-using Privotec.DrawLineTool.Log;
 using System;
 using System.IO;
 

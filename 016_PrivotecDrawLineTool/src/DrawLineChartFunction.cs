@@ -2773,7 +2773,7 @@ namespace Privotec.DrawLineTool
         /// </summary>
         /// <param name="point"></param>
         /// <param name="isClear"></param>
-        public void DrawCiXiLine(Point point, bool isClear)
+        public void DrawCiXiLine(Point point, bool isClear = false)
         {
             this._ciXiVisual.DrawDashedLine(point, isClear);
         }

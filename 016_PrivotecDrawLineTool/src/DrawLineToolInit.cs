@@ -302,7 +302,7 @@ namespace Privotec.DrawLineTool
             }
         }
 
-        internal bool ShowNotifyBox(string text, string okContent, string cancelContent, Window ownerWindow)
+        internal bool ShowNotifyBox(string text, string okContent, string cancelContent, Window ownerWindow = null)
         {
             // Returns false, the same as a cancel, when no host is attached.
             return DrawLineTool != null && DrawLineTool.ShowNotifyBox(text, okContent, cancelContent, ownerWindow);

@@ -1,5 +1,6 @@
 using Drawing.Abstraction.DrawLineToolInterface;
 using Privotec.Core;
+using AsyncLock = Privotec.Util.AsyncLock;
 using Privotec.DrawLineTool.Graphics;
 using Privotec.DrawLineTool.Model;
 using Privotec.DrawLineTool.UIControl;
@@ -12,6 +13,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Timers;
 using Timer = System.Timers.Timer;
+using JsonHelper = Privotec.Util.JsonHelper;
 
 namespace Privotec.DrawLineTool
 {
@@ -1515,7 +1517,7 @@ namespace Privotec.DrawLineTool
             }
         }
 
-        internal void SaveDataToXml(DrawLineChartFunction func, bool updateOtherChartFunction, bool requiredCloudSync, bool recordOperate)
+        internal void SaveDataToXml(DrawLineChartFunction func, bool updateOtherChartFunction, bool requiredCloudSync = true, bool recordOperate = true)
         {
             try
             {

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Xml;
+using JsonHelper = Privotec.Util.JsonHelper;
 
 namespace Privotec.DrawLineTool
 {

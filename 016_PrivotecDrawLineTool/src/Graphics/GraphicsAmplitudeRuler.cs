@@ -2,6 +2,7 @@ using Privotec.DrawLineTool.UI;
 using Privotec.DrawLineTool.Util;
 using System.Windows;
 using System.Windows.Media;
+using Privotec.DrawLineTool.Model;
 
 namespace Privotec.DrawLineTool.Graphics
 {

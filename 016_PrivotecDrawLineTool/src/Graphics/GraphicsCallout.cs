@@ -269,10 +269,10 @@ namespace Privotec.DrawLineTool.Graphics
             }
             else
             {
-                // The width changes only while the chart is in the Moving state. Width is measured
+                // The width changes only while no drawing is in progress. Width is measured
                 // from the box's left point (_secondPoint), so dragging the grip to the left of it
                 // cannot collapse the box.
-                if (ChartFunction.CurrentState == DrawingState.Moving)
+                if (ChartFunction.CurrentState == DrawLineState.None)
                 {
                     TextRectPixLength = point.X - _secondPoint.X;
                     if (TextRectPixLength <= 20)

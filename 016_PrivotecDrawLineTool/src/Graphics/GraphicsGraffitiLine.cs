@@ -19,7 +19,7 @@ namespace Privotec.DrawLineTool.Graphics
         /// </summary>
         private bool _currentVisible = true;
 
-        public override int ID => (int)DrawLineAreaType.Graffiti;
+        public override int ID => (int)ToolType.Graffiti;
 
         public override string Name => "自由画线";
 

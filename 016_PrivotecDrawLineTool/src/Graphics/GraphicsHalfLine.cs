@@ -7,7 +7,7 @@ namespace Privotec.DrawLineTool.Graphics
 {
     public class GraphicsHalfLine : GraphicsCommon
     {
-        public override int ID { get; } = (int)DrawLineAreaType.HalfLine;
+        public override int ID { get; } = (int)ToolType.HalfLine;
 
         public override string Name { get; } = "射线";
 

@@ -11,7 +11,7 @@ namespace Privotec.DrawLineTool.Graphics
 {
     public class GraphicsHorizonLine : GraphicsCommon
     {
-        public override int ID { get; } = (int)DrawLineAreaType.HorizonLine;
+        public override int ID { get; } = (int)ToolType.HorizonLine;
 
         public override string Name => "水平线";
 

@@ -6,7 +6,7 @@ namespace Privotec.DrawLineTool.Graphics
 {
     public class GraphicsLine : GraphicsCommon
     {
-        public override int ID { get; } = (int)DrawLineAreaType.Line;
+        public override int ID { get; } = (int)ToolType.Line;
 
         public override string Name { get; } = "线段";
 

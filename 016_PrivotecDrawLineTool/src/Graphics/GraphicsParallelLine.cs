@@ -7,7 +7,7 @@ namespace Privotec.DrawLineTool.Graphics
 {
     public class GraphicsParallelLine : GraphicsCommon
     {
-        public override int ID { get; } = (int)DrawLineAreaType.ParallelLine;
+        public override int ID { get; } = (int)ToolType.ParallelLine;
 
         public override string Name => "平行线";
 

@@ -23,7 +23,7 @@ namespace Privotec.DrawLineTool.Graphics
             }
         }
 
-        public override int ID { get; } = (int)DrawLineAreaType.PathLine;
+        public override int ID { get; } = (int)ToolType.PathLine;
 
         public override string Name { get; } = "折线";
 

@@ -3,6 +3,7 @@ using Privotec.DrawLineTool.Util;
 using System;
 using System.Windows;
 using System.Windows.Media;
+using Privotec.DrawLineTool.Model;
 
 namespace Privotec.DrawLineTool.Graphics
 {

@@ -1,6 +1,7 @@
 using Privotec.DrawLineTool.Util;
 using System.Windows;
 using System.Windows.Media;
+using Privotec.DrawLineTool.Model;
 
 namespace Privotec.DrawLineTool.Graphics
 {

@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
+using JsonHelper = Privotec.Util.JsonHelper;
 
 namespace Privotec.DrawLineTool.MVVM
 {
@@ -1035,7 +1036,7 @@ namespace Privotec.DrawLineTool.MVVM
                         // plan and reload their lines.
                         if (market == this._currentMarket && code == this._currentCode && periodID == this._currentPeriodID)
                         {
-                            int cycleID = IndicatorKeyHelper.GetInditorID(chart.IsCandle(), chart.IndicatorKey);
+                            var cycleID = IndicatorKeyHelper.GetInditorID(chart.IsCandle(), chart.IndicatorKey);
                             chart.AppliedPlanShareID = -1;
                             chart.StartLoadDrawlineDataAsync();
                         }

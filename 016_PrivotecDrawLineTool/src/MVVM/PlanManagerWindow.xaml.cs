@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using ScreenHelper = Privotec.Util.ScreenHelper;
 
 namespace Privotec.DrawLineTool.MVVM
 {

@@ -1,3 +1,4 @@
+using ScreenHelper = Privotec.Util.ScreenHelper;
 namespace Privotec.DrawLineTool.Model {
     using global::Drawing.Abstraction.Interface;
     using global::Drawing.Abstraction.Manager;

@@ -4,7 +4,6 @@ using System.Windows.Media;
 
 namespace Privotec.DrawLineTool.UI
 {
-    internal delegate void FontSizeChangedEventHandler(double size);
 
     /// <summary>
     /// 获得字体大小

@@ -24,6 +24,7 @@ using System.IO;
 using Privotec.DrawLineTool.Util;
 using static Privotec.DrawLineTool.DrawLineChartFunction;
 using Drawing.Abstraction.DrawLineToolInterface;
+using JsonHelper = Privotec.Util.JsonHelper;
 
 namespace Privotec.DrawLineTool.UIControl
 {

@@ -16,6 +16,8 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Point = System.Windows.Point;
 using Screen = System.Windows.Forms.Screen;
+using ScreenHelper = Privotec.Util.ScreenHelper;
+using Privotec.DrawLineTool.Model;
 
 namespace Privotec.DrawLineTool.UIControl
 {
@@ -367,7 +369,7 @@ namespace Privotec.DrawLineTool.UIControl
 		{
 			// The offset is taken from the working area containing the window's top-left corner,
 			// matching how ShowToolBar adds it back.
-			var area = Privotec.DrawLineTool.Util.ScreenHelper.GetDpiAdaptiveWorkingAreaFromPoint(
+			var area = Privotec.Util.ScreenHelper.GetDpiAdaptiveWorkingAreaFromPoint(
 				new System.Drawing.Point((int)Left, (int)Top));
 			ToolWindowPosition = new Point(Left - area.Left, Top - area.Top);
 			// Saved on every move, so a drag writes the profile repeatedly.
@@ -821,8 +823,8 @@ namespace Privotec.DrawLineTool.UIControl
 			{
 				base.Show();
 			}
-			var workingArea = Privotec.DrawLineTool.Util.ScreenHelper.GetDpiAdaptiveWorkingAreaFromPoint(
-				Privotec.DrawLineTool.Util.ScreenHelper.GetDpiAdaptiveMousePoint());
+			var workingArea = Privotec.Util.ScreenHelper.GetDpiAdaptiveWorkingAreaFromPoint(
+				Privotec.Util.ScreenHelper.GetDpiAdaptiveMousePoint());
 			// The stored position is relative to the working area under the mouse. It is used only
 			// when it lies strictly inside that area; zero, negative or too-large offsets centre
 			// the top-left corner instead. For example, an offset of (120, 40) on an area whose

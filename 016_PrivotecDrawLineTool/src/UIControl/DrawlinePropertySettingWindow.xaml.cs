@@ -13,6 +13,7 @@ using Privotec.DrawLineTool.Graphics;
 using Privotec.DrawLineTool.Model;
 using Privotec.DrawLineTool.Util;
 using Privotec.DrawLineTool.UI;
+using ScreenHelper = Privotec.Util.ScreenHelper;
 
 #endregion
 

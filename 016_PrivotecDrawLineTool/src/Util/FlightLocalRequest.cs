@@ -2,6 +2,7 @@ using System.IO;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Privotec.DrawLineTool.Util;
+using HttpResponse = Privotec.Util.HttpResponse;
 
 namespace Privotec.DrawLineTool.Util
 {

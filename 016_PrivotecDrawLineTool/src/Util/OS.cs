@@ -18,7 +18,7 @@ namespace Privotec.DrawLineTool.Util
         {
             if (DpiScale == 0)
             {
-                using (Graphics graph = Graphics.FromHwnd(IntPtr.Zero))
+                using (var graph = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
                 {
                     // 96 DPI is scale 1.0, so a 144 DPI screen gives 1.5.
                     DpiScale = (double)graph.DpiX / 96;

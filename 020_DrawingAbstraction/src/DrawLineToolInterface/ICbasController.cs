@@ -34,7 +34,9 @@ namespace Drawing.Abstraction.DrawLineToolInterface
         /// </summary>
         enum ActionPage{
             InPage,
-            Global
+            Global,
+            KDataWindow = InPage,
+            Common = Global
         }
 
         /// <summary>
@@ -44,7 +46,9 @@ namespace Drawing.Abstraction.DrawLineToolInterface
             LeftClick,
             RightClick,
             DoubleClick,
-            None
+            None,
+            EnterKey,
+            Click = LeftClick
         }
     }
 }

@@ -14,7 +14,12 @@ namespace Drawing.Abstraction.DrawLineToolInterface
             Info,
             Warning,
             Error,
-            InnerUser
+            InnerUser,
+            debug = Debug,
+            info = Info,
+            warn = Warning,
+            error = Error,
+            traceWhenInnerUser = InnerUser
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -10,8 +9,8 @@ using Privotec.DrawLineTool.Util;
 namespace Privotec.DrawLineTool.Graphics
 {
     /// <summary>
-    /// Base of the lines defined by one, two or three points (_firstPoint, _secondPoint,
-    /// _thirdPoint). Each point is a handle, numbered from 1, and KeyPoints mirrors them.
+    /// Base of the drawings defined by one to four points (_firstPoint, _secondPoint, _thirdPoint,
+    /// _fourthPoint). Each point is a handle, numbered from 1, and KeyPoints mirrors them.
     /// </summary>
     public abstract class GraphicsCommon : GraphicsBase
     {
@@ -21,7 +20,7 @@ namespace Privotec.DrawLineTool.Graphics
         protected Point _fourthPoint;
 
         /// <summary>
-        /// How many of the three points the line uses.
+        /// How many of the points the drawing uses.
         /// </summary>
         protected int _pointCount;
 
@@ -60,12 +59,6 @@ namespace Privotec.DrawLineTool.Graphics
         }
 
         public override int HandleCount => _pointCount;
-
-        /// <summary>Takes the style of new drawings of this kind from its defaults entry.</summary>
-        protected void ApplyDefaults(object entry)
-        {
-            GraphicsDefaults.Apply(this, entry);
-        }
 
         /// <summary>Whether the point was placed: (-1,-1) marks one still to be clicked.</summary>
         protected static bool IsPlaced(Point point)

@@ -45,7 +45,6 @@ namespace Privotec.DrawLineTool.Graphics
                         graphic.UpdateBrushPen();
                     }
 
-                    graphic.ChartFunction = _chartFunction;
                     graphic.Draw(drawingContext);
                 }
             }

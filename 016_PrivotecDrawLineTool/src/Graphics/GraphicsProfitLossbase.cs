@@ -50,11 +50,23 @@ namespace Privotec.DrawLineTool.Graphics
             }
         }
 
-        /// <summary>While drawing, the mouse sets the right end on the entry's level.</summary>
+        /// <summary>
+        /// While drawing, the mouse's price sets the target: level 1 lies that many whole price
+        /// steps from the entry. The range keeps the width it was created with.
+        /// </summary>
         public void InitProfitLossPoint(Point point)
         {
-            _secondPoint = new Point(point.X, _firstPoint.Y);
-            ReloadKeyPointsList();
+            var target = GetLineConfig(1);
+            if (target == null)
+            {
+                return;
+            }
+
+            var steps = Math.Round(Math.Abs(ChartFunction.GetYValueByMouseY(point.Y) - BasePrice) / PriceStep);
+            if (steps > 0)
+            {
+                target.Scale = steps;
+            }
         }
 
         /// <summary>The price of a level: the entry plus or minus its steps.</summary>

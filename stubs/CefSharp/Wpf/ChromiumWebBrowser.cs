@@ -1,0 +1,63 @@
+// Stand-in for CefSharp.Wpf's ChromiumWebBrowser: no browser engine. It shows nothing, keeps the
+// address or HTML it is given, reports each load as finished (FrameLoadEnd) and runs no script.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace CefSharp.Wpf
+{
+    public class ChromiumWebBrowser : ContentControl, IBrowser, IFrame, IDisposable
+    {
+        public static readonly DependencyProperty TitleProperty =
+            DependencyProperty.Register(nameof(Title), typeof(string), typeof(ChromiumWebBrowser),
+                new PropertyMetadata(null, (d, e) => ((ChromiumWebBrowser)d).TitleChanged?.Invoke(d, e)));
+
+        public event DependencyPropertyChangedEventHandler TitleChanged;
+
+        public event EventHandler<FrameLoadEndEventArgs> FrameLoadEnd;
+
+        public string Address { get; private set; }
+
+        public string Html { get; private set; }
+
+        public string Title
+        {
+            get => (string)GetValue(TitleProperty);
+            set => SetValue(TitleProperty, value);
+        }
+
+        public bool IsBrowserInitialized => !IsDisposed;
+
+        public bool IsDisposed { get; private set; }
+
+        public IFrame MainFrame => this;
+
+        string IFrame.Url => Address;
+
+        public void Load(string url)
+        {
+            if (IsDisposed) throw new ObjectDisposedException(nameof(ChromiumWebBrowser));
+            Address = url;
+            Html = null;
+            Title = url;
+            FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(this, this, 200));
+        }
+
+        public void LoadHtml(string html)
+        {
+            if (IsDisposed) throw new ObjectDisposedException(nameof(ChromiumWebBrowser));
+            Address = "about:blank";
+            Html = html;
+            FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(this, this, 200));
+        }
+
+        public void ExecuteJavaScriptAsync(string code, string scriptUrl = "about:blank", int startLine = 1)
+        {
+        }
+
+        public void Dispose()
+        {
+            IsDisposed = true;
+        }
+    }
+}

@@ -586,7 +586,8 @@ public enum ExpItemType
     /// <summary>
     /// 系数
     /// </summary>
-    Coefficient
+    Coefficient,
+    Number = Coefficient
 }
 
 /// <summary>

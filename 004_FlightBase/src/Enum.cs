@@ -1173,6 +1173,7 @@ public enum UnInitiativeFollowType
     FollowConditionally = 1,
     [Description("不追单")]
     NoFollow = 2,
+    UseCounterPrice = Follow, HangSheetAgainstPrice = FollowConditionally,
 }
 
 /// <summary>

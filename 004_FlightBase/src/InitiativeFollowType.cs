@@ -24,6 +24,7 @@ namespace Flight.Base
         /// 不考虑盘口
         /// </summary>
         [Description("不考虑盘口")]
-        IgnoreOrder
+        IgnoreOrder,
+        FOLLOWING = PartialFillNoFollow, PURSUE = PartialFillFollow,
     }
 }

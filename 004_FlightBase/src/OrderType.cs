@@ -15,5 +15,6 @@ namespace Flight.Base
         [Description("超价")] OVER,
         // names the adapters spell differently
         [Description("指定价")] Limit = LMT, [Description("市价")] Market = MKT,
+        [Description("对手价")] AGGRESSIVE = CPT, [Description("排队价")] PARTICIPATE_IN_THE_QUEUE = LINE, [Description("排队价+")] PARTICIPATE_IN_THE_QUEUE_PLUS = OVER + 1,
     }
 }

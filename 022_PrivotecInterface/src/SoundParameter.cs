@@ -1,6 +1,9 @@
+using System;
+
 namespace Privotec.Interface
 {
     public class SoundParameter
     {
+        public Uri SoundUri { get; set; }
     }
 }

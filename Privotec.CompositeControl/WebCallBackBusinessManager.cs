@@ -1,6 +1,6 @@
 using System;
 
-namespace Privotec.CompositeControl.WebIntegration
+namespace Privotec.CompositeControl
 {
     /// <summary>
     /// Hands the purchase pages' callbacks (an order placed, the paid-result page asked for) to the

@@ -1,4 +1,4 @@
-namespace Privotec.CompositeControl.WebIntegration
+namespace Privotec.CompositeControl
 {
     /// <summary>
     /// The business a purchase page reports back for.

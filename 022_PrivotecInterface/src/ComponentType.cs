@@ -157,6 +157,9 @@ namespace Privotec.Interface
        crosshair,
        option_indicator_setter,
        future_indicator_switcher,
-       fushing_ten
+       fushing_ten,
+
+       // the market pages' optional panels (FuncComponentConfigManager)
+       CandleChart, CandlePage_BigWindow, CandlePage_Scrape, CirculationStabilityDistribute, ConceptPlateInfo, ConceptRank, CreditPosition, Dapanliangli, FundCumulativeParticipationChart, FundCumulativeParticipationKline, FundNetInflow, FundPosition, FundVelocity, HKLineBoard, HorizontalMenu, HuaHongAiGu, ImportantInfor, IndicatorCombination, IndustryFundFlowTreeMap, KlineCurrentPrice, Kline_DapanZhibiao, LimitUpAndFallCountTrend, LimitUpThermometer, NewFXLX, ParticipantLongShortPositionAmounts, RemindWarm, RiseFallDistribute, TickChart, TouTiKuang, UpDownsTrend, ZhangDieKuang,
     }
 }

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using Acme.Core;
-using Acme.Interface;
+using Privotec.Core;
+using Privotec.Interface;
 using Flight.API;
-using Jalsavan.Sdk.NewProtocol;
+using static Jalsavan.Sdk.NewProtocol;
 
-namespace Acme.BusinessModule
+namespace Privotec.BusinessModule
 {
     /// <summary>
     /// Process-wide store of which optional panels each market page may show on its trend, K-line

@@ -1,7 +1,5 @@
 using Privotec.Core;
-using Privotec.Quote.Quote;
 using Privotec.Sdk;
-using ServiceDemo;
 using System.Collections.Generic;
 
 namespace Privotec.BusinessModule

@@ -1,5 +1,4 @@
 using Privotec.Core;
-using Privotec.Debugger;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;

@@ -1,6 +1,4 @@
-using Flight.Base.Inter;
 using Privotec.Core;
-using Privotec.Debugger;
 using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;

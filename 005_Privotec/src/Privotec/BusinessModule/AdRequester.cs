@@ -13,7 +13,7 @@ using System.Text.Json;
 using Privotec.Sdk;
 using Privotec.Cbas;
 using Jalsavan.Sdk;
-using Privotec.Sdk.WebIntegration;
+using Privotec.CompositeControl.WebIntegration;
 using Privotec.UI.Controls;
 
 namespace Privotec.BusinessModule

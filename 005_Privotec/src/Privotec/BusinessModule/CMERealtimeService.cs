@@ -9,7 +9,6 @@ using Privotec.UI.Controls;
 using Privotec.UI.StandardWindows;
 using Privotec.UI.Theming;
 using Privotec.Util;
-using ServiceDemo.PrivotecContorl;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

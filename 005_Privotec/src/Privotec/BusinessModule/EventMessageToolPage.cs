@@ -23,7 +23,6 @@ using Label = System.Windows.Controls.Label;
 using TextBlock = System.Windows.Controls.TextBlock;
 using Image = System.Windows.Controls.Image;
 using ProgressBar = System.Windows.Controls.ProgressBar;
-using System.Runtime.Loader;
 
 namespace Privotec.BusinessModule
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using Privotec.CompositeControl.Helpers;
 using Privotec.CompositeControl.WebIntegration;
 using Privotec.Core;
 using Privotec.Interface;

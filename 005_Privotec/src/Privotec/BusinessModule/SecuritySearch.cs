@@ -1,3 +1,4 @@
+using Flight.Base;
 using Privotec.CompositeControl;
 using Privotec.Core;
 using Privotec.Interface;

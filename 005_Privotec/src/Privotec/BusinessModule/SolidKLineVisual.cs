@@ -3,11 +3,8 @@ using System.Windows;
 using System.Windows.Media;
 using Privotec.UI;
 using Privotec.Util;
-using Privotec.CompositeControl.DrawVisual;
 using Privotec.Interface;
-using Privotec.DataModel;
 using Privotec.Interface.DataProvider;
-using Privotec.DataModel.Axis;
 using Privotec.Interface.Axis;
 
 namespace Privotec.BusinessModule

@@ -1186,6 +1186,7 @@ public enum UnInitiativeFollowType
     FollowConditionally = 1,
     [Description("不追单")]
     NoFollow = 2,
+    UseCounterPrice = Follow, HangSheetAgainstPrice = FollowConditionally,
 }
 
 /// <summary>

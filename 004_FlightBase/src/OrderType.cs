@@ -16,5 +16,6 @@ namespace Flight.Base
         // names the adapters spell differently
         [Description("指定价")] Limit = LMT, [Description("市价")] Market = MKT,
         [Description("对手价")] Aggressive = CPT,
+        [Description("对手价")] AGGRESSIVE = CPT, [Description("排队价")] PARTICIPATE_IN_THE_QUEUE = LINE, [Description("排队价+")] PARTICIPATE_IN_THE_QUEUE_PLUS = OVER + 1,
     }
 }

@@ -69,6 +69,13 @@ namespace QuoteServer
                 _ = connection.SendAsync(new QuotePacket(0, kind, new DataResponseV2 { Text = text }));
         }
 
+        /// <summary>Drops every connection, as a server restart or a network cut does; logins stay valid.</summary>
+        public void DropConnections()
+        {
+            foreach (Connection connection in _connections.Keys)
+                connection.Client.Close();
+        }
+
         public void Dispose()
         {
             _listener.Stop();

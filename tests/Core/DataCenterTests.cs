@@ -19,6 +19,7 @@ namespace CoreTests
     public class DataCenterTests : IClassFixture<QuoteServerFixture>
     {
         private static readonly Security Rebar = new Security("UCFS", "rb2605");
+        private static readonly Security Copper = new Security("UCFS", "cu2602");
         private readonly QuoteServerFixture _fixture;
 
         public DataCenterTests(QuoteServerFixture fixture)
@@ -63,6 +64,21 @@ namespace CoreTests
             Assert.Null(session.ConnectedEndPoint);
         }
 
+        private async Task<DataResponseV2> FeedUntilPushed(DataPushJob job, Security security, double latest)
+        {
+            var pushed = new TaskCompletionSource<DataResponseV2>();
+            Action<DataPushJob, DataResponse> handler = (j, response) => pushed.TrySetResult((DataResponseV2)response);
+            job.Pushed += handler;
+            for (int i = 0; i < 50 && !pushed.Task.IsCompleted; i++)
+            {
+                _fixture.Server.FeedTick(security, new Dictionary<QuoteField, object> { [QuoteFields.latest] = latest });
+                await Task.WhenAny(pushed.Task, Task.Delay(100));
+            }
+            job.Pushed -= handler;
+            Assert.True(pushed.Task.IsCompleted);
+            return pushed.Task.Result;
+        }
+
         [Fact]
         public async Task SnapshotThenSubscriptionPushesFedTick()
         {
@@ -74,19 +90,36 @@ namespace CoreTests
             Assert.Equal("螺纹钢2605", values[QuoteFields.security_name]);
 
             DataPushJob job = DataCenter.Current.SubscribeRealtimeV2(Rebar, new List<QuoteField> { QuoteFields.latest });
-            var pushed = new TaskCompletionSource<DataResponseV2>();
-            job.Pushed += (j, response) => pushed.TrySetResult((DataResponseV2)response);
-            for (int i = 0; i < 50 && !pushed.Task.IsCompleted; i++)
-            {
-                _fixture.Server.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3655.0 });
-                await Task.WhenAny(pushed.Task, Task.Delay(100));
-            }
+            DataResponseV2 push = await FeedUntilPushed(job, Rebar, 3655.0);
             job.Stop();
 
-            Assert.True(pushed.Task.IsCompleted);
-            Dictionary<Security, List<Field>> changed = pushed.Task.Result.AsPushChanged();
-            Assert.Contains(QuoteFields.latest, changed[Rebar]);
-            Assert.Equal(3655.0, pushed.Task.Result.Records.Single()[QuoteFields.latest]);
+            Assert.Contains(QuoteFields.latest, push.AsPushChanged()[Rebar]);
+            Assert.Equal(3655.0, push.Records.Single()[QuoteFields.latest]);
+        }
+
+        [Fact]
+        public async Task LostSessionsLogInAgainAndSubscriptionPushesAgain()
+        {
+            await LoginAsync();
+            DataPushJob job = DataCenter.Current.SubscribeRealtimeV2(Copper, new List<QuoteField> { QuoteFields.latest });
+            await FeedUntilPushed(job, Copper, 78430.0);
+            var offline = new TaskCompletionSource<bool>();
+            var online = new TaskCompletionSource<bool>();
+            Action onOffline = () => offline.TrySetResult(true), onOnline = () => online.TrySetResult(true);
+            DataCenter.Current.Offlined += onOffline;
+            DataCenter.Current.Onlined += onOnline;
+            DataCenter.Current.StartSessionMonitor();
+
+            _fixture.Server.DropConnections();
+            await Task.WhenAny(offline.Task, Task.Delay(5000));
+            await Task.WhenAny(online.Task, Task.Delay(10000));
+            DataCenter.Current.Offlined -= onOffline;
+            DataCenter.Current.Onlined -= onOnline;
+
+            Assert.True(offline.Task.IsCompleted && online.Task.IsCompleted);
+            Assert.True(DataCenter.Current.IsM_hqMainOnlined);
+            Assert.Equal(78440.0, (await FeedUntilPushed(job, Copper, 78440.0)).Records.Single()[QuoteFields.latest]);
+            job.Stop();
         }
     }
 }

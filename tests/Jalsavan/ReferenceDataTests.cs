@@ -1,0 +1,58 @@
+using System.IO;
+using Flight.Base;
+using Jalsavan.Sdk;
+using Privotec.Util;
+using Xunit;
+
+namespace Tests.Jalsavan
+{
+    /// <summary>
+    /// The broker companies and their counter files, fetched at login from the web services (here
+    /// the stand-in, reached through the shipped workspace\HttpReplaceConfig.json).
+    /// </summary>
+    [Collection("Jalsavan web")]
+    public class ReferenceDataTests : IDisposable
+    {
+        private readonly WebServer.WebServer _web = new WebServer.WebServer();
+
+        public ReferenceDataTests()
+        {
+            var shipped = JsonHelper.ReadJsonFileData<List<ReplaceConfig>>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "workspace", "HttpReplaceConfig.json"), out bool read);
+            Assert.True(read);
+            foreach (var config in shipped)
+                config.NewUrlString = config.NewUrlString.Replace("127.0.0.1:9702", "127.0.0.1:" + _web.Port);
+            HttpManager.HttpReplaceConfig = shipped;
+        }
+
+        public void Dispose() => _web.Dispose();
+
+        [Fact]
+        public async Task CompaniesLoadDecryptedAndStayAvailableFromTheCacheWhenTheWebIsGone()
+        {
+            await QuerySupport.InitCompany();
+
+            var company = CompanyCollection.Companies.Single(c => c.CompanyID == "C1");
+            Assert.Equal("示范期货", company.CompanyName);
+            var ctp = company.CounterList.Single(c => c.CounterID == 1);
+            Assert.Equal("CTP主席", ctp.CounterName);
+            Assert.Equal("tcp://127.0.0.1:41205", ctp.ApiInfos.Single().TradeIP);
+            Assert.Equal("0000000000000000", AuthSecretStore.Get("C1", 1).AuthCode);
+
+            _web.Dispose();
+            await QuerySupport.InitCompany();
+
+            Assert.Contains(CompanyCollection.Companies, c => c.CompanyID == "C1");
+        }
+
+        [Fact]
+        public async Task CounterAuthFileDownloadsAndMatchesItsMd5()
+        {
+            var saved = Path.Combine(ApplicationHelper.BaseDirectory, "dat", "ufx_license.dat");
+            if (File.Exists(saved)) File.Delete(saved);
+
+            Assert.True(await QuerySupport.LoadAuthFile("ufx_license.dat"));
+            Assert.True(File.Exists(saved));
+            Assert.False(await QuerySupport.LoadAuthFile("no_such_file.dat"));
+        }
+    }
+}

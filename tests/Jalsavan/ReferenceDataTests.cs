@@ -13,16 +13,7 @@ namespace Tests.Jalsavan
     [Collection("Jalsavan web")]
     public class ReferenceDataTests : IDisposable
     {
-        private readonly WebServer.WebServer _web = new WebServer.WebServer();
-
-        public ReferenceDataTests()
-        {
-            var shipped = JsonHelper.ReadJsonFileData<List<ReplaceConfig>>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "workspace", "HttpReplaceConfig.json"), out bool read);
-            Assert.True(read);
-            foreach (var config in shipped)
-                config.NewUrlString = config.NewUrlString.Replace("127.0.0.1:9702", "127.0.0.1:" + _web.Port);
-            HttpManager.HttpReplaceConfig = shipped;
-        }
+        private readonly WebStandIn _web = new WebStandIn();
 
         public void Dispose() => _web.Dispose();
 

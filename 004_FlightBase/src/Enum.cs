@@ -82,6 +82,7 @@ public enum StopOrderType
     /// </summary>
     [ProtoEnum(Name = "LimitStopOrder")]
     [Description("限价止损止盈")] LimitStopOrder = 1,
+    [Description("限价止损止盈")] StopLossAndStopWin = LimitStopOrder,
     /// <summary>
     /// 限价止损
     /// </summary>

@@ -21,6 +21,8 @@ namespace Flight.Base
         /// </summary>
         [Description("开仓委托发出时对价")]
         [ProtoEnum(Name = "CPTWhenOpen")]
-        CPTWhenOpen
+        CPTWhenOpen,
+
+        [Description("第一批成交价")] LastPrice = FirstTradePrice,
     }
 }

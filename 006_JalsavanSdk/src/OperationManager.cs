@@ -43,7 +43,11 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("系列期权")]
         SerialOption,
         [System.ComponentModel.Description("关闭指标广场入口")]
-        CloseIndicatorSquare
+        CloseIndicatorSquare,
+        [System.ComponentModel.Description("套利行情")]
+        Quote_Quotes_UUAM,
+        [System.ComponentModel.Description("套利交易")]
+        Quote_Quotes_UUAMTrade,
     }
 
     /// <summary>

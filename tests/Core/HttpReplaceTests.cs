@@ -14,6 +14,7 @@ namespace CoreTests
     /// program's URLs to the web-services stand-in (started here on a free port, which the file's
     /// URLs are moved to): the operation switches load from it.
     /// </summary>
+    [Collection("Jalsavan web")]
     public class HttpReplaceTests
     {
         [Fact]

@@ -9,6 +9,7 @@
 //   changes since a time (AddCode/DeleteCode record them; -104 before the table's time);
 // - the operation switches (operation.json), the RSA key under which account fields are sent and
 //   the first-upload date of an account, and the web cookies of a signed-in session.
+// - the varieties with their trading sessions (varieties.json): futures, options and spreads.
 using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Net;
@@ -130,6 +131,8 @@ namespace WebServer
                     response.ContentType = "text/xml; charset=utf-8";
                     return Encoding.UTF8.GetBytes("<wlh_query_ctp>" + string.Concat(JArray.Parse(companies).Select(c =>
                         $"<item qsname=\"{WebUtility.HtmlEncode((string)c["company_name"])}\" qsid=\"{WebUtility.HtmlEncode((string)c["qs_id"])}\"/>")) + "</wlh_query_ctp>");
+                case "/futures/varieties":
+                    return Envelope("0", JObject.Parse(File.ReadAllText(Path.Combine(_dataDirectory, "varieties.json"), Encoding.UTF8)));
                 case "/operation":
                     return Envelope("0", JArray.Parse(File.ReadAllText(Path.Combine(_dataDirectory, "operation.json"), Encoding.UTF8)));
                 case "/code/query":

@@ -36,6 +36,19 @@ namespace Tests.Jalsavan
         }
 
         [Fact]
+        public async Task VarietiesLoadWithTheirSessionsAndSpreads()
+        {
+            Assert.True(await VarietyManager.InitVariety());
+
+            var rebar = VarietyManager.VarietyInfos["rb"];
+            Assert.Equal(Exchange_F.SHFE, rebar.Market);
+            Assert.True(rebar.IsNightTrading);
+            Assert.True(TradeTimeServer.IsTradingTime(rebar, new DateTime(2026, 12, 14, 21, 30, 0)));
+            Assert.False(VarietyManager.VarietyInfos["IF"].IsNightTrading);
+            Assert.Equal(ProductClass.Arbitrage, VarietyManager.VarietyInfos["SP m"].ProductClass);
+        }
+
+        [Fact]
         public async Task CounterAuthFileDownloadsAndMatchesItsMd5()
         {
             var saved = Path.Combine(ApplicationHelper.BaseDirectory, "dat", "ufx_license.dat");

@@ -422,6 +422,8 @@ public enum MsgType
     /// </summary>
     [ProtoMember(5)]
     ChangeStartType = 13,
+    // the start type the host sends, as 019's session managers name it
+    LoginType = ChangeStartType,
 
     /// <summary>
     /// 链路代码
@@ -708,6 +710,11 @@ public enum MsgType
 [ProtoContract]
 public enum StartType
 {
+    /// <summary>
+    /// 未指定启动方式
+    /// </summary>
+    None = 0,
+
     /// <summary>
     /// 交易按钮启动
     /// </summary>

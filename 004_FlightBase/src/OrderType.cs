@@ -16,5 +16,13 @@ namespace Flight.Base
         // names the adapters spell differently
         [Description("指定价")] Limit = LMT, [Description("市价")] Market = MKT,
         [Description("对手价")] Aggressive = CPT,
+        [Description("中间价")] MID = 6, [Description("保护价")] Protection = 7,
+        // the price names 010 and 019 map their settings texts to (对价 and 对手价 alike)
+        [Description("对手价")] LimitOrder = CPT, [Description("对手价")] Match = CPT, [Description("对手价")] Bid = CPT,
+        [Description("排队价")] BestOrderTimeOut = LINE, [Description("排队价")] Mine = LINE,
+        [Description("市价")] MarketOrder = MKT, [Description("市价")] OPT_Market = MKT,
+        [Description("超价")] OverOrder = OVER, [Description("超价")] OPT_Supper = OVER,
+        [Description("最新价")] NewestOrder = LAST, [Description("最新价")] OPT_CurrentPrice = LAST,
+        [Description("中间价")] OPT_MiddlePrice = MID,
     }
 }

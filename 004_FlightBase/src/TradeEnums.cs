@@ -17,7 +17,7 @@ namespace Flight.Base
         Swap = 4,
         Spot = 5,
         FX = 6,
-        FutureTrade = Futures,
+        FutureTrade = Futures, OptionTrade = Options, 期权 = Options, 行情 = 17,
         // names the adapters spell differently
         All = 0, None = 0, Unknown = 0,
         Future = Futures, F = Futures,
@@ -94,6 +94,7 @@ namespace Flight.Base
         CreditRedemption,
         // names the adapters spell differently
         Bid = Buy, Ask = Sell,
+        buy = Buy,
     }
 
     public enum PosSide

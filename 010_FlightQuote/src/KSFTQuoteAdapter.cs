@@ -1,4 +1,3 @@
-using Privotec.Sdk.Quote;
 using Jalsavan.Sdk;
 using Flight.Base;
 using KSFT;

@@ -1,4 +1,3 @@
-using ext_t2sdkEx;
 using Flight.API;
 using Flight.Base;
 using Privotec.Api.Quotes;

@@ -6,7 +6,6 @@ using Jalsavan.Sdk;
 using Privotec.Api.Quotes;
 using Privotec.Interface;
 using System.Collections.Concurrent;
-using Privotec.Base;
 
 namespace Flight.Quote
 {

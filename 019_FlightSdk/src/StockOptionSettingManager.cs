@@ -1,6 +1,5 @@
 using Flight.API;
 using Flight.Base;
-using Flight.Extensions.StockOption;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

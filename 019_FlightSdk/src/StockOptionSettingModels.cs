@@ -1,4 +1,3 @@
-using Flight.Extensions.StockOption;
 using System.Collections.Generic;
 
 namespace Flight.Sdk

@@ -16,6 +16,10 @@ namespace Flight.Sdk
         /// <summary>
         /// 行情盘面
         /// </summary>
-        QuoteBoard = 0x0002
+        QuoteBoard = 0x0002,
+        // the areas a layout lists by name (UserManager.ChangeLayoutType)
+        ChartArea = 0x0003,
+        QuoteArea = 0x0004,
+        TradeArea = 0x0005
     }
 }

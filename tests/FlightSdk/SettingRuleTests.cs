@@ -1,0 +1,32 @@
+using Flight.Base;
+using Flight.Sdk;
+using Xunit;
+
+namespace FlightSdkTests
+{
+    /// <summary>
+    /// The order price type a trading screen takes from the saved setting
+    /// (SettingHelpers.GetPriceOrderType over SettingManager's users\setting.xml), per product.
+    /// </summary>
+    public class SettingRuleTests
+    {
+        [Fact]
+        public void SavedPriceTextGivesTheOrderTypeOfItsProduct()
+        {
+            ConfigureKeys.SetBasicSettingssProduct(ProductClass.Future);
+            string key = ConfigureKeys.BasicPrice;
+            SettingManager.Instance.SetValue(key, "排队价", ProductClass.Future);
+            SettingManager.Instance.SetValue(key, "超价", ProductClass.Option);
+
+            Assert.Equal(OrderType.BestOrderTimeOut, SettingHelpers.GetPriceOrderType(key, ProductClass.Future));
+            Assert.Equal(OrderType.OverOrder, SettingHelpers.GetPriceOrderType(key, ProductClass.Option));
+
+            // 对价 and text the rule does not know both fall back to the opponent-price limit order.
+            SettingManager.Instance.SetValue(key, "对价", ProductClass.Future);
+            Assert.Equal(OrderType.LimitOrder, SettingHelpers.GetPriceOrderType(key, ProductClass.Future));
+            SettingManager.Instance.SetValue(key, "阶梯价", ProductClass.Future);
+            Assert.Equal(OrderType.LimitOrder, SettingHelpers.GetPriceOrderType(key, ProductClass.Future));
+            Assert.Equal("阶梯价", SettingManager.Instance.GetValue(key.Replace("-Option-", "-Future-"), "", true));
+        }
+    }
+}

@@ -1254,6 +1254,8 @@ public enum OptionMoneyType
     /// </summary>
     [Description("实值")]
     InTheMoney = 2,
+    // the money type the margin formulas test against (not in the money)
+    [Description("虚值")] NearestMoney = OutofTheMoney,
 }
 
 /// <summary>
@@ -1275,4 +1277,6 @@ public enum OptionSide
     [Description("看跌")]
     [ProtoEnum(Name = "p")]
     P = 1,
+    [Description("看涨")] Call = C, [Description("看涨")] CALL = C,
+    [Description("看跌")] Put = P, [Description("看跌")] PUT = P,
 }

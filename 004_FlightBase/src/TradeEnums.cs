@@ -287,6 +287,7 @@ namespace Flight.Base
         // names the adapters spell differently
         NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0, ALL = 0,
         SSE = SH, INE = 130, GFEX = 131,
+        Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX,
     }
 

@@ -29,7 +29,7 @@ namespace Flight.Quote
             {
                 return -1;
             }
-            return Math.Round(Extension.Divide(1, contractMargin.LongMarginRatioByMoney), 2);//保留两位小数
+            return Math.Round(Flight.Base.Extension.Divide(1, contractMargin.LongMarginRatioByMoney), 2);//保留两位小数
         }
 
         /// <summary>

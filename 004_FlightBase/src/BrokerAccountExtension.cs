@@ -1,0 +1,17 @@
+namespace Flight.Base
+{
+    /// <summary>
+    /// What an account's broker registration says about it.
+    /// </summary>
+    public static class BrokerAccountExtension
+    {
+        /// <summary>
+        /// The counter type of the account's broker counter; default(CounterType) when the
+        /// company list does not know the account.
+        /// </summary>
+        public static CounterType GetCounterType(this BrokerAccount account)
+        {
+            return CompanyCollection.GetCounter(account)?.CounterType ?? default(CounterType);
+        }
+    }
+}

@@ -16,7 +16,7 @@ using Jalsavan.Sdk.FuturePro;
 
 namespace Jalsavan.Sdk
 {
-    public static class QuerySupport
+    public static partial class QuerySupport
     {
         public enum InitDataType
         {

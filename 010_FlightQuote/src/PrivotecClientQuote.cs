@@ -187,11 +187,11 @@ namespace Flight.Quote
                 return null;
             }
             //合约名也没有用，以防万一
-            Code_F code = Code_F._badValue;
+            Code_F code = Code_F.BadValue;
 
             // For option and arbitrage markets the exchange code is taken first from original_code
             // in the data, then from the option code table or the arbitrage manager. If all of
-            // these fail, the code stays _badValue.
+            // these fail, the code stays BadValue.
             if (security.Market.IsProOrderOption() || security.Market.IsArbitrageMarket())
             {
                 object originalCode;

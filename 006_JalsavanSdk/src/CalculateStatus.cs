@@ -11,5 +11,7 @@ namespace Jalsavan.Sdk
         Success,
         Failed,
         Calculating,
+        // the names the analysis callers use
+        CalcOver = Success, GetFail = Failed, CalculatingFailed = Failed, CALCULATE_FAIL = Failed, CALCULATE_ING = Calculating,
     }
 }

@@ -35,5 +35,7 @@ namespace Jalsavan.Sdk
         /// </summary>
         AccountNew,
         [Description("yhzh_info")] TYPE_ASSET = Asset, [Description("zjmx")] TYPE_BANKSERIAL = BankFuturesSerial, [Description("yhpc_info")] TYPE_CLOSEPOSITION = ClosePosition, [Description("cjjl")] TYPE_TRADE = TradeDetail, [Description("yhcs_info")] TYPE_POSITION_DETAIL = PositionDetail,
+        // the five tables the upload sends, as AccountSettlementHandler names them
+        [Description("yhzh_info")] CtpAsset = Asset, [Description("zjmx")] CtpHold = BankFuturesSerial, [Description("yhcs_info")] CtpHoldDetail = PositionDetail, [Description("yhpc_info")] CtpClosePosition = ClosePosition, [Description("cjjl")] CtpTrade = TradeDetail,
     }
 }

@@ -210,6 +210,7 @@ public enum TradeStatus
     [ProtoEnum(Name = "Closed")]
     [Description("闭市")]
     Closed = 7,
+    NotTrading = NoTrading,
 }
 
 /// <summary>
@@ -246,6 +247,10 @@ public enum TradeErrorType
     [ProtoEnum(Name = "ForQuote")]
     ForQuote = 3,
 
+    /// <summary>
+    /// The name TradeCaller checks for a connection that will not come back.
+    /// </summary>
+    AccountNotLogin = DisConnectExit,
 }
 
 
@@ -266,6 +271,7 @@ public enum TradeMsgType
     /// </summary>
     [ProtoEnum(Name = "TradeStatus")]
     TradeStatus = 2,
+    QryInstrumentStatus = TradeStatus, OnTransaction = TransactionInfo,
 }
 /// <summary>
 /// Explicit values 0–2 keep the meaning of a stored or transmitted button type stable if members
@@ -417,6 +423,8 @@ public enum MsgType
     /// </summary>
     [ProtoMember(5)]
     ChangeStartType = 13,
+    // the start type the host sends, as 019's session managers name it
+    LoginType = ChangeStartType,
 
     /// <summary>
     /// 链路代码
@@ -680,6 +688,10 @@ public enum MsgType
     /// </summary>
     ChangeStockOptionFlightState,
 
+    /// <summary>
+    /// 当前柜台编号
+    /// </summary>
+    CounterID,
     /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
     BrokerAccountArchNotice = 700,
 
@@ -699,6 +711,11 @@ public enum MsgType
 [ProtoContract]
 public enum StartType
 {
+    /// <summary>
+    /// 未指定启动方式
+    /// </summary>
+    None = 0,
+
     /// <summary>
     /// 交易按钮启动
     /// </summary>
@@ -1213,7 +1230,8 @@ public enum UseTraderMember
     /// 所有账户
     /// </summary>
     [ProtoEnum(Name = "All")]
-    All = 5
+    All = 5,
+    MethodModule = 6,
 }
 
 
@@ -1237,6 +1255,8 @@ public enum OptionMoneyType
     /// </summary>
     [Description("实值")]
     InTheMoney = 2,
+    // the money type the margin formulas test against (not in the money)
+    [Description("虚值")] NearestMoney = OutofTheMoney,
 }
 
 /// <summary>
@@ -1258,4 +1278,6 @@ public enum OptionSide
     [Description("看跌")]
     [ProtoEnum(Name = "p")]
     P = 1,
+    [Description("看涨")] Call = C, [Description("看涨")] CALL = C,
+    [Description("看跌")] Put = P, [Description("看跌")] PUT = P,
 }

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
+using ResponseArg = Flight.Base.ResponseArg;
 
 namespace Flight.TradeCenter
 {
@@ -438,7 +439,7 @@ namespace Flight.TradeCenter
         /// 查询合约信息
         /// </summary>
         /// <returns></returns>
-        public async Task<ResultInfo<List<ContractInfo>>> GetContractInfo(Flight.TradeCore.GetContractArg arg)
+        public async Task<ResultInfo<List<ContractInfo>>> GetContractInfo(Flight.Base.GetContractArg arg)
         {
             if (adapter == null || isStoped)
             {
@@ -686,7 +687,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.PositionInfo, adapter.GetPositionInfo);
+                return CommonCallService(BusinessType.PositionInfo, () => adapter.GetPositionInfo(false));
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -731,7 +732,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.PositionDetailInfo, () => adapter.GetPositionDetailInfo(isRequestArbitrage));
+                return CommonCallService(BusinessType.PositionDetailInfo, () => adapter.GetPositionDetail(isRequestArbitrage));
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -751,7 +752,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.CombinePositionInfo, adapter.GetCombinePositionInfo);
+                return CommonCallService(BusinessType.CombinePositionInfo, () => adapter.GetPositionInfo(true));
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }

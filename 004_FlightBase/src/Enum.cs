@@ -422,6 +422,8 @@ public enum MsgType
     /// </summary>
     [ProtoMember(5)]
     ChangeStartType = 13,
+    // the start type the host sends, as 019's session managers name it
+    LoginType = ChangeStartType,
 
     /// <summary>
     /// 链路代码
@@ -709,6 +711,11 @@ public enum MsgType
 [ProtoContract]
 public enum StartType
 {
+    /// <summary>
+    /// 未指定启动方式
+    /// </summary>
+    None = 0,
+
     /// <summary>
     /// 交易按钮启动
     /// </summary>

@@ -25,6 +25,8 @@ namespace Flight.API
         /// </summary>
         pnet模拟,
         pnet法米特模拟,
+        // products that 010 and 019 tell apart
+        BossClient, CloudBossClient, TradeClient, Stk, QQH, Stock, MarketSdk, PLUS,
     }
 
     public class ApiController

@@ -692,6 +692,7 @@ public enum MsgType
     /// 当前柜台编号
     /// </summary>
     CounterID,
+
     /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
     BrokerAccountArchNotice = 700,
 
@@ -1232,6 +1233,10 @@ public enum UseTraderMember
     [ProtoEnum(Name = "All")]
     All = 5,
     MethodModule = 6,
+    // the other modules that hold a trade connection, as their callers name them
+    ALL = All, Condi, Trade, StockOption, Future, Show, DealCenter, MultiTrade, ProUI, TradeAndStockOption, Aggregation, Quote,
+    TopScriptTrader, UseTraderUI, AccountInfo, FullBroker, FutOrder, GridStrategy, Login, Member, MultitTradeContr, OnlyStockFuture,
+    Operation, TradeCall, TradePrefund, TradeTerminal, Window,
 }
 
 

@@ -1115,6 +1115,7 @@ namespace Jalsavan.Sdk
             catch (Exception e)
             {
                 APMLogger.AddTradeExceptionAndLocal(e, "QuerySupport.DownloadFile", e.ToString());
+                return false;
             }
             return true;
         }

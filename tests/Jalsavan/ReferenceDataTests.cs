@@ -58,5 +58,20 @@ namespace Tests.Jalsavan
             Assert.True(File.Exists(saved));
             Assert.False(await QuerySupport.LoadAuthFile("no_such_file.dat"));
         }
+
+        [Fact]
+        public async Task CertFileThatCannotBeSavedIsNotLoaded()
+        {
+            var folder = Path.Combine(ApplicationHelper.BaseDirectory, "smkdataC9");
+            File.WriteAllText(folder, "a file where the cert folder should be");
+            try
+            {
+                Assert.False(await QuerySupport.LoadCertFile("ufx_license.dat", "C9", "smk.example"));
+            }
+            finally
+            {
+                File.Delete(folder);
+            }
+        }
     }
 }

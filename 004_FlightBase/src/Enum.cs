@@ -423,6 +423,8 @@ public enum MsgType
     /// </summary>
     [ProtoMember(5)]
     ChangeStartType = 13,
+    // the start type the host sends, as 019's session managers name it
+    LoginType = ChangeStartType,
 
     /// <summary>
     /// 链路代码
@@ -690,6 +692,7 @@ public enum MsgType
     /// 当前柜台编号
     /// </summary>
     CounterID,
+
     /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
     BrokerAccountArchNotice = 700,
 
@@ -709,6 +712,11 @@ public enum MsgType
 [ProtoContract]
 public enum StartType
 {
+    /// <summary>
+    /// 未指定启动方式
+    /// </summary>
+    None = 0,
+
     /// <summary>
     /// 交易按钮启动
     /// </summary>
@@ -1253,6 +1261,8 @@ public enum OptionMoneyType
     /// </summary>
     [Description("实值")]
     InTheMoney = 2,
+    // the money type the margin formulas test against (not in the money)
+    [Description("虚值")] NearestMoney = OutofTheMoney,
 }
 
 /// <summary>
@@ -1274,4 +1284,6 @@ public enum OptionSide
     [Description("看跌")]
     [ProtoEnum(Name = "p")]
     P = 1,
+    [Description("看涨")] Call = C, [Description("看涨")] CALL = C,
+    [Description("看跌")] Put = P, [Description("看跌")] PUT = P,
 }

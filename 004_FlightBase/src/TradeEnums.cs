@@ -17,7 +17,7 @@ namespace Flight.Base
         Swap = 4,
         Spot = 5,
         FX = 6,
-        FutureTrade = Futures,
+        FutureTrade = Futures, OptionTrade = Options, 期权 = Options, 行情 = 17,
         // names the adapters spell differently
         All = 0, None = 0, Unknown = 0,
         Future = Futures, F = Futures,
@@ -25,8 +25,8 @@ namespace Flight.Base
         Combination = 7, Arbitrage = Combination,
         Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
         futures = Futures, Stock = 13, Index = 14, Fund = 15,
-        Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock,
         Adjustable = Combination, SpecialOption = 16,
+        Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock,
     }
 
     /// <summary>
@@ -94,6 +94,7 @@ namespace Flight.Base
         CreditRedemption,
         // names the adapters spell differently
         Bid = Buy, Ask = Sell,
+        buy = Buy,
     }
 
     public enum PosSide
@@ -286,6 +287,7 @@ namespace Flight.Base
         // names the adapters spell differently
         NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0, ALL = 0, 中金所 = CFFEX,
         SSE = SH, INE = 130, GFEX = 131,
+        Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX,
     }
 

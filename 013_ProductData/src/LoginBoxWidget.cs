@@ -22,7 +22,6 @@ using Privotec.Core.Proxy;
 using Privotec.Interface;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Theme;
 using Privotec.Sdk;
 using Privotec.Sdk.FuturePro;
 using Privotec.CompositeControl.WebIntegration;

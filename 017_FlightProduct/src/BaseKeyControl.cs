@@ -5,7 +5,6 @@ using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Window;
 using Privotec.Util;
 using Jalsavan.Sdk;
 using System;

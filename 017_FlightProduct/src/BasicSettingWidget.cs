@@ -9,7 +9,6 @@ using Privotec.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Privotec.UI.JalsavanResx;
 using System.Windows;
 using Privotec.Api.Quotes;
 using Flight.Sdk.Interface;

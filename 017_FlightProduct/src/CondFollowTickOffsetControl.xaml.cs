@@ -9,7 +9,6 @@ using Flight.Base;
 using Jalsavan.Sdk.DiyArbitrage;
 using Jalsavan.Sdk.AppService;
 using System.Collections.ObjectModel;
-using Privotec.UI.Theme;
 
 namespace Flight.Product
 {

@@ -17,8 +17,6 @@ using Flight.Sdk;
 using Privotec.CompositeControl;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.CustomControl;
-using Privotec.UI.Resources;
 using Privotec.Util;
 using Jalsavan.Sdk;
 using CheckBox = System.Windows.Controls.CheckBox;

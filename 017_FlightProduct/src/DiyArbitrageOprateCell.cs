@@ -3,7 +3,6 @@ using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Utils;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

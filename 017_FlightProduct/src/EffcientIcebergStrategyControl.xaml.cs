@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using Flight.BusinessModule;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Resources.LocalizedString;
-using Privotec.UI.Resources.Providers;
 using Flight.Base;
 using Flight.Sdk;
 

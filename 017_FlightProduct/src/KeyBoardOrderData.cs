@@ -1,5 +1,4 @@
 using Privotec.UI.Controls;
-using Privotec.UI.Theme;
 using System.ComponentModel;
 using System.Windows.Controls.Primitives;
 using System.Windows;

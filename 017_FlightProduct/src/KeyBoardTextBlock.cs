@@ -1,6 +1,5 @@
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Theme;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Data;

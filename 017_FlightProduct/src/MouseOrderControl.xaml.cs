@@ -13,7 +13,6 @@ using Privotec.Interface.Rpc;
 using Privotec.Sdk.ModuleModel;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Data;
 using Privotec.UI.StandardWindows;
 using Privotec.Util;
 using System.Windows;

@@ -7,7 +7,6 @@ using Privotec.UI;
 using Privotec.Base;
 using Jalsavan.Sdk;
 using Privotec.Interface;
-using Privotec.UI.Tools;
 using Privotec.UI.StandardWindows;
 using Flight.Sdk.Base;
 using Flight.BusinessModule;

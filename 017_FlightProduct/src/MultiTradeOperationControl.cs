@@ -9,7 +9,6 @@ using Privotec.UI;
 using Privotec.Base;
 using Jalsavan.Sdk;
 using Privotec.Interface;
-using Privotec.UI.Tools;
 using Privotec.UI.StandardWindows;
 using Flight.Base;
 using Flight.Sdk.Base;

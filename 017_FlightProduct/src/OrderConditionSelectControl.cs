@@ -1,7 +1,6 @@
 using Flight.BusinessModule;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Resources;
 using Privotec.Util;
 using System;
 using System.Windows;

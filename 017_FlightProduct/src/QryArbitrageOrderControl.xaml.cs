@@ -7,7 +7,6 @@ using Privotec.CompositeControl;
 using Privotec.Core;
 using Privotec.DataModel;
 using Privotec.UI;
-using Privotec.UI.Common;
 using Privotec.UI.StandardWindows;
 using Privotec.Util;
 using System;

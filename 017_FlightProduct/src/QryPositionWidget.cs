@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Controls.Grids;
 using Flight.Base;
 using Flight.Product.Clients.Product;
 using Flight.BusinessModule.QueryConfigsManager;

@@ -22,7 +22,6 @@ using Privotec.Util;
 using Jalsavan.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Element;
 using Privotec.UI.StandardWindows;
 using Privotec.Widget;
 using System;

@@ -1,8 +1,6 @@
 using Flight.Base;
 using Privotec.CompositeControl;
 using Privotec.UI.Controls;
-using Privotec.UI.Theme;
-using Privotec.UI.Window;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

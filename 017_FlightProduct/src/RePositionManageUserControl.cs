@@ -13,7 +13,6 @@ using Privotec.UI;
 using Privotec.Util;
 using System.Collections.ObjectModel;
 using Privotec.BusinessModule;
-using Privotec.UI.Behaviors;
 using Privotec.Util.PinYin;
 using Jalsavan.Sdk;
 using Privotec.CompositeControl;

@@ -4,7 +4,6 @@ using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

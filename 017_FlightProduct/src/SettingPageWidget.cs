@@ -11,7 +11,6 @@ using Privotec.Interface.Rpc;
 using Privotec.Sdk.OperationUI;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.UI.Core.Events;
 using System;
 using System.Collections.Generic;
 using System.Windows;

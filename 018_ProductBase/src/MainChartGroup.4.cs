@@ -14,7 +14,6 @@ using Privotec.Sdk.ModuleModel;
 using Privotec.BusinessModule;
 using Privotec.UI.Controls;
 using Privotec.UI;
-using Privotec.UI.QuotationEntity;
 using Flight.API;
 using Flight.Base;
 using Jalsavan.Sdk;

@@ -15,11 +15,9 @@ using Privotec.Interface.Rpc;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
 using Privotec.UI;
-using Privotec.UI.Theme;
 using Privotec.Util;
 using static Privotec.Sdk.ModuleModel.DataFeedSetting;
 using Jalsavan.Sdk;
-using Privotec.UI.MultiScreen;
 using Privotec.Component.PrivotecLog;
 
 namespace Product.Base

@@ -16,7 +16,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using Flight.Util;
-using Privotec.UI.Dialog;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;

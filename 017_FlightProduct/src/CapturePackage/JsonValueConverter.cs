@@ -1,6 +1,5 @@
 using Privotec.Base;
 using Privotec.Lib;
-using Privotec.UI.StyleEdit;
 using ICSharpCode.AvalonEdit;
 using System;
 using System.Windows;

@@ -1,6 +1,4 @@
 using Privotec.UI;
-using Privotec.UI.Model;
-using Privotec.UI.UControl;
 using Privotec.Util;
 using System;
 using System.IO.Compression;

@@ -3,10 +3,7 @@ using Flight.Base;
 using Flight.BusinessModule;
 using Privotec.Core;
 using Privotec.Interface;
-using Privotec.UI.Common;
 using Privotec.UI.Controls;
-using Privotec.UI.Core.Commands;
-using Privotec.UI.MvvmBase;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +13,6 @@ using System.Windows.Controls;
 using Privotec.Sdk;
 using Privotec.Util;
 using Jalsavan.Sdk;
-using Privotec.UI.Mvvm;
 
 namespace Flight.Product.CustomControls
 {

@@ -13,7 +13,6 @@ using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.UI.StandardWindows;
-using Privotec.UI.Theme;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Jalsavan.Sdk;
 using Privotec.UI.Controls;
-using Privotec.UI.Theme;
 using Flight.Sdk;
 
 namespace Flight.Product.SettingPage

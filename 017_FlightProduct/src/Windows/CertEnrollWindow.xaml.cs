@@ -5,7 +5,6 @@ using Flight.Sdk.Business;
 using Privotec.CompositeControl;
 using Privotec.Interface;
 using Privotec.UI;
-using Privotec.UI.Events;
 using Privotec.UI.StandardWindows;
 using System;
 using System.Linq;

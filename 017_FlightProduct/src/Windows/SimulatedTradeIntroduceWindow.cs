@@ -6,8 +6,6 @@ using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.CompositeControl.Quote;
 using CefSharp;
-using Privotec.UI.Windows;
-using Privotec.UI.DataModel;
 using Flight.Sdk;
 using Flight.Sdk.Trade.ExModel;
 using Flight.Sdk.Log;

@@ -1,4 +1,3 @@
-using Privotec.UI.Chart.Model;
 
 namespace Privotec.BusinessModule
 {

@@ -5,7 +5,6 @@ using Privotec.Core;
 using Privotec.UI.Controls;
 using Privotec.UI;
 using System.Windows;
-using Privotec.UI.Theme;
 using Privotec.CompositeControl;
 using Privotec.Sdk;
 

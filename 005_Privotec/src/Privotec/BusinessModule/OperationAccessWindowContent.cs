@@ -8,7 +8,6 @@ using Privotec.Util;
 using Privotec.Sdk;
 using Privotec.UI.Controls;
 using Privotec.UI;
-using Privotec.UI.Theme;
 using Privotec.Cbas;
 using Jalsavan.Sdk;
 using Privotec.Core;

@@ -1,6 +1,5 @@
 using Privotec.Core;
 using Privotec.UI;
-using Privotec.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

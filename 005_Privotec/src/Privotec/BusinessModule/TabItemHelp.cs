@@ -1,7 +1,6 @@
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
 using Privotec.UI;
-using Privotec.UI.Theme;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

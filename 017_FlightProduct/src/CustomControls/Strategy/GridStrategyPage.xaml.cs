@@ -12,7 +12,6 @@ using Privotec.Sdk.ModuleModel;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.UI.StandardWindows;
-using Privotec.UI.Theme;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

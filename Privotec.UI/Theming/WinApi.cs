@@ -5,7 +5,7 @@ namespace Privotec.UI.Theming
 {
     /// <summary>
     /// The Win32 calls the windows make: windows and monitors (user32), the process (kernel32), and
-    /// writing the ini files of the chart groups (kernel32).
+    /// writing the ini files of the chart groups (kernel32), and the web session's cookies (wininet).
     /// </summary>
     public static class WinApi
     {
@@ -54,6 +54,14 @@ namespace Privotec.UI.Theming
         [DllImport("kernel32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool TerminateProcess(IntPtr hProcess, uint uExitCode);
+
+        /// <summary>
+        /// Sets a cookie for <paramref name="url"/> in the system's web session (the embedded
+        /// browser shares it).
+        /// </summary>
+        [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool InternetSetCookie(string url, string cookieName, string cookieData);
 
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
         public static extern long WritePrivateProfileString(string section, string key, string val, string filePath);

@@ -371,7 +371,9 @@ public enum ClosePositionVolumeType
     AllAvaliable,
 
     [Description("该合约默认手数")]
-    Default
+    Default,
+    [Description("该合约全部可用持仓")] AvailableVolume = AllAvaliable,
+    [Description("该合约默认手数")] HoldingVolume = Default,
 }
 
 /// <summary>
@@ -584,7 +586,8 @@ public enum ExpItemType
     /// <summary>
     /// 系数
     /// </summary>
-    Coefficient
+    Coefficient,
+    Number = Coefficient
 }
 
 /// <summary>

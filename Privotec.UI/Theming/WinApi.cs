@@ -59,14 +59,6 @@ namespace Privotec.UI.Theming
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool TerminateProcess(IntPtr hProcess, uint uExitCode);
 
-        /// <summary>
-        /// Sets a cookie for <paramref name="url"/> in the system's web session (the embedded
-        /// browser shares it).
-        /// </summary>
-        [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        public static extern bool InternetSetCookie(string url, string cookieName, string cookieData);
-
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
         public static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
     }

@@ -18,7 +18,6 @@ using Privotec.UI;
 using Privotec.Util;
 using Jalsavan.Sdk;
 using Privotec.UI.Controls;
-using Brushes = Privotec.UI.Brushes;
 using Privotec.Interface;
 
 namespace Flight.Product.TradeToolBar

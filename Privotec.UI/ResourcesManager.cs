@@ -36,13 +36,14 @@ namespace Privotec.UI
         }
 
         /// <summary>
-        /// The theme's dictionary: its brushes and fonts, with the icon geometries merged in first.
-        /// Every theme name uses the one default scheme.
+        /// The theme's dictionary: its brushes and fonts, with the icon geometries merged in first
+        /// and the interface strings after them. Every theme name uses the one default scheme.
         /// </summary>
         public ResourceDictionary LoadTheme(string themeName)
         {
             var theme = Load("Themes/Brushes.xaml");
             theme.MergedDictionaries.Insert(0, Load("Themes/Icons.xaml"));
+            theme.MergedDictionaries.Add(Load("Themes/Strings.xaml"));
             return theme;
         }
 

@@ -3,6 +3,7 @@ using Xunit;
 
 namespace Tests.Sdk
 {
+    [Collection("Sdk")]
     public class CbasTests
     {
         [Fact]

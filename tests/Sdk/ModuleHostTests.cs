@@ -18,6 +18,7 @@ namespace Tests.Sdk
         }
     }
 
+    [Collection("Sdk")]
     public class ModuleHostTests
     {
         [Fact]

@@ -1,4 +1,3 @@
-using Drawing.Abstraction.Helper;
 using Drawing.Abstraction.Interface;
 using Drawing.Abstraction.Manager;
 using Privotec.Core;
@@ -12,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -2773,7 +2773,7 @@ namespace Privotec.DrawLineTool
         /// </summary>
         /// <param name="point"></param>
         /// <param name="isClear"></param>
-        public void DrawCiXiLine(Point point, bool isClear)
+        public void DrawCiXiLine(Point point, bool isClear = false)
         {
             this._ciXiVisual.DrawDashedLine(point, isClear);
         }

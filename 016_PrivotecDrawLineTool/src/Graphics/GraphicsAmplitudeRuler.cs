@@ -1,9 +1,8 @@
-using Privotec.DrawLineTool.Data;
 using Privotec.DrawLineTool.UI;
-using Privotec.DrawLineTool.UI.BrushConvert;
 using Privotec.DrawLineTool.Util;
 using System.Windows;
 using System.Windows.Media;
+using Privotec.DrawLineTool.Model;
 
 namespace Privotec.DrawLineTool.Graphics
 {

@@ -1,7 +1,6 @@
-using Privotec.DrawLineTool.Data;
-using Privotec.DrawLineTool.UI.BrushConvert;
 using System.Windows;
 using System.Windows.Media;
+using Privotec.DrawLineTool.Model;
 
 namespace Privotec.DrawLineTool.Graphics
 {

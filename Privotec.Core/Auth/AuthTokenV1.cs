@@ -12,7 +12,12 @@ namespace Privotec.Core.Auth.V1
 
         public AuthPassport AuthPassport { get; set; }
 
-        /// <summary>The login is the guest account's (user name "guest"), as UserRecord.IsGuest tells.</summary>
-        public bool IsGuest => string.Equals(Info?.InputUserName, "guest", StringComparison.OrdinalIgnoreCase);
+        public string UserId => Info?.UserID ?? string.Empty;
+
+        /// <summary>A login of the machine's guest account.</summary>
+        public bool IsGuest => Info?.InputUserName == "guest";
+
+        /// <summary>The product the token logs in to the quote servers for; sent with the session login when set.</summary>
+        public string ProductValue { get; set; } = string.Empty;
     }
 }

@@ -5,7 +5,7 @@ namespace Privotec.UI.Theming
 {
     /// <summary>
     /// The Win32 calls the windows make: windows and monitors (user32), the process (kernel32), and
-    /// writing the ini files of the chart groups (kernel32).
+    /// writing the ini files of the chart groups (kernel32), and the web session's cookies (wininet).
     /// </summary>
     public static class WinApi
     {

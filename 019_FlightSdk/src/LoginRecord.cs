@@ -1,4 +1,3 @@
-using Privotec.Interface.WpfControl;
 
 namespace Flight.Sdk
 {

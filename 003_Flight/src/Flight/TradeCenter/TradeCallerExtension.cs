@@ -305,7 +305,7 @@ namespace Flight.TradeCenter
             // The long money ratio is used for the short side as well.
             double marginRatio = contractMargin.LongMarginRatioByMoney;
             double marginShort;
-            if (code.OptionSide == OptionSide.Call)
+            if (code.OptionSide == OptionSide.C)
             {
                 // For a call, the floor is half the margin of the underlying. For a put, the floor
                 // is half the margin worked out at the strike price.
@@ -433,11 +433,11 @@ namespace Flight.TradeCenter
             {
                 return OptionMoneyType.AtTheMoney;
             }
-            else if (code.OptionSide == OptionSide.Call && price > code.ExecutePrice)
+            else if (code.OptionSide == OptionSide.C && price > code.ExecutePrice)
             {
                 return OptionMoneyType.InTheMoney;
             }
-            else if (code.OptionSide == OptionSide.Put && price < code.ExecutePrice)
+            else if (code.OptionSide == OptionSide.P && price < code.ExecutePrice)
             {
                 return OptionMoneyType.InTheMoney;
             }

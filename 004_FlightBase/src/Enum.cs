@@ -82,6 +82,7 @@ public enum StopOrderType
     /// </summary>
     [ProtoEnum(Name = "LimitStopOrder")]
     [Description("限价止损止盈")] LimitStopOrder = 1,
+    [Description("限价止损止盈")] StopLossAndStopWin = LimitStopOrder,
     /// <summary>
     /// 限价止损
     /// </summary>
@@ -1194,6 +1195,7 @@ public enum UnInitiativeFollowType
     FollowConditionally = 1,
     [Description("不追单")]
     NoFollow = 2,
+    UseCounterPrice = Follow, HangSheetAgainstPrice = FollowConditionally,
 }
 
 /// <summary>
@@ -1259,6 +1261,8 @@ public enum OptionMoneyType
     /// </summary>
     [Description("实值")]
     InTheMoney = 2,
+    // the money type the margin formulas test against (not in the money)
+    [Description("虚值")] NearestMoney = OutofTheMoney,
 }
 
 /// <summary>
@@ -1280,4 +1284,6 @@ public enum OptionSide
     [Description("看跌")]
     [ProtoEnum(Name = "p")]
     P = 1,
+    [Description("看涨")] Call = C, [Description("看涨")] CALL = C,
+    [Description("看跌")] Put = P, [Description("看跌")] PUT = P,
 }

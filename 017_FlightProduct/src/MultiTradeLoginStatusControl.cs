@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using Privotec.UI;
 using Jalsavan.Sdk;
 using Privotec.Interface;
-using Privotec.UI.Tools;
 using Privotec.UI.StandardWindows;
 using Flight.Sdk.Base;
 using Flight.BusinessModule;

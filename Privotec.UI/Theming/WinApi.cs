@@ -5,11 +5,15 @@ namespace Privotec.UI.Theming
 {
     /// <summary>
     /// The Win32 calls the windows make: windows and monitors (user32), the process (kernel32), and
-    /// writing the ini files of the chart groups (kernel32).
+    /// writing the ini files of the chart groups (kernel32), and the web session's cookies (wininet).
     /// </summary>
     public static class WinApi
     {
         public const uint MONITOR_DEFAULTTONEAREST = 2;
+
+        /// <summary>Sets a cookie for a URL in the system's internet settings (wininet).</summary>
+        [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern bool InternetSetCookie(string lpszUrlName, string lpszCookieName, string lpszCookieData);
 
         [StructLayout(LayoutKind.Sequential)]
         public struct RECT

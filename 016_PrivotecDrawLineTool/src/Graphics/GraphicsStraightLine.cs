@@ -1,8 +1,7 @@
-using Privotec.DrawLineTool.Data;
-using Privotec.DrawLineTool.UI.BrushConvert;
 using Privotec.DrawLineTool.Util;
 using System.Windows;
 using System.Windows.Media;
+using Privotec.DrawLineTool.Model;
 
 namespace Privotec.DrawLineTool.Graphics
 {

@@ -1,5 +1,4 @@
 using Privotec.Lib;
-using Privotec.UI.StyleEdit;
 using ICSharpCode.AvalonEdit;
 using System;
 using System.Windows;

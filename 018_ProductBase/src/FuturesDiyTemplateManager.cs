@@ -1,11 +1,8 @@
-using Privotec.Sdk;
-using Privotec.Sdk.MultiScreen;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows.Controls;
 using Jalsavan.Sdk;
 
 namespace Product.Base

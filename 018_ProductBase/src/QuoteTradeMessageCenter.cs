@@ -5,7 +5,6 @@ using Privotec.Core;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;
-using Privotec.TradeEntry;
 using Privotec.Util;
 using Jalsavan.Sdk;
 using System;

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Privotec.UI;
 using Jalsavan.Sdk;
 using Privotec.Interface;
-using Privotec.UI.Tools;
 using Privotec.UI.StandardWindows;
 using Flight.Base;
 using Flight.Sdk.Base;

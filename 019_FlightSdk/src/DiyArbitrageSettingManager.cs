@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Flight.Sdk
 {
-    public class DiyArbitrageSettingManager
+    public class DiyArbitrageSettingManager : Jalsavan.Sdk.IConfigPersister
     {
         private DiyArbitrageSettingConfig _settingConfig;
         private static DiyArbitrageSettingManager _instance;
@@ -51,10 +51,14 @@ namespace Flight.Sdk
             }
         }
 
-        private string FilePath
+        public string FilePath
         {
             get
             {
+                if (_filePath != null)
+                {
+                    return _filePath;
+                }
                 var account = Jalsavan.Sdk.NewProtocol.CurrentToken.Info.Account;
                 // The path is the same fixed file under the "users" folder of the application base
                 // directory, whoever is logged in.
@@ -94,6 +98,34 @@ namespace Flight.Sdk
         private DiyArbitrageSettingManager()
         {
 
+        }
+
+        /// <summary>
+        /// The manager as the configuration service's persister of this file (relative paths
+        /// under the application base directory).
+        /// </summary>
+        public DiyArbitrageSettingManager(string filePath)
+        {
+            _filePath = Path.IsPathRooted(filePath) ? filePath : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, filePath);
+        }
+
+        private readonly string _filePath;
+
+        public Type ConfigType => typeof(DiyArbitrageSettingConfig);
+
+        /// <summary>
+        /// The settings in the file, or the defaults when there is none.
+        /// </summary>
+        public object Load()
+        {
+            return SettingConfig;
+        }
+
+        public void Save(object config)
+        {
+            SettingConfig = (DiyArbitrageSettingConfig)config;
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            SaveChartConfigFile();
         }
         #endregion
         /// <summary>

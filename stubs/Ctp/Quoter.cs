@@ -1,6 +1,7 @@
 // Stand-in for the CTP managed market-data API (Ctp.Core): Quoter, the session with one
 // market-data front (CtpQuoteFront). It connects, logs in (a market-data front takes any user)
-// and sends the ticks of the instruments subscribed. Requests return 0 when sent, -1 with no
+// and sends the ticks of the instruments subscribed (each one's latest at subscription and at
+// login). Requests return 0 when sent, -1 with no
 // connection; answers arrive later on a pool thread, in the order a front sends them.
 using System;
 using System.Collections.Generic;
@@ -14,6 +15,7 @@ namespace Ctp.Core
     {
         private readonly List<string> fronts = new List<string>();
         private readonly HashSet<string> subscribed = new HashSet<string>();
+        private readonly Dictionary<string, RtnDepthMarketResponseData> sent = new Dictionary<string, RtnDepthMarketResponseData>();
         private readonly object postLock = new object();
         private Task last = Task.CompletedTask;
         private CtpQuoteFront front;
@@ -60,6 +62,20 @@ namespace Ctp.Core
                 loggedIn = true;
                 var rsp = new UserLoginResponseData { FrontID = 1, SessionID = requestID, TradingDay = DateTime.Now.ToString("yyyyMMdd"), LoginTime = DateTime.Now.ToString("HH:mm:ss") };
                 UserLoginResponse?.Invoke(rsp, new ResponseInformation { ErrorID = 0, ErrorMsg = "正确" }, requestID, true);
+                // Instruments subscribed before the login get their latest tick now.
+                List<string> ids;
+                lock (subscribed)
+                {
+                    ids = new List<string>(subscribed);
+                }
+                foreach (var id in ids)
+                {
+                    var tick = front?.Latest(id);
+                    if (tick != null)
+                    {
+                        Deliver(tick);
+                    }
+                }
             });
             return 0;
         }
@@ -132,8 +148,10 @@ namespace Ctp.Core
             var copy = (RtnDepthMarketResponseData)typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(tick, null);
             Post(() =>
             {
-                if (loggedIn && IsSubscribed(copy.InstrumentID))
+                // A tick fed once is sent once, though it may be queued both at login and as fed.
+                if (loggedIn && IsSubscribed(copy.InstrumentID) && !(sent.TryGetValue(copy.InstrumentID, out var last) && ReferenceEquals(last, tick)))
                 {
+                    sent[copy.InstrumentID] = tick;
                     OnRtnDepthMarketData?.Invoke(copy);
                 }
             });

@@ -1,0 +1,29 @@
+using System.IO;
+using Flight.Base;
+using Flight.Sdk;
+using Xunit;
+
+namespace FlightSdkTests
+{
+    /// <summary>
+    /// The DIY-arbitrage trade settings as the configuration service persists them
+    /// (new DiyArbitrageSettingManager(path) registered as a config persister).
+    /// </summary>
+    public class DiyArbitrageSettingPersisterTests
+    {
+        [Fact]
+        public void SavedSettingsAreLoadedByTheNextPersister()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "DiyArbitrage", "TradeSetting.json");
+            var first = new DiyArbitrageSettingManager(path);
+            var config = (DiyArbitrageSettingConfig)first.Load();
+            Assert.Equal(OrderType.Aggressive, config.DefaultTriggerOrderType);
+
+            config.DefaultTriggerOrderType = OrderType.LAST;
+            first.Save(config);
+
+            var loaded = (DiyArbitrageSettingConfig)new DiyArbitrageSettingManager(path).Load();
+            Assert.Equal(OrderType.LAST, loaded.DefaultTriggerOrderType);
+        }
+    }
+}

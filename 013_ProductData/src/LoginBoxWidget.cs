@@ -22,6 +22,7 @@ using Privotec.Core.Proxy;
 using Privotec.Interface;
 using Privotec.UI;
 using Privotec.UI.Controls;
+using OkButton = Product.Data.BaseControl.OkButton;
 using Privotec.Sdk;
 using Privotec.Sdk.FuturePro;
 using Privotec.CompositeControl.WebIntegration;

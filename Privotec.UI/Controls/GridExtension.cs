@@ -34,6 +34,11 @@ namespace Privotec.UI.Controls
             grid.Children.Add(element);
         }
 
+        public static void AddElement(this Grid grid, UIElement element, int row, int column = 0, int rowSpan = 1, int columnSpan = 1)
+        {
+            grid.AddChild(element, row, column, rowSpan, columnSpan);
+        }
+
         public static void AddChildFLight(this Grid grid, UIElement element, int row, int column = 0, int rowSpan = 1, int columnSpan = 1)
         {
             grid.AddChild(element, row, column, rowSpan, columnSpan);

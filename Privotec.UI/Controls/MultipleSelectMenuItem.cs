@@ -1,12 +1,19 @@
-using System.Windows.Controls;
+using System.Windows;
 
 namespace Privotec.UI.Controls
 {
     /// <summary>
-    /// A checkable menu item that leaves its menu open, so several items can be chosen at once.
+    /// A checkable menu item that leaves its menu open, so several items can be chosen at once; it
+    /// can mark itself new as a NewMenuItem does.
     /// </summary>
-    public class MultipleSelectMenuItem : MenuItem
+    public class MultipleSelectMenuItem : NewMenuItem
     {
+        public Visibility NewTipsVisibility
+        {
+            get => ShowNewTips;
+            set => ShowNewTips = value;
+        }
+
         public MultipleSelectMenuItem()
         {
             IsCheckable = true;

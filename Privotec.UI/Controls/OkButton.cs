@@ -16,13 +16,5 @@ namespace Privotec.UI.Controls
             SetResourceReference(BackgroundProperty, BrushKeys.Blue6);
             SetResourceReference(BorderBrushProperty, BrushKeys.Blue6);
         }
-
-        /// <summary>
-        /// The content is the string resource <paramref name="contentKey"/>.
-        /// </summary>
-        public OkButton(string contentKey) : this(true)
-        {
-            SetResourceReference(ContentProperty, contentKey);
-        }
     }
 }

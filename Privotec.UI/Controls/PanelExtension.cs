@@ -8,9 +8,11 @@ namespace Privotec.UI.Controls
     /// </summary>
     public static class PanelExtension
     {
+        public static readonly DependencyProperty BackgroundKeyProperty = ResourceKeyProperty.Register("BackgroundKey", typeof(PanelExtension), Panel.BackgroundProperty);
+
         public static void SetBackgroundKey(this Panel panel, string backgroundKey)
         {
-            panel.SetResourceReference(Panel.BackgroundProperty, backgroundKey);
+            panel.SetValue(BackgroundKeyProperty, backgroundKey);
         }
 
         public static void AddChild(this Panel panel, UIElement element)

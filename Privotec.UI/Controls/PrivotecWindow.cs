@@ -34,12 +34,6 @@ namespace Privotec.UI.Controls
             SetResourceReference(BorderBrushProperty, BrushKeys.L2);
             BorderThickness = new Thickness(1);
             CaptionBar = new CaptionBar();
-            MinimizeButton = MakeSystemButton("—", (s, e) => WindowState = WindowState.Minimized);
-            MaximizeButton = MakeSystemButton("□", (s, e) => WindowState = WindowState == WindowState.Maximized ? WindowState.Normal : WindowState.Maximized);
-            CloseButton = MakeSystemButton("✕", (s, e) => Close());
-            CaptionBar.ButtonDock.Children.Add(CloseButton);
-            CaptionBar.ButtonDock.Children.Add(MaximizeButton);
-            CaptionBar.ButtonDock.Children.Add(MinimizeButton);
             CaptionBar.MouseLeftButtonDown += (s, e) => DragMoveSafe(e);
             if (isUseShadow)
             {
@@ -56,11 +50,47 @@ namespace Privotec.UI.Controls
 
         public CaptionBar CaptionBar { get; }
 
-        public Button MinimizeButton { get; }
+        /// <summary>
+        /// The caption bar's title text.
+        /// </summary>
+        public string title
+        {
+            get => CaptionBar.Title.Text;
+            set => SetTitleContent(value);
+        }
 
-        public Button MaximizeButton { get; }
+        public Button MinimizeButton => CaptionBar.SystemButtons.MinimizeButton;
 
-        public Button CloseButton { get; }
+        public Button MaximizeButton => CaptionBar.SystemButtons.MaximizeButton;
+
+        public Button CloseButton => CaptionBar.SystemButtons.CloseButton;
+
+        /// <summary>
+        /// Shows the logo and puts the application in the tray (SystemButtonGroup.notifyicon);
+        /// double-clicking the tray icon brings this window back.
+        /// </summary>
+        public void init_notifyicon()
+        {
+            CaptionBar.logo_image_box.Visibility = Visibility.Visible;
+            SystemButtonGroup.notifyicon?.Dispose();
+            SystemButtonGroup.notifyicon = new System.Windows.Forms.NotifyIcon
+            {
+                Text = Title,
+                Icon = System.Drawing.SystemIcons.Application,
+                Visible = true,
+            };
+            SystemButtonGroup.notifyicon.DoubleClick += (s, e) =>
+            {
+                SetShowInTaskbar(true);
+                Show();
+                if (WindowState == WindowState.Minimized)
+                {
+                    WindowState = WindowState.Normal;
+                }
+                Activate();
+            };
+            Closed += (s, e) => SystemButtonGroup.notifyicon?.Dispose();
+        }
 
         /// <summary>
         /// Shows the title bar's content (a string as the title text).
@@ -112,21 +142,6 @@ namespace Privotec.UI.Controls
         }
 
         /// <summary>
-        /// Esc closes the window.
-        /// </summary>
-        public void EnableEscapeQuit()
-        {
-            PreviewKeyDown += (s, e) =>
-            {
-                if (e.Key == Key.Escape)
-                {
-                    e.Handled = true;
-                    Close();
-                }
-            };
-        }
-
-        /// <summary>
         /// The window that holds <paramref name="element"/>, or null.
         /// </summary>
         public static Window GetParentWindow(DependencyObject element)
@@ -135,11 +150,11 @@ namespace Privotec.UI.Controls
         }
 
         /// <summary>
-        /// The elements inside a caption bar's content take mouse clicks (they are hit-test visible).
+        /// The element put in the title bar takes mouse clicks (it is hit-test visible).
         /// </summary>
-        public static void SetCanHitInTitle(CaptionBar captionBar)
+        public static void SetCanHitInTitle(UIElement element)
         {
-            captionBar.IsHitTestVisible = true;
+            element.IsHitTestVisible = true;
         }
 
         /// <summary>
@@ -172,14 +187,6 @@ namespace Privotec.UI.Controls
             var frame = (DockPanel)oldContent;
             body.Content = newContent;
             Content = frame;
-        }
-
-        private Button MakeSystemButton(string glyph, RoutedEventHandler click)
-        {
-            var button = new WindowButton { Content = glyph, Width = 32 };
-            DockPanel.SetDock(button, Dock.Right);
-            button.Click += click;
-            return button;
         }
 
         private void DragMoveSafe(MouseButtonEventArgs e)

@@ -20,12 +20,10 @@ namespace Privotec.UI.StandardWindows
         private string contentPart1 = string.Empty;
         private string contentPart2 = string.Empty;
 
-        public MessageTipWindow(MessageTipWindowType type) : this(type, null)
+        public MessageTipWindow(MessageTipWindowType type = MessageTipWindowType.OnlyTextContent_Default, MessageTipWindowViewModel viewModel = null)
         {
-        }
-
-        public MessageTipWindow(MessageTipWindowType type, MessageTipWindowViewModel viewModel)
-        {
+            MessageTipWindowType = type;
+            ViewModel = viewModel;
             if (viewModel != null)
             {
                 Title = viewModel.Title;
@@ -52,6 +50,13 @@ namespace Privotec.UI.StandardWindows
             panel.Children.Add(actionButton);
             Content = panel;
         }
+
+        /// <summary>
+        /// The layout and view model the window was made with (a copy can be made from them).
+        /// </summary>
+        public MessageTipWindowType MessageTipWindowType { get; }
+
+        public MessageTipWindowViewModel ViewModel { get; }
 
         public string ContentPart1
         {

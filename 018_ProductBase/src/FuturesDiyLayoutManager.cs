@@ -1,7 +1,6 @@
 using Privotec.CompositeControl;
 using Privotec.Sdk;
 using System.IO;
-using Privotec.Sdk.MultiScreen;
 using System;
 using Privotec.Interface;
 using Privotec.Util;

@@ -1,5 +1,4 @@
 using Privotec.Sdk;
-using Privotec.Sdk.MultiScreen;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

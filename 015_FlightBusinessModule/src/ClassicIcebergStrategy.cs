@@ -4,7 +4,6 @@ using Flight.TradeCenter;
 using Privotec;
 using Privotec.Api.Quotes;
 using Privotec.Interface;
-using SmartTradeApi;
 using System;
 using System.Collections.Concurrent;
 

@@ -1,7 +1,6 @@
 using Flight.Base;
 using Flight.Quote;
 using Flight.Sdk;
-using Flight.Sdk.ViewModel;
 using Flight.TradeCenter;
 using Privotec.CompositeControl;
 using Privotec.Interface;

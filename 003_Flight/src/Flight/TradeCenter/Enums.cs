@@ -3,22 +3,6 @@ using System.ComponentModel;
 namespace Flight.TradeCenter
 {
     /// <summary>
-    /// Moneyness of an option, used to pick an account for it; the Description text is what gets
-    /// displayed.
-    /// </summary>
-    public enum OptionMoneyType
-    {
-        [Description("虚值")]
-        OutofTheMoney,
-
-        [Description("平值")]
-        AtTheMoney,
-
-        [Description("实值")]
-        InTheMoney
-    }
-
-    /// <summary>
     /// 目前管理帐户时具备的一些操作类型
     /// </summary>
     public enum MutliTradeAccountOperate

@@ -1,0 +1,314 @@
+using Flight.Base;
+using Jalsavan.Sdk;
+using Privotec.Interface;
+using Privotec.Interface.Rpc;
+using Privotec.Util;
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Flight.BusinessModule
+{
+    /// <summary>
+    /// The base of the smart split orders: it places one slice per Excute, as the subclass sizes
+    /// and prices it (GetOrderHandsAndPrice) once the subclass lets it (IsCanExecute), follows the
+    /// slices' reports from the trade service, and counts what is left, filled and done. A slice
+    /// that ends cancelled or refused gives its unfilled lots back to LeftVolume. With follow-up
+    /// set (IFollowOrder), a slice still working after SettedPeriod seconds is cancelled and its
+    /// lots go out again FollowUpPoints ticks nearer the market, at most FollowUpTimes times.
+    /// </summary>
+    public abstract class BaseSmartStrategy : ISmartTrade
+    {
+        private static int _lastID;
+        private readonly object _volumeLock = new object();
+        private readonly ConcurrentDictionary<string, OrderInfo> _slices = new ConcurrentDictionary<string, OrderInfo>();
+        private readonly Random _handRandom = new Random();
+        private int _filled;
+        private int _followedTimes;
+        private int _followVolume;
+        private int _excuting;
+        private int _subscribed;
+
+        protected BaseSmartStrategy(BaseSmartTradeConfig baseSmartTradeConfig)
+        {
+            ID = Interlocked.Increment(ref _lastID);
+            BaseSmartTradeConfig = baseSmartTradeConfig;
+            BrokerAccount = baseSmartTradeConfig.BrokerAccount;
+            HedgeFlag = baseSmartTradeConfig.HedgeFlag;
+            LeftVolume = baseSmartTradeConfig.TotalVolume;
+            CreateTime = DateTime.Now;
+            BeginTime = CreateTime;
+            Status = SmartTradeStrategyStatusType.IsRunning;
+            // Before the first slice the previous one counts as wholly filled, so every release
+            // rule lets the first slice go.
+            LastOrderInfo = new OrderInfo { Quantity = 1, Filled = 1, Status = OrderStatus.Filled };
+        }
+
+        public BrokerAccount BrokerAccount { get; set; }
+
+        public int ID { get; }
+
+        public BaseSmartTradeConfig BaseSmartTradeConfig { get; set; }
+
+        public DateTime CreateTime { get; set; }
+
+        public DateTime BeginTime { get; set; }
+
+        public DateTime EndTime { get; set; }
+
+        public SmartTradeType SmartTradeType { get; set; }
+
+        public SmartTradeStrategyStatusType Status { get; set; }
+
+        public HedgeFlag HedgeFlag { get; set; }
+
+        /// <summary>
+        /// The filled share of TotalVolume, 0 to 1.
+        /// </summary>
+        public double Progress
+        {
+            get
+            {
+                var total = BaseSmartTradeConfig.TotalVolume;
+                return total <= 0 ? 1 : Math.Min(1, (double)_filled / total);
+            }
+        }
+
+        /// <summary>
+        /// Lots not yet sent in a working slice or filled.
+        /// </summary>
+        protected int LeftVolume { get; set; }
+
+        /// <summary>
+        /// The last slice sent, as its reports update it.
+        /// </summary>
+        protected OrderInfo LastOrderInfo { get; set; }
+
+        protected DateTime LastOrderTime { get; set; } = DateTime.MinValue;
+
+        protected bool IsFollowUp { get; set; }
+
+        protected int FollowUpPoints { get; set; }
+
+        protected int FollowUpTimes { get; set; }
+
+        /// <summary>
+        /// Seconds a slice may work before it is followed up.
+        /// </summary>
+        protected int SettedPeriod { get; set; }
+
+        protected IConfigAccessor ConfigAccessor => AppService.ConfigAccessor;
+
+        public abstract bool IsCanExecute { get; }
+
+        public abstract bool GetOrderHandsAndPrice(out int volume, out double price);
+
+        public abstract string GetStrategyConfigString();
+
+        public string GetConfigString()
+        {
+            return GetStrategyConfigString();
+        }
+
+        protected int GetRandomHand(int min, int max)
+        {
+            if (max < min)
+            {
+                max = min;
+            }
+            return _handRandom.Next(min, max + 1);
+        }
+
+        protected string GetTransactionTypeString(TransactionType type, int ratio, int timeInterval)
+        {
+            switch (type)
+            {
+                case TransactionType.RatioTransaction:
+                    return type.GetEnumDescription() + "," + ratio + "%";
+                case TransactionType.TransactionInterval:
+                    return type.GetEnumDescription() + "," + timeInterval + "s";
+                case TransactionType.RatioOrIntervalTransaction:
+                    return type.GetEnumDescription() + "," + ratio + "%," + timeInterval + "s";
+                default:
+                    return type.GetEnumDescription();
+            }
+        }
+
+        /// <summary>
+        /// A last slice that ended cancelled or refused gives back its unfilled lots and lets the
+        /// next slice go.
+        /// </summary>
+        protected void CheckLastOrderInfoStatus()
+        {
+            var last = LastOrderInfo;
+            if (last != null && (last.Status == OrderStatus.Canceled || last.Status == OrderStatus.Rejected))
+            {
+                LastOrderInfo = new OrderInfo { Quantity = 1, Filled = 1, Status = OrderStatus.Filled };
+            }
+        }
+
+        /// <summary>
+        /// One step: follows up a stale slice, or sends the next one.
+        /// </summary>
+        public async Task Excute()
+        {
+            if (Status != SmartTradeStrategyStatusType.IsRunning || Interlocked.Exchange(ref _excuting, 1) == 1)
+            {
+                return;
+            }
+            try
+            {
+                if (await FollowUp().ConfigureAwait(false))
+                {
+                    return;
+                }
+                if (LeftVolume <= 0 || !GetOrderHandsAndPrice(out int volume, out double price) || volume <= 0)
+                {
+                    return;
+                }
+                int follow = Interlocked.Exchange(ref _followVolume, 0);
+                if (follow > 0)
+                {
+                    price += FollowUpPoints * PriceTick() * (BaseSmartTradeConfig.OrderSide == OrderSide.Sell ? -1 : 1);
+                }
+                await SendSlice(Math.Min(volume, LeftVolume), price).ConfigureAwait(false);
+            }
+            finally
+            {
+                Interlocked.Exchange(ref _excuting, 0);
+            }
+        }
+
+        private double PriceTick()
+        {
+            var code = new Code_F(BaseSmartTradeConfig.Symbol);
+            return VarietyManager.VarietyInfos.TryGetValue(code.GetVarietyCode(), out var variety) ? variety.PriceStep : 0;
+        }
+
+        private async Task SendSlice(int volume, double price)
+        {
+            var config = BaseSmartTradeConfig;
+            var arg = new SendOrderArg
+            {
+                Symbol = config.Symbol,
+                Exchange = config.Exchange,
+                OrderSide = config.OrderSide,
+                Offset = config.Offset,
+                Price = price,
+                Quantity = volume,
+                OrderType = OrderType.Limit,
+                OrderCommand = config.OrderCommand,
+                HedgeFlag = config.HedgeFlag,
+                BrokerAccount = config.BrokerAccount,
+                SourceType = TradeType.Strategy
+            };
+            if (Interlocked.Exchange(ref _subscribed, 1) == 0)
+            {
+                AppService.GetService<ITradeCallerService>().OnOrderChanged += OnSliceChanged;
+            }
+            lock (_volumeLock)
+            {
+                LeftVolume -= volume;
+            }
+            LastOrderTime = DateTime.Now;
+            var result = await AppService.GetService<ITradeCallerService>().SendOrder(arg).ConfigureAwait(false);
+            if (result.IsError || string.IsNullOrEmpty(result.Data))
+            {
+                lock (_volumeLock)
+                {
+                    LeftVolume += volume;
+                }
+                LogHelper.Trade.LogError($"SmartTrade {ID} SendOrder error: {result.ErrorMsg}");
+                return;
+            }
+            var slice = new OrderInfo
+            {
+                OrderID = result.Data, Symbol = arg.Symbol, Exchange = arg.Exchange, OrderSide = arg.OrderSide, Offset = arg.Offset,
+                Price = price, Quantity = volume, Status = OrderStatus.New, OrderTime = LastOrderTime, BrokerAccount = arg.BrokerAccount
+            };
+            _slices[slice.OrderID] = slice;
+            LastOrderInfo = slice;
+        }
+
+        private async Task<bool> FollowUp()
+        {
+            var last = LastOrderInfo;
+            if (!IsFollowUp || last == null || string.IsNullOrEmpty(last.OrderID) || !last.IsOpen()
+                || (DateTime.Now - LastOrderTime).TotalSeconds < SettedPeriod || _followedTimes >= FollowUpTimes)
+            {
+                return false;
+            }
+            _followedTimes++;
+            Interlocked.Exchange(ref _followVolume, last.Quantity - last.Filled);
+            await AppService.GetService<ITradeCallerService>().CancelOrder(new CancelOrderArg
+            {
+                OrderID = last.OrderID, Symbol = last.Symbol, Exchange = last.Exchange, BrokerAccount = BrokerAccount
+            }).ConfigureAwait(false);
+            return true;
+        }
+
+        /// <summary>
+        /// Reports of this strategy's slices: fills count toward Progress, and a slice that ends
+        /// cancelled or refused gives its unfilled lots back.
+        /// </summary>
+        protected void OnSliceChanged(BrokerAccount account, OrderInfo order)
+        {
+            if (order == null || order.OrderID == null || !_slices.TryGetValue(order.OrderID, out var slice))
+            {
+                return;
+            }
+            lock (_volumeLock)
+            {
+                if (slice.Status == OrderStatus.Filled || slice.Status == OrderStatus.Canceled || slice.Status == OrderStatus.Rejected)
+                {
+                    return;
+                }
+                _filled += Math.Max(0, order.Filled - slice.Filled);
+                slice.Filled = order.Filled;
+                slice.Status = order.Status;
+                if (order.Status == OrderStatus.Canceled || order.Status == OrderStatus.Rejected)
+                {
+                    LeftVolume += slice.Quantity - slice.Filled;
+                }
+            }
+            if (_filled >= BaseSmartTradeConfig.TotalVolume)
+            {
+                _ = End();
+            }
+        }
+
+        public Task Start()
+        {
+            Status = SmartTradeStrategyStatusType.IsRunning;
+            return Task.CompletedTask;
+        }
+
+        public Task Stop()
+        {
+            Status = SmartTradeStrategyStatusType.Pause;
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Ends the strategy and cancels its slices still working.
+        /// </summary>
+        public async Task End()
+        {
+            Status = SmartTradeStrategyStatusType.End;
+            EndTime = DateTime.Now;
+            if (Interlocked.Exchange(ref _subscribed, 0) == 1)
+            {
+                AppService.GetService<ITradeCallerService>().OnOrderChanged -= OnSliceChanged;
+            }
+            foreach (var slice in _slices.Values.Where(x => x.IsOpen()).ToList())
+            {
+                await AppService.GetService<ITradeCallerService>().CancelOrder(new CancelOrderArg
+                {
+                    OrderID = slice.OrderID, Symbol = slice.Symbol, Exchange = slice.Exchange, BrokerAccount = BrokerAccount
+                }).ConfigureAwait(false);
+            }
+        }
+    }
+}

@@ -36,5 +36,7 @@ namespace Privotec.Core
         public const string YesterdayUpperBlock = "YesterdayUpperBlock";
 
         public const string hongkong = "hongkong";
+
+        public const string @global = "global";
     }
 }

@@ -137,21 +137,21 @@ namespace Jalsavan.Sdk
 
         public static UserRecordHistory UserRecordHistory { get; } = new UserRecordHistory();
 
-        public static string UserConfigFilePath { get; } = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "users", "config");
+        public static string UserConfigFilePath { get; } = Path.Combine(Path.GetDirectoryName((Assembly.GetEntryAssembly() ?? typeof(NewProtocol).Assembly).Location), "users", "config");
         public static string NetWorkSettingFilePath { get; } = Path.Combine(UserConfigFilePath, "Network.xml");
         public static string ThemeConfigFilePath { get; } = Path.Combine(UserConfigFilePath, "theme_config.xaml");
-        public static string RemoteServicesFilePath { get; } = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "workspace", "Services.xml");
+        public static string RemoteServicesFilePath { get; } = Path.Combine(Path.GetDirectoryName((Assembly.GetEntryAssembly() ?? typeof(NewProtocol).Assembly).Location), "workspace", "Services.xml");
         public static string AppdataPath { get; } = Path.Combine(Environment.ExpandEnvironmentVariables("%appdata%"), FilePathName);
         /// <summary>
         /// One history folder per install directory, named from the CRC of the exe's folder, so two
         /// installs on one machine keep separate history.
         /// </summary>
-        public static string UserHistoryPath { get; } = Path.Combine(AppdataPath, NewProtocol.GetCrcString(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location)));
+        public static string UserHistoryPath { get; } = Path.Combine(AppdataPath, NewProtocol.GetCrcString(Path.GetDirectoryName((Assembly.GetEntryAssembly() ?? typeof(NewProtocol).Assembly).Location)));
         /// <summary>
         /// Same CRC as UserHistoryPath but with the "_FNew" suffix, so both stores sit side by
         /// side.
         /// </summary>
-        public static string UserHistoryMD5Path { get; } = Path.Combine(AppdataPath, NewProtocol.GetCrcString(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), true));
+        public static string UserHistoryMD5Path { get; } = Path.Combine(AppdataPath, NewProtocol.GetCrcString(Path.GetDirectoryName((Assembly.GetEntryAssembly() ?? typeof(NewProtocol).Assembly).Location), true));
         private static IPositionStock _positionstock;
     }
 }

@@ -19,7 +19,8 @@ namespace Flight.API
         /// <summary>
         /// 智能交易版
         /// </summary>
-        IntelligenceTrade
+        IntelligenceTrade,
+        FutureDS,
     }
 
     public class ApiController

@@ -14,7 +14,7 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using System.Windows;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.NewProtocol;
+using static Jalsavan.Sdk.NewProtocol;
 
 namespace Privotec.BusinessModule
 {

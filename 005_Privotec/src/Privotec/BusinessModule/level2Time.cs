@@ -1,5 +1,4 @@
 using Privotec.Api.Quotes;
-using Privotec.Sdk.Utils;
 using Privotec.Util;
 using System.Collections.Generic;
 using System.Text.Json;

@@ -28,5 +28,8 @@ namespace Privotec.Util.IPC
         QuoteSubscribe = 15,
         /// <summary>Push of a V3 quote subscription, same frame as QuoteSubscribe.</summary>
         V2ReceiverQuoteSubscribe = 16,
+
+        /// <summary>A message between the intelligent-trade application and its host: name, line break, JSON.</summary>
+        IntelliTrade = 20,
     }
 }

@@ -608,6 +608,7 @@ public enum FlightState
 
     [ProtoEnum(Name = "Logined")]
     Logined,
+    Login = Logined,
 }
 
 /// <summary>

@@ -1,7 +1,4 @@
-using Flight.Base;
 using Privotec.Core;
-using Privotec.Sdk;
-using Privotec.Util;
 using Jalsavan.Sdk;
 
 namespace Product.Base

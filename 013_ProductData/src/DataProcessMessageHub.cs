@@ -3,6 +3,7 @@ namespace Product.Data
     using System.Buffers;
     using System.Collections.Concurrent;
     using System.Diagnostics;
+    using System.IO;
     using Flight.Base;
     using Privotec.Core.Protocols;
     using Privotec.Util;
@@ -48,7 +49,7 @@ namespace Product.Data
         /// </summary>
         static DataProcessMessageHub()
         {
-            if (IPCMessageDispatcher.DataAppPID != Environment.ProcessId)
+            if (IPCMessageDispatcher.DataAppPID != Process.GetCurrentProcess().Id)
             {
                 throw new Exception("DataProcessMessageHub can only be loaded by data process");
             }
@@ -81,7 +82,7 @@ namespace Product.Data
             buProcessId = -1;
             try
             {
-                var currentPId = Environment.ProcessId;
+                var currentPId = Process.GetCurrentProcess().Id;
                 // Each launch gets fresh GUID event names, so two launches at once cannot signal
                 // each other's events.
                 var parentEventName = Guid.NewGuid().ToString("D");
@@ -246,7 +247,7 @@ namespace Product.Data
         private static async Task HandleQuoteRequestV2(MsgContent msg)
         {
             // Quote request bodies are UTF-8 text and are passed on to the data center unchanged.
-            var reqData = System.Text.Encoding.UTF8.GetString(msg.Body.Span);
+            var reqData = System.Text.Encoding.UTF8.GetString(msg.Body.ToArray());
             var rsp = (DataResponse)await NewProtocol.DataCenter.RequestDataV2Async(reqData).ConfigureAwait(false);
             var bytes = rsp.ExportBinaryPack();
             // A null pack sends an empty reply rather than throwing here.
@@ -254,7 +255,7 @@ namespace Product.Data
         }
         private static async Task HandleQuoteRequestV3(MsgContent msg)
         {
-            var reqData = System.Text.Encoding.UTF8.GetString(msg.Body.Span);
+            var reqData = System.Text.Encoding.UTF8.GetString(msg.Body.ToArray());
             var rsp = (DataResponse)await NewProtocol.DataCenter.RequestDataV3Async(reqData).ConfigureAwait(false);
             var bytes = rsp.ExportBinaryPack();
             SendResponse(msg, bytes?.FullBytes);
@@ -262,7 +263,7 @@ namespace Product.Data
 
         private static async Task HandleQuoteSubscribeV2(MsgContent msg)
         {
-            var reqData = System.Text.Encoding.UTF8.GetString(msg.Body.Span);
+            var reqData = System.Text.Encoding.UTF8.GetString(msg.Body.ToArray());
             var job = NewProtocol.DataCenter.SubscribeDataV2Async(reqData);
             // A bad job is not stored, and the caller gets an empty ID as the failure signal.
             string jobId = string.Empty;
@@ -288,7 +289,7 @@ namespace Product.Data
 
         private static async Task HandleQuoteUnSubscribe(MsgContent msg)
         {
-            var reqData = System.Text.Encoding.UTF8.GetString(msg.Body.Span);
+            var reqData = System.Text.Encoding.UTF8.GetString(msg.Body.ToArray());
             // The key is the job ID returned at subscribe time. An unknown ID gets no reply.
             if (_dicPushJobs.TryGetValue(reqData, out var param))
             {
@@ -302,7 +303,7 @@ namespace Product.Data
         /// </summary>
         private static async Task HandleQuoteSubscribeV3(MsgContent msg)
         {
-            var reqData = System.Text.Encoding.UTF8.GetString(msg.Body.Span);
+            var reqData = System.Text.Encoding.UTF8.GetString(msg.Body.ToArray());
             var job = NewProtocol.DataCenter.SubscribeDataV3Async(reqData);
             string jobId = job.ID;
             byte[] pushIdByte = new byte[36];

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
@@ -108,12 +109,12 @@ namespace Product.Data
         {
             // Logged before dispatch so a missing subscriber is visible even if the queued raise
             // never runs. The log line records the process ids and whether anyone is subscribed.
-            LogHelper.Quote.LogInfo($"[ChangeAccountRestart] Dp InvokeChangeAccout dispatch, pid:{Environment.ProcessId}, dataPid:{Privotec.Util.IPC.IPCMessageDispatcher.DataAppPID}, subscriberExists:{ChangeAccout != null}");
+            LogHelper.Quote.LogInfo($"[ChangeAccountRestart] Dp InvokeChangeAccout dispatch, pid:{Process.GetCurrentProcess().Id}, dataPid:{Privotec.Util.IPC.IPCMessageDispatcher.DataAppPID}, subscriberExists:{ChangeAccout != null}");
             Dispatch(() =>
             {
                 // Logged again on the UI thread, so the gap between the two log lines shows how
                 // long the raise waited in the dispatcher queue.
-                LogHelper.Quote.LogInfo($"[ChangeAccountRestart] Dp ChangeAccout event firing, pid:{Environment.ProcessId}");
+                LogHelper.Quote.LogInfo($"[ChangeAccountRestart] Dp ChangeAccout event firing, pid:{Process.GetCurrentProcess().Id}");
                 ChangeAccout?.Invoke();
             });
         }

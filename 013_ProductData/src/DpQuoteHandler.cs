@@ -11,6 +11,11 @@ namespace Product.Data
     /// </summary>
     public class DpQuoteHandler : IQuoteRequestHandler
     {
+        /// <summary>
+        /// The push jobs handed out, by ID, so an unsubscribe or a raised push can find its job.
+        /// </summary>
+        private readonly System.Collections.Concurrent.ConcurrentDictionary<string, DataPushJob> _pushJobs = new();
+
         public async Task<DataResponseV2> RequestV2Async(string requestStr)
         {
             return await DataCenter.Current.RequestDataV2Async(requestStr).ConfigureAwait(false);
@@ -28,27 +33,40 @@ namespace Product.Data
         public async Task<DataPushJob?> SubscribeV2Async(string subscibeString)
         {
             var dic = DataCenter.Current.SubscribeDataV2Async(subscibeString);
-            return dic;
+            return Keep(dic);
         }
 
         public async Task<DataPushJob?> SubscribeV3Async(string subscibeString)
         {
             var dic = DataCenter.Current.SubscribeDataV3Async(subscibeString);
 
-            return dic;
+            return Keep(dic);
+        }
+
+        private DataPushJob Keep(DataPushJob job)
+        {
+            if (job != null && !job.IsBad)
+                _pushJobs[job.ID] = job;
+            return job;
         }
 
         /// <summary>
-        /// Unsubscribe and push raising are not supported here and throw NotImplementedException.
+        /// Stops the job with this ID and forgets it; an unknown ID does nothing.
         /// </summary>
         public Task UnSubscribeQuote(string ID)
         {
-            throw new NotImplementedException();
+            if (ID != null && _pushJobs.TryRemove(ID, out var job))
+                job.Stop();
+            return Task.CompletedTask;
         }
 
+        /// <summary>
+        /// Hands the response to the subscribers of the job with this ID; an unknown ID drops it.
+        /// </summary>
         public void RaisePushJob(string pushID, DataResponse dataResponse)
         {
-            throw new NotImplementedException();
+            if (pushID != null && _pushJobs.TryGetValue(pushID, out var job))
+                job.Push(dataResponse);
         }
     }
 }

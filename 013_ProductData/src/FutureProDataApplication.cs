@@ -37,7 +37,7 @@ namespace Product.Data
         public static void RunInstance(string[] args)
         {
             // 在 data 进程中设置所有进程标识符
-            int currentProcessId = Environment.ProcessId;
+            int currentProcessId = Process.GetCurrentProcess().Id;
             IPCMessageDispatcher.DataAppPID = currentProcessId;
             // The data process also counts as the main BU here until windows are launched.
             IPCMessageDispatcher.MainBuAppPID = currentProcessId;

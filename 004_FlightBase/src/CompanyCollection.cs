@@ -42,6 +42,15 @@ namespace Flight.Base
         }
 
         /// <summary>
+        /// "counter name-account id", or the account id alone when its counter is not known.
+        /// </summary>
+        public static string GetBrokerAccountName(BrokerAccount brokerAccount)
+        {
+            var counter = GetCounter(brokerAccount);
+            return counter != null ? counter.CounterName + "-" + brokerAccount.AccountID : brokerAccount.AccountID;
+        }
+
+        /// <summary>
         /// A stock account trades on a stock counter.
         /// </summary>
         public static bool IsStockAccount(BrokerAccount account)

@@ -351,6 +351,8 @@ public enum StrategyState
     [Description("结束中")]
     [ProtoEnum(Name = "Stopping")]
     Stopping = 4,
+    // the names 013's strategy manager reads
+    RUNNING = Running, Pause = Paused,
 }
 
 
@@ -1057,6 +1059,8 @@ public enum MutliTradeAccountOperate
     /// </summary>
     [ProtoEnum(Name = "SetAccountUserOrderShare")]
     SetAccountUserOrderShare = 5,
+    // the names 013's account manager raises
+    ADD = AddAccount, DELETE = RemoveAccount, NAMECHANGED = ModifyAccountUserName, GROUPCHANGED = ChangeAccountGroup, RANDEM = UpAccountToTop, ORDERSHARECHANGED = SetAccountUserOrderShare,
 }
 
 /// <summary>

@@ -127,6 +127,8 @@ namespace  Flight.Base
         Appointment,
         [OrderStrategy("按时间等待出场", "按时间序列，需要前一个账户出场完成之后，下一个账户出场")]
         AppointmentWaiting,
+        // the names 013's group manager sizes orders by
+        ByMultiple = CustomMultiple, ByConvertRatio = CurrentBalance, ByAmount = AvailableFund, Average = EqualShare, ByOrderShare = CustomShare, ByAmountRatio = BalanceShare,
 
     }
 

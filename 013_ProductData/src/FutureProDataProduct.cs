@@ -29,7 +29,7 @@ using Privotec.UI.StandardWindows;
 using Privotec.Util;
 using Product.Base;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.NewProtocol;
+using static Jalsavan.Sdk.NewProtocol;
 using Product.FuturePro;
 using Product.FuturePro.TipWindow;
 using Microsoft.Win32;

@@ -14,7 +14,7 @@ using Privotec.Interface.Rpc;
 using Privotec.Sdk;
 using Privotec.Util;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.NewProtocol;
+using static Jalsavan.Sdk.NewProtocol;
 
 
 namespace Product.Data

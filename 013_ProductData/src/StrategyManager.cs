@@ -3,7 +3,6 @@ using Privotec.Interface;
 using System.Collections.Concurrent;
 using System.Linq;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
 
 namespace Product.Data
 {
@@ -23,7 +22,7 @@ namespace Product.Data
         /// <returns></returns>
         public bool AddRunningStrategy(GridStrategyInfo strategyInfo)
         {
-            ConfigAccessor.SetProperty<TradeSettings, int>(s => s.Common.StrategyRunningState, 1);
+            AppService.ConfigAccessor.SetProperty<TradeSettings, int>(s => s.Common.StrategyRunningState, 1);
             return Strategies.TryAdd(strategyInfo.ID, strategyInfo);
         }
         /// <summary>
@@ -35,7 +34,7 @@ namespace Product.Data
             var result = Strategies.TryRemove(strategyInfo.ID, out GridStrategyInfo p);
             if (Strategies.Count == 0)
             {
-                ConfigAccessor.SetProperty<TradeSettings, int>(s => s.Common.StrategyRunningState, 0);
+                AppService.ConfigAccessor.SetProperty<TradeSettings, int>(s => s.Common.StrategyRunningState, 0);
             }
             return result;
         }
@@ -85,10 +84,10 @@ namespace Product.Data
                 Strategies.Clear();
             }
             //监听程序进程意外退出,刷新策略运行状态
-            bool result = ConfigAccessor.GetProperty<TradeSettings, int>(s => s.Common.StrategyRunningState) == 1;
+            bool result = AppService.ConfigAccessor.GetProperty<TradeSettings, int>(s => s.Common.StrategyRunningState) == 1;
             if (result)
             {
-                ConfigAccessor.SetProperty<TradeSettings, int>(s => s.Common.StrategyRunningState, 0);
+                AppService.ConfigAccessor.SetProperty<TradeSettings, int>(s => s.Common.StrategyRunningState, 0);
             }
             return result;
         }

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
 
 namespace Product.Data
 {
@@ -27,7 +26,7 @@ namespace Product.Data
         public TradeAccountManager()
         {
             LoadFile();
-            ConfigAccessor.Subscribe<TradeAccountListModel, TradeAccountListModel>(s => s, OnTradeAccountListChanged);
+            AppService.ConfigAccessor.Subscribe<TradeAccountListModel, TradeAccountListModel>(s => s, OnTradeAccountListChanged);
         }
 
         private void OnTradeAccountListChanged()
@@ -433,7 +432,7 @@ namespace Product.Data
                     add_org.BrokerAccount.Password = Encrypt(add_org.BrokerAccount.Password);
                     data.TradeAccounts.Add(add_org);
                 }
-                ConfigAccessor.Set(data);
+                AppService.ConfigAccessor.Set(data);
             }
             catch (Exception ex)
             {
@@ -445,7 +444,7 @@ namespace Product.Data
         {
             try
             {
-                var data = ConfigAccessor.Get<TradeAccountListModel>();
+                var data = AppService.ConfigAccessor.Get<TradeAccountListModel>();
                 if (data != null)
                 {
                     this.Accounts = data.TradeAccounts;

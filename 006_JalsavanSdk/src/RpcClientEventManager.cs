@@ -46,7 +46,11 @@ namespace Jalsavan.Sdk {
 				}
 
 				try {
-					Application.Current?.Dispatcher?.InvokeAsync(() => handler.DynamicInvoke(args));
+					InvokeOnDispatcher(handler, args);
+				}
+				catch (FileNotFoundException) {
+					// no WPF in this runtime (Mono): the handler runs on the receiving thread
+					handler.DynamicInvoke(args);
 				}
 				catch (Exception ex) {
 					LogHelper.Quote.LogError($"Error executing local event handler for '{notification.EventName}': {ex}");
@@ -54,5 +58,6 @@ namespace Jalsavan.Sdk {
 			}
 		}
 
+		private static void InvokeOnDispatcher(Delegate handler, object[] args) => Application.Current?.Dispatcher?.InvokeAsync(() => handler.DynamicInvoke(args));
     }
 }

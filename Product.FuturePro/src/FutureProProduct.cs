@@ -45,8 +45,8 @@ namespace Product.FuturePro
         /// Starts a window process: takes the data process id and window id, opens the channel
         /// both ways (receiving service events and quote pushes), then does the handshake the data
         /// process waits for: the child event is made, the parent event is set, and the data
-        /// process sets the child event once it has opened its side. Only then is the service
-        /// registry built (AppService, which must first see DataAppPID). Returns false when the
+        /// process sets the child event once it has opened its side. The service registry
+        /// (AppService) builds on its first use, after this, once DataAppPID is known. Returns false when the
         /// arguments name no data process or the data process does not release this one in time.
         /// Named events reach another process on Windows only; where a named event cannot be
         /// opened (Mono), the channel's port file that the receiver publishes is what tells the
@@ -97,7 +97,6 @@ namespace Product.FuturePro
                     LogHelper.Quote.LogInfo($"[FutureProProduct] parent event {parentEventName} not reachable, going on over the channel");
                 }
             }
-            _ = AppService.ServiceProvider;
             LogHelper.Quote.LogInfo($"[FutureProProduct] window process {currentPid} started, data process {dataPid}, window {windowId}, main {isMainBu}");
             return true;
         }

@@ -1,0 +1,50 @@
+using System.Diagnostics;
+using System.IO;
+using Privotec.Util.IPC;
+using Product.FuturePro;
+
+namespace Tests.FuturePro
+{
+    /// <summary>
+    /// Starts FutureProDataProcess.exe as this window process's data process and starts the window
+    /// process's side as happ.exe --bu does (FutureProProduct.StartBuInstance, without events).
+    /// </summary>
+    public sealed class FutureProDataProcessFixture : IDisposable
+    {
+        private readonly Process _process;
+
+        public int Pid => _process.Id;
+
+        public FutureProDataProcessFixture()
+        {
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FutureProDataProcess.exe");
+            var onMono = Type.GetType("Mono.Runtime") != null;
+            var self = Process.GetCurrentProcess().Id;
+            _process = Process.Start(new ProcessStartInfo
+            {
+                FileName = onMono ? "mono" : exe,
+                Arguments = (onMono ? $"\"{exe}\" " : "") + self,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            });
+            if (_process.StandardOutput.ReadLine() != "ready")
+            {
+                throw new InvalidOperationException("the data process did not start");
+            }
+            if (!FutureProProduct.StartBuInstance(new[] { FutureProProduct.BuArgument, $"DataAppProcessId={Pid}", "IsMainBu=True", "WindowId=main" }))
+            {
+                throw new InvalidOperationException("the window process did not start");
+            }
+        }
+
+        public void Dispose()
+        {
+            _process.StandardInput.Close();
+            if (!_process.WaitForExit(5000))
+            {
+                _process.Kill();
+            }
+        }
+    }
+}

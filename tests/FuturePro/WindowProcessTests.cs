@@ -1,0 +1,126 @@
+using System.Collections.Concurrent;
+using Flight.Base;
+using Jalsavan.Sdk;
+using Microsoft.Extensions.DependencyInjection;
+using Privotec.Core.Protocols;
+using Privotec.Interface;
+using Privotec.Interface.Rpc;
+using Privotec.Util.IPC;
+using Product.FuturePro;
+using Xunit;
+
+namespace Tests.FuturePro
+{
+    /// <summary>
+    /// The window process's handlers as AppService registers them by name, answering from a data
+    /// process over the IPC channel.
+    /// </summary>
+    public class WindowProcessTests : IClassFixture<FutureProDataProcessFixture>
+    {
+        private const string FutureProName = "Product.FuturePro.{0}, Product.FuturePro";
+
+        private readonly FutureProDataProcessFixture _dataProcess;
+
+        public WindowProcessTests(FutureProDataProcessFixture dataProcess)
+        {
+            _dataProcess = dataProcess;
+        }
+
+        /// <summary>The Product.FuturePro names of AppService's window-process and data-process registrations.</summary>
+        public static IEnumerable<object[]> Registrations => new[]
+        {
+            new object[] { typeof(ITradeAccountService), "BpTradeAccountManagerHandler" },
+            new object[] { typeof(ITradeCallerManagerService), "BpTradeCallerManagerHandler" },
+            new object[] { typeof(IStockOptionTradeCallerManagerService), "BpStockOptionTradeCallerManagerHandler" },
+            new object[] { typeof(ITradeDataCenterService), "BpTradeDataCenterHandler" },
+            new object[] { typeof(ITradeEntryService), "BpTradeEntryServiceHandler" },
+            new object[] { typeof(IQuoteRequestHandler), "BpQuoteHandler" },
+            new object[] { typeof(IConfigAccessor), "ConfigCacheManager" },
+            new object[] { typeof(ISelfStockFun), "BpSelfStockFunHandler" },
+            new object[] { typeof(IBlockStockFun), "BpBlockStockFunHandler" },
+            new object[] { typeof(IPositionStock), "BpPositionStockHandler" },
+            new object[] { typeof(ICodeDBAccessorService), "BpCodeDBAccessorHandler" },
+            new object[] { typeof(IWarnManagerService), "BpWarnManagerServiceHandler" },
+            new object[] { typeof(IMarketIniService), "BpMarketIniHandler" },
+            new object[] { typeof(IStockLinkService), "BpStockLinkHandler" },
+            new object[] { typeof(ITradeEntryService), "TradeEntryServiceHandler" },
+        };
+
+        [Theory]
+        [MemberData(nameof(Registrations))]
+        public void NameAppServiceRegistersResolvesToItsService(Type serviceType, string className)
+        {
+            var services = new ServiceCollection();
+            services.AddSingleton(serviceType, Type.GetType(string.Format(FutureProName, className)));
+
+            var service = services.BuildServiceProvider().GetService(serviceType);
+
+            Assert.Equal(className, service.GetType().Name);
+        }
+
+        [Fact]
+        public void MainAccountIsSetAndReadInTheDataProcessAndItsNoticeComesBack()
+        {
+            var manager = new BpTradeCallerManagerHandler();
+            var notices = new BlockingCollection<BrokerAccount>();
+            manager.MainTraderChanged += notices.Add;
+            Thread.Sleep(300); // the subscription is sent without waiting for its answer
+            var account = new BrokerAccount { CompanyID = "9999", CounterID = 1, AccountID = "fp-001" };
+
+            manager.SetMainAccount(account);
+
+            Assert.Equal(account, manager.GetMainBrokerAccount());
+            Assert.True(manager.ExistTradeCallers(account));
+            Assert.True(notices.TryTake(out var notice, 5000));
+            Assert.Equal("fp-001", notice.AccountID);
+        }
+
+        [Fact]
+        public void ConfigValueSetInTheDataProcessIsReadAndItsChangeSeen()
+        {
+            var store = DataProcessConfig();
+            store.SetConfigJson(nameof(TradeSettings), "{\"Futures\":{\"LotsType\":3}}");
+            var config = new ConfigCacheManager();
+            var changed = new ManualResetEventSlim();
+            config.Subscribe<TradeSettings, int>(s => s.Futures.LotsType, changed.Set);
+            Thread.Sleep(300);
+
+            Assert.Equal(3, config.GetProperty<TradeSettings, int>(s => s.Futures.LotsType));
+            store.SetPropertyJson(nameof(TradeSettings), "Futures.LotsType", "5");
+
+            Assert.True(changed.Wait(5000));
+            Assert.Equal(5, config.GetProperty<TradeSettings, int>(s => s.Futures.LotsType));
+        }
+
+        [Fact]
+        public async Task QuoteRequestIsAnsweredByTheDataProcess()
+        {
+            var quotes = new BpQuoteHandler();
+
+            var reply = await quotes.RequestV2Async("id=202&market=UCFS&code=rb2605");
+
+            Assert.False(reply.IsBad);
+            Assert.Equal("id=202&market=UCFS&code=rb2605", reply.Text);
+        }
+
+        [Fact]
+        public async Task QuoteRequestToAGoneDataProcessTimesOutAsBad()
+        {
+            var saved = IPCMessageDispatcher.DataAppPID;
+            IPCMessageDispatcher.DataAppPID = int.MaxValue;
+            try
+            {
+                var reply = await new BpQuoteHandler().RequestV2Async("id=202&market=UCFS&code=rb2605");
+
+                Assert.True(reply.IsTimeOutResponse);
+            }
+            finally
+            {
+                IPCMessageDispatcher.DataAppPID = saved;
+            }
+        }
+
+        private static IConfigService DataProcessConfig() =>
+            ServiceProxy<IConfigService>.Create(typeof(IConfigService).AssemblyQualifiedName, IPCDataType.ProtoBuf, 3000);
+    }
+}

@@ -59,6 +59,32 @@ namespace Tests.FuturePro
         }
 
         [Fact]
+        public async Task WindowProcessSignalsItsParentAndGoesOnOnceReleased()
+        {
+            var parentEventName = Guid.NewGuid().ToString("D");
+            var childEventName = Guid.NewGuid().ToString("D");
+            using var parentEvent = new EventWaitHandle(false, EventResetMode.ManualReset, parentEventName);
+            var start = Task.Run(() => FutureProProduct.StartBuInstance(new[] { FutureProProduct.BuArgument, $"DataAppProcessId={_dataProcess.Pid}", $"ParentEventName={parentEventName}", $"ChildEventName={childEventName}", "IsMainBu=False", "WindowId=w2" }));
+
+            Assert.True(parentEvent.WaitOne(5000));
+            Assert.False(start.IsCompleted);
+            using (var childEvent = EventWaitHandle.OpenExisting(childEventName))
+            {
+                childEvent.Set();
+            }
+
+            Assert.True(await start);
+            Assert.Equal("w2", IPCMessageDispatcher.CurrentWindowId);
+            Assert.Equal(_dataProcess.Pid, IPCMessageDispatcher.DataAppPID);
+        }
+
+        [Fact]
+        public void StartWithoutADataProcessIsRefused()
+        {
+            Assert.False(FutureProProduct.StartBuInstance(new[] { FutureProProduct.BuArgument, "WindowId=w3" }));
+        }
+
+        [Fact]
         public void MainAccountIsSetAndReadInTheDataProcessAndItsNoticeComesBack()
         {
             var manager = new BpTradeCallerManagerHandler();

@@ -1,39 +1,36 @@
+using System.IO;
 using Flight.Base;
 using Privotec.Util;
-using System;
-using System.Collections.Generic;
-using System.IO;
 
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// The chart display settings (ChartShowConfig) of this process, read from and saved to a JSON
-    /// file, and the handlers subscribed to changes of single settings.
+    /// The signed-in user's chart settings (users\&lt;account&gt;\ChartConfig.json, the file the chart
+    /// settings are stored in), read on first use, and the handlers subscribed to changes of
+    /// single settings.
     /// </summary>
     public static class ChartConfigManager
     {
         /// <summary>
-        /// Keyed by setting, static, so subscriptions outlive any one config object.
+        /// Handlers by the setting they follow. The event-message tool page reads this field by
+        /// name.
         /// </summary>
         private static readonly Dictionary<ChartConfigEunm, List<Action<ChartShowConfig>>> dicChartConfigEvent = new Dictionary<ChartConfigEunm, List<Action<ChartShowConfig>>>();
+
         private static ChartShowConfig _chartShowConfig;
 
-        public static string FilePath { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", "ChartConfig.json");
+        private static string FilePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", InnerUser.GetUserAccount() ?? string.Empty, "ChartConfig.json");
 
-        /// <summary>
-        /// Read from the file on first use; defaults when there is none.
-        /// </summary>
         public static ChartShowConfig ChartShowConfig
         {
             get
             {
                 if (_chartShowConfig == null)
                 {
-                    _chartShowConfig = File.Exists(FilePath) ? JsonHelper.ReadJsonFileData<ChartShowConfig>(FilePath, out _) : new ChartShowConfig();
+                    _chartShowConfig = File.Exists(FilePath) ? JsonHelper.ReadJsonFileData<ChartShowConfig>(FilePath, out _) ?? new ChartShowConfig() : new ChartShowConfig();
                 }
                 return _chartShowConfig;
             }
-            set { _chartShowConfig = value; }
         }
 
         public static void SaveChartConfigFile()
@@ -42,34 +39,30 @@ namespace Privotec.Sdk
             JsonHelper.SaveJsonFile(ChartShowConfig, FilePath);
         }
 
-        /// <summary>
-        /// An action subscribed again to a setting is moved to the end, never added twice.
-        /// </summary>
-        public static void SubscribeChartConfigEvent(Action<ChartShowConfig> action, params ChartConfigEunm[] chartConfigEunm)
+        public static void SubscribeChartConfigEvent(Action<ChartShowConfig> handler, ChartConfigEunm[] settings)
         {
             lock (dicChartConfigEvent)
             {
-                foreach (var o in chartConfigEunm)
+                foreach (var setting in settings)
                 {
-                    if (!dicChartConfigEvent.TryGetValue(o, out var list))
+                    if (!dicChartConfigEvent.TryGetValue(setting, out var handlers))
                     {
-                        dicChartConfigEvent[o] = list = new List<Action<ChartShowConfig>>();
+                        dicChartConfigEvent[setting] = handlers = new List<Action<ChartShowConfig>>();
                     }
-                    list.Remove(action);
-                    list.Add(action);
+                    handlers.Add(handler);
                 }
             }
         }
 
-        public static void StopSubscribeChartConfigEvent(Action<ChartShowConfig> action, params ChartConfigEunm[] chartConfigEunm)
+        public static void StopSubscribeChartConfigEvent(Action<ChartShowConfig> handler, ChartConfigEunm[] settings)
         {
             lock (dicChartConfigEvent)
             {
-                foreach (var o in chartConfigEunm)
+                foreach (var setting in settings)
                 {
-                    if (dicChartConfigEvent.TryGetValue(o, out var list))
+                    if (dicChartConfigEvent.TryGetValue(setting, out var handlers))
                     {
-                        list.Remove(action);
+                        handlers.Remove(handler);
                     }
                 }
             }

@@ -56,6 +56,7 @@ namespace Flight.Base
         InTrade = Inserted,
         Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
+        PartDealed = PartialDealed,
     }
 
     /// <summary>

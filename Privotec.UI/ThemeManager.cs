@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace Privotec.UI
+{
+    /// <summary>
+    /// The user's theme settings (users/Theme.ini).
+    /// </summary>
+    public class ThemeManager : UserSettingsFile
+    {
+        private ThemeManager() : base("Theme", new Dictionary<string, string> { { ThemeConfigKeys.ThemeName, ResourcesManager.DefaultThemeName } })
+        {
+        }
+
+        public static ThemeManager Current { get; } = new ThemeManager();
+    }
+}

@@ -216,6 +216,13 @@ namespace Privotec.Core
         public Task<DataResponseV2> RequestQuerySecuritiesV2(string query_key)
             => RequestDataV2Async(DataCenterExtension.JoinKeyValuesV2("id=8", "pattern=" + query_key));
 
+        /// <summary>Makes the subscriptions of a market again (after it was initialised for a new day).</summary>
+        internal void Resubscribe(string market)
+        {
+            foreach (DataSession session in CurrentAllSessions.Cast<DataSession>())
+                session.Resubscribe(text => text.Split('&').Contains("market=" + market));
+        }
+
         private static string SortKeys(int begin, int count, Field sort_by, SortOrder order)
             => DataCenterExtension.JoinKeyValuesV2("sortbegin=" + begin, "sortcount=" + count, "sortid=" + sort_by?.FieldID, "sortorder=" + (order == SortOrder.desc ? "D" : "A"));
 
@@ -268,7 +275,8 @@ namespace Privotec.Core
             if (info == null || info.IsBad)
                 return new DataSessionLoginResult { ErrorCode = -100, ErrorMessage = "not authenticated" };
             DataSessionLoginResult result = await session.LoginAsync(
-                $"userid={Uri.EscapeDataString(info.UserID)}&sessionid={Uri.EscapeDataString(info.SessionID)}", endPoint).ConfigureAwait(false);
+                $"userid={Uri.EscapeDataString(info.UserID)}&sessionid={Uri.EscapeDataString(info.SessionID)}&product={Uri.EscapeDataString(UserToken.ProductValue ?? string.Empty)}",
+                endPoint).ConfigureAwait(false);
             if (result.IsSuccess && long.TryParse(new AuthReply(result.Text, 0, null).GetValue("servertime", string.Empty), out long serverTime))
                 DateTimeService.SetServerTime(serverTime.UnixTimeStampToDateTime());
             return result;

@@ -16,7 +16,7 @@ using Jalsavan.Sdk.FuturePro;
 
 namespace Jalsavan.Sdk
 {
-    public static class QuerySupport
+    public static partial class QuerySupport
     {
         public enum InitDataType
         {
@@ -1115,6 +1115,7 @@ namespace Jalsavan.Sdk
             catch (Exception e)
             {
                 APMLogger.AddTradeExceptionAndLocal(e, "QuerySupport.DownloadFile", e.ToString());
+                return false;
             }
             return true;
         }

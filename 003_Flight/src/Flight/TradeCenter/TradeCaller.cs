@@ -13,6 +13,8 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
+using ResponseArg = Flight.Base.ResponseArg;
+using NotifyCommands = Flight.Sdk.NotifyCommands;
 
 namespace Flight.TradeCenter
 {
@@ -89,6 +91,11 @@ namespace Flight.TradeCenter
         public event Action<BrokerAccount, ExecOrderInfo> OnExecOrderChanged;
 
         public event Action<BrokerAccount, TradeMsg> Notify;
+
+        /// <summary>
+        /// 备兑锁定委托变化 (no counter adapter reports cover locks yet)
+        /// </summary>
+        public event Action<BrokerAccount, CoverLockInfo> CoverLockOrderChanged;
 
         /// <summary>
         /// 业务请求捕获事件
@@ -438,7 +445,7 @@ namespace Flight.TradeCenter
         /// 查询合约信息
         /// </summary>
         /// <returns></returns>
-        public async Task<ResultInfo<List<ContractInfo>>> GetContractInfo(Flight.TradeCore.GetContractArg arg)
+        public async Task<ResultInfo<List<ContractInfo>>> GetContractInfo(Flight.Base.GetContractArg arg)
         {
             if (adapter == null || isStoped)
             {
@@ -541,13 +548,15 @@ namespace Flight.TradeCenter
                 // Each margin the adapter reports is cached by symbol as it arrives. The last
                 // report for a symbol replaces the earlier one. The cache is emptied only by
                 // Dispose.
-                return adapter.GetContractMargin(arg, x =>
+                var result = adapter.GetContractMargin(arg);
+                result.Data?.ForEach(x =>
                 {
                     marginDict.AddOrUpdate(x.Symbol, x, (key, value) =>
                     {
                         return x;
                     });
                 });
+                return result;
             }).ConfigureAwait(false);
         }
 
@@ -563,7 +572,7 @@ namespace Flight.TradeCenter
 
             return await Task.Run(() =>
             {
-                return optAdapter.GetOptionMargin(arg);
+                return optAdapter.GetOptionTradeCost(arg);
             }).ConfigureAwait(false);
         }
 
@@ -686,7 +695,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.PositionInfo, adapter.GetPositionInfo);
+                return CommonCallService(BusinessType.PositionInfo, () => adapter.GetPositionInfo(false));
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -731,7 +740,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.PositionDetailInfo, () => adapter.GetPositionDetailInfo(isRequestArbitrage));
+                return CommonCallService(BusinessType.PositionDetailInfo, () => adapter.GetPositionDetail(isRequestArbitrage));
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -751,7 +760,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.CombinePositionInfo, adapter.GetCombinePositionInfo);
+                return CommonCallService(BusinessType.CombinePositionInfo, () => adapter.GetPositionInfo(true));
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }

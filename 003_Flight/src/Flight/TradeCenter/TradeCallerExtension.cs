@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
+using VarietyInfo = Flight.Base.VarietyInfo;
 
 namespace Flight.TradeCenter
 {
@@ -181,12 +182,12 @@ namespace Flight.TradeCenter
                 return new MarginInfo();
             }
             QuoteInfo quote = default(QuoteInfo);
-            if (!QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, ref quote))
+            if (!QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, out quote))
             {
                 return new MarginInfo();
             }
             QuoteInfo futureQuote = default(QuoteInfo);
-            if (!QuoteManager.Instance.GetQuoteInfo(code.TargetContract.InstrumentId, ref futureQuote))
+            if (!QuoteManager.Instance.GetQuoteInfo(code.TargetContract.InstrumentId, out futureQuote))
             {
                 return new MarginInfo();
             }
@@ -276,7 +277,7 @@ namespace Flight.TradeCenter
         private static async Task<MarginInfo> CalSimCFFEXOptionMargin(TradeCaller tradeCaller, Code_F code, VarietyInfo variety, double orderPrice)
         {
             QuoteInfo quote = default(QuoteInfo);
-            if (!QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, ref quote))
+            if (!QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, out quote))
             {
                 return new MarginInfo();
             }
@@ -287,7 +288,7 @@ namespace Flight.TradeCenter
             double outValue;
 
             QuoteInfo futureQuote = default(QuoteInfo);
-            if (!QuoteManager.Instance.GetQuoteInfo(code.TargetContract.InstrumentId, ref futureQuote))
+            if (!QuoteManager.Instance.GetQuoteInfo(code.TargetContract.InstrumentId, out futureQuote))
             {
                 // Without a quote for the underlying, only the long margin is known and the short
                 // margin stays 0.
@@ -304,7 +305,7 @@ namespace Flight.TradeCenter
             // The long money ratio is used for the short side as well.
             double marginRatio = contractMargin.LongMarginRatioByMoney;
             double marginShort;
-            if (code.OptionSide == OptionSide.Call)
+            if (code.OptionSide == OptionSide.C)
             {
                 // For a call, the floor is half the margin of the underlying. For a put, the floor
                 // is half the margin worked out at the strike price.
@@ -432,11 +433,11 @@ namespace Flight.TradeCenter
             {
                 return OptionMoneyType.AtTheMoney;
             }
-            else if (code.OptionSide == OptionSide.Call && price > code.ExecutePrice)
+            else if (code.OptionSide == OptionSide.C && price > code.ExecutePrice)
             {
                 return OptionMoneyType.InTheMoney;
             }
-            else if (code.OptionSide == OptionSide.Put && price < code.ExecutePrice)
+            else if (code.OptionSide == OptionSide.P && price < code.ExecutePrice)
             {
                 return OptionMoneyType.InTheMoney;
             }

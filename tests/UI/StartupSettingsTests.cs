@@ -5,7 +5,7 @@ using Xunit;
 
 namespace UITests
 {
-    public class UserSettingsTests
+    public class StartupSettingsTests
     {
         [Fact]
         public void StartupSettingsComeFromTheUsersFilesOrTheirDefaults()

@@ -1,6 +1,5 @@
 using Flight.Base;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.Cbas;
 using Privotec.Cbas;
 using Privotec.Core;
 using System;

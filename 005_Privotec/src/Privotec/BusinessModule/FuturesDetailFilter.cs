@@ -1,5 +1,4 @@
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.Cbas;
 using Privotec.Cbas;
 using Privotec.Core;
 using Privotec.Sdk;

@@ -82,6 +82,7 @@ public enum StopOrderType
     /// </summary>
     [ProtoEnum(Name = "LimitStopOrder")]
     [Description("限价止损止盈")] LimitStopOrder = 1,
+    [Description("限价止损止盈")] StopLossAndStopWin = LimitStopOrder,
     /// <summary>
     /// 限价止损
     /// </summary>
@@ -209,6 +210,7 @@ public enum TradeStatus
     [ProtoEnum(Name = "Closed")]
     [Description("闭市")]
     Closed = 7,
+    NotTrading = NoTrading,
 }
 
 /// <summary>
@@ -245,6 +247,10 @@ public enum TradeErrorType
     [ProtoEnum(Name = "ForQuote")]
     ForQuote = 3,
 
+    /// <summary>
+    /// The name TradeCaller checks for a connection that will not come back.
+    /// </summary>
+    AccountNotLogin = DisConnectExit,
 }
 
 
@@ -265,6 +271,7 @@ public enum TradeMsgType
     /// </summary>
     [ProtoEnum(Name = "TradeStatus")]
     TradeStatus = 2,
+    QryInstrumentStatus = TradeStatus, OnTransaction = TransactionInfo,
 }
 /// <summary>
 /// Explicit values 0–2 keep the meaning of a stored or transmitted button type stable if members
@@ -344,6 +351,8 @@ public enum StrategyState
     [Description("结束中")]
     [ProtoEnum(Name = "Stopping")]
     Stopping = 4,
+    // the names 013's strategy manager reads
+    RUNNING = Running, Pause = Paused,
 }
 
 
@@ -416,6 +425,8 @@ public enum MsgType
     /// </summary>
     [ProtoMember(5)]
     ChangeStartType = 13,
+    // the start type the host sends, as 019's session managers name it
+    LoginType = ChangeStartType,
 
     /// <summary>
     /// 链路代码
@@ -679,6 +690,11 @@ public enum MsgType
     /// </summary>
     ChangeStockOptionFlightState,
 
+    /// <summary>
+    /// 当前柜台编号
+    /// </summary>
+    CounterID,
+
     /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
     BrokerAccountArchNotice = 700,
 
@@ -698,6 +714,11 @@ public enum MsgType
 [ProtoContract]
 public enum StartType
 {
+    /// <summary>
+    /// 未指定启动方式
+    /// </summary>
+    None = 0,
+
     /// <summary>
     /// 交易按钮启动
     /// </summary>
@@ -1038,6 +1059,8 @@ public enum MutliTradeAccountOperate
     /// </summary>
     [ProtoEnum(Name = "SetAccountUserOrderShare")]
     SetAccountUserOrderShare = 5,
+    // the names 013's account manager raises
+    ADD = AddAccount, DELETE = RemoveAccount, NAMECHANGED = ModifyAccountUserName, GROUPCHANGED = ChangeAccountGroup, RANDEM = UpAccountToTop, ORDERSHARECHANGED = SetAccountUserOrderShare,
 }
 
 /// <summary>
@@ -1213,7 +1236,12 @@ public enum UseTraderMember
     /// 所有账户
     /// </summary>
     [ProtoEnum(Name = "All")]
-    All = 5
+    All = 5,
+    MethodModule = 6,
+    // the other modules that hold a trade connection, as their callers name them
+    ALL = All, Condi, Trade, StockOption, Future, Show, DealCenter, MultiTrade, ProUI, TradeAndStockOption, Aggregation, Quote,
+    TopScriptTrader, UseTraderUI, AccountInfo, FullBroker, FutOrder, GridStrategy, Login, Member, MultitTradeContr, OnlyStockFuture,
+    Operation, TradeCall, TradePrefund, TradeTerminal, Window,
 }
 
 
@@ -1237,6 +1265,8 @@ public enum OptionMoneyType
     /// </summary>
     [Description("实值")]
     InTheMoney = 2,
+    // the money type the margin formulas test against (not in the money)
+    [Description("虚值")] NearestMoney = OutofTheMoney,
 }
 
 /// <summary>
@@ -1258,4 +1288,6 @@ public enum OptionSide
     [Description("看跌")]
     [ProtoEnum(Name = "p")]
     P = 1,
+    [Description("看涨")] Call = C, [Description("看涨")] CALL = C,
+    [Description("看跌")] Put = P, [Description("看跌")] PUT = P,
 }

@@ -8,7 +8,7 @@ namespace Privotec.CompositeControl
     /// </summary>
     public static class MessageTip
     {
-        public static void SetError(string title, string message, BrokerAccount account)
+        public static void SetError(string title, string message, BrokerAccount account = null)
         {
             MessageTipWindowShow.GlobalTipShow(Text(title, message, account?.AccountID), TipIconKeys.Fail);
         }

@@ -794,6 +794,9 @@ namespace Jalsavan.Sdk
         GET_FUTURES_COMPANY = UrlFuturesCompanyDetail,
         Main_CategoryApi = OptionKindInfoUrl,
         CompanyNotifyUrl = TradeBrokerNotice,
+        CME_REALTIME_URL = CMERealtimeUrl, CME_REALTIME_HISTORY_URL = CMERealtimeIsTrialed, CHECK_ORDER_STATUS = OrderStatusUrl,
+        QueryNeedActivateIndexLevel2 = RequestLevel2NeedActivatedUrl, QueryIndexCombineLatestRecord = DistinguishLevel2SourceUrl,
+        QueryLevel2IndexPayType = Pclevel2Url, RefreshLevel2Status = GetleftdaysUrl,
     }
 
     /// <summary>

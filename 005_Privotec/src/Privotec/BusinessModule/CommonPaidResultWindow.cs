@@ -1,3 +1,4 @@
+using Jalsavan.Sdk;
 using Privotec.CompositeControl;
 using Privotec.Sdk;
 using Privotec.UI;

@@ -48,6 +48,8 @@ namespace Jalsavan.Sdk
         Quote_Quotes_UUAM,
         [System.ComponentModel.Description("套利交易")]
         Quote_Quotes_UUAMTrade,
+        [System.ComponentModel.Description("L2各交易所开关")]
+        FutureLevel2,
     }
 
     /// <summary>

@@ -1,0 +1,33 @@
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Privotec.CompositeControl
+{
+    /// <summary>
+    /// A text box that takes digits only, typed or pasted.
+    /// </summary>
+    public class NumberTextBox : TextBox
+    {
+        public NumberTextBox()
+        {
+            InputMethod.SetIsInputMethodEnabled(this, false);
+            DataObject.AddPastingHandler(this, (s, e) =>
+            {
+                if (!(e.DataObject.GetData(typeof(string)) is string text) || !IsDigits(text))
+                {
+                    e.CancelCommand();
+                }
+            });
+        }
+
+        protected override void OnPreviewTextInput(TextCompositionEventArgs e)
+        {
+            e.Handled = !IsDigits(e.Text);
+            base.OnPreviewTextInput(e);
+        }
+
+        private static bool IsDigits(string text) => text.Length > 0 && text.All(char.IsDigit);
+    }
+}

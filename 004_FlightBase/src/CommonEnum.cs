@@ -319,7 +319,9 @@ public enum ChartConfigEunm
     /// <summary>
     /// Explicit 101, set well apart from the chart option values below 71.
     /// </summary>
-    IndicatorPanel = 101
+    IndicatorPanel = 101,
+    // the price mode the quote hub follows: rise and fall against the previous settlement or close
+    BOSS_PriceAxisMode = RiseAndFallMode,
 }
 
 
@@ -565,7 +567,8 @@ public enum ExecOrderStatus
     /// 已过期
     /// </summary>
     [Description("已过期"), ProtoEnum(Name = "Expired")]
-    Expired
+    Expired,
+    Done = OK, Done_Fail = Rejected,
 }
 
 /// <summary>
@@ -605,6 +608,7 @@ public enum FlightState
 
     [ProtoEnum(Name = "Logined")]
     Logined,
+    Login = Logined,
 }
 
 /// <summary>
@@ -1065,7 +1069,15 @@ public enum BusinessType
     /// 备兑期权持仓锁定
     /// </summary>
     [Description("备兑锁定")]
-    CoverLock = 63
+    CoverLock = 63,
+
+    // names TradeCaller's capture records use
+    AssetInfo = GetAssestInfo, OrderInfo = GetOrderInfo, PositionInfo = GetPosition, PositionDetailInfo = GetPositionDetail,
+    CombinePositionInfo = GetPosition, TransactionInfo = GetTradeInfo, NoticeInfo = GetNoticeInfo, SettlementInfo = GetSettlementInfo,
+    BankBalance = GetBankBalance, ContractBank = GetContractBanks, TransferSerial = GetTransferSerial, InvestorInfo = GetInvestorInfo,
+    BankToBroker = ReqBankToBroker, BrokerToBank = ReqBrokerToBank, CFMMCTradingAccount = GetCFMMCTradingAccountToken,
+    ExecOrder = GetExecOrder, ForQuote = GetForQuote,
+    SmcInfoOperation = 64, TradeLoginInfo = 65,
 }
 
 

@@ -17,6 +17,7 @@ namespace Flight.Base
         Swap = 4,
         Spot = 5,
         FX = 6,
+        FutureTrade = Futures, OptionTrade = Options, 期权 = Options, 行情 = 17,
         // names the adapters spell differently
         All = 0, None = 0, Unknown = 0,
         Future = Futures, F = Futures,
@@ -24,6 +25,7 @@ namespace Flight.Base
         Combination = 7, Arbitrage = Combination,
         Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
         futures = Futures, Stock = 13, Index = 14, Fund = 15,
+        Adjustable = Combination, SpecialOption = 16,
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock,
     }
 
@@ -51,6 +53,9 @@ namespace Flight.Base
         PendingCancel = 7, Canceling = PendingCancel, Cancelling = PendingCancel, ExchCancelling = PendingCancel,
         New = 8, PendingNew = New, Pending = New, Sended = New, NotSend = New, Init = New, Create = New, Started = New,
         UnReported = Inserted,
+        InTrade = Inserted,
+        Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
+        Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
     }
 
     /// <summary>
@@ -65,6 +70,7 @@ namespace Flight.Base
         Hedge,
         // names the adapters spell differently
         Speculate = Speculation, Invester = Speculation, Futures = Speculation,
+        Implus = Hedge, Uncover = MarketMaker,
         Arbitrage = 2, MarketMaker = 3, Market = MarketMaker, Covered = 4, Cover = Covered,
         Option = 5, Combine = 6, Unknow = 7,
         ArbitrageSpeculation = Arbitrage,
@@ -88,6 +94,7 @@ namespace Flight.Base
         CreditRedemption,
         // names the adapters spell differently
         Bid = Buy, Ask = Sell,
+        buy = Buy,
     }
 
     public enum PosSide
@@ -120,6 +127,7 @@ namespace Flight.Base
         None = 0, Unknow = 0, Unknown = 0,
         ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
         ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
+        OPEN = Open, OpenByCombine = 11,
     }
     /// <summary>
     /// 交易场所
@@ -277,8 +285,9 @@ namespace Flight.Base
         /// </summary>
         OTCM,
         // names the adapters spell differently
-        NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0,
+        NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0, ALL = 0, 中金所 = CFFEX,
         SSE = SH, INE = 130, GFEX = 131,
+        Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX,
     }
 

@@ -1,7 +1,6 @@
 using Flight.Base;
 using Privotec.Cbas;
 using Privotec.Sdk;
-using Privotec.Sdk.MultiScreen;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.Util;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.UI;
 using Privotec.Interface;
 using Privotec.Core;
 using Privotec.Sdk;

@@ -22,7 +22,6 @@ using Privotec.UI.StandardWindows;
 using Flight.Base;
 using Privotec.Sdk.QuoteReplay;
 using Privotec.Interface.Rpc;
-using Privotec.CompositeControl.ContextMenu;
 using Flight.API;
 
 namespace Product.Base

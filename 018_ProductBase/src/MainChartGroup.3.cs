@@ -1,16 +1,11 @@
 using Flight.API;
 using Flight.Base;
-using Flight.BizLogic;
-using Flight.Trade.Impl;
 using Privotec.CompositeControl;
-using Privotec.CompositeControl.DataModel;
 using Privotec.Core;
 using Privotec.Interface;
 using Privotec.Sdk;
-using Privotec.Sdk.DataModel.FormulaLan;
 using Privotec.Sdk.ModuleModel;
 using Privotec.UI.Controls;
-using Product.Base.Helper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Flight.API;
 using Flight.Base;
-using Privotec.API;
+using Privotec.Api;
 using Privotec.BusinessModule;
 using Privotec.CompositeControl;
 using Privotec.Cbas;
@@ -16,9 +16,7 @@ using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
 using Privotec.UI;
 using Privotec.Util;
-using static Privotec.Sdk.ModuleModel.DataFeedSetting;
 using Jalsavan.Sdk;
-using Privotec.Component.PrivotecLog;
 
 namespace Product.Base
 {

@@ -1,9 +1,7 @@
 using Flight.API;
 using Flight.Base;
-using Flight.Business.Center;
 using Privotec.Api.Quotes;
 using Privotec.BusinessModule;
-using Privotec.BusinessModule.Quotation;
 using Privotec.Cbas;
 using Privotec.CompositeControl;
 using Privotec.Core;
@@ -15,8 +13,6 @@ using Privotec.Sdk.QuoteReplay;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.Net;
-using Jalsavan.Sdk.Sync;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

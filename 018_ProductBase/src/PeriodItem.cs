@@ -1,12 +1,5 @@
-using System.Text.Json;
-using System.Text.Json.Serialization;
-using Flight.Base;
-using Flight.API;
-using Privotec.UI;
 using Privotec.CompositeControl;
 using Privotec.Core;
-using System.Windows.Forms;
-using Privotec.Sdk;
 
 namespace Product.Base
 {

@@ -1,5 +1,3 @@
-using Privotec.Core;
-using Privotec.CompositeControl;
 
 namespace Product.Base
 {

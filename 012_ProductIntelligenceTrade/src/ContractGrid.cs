@@ -1,12 +1,9 @@
 using Drawing.Abstraction.Interface;
-using Flight.FutureTrader.Enums;
-using Privotec.Common;
 using Privotec.Core;
 using Privotec.Cbas;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
-using Privotec.Sdk.UtilHelper;
 using Privotec.UI.Controls;
 using Product.Base;
 using System;

@@ -4,7 +4,6 @@ namespace Product.IntelligenceTrade
     using Flight.Base;
     using Flight.FutureTrader.MultiTrade;
     using Flight.TradeCenter;
-    using Privotec.Common;
     using Privotec.Sdk;
     using Privotec.Sdk.IntelligenceTrade;
     using Privotec.UI.Controls;

@@ -2,18 +2,14 @@ namespace Product.IntelligenceTrade
 {
     using Flight.API;
     using Privotec.Cbas;
-    using Privotec.Common;
+    using Flight.Base;
     using Privotec.Core;
-    using Privotec.Core.AuthCenter;
+    using static Privotec.Core.AuthCenter;
     using Privotec.Core.Protocols;
     using GalvoLin.Abstraction;
     using Privotec.Sdk;
-    using Privotec.Sdk.Cache;
-    using Privotec.Sdk.Comet.Connections;
-    using Privotec.Sdk.Internals;
     using Privotec.Sdk.IntelligenceTrade;
     using Privotec.Sdk.ModuleModel;
-    using Privotec.Sdk.XmlManager;
     using Privotec.UI;
     using Privotec.UI.Controls;
     using Privotec.UI.Theming;

@@ -31,7 +31,6 @@ namespace Privotec.Sdk
                 }
                 return _chartShowConfig;
             }
-            set { _chartShowConfig = value; }
         }
 
         public static void SaveChartConfigFile()
@@ -40,7 +39,7 @@ namespace Privotec.Sdk
             JsonHelper.SaveJsonFile(ChartShowConfig, FilePath);
         }
 
-        public static void SubscribeChartConfigEvent(Action<ChartShowConfig> handler, params ChartConfigEunm[] settings)
+        public static void SubscribeChartConfigEvent(Action<ChartShowConfig> handler, ChartConfigEunm[] settings)
         {
             lock (dicChartConfigEvent)
             {
@@ -50,13 +49,12 @@ namespace Privotec.Sdk
                     {
                         dicChartConfigEvent[setting] = handlers = new List<Action<ChartShowConfig>>();
                     }
-                    handlers.Remove(handler);
                     handlers.Add(handler);
                 }
             }
         }
 
-        public static void StopSubscribeChartConfigEvent(Action<ChartShowConfig> handler, params ChartConfigEunm[] settings)
+        public static void StopSubscribeChartConfigEvent(Action<ChartShowConfig> handler, ChartConfigEunm[] settings)
         {
             lock (dicChartConfigEvent)
             {

@@ -1,12 +1,10 @@
-using System.IO;
 using Xunit;
 
 namespace Tests.ProductBase
 {
     /// <summary>
-    /// A domain with an entry assembly (Jalsavan.Sdk's NewProtocol places the users' folders beside
-    /// the exe), where the tests' jobs run apart from the other tests' static state. Any exe of the
-    /// build folder serves; the helper process's returns at once without arguments.
+    /// A domain of its own, where the tests' jobs sign in (NewProtocol.CurrentToken) and fix the
+    /// layout singletons' folders apart from the other tests' static state.
     /// </summary>
     public sealed class ProductDomain
     {
@@ -19,13 +17,6 @@ namespace Tests.ProductBase
                 ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
                 ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile,
             });
-            try
-            {
-                domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Privotec.WelnoLio.exe"));
-            }
-            catch (FileNotFoundException)
-            {
-            }
             _runner = (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
         }
 

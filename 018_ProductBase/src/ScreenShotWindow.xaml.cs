@@ -22,8 +22,10 @@ using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.UI.StandardWindows;
 using Privotec.Util;
+using Product.Base.ScreenShotSharing;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
+using Privotec.CompositeControl.Community;
 using static Jalsavan.Sdk.TradeTimeServer;
 
 namespace Product.Base

@@ -24,7 +24,7 @@ namespace Flight.Base
         Option = Options,
         Combination = 7, Arbitrage = Combination,
         Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
-        futures = Futures, Stock = 13, Index = 14, Fund = 15,
+        futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
         Adjustable = Combination, SpecialOption = 16,
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock,
     }

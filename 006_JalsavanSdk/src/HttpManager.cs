@@ -795,6 +795,7 @@ namespace Jalsavan.Sdk
         Main_CategoryApi = OptionKindInfoUrl,
         CompanyNotifyUrl = TradeBrokerNotice,
         QueryUserAuth = AccountAnalyzeAuth, GetCalculateStatus = AccountAnalyzeCalculateStatus, UploadToCapital = AccountAnalyzeUploadCapital,
+        SyncCodeMarket = QuotesCodeUrl, GetCodeUpdate = QuotesCodeUpdateUrl, GetTxtUrl = QuotesAllCode,
     }
 
     /// <summary>

@@ -20,13 +20,13 @@ namespace Flight.API
         /// 智能交易版
         /// </summary>
         IntelligenceTrade,
+        // products that 010 and 019 tell apart
+        BossClient, CloudBossClient, TradeClient, Stk, QQH, Stock, MarketSdk, PLUS,
         /// <summary>
         /// 模拟版 (contracts come from the quote service, not the counter)
         /// </summary>
         pnet模拟,
         pnet法米特模拟,
-        // products that 010 and 019 tell apart
-        BossClient, CloudBossClient, TradeClient, Stk, QQH, Stock, MarketSdk, PLUS,
     }
 
     public class ApiController

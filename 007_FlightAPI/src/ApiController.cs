@@ -27,6 +27,7 @@ namespace Flight.API
         /// </summary>
         pnet模拟,
         pnet法米特模拟,
+        FutureDS,
     }
 
     public class ApiController

@@ -1182,6 +1182,8 @@ public enum ProjectType
     [Description("我的方案")]
     [ProtoEnum(Name = "Mine")]
     Mine = 3,
+    // the folder names 013's multi-screen projects are kept under (an unset type is the default one)
+    DefaultConfig = 0, Talisman = 4,
 }
 
 /// <summary>

@@ -1,10 +1,10 @@
 namespace Product.Data;
 
 using Flight.Base;
-using Privotec.Core;
+using UserRecord = Privotec.Core.UserRecord;
 using Privotec.Interface;
-using Jalsavan.Sdk.NewProtocol;
-using Jalsavan.Sdk.NewProtocol.DataCenter;
+using static Jalsavan.Sdk.NewProtocol;
+using Input = Jalsavan.Sdk.NewProtocol;
 
 /// <summary>
 /// Forwards user-record calls to UserRecordHistory and builds credentials from DataCenter.UserToken

@@ -798,6 +798,7 @@ namespace Jalsavan.Sdk
         QueryNeedActivateIndexLevel2 = RequestLevel2NeedActivatedUrl, QueryIndexCombineLatestRecord = DistinguishLevel2SourceUrl,
         QueryLevel2IndexPayType = Pclevel2Url, RefreshLevel2Status = GetleftdaysUrl,
         QueryUserAuth = AccountAnalyzeAuth, GetCalculateStatus = AccountAnalyzeCalculateStatus, UploadToCapital = AccountAnalyzeUploadCapital,
+        SyncCodeMarket = QuotesCodeUrl, GetCodeUpdate = QuotesCodeUpdateUrl, GetTxtUrl = QuotesAllCode,
     }
 
     /// <summary>

@@ -18,7 +18,8 @@ namespace Product.FuturePro
     {
         private const int TimeOut = 10000;
 
-        private readonly ConcurrentDictionary<string, DataPushJob> _pushJobs = new ConcurrentDictionary<string, DataPushJob>();
+        /// <summary>The subscriptions of this process by job id; pushes find their job here.</summary>
+        private static readonly ConcurrentDictionary<string, DataPushJob> _pushJobs = new ConcurrentDictionary<string, DataPushJob>();
 
         public Task<DataResponseV2> RequestV2Async(string requestStr) => RequestAsync<DataResponseV2>(IPCDataType.QuoteRequestV2, requestStr);
 
@@ -38,7 +39,9 @@ namespace Product.FuturePro
             await Request(IPCDataType.QuoteUnSubscribe, ID).ConfigureAwait(false);
         }
 
-        public void RaisePushJob(string pushID, DataResponse dataResponse)
+        public void RaisePushJob(string pushID, DataResponse dataResponse) => Raise(pushID, dataResponse);
+
+        private static void Raise(string pushID, DataResponse dataResponse)
         {
             if (_pushJobs.TryGetValue(pushID, out var job))
             {
@@ -49,7 +52,7 @@ namespace Product.FuturePro
         /// <summary>
         /// A push from the data process: the job id (36 bytes, zero-padded), then the packed reply.
         /// </summary>
-        public void HandlePush(MsgContent msg)
+        public static void HandlePush(MsgContent msg)
         {
             var body = msg.Body;
             if (body.Count < 36)
@@ -62,7 +65,7 @@ namespace Product.FuturePro
             DataResponse response = msg.Header.DataType == (int)IPCDataType.V2ReceiverQuoteSubscribe
                 ? Unpack<DataResponseV3>(pack)
                 : Unpack<DataResponseV2>(pack);
-            RaisePushJob(pushId, response);
+            Raise(pushId, response);
         }
 
         private async Task<T> RequestAsync<T>(IPCDataType dataType, string requestStr) where T : DataResponse, new()

@@ -116,7 +116,7 @@ namespace Product.FuturePro
                         break;
                     case IPCDataType.QuoteSubscribe:
                     case IPCDataType.V2ReceiverQuoteSubscribe:
-                        (AppService.GetService<IQuoteRequestHandler>() as BpQuoteHandler)?.HandlePush(msg);
+                        BpQuoteHandler.HandlePush(msg);
                         break;
                 }
             }

@@ -6,14 +6,17 @@ using Product.FuturePro;
 namespace Tests.FuturePro
 {
     /// <summary>
-    /// Starts FutureProDataProcess.exe as this window process's data process and starts the window
-    /// process's side as happ.exe --bu does (FutureProProduct.StartBuInstance, without events).
+    /// Starts the quote stand-in and FutureProDataProcess.exe as this window process's data process
+    /// (logged in there), and starts the window process's side as happ.exe --bu does
+    /// (FutureProProduct.StartBuInstance, without events).
     /// </summary>
     public sealed class FutureProDataProcessFixture : IDisposable
     {
         private readonly Process _process;
 
         public int Pid => _process.Id;
+
+        public QuoteServer.QuoteServer QuoteServer { get; } = new QuoteServer.QuoteServer();
 
         public FutureProDataProcessFixture()
         {
@@ -23,7 +26,7 @@ namespace Tests.FuturePro
             _process = Process.Start(new ProcessStartInfo
             {
                 FileName = onMono ? "mono" : exe,
-                Arguments = (onMono ? $"\"{exe}\" " : "") + self,
+                Arguments = (onMono ? $"\"{exe}\" " : "") + self + " " + QuoteServer.Port,
                 UseShellExecute = false,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
@@ -45,6 +48,7 @@ namespace Tests.FuturePro
             {
                 _process.Kill();
             }
+            QuoteServer.Dispose();
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Concurrent;
 using Flight.Base;
 using Jalsavan.Sdk;
 using Microsoft.Extensions.DependencyInjection;
+using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
@@ -18,6 +19,8 @@ namespace Tests.FuturePro
     public class WindowProcessTests : IClassFixture<FutureProDataProcessFixture>
     {
         private const string FutureProName = "Product.FuturePro.{0}, Product.FuturePro";
+
+        private static readonly Security Rebar = new Security("UCFS", "rb2605");
 
         private readonly FutureProDataProcessFixture _dataProcess;
 
@@ -119,14 +122,27 @@ namespace Tests.FuturePro
         }
 
         [Fact]
-        public async Task QuoteRequestIsAnsweredByTheDataProcess()
+        public async Task QuoteSnapshotAndPushComeThroughTheDataProcess()
         {
             var quotes = new BpQuoteHandler();
+            var datatype = DataCenterExtension.MakeKeyValues("datatype", new[] { QuoteFields.latest.FieldID.ToString() });
 
-            var reply = await quotes.RequestV2Async("id=202&market=UCFS&code=rb2605");
+            var snapshot = await quotes.RequestV2Async(DataCenterExtension.JoinKeyValuesV2("id=" + DataCenterExtension.RealtimeRequestId, "market=UCFS", "codelist=rb2605", datatype));
 
-            Assert.False(reply.IsBad);
-            Assert.Equal("id=202&market=UCFS&code=rb2605", reply.Text);
+            Assert.False(snapshot.IsBad);
+            Assert.Equal(3650.0, snapshot.Records.Single()[QuoteFields.latest]);
+            var job = await quotes.SubscribeV2Async(DataCenterExtension.JoinKeyValuesV2("id=10001", "market=UCFS", "codelist=rb2605", datatype));
+            var pushes = new BlockingCollection<DataResponse>();
+            job.Pushed += (_, push) => pushes.Add(push);
+            DataResponse pushed = null;
+            for (int i = 0; i < 50 && pushed == null; i++)
+            {
+                _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3655.0 });
+                pushes.TryTake(out pushed, 100);
+            }
+            job.Stop();
+
+            Assert.Equal(3655.0, ((DataResponseV2)pushed).Records.Single()[QuoteFields.latest]);
         }
 
         [Fact]

@@ -1,7 +1,11 @@
+using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Xml.Linq;
 using System.Text;
 using Jalsavan.Sdk;
 using Microsoft.Extensions.DependencyInjection;
+using Privotec.Core;
+using Privotec.Core.Auth.V1;
 using Privotec.Core.Protocols;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
@@ -12,14 +16,23 @@ namespace FutureProDataProcess
     /// <summary>
     /// Plays the data process for one window process (the pid in args[0]), routing what arrives as
     /// 013's DataProcessMessageHub does: RPC calls to RpcServiceRequestDispatcher, event
-    /// subscriptions to RpcServiceEventManager, a V2 quote request answered with a packed
-    /// DataResponseV2 whose text is the request. Prints "ready"; ends when its standard input closes.
+    /// subscriptions to RpcServiceEventManager, V2 quote requests and subscriptions to the data
+    /// centre, logged in (demo) at the quote stand-in whose port is args[1], pushes sent back
+    /// behind their 36-byte job id. Prints "ready"; ends when its standard input closes.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
             var buPid = int.Parse(args[0]);
+            var config = XElement.Load(DataCenter.ConfigFilePath);
+            foreach (var port in config.Descendants().Attributes("port"))
+                port.Value = args[1];
+            DataCenter.Current.ConfigXml = config;
+            DataCenter.Current.UserToken = AuthCenter.AuthAsync("demo", "demo123").GetAwaiter().GetResult();
+            if (!DataCenter.Current.TryStartAsync().GetAwaiter().GetResult())
+                return 1;
+            var jobs = new ConcurrentDictionary<string, DataPushJob>();
             var pid = Process.GetCurrentProcess().Id;
             IPCMessageDispatcher.DataAppPID = pid;
             var services = new ServiceCollection();
@@ -45,8 +58,32 @@ namespace FutureProDataProcess
                         Reply(msg, null);
                         break;
                     case IPCDataType.QuoteRequestV2:
-                        var text = Encoding.UTF8.GetString(msg.Body.Array, msg.Body.Offset, msg.Body.Count);
-                        Reply(msg, new DataResponseV2 { Text = text }.ExportBinaryPack().FullBytes);
+                        var response = await DataCenter.Current.RequestDataV2Async(Text(msg)).ConfigureAwait(false);
+                        Reply(msg, response.ExportBinaryPack().FullBytes);
+                        break;
+                    case IPCDataType.QuoteSubscribeV2:
+                        var job = DataCenter.Current.SubscribeDataV2Async(Text(msg));
+                        var jobId = job.IsBad ? string.Empty : job.ID;
+                        if (!job.IsBad)
+                        {
+                            jobs[jobId] = job;
+                            var idBytes = new byte[36];
+                            Encoding.UTF8.GetBytes(jobId, 0, jobId.Length, idBytes, 0);
+                            job.Pushed += (pushJob, push) => SharedMemoryIPCChannel.IPCPost(new IPCDataRequest
+                            {
+                                DstID = buPid,
+                                DataType = IPCDataType.QuoteSubscribe,
+                                Content = idBytes.Concat(push.ExportBinaryPack().FullBytes).ToArray(),
+                            });
+                        }
+                        Reply(msg, Encoding.UTF8.GetBytes(jobId));
+                        break;
+                    case IPCDataType.QuoteUnSubscribe:
+                        if (jobs.TryRemove(Text(msg), out var stopped))
+                        {
+                            stopped.Stop();
+                            Reply(msg, null);
+                        }
                         break;
                 }
             });
@@ -55,6 +92,8 @@ namespace FutureProDataProcess
             Console.In.ReadToEnd();
             return 0;
         }
+
+        private static string Text(MsgContent msg) => Encoding.UTF8.GetString(msg.Body.Array, msg.Body.Offset, msg.Body.Count);
 
         private static void Reply(MsgContent msg, byte[] body)
         {

@@ -1,59 +1,47 @@
 using Flight.API;
 using Flight.Base;
+using Jalsavan.Sdk;
 using Privotec.Interface;
+using Privotec.Interface.Rpc;
 
 namespace Product.FuturePro
 {
     /// <summary>
-    /// The trade entries in the data process: each is handed to the trading module as the Flight.API
-    /// message it acts on (the start type first, then the window to show), through ApiController.
+    /// The trade entries in the data process. Logging in and the main trade window go through the
+    /// data process's FutureOrderHelper (IFutureOrderHelperService), which logs in first where no
+    /// account is logged in; the other windows are asked of the trading module as it reads its
+    /// messages (ShowWindow with the number of the WindowType).
     /// </summary>
     public class TradeEntryServiceHandler : ITradeEntryService
     {
-        private static void Send(MsgType msgType, string msg) => ApiController.Instance.SendAsync(msgType, msg ?? string.Empty);
+        private static IFutureOrderHelperService OrderHelper => AppService.GetService<IFutureOrderHelperService>();
 
-        private static void Start(StartType startType) => Send(MsgType.ChangeStartType, ((int)startType).ToString());
+        private static void ShowWindow(WindowType windowType) => OrderHelper.SendPrivotecMsgAsync(MsgType.ShowWindow, ((int)windowType).ToString());
 
-        public void ShowFuturewMainWindow(StartType startType = StartType.NormalMode, string companyName = null)
-        {
-            Start(startType);
-            if (!string.IsNullOrEmpty(companyName))
-            {
-                Send(MsgType.CompanyName, companyName);
-            }
-            Send(MsgType.ShowWindow, nameof(WindowType.FuncPageGroup));
-        }
+        public void ShowFuturewMainWindow(StartType startType = StartType.NormalMode, string companyName = null) => OrderHelper.ShowFuturewMainWindow(startType, companyName);
 
         public void SendMessageWithLogin(StartType startType, MsgType msgType, string msg)
         {
-            Start(startType);
-            Send(msgType, msg);
+            OrderHelper.ShowFuturewMainWindow(startType);
+            OrderHelper.SendPrivotecMsgAsync(msgType, msg);
         }
 
-        public void ShowStrategyManagementWindow(TabPage page = TabPage.SmartOrder) => Send(MsgType.ShowWindow, page.ToString());
+        public void ShowStrategyManagementWindow(TabPage page = TabPage.SmartOrder) => ShowWindow(WindowType.StrategyManagement);
 
-        public void ShowMultiAccoutWindow() => Send(MsgType.ShowWindow, nameof(ShowMultiAccoutWindow));
+        public void ShowMultiAccoutWindow() => OrderHelper.ShowMultiAccoutWindow();
 
-        public void ShowMultiAddAccoutWindow() => Send(MsgType.ShowWindow, nameof(ShowMultiAddAccoutWindow));
+        public void ShowMultiAddAccoutWindow() => OrderHelper.LoginFuture(StartType.MultiAccountControl);
 
-        public void ExitAccount(StartType startType = StartType.TraderStation)
-        {
-            Start(startType);
-            Send(MsgType.ShowExitWindow, string.Empty);
-        }
+        public void ExitAccount(StartType startType = StartType.TraderStation) => OrderHelper.ExcuteExitCurrentAccount();
 
-        public void OpenFutureFuncMenu(StartType startType, WindowType windowType = WindowType.FuncPageGroup, bool isNeedConfirmWindow = false)
-        {
-            Start(startType);
-            Send(MsgType.ShowWindow, windowType.ToString());
-        }
+        public void OpenFutureFuncMenu(StartType startType, WindowType windowType = WindowType.FuncPageGroup, bool isNeedConfirmWindow = false) => ShowWindow(windowType);
 
-        public void ShowArbitrageOrderWindow(string security = null) => Send(MsgType.ShowWindow, security ?? nameof(ShowArbitrageOrderWindow));
+        public void ShowArbitrageOrderWindow(string security = null) => ShowWindow(WindowType.DiyArbitrageTrade);
 
-        public void ShowDiySettingWindow(bool gotoStrategySetting = false) => Send(MsgType.ShowWindow, nameof(ShowDiySettingWindow));
+        public void ShowDiySettingWindow(bool gotoStrategySetting = false) => ShowWindow(gotoStrategySetting ? WindowType.StrategyManagement : WindowType.DiyArbitrageTrade);
 
-        public void StockOptionExitAccount(StartType startType = StartType.TraderStation) => ExitAccount(startType);
+        public void StockOptionExitAccount(StartType startType = StartType.TraderStation) => ShowWindow(WindowType.Login);
 
-        public void OpenStockOptionFuncMenu(StartType startType, WindowType windowType = WindowType.FuncPageGroup, bool isNeedConfirmWindow = false) => OpenFutureFuncMenu(startType, windowType, isNeedConfirmWindow);
+        public void OpenStockOptionFuncMenu(StartType startType, WindowType windowType = WindowType.FuncPageGroup, bool isNeedConfirmWindow = false) => ShowWindow(windowType);
     }
 }

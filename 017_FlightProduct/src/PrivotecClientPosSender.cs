@@ -1,7 +1,6 @@
 using Flight.API;
 using Flight.Base;
 using Flight.BusinessModule;
-using Flight.Product.Indicators;
 using Flight.Sdk;
 using Privotec.Interface;
 using System;

@@ -1,5 +1,4 @@
 using Flight.Base;
-using Flight.Interface;
 using Flight.Quote;
 using Flight.Sdk;
 using Flight.Sdk.Business;

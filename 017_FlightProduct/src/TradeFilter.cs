@@ -5,10 +5,10 @@ using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.BusinessData.Code;
 using QuoteCode = Jalsavan.Sdk.Code_F;
 using System.Collections.Generic;
 using System.Timers;
+using Timer = System.Timers.Timer;
 
 namespace Flight.Product
 {

@@ -1,5 +1,4 @@
-using Base;
-using Flight.Interface;
+using Flight.Base;
 using Flight.TradeCenter;
 using Privotec.Core;
 using Privotec.Interface.Rpc;

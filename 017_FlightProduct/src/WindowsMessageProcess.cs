@@ -1,5 +1,4 @@
 using Flight.API;
-using Flight.BusinessModule.StrategyDeleteModule;
 using Flight.Product.MultiTrade;
 using Flight.Sdk;
 using System;

@@ -94,7 +94,7 @@ namespace Flight.Product
                 }
                 if (Sdk.UserManager.Current.CurrentStartType == StartType.Trade_Contract_Series)
                 {
-                    var loginWindow = new LoginWindow(list[5]?.Substring(9, list[5].Length - 9), null, StartType.Trade_Contract_Series);
+                    var loginWindow = new LoginWindow(list.FirstOrDefault(s => s.StartsWith("OtherMsg="))?.Substring(9), null, StartType.Trade_Contract_Series);
                     loginWindow.Show();
                     return;
                 }

@@ -1,5 +1,6 @@
 using Flight.Base;
 using Flight.TradeCenter;
+using Privotec.Interface;
 using Privotec.Core;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;

@@ -23,6 +23,8 @@ namespace Flight.Sdk
         up_roll,
         down_roll,
         TradeList,
+        // names the trade windows spell
+        None = none, LeftDown = click,
     }
     /// <summary>
     /// 键盘按键动作
@@ -33,5 +35,7 @@ namespace Flight.Sdk
         Shift,
         Alt, none,
         TradeCenter,
+        // names the trade windows spell
+        None = none, Order, SerialKey,
     }
 }

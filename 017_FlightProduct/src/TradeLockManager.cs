@@ -1,6 +1,6 @@
-using Base;
-using Flight.Interface;
+using Flight.Base;
 using Flight.TradeCenter;
+using Privotec.Interface;
 using Privotec.Core;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;

@@ -44,7 +44,15 @@ namespace Privotec.Core
             }
             set
             {
+                // other server groups: the sessions of the earlier ones are closed and made anew on use
                 _configXml = value;
+                lock (_lock)
+                {
+                    foreach (DataSession session in _sessionsV2.Concat(_sessionsV3))
+                        session.Close();
+                    _sessionsV2.Clear();
+                    _sessionsV3.Clear();
+                }
             }
         }
 

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Flight.API;
 using Flight.Base;
-using Privotec.Api;
 using Privotec.BusinessModule;
 using Privotec.CompositeControl;
 using Privotec.Cbas;

@@ -22,7 +22,6 @@ using Timer = System.Timers.Timer;
 using Privotec.Interface.Rpc;
 using System.Windows.Threading;
 using JetBrains.Annotations;
-using Jalsavan.Sdk.Helper;
 
 
 namespace Product.Base

@@ -432,7 +432,7 @@ internal class StopOrderSettingWidget : Controls.Widget, ISettingPage, IDisposab
     {
       // A new dialog window is built on every click and shown modally, so the page is blocked
       // until it closes.
-      windowStopOrderParamSet = new TradeWindow(isMultiple: false)
+      windowStopOrderParamSet = new TradeWindow(isMain: false)
       {
         Width = 650,
         Height = 600,

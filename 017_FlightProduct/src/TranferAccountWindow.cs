@@ -32,7 +32,7 @@ namespace Flight.Product
         public FlightSystemButton closeButton = new FlightSystemButton { ButtonType = FlightSystemButtonType.Close };
         readonly System.Drawing.Icon AppIcon;
 
-        public TranferAccountWindow(Window parentWin,BrokerAccount account) : base(hasBorderStyle:false)
+        public TranferAccountWindow(Window parentWin,BrokerAccount account) : base(isMain:false)
         {
             // The title bar icon comes from the icon associated with the entry assembly's file.
             AppIcon = System.Drawing.Icon.ExtractAssociatedIcon(Assembly.GetEntryAssembly().Location);

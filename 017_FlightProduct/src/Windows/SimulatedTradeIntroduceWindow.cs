@@ -50,7 +50,7 @@ namespace Flight.Product.Windows
         /// 简单的提示Window
         /// </summary>
         /// <param name="parentWindow">父窗口</param>
-        public SimulatedTradeIntroduceWindow(Window parentWindow) : base(showAdvertisement: false)
+        public SimulatedTradeIntroduceWindow(Window parentWindow) : base(isMain: false)
         {
             // 隐藏标题栏
             this.HideCaptionBar();

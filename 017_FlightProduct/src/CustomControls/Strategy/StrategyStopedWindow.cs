@@ -21,7 +21,7 @@ namespace Flight.Product.CustomControls.Strategy
         public FlightSystemButton closeButton = new FlightSystemButton() { ButtonType = FlightSystemButtonType.Setting };
 
         public StrategyStopedWindow(string message, string stopStrategyMode, StrategyRunningInfo runningInfo, PositionInfo position, bool autoClosePosition = false)
-            : base(isMainWindow: false)
+            : base(isMain: false)
         {
             HideCaptionBar();
             this.Height = 229;

@@ -694,6 +694,8 @@ public enum MsgType
     /// 当前柜台编号
     /// </summary>
     CounterID,
+    // names 017's message handler registers
+    WindowsVisible = ShowOrHideWindow, TradeLockStatusChange = TradeLock, StockOptionWindowsVisible = ShowOrHideStockOptionWindow, StockOptionCloseWindow = CloseStockOptionWindow,
 
     /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
     BrokerAccountArchNotice = 700,
@@ -890,6 +892,8 @@ public enum StartType
     NormalMode = 0,
     TraderStation = 30,
     StockOption = StockOptionTradeMainWindow,
+    // 017's start routes: the stock-option and multi-account starts, and a start on a contract series
+    Trade_StockOption = StockOptionTradeMainWindow, Trade_MultiAccount = MultiAccountControl, Trade_Contract_Series = 31, AccountSwitch = ChangeAccount,
 }
 
 /// <summary>

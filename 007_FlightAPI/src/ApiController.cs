@@ -27,6 +27,8 @@ namespace Flight.API
         /// </summary>
         pnet模拟,
         pnet法米特模拟,
+        // the data process's name for the platform product (013), which bridges as Privotec
+        期权 = Privotec,
         FutureDS,
     }
 

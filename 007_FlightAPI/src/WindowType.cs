@@ -75,5 +75,7 @@ namespace Flight.API
         /// </summary>
         StockOptionCFMMC,
         FuncPageGroup,
+        // 017's spelling
+        Multiaccount = MultiAccount,
     }
 }

@@ -264,9 +264,8 @@ namespace Flight.Product
                 && AppService.GetService<IStockOptionTradeCallerManagerService>().GetTradeCallersCount() == 0)
             {
                 AppService.GetService<ITradeDataCenterService>().Close();
-                QuoteManager.Instance.Dispose();
-                // The instance is cleared after disposal so the next login has to build a fresh
-                // quote manager instead of reusing a disposed one.
+                // Clearing the instance disposes it (the setter does), so the next login has to
+                // build a fresh quote manager instead of reusing a disposed one.
                 QuoteManager.Instance = null;
             }
         }
@@ -304,7 +303,6 @@ namespace Flight.Product
                 // Shared services stop only once both the futures and the option sides have no
                 // trade callers left.
                 AppService.TradeDataCenter.Close();
-                QuoteManager.Instance.Dispose();
                 QuoteManager.Instance = null;
             }
         }

@@ -1,4 +1,7 @@
+using System.Diagnostics;
 using System.Reflection;
+using Privotec.Util.IPC;
+using Product.FuturePro;
 
 namespace Happ
 {
@@ -13,11 +16,15 @@ namespace Happ
         [STAThread]
         public static int Main(string[] args)
         {
-            if (args.Contains("--bu"))
+            if (FutureProProduct.IsBuStart(args))
             {
-                // The window process is Product.FuturePro's, which the commit does not hold.
-                Console.Error.WriteLine("happ --bu: the window process (Product.FuturePro) is not part of this build.");
-                return 1;
+                // A window process: the handshake with the data process that launched it; it lives
+                // as long as that process does.
+                if (!FutureProProduct.StartBuInstance(args))
+                    return 1;
+                while (Process.GetProcesses().Any(p => p.Id == IPCMessageDispatcher.DataAppPID))
+                    Thread.Sleep(1000);
+                return 0;
             }
             // Resolved by name, as AppService resolves the data process's services, until
             // Product.Data builds its application class.

@@ -113,5 +113,13 @@ namespace Privotec.Util
             return Screen.AllScreens.Any(r => r.WorkingArea.Contains(rec));
         }
         
+        /// <summary>
+        /// The display scaling of the window's screen, e.g. 1.5 at 144 DPI.
+        /// </summary>
+        public static double SystemDpiScaling(System.IntPtr hwnd)
+        {
+            using var graphics = Graphics.FromHwnd(hwnd);
+            return graphics.DpiX / 96.0;
+        }
     }
 }

@@ -1,4 +1,5 @@
 using CefSharp;
+using Jalsavan.Sdk;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.WebIntegration;
 using Privotec.Core;

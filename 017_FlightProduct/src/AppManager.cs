@@ -2,14 +2,12 @@ using Flight.API;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Product.Controls;
-using Flight.Product.Indicators;
 using Flight.Product.Windows;
 using Flight.Quote;
 using Flight.Sdk;
 using Flight.Sdk.Business;
 using Privotec.CompositeControl;
 using Privotec.Interface;
-using Privotec.Interface.Attributes;
 using Privotec.Interface.Rpc;
 using Privotec.UI;
 using Privotec.UI.Controls;
@@ -266,9 +264,8 @@ namespace Flight.Product
                 && AppService.GetService<IStockOptionTradeCallerManagerService>().GetTradeCallersCount() == 0)
             {
                 AppService.GetService<ITradeDataCenterService>().Close();
-                QuoteManager.Instance.Dispose();
-                // The instance is cleared after disposal so the next login has to build a fresh
-                // quote manager instead of reusing a disposed one.
+                // Clearing the instance disposes it (the setter does), so the next login has to
+                // build a fresh quote manager instead of reusing a disposed one.
                 QuoteManager.Instance = null;
             }
         }
@@ -306,7 +303,6 @@ namespace Flight.Product
                 // Shared services stop only once both the futures and the option sides have no
                 // trade callers left.
                 AppService.TradeDataCenter.Close();
-                QuoteManager.Instance.Dispose();
                 QuoteManager.Instance = null;
             }
         }

@@ -695,6 +695,7 @@ public enum MsgType
     /// </summary>
     CounterID,
     // names 017's message handler registers
+    SetOrder = OpenOederSend, QueryPosition = PositionSend, LanInfo = SmallWindowPosition,
     WindowsVisible = ShowOrHideWindow, TradeLockStatusChange = TradeLock, StockOptionWindowsVisible = ShowOrHideStockOptionWindow, StockOptionCloseWindow = CloseStockOptionWindow,
 
     /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>

@@ -29,6 +29,8 @@ namespace Flight.API
         pnet法米特模拟,
         // the data process's name for the platform product (013), which bridges as Privotec
         期权 = Privotec,
+        // no product connected (017's senders then stay silent)
+        None = -1,
         FutureDS,
     }
 

@@ -1,7 +1,6 @@
 using Jalsavan.Sdk;
 using Flight.BusinessModule;
 using Flight.Base;
-using Flight.Base.Configuration;
 using Privotec.Interface.Rpc;
 using Privotec.UI.Controls;
 using System;

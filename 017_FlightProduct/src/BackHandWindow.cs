@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows;
 using Privotec.UI.StandardWindows;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.Extend;
 using Flight.Base;
 
 namespace Flight.Product

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Privotec.UI.Controls;
-using Flight.Product.General;
 using Privotec.CompositeControl;
 using Flight.Sdk;
 using Jalsavan.Sdk;

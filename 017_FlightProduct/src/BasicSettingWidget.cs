@@ -1,5 +1,4 @@
 using Flight.BusinessModule;
-using Flight.Product.Actions;
 using Flight.Sdk;
 using Flight.Base;
 using Privotec.CompositeControl;
@@ -11,12 +10,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Privotec.Api.Quotes;
-using Flight.Sdk.Interface;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using System.Windows.Controls;
 using Privotec.Core;
 using System.Windows.Input;
-using Privotec.BusinessModule.Interface;
 using Flight.Product.Controls;
 
 namespace Flight.Product

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Privotec.Sdk;
 using System.ComponentModel;
-using Flight.BusinessModule.Trade;
 using Jalsavan.Sdk;
 using Privotec.Interface;
 using Flight.Base;

@@ -3,7 +3,6 @@ namespace Flight.Product
     using Flight.Base;
     using Flight.BusinessModule;
     using Flight.Product.Controls;
-    using Privotec.CompositeControl.Contorls;
     using Privotec.Interface;
     using Privotec.UI;
     using Privotec.UI.Controls;

@@ -1,7 +1,6 @@
 using Flight.Base;
 using Privotec.BusinessModule;
 using Privotec.Interface.Rpc;
-using Privotec.Sdk.Types;
 using Privotec.UI;
 using System.Windows.Controls;
 using Privotec.CompositeControl;

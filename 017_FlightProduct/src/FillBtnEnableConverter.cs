@@ -7,7 +7,6 @@ namespace Flight.Product
     using Privotec.UI;
     using Flight.Base;
     using Flight.BusinessModule;
-    using Flight.API.Quote;
     using Flight.Quote;
     using Flight.Product.Controls;
     using Privotec.UI.Controls;

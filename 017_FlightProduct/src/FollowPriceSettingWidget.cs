@@ -8,10 +8,9 @@ using System.Windows.Input;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Product.Controls;
-using Flight.TradeCenter.Tools;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 
 namespace Flight.Product
 {

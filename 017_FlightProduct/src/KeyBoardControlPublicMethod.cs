@@ -18,7 +18,6 @@ using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.Util;
-using Jalsavan.Sdk.Config.Util;
 using Flight.Quote;
 
 namespace Flight.Product

@@ -1,10 +1,7 @@
 using Flight.Base;
 using Flight.BusinessModule;
-using Flight.Common;
 using Flight.Sdk;
-using Flight.Sdk.Logging;
 using Privotec.CompositeControl;
-using Privotec.CompositeControl.DiyArbitrage;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.UI;

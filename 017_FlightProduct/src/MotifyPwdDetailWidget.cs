@@ -7,13 +7,10 @@ using Flight.Product.Controls;
 
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.Trade;
-using Privotec.Control;
 using Privotec.Interface;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.Data;
 using Privotec.Util;
-using Flight.BusinessModule.Parameter;
 using Jalsavan.Sdk;
 
 namespace Flight.Product

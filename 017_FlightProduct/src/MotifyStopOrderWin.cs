@@ -7,7 +7,6 @@ using Privotec.UI;
 using Privotec.UI.Controls;
 
 using Flight.Sdk.Business;
-using Flight.TradeCenter.Core.TradeCache;
 using Flight.BusinessModule;
 using Flight.Base;
 

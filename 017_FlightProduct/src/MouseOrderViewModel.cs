@@ -1,4 +1,3 @@
-using Flight.Sdk.Base;
 using System.Collections.ObjectModel;
 
 namespace Flight.Product

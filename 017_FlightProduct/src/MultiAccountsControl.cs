@@ -1,12 +1,9 @@
 using Flight.API;
 using Flight.Base;
-using Flight.Product.ConstantManager;
 using Flight.Product.MultiTrade;
 using Flight.Quote;
 using Flight.Sdk;
 using Flight.Sdk.Business;
-using Flight.TCTrader;
-using Flight.TradeCenter.ConstantManager;
 using Privotec.Interface;
 using Privotec.Sdk;
 using System;

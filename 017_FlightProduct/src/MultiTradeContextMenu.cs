@@ -1,5 +1,4 @@
 using Flight.Base;
-using Flight.Business.Assets.Brushes;
 using Flight.Product.MultiTrade;
 using Flight.Sdk;
 using Privotec.CompositeControl;
@@ -14,7 +13,6 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Flight.Product.MultiTrade.NewFeature;
 using static CefSharp.Wpf.ChromiumWebBrowser;
 using Flight.API;
 using Jalsavan.Sdk;

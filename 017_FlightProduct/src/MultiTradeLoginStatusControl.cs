@@ -7,7 +7,6 @@ using Privotec.UI;
 using Jalsavan.Sdk;
 using Privotec.Interface;
 using Privotec.UI.StandardWindows;
-using Flight.Sdk.Base;
 using Flight.BusinessModule;
 using Flight.Product.MultiTrade;
 using Flight.API;

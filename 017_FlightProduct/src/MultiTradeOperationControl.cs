@@ -10,7 +10,6 @@ using Jalsavan.Sdk;
 using Privotec.Interface;
 using Privotec.UI.StandardWindows;
 using Flight.Base;
-using Flight.Sdk.Base;
 using Flight.BusinessModule;
 using Flight.Product.MultiTrade;
 using Flight.API;

@@ -1,4 +1,3 @@
-using Flight.Api;
 using Flight.BusinessModule;
 using Flight.Product.Controls;
 using Privotec.CompositeControl;
@@ -8,7 +7,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Flight.Product.Managers;
 using Flight.Base;
 
 namespace Flight.Product

@@ -1,6 +1,5 @@
 using Flight.Base;
 using Flight.BusinessModule;
-using Flight.TradeCenter.Tools;
 using Privotec.CompositeControl;
 using Privotec.UI;
 using Privotec.UI.Controls;
@@ -12,10 +11,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Flight.Sdk;
 using System.Text.Json;
-using Privotec.Interface.Event.BusinessEvent;
 using System.Windows.Media.Animation;
 using Privotec.Core;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using static System.Windows.Forms.AxHost;
 using Flight.Sdk.Business;
 

@@ -3,16 +3,12 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Auxiliary;
 using Flight.Base;
-using Privotec.BusinessModule.Login;
 using Privotec.CompositeControl;
 using Privotec.UI;
 using Privotec.Util;
 using Flight.BusinessModule;
-using Privotec.Interface.Data;
 using Privotec.Interface;
-using static Flight.Quote.ShowMessageCommand;
 using Privotec.UI.Controls;
 
 namespace Flight.Product

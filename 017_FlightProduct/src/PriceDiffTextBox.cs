@@ -1,11 +1,7 @@
 using Flight.Base;
-using Flight.BusinessModule.Handler;
-using Flight.Module.ApplicationStartup;
-using Flight.PartialSource.Entrusts;
 using Flight.Product.Controls;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;
-using Privotec.DataModel;
 using Privotec.Interface;
 using Privotec.UI;
 using Privotec.Util;

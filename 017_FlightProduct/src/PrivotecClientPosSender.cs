@@ -119,7 +119,7 @@ namespace Flight.Product
 
                 var code = new Code_F(position.Symbol);
                 var v = code.GetVarietyCode();
-                VarietyInfo vInfo;
+                Flight.Base.VarietyInfo vInfo;
                 // When the variety is unknown, vInfo stays null and is still passed to the
                 // settlement price check.
                 VarietyManager.VarietyInfos.TryGetValue(v, out vInfo);

@@ -1,7 +1,6 @@
 using Flight.BusinessModule;
 using Flight.Base;
 using Flight.Product.Controls;
-using Flight.Sdk.Entrust;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using System;
@@ -9,7 +8,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Flight.Sdk;
-using Flight.Sdk.Widget;
 using System.Windows.Controls.Primitives;
 using Jalsavan.Sdk;
 using Privotec.Sdk;

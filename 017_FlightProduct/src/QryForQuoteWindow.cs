@@ -7,8 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Flight.Base;
 using Flight.BusinessModule;
-using Flight.Product.划价;
-using Privotec.BusinessModule.Util;
 using Privotec.CompositeControl;
 using Privotec.Interface;
 using Privotec.UI.Controls;

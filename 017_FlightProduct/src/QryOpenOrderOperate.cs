@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Flight.API.Protocol;
 using System.Collections.Concurrent;
 using Jalsavan.Sdk;
 using Flight.Sdk;
 using Flight.Sdk.Business;
-using Flight.Business;
 using Flight.Base;
 using Privotec.CompositeControl;
 using Privotec.Interface;
 using Privotec.UI;
-using Flight.Product.Stocks;
-using Flight.Product.Config;
 using Flight.Quote;
 using Flight.BusinessModule;
 

@@ -18,7 +18,6 @@ using Privotec.Interface.Rpc;
 using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Jalsavan.Linq;
 using Jalsavan.Sdk;
 
 namespace Flight.Product

@@ -2,7 +2,6 @@ using System;
 using Jalsavan.Sdk;
 using Privotec.Interface;
 using Privotec.Util;
-using Flight.Business;
 using System.Windows;
 using Privotec.CompositeControl;
 using System.Windows.Controls;
@@ -11,7 +10,6 @@ using System.Windows.Markup;
 using Flight.BusinessModule;
 using Flight.Base;
 using Privotec.Interface.Rpc;
-using Jalsavan.QuantTreeTrade.Constant;
 
 namespace Flight.Product
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Flight.BusinessModule;
-using Flight.Product.Client.Caller;
 using Flight.Product.Controls;
 using System;
 using System.Runtime.CompilerServices;
@@ -12,8 +11,7 @@ using System.Windows.Media.Animation;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Flight.Base;
-using Flight.Product.Clients.Product;
-using Flight.BusinessModule.QueryConfigsManager;
+using static Flight.BusinessModule.QueryConfigsManager;
 using Jalsavan.Sdk;
 using Privotec.Interface;
 using Flight.Sdk;

@@ -2,7 +2,7 @@ using Flight.Product.Controls;
 using System;
 using System.Windows.Controls;
 using Jalsavan.Sdk;
-using Flight.BusinessModule.QueryConfigsManager;
+using static Flight.BusinessModule.QueryConfigsManager;
 using Flight.BusinessModule;
 using Flight.Base;
 using Privotec.Interface;

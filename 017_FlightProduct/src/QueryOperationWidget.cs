@@ -9,8 +9,6 @@ using Flight.Sdk;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk.ModuleModel;
-using Privotec.Sdk.ModuleModel.Profit;
-using Privotec.Sdk.ModuleModel.StopWin;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using System.Windows;

@@ -1,4 +1,3 @@
-using Flight.Sdk.Sql;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

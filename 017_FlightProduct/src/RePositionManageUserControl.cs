@@ -20,9 +20,7 @@ using Flight.BusinessModule;
 using Privotec.Interface;
 using Flight.Sdk.Business;
 using Privotec.Interface.Rpc;
-using Flight.Api.Trade;
 using System.Globalization;
-using Flight.Sdk.Quotes2;
 
 namespace Flight.Product
 {

@@ -8,7 +8,6 @@ using Flight.TradeCenter;
 using Privotec.CompositeControl;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
-using Privotec.Sdk.OperationUI;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using System;

@@ -1,9 +1,7 @@
 using Flight;
 using Flight.Base;
-using Flight.Interface;
 using Flight.Sdk;
 using Flight.Sdk.Business;
-using Flight.UI.Controls;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.Trade;

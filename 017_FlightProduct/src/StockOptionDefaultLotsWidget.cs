@@ -10,7 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using Flight.Base;
 using Flight.Sdk;
 using Privotec.Sdk; 

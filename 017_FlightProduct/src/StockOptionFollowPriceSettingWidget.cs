@@ -1,8 +1,6 @@
 using Flight.Base;
-using Flight.Base.ForAll;
 using Flight.Sdk;
 using Flight.Sdk.Business;
-using Flight.Interface;
 using Flight.Product.Controls;
 using Privotec.UI;
 using Privotec.UI.Controls;
@@ -12,7 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 
 namespace Flight.Product
 {

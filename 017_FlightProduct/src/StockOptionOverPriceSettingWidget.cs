@@ -1,7 +1,6 @@
 using Flight.Base;
 using Flight.Sdk;
 using Flight.Sdk.Business;
-using Flight.Interface;
 using Flight.Product.Controls;
 using Privotec.UI;
 using Privotec.UI.Controls;
@@ -10,7 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using Privotec.CompositeControl;
 
 namespace Flight.Product

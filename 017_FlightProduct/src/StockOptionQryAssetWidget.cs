@@ -1,7 +1,5 @@
 using Flight.Base;
-using Flight.Interface;
 using Flight.Product.Controls;
-using Flight.Product.Util;
 using Flight.Sdk;
 using Privotec.Interface;
 using Privotec.UI;

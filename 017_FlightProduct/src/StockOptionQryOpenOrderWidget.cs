@@ -1,7 +1,6 @@
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Product.Controls;
-using Flight.Product.Views.Configuration;
 using Flight.Quote;
 using Flight.Sdk;
 using Privotec.CompositeControl;

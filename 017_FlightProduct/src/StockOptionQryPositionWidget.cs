@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows;
 using Flight.Sdk;
-using Flight.UI.Resources;
-using Flight.Sdk.Core.QueryConfigs;
 using Flight.Product.Controls;
 using Flight.Base;
 using Privotec.UI.Controls;
 using Privotec.UI;
 using Jalsavan.Sdk;
 using Privotec.Util;
-using Flight.Utils;
-using Flight.BusinessModule.QueryConfigsManager;
-using Flight.Product.Models;
+using static Flight.BusinessModule.QueryConfigsManager;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 namespace Flight.Product

@@ -2,7 +2,6 @@ using Flight.API;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Product.Controls;
-using Flight.Product.DIPublicFunction;
 using Flight.Sdk;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;
@@ -15,10 +14,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using Privotec.Services;
 using Privotec.Core;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.Common;
 using IStockOptionTradeCallerManagerService = Privotec.Interface.IStockOptionTradeCallerManagerService;
 using ITradeCallerService = Privotec.Interface.ITradeCallerService;
 

@@ -1,13 +1,9 @@
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Product.Controls;
-using Flight.Product.Footers;
 using Flight.Sdk;
-using Flight.Sdk.Business.Contract;
-using Flight.Sdk.Business.Models;
 using Privotec.CompositeControl;
 using Privotec.Interface;
-using Privotec.Interface.Base;
 using Privotec.Interface.Rpc;
 using Privotec.UI;
 using Privotec.UI.Controls;

@@ -17,7 +17,7 @@ using Privotec.UI.Controls;
 using Privotec.UI.StandardWindows;
 using Privotec.Util;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using Button = System.Windows.Controls.Button;
 using UserControl = System.Windows.Controls.UserControl;
 

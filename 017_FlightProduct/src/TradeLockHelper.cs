@@ -1,11 +1,7 @@
-using Base;
-using Core.Business.ServiceCenter;
-using Flight.Interface;
 using Flight.Product.MultiTrade;
 using Flight.Sdk;
 using Flight.TradeCenter;
 using Flight;
-using Vintage;
 using Jalsavan.Sdk;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;

@@ -1,11 +1,8 @@
 using Flight.API;
-using Flight.API.Account;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Product.AccountAnalyze;
 using Flight.Product.CustomControls;
-using Flight.Product.Oceanus.AdCenter;
-using Flight.Product.TradeMaster;
 using Flight.Sdk;
 using Flight.Sdk.Business.AccountAnalyze;
 using Privotec.CompositeControl;

@@ -7,7 +7,7 @@ using Flight.Base;
 using Privotec.CompositeControl;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using StandardWindows = Privotec.UI.StandardWindows;
 
 internal class TradeSecurityWidget : Controls.Widget

@@ -6,7 +6,6 @@ using Flight.Product.CustomControls;
 using Flight.Quote;
 using Flight.Sdk;
 using Privotec.CompositeControl;
-using Privotec.CompositeControl.Contorls;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.UI;

@@ -15,7 +15,6 @@ using Privotec.UI.Controls;
 using Jalsavan.Sdk;
 using Privotec.Util;
 using Flight.BusinessModule;
-using ManualTradeModule;
 
 namespace Flight.Product
 {

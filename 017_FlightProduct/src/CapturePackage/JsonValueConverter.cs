@@ -1,5 +1,3 @@
-using Privotec.Lib;
-using ICSharpCode.AvalonEdit;
 using System;
 using System.Windows;
 using System.Windows.Controls;

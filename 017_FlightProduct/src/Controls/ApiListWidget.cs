@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Flight.Base;
 using Flight.BusinessModule;
-using Flight.Sdk.Win.Controls;
 using Privotec.UI;
 using Privotec.UI.Controls;
 

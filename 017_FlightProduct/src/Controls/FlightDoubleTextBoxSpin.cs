@@ -1,6 +1,5 @@
 using Flight.API;
 using Flight.Base;
-using Flight.InstrumentCenter;
 using Flight.Quote;
 using Flight.Sdk;
 using Flight.Sdk.Business;

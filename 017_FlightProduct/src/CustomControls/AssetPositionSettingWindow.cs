@@ -15,7 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using Flight.Base;
 
 namespace Flight.Product.CustomControls

@@ -8,7 +8,6 @@ using Flight.API;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Sdk;
-using Flight.Sdk.Log;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;
 using Privotec.Interface;

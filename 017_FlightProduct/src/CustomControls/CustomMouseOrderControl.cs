@@ -1,11 +1,7 @@
 using Flight.API;
 using Flight.Base;
-using Flight.Base.Models;
-using Flight.Qry;
 using Flight.Quote;
 using Flight.Sdk.Business;
-using Flight.Sdk.ModuleForm;
-using Flight.Sdk.Trade;
 using Privotec.Core;
 using Privotec.CompositeControl;
 using Privotec.Interface;

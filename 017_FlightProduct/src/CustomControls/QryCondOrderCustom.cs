@@ -9,7 +9,6 @@ using Flight.API;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Sdk;
-using Flight.Sdk.Log;
 using Privotec.Core;
 using Privotec.Interface;
 using Privotec.Sdk;

@@ -12,7 +12,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Flight.CustomControls;
 using Flight.Base;
 using Jalsavan.Sdk;
 using Privotec.UI;

@@ -5,14 +5,11 @@ using System.Windows.Controls;
 using Flight.API;
 using Privotec.Interface;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.Componet;
 using Flight.BusinessModule;
 using Flight.Base;
 using Privotec.UI.Controls;
 using Privotec.Sdk;
 using System.Linq;
-using Flight.CustomControls;
-using Sdk;
 using Privotec.UI;
 
 namespace Flight.Product.CustomControls

@@ -16,10 +16,9 @@ using Flight.Base;
 using Flight.Quote;
 using Flight.Sdk;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 
 using System.Windows.Controls.Primitives;
-using Privotec.ComLib;
 using Privotec.Sdk;
 using Privotec.Util;
 

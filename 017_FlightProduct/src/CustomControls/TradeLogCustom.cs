@@ -1,4 +1,3 @@
-using Flight.Base.Models;
 using Flight.Product.Controls;
 using Flight.Sdk;
 using Flight.Sdk.Business;

@@ -1,6 +1,5 @@
 using Flight.Base;
 using Flight.BusinessModule;
-using Flight.Sdk.APIs;
 using Flight.Sdk.Business;
 using Privotec;
 using Privotec.Interface;

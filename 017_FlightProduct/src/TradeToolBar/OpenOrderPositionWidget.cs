@@ -10,9 +10,6 @@ using Privotec.CompositeControl;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Flight.Sdk;
-using static Flight.Sdk.Trade.Context.TradeAuthorizeStatus;
-using Flight.Sdk.Trade.Context;
-using Flight.Sdk.Trade.ApporderException;
 
 namespace Flight.Product.TradeToolBar
 {

@@ -21,7 +21,6 @@ namespace Flight.Product.TradeToolBar {
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
     using System.Threading.Tasks;
-    using Jalsavan.Sdk.Models.Requests;
     using System.Collections.Generic;
     using Privotec.Interface;
 

@@ -1,13 +1,9 @@
 using Flight.Base;
 using System.Windows;
 using System.Windows.Controls;
-using Flight.BusinessModule.Quote;
-using Flight.BusinessModule.Trade;
 using Flight.Product.Controls;
-using Flight.Sdk.SupportModels;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Flight.Sdk.Utils;
 
 namespace Flight.Product.TradeToolBar
 {

@@ -1,10 +1,8 @@
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Product.Controls;
-using Flight.Product.SettingsGroup;
 using Flight.Quote;
 using Flight.Sdk;
-using Flight.Sdk.UI;
 using Privotec.CompositeControl;
 using Privotec.Core;
 using Privotec.Sdk;

@@ -4,12 +4,8 @@ using System.Windows.Controls;
 using System.Windows;
 using Privotec.UI;
 using Privotec.UI.Controls;
-using Privotec.CompositeControl.Quote;
 using CefSharp;
 using Flight.Sdk;
-using Flight.Sdk.Trade.ExModel;
-using Flight.Sdk.Log;
-using Flight.Sdk.Windows;
 
 namespace Flight.Product.Windows
 {

@@ -1,7 +1,4 @@
 using Flight.Base;
-using Flight.Base.Models;
-using Flight.Product.CustomControls.Strategy.Box;
-using Flight.Qry;
 using Flight.Quote;
 using Flight.Sdk;
 using Privotec.Core;

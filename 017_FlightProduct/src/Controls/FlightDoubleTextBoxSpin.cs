@@ -5,6 +5,7 @@ using Flight.Sdk;
 using Flight.Sdk.Business;
 using Flight.TradeCenter;
 using Privotec.CompositeControl;
+using Privotec.DrawLineTool.UIControl;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

@@ -3,6 +3,7 @@ using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Sdk.Business;
 using Privotec.CompositeControl;
+using Privotec.DrawLineTool.UIControl;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -1,11 +1,11 @@
 using Flight.API;
 using Flight.Base;
-using Flight.InstrumentCenter;
 using Flight.Quote;
 using Flight.Sdk;
 using Flight.Sdk.Business;
 using Flight.TradeCenter;
 using Privotec.CompositeControl;
+using Privotec.DrawLineTool.UIControl;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

@@ -1077,6 +1077,9 @@ public enum BusinessType
     BankBalance = GetBankBalance, ContractBank = GetContractBanks, TransferSerial = GetTransferSerial, InvestorInfo = GetInvestorInfo,
     BankToBroker = ReqBankToBroker, BrokerToBank = ReqBrokerToBank, CFMMCTradingAccount = GetCFMMCTradingAccountToken,
     ExecOrder = GetExecOrder, ForQuote = GetForQuote,
+    // names 019's condition facade (CondiRequest) records under
+    OperationCondi_Init = InitCondition, OperationCondi_Order_Create = Create, OperationCondi_Order_CreateNest = CreateNest, OperationCondi_Order_Query = Query, OperationCondi_Order_Cancel = Cancel, OperationCondi_Order_Delete = Delete, OperationCondi_Order_Modify = Modify, OperationCondi_Order_ModifyNest = ModifyNest, OperationCondi_Order_Pause = Pause, OperationCondi_Order_Start = Start,
+    OperationCondi_QueryNestRelativeOrder = QueryNestOrders, OperationCondi_AlterPriceAsync = NestOrderAlterPrice, OperationCondi_Reposition_Create = CreateRepositionOrder, OperationCondi_Reposition_Query = QueryRepositionOrder, OperationCondi_Reposition_Cancel = CancelRepositionOrder,
     SmcInfoOperation = 64, TradeLoginInfo = 65,
 }
 

@@ -64,6 +64,7 @@ public enum SlidePriceType
     /// </summary>
     [ProtoEnum(Name = "Slippage")]
     [Description("滑点浮动")] Slippage = 1,
+    TickPrice = Slippage, Percent = 2, INVALID = None, // 019's condition orders
 }
 
 /// <summary>

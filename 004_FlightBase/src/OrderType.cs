@@ -25,5 +25,7 @@ namespace Flight.Base
         [Description("最新价")] NewestOrder = LAST, [Description("最新价")] OPT_CurrentPrice = LAST,
         [Description("中间价")] OPT_MiddlePrice = MID,
         [Description("对手价")] AGGRESSIVE = CPT, [Description("排队价")] PARTICIPATE_IN_THE_QUEUE = LINE, [Description("排队价+")] PARTICIPATE_IN_THE_QUEUE_PLUS = OVER + 1,
+        // the price types of 019's condition orders (buy-one/sell-one price, five levels)
+        LIMIT = LMT, MARKET = MKT, BUY = 9, SELL, FIVELEVEL, TOP5,
     }
 }

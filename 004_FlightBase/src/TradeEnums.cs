@@ -75,6 +75,7 @@ namespace Flight.Base
         Arbitrage = 2, MarketMaker = 3, Market = MarketMaker, Covered = 4, Cover = Covered,
         Option = 5, Combine = 6, Unknow = 7,
         ArbitrageSpeculation = Arbitrage,
+        SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
     }
 
     /// <summary>
@@ -95,7 +96,7 @@ namespace Flight.Base
         CreditRedemption,
         // names the adapters spell differently
         Bid = Buy, Ask = Sell,
-        buy = Buy,
+        buy = Buy, BUY = Buy, SELL = Sell,
     }
 
     public enum PosSide
@@ -128,7 +129,7 @@ namespace Flight.Base
         None = 0, Unknow = 0, Unknown = 0,
         ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
         ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
-        OPEN = Open, OpenByCombine = 11,
+        OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12,
     }
     /// <summary>
     /// 交易场所

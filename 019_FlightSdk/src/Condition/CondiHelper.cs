@@ -5,7 +5,6 @@ using System;
 using Jalsavan.Sdk;
 using Privotec.Util;
 using System.Data.SQLite;
-using Type = Flight.Base.Type;
 
 namespace Flight.Sdk.Condition
 {

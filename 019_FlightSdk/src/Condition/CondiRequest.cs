@@ -1,5 +1,4 @@
 using Flight.API;
-using Flight.API.Sdk;
 using Flight.Base;
 using Flight.Sdk.CapturePackage;
 using Privotec.Util;

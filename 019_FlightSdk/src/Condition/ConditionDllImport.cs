@@ -16,6 +16,16 @@ internal class ConditionDllImport
     /// </summary>
     private const string DllName = "ConditionCppWrap.dll";
 
+    /// <summary>
+    /// Which callback SubRspMethod registers (the values of 003's DllCallBackType).
+    /// </summary>
+    public enum CallBackMethodType
+    {
+        FRONTCONNECTED = 1,
+        FRONTDISCONNECTED = 2,
+        RSP = 3,
+    }
+
     [DllImport(DllName, EntryPoint = "SetSoftwareLicense_C", CharSet = CharSet.Ansi,
         CallingConvention = CallingConvention.Cdecl)]
     public static extern void SetSoftwareLicense(string apiID, string license);

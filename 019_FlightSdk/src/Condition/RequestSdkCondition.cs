@@ -3,17 +3,17 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.Request;
 using Privotec.Util;
 using System.Runtime.InteropServices;
 using System.Text.Json.Nodes;
 using Flight.Base;
+using Flight.TradeCenter;
 using static Flight.Sdk.Condition.ConditionDllImport;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Json;
-using Jalsavan.Sdk.NewProtocol;
+using static Jalsavan.Sdk.NewProtocol;
 
 namespace Flight.Sdk.Condition
 {

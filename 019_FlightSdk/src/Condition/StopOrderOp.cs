@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
-using static Flight.Sdk.Condition.StopOrderInfo;
+using static Flight.Base.StopOrderInfo;
 
 namespace Flight.Sdk.Condition
 {

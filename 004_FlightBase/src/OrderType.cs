@@ -26,6 +26,6 @@ namespace Flight.Base
         [Description("中间价")] OPT_MiddlePrice = MID,
         [Description("对手价")] AGGRESSIVE = CPT, [Description("排队价")] PARTICIPATE_IN_THE_QUEUE = LINE, [Description("排队价+")] PARTICIPATE_IN_THE_QUEUE_PLUS = OVER + 1,
         // the price types of 019's condition orders (buy-one/sell-one price, five levels)
-        LIMIT = LMT, MARKET = MKT, BUY = 9, SELL, FIVELEVEL, TOP5,
+        LIMIT = LMT, MARKET = MKT, BUY = 9, SELL, FIVELEVEL, TOP5, Slide, ShiJia = MKT, OP = CPT, BP = BUY, AP = SELL,
     }
 }

@@ -26,7 +26,7 @@ namespace Flight.Base
         Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
         futures = Futures, Stock = 13, Index = 14, Fund = 15,
         Adjustable = Combination, SpecialOption = 16,
-        Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock,
+        Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
     }
 
     /// <summary>
@@ -129,7 +129,7 @@ namespace Flight.Base
         None = 0, Unknow = 0, Unknown = 0,
         ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
         ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
-        OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12,
+        OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO,
     }
     /// <summary>
     /// 交易场所
@@ -290,7 +290,7 @@ namespace Flight.Base
         NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0, ALL = 0, 中金所 = CFFEX,
         SSE = SH, INE = 130, GFEX = 131,
         Czce = CZCE,
-        NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX,
+        NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX, CFE = CFFEX, Future_HK = HKFE,
     }
 
     /// <summary>

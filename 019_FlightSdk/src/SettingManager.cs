@@ -19,6 +19,11 @@ namespace Flight.Sdk
 
         public static SettingManager Instance => _instance.Value;
 
+        /// <summary>
+        /// Whether the symbol's setting closes today's position first (SettingHelpers.GetIsFirstToday).
+        /// </summary>
+        public static bool SetNotFirstCloseToday(Jalsavan.Sdk.Code_F code) => SettingHelpers.GetIsFirstToday(code);
+
         private readonly object _lock = new object();
         private readonly string _filePath;
         private XmlDocument _doc;

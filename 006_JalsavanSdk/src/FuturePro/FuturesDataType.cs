@@ -25,5 +25,6 @@ namespace Jalsavan.Sdk.FuturePro
         INDUSTRY,
         [Description("所有品种信息")]
         AllVarietyInfo,
+        other = CONDITION, // 019's condition-support list
     }
 }

@@ -63,13 +63,13 @@ namespace Flight.Sdk.Condition
         /// </summary>
         public static async Task<ResultInfo<ConditionServerInfo>> SupportCondition(ICompany company, Counter counter, BrokerAccount account)
         {
-            var conditionItems = await FuturesWebDataHelper.GetFuturesDataAsync<List<ConditionItem>>(HttpManager.GetReplaceUrl(UrlType.KConditionSupport), FuturesDataType.other, true);
+            var conditionItems = await FuturesWebDataHelper.GetFuturesDataAsync<List<Jalsavan.Sdk.ConditionItem>>(HttpManager.GetReplaceUrl(UrlType.KConditionSupport), FuturesDataType.other, true);
             // A null or empty configuration list is reported the same way as an unsupported
             // counter, as a warning with no server info.
             if (conditionItems == null || conditionItems.Count == 0)
                 return new ResultInfo<ConditionServerInfo>((int)ErrorGroup.Waring, "不支持条件单", null);
 
-            ConditionItem targetItem = null;
+            Jalsavan.Sdk.ConditionItem targetItem = null;
             // The loop does not break on a match, so when several entries match, the last one
             // wins.
             foreach (var item in conditionItems)

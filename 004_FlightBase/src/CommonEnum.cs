@@ -508,7 +508,9 @@ public enum ConditionType
     [Description("时间价格条件单"), ProtoEnum(Name = "TimePrice")]
     TimePrice,
     [Description("时间条件单"), ProtoEnum(Name = "TimeOpenTrade")]
-    TimeOpenTrade
+    TimeOpenTrade,
+    // 015's risk check: a price order keeps its price in Condition, a time-price one in ConditionAdded
+    PriceLowerThanEqual = Price, PriceHigherThanEqual = TimePrice,
 }
 
 public enum DataGridName

@@ -70,6 +70,14 @@ namespace Flight.Base
         }
 
         /// <summary>
+        /// A stock-option or stock account reads the stock-option settings.
+        /// </summary>
+        public static bool IsStockOptionOrStockAccount(BrokerAccount account)
+        {
+            return IsStockOptionAccount(account) || IsStockAccount(account);
+        }
+
+        /// <summary>
         /// A futures account is one whose counter is known and is neither a stock nor a
         /// stock-option counter.
         /// </summary>

@@ -609,5 +609,12 @@ namespace Flight.Base
         [ProtoMember(28)]
         public ProductClass ProductClass { get; set; }
 
+        /// <summary>
+        /// Every field is a value or a string; BrokerAccount is shared with the source.
+        /// </summary>
+        public StopOrderInfo DeepCopy()
+        {
+            return (StopOrderInfo)MemberwiseClone();
+        }
     }
 }

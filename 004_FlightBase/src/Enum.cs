@@ -65,6 +65,7 @@ public enum SlidePriceType
     [ProtoEnum(Name = "Slippage")]
     [Description("滑点浮动")] Slippage = 1,
     TickPrice = Slippage, Percent = 2, INVALID = None, // 019's condition orders
+    Order = Slippage, // 017's stops: the over-price points of the trade settings
 }
 
 /// <summary>
@@ -1274,6 +1275,8 @@ public enum OptionMoneyType
     InTheMoney = 2,
     // the money type the margin formulas test against (not in the money)
     [Description("虚值")] NearestMoney = OutofTheMoney,
+    // 015's TradeHelper names (None: not in the money, as it returns for out-of-money options)
+    [Description("虚值")] None = OutofTheMoney, [Description("平值")] Flat = AtTheMoney, [Description("实值")] InMoney = InTheMoney,
 }
 
 /// <summary>

@@ -27,5 +27,7 @@ namespace Flight.Base
         [Description("对手价")] AGGRESSIVE = CPT, [Description("排队价")] PARTICIPATE_IN_THE_QUEUE = LINE, [Description("排队价+")] PARTICIPATE_IN_THE_QUEUE_PLUS = OVER + 1,
         // the price types of 019's condition orders (buy-one/sell-one price, five levels)
         LIMIT = LMT, MARKET = MKT, BUY = 9, SELL, FIVELEVEL, TOP5,
+        // the names 015's TradeHelper maps its labels to, and 017's stops test (超价 as a slide order)
+        QueuePrice = LINE, OpponentPrice = CPT, MarketPrice = MKT, MiddlePrice = MID, LastPrice = LAST, OverPrice = OVER, SlideOrder = OVER,
     }
 }

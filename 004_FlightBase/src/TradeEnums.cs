@@ -25,7 +25,7 @@ namespace Flight.Base
         Combination = 7, Arbitrage = Combination,
         Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
         futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
-        Adjustable = Combination, SpecialOption = 16,
+        Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption,
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock,
     }
 
@@ -288,7 +288,7 @@ namespace Flight.Base
         OTCM,
         // names the adapters spell differently
         NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0, ALL = 0, 中金所 = CFFEX,
-        SSE = SH, INE = 130, GFEX = 131,
+        SSE = SH, INE = 130, GFEX = 131, 上海 = SHFE, 能源 = INE,
         Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX,
     }

@@ -15,7 +15,7 @@ namespace Flight.Quote
         /// Always evaluates speculation margin; Buy takes the long side and any other side takes
         /// the short side.
         /// </summary>
-        public static async Task<double> GetMargin(BrokerAccount account, string symbol, double price, int volume, OrderSide side)
+        public static async Task<double> GetMargin(this BrokerAccount account, string symbol, double price, int volume, OrderSide side)
         {
             // Passing the generic enum side as the hedge flag would pick the wrong overload, so
             // the flag is named explicitly.
@@ -32,7 +32,7 @@ namespace Flight.Quote
         /// <param name="price">价格</param>
         /// <param name="hedgeFlag">投保类型</param>
         /// <returns>合约保证金信息</returns>
-        public static async Task<MarginInfo> GetMargin(BrokerAccount account, string symbol, double price, int volume, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
+        public static async Task<MarginInfo> GetMargin(this BrokerAccount account, string symbol, double price, int volume, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
         {
             var code = new Code_F(symbol);
             return await GetMargin(account, code, price, volume, hedgeFlag).ConfigureAwait(false); ;
@@ -41,7 +41,7 @@ namespace Flight.Quote
         /// Returns per-lot long and short margin multiplied by volume. Unknown variety, NaN price
         /// and spot contracts all yield a zeroed MarginInfo rather than an error.
         /// </summary>
-        public static async Task<MarginInfo> GetMargin(BrokerAccount account, Code_F code, double price, int volume, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
+        public static async Task<MarginInfo> GetMargin(this BrokerAccount account, Code_F code, double price, int volume, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
         {
             MarginInfo marginEntity = default;
             var varietyCode = code.GetVarietyCode();

@@ -484,7 +484,8 @@ namespace Flight.BusinessModule
         {
             // The side that closes the position is used: sell for long and buy for short.
             var _orderSide = posSid == PosSide.Long ? OrderSide.Sell : OrderSide.Buy;
-            return QuoteManager.GetOverPrice(code, _orderSide);
+            TryGetOverPrice(code, _orderSide, out var overPrice);
+            return overPrice;
         }
 
         public static ResultInfo TryGetOverPrice(Code_F code, PosSide posSid, out double overPrice)

@@ -82,6 +82,17 @@ namespace Flight.Sdk
             return Regex.Replace(key, "-(Future|Option)-", "-" + product + "-");
         }
 
+        /// <summary>
+        /// The default lots set for the variety (DefaultLots-TypeLots), else the product's global
+        /// lots; as StockOptionSettingManager.GetLotsByVariety does for stock options.
+        /// </summary>
+        public string GetLotsByVariety(string variety, ProductClass productClass)
+        {
+            var records = Jalsavan.Sdk.AppService.ConfigAccessor.GetProperty<TradeSettings, System.Collections.Generic.List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet);
+            var record = records?.Find(r => r.Variety == variety);
+            return record != null ? record.Value : Jalsavan.Sdk.AppService.ConfigAccessor.GetTradeSettingProperty<int>(s => s.GlobalPointsLots, productClass).ToString();
+        }
+
         private XmlDocument Document()
         {
             if (_doc == null)

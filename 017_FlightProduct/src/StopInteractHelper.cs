@@ -63,7 +63,7 @@ namespace Flight.Product
                         OrderType tmpPriceType = default;
                         int pointNumber = 0;
                         orderInfo.SlidePriceType = SlidePriceType.Order;
-                        SettingHelpers.GetOverPricePoint(orderInfo.Symbol, orderInfo.Exchange, orderInfo.OrderSide,ref tmpPriceType, ref pointNumber);
+                        SettingHelpers.GetOverPricePoint(orderInfo.Symbol, orderInfo.Exchange, orderInfo.OrderSide,out tmpPriceType, out pointNumber);
                         orderInfo.SlideValue = pointNumber;
                     }
                     bool isNext = true;

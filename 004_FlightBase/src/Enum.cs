@@ -65,7 +65,7 @@ public enum SlidePriceType
     [ProtoEnum(Name = "Slippage")]
     [Description("滑点浮动")] Slippage = 1,
     TickPrice = Slippage, Percent = 2, INVALID = None, // 019's condition orders
-    Order = Slippage, // 017's stops: the over-price points of the trade settings
+    Order = Slippage, OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
 }
 
 /// <summary>
@@ -115,6 +115,9 @@ public enum StopOrderType
     /// </summary>
     [ProtoEnum(Name = "DynamicTrack")]
     [Description("动态追踪")] DynamicTrack = 7,
+    // 015's stop-loss-open names
+    LossAndProfit = LimitStopOrder, Loss = LimitStopLoss, Profit = LimitStopProfit,
+    LossProfitTrigger = PriceStopOrder, StopLossTrigger = PriceStopLoss, ProfitStopTrigger = PriceStopProfit, Tracking = DynamicTrack, NoChange = None,
 }
 
 /// <summary>
@@ -135,6 +138,7 @@ public enum TriggerPriceType
     /// 动态追踪
     /// </summary>
     [ProtoEnum(Name = "DynamicTrack")] DynamicTrack = 2,
+    PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names
 }
 
 /// <summary>
@@ -1028,6 +1032,7 @@ public enum StopType
     [Description("保本")]
     [ProtoEnum(Name = "BreakEvent")]
     BreakEvent = 3,
+    [Description("止盈")] StopWin = StopProfit, // 015's stop-loss-open name
 }
 
 /// <summary>

@@ -28,6 +28,6 @@ namespace Flight.Base
         // the price types of 019's condition orders (buy-one/sell-one price, five levels)
         LIMIT = LMT, MARKET = MKT, BUY = 9, SELL, FIVELEVEL, TOP5,
         // the names 015's TradeHelper maps its labels to, and 017's stops test (超价 as a slide order)
-        QueuePrice = LINE, OpponentPrice = CPT, MarketPrice = MKT, MiddlePrice = MID, LastPrice = LAST, OverPrice = OVER, SlideOrder = OVER,
+        QueuePrice = LINE, OpponentPrice = CPT, MarketPrice = MKT, MiddlePrice = MID, LastPrice = LAST, OverPrice = OVER, SlideOrder = OVER, Slide = OVER,
     }
 }

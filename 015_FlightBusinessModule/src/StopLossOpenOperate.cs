@@ -862,7 +862,7 @@ namespace Flight.BusinessModule
                 //超价
                 OrderType slideType = default;
                 var valSlide = 3;
-                SettingHelpers.GetOverPricePoint(stopOrder.Symbol, stopOrder.Exchange, stopOrder.OrderSide, ref slideType, ref valSlide);
+                SettingHelpers.GetOverPricePoint(stopOrder.Symbol, stopOrder.Exchange, stopOrder.OrderSide, out slideType, out valSlide);
                
                 stopOrder.SlidePriceType = SlidePriceType.OptimalPlusTick;
                 stopOrder.SlideValue = valSlide;

@@ -49,7 +49,7 @@ namespace Flight.Product.CustomControls
         /// <summary>
         /// 打开快捷下单组件
         /// </summary>
-        public static void OpenKeyBoardOrderWindow(int volumn, bool isSetDefaultVolum = true)
+        public static void OpenKeyBoardOrderWindow(int volumn = 1, bool isSetDefaultVolum = true)
         {
             // Only the account config whose Id is "0" decides between the embedded keyboard window
             // and the keyboard order bar; when no such account exists the order bar path is taken.

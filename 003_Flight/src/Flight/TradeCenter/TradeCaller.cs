@@ -604,8 +604,8 @@ namespace Flight.TradeCenter
                 return new ResultInfo<AssetInfo>(-1, "账号已退出", null);
             }
 
-            // Queries are refused once two have been counted. For example, if _qryAssetCount is 2,
-            // the call returns -1 and no query is issued.
+            // At most two queries of a kind run at once: a third returns -1 and issues no query
+            // until one of them ends.
             if (_qryAssetCount >= 2)
             {
                 return new ResultInfo<AssetInfo>(-1, "exist asset querying...", null);
@@ -617,7 +617,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.AssetInfo, adapter.GetAssestInfo);
+                try { return CommonCallService(BusinessType.AssetInfo, adapter.GetAssestInfo); } finally { Interlocked.Decrement(ref _qryAssetCount); }
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
 
@@ -643,7 +643,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.OrderInfo, adapter.GetOrderInfo);
+                try { return CommonCallService(BusinessType.OrderInfo, adapter.GetOrderInfo); } finally { Interlocked.Decrement(ref _qryOrderCount); }
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -695,7 +695,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.PositionInfo, () => adapter.GetPositionInfo(false));
+                try { return CommonCallService(BusinessType.PositionInfo, () => adapter.GetPositionInfo(false)); } finally { Interlocked.Decrement(ref _qryPositionCount); }
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -740,7 +740,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.PositionDetailInfo, () => adapter.GetPositionDetail(isRequestArbitrage));
+                try { return CommonCallService(BusinessType.PositionDetailInfo, () => adapter.GetPositionDetail(isRequestArbitrage)); } finally { Interlocked.Decrement(ref _qryPositionDetailCount); }
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -760,7 +760,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.CombinePositionInfo, () => adapter.GetPositionInfo(true));
+                try { return CommonCallService(BusinessType.CombinePositionInfo, () => adapter.GetPositionInfo(true)); } finally { Interlocked.Decrement(ref _qryCombinePositionCount); }
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -787,7 +787,7 @@ namespace Flight.TradeCenter
             return await Task.Run(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.TransactionInfo, adapter.GetTransactionInfo);
+                try { return CommonCallService(BusinessType.TransactionInfo, adapter.GetTransactionInfo); } finally { Interlocked.Decrement(ref _qryTransactionCount); }
 
             }).ConfigureAwait(false);
         }

@@ -609,6 +609,8 @@ public enum FlightState
     [ProtoEnum(Name = "Logined")]
     Logined,
     Login = Logined,
+    // the state 017 gives when every trade window is closed
+    Unkown = NotStart,
 }
 
 /// <summary>

@@ -3,7 +3,6 @@ using Flight.Sdk;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;
 using Privotec.Interface;
-using Privotec.UI.Main.ViewModels;
 using Privotec.UI.TradePresentation.OrderWidget;
 using System;
 using System.Collections.Generic;
@@ -16,8 +15,6 @@ using Jalsavan.Sdk;
 using System.Linq.Expressions;
 using Privotec.Util;
 using Jalsavan.Sdk.Services;
-using Privotec.UI.Style;
-using Privotec.UI.AssetsOrder.UserControls.TradeWidget;
 
 namespace Flight.BusinessModule
 {

@@ -192,7 +192,7 @@ namespace Product.Base
 
         #region 解锁提示
 
-        Privotec.Sdk.TopMostPopup topMostPopup;
+        TopMostPopup topMostPopup;
         private bool disposedValue;
         private System.Timers.Timer _timerLock;
         private TopMostPopup _popupNoMore;

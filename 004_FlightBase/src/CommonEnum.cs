@@ -1076,14 +1076,14 @@ public enum BusinessType
     CoverLock = 63,
 
     // names TradeCaller's capture records use
-    AssetInfo = GetAssestInfo, OrderInfo = GetOrderInfo, PositionInfo = GetPosition, PositionDetailInfo = GetPositionDetail,
-    CombinePositionInfo = GetPosition, TransactionInfo = GetTradeInfo, NoticeInfo = GetNoticeInfo, SettlementInfo = GetSettlementInfo,
-    BankBalance = GetBankBalance, ContractBank = GetContractBanks, TransferSerial = GetTransferSerial, InvestorInfo = GetInvestorInfo,
-    BankToBroker = ReqBankToBroker, BrokerToBank = ReqBrokerToBank, CFMMCTradingAccount = GetCFMMCTradingAccountToken,
-    ExecOrder = GetExecOrder, ForQuote = GetForQuote,
+    [Description("查询资金")] AssetInfo = GetAssestInfo, [Description("查询委托")] OrderInfo = GetOrderInfo, [Description("查询持仓")] PositionInfo = GetPosition, [Description("查询持仓明细")] PositionDetailInfo = GetPositionDetail,
+    [Description("查询持仓")] CombinePositionInfo = GetPosition, [Description("查询成交")] TransactionInfo = GetTradeInfo, [Description("期货公司通知")] NoticeInfo = GetNoticeInfo, [Description("查询结算单")] SettlementInfo = GetSettlementInfo,
+    [Description("银行余额")] BankBalance = GetBankBalance, [Description("签约银行")] ContractBank = GetContractBanks, [Description("银期转账明细")] TransferSerial = GetTransferSerial, [Description("查询投资者信息")] InvestorInfo = GetInvestorInfo,
+    [Description("银转期")] BankToBroker = ReqBankToBroker, [Description("期转银")] BrokerToBank = ReqBrokerToBank, [Description("保证金监控中心")] CFMMCTradingAccount = GetCFMMCTradingAccountToken,
+    [Description("查询行权")] ExecOrder = GetExecOrder, [Description("查询询价")] ForQuote = GetForQuote,
     // names 019's condition facade (CondiRequest) records under
-    OperationCondi_Init = InitCondition, OperationCondi_Order_Create = Create, OperationCondi_Order_CreateNest = CreateNest, OperationCondi_Order_Query = Query, OperationCondi_Order_Cancel = Cancel, OperationCondi_Order_Delete = Delete, OperationCondi_Order_Modify = Modify, OperationCondi_Order_ModifyNest = ModifyNest, OperationCondi_Order_Pause = Pause, OperationCondi_Order_Start = Start,
-    OperationCondi_QueryNestRelativeOrder = QueryNestOrders, OperationCondi_AlterPriceAsync = NestOrderAlterPrice, OperationCondi_Reposition_Create = CreateRepositionOrder, OperationCondi_Reposition_Query = QueryRepositionOrder, OperationCondi_Reposition_Cancel = CancelRepositionOrder,
+    [Description("条件单初始化")] OperationCondi_Init = InitCondition, [Description("创建条件单")] OperationCondi_Order_Create = Create, [Description("创建嵌套条件单")] OperationCondi_Order_CreateNest = CreateNest, [Description("查询条件单")] OperationCondi_Order_Query = Query, [Description("取消条件单")] OperationCondi_Order_Cancel = Cancel, [Description("删除条件单")] OperationCondi_Order_Delete = Delete, [Description("修改条件单")] OperationCondi_Order_Modify = Modify, [Description("修改嵌套条件单")] OperationCondi_Order_ModifyNest = ModifyNest, [Description("暂停条件单")] OperationCondi_Order_Pause = Pause, [Description("启动条件单")] OperationCondi_Order_Start = Start,
+    [Description("查询嵌套条件单关联委托")] OperationCondi_QueryNestRelativeOrder = QueryNestOrders, [Description("嵌套条件单关联委托改价")] OperationCondi_AlterPriceAsync = NestOrderAlterPrice, [Description("创建移仓单")] OperationCondi_Reposition_Create = CreateRepositionOrder, [Description("查询移仓单")] OperationCondi_Reposition_Query = QueryRepositionOrder, [Description("取消移仓单")] OperationCondi_Reposition_Cancel = CancelRepositionOrder,
     SmcInfoOperation = 64, TradeLoginInfo = 65,
 }
 

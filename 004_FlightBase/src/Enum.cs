@@ -64,8 +64,8 @@ public enum SlidePriceType
     /// </summary>
     [ProtoEnum(Name = "Slippage")]
     [Description("滑点浮动")] Slippage = 1,
-    TickPrice = Slippage, Percent = 2, INVALID = None, // 019's condition orders
-    Order = Slippage, OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
+    [Description("滑点浮动")] TickPrice = Slippage, Percent = 2, [Description("非超价类型")] INVALID = None, // 019's condition orders
+    [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
 }
 
 /// <summary>
@@ -116,8 +116,8 @@ public enum StopOrderType
     [ProtoEnum(Name = "DynamicTrack")]
     [Description("动态追踪")] DynamicTrack = 7,
     // 015's stop-loss-open names
-    LossAndProfit = LimitStopOrder, Loss = LimitStopLoss, Profit = LimitStopProfit,
-    LossProfitTrigger = PriceStopOrder, StopLossTrigger = PriceStopLoss, ProfitStopTrigger = PriceStopProfit, Tracking = DynamicTrack, NoChange = None,
+    [Description("限价止损止盈")] LossAndProfit = LimitStopOrder, [Description("限价止损")] Loss = LimitStopLoss, [Description("限价止盈")] Profit = LimitStopProfit,
+    [Description("指定价格止损止盈")] LossProfitTrigger = PriceStopOrder, [Description("指定价格止损")] StopLossTrigger = PriceStopLoss, [Description("指定价格止盈")] ProfitStopTrigger = PriceStopProfit, [Description("动态追踪")] Tracking = DynamicTrack, [Description("不设置")] NoChange = None,
 }
 
 /// <summary>
@@ -216,7 +216,7 @@ public enum TradeStatus
     [ProtoEnum(Name = "Closed")]
     [Description("闭市")]
     Closed = 7,
-    NotTrading = NoTrading,
+    [Description("休市")] NotTrading = NoTrading,
 }
 
 /// <summary>
@@ -358,7 +358,7 @@ public enum StrategyState
     [ProtoEnum(Name = "Stopping")]
     Stopping = 4,
     // the names 013's strategy manager reads
-    RUNNING = Running, Pause = Paused,
+    [Description("运行中")] RUNNING = Running, [Description("暂停")] Pause = Paused,
 }
 
 
@@ -1213,7 +1213,7 @@ public enum UnInitiativeFollowType
     FollowConditionally = 1,
     [Description("不追单")]
     NoFollow = 2,
-    UseCounterPrice = Follow, HangSheetAgainstPrice = FollowConditionally,
+    [Description("立即追单")] UseCounterPrice = Follow, [Description("条件追单")] HangSheetAgainstPrice = FollowConditionally,
 }
 
 /// <summary>

@@ -25,6 +25,6 @@ namespace Flight.Base
         /// </summary>
         [Description("不考虑盘口")]
         IgnoreOrder,
-        FOLLOWING = PartialFillNoFollow, PURSUE = PartialFillFollow,
+        [Description("部分成交不追单")] FOLLOWING = PartialFillNoFollow, [Description("部分成交立即追单")] PURSUE = PartialFillFollow,
     }
 }

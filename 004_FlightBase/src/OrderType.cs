@@ -26,8 +26,8 @@ namespace Flight.Base
         [Description("中间价")] OPT_MiddlePrice = MID,
         [Description("对手价")] AGGRESSIVE = CPT, [Description("排队价")] PARTICIPATE_IN_THE_QUEUE = LINE, [Description("排队价+")] PARTICIPATE_IN_THE_QUEUE_PLUS = OVER + 1,
         // the price types of 019's condition orders (buy-one/sell-one price, five levels)
-        LIMIT = LMT, MARKET = MKT, BUY = 9, SELL, FIVELEVEL, TOP5, Slide, ShiJia = MKT, OP = CPT, BP = BUY, AP = SELL,
+        [Description("指定价")] LIMIT = LMT, [Description("市价")] MARKET = MKT, BUY = 9, SELL, FIVELEVEL, TOP5, Slide, [Description("市价")] ShiJia = MKT, [Description("对手价")] OP = CPT, BP = BUY, AP = SELL,
         // the names 015's TradeHelper maps its labels to, and 017's stops test (超价 as a slide order)
-        QueuePrice = LINE, OpponentPrice = CPT, MarketPrice = MKT, MiddlePrice = MID, LastPrice = LAST, OverPrice = OVER, SlideOrder = OVER,
+        [Description("排队价")] QueuePrice = LINE, [Description("对手价")] OpponentPrice = CPT, [Description("市价")] MarketPrice = MKT, [Description("中间价")] MiddlePrice = MID, [Description("最新价")] LastPrice = LAST, [Description("超价")] OverPrice = OVER, [Description("超价")] SlideOrder = OVER,
     }
 }

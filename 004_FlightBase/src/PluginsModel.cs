@@ -66,7 +66,7 @@ namespace  Flight.Base
         Combine = 3, Cancel = 4, Modify = 5,
         [Description("开仓")] OPEN_INNER, [Description("先平后开")] CLOSE_THEN_OPEN, [Description("先开后平")] OPEN_THEN_CLOSE,
         // the open/close commands of 019's condition orders
-        OPEN = OPEN_INNER, CLOSE_TODAY, CLOSE_YESTERDAY,
+        [Description("开仓")] OPEN = OPEN_INNER, CLOSE_TODAY, CLOSE_YESTERDAY,
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ namespace Privotec.Interface
         InContract,
 
         // Callers' names for the members above.
-        Futures = FuturesWatchList,
+        [Description("期货通自选")] Futures = FuturesWatchList,
         Stock = StockWatchList
     }
 }

@@ -60,6 +60,8 @@ public class TradeCallerTests
         // Closing more than is held: the broker refuses it and the position stays.
         Assert.True(caller.SendOrder(Order(OrderSide.Sell, Offset.CloseToday, 3500, 5)).Result.IsError);
         Assert.Equal(2, caller.GetPositionInfo(false).Result.Data.Sum(p => p.Position));
+        // A third funds query still runs once the earlier two have ended.
+        Assert.Equal(0, caller.GetAssestInfo().Result.ErrorNo);
         caller.Dispose();
     }
 }

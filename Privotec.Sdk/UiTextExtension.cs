@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace Privotec.UI.Controls
+namespace Privotec.Sdk
 {
     /// <summary>
     /// Shows a localized string (Themes/Strings.xaml, by key) in an element, following a change of

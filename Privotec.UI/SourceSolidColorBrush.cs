@@ -12,6 +12,7 @@ namespace Privotec.UI
     public class SourceSolidColorBrush
     {
         private readonly Dictionary<string, double> opacityKeys = new Dictionary<string, double>();
+        private readonly Dictionary<Color, SolidColorBrush> frozenBrushes = new Dictionary<Color, SolidColorBrush>();
 
         internal static SourceSolidColorBrush Current { get; } = new SourceSolidColorBrush();
 
@@ -55,6 +56,20 @@ namespace Privotec.UI
             brush.Freeze();
             Application.Current.Resources[OpacityKey(brushkey, opacity)] = brush;
             opacityKeys[brushkey] = opacity;
+            return brush;
+        }
+
+        /// <summary>
+        /// A frozen brush of <paramref name="color"/>; one instance per colour, shared by the callers.
+        /// </summary>
+        public SolidColorBrush CreateFrozenSolidColorBrush(Color color)
+        {
+            if (!frozenBrushes.TryGetValue(color, out var brush))
+            {
+                brush = new SolidColorBrush(color);
+                brush.Freeze();
+                frozenBrushes[color] = brush;
+            }
             return brush;
         }
 

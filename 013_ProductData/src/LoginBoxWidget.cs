@@ -23,6 +23,7 @@ using Privotec.Interface;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using OkButton = Product.Data.BaseControl.OkButton;
+using static Privotec.UI.Theme;
 using Privotec.Sdk;
 using Privotec.Sdk.FuturePro;
 using Privotec.CompositeControl.WebIntegration;

@@ -22,6 +22,7 @@ using Flight.Sdk.Quote;
 using Flight.Base;
 using Flight.Sdk.Trade;
 using Flight.Sdk.Business;
+using static Privotec.UI.Theme;
 using Flight.Sdk;
 using Privotec.Sdk.DataModel;
 using Privotec.Sdk.LocalModel;

@@ -1,5 +1,6 @@
 using Privotec.UI;
 using Privotec.UI.Controls;
+using static Privotec.UI.Theme;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Data;

@@ -4,6 +4,7 @@ using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;
+using static Privotec.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

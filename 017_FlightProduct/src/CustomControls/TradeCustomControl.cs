@@ -13,6 +13,7 @@ using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.UI.StandardWindows;
+using static Privotec.UI.Theme;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

@@ -5,6 +5,7 @@ using Privotec.Core;
 using Privotec.UI.Controls;
 using Privotec.UI;
 using System.Windows;
+using static Privotec.UI.Theme;
 using Privotec.CompositeControl;
 using Privotec.Sdk;
 

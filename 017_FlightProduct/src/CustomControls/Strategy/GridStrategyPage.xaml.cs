@@ -12,6 +12,7 @@ using Privotec.Sdk.ModuleModel;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.UI.StandardWindows;
+using static Privotec.UI.Theme;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

@@ -33,6 +33,8 @@ namespace Tests.DrawLine
             Directory.CreateDirectory(Path.Combine(dir, "workspace"));
             File.WriteAllText(Path.Combine(dir, "workspace", "FuturesDNS.xml"), xml);
             File.WriteAllText(Path.Combine(dir, @"workspace\FuturesDNS.xml"), xml);
+            // Another test may have used the manager first, before the list was there: read it now.
+            typeof(DnsTestManager).GetMethod("LoadFuturesDNS", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DnsTestManager.Instance, null);
         }
 
         private static int FreePort()

@@ -9,6 +9,7 @@
 //   changes since a time (AddCode/DeleteCode record them; -104 before the table's time);
 // - the operation switches (operation.json), the RSA key under which account fields are sent and
 //   the first-upload date of an account, and the web cookies of a signed-in session.
+// - the account-analysis upload and calculation status (AccountAnalysisService.cs).
 // - the varieties with their trading sessions (varieties.json): futures, options and spreads.
 using System.Collections.Concurrent;
 using System.IO.Compression;
@@ -53,6 +54,8 @@ namespace WebServer
         }
 
         public int Port { get; }
+
+        public AccountAnalysisService AccountAnalysis { get; } = new AccountAnalysisService();
 
         /// <summary>Adds or replaces a row of the code table, as a change since now.</summary>
         public void AddCode(string row)
@@ -181,6 +184,9 @@ namespace WebServer
                 }
                 return Envelope("0", new { file_name = Path.GetFileName(file), file_md5 = Md5Hex(bytes), file_key = fileKey });
             }
+            object analysis = AccountAnalysis.Answer(path, requestBody, Decrypt);
+            if (analysis != null)
+                return Json(analysis);
             response.StatusCode = 404;
             return Envelope("-404", null, "no service " + path);
         }

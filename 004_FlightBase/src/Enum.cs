@@ -1033,6 +1033,8 @@ public enum StopType
     [ProtoEnum(Name = "BreakEvent")]
     BreakEvent = 3,
     [Description("止盈")] StopWin = StopProfit, // 015's stop-loss-open name
+    [Description("止盈")] TakeProfit = StopProfit, // 017's confirm-window name
+    [Description("保本")] Breakeven = BreakEvent, // 017's modify-window name
 }
 
 /// <summary>

@@ -10,9 +10,10 @@ namespace Privotec.UI.Controls
     {
         public static readonly DependencyProperty BackgroundKeyProperty = ResourceKeyProperty.Register("BackgroundKey", typeof(PanelExtension), Panel.BackgroundProperty);
 
-        public static void SetBackgroundKey(this Panel panel, string backgroundKey)
+        public static T SetBackgroundKey<T>(this T panel, string backgroundKey) where T : Panel
         {
             panel.SetValue(BackgroundKeyProperty, backgroundKey);
+            return panel;
         }
 
         public static void AddChild(this Panel panel, UIElement element)

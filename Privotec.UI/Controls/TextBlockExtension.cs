@@ -7,14 +7,16 @@ namespace Privotec.UI.Controls
     /// </summary>
     public static class TextBlockExtension
     {
-        public static void SetForegroundKey(this TextBlock textBlock, string foregroundKey)
+        public static T SetForegroundKey<T>(this T textBlock, string foregroundKey) where T : TextBlock
         {
             textBlock.SetResourceReference(TextBlock.ForegroundProperty, foregroundKey);
+            return textBlock;
         }
 
-        public static void SetBackgroundKey(this TextBlock textBlock, string backgroundKey)
+        public static T SetBackgroundKey<T>(this T textBlock, string backgroundKey) where T : TextBlock
         {
             textBlock.SetResourceReference(TextBlock.BackgroundProperty, backgroundKey);
+            return textBlock;
         }
 
         public static void SetFontSizeKey(this TextBlock textBlock, string fontSizeKey)

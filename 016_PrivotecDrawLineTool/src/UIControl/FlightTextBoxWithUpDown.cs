@@ -297,6 +297,11 @@ namespace Privotec.DrawLineTool.UIControl
         }
         #endregion
 
+        public void SetValidateRule(Func<string, ResultInfo> funcRule, bool invokeNow)
+        {
+            if (invokeNow) { SetValidateRule(funcRule); } else { ValidateRule = funcRule; }
+        }
+
         public void SetValidateRule(Func<string, ResultInfo> funcRule)
         {
             ValidateRule = funcRule;

@@ -147,16 +147,20 @@ namespace Privotec.DrawLineTool.UIControl
             {
                 SelectAll();
             };
-            LostKeyboardFocus += (sender, e) =>
-            {
-                // Leading zeros are trimmed only on leaving the box, so typing in progress is not
-                // rewritten.
-                ClearHeadZero();
-            };
+            LostKeyboardFocus += FlightTextBoxWithUpDown_LostKeyboardFocus;
             TextChanged += (sender, e) =>
             {
                 InvokeValidateRule();
             };
+        }
+
+        /// <summary>
+        /// Leading zeros are trimmed only on leaving the box, so typing in progress is not
+        /// rewritten. Named so a derived box can unhook it.
+        /// </summary>
+        protected void FlightTextBoxWithUpDown_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            ClearHeadZero();
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace Flight.Base
         Future = Futures, F = Futures,
         Option = Options,
         Combination = 7, Arbitrage = Combination,
-        Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
+        Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12, CoveredOption = StockOption,
         futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
         Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,

@@ -279,9 +279,16 @@ namespace Flight.BusinessModule
             }
         }
 
+        /// <summary>Raised when the strategy starts or resumes, and when it ends.</summary>
+        protected event Action StartStrategy, EndStrategy;
+
+        /// <summary>True while a step (<see cref="Excute"/>) is under way.</summary>
+        protected bool IsExcuting => Volatile.Read(ref _excuting) == 1;
+
         public Task Start()
         {
             Status = SmartTradeStrategyStatusType.IsRunning;
+            StartStrategy?.Invoke();
             return Task.CompletedTask;
         }
 
@@ -298,6 +305,7 @@ namespace Flight.BusinessModule
         {
             Status = SmartTradeStrategyStatusType.End;
             EndTime = DateTime.Now;
+            EndStrategy?.Invoke();
             if (Interlocked.Exchange(ref _subscribed, 0) == 1)
             {
                 AppService.GetService<ITradeCallerService>().OnOrderChanged -= OnSliceChanged;

@@ -7,6 +7,12 @@ namespace Privotec.Util
 {
     public static class JsonExtension
     {
+        /// <summary><see cref="JsonHelper.DeserializeObjectByString{T}"/> on the text.</summary>
+        public static T DeserializeObjectByString<T>(this string json) => JsonHelper.DeserializeObjectByString<T>(json);
+
+        /// <summary><see cref="JsonHelper.SerializeObjectByModel"/> of the object.</summary>
+        public static string SerializeObjectByModel(this object model) => JsonHelper.SerializeObjectByModel(model);
+
         /// <summary>
         /// The JSON text as the XML of DataContractJsonSerializer: the root is &lt;root&gt;, each
         /// property an element of its name, each array element an &lt;item&gt;, so

@@ -799,6 +799,9 @@ namespace Jalsavan.Sdk
         QueryLevel2IndexPayType = Pclevel2Url, RefreshLevel2Status = GetleftdaysUrl,
         QueryUserAuth = AccountAnalyzeAuth, GetCalculateStatus = AccountAnalyzeCalculateStatus, UploadToCapital = AccountAnalyzeUploadCapital,
         SyncCodeMarket = QuotesCodeUrl, GetCodeUpdate = QuotesCodeUpdateUrl, GetTxtUrl = QuotesAllCode,
+        [System.ComponentModel.Description("查询活动权限")] ActivityEquity = UserPermissionsReply,
+        [System.ComponentModel.Description("获取报名详情")] ActivityEquityDetails = ActivitiesPermissions,
+        [System.ComponentModel.Description("上传活动进度")] ReportActivityProgress = UploadActivitiesProgress,
     }
 
     /// <summary>

@@ -37,6 +37,8 @@ namespace Flight.BusinessModule
         [Description("TWAP")]
         TWAP,
         [Description("VWAP")]
-        VWAP
+        VWAP,
+        [Description("普通交易")]
+        NormalTrade
     }
 }

@@ -495,7 +495,8 @@ public enum ConditionStatus
     Deleted = 15,
 
     [ProtoEnum(Name = "Unverified")]
-    Unverified
+    Unverified,
+    [Description("运行中")] WaitingForRunning = Running,
 }
 
 [ProtoContract]

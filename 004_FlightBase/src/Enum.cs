@@ -329,6 +329,11 @@ public enum StopStrategyMode
     TradeError = 7,
     [Description("断线")]
     DisConnected = 8,
+    // the names 015's grid strategy reads
+    [Description("达到循环次数")] ReachRunTimes = ReachTimes, [Description("触发止损")] LossMoney = StopLoss,
+    [Description("触发止盈")] StopAllProfit = StopProfit, [Description("触发止盈")] ProfitMoney = StopProfit,
+    [Description("超过价格区间")] ProfitPrice = OverPrice, [Description("闭市结束")] Completed = MarketClose,
+    [Description("异常交易")] MeiTraderHand = TradeError, [Description("异常交易")] Other = TradeError,
 }
 
 /// <summary>
@@ -359,6 +364,9 @@ public enum StrategyState
     Stopping = 4,
     // the names 013's strategy manager reads
     [Description("运行中")] RUNNING = Running, [Description("暂停")] Pause = Paused,
+    // the names 015's grid strategy reads
+    [Description("终止")] Stopped = Stoped, [Description("终止")] Closed = Stoped,
+    [Description("结束中")] Closing = Stopping, [Description("结束中")] WaitingForClosed = Stopping,
 }
 
 
@@ -386,6 +394,10 @@ public enum StrategyStopType
     /// </summary>
     [Description("固定损盈价格")]
     LimitPrice = 3,
+    // the names 015's grid strategy reads
+    [Description("累计盈亏点数")] Unit = TotalUnit, [Description("累计盈亏点数")] Point = TotalUnit,
+    [Description("累计盈亏金额")] Amount = TotalAmount, [Description("累计盈亏金额")] Money = TotalAmount,
+    [Description("固定损盈价格")] Price = LimitPrice, [Description("固定损盈价格")] MarginChange = LimitPrice,
 }
 
 
@@ -1168,6 +1180,7 @@ public enum StrategyType
     [Description("自定义套利")]
     [ProtoEnum(Name = "DiyArbitrage")]
     DiyArbitrage = 3,
+    [Description("网格策略")] Grid = GridStrategy,
 }
 
 /// <summary>

@@ -90,7 +90,7 @@ namespace  Flight.Base
         Other = 2,
         // names the adapters spell differently
         Unknown = Unknow, LocalOwn = Local, U = Local, LtpOrder = Local,
-        Outside = Other, OutSide = Other, Traded = Other, BEFORE = Other,
+        Outside = Other, OutSide = Other, Traded = Other, BEFORE = Other, Others = Other, List = Local,
     }
 
 

@@ -56,7 +56,7 @@ namespace Flight.Base
         InTrade = Inserted,
         Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
-        PartDealed = PartialDealed,
+        PartDealed = PartialDealed, WaitingForOpen = New, Sending = New,
     }
 
     /// <summary>
@@ -129,7 +129,7 @@ namespace Flight.Base
         None = 0, Unknow = 0, Unknown = 0,
         ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
         ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
-        OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO,
+        OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO, CloseHis = CloseYesterday,
     }
     /// <summary>
     /// 交易场所

@@ -484,7 +484,7 @@ namespace Flight.Quote
         /// <param name="obj"></param>
         /// <param name="isCloseToday"></param>
         /// <returns></returns>
-        public static async Task<double> GetCommision(BrokerAccount account, TransactionInfo obj, bool? isCloseToday)
+        public static async Task<double> GetCommision(this BrokerAccount account, TransactionInfo obj, bool? isCloseToday)
         {
             var ret = await AppService.GetService<ITradeCallerService>().GetContractCommision(new GetContractCommisionArg()
             {

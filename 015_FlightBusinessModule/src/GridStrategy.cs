@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
 using Flight.Base;
+using Flight.Sdk;
 using Privotec.Interface;
 using Flight.Quote;
 

@@ -96,7 +96,7 @@ namespace Flight.Base
         CreditRedemption,
         // names the adapters spell differently
         Bid = Buy, Ask = Sell,
-        buy = Buy, BUY = Buy, SELL = Sell,
+        buy = Buy, BUY = Buy, SELL = Sell, Long = Buy, Short = Sell,
     }
 
     public enum PosSide

@@ -28,6 +28,7 @@ namespace Flight.BusinessModule
         /// <summary>
         /// 暂停
         /// </summary>
-        Pause
+        Pause,
+        None = End
     }
 }

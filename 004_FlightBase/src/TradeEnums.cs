@@ -23,7 +23,7 @@ namespace Flight.Base
         Future = Futures, F = Futures,
         Option = Options,
         Combination = 7, Arbitrage = Combination,
-        Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
+        Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12, CoveredOption = StockOption,
         futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
         Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
@@ -56,7 +56,7 @@ namespace Flight.Base
         InTrade = Inserted,
         Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
-        PartDealed = PartialDealed,
+        PartDealed = PartialDealed, WaitingForOpen = New, Sending = New,
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ namespace Flight.Base
         CreditRedemption,
         // names the adapters spell differently
         Bid = Buy, Ask = Sell,
-        buy = Buy, BUY = Buy, SELL = Sell,
+        buy = Buy, BUY = Buy, SELL = Sell, Long = Buy, Short = Sell,
     }
 
     public enum PosSide
@@ -129,7 +129,7 @@ namespace Flight.Base
         None = 0, Unknow = 0, Unknown = 0,
         ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
         ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
-        OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO,
+        OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO, CloseHis = CloseYesterday,
     }
     /// <summary>
     /// 交易场所

@@ -12,7 +12,8 @@ namespace Tests.Privotec
         private static FuncComponentConfigManager Table()
         {
             // The table is built on first use from the logged-in user's token; an unpaid one here.
-            NewProtocol.CurrentToken ??= new AuthTokenV1 { AuthPassport = new AuthPassport(string.Empty, 0, string.Empty) };
+            if (NewProtocol.CurrentToken?.AuthPassport == null)
+                NewProtocol.CurrentToken = new AuthTokenV1 { AuthPassport = new AuthPassport(string.Empty, 0, string.Empty) };
             return FuncComponentConfigManager.Instance;
         }
 

@@ -11,6 +11,10 @@ namespace Flight.Base
     /// </summary>
     public static class TradeExtension
     {
+        /// <summary>
+        /// The counter type of the account's broker counter, as BrokerAccountExtension gives it.
+        /// </summary>
+        public static CounterType GetCounterType(BrokerAccount account) => account.GetCounterType();
 
         /// <summary>
         /// Newest first: day entries (before 20:00) in descending order, then night entries in

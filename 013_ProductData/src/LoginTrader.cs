@@ -8,6 +8,7 @@ using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Sdk;
 using Flight.TradeCenter;
+using ITradeCaller = Privotec.Interface.ITradeCaller;
 using Privotec.CompositeControl;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Flight.Base;
 using Flight.TradeCenter;
+using ITradeCaller = Privotec.Interface.ITradeCaller;
+using DataCenter = Flight.TradeCenter.DataCenter;
 using Privotec.Interface;
 using Privotec.Util;
 using Jalsavan.Sdk;

@@ -9,7 +9,7 @@ namespace Flight.TradeCenter
     /// <summary>
     /// 调用交易相关接口实例定义
     /// </summary>
-    public interface ITradeCaller
+    public interface ITradeCaller : Privotec.Interface.ITradeCaller
     {
         /// <summary>
         /// 交易账户

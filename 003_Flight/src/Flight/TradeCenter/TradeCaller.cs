@@ -275,6 +275,7 @@ namespace Flight.TradeCenter
             obj.ProductClass = code.ProductClass;
 
             OnTransactionChanged?.Invoke(BrokerAccount, obj);
+            TransactionNotify?.Invoke(BrokerAccount, new TransactionTradeMsg { MsgType = TradeMsgType.TransactionInfo, Data = new List<TransactionInfo> { obj }, IsLast = true });
 
             var str = $"成交 {obj.Symbol} {obj.OrderSide.GetEnumDescription()} {obj.Offset.GetEnumDescription()} {obj.Price} {obj.Volume}手";
             NotifyCommands.Instance.InvokePrintLogMessage(str, BrokerAccount);
@@ -1513,6 +1514,49 @@ namespace Flight.TradeCenter
                     OnError?.Invoke(BrokerAccount, TradeErrorType.AccountNotLogin, "交易已断开，请重新登录");
                 });
             }
+        }
+
+        // Privotec.Interface.ITradeCaller, the form the data process's trade-caller registry holds.
+
+        /// <summary>
+        /// Each transaction, as one finished message.
+        /// </summary>
+        public event Action<BrokerAccount, TransactionTradeMsg> TransactionNotify;
+
+        public TradeStatusInfo GetContractStatus(GetContractStatusArg arg) => new TradeStatusInfo { TradeStatus = GetContractStatus(arg.Symbol) };
+
+        /// <summary>
+        /// The adapters here keep no commission dictionary; commissions are asked per call.
+        /// </summary>
+        public void InitAdapterCommisionDict() { }
+
+        public Task<ResultInfo<List<OptionTradeCost>>> GetCFFEXOptionMargin(GetOptionTradeCostArg arg) => GetOptionMargin(arg);
+
+        /// <summary>
+        /// No counter built here takes customized rates, so both calls are refused.
+        /// </summary>
+        public Task<ResultInfo<List<QueryCustomizedRateRsp>>> GetCustomizedRate(GetCustomizedRateArg arg) => Task.FromResult(new ResultInfo<List<QueryCustomizedRateRsp>>(-1, "不支持自定义费率", null));
+
+        public Task<ResultInfo> SetCustomizedRate(SetCustomizedRateArg arg) => Task.FromResult(new ResultInfo(-1, "不支持自定义费率"));
+
+        /// <summary>
+        /// Drops the margins kept by GetContractMargin, so the next query asks the counter.
+        /// </summary>
+        public ResultInfo ClearCommissionAndMarginCache()
+        {
+            marginDict.Clear();
+            return new ResultInfo(0, "OK");
+        }
+
+        public Task<ResultInfo<List<PositionInfo>>> GetPositionInfo(GetPositionInfoArg arg) => GetPositionInfo(arg.UseTrafficControl, arg.IsRequestArbitrage);
+
+        public Task<ResultInfo<List<PositionDetail>>> GetPositionDetail(GetPositionInfoArg arg) => GetPositionDetail(arg.UseTrafficControl, arg.IsRequestArbitrage);
+
+        public async Task<ResultInfo> CoverLock(CoverLockOrderArg arg)
+        {
+            if (!(adapter is ICoverLock coverLock) || isStoped)
+                return new ResultInfo(-1, "不支持锁仓平仓");
+            return await Task.Run(() => coverLock.CoverLock(arg)).ConfigureAwait(false);
         }
     }
 }

@@ -9,6 +9,7 @@ using Jalsavan.Sdk;
 
 namespace Flight.TradeCenter.DataCenter
 {
+    using ITradeCaller = Privotec.Interface.ITradeCaller;
     /// <summary>
     /// Keeps one AssetInfo per broker account. Figures come from full counter queries, and between
     /// queries they are adjusted locally from positions and accepted or cancelled orders.

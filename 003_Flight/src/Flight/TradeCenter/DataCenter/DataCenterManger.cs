@@ -1,5 +1,6 @@
 namespace Flight.TradeCenter.DataCenter
 {
+    using ITradeCaller = Privotec.Interface.ITradeCaller;
     public class DataCenterManger 
     {
         public static OrderDataCenter OrderCenter;

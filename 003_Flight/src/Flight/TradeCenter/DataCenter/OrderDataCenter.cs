@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 
 namespace Flight.TradeCenter.DataCenter
 {
+    using ITradeCaller = Privotec.Interface.ITradeCaller;
     public class OrderDataCenter : BaseDataCenter
     {
         /// <summary>

@@ -14,6 +14,7 @@ using VarietyInfo = Flight.Base.VarietyInfo;
 
 namespace Flight.TradeCenter.DataCenter
 {
+    using ITradeCaller = Privotec.Interface.ITradeCaller;
     public class PositionDataCenter : BaseDataCenter, IDisposable
     {
         public event Action<BrokerAccount, List<PositionInfo>> PositionUpdatedNotify;

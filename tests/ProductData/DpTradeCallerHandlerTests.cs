@@ -1,0 +1,46 @@
+using System;
+using System.Threading.Tasks;
+using Ctp.Core;
+using Flight.Base;
+using Flight.TradeCenter;
+using Privotec.Interface;
+using Xunit;
+
+namespace ProductDataTests
+{
+    /// <summary>
+    /// The data process's trade-caller service, resolved by the name 006's AppService registers it
+    /// under, relaying what 003's TradeCaller hears from the CTP stand-in to the service's listeners.
+    /// Order and fill reports are not driven here: TradeCaller reads them through Code_F, which
+    /// needs AppService, and AppService cannot start in the test process yet.
+    /// </summary>
+    public class DpTradeCallerHandlerTests
+    {
+        private const string Address = "tcp://127.0.0.1:41327";
+
+        [Fact]
+        public async Task ARegisteredCallersConnectionReachesTheServiceListeners()
+        {
+            CtpBroker.Serve(Address).AddInvestor("9999", "8802", "pw2", 1000000);
+            var service = (ITradeCallerService)Activator.CreateInstance(Type.GetType("Product.Data.DpTradeCallerHandler, Product.Data", true));
+            var connected = new TaskCompletionSource<BrokerAccount>();
+            service.OnConnected += (account, address) => connected.TrySetResult(account);
+
+            var account8802 = new BrokerAccount("C1", 1, "8802");
+            var caller = new TradeCaller(UseTraderMember.MainTrade);
+            caller.Load(CounterType.CTP, account8802);
+            caller.AdapterCfg = new TradeAdapterCfg
+            {
+                CompanyID = "C1", Address = Address, BrokerAccount = "8802", Password = "pw2", BrokerID = "9999",
+                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
+            };
+            service.Register(caller);
+            Assert.Equal(0, (await caller.Init()).ErrorNo);
+            Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(5000)));
+            Assert.Equal(account8802, connected.Task.Result);
+
+            service.UnRegister(caller);
+            caller.Dispose();
+        }
+    }
+}

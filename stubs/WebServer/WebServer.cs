@@ -10,6 +10,8 @@
 // - the operation switches (operation.json), the RSA key under which account fields are sent and
 //   the first-upload date of an account, and the web cookies of a signed-in session.
 // - the varieties with their trading sessions (varieties.json): futures, options and spreads.
+// - the paid services (Level-2, CME real-time): every product is unpaid and its free trial used;
+//   only a test's own SetEntitlement call grants a product until a time.
 using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Net;
@@ -33,6 +35,7 @@ namespace WebServer
         private readonly List<Tuple<string, string, string>> _codeChanges = new List<Tuple<string, string, string>>();
         private readonly ConcurrentDictionary<string, string[]> _firstUploads = new ConcurrentDictionary<string, string[]>();
         private readonly string _codeTableTime = Stamp();
+        private readonly ConcurrentDictionary<string, DateTime> _entitlements = new ConcurrentDictionary<string, DateTime>();
 
         /// <summary>A server on a loopback port (0: a free one) with the data files of <paramref name="dataDirectory"/>.</summary>
         public WebServer(int port = 0, string dataDirectory = null)
@@ -75,6 +78,12 @@ namespace WebServer
             }
         }
 
+        /// <summary>Grants a paid product (its sid) until <paramref name="until"/>; for tests only.</summary>
+        public void SetEntitlement(string sid, DateTime until)
+        {
+            _entitlements[sid] = until;
+        }
+
         public void Dispose()
         {
             _listener.Close();
@@ -109,6 +118,11 @@ namespace WebServer
                     context.Response.Close();
                 }
             }
+        }
+
+        private static long UnixMilliseconds(DateTime time)
+        {
+            return (long)(time.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
         }
 
         private byte[] Answer(HttpListenerRequest request, HttpListenerResponse response)
@@ -153,6 +167,11 @@ namespace WebServer
                         var changes = _codeChanges.Where(c => string.CompareOrdinal(c.Item1, since) > 0).ToList();
                         return Json(new { Code = 0, Msg = "success", Data = new { Time = LatestCodeTime(), Add = changes.Where(c => c.Item2 == "add").Select(c => c.Item3), Del = changes.Where(c => c.Item2 == "del").Select(c => c.Item3) } });
                     }
+                case "/level2/status":
+                    var sids = WebUtility.UrlDecode(requestBody.Split('&').Where(f => f.StartsWith("sidList=")).Select(f => f.Substring(8)).FirstOrDefault() ?? string.Empty).Split(',');
+                    return Json(new { code = 0, msg = "success", data = new { currentTimestamp = UnixMilliseconds(DateTime.UtcNow), products = sids.Where(_entitlements.ContainsKey).Select(s => new { sid = s, deadTimestamp = UnixMilliseconds(_entitlements[s]) }) } });
+                case "/cme/history":
+                    return Json(new { code = 0, msg = "success", data = true });
                 case "/cookie":
                     return Cookie(request, response);
                 case "/security/rsa/key":

@@ -4,7 +4,7 @@ namespace Privotec.Core.Auth.V1
     /// The passport of a session: what the user may use (the Level-2 quote rights, by exchange)
     /// and until when it is signed (<c>signvalid</c>, yyyyMMddHH).
     /// </summary>
-    public class AuthPassport : AuthReply
+    public class AuthPassport : AuthPassportV1
     {
         public AuthPassport(string text, int errorCode, string errorMessage) : base(text, errorCode, errorMessage)
         {

@@ -17,6 +17,7 @@ public enum AppAccessType
 public enum Function
 { 
     Ad,//广告
+    OpenUrl = Ad,
     Quit,//退出
 }
 

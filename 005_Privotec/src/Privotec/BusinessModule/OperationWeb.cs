@@ -1,6 +1,5 @@
 using Privotec.Api.Internet;
 using Privotec.Core.Auth;
-using Privotec.Core.Auth.User;
 using Privotec.Util;
 using Privotec.Sdk;
 using System;
@@ -8,7 +7,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
-using Privotec.Api.Auth;
 using Privotec.Core.Auth.V1;
 using System.Windows.Controls;
 using System.Threading;

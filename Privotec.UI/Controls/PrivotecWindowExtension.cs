@@ -6,7 +6,7 @@ namespace Privotec.UI.Controls
     /// <summary>
     /// Keeping a window on the screen; closing it with Esc.
     /// </summary>
-    public static class WindowExtension
+    public static class PrivotecWindowExtension
     {
         /// <summary>
         /// Esc closes the window.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 
 using Privotec.Interface;
-using Privotec.Interface.MarkerInterface;
 
 namespace Privotec.BusinessModule
 {

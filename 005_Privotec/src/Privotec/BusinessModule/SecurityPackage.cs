@@ -2,7 +2,6 @@ using Privotec.Core.Data;
 using Privotec.Core.Protocols;
 using System;
 using System.Security;
-using static Privotec.BusinessModule.Server.IPushDoSubcribe;
 
 namespace Privotec.BusinessModule
 {

@@ -17,5 +17,8 @@ namespace Privotec.Sdk
         public string ID { get; }
 
         public bool IsPrimary { get; }
+
+        /// <summary>Settings of the window's small charts.</summary>
+        public SimplePageConfig RightSmallChartConfig { get; } = new SimplePageConfig();
     }
 }

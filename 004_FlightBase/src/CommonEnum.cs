@@ -361,7 +361,14 @@ public enum ChartGroupBusType
     /// <summary>
     /// 历史分时复盘
     /// </summary>
-    HistoryTrend
+    HistoryTrend,
+
+    SmallChart = SmallChartGroup,
+
+    /// <summary>
+    /// 指标和拆单统计 (they keep their own multi-day count)
+    /// </summary>
+    Statistics
 }
 
 /// <summary>

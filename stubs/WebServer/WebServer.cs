@@ -10,8 +10,9 @@
 // - the operation switches (operation.json), the RSA key under which account fields are sent and
 //   the first-upload date of an account, and the web cookies of a signed-in session.
 // - the varieties with their trading sessions (varieties.json): futures, options and spreads.
-// - the paid services (Level-2, CME real-time): every product is unpaid and its free trial used;
-//   only a test's own SetEntitlement call grants a product until a time.
+// - the paid services (Level-2, CME real-time) and the feature access (/api/User signs a passport
+//   in for a bearer token, /api/AppAccess answers a feature's access): every product and feature
+//   is unpaid and a free trial used; only a test's own SetEntitlement call grants one until a time.
 using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Net;
@@ -36,6 +37,7 @@ namespace WebServer
         private readonly ConcurrentDictionary<string, string[]> _firstUploads = new ConcurrentDictionary<string, string[]>();
         private readonly string _codeTableTime = Stamp();
         private readonly ConcurrentDictionary<string, DateTime> _entitlements = new ConcurrentDictionary<string, DateTime>();
+        private readonly ConcurrentDictionary<string, string> _accessTokens = new ConcurrentDictionary<string, string>();
 
         /// <summary>A server on a loopback port (0: a free one) with the data files of <paramref name="dataDirectory"/>.</summary>
         public WebServer(int port = 0, string dataDirectory = null)
@@ -120,6 +122,26 @@ namespace WebServer
             }
         }
 
+        /// <summary>Signs a passport (JSON, gzip, Base64) in: a new bearer token; 400 when it can't be read.</summary>
+        private byte[] OperationLogin(string requestBody, HttpListenerResponse response)
+        {
+            JObject passport;
+            try
+            {
+                using (var gzip = new GZipStream(new MemoryStream(Convert.FromBase64String(requestBody)), CompressionMode.Decompress))
+                using (var reader = new StreamReader(gzip, Encoding.UTF8))
+                    passport = JObject.Parse(reader.ReadToEnd());
+            }
+            catch (Exception)
+            {
+                response.StatusCode = 400;
+                return Json(new { is_success = false });
+            }
+            string token = Guid.NewGuid().ToString("N");
+            _accessTokens[token] = (string)passport["userid"] ?? string.Empty;
+            return Json(new { access_token = token, token_type = "bearer", profile = new { user_group = "Default", sum_days = 0 } });
+        }
+
         private static long UnixMilliseconds(DateTime time)
         {
             return (long)(time.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
@@ -172,6 +194,19 @@ namespace WebServer
                     return Json(new { code = 0, msg = "success", data = new { currentTimestamp = UnixMilliseconds(DateTime.UtcNow), products = sids.Where(_entitlements.ContainsKey).Select(s => new { sid = s, deadTimestamp = UnixMilliseconds(_entitlements[s]) }) } });
                 case "/cme/history":
                     return Json(new { code = 0, msg = "success", data = true });
+                case "/api/User":
+                    return OperationLogin(requestBody, response);
+                case "/api/AppAccess":
+                    string bearer = (request.Headers["Authorization"] ?? string.Empty).Replace("bearer ", string.Empty);
+                    if (!_accessTokens.ContainsKey(bearer))
+                    {
+                        response.StatusCode = 401;
+                        return new byte[0];
+                    }
+                    string alias = request.QueryString["appAlias"] ?? string.Empty;
+                    bool entitled = _entitlements.TryGetValue(alias, out DateTime until) && until > DateTime.UtcNow;
+                    // AppAccessType: 0 no permission, 2 accessible.
+                    return Json(new { is_success = true, AppAlias = alias, AccessTimes = 0, LimitHours = 0, FirstTime = DateTime.Today, AppAccessType = entitled ? 2 : 0, TipMessage = entitled ? string.Empty : "no permission" });
                 case "/cookie":
                     return Cookie(request, response);
                 case "/security/rsa/key":

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.Util;
+using Jalsavan.Sdk;
 
 namespace Privotec.BusinessModule
 {

@@ -20,7 +20,7 @@ namespace Tests.Privotec
             using (var web = new WebServer.WebServer())
             {
                 OperationWeb.baseUri = "http://127.0.0.1:" + web.Port;
-                NewProtocol.CurrentToken ??= new AuthTokenV1 { AuthPassport = new AuthPassport("userid=7", 0, string.Empty) };
+                NewProtocol.CurrentToken = new AuthTokenV1 { AuthPassport = new AuthPassport("userid=7", 0, string.Empty) };
                 OperationWeb operation = OperationWeb.getInstance();
 
                 await operation.UserLogin();

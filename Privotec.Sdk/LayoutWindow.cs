@@ -1,10 +1,14 @@
+using System.ComponentModel;
+using System.IO;
 using Privotec.UI.Controls;
+using Privotec.Util;
 
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// A platform window that holds a page layout. Each one has its own ID; the first one made
-    /// with isPrimary set is the program's main window (see LayoutWindowManager).
+    /// A window of the multi-screen layout, with its id and primary flag, and its settings kept in
+    /// users\&lt;account&gt;\MultiScreen\&lt;id&gt;\ (the folder the multi-period page uses too).
+    /// WindowBeforeClosing runs before the window closes; a handler may cancel the close.
     /// </summary>
     public class LayoutWindow : PrivotecWindow
     {
@@ -12,13 +16,41 @@ namespace Privotec.Sdk
         {
             ID = id;
             IsPrimary = isPrimary;
+            var directory = ConfigDirectory;
+            QuotationPageConfig = new SimplePageConfig(Path.Combine(directory, "QuotationPage.json"));
+            WindowConfig = new WindowConfig(Path.Combine(directory, "Window.json"));
+            LayoutConfigInstance = new LayoutConfig(Path.Combine(directory, "DiyLayout"));
+            MutilPeriodConfigInstance = new MutilPeriodConfig(id);
+            ChartDeputyConfigInstance = new ChartDeputyConfig(Path.Combine(directory, "ChartDeputy.json"));
+            SmallChartDeputyConfigInstance = new ChartDeputyConfig(Path.Combine(directory, "SmallChartDeputy.json"));
         }
 
         public string ID { get; }
 
         public bool IsPrimary { get; }
 
-        /// <summary>Settings of the window's small charts.</summary>
+        public string ConfigDirectory => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", InnerUser.GetUserAccount() ?? string.Empty, "MultiScreen", ID ?? string.Empty);
+
         public SimplePageConfig RightSmallChartConfig { get; } = new SimplePageConfig();
+
+        public SimplePageConfig QuotationPageConfig { get; }
+
+        public WindowConfig WindowConfig { get; }
+
+        public LayoutConfig LayoutConfigInstance { get; }
+
+        public MutilPeriodConfig MutilPeriodConfigInstance { get; }
+
+        public ChartDeputyConfig ChartDeputyConfigInstance { get; }
+
+        public ChartDeputyConfig SmallChartDeputyConfigInstance { get; }
+
+        public event CancelEventHandler WindowBeforeClosing;
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            WindowBeforeClosing?.Invoke(this, e);
+            base.OnClosing(e);
+        }
     }
 }

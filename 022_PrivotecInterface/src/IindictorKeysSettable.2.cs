@@ -1,6 +1,5 @@
 using Privotec.Core;
 using System.Collections.Generic;
-using Privotec.WPF.Control.Share;
 
 namespace Privotec.Interface
 { 

@@ -1,4 +1,3 @@
-using Privotec.Base;
 using Privotec.Core;
 using System.Windows;
 using System.Windows.Media;

@@ -1,4 +1,3 @@
-using Privotec.Base;
 using Privotec.Core;
 using Privotec.UI;
 using System.Windows.Controls;

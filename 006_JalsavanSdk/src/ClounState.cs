@@ -18,6 +18,11 @@ namespace Jalsavan.Sdk
         /// <summary>
         /// 发生错误停止服务状态
         /// </summary>
-        Stopped
+        Stopped,
+
+        // Callers' names for the members above.
+        NotDownload = Initial,
+        Download = Running,
+        Abort = Stopped
     }
 }

@@ -504,6 +504,10 @@ public enum ConditionStatus
     [ProtoEnum(Name = "Unverified")]
     Unverified,
     [Description("运行中")] WaitingForRunning = Running,
+    // the condition server's order states (003's CondiConvert, 013, 017)
+    [Description("运行中")] Untouch = Running, [Description("运行中")] Untriggered = Running, [Description("已触发")] Touch = Triggered, [Description("已取消")] Cancel = Canceled,
+    [Description("运行中")] Active = Running, [Description("运行中")] Unknown = Running, [Description("已暂停")] Suspended = Paused, [Description("已触发")] StopOrderTriggered = Triggered,
+    PartTraded = 17, AllTraded = 18, NotTraded = 19, PartCanceled = 20,
 }
 
 [ProtoContract]
@@ -519,6 +523,9 @@ public enum ConditionType
     TimeOpenTrade,
     // 015's risk check: a price order keeps its price in Condition, a time-price one in ConditionAdded
     PriceLowerThanEqual = Price, PriceHigherThanEqual = TimePrice,
+    [Description("时间价格条件单")] PriceAndTime = TimePrice, DelayTime = 4, // 003's CondiConvert
+    // 013's condition orders: a price (f108/f109), a time (f181), a time-and-price (f1812) and an opening (f64) trigger
+    [Description("价格条件单")] Direct = Price, [Description("时间条件单")] Hang = Time, [Description("时间价格条件单")] HangAndDirect = TimePrice, Open = DelayTime,
 }
 
 public enum DataGridName
@@ -1093,6 +1100,9 @@ public enum BusinessType
     [Description("条件单初始化")] OperationCondi_Init = InitCondition, [Description("创建条件单")] OperationCondi_Order_Create = Create, [Description("创建嵌套条件单")] OperationCondi_Order_CreateNest = CreateNest, [Description("查询条件单")] OperationCondi_Order_Query = Query, [Description("取消条件单")] OperationCondi_Order_Cancel = Cancel, [Description("删除条件单")] OperationCondi_Order_Delete = Delete, [Description("修改条件单")] OperationCondi_Order_Modify = Modify, [Description("修改嵌套条件单")] OperationCondi_Order_ModifyNest = ModifyNest, [Description("暂停条件单")] OperationCondi_Order_Pause = Pause, [Description("启动条件单")] OperationCondi_Order_Start = Start,
     [Description("查询嵌套条件单关联委托")] OperationCondi_QueryNestRelativeOrder = QueryNestOrders, [Description("嵌套条件单关联委托改价")] OperationCondi_AlterPriceAsync = NestOrderAlterPrice, [Description("创建移仓单")] OperationCondi_Reposition_Create = CreateRepositionOrder, [Description("查询移仓单")] OperationCondi_Reposition_Query = QueryRepositionOrder, [Description("取消移仓单")] OperationCondi_Reposition_Cancel = CancelRepositionOrder,
     SmcInfoOperation = 64, TradeLoginInfo = 65,
+    // names 013's condition service (CondiRequest) records under
+    [Description("条件单初始化")] CondiOrder_Init = InitCondition, [Description("创建条件单")] CondiOrder_Create = Create, [Description("查询条件单")] CondiOrder_Query = Query, [Description("取消条件单")] CondiOrder_Cancel = Cancel, [Description("删除条件单")] CondiOrder_Delete = Delete, [Description("修改条件单")] CondiOrder_Modify = Modify, [Description("暂停条件单")] CondiOrder_Pause = Pause, [Description("启动条件单")] CondiOrder_Start = Start,
+    [Description("创建移仓单")] CondiOrder_RePosition = CreateRepositionOrder, [Description("取消移仓单")] CondiOrder_DeleteReposition = CancelRepositionOrder, [Description("查询移仓单")] CondiOrder_OnlyConditionQuery = QueryRepositionOrder, [Description("查询嵌套条件单关联委托")] CondiOrder_NestConditionQuery = QueryNestOrders, [Description("嵌套条件单关联委托改价")] CondiOrder_NestConditionNestOrderEdit = NestOrderAlterPrice,
 }
 
 

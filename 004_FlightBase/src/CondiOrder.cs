@@ -436,6 +436,11 @@ namespace Flight.Base
         [ProtoBuf.ProtoMemberAttribute(2)]
         public string reposition_order_no { get; set; }
 
+        /// <summary>
+        /// BrokerAccount under the name 013's condition service reads it by.
+        /// </summary>
+        public BrokerAccount account => BrokerAccount;
+
         public CancelRepositionOrderReq()
         {
         }

@@ -66,6 +66,7 @@ public enum SlidePriceType
     [Description("滑点浮动")] Slippage = 1,
     [Description("滑点浮动")] TickPrice = Slippage, Percent = 2, [Description("非超价类型")] INVALID = None, // 019's condition orders
     [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
+    [Description("非超价类型")] NoSlide = None, [Description("直接值浮动")] LimitPrice = Direct, [Description("滑点浮动")] CommitPrice = Slippage, // the condition server's slide codes (003's CondiConvert)
 }
 
 /// <summary>
@@ -139,6 +140,7 @@ public enum TriggerPriceType
     /// </summary>
     [ProtoEnum(Name = "DynamicTrack")] DynamicTrack = 2,
     PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names
+    PriceSelf_Define = 3, // the latest-price trigger of the condition server's stops (003's CondiConvert)
 }
 
 /// <summary>
@@ -963,6 +965,8 @@ public enum RepositionStatus
     [Description("执行结束")]
     [ProtoEnum(Name = "End")]
     End = 6,
+    // the condition server's trigger-order states (003's CondiConvert)
+    [Description("信号触发,等待开始")] Touch = Triggered, [Description("初始化")] Untouch = Init, PartTraded = 7, AllTraded = 8, NotTraded = 9, Expired = 10,
 }
 
 /// <summary>
@@ -995,6 +999,9 @@ public enum RepositionConditionType
     [Description("固定价差移仓")]
     [ProtoEnum(Name = "FixedPriceSpread")]
     FixedPriceSpread = 3,
+    // the condition server's reposition condition codes (003's CondiConvert)
+    PriceOnly = 4, TimeOnly = 5, TimeFirst = 6, PriceFirst = 7,
+    None = -1, TriggerRepositionLastPrice = 8, // 013's reposition orders
 }
 
 /// <summary>
@@ -1015,6 +1022,8 @@ public enum RepositionType
     [Description("固定价差")]
     [ProtoEnum(Name = "FixedSpread")]
     FixedSpread = 1,
+    Chase = 2, NotChase = 3, // the condition server's chase codes (003's CondiConvert)
+    Privotec310 = 4, // 013's reposition orders
 }
 
 
@@ -1047,6 +1056,7 @@ public enum StopType
     [Description("止盈")] StopWin = StopProfit, // 015's stop-loss-open name
     [Description("止盈")] TakeProfit = StopProfit, // 017's confirm-window name
     [Description("保本")] Breakeven = BreakEvent, // 017's modify-window name
+    DynamicStopLoss = 4, // the condition server's trailing stop-loss (003's CondiConvert)
 }
 
 /// <summary>
@@ -1147,7 +1157,9 @@ public enum SourceType
     /// <summary>
     /// HttpGateway端
     /// </summary>
-    HttpGateway = 5
+    HttpGateway = 5,
+    // the names the condition server sends (003's CondiConvert)
+    SourceType_PC = PC, SourceType_APP = APP, SourceType_SDK = SDK, SourceType_Trader = Trader, SourceType_Condition = Condition, SourceType_HttpGateway = HttpGateway,
 }
 
 /// <summary>

@@ -30,6 +30,10 @@ namespace Flight.Base
             get { return m_rData; }
             set { m_rData = value; }
         }
+
+        public static ResultInfo<T> Success(T data, string message) => new ResultInfo<T>(SuccessNo, message, data);
+
+        public static ResultInfo<T> Fail(int code, string message, T data) => new ResultInfo<T>(code, message, data);
     }
 
     public class ResultInfo
@@ -89,5 +93,18 @@ namespace Flight.Base
         {
             get { return (ErrorNo != 0); }
         }
+
+        /// <summary>
+        /// ErrorNo and ErrorMsg under the names 013's condition service reads them by.
+        /// </summary>
+        public int Code => ErrorNo;
+
+        public string Message => ErrorMsg;
+
+        public static ResultInfo Success(string message) => new ResultInfo(SuccessNo, message);
+
+        public static ResultInfo Success(int code, string message) => new ResultInfo(code, message);
+
+        public static ResultInfo Fail(int code, string message) => new ResultInfo(code, message);
     }
 }

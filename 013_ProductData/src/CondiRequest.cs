@@ -10,12 +10,9 @@ using Product.Base;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using Flight.Sdk.Manager;
 using Flight.API;
-using Privotec.Sdk.FlightFunctionController;
 using System.Diagnostics;
 using Jalsavan.Sdk;
-using Flight.Sdk.LogEnum;
 
 namespace Product.Data
 {

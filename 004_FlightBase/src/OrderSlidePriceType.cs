@@ -1,0 +1,10 @@
+namespace Flight.Base
+{
+    /// <summary>
+    /// The slide type 013's CondiOrderOp compares a condition order's SlidePriceType with.
+    /// </summary>
+    public static class OrderSlidePriceType
+    {
+        public const SlidePriceType None = SlidePriceType.None;
+    }
+}

@@ -433,7 +433,10 @@ public enum ConditionEntry
     /// Implicit value 12. It has no ProtoEnum name, unlike the others, so a generated schema uses
     /// the member name.
     /// </summary>
-    MaFuture
+    MaFuture,
+    // the cloud list's condition_type codes (013's DpConditionSwitchHandler)
+    Type_0 = All, Type_1 = Price, Type_2 = Time, Type_3 = DynamicTrack, Type_4 = BreakEvent, Type_5 = StopOpen, Type_6 = ConditionAddStopOrder,
+    Type_7 = AutoStop, Type_8 = Reverse, Type_9 = Option, Type_10 = Reposition, Type_11 = SerialOption, Type_12 = MaFuture,
 }
 
 /// <summary>

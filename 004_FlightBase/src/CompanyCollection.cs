@@ -42,6 +42,19 @@ namespace Flight.Base
         }
 
         /// <summary>
+        /// The company an account belongs to, by CompanyID; null if the registry or account is null
+        /// or the ID has no match.
+        /// </summary>
+        public static ICompany GetCompany(BrokerAccount account)
+        {
+            if (Companies == null || account == null)
+            {
+                return null;
+            }
+            return Companies.Find(a => a.CompanyID == account.CompanyID);
+        }
+
+        /// <summary>
         /// "counter name-account id", or the account id alone when its counter is not known.
         /// </summary>
         public static string GetBrokerAccountName(BrokerAccount brokerAccount)

@@ -27,7 +27,7 @@ namespace Flight.Base
         futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
         Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
         ProductClass_Metal = 18, // 003's CondiConvert: the gold exchange's metals
-        OPTION = Options, COMBINATION = Combination, eProductClass_Futures = Futures, // 013's condition and reposition orders
+        OPTION = Options, COMBINATION = Combination, eProductClass_Futures = Futures, ZhiShu = Index, // 013's condition and reposition orders
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
     }
 

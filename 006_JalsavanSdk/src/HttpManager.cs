@@ -789,7 +789,7 @@ namespace Jalsavan.Sdk
         CP_VOP_MAINCONTRACT = MaincontractUrl,
         GET_FILE_INFO = UrlGetFileInfo,
         FUTURES_DOWNLOAD = UrlFileInfoDownloadV2,
-        KConditionSupport = UrlGetConditionSDKSupport,
+        KConditionSupport = UrlGetConditionSDKSupport, CONDITION = UrlGetConditionSDKSupport, UpdateCounterConditionInfoAll = UrlGetConditionSDKSupport,
         GetFirstUploadDate = AccountAnalyzeFirstUploadDate,
         GET_FUTURES_COMPANY = UrlFuturesCompanyDetail,
         Main_CategoryApi = OptionKindInfoUrl,

@@ -1,6 +1,5 @@
 using Flight.Base;
 using Privotec.Interface;
-using Privotec.Interface.DrawLineTool;
 using Privotec.Interface.Trade;
 using Privotec.Util;
 using System;
@@ -74,8 +73,8 @@ namespace Product.Data
 
                 // The first matching row that allows stop orders wins; later matching rows are
                 // ignored.
-                bool canUse = condiItem.can_stop == StopType.UseAll ||
-                              (condiItem.can_stop == StopType.UseAdmin && InnerUser.IsInner());
+                bool canUse = condiItem.can_stop == (int)CondiType.Normal ||
+                              (condiItem.can_stop == (int)CondiType.Admin && InnerUser.IsInner());
 
                 if (canUse)
                 {
@@ -107,8 +106,8 @@ namespace Product.Data
                     }
                     // Being added to _supportCondiOrders depends only on can_condition; a row that
                     // permits stop orders but no conditions still returns OK with its gateways.
-                    bool can_condition = currentCondiItem.can_condition == CondiType.Normal ||
-                        (currentCondiItem.can_condition == CondiType.Admin && InnerUser.IsInner());
+                    bool can_condition = currentCondiItem.can_condition == (int)CondiType.Normal ||
+                        (currentCondiItem.can_condition == (int)CondiType.Admin && InnerUser.IsInner());
                     if (can_condition)
                     {
                         if (!_supportCondiOrders.Contains(account))

@@ -1,6 +1,5 @@
 using Privotec.Interface.Rpc;
 using System.Collections.Concurrent;
-using Flight.BusinessModule.Accounts;
 using Privotec.Interface;
 using Jalsavan.Sdk;
 using Flight.Base;
@@ -55,7 +54,7 @@ internal class DpTradeLoginServiceHandler : ITradeLoginService
         if (_dicAccountTradeCaller.TryGetValue(account, out var oldService))
         {
             oldService?.Dispose();
-            _dicAccountTradeCaller.Remove(account, out var tradeCaller);
+            _dicAccountTradeCaller.TryRemove(account, out var tradeCaller);
         }
     }
     private void Login_Inited(ResultInfo<BrokerAccount> info)

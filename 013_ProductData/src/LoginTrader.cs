@@ -169,10 +169,10 @@ namespace Product.Data
                 // conditional-order support check.
                 if (checkAccess && userMember == UseTraderMember.Condi)
                 {
-                    var result = await CheckSupportCondiOrder(account);
-                    if (result.ErrorNo == -1)
+                    var result1 = await CheckSupportCondiOrder(account);
+                    if (result1.ErrorNo == -1)
                     {
-                        return new ResultInfo<ITradeCaller>(-1, result.ErrorMsg);
+                        return new ResultInfo<ITradeCaller>(-1, result1.ErrorMsg);
                     }
                 }
                 trader.UseMembers.Add(userMember);

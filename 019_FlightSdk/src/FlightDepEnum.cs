@@ -37,5 +37,6 @@ namespace Flight.Sdk
         TradeCenter,
         // names the trade windows spell
         None = none, Order, SerialKey,
+        Enter, // 013's trade login
     }
 }

@@ -26,5 +26,6 @@ namespace Jalsavan.Sdk.FuturePro
         [Description("所有品种信息")]
         AllVarietyInfo,
         other = CONDITION, // 019's condition-support list
+        GetCondiSearchData = CONDITION, // 015's condition address window
     }
 }

@@ -345,6 +345,15 @@ namespace Flight.TradeCenter
             }).ConfigureAwait(false);
         }
 
+        /// <summary>
+        /// Connects to the front without logging in (015's ApiTestSpeed times each address by it);
+        /// OnConnected reports the connection.
+        /// </summary>
+        public void Connect()
+        {
+            adapter?.Connect();
+        }
+
         public void Dispose()
         {
             Dispose(true);

@@ -600,7 +600,7 @@ public enum ExpItemType
     /// 系数
     /// </summary>
     Coefficient,
-    Number = Coefficient
+    Number = Coefficient, OperatorType = Operator, SecurityType = Security, CoefficientType = Coefficient,
 }
 
 /// <summary>
@@ -666,7 +666,10 @@ public enum ArbitrageTradeStrategy
     /// 区分主动腿
     /// </summary>
     [Description("区分主动腿")]
-    Initiative
+    Initiative,
+    // the names the DIY-arbitrage windows and state machine spell these two modes with
+    [Description("全部同时")] AllOrders = Concurrent, [Description("全部同时")] SimultaneousOrder = Concurrent, [Description("全部同时")] Synchronous = Concurrent, [Description("全部同时")] PriceInvariantArbitrage = Concurrent,
+    [Description("区分主动腿")] Sequential = Initiative, [Description("区分主动腿")] GeneralTrigger = Initiative, [Description("区分主动腿")] SIDEWAY_FILL = Initiative,
 }
 
 /// <summary>

@@ -26,5 +26,7 @@ namespace Flight.Base
         [Description("不考虑盘口")]
         IgnoreOrder,
         [Description("部分成交不追单")] FOLLOWING = PartialFillNoFollow, [Description("部分成交立即追单")] PURSUE = PartialFillFollow,
+        // the DIY-arbitrage state machine's (015) names: Stop cancels the rest of a partly filled initiative order, None follows it
+        [Description("部分成交不追单")] Stop = PartialFillNoFollow, [Description("部分成交立即追单")] None = PartialFillFollow,
     }
 }

@@ -67,6 +67,8 @@ namespace  Flight.Base
         [Description("开仓")] OPEN_INNER, [Description("先平后开")] CLOSE_THEN_OPEN, [Description("先开后平")] OPEN_THEN_CLOSE,
         // the open/close commands of 019's condition orders
         [Description("开仓")] OPEN = OPEN_INNER, CLOSE_TODAY, CLOSE_YESTERDAY,
+        // the plain (GFD) command as the DIY-arbitrage state machine (015) names it
+        [Description("GFD")] Order = Default, [Description("GFD")] None = Default,
     }
 
     /// <summary>

@@ -57,6 +57,8 @@ namespace Flight.Base
         Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
         PartDealed = PartialDealed, WaitingForOpen = New, Sending = New,
+        // the DIY-arbitrage state machine's names (015)
+        Error = Rejected, PartFilled = PartialDealed, FILLED = AllDealed,
     }
 
     /// <summary>
@@ -291,6 +293,7 @@ namespace Flight.Base
         SSE = SH, INE = 130, GFEX = 131, 上海 = SHFE, 能源 = INE,
         Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX, CFE = CFFEX, Future_HK = HKFE,
+        SSE_Option = SH, // the Shanghai exchange's options (015's two-key orders)
     }
 
     /// <summary>

@@ -14,5 +14,7 @@ namespace Jalsavan.Sdk
         Offset = 1,
         TimeOrOffset = 2,
         TimeAndOffset = 3,
+        // the names the DIY-arbitrage state machine (015) uses
+        TIME = Time, TICK_OFFSET = Offset, TIME_OR_TICK_OFFSET = TimeOrOffset, TIME_AND_TICK_OFFSET = TimeAndOffset,
     }
 }

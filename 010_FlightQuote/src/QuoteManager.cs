@@ -234,6 +234,24 @@ namespace Flight.Quote
         }
 
         /// <summary>
+        /// The order price as GetOrderQuote gives it; a symbol with no cached quote is subscribed
+        /// and its first quote awaited (3 s at most). NaN when no price comes.
+        /// </summary>
+        public async Task<double> RequestOrderQuote(string symbol, OrderType orderType, OrderSide orderSide)
+        {
+            if (GetOrderQuote(symbol, orderType, orderSide, out double price))
+            {
+                return price;
+            }
+            var received = new TaskCompletionSource<bool>();
+            int requestID = InstanceID;
+            QuoteRequestSub(requestID, new List<Code_F> { new Code_F(symbol) }, (s, q) => received.TrySetResult(true));
+            await Task.WhenAny(received.Task, Task.Delay(3000));
+            QuoteRequestUnSub(requestID, symbol);
+            return GetOrderQuote(symbol, orderType, orderSide, out price) ? price : double.NaN;
+        }
+
+        /// <summary>
         /// Set only by Dispose. After that, every sub and unsub call returns without doing
         /// anything.
         /// </summary>

@@ -366,7 +366,7 @@ namespace Flight.BusinessModule
 
                     PositionDetail firstDetail = symbolPositionDetails.First()!;
                     string[] arr = posPair.Key.Split(SplitChar);
-                    Variety variety = DiyArbitrageHelper.GetSecurity(arr[0]);
+                    var variety = DiyArbitrageHelper.GetSecurity(arr[0]);
                     ArbitrageContract contract = await DiyArbitrageContractManager.GetDiyArbitrageContract(variety);
                     // If the side cannot be parsed, the leg is dropped.
                     if (!Enum.TryParse(arr[1], out OrderSide strategyOrderSide))

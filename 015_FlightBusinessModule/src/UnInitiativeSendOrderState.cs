@@ -124,7 +124,7 @@ namespace Flight.BusinessModule
 
             // Only speculative orders wait for a fill callback; each wait can take about 2 s, so
             // the total grows with the number of orders.
-            if (Strategy.Offset == OffsetType.SPECULATE)
+            if (Strategy.Offset == DiyArbitrageOffset.Auto)
             {
                 foreach (var orderId in _orderIDList)
                 {

@@ -1,3 +1,4 @@
+using Flight.Base;
 using Jalsavan.Sdk.DiyArbitrage;
 using Privotec.Core;
 using Privotec.Util;

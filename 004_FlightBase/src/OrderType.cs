@@ -31,5 +31,6 @@ namespace Flight.Base
         [Description("排队价")] QueuePrice = LINE, [Description("对手价")] OpponentPrice = CPT, [Description("市价")] MarketPrice = MKT, [Description("中间价")] MiddlePrice = MID, [Description("最新价")] LastPrice = LAST, [Description("超价")] OverPrice = OVER, [Description("超价")] SlideOrder = OVER,
         // the DIY-arbitrage state machine's (015) queue prices
         [Description("排队价")] Line = LINE, [Description("排队价+")] LineHedge = PARTICIPATE_IN_THE_QUEUE_PLUS,
+        [Description("超价")] Over = OVER, [Description("指定价")] ExchReal = LMT, // 015's mouse orders: the price clicked
     }
 }

@@ -68,7 +68,7 @@ namespace  Flight.Base
         // the open/close commands of 019's condition orders
         [Description("开仓")] OPEN = OPEN_INNER, CLOSE_TODAY, CLOSE_YESTERDAY,
         // the plain (GFD) command as the DIY-arbitrage state machine (015) names it
-        [Description("GFD")] Order = Default, [Description("GFD")] None = Default,
+        [Description("GFD")] Order = Default, [Description("GFD")] None = Default, [Description("GFD")] OpenMarket = Default, // and 015's mouse orders
     }
 
     /// <summary>

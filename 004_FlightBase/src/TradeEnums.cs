@@ -27,6 +27,7 @@ namespace Flight.Base
         futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
         Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
+        stock = Stock, future = Futures, option = Options, none = None, // 015's product tabs
     }
 
     /// <summary>
@@ -72,7 +73,7 @@ namespace Flight.Base
         Speculation,
         Hedge,
         // names the adapters spell differently
-        Speculate = Speculation, Invester = Speculation, Futures = Speculation,
+        Speculate = Speculation, Invester = Speculation, Invest = Speculation, Futures = Speculation,
         Implus = Hedge, Uncover = MarketMaker,
         Arbitrage = 2, MarketMaker = 3, Market = MarketMaker, Covered = 4, Cover = Covered,
         Option = 5, Combine = 6, Unknow = 7,
@@ -294,6 +295,7 @@ namespace Flight.Base
         Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX, CFE = CFFEX, Future_HK = HKFE,
         SSE_Option = SH, // the Shanghai exchange's options (015's two-key orders)
+        Shfe = SHFE, Ine = INE,
     }
 
     /// <summary>

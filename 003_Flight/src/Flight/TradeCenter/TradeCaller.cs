@@ -345,6 +345,15 @@ namespace Flight.TradeCenter
             }).ConfigureAwait(false);
         }
 
+        /// <summary>
+        /// Opens the counter's connection without logging in (the address speed test); OnConnected
+        /// tells when it is up.
+        /// </summary>
+        public void Connect()
+        {
+            adapter?.Connect();
+        }
+
         public void Dispose()
         {
             Dispose(true);

@@ -7,7 +7,7 @@ namespace Flight.Base
     /// <summary>
     /// 绘图工具类数据格式处理
     /// </summary>
-    public static class Extension
+    public static partial class Extension
     {
         #region 格式化处理
 

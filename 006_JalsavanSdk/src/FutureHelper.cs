@@ -15,7 +15,7 @@ namespace Privotec.Sdk
         /// The code a futures order is sent under: a main-contract code (…9999) becomes the current
         /// main contract, and a contract the code table knows gives its trade code.
         /// </summary>
-        public static Task<string> GetFutOrderCode(Security security)
+        public static Task<string> GetFutOrderCode(this Security security)
         {
             if (Security.IsNullOrBad(security))
             {

@@ -718,6 +718,10 @@ public enum MsgType
 
     /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
     BrokerAccountArchNotice = 700,
+    // names 018's message hub handles: the trading module's pushes and notices
+    MsgTypeSetPosition = PositionSend, MsgTypeOpenOrders = OpenOederSend, CHANGE_ACCOUNT = ChangeAccout, MsgConnectNetwork = TradeConnected, MsgDisConnectNetwork = TradeDisConnected,
+    MsgTypeConditionOrder = ConditionLineSend, MsgTypeConditionSetted = ConditionLineSet, MsgTypeConditionEraser = ConditionLineEraser, MsgTypeFutureWarning = ConditionLineStatusCancel, MsgTypeStopLoss = StopLineSend, MsgShortCutTradeEntry = ShortCut,
+    MsgTypeFlightLogout = 701, MsgStockOptionFlightLogout = 702, MsgTradeAccountConnectStatus = 703, MsgTypeCompanyReply = 704,
 
     // ------------------------NormeVik 宿主 (CopyDataAPI sends only values of 5000 and above)----
     NormeVikLoginResponse = 5000,
@@ -913,6 +917,10 @@ public enum StartType
     StockOption = StockOptionTradeMainWindow,
     // 017's start routes: the stock-option and multi-account starts, and a start on a contract series
     Trade_StockOption = StockOptionTradeMainWindow, Trade_MultiAccount = MultiAccountControl, Trade_Contract_Series = 31, AccountSwitch = ChangeAccount,
+    // 018's quick entries from the quote side
+    WithPositionOrder = TradeMainWindow, StockOptionTradeNot = StockOptionTradeMainWindow, FutureAccountPasswordChg = SettleQryAndMfyPwd, FutureAccountQuery = SettleQryAndMfyPwd,
+    FutureMarginMonitoring = CFMMC, FutureTransfer = TranferAccount, StockOptionAccountQuery = StockOptionSettleQryAndMfyPwd, StockOptionMarginMonitoring = StockOptionCFMMC,
+    StockOptionTransfer = StockOptionTranferAccount, QuoteTradeConditionOrder = ConditionLine,
 }
 
 /// <summary>
@@ -1112,6 +1120,8 @@ public enum TabPage
     RePosition = 2,
 
     SmartOrder = SmartTrade,
+    // the strategy-management page 018's F12 entry opens
+    StrategyManageMe = 3,
 }
 
 /// <summary>

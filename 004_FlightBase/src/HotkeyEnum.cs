@@ -832,5 +832,32 @@ namespace Flight.Base
         [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "非全局快捷键", true, false, true, false)]
         UnGlobalKey = 115,
         #endregion
+
+        #region 快速入口
+        // The trade entries the quote side sends by name (MsgType.MsgShortCutTradeEntry); no key is
+        // bound to them, so they are not global.
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开期货下单界面", true, false, true, false)]
+        F1 = 116,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开期权下单界面", true, false, true, false)]
+        F2 = 117,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开账户密码修改界面", true, false, true, false)]
+        F3 = 118,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速账户查询", true, false, true, false)]
+        F4 = 119,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速保证金监控", true, false, true, false)]
+        F5 = 120,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速银期转账", true, false, true, false)]
+        F6 = 121,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速期权账户查询", true, false, true, false)]
+        F7 = 122,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速期权保证金监控", true, false, true, false)]
+        F8 = 123,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速期权银期转账", true, false, true, false)]
+        F9 = 124,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开期权套利下单界面", true, false, true, false)]
+        F10 = 125,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开策略管理", true, false, true, false)]
+        F12 = 127,
+        #endregion
     }
 }

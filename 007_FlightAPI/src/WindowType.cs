@@ -77,5 +77,7 @@ namespace Flight.API
         FuncPageGroup,
         // 017's spelling
         Multiaccount = MultiAccount,
+        // 018's quick entries
+        StockOrder = StockOptionMainTrade, AccountSearch = SettleQryAndMfyPwd, MarginMonitoring = CFMMC, Transfer = TranferAccount,
     }
 }

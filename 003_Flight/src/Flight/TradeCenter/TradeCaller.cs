@@ -346,8 +346,8 @@ namespace Flight.TradeCenter
         }
 
         /// <summary>
-        /// Connects to the front without logging in (015's ApiTestSpeed times each address by it);
-        /// OnConnected reports the connection.
+        /// Opens the counter's connection without logging in (the address speed test); OnConnected
+        /// tells when it is up.
         /// </summary>
         public void Connect()
         {

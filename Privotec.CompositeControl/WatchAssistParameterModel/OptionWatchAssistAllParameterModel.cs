@@ -1,0 +1,9 @@
+namespace Privotec.CompositeControl.WatchAssistParameterModel
+{
+    /// <summary>
+    /// The watch assistant's option signal parameters (OptionWatchAssistSpyParameter.json). No caller in the commit reads a member.
+    /// </summary>
+    public class OptionWatchAssistAllParameterModel
+    {
+    }
+}

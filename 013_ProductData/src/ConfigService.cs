@@ -9,7 +9,6 @@ using Flight.Base;
 using Flight.Sdk;
 using Privotec.CompositeControl.WatchAssist;
 using Privotec.CompositeControl.WatchAssistParameterModel;
-using Privotec.Core.Common;
 using Privotec.DrawLineTool.Model;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
@@ -18,8 +17,6 @@ using Privotec.Sdk.FuturePro;
 using Privotec.Util;
 using Jalsavan.Sdk;
 using Privotec.CompositeControl;
-using Product.Base.UGC.WatchAssist;
-using Flight.TradeCenter.ConfigModel;
 
 namespace Product.Data
 {

@@ -18,6 +18,7 @@ namespace Jalsavan.Sdk
         /// <summary>
         /// 发生错误停止服务状态
         /// </summary>
-        Stopped
+        Stopped,
+        NotDownload = Initial, Download = Running, Abort = Stopped, // 013's BlockStock
     }
 }

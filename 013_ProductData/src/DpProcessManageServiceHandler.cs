@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Privotec.Sdk.MultiScreen;
-using Product.FuturePro;
 using Jalsavan.Sdk;
 using System.Windows.Threading;
 using System.Windows;

@@ -24,6 +24,10 @@ namespace Flight.TradeCenter.DataCenter
         /// The event of order changed.
         /// </summary>
         public event Action<BrokerAccount, OrderInfo> OnEffectOrderChanged;
+        /// <summary>
+        /// A fill together with the order it advanced (raised after the order is updated).
+        /// </summary>
+        public event Action<BrokerAccount, OrderInfo, TransactionInfo> TransactionOrderDataChanged;
 
         readonly object _objLock = new object();
         ConcurrentDictionary<BrokerAccount, List<OrderInfo>> _orderInfos =
@@ -375,6 +379,7 @@ namespace Flight.TradeCenter.DataCenter
                 LockUpdateOrder(account, oInfo);
             }
             SendOrderChanged(account, oInfo);
+            TransactionOrderDataChanged?.Invoke(account, oInfo, trade);
         }
 
         /// <summary>

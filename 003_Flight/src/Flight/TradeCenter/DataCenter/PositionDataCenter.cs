@@ -19,6 +19,15 @@ namespace Flight.TradeCenter.DataCenter
     {
         public event Action<BrokerAccount, List<PositionInfo>> PositionUpdatedNotify;
         public event Action<string, List<PositionInfo>> PositionProfitUpdated;
+        /// <summary>
+        /// An account's position details after a detail fetch (the whole cached list).
+        /// </summary>
+        public event Action<BrokerAccount, List<PositionDetail>> PositionDetailUpdatedNotify;
+        /// <summary>
+        /// Option positions whose dollar greeks changed. The commit computes no dollar greeks
+        /// (PositionOptionInfo has no writer), so nothing raises it yet.
+        /// </summary>
+        public event Action<List<PositionInfo>> PositionDollarGreekUpdated;
 
         private readonly object _objLock = new object();
         ConcurrentDictionary<BrokerAccount, List<PositionInfo>> _positionInfos = new ConcurrentDictionary<BrokerAccount, List<PositionInfo>>();
@@ -308,7 +317,7 @@ namespace Flight.TradeCenter.DataCenter
         }
 
         //更新持仓成本，userName+字符串，防止MORNITOR 号户名配置错误。
-        async Task Request(BrokerAccount account, string source, bool requestAsset, bool requestArbitrage, bool init = false)
+        public async Task Request(BrokerAccount account, string source, bool requestAsset, bool requestArbitrage, bool init = false)
         {
             // The key includes the arbitrage flag so normal and combination requests for one
             // account are throttled separately.
@@ -377,6 +386,16 @@ namespace Flight.TradeCenter.DataCenter
                 return;
             }
             UpdatePositionDetails(account, false, resultInfo);
+            PositionDetailUpdatedNotify?.Invoke(account, GetPositionDetail(account));
+        }
+
+        /// <summary>
+        /// Fetches the account's positions from its counter, then returns the cached list.
+        /// </summary>
+        public async Task<List<PositionInfo>> GetAndRequest(BrokerAccount account)
+        {
+            await Request(account, nameof(GetAndRequest)).ConfigureAwait(false);
+            return Get(account);
         }
         #endregion
         #region Private
@@ -549,6 +568,20 @@ namespace Flight.TradeCenter.DataCenter
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Re-prices the symbol's position details by its latest cached quote.
+        /// </summary>
+        public void UpdateDetailProfitByQuote(string symbol)
+        {
+            if (string.IsNullOrEmpty(symbol) || !QuoteManager.Instance.GetQuoteInfo(symbol, out QuoteInfo quote))
+            {
+                return;
+            }
+            VarietyManager.VarietyInfos.TryGetValue(new Code_F(symbol).GetVarietyCode(), out VarietyInfo varietyInfo);
+            var updated = new List<PositionDetail>();
+            UpdateDetailProfitByQuote(symbol, quote, varietyInfo, ref updated);
         }
 
         void UpdateProfitByQuote(string symbol, QuoteInfo quote, VarietyInfo varietyInfo, ref List<PositionInfo> updatePositions)

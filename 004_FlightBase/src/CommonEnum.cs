@@ -631,6 +631,8 @@ public enum FlightState
     Login = Logined,
     // the state 017 gives when every trade window is closed
     Unkown = NotStart,
+    // 013's FutureOrderHelper: not logged in, logged in with the trade main window open, logged in with it closed
+    NoLogin = NotStart, LoginAndTradeMain = Logined, LoginNoTradeMain = 3,
 }
 
 /// <summary>

@@ -726,6 +726,12 @@ public enum MsgType
     MsgTypeFlightLogout = 701, MsgStockOptionFlightLogout = 702, MsgTradeAccountConnectStatus = 703, MsgTypeCompanyReply = 704,
 
     // ------------------------NormeVik 宿主 (CopyDataAPI sends only values of 5000 and above)----
+    // what 013's FutureOrderHelper sends the trading module: the contract it asks about (positions,
+    // open orders, stops, condition orders, the linked contract) and the trade lock; and its own
+    // notices (a login notice with a LoginNotifyType, the limit-price order view closed)
+    FutrueQueryPosition = PositionRequest, FutureQueryOpenOrder = OpenOrderRequest, FutureQueryStopOrder = StopOrderRequest,
+    FuturesCategoryTransferObtainConditionOrder = ConditionRequest, FutureProcessStrMessage = LinkCode, FutureOtherSysData = LinkCode, FuturesMainTrendIsOpen = TradeLock,
+    LoginNotifyMsg = 720, StockOptionLoginNotifyMsg = 721, WarnLoginNotifyMsg = 722, StockOptionWarnLoginNotifyMsg = 723, ClosePriceOrder = 724,
     NormeVikLoginResponse = 5000,
     NormeVikConnectionState = 5001,
     NormeVikAppExit = 5002,
@@ -917,6 +923,8 @@ public enum StartType
     NormalMode = 0,
     TraderStation = 30,
     StockOption = StockOptionTradeMainWindow,
+    // 013's FutureOrderHelper: the trade main window, the multi-account start, the stock-option main window
+    TradeMain = TradeMainWindow, TradeMultiAccout = MultiAccountControl, StockOptionWindow = StockOptionTradeMainWindow,
     // 017's start routes: the stock-option and multi-account starts, and a start on a contract series
     Trade_StockOption = StockOptionTradeMainWindow, Trade_MultiAccount = MultiAccountControl, Trade_Contract_Series = 31, AccountSwitch = ChangeAccount,
     // 018's quick entries from the quote side

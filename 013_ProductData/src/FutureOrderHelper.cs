@@ -1,24 +1,9 @@
 using Flight.API;
 using Flight.Base;
-using Flight.BusinessModule.Views;
 using Privotec.BusinessModule;
 using Privotec.Core;
 using Privotec.DataVisualization.Component;
-using Privotec.Extend;
-using Privotec.Interface.Composite;
-using Privotec.Interface.DataModule;
-using Privotec.Interface.DataService;
 using Privotec.Interface.Rpc;
-using Privotec.Interface.Service;
-using Privotec.Interface.TradeService;
-using Privotec.PC.Product.FuturePro;
-using Privotec.PC.Product.FuturePro.Element.Position;
-using Privotec.PC.Product.FuturePro.Element.TradeMain;
-using Privotec.PC.Product.FuturePro.PluginTask;
-using Privotec.PC.Product.FuturePro.UIModel.Toolbar;
-using Privotec.PC.Product.FuturePro.View;
-using Privotec.PC.Product.FuturePro.Views.Addon;
-using Privotec.PC.Product.FuturePro.Window;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
 using Privotec.Sdk.QuoteReplay;
@@ -32,8 +17,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Jalsavan.Sdk;
-using Privotec.Sdk.News;
-using Privotec.CompositeControl.Window;
 
 namespace Product.Data
 {
@@ -511,7 +494,7 @@ namespace Product.Data
                 // must have exactly 9 fields or it is skipped without notice. Example:
                 // "X|2|L|10.5|3|False|False|M|1000" gives Volumn 2, Cost 10.5, ProfitFloat 3,
                 // Margin 1000.
-                string[] array = positions.Split(',', System.StringSplitOptions.RemoveEmptyEntries);
+                string[] array = positions.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
                 foreach (string item in array)
                 {
                     if (!string.IsNullOrWhiteSpace(item))
@@ -575,7 +558,7 @@ namespace Product.Data
             List<FutureRestingOrder> restingList = new List<FutureRestingOrder>();
             if (!string.IsNullOrEmpty(openOrder))
             {
-                string[] array = openOrder.Split(',', StringSplitOptions.RemoveEmptyEntries);
+                string[] array = openOrder.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string item in array)
                 {
                     if (!string.IsNullOrWhiteSpace(item))
@@ -643,7 +626,7 @@ namespace Product.Data
                 stopList = new System.Collections.Generic.List<FutureStopOrder>();
                 if (!string.IsNullOrEmpty(stopOrder))
                 {
-                    string[] array = stopOrder.Split(',', StringSplitOptions.RemoveEmptyEntries);
+                    string[] array = stopOrder.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string item in array)
                     {
                         if (!string.IsNullOrWhiteSpace(item))
@@ -727,7 +710,7 @@ namespace Product.Data
             System.Collections.Generic.List<FuturesConditionOrder> conditionOrderList = new System.Collections.Generic.List<FuturesConditionOrder>();
             if (!string.IsNullOrWhiteSpace(conditionOrders))
             {
-                string[] array = conditionOrders.Split(',', StringSplitOptions.RemoveEmptyEntries);
+                string[] array = conditionOrders.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string item in array)
                 {
                     //先判断长度

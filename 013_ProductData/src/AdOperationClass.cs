@@ -3,6 +3,7 @@ using Privotec.Interface.Rpc;
 using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.Util;
+using Jalsavan.Sdk;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -26,7 +26,10 @@ namespace Flight.Base
         Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12, CoveredOption = StockOption,
         futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
         Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
+        ProductClass_Metal = 18, // 003's CondiConvert: the gold exchange's metals
+        OPTION = Options, COMBINATION = Combination, eProductClass_Futures = Futures, ZhiShu = Index, // 013's condition and reposition orders
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
+        stock = Stock, future = Futures, option = Options, none = None, // 015's product tabs
     }
 
     /// <summary>
@@ -57,6 +60,8 @@ namespace Flight.Base
         Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
         PartDealed = PartialDealed, WaitingForOpen = New, Sending = New,
+        // the DIY-arbitrage state machine's names (015)
+        Error = Rejected, PartFilled = PartialDealed, FILLED = AllDealed,
     }
 
     /// <summary>
@@ -70,7 +75,7 @@ namespace Flight.Base
         Speculation,
         Hedge,
         // names the adapters spell differently
-        Speculate = Speculation, Invester = Speculation, Futures = Speculation,
+        Speculate = Speculation, Invester = Speculation, Invest = Speculation, Futures = Speculation,
         Implus = Hedge, Uncover = MarketMaker,
         Arbitrage = 2, MarketMaker = 3, Market = MarketMaker, Covered = 4, Cover = Covered,
         Option = 5, Combine = 6, Unknow = 7,
@@ -291,6 +296,10 @@ namespace Flight.Base
         SSE = SH, INE = 130, GFEX = 131, 上海 = SHFE, 能源 = INE,
         Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX, CFE = CFFEX, Future_HK = HKFE,
+        // 013's condition and reposition orders
+        eDCE = DCE, eSHFE = SHFE, eOTC = OTCM, NONSTD = 132,
+        SSE_Option = SH, // the Shanghai exchange's options (015's two-key orders)
+        Shfe = SHFE, Ine = INE,
     }
 
     /// <summary>

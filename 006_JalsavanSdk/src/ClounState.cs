@@ -19,10 +19,6 @@ namespace Jalsavan.Sdk
         /// 发生错误停止服务状态
         /// </summary>
         Stopped,
-
-        // Callers' names for the members above.
-        NotDownload = Initial,
-        Download = Running,
-        Abort = Stopped
+        NotDownload = Initial, Download = Running, Abort = Stopped, // 013's BlockStock
     }
 }

@@ -785,11 +785,11 @@ namespace Jalsavan.Sdk
         TradeBrokerNotice,
 
         // Names callers spell for endpoints listed above under another name: each is the same value.
-        Operation = OperationUrl,
+        Operation = OperationUrl, AdOperation = UrlAdOperation,
         CP_VOP_MAINCONTRACT = MaincontractUrl,
         GET_FILE_INFO = UrlGetFileInfo,
         FUTURES_DOWNLOAD = UrlFileInfoDownloadV2,
-        KConditionSupport = UrlGetConditionSDKSupport,
+        KConditionSupport = UrlGetConditionSDKSupport, CONDITION = UrlGetConditionSDKSupport, UpdateCounterConditionInfoAll = UrlGetConditionSDKSupport,
         GetFirstUploadDate = AccountAnalyzeFirstUploadDate,
         GET_FUTURES_COMPANY = UrlFuturesCompanyDetail,
         Main_CategoryApi = OptionKindInfoUrl,

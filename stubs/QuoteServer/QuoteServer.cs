@@ -6,7 +6,8 @@
 //   rights: Level-2 always off);
 // - quote: a session login with the auth session's id; snapshots (id=202), market lists (id=6),
 //   searches (id=8) answered from the market data of quotes.csv; subscriptions (id=10001) pushed
-//   to when a tick is fed (FeedTick, or "tick" on the console); other request ids are refused;
+//   to when a tick is fed (FeedTick, or "tick" on the console); usage-log uploads (id=1507 GBK,
+//   id=1508 UTF-8: Base64 of Snappy-compressed lines) kept in UsageLogs; other request ids are refused;
 // - notices to every logged-in session (kick, market initialised, code update).
 using System.Collections.Concurrent;
 using System.Net;
@@ -28,6 +29,9 @@ namespace QuoteServer
         private readonly ConcurrentDictionary<string, string> _sessions = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<string, string> _guests = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<Connection, bool> _connections = new ConcurrentDictionary<Connection, bool>();
+
+        /// <summary>The text of each usage-log upload received, in arrival order.</summary>
+        public BlockingCollection<string> UsageLogs { get; } = new BlockingCollection<string>();
 
         /// <summary>A server on a loopback port (0: any free one) with the data files of <paramref name="dataDirectory"/>.</summary>
         public QuoteServer(int port = 0, string dataDirectory = null)
@@ -228,6 +232,11 @@ namespace QuoteServer
                                                              (_quotes[s].TryGetValue(QuoteFields.security_name, out object name) && name.ToString().Contains(pattern)))
                         .Select(s => Record(s, new List<Field> { QuoteFields.security_name })));
                     return found;
+                case "1507":
+                case "1508":
+                    byte[] text = Snappier.Snappy.DecompressToArray(Convert.FromBase64String(Value(request, "data")));
+                    UsageLogs.Add((Value(request, "id") == "1507" ? PrivotecHelper.GbkEncoding : Encoding.UTF8).GetString(text));
+                    return new DataResponseV2();
                 default:
                     return Error(-404, "unknown request id " + Value(request, "id"));
             }

@@ -1,0 +1,74 @@
+using System.Collections.Concurrent;
+using Jalsavan.Sdk;
+using Privotec.Api.Quotes;
+using Privotec.Cbas;
+using Privotec.Core;
+using Privotec.Core.Protocols;
+using Tests.FuturePro;
+using Xunit;
+
+namespace Tests.Jalsavan
+{
+    /// <summary>
+    /// The quote façade as the window process calls it: DataCenterWrap builds the request,
+    /// AppService hands it to the window process's quote handler, the data process answers from
+    /// the data centre (logged in at the quote stand-in).
+    /// </summary>
+    public class DataCenterWrapTests : IClassFixture<FutureProDataProcessFixture>
+    {
+        private static readonly Security Rebar = new Security("UCFS", "rb2605");
+
+        private readonly FutureProDataProcessFixture _dataProcess;
+
+        public DataCenterWrapTests(FutureProDataProcessFixture dataProcess)
+        {
+            _dataProcess = dataProcess;
+        }
+
+        [Fact(Skip = AppServiceStart.Waits)]
+        public async Task SnapshotAndSubscriptionPushComeThroughAppService()
+        {
+            var fields = new List<QuoteField> { QuoteFields.latest };
+
+            var snapshot = await DataCenterWrap.RequestRealtimeV2(Rebar, fields);
+
+            Assert.Equal(3650.0, new RealtimeReplyData(snapshot).data[Rebar][QuoteFields.latest]);
+            DataPushJob job = await DataCenterWrap.SubscribeRealtimeV2(Rebar, fields);
+            var pushes = new BlockingCollection<DataResponse>();
+            job.Pushed += (_, push) => pushes.Add(push);
+            DataResponse pushed = null;
+            for (int i = 0; i < 50 && pushed == null; i++)
+            {
+                _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3655.0 });
+                pushes.TryTake(out pushed, 100);
+            }
+            job.Stop();
+
+            Assert.Equal(3655.0, ((DataResponseV2)pushed).Records.Single()[QuoteFields.latest]);
+        }
+
+        /// <summary>
+        /// Usage records batched by Privotec.Cbas are uploaded by DataCenterWrap twenty batches at a
+        /// time: the twenty-first sends all of them (GBK, Snappy, Base64) to the quote server.
+        /// </summary>
+        [Fact(Skip = AppServiceStart.Waits)]
+        public async Task UsageLogIsUploadedTwentyBatchesAtATime()
+        {
+            await DataCenterWrap.RequestRealtimeV2(Rebar, new List<QuoteField> { QuoteFields.latest });
+            for (int i = 1; i <= 20; i++)
+            {
+                CbasControl.SendActionInPage(7001, CbasBurying.None, "下单" + i);
+                PrivotecCbas.Current.PushCacheData();
+            }
+
+            Assert.False(_dataProcess.QuoteServer.UsageLogs.TryTake(out _, 500));
+            CbasControl.SendActionInPage(7001, CbasBurying.None, "下单21");
+            PrivotecCbas.Current.PushCacheData();
+
+            Assert.True(_dataProcess.QuoteServer.UsageLogs.TryTake(out string upload, 5000));
+            var lines = upload.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(21, lines.Length);
+            Assert.Contains("下单21", lines[20]);
+        }
+    }
+}

@@ -48,6 +48,22 @@ namespace Tests.Jalsavan
         }
 
         /// <summary>
+        /// The exchange's spread codes and the quote server's, mapped from the arbitrage markets'
+        /// lists (each listed contract's original_code): both directions, and an unknown code.
+        /// </summary>
+        [Fact(Skip = AppServiceStart.Waits)]
+        public async Task ArbitrageCodesMapBetweenExchangeAndQuoteForms()
+        {
+            await ArbitrageContractManager.Instance.InitArbitrageCodeDic();
+
+            Assert.True(ArbitrageContractManager.Instance.TryGetQuoteCode("SP m2605&m2609", out string quoteCode));
+            Assert.Equal("m2605-m2609", quoteCode);
+            Assert.True(ArbitrageContractManager.Instance.TryGetExchangeCode("m2605-m2609", out string exchangeCode));
+            Assert.Equal("SP m2605&m2609", exchangeCode);
+            Assert.False(ArbitrageContractManager.Instance.TryGetQuoteCode("SP c2605&c2609", out _));
+        }
+
+        /// <summary>
         /// Usage records batched by Privotec.Cbas are uploaded by DataCenterWrap twenty batches at a
         /// time: the twenty-first sends all of them (GBK, Snappy, Base64) to the quote server.
         /// </summary>

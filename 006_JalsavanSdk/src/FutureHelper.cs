@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Jalsavan.Sdk;
 using Privotec.Core;
 using Privotec.Interface.Rpc;
@@ -5,28 +6,32 @@ using Privotec.Interface.Rpc;
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// Futures helpers of the platform (namespace Privotec.Sdk) that need the code database, so they
-    /// are built in Jalsavan.Sdk, where its service is reached.
+    /// Futures helpers of the platform SDK that need Jalsavan.Sdk's code tables (so they are built
+    /// in Jalsavan.Sdk, in the Privotec.Sdk namespace their callers import).
     /// </summary>
     public static class FutureHelper
     {
         /// <summary>
-        /// The code an order for the security is sent under: the contract's trade code in the code
-        /// database, or the security's own code when the database does not know it; empty for a
-        /// bad security.
+        /// The code a futures order is sent under: a main-contract code (…9999) becomes the current
+        /// main contract, and a contract the code table knows gives its trade code.
         /// </summary>
         public static Task<string> GetFutOrderCode(this Security security)
         {
-            return Task.Run(() =>
+            if (Security.IsNullOrBad(security))
             {
-                if (Security.IsNullOrBad(security))
+                return Task.FromResult(string.Empty);
+            }
+            if (security.Code.ToString().Contains("9999"))
+            {
+                var main = MainContractClass.Getinstance().GetMainSecurity(security);
+                if (!Security.IsNullOrBad(main))
                 {
-                    return string.Empty;
+                    security = main;
                 }
-                var code = security.Code.ToString();
-                var model = AppService.GetService<ICodeDBAccessorService>().GetCodeModel(code);
-                return string.IsNullOrEmpty(model?.TradeCode) ? code : model.TradeCode;
-            });
+            }
+            var symbol = security.Code.ToString();
+            var codeModel = AppService.GetService<ICodeDBAccessorService>()?.GetCodeModel(symbol);
+            return Task.FromResult(string.IsNullOrEmpty(codeModel?.TradeCode) ? symbol : codeModel.TradeCode);
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Windows;
+using System.Windows.Media;
 using Privotec.UI.Controls;
 
 namespace Privotec.CompositeControl
@@ -20,5 +22,48 @@ namespace Privotec.CompositeControl
         /// True for a main window with a resize border.
         /// </summary>
         public bool IsMain { get; }
+
+        /// <summary>
+        /// Shows the window modally over its owner (else the active window), which is dimmed by a
+        /// dark layer until the dialog closes.
+        /// </summary>
+        public bool? ShowDialogWithLayer()
+        {
+            var owner = Owner ?? Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive && w != this);
+            Window layer = null;
+            if (owner != null && owner.IsLoaded && owner.WindowState != WindowState.Minimized)
+            {
+                var topLeft = owner.WindowState == WindowState.Maximized ? new Point(0, 0) : new Point(owner.Left, owner.Top);
+                layer = new Window
+                {
+                    WindowStyle = WindowStyle.None,
+                    AllowsTransparency = true,
+                    Background = new SolidColorBrush(Color.FromArgb(0x66, 0, 0, 0)),
+                    ShowInTaskbar = false,
+                    ResizeMode = ResizeMode.NoResize,
+                    Owner = owner,
+                    Left = topLeft.X,
+                    Top = topLeft.Y,
+                    Width = owner.ActualWidth,
+                    Height = owner.ActualHeight,
+                };
+                layer.Show();
+                Owner = layer;
+                if (WindowStartupLocation == WindowStartupLocation.Manual) WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            }
+            try
+            {
+                return ShowDialog();
+            }
+            finally
+            {
+                layer?.Close();
+            }
+        }
+
+        /// <summary>
+        /// The same as ShowDialogWithLayer.
+        /// </summary>
+        public bool? ShowDialogWithMatte() => ShowDialogWithLayer();
     }
 }

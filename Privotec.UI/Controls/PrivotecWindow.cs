@@ -189,9 +189,35 @@ namespace Privotec.UI.Controls
             Content = frame;
         }
 
+        /// <summary>
+        /// Raised when Esc is pressed in the window; the handler decides how the window closes.
+        /// </summary>
+        public event EventHandler EscCloseWindowEvent;
+
+        /// <summary>
+        /// The window no longer moves when dragged by its title bar or body.
+        /// </summary>
+        public void DisableDragging()
+        {
+            draggingDisabled = true;
+        }
+
+        private bool draggingDisabled;
+
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            if (e.Key == Key.Escape && EscCloseWindowEvent != null)
+            {
+                e.Handled = true;
+                EscCloseWindowEvent(this, EventArgs.Empty);
+                return;
+            }
+            base.OnPreviewKeyDown(e);
+        }
+
         private void DragMoveSafe(MouseButtonEventArgs e)
         {
-            if (e.ButtonState == MouseButtonState.Pressed)
+            if (e.ButtonState == MouseButtonState.Pressed && !draggingDisabled)
             {
                 try
                 {

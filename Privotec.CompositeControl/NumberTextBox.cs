@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -6,7 +7,8 @@ using System.Windows.Input;
 namespace Privotec.CompositeControl
 {
     /// <summary>
-    /// A text box that takes digits only, typed or pasted.
+    /// A text box that takes digits only, typed or pasted; ValueChanged reports each new whole
+    /// number it holds.
     /// </summary>
     public class NumberTextBox : TextBox
     {
@@ -20,6 +22,20 @@ namespace Privotec.CompositeControl
                     e.CancelCommand();
                 }
             });
+        }
+
+        /// <summary>
+        /// Raised with the number after each change that leaves a number in the box.
+        /// </summary>
+        public event Action<int> ValueChanged;
+
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (int.TryParse(Text, out var value))
+            {
+                ValueChanged?.Invoke(value);
+            }
         }
 
         protected override void OnPreviewTextInput(TextCompositionEventArgs e)

@@ -504,6 +504,7 @@ public enum ConditionStatus
     [ProtoEnum(Name = "Unverified")]
     Unverified,
     [Description("运行中")] WaitingForRunning = Running,
+    Uncertain = Unverified,
 }
 
 [ProtoContract]
@@ -519,6 +520,7 @@ public enum ConditionType
     TimeOpenTrade,
     // 015's risk check: a price order keeps its price in Condition, a time-price one in ConditionAdded
     PriceLowerThanEqual = Price, PriceHigherThanEqual = TimePrice,
+    PriceCondition = Price,
 }
 
 public enum DataGridName
@@ -621,6 +623,7 @@ public enum FlightState
     Login = Logined,
     // the state 017 gives when every trade window is closed
     Unkown = NotStart,
+    Start = NotStart, Balance = Logined,
 }
 
 /// <summary>

@@ -66,6 +66,7 @@ public enum SlidePriceType
     [Description("滑点浮动")] Slippage = 1,
     [Description("滑点浮动")] TickPrice = Slippage, Percent = 2, [Description("非超价类型")] INVALID = None, // 019's condition orders
     [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
+    [Description("滑点浮动")] Ticks = Slippage,
 }
 
 /// <summary>
@@ -139,6 +140,7 @@ public enum TriggerPriceType
     /// </summary>
     [ProtoEnum(Name = "DynamicTrack")] DynamicTrack = 2,
     PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names
+    Price = LimitPrice,
 }
 
 /// <summary>
@@ -727,6 +729,7 @@ public enum MsgType
     NormeVikUserList = 5004,
     NormeVikSencondUserList = 5005,
 
+    WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
 }
 
 /// <summary>
@@ -913,6 +916,8 @@ public enum StartType
     StockOption = StockOptionTradeMainWindow,
     // 017's start routes: the stock-option and multi-account starts, and a start on a contract series
     Trade_StockOption = StockOptionTradeMainWindow, Trade_MultiAccount = MultiAccountControl, Trade_Contract_Series = 31, AccountSwitch = ChangeAccount,
+    StockOptionStart = StockOptionTradeMainWindow,
+    ProgramStart = NormalMode, AccountLogin = 32, AccountSwitchFromSwitcher = 33,
 }
 
 /// <summary>

@@ -832,5 +832,6 @@ namespace Flight.Base
         [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "非全局快捷键", true, false, true, false)]
         UnGlobalKey = 115,
         #endregion
+        Trade_OpenMainWindow = TradeMainWindowVisible, ChangeWindows = TradeMainWindowVisible,
     }
 }

@@ -29,5 +29,6 @@ namespace Flight.Base
         [Description("指定价")] LIMIT = LMT, [Description("市价")] MARKET = MKT, BUY = 9, SELL, FIVELEVEL, TOP5, Slide, [Description("市价")] ShiJia = MKT, [Description("对手价")] OP = CPT, BP = BUY, AP = SELL,
         // the names 015's TradeHelper maps its labels to, and 017's stops test (超价 as a slide order)
         [Description("排队价")] QueuePrice = LINE, [Description("对手价")] OpponentPrice = CPT, [Description("市价")] MarketPrice = MKT, [Description("中间价")] MiddlePrice = MID, [Description("最新价")] LastPrice = LAST, [Description("超价")] OverPrice = OVER, [Description("超价")] SlideOrder = OVER,
+        [Description("中间价")] Mid = MID, [Description("对手价")] AFAK = CPT, [Description("最新价")] AA = LAST, [Description("排队价")] BestPrice = LINE,
     }
 }

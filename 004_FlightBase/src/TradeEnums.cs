@@ -27,6 +27,7 @@ namespace Flight.Base
         futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
         Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
+        StockIndex = Index, SINGLESymbol = Options, OptionsSeries = Combination,
     }
 
     /// <summary>
@@ -97,6 +98,7 @@ namespace Flight.Base
         // names the adapters spell differently
         Bid = Buy, Ask = Sell,
         buy = Buy, BUY = Buy, SELL = Sell, Long = Buy, Short = Sell,
+        Offer = Sell,
     }
 
     public enum PosSide

@@ -32,6 +32,7 @@ namespace Flight.API
         // no product connected (017's senders then stay silent)
         None = -1,
         FutureDS,
+        Invalid = None, Pad = 100, ProductQrqs = 101,
     }
 
     public class ApiController

@@ -1,13 +1,9 @@
 using Flight.API;
 using Flight.Base;
 using Flight.BusinessModule;
-using Flight.Interface;
 using Flight.Quote;
 using Flight.Sdk;
 using Flight.Sdk.Business;
-using Flight.TradeCenter.Code;
-using Flight.UC;
-using Flight.UI;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.Trade;

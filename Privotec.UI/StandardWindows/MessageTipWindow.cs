@@ -44,7 +44,10 @@ namespace Privotec.UI.StandardWindows
             actionButton.Visibility = hasButton ? Visibility.Visible : Visibility.Collapsed;
             textBlock.Visibility = type == MessageTipWindowType.OnlyHeader_NoUrl ? Visibility.Collapsed : Visibility.Visible;
             titleBlock.Visibility = type == MessageTipWindowType.OnlyTextContent_Default || type == MessageTipWindowType.OnlyTextContent_NoActionButton ? Visibility.Collapsed : Visibility.Visible;
+            var iconClose = new TextBlock { Text = "×", HorizontalAlignment = HorizontalAlignment.Right, Cursor = System.Windows.Input.Cursors.Hand };
+            iconClose.MouseLeftButtonUp += IconClose_MouseLeftButtonUp;
             var panel = new StackPanel { Margin = new Thickness(16), MinWidth = 240 };
+            panel.Children.Add(iconClose);
             panel.Children.Add(titleBlock);
             panel.Children.Add(textBlock);
             panel.Children.Add(actionButton);
@@ -123,7 +126,16 @@ namespace Privotec.UI.StandardWindows
             timer.Start();
         }
 
+        /// <summary>
+        /// The close icon; a derived tip may close its own way.
+        /// </summary>
+        protected virtual void IconClose_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            Close(StandardDialogResult.Close);
+        }
+
         private void UpdateText()
+
         {
             textBlock.Inlines.Clear();
             textBlock.Inlines.Add(new Run(contentPart1));

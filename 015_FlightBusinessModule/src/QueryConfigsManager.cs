@@ -1059,7 +1059,7 @@ namespace Flight.BusinessModule
         /// 更新列宽度配置属性
         /// </summary>
         /// <param name="widgetConfigKey"></param>
-        public void UpdateColumnWidth(string widgetConfigKey)
+        public void UpdateColumnWidth(string widgetConfigKey = null)
         {
             try
             {

@@ -239,7 +239,7 @@ namespace Flight.Product
             QueryConfigsManager.Instance.UpdateColumnWidth();
 
             // 退出保存自选列表编码
-            AppService.ConfigAccessor.SetProperty(s => s.Common.LastSymbolBeforeExit, UserManager.Current.MainCode.InstrumentId);
+            AppService.ConfigAccessor.SetProperty((TradeSettings s) => s.Common.LastSymbolBeforeExit, UserManager.Current.MainCode.InstrumentId);
             // The current main window is kept as the parent so dialogs shown after the trade
             // windows close still have an owner.
             _parentWindow = Application.Current.MainWindow;

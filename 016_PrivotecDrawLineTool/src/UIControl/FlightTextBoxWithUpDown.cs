@@ -106,6 +106,11 @@ namespace Privotec.DrawLineTool.UIControl
         private Func<string, ResultInfo> ValidateRule;
         public event Action<FlightTextBoxWithUpDown, bool> UpDownClick;
 
+        /// <summary>
+        /// Called first on each key press, with the hotkey the press stands for.
+        /// </summary>
+        public Action<Flight.Base.HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+
         public FlightTextBoxWithUpDown()
         {
             // The wheel steps only when this box itself is the event source and has keyboard
@@ -169,6 +174,12 @@ namespace Privotec.DrawLineTool.UIControl
         /// </summary>
         public void PreviewKeyDownHandler(object sender, KeyEventArgs e)
         {
+            PreviewKeyDownAction?.Invoke(Privotec.Sdk.HotKeys.Of(e), this, e);
+            if (e.Handled)
+            {
+                return;
+            }
+
             if (e.Key == Key.Space && IsIgnoreSpace)
             {
                 e.Handled = true;
@@ -306,8 +317,21 @@ namespace Privotec.DrawLineTool.UIControl
             if (invokeNow) { SetValidateRule(funcRule); } else { ValidateRule = funcRule; }
         }
 
+        /// <summary>
+        /// Takes a rule in Flight.Base's result form, as the trade windows write theirs.
+        /// </summary>
+        public void SetValidateRule(Func<string, Flight.Base.ResultInfo> funcRule, bool invokeNow)
+        {
+            SetValidateRule(funcRule == null ? (Func<string, ResultInfo>)null : text =>
+            {
+                var result = funcRule(text);
+                return new ResultInfo(result?.ErrorNo ?? 0, result?.ErrorMsg);
+            }, invokeNow);
+        }
+
         public void SetValidateRule(Func<string, ResultInfo> funcRule)
         {
+
             ValidateRule = funcRule;
             // Runs the new rule immediately so the warning reflects the current text without
             // waiting for an edit.

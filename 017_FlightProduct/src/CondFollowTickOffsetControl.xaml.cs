@@ -7,7 +7,6 @@ using Jalsavan.Sdk;
 using Privotec.Core;
 using Flight.Base;
 using Jalsavan.Sdk.DiyArbitrage;
-using Jalsavan.Sdk.AppService;
 using System.Collections.ObjectModel;
 
 namespace Flight.Product

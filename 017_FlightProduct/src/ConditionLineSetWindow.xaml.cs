@@ -22,10 +22,8 @@ using Privotec.UI.StandardWindows;
 using System.Windows.Controls.Primitives;
 using Flight.Sdk.Business;
 using Privotec.UI;
-using Flight.Sdk.UI.Controls;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
-using Flight.Sdk.Base;
 
 namespace Flight.Product
 {

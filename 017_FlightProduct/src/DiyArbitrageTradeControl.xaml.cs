@@ -18,16 +18,11 @@ using System.Windows.Input;
 using System.Windows.Data;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
-using Flight.Sdk.Quote;
 using Flight.Base;
-using Flight.Sdk.Trade;
 using Flight.Sdk.Business;
 using static Privotec.UI.Theme;
 using Flight.Sdk;
-using Privotec.Sdk.DataModel;
-using Privotec.Sdk.LocalModel;
 using Privotec.Api.Quotes;
-using Privotec.Sdk.Util;
 using Flight.TradeCenter;
 using System.Windows.Threading;
 

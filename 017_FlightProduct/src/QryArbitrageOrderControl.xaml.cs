@@ -1,11 +1,9 @@
-using Flight.Api;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.BusinessModule.DiyArbitrageTrade;
 using Flight.Quote;
 using Privotec.CompositeControl;
 using Privotec.Core;
-using Privotec.DataModel;
 using Privotec.UI;
 using Privotec.UI.StandardWindows;
 using Privotec.Util;
@@ -20,7 +18,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
 using Jalsavan.Sdk.DiyArbitrage;
 
 namespace Flight.Product

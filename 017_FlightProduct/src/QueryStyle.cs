@@ -30,7 +30,7 @@ namespace Flight.Product
         /// <param name="toolTipDict"></param>
         /// <param name="isNeedArbitrageTag"></param>
         /// <param name="isStockOption">是否为股票期权</param>
-        public static void GenerateDataGrid(string? widgetConfigKey, Jalsavan.Sdk.ColumnConfig[] columnConfigs, ref DataGrid dataGrid, bool canSortColumns = false, Dictionary<string, string> toolTipDict = null, bool isNeedArbitrageTag = false, bool isStockOption = false)
+        public static void GenerateDataGrid(string? widgetConfigKey, ColumnConfig[] columnConfigs, ref DataGrid dataGrid, bool canSortColumns = false, Dictionary<string, string> toolTipDict = null, bool isNeedArbitrageTag = false, bool isStockOption = false)
         {
             dataGrid.SetFontSizeKey(FontKeys.Smaller);
             dataGrid.RowHeight = 24;

@@ -1,11 +1,9 @@
 using Flight.API;
 using Flight.Base;
-using Flight.Base.Rpc.Account;
 using Flight.Product.Controls;
 using Flight.Product.CustomControls;
 using Flight.Quote;
 using Flight.Sdk;
-using Flight.Sdk.Business.Common;
 using Privotec.Cbas;
 using Privotec.CompositeControl;
 using Privotec.Interface;

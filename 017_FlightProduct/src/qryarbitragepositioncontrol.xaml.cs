@@ -1,9 +1,7 @@
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.BusinessModule.DiyArbitrageTrade;
-using Flight.Product.DiyArbitrageTrade.Trade;
 using Flight.Sdk.Business;
-using Flight.TradeCenter.DiyArbitrageTrade.Query.View;
 using Privotec.Core;
 using Privotec.Interface;
 using Privotec.Util.PinYin;

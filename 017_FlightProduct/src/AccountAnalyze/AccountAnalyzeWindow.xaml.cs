@@ -1,12 +1,9 @@
 using CefSharp;
-using CefSharp.Wpf.Experimental;
 using Flight.Base;
 using Flight.Sdk.Business.AccountAnalyze;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.WebIntegration;
 using Privotec.Interface;
-using Privotec.Lib;
-using Privotec.Log;
 using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;

@@ -15,7 +15,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using Flight.Util;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,11 +1,8 @@
 using CefSharp;
 using Flight.API;
 using Flight.Base;
-using Flight.QuoteDm.Service;
 using Flight.Sdk;
-using Flight.Sdk.Util;
 using Privotec.CompositeControl;
-using Privotec.CompositeControl.SystemSetting;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;

@@ -1,6 +1,3 @@
-using Flight.Product.ModuleWindow;
-using Flight.Product.Trade;
-using Flight.UICommon.Trade;
 using Privotec.CompositeControl;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,6 @@
 using Flight.Base;
 using Flight.Product.MultiTrade;
-using Flight.Product.ModuleWindow;
-using Flight.Product.Trade;
 using Flight.Sdk;
-using Flight.UICommon.Trade;
 using Privotec.CompositeControl;
 using Privotec.UI;
 using Privotec.UI.Controls;

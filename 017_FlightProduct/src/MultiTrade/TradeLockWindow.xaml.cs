@@ -1,5 +1,4 @@
 using Flight.Product.MultiTrade;
-using Flight.Product.Resources.Language;
 using Flight.Sdk;
 using Privotec.CompositeControl;
 using Privotec.CompositeControl.Trade;

@@ -12,7 +12,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
 using Privotec.CompositeControl.Trade;
 
 namespace Flight.Product.Windows

@@ -5,7 +5,6 @@ using Flight.Product.Controls;
 using Flight.Quote;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;
-using Privotec.CompositeControl.FlightBussinessControl;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;

@@ -118,6 +118,11 @@ public enum StopOrderType
     // 015's stop-loss-open names
     [Description("限价止损止盈")] LossAndProfit = LimitStopOrder, [Description("限价止损")] Loss = LimitStopLoss, [Description("限价止盈")] Profit = LimitStopProfit,
     [Description("指定价格止损止盈")] LossProfitTrigger = PriceStopOrder, [Description("指定价格止损")] StopLossTrigger = PriceStopLoss, [Description("指定价格止盈")] ProfitStopTrigger = PriceStopProfit, [Description("动态追踪")] Tracking = DynamicTrack, [Description("不设置")] NoChange = None,
+    // 017's stop-loss, condition and auto-stop names
+    [Description("限价止损止盈")] StopPoint = LimitStopOrder, [Description("限价止损止盈")] LimitPointStopProfitAndLoss = LimitStopOrder, [Description("限价止损止盈")] Both = LimitStopOrder, [Description("限价止损止盈")] MoveStopProfit = LimitStopOrder,
+    [Description("限价止损")] StopPointLossOnly = LimitStopLoss, [Description("限价止盈")] StopPointProfitOnly = LimitStopProfit, [Description("指定价格止损止盈")] ProfitStop = PriceStopOrder, [Description("指定价格止损止盈")] LimitPriceStopProfitAndLoss = PriceStopOrder,
+    [Description("指定价格止损")] LossOnly = PriceStopLoss, [Description("指定价格止盈")] ProfitOnly = PriceStopProfit, [Description("动态追踪")] DynamicStop = DynamicTrack, [Description("动态追踪")] DynamicTracing = DynamicTrack,
+    [Description("动态追踪")] MoveStop = DynamicTrack, [Description("动态追踪")] V3Track = DynamicTrack, [Description("不设置")] Unknown = None,
 }
 
 /// <summary>
@@ -334,6 +339,9 @@ public enum StopStrategyMode
     [Description("触发止盈")] StopAllProfit = StopProfit, [Description("触发止盈")] ProfitMoney = StopProfit,
     [Description("超过价格区间")] ProfitPrice = OverPrice, [Description("闭市结束")] Completed = MarketClose,
     [Description("异常交易")] MeiTraderHand = TradeError, [Description("异常交易")] Other = TradeError,
+    // the names 017's grid strategy page spells
+    [Description("手动结束")] ManualStop = Manual, [Description("手动结束")] Normal = Manual, [Description("闭市结束")] ActivateStop = MarketClose, [Description("超过价格区间")] PriceStop = OverPrice,
+    [Description("断线")] ExceptionStop = DisConnected, [Description("异常交易")] RuntimeError = TradeError,
 }
 
 /// <summary>

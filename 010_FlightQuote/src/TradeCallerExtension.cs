@@ -460,7 +460,7 @@ namespace Flight.Quote
         /// <param name="account"></param>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public static async Task<double> GetCommision(BrokerAccount account, OrderInfo obj)
+        public static async Task<double> GetCommision(this BrokerAccount account, OrderInfo obj)
         {
             var ret = await AppService.GetService<ITradeCallerService>().GetContractCommision(new GetContractCommisionArg()
             {

@@ -51,6 +51,9 @@ namespace Flight.BusinessModule
 
     public enum ColumnType
     {
+        // names the query grids spell; Dynamic, Color and Money columns are drawn their own way
+        Text = String, TextColumn = String, Normal = String, Int = Number, IntNumber = Number, Integer = Number, number = Number, Numbers = Number, NumberColumn = Number,
+        NumberWithoutZeroDecimal = Number, Double = Preceise, FloatNumber = Preceise, Price = Preceise, Fractions_3 = Preceise, Percent = Percentage, Dynamic = 4, Color, Money,
         String = 0,
         Preceise = 1,
         Number = 2,

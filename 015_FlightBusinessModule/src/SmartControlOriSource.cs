@@ -22,6 +22,9 @@ namespace Flight.BusinessModule
         /// Diy has a caption but no summary comment, unlike the members above it.
         /// </summary>
         [System.ComponentModel.Description("自定义页面")]
-        Diy
+        Diy,
+        // names the smart-trade panel and its algorithm controls spell
+        [System.ComponentModel.Description("主界面")] Main = MainTrade, [System.ComponentModel.Description("旋风下单")] Content = MouseOrder,
+        [System.ComponentModel.Description("自定义页面")] Popup = Diy, [System.ComponentModel.Description("自定义页面")] DiyQuote = Diy, [System.ComponentModel.Description("自定义页面")] MouseDiyOrder = Diy, [System.ComponentModel.Description("自定义页面")] MouseTrading = Diy, [System.ComponentModel.Description("自定义页面")] QuoteOrder = Diy,
     }
 }

@@ -11,7 +11,7 @@ namespace Privotec.Util
         /// <summary>
         /// 交易异常: logged to the APM file and to the trade log.
         /// </summary>
-        public static void AddTradeExceptionAndLocal(Exception ex, string position, string msg = "")
+        public static void AddTradeExceptionAndLocal(this Exception ex, string position, string msg = "")
         {
             AddException("Trade", ex, position, msg);
             LogHelper.Trade.LogError($"{position} {msg} {ex}");

@@ -30,5 +30,7 @@ namespace Flight.Base
         // the names 015's TradeHelper maps its labels to, and 017's stops test (超价 as a slide order)
         [Description("排队价")] QueuePrice = LINE, [Description("对手价")] OpponentPrice = CPT, [Description("市价")] MarketPrice = MKT, [Description("中间价")] MiddlePrice = MID, [Description("最新价")] LastPrice = LAST, [Description("超价")] OverPrice = OVER, [Description("超价")] SlideOrder = OVER,
         [Description("中间价")] Mid = MID, [Description("对手价")] AFAK = CPT, [Description("最新价")] AA = LAST, [Description("排队价")] BestPrice = LINE,
+        [Description("排队价")] BBO = LINE, [Description("对手价")] BOP = CPT, TOP = TOP5,
+        [Description("超价")] Over = OVER,
     }
 }

@@ -28,6 +28,7 @@ namespace Flight.Base
         Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
         StockIndex = Index, SINGLESymbol = Options, OptionsSeries = Combination,
+        stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
     }
 
     /// <summary>
@@ -77,6 +78,7 @@ namespace Flight.Base
         Option = 5, Combine = 6, Unknow = 7,
         ArbitrageSpeculation = Arbitrage,
         SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
+        SPEC = Speculation, Invest = Speculation,
     }
 
     /// <summary>
@@ -293,6 +295,7 @@ namespace Flight.Base
         SSE = SH, INE = 130, GFEX = 131, 上海 = SHFE, 能源 = INE,
         Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX, CFE = CFFEX, Future_HK = HKFE,
+        Shfe = SHFE, Ine = INE, SSE_Option = SH,
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 using Flight.Base;
 using Flight.Quote;
 using Privotec.Interface;
-using Privotec.Sdk.KeyBoardTradeManager;
+using static Privotec.Sdk.KeyBoardTradeManager;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;

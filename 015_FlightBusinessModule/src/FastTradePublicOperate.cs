@@ -7,7 +7,7 @@ using Flight.Quote;
 using Flight.Sdk;
 using Privotec.CompositeControl;
 using Privotec.Interface;
-using Privotec.Sdk.KeyBoardTradeManager;
+using static Privotec.Sdk.KeyBoardTradeManager;
 using Privotec.Util;
 using Jalsavan.Sdk;
 

@@ -885,7 +885,7 @@ namespace Flight.BusinessModule
             return result;
         }
 
-        public static ProductClass GetDefaultProductClass(CounterType counterType, Code_F code = null)
+        public static ProductClass GetDefaultProductClass(this CounterType counterType, Code_F code = null)
         {
             if (code == null)
             {

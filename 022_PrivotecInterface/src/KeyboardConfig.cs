@@ -1,6 +1,11 @@
 namespace Privotec.Interface
 {
+    /// <summary>
+    /// One keyboard-order binding: the key text (as the settings record it, e.g. "A", "5") and,
+    /// in the derived configs, what the key does.
+    /// </summary>
     public class KeyboardConfig
     {
+        public string Key { get; set; } = string.Empty;
     }
 }

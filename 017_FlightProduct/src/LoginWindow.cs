@@ -1,5 +1,6 @@
 using Flight.API;
 using Flight.Base;
+using Flight.BusinessModule;
 using Flight.Sdk;
 using Jalsavan.Sdk;
 using Privotec.CompositeControl;

@@ -135,7 +135,6 @@ namespace Privotec.UI.StandardWindows
         }
 
         private void UpdateText()
-
         {
             textBlock.Inlines.Clear();
             textBlock.Inlines.Add(new Run(contentPart1));

@@ -179,7 +179,6 @@ namespace Privotec.DrawLineTool.UIControl
             {
                 return;
             }
-
             if (e.Key == Key.Space && IsIgnoreSpace)
             {
                 e.Handled = true;
@@ -331,7 +330,6 @@ namespace Privotec.DrawLineTool.UIControl
 
         public void SetValidateRule(Func<string, ResultInfo> funcRule)
         {
-
             ValidateRule = funcRule;
             // Runs the new rule immediately so the warning reflects the current text without
             // waiting for an edit.

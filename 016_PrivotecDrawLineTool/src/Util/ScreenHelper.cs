@@ -41,17 +41,8 @@ namespace Privotec.Util
         /// </summary>
         /// <param name="hwnd"></param>
         /// <returns></returns>
-        /// <summary>
-        /// The dpi adaptive working area of the screen that holds <paramref name="window"/>.
-        /// </summary>
-        public static Rectangle GetDpiAdaptiveWorkingAreaFromWindow(System.Windows.Window window)
-        {
-            return GetDpiAdaptiveWorkingAreaFromHandle(new System.Windows.Interop.WindowInteropHelper(window).Handle);
-        }
-
         public static Rectangle GetDpiAdaptiveWorkingAreaFromHandle(System.IntPtr hwnd)
         {
-
             // Same conversion as the rectangle overload, for the screen that holds the window
             // hwnd.
             Rectangle screen = System.Windows.Forms.Screen.FromHandle(hwnd).WorkingArea;
@@ -129,6 +120,14 @@ namespace Privotec.Util
         {
             using var graphics = Graphics.FromHwnd(hwnd);
             return graphics.DpiX / 96.0;
+        }
+
+        /// <summary>
+        /// The dpi adaptive working area of the screen that holds <paramref name="window"/>.
+        /// </summary>
+        public static Rectangle GetDpiAdaptiveWorkingAreaFromWindow(System.Windows.Window window)
+        {
+            return GetDpiAdaptiveWorkingAreaFromHandle(new System.Windows.Interop.WindowInteropHelper(window).Handle);
         }
     }
 }

@@ -368,6 +368,14 @@ namespace Flight.TradeCenter
         }
 
         /// <summary>
+        /// Connects the adapter to its front without logging in (OnConnected follows).
+        /// </summary>
+        public void Connect()
+        {
+            adapter?.Connect();
+        }
+
+        /// <summary>
         /// Stop keeps the adapter object. The guards reject later requests through isStoped, and
         /// Dispose is what releases the adapter.
         /// </summary>

@@ -4,30 +4,30 @@ using System.Windows.Controls;
 namespace Privotec.CompositeControl.Trade
 {
     /// <summary>
-    /// The trade password field of the login windows: a password box with a grey hint.
+    /// The login window's password input: a WaterMarkPassword whose password reads as Text.
     /// </summary>
     public class PasswordTextBox : UserControl
     {
-        private readonly WaterMarkPassword password;
-
-        public PasswordTextBox(string waterMarkText)
+        public PasswordTextBox(string waterMarkText = null)
         {
-            password = new WaterMarkPassword(waterMarkText);
-            password.tb_main.PasswordChanged += (s, e) => PasswordChanged?.Invoke(this, e);
-            Content = password;
+            PassWord = new WaterMarkPassword(waterMarkText);
+            PassWord.tb_main.PasswordChanged += (s, e) => PasswordChanged?.Invoke(this, e);
+            Content = PassWord;
         }
 
-        /// <summary>
-        /// Raised whenever the password changes.
-        /// </summary>
-        public event RoutedEventHandler PasswordChanged;
+        public WaterMarkPassword PassWord { get; }
 
         public string Text
         {
-            get => password.Password;
-            set => password.Password = value;
+            get => PassWord.Password;
+            set => PassWord.Password = value;
         }
 
-        public new bool Focus() => password.tb_main.Focus();
+        public event RoutedEventHandler PasswordChanged;
+
+        public new bool Focus()
+        {
+            return PassWord.tb_main.Focus();
+        }
     }
 }

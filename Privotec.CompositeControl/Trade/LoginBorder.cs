@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Privotec.CompositeControl
+namespace Privotec.CompositeControl.Trade
 {
     /// <summary>
-    /// The underline of a login field, recoloured by its owner as the field gains and loses focus.
+    /// The line under a login input; its brush shows whether the input has the focus.
     /// </summary>
     public class LoginBorder : Border
     {
@@ -12,6 +12,7 @@ namespace Privotec.CompositeControl
         {
             Height = 1;
             BorderThickness = new Thickness(0, 0, 0, 1);
+            Margin = new Thickness(0, 0, 0, 8);
             SnapsToDevicePixels = true;
         }
     }

@@ -1,4 +1,11 @@
+using System;
 using System.Windows;
+using System.Windows.Input;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Flight.Base;
+using Privotec.Interface;
 using Privotec.UI.Controls;
 
 namespace Privotec.CompositeControl
@@ -6,9 +13,10 @@ namespace Privotec.CompositeControl
     /// <summary>
     /// The window of the trading screens. A main window (the trade main windows, account analysis)
     /// keeps its resize border; the other trade windows and dialogs are fixed in size unless the
-    /// caller sets ResizeMode itself.
+    /// caller sets ResizeMode itself. Like the hotkey controls, it hands its key presses, with the
+    /// hotkey they stand for, to the handlers its screen adds.
     /// </summary>
-    public class TradeWindow : PrivotecWindow
+    public class TradeWindow : PrivotecWindow, IHotKeyboardGlobal
     {
         public TradeWindow(bool isMain)
         {
@@ -20,5 +28,30 @@ namespace Privotec.CompositeControl
         /// True for a main window with a resize border.
         /// </summary>
         public bool IsMain { get; }
+
+        /// <summary>
+        /// The program's own icon, for the caption bars the trade windows draw themselves.
+        /// </summary>
+        protected static ImageSource CreateIconImageSource()
+        {
+            using var icon = System.Drawing.Icon.ExtractAssociatedIcon(System.Reflection.Assembly.GetEntryAssembly().Location);
+            return Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+        }
+
+        public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+
+        public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
+
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            PreviewKeyDownAction?.Invoke(HotKeys.Of(e), this, e);
+            if (!e.Handled) base.OnPreviewKeyDown(e);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            KeyDownAction?.Invoke(HotKeys.Of(e), this, e);
+            if (!e.Handled) base.OnKeyDown(e);
+        }
     }
 }

@@ -529,7 +529,9 @@ public enum DataGridName
     /// 持仓明细
     /// </summary>
     Reposition,
-    SmartTrade
+    SmartTrade,
+    // the grid names 017's strategy and reposition grids save their columns under
+    StrategyManageControl, RePositionManageControlDataGrid,
 }
 
 /// <summary>

@@ -295,6 +295,8 @@ public enum TradeButtonType
     Buy = 0,
     Sell = 1,
     Close = 2,
+    // names the stock board and side toolbar spell (their close buttons sell or buy); a stock board's cancel button is its own kind
+    Openning = Buy, Open = Buy, CLOSE_LONG = Sell, CloseShort = Sell, Cancel = 3,
 }
 
 
@@ -1100,6 +1102,8 @@ public enum MutliTradeAccountOperate
     SetAccountUserOrderShare = 5,
     // the names 013's account manager raises
     ADD = AddAccount, DELETE = RemoveAccount, NAMECHANGED = ModifyAccountUserName, GROUPCHANGED = ChangeAccountGroup, RANDEM = UpAccountToTop, ORDERSHARECHANGED = SetAccountUserOrderShare,
+    // the names 017's account lists read (a renamed account is redrawn)
+    DeleteAccount = RemoveAccount, Edit = ModifyAccountUserName, Invalidate = ModifyAccountUserName, MovedGroup = ChangeAccountGroup,
 }
 
 /// <summary>

@@ -30,5 +30,10 @@ namespace Flight.Base
         // the names 015's TradeHelper maps its labels to, and 017's stops test (超价 as a slide order)
         [Description("排队价")] QueuePrice = LINE, [Description("对手价")] OpponentPrice = CPT, [Description("市价")] MarketPrice = MKT, [Description("中间价")] MiddlePrice = MID, [Description("最新价")] LastPrice = LAST, [Description("超价")] OverPrice = OVER, [Description("超价")] SlideOrder = OVER,
         [Description("中间价")] Mid = MID, [Description("对手价")] AFAK = CPT, [Description("最新价")] AA = LAST, [Description("排队价")] BestPrice = LINE,
+        // the price names of 017's smart-trade, condition, arbitrage, stock and close windows; None is no price type, and the arbitrage legs' trigger orders are their own kinds
+        [Description("最新价")] Latest = LAST, [Description("最新价")] ByPrice = LAST, [Description("最新价")] 最新价 = LAST, [Description("对手价")] Counter = CPT, [Description("对手价")] CounterPrice = CPT, [Description("对手价")] ByMarketRival = CPT, [Description("对手价")] Compete = CPT, [Description("对手价")] Rival = CPT,
+        [Description("对手价")] CompetitivePriceOrder = CPT, [Description("对手价")] HANDICAP = CPT, [Description("超价")] Advance = OVER, [Description("超价")] ByOverPrice = OVER, [Description("超价")] MarketableLimitOrder = OVER, [Description("排队价")] ByLimit = LINE, [Description("排队价")] QueuePriceOrder = LINE,
+        [Description("市价")] ByMarket = MKT, [Description("市价")] MuchPrice = MKT, [Description("市价")] MARKET_BEST = MKT, [Description("指定价")] LimitPrice = LMT, [Description("指定价")] OrderType_LimitOrder = LMT, [Description("指定价")] LIMIT_PRICE = LMT, Slip = Slide, FiveRange = FIVELEVEL,
+        None = -1, NONE = None, Null = None, [Description("触价")] Touch = 20, [Description("条件单")] ConditionalOrder, [Description("止损单")] StopOrder, [Description("最优单")] GreatestOrder, [Description("跳转追单")] Jump,
     }
 }

@@ -28,6 +28,11 @@ namespace Flight.Base
         Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
         StockIndex = Index, SINGLESymbol = Options, OptionsSeries = Combination,
+        // names the query, settings, stock-option and strategy windows spell
+        Combo = Combination, LME_Arbitrage = Combination, StandardArbitrage = Combination, Likan = Combination, 期权套利 = Combination, 期权组合 = Combination, FarEastFure = Futures, FuturesProduct = Futures, Fz = Futures, INE = Futures, LME_Futures = Futures,
+        commodity = Futures, eUsePart = Futures, normal = Futures, 恒生银期 = Futures, OPTION = Options, eOption = Options, FutureOption = Options, SpotOption = Options, 商品期权 = Options, EquityOption = StockOption, FiveLevelOptionTradingProdClass = StockOption,
+        G = StockOption, OptionsStock = StockOption, SH_FUTURE = StockOption, 沪 = StockOption, HKStock = Stock, ShangHaiConnectProdClass = Stock, StockOptionSubject = Stock, StockSpot = Stock, StockCFD = CFD, InterForex = FX, EFP = Spot,
+        Undefine = None, Union = All, all = All, Merge = All,
     }
 
     /// <summary>
@@ -99,6 +104,8 @@ namespace Flight.Base
         Bid = Buy, Ask = Sell,
         buy = Buy, BUY = Buy, SELL = Sell, Long = Buy, Short = Sell,
         Offer = Sell,
+        // names the query summary and price boxes spell
+        买 = Buy, 卖 = Sell, OrderSide_Buy = Buy,
     }
 
     public enum PosSide
@@ -132,6 +139,8 @@ namespace Flight.Base
         ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
         ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
         OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO, CloseHis = CloseYesterday,
+        // names the query summary and open-order grids spell (the "old" closes are closes of the same day kind)
+        开仓 = Open, 平仓 = Close, 平今 = CloseToday, 平今老 = CloseToday, 平昨 = CloseYesterday, 平昨老 = CloseYesterday, CloseYestday = CloseYesterday,
     }
     /// <summary>
     /// 交易场所

@@ -21,5 +21,7 @@ namespace Flight.Base
         Robot,
         STRATEGY,
         Strategy = STRATEGY,
+        // names the settings page and stock-option grid spell
+        TwoKey1 = TwoKey, 撤单 = CancelOrder, 改价 = ModifyPrice,
     }
 }

@@ -33,6 +33,8 @@ namespace Flight.API
         None = -1,
         FutureDS,
         Invalid = None, Pad = 100, ProductQrqs = 101,
+        // editions the stock-option, multi-account and search windows tell apart
+        Admin = 102, Api, FE, ManagerProduct, Normal, PrivotecOtc, SpecialPersonal, Trade, WJZSE,
     }
 
     public class ApiController

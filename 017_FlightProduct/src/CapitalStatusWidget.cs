@@ -221,7 +221,7 @@ public class CapitalStatusWidget : Widget
             GridAddValueLabel(leftGrid, lblQlj, 1, 6);
 
             // Adds the 12th row (index 11). Rows 7–11 below depend on it.
-            leftGrid.AddRow(new GridLength(1, GridUnitType.Star));
+            leftGrid.AddRows(new GridLength(1, GridUnitType.Star));
 
             GridAddNameLabel(leftGrid, "手续费", 0, 7);
             GridAddNameLabel(leftGrid, "可用资金", 0, 8);
@@ -267,7 +267,7 @@ public class CapitalStatusWidget : Widget
 
             // Keeps the right grid's row count equal to the left grid's. Dropping it would make
             // the right rows taller than the left ones.
-            rightGrid.AddRow(new GridLength(1, GridUnitType.Star));
+            rightGrid.AddRows(new GridLength(1, GridUnitType.Star));
 
             GridAddNameLabel(rightGrid, "挂单手续费", 0, 6);
             GridAddNameLabel(rightGrid, "资金使用率", 0, 7);

@@ -138,7 +138,7 @@ namespace Flight.Product
             this.gridMain.AddColumns(new GridLength(1, GridUnitType.Star), new GridLength(1, GridUnitType.Star), new GridLength(1, GridUnitType.Star), new GridLength(1, GridUnitType.Star));
             for (int i = 0; i < rowCheckCount; i++)
             {
-                this.gridMain.AddRow(new GridLength(30, GridUnitType.Pixel));
+                this.gridMain.AddRows(new GridLength(30, GridUnitType.Pixel));
             }
             for (int i = 0; i < listDataSource.Count; i++)
             {

@@ -104,7 +104,7 @@ namespace Flight.Product
 
             // Row 9 is needed for the third set of fields placed at rows 7–9; without it,
             // AddChildFLight would target a missing row.
-            grid.AddRow(new GridLength(1, GridUnitType.Star));
+            grid.AddRows(new GridLength(1, GridUnitType.Star));
             AddLable("手续费", 0, 7);
             AddLable("可用资金", 0, 8);
             AddLable("可取资金", 0, 9);

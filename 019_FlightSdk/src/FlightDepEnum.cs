@@ -25,6 +25,10 @@ namespace Flight.Sdk
         TradeList,
         // names the trade windows spell
         None = none, LeftDown = click,
+        // names the query, strategy, settings and multi-account windows spell
+        Button1 = click, Click = click, Clk_Left = click, Confirm = click, Left = click, LeftButton = click, LeftClick = click, LeftMouseButton = click, MLeftClick = click, MouseLeftButtonDown = click, MouseUp = click, NMouseLeft = click, HandUp = click,
+        SingleLeftPress = click, Trade = click, 单击 = click, 左键点击 = click, 点击 = click, Double = d_click, DoubleClick = d_click, LeftDoubleButton = d_click, 左键双击事件 = d_click,
+        Default = none, NULL = none, Null = none, Normal = none, Undefine = none, UseNoAction = none, Value_0 = none, 无 = none, utc = none, F4Key = none, PressKey = none, Text_change_TabSheet = none,
     }
     /// <summary>
     /// 键盘按键动作

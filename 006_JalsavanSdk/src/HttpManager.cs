@@ -784,6 +784,15 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("期货公司公告")]
         TradeBrokerNotice,
 
+        [System.ComponentModel.Description("条件单风险协议签约状态")]
+        RiskEvaluatStatus,
+
+        [System.ComponentModel.Description("条件单风险协议签约")]
+        RiskEvaluatSign,
+
+        [System.ComponentModel.Description("条件单风险协议绑定")]
+        RiskEvaluatBind,
+
         // Names callers spell for endpoints listed above under another name: each is the same value.
         Operation = OperationUrl,
         CP_VOP_MAINCONTRACT = MaincontractUrl,

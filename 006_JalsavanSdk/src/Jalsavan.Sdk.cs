@@ -816,6 +816,9 @@ namespace Jalsavan.Sdk
             ReplaceUrls.Add(UrlType.QuotesCodeUrl, "https://hevofuture.finportal.example/v1/api/code/url");
             ReplaceUrls.Add(UrlType.SensitiveNewsDetection, "https://ftapi.finportal.example/futgwapi/api/security/v1/sensitive_word/check");
             ReplaceUrls.Add(UrlType.TradeBrokerNotice, "https://ftapi.finportal.example/ljapi/futures/notice/recent/?qsid={0}&wtid=6675&platform=pc");
+            ReplaceUrls.Add(UrlType.RiskEvaluatStatus, "https://comment.example/ljapi/futures/riskevaluat/status/");
+            ReplaceUrls.Add(UrlType.RiskEvaluatSign, "https://comment.example/ljapi/futures/riskevaluat/sign/");
+            ReplaceUrls.Add(UrlType.RiskEvaluatBind, "https://comment.example/ljapi/futures/riskevaluat/bind/");
         }
     }
 }

@@ -263,7 +263,7 @@ namespace Flight.Product
 			_isBatchUpdating = false; // 设置标记
 			// Batch edits do not nest: the first EndEdit clears the flag even if an outer edit is
 			// still open.
-			base.InvokePropertyChanged(); // 检测多个字段改变，全部通知刷新UI
+			base.InvokePropertyChanged(null); // 检测多个字段改变，全部通知刷新UI
 		}
 	}
 }

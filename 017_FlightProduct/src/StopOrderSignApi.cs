@@ -16,9 +16,9 @@ namespace Flight.Product
         RiskUserInfo _user;
         string _deviceid = "";
 
-        string urlQryUser = "https://comment.example/ljapi/futures/riskevaluat/status/";
-        string urlSign = "https://comment.example/ljapi/futures/riskevaluat/sign/";
-        string urlBind = "https://comment.example/ljapi/futures/riskevaluat/bind/";
+        string urlQryUser = HttpManager.GetReplaceUrl(UrlType.RiskEvaluatStatus);
+        string urlSign = HttpManager.GetReplaceUrl(UrlType.RiskEvaluatSign);
+        string urlBind = HttpManager.GetReplaceUrl(UrlType.RiskEvaluatBind);
 
         public StopOrderSignApi(RiskUserInfo userInfo)
         {

@@ -10,6 +10,7 @@
 // - the operation switches (operation.json), the RSA key under which account fields are sent and
 //   the first-upload date of an account, and the web cookies of a signed-in session.
 // - the account-analysis upload and calculation status (AccountAnalysisService.cs).
+// - the conditional/stop-order risk agreement: status, sign and bind (RiskEvaluationService.cs).
 // - the varieties with their trading sessions (varieties.json): futures, options and spreads.
 // - the paid services (Level-2, CME real-time) and the feature access (/api/User signs a passport
 //   in for a bearer token, /api/AppAccess answers a feature's access): every product and feature
@@ -61,6 +62,8 @@ namespace WebServer
         public int Port { get; }
 
         public AccountAnalysisService AccountAnalysis { get; } = new AccountAnalysisService();
+
+        public RiskEvaluationService RiskEvaluation { get; } = new RiskEvaluationService();
 
         /// <summary>Adds or replaces a row of the code table, as a change since now.</summary>
         public void AddCode(string row)
@@ -241,6 +244,9 @@ namespace WebServer
             object analysis = AccountAnalysis.Answer(path, requestBody, Decrypt);
             if (analysis != null)
                 return Json(analysis);
+            object risk = RiskEvaluation.Answer(path, request.QueryString);
+            if (risk != null)
+                return Json(risk);
             response.StatusCode = 404;
             return Envelope("-404", null, "no service " + path);
         }

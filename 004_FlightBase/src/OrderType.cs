@@ -35,5 +35,7 @@ namespace Flight.Base
         [Description("对手价")] CompetitivePriceOrder = CPT, [Description("对手价")] HANDICAP = CPT, [Description("超价")] Advance = OVER, [Description("超价")] ByOverPrice = OVER, [Description("超价")] MarketableLimitOrder = OVER, [Description("排队价")] ByLimit = LINE, [Description("排队价")] QueuePriceOrder = LINE,
         [Description("市价")] ByMarket = MKT, [Description("市价")] MuchPrice = MKT, [Description("市价")] MARKET_BEST = MKT, [Description("指定价")] LimitPrice = LMT, [Description("指定价")] OrderType_LimitOrder = LMT, [Description("指定价")] LIMIT_PRICE = LMT, Slip = Slide, FiveRange = FIVELEVEL,
         None = -1, NONE = None, Null = None, [Description("触价")] Touch = 20, [Description("条件单")] ConditionalOrder, [Description("止损单")] StopOrder, [Description("最优单")] GreatestOrder, [Description("跳转追单")] Jump,
+        [Description("排队价")] BBO = LINE, [Description("对手价")] BOP = CPT, TOP = TOP5,
+        [Description("超价")] Over = OVER,
     }
 }

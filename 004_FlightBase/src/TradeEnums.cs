@@ -29,10 +29,11 @@ namespace Flight.Base
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
         StockIndex = Index, SINGLESymbol = Options, OptionsSeries = Combination,
         // names the query, settings, stock-option and strategy windows spell
-        Combo = Combination, LME_Arbitrage = Combination, StandardArbitrage = Combination, Likan = Combination, 期权套利 = Combination, 期权组合 = Combination, FarEastFure = Futures, FuturesProduct = Futures, Fz = Futures, INE = Futures, LME_Futures = Futures,
+        Combo = Combination, LME_Arbitrage = Combination, StandardArbitrage = Combination, Likan = Combination, 期权套利 = Combination, 期权组合 = Combination, FarEastFure = Futures, Fz = Futures, INE = Futures, LME_Futures = Futures,
         commodity = Futures, eUsePart = Futures, normal = Futures, 恒生银期 = Futures, OPTION = Options, eOption = Options, FutureOption = Options, SpotOption = Options, 商品期权 = Options, EquityOption = StockOption, FiveLevelOptionTradingProdClass = StockOption,
         G = StockOption, OptionsStock = StockOption, SH_FUTURE = StockOption, 沪 = StockOption, HKStock = Stock, ShangHaiConnectProdClass = Stock, StockOptionSubject = Stock, StockSpot = Stock, StockCFD = CFD, InterForex = FX, EFP = Spot,
         Undefine = None, Union = All, all = All, Merge = All,
+        stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
     }
 
     /// <summary>
@@ -82,6 +83,7 @@ namespace Flight.Base
         Option = 5, Combine = 6, Unknow = 7,
         ArbitrageSpeculation = Arbitrage,
         SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
+        SPEC = Speculation, Invest = Speculation,
     }
 
     /// <summary>
@@ -302,6 +304,7 @@ namespace Flight.Base
         SSE = SH, INE = 130, GFEX = 131, 上海 = SHFE, 能源 = INE,
         Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX, CFE = CFFEX, Future_HK = HKFE,
+        Shfe = SHFE, Ine = INE, SSE_Option = SH,
     }
 
     /// <summary>

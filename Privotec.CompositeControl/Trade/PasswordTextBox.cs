@@ -4,6 +4,7 @@ using System.Windows.Controls;
 namespace Privotec.CompositeControl.Trade
 {
     /// <summary>
+<<<<<<< HEAD
     /// The login window's password input: a WaterMarkPassword whose password reads as Text.
     /// </summary>
     public class PasswordTextBox : UserControl
@@ -29,5 +30,32 @@ namespace Privotec.CompositeControl.Trade
         {
             return PassWord.tb_main.Focus();
         }
+=======
+    /// The trade password field of the login windows: a password box with a grey hint.
+    /// </summary>
+    public class PasswordTextBox : UserControl
+    {
+        private readonly WaterMarkPassword password;
+
+        public PasswordTextBox(string waterMarkText)
+        {
+            password = new WaterMarkPassword(waterMarkText);
+            password.tb_main.PasswordChanged += (s, e) => PasswordChanged?.Invoke(this, e);
+            Content = password;
+        }
+
+        /// <summary>
+        /// Raised whenever the password changes.
+        /// </summary>
+        public event RoutedEventHandler PasswordChanged;
+
+        public string Text
+        {
+            get => password.Password;
+            set => password.Password = value;
+        }
+
+        public new bool Focus() => password.tb_main.Focus();
+>>>>>>> cc
     }
 }

@@ -4,33 +4,6 @@ using System.Windows.Controls;
 namespace Privotec.CompositeControl.Trade
 {
     /// <summary>
-<<<<<<< HEAD
-    /// The login window's password input: a WaterMarkPassword whose password reads as Text.
-    /// </summary>
-    public class PasswordTextBox : UserControl
-    {
-        public PasswordTextBox(string waterMarkText = null)
-        {
-            PassWord = new WaterMarkPassword(waterMarkText);
-            PassWord.tb_main.PasswordChanged += (s, e) => PasswordChanged?.Invoke(this, e);
-            Content = PassWord;
-        }
-
-        public WaterMarkPassword PassWord { get; }
-
-        public string Text
-        {
-            get => PassWord.Password;
-            set => PassWord.Password = value;
-        }
-
-        public event RoutedEventHandler PasswordChanged;
-
-        public new bool Focus()
-        {
-            return PassWord.tb_main.Focus();
-        }
-=======
     /// The trade password field of the login windows: a password box with a grey hint.
     /// </summary>
     public class PasswordTextBox : UserControl
@@ -56,6 +29,5 @@ namespace Privotec.CompositeControl.Trade
         }
 
         public new bool Focus() => password.tb_main.Focus();
->>>>>>> cc
     }
 }

@@ -4,30 +4,30 @@ using System.Windows.Controls;
 namespace Privotec.CompositeControl.Trade
 {
     /// <summary>
-    /// The login window's password input: a WaterMarkPassword whose password reads as Text.
+    /// The trade password field of the login windows: a password box with a grey hint.
     /// </summary>
     public class PasswordTextBox : UserControl
     {
-        public PasswordTextBox(string waterMarkText = null)
+        private readonly WaterMarkPassword password;
+
+        public PasswordTextBox(string waterMarkText)
         {
-            PassWord = new WaterMarkPassword(waterMarkText);
-            PassWord.tb_main.PasswordChanged += (s, e) => PasswordChanged?.Invoke(this, e);
-            Content = PassWord;
+            password = new WaterMarkPassword(waterMarkText);
+            password.tb_main.PasswordChanged += (s, e) => PasswordChanged?.Invoke(this, e);
+            Content = password;
         }
 
-        public WaterMarkPassword PassWord { get; }
+        /// <summary>
+        /// Raised whenever the password changes.
+        /// </summary>
+        public event RoutedEventHandler PasswordChanged;
 
         public string Text
         {
-            get => PassWord.Password;
-            set => PassWord.Password = value;
+            get => password.Password;
+            set => password.Password = value;
         }
 
-        public event RoutedEventHandler PasswordChanged;
-
-        public new bool Focus()
-        {
-            return PassWord.tb_main.Focus();
-        }
+        public new bool Focus() => password.tb_main.Focus();
     }
 }

@@ -4,24 +4,27 @@ using System.Windows.Controls;
 namespace Privotec.CompositeControl.Trade
 {
     /// <summary>
-    /// A text box that shows a grey hint while it is empty. The hint is given by the constructor
-    /// or by SetMarkContent.
+    /// A text box that shows a grey hint while it is empty. The hint given to the constructor is a
+    /// resource key when the resources hold a string under it, else the text itself.
     /// </summary>
     public class WaterMarkTextBox : UserControl
     {
         private readonly TextBlock waterMark;
 
-        public WaterMarkTextBox(string waterMarkText = null)
+        public WaterMarkTextBox(string waterMarkKey = null)
         {
             TxtMain = new TextBoxHotKeyControl { VerticalContentAlignment = VerticalAlignment.Center, BorderThickness = new Thickness(0) };
             waterMark = new TextBlock
             {
-                Text = waterMarkText,
                 IsHitTestVisible = false,
                 Opacity = 0.5,
                 VerticalAlignment = VerticalAlignment.Center,
                 Margin = new Thickness(4, 0, 0, 0),
             };
+            if (waterMarkKey != null)
+            {
+                waterMark.Text = TryFindResource(waterMarkKey) as string ?? waterMarkKey;
+            }
             TxtMain.TextChanged += (s, e) => UpdateWaterMark();
             var grid = new System.Windows.Controls.Grid();
             grid.Children.Add(TxtMain);
@@ -54,11 +57,12 @@ namespace Privotec.CompositeControl.Trade
         public void SetFocus()
         {
             TxtMain.Focus();
+            TxtMain.CaretIndex = TxtMain.Text.Length;
         }
 
         private void UpdateWaterMark()
         {
-            waterMark.Visibility = string.IsNullOrEmpty(TxtMain.Text) ? Visibility.Visible : Visibility.Collapsed;
+            waterMark.Visibility = TxtMain.Text.Length == 0 ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 }

@@ -67,6 +67,18 @@ namespace Privotec.CompositeControl.Trade
             Focus();
         }
 
+        /// <summary>
+        /// Opens (with the history companies) or closes the drop-down.
+        /// </summary>
+        public void SetPopupIsOpen(bool isOpen)
+        {
+            if (isOpen)
+            {
+                FillPopup();
+            }
+            popup.IsOpen = isOpen && popupPanel.Children.Count > 0;
+        }
+
         private void FillPopup()
         {
             popupPanel.Children.Clear();

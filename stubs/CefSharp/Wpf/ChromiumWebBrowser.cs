@@ -55,6 +55,19 @@ namespace CefSharp.Wpf
         {
         }
 
+        /// <summary>
+        /// Runs a script in the main frame (here: none runs).
+        /// </summary>
+        public void ExecuteScriptAsync(string script)
+        {
+            MainFrame.ExecuteJavaScriptAsync(script);
+        }
+
+        /// <summary>
+        /// The .NET objects the page may call by name.
+        /// </summary>
+        public IJavascriptObjectRepository JavascriptObjectRepository { get; } = new JavascriptObjectRepository();
+
         public void Dispose()
         {
             IsDisposed = true;

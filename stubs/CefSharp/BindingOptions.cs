@@ -1,0 +1,7 @@
+// Stand-in for CefSharp's BindingOptions: how a .NET object is bound into the page's script.
+namespace CefSharp
+{
+    public class BindingOptions
+    {
+    }
+}

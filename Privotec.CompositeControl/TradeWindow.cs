@@ -1,4 +1,12 @@
+using System;
+using System.Linq;
 using System.Windows;
+using System.Windows.Input;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Flight.Base;
+using Privotec.Interface;
 using Privotec.UI.Controls;
 
 namespace Privotec.CompositeControl
@@ -6,9 +14,10 @@ namespace Privotec.CompositeControl
     /// <summary>
     /// The window of the trading screens. A main window (the trade main windows, account analysis)
     /// keeps its resize border; the other trade windows and dialogs are fixed in size unless the
-    /// caller sets ResizeMode itself.
+    /// caller sets ResizeMode itself. Like the hotkey controls, it hands its key presses, with the
+    /// hotkey they stand for, to the handlers its screen adds.
     /// </summary>
-    public class TradeWindow : PrivotecWindow
+    public class TradeWindow : PrivotecWindow, IHotKeyboardGlobal
     {
         public TradeWindow(bool isMain)
         {
@@ -20,5 +29,73 @@ namespace Privotec.CompositeControl
         /// True for a main window with a resize border.
         /// </summary>
         public bool IsMain { get; }
+
+        /// <summary>
+        /// The program's own icon, for the caption bars the trade windows draw themselves.
+        /// </summary>
+        protected static ImageSource CreateIconImageSource()
+        {
+            using var icon = System.Drawing.Icon.ExtractAssociatedIcon(System.Reflection.Assembly.GetEntryAssembly().Location);
+            return Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+        }
+
+        public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+
+        public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
+
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            PreviewKeyDownAction?.Invoke(HotKeys.Of(e), this, e);
+            if (!e.Handled) base.OnPreviewKeyDown(e);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            KeyDownAction?.Invoke(HotKeys.Of(e), this, e);
+            if (!e.Handled) base.OnKeyDown(e);
+        }
+
+        /// <summary>
+        /// Shows the window modally over its owner (else the active window), which is dimmed by a
+        /// dark layer until the dialog closes.
+        /// </summary>
+        public bool? ShowDialogWithLayer()
+        {
+            var owner = Owner ?? Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive && w != this);
+            Window layer = null;
+            if (owner != null && owner.IsLoaded && owner.WindowState != WindowState.Minimized)
+            {
+                var topLeft = owner.WindowState == WindowState.Maximized ? new Point(0, 0) : new Point(owner.Left, owner.Top);
+                layer = new Window
+                {
+                    WindowStyle = WindowStyle.None,
+                    AllowsTransparency = true,
+                    Background = new SolidColorBrush(Color.FromArgb(0x66, 0, 0, 0)),
+                    ShowInTaskbar = false,
+                    ResizeMode = ResizeMode.NoResize,
+                    Owner = owner,
+                    Left = topLeft.X,
+                    Top = topLeft.Y,
+                    Width = owner.ActualWidth,
+                    Height = owner.ActualHeight,
+                };
+                layer.Show();
+                Owner = layer;
+                if (WindowStartupLocation == WindowStartupLocation.Manual) WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            }
+            try
+            {
+                return ShowDialog();
+            }
+            finally
+            {
+                layer?.Close();
+            }
+        }
+
+        /// <summary>
+        /// The same as ShowDialogWithLayer.
+        /// </summary>
+        public bool? ShowDialogWithMatte() => ShowDialogWithLayer();
     }
 }

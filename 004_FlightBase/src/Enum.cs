@@ -66,6 +66,7 @@ public enum SlidePriceType
     [Description("滑点浮动")] Slippage = 1,
     [Description("滑点浮动")] TickPrice = Slippage, Percent = 2, [Description("非超价类型")] INVALID = None, // 019's condition orders
     [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
+    [Description("滑点浮动")] Ticks = Slippage,
 }
 
 /// <summary>
@@ -118,6 +119,11 @@ public enum StopOrderType
     // 015's stop-loss-open names
     [Description("限价止损止盈")] LossAndProfit = LimitStopOrder, [Description("限价止损")] Loss = LimitStopLoss, [Description("限价止盈")] Profit = LimitStopProfit,
     [Description("指定价格止损止盈")] LossProfitTrigger = PriceStopOrder, [Description("指定价格止损")] StopLossTrigger = PriceStopLoss, [Description("指定价格止盈")] ProfitStopTrigger = PriceStopProfit, [Description("动态追踪")] Tracking = DynamicTrack, [Description("不设置")] NoChange = None,
+    // 017's stop-loss, condition and auto-stop names
+    [Description("限价止损止盈")] StopPoint = LimitStopOrder, [Description("限价止损止盈")] LimitPointStopProfitAndLoss = LimitStopOrder, [Description("限价止损止盈")] Both = LimitStopOrder, [Description("限价止损止盈")] MoveStopProfit = LimitStopOrder,
+    [Description("限价止损")] StopPointLossOnly = LimitStopLoss, [Description("限价止盈")] StopPointProfitOnly = LimitStopProfit, [Description("指定价格止损止盈")] ProfitStop = PriceStopOrder, [Description("指定价格止损止盈")] LimitPriceStopProfitAndLoss = PriceStopOrder,
+    [Description("指定价格止损")] LossOnly = PriceStopLoss, [Description("指定价格止盈")] ProfitOnly = PriceStopProfit, [Description("动态追踪")] DynamicStop = DynamicTrack, [Description("动态追踪")] DynamicTracing = DynamicTrack,
+    [Description("动态追踪")] MoveStop = DynamicTrack, [Description("动态追踪")] V3Track = DynamicTrack, [Description("不设置")] Unknown = None,
 }
 
 /// <summary>
@@ -139,6 +145,7 @@ public enum TriggerPriceType
     /// </summary>
     [ProtoEnum(Name = "DynamicTrack")] DynamicTrack = 2,
     PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names
+    Price = LimitPrice,
 }
 
 /// <summary>
@@ -288,6 +295,8 @@ public enum TradeButtonType
     Buy = 0,
     Sell = 1,
     Close = 2,
+    // names the stock board and side toolbar spell (their close buttons sell or buy); a stock board's cancel button is its own kind
+    Openning = Buy, Open = Buy, CLOSE_LONG = Sell, CloseShort = Sell, Cancel = 3,
 }
 
 
@@ -334,6 +343,9 @@ public enum StopStrategyMode
     [Description("触发止盈")] StopAllProfit = StopProfit, [Description("触发止盈")] ProfitMoney = StopProfit,
     [Description("超过价格区间")] ProfitPrice = OverPrice, [Description("闭市结束")] Completed = MarketClose,
     [Description("异常交易")] MeiTraderHand = TradeError, [Description("异常交易")] Other = TradeError,
+    // the names 017's grid strategy page spells
+    [Description("手动结束")] ManualStop = Manual, [Description("手动结束")] Normal = Manual, [Description("闭市结束")] ActivateStop = MarketClose, [Description("超过价格区间")] PriceStop = OverPrice,
+    [Description("断线")] ExceptionStop = DisConnected, [Description("异常交易")] RuntimeError = TradeError,
 }
 
 /// <summary>
@@ -727,6 +739,7 @@ public enum MsgType
     NormeVikUserList = 5004,
     NormeVikSencondUserList = 5005,
 
+    WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
 }
 
 /// <summary>
@@ -913,6 +926,8 @@ public enum StartType
     StockOption = StockOptionTradeMainWindow,
     // 017's start routes: the stock-option and multi-account starts, and a start on a contract series
     Trade_StockOption = StockOptionTradeMainWindow, Trade_MultiAccount = MultiAccountControl, Trade_Contract_Series = 31, AccountSwitch = ChangeAccount,
+    StockOptionStart = StockOptionTradeMainWindow,
+    ProgramStart = NormalMode, AccountLogin = 32, AccountSwitchFromSwitcher = 33,
 }
 
 /// <summary>
@@ -1087,6 +1102,8 @@ public enum MutliTradeAccountOperate
     SetAccountUserOrderShare = 5,
     // the names 013's account manager raises
     ADD = AddAccount, DELETE = RemoveAccount, NAMECHANGED = ModifyAccountUserName, GROUPCHANGED = ChangeAccountGroup, RANDEM = UpAccountToTop, ORDERSHARECHANGED = SetAccountUserOrderShare,
+    // the names 017's account lists read (a renamed account is redrawn)
+    DeleteAccount = RemoveAccount, Edit = ModifyAccountUserName, Invalidate = ModifyAccountUserName, MovedGroup = ChangeAccountGroup,
 }
 
 /// <summary>

@@ -504,6 +504,9 @@ public enum ConditionStatus
     [ProtoEnum(Name = "Unverified")]
     Unverified,
     [Description("运行中")] WaitingForRunning = Running,
+    // the status codes of a triggered condition order as 003's CondiConvert reads them (main.cond_order_status)
+    [Description("未触发")] Untouch = 20, [Description("已触发")] Touch = 21, [Description("部成")] PartTraded = 22, [Description("已成")] AllTraded = 23,
+    [Description("未成")] NotTraded = 24, [Description("已撤")] Cancel = 25, [Description("部成部撤")] PartCanceled = 26,
 }
 
 [ProtoContract]
@@ -519,6 +522,7 @@ public enum ConditionType
     TimeOpenTrade,
     // 015's risk check: a price order keeps its price in Condition, a time-price one in ConditionAdded
     PriceLowerThanEqual = Price, PriceHigherThanEqual = TimePrice,
+    [Description("时间价格条件单")] PriceAndTime = TimePrice, [Description("延时条件单")] DelayTime = 4, // 003's CondiConvert (f1812, f64)
 }
 
 public enum DataGridName

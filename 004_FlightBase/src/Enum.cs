@@ -65,7 +65,8 @@ public enum SlidePriceType
     [ProtoEnum(Name = "Slippage")]
     [Description("滑点浮动")] Slippage = 1,
     [Description("滑点浮动")] TickPrice = Slippage, Percent = 2, [Description("非超价类型")] INVALID = None, // 019's condition orders
-    [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
+    [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings,
+    [Description("无滑价")] NoSlide = None, [Description("限价")] LimitPrice = 3, [Description("委托价")] CommitPrice = 4, // 003's CondiConvert (slide codes 0 and 1)
 }
 
 /// <summary>
@@ -138,7 +139,8 @@ public enum TriggerPriceType
     /// 动态追踪
     /// </summary>
     [ProtoEnum(Name = "DynamicTrack")] DynamicTrack = 2,
-    PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names
+    PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names,
+    PriceSelf_Define = 3, // 003's CondiConvert: a take-profit with a self-defined price (f1241())
 }
 
 /// <summary>
@@ -971,6 +973,9 @@ public enum RepositionStatus
     [Description("执行结束")]
     [ProtoEnum(Name = "End")]
     End = 6,
+    // the status codes of a reposition order's triggered order as 003's CondiConvert reads them
+    [Description("未触发")] Untouch = 7, [Description("已触发")] Touch = 8, [Description("部成")] PartTraded = 9, [Description("已成")] AllTraded = 10,
+    [Description("未成")] NotTraded = 11, [Description("已过期")] Expired = 12,
 }
 
 /// <summary>
@@ -1003,6 +1008,8 @@ public enum RepositionConditionType
     [Description("固定价差移仓")]
     [ProtoEnum(Name = "FixedPriceSpread")]
     FixedPriceSpread = 3,
+    // the condition kinds 003's CondiConvert reads (codes 0-3)
+    [Description("仅价格")] PriceOnly = 4, [Description("仅时间")] TimeOnly = 5, [Description("时间优先")] TimeFirst = 6, [Description("价格优先")] PriceFirst = 7,
 }
 
 /// <summary>
@@ -1023,6 +1030,7 @@ public enum RepositionType
     [Description("固定价差")]
     [ProtoEnum(Name = "FixedSpread")]
     FixedSpread = 1,
+    [Description("追价")] Chase = 2, [Description("不追价")] NotChase = 3, // 003's CondiConvert (code 0 chases)
 }
 
 
@@ -1054,7 +1062,8 @@ public enum StopType
     BreakEvent = 3,
     [Description("止盈")] StopWin = StopProfit, // 015's stop-loss-open name
     [Description("止盈")] TakeProfit = StopProfit, // 017's confirm-window name
-    [Description("保本")] Breakeven = BreakEvent, // 017's modify-window name
+    [Description("保本")] Breakeven = BreakEvent, // 017's modify-window name,
+    [Description("动态止损")] DynamicStopLoss = 4, // 003's CondiConvert: the dynamic trailing stop (server condition f1242)
 }
 
 /// <summary>
@@ -1157,7 +1166,9 @@ public enum SourceType
     /// <summary>
     /// HttpGateway端
     /// </summary>
-    HttpGateway = 5
+    HttpGateway = 5,
+    // the source names the condition server sends (003's CondiConvert)
+    SourceType_PC = PC, SourceType_APP = APP, SourceType_SDK = SDK, SourceType_Trader = Trader, SourceType_Condition = Condition, SourceType_HttpGateway = HttpGateway,
 }
 
 /// <summary>

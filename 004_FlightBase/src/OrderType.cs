@@ -32,5 +32,7 @@ namespace Flight.Base
         // the DIY-arbitrage state machine's (015) queue prices
         [Description("排队价")] Line = LINE, [Description("排队价+")] LineHedge = PARTICIPATE_IN_THE_QUEUE_PLUS,
         [Description("超价")] Over = OVER, [Description("指定价")] ExchReal = LMT, // 015's mouse orders: the price clicked
+        // 003's CondiConvert price codes: 8/12 the buy-one/sell-one price (019's BUY/SELL), 4 market-to-limit, 17 the overseas station price
+        Buy1 = BUY, Sell1 = SELL, [Description("市价转限价")] MarketToLimit = 14, [Description("外盘国际站报价")] StandingStandard = 15,
     }
 }

@@ -69,6 +69,8 @@ namespace  Flight.Base
         [Description("开仓")] OPEN = OPEN_INNER, CLOSE_TODAY, CLOSE_YESTERDAY,
         // the plain (GFD) command as the DIY-arbitrage state machine (015) names it
         [Description("GFD")] Order = Default, [Description("GFD")] None = Default, [Description("GFD")] OpenMarket = Default, // and 015's mouse orders
+        // 003's CondiConvert: the open/close command of a condition order
+        [Description("开仓")] Open = OPEN_INNER, [Description("平仓")] Close = 11,
     }
 
     /// <summary>

@@ -28,6 +28,7 @@ namespace Flight.Base
         Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
         stock = Stock, future = Futures, option = Options, none = None, // 015's product tabs
+        ProductClass_Metal = 18, // 003's CondiConvert: precious metals (instrument type 2)
     }
 
     /// <summary>

@@ -65,8 +65,8 @@ public enum SlidePriceType
     [ProtoEnum(Name = "Slippage")]
     [Description("滑点浮动")] Slippage = 1,
     [Description("滑点浮动")] TickPrice = Slippage, Percent = 2, [Description("非超价类型")] INVALID = None, // 019's condition orders
-    [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings,
-    [Description("无滑价")] NoSlide = None, [Description("限价")] LimitPrice = 3, [Description("委托价")] CommitPrice = 4, // 003's CondiConvert (slide codes 0 and 1)
+    [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
+    [Description("非超价类型")] NoSlide = None, [Description("直接值浮动")] LimitPrice = Direct, [Description("滑点浮动")] CommitPrice = Slippage, // the condition server's slide codes (003's CondiConvert)
 }
 
 /// <summary>
@@ -139,8 +139,8 @@ public enum TriggerPriceType
     /// 动态追踪
     /// </summary>
     [ProtoEnum(Name = "DynamicTrack")] DynamicTrack = 2,
-    PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names,
-    PriceSelf_Define = 3, // 003's CondiConvert: a take-profit with a self-defined price (f1241())
+    PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names
+    PriceSelf_Define = 3, // the latest-price trigger of the condition server's stops (003's CondiConvert)
 }
 
 /// <summary>
@@ -973,9 +973,8 @@ public enum RepositionStatus
     [Description("执行结束")]
     [ProtoEnum(Name = "End")]
     End = 6,
-    // the status codes of a reposition order's triggered order as 003's CondiConvert reads them
-    [Description("未触发")] Untouch = 7, [Description("已触发")] Touch = 8, [Description("部成")] PartTraded = 9, [Description("已成")] AllTraded = 10,
-    [Description("未成")] NotTraded = 11, [Description("已过期")] Expired = 12,
+    // the condition server's trigger-order states (003's CondiConvert)
+    [Description("信号触发,等待开始")] Touch = Triggered, [Description("初始化")] Untouch = Init, PartTraded = 7, AllTraded = 8, NotTraded = 9, Expired = 10,
 }
 
 /// <summary>
@@ -1008,8 +1007,9 @@ public enum RepositionConditionType
     [Description("固定价差移仓")]
     [ProtoEnum(Name = "FixedPriceSpread")]
     FixedPriceSpread = 3,
-    // the condition kinds 003's CondiConvert reads (codes 0-3)
-    [Description("仅价格")] PriceOnly = 4, [Description("仅时间")] TimeOnly = 5, [Description("时间优先")] TimeFirst = 6, [Description("价格优先")] PriceFirst = 7,
+    // the condition server's reposition condition codes (003's CondiConvert)
+    PriceOnly = 4, TimeOnly = 5, TimeFirst = 6, PriceFirst = 7,
+    None = -1, TriggerRepositionLastPrice = 8, // 013's reposition orders
 }
 
 /// <summary>
@@ -1030,7 +1030,8 @@ public enum RepositionType
     [Description("固定价差")]
     [ProtoEnum(Name = "FixedSpread")]
     FixedSpread = 1,
-    [Description("追价")] Chase = 2, [Description("不追价")] NotChase = 3, // 003's CondiConvert (code 0 chases)
+    Chase = 2, NotChase = 3, // the condition server's chase codes (003's CondiConvert)
+    Privotec310 = 4, // 013's reposition orders
 }
 
 
@@ -1062,8 +1063,8 @@ public enum StopType
     BreakEvent = 3,
     [Description("止盈")] StopWin = StopProfit, // 015's stop-loss-open name
     [Description("止盈")] TakeProfit = StopProfit, // 017's confirm-window name
-    [Description("保本")] Breakeven = BreakEvent, // 017's modify-window name,
-    [Description("动态止损")] DynamicStopLoss = 4, // 003's CondiConvert: the dynamic trailing stop (server condition f1242)
+    [Description("保本")] Breakeven = BreakEvent, // 017's modify-window name
+    DynamicStopLoss = 4, // the condition server's trailing stop-loss (003's CondiConvert)
 }
 
 /// <summary>
@@ -1167,7 +1168,7 @@ public enum SourceType
     /// HttpGateway端
     /// </summary>
     HttpGateway = 5,
-    // the source names the condition server sends (003's CondiConvert)
+    // the names the condition server sends (003's CondiConvert)
     SourceType_PC = PC, SourceType_APP = APP, SourceType_SDK = SDK, SourceType_Trader = Trader, SourceType_Condition = Condition, SourceType_HttpGateway = HttpGateway,
 }
 

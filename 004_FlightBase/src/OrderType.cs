@@ -34,5 +34,6 @@ namespace Flight.Base
         // the DIY-arbitrage state machine's (015) queue prices
         [Description("排队价")] Line = LINE, [Description("排队价+")] LineHedge = PARTICIPATE_IN_THE_QUEUE_PLUS,
         [Description("超价")] Over = OVER, [Description("指定价")] ExchReal = LMT, // 015's mouse orders: the price clicked
+        TOP = 16, BBO = 17, BOP = 18, // 015's keyboard orders (the price buttons SX, EE, SI)
     }
 }

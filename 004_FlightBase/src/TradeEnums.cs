@@ -131,7 +131,7 @@ namespace Flight.Base
         Execute,
         Abandon,
         // names the adapters spell differently
-        None = 0, Unknow = 0, Unknown = 0,
+        None = 0, Unknow = 0, Unknown = 0, NOL = None,
         ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
         ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
         OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO, CloseHis = CloseYesterday,

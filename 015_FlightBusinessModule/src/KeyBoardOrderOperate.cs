@@ -11,6 +11,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Jalsavan.Sdk;
+using VarietyInfo = Flight.Base.VarietyInfo;
 
 namespace Flight.BusinessModule
 {

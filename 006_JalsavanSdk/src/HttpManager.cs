@@ -802,6 +802,8 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("查询活动权限")] ActivityEquity = UserPermissionsReply,
         [System.ComponentModel.Description("获取报名详情")] ActivityEquityDetails = ActivitiesPermissions,
         [System.ComponentModel.Description("上传活动进度")] ReportActivityProgress = UploadActivitiesProgress,
+        [System.ComponentModel.Description("社区图片上传正式地址")] CommunityUploadImgUrl = UrlCommunityUploadImg,
+        [System.ComponentModel.Description("打开社区发帖窗口直接带有图片")] CommunityPostUrl = UrlCommunityWithImg,
     }
 
     /// <summary>

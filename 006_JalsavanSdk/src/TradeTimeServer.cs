@@ -79,7 +79,9 @@ namespace Jalsavan.Sdk
         {
             Open,
             NoTrading,
-            Closed
+            Closed,
+            // 018's names: 开市, 休市, 闭市
+            OpenMarket = Open, CloseMarket = NoTrading, SuspendMarket = Closed,
         }
 
         /// <summary>
@@ -129,7 +131,7 @@ namespace Jalsavan.Sdk
         /// Spans must be in ascending order. Before the first span or after the last span the
         /// market is Closed; gaps between spans are NoTrading; both ends of a span count as Open.
         /// </summary>
-        public static async Task<MarketStatus> IsTradeTime(Security security, DateTime time, bool isReplay, int tradeDate)
+        public static async Task<MarketStatus> IsTradeTime(Security security, DateTime time, bool isReplay = false, int tradeDate = 0)
         {
             var tii = await GetTradeTimeFromQuote(security, isReplay, tradeDate).ConfigureAwait(false);
 

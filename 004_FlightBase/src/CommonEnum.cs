@@ -368,7 +368,12 @@ public enum ChartGroupBusType
     /// <summary>
     /// 指标和拆单统计 (they keep their own multi-day count)
     /// </summary>
-    Statistics
+    Statistics,
+
+    // the chart groups 018's main chart group and its hosts name
+    Futures, Trend, MainChart, WarningCenter, BOTH, InBiGuan,
+    Indicator = Statistics, Diy = DiyPageGroup, DIY = DiyPageGroup, DiyGroup = DiyPageGroup, UserDefine = DiyPageGroup,
+    Quotation = QuotationChartGroup, Quote = QuotationChartGroup, MutilPeriodGroup = MultiPeriod,
 }
 
 /// <summary>

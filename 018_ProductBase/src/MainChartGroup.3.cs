@@ -15,13 +15,12 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Jalsavan.Sdk;
-using ConfigAccessor = Jalsavan.Sdk.AppService.ConfigAccessor;
+using static Jalsavan.Sdk.AppService;
 
 namespace Product.Base
 {
     public partial class MainChartGroup : Widget, ISecuritySettable, IMainChartGroupParamter, IMainChartGroupPageInteractive, IChartGroupMouseOver, IDiyConfig, IDiyMenuItemSettable, IHotKeyboardGlobal, IChartPeriodLinkage
     {
-        private Grid _parentGrid;
 
         #region 初始化图组与菜单
 

@@ -5,6 +5,7 @@ using Privotec.CompositeControl;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
+using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.Util;
 using System;

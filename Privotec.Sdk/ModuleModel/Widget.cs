@@ -23,7 +23,7 @@ namespace Privotec.Sdk.ModuleModel
         /// <summary>
         /// The group whose linkage (security, period) the widget follows.
         /// </summary>
-        public WidgetGroups CastGroup { get; set; }
+        public WidgetGroup CastGroup { get; set; }
 
         public virtual bool isLogicSealMember { get; set; }
 

@@ -29,6 +29,11 @@ namespace Privotec.Sdk
 
         public bool IsPrimary { get; }
 
+        /// <summary>
+        /// The window's page host, when it is the window's content.
+        /// </summary>
+        public MainWidget MainWidget => Content as MainWidget;
+
         public string ConfigDirectory => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", InnerUser.GetUserAccount() ?? string.Empty, "MultiScreen", ID ?? string.Empty);
 
         public SimplePageConfig RightSmallChartConfig { get; } = new SimplePageConfig();

@@ -12,5 +12,10 @@ namespace Privotec.Interface
         public Security NewSecurity { get; set; }
 
         public List<Security> ListSecurity { get; set; }
+
+        /// <summary>
+        /// Where the request came from, which decides how the receiver handles it.
+        /// </summary>
+        public WhereFromType FromType { get; set; }
     }
 }

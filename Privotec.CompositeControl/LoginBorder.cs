@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Privotec.CompositeControl.Trade
+namespace Privotec.CompositeControl
 {
     /// <summary>
-    /// The line under a login input; its brush shows whether the input has the focus.
+    /// The underline of a login field, recoloured by its owner as the field gains and loses focus.
     /// </summary>
     public class LoginBorder : Border
     {
@@ -12,7 +12,6 @@ namespace Privotec.CompositeControl.Trade
         {
             Height = 1;
             BorderThickness = new Thickness(0, 0, 0, 1);
-            Margin = new Thickness(0, 0, 0, 8);
             SnapsToDevicePixels = true;
         }
     }

@@ -1,5 +1,9 @@
+using System;
 using System.Linq;
 using System.Windows;
+using System.Windows.Input;
+using Flight.Base;
+using Privotec.Interface;
 using System.Windows.Media;
 using Privotec.UI.Controls;
 
@@ -10,12 +14,32 @@ namespace Privotec.CompositeControl
     /// keeps its resize border; the other trade windows and dialogs are fixed in size unless the
     /// caller sets ResizeMode itself.
     /// </summary>
-    public class TradeWindow : PrivotecWindow
+    public class TradeWindow : PrivotecWindow, IHotKeyboardGlobal
     {
         public TradeWindow(bool isMain)
         {
             IsMain = isMain;
             ResizeMode = isMain ? ResizeMode.CanResize : ResizeMode.NoResize;
+            PreviewKeyDown += (sender, e) => PreviewKeyDownAction?.Invoke(HotKeys.Of(e), this, e);
+            KeyDown += (sender, e) => KeyDownAction?.Invoke(HotKeys.Of(e), this, e);
+        }
+
+        /// <summary>
+        /// Called with the hotkey a key press stands for, before the press goes down the tree.
+        /// </summary>
+        public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+
+        /// <summary>
+        /// Called with the hotkey a key press stands for, once the window's content let it pass.
+        /// </summary>
+        public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
+
+        /// <summary>
+        /// The window's background follows the theme brush <paramref name="brushKey"/>.
+        /// </summary>
+        public void SetBackgroundKey(string brushKey)
+        {
+            SetResourceReference(BackgroundProperty, brushKey);
         }
 
         /// <summary>

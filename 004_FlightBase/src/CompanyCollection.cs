@@ -55,7 +55,15 @@ namespace Flight.Base
         /// </summary>
         public static bool IsStockAccount(BrokerAccount account)
         {
-            var type = GetCounter(account)?.CounterType;
+            return IsStockCounter(GetCounter(account));
+        }
+
+        /// <summary>
+        /// A stock counter: the Shanghai/Shenzhen stock counters.
+        /// </summary>
+        public static bool IsStockCounter(Counter counter)
+        {
+            var type = counter?.CounterType;
             return type == CounterType.沪深股票柜台 || type == CounterType.HXStock || type == CounterType.XTP;
         }
 
@@ -64,7 +72,15 @@ namespace Flight.Base
         /// </summary>
         public static bool IsStockOptionAccount(BrokerAccount account)
         {
-            var type = GetCounter(account)?.CounterType;
+            return IsStockOptionCounter(GetCounter(account));
+        }
+
+        /// <summary>
+        /// A stock-option counter.
+        /// </summary>
+        public static bool IsStockOptionCounter(Counter counter)
+        {
+            var type = counter?.CounterType;
             return type == CounterType.证券期权柜台 || type == CounterType.个股期权 || type == CounterType.个股期权1
                 || type == CounterType.StockOption || type == CounterType.LTS;
         }

@@ -802,6 +802,7 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("查询活动权限")] ActivityEquity = UserPermissionsReply,
         [System.ComponentModel.Description("获取报名详情")] ActivityEquityDetails = ActivitiesPermissions,
         [System.ComponentModel.Description("上传活动进度")] ReportActivityProgress = UploadActivitiesProgress,
+        [System.ComponentModel.Description("模拟交易大赛地址")] SimulateMatchList = SimulateMatchAccountUrl, [System.ComponentModel.Description("获取模拟交易账户")] SimulateAccount = GetMoNiAccountUrl,
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ namespace Flight.Product
                 {
                     return new ResultInfo<string>(-1, "ContosoID为空");
                 }
-                string encodeID = CryptoUtil.Cryptography.UrlEncode(EncryptOrg.DESEncrypt2(jalsavanUserID, "YOUR_DES_KEY"));
+                string encodeID = Privotec.Util.CryptoUtil.Cryptography.UrlEncode(EncryptOrg.DESEncrypt2(jalsavanUserID, "YOUR_DES_KEY"));
                 string url = HttpManager.GetReplaceUrl(UrlType.SimulateMatchList) ?? "";
                 string ck = await CookieManager.ForceGetCookie();
                 string ret = await HttpHelper.HttpGetStringAsync(url, "application/x-www-form-urlencoded", 4000,null,ck);

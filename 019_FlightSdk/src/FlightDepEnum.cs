@@ -25,6 +25,7 @@ namespace Flight.Sdk
         TradeList,
         // names the trade windows spell
         None = none, LeftDown = click,
+        Default = none,
     }
     /// <summary>
     /// 键盘按键动作
@@ -40,5 +41,6 @@ namespace Flight.Sdk
         // input names the query, strategy, settings and multi-account windows spell
         Btn, Button, Click, ClickButton, CustomControl, Default, DoubleMouseRightBtn, DrawlinePanel, ETH_Clk, Enter, F3, F4, F6Key, FWidgetkey, Feature, KBShow, KNone, Keyboard, Logical, Menu, MenuMouse, Mouse, MouseClick, MultiTradeUnPwd, NULL, NUll, NormalOrder, Right,
         RightMouseButton, SecondMouseLeft, SmarkTrade, Tab, Trade, UseNoAction, UserInput, Value_3, eKeyPosition, 关键提示弹窗确认, 切换页面, 右键盘, 系统按钮, 鼠标左键, 鼠标点击,
+        Code_Enter = Enter, MouseDown = MouseClick,
     }
 }

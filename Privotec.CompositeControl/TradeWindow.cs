@@ -2,9 +2,11 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Flight.Base;
 using Privotec.Interface;
-using System.Windows.Media;
 using Privotec.UI.Controls;
 
 namespace Privotec.CompositeControl
@@ -12,7 +14,8 @@ namespace Privotec.CompositeControl
     /// <summary>
     /// The window of the trading screens. A main window (the trade main windows, account analysis)
     /// keeps its resize border; the other trade windows and dialogs are fixed in size unless the
-    /// caller sets ResizeMode itself.
+    /// caller sets ResizeMode itself. Like the hotkey controls, it hands its key presses, with the
+    /// hotkey they stand for, to the handlers its screen adds.
     /// </summary>
     public class TradeWindow : PrivotecWindow, IHotKeyboardGlobal
     {
@@ -20,18 +23,24 @@ namespace Privotec.CompositeControl
         {
             IsMain = isMain;
             ResizeMode = isMain ? ResizeMode.CanResize : ResizeMode.NoResize;
-            PreviewKeyDown += (sender, e) => PreviewKeyDownAction?.Invoke(HotKeys.Of(e), this, e);
-            KeyDown += (sender, e) => KeyDownAction?.Invoke(HotKeys.Of(e), this, e);
         }
 
         /// <summary>
-        /// Called with the hotkey a key press stands for, before the press goes down the tree.
+        /// True for a main window with a resize border.
         /// </summary>
-        public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        public bool IsMain { get; }
 
         /// <summary>
-        /// Called with the hotkey a key press stands for, once the window's content let it pass.
+        /// The program's own icon, for the caption bars the trade windows draw themselves.
         /// </summary>
+        protected static ImageSource CreateIconImageSource()
+        {
+            using var icon = System.Drawing.Icon.ExtractAssociatedIcon(System.Reflection.Assembly.GetEntryAssembly().Location);
+            return Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+        }
+
+        public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
 
         /// <summary>
@@ -42,10 +51,17 @@ namespace Privotec.CompositeControl
             SetResourceReference(BackgroundProperty, brushKey);
         }
 
-        /// <summary>
-        /// True for a main window with a resize border.
-        /// </summary>
-        public bool IsMain { get; }
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            PreviewKeyDownAction?.Invoke(HotKeys.Of(e), this, e);
+            if (!e.Handled) base.OnPreviewKeyDown(e);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            KeyDownAction?.Invoke(HotKeys.Of(e), this, e);
+            if (!e.Handled) base.OnKeyDown(e);
+        }
 
         /// <summary>
         /// Shows the window modally over its owner (else the active window), which is dimmed by a

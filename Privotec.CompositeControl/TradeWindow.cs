@@ -43,6 +43,14 @@ namespace Privotec.CompositeControl
 
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
 
+        /// <summary>
+        /// The window's background follows the theme brush <paramref name="brushKey"/>.
+        /// </summary>
+        public void SetBackgroundKey(string brushKey)
+        {
+            SetResourceReference(BackgroundProperty, brushKey);
+        }
+
         protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
             PreviewKeyDownAction?.Invoke(HotKeys.Of(e), this, e);

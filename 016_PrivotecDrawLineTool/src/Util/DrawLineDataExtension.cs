@@ -11,6 +11,15 @@ namespace Flight.Base
     {
         #region 格式化处理
 
+        /// <summary>
+        /// A double as grid text; a value a counter left unfilled (NaN, infinite or double.MaxValue)
+        /// shows as <paramref name="invalid"/>.
+        /// </summary>
+        public static string DoubleToString(this double value, string invalid = "--")
+        {
+            return double.IsNaN(value) || double.IsInfinity(value) || value == double.MaxValue ? invalid : value.ToString();
+        }
+
 
         /// <summary>
         /// double版，将文本转换为double数值

@@ -505,6 +505,9 @@ public enum ConditionStatus
     Unverified,
     [Description("运行中")] WaitingForRunning = Running,
     Uncertain = Unverified,
+    // names the stop-order and condition grids spell: their tabs (running, executed, failed) and row states
+    [Description("运行中")] 运行中 = Running, [Description("运行中")] Untriggered = Running, [Description("已暂停")] 已暂停 = Paused, [Description("已触发")] 已触发 = Triggered, [Description("已触发")] 成功已执行 = Triggered, [Description("已触发")] 已完成 = Triggered, [Description("已触发")] Matched = Triggered,
+    [Description("错误")] 失败运行终止 = Error, [Description("委托错误")] 执行失败 = OrderError, 已生效 = Valid, 已发送 = HasOrder, 发送中 = Unverified, 已删除 = Deleted, [Description("全部")] 全部 = 17,
 }
 
 [ProtoContract]

@@ -1010,6 +1010,8 @@ public enum RepositionConditionType
     [Description("固定价差移仓")]
     [ProtoEnum(Name = "FixedPriceSpread")]
     FixedPriceSpread = 3,
+    // names the reposition windows spell
+    [Description("到期自动移仓")] FixedTime = SetStartDate, [Description("直接移仓")] StartUpDelay = StartStraight, [Description("跟随主力移仓")] FollowMainContract = FollwMainForce, [Description("跟随主力移仓")] ByMain = FollwMainForce, [Description("固定价差移仓")] FollowMainOther = FixedPriceSpread,
 }
 
 /// <summary>

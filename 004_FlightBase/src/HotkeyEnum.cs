@@ -833,5 +833,8 @@ namespace Flight.Base
         UnGlobalKey = 115,
         #endregion
         Trade_OpenMainWindow = TradeMainWindowVisible, ChangeWindows = TradeMainWindowVisible,
+        // names the trade windows spell: closing a window is the Esc key; the stock-option, transfer, settlement and condition keys are their own
+        Esc = EscExtension, Escape = EscExtension, CancelOperation = EscExtension, CloseSaveAsWindow = EscExtension, TitleBarClose = EscExtension, 关闭当前窗口 = EscExtension, SwitchAccount = TradeSwitch, TransferSetting = BankTransfer,
+        AccountDetailQuery = 200, StockOptionAccountBalanceQuery, TransferHistory, NextTransferPage, PrevTransferPage, Restart, MainContractLock, OpenOrder, EnableConditionLineHotkey, EnableConditionWindowHotkey, EnableStopLossHotkey,
     }
 }

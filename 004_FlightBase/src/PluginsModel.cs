@@ -67,6 +67,9 @@ namespace  Flight.Base
         [Description("开仓")] OPEN_INNER, [Description("先平后开")] CLOSE_THEN_OPEN, [Description("先开后平")] OPEN_THEN_CLOSE,
         // the open/close commands of 019's condition orders
         [Description("开仓")] OPEN = OPEN_INNER, CLOSE_TODAY, CLOSE_YESTERDAY,
+        [Description("开仓")] Open = OPEN_INNER, Close = 9, // 003's CondiConvert
+        // the smart-trade panel's automatic open/close, and the DIY-arbitrage combined order
+        [Description("自动开平")] Auto = 10, Arbitrage = Combine,
     }
 
     /// <summary>

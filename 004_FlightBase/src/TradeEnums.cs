@@ -64,6 +64,9 @@ namespace Flight.Base
         Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
         PartDealed = PartialDealed, WaitingForOpen = New, Sending = New,
+        // names the order grids and the stock-option board spell
+        CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
+        Submitted = Submit, PendingSubmit = New,
     }
 
     /// <summary>
@@ -120,6 +123,8 @@ namespace Flight.Base
         // names the adapters spell differently
         Buy = Long, LONG = Long, Sell = Short, SHORT = Short,
         Net = 2, NetPos = Net, Flat = 3, Unknow = Flat,
+        // names the grid strategy, toolbar and stop grids spell (a buy-to-close position is short)
+        多 = Long, long_pos = Long, Shortage = Short, short_pos = Short, BuyClose = Short,
     }
 
     /// <summary>

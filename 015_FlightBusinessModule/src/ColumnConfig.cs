@@ -47,6 +47,8 @@ namespace Flight.BusinessModule
         TextLink = 1,
         ShowTip = 2,
         Combox = 3,
+        // names the query grids spell: link columns, and columns that answer a click (a code that jumps to its chart, an account with its details) with a hand cursor and tip
+        链接类型 = TextLink, link = TextLink, HyperLink = TextLink, Underline = TextLink, 按钮类型 = ShowTip, CtrlToSkip = ShowTip, DblClickToSkip = ShowTip, Code = ShowTip, SymbolCode = ShowTip, FuturesStyle = ShowTip, AccountDetail = ShowTip, FetchName = ShowTip,
     }
 
     public enum ColumnType

@@ -55,5 +55,8 @@ namespace Flight.BusinessModule
         /// </summary>
         [System.ComponentModel.Description("删除全部策略")]
         DeleteAll,
+        // names the strategy grids spell
+        [System.ComponentModel.Description("开始")] START = Start, [System.ComponentModel.Description("暂停")] PAUSE = Pause, [System.ComponentModel.Description("暂停")] Stop = Pause, [System.ComponentModel.Description("结束")] CLOSE = End,
+        [System.ComponentModel.Description("开始全部策略")] STARTALL = StartAll, [System.ComponentModel.Description("开始全部策略")] StatyAll = StartAll, [System.ComponentModel.Description("暂停全部策略")] PAUSEALL = StopAll, [System.ComponentModel.Description("暂停全部策略")] PauseAll = StopAll, [System.ComponentModel.Description("结束全部策略")] CLOSEALL = EndAll,
     }
 }

@@ -1025,6 +1025,8 @@ public enum RepositionConditionType
     // the condition server's reposition condition codes (003's CondiConvert)
     PriceOnly = 4, TimeOnly = 5, TimeFirst = 6, PriceFirst = 7,
     None = -1, TriggerRepositionLastPrice = 8, // 013's reposition orders
+    // names the reposition windows spell
+    [Description("到期自动移仓")] FixedTime = SetStartDate, [Description("直接移仓")] StartUpDelay = StartStraight, [Description("跟随主力移仓")] FollowMainContract = FollwMainForce, [Description("跟随主力移仓")] ByMain = FollwMainForce, [Description("固定价差移仓")] FollowMainOther = FixedPriceSpread,
 }
 
 /// <summary>

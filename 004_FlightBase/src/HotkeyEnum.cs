@@ -860,5 +860,8 @@ namespace Flight.Base
         [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开策略管理", true, false, true, false)]
         F12 = 127,
         #endregion
+        // names the trade windows spell: closing a window is the Esc key; the stock-option, transfer, settlement and condition keys are their own
+        Esc = EscExtension, Escape = EscExtension, CancelOperation = EscExtension, CloseSaveAsWindow = EscExtension, TitleBarClose = EscExtension, 关闭当前窗口 = EscExtension, SwitchAccount = TradeSwitch, TransferSetting = BankTransfer,
+        AccountDetailQuery = 200, StockOptionAccountBalanceQuery, TransferHistory, NextTransferPage, PrevTransferPage, Restart, MainContractLock, OpenOrder, EnableConditionLineHotkey, EnableConditionWindowHotkey, EnableStopLossHotkey,
     }
 }

@@ -64,6 +64,8 @@ namespace Flight.Base
         Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
         PartDealed = PartialDealed, WaitingForOpen = New, Sending = New,
+        // the DIY-arbitrage state machine's names (015)
+        Error = Rejected, PartFilled = PartialDealed, FILLED = AllDealed,
     }
 
     /// <summary>

@@ -1,0 +1,65 @@
+using System.Windows;
+using System.Windows.Controls;
+using Jalsavan.Sdk;
+using Privotec.Interface.Rpc;
+using Privotec.UI.Controls;
+
+namespace Privotec.CompositeControl.SystemSetting
+{
+    /// <summary>
+    /// The system settings window, one at a time. It holds the settings the commit's callers open
+    /// it for: the trade lock (switched through ITradeLockManagerService).
+    /// </summary>
+    public class SystemSettingWindow
+    {
+        private static SystemSettingWindow instance;
+        private CheckBox tradeLockBox;
+
+        public static SystemSettingWindow GetInstance() => instance ?? (instance = new SystemSettingWindow());
+
+        /// <summary>
+        /// The window while it is open, else the last one shown (null before the first).
+        /// </summary>
+        public PrivotecWindow PrivotecWindow { get; private set; }
+
+        public bool Visible => PrivotecWindow != null && PrivotecWindow.IsVisible;
+
+        /// <summary>
+        /// Shows the window modally over a dimmed owner.
+        /// </summary>
+        public bool? ShowDialogWithLayer()
+        {
+            var window = new TradeWindow(false)
+            {
+                Width = 420,
+                SizeToContent = SizeToContent.Height,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+            };
+            window.SetTitleContent("系统设置");
+            window.EnableEscapeQuit();
+            window.Content = MakeContent();
+            PrivotecWindow = window;
+            return window.ShowDialogWithLayer();
+        }
+
+        /// <summary>
+        /// Puts the focus on the trade lock switch.
+        /// </summary>
+        public void SetTradeLockFocus()
+        {
+            tradeLockBox?.Focus();
+        }
+
+        private UIElement MakeContent()
+        {
+            var service = AppService.GetService<ITradeLockManagerService>();
+            tradeLockBox = new CheckBox { Content = "开启交易锁", IsChecked = service?.IsLock == true, Margin = new Thickness(0, 8, 0, 0) };
+            tradeLockBox.Checked += (s, e) => service?.TradeLockStatusChange(true);
+            tradeLockBox.Unchecked += (s, e) => service?.TradeLockStatusChange(false);
+            var panel = new StackPanel { Margin = new Thickness(20, 16, 20, 20) };
+            panel.Children.Add(new TextBlock { Text = "交易安全" });
+            panel.Children.Add(tradeLockBox);
+            return panel;
+        }
+    }
+}

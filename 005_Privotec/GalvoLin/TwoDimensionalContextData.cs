@@ -1,0 +1,9 @@
+namespace GalvoLin
+{
+    /// <summary>
+    /// The data of a chart with an X and a Y axis.
+    /// </summary>
+    public class TwoDimensionalContextData : ContextData
+    {
+    }
+}

@@ -80,13 +80,14 @@ namespace Flight.BusinessModule
         }
 
         /// <summary>
-        /// The orders that send one leg's volume: Open and Close as the leg's side says (a sell
-        /// strategy turns each leg around), Auto through the two-key rule (close what the position
-        /// allows, open the rest).
+        /// The orders that send one leg's volume on the leg's side (the order window has already
+        /// turned the legs of a sell strategy around): Open opens, Close closes the opposite
+        /// position, Auto goes through the two-key rule (close what the position allows, open the
+        /// rest).
         /// </summary>
         public static async Task<ResultInfo<List<SendOrderArg>>> GetSendOrderArgList(DiyArbiStrategy strategy, DiyArbitrageLegOrderArg legArg, int volume, double price)
         {
-            var orderSide = strategy.OrderSide == OrderSide.Buy ? legArg.OrderSide : legArg.OrderSide.Reverse();
+            var orderSide = legArg.OrderSide;
             var orderArgs = new List<SendOrderArg>();
             if (strategy.Offset == DiyArbitrageOffset.Auto)
             {
@@ -111,7 +112,7 @@ namespace Flight.BusinessModule
             {
                 // a buy closes a short position, a sell a long one
                 var side = orderSide == OrderSide.Buy ? PosSide.Short : PosSide.Long;
-                orderArgs.AddRange(TradeHelper.GetCloseOrderArgs(side, legArg.OrderCode, strategy.BrokerAccount, volume, price));
+                orderArgs.AddRange(TradeHelper.GetCloseOrderArgs(side, legArg.OrderCode, strategy.BrokerAccount, volume, price, legArg.HedgeFlag));
             }
             foreach (var arg in orderArgs)
             {

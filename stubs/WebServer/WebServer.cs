@@ -14,6 +14,9 @@
 // - the paid services (Level-2, CME real-time) and the feature access (/api/User signs a passport
 //   in for a bearer token, /api/AppAccess answers a feature's access): every product and feature
 //   is unpaid and a free trial used; only a test's own SetEntitlement call grants one until a time.
+// - the trade activities: the products a user holds (user_authorities: the entitlements by product
+//   name), the activities joined (enter_state: the entitlements named ..._APP_ID) and the progress
+//   reports posted (kept in ActivityReports).
 using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Net;
@@ -61,6 +64,9 @@ namespace WebServer
         public int Port { get; }
 
         public AccountAnalysisService AccountAnalysis { get; } = new AccountAnalysisService();
+
+        /// <summary>The activity progress reports posted, as their JSON bodies.</summary>
+        public ConcurrentQueue<string> ActivityReports { get; } = new ConcurrentQueue<string>();
 
         /// <summary>Adds or replaces a row of the code table, as a change since now.</summary>
         public void AddCode(string row)
@@ -210,6 +216,13 @@ namespace WebServer
                     bool entitled = _entitlements.TryGetValue(alias, out DateTime until) && until > DateTime.UtcNow;
                     // AppAccessType: 0 no permission, 2 accessible.
                     return Json(new { is_success = true, AppAlias = alias, AccessTimes = 0, LimitHours = 0, FirstTime = DateTime.Today, AppAccessType = entitled ? 2 : 0, TipMessage = entitled ? string.Empty : "no permission" });
+                case "/activity/user_authorities":
+                    return Json(new { Code = "0", Msg = "success", Data = _entitlements.Where(e => e.Value > DateTime.UtcNow && !e.Key.EndsWith("_APP_ID")).Select(e => new { Product_Id = e.Key, Product_Name = e.Key, Expire_Time = UnixMilliseconds(e.Value) }) });
+                case "/activity/enter_state":
+                    return Json(new { Code = "0", Msg = "success", Data = _entitlements.Where(e => e.Value > DateTime.UtcNow && e.Key.EndsWith("_APP_ID")).Select(e => new { Activity_Id = e.Key, Activity_Name = e.Key, Enter_Time = DateTime.Today }) });
+                case "/activity/upload_progress":
+                    ActivityReports.Enqueue(requestBody);
+                    return Json(new { Code = "0", Msg = "success" });
                 case "/cookie":
                     return Cookie(request, response);
                 case "/security/rsa/key":

@@ -644,6 +644,8 @@ public enum FlightState
     // the state 017 gives when every trade window is closed
     Unkown = NotStart,
     Start = NotStart, Balance = Logined,
+    // 013's FutureOrderHelper: not logged in, logged in with the trade main window open, logged in with it closed
+    NoLogin = NotStart, LoginAndTradeMain = Logined, LoginNoTradeMain = 3,
 }
 
 /// <summary>

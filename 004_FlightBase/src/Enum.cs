@@ -21,6 +21,8 @@ public enum TradeLayoutControlType
     /// 行情面板
     /// </summary>
     QuoteBoard,
+    // the areas a layout lists by name (019 UserManager.ChangeLayoutType), and the title bar's names of the boards
+    ChartArea = 3, QuoteArea = 4, TradeArea = 5, Positions = PositionBoard, SmartTrading = SmartTradeBoard, Market = QuoteBoard,
 }
 
 /// <summary>
@@ -740,6 +742,7 @@ public enum MsgType
     NormeVikSencondUserList = 5005,
 
     WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
+    PrivotecCmd = ShowExitWindow, PrivotecQuery = 650,
 }
 
 /// <summary>
@@ -928,6 +931,7 @@ public enum StartType
     Trade_StockOption = StockOptionTradeMainWindow, Trade_MultiAccount = MultiAccountControl, Trade_Contract_Series = 31, AccountSwitch = ChangeAccount,
     StockOptionStart = StockOptionTradeMainWindow,
     ProgramStart = NormalMode, AccountLogin = 32, AccountSwitchFromSwitcher = 33,
+    StartViewWindow = 34,
 }
 
 /// <summary>

@@ -833,5 +833,7 @@ namespace Flight.Base
         UnGlobalKey = 115,
         #endregion
         Trade_OpenMainWindow = TradeMainWindowVisible, ChangeWindows = TradeMainWindowVisible,
+        ChangeSimpleAndDetailMarket = 116, // 切换盘口 (the quote board's five/ten levels)
+        Embed = TradeEmbedded, AccountBalance = MaiginMonitoring, Layout = TradeLayout, ReFresh = TradeRefresh, OrderWindow = KeyBoardOrder, SetWindow = TradeSetting, Close = CloseTradeMainWindow,
     }
 }

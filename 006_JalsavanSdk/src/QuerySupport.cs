@@ -1183,7 +1183,7 @@ namespace Jalsavan.Sdk
             }
             return varietyCode;
         }
-        public static string GetJALSAVANCode(Code_F code)
+        public static string GetJALSAVANCode(this Code_F code)
         {
             // Bad codes and codes without a code model give an empty string.
             if (code.IsBad)
@@ -1196,7 +1196,7 @@ namespace Jalsavan.Sdk
             }
             return string.Empty;
         }
-        public static string GetJALSAVANMarket(Code_F code)
+        public static string GetJALSAVANMarket(this Code_F code)
         {
             if (code.IsBad || code.CodeModel == null)
             {

@@ -11,6 +11,8 @@ namespace Flight.BusinessModule
         PositionPanel,
         System,
         UserClick,
+        TabSwitch = UserClick,
+        MenuForce = UserSelection,
     }
 
 }

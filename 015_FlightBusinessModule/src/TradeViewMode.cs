@@ -11,6 +11,7 @@ namespace Flight.BusinessModule
         Normal,
 
         [Description("合并模式")]
-        Merged
+        Merged,
+        RecapMode = Merged,
     }
 }

@@ -15,6 +15,8 @@ using Privotec.UI.Controls;
 using Jalsavan.Sdk;
 using Privotec.Util;
 using Flight.BusinessModule;
+using Privotec.CompositeControl;
+using Privotec.UI.StandardWindows;
 
 namespace Flight.Product
 {

@@ -29,6 +29,8 @@ namespace Flight.Sdk
         Button1 = click, Click = click, Clk_Left = click, Confirm = click, Left = click, LeftButton = click, LeftClick = click, LeftMouseButton = click, MLeftClick = click, MouseLeftButtonDown = click, MouseUp = click, NMouseLeft = click, HandUp = click,
         SingleLeftPress = click, Trade = click, 单击 = click, 左键点击 = click, 点击 = click, Double = d_click, DoubleClick = d_click, LeftDoubleButton = d_click, 左键双击事件 = d_click,
         Default = none, NULL = none, Null = none, Normal = none, Undefine = none, UseNoAction = none, Value_0 = none, 无 = none, utc = none, F4Key = none, PressKey = none, Text_change_TabSheet = none,
+        Unknown = none,
+        LeftButtonDown = click,
     }
     /// <summary>
     /// 键盘按键动作
@@ -45,5 +47,7 @@ namespace Flight.Sdk
         Btn, Button, Click, ClickButton, CustomControl, Default, DoubleMouseRightBtn, DrawlinePanel, ETH_Clk, Enter, F3, F4, F6Key, FWidgetkey, Feature, KBShow, KNone, Keyboard, Logical, Menu, MenuMouse, Mouse, MouseClick, MultiTradeUnPwd, NULL, NUll, NormalOrder, Right,
         RightMouseButton, SecondMouseLeft, SmarkTrade, Tab, Trade, UseNoAction, UserInput, Value_3, eKeyPosition, 关键提示弹窗确认, 切换页面, 右键盘, 系统按钮, 鼠标左键, 鼠标点击,
         Code_Enter = Enter, MouseDown = MouseClick,
+        ShortCut = Keyboard, Klick = MouseClick, Hotkey = Keyboard,
+        CAPSLOCK = Keyboard,
     }
 }

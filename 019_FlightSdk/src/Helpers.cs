@@ -112,7 +112,7 @@ public static class FlightHelpers
     }
 
 
-    public static T? DeepCopy<T>(T source)
+    public static T? DeepCopy<T>(this T source)
     {
         // Strings, value types and null are returned as they are; lists are shared by reference,
         // not copied.

@@ -17,6 +17,11 @@ namespace Privotec.UI.Controls
             }
         }
 
+        public static void AddRow(this Grid grid, GridLength height)
+        {
+            grid.RowDefinitions.Add(new RowDefinition { Height = height });
+        }
+
         public static void AddColumns(this Grid grid, params GridLength[] widths)
         {
             foreach (var width in widths)

@@ -21,6 +21,8 @@ public enum TradeLayoutControlType
     /// 行情面板
     /// </summary>
     QuoteBoard,
+    // the areas a layout lists by name (019 UserManager.ChangeLayoutType), and the title bar's names of the boards
+    ChartArea = 3, QuoteArea = 4, TradeArea = 5, Positions = PositionBoard, SmartTrading = SmartTradeBoard, Market = QuoteBoard,
 }
 
 /// <summary>
@@ -752,6 +754,7 @@ public enum MsgType
     NormeVikSencondUserList = 5005,
 
     WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
+    PrivotecCmd = ShowExitWindow, PrivotecQuery = 650,
 }
 
 /// <summary>
@@ -946,6 +949,7 @@ public enum StartType
     WithPositionOrder = TradeMainWindow, StockOptionTradeNot = StockOptionTradeMainWindow, FutureAccountPasswordChg = SettleQryAndMfyPwd, FutureAccountQuery = SettleQryAndMfyPwd,
     FutureMarginMonitoring = CFMMC, FutureTransfer = TranferAccount, StockOptionAccountQuery = StockOptionSettleQryAndMfyPwd, StockOptionMarginMonitoring = StockOptionCFMMC,
     StockOptionTransfer = StockOptionTranferAccount, QuoteTradeConditionOrder = ConditionLine,
+    StartViewWindow = 34,
 }
 
 /// <summary>

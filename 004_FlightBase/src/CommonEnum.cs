@@ -368,7 +368,12 @@ public enum ChartGroupBusType
     /// <summary>
     /// 指标和拆单统计 (they keep their own multi-day count)
     /// </summary>
-    Statistics
+    Statistics,
+
+    // the chart groups 018's main chart group and its hosts name
+    Futures, Trend, MainChart, WarningCenter, BOTH, InBiGuan,
+    Indicator = Statistics, Diy = DiyPageGroup, DIY = DiyPageGroup, DiyGroup = DiyPageGroup, UserDefine = DiyPageGroup,
+    Quotation = QuotationChartGroup, Quote = QuotationChartGroup, MutilPeriodGroup = MultiPeriod,
 }
 
 /// <summary>
@@ -507,10 +512,14 @@ public enum ConditionStatus
     [ProtoEnum(Name = "Unverified")]
     Unverified,
     [Description("运行中")] WaitingForRunning = Running,
+    Uncertain = Unverified,
     // the condition server's order states (003's CondiConvert, 013, 017)
     [Description("运行中")] Untouch = Running, [Description("运行中")] Untriggered = Running, [Description("已触发")] Touch = Triggered, [Description("已取消")] Cancel = Canceled,
     [Description("运行中")] Active = Running, [Description("运行中")] Unknown = Running, [Description("已暂停")] Suspended = Paused, [Description("已触发")] StopOrderTriggered = Triggered,
     PartTraded = 17, AllTraded = 18, NotTraded = 19, PartCanceled = 20,
+    // names the stop-order and condition grids spell: their tabs (running, executed, failed) and row states
+    [Description("运行中")] 运行中 = Running, [Description("已暂停")] 已暂停 = Paused, [Description("已触发")] 已触发 = Triggered, [Description("已触发")] 成功已执行 = Triggered, [Description("已触发")] 已完成 = Triggered, [Description("已触发")] Matched = Triggered,
+    [Description("错误")] 失败运行终止 = Error, [Description("委托错误")] 执行失败 = OrderError, 已生效 = Valid, 已发送 = HasOrder, 发送中 = Unverified, 已删除 = Deleted, [Description("全部")] 全部 = 21,
 }
 
 [ProtoContract]
@@ -526,6 +535,7 @@ public enum ConditionType
     TimeOpenTrade,
     // 015's risk check: a price order keeps its price in Condition, a time-price one in ConditionAdded
     PriceLowerThanEqual = Price, PriceHigherThanEqual = TimePrice,
+    PriceCondition = Price,
     [Description("时间价格条件单")] PriceAndTime = TimePrice, DelayTime = 4, // 003's CondiConvert
     // 013's condition orders: a price (f108/f109), a time (f181), a time-and-price (f1812) and an opening (f64) trigger
     [Description("价格条件单")] Direct = Price, [Description("时间条件单")] Hang = Time, [Description("时间价格条件单")] HangAndDirect = TimePrice, Open = DelayTime,
@@ -537,7 +547,9 @@ public enum DataGridName
     /// 持仓明细
     /// </summary>
     Reposition,
-    SmartTrade
+    SmartTrade,
+    // the grid names 017's strategy and reposition grids save their columns under
+    StrategyManageControl, RePositionManageControlDataGrid,
 }
 
 /// <summary>
@@ -631,6 +643,7 @@ public enum FlightState
     Login = Logined,
     // the state 017 gives when every trade window is closed
     Unkown = NotStart,
+    Start = NotStart, Balance = Logined,
     // 013's FutureOrderHelper: not logged in, logged in with the trade main window open, logged in with it closed
     NoLogin = NotStart, LoginAndTradeMain = Logined, LoginNoTradeMain = 3,
 }

@@ -21,6 +21,8 @@ public enum TradeLayoutControlType
     /// 行情面板
     /// </summary>
     QuoteBoard,
+    // the areas a layout lists by name (019 UserManager.ChangeLayoutType), and the title bar's names of the boards
+    ChartArea = 3, QuoteArea = 4, TradeArea = 5, Positions = PositionBoard, SmartTrading = SmartTradeBoard, Market = QuoteBoard,
 }
 
 /// <summary>
@@ -66,6 +68,7 @@ public enum SlidePriceType
     [Description("滑点浮动")] Slippage = 1,
     [Description("滑点浮动")] TickPrice = Slippage, Percent = 2, [Description("非超价类型")] INVALID = None, // 019's condition orders
     [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
+    [Description("滑点浮动")] Ticks = Slippage,
     [Description("非超价类型")] NoSlide = None, [Description("直接值浮动")] LimitPrice = Direct, [Description("滑点浮动")] CommitPrice = Slippage, // the condition server's slide codes (003's CondiConvert)
 }
 
@@ -119,6 +122,11 @@ public enum StopOrderType
     // 015's stop-loss-open names
     [Description("限价止损止盈")] LossAndProfit = LimitStopOrder, [Description("限价止损")] Loss = LimitStopLoss, [Description("限价止盈")] Profit = LimitStopProfit,
     [Description("指定价格止损止盈")] LossProfitTrigger = PriceStopOrder, [Description("指定价格止损")] StopLossTrigger = PriceStopLoss, [Description("指定价格止盈")] ProfitStopTrigger = PriceStopProfit, [Description("动态追踪")] Tracking = DynamicTrack, [Description("不设置")] NoChange = None,
+    // 017's stop-loss, condition and auto-stop names
+    [Description("限价止损止盈")] StopPoint = LimitStopOrder, [Description("限价止损止盈")] LimitPointStopProfitAndLoss = LimitStopOrder, [Description("限价止损止盈")] Both = LimitStopOrder, [Description("限价止损止盈")] MoveStopProfit = LimitStopOrder,
+    [Description("限价止损")] StopPointLossOnly = LimitStopLoss, [Description("限价止盈")] StopPointProfitOnly = LimitStopProfit, [Description("指定价格止损止盈")] ProfitStop = PriceStopOrder, [Description("指定价格止损止盈")] LimitPriceStopProfitAndLoss = PriceStopOrder,
+    [Description("指定价格止损")] LossOnly = PriceStopLoss, [Description("指定价格止盈")] ProfitOnly = PriceStopProfit, [Description("动态追踪")] DynamicStop = DynamicTrack, [Description("动态追踪")] DynamicTracing = DynamicTrack,
+    [Description("动态追踪")] MoveStop = DynamicTrack, [Description("动态追踪")] V3Track = DynamicTrack, [Description("不设置")] Unknown = None,
 }
 
 /// <summary>
@@ -140,6 +148,7 @@ public enum TriggerPriceType
     /// </summary>
     [ProtoEnum(Name = "DynamicTrack")] DynamicTrack = 2,
     PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names
+    Price = LimitPrice,
     PriceSelf_Define = 3, // the latest-price trigger of the condition server's stops (003's CondiConvert)
 }
 
@@ -290,6 +299,8 @@ public enum TradeButtonType
     Buy = 0,
     Sell = 1,
     Close = 2,
+    // names the stock board and side toolbar spell (their close buttons sell or buy); a stock board's cancel button is its own kind
+    Openning = Buy, Open = Buy, CLOSE_LONG = Sell, CloseShort = Sell, Cancel = 3,
 }
 
 
@@ -336,6 +347,9 @@ public enum StopStrategyMode
     [Description("触发止盈")] StopAllProfit = StopProfit, [Description("触发止盈")] ProfitMoney = StopProfit,
     [Description("超过价格区间")] ProfitPrice = OverPrice, [Description("闭市结束")] Completed = MarketClose,
     [Description("异常交易")] MeiTraderHand = TradeError, [Description("异常交易")] Other = TradeError,
+    // the names 017's grid strategy page spells
+    [Description("手动结束")] ManualStop = Manual, [Description("手动结束")] Normal = Manual, [Description("闭市结束")] ActivateStop = MarketClose, [Description("超过价格区间")] PriceStop = OverPrice,
+    [Description("断线")] ExceptionStop = DisConnected, [Description("异常交易")] RuntimeError = TradeError,
 }
 
 /// <summary>
@@ -739,6 +753,8 @@ public enum MsgType
     NormeVikUserList = 5004,
     NormeVikSencondUserList = 5005,
 
+    WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
+    PrivotecCmd = ShowExitWindow, PrivotecQuery = 650,
 }
 
 /// <summary>
@@ -927,10 +943,13 @@ public enum StartType
     TradeMain = TradeMainWindow, TradeMultiAccout = MultiAccountControl, StockOptionWindow = StockOptionTradeMainWindow,
     // 017's start routes: the stock-option and multi-account starts, and a start on a contract series
     Trade_StockOption = StockOptionTradeMainWindow, Trade_MultiAccount = MultiAccountControl, Trade_Contract_Series = 31, AccountSwitch = ChangeAccount,
+    StockOptionStart = StockOptionTradeMainWindow,
+    ProgramStart = NormalMode, AccountLogin = 32, AccountSwitchFromSwitcher = 33,
     // 018's quick entries from the quote side
     WithPositionOrder = TradeMainWindow, StockOptionTradeNot = StockOptionTradeMainWindow, FutureAccountPasswordChg = SettleQryAndMfyPwd, FutureAccountQuery = SettleQryAndMfyPwd,
     FutureMarginMonitoring = CFMMC, FutureTransfer = TranferAccount, StockOptionAccountQuery = StockOptionSettleQryAndMfyPwd, StockOptionMarginMonitoring = StockOptionCFMMC,
     StockOptionTransfer = StockOptionTranferAccount, QuoteTradeConditionOrder = ConditionLine,
+    StartViewWindow = 34,
 }
 
 /// <summary>
@@ -1018,6 +1037,8 @@ public enum RepositionConditionType
     // the condition server's reposition condition codes (003's CondiConvert)
     PriceOnly = 4, TimeOnly = 5, TimeFirst = 6, PriceFirst = 7,
     None = -1, TriggerRepositionLastPrice = 8, // 013's reposition orders
+    // names the reposition windows spell
+    [Description("到期自动移仓")] FixedTime = SetStartDate, [Description("直接移仓")] StartUpDelay = StartStraight, [Description("跟随主力移仓")] FollowMainContract = FollwMainForce, [Description("跟随主力移仓")] ByMain = FollwMainForce, [Description("固定价差移仓")] FollowMainOther = FixedPriceSpread,
 }
 
 /// <summary>
@@ -1113,6 +1134,8 @@ public enum MutliTradeAccountOperate
     SetAccountUserOrderShare = 5,
     // the names 013's account manager raises
     ADD = AddAccount, DELETE = RemoveAccount, NAMECHANGED = ModifyAccountUserName, GROUPCHANGED = ChangeAccountGroup, RANDEM = UpAccountToTop, ORDERSHARECHANGED = SetAccountUserOrderShare,
+    // the names 017's account lists read (a renamed account is redrawn)
+    DeleteAccount = RemoveAccount, Edit = ModifyAccountUserName, Invalidate = ModifyAccountUserName, MovedGroup = ChangeAccountGroup,
 }
 
 /// <summary>

@@ -784,6 +784,15 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("期货公司公告")]
         TradeBrokerNotice,
 
+        [System.ComponentModel.Description("条件单风险协议签约状态")]
+        RiskEvaluatStatus,
+
+        [System.ComponentModel.Description("条件单风险协议签约")]
+        RiskEvaluatSign,
+
+        [System.ComponentModel.Description("条件单风险协议绑定")]
+        RiskEvaluatBind,
+
         // Names callers spell for endpoints listed above under another name: each is the same value.
         Operation = OperationUrl, AdOperation = UrlAdOperation,
         CP_VOP_MAINCONTRACT = MaincontractUrl,
@@ -802,6 +811,9 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("查询活动权限")] ActivityEquity = UserPermissionsReply,
         [System.ComponentModel.Description("获取报名详情")] ActivityEquityDetails = ActivitiesPermissions,
         [System.ComponentModel.Description("上传活动进度")] ReportActivityProgress = UploadActivitiesProgress,
+        [System.ComponentModel.Description("社区图片上传正式地址")] CommunityUploadImgUrl = UrlCommunityUploadImg,
+        [System.ComponentModel.Description("打开社区发帖窗口直接带有图片")] CommunityPostUrl = UrlCommunityWithImg,
+        [System.ComponentModel.Description("模拟交易大赛地址")] SimulateMatchList = SimulateMatchAccountUrl, [System.ComponentModel.Description("获取模拟交易账户")] SimulateAccount = GetMoNiAccountUrl,
     }
 
     /// <summary>

@@ -1,13 +1,14 @@
+using System;
 using System.IO;
 
 namespace Privotec.Sdk.StockDataCorrelation
 {
+    /// <summary>
+    /// Where the program keeps the data files it downloads for its own use (013's stock-link
+    /// service caches StockLink.ini there).
+    /// </summary>
     public static class StockCommonClass
     {
-        /// <summary>
-        /// The folder beside the program where the quote server's reference files (stock links,
-        /// market ini, ...) are kept for use while the server cannot be reached.
-        /// </summary>
-        public static string InternalDirectoryPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "internal");
+        public static string InternalDirectoryPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "internal");
     }
 }

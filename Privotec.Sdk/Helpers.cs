@@ -1,7 +1,9 @@
 using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
+using Privotec.Core;
 using Privotec.UI;
+using Privotec.UI.Controls;
 using Privotec.Util;
 
 namespace Privotec.Sdk
@@ -58,6 +60,76 @@ namespace Privotec.Sdk
         public static string GetCurUserName()
         {
             return InnerUser.GetUserAccount();
+        }
+            /// <summary>
+        /// The periods the user shows on the period bar (personal setting periods/show_period,
+        /// "id|name,id|name"), the default ones when none is saved; with the day period when asked.
+        /// </summary>
+        public static List<Period> GetShowPeriods(bool isWithDay)
+        {
+            var periods = ReadPeriods("periods/show_period") ?? DefaultPeriods.periods.ToList();
+            if (isWithDay)
+            {
+                periods.Add(Periods.day);
+            }
+            return periods;
+        }
+
+        /// <summary>
+        /// Every period the user can choose (personal setting periods/all_period), the quote
+        /// source's when none is saved; with the day period, or without the second periods, when asked.
+        /// </summary>
+        public static List<Period> GetAllPeiods(bool isWithDay = false, bool isWithSecond = true)
+        {
+            var periods = ReadPeriods("periods/all_period") ?? DefaultPeriods.all_periods.ToList();
+            if (isWithDay)
+            {
+                periods.Add(Periods.day);
+            }
+            if (!isWithSecond)
+            {
+                periods.RemoveAll(p => p.IsSecond);
+            }
+            return periods;
+        }
+
+        /// <summary>
+        /// The periods from the shortest to the longest (intraday, tick, seconds, minutes, day,
+        /// week, month, year), as their ids order them.
+        /// </summary>
+        public static List<Period> SortListPeriod(List<Period> periods)
+        {
+            return periods.OrderBy(p => p.Id()).ToList();
+        }
+
+        /// <summary>
+        /// The saved periods of the setting; null when none is saved or none reads as a period.
+        /// </summary>
+        private static List<Period> ReadPeriods(string path)
+        {
+            var stored = personal_center.instance.GetValue(path);
+            if (string.IsNullOrEmpty(stored) || stored == "bad_value")
+            {
+                return null;
+            }
+            var periods = new List<Period>();
+            foreach (var entry in stored.Split(','))
+            {
+                var parts = entry.Split('|');
+                if (parts.Length >= 2 && int.TryParse(parts[0], out var id))
+                {
+                    periods.Add(new Period(id, parts[1]));
+                }
+            }
+            return periods.Count > 0 ? periods : null;
+        }
+
+        /// <summary>
+        /// The nearest element above the element in the visual tree that is a T.
+        /// </summary>
+        public static T GetNearestParentWithType<T>(DependencyObject element) where T : DependencyObject
+        {
+            return element.GetNearestParentWithType<T>();
         }
     }
 }

@@ -1,3 +1,4 @@
+using Privotec.Core;
 using System.IO;
 using System.Xml.Serialization;
 using Flight.Base;
@@ -79,6 +80,18 @@ namespace Tests.Sdk
                 CbasData.OnPushCbas -= handler;
             }
             Assert.Contains("BossKey:2", Assert.Single(batches));
+        }
+            [Fact]
+        public void ThePeriodsShownAreTheUsersSavedOnesOrTheDefaultsAndSortShortestFirst()
+        {
+            personal_center.instance.init_personal_configuration();
+            Assert.Equal(DefaultPeriods.periods.Count + 1, Helpers.GetShowPeriods(true).Count);
+            Assert.DoesNotContain(Helpers.GetAllPeiods(false, false), p => p.IsSecond);
+
+            personal_center.instance.SetValue("periods/show_period", $"{Periods.week.Id()}|周线,bad,{Periods.five_min.Id()}|5分");
+            var shown = Helpers.GetShowPeriods(false);
+            Assert.Equal(new[] { Periods.week, Periods.five_min }, shown);
+            Assert.Equal(new[] { Periods.five_min, Periods.day, Periods.week }, Helpers.SortListPeriod(shown.Concat(new[] { Periods.day }).ToList()));
         }
     }
 }

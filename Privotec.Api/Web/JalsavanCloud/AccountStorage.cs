@@ -42,6 +42,19 @@ namespace Privotec.Api.Web.JalsavanCloud
             return SendAsync(new HttpRequestMessage(HttpMethod.Post, url) { Content = new ByteArrayContent(data ?? Array.Empty<byte>()) });
         }
 
+        /// <summary>The watch list's file (futures codes) for a client type, as PullCloundData reads a store.</summary>
+        public static Task<CloudRespondData> DownloadSelfCodeDataAsync(AuthSessionInfo info, string bizName, string storePath, long version, string clientType)
+        {
+            return SendAsync(new HttpRequestMessage(HttpMethod.Get, StoreUrl(info, bizName, storePath, version, QueryEncoding.UFTF8) + "&clienttype=" + Uri.EscapeDataString(clientType ?? string.Empty)));
+        }
+
+        /// <summary>Stores the watch list's upload (a composed file list) for a client type under the version it was based on.</summary>
+        public static Task<CloudRespondData> PushSelfCodeToCloudAsync(AuthSessionInfo info, string bizName, string storePath, long version, byte[] data, string clientType)
+        {
+            var url = StoreUrl(info, bizName, storePath, version, QueryEncoding.UFTF8) + "&clienttype=" + Uri.EscapeDataString(clientType ?? string.Empty);
+            return SendAsync(new HttpRequestMessage(HttpMethod.Post, url) { Content = new ByteArrayContent(data ?? Array.Empty<byte>()) });
+        }
+
         private static string StoreUrl(AuthSessionInfo info, string bizName, string storePath, long version, QueryEncoding encoding)
         {
             return $"{StorageUrl.TrimEnd('/')}/{Uri.EscapeDataString(bizName ?? string.Empty)}?userid={info?.UserID}&sessionid={info?.SessionID}&path={Encode(storePath, encoding)}&version={version}";

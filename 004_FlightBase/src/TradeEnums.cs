@@ -29,7 +29,14 @@ namespace Flight.Base
         ProductClass_Metal = 18, // 003's CondiConvert: the gold exchange's metals
         OPTION = Options, COMBINATION = Combination, eProductClass_Futures = Futures, ZhiShu = Index, // 013's condition and reposition orders
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
-        stock = Stock, future = Futures, option = Options, none = None, // 015's product tabs
+        StockIndex = Index, SINGLESymbol = Options, OptionsSeries = Combination,
+        // names the query, settings, stock-option and strategy windows spell
+        Combo = Combination, LME_Arbitrage = Combination, StandardArbitrage = Combination, Likan = Combination, 期权套利 = Combination, 期权组合 = Combination, FarEastFure = Futures, Fz = Futures, INE = Futures, LME_Futures = Futures,
+        commodity = Futures, eUsePart = Futures, normal = Futures, 恒生银期 = Futures, eOption = Options, FutureOption = Options, SpotOption = Options, 商品期权 = Options, EquityOption = StockOption, FiveLevelOptionTradingProdClass = StockOption,
+        G = StockOption, OptionsStock = StockOption, SH_FUTURE = StockOption, 沪 = StockOption, HKStock = Stock, ShangHaiConnectProdClass = Stock, StockOptionSubject = Stock, StockSpot = Stock, StockCFD = CFD, InterForex = FX, EFP = Spot,
+        Undefine = None, Union = All, all = All, Merge = All,
+        stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
+        SingleOptions = Options, SingleFuture = Futures,
     }
 
     /// <summary>
@@ -62,6 +69,9 @@ namespace Flight.Base
         PartDealed = PartialDealed, WaitingForOpen = New, Sending = New,
         // the DIY-arbitrage state machine's names (015)
         Error = Rejected, PartFilled = PartialDealed, FILLED = AllDealed,
+        // names the order grids and the stock-option board spell
+        CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
+        Submitted = Submit, PendingSubmit = New,
     }
 
     /// <summary>
@@ -81,6 +91,7 @@ namespace Flight.Base
         Option = 5, Combine = 6, Unknow = 7,
         ArbitrageSpeculation = Arbitrage,
         SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
+        SPEC = Speculation,
     }
 
     /// <summary>
@@ -102,6 +113,9 @@ namespace Flight.Base
         // names the adapters spell differently
         Bid = Buy, Ask = Sell,
         buy = Buy, BUY = Buy, SELL = Sell, Long = Buy, Short = Sell,
+        Offer = Sell,
+        // names the query summary and price boxes spell
+        买 = Buy, 卖 = Sell, OrderSide_Buy = Buy,
     }
 
     public enum PosSide
@@ -114,6 +128,8 @@ namespace Flight.Base
         // names the adapters spell differently
         Buy = Long, LONG = Long, Sell = Short, SHORT = Short,
         Net = 2, NetPos = Net, Flat = 3, Unknow = Flat,
+        // names the grid strategy, toolbar and stop grids spell (a buy-to-close position is short)
+        多 = Long, long_pos = Long, Shortage = Short, short_pos = Short, BuyClose = Short,
     }
 
     /// <summary>
@@ -131,10 +147,12 @@ namespace Flight.Base
         Execute,
         Abandon,
         // names the adapters spell differently
-        None = 0, Unknow = 0, Unknown = 0,
+        None = 0, Unknow = 0, Unknown = 0, NOL = None,
         ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
         ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
         OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO, CloseHis = CloseYesterday,
+        // names the query summary and open-order grids spell (the "old" closes are closes of the same day kind)
+        开仓 = Open, 平仓 = Close, 平今 = CloseToday, 平今老 = CloseToday, 平昨 = CloseYesterday, 平昨老 = CloseYesterday, CloseYestday = CloseYesterday,
     }
     /// <summary>
     /// 交易场所
@@ -296,10 +314,9 @@ namespace Flight.Base
         SSE = SH, INE = 130, GFEX = 131, 上海 = SHFE, 能源 = INE,
         Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX, CFE = CFFEX, Future_HK = HKFE,
+        Shfe = SHFE, Ine = INE, SSE_Option = SH,
         // 013's condition and reposition orders
         eDCE = DCE, eSHFE = SHFE, eOTC = OTCM, NONSTD = 132,
-        SSE_Option = SH, // the Shanghai exchange's options (015's two-key orders)
-        Shfe = SHFE, Ine = INE,
     }
 
     /// <summary>

@@ -47,10 +47,15 @@ namespace Flight.BusinessModule
         TextLink = 1,
         ShowTip = 2,
         Combox = 3,
+        // names the query grids spell: link columns, and columns that answer a click (a code that jumps to its chart, an account with its details) with a hand cursor and tip
+        链接类型 = TextLink, link = TextLink, HyperLink = TextLink, Underline = TextLink, 按钮类型 = ShowTip, CtrlToSkip = ShowTip, DblClickToSkip = ShowTip, Code = ShowTip, SymbolCode = ShowTip, FuturesStyle = ShowTip, AccountDetail = ShowTip, FetchName = ShowTip,
     }
 
     public enum ColumnType
     {
+        // names the query grids spell; Dynamic, Color and Money columns are drawn their own way
+        Text = String, TextColumn = String, Normal = String, Int = Number, IntNumber = Number, Integer = Number, number = Number, Numbers = Number, NumberColumn = Number,
+        NumberWithoutZeroDecimal = Number, Double = Preceise, FloatNumber = Preceise, Price = Preceise, Fractions_3 = Preceise, Percent = Percentage, Dynamic = 4, Color, Money,
         String = 0,
         Preceise = 1,
         Number = 2,

@@ -79,7 +79,10 @@ namespace Jalsavan.Sdk
         /// 指标汇总
         /// </summary>
         [Description("指标汇总")]
-        PointerAggregation = 550
+        PointerAggregation = 550,
+
+        // named by 018 FuturesTemplateCtrl; the commit holds no value for it
+        UI_FORECAST_PRICE_INPUT = 551
 
     }
 }

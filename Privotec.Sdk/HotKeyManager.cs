@@ -27,7 +27,7 @@ namespace Privotec.Sdk
         {
             var model = ReadHotKeyModel(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", InnerUser.GetUserAccount() ?? string.Empty, "PrivotecHotKeyConfig", "MyHotKey.xml"));
             var list = new List<GlobalHotKeyModel>();
-            foreach (HotkeyEnum hotkey in Enum.GetValues(typeof(HotkeyEnum)))
+            foreach (HotkeyEnum hotkey in Enum.GetValues(typeof(HotkeyEnum)).Cast<HotkeyEnum>().Distinct()) // an alias name lists its value once
             {
                 var descriptor = typeof(HotkeyEnum).GetField(hotkey.ToString()).GetCustomAttributes(typeof(HotKeyDescriptorAttribute), false).OfType<HotKeyDescriptorAttribute>().FirstOrDefault();
                 if (descriptor == null || !descriptor.IsGlobal)

@@ -12,9 +12,10 @@ namespace Privotec.UI.Controls
             border.SetResourceReference(Border.BackgroundProperty, backgroundKey);
         }
 
-        public static void SetBorderBrushKey(this Border border, string borderBrushKey)
+        public static T SetBorderBrushKey<T>(this T border, string borderBrushKey) where T : Border
         {
             border.SetResourceReference(Border.BorderBrushProperty, borderBrushKey);
+            return border;
         }
     }
 }

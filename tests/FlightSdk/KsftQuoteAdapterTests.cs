@@ -16,8 +16,8 @@ namespace FlightSdkTests
     /// the adapter hands quotes on under the exchange's three-digit code, which it reads from the
     /// contract (Code_F: the varieties from the web services, the code table through AppService).
     /// </summary>
-    [Collection("Jalsavan web")]
-    public class KsftQuoteAdapterTests : IClassFixture<DataProcessFixture>, IDisposable
+    [Collection(AppServiceStart.Name)]
+    public class KsftQuoteAdapterTests : IDisposable
     {
         private readonly WebStandIn _web = new WebStandIn();
 

@@ -9,8 +9,8 @@ namespace Tests.Jalsavan
     /// AppService in the data process, which holds none of these, so the varieties fetched from the
     /// web services decide the exchange and the exchange's own code form.
     /// </summary>
-    [Collection("Jalsavan web")]
-    public class CodeSymbolTests : IClassFixture<DataProcessFixture>, IDisposable
+    [Collection(AppServiceStart.Name)]
+    public class CodeSymbolTests : IDisposable
     {
         private readonly WebStandIn _web = new WebStandIn();
 

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using Jalsavan.Sdk;
 using Privotec.Api.Quotes;
+using Flight.Sdk;
 using Privotec.Cbas;
 using Privotec.Core;
 using Privotec.Core.Protocols;
@@ -14,7 +15,8 @@ namespace Tests.Jalsavan
     /// AppService hands it to the window process's quote handler, the data process answers from
     /// the data centre (logged in at the quote stand-in).
     /// </summary>
-    public class DataCenterWrapTests : IClassFixture<FutureProDataProcessFixture>
+    [Collection(AppServiceStart.Name)]
+    public class DataCenterWrapTests
     {
         private static readonly Security Rebar = new Security("UCFS", "rb2605");
 
@@ -64,7 +66,7 @@ namespace Tests.Jalsavan
         }
 
         /// <summary>
-        /// Usage records batched by Privotec.Cbas are uploaded by DataCenterWrap twenty batches at a
+        /// Usage records (019's CbasCenter, batched by Privotec.Cbas) are uploaded by DataCenterWrap twenty batches at a
         /// time: the twenty-first sends all of them (GBK, Snappy, Base64) to the quote server.
         /// </summary>
         [Fact(Skip = AppServiceStart.Waits)]
@@ -73,12 +75,12 @@ namespace Tests.Jalsavan
             await DataCenterWrap.RequestRealtimeV2(Rebar, new List<QuoteField> { QuoteFields.latest });
             for (int i = 1; i <= 20; i++)
             {
-                CbasControl.SendActionInPage(7001, CbasBurying.None, "下单" + i);
+                CbasCenter.SendCbas(7001, FKeyInput.none, FMouseInput.click, "下单" + i);
                 PrivotecCbas.Current.PushCacheData();
             }
 
             Assert.False(_dataProcess.QuoteServer.UsageLogs.TryTake(out _, 500));
-            CbasControl.SendActionInPage(7001, CbasBurying.None, "下单21");
+            CbasCenter.SendCbas(7001, FKeyInput.none, FMouseInput.click, "下单21");
             PrivotecCbas.Current.PushCacheData();
 
             Assert.True(_dataProcess.QuoteServer.UsageLogs.TryTake(out string upload, 5000));

@@ -4,48 +4,21 @@ using System.Threading;
 using Ctp.Core;
 using Flight.Base;
 using Flight.Quote;
+using Tests.Jalsavan;
 using Xunit;
 
 namespace FlightSdkTests
 {
     /// <summary>
     /// The trading side's quote hub with the CTP counter quotes loaded as the login configures
-    /// them (QuoteManager.Load), its quote cache and the order prices it derives.
+    /// them (QuoteManager.Load), its quote cache and the order prices it derives. It runs with
+    /// the window-process tests: the hub listens for market changes through AppService.
     /// </summary>
+    [Collection(AppServiceStart.Name)]
     public class QuoteManagerTests
     {
-        /// <summary>
-        /// Runs the scenario in an application domain started from a program, as the trading
-        /// window is (the platform's paths hang off the entry assembly); an assertion failure there
-        /// fails the test.
-        /// </summary>
         [Fact]
         public void CounterQuotesAreCachedAndPriceTheOrders()
-        {
-            var domain = AppDomain.CreateDomain("QuoteHub", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile,
-            });
-            try
-            {
-                try
-                {
-                    // A program's Main that returns at once (it stops at the WPF assembly Mono lacks).
-                    domain.ExecuteAssembly(typeof(Privotec.WelnoLio.FutureHelperProduct).Assembly.Location);
-                }
-                catch (System.IO.FileNotFoundException)
-                {
-                }
-                domain.DoCallBack(Scenario);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
-        }
-
-        private static void Scenario()
         {
             var front = CtpQuoteFront.Serve("tcp://127.0.0.1:41505");
             var manager = new QuoteManager();

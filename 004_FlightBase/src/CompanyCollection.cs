@@ -42,6 +42,19 @@ namespace Flight.Base
         }
 
         /// <summary>
+        /// The company an account belongs to, by CompanyID; null if the registry or account is null
+        /// or the ID has no match.
+        /// </summary>
+        public static ICompany GetCompany(BrokerAccount account)
+        {
+            if (Companies == null || account == null)
+            {
+                return null;
+            }
+            return Companies.Find(a => a.CompanyID == account.CompanyID);
+        }
+
+        /// <summary>
         /// "counter name-account id", or the account id alone when its counter is not known.
         /// </summary>
         public static string GetBrokerAccountName(BrokerAccount brokerAccount)
@@ -55,7 +68,15 @@ namespace Flight.Base
         /// </summary>
         public static bool IsStockAccount(BrokerAccount account)
         {
-            var type = GetCounter(account)?.CounterType;
+            return IsStockCounter(GetCounter(account));
+        }
+
+        /// <summary>
+        /// A stock counter: the Shanghai/Shenzhen stock counters.
+        /// </summary>
+        public static bool IsStockCounter(Counter counter)
+        {
+            var type = counter?.CounterType;
             return type == CounterType.沪深股票柜台 || type == CounterType.HXStock || type == CounterType.XTP;
         }
 
@@ -64,7 +85,15 @@ namespace Flight.Base
         /// </summary>
         public static bool IsStockOptionAccount(BrokerAccount account)
         {
-            var type = GetCounter(account)?.CounterType;
+            return IsStockOptionCounter(GetCounter(account));
+        }
+
+        /// <summary>
+        /// A stock-option counter.
+        /// </summary>
+        public static bool IsStockOptionCounter(Counter counter)
+        {
+            var type = counter?.CounterType;
             return type == CounterType.证券期权柜台 || type == CounterType.个股期权 || type == CounterType.个股期权1
                 || type == CounterType.StockOption || type == CounterType.LTS;
         }

@@ -832,5 +832,38 @@ namespace Flight.Base
         [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "非全局快捷键", true, false, true, false)]
         UnGlobalKey = 115,
         #endregion
+        [HotKeyDescriptor("空格", KeyTypeEnum.Trade, "交易主页面显隐", true, true, true, false)] Trade_OpenMainWindow = TradeMainWindowVisible, [HotKeyDescriptor("空格", KeyTypeEnum.Trade, "交易主页面显隐", true, true, true, false)] ChangeWindows = TradeMainWindowVisible,
+
+        #region 快速入口
+        // The trade entries the quote side sends by name (MsgType.MsgShortCutTradeEntry); no key is
+        // bound to them, so they are not global.
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开期货下单界面", true, false, true, false)]
+        F1 = 116,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开期权下单界面", true, false, true, false)]
+        F2 = 117,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开账户密码修改界面", true, false, true, false)]
+        F3 = 118,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速账户查询", true, false, true, false)]
+        F4 = 119,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速保证金监控", true, false, true, false)]
+        F5 = 120,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速银期转账", true, false, true, false)]
+        F6 = 121,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速期权账户查询", true, false, true, false)]
+        F7 = 122,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速期权保证金监控", true, false, true, false)]
+        F8 = 123,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速期权银期转账", true, false, true, false)]
+        F9 = 124,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开期权套利下单界面", true, false, true, false)]
+        F10 = 125,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开策略管理", true, false, true, false)]
+        F12 = 127,
+        #endregion
+        // names the trade windows spell: closing a window is the Esc key; the stock-option, transfer, settlement and condition keys are their own
+        [HotKeyDescriptor("Esc", KeyTypeEnum.UnGlobalKey, "ESC", true, false, true, false)] Esc = EscExtension, [HotKeyDescriptor("Esc", KeyTypeEnum.UnGlobalKey, "ESC", true, false, true, false)] Escape = EscExtension, [HotKeyDescriptor("Esc", KeyTypeEnum.UnGlobalKey, "ESC", true, false, true, false)] CancelOperation = EscExtension, [HotKeyDescriptor("Esc", KeyTypeEnum.UnGlobalKey, "ESC", true, false, true, false)] CloseSaveAsWindow = EscExtension, [HotKeyDescriptor("Esc", KeyTypeEnum.UnGlobalKey, "ESC", true, false, true, false)] TitleBarClose = EscExtension, [HotKeyDescriptor("Esc", KeyTypeEnum.UnGlobalKey, "ESC", true, false, true, false)] 关闭当前窗口 = EscExtension, [HotKeyDescriptor("Ctrl+Shift+E", KeyTypeEnum.Trade, "交易模块盘口切换", true, true, true, false)] SwitchAccount = TradeSwitch, [HotKeyDescriptor("Ctrl+1", KeyTypeEnum.Trade, "银期转账", true, true, true, false)] TransferSetting = BankTransfer,
+        [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "AccountDetailQuery", true, false, true, false)] AccountDetailQuery = 200, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "StockOptionAccountBalanceQuery", true, false, true, false)] StockOptionAccountBalanceQuery, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "TransferHistory", true, false, true, false)] TransferHistory, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "NextTransferPage", true, false, true, false)] NextTransferPage, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "PrevTransferPage", true, false, true, false)] PrevTransferPage, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "Restart", true, false, true, false)] Restart, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "MainContractLock", true, false, true, false)] MainContractLock, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "OpenOrder", true, false, true, false)] OpenOrder, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "EnableConditionLineHotkey", true, false, true, false)] EnableConditionLineHotkey, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "EnableConditionWindowHotkey", true, false, true, false)] EnableConditionWindowHotkey, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "EnableStopLossHotkey", true, false, true, false)] EnableStopLossHotkey,
+        [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "切换盘口", true, false, true, false)] ChangeSimpleAndDetailMarket = 128, // 切换盘口 (the quote board's five/ten levels)
+        [HotKeyDescriptor("Ctrl+Shift+A", KeyTypeEnum.Trade, "交易模块嵌入", true, true, true, false)] Embed = TradeEmbedded, [HotKeyDescriptor("Ctrl+2", KeyTypeEnum.Trade, "保证金监控中心", true, true, true, false)] AccountBalance = MaiginMonitoring, [HotKeyDescriptor("Ctrl+Shift+B", KeyTypeEnum.Trade, "交易模块布局", true, true, true, false)] Layout = TradeLayout, [HotKeyDescriptor("Ctrl+Shift+C", KeyTypeEnum.Trade, "交易模块刷新", true, true, true, false)] ReFresh = TradeRefresh, [HotKeyDescriptor("Ctrl+J", KeyTypeEnum.Trade, "键盘下单", true, true, true, false)] OrderWindow = KeyBoardOrder, [HotKeyDescriptor("Ctrl+Shift+D", KeyTypeEnum.Trade, "交易模块设置", true, true, true, false)] SetWindow = TradeSetting, [HotKeyDescriptor("Ctrl+E", KeyTypeEnum.Trade, "关闭交易", true, true, true, false)] Close = CloseTradeMainWindow,
     }
 }

@@ -121,5 +121,13 @@ namespace Privotec.Util
             using var graphics = Graphics.FromHwnd(hwnd);
             return graphics.DpiX / 96.0;
         }
+
+        /// <summary>
+        /// The dpi adaptive working area of the screen that holds <paramref name="window"/>.
+        /// </summary>
+        public static Rectangle GetDpiAdaptiveWorkingAreaFromWindow(System.Windows.Window window)
+        {
+            return GetDpiAdaptiveWorkingAreaFromHandle(new System.Windows.Interop.WindowInteropHelper(window).Handle);
+        }
     }
 }

@@ -1,6 +1,8 @@
 using System.Globalization;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Media;
+using Privotec.Core;
 using Privotec.UI;
 using Privotec.Util;
 
@@ -59,5 +61,56 @@ namespace Privotec.Sdk
         {
             return InnerUser.GetUserAccount();
         }
-    }
+    
+        private const string PeriodBadValue = "bad_value";
+
+        /// <summary>
+        /// The periods the user shows in the chart bar (personal setting periods/show_period, "id|name,"
+        /// each), the default periods when none is stored; with the day period added when asked.
+        /// </summary>
+        public static List<Period> GetShowPeriods(bool isWithDay)
+        {
+            var periods = ReadPeriods("periods/show_period") ?? DefaultPeriods.periods.Where(p => !p.IsBad).ToList();
+            if (isWithDay) periods.Add(Periods.day);
+            return periods;
+        }
+
+        /// <summary>
+        /// Every period the chart bar may offer (personal setting periods/all_period, else the
+        /// source's periods), with the day period added and the second periods left out when asked.
+        /// </summary>
+        public static List<Period> GetAllPeiods(bool isWithDay, bool isWithSecond = true)
+        {
+            var periods = ReadPeriods("periods/all_period") ?? DefaultPeriods.all_periods.Where(p => !p.IsBad).ToList();
+            if (isWithDay) periods.Add(Periods.day);
+            if (!isWithSecond) periods.RemoveAll(p => p.IsSecond);
+            return periods;
+        }
+
+        /// <summary>The periods in their natural order (trend, tick, seconds, minutes, day, week, month, ...).</summary>
+        public static List<Period> SortListPeriod(List<Period> periods) => periods.OrderBy(p => p.GetRealId()).ToList();
+
+        private static List<Period> ReadPeriods(string path)
+        {
+            string value = personal_center.instance.GetValue(path);
+            if (string.IsNullOrEmpty(value) || value == PeriodBadValue) return null;
+            var periods = new List<Period>();
+            foreach (var one in value.Split(','))
+            {
+                var idName = one.Split('|');
+                if (idName.Length >= 2 && int.TryParse(idName[0], out int id)) periods.Add(new Period(id, idName[1]));
+            }
+            return periods.Count > 0 ? periods : null;
+        }
+
+        /// <summary>The element of type T under the mouse: the element directly under it or its nearest visual parent of that type.</summary>
+        public static T GetElementUnderMouse<T>() where T : DependencyObject
+        {
+            for (DependencyObject element = Mouse.DirectlyOver as DependencyObject; element != null; element = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element))
+            {
+                if (element is T found) return found;
+            }
+            return null;
+        }
+}
 }

@@ -373,7 +373,7 @@ public enum ChartGroupBusType
     // the chart groups 018's main chart group and its hosts name
     Futures, Trend, MainChart, WarningCenter, BOTH, InBiGuan,
     Indicator = Statistics, Diy = DiyPageGroup, DIY = DiyPageGroup, DiyGroup = DiyPageGroup, UserDefine = DiyPageGroup,
-    Quotation = QuotationChartGroup, Quote = QuotationChartGroup, MutilPeriodGroup = MultiPeriod,
+    Quotation = QuotationChartGroup, Quote = QuotationChartGroup, MutilPeriodGroup = MultiPeriod, Quote_Trend_MultiPeriod = MultiPeriod, 自定义 = DiyPageGroup,
 }
 
 /// <summary>
@@ -646,6 +646,7 @@ public enum FlightState
     Start = NotStart, Balance = Logined,
     // 013's FutureOrderHelper: not logged in, logged in with the trade main window open, logged in with it closed
     NoLogin = NotStart, LoginAndTradeMain = Logined, LoginNoTradeMain = 3,
+    Logining = 4, // 018's chart group: a login under way; the commit holds no value for it
 }
 
 /// <summary>

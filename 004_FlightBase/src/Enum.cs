@@ -755,6 +755,7 @@ public enum MsgType
 
     WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
     PrivotecCmd = ShowExitWindow, PrivotecQuery = 650,
+    Ok = 5006, // 018's chart group opening the option order window; the commit holds no value for it
 }
 
 /// <summary>
@@ -950,6 +951,7 @@ public enum StartType
     FutureMarginMonitoring = CFMMC, FutureTransfer = TranferAccount, StockOptionAccountQuery = StockOptionSettleQryAndMfyPwd, StockOptionMarginMonitoring = StockOptionCFMMC,
     StockOptionTransfer = StockOptionTranferAccount, QuoteTradeConditionOrder = ConditionLine,
     StartViewWindow = 34,
+    optionFloatMain = 35, // 018's chart group: the option order window; the commit holds no value for it
 }
 
 /// <summary>

@@ -36,7 +36,7 @@ namespace Flight.Base
         G = StockOption, OptionsStock = StockOption, SH_FUTURE = StockOption, 沪 = StockOption, HKStock = Stock, ShangHaiConnectProdClass = Stock, StockOptionSubject = Stock, StockSpot = Stock, StockCFD = CFD, InterForex = FX, EFP = Spot,
         Undefine = None, Union = All, all = All, Merge = All,
         stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
-        SingleOptions = Options, SingleFuture = Futures,
+        SingleOptions = Options, SingleFuture = Futures, ProductClass_Unknown = Unknown,
     }
 
     /// <summary>

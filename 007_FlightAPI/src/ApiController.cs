@@ -35,6 +35,8 @@ namespace Flight.API
         Invalid = None, Pad = 100, ProductQrqs = 101, Embeded = 102,
         // editions the stock-option, multi-account and search windows tell apart
         Admin = 102, Api, FE, ManagerProduct, Normal, PrivotecOtc, SpecialPersonal, Trade, WJZSE,
+        // editions 018's chart group and layout page tell apart; the commit holds no value for them
+        IntelliTrade = IntelligenceTrade, I = 111, MultWinIntelliTradeFutureForec, Flight_Option, Flight_Future, FlightLine, DVMP,
     }
 
     public class ApiController

@@ -66,7 +66,7 @@ namespace Product.Base
             {
                 Name = name, WidgetKeys = key, IsTradeWidget = trade, NeedSearchContact = needContract,
                 Width = width, Height = height, MinWidth = minWidth, MinHeight = minHeight,
-                Url = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "FuturesDiy", theme, key + ".png")).AbsoluteUri,
+                Url = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "FuturesDiy", theme, key + ".png")).AbsoluteUri,
                 // the mouse-order tip shows until the user first adds that widget
                 NoticeVisibility = key == TradeWidgetKeys.MouseOrder && FuncGuideConfigManager.instance.GetValue("IsShowDiyMouseOrderTips") != "True" ? Visibility.Visible : Visibility.Hidden,
             };

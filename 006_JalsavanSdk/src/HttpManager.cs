@@ -793,6 +793,10 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("条件单风险协议绑定")]
         RiskEvaluatBind,
 
+        // The notification centre's link for a feedback reply; the commit holds no address for it.
+        [System.ComponentModel.Description("用户中心")]
+        UserCenterShowPath,
+
         // Names callers spell for endpoints listed above under another name: each is the same value.
         Operation = OperationUrl,
         CP_VOP_MAINCONTRACT = MaincontractUrl,

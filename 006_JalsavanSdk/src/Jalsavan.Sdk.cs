@@ -819,6 +819,7 @@ namespace Jalsavan.Sdk
             ReplaceUrls.Add(UrlType.RiskEvaluatStatus, "https://comment.example/ljapi/futures/riskevaluat/status/");
             ReplaceUrls.Add(UrlType.RiskEvaluatSign, "https://comment.example/ljapi/futures/riskevaluat/sign/");
             ReplaceUrls.Add(UrlType.RiskEvaluatBind, "https://comment.example/ljapi/futures/riskevaluat/bind/");
+            ReplaceUrls.Add(UrlType.UserCenterShowPath, "https://upass.finportal.example/usercenter/");
         }
     }
 }

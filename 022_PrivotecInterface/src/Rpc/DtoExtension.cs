@@ -30,6 +30,23 @@ namespace Privotec.Interface.Rpc
             return new Security(dto.Market, dto.Code);
         }
 
+        public static CloudTriggerArgDto ToDto(this CloudTriggerArg arg)
+        {
+            if (arg == null)
+                return null;
+            return new CloudTriggerArgDto
+            {
+                Title = arg.Title,
+                Message = arg.Message,
+                MarketId = arg.MarketId,
+                Code = arg.Code,
+                WarnId = arg.WarnId,
+                TriggerTime = arg.TriggerTime,
+                Status = arg.Status,
+                TriggerType = arg.TriggerType
+            };
+        }
+
         public static PeriodDto ToDto(this Period period)
         {
             if (period == null || Period.IsNullOrBad(period))

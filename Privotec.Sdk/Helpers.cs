@@ -38,7 +38,7 @@ namespace Privotec.Sdk
         /// <summary>
         /// The first descendant of element, depth first, that is a T, or null.
         /// </summary>
-        public static T GetFirstVisualChild<T>(DependencyObject element) where T : DependencyObject
+        public static T GetFirstVisualChild<T>(this DependencyObject element) where T : DependencyObject
         {
             for (int i = 0; element != null && i < VisualTreeHelper.GetChildrenCount(element); i++)
             {

@@ -19,6 +19,8 @@ namespace Privotec.UI
 
         public static string Biggest { get; } = "FontSize.Biggest";
 
+        public static string FontSize28 { get; } = "FontSize.28";
+
         public static string Family { get; } = "FontFamily.Default";
     }
 }

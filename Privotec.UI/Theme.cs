@@ -29,7 +29,7 @@ namespace Privotec.UI
         /// <summary>
         /// Font sizes by their key in FontKeys.
         /// </summary>
-        public static ThemeResource<double> Fonts { get; } = new ThemeResource<double>();
+        public static ThemeFonts Fonts { get; } = new ThemeFonts();
 
         /// <summary>
         /// The theme's font family (FontKeys.Family); the system's when there is none.

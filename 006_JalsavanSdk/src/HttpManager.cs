@@ -817,6 +817,8 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("上传活动进度")] ReportActivityProgress = UploadActivitiesProgress,
         [System.ComponentModel.Description("社区图片上传正式地址")] CommunityUploadImgUrl = UrlCommunityUploadImg,
         [System.ComponentModel.Description("打开社区发帖窗口直接带有图片")] CommunityPostUrl = UrlCommunityWithImg,
+        [System.ComponentModel.Description("产业链地址,期货F10")] wenhua_list = UrlIndustryChain, [System.ComponentModel.Description("产业链地址,期权F10")] F10Option = OptionContractBriefUrl,
+        [System.ComponentModel.Description("CME市场F10简介地址")] sinaCMERealtimeMarket = CMRIndustryChainUrl,
         [System.ComponentModel.Description("模拟交易大赛地址")] SimulateMatchList = SimulateMatchAccountUrl, [System.ComponentModel.Description("获取模拟交易账户")] SimulateAccount = GetMoNiAccountUrl,
     }
 

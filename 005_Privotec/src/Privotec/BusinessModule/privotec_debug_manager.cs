@@ -63,7 +63,7 @@ namespace Privotec.BusinessModule
             });
         }
 
-        PrivotecDebugCode IDebugCommand.code { get; }
+        PrivotecDebugCode IDebugCommand.code { get; } = PrivotecDebugCode.TimeIndex;
     }
 
     /// <summary>
@@ -79,7 +79,7 @@ namespace Privotec.BusinessModule
             }));
         }
 
-        PrivotecDebugCode IDebugCommand.code { get; }
+        PrivotecDebugCode IDebugCommand.code { get; } = PrivotecDebugCode.OpenMonitor;
     }
 
     /// <summary>
@@ -103,7 +103,7 @@ namespace Privotec.BusinessModule
             }));
         }
 
-        PrivotecDebugCode IDebugCommand.code { get; }
+        PrivotecDebugCode IDebugCommand.code { get; } = PrivotecDebugCode.PassPort;
     }
 
     /// <summary>

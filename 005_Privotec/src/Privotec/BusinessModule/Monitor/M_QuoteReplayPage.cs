@@ -209,7 +209,7 @@ namespace Privotec.BusinessModule.Monitor
             all.SetForegroundKey(BrushKeys.DataFieldValue);
             _filterBox.Items.Add(all);
 
-            List<Period> displayPeriods = Helpers.GetShowPeriods(true);
+            List<Period> displayPeriods = CommonHelpers.GetShowPeriods(true);
 
             // Both extra periods are added only when absent, so the filter list never holds
             // duplicates.

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
@@ -25,7 +27,7 @@ namespace Privotec.Sdk
         /// <summary>
         /// The nearest ancestor of element (itself excluded) that is a T, or null.
         /// </summary>
-        public static T FindVisualParent<T>(DependencyObject element) where T : class
+        public static T FindVisualParent<T>(this DependencyObject element) where T : class
         {
             var parent = element == null ? null : VisualTreeHelper.GetParent(element);
             while (parent != null && !(parent is T))
@@ -33,6 +35,26 @@ namespace Privotec.Sdk
                 parent = VisualTreeHelper.GetParent(parent);
             }
             return parent as T;
+        }
+
+        /// <summary>
+        /// Every descendant of element in the logical tree that is a T, depth first.
+        /// </summary>
+        public static List<T> FindLogicChildren<T>(this DependencyObject element) where T : class
+        {
+            var found = new List<T>();
+            foreach (var child in element == null ? Enumerable.Empty<object>() : LogicalTreeHelper.GetChildren(element).Cast<object>())
+            {
+                if (child is T match)
+                {
+                    found.Add(match);
+                }
+                if (child is DependencyObject dependencyObject)
+                {
+                    found.AddRange(FindLogicChildren<T>(dependencyObject));
+                }
+            }
+            return found;
         }
 
         /// <summary>

@@ -135,7 +135,7 @@ namespace Flight.Product
             message_tip.Content = "";
             // The refresh must finish before GetAssetInfo, otherwise the previous snapshot would
             // be shown.
-            await AppService.TradeDataCenter.RequestAssetInfo(this.Account, "BankToTrade", isuploadPosi: false);
+            await AppService.TradeDataCenter.RequestAssetInfo(this.Account, "BankToTrade", false);
             var asset = AppService.TradeDataCenter.GetAssetInfo(this.Account);
             // Formats to two decimals, e.g. 800 shows as "800.00".
             this.UpdateMessage(string.Format("可转资金:{0}", asset.Withdraw.ToString("f2")));

@@ -55,6 +55,23 @@ namespace Flight.Product
         public BrokerAccount Account { get; set; }
         #endregion
 
+        /// <summary>
+        /// The password form inside <paramref name="parentWindow"/>, which it closes with the result
+        /// (true once the counter took the new password).
+        /// </summary>
+        public MotifyPwdDetailWidget(TradeWindow parentWindow, BrokerAccount account)
+        {
+            _parentWindow = parentWindow;
+            Account = account;
+            mainGrid = new Grid();
+            oldPwdPanel = new DockPanel(); lblOldPwd = new Label(); txtOldPwd = new PasswordBoxCanShow();
+            newPwdPanel = new DockPanel(); lblNewPwd = new Label(); txtNewPwd = new PasswordBoxCanShow();
+            confirmPwdPanel = new DockPanel(); lblConfirmPwd = new Label(); txtConfirmPwd = new PasswordBoxCanShow();
+            lblMsg = new Label(); btnOk = new OkButton(); btnCancel = new Button();
+            InitView();
+            Content = mainGrid;
+        }
+
         #region 界面
         /// <summary>
         /// Lays out a star grid with four columns and five rows. Rows 0 to 2 hold the password rows

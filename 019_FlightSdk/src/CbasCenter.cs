@@ -37,6 +37,15 @@ public class CbasCenter
     /// 模拟/模拟大赛/商品期货 统计交易类型
     /// 在CbasPoint模拟交易添加
     /// </summary>
+    /// <summary>
+    /// The form the settings and transfer pages call: the content (or tags) named, the mouse input
+    /// left out when there is none.
+    /// </summary>
+    public static void SendCbas(int id, FKeyInput keyInput, FMouseInput mouseInput = FMouseInput.none, string[] content = null, string[] tags = null)
+    {
+        SendTypeCbas(id, keyInput, mouseInput, FBurying.action, content ?? tags ?? Array.Empty<string>());
+    }
+
     public static void SendTypeCbas(int id, FKeyInput cbasKey, FMouseInput cbasMouse, FBurying fBurying, params string[] type_name)
     {
         // The trade type suffix is added here so that SendCbas and direct callers both get it.

@@ -67,6 +67,8 @@ namespace Flight.Base
         // names the order grids and the stock-option board spell
         CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
         Submitted = Submit, PendingSubmit = New,
+        // the DIY-arbitrage state machine's names (015)
+        Error = Rejected, PartFilled = PartialDealed, FILLED = AllDealed,
     }
 
     /// <summary>

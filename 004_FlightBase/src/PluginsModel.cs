@@ -68,10 +68,10 @@ namespace  Flight.Base
         // the open/close commands of 019's condition orders
         [Description("开仓")] OPEN = OPEN_INNER, CLOSE_TODAY, CLOSE_YESTERDAY,
         [Description("开仓")] Open = OPEN_INNER, Close = 9, // 003's CondiConvert
+        // the plain (GFD) command as the DIY-arbitrage state machine (015) names it
+        [Description("GFD")] Order = Default, [Description("GFD")] None = Default, [Description("GFD")] OpenMarket = Default, // and 015's mouse orders
         // the smart-trade panel's automatic open/close, and the DIY-arbitrage combined order
         [Description("自动开平")] Auto = 10, Arbitrage = Combine,
-        // the plain (GFD) command as the DIY-arbitrage state machine (015) names it
-        [Description("GFD")] Order = Default, [Description("GFD")] None = Default,
     }
 
     /// <summary>

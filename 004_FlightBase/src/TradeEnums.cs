@@ -26,14 +26,17 @@ namespace Flight.Base
         Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12, CoveredOption = StockOption,
         futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
         Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
+        ProductClass_Metal = 18, // 003's CondiConvert: the gold exchange's metals
+        OPTION = Options, COMBINATION = Combination, eProductClass_Futures = Futures, ZhiShu = Index, // 013's condition and reposition orders
         Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
         StockIndex = Index, SINGLESymbol = Options, OptionsSeries = Combination,
         // names the query, settings, stock-option and strategy windows spell
         Combo = Combination, LME_Arbitrage = Combination, StandardArbitrage = Combination, Likan = Combination, 期权套利 = Combination, 期权组合 = Combination, FarEastFure = Futures, Fz = Futures, INE = Futures, LME_Futures = Futures,
-        commodity = Futures, eUsePart = Futures, normal = Futures, 恒生银期 = Futures, OPTION = Options, eOption = Options, FutureOption = Options, SpotOption = Options, 商品期权 = Options, EquityOption = StockOption, FiveLevelOptionTradingProdClass = StockOption,
+        commodity = Futures, eUsePart = Futures, normal = Futures, 恒生银期 = Futures, eOption = Options, FutureOption = Options, SpotOption = Options, 商品期权 = Options, EquityOption = StockOption, FiveLevelOptionTradingProdClass = StockOption,
         G = StockOption, OptionsStock = StockOption, SH_FUTURE = StockOption, 沪 = StockOption, HKStock = Stock, ShangHaiConnectProdClass = Stock, StockOptionSubject = Stock, StockSpot = Stock, StockCFD = CFD, InterForex = FX, EFP = Spot,
         Undefine = None, Union = All, all = All, Merge = All,
         stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
+        SingleOptions = Options, SingleFuture = Futures,
     }
 
     /// <summary>
@@ -64,11 +67,11 @@ namespace Flight.Base
         Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
         PartDealed = PartialDealed, WaitingForOpen = New, Sending = New,
+        // the DIY-arbitrage state machine's names (015)
+        Error = Rejected, PartFilled = PartialDealed, FILLED = AllDealed,
         // names the order grids and the stock-option board spell
         CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
         Submitted = Submit, PendingSubmit = New,
-        // the DIY-arbitrage state machine's names (015)
-        Error = Rejected, PartFilled = PartialDealed, FILLED = AllDealed,
     }
 
     /// <summary>
@@ -82,13 +85,13 @@ namespace Flight.Base
         Speculation,
         Hedge,
         // names the adapters spell differently
-        Speculate = Speculation, Invester = Speculation, Futures = Speculation,
+        Speculate = Speculation, Invester = Speculation, Invest = Speculation, Futures = Speculation,
         Implus = Hedge, Uncover = MarketMaker,
         Arbitrage = 2, MarketMaker = 3, Market = MarketMaker, Covered = 4, Cover = Covered,
         Option = 5, Combine = 6, Unknow = 7,
         ArbitrageSpeculation = Arbitrage,
         SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
-        SPEC = Speculation, Invest = Speculation,
+        SPEC = Speculation,
     }
 
     /// <summary>
@@ -144,7 +147,7 @@ namespace Flight.Base
         Execute,
         Abandon,
         // names the adapters spell differently
-        None = 0, Unknow = 0, Unknown = 0,
+        None = 0, Unknow = 0, Unknown = 0, NOL = None,
         ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
         ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
         OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO, CloseHis = CloseYesterday,
@@ -312,6 +315,8 @@ namespace Flight.Base
         Czce = CZCE,
         NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX, CFE = CFFEX, Future_HK = HKFE,
         Shfe = SHFE, Ine = INE, SSE_Option = SH,
+        // 013's condition and reposition orders
+        eDCE = DCE, eSHFE = SHFE, eOTC = OTCM, NONSTD = 132,
     }
 
     /// <summary>

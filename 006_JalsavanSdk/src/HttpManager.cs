@@ -798,7 +798,7 @@ namespace Jalsavan.Sdk
         CP_VOP_MAINCONTRACT = MaincontractUrl,
         GET_FILE_INFO = UrlGetFileInfo,
         FUTURES_DOWNLOAD = UrlFileInfoDownloadV2,
-        KConditionSupport = UrlGetConditionSDKSupport,
+        KConditionSupport = UrlGetConditionSDKSupport, CONDITION = UrlGetConditionSDKSupport, UpdateCounterConditionInfoAll = UrlGetConditionSDKSupport,
         GetFirstUploadDate = AccountAnalyzeFirstUploadDate,
         GET_FUTURES_COMPANY = UrlFuturesCompanyDetail,
         Main_CategoryApi = OptionKindInfoUrl,
@@ -811,6 +811,9 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("查询活动权限")] ActivityEquity = UserPermissionsReply,
         [System.ComponentModel.Description("获取报名详情")] ActivityEquityDetails = ActivitiesPermissions,
         [System.ComponentModel.Description("上传活动进度")] ReportActivityProgress = UploadActivitiesProgress,
+        [System.ComponentModel.Description("社区图片上传正式地址")] CommunityUploadImgUrl = UrlCommunityUploadImg,
+        [System.ComponentModel.Description("打开社区发帖窗口直接带有图片")] CommunityPostUrl = UrlCommunityWithImg,
+        [System.ComponentModel.Description("模拟交易大赛地址")] SimulateMatchList = SimulateMatchAccountUrl, [System.ComponentModel.Description("获取模拟交易账户")] SimulateAccount = GetMoNiAccountUrl,
     }
 
     /// <summary>

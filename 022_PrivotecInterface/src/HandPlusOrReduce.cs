@@ -1,11 +1,11 @@
 namespace Privotec.Interface
 {
     /// <summary>
-    /// A key that adds Hands lots to the volume box, or takes them away.
+    /// A key that adds Hands to, or takes them from, the order quantity.
     /// </summary>
     public class HandPlusOrReduce : KeyboardConfig
     {
-        public HandPlusOrReduceType HandPlusOrReduceEnum { get; set; } = HandPlusOrReduceType.None;
+        public HandPlusOrReduceType HandPlusOrReduceEnum { get; set; }
 
         public int Hands { get; set; } = 1;
     }

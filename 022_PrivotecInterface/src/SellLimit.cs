@@ -1,12 +1,12 @@
 namespace Privotec.Interface
 {
     /// <summary>
-    /// A key that sends a 限价卖出 order: opening or closing, at the chosen price type.
+    /// A key that sends a limit sell order.
     /// </summary>
     public class SellLimit : KeyboardConfig
     {
-        public OpenOrClose OpenOrCloseEnum { get; set; } = OpenOrClose.None;
+        public OpenOrClose OpenOrCloseEnum { get; set; }
 
-        public KeyBoardOrderType OrderTypeEnum { get; set; } = KeyBoardOrderType.None;
+        public KeyBoardOrderType OrderTypeEnum { get; set; }
     }
 }

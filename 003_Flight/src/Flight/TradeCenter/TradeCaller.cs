@@ -345,6 +345,15 @@ namespace Flight.TradeCenter
             }).ConfigureAwait(false);
         }
 
+        /// <summary>
+        /// Opens the counter's connection without logging in (the address speed test); OnConnected
+        /// tells when it is up.
+        /// </summary>
+        public void Connect()
+        {
+            adapter?.Connect();
+        }
+
         public void Dispose()
         {
             Dispose(true);
@@ -365,14 +374,6 @@ namespace Flight.TradeCenter
                 adapter.Dispose();
                 adapter = null;
             }
-        }
-
-        /// <summary>
-        /// Connects the adapter to its front without logging in (OnConnected follows).
-        /// </summary>
-        public void Connect()
-        {
-            adapter?.Connect();
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using Privotec.Util;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.CompositeControl;
+using Jalsavan.Sdk;
 
 namespace Flight.Product
 {

@@ -11,5 +11,6 @@ namespace Flight.TradeCore
         /// </summary>
         Exit = 2,
         ForQuote = 3,
+        QueryStatusError = ForQuote, DisconnectError = DisConnectExit, UserKickoff = 4,
     }
 }

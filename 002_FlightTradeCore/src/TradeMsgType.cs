@@ -6,6 +6,7 @@ namespace Flight.TradeCore
     public enum TradeMsgType
     {
         TransactionInfo = 1,
-        TradeStatus = 2
+        TradeStatus = 2,
+        TradeStatusQuery = TradeStatus,
     }
 }

@@ -383,6 +383,7 @@ public enum ClosePositionVolumeType
     Default,
     [Description("该合约全部可用持仓")] AvailableVolume = AllAvaliable,
     [Description("该合约默认手数")] HoldingVolume = Default,
+    [Description("该合约全部可用持仓")] ClosableVol = AllAvaliable,
 }
 
 /// <summary>

@@ -299,6 +299,7 @@ public enum TradeButtonType
     Close = 2,
     // names the stock board and side toolbar spell (their close buttons sell or buy); a stock board's cancel button is its own kind
     Openning = Buy, Open = Buy, CLOSE_LONG = Sell, CloseShort = Sell, Cancel = 3,
+    Long = Buy, Short = Sell,
 }
 
 
@@ -743,6 +744,8 @@ public enum MsgType
 
     WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
     PrivotecCmd = ShowExitWindow, PrivotecQuery = 650,
+    SEND_IB_CODE = 651, SET_PLUGIN = 652,
+    OrderLine = 653, // the price line of the order being written, drawn on the host chart ("market|code|price"; empty: none)
 }
 
 /// <summary>

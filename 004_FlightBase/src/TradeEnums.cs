@@ -35,6 +35,7 @@ namespace Flight.Base
         Undefine = None, Union = All, all = All, Merge = All,
         stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
         SingleOptions = Options, SingleFuture = Futures,
+        DiyArbitrage = 18,
     }
 
     /// <summary>
@@ -85,6 +86,7 @@ namespace Flight.Base
         ArbitrageSpeculation = Arbitrage,
         SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
         SPEC = Speculation, Invest = Speculation,
+        Speculative = Speculation,
     }
 
     /// <summary>

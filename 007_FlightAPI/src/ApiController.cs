@@ -32,7 +32,7 @@ namespace Flight.API
         // no product connected (017's senders then stay silent)
         None = -1,
         FutureDS,
-        Invalid = None, Pad = 100, ProductQrqs = 101, Embeded = 102,
+        Invalid = None, Pad = 100, ProductQrqs = 101, Embeded = 102, Garvitia = 103,
         // editions the stock-option, multi-account and search windows tell apart
         Admin = 102, Api, FE, ManagerProduct, Normal, PrivotecOtc, SpecialPersonal, Trade, WJZSE,
     }

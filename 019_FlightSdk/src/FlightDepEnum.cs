@@ -49,5 +49,6 @@ namespace Flight.Sdk
         Code_Enter = Enter, MouseDown = MouseClick,
         ShortCut = Keyboard, Klick = MouseClick, Hotkey = Keyboard,
         CAPSLOCK = Keyboard,
+        Program = none,
     }
 }

@@ -11,6 +11,5 @@ namespace Flight.TradeCore
         /// </summary>
         Exit = 2,
         ForQuote = 3,
-        QueryStatusError = ForQuote, DisconnectError = DisConnectExit, UserKickoff = 4,
     }
 }

@@ -6,7 +6,6 @@ namespace Flight.TradeCore
     public enum TradeMsgType
     {
         TransactionInfo = 1,
-        TradeStatus = 2,
-        TradeStatusQuery = TradeStatus,
+        TradeStatus = 2
     }
 }

@@ -266,6 +266,7 @@ public enum TradeErrorType
     /// The name TradeCaller checks for a connection that will not come back.
     /// </summary>
     AccountNotLogin = DisConnectExit,
+    QueryStatusError = ForQuote, DisconnectError = DisConnectExit, UserKickoff = 4,
 }
 
 
@@ -287,6 +288,7 @@ public enum TradeMsgType
     [ProtoEnum(Name = "TradeStatus")]
     TradeStatus = 2,
     QryInstrumentStatus = TradeStatus, OnTransaction = TransactionInfo,
+    TradeStatusQuery = TradeStatus,
 }
 /// <summary>
 /// Explicit values 0–2 keep the meaning of a stored or transmitted button type stable if members

@@ -32,7 +32,7 @@ namespace Flight.Quote
         /// <param name="price">价格</param>
         /// <param name="hedgeFlag">投保类型</param>
         /// <returns>合约保证金信息</returns>
-        public static async Task<MarginInfo> GetMargin(this BrokerAccount account, string symbol, double price, int volume, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
+        public static async Task<MarginInfo> GetMargin(this BrokerAccount account, string symbol, double price, int volume = 1, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
         {
             var code = new Code_F(symbol);
             return await GetMargin(account, code, price, volume, hedgeFlag).ConfigureAwait(false); ;

@@ -273,7 +273,7 @@ namespace Flight.BusinessModule
         /// <param name="volume"></param>
         /// <param name="price"></param>
         /// <returns></returns>
-        public static List<SendOrderArg> CloseOrderArgs(PositionInfo position, int volume, double price)
+        public static List<SendOrderArg> CloseOrderArgs(this PositionInfo position, int volume, double price)
         {
             var list = new List<SendOrderArg>();
             // A null position gives an empty list, never null.

@@ -1054,7 +1054,7 @@ namespace Flight.Product
 
                                         baseConfig.Offset = mouseOrderDirectionType == MouseOrderDirectionType.Open ? Offset.Open : Offset.Close;
                                         baseConfig.TotalVolume = count;
-                                        var trader = SmartTradeManager.GetInstance().CreateSmartTrade(smartTradeControl.TradeConfig.SmartTradeType, baseConfig, ref info);
+                                        var trader = SmartTradeManager.GetInstance().CreateSmartTrade(smartTradeControl.TradeConfig.SmartTradeType, baseConfig, out info);
                                         if (trader != null)
                                         {
                                             trader?.Start();

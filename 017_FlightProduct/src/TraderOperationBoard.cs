@@ -1954,7 +1954,7 @@ namespace Flight.Product
                     MessageTipWindowShow.GlobalTipShow("开启智能交易时，自动止盈止损不生效", "GeometryGroup.Warning");
                 }
                 string message = null;
-                var smartTrade = SmartTradeManager.GetInstance().CreateSmartTrade(config.SmartTradeType, smartConfig, ref message);
+                var smartTrade = SmartTradeManager.GetInstance().CreateSmartTrade(config.SmartTradeType, smartConfig, out message);
                 if (smartTrade != null)
                 {
                     await smartTrade.Start();
@@ -2002,6 +2002,22 @@ namespace Flight.Product
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// 三键下单: a press on the buy, sell or close button places its order at the button's
+        /// price and the board's volume, on the main contract and the main account.
+        /// </summary>
+        private async void TradeOperationHandle(object sender, MouseButtonEventArgs e)
+        {
+            if (!(sender is TradeButton button) || !int.TryParse(inputVolume.Text.Trim(), out int volume) || volume <= 0)
+            {
+                return;
+            }
+            var actionName = button.BtnType == TradeButtonType.Long ? "买" : button.BtnType == TradeButtonType.Short ? "卖"
+                : button.PositionInfo?.PosSide == PosSide.Long ? "卖" : "买";
+            await TradeOperation(UserManager.Current.MainCode, button.Price, volume, actionName, button.BtnType, button.Direction, button.PositionInfo,
+                AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount());
         }
 
         private void BtnClose_OperateClick(PosSide posSide)

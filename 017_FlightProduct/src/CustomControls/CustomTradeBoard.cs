@@ -1213,7 +1213,7 @@ namespace Flight.Product.CustomControls
                     }
                     config.TotalVolume = volume;
                     string error = null;
-                    ISmartTrade trade = SmartTradeManager.GetInstance().CreateSmartTrade(smartTradeControl.TradeConfig.SmartTradeType, config, ref error);
+                    ISmartTrade trade = SmartTradeManager.GetInstance().CreateSmartTrade(smartTradeControl.TradeConfig.SmartTradeType, config, out error);
                     if (trade != null)
                     {
                         trade.Start();

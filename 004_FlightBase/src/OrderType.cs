@@ -37,5 +37,7 @@ namespace Flight.Base
         None = -1, NONE = None, Null = None, [Description("触价")] Touch = 20, [Description("条件单")] ConditionalOrder, [Description("止损单")] StopOrder, [Description("最优单")] GreatestOrder, [Description("跳转追单")] Jump,
         [Description("排队价")] BBO = LINE, [Description("对手价")] BOP = CPT, TOP = TOP5,
         [Description("超价")] Over = OVER,
+        // the DIY-arbitrage state machine's (015) queue prices
+        [Description("排队价")] Line = LINE, [Description("排队价+")] LineHedge = PARTICIPATE_IN_THE_QUEUE_PLUS,
     }
 }

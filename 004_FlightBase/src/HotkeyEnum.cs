@@ -836,5 +836,6 @@ namespace Flight.Base
         ChangeSimpleAndDetailMarket = 116, // 切换盘口 (the quote board's five/ten levels)
         LockMainSecurity = 117, SetMainDefaultLots = 118, // the order board's lock of the main contract and its default lots
         Embed = TradeEmbedded, AccountBalance = MaiginMonitoring, Layout = TradeLayout, ReFresh = TradeRefresh, OrderWindow = KeyBoardOrder, SetWindow = TradeSetting, Close = CloseTradeMainWindow,
+        MainContractLock = LockMainSecurity, OpenOrder = KeyBoardOrder,
     }
 }

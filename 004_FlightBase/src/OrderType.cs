@@ -39,5 +39,6 @@ namespace Flight.Base
         [Description("超价")] Over = OVER,
         // the DIY-arbitrage state machine's (015) queue prices
         [Description("排队价")] Line = LINE, [Description("排队价+")] LineHedge = PARTICIPATE_IN_THE_QUEUE_PLUS,
+        [Description("市价")] ExchReal = MKT,
     }
 }

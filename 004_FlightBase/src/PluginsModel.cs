@@ -69,6 +69,7 @@ namespace  Flight.Base
         [Description("开仓")] OPEN = OPEN_INNER, CLOSE_TODAY, CLOSE_YESTERDAY,
         // the plain (GFD) command as the DIY-arbitrage state machine (015) names it
         [Description("GFD")] Order = Default, [Description("GFD")] None = Default,
+        OpenMarket = Default,
     }
 
     /// <summary>

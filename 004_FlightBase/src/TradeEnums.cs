@@ -148,6 +148,7 @@ namespace Flight.Base
         OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO, CloseHis = CloseYesterday,
         // names the query summary and open-order grids spell (the "old" closes are closes of the same day kind)
         开仓 = Open, 平仓 = Close, 平今 = CloseToday, 平今老 = CloseToday, 平昨 = CloseYesterday, 平昨老 = CloseYesterday, CloseYestday = CloseYesterday,
+        NOL = None,
     }
     /// <summary>
     /// 交易场所

@@ -12,9 +12,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Jalsavan.Sdk;
+using VarietyInfo = Flight.Base.VarietyInfo;
 using System.Linq.Expressions;
 using Privotec.Util;
-using Jalsavan.Sdk.Services;
 
 namespace Flight.BusinessModule
 {

@@ -13,6 +13,7 @@ namespace Flight.BusinessModule
         UserClick,
         TabSwitch = UserClick,
         MenuForce = UserSelection,
+        ContractSearch = UserSelection,
     }
 
 }

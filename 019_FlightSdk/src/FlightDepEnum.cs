@@ -31,6 +31,7 @@ namespace Flight.Sdk
         Default = none, NULL = none, Null = none, Normal = none, Undefine = none, UseNoAction = none, Value_0 = none, 无 = none, utc = none, F4Key = none, PressKey = none, Text_change_TabSheet = none,
         Unknown = none,
         LeftButtonDown = click,
+        OtherFunction = none,
     }
     /// <summary>
     /// 键盘按键动作
@@ -50,5 +51,6 @@ namespace Flight.Sdk
         ShortCut = Keyboard, Klick = MouseClick, Hotkey = Keyboard,
         CAPSLOCK = Keyboard,
         Program = none,
+        KeyBoardFunction = Keyboard,
     }
 }

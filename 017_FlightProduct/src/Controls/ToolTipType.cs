@@ -70,7 +70,8 @@ namespace Flight.Product.Controls
     {
         FutureOption,
         StockOption,
-        Stock
+        Stock,
+        Option = StockOption,
     }
 
     /// <summary>

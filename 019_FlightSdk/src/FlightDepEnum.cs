@@ -52,5 +52,6 @@ namespace Flight.Sdk
         CAPSLOCK = Keyboard,
         Program = none,
         KeyBoardFunction = Keyboard,
+        NoKey = none,
     }
 }

@@ -3,6 +3,7 @@ using Flight.API;
 using Flight.Base;
 using Flight.Sdk;
 using Privotec.CompositeControl;
+using Privotec.CompositeControl.SystemSetting;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;

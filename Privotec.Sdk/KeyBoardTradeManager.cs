@@ -1,8 +1,4 @@
-using System;
 using System.IO;
-using System.Linq;
-using System.Windows;
-using System.Windows.Input;
 using System.Xml.Serialization;
 using Flight.Base;
 using Privotec.Interface;
@@ -11,47 +7,47 @@ using Privotec.Util;
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// The keyboard order: the user's bindings (users\&lt;account&gt;\KeyBoradTrade.xml, the file the
-    /// data process's config service keeps), the keyboard-order window or panel that is open, and
-    /// the dispatch of a key pressed in any window of the process to that window's
-    /// ExecuteKeyBoardOrder while keyboard order is switched on.
+    /// Keyboard order: its keys and switches, kept in users\&lt;account&gt;\KeyBoradTrade.xml (the
+    /// KeyBoardTradeConfigModel file of the config service), the keyboard order control that is open
+    /// (it gets the keys pressed, see HotKeyRegister) and the quantity it opens with.
     /// </summary>
     public static class KeyBoardTradeManager
     {
-        private static KeyBoardOrderKeys _keys;
-        private static bool _keyHandlerRegistered;
+        private static KeyBoardOrderKeysConfig _keyBoardOrderKeys;
 
-        /// <summary>
-        /// The volume the keyboard-order window starts with.
-        /// </summary>
-        public static int Volumn { get; set; } = 1;
-
-        /// <summary>
-        /// The open keyboard-order window or panel (null when none is open).
-        /// </summary>
-        public static IKeyBoardOrder KeyBoardOrderUserControl { get; private set; }
-
-        public static bool IsOpenKeyBoradOrder
+        public static KeyBoardOrderKeysConfig KeyBoardOrderKeys
         {
-            get => Load().IsOpenKeyBoard;
-            set
+            get
             {
-                var model = Load();
-                model.IsOpenKeyBoard = value;
-                Save(model);
+                return _keyBoardOrderKeys ??= Load(ConfigFilePath);
             }
         }
 
-        public static KeyBoardOrderKeys KeyBoardOrderKeys => _keys ?? (_keys = ToKeys(Load()));
+        public static bool IsOpenKeyBoradOrder
+        {
+            get => KeyBoardOrderKeys.IsOpenKeyBoard;
+            set
+            {
+                KeyBoardOrderKeys.IsOpenKeyBoard = value;
+                SaveKeyBoardOrderKeysConfig();
+            }
+        }
+
+        /// <summary>
+        /// The keyboard order control shown in a trade board, or null.
+        /// </summary>
+        public static IKeyBoardOrder KeyBoardOrderUserControl { get; private set; }
+
+        /// <summary>
+        /// The quantity the keyboard order window opens with.
+        /// </summary>
+        public static int Volumn { get; set; } = 1;
+
+        public static string ConfigFilePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", InnerUser.GetUserAccount() ?? string.Empty, "KeyBoradTrade.xml");
 
         public static void SetKeyBoardOrderUserControl(IKeyBoardOrder keyBoardOrder)
         {
             KeyBoardOrderUserControl = keyBoardOrder;
-            if (!_keyHandlerRegistered)
-            {
-                _keyHandlerRegistered = true;
-                EventManager.RegisterClassHandler(typeof(Window), Keyboard.PreviewKeyDownEvent, new KeyEventHandler(OnWindowPreviewKeyDown));
-            }
         }
 
         public static void RemoveKeyBoardOrderUserControl()
@@ -59,148 +55,97 @@ namespace Privotec.Sdk
             KeyBoardOrderUserControl = null;
         }
 
-        /// <summary>
-        /// Writes the bindings and switches back to the file.
-        /// </summary>
         public static void SaveKeyBoardOrderKeysConfig()
         {
-            var model = Load();
-            var keys = KeyBoardOrderKeys;
-            model.IsAutoCancel = keys.IsAutoCancel;
-            model.IsSetNewPriceCenter = keys.IsSetNewPriceCenter;
-            model.IsShowKeyboardTips = keys.IsShowKeyboardTips;
-            model.TradeKeys = new TradeKeysConfig
-            {
-                Purchaselimits = keys.Purchaselimits.Select(o => new PurchaseLimitConfig { Key = o.Key, OpenClose = o.OpenOrCloseEnum.ToString(), Price = o.OrderTypeEnum.ToString() }).ToList(),
-                SellLimits = keys.SellLimits.Select(o => new SellLimitConfig { Key = o.Key, OpenClose = o.OpenOrCloseEnum.ToString(), Price = o.OrderTypeEnum.ToString() }).ToList(),
-                HandPlusOrReduces = keys.HandPlusOrReduces.Select(o => new HandPlusOrReduceConfig { Key = o.Key, PlusOrReduce = o.HandPlusOrReduceEnum.ToString(), Hands = o.Hands }).ToList(),
-                SpecifiedQuantitys = keys.SpecifiedQuantitys.Select(o => new SpecifiedQuantityConfig { Key = o.Key, Hands = o.Hands }).ToList(),
-                PlusOrReduceMultiples = keys.PlusOrReduceMultiples.Select(o => new PlusOrReduceMultipleConfig { Key = o.Key, Multiple = o.Multiple }).ToList(),
-            };
-            foreach (var other in keys.OtherTradeBoardKeys)
-            {
-                if (typeof(OtherKeysConfig).GetProperty(other.KeyBoardOrderEnum.ToString())?.GetValue(model.TradeKeys.Others) is KeyConfig keyConfig)
-                {
-                    keyConfig.Key = other.Key ?? string.Empty;
-                }
-            }
-            Save(model);
+            Save(KeyBoardOrderKeys, ConfigFilePath);
         }
 
         /// <summary>
-        /// Back to the default bindings and switches (none bound), saved.
+        /// Clears every key and puts the switches back to their defaults, and saves that.
         /// </summary>
         public static void ResetConfig()
         {
-            var model = new KeyBoardTradeConfigModel { IsOpenKeyBoard = Load().IsOpenKeyBoard };
-            Save(model);
-            _keys = ToKeys(model);
+            _keyBoardOrderKeys = new KeyBoardOrderKeysConfig();
+            SaveKeyBoardOrderKeysConfig();
         }
 
-        private static KeyBoardOrderKeys ToKeys(KeyBoardTradeConfigModel model)
+        /// <summary>
+        /// Reads the keys of a KeyBoardTradeConfigModel file; a missing or unreadable file gives the defaults.
+        /// </summary>
+        public static KeyBoardOrderKeysConfig Load(string filePath)
         {
-            var trade = model.TradeKeys ?? new TradeKeysConfig();
-            var keys = new KeyBoardOrderKeys
+            var keys = new KeyBoardOrderKeysConfig();
+            if (!File.Exists(filePath))
             {
-                IsAutoCancel = model.IsAutoCancel,
-                IsSetNewPriceCenter = model.IsSetNewPriceCenter,
-                IsShowKeyboardTips = model.IsShowKeyboardTips,
-                Purchaselimits = trade.Purchaselimits.Select(o => new Purchaselimit { Key = o.Key, OpenOrCloseEnum = Parse(o.OpenClose, OpenOrClose.None), OrderTypeEnum = Parse(o.Price, KeyBoardOrderType.None) }).ToList(),
-                SellLimits = trade.SellLimits.Select(o => new SellLimit { Key = o.Key, OpenOrCloseEnum = Parse(o.OpenClose, OpenOrClose.None), OrderTypeEnum = Parse(o.Price, KeyBoardOrderType.None) }).ToList(),
-                HandPlusOrReduces = trade.HandPlusOrReduces.Select(o => new HandPlusOrReduce { Key = o.Key, HandPlusOrReduceEnum = Parse(o.PlusOrReduce, HandPlusOrReduceType.None), Hands = o.Hands }).ToList(),
-                SpecifiedQuantitys = trade.SpecifiedQuantitys.Select(o => new SpecifiedQuantity { Key = o.Key, Hands = o.Hands }).ToList(),
-                PlusOrReduceMultiples = trade.PlusOrReduceMultiples.Select(o => new PlusOrReduceMultiple { Key = o.Key, Multiple = o.Multiple }).ToList(),
-            };
+                return keys;
+            }
+            KeyBoardTradeConfigModel model;
+            try
+            {
+                using (var stream = File.OpenRead(filePath))
+                {
+                    model = (KeyBoardTradeConfigModel)new XmlSerializer(typeof(KeyBoardTradeConfigModel)).Deserialize(stream);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Quote.LogError($"键盘下单配置读取失败 {filePath}: {ex.Message}");
+                return keys;
+            }
+            keys.IsOpenKeyBoard = model.IsOpenKeyBoard;
+            keys.IsAutoCancel = model.IsAutoCancel;
+            keys.IsSetNewPriceCenter = model.IsSetNewPriceCenter;
+            keys.IsShowKeyboardTips = model.IsShowKeyboardTips;
+            var tradeKeys = model.TradeKeys ?? new TradeKeysConfig();
+            keys.Purchaselimits = tradeKeys.Purchaselimits.Select(o => new Purchaselimit { Key = o.Key, OpenOrCloseEnum = ParseEnum<OpenOrClose>(o.OpenClose), OrderTypeEnum = ParseEnum<KeyBoardOrderType>(o.Price) }).ToList();
+            keys.SellLimits = tradeKeys.SellLimits.Select(o => new SellLimit { Key = o.Key, OpenOrCloseEnum = ParseEnum<OpenOrClose>(o.OpenClose), OrderTypeEnum = ParseEnum<KeyBoardOrderType>(o.Price) }).ToList();
+            keys.HandPlusOrReduces = tradeKeys.HandPlusOrReduces.Select(o => new HandPlusOrReduce { Key = o.Key, Hands = o.Hands, HandPlusOrReduceEnum = ParseEnum<HandPlusOrReduceType>(o.PlusOrReduce) }).ToList();
+            keys.SpecifiedQuantitys = tradeKeys.SpecifiedQuantitys.Select(o => new SpecifiedQuantity { Key = o.Key, Hands = o.Hands }).ToList();
+            keys.PlusOrReduceMultiples = tradeKeys.PlusOrReduceMultiples.Select(o => new PlusOrReduceMultiple { Key = o.Key, Multiple = o.Multiple }).ToList();
+            var others = tradeKeys.Others ?? new OtherKeysConfig();
             foreach (var property in typeof(OtherKeysConfig).GetProperties())
             {
-                if (property.GetValue(trade.Others ?? new OtherKeysConfig()) is KeyConfig keyConfig && !string.IsNullOrEmpty(keyConfig.Key)
-                    && Enum.TryParse(property.Name, out KeyBoardOrder order))
+                var key = (property.GetValue(others) as KeyConfig)?.Key;
+                if (!string.IsNullOrEmpty(key) && Enum.TryParse(property.Name, out KeyBoardOrder order))
                 {
-                    keys.OtherTradeBoardKeys.Add(new OtherTradeBoardKey { KeyBoardOrderEnum = order, Key = keyConfig.Key });
+                    keys.OtherTradeBoardKeys.Add(new OtherTradeBoardKey { Key = key, KeyBoardOrderEnum = order });
                 }
             }
             return keys;
         }
 
-        private static T Parse<T>(string text, T defaultValue) where T : struct
+        public static void Save(KeyBoardOrderKeysConfig keys, string filePath)
         {
-            return Enum.TryParse(text, out T value) ? value : defaultValue;
-        }
-
-        /// <summary>
-        /// The key text the bindings are recorded with: a letter or a digit (main or numeric pad).
-        /// </summary>
-        private static string KeyText(Key key)
-        {
-            if (key >= Key.A && key <= Key.Z) return key.ToString();
-            if (key >= Key.D0 && key <= Key.D9) return ((int)(key - Key.D0)).ToString();
-            if (key >= Key.NumPad0 && key <= Key.NumPad9) return ((int)(key - Key.NumPad0)).ToString();
-            return null;
-        }
-
-        private static void OnWindowPreviewKeyDown(object sender, KeyEventArgs e)
-        {
-            var target = KeyBoardOrderUserControl;
-            var text = KeyText(e.Key);
-            if (target == null || e.Handled || text == null || !IsOpenKeyBoradOrder)
+            var model = new KeyBoardTradeConfigModel
             {
-                return;
-            }
-            var keys = KeyBoardOrderKeys;
-            KeyboardConfig config = keys.Purchaselimits.Find(o => o.Key == text) as KeyboardConfig
-                ?? keys.SellLimits.Find(o => o.Key == text) as KeyboardConfig
-                ?? keys.HandPlusOrReduces.Find(o => o.Key == text) as KeyboardConfig
-                ?? keys.SpecifiedQuantitys.Find(o => o.Key == text) as KeyboardConfig
-                ?? keys.PlusOrReduceMultiples.Find(o => o.Key == text) as KeyboardConfig
-                ?? keys.OtherTradeBoardKeys.Find(o => o.Key == text);
-            if (config != null)
+                IsOpenKeyBoard = keys.IsOpenKeyBoard,
+                IsAutoCancel = keys.IsAutoCancel,
+                IsSetNewPriceCenter = keys.IsSetNewPriceCenter,
+                IsShowKeyboardTips = keys.IsShowKeyboardTips,
+            };
+            model.TradeKeys.Purchaselimits = keys.Purchaselimits.Select(o => new PurchaseLimitConfig { Key = o.Key ?? string.Empty, OpenClose = o.OpenOrCloseEnum.ToString(), Price = o.OrderTypeEnum.ToString() }).ToList();
+            model.TradeKeys.SellLimits = keys.SellLimits.Select(o => new SellLimitConfig { Key = o.Key ?? string.Empty, OpenClose = o.OpenOrCloseEnum.ToString(), Price = o.OrderTypeEnum.ToString() }).ToList();
+            model.TradeKeys.HandPlusOrReduces = keys.HandPlusOrReduces.Select(o => new HandPlusOrReduceConfig { Key = o.Key ?? string.Empty, Hands = o.Hands, PlusOrReduce = o.HandPlusOrReduceEnum.ToString() }).ToList();
+            model.TradeKeys.SpecifiedQuantitys = keys.SpecifiedQuantitys.Select(o => new SpecifiedQuantityConfig { Key = o.Key ?? string.Empty, Hands = o.Hands }).ToList();
+            model.TradeKeys.PlusOrReduceMultiples = keys.PlusOrReduceMultiples.Select(o => new PlusOrReduceMultipleConfig { Key = o.Key ?? string.Empty, Multiple = o.Multiple }).ToList();
+            foreach (var property in typeof(OtherKeysConfig).GetProperties())
             {
-                target.ExecuteKeyBoardOrder(config, e);
-            }
-        }
-
-        private static string FilePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", InnerUser.GetUserAccount() ?? string.Empty, "KeyBoradTrade.xml");
-
-        private static KeyBoardTradeConfigModel _model;
-
-        private static KeyBoardTradeConfigModel Load()
-        {
-            if (_model != null)
-            {
-                return _model;
-            }
-            try
-            {
-                if (File.Exists(FilePath))
+                var other = Enum.TryParse(property.Name, out KeyBoardOrder order) ? keys.OtherTradeBoardKeys.Find(o => o.KeyBoardOrderEnum == order) : null;
+                if (other != null && property.GetValue(model.TradeKeys.Others) is KeyConfig keyConfig)
                 {
-                    using (var stream = File.OpenRead(FilePath))
-                    {
-                        return _model = (KeyBoardTradeConfigModel)new XmlSerializer(typeof(KeyBoardTradeConfigModel)).Deserialize(stream);
-                    }
+                    keyConfig.Key = other.Key ?? string.Empty;
                 }
             }
-            catch (Exception ex)
+            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+            using (var stream = File.Create(filePath))
             {
-                LogHelper.Trade.LogError($"KeyBoardTradeManager: {FilePath}: {ex.Message}");
+                new XmlSerializer(typeof(KeyBoardTradeConfigModel)).Serialize(stream, model);
             }
-            return _model = new KeyBoardTradeConfigModel();
         }
 
-        private static void Save(KeyBoardTradeConfigModel model)
+        private static T ParseEnum<T>(string value) where T : struct
         {
-            _model = model;
-            try
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-                using (var stream = File.Create(FilePath))
-                {
-                    new XmlSerializer(typeof(KeyBoardTradeConfigModel)).Serialize(stream, model);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Trade.LogError($"KeyBoardTradeManager: {FilePath}: {ex.Message}");
-            }
+            return Enum.TryParse(value, out T result) ? result : default;
         }
     }
 }

@@ -69,6 +69,7 @@ public enum SlidePriceType
     [Description("滑点浮动")] TickPrice = Slippage, Percent = 2, [Description("非超价类型")] INVALID = None, // 019's condition orders
     [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
     [Description("滑点浮动")] Ticks = Slippage,
+    [Description("非超价类型")] NoSlide = None, [Description("直接值浮动")] LimitPrice = Direct, [Description("滑点浮动")] CommitPrice = Slippage, // the condition server's slide codes (003's CondiConvert)
 }
 
 /// <summary>
@@ -148,6 +149,7 @@ public enum TriggerPriceType
     [ProtoEnum(Name = "DynamicTrack")] DynamicTrack = 2,
     PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names
     Price = LimitPrice,
+    PriceSelf_Define = 3, // the latest-price trigger of the condition server's stops (003's CondiConvert)
 }
 
 /// <summary>
@@ -735,8 +737,18 @@ public enum MsgType
 
     /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
     BrokerAccountArchNotice = 700,
+    // names 018's message hub handles: the trading module's pushes and notices
+    MsgTypeSetPosition = PositionSend, MsgTypeOpenOrders = OpenOederSend, CHANGE_ACCOUNT = ChangeAccout, MsgConnectNetwork = TradeConnected, MsgDisConnectNetwork = TradeDisConnected,
+    MsgTypeConditionOrder = ConditionLineSend, MsgTypeConditionSetted = ConditionLineSet, MsgTypeConditionEraser = ConditionLineEraser, MsgTypeFutureWarning = ConditionLineStatusCancel, MsgTypeStopLoss = StopLineSend, MsgShortCutTradeEntry = ShortCut,
+    MsgTypeFlightLogout = 701, MsgStockOptionFlightLogout = 702, MsgTradeAccountConnectStatus = 703, MsgTypeCompanyReply = 704,
 
     // ------------------------NormeVik 宿主 (CopyDataAPI sends only values of 5000 and above)----
+    // what 013's FutureOrderHelper sends the trading module: the contract it asks about (positions,
+    // open orders, stops, condition orders, the linked contract) and the trade lock; and its own
+    // notices (a login notice with a LoginNotifyType, the limit-price order view closed)
+    FutrueQueryPosition = PositionRequest, FutureQueryOpenOrder = OpenOrderRequest, FutureQueryStopOrder = StopOrderRequest,
+    FuturesCategoryTransferObtainConditionOrder = ConditionRequest, FutureProcessStrMessage = LinkCode, FutureOtherSysData = LinkCode, FuturesMainTrendIsOpen = TradeLock,
+    LoginNotifyMsg = 720, StockOptionLoginNotifyMsg = 721, WarnLoginNotifyMsg = 722, StockOptionWarnLoginNotifyMsg = 723, ClosePriceOrder = 724,
     NormeVikLoginResponse = 5000,
     NormeVikConnectionState = 5001,
     NormeVikAppExit = 5002,
@@ -932,10 +944,16 @@ public enum StartType
     NormalMode = 0,
     TraderStation = 30,
     StockOption = StockOptionTradeMainWindow,
+    // 013's FutureOrderHelper: the trade main window, the multi-account start, the stock-option main window
+    TradeMain = TradeMainWindow, TradeMultiAccout = MultiAccountControl, StockOptionWindow = StockOptionTradeMainWindow,
     // 017's start routes: the stock-option and multi-account starts, and a start on a contract series
     Trade_StockOption = StockOptionTradeMainWindow, Trade_MultiAccount = MultiAccountControl, Trade_Contract_Series = 31, AccountSwitch = ChangeAccount,
     StockOptionStart = StockOptionTradeMainWindow,
     ProgramStart = NormalMode, AccountLogin = 32, AccountSwitchFromSwitcher = 33,
+    // 018's quick entries from the quote side
+    WithPositionOrder = TradeMainWindow, StockOptionTradeNot = StockOptionTradeMainWindow, FutureAccountPasswordChg = SettleQryAndMfyPwd, FutureAccountQuery = SettleQryAndMfyPwd,
+    FutureMarginMonitoring = CFMMC, FutureTransfer = TranferAccount, StockOptionAccountQuery = StockOptionSettleQryAndMfyPwd, StockOptionMarginMonitoring = StockOptionCFMMC,
+    StockOptionTransfer = StockOptionTranferAccount, QuoteTradeConditionOrder = ConditionLine,
     StartViewWindow = 34,
 }
 
@@ -987,6 +1005,8 @@ public enum RepositionStatus
     [Description("执行结束")]
     [ProtoEnum(Name = "End")]
     End = 6,
+    // the condition server's trigger-order states (003's CondiConvert)
+    [Description("信号触发,等待开始")] Touch = Triggered, [Description("初始化")] Untouch = Init, PartTraded = 7, AllTraded = 8, NotTraded = 9, Expired = 10,
 }
 
 /// <summary>
@@ -1019,6 +1039,11 @@ public enum RepositionConditionType
     [Description("固定价差移仓")]
     [ProtoEnum(Name = "FixedPriceSpread")]
     FixedPriceSpread = 3,
+    // the condition server's reposition condition codes (003's CondiConvert)
+    PriceOnly = 4, TimeOnly = 5, TimeFirst = 6, PriceFirst = 7,
+    None = -1, TriggerRepositionLastPrice = 8, // 013's reposition orders
+    // names the reposition windows spell
+    [Description("到期自动移仓")] FixedTime = SetStartDate, [Description("直接移仓")] StartUpDelay = StartStraight, [Description("跟随主力移仓")] FollowMainContract = FollwMainForce, [Description("跟随主力移仓")] ByMain = FollwMainForce, [Description("固定价差移仓")] FollowMainOther = FixedPriceSpread,
 }
 
 /// <summary>
@@ -1039,6 +1064,8 @@ public enum RepositionType
     [Description("固定价差")]
     [ProtoEnum(Name = "FixedSpread")]
     FixedSpread = 1,
+    Chase = 2, NotChase = 3, // the condition server's chase codes (003's CondiConvert)
+    Privotec310 = 4, // 013's reposition orders
 }
 
 
@@ -1071,6 +1098,7 @@ public enum StopType
     [Description("止盈")] StopWin = StopProfit, // 015's stop-loss-open name
     [Description("止盈")] TakeProfit = StopProfit, // 017's confirm-window name
     [Description("保本")] Breakeven = BreakEvent, // 017's modify-window name
+    DynamicStopLoss = 4, // the condition server's trailing stop-loss (003's CondiConvert)
 }
 
 /// <summary>
@@ -1138,6 +1166,8 @@ public enum TabPage
     RePosition = 2,
 
     SmartOrder = SmartTrade,
+    // the strategy-management page 018's F12 entry opens
+    StrategyManageMe = 3,
 }
 
 /// <summary>
@@ -1173,7 +1203,9 @@ public enum SourceType
     /// <summary>
     /// HttpGateway端
     /// </summary>
-    HttpGateway = 5
+    HttpGateway = 5,
+    // the names the condition server sends (003's CondiConvert)
+    SourceType_PC = PC, SourceType_APP = APP, SourceType_SDK = SDK, SourceType_Trader = Trader, SourceType_Condition = Condition, SourceType_HttpGateway = HttpGateway,
 }
 
 /// <summary>

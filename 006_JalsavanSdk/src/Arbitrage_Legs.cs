@@ -1,7 +1,7 @@
 namespace Jalsavan.Sdk
 {
     /// <summary>
-    /// The leg ids ArbitrageHelper.GetLegID gives (the leg's index in the combination's name).
+    /// The leg indexes ArbitrageHelper.GetLegID gives for a leg of a combination symbol ("SP a&amp;b").
     /// </summary>
     public static class Arbitrage_Legs
     {

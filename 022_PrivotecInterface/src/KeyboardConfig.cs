@@ -6,6 +6,9 @@ namespace Privotec.Interface
     /// </summary>
     public class KeyboardConfig
     {
+        /// <summary>
+        /// The key text (HotKeyDictionaries.KeyBoardTradeDic) that runs this action; empty when none is set.
+        /// </summary>
         public string Key { get; set; } = string.Empty;
     }
 }

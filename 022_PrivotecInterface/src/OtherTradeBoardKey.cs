@@ -1,7 +1,7 @@
 namespace Privotec.Interface
 {
     /// <summary>
-    /// A key bound to one of the board's other actions (close all, back-hand, cancel ...).
+    /// A key bound to one of the one-key actions (close all, cancel all, backhand, ...).
     /// </summary>
     public class OtherTradeBoardKey : KeyboardConfig
     {

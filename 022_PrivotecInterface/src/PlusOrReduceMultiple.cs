@@ -1,7 +1,7 @@
 namespace Privotec.Interface
 {
     /// <summary>
-    /// A key that multiplies the volume box by Multiple.
+    /// A key that multiplies the order quantity by Multiple.
     /// </summary>
     public class PlusOrReduceMultiple : KeyboardConfig
     {

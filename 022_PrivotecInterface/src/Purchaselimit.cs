@@ -1,12 +1,12 @@
 namespace Privotec.Interface
 {
     /// <summary>
-    /// A key that sends a 限价买入 order: opening or closing, at the chosen price type.
+    /// A key that sends a limit buy order.
     /// </summary>
     public class Purchaselimit : KeyboardConfig
     {
-        public OpenOrClose OpenOrCloseEnum { get; set; } = OpenOrClose.None;
+        public OpenOrClose OpenOrCloseEnum { get; set; }
 
-        public KeyBoardOrderType OrderTypeEnum { get; set; } = KeyBoardOrderType.None;
+        public KeyBoardOrderType OrderTypeEnum { get; set; }
     }
 }

@@ -1,10 +1,8 @@
 using Flight.API;
 using Flight.Base;
-using Flight.BLL;
 using Flight.BusinessModule;
 using Flight.Product.CustomControls;
 using Flight.Sdk;
-using Flight.Sdk.Base;
 using Flight.Sdk.Business;
 using Privotec.CompositeControl;
 using Privotec.Interface;

@@ -1,9 +1,7 @@
 using Flight.API;
-using Flight.BLL;
 using Flight.BusinessModule;
 using Flight.Product.CustomControls;
 using Flight.Sdk;
-using Flight.Sdk.Base;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.UI;

@@ -37,6 +37,7 @@ namespace Flight.Base
         Undefine = None, Union = All, all = All, Merge = All,
         stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
         SingleOptions = Options, SingleFuture = Futures, ProductClass_Unknown = Unknown,
+        DiyArbitrage = 19,
     }
 
     /// <summary>
@@ -91,7 +92,7 @@ namespace Flight.Base
         Option = 5, Combine = 6, Unknow = 7,
         ArbitrageSpeculation = Arbitrage,
         SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
-        SPEC = Speculation,
+        SPEC = Speculation, Speculative = Speculation,
     }
 
     /// <summary>

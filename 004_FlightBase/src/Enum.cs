@@ -755,6 +755,8 @@ public enum MsgType
 
     WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
     PrivotecCmd = ShowExitWindow, PrivotecQuery = 650,
+    // a guest's request that the host show the platform's user login (the smart-trade panel and the trade-group check send it)
+    UserLogin = 651, OpenLoginWindow = UserLogin,
 }
 
 /// <summary>
@@ -1236,6 +1238,8 @@ public enum StrategyType
     [ProtoEnum(Name = "DiyArbitrage")]
     DiyArbitrage = 3,
     [Description("网格策略")] Grid = GridStrategy,
+    // the smart-trade strategy grid's name for its rows
+    [Description("智能交易")] Bench = SmartTrade,
 }
 
 /// <summary>

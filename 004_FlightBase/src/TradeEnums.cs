@@ -92,6 +92,8 @@ namespace Flight.Base
         ArbitrageSpeculation = Arbitrage,
         SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
         SPEC = Speculation,
+        // the smart-trade panel's hedge choice with nothing picked
+        None = Speculation,
     }
 
     /// <summary>

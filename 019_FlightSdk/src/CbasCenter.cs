@@ -46,6 +46,14 @@ public class CbasCenter
         SendTypeCbas(id, keyInput, mouseInput, FBurying.action, content ?? tags ?? Array.Empty<string>());
     }
 
+    /// <summary>
+    /// The form the smart-trade view models call: no mouse input, the names after the key.
+    /// </summary>
+    public static void SendCbas(int id, FKeyInput keyInput, params string[] action_name)
+    {
+        SendTypeCbas(id, keyInput, FMouseInput.none, FBurying.action, action_name);
+    }
+
     public static void SendTypeCbas(int id, FKeyInput cbasKey, FMouseInput cbasMouse, FBurying fBurying, params string[] type_name)
     {
         // The trade type suffix is added here so that SendCbas and direct callers both get it.

@@ -43,7 +43,7 @@ namespace Flight.Product.MultiTrade
             }
 
             // CenterOwner needs an owner, so the main window is set first.
-            Owner = App.Current.MainWindow;
+            Owner = Application.Current.MainWindow;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             SetTitleContent("交易安全");
             textForgetPassword.SetForegroundKey(BrushKeys.Blue6);

@@ -952,6 +952,8 @@ public enum StartType
     FutureMarginMonitoring = CFMMC, FutureTransfer = TranferAccount, StockOptionAccountQuery = StockOptionSettleQryAndMfyPwd, StockOptionMarginMonitoring = StockOptionCFMMC,
     StockOptionTransfer = StockOptionTranferAccount, QuoteTradeConditionOrder = ConditionLine,
     StartViewWindow = 34,
+    // the strategy panel's login button opens the futures main window, through its login
+    LoginDialog = TradeMainWindow,
 }
 
 /// <summary>

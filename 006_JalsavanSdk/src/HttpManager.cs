@@ -814,6 +814,7 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("社区图片上传正式地址")] CommunityUploadImgUrl = UrlCommunityUploadImg,
         [System.ComponentModel.Description("打开社区发帖窗口直接带有图片")] CommunityPostUrl = UrlCommunityWithImg,
         [System.ComponentModel.Description("模拟交易大赛地址")] SimulateMatchList = SimulateMatchAccountUrl, [System.ComponentModel.Description("获取模拟交易账户")] SimulateAccount = GetMoNiAccountUrl,
+        [System.ComponentModel.Description("算法拆单领取页面")] SmartTradeUrl = UrlSmartTrade,
     }
 
     /// <summary>

@@ -7,6 +7,7 @@ using Privotec.Core;
 using Privotec.Core.Auth.V1;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;
+using Privotec.UI;
 using Privotec.UI.Controls;
 using System;
 using System.Net.Http.Json;

@@ -32,7 +32,7 @@ namespace Flight.Product.MultiTrade
                 // Any result other than OK closes the prompt without asking to log in.
                 if (qw.DialogResult != Privotec.UI.StandardWindows.StandardDialogResult.OK) return;
                 //跳转登录
-                _ = Flight.API.ApiController.Instance.SendAsync(Base.MsgType.UserLogin);
+                _ = Flight.API.ApiController.Instance.SendAsync(Base.MsgType.UserLogin, null);
             }
             else
             {

@@ -761,6 +761,8 @@ public enum MsgType
     Ok = 5006, // 018's chart group opening the option order window; the commit holds no value for it
     SEND_IB_CODE = 651, SET_PLUGIN = 652,
     OrderLine = 653, // the price line of the order being written, drawn on the host chart ("market|code|price"; empty: none)
+    // a guest's request that the host show the platform's user login (the smart-trade panel and the trade-group check send it)
+    UserLogin = 730, OpenLoginWindow = UserLogin,
 }
 
 /// <summary>
@@ -957,6 +959,8 @@ public enum StartType
     StockOptionTransfer = StockOptionTranferAccount, QuoteTradeConditionOrder = ConditionLine,
     StartViewWindow = 34,
     optionFloatMain = 35, // 018's chart group: the option order window; the commit holds no value for it
+    // the strategy panel's login button opens the futures main window, through its login
+    LoginDialog = TradeMainWindow,
 }
 
 /// <summary>
@@ -1243,6 +1247,8 @@ public enum StrategyType
     [ProtoEnum(Name = "DiyArbitrage")]
     DiyArbitrage = 3,
     [Description("网格策略")] Grid = GridStrategy,
+    // the smart-trade strategy grid's name for its rows
+    [Description("智能交易")] Bench = SmartTrade,
 }
 
 /// <summary>

@@ -73,7 +73,7 @@ namespace Flight.Product
         {
             // Acts only while visible. It closes, marks the key handled, then re-sends the hotkey
             // so other listeners still receive it.
-            if (hotkeyEnum == HotkeyEnum.CloseSaveAsWindow)
+            if (hotkeyEnum == HotkeyEnum.EscExtension)
             {
                 if (!IsVisible)
                 {

@@ -751,7 +751,7 @@ namespace Flight.Product
 
         private void HotKeyHandle(HotkeyEnum hotkeyEnum, object sender, KeyEventArgs e)
         {
-            if (hotkeyEnum == HotkeyEnum.CancelOperation)
+            if (hotkeyEnum == HotkeyEnum.EscExtension)
             {
                 Close();
             }

@@ -390,7 +390,7 @@ namespace Flight.Product
 
         private void SetCondOrderWindow_PreviewKeyDownAction(HotkeyEnum hotkeyEnum, object o, KeyEventArgs e)
         {
-            if (hotkeyEnum == HotkeyEnum.Escape)
+            if (hotkeyEnum == HotkeyEnum.EscExtension)
             {
                 e.Handled = true;
                 Close();

@@ -231,7 +231,7 @@ namespace Flight.Product
         {
             // Before the trade main window is opened by hotkey, the drop-down popups are closed so
             // they do not stay floating above it.
-            if (hotkeyEnum == HotkeyEnum.Trade_OpenMainWindow && IsVisible)
+            if (hotkeyEnum == HotkeyEnum.TradeMainWindowVisible && IsVisible)
             {
                 txtCompany?.SetPopupIsOpen(false);
                 txtAccount?.SetPopupIsOpen(false);

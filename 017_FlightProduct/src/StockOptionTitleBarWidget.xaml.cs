@@ -277,7 +277,7 @@ namespace Flight.Product
                     RefreshBarDataForShortCuts();
                     CbasControl.SendActionAnywhere(83, "Product.FutureTrade", new CbasKeyInput() { Shift_press = true, Key_value = 67 }, CbasMouseInput.LeftButtonDown, CbasBurying.None, null, "刷新", "标题栏");
                     break;
-                case HotkeyEnum.TitleBarClose:
+                case HotkeyEnum.EscExtension:
                     // A preview-down and then a click are raised on the close button so that its
                     // own handlers run exactly as for a real mouse click.
                     MouseButtonEventArgs ee = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left) { RoutedEvent = PreviewMouseDownEvent };

@@ -139,7 +139,7 @@ namespace Flight.Product
         {
             switch (hotkeyEnum)
             {
-                case HotkeyEnum.SwitchAccount:
+                case HotkeyEnum.TradeSwitch:
                     // Account switching is ignored while a text box has focus, so the keystroke
                     // stays with the text, and also when embedded.
                     if (Keyboard.FocusedElement is TextBoxBase || AppManager.GetInstance().Embed)
@@ -159,7 +159,7 @@ namespace Flight.Product
                 // Transfer hotkeys are forwarded whatever has focus, including a text box.
                 case HotkeyEnum.NextTransferPage:
                 case HotkeyEnum.PrevTransferPage:
-                case HotkeyEnum.TransferSetting:
+                case HotkeyEnum.BankTransfer:
                 case HotkeyEnum.TransferHistory:
                     {
                         //需要通知Quote端处理快捷键表

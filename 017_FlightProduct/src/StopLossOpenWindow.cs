@@ -1192,7 +1192,7 @@ namespace Flight.Product
         {
             switch (hotkeyEnum)
             {
-                case HotkeyEnum.Esc:
+                case HotkeyEnum.EscExtension:
                     if (!IsVisible)
                         break;
                     Close();

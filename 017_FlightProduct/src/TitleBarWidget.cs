@@ -138,13 +138,13 @@ namespace Flight.Product
         {
             switch (hotkeyEnum)
             {
-                case Flight.Base.HotkeyEnum.Embed:
-                case Flight.Base.HotkeyEnum.AccountBalance:
-                case Flight.Base.HotkeyEnum.Layout:
-                case Flight.Base.HotkeyEnum.ReFresh:
-                case Flight.Base.HotkeyEnum.OrderWindow:
+                case Flight.Base.HotkeyEnum.TradeEmbedded:
+                case Flight.Base.HotkeyEnum.MaiginMonitoring:
+                case Flight.Base.HotkeyEnum.TradeLayout:
+                case Flight.Base.HotkeyEnum.TradeRefresh:
+                case Flight.Base.HotkeyEnum.KeyBoardOrder:
                 case Flight.Base.HotkeyEnum.MouseOrder:
-                case Flight.Base.HotkeyEnum.SetWindow:
+                case Flight.Base.HotkeyEnum.TradeSetting:
                     UpdateExpendMenuGestureText(); break;
             }
         }
@@ -154,28 +154,28 @@ namespace Flight.Product
             // SingleOrDefault throws if two enabled entries share the same hotkey, so at most one
             // enabled value per hotkey is allowed. A missing entry gives null and an empty suffix.
             var embededShortCut = Privotec.Sdk.HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable)?.
-                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.Embed)?.GlobalHotKeyValue;
+                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.TradeEmbedded)?.GlobalHotKeyValue;
             // "无" is the stored value for no shortcut and is shown as nothing.
             if (embededShortCut == "无") embededShortCut = string.Empty;
             _embedButton.ToolTip = $"嵌入行情端显示{embededShortCut}";
 
             var settingShortCut = Privotec.Sdk.HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable)?.
-                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.SetWindow)?.GlobalHotKeyValue;
+                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.TradeSetting)?.GlobalHotKeyValue;
             if (settingShortCut == "无") settingShortCut = string.Empty;
             _settingbutton.ToolTip = $"设置{settingShortCut}";
 
             var layoutShortCut = Privotec.Sdk.HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable)?.
-                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.Layout)?.GlobalHotKeyValue;
+                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.TradeLayout)?.GlobalHotKeyValue;
             if (layoutShortCut == "无") layoutShortCut = string.Empty;
             _btnLayout.ToolTip = $"布局{layoutShortCut}";
 
             var refreshShortCut = Privotec.Sdk.HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable)?.
-                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.ReFresh)?.GlobalHotKeyValue;
+                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.TradeRefresh)?.GlobalHotKeyValue;
             if (refreshShortCut == "无") refreshShortCut = string.Empty;
             _refreshbutton.ToolTip = $"刷新{refreshShortCut}";
 
             var orderShortCut = Privotec.Sdk.HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable)?.
-                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.OrderWindow)?.GlobalHotKeyValue;
+                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.KeyBoardOrder)?.GlobalHotKeyValue;
             if (orderShortCut == "无") orderShortCut = string.Empty;
             _keyBoradOrderMenuItem.InputGestureText = orderShortCut;
 
@@ -208,29 +208,29 @@ namespace Flight.Product
 
             switch (cutType)
             {
-                case Flight.Base.HotkeyEnum.Embed:
+                case Flight.Base.HotkeyEnum.TradeEmbedded:
                     //嵌入快捷键
                     if (AppManager.GetInstance().IsEmbeding) return;
                     this.EmbedButton_Click();
                     Privotec.Cbas.CbasControl.SendActionAnywhere(81, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.A }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "嵌入", "标题栏" });
                     break;
-                case Flight.Base.HotkeyEnum.Layout:
+                case Flight.Base.HotkeyEnum.TradeLayout:
                     //布局快捷键
                     if (AppManager.GetInstance().Embed) return;
                     this.LayoutForShortCuts();
                     Privotec.Cbas.CbasControl.SendActionAnywhere(82, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.B }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "布局", "标题栏" });
                     break;
-                case Flight.Base.HotkeyEnum.ReFresh:
+                case Flight.Base.HotkeyEnum.TradeRefresh:
                     //刷新
                     this.RefreshBarDataForShortCuts();
                     Privotec.Cbas.CbasControl.SendActionAnywhere(83, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.C }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "刷新", "标题栏" });
                     break;
-                case Flight.Base.HotkeyEnum.SetWindow:
+                case Flight.Base.HotkeyEnum.TradeSetting:
                     //设置界面快捷键
                     this.ShowSetPageForShortCuts();
                     Privotec.Cbas.CbasControl.SendActionAnywhere(84, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Shift_press = true, Key_value = (int)System.Windows.Forms.Keys.D }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "设置", "标题栏" });
                     break;
-                case Flight.Base.HotkeyEnum.Close:
+                case Flight.Base.HotkeyEnum.CloseTradeMainWindow:
                     //关闭快捷键
                     if (AppManager.GetInstance().Embed) return;
                     // The close button receives a preview mouse-down and then a Click, matching
@@ -242,7 +242,7 @@ namespace Flight.Product
 
                     Privotec.Cbas.CbasControl.SendActionAnywhere(85, "Product.FutureTrade", new Privotec.Cbas.CbasKeyInput() { Key_value = (int)System.Windows.Forms.Keys.Space }, Privotec.Cbas.CbasMouseInput.LeftButtonDown, Privotec.Cbas.CbasBurying.None, null, new string[] { "关闭交易界面", "标题栏" });
                     break;
-                case Flight.Base.HotkeyEnum.AccountBalance:
+                case Flight.Base.HotkeyEnum.MaiginMonitoring:
                     this.ShowCapitalWindow(null, null);
                     break;
             }
@@ -448,7 +448,7 @@ namespace Flight.Product
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     var embededShortCut = Privotec.Sdk.HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable)?.
-                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.Embed)?.GlobalHotKeyValue;
+                SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.TradeEmbedded)?.GlobalHotKeyValue;
 
                     // The reply is the literal "True" for embedded; any other text is treated as
                     // restored.

@@ -771,7 +771,7 @@ namespace Flight.Product
                     null,
                     new string[] { "恢复默认手数", "三键下单" });
             }
-            if (this.searchBox.IsVisible && cutType == HotkeyEnum.LockMainSecurity)
+            if (this.searchBox.IsVisible && cutType == HotkeyEnum.MainContractLock)
             {
                 searchBox.SendLock();
 

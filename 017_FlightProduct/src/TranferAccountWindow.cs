@@ -65,7 +65,7 @@ namespace Flight.Product
         }
         void HotKeyHandle(HotkeyEnum hotkeyEnum, object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (hotkeyEnum == HotkeyEnum.关闭当前窗口)
+            if (hotkeyEnum == HotkeyEnum.EscExtension)
             {
                 // A hidden window neither closes nor swallows the key, so the hotkey reaches
                 // whatever handles it next.

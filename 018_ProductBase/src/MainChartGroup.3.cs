@@ -390,8 +390,8 @@ namespace Product.Base
                 case HotkeyEnum.InsertFavouritePage:
                     InsertFavouritePageHotKey(obj, e);
                     break;
-                case HotkeyEnum.FuquanForward:
-                case HotkeyEnum.FuquanBackward:
+                case HotkeyEnum.FrountFuQuan:
+                case HotkeyEnum.BackFuQuan:
                     FuquanHotKey(e, hotkeyEnum);
                     break;
                 // The screenshot hotkey marks the event handled and returns early, so it is never

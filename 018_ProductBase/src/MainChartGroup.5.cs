@@ -655,14 +655,14 @@ namespace Product.Base
 
 		private void TradeDrawLineHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.QSZHXDZ, null);
+			SendShortCutToChartGroup(HotkeyEnum.TradeDrawLine, null);
 			CbasControl.SendActionInPage(25044, new CbasKeyInput() { Alt_press = true, Key_value = 112 }, CbasMouseInput.NoneMouse, "画线下单");
 			e.Handled = true;
 		}
 
 		private void DrawLineWarningHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.QSTKCTRLF12, null);
+			SendShortCutToChartGroup(HotkeyEnum.DrawLineWarning, null);
 			CbasControl.SendActionInPage(25043, new CbasKeyInput() { Ctrl_press = true, Key_value = 123 }, CbasMouseInput.NoneMouse, "预警画线");
 			e.Handled = true;
 		}
@@ -684,66 +684,66 @@ namespace Product.Base
 
 		private void SecuritiesOfSuperpositionHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.QSDJCTRLW, null);
+			SendShortCutToChartGroup(HotkeyEnum.SecuritiesOfSuperposition, null);
 			CbasControl.SendActionInPage(25045, new CbasKeyInput() { Alt_press = true, Key_value = 112 }, CbasMouseInput.NoneMouse, "叠加品种");
 			e.Handled = true;
 		}
 
 		private void SwitchKLineMainTargetHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.QSQHZB, null);
+			SendShortCutToChartGroup(HotkeyEnum.SwitchKLineMainTarget, null);
 			CbasControl.SendActionInPage(25047, new CbasKeyInput() { Ctrl_press = true, Key_value = 107 }, CbasMouseInput.NoneMouse, "切换主图指标", "正向");
 			e.Handled = true;
 		}
 
 		private void ReverseSwitchKLineMainTargetHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.QSFXQHFZZB, null);
+			SendShortCutToChartGroup(HotkeyEnum.ReverseSwitchKLineMainTarget, null);
 			CbasControl.SendActionInPage(25047, new CbasKeyInput() { Ctrl_press = true, Key_value = 109 }, CbasMouseInput.NoneMouse, "切换主图指标", "反向");
 			e.Handled = true;
 		}
 
 		private void SwitchKLineAssistantTargetHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.CKDTZBQH, null);
+			SendShortCutToChartGroup(HotkeyEnum.SwitchKLineAssistantTarget, null);
 			CbasControl.SendActionInPage(25046, new CbasKeyInput() { Key_value = 36 }, CbasMouseInput.NoneMouse, "切换副图指标", "正向");
 			e.Handled = true;
 		}
 
 		private void ReverseSwitchKLineAssistantTargetHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.CKDTZBFXQH, null);
+			SendShortCutToChartGroup(HotkeyEnum.ReverseSwitchKLineAssistantTarget, null);
 			CbasControl.SendActionInPage(25046, new CbasKeyInput() { Key_value = 35 }, CbasMouseInput.NoneMouse, "切换副图指标", "反向");
 			e.Handled = true;
 		}
 
 		private void HideMainTargetHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.YCZBDT, null);
+			SendShortCutToChartGroup(HotkeyEnum.HideMainTarget, null);
 			e.Handled = true;
 		}
 
 		private void HideAssistantTargetHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.CKDTZB, null);
+			SendShortCutToChartGroup(HotkeyEnum.HideAssistantTarget, null);
 			e.Handled = true;
 		}
 
 		private void ChangeMAShowHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.QSQHHQXSMS, null);
+			SendShortCutToChartGroup(HotkeyEnum.ChangeMAShow, null);
 			e.Handled = true;
 		}
 
 		private void DeleteFavouritePageHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.SCTSDQYMYG, null);
+			SendShortCutToChartGroup(HotkeyEnum.DeleteFavouritePage, null);
 			e.Handled = true;
 		}
 
 		private void InsertFavouritePageHotKey(object sender, KeyEventArgs e)
 		{
-			SendShortCutToChartGroup(HotkeyEnum.COPYDQYMDYG, null);
+			SendShortCutToChartGroup(HotkeyEnum.InsertFavouritePage, null);
 			e.Handled = true;
 		}
 

@@ -258,9 +258,9 @@ namespace Product.Base
         {
             // Only these five hotkeys appear in toolbar tooltips; changes to any other hotkey are
             // ignored here.
-            if ((hotkeyEnum == HotkeyEnum.isFullScreen) || (hotkeyEnum == HotkeyEnum.DrawingLine)
-                || (hotkeyEnum == HotkeyEnum.DrawingLineUpper) || (hotkeyEnum == HotkeyEnum.DrawingLineScreenShot)
-                || (hotkeyEnum == HotkeyEnum.DrawingLineTradeLineDragIn))
+            if ((hotkeyEnum == HotkeyEnum.FullScreenDisplay) || (hotkeyEnum == HotkeyEnum.OpenDrawLineTool)
+                || (hotkeyEnum == HotkeyEnum.DrawLineWarning) || (hotkeyEnum == HotkeyEnum.ScreenShotShare)
+                || (hotkeyEnum == HotkeyEnum.TradeDrawLine))
             {
                 UpdateToolTipText();
             }
@@ -272,7 +272,7 @@ namespace Product.Base
         /// </summary>
         private void UpdateToolTipText()
         {
-            var hotKeyValue = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.isFullScreen)?.GlobalHotKeyValue;
+            var hotKeyValue = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.FullScreenDisplay)?.GlobalHotKeyValue;
             // The configured text "无" means no hotkey is bound, so it is shown as nothing rather
             // than appended to the label.
             hotKeyValue = (hotKeyValue == "无") ? string.Empty : hotKeyValue;
@@ -294,11 +294,11 @@ namespace Product.Base
                 _fullscreenButton.ToolTip = ("退出全屏" + hotKeyValue);
             }
 
-            hotKeyValue = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.DrawingLine)?.GlobalHotKeyValue;
+            hotKeyValue = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.OpenDrawLineTool)?.GlobalHotKeyValue;
             hotKeyValue = (hotKeyValue == "无") ? string.Empty : hotKeyValue;
             _drawlineIcon.ToolTip  = ("画线" + hotKeyValue);
 
-            hotKeyValue = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.DrawingLineUpper)?.GlobalHotKeyValue;
+            hotKeyValue = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.DrawLineWarning)?.GlobalHotKeyValue;
             hotKeyValue = (hotKeyValue == "无") ? string.Empty : hotKeyValue;
             _warnLineIcon.ToolTip  = ("画线预警" + hotKeyValue);
 
@@ -310,12 +310,12 @@ namespace Product.Base
             }
             else
             {
-                hotKeyValue = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.DrawingLineTradeLineDragIn)?.GlobalHotKeyValue;
+                hotKeyValue = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.TradeDrawLine)?.GlobalHotKeyValue;
                 hotKeyValue = (hotKeyValue == "无") ? string.Empty : hotKeyValue;
                 _tradeLineIcon.ToolTip = ("画线下单" + hotKeyValue);
             }
 
-            hotKeyValue = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.DrawingLineScreenShot)?.GlobalHotKeyValue;
+            hotKeyValue = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.ScreenShotShare)?.GlobalHotKeyValue;
             hotKeyValue = (hotKeyValue == "无") ? string.Empty : hotKeyValue;
             _screenShotIcon.ToolTip  = ("截图分享" + hotKeyValue);
         }

@@ -10,5 +10,8 @@ public class DefaultHotKeyTests
         Assert.Equal("Alt+Z", config.BossKey.Value);
         Assert.Equal("Ctrl+W", config.FullScreenDisplay.Value);
         Assert.Equal("Esc(Backspace)", config.GroupReturnBackList.Value);
+        // a trade key the trade windows also name: its default is found under its own name
+        Assert.Equal("空格", config.TradeMainWindowVisible.Value);
+        Assert.Equal("Ctrl+Shift+A", config.TradeEmbedded.Value);
     }
 }

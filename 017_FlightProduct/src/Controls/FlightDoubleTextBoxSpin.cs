@@ -117,7 +117,7 @@ namespace Flight.Product.Controls
         /// </summary>
         public void DoublePreviewKeyDownHandler(HotkeyEnum hotkeyEnum, object sender, KeyEventArgs e)
         {
-            if (hotkeyEnum == HotkeyEnum.ChangeWindows)
+            if (hotkeyEnum == HotkeyEnum.TradeMainWindowVisible)
             {
                 if (!AppManager.GetInstance().Embed && ApiController.Instance.ProductType == API.ProductType.Pad)
                 {

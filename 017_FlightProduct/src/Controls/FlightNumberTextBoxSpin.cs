@@ -205,7 +205,7 @@ namespace Flight.Product.Controls
             {
                 return;
             }
-            if (hotkeyEnum == HotkeyEnum.ChangeWindows)
+            if (hotkeyEnum == HotkeyEnum.TradeMainWindowVisible)
             {
                 if (!AppManager.GetInstance().Embed && ApiController.Instance.ProductType == API.ProductType.Pad)
                 {

@@ -68,7 +68,7 @@ namespace Privotec.BusinessModule
                     {
                         // SingleOrDefault throws if more than one enabled hotkey entry has this
                         // enum value.
-                        var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.Manu_one)?.GlobalHotKeyValue;
+                        var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.GroupMultipleOf4)?.GlobalHotKeyValue;
                         // A missing hotkey or the "无" value means no shortcut, so nothing is
                         // appended to the hint.
                         h = h == "无" || h == null ? string.Empty : h + "可快速调用";
@@ -76,19 +76,19 @@ namespace Privotec.BusinessModule
                     }
                     else if (_row == 3 && _col == 3)
                     {
-                        var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.Manu_two)?.GlobalHotKeyValue;
+                        var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.GroupMultipleOf9)?.GlobalHotKeyValue;
                         h = h == "无" || h == null ? string.Empty : h + "可快速调用";
                         txtBlock.Text = "提示:拖动可选择行列" + '\n' + h;
                     }
                     else if (_row == 4 && _col == 4)
                     {
-                        var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.Manu_three)?.GlobalHotKeyValue;
+                        var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.GroupMultipleOf16)?.GlobalHotKeyValue;
                         h = h == "无" || h == null ? string.Empty : h + "可快速调用";
                         txtBlock.Text = "提示:拖动可选择行列" + '\n' + h;
                     }
                     else if (_row == 5 && _col == 5)
                     {
-                        var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.Manu_four)?.GlobalHotKeyValue;
+                        var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.GroupMultipleOf25)?.GlobalHotKeyValue;
                         h = h == "无" || h == null ? string.Empty : h + "可快速调用";
                         txtBlock.Text = "提示:拖动可选择行列" + '\n' + h;
                     }
@@ -184,25 +184,25 @@ namespace Privotec.BusinessModule
             }
             if(_row == 2 && _col==2)
             {
-                var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.Manu_one)?.GlobalHotKeyValue;
+                var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.GroupMultipleOf4)?.GlobalHotKeyValue;
                 h = h == "无" || h == null ? string.Empty : h + "可快速调用";
                 txtBlock.Text = "提示:拖动可选择行列" + '\n' + h;
             }
             else if(_row == 3 && _col==3)
             {
-                var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.Manu_two)?.GlobalHotKeyValue;
+                var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.GroupMultipleOf9)?.GlobalHotKeyValue;
                 h = h == "无" || h == null ? string.Empty : h + "可快速调用";
                 txtBlock.Text = "提示:拖动可选择行列"+'\n'+ h;
             }
             else if(_row==4 && _col==4)
             {
-                var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.Manu_three)?.GlobalHotKeyValue;
+                var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.GroupMultipleOf16)?.GlobalHotKeyValue;
                 h = h == "无" || h == null ? string.Empty : h + "可快速调用";
                 txtBlock.Text = "提示:拖动可选择行列" + '\n' + h;
             }
             else if(_row==5 && _col==5)
             {
-                var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.Manu_four)?.GlobalHotKeyValue;
+                var h = HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable).SingleOrDefault(a => a.GlobalHotkeyEnum == HotkeyEnum.GroupMultipleOf25)?.GlobalHotKeyValue;
                 h = h == "无" || h == null ? string.Empty : h + "可快速调用";
                 txtBlock.Text = "提示:拖动可选择行列" + '\n' + h;
             }

@@ -1094,6 +1094,7 @@ public enum StopType
     [Description("止盈")] TakeProfit = StopProfit, // 017's confirm-window name
     [Description("保本")] Breakeven = BreakEvent, // 017's modify-window name
     DynamicStopLoss = 4, // the condition server's trailing stop-loss (003's CondiConvert)
+    NaActive = 5, // the tool bar's position tags count stop orders of this type apart from take-profit and stop-loss
 }
 
 /// <summary>

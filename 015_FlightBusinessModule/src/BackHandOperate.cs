@@ -45,17 +45,17 @@ namespace Flight.BusinessModule
         /// </summary>
         /// <param name="account">账户</param>
         /// <param name="position">持仓数据</param>
-        /// <param name="backHandCount">反手数量</param>
+        /// <param name="backVolumn">反手数量</param>
         /// <param name="orderType">反手类型</param>
         /// <param name="price">委托价格</param>
         /// <returns></returns>
-        public static async Task<ResultInfo> SendBackHandOrder(BrokerAccount account, PositionInfo? position, int backHandCount, OrderType orderType, double price = double.NaN)
+        public static async Task<ResultInfo> SendBackHandOrder(BrokerAccount account, PositionInfo? position, int backVolumn, OrderType orderType, double price = double.NaN)
         {
             if (position == null)
             {
                 return new ResultInfo(-1, "未指定反手的持仓！");
             }
-            if (backHandCount <= 0)
+            if (backVolumn <= 0)
             {
                 return new ResultInfo(-1, "反手数量必须大于0！");
             }
@@ -74,11 +74,11 @@ namespace Flight.BusinessModule
             // Only unfrozen volume can be closed; for example Position 5 with Frozen 2 allows at
             // most 3 lots.
             int enableVol = position.Position - position.Frozen;
-            if (enableVol < backHandCount)
+            if (enableVol < backVolumn)
             {
                 return new ResultInfo(-1, "持仓可用数量不足！");
             }
-            enableVol = backHandCount;
+            enableVol = backVolumn;
             List<SendOrderArg> argList = TradeHelper.CloseOrderArgs(position, enableVol, price);
             foreach (var arg in argList)
             {

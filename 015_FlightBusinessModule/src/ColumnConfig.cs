@@ -39,6 +39,8 @@ namespace Flight.BusinessModule
         /// this value.
         /// </summary>
         RiseByZero = 1,
+        // names the tool bar's grids spell: rise-and-fall and profit-and-loss colouring by sign
+        Fluctuate = RiseByZero, PNL = RiseByZero,
     }
 
     public enum ColumnStyleType

@@ -22,6 +22,20 @@ namespace Privotec.UI.Controls
             return parent as T;
         }
 
+        /// <summary>
+        /// The nearest ancestor of type <typeparamref name="T"/> in the visual tree, or null when the
+        /// root is reached (the trade tool bar's rows and windows ask for it in this spelling).
+        /// </summary>
+        public static T get_nearest_parent_with_type<T>(this DependencyObject child) where T : class
+        {
+            var parent = child == null ? null : VisualTreeHelper.GetParent(child);
+            while (parent != null && !(parent is T))
+            {
+                parent = VisualTreeHelper.GetParent(parent);
+            }
+            return parent as T;
+        }
+
         private static DependencyObject Parent(DependencyObject element)
         {
             var parent = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : null;

@@ -23,6 +23,10 @@ namespace Flight.Product.TradeToolBar {
     using System.Threading.Tasks;
     using System.Collections.Generic;
     using Privotec.Interface;
+    using ColumnConfig = Flight.BusinessModule.ColumnConfig;
+    using ColumnType = Flight.BusinessModule.ColumnType;
+    using ColumnColorType = Flight.BusinessModule.ColumnColorType;
+    using Separator = System.Windows.Controls.Separator;
 
     public class PositionWidget : UserControl {
         #region Private fields

@@ -39,6 +39,15 @@ namespace Privotec.CompositeControl
             return Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
         }
 
+        /// <summary>
+        /// A browser for the window's content (a web page shown in a trade window), its page calls
+        /// dispatched on the browser's thread.
+        /// </summary>
+        protected WebIntegration.CefWPFBrowser GetWinformBrowser()
+        {
+            return new WebIntegration.CefWPFBrowser(WebIntegration.DispatchType.CEF);
+        }
+
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
 
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }

@@ -807,6 +807,7 @@ namespace Jalsavan.Sdk
         QueryNeedActivateIndexLevel2 = RequestLevel2NeedActivatedUrl, QueryIndexCombineLatestRecord = DistinguishLevel2SourceUrl,
         QueryLevel2IndexPayType = Pclevel2Url, RefreshLevel2Status = GetleftdaysUrl,
         QueryUserAuth = AccountAnalyzeAuth, GetCalculateStatus = AccountAnalyzeCalculateStatus, UploadToCapital = AccountAnalyzeUploadCapital,
+        STATIC_HTML_ACCOUNT_ANALYZE = AccountAnalyzeRealUrl, STATIC_HTML_ACCOUNT_ANALYZE_MONI = AccountAnalyzeMoniUrl,
         SyncCodeMarket = QuotesCodeUrl, GetCodeUpdate = QuotesCodeUpdateUrl, GetTxtUrl = QuotesAllCode,
         [System.ComponentModel.Description("查询活动权限")] ActivityEquity = UserPermissionsReply,
         [System.ComponentModel.Description("获取报名详情")] ActivityEquityDetails = ActivitiesPermissions,

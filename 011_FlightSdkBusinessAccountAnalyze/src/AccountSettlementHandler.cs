@@ -29,6 +29,7 @@ namespace Flight.Sdk.Business.AccountAnalyze
 
         public DebugArg MockArg { get; set; }
         public string DefaultStartTime { get; set; }
+        public string DefaultEndTime { get; set; }
         public bool IsBackgroundAnalyze { get; set; }
 
         private AccountAnalyzeLuaParse _luaParse;
@@ -95,6 +96,12 @@ namespace Flight.Sdk.Business.AccountAnalyze
                              dtEnd = tradeDay.AddDays(-1);
                          }
                      }
+                 }
+
+                 // A recalculation range from the page ends no later than the broker's last closed day.
+                 if (DateTime.TryParseExact(DefaultEndTime, new[] { "yyyyMMdd", "yyyy-MM-dd" }, CultureInfo.CurrentCulture, DateTimeStyles.None, out var pageEnd) && pageEnd < dtEnd)
+                 {
+                     dtEnd = pageEnd;
                  }
 
                  // Debug mode overrides the range and lifts the request-count limit.

@@ -18,6 +18,8 @@ namespace Flight.Sdk.Business.AccountAnalyze
         /// <summary>模拟账户参数</summary>
         DebugArg MockArg { get; set; }
         string DefaultStartTime { get; set; }
+        /// <summary>The last settlement day to fetch (yyyyMMdd), as the page's recalculation gives it; empty for the broker's last closed day.</summary>
+        string DefaultEndTime { get; set; }
         /// <summary>是否后台查询</summary>
         bool IsBackgroundAnalyze { get; set; }
         Task StartAnalyzeAsync(bool noLimit);

@@ -30,6 +30,7 @@ namespace Flight.Sdk.Business.AccountAnalyze
         public event Action<double> RequestSettlementProgressing;
         public DebugArg MockArg { get; set; }
         public string DefaultStartTime { get; set; }
+        public string DefaultEndTime { get; set; }
         public bool IsBackgroundAnalyze { get; set; } = false;
         internal SimAccountAnalyzeHandler(Flight.Base.BrokerAccount account)
         {

@@ -122,6 +122,11 @@ namespace Privotec.UI.Controls
             MinimizeButton.Visibility = Visibility.Collapsed;
         }
 
+        public void HideMaxBtn()
+        {
+            MaximizeButton.Visibility = Visibility.Collapsed;
+        }
+
         public void HideMaxAndMinBtn()
         {
             MinimizeButton.Visibility = Visibility.Collapsed;

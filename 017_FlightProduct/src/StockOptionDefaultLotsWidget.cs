@@ -1,4 +1,5 @@
 using Privotec.CompositeControl;
+using Flight.Product.Controls;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using System;

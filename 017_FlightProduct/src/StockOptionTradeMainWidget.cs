@@ -15,8 +15,6 @@ using Jalsavan.Sdk;
 using IStockOptionTradeCallerManagerService = Privotec.Interface.IStockOptionTradeCallerManagerService;
 using ITradeCallerService = Privotec.Interface.ITradeCallerService;
 using NewProtocol = Jalsavan.Sdk.NewProtocol;
-using OmnModel = Flight.Base.OmnModel;
-using PriceType = Flight.Base.PriceType;
 using Widget = Flight.Product.Controls.Widget;
 using Flight.Quote;
 

@@ -3,6 +3,7 @@ using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Quote;
 using Privotec.CompositeControl;
+using Flight.Product.Controls;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.UI.Controls;

@@ -601,6 +601,9 @@ public enum ExecOrderStatus
     [Description("已过期"), ProtoEnum(Name = "Expired")]
     Expired,
     Done = OK, Done_Fail = Rejected,
+    // the exercise-order grids' names: waiting (cancellable at the exchange) is Accepted; a partly executed order has a value of its own
+    [Description("已报")] Fresh = Accepted, [Description("已报")] 等待执行 = Accepted,
+    [Description("部分执行")] HalfClinch = 7, [Description("部分执行")] 部分执行 = HalfClinch,
 }
 
 /// <summary>

@@ -107,7 +107,9 @@ namespace Flight.BusinessModule
             /// <summary>
             /// 列节点
             /// </summary>
-            ColumnConfigNode
+            ColumnConfigNode,
+            // names the query grids spell when they save their sort column and direction on the widget's node
+            Configs = WidgetConfigNode, SortColumnNode = WidgetConfigNode, sortColumn = WidgetConfigNode,
         }
 
         #endregion

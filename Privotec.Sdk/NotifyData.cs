@@ -15,12 +15,46 @@ namespace Privotec.Sdk
             Message = message;
             Url = url;
             Time = time;
-            Type = type;
+            TypeName = type;
             ValidTime = validTime;
             Funcation = funcation;
-            Expand = expand;
+            Expand1 = expand;
             Expand2 = expand2;
             IsRead = isRead;
+        }
+
+        /// <summary>A copy of <paramref name="data"/>.</summary>
+        public NotifyData(NotifyData data)
+            : this(data.GropuType, data.Title, data.Message, data.Url, data.Time, data.TypeName, data.ValidTime, data.Funcation, data.Expand1, data.Expand2, data.IsRead)
+        {
+            Type = data.Type;
+            ImgUrl = data.ImgUrl;
+        }
+
+        /// <summary>
+        /// Hides the notification centre's window when it loses the focus; its host sets it, and
+        /// the centre's dialogs take it off while they are open.
+        /// </summary>
+        public static EventHandler HiddenEvent;
+
+        /// <summary>
+        /// The function a notice runs when clicked: its "function" field, a JSON object with
+        /// "fun_name" or the bare name; null for an empty field.
+        /// </summary>
+        public static FunData GetFunction(string funcation)
+        {
+            if (string.IsNullOrWhiteSpace(funcation))
+                return null;
+            try
+            {
+                var node = System.Text.Json.Nodes.JsonNode.Parse(funcation);
+                if (node is System.Text.Json.Nodes.JsonObject)
+                    return new FunData { fun_name = node["fun_name"]?.ToString() };
+            }
+            catch (System.Text.Json.JsonException)
+            {
+            }
+            return new FunData { fun_name = funcation.Trim() };
         }
 
         public int GropuType { get; set; }
@@ -33,13 +67,17 @@ namespace Privotec.Sdk
 
         public DateTime Time { get; set; }
 
-        public string Type { get; set; }
+        /// <summary>The notice's kind as the sources pass it ("none" for all of them).</summary>
+        public string TypeName { get; set; }
+
+        /// <summary>The notice's own type code (0 when the source gives none).</summary>
+        public int Type { get; set; }
 
         public string ValidTime { get; set; }
 
         public string Funcation { get; set; }
 
-        public string Expand { get; set; }
+        public string Expand1 { get; set; }
 
         public string Expand2 { get; set; }
 

@@ -108,9 +108,9 @@ namespace Privotec.BusinessModule
             FirstDoc.AddChild(ExPandLab, Dock.Right);
             FirstDoc.AddChild(FoldLab, Dock.Right);
             FirstDoc.AddChild(ClearLab, Dock.Right);
-            ExPandLab.InitControl();
-            FoldLab.InitControl();
-            ClearLab.InitControl();
+            SetItem.InitControl(ExPandLab);
+            SetItem.InitControl(FoldLab);
+            SetItem.InitControl(ClearLab);
 
             var mainPanel = new DockPanel() { Background = System.Windows.Media.Brushes.Transparent };
 
@@ -338,7 +338,7 @@ namespace Privotec.BusinessModule
                 }
                 // Scroll the enclosing viewer to the top so the newest message, which is inserted
                 // first, is in view.
-                var p = Helpers.GetNearestParentWithType<ScrollViewer>(this);
+                var p = this.GetNearestParentWithType<ScrollViewer>();
                 if(p!=null)
                 p.ScrollToTop();
 

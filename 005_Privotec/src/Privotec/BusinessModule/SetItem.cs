@@ -1,4 +1,3 @@
-using Privotec.Interface.HyperDataGrid;
 using Privotec.Sdk;
 using Privotec.UI;
 using Privotec.UI.Controls;

@@ -27,14 +27,22 @@ namespace Privotec.Sdk
         {
             var model = ReadHotKeyModel(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", InnerUser.GetUserAccount() ?? string.Empty, "PrivotecHotKeyConfig", "MyHotKey.xml"));
             var list = new List<GlobalHotKeyModel>();
-            foreach (HotkeyEnum hotkey in Enum.GetValues(typeof(HotkeyEnum)))
+            // One entry per value, under its first declared name: the names joined on a value
+            // later in the enum are aliases, and lookups by value expect a single entry.
+            var seen = new HashSet<HotkeyEnum>();
+            foreach (var field in typeof(HotkeyEnum).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
             {
-                var descriptor = typeof(HotkeyEnum).GetField(hotkey.ToString()).GetCustomAttributes(typeof(HotKeyDescriptorAttribute), false).OfType<HotKeyDescriptorAttribute>().FirstOrDefault();
+                var hotkey = (HotkeyEnum)field.GetValue(null);
+                if (!seen.Add(hotkey))
+                {
+                    continue;
+                }
+                var descriptor = field.GetCustomAttributes(typeof(HotKeyDescriptorAttribute), false).OfType<HotKeyDescriptorAttribute>().FirstOrDefault();
                 if (descriptor == null || !descriptor.IsGlobal)
                 {
                     continue;
                 }
-                var value = (model.HotKeyConfig?.GetType().GetProperty(hotkey.ToString())?.GetValue(model.HotKeyConfig) as StringXmlElement)?.Value;
+                var value = (model.HotKeyConfig?.GetType().GetProperty(field.Name)?.GetValue(model.HotKeyConfig) as StringXmlElement)?.Value;
                 var keyType = model.KeyTypeEnableConfig?.GetType().GetProperty(descriptor.KeyType.ToString())?.GetValue(model.KeyTypeEnableConfig) as KeyTypeItem;
                 list.Add(new GlobalHotKeyModel
                 {

@@ -12,9 +12,10 @@ namespace Privotec.UI.Controls
             border.SetResourceReference(Border.BackgroundProperty, backgroundKey);
         }
 
-        public static void SetBorderBrushKey(this Border border, string borderBrushKey)
+        public static Border SetBorderBrushKey(this Border border, string borderBrushKey)
         {
             border.SetResourceReference(Border.BorderBrushProperty, borderBrushKey);
+            return border;
         }
     }
 }

@@ -1,0 +1,10 @@
+namespace Privotec.BusinessModule
+{
+    /// <summary>
+    /// An indicator parameter as the settings page edits it; IndicatorSetParameter keeps these per
+    /// period and hands them back as they were stored.
+    /// </summary>
+    public class IndicatorParamModel
+    {
+    }
+}

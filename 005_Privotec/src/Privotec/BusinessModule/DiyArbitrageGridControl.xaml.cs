@@ -1,7 +1,6 @@
 using Privotec.Cbas;
 using Privotec.CompositeControl;
 using Privotec.Core;
-using Jalsavan.Sdk.Cbas;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
 using Privotec.Interface;

@@ -798,7 +798,7 @@ namespace Jalsavan.Sdk
         UserCenterShowPath,
 
         // Names callers spell for endpoints listed above under another name: each is the same value.
-        Operation = OperationUrl,
+        Operation = OperationUrl, AdOperation = UrlAdOperation,
         CP_VOP_MAINCONTRACT = MaincontractUrl,
         GET_FILE_INFO = UrlGetFileInfo,
         FUTURES_DOWNLOAD = UrlFileInfoDownloadV2,
@@ -820,6 +820,7 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("产业链地址,期货F10")] wenhua_list = UrlIndustryChain, [System.ComponentModel.Description("产业链地址,期权F10")] F10Option = OptionContractBriefUrl,
         [System.ComponentModel.Description("CME市场F10简介地址")] sinaCMERealtimeMarket = CMRIndustryChainUrl,
         [System.ComponentModel.Description("模拟交易大赛地址")] SimulateMatchList = SimulateMatchAccountUrl, [System.ComponentModel.Description("获取模拟交易账户")] SimulateAccount = GetMoNiAccountUrl,
+        [System.ComponentModel.Description("算法拆单领取页面")] SmartTradeUrl = UrlSmartTrade,
     }
 
     /// <summary>

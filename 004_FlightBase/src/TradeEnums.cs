@@ -36,7 +36,8 @@ namespace Flight.Base
         G = StockOption, OptionsStock = StockOption, SH_FUTURE = StockOption, 沪 = StockOption, HKStock = Stock, ShangHaiConnectProdClass = Stock, StockOptionSubject = Stock, StockSpot = Stock, StockCFD = CFD, InterForex = FX, EFP = Spot,
         Undefine = None, Union = All, all = All, Merge = All,
         stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
-        SingleOptions = Options, SingleFuture = Futures,
+        SingleOptions = Options, SingleFuture = Futures, ProductClass_Unknown = Unknown,
+        DiyArbitrage = 19,
     }
 
     /// <summary>
@@ -91,7 +92,9 @@ namespace Flight.Base
         Option = 5, Combine = 6, Unknow = 7,
         ArbitrageSpeculation = Arbitrage,
         SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
-        SPEC = Speculation,
+        SPEC = Speculation, Speculative = Speculation,
+        // the smart-trade panel's hedge choice with nothing picked
+        None = Speculation,
     }
 
     /// <summary>

@@ -812,6 +812,7 @@ namespace Jalsavan.Sdk
         QueryLevel2IndexPayType = Pclevel2Url, RefreshLevel2Status = GetleftdaysUrl,
         QueryUserAuth = AccountAnalyzeAuth, GetCalculateStatus = AccountAnalyzeCalculateStatus, UploadToCapital = AccountAnalyzeUploadCapital,
         STATIC_HTML_ACCOUNT_ANALYZE = AccountAnalyzeRealUrl, STATIC_HTML_ACCOUNT_ANALYZE_MONI = AccountAnalyzeMoniUrl,
+        [System.ComponentModel.Description("开户通道地址")] StockOptionOpenAccountForm = UrlAccountOpen,
         SyncCodeMarket = QuotesCodeUrl, GetCodeUpdate = QuotesCodeUpdateUrl, GetTxtUrl = QuotesAllCode,
         [System.ComponentModel.Description("查询活动权限")] ActivityEquity = UserPermissionsReply,
         [System.ComponentModel.Description("获取报名详情")] ActivityEquityDetails = ActivitiesPermissions,

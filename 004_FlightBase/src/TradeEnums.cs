@@ -126,13 +126,13 @@ namespace Flight.Base
         /// <summary>
         /// Long is 0, so an unset PosSide reads as Long.
         /// </summary>
-        Long,
-        Short,
+        [System.ComponentModel.Description("多")] Long,
+        [System.ComponentModel.Description("空")] Short,
         // names the adapters spell differently
-        Buy = Long, LONG = Long, Sell = Short, SHORT = Short,
+        [System.ComponentModel.Description("多")] Buy = Long, [System.ComponentModel.Description("多")] LONG = Long, [System.ComponentModel.Description("空")] Sell = Short, [System.ComponentModel.Description("空")] SHORT = Short,
         Net = 2, NetPos = Net, Flat = 3, Unknow = Flat,
-        // names the grid strategy, toolbar and stop grids spell (a buy-to-close position is short)
-        多 = Long, long_pos = Long, Shortage = Short, short_pos = Short, BuyClose = Short,
+        // names the grid strategy, toolbar and stop grids spell (a buy-to-close position is short); the grids show the side by its description
+        [System.ComponentModel.Description("多")] 多 = Long, [System.ComponentModel.Description("多")] long_pos = Long, [System.ComponentModel.Description("空")] Shortage = Short, [System.ComponentModel.Description("空")] short_pos = Short, [System.ComponentModel.Description("空")] BuyClose = Short,
     }
 
     /// <summary>

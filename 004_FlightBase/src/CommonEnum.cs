@@ -535,8 +535,8 @@ public enum ConditionType
     [Description("时间条件单"), ProtoEnum(Name = "TimeOpenTrade")]
     TimeOpenTrade,
     // 015's risk check: a price order keeps its price in Condition, a time-price one in ConditionAdded
-    PriceLowerThanEqual = Price, PriceHigherThanEqual = TimePrice,
-    PriceCondition = Price,
+    [Description("价格条件单")] PriceLowerThanEqual = Price, [Description("时间价格条件单")] PriceHigherThanEqual = TimePrice,
+    [Description("价格条件单")] PriceCondition = Price,
     [Description("时间价格条件单")] PriceAndTime = TimePrice, DelayTime = 4, // 003's CondiConvert
     // 013's condition orders: a price (f108/f109), a time (f181), a time-and-price (f1812) and an opening (f64) trigger
     [Description("价格条件单")] Direct = Price, [Description("时间条件单")] Hang = Time, [Description("时间价格条件单")] HangAndDirect = TimePrice, Open = DelayTime,
@@ -601,7 +601,7 @@ public enum ExecOrderStatus
     /// </summary>
     [Description("已过期"), ProtoEnum(Name = "Expired")]
     Expired,
-    Done = OK, Done_Fail = Rejected,
+    [Description("执行成功")] Done = OK, [Description("已拒绝")] Done_Fail = Rejected,
     // the exercise-order grids' names: waiting (cancellable at the exchange) is Accepted; a partly executed order has a value of its own
     [Description("已报")] Fresh = Accepted, [Description("已报")] 等待执行 = Accepted,
     [Description("部分执行")] HalfClinch = 7, [Description("部分执行")] 部分执行 = HalfClinch,

@@ -12,6 +12,6 @@ namespace Flight.BusinessModule
 
         [Description("合并模式")]
         Merged,
-        RecapMode = Merged,
+        [Description("合并模式")] RecapMode = Merged,
     }
 }

@@ -22,6 +22,6 @@ namespace Privotec.Interface
 
         // Callers' names for the members above.
         [Description("期货通自选")] Futures = FuturesWatchList,
-        Stock = StockWatchList
+        [Description("同花顺自选")] Stock = StockWatchList
     }
 }

@@ -25,7 +25,7 @@ namespace Jalsavan.Sdk.FuturePro
         INDUSTRY,
         [Description("所有品种信息")]
         AllVarietyInfo,
-        other = CONDITION, // 019's condition-support list
-        GetCondiSearchData = CONDITION, // 015's condition address window
+        [Description("SDK条件单")] other = CONDITION, // 019's condition-support list
+        [Description("SDK条件单")] GetCondiSearchData = CONDITION, // 015's condition address window
     }
 }

@@ -1,4 +1,8 @@
 using System.Globalization;
+using System.IO;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using Privotec.Core.Protocols;
 using System.Windows;
 using System.Windows.Media;
 using Privotec.UI;
@@ -58,6 +62,60 @@ namespace Privotec.Sdk
         public static string GetCurUserName()
         {
             return InnerUser.GetUserAccount();
+        }
+
+        /// <summary>
+        /// The browser windows open their developer console (the config's Debug/Cef/Console switch).
+        /// </summary>
+        public static bool IsOpenCefConsole { get; set; }
+
+        /// <summary>
+        /// An image of a picture file at a full path (a downloaded picture); an empty image when the
+        /// file is not there.
+        /// </summary>
+        public static Image GetExitResImage(string path)
+        {
+            var image = new Image { Stretch = Stretch.Uniform };
+            if (File.Exists(path))
+            {
+                image.Source = LoadBitmap(path);
+            }
+            return image;
+        }
+
+        /// <summary>
+        /// An image of one of the program's pictures, by its path under the program folder
+        /// ("res/ProductRes/qht.png").
+        /// </summary>
+        public static Image GetResImage(string relativePath)
+        {
+            return GetExitResImage(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, relativePath.Replace('/', Path.DirectorySeparatorChar)));
+        }
+
+        private static BitmapImage LoadBitmap(string path)
+        {
+            var bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
+            bitmap.UriSource = new Uri(path, UriKind.Absolute);
+            bitmap.EndInit();
+            bitmap.Freeze();
+            return bitmap;
+        }
+
+        /// <summary>
+        /// The server signed this user out (the account logged in elsewhere): the user is told why
+        /// and the client ends.
+        /// </summary>
+        public static void HandleKickUsers(DataResponse response)
+        {
+            LogHelper.Quote.LogInfo($"Kicked by the server: {response?.ErrorCode} {response?.ErrorMessage}");
+            var app = Application.Current;
+            app?.Dispatcher.Invoke(() =>
+            {
+                MessageBox.Show(string.IsNullOrEmpty(response?.ErrorMessage) ? "您的账号已在其他地方登录" : response.ErrorMessage);
+                app.Shutdown();
+            });
         }
     }
 }

@@ -43,6 +43,26 @@ namespace Privotec.UI
         /// </summary>
         public static ThemeResource<Geometry> Geometries { get; } = new ThemeResource<Geometry>();
 
+        private static readonly Dictionary<string, Privotec.UI.Controls.PrivotecWindow> webWindows = new Dictionary<string, Privotec.UI.Controls.PrivotecWindow>();
+
+        /// <summary>
+        /// A window showing the web page at url, one per key: a window still open under the key is
+        /// pointed at the new page and returned. The caller sizes and shows it.
+        /// </summary>
+        public static Privotec.UI.Controls.PrivotecWindow show_web_window(string key, string title, string url)
+        {
+            if (!webWindows.TryGetValue(key, out var window))
+            {
+                window = new Privotec.UI.Controls.PrivotecWindow(true, false) { WindowStartupLocation = WindowStartupLocation.CenterScreen };
+                window.Content = new WebBrowser();
+                window.Closed += (s, e) => webWindows.Remove(key);
+                webWindows[key] = window;
+            }
+            window.Title = title;
+            ((WebBrowser)window.Content).Navigate(new Uri(url));
+            return window;
+        }
+
         /// <summary>
         /// Remakes the brushes made at another opacity, then tells the listeners.
         /// </summary>

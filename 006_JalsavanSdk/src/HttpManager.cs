@@ -814,6 +814,9 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("社区图片上传正式地址")] CommunityUploadImgUrl = UrlCommunityUploadImg,
         [System.ComponentModel.Description("打开社区发帖窗口直接带有图片")] CommunityPostUrl = UrlCommunityWithImg,
         [System.ComponentModel.Description("模拟交易大赛地址")] SimulateMatchList = SimulateMatchAccountUrl, [System.ComponentModel.Description("获取模拟交易账户")] SimulateAccount = GetMoNiAccountUrl,
+        [System.ComponentModel.Description("登录失败")] LoginErrorTipUrl_LookSolution = Main2Url, [System.ComponentModel.Description("联系我们")] LoginErrorTipUrl_ContactWithUs = Main1Url,
+        // The advertisement-monitor upload: the commit holds no address for it (ReplaceUrls has none).
+        [System.ComponentModel.Description("广告数据统计上传")] QuoteAdsMonitor = 100000,
         [System.ComponentModel.Description("产业链地址,期货F10")] wenhua_list = UrlIndustryChain, [System.ComponentModel.Description("产业链地址,期权F10")] F10Option = OptionContractBriefUrl, [System.ComponentModel.Description("CME市场F10简介地址")] sinaCMERealtimeMarket = CMRIndustryChainUrl,
     }
 

@@ -50,6 +50,8 @@ namespace Jalsavan.Sdk
         Quote_Quotes_UUAMTrade,
         [System.ComponentModel.Description("L2各交易所开关")]
         FutureLevel2,
+        [System.ComponentModel.Description("表格星号列可超出可用宽度")]
+        LimitWidthCalExceedAvailableSpace,
     }
 
     /// <summary>

@@ -22,6 +22,7 @@ using Privotec.Sdk;
 using Privotec.Sdk.FuturePro;
 using Privotec.Sdk.GmsHdp;
 using Privotec.Sdk.Internals;
+using Privotec.Sdk.MultiScreen;
 using Privotec.Sdk.XmlManager;
 using Privotec.UI;
 using Privotec.UI.Controls;

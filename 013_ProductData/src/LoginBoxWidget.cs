@@ -24,6 +24,7 @@ using Privotec.UI;
 using Privotec.UI.Controls;
 using OkButton = Product.Data.BaseControl.OkButton;
 using static Privotec.UI.Theme;
+using Brushes = System.Windows.Media.Brushes;
 using Privotec.Sdk;
 using Privotec.Sdk.FuturePro;
 using Privotec.CompositeControl.WebIntegration;

@@ -11,6 +11,10 @@ namespace Flight.Sdk
     {
         public readonly static string OrderWinPosition = "Basic-OrderWinPosition";
         /// <summary>
+        /// 启动时打开的窗口 (DefaultOpenType)
+        /// </summary>
+        public const string DefaultOpen = "SmallWindow-DefaultOpen";
+        /// <summary>
         /// 声音提示
         /// </summary>
         public const string SoundNotify = "Basic-SoundNotify";

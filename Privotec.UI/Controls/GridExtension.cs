@@ -9,6 +9,11 @@ namespace Privotec.UI.Controls
     /// </summary>
     public static class GridExtension
     {
+        public static Grid SetBackgroundKey(this Grid grid, string backgroundKey)
+        {
+            return PanelExtension.SetBackgroundKey(grid, backgroundKey);
+        }
+
         public static void AddRows(this Grid grid, params GridLength[] heights)
         {
             foreach (var height in heights)

@@ -2,6 +2,7 @@ using System.Windows;
 using Flight.Base;
 using Jalsavan.Sdk;
 using Privotec.Interface;
+using Privotec.Interface.Rpc;
 using Privotec.Util;
 
 namespace Privotec.Sdk.MultiScreen
@@ -65,6 +66,51 @@ namespace Privotec.Sdk.MultiScreen
                 window.WindowState = state;
             }
             return window;
+        }
+
+        /// <summary>
+        /// The picture of the exit advertisement, downloaded at login for the exit dialog; null
+        /// while there is none.
+        /// </summary>
+        public static string ExitImagePath { get; private set; }
+
+        /// <summary>
+        /// Downloads the exit advertisement's picture (AdOperationType.qhtprotuichu) into
+        /// users\AdImage beside the program; no advertisement or a failed download leaves none.
+        /// </summary>
+        public static async Task InitExitImageAsync()
+        {
+            var info = AppService.GetService<IAdOperationService>().GetAdOperation(AdOperationType.qhtprotuichu);
+            if (string.IsNullOrEmpty(info?.ImageUrl))
+            {
+                return;
+            }
+            try
+            {
+                string folder = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", "AdImage");
+                System.IO.Directory.CreateDirectory(folder);
+                string path = System.IO.Path.Combine(folder, "exit_" + info.Id + System.IO.Path.GetExtension(new Uri(info.ImageUrl).AbsolutePath));
+                using (var client = new System.Net.Http.HttpClient())
+                {
+                    var bytes = await client.GetByteArrayAsync(info.ImageUrl).ConfigureAwait(false);
+                    System.IO.File.WriteAllBytes(path, bytes);
+                }
+                ExitImagePath = path;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Quote.LogError("InitExitImageAsync: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// After the project's windows open: the update notice of this version, when the launcher
+        /// found an update, over the main window. The launcher's stand-in finds none, so the main
+        /// window is only brought to the front.
+        /// </summary>
+        public static void ShowCurrentUpdateWindow(Window owner)
+        {
+            owner?.Activate();
         }
     }
 }

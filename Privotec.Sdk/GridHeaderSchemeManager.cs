@@ -1,0 +1,33 @@
+using System.IO;
+using Privotec.Util;
+
+namespace Privotec.Sdk
+{
+    /// <summary>
+    /// The quote grids' column schemes, read at login from users\GridHeaderScheme\*.json beside the
+    /// program (one scheme per file, by its file name).
+    /// </summary>
+    public class GridHeaderSchemeManager
+    {
+        public static GridHeaderSchemeManager Instance { get; } = new GridHeaderSchemeManager();
+
+        private readonly Dictionary<string, string> _schemes = new Dictionary<string, string>();
+
+        public string SchemeFolder { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", "GridHeaderScheme");
+
+        public async Task InitConfigAsync()
+        {
+            if (!Directory.Exists(SchemeFolder))
+                return;
+            foreach (var file in Directory.GetFiles(SchemeFolder, "*.json"))
+            {
+                using (var reader = new StreamReader(file))
+                {
+                    string text = await reader.ReadToEndAsync().ConfigureAwait(false);
+                    lock (_schemes) _schemes[Path.GetFileNameWithoutExtension(file)] = text;
+                }
+            }
+            LogHelper.Quote.LogInfo($"GridHeaderSchemeManager: {_schemes.Count} schemes");
+        }
+    }
+}

@@ -1,21 +1,23 @@
 using System.IO;
+using System.Reflection;
 using System.Xml.Linq;
 using Privotec.Util;
 
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// The running product: its id (set by the application at start) and the name and version read
-    /// from Product.xml beside the program (<c>&lt;Product name=".." version=".."/&gt;</c>); the main
-    /// window carries the name as its title.
+    /// The running product: its name, which is also the title its main window is found by, its id
+    /// (set by the application at start), and the name and version Product.xml beside the program
+    /// gives (<c>&lt;Product name=".." version=".."/&gt;</c>).
     /// </summary>
     public class ProductInfo
     {
         public static ProductInfo Current { get; } = new ProductInfo();
 
-        public string ProductId { get; set; }
+        /// <summary>The product name of the program that was started (its assembly's product).</summary>
+        public string ProductName { get; set; } = Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? string.Empty;
 
-        public string ProductName { get; set; } = string.Empty;
+        public string ProductId { get; set; }
 
         public string Version { get; set; } = string.Empty;
 

@@ -1,11 +1,11 @@
 using Privotec.Util;
 
-namespace Privotec.Sdk.Internals
+namespace Privotec.Sdk
 {
     /// <summary>
-    /// Plain stand-in for the client's launcher, the host program that starts the client and
-    /// updates it (not in the commit): it keeps the start arguments and the signed-in user it is
-    /// told of; no update is ever found.
+    /// Stand-in for the update launcher, a program of its own that this build does not hold: it
+    /// keeps the start arguments and the signed-in user it is told of, and a notice's "check for
+    /// updates" function is logged and finds no update.
     /// </summary>
     public static class LauncherManager
     {
@@ -25,7 +25,7 @@ namespace Privotec.Sdk.Internals
 
         public static void CheckUpdate()
         {
-            LogHelper.Quote.LogInfo("LauncherManager: no launcher, no update");
+            LogHelper.Quote.LogInfo("CheckUpdate: the update launcher is not part of this build");
         }
     }
 }

@@ -1,5 +1,5 @@
 using System.Diagnostics;
-using System.Reflection;
+using System.Runtime.CompilerServices;
 using Privotec.Util.IPC;
 using Product.FuturePro;
 
@@ -26,23 +26,18 @@ namespace Happ
                     Thread.Sleep(1000);
                 return 0;
             }
-            // Resolved by name, as AppService resolves the data process's services, until
-            // Product.Data builds its application class.
-            var application = Type.GetType("Product.Data.FutureProDataApplication, Product.Data");
-            if (application == null)
-            {
-                Console.Error.WriteLine("happ: the data process's application (Product.Data.FutureProDataApplication) is not built yet.");
-                return 1;
-            }
-            try
-            {
-                application.GetMethod("RunInstance").Invoke(null, new object[] { args });
-            }
-            catch (TargetInvocationException ex)
-            {
-                throw ex.InnerException;
-            }
+            RunDataProcess(args);
             return 0;
+        }
+
+        /// <summary>
+        /// The data process (a WPF application). In a method of its own, so that a window process
+        /// started with "--bu" never loads the WPF types.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void RunDataProcess(string[] args)
+        {
+            Product.Data.FutureProDataApplication.RunInstance(args);
         }
     }
 }

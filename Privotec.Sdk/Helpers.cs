@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Media;
 using Privotec.Core;
 using Privotec.UI;
@@ -61,7 +62,8 @@ namespace Privotec.Sdk
         {
             return InnerUser.GetUserAccount();
         }
-            /// <summary>
+
+        /// <summary>
         /// The periods the user shows on the period bar (personal setting periods/show_period,
         /// "id|name,id|name"), the default ones when none is saved; with the day period when asked.
         /// </summary>
@@ -130,6 +132,16 @@ namespace Privotec.Sdk
         public static T GetNearestParentWithType<T>(DependencyObject element) where T : DependencyObject
         {
             return element.GetNearestParentWithType<T>();
+        }
+
+        /// <summary>The element of type T under the mouse: the element directly under it or its nearest visual parent of that type.</summary>
+        public static T GetElementUnderMouse<T>() where T : DependencyObject
+        {
+            for (DependencyObject element = Mouse.DirectlyOver as DependencyObject; element != null; element = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element))
+            {
+                if (element is T found) return found;
+            }
+            return null;
         }
     }
 }

@@ -820,7 +820,6 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("产业链地址,期货F10")] wenhua_list = UrlIndustryChain, [System.ComponentModel.Description("产业链地址,期权F10")] F10Option = OptionContractBriefUrl,
         [System.ComponentModel.Description("CME市场F10简介地址")] sinaCMERealtimeMarket = CMRIndustryChainUrl,
         [System.ComponentModel.Description("模拟交易大赛地址")] SimulateMatchList = SimulateMatchAccountUrl, [System.ComponentModel.Description("获取模拟交易账户")] SimulateAccount = GetMoNiAccountUrl,
-        [System.ComponentModel.Description("产业链地址,期货F10")] wenhua_list = UrlIndustryChain, [System.ComponentModel.Description("产业链地址,期权F10")] F10Option = OptionContractBriefUrl, [System.ComponentModel.Description("CME市场F10简介地址")] sinaCMERealtimeMarket = CMRIndustryChainUrl,
     }
 
     /// <summary>

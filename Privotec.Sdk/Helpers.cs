@@ -87,6 +87,9 @@ namespace Privotec.Sdk
             return periods;
         }
 
+        /// <summary>Whether a period of that name is among the periods the bar may offer.</summary>
+        public static bool is_contans_period(this string name) => GetAllPeiods(true).Any(p => p.name == name);
+
         /// <summary>The periods in their natural order (trend, tick, seconds, minutes, day, week, month, ...).</summary>
         public static List<Period> SortListPeriod(List<Period> periods) => periods.OrderBy(p => p.GetRealId()).ToList();
 

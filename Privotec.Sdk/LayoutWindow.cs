@@ -23,6 +23,7 @@ namespace Privotec.Sdk
             MutilPeriodConfigInstance = new MutilPeriodConfig(id);
             ChartDeputyConfigInstance = new ChartDeputyConfig(Path.Combine(directory, "ChartDeputy.json"));
             SmallChartDeputyConfigInstance = new ChartDeputyConfig(Path.Combine(directory, "SmallChartDeputy.json"));
+            TrendAverageComptibleInstance = new TrendAverageComptible(Path.Combine(directory, "TrendAverage.json"));
         }
 
         public string ID { get; }
@@ -49,6 +50,8 @@ namespace Privotec.Sdk
         public ChartDeputyConfig ChartDeputyConfigInstance { get; }
 
         public ChartDeputyConfig SmallChartDeputyConfigInstance { get; }
+
+        public TrendAverageComptible TrendAverageComptibleInstance { get; }
 
         public event CancelEventHandler WindowBeforeClosing;
 

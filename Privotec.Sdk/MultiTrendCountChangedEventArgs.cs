@@ -19,6 +19,9 @@ namespace Privotec.Sdk
 
         public double MultiTrendCount { get; }
 
+        /// <summary>The new count, as the chart group reads it.</summary>
+        public double NewValue => MultiTrendCount;
+
         public string PeriodKey { get; }
     }
 }

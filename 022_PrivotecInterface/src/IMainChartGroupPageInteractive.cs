@@ -49,7 +49,7 @@ namespace Privotec.Interface
         /// Builds the view for a named page; the tick chart stays off unless tickEnable is passed
         /// as true.
         /// </summary>
-        void InitView(string pageName, bool tickEnable = false);
+        void InitView(string pageName = "", bool tickEnable = false);
 
         Privotec.Core.Period GetCurrentPeriod();
 

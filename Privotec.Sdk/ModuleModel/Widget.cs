@@ -20,6 +20,13 @@ namespace Privotec.Sdk.ModuleModel
         /// </summary>
         public string WidgetKey { get; set; }
 
+        /// <summary>The widget's one child element (its content), as the chart groups set it.</summary>
+        public System.Windows.UIElement Child
+        {
+            get => Content as System.Windows.UIElement;
+            set => Content = value;
+        }
+
         /// <summary>
         /// The group whose linkage (security, period) the widget follows.
         /// </summary>

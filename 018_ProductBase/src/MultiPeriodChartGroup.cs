@@ -983,7 +983,7 @@ namespace Product.Base
                 {
                     if (!trendOpenedIndicator.Contains(IndicatorIds.TrendAverageIndicatorId))
                     {
-                        if (trendOpenedIndicator.EndsWith(',') || trendOpenedIndicator.Length == 0)
+                        if (trendOpenedIndicator.EndsWith(",") || trendOpenedIndicator.Length == 0)
                         {
                             trendOpenedIndicator = trendOpenedIndicator + IndicatorIds.TrendAverageIndicatorId;
                         }

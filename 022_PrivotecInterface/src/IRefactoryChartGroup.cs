@@ -9,7 +9,7 @@ namespace Privotec.Interface
     /// Common chart group contract that also includes indicator keys, chart registration and global
     /// hotkeys.
     /// </summary>
-    public interface IRefactoryChartGroup : IIndictorKeysSettable, IChartRegisterable, IHotKeyboardGlobal
+    public interface IRefactoryChartGroup : IIndictorKeysSettable, IChartRegisterable, IHotKeyboardGlobal, IDiyContext
     {
         /// <summary>
         /// 重线模块需要实现的一个通用接口，以供统一业务逻辑调用（该方法内容需要同步业务要求，重绘模块的内容时记得参照业务代码）

@@ -46,6 +46,17 @@ public static class SecurityHelper
 		return ret;
 	}
 
+	/// <summary>
+	/// The same check, with its outcome as a result: the code to order (the main contract for a
+	/// 9999 code) when allowed, the reason when forbidden.
+	/// </summary>
+	public static bool IsForbidFutOrder(this Security security, out ResultModel<string> result)
+	{
+		bool forbidden = IsForbidFutOrder(security, out Security convertSecurity);
+		result = new ResultModel<string> { IsSuccess = !forbidden, Data = forbidden ? null : convertSecurity.Code.ToString(), Message = forbidden ? "该合约暂不支持下单" : string.Empty };
+		return forbidden;
+	}
+
 	//是否禁止增量期货下单 配置方式
 	public static bool IsForbidFutOrder(Security security, bool allowOption = true, bool allowArbitrage = true, bool allowStockOption = true, bool allowStock = true)
 	{

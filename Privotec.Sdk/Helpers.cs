@@ -99,6 +99,9 @@ namespace Privotec.Sdk
             return periods;
         }
 
+        /// <summary>Whether a period of that name is among the periods the bar may offer.</summary>
+        public static bool is_contans_period(this string name) => GetAllPeiods(true).Any(p => p.name == name);
+
         /// <summary>
         /// The periods from the shortest to the longest (intraday, tick, seconds, minutes, day,
         /// week, month, year), as their ids order them.

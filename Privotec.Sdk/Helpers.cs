@@ -68,6 +68,90 @@ namespace Privotec.Sdk
         }
 
         /// <summary>
+        /// The periods the user shows on the period bar (personal setting periods/show_period,
+        /// "id|name,id|name"), the default ones when none is saved; with the day period when asked.
+        /// </summary>
+        public static List<Period> GetShowPeriods(bool isWithDay)
+        {
+            var periods = ReadPeriods("periods/show_period") ?? DefaultPeriods.periods.ToList();
+            if (isWithDay)
+            {
+                periods.Add(Periods.day);
+            }
+            return periods;
+        }
+
+        /// <summary>
+        /// Every period the user can choose (personal setting periods/all_period), the quote
+        /// source's when none is saved; with the day period, or without the second periods, when asked.
+        /// </summary>
+        public static List<Period> GetAllPeiods(bool isWithDay = false, bool isWithSecond = true)
+        {
+            var periods = ReadPeriods("periods/all_period") ?? DefaultPeriods.all_periods.ToList();
+            if (isWithDay)
+            {
+                periods.Add(Periods.day);
+            }
+            if (!isWithSecond)
+            {
+                periods.RemoveAll(p => p.IsSecond);
+            }
+            return periods;
+        }
+
+        /// <summary>Whether a period of that name is among the periods the bar may offer.</summary>
+        public static bool is_contans_period(this string name) => GetAllPeiods(true).Any(p => p.name == name);
+
+        /// <summary>
+        /// The periods from the shortest to the longest (intraday, tick, seconds, minutes, day,
+        /// week, month, year), as their ids order them.
+        /// </summary>
+        public static List<Period> SortListPeriod(List<Period> periods)
+        {
+            return periods.OrderBy(p => p.Id()).ToList();
+        }
+
+        /// <summary>
+        /// The saved periods of the setting; null when none is saved or none reads as a period.
+        /// </summary>
+        private static List<Period> ReadPeriods(string path)
+        {
+            var stored = personal_center.instance.GetValue(path);
+            if (string.IsNullOrEmpty(stored) || stored == "bad_value")
+            {
+                return null;
+            }
+            var periods = new List<Period>();
+            foreach (var entry in stored.Split(','))
+            {
+                var parts = entry.Split('|');
+                if (parts.Length >= 2 && int.TryParse(parts[0], out var id))
+                {
+                    periods.Add(new Period(id, parts[1]));
+                }
+            }
+            return periods.Count > 0 ? periods : null;
+        }
+
+        /// <summary>
+        /// The nearest element above the element in the visual tree that is a T.
+        /// </summary>
+        public static T GetNearestParentWithType<T>(DependencyObject element) where T : DependencyObject
+        {
+            return element.GetNearestParentWithType<T>();
+        }
+
+        /// <summary>The element of type T under the mouse: the element directly under it or its nearest visual parent of that type.</summary>
+        public static T GetElementUnderMouse<T>() where T : DependencyObject
+        {
+            for (DependencyObject element = Mouse.DirectlyOver as DependencyObject; element != null; element = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element))
+            {
+                if (element is T found) return found;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The browser windows open their developer console (the config's Debug/Cef/Console switch).
         /// </summary>
         public static bool IsOpenCefConsole { get; set; }
@@ -119,87 +203,6 @@ namespace Privotec.Sdk
                 MessageBox.Show(string.IsNullOrEmpty(response?.ErrorMessage) ? "您的账号已在其他地方登录" : response.ErrorMessage);
                 app.Shutdown();
             });
-        }
-
-        /// <summary>
-        /// The periods the user shows on the period bar (personal setting periods/show_period,
-        /// "id|name,id|name"), the default ones when none is saved; with the day period when asked.
-        /// </summary>
-        public static List<Period> GetShowPeriods(bool isWithDay)
-        {
-            var periods = ReadPeriods("periods/show_period") ?? DefaultPeriods.periods.ToList();
-            if (isWithDay)
-            {
-                periods.Add(Periods.day);
-            }
-            return periods;
-        }
-
-        /// <summary>
-        /// Every period the user can choose (personal setting periods/all_period), the quote
-        /// source's when none is saved; with the day period, or without the second periods, when asked.
-        /// </summary>
-        public static List<Period> GetAllPeiods(bool isWithDay = false, bool isWithSecond = true)
-        {
-            var periods = ReadPeriods("periods/all_period") ?? DefaultPeriods.all_periods.ToList();
-            if (isWithDay)
-            {
-                periods.Add(Periods.day);
-            }
-            if (!isWithSecond)
-            {
-                periods.RemoveAll(p => p.IsSecond);
-            }
-            return periods;
-        }
-
-        /// <summary>
-        /// The periods from the shortest to the longest (intraday, tick, seconds, minutes, day,
-        /// week, month, year), as their ids order them.
-        /// </summary>
-        public static List<Period> SortListPeriod(List<Period> periods)
-        {
-            return periods.OrderBy(p => p.Id()).ToList();
-        }
-
-        /// <summary>
-        /// The saved periods of the setting; null when none is saved or none reads as a period.
-        /// </summary>
-        private static List<Period> ReadPeriods(string path)
-        {
-            var stored = personal_center.instance.GetValue(path);
-            if (string.IsNullOrEmpty(stored) || stored == "bad_value")
-            {
-                return null;
-            }
-            var periods = new List<Period>();
-            foreach (var entry in stored.Split(','))
-            {
-                var parts = entry.Split('|');
-                if (parts.Length >= 2 && int.TryParse(parts[0], out var id))
-                {
-                    periods.Add(new Period(id, parts[1]));
-                }
-            }
-            return periods.Count > 0 ? periods : null;
-        }
-
-        /// <summary>
-        /// The nearest element above the element in the visual tree that is a T.
-        /// </summary>
-        public static T GetNearestParentWithType<T>(DependencyObject element) where T : DependencyObject
-        {
-            return element.GetNearestParentWithType<T>();
-        }
-
-        /// <summary>The element of type T under the mouse: the element directly under it or its nearest visual parent of that type.</summary>
-        public static T GetElementUnderMouse<T>() where T : DependencyObject
-        {
-            for (DependencyObject element = Mouse.DirectlyOver as DependencyObject; element != null; element = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element))
-            {
-                if (element is T found) return found;
-            }
-            return null;
         }
     }
 }

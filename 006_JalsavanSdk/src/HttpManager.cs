@@ -823,6 +823,7 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("登录失败")] LoginErrorTipUrl_LookSolution = Main2Url, [System.ComponentModel.Description("联系我们")] LoginErrorTipUrl_ContactWithUs = Main1Url,
         // The advertisement-monitor upload: the commit holds no address for it (ReplaceUrls has none).
         [System.ComponentModel.Description("广告数据统计上传")] QuoteAdsMonitor = 100000,
+        [System.ComponentModel.Description("算法拆单领取页面")] SmartTradeUrl = UrlSmartTrade,
     }
 
     /// <summary>

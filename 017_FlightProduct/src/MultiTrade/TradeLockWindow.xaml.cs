@@ -7,6 +7,7 @@ using Privotec.Core;
 using Privotec.Core.Auth.V1;
 using Privotec.Interface.Rpc;
 using Privotec.Sdk;
+using Privotec.UI;
 using Privotec.UI.Controls;
 using System;
 using System.Net.Http.Json;
@@ -43,7 +44,7 @@ namespace Flight.Product.MultiTrade
             }
 
             // CenterOwner needs an owner, so the main window is set first.
-            Owner = App.Current.MainWindow;
+            Owner = Application.Current.MainWindow;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             SetTitleContent("交易安全");
             textForgetPassword.SetForegroundKey(BrushKeys.Blue6);

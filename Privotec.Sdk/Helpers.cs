@@ -1,7 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
+using System.IO;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using Privotec.Core.Protocols;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Media;
 using Privotec.Core;
 using Privotec.UI;
@@ -83,7 +88,8 @@ namespace Privotec.Sdk
         {
             return InnerUser.GetUserAccount();
         }
-            /// <summary>
+
+        /// <summary>
         /// The periods the user shows on the period bar (personal setting periods/show_period,
         /// "id|name,id|name"), the default ones when none is saved; with the day period when asked.
         /// </summary>
@@ -114,6 +120,9 @@ namespace Privotec.Sdk
             }
             return periods;
         }
+
+        /// <summary>Whether a period of that name is among the periods the bar may offer.</summary>
+        public static bool is_contans_period(this string name) => GetAllPeiods(true).Any(p => p.name == name);
 
         /// <summary>
         /// The periods from the shortest to the longest (intraday, tick, seconds, minutes, day,
@@ -152,6 +161,70 @@ namespace Privotec.Sdk
         public static T GetNearestParentWithType<T>(DependencyObject element) where T : DependencyObject
         {
             return element.GetNearestParentWithType<T>();
+        }
+
+        /// <summary>The element of type T under the mouse: the element directly under it or its nearest visual parent of that type.</summary>
+        public static T GetElementUnderMouse<T>() where T : DependencyObject
+        {
+            for (DependencyObject element = Mouse.DirectlyOver as DependencyObject; element != null; element = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element))
+            {
+                if (element is T found) return found;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The browser windows open their developer console (the config's Debug/Cef/Console switch).
+        /// </summary>
+        public static bool IsOpenCefConsole { get; set; }
+
+        /// <summary>
+        /// An image of a picture file at a full path (a downloaded picture); an empty image when the
+        /// file is not there.
+        /// </summary>
+        public static Image GetExitResImage(string path)
+        {
+            var image = new Image { Stretch = Stretch.Uniform };
+            if (File.Exists(path))
+            {
+                image.Source = LoadBitmap(path);
+            }
+            return image;
+        }
+
+        /// <summary>
+        /// An image of one of the program's pictures, by its path under the program folder
+        /// ("res/ProductRes/qht.png").
+        /// </summary>
+        public static Image GetResImage(string relativePath)
+        {
+            return GetExitResImage(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, relativePath.Replace('/', Path.DirectorySeparatorChar)));
+        }
+
+        private static BitmapImage LoadBitmap(string path)
+        {
+            var bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
+            bitmap.UriSource = new Uri(path, UriKind.Absolute);
+            bitmap.EndInit();
+            bitmap.Freeze();
+            return bitmap;
+        }
+
+        /// <summary>
+        /// The server signed this user out (the account logged in elsewhere): the user is told why
+        /// and the client ends.
+        /// </summary>
+        public static void HandleKickUsers(DataResponse response)
+        {
+            LogHelper.Quote.LogInfo($"Kicked by the server: {response?.ErrorCode} {response?.ErrorMessage}");
+            var app = Application.Current;
+            app?.Dispatcher.Invoke(() =>
+            {
+                MessageBox.Show(string.IsNullOrEmpty(response?.ErrorMessage) ? "您的账号已在其他地方登录" : response.ErrorMessage);
+                app.Shutdown();
+            });
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Product.Base
     /// margin inside _mainGrid, and this class handles dragging, snapping, resizing, merging,
     /// locking and the template picker shown before a layout is chosen.
     /// </summary>
-    public class DiyHeadTabItem : DragTabItem, INewThemeColorChangedInterface
+    public partial class DiyHeadTabItem : DragTabItem, INewThemeColorChangedInterface
     {
         public bool Inited { get; set; }
 

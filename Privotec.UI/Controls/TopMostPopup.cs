@@ -31,6 +31,12 @@ namespace Privotec.UI.Controls
             Child = border;
         }
 
+        /// <summary>The same popup on a background of a fixed colour.</summary>
+        public TopMostPopup(UIElement content, System.Windows.Media.Color background, string borderBrushKey, string foregroundKey, bool isActiovePop = true) : this(content, BrushKeys.Transparent, borderBrushKey, foregroundKey, isActiovePop)
+        {
+            ((Border)Child).Background = new System.Windows.Media.SolidColorBrush(background);
+        }
+
         public static readonly DependencyProperty TopmostProperty = DependencyProperty.Register(
             nameof(Topmost), typeof(bool), typeof(TopMostPopup), new PropertyMetadata(true));
 

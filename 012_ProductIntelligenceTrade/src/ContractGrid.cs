@@ -1,4 +1,5 @@
 using Drawing.Abstraction.Interface;
+using Privotec.BusinessModule;
 using Privotec.Core;
 using Privotec.Cbas;
 using Privotec.Interface;
@@ -92,7 +93,7 @@ namespace Product.IntelligenceTrade
 			(group as IMainChartGroupParamter).TrendFuncList = trendFuncs;
 			(group as IMainChartGroupParamter).CandleFuncList = kFuncs;
 			(group as IMainChartGroupParamter).TickFuncList = tickFuncs;
-			(group as IMainChartGroupPageInteractive).ChartGroupType = Privotec.Interface.ChartGroupBusType.InBiGuan;
+			(group as IMainChartGroupPageInteractive).ChartGroupType = Flight.Base.ChartGroupBusType.InBiGuan;
 			(group as IMainChartGroupPageInteractive).InitView("", true);
 			(group as IMainChartGroupPageInteractive).SetFloatwindowDockgrid(this);
 			return group;

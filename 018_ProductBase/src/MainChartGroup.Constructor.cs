@@ -23,7 +23,7 @@ namespace Product.Base
     /// </summary>
     public partial class MainChartGroup
     {
-        public MainChartGroup(LayoutWindow ownerWindow, ChartDisplayContext displayContext)
+        public MainChartGroup(LayoutWindow ownerWindow, ChartDisplayContext displayContext = null)
         {
             _ownerWindow = ownerWindow;
             _chartContext = displayContext;

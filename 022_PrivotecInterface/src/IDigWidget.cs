@@ -27,6 +27,8 @@ namespace Privotec.Interface
         double TransformWidth { get; set; }
 
         System.Collections.Generic.List<WatchListType> WatchListTypes { get; set; }
+
+        DiySecurityGridListType SecurityGridListType { get; set; }
     }
 
     /// <summary>

@@ -11,6 +11,9 @@ namespace Privotec.Interface
     {
         public Security NewSecurity { get; set; }
 
+        /// <summary>The chosen security, as 012's contract grid reads it.</summary>
+        public Security new_security => NewSecurity;
+
         public List<Security> ListSecurity { get; set; }
 
         /// <summary>

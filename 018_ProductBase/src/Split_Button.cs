@@ -16,11 +16,11 @@ namespace Product.Base
         public bool is_selected { get; set; }
 
         /// <param name="text">the title shown</param>
-        /// <param name="languageKey">the language key of the title (the title follows the language)</param>
+        /// <param name="languageKey">the language key of the title (the title follows the language where the dictionary holds the key)</param>
         public Split_Button(string text, string languageKey)
         {
             title = new TextBlock { Text = text, VerticalAlignment = VerticalAlignment.Center, Background = Brushes.Transparent };
-            if (!string.IsNullOrEmpty(languageKey))
+            if (!string.IsNullOrEmpty(languageKey) && Application.Current?.TryFindResource(languageKey) is string)
             {
                 title.SetResourceReference(TextBlock.TextProperty, languageKey);
             }

@@ -1,9 +1,12 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Privotec.Core;
 using Privotec.UI;
+using Privotec.UI.Controls;
 using Privotec.Util;
 
 namespace Privotec.Sdk
@@ -27,7 +30,7 @@ namespace Privotec.Sdk
         /// <summary>
         /// The nearest ancestor of element (itself excluded) that is a T, or null.
         /// </summary>
-        public static T FindVisualParent<T>(DependencyObject element) where T : class
+        public static T FindVisualParent<T>(this DependencyObject element) where T : class
         {
             var parent = element == null ? null : VisualTreeHelper.GetParent(element);
             while (parent != null && !(parent is T))
@@ -38,9 +41,29 @@ namespace Privotec.Sdk
         }
 
         /// <summary>
+        /// Every descendant of element in the logical tree that is a T, depth first.
+        /// </summary>
+        public static List<T> FindLogicChildren<T>(this DependencyObject element) where T : class
+        {
+            var found = new List<T>();
+            foreach (var child in element == null ? Enumerable.Empty<object>() : LogicalTreeHelper.GetChildren(element).Cast<object>())
+            {
+                if (child is T match)
+                {
+                    found.Add(match);
+                }
+                if (child is DependencyObject dependencyObject)
+                {
+                    found.AddRange(FindLogicChildren<T>(dependencyObject));
+                }
+            }
+            return found;
+        }
+
+        /// <summary>
         /// The first descendant of element, depth first, that is a T, or null.
         /// </summary>
-        public static T GetFirstVisualChild<T>(DependencyObject element) where T : DependencyObject
+        public static T GetFirstVisualChild<T>(this DependencyObject element) where T : DependencyObject
         {
             for (int i = 0; element != null && i < VisualTreeHelper.GetChildrenCount(element); i++)
             {
@@ -61,52 +84,74 @@ namespace Privotec.Sdk
         {
             return InnerUser.GetUserAccount();
         }
-    
-        private const string PeriodBadValue = "bad_value";
 
         /// <summary>
-        /// The periods the user shows in the chart bar (personal setting periods/show_period, "id|name,"
-        /// each), the default periods when none is stored; with the day period added when asked.
+        /// The periods the user shows on the period bar (personal setting periods/show_period,
+        /// "id|name,id|name"), the default ones when none is saved; with the day period when asked.
         /// </summary>
         public static List<Period> GetShowPeriods(bool isWithDay)
         {
-            var periods = ReadPeriods("periods/show_period") ?? DefaultPeriods.periods.Where(p => !p.IsBad).ToList();
-            if (isWithDay) periods.Add(Periods.day);
+            var periods = ReadPeriods("periods/show_period") ?? DefaultPeriods.periods.ToList();
+            if (isWithDay)
+            {
+                periods.Add(Periods.day);
+            }
             return periods;
         }
 
         /// <summary>
-        /// Every period the chart bar may offer (personal setting periods/all_period, else the
-        /// source's periods), with the day period added and the second periods left out when asked.
+        /// Every period the user can choose (personal setting periods/all_period), the quote
+        /// source's when none is saved; with the day period, or without the second periods, when asked.
         /// </summary>
-        public static List<Period> GetAllPeiods(bool isWithDay, bool isWithSecond = true)
+        public static List<Period> GetAllPeiods(bool isWithDay = false, bool isWithSecond = true)
         {
-            var periods = ReadPeriods("periods/all_period") ?? DefaultPeriods.all_periods.Where(p => !p.IsBad).ToList();
-            if (isWithDay) periods.Add(Periods.day);
-            if (!isWithSecond) periods.RemoveAll(p => p.IsSecond);
+            var periods = ReadPeriods("periods/all_period") ?? DefaultPeriods.all_periods.ToList();
+            if (isWithDay)
+            {
+                periods.Add(Periods.day);
+            }
+            if (!isWithSecond)
+            {
+                periods.RemoveAll(p => p.IsSecond);
+            }
             return periods;
         }
 
         /// <summary>Whether a period of that name is among the periods the bar may offer.</summary>
         public static bool is_contans_period(this string name) => GetAllPeiods(true).Any(p => p.name == name);
 
-        /// <summary>The periods in their natural order (trend, tick, seconds, minutes, day, week, month, ...).</summary>
-        public static List<Period> SortListPeriod(List<Period> periods) => periods.OrderBy(p => p.GetRealId()).ToList();
+        /// <summary>
+        /// The periods from the shortest to the longest (intraday, tick, seconds, minutes, day,
+        /// week, month, year), as their ids order them.
+        /// </summary>
+        public static List<Period> SortListPeriod(List<Period> periods)
+        {
+            return periods.OrderBy(p => p.Id()).ToList();
+        }
 
+        /// <summary>
+        /// The saved periods of the setting; null when none is saved or none reads as a period.
+        /// </summary>
         private static List<Period> ReadPeriods(string path)
         {
-            string value = personal_center.instance.GetValue(path);
-            if (string.IsNullOrEmpty(value) || value == PeriodBadValue) return null;
-            var periods = new List<Period>();
-            foreach (var one in value.Split(','))
+            var stored = personal_center.instance.GetValue(path);
+            if (string.IsNullOrEmpty(stored) || stored == "bad_value")
             {
-                var idName = one.Split('|');
-                if (idName.Length >= 2 && int.TryParse(idName[0], out int id)) periods.Add(new Period(id, idName[1]));
+                return null;
+            }
+            var periods = new List<Period>();
+            foreach (var entry in stored.Split(','))
+            {
+                var parts = entry.Split('|');
+                if (parts.Length >= 2 && int.TryParse(parts[0], out var id))
+                {
+                    periods.Add(new Period(id, parts[1]));
+                }
             }
             return periods.Count > 0 ? periods : null;
         }
 
-        /// <summary>The element of type T under the mouse: the element directly under it or its nearest visual parent of that type.</summary>
+        /// <summary>The element of type T under the mouse: the element directly under it or its nearest parent of that type.</summary>
         public static T GetElementUnderMouse<T>() where T : DependencyObject
         {
             for (DependencyObject element = Mouse.DirectlyOver as DependencyObject; element != null; element = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element))
@@ -115,5 +160,13 @@ namespace Privotec.Sdk
             }
             return null;
         }
-}
+
+        /// <summary>
+        /// The nearest element above the element in the visual tree that is a T.
+        /// </summary>
+        public static T GetNearestParentWithType<T>(DependencyObject element) where T : DependencyObject
+        {
+            return element.GetNearestParentWithType<T>();
+        }
+    }
 }

@@ -4,32 +4,26 @@ using Privotec.UI.StandardWindows;
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// Renaming a block (a user's security list): a name dialog filled with its name; saving with a
-    /// name gives the block under that name, the same id.
+    /// Renames a block: a rename dialog holding the block's name; when it closes with the left
+    /// (OK) button and a name that is not blank, Block is the block under the new name.
     /// </summary>
     public class RenameBlockCtrl
     {
         public RenameBlockCtrl(Block block)
         {
             Block = block;
-            ReNameWindow = new DialogWindow(DialogWindowType.Rename) { LeftButtonText = "保存" };
+            ReNameWindow = new DialogWindow(DialogWindowType.Rename);
             ReNameWindow.TbReName.Text = block?.name ?? string.Empty;
-            ReNameWindow.OnLeftButtonClick += () =>
+            ReNameWindow.Closed += (sender, e) =>
             {
                 string name = ReNameWindow.TbReName.Text.Trim();
-                if (name.Length == 0)
-                {
-                    ReNameWindow.WarnText = "名称不能为空";
-                    return;
-                }
-                Block = new Block(block?.id ?? 0, name);
-                ReNameWindow.Close(StandardDialogResult.Ok);
+                if (ReNameWindow.DialogResult == StandardDialogResult.Left && block != null && name.Length > 0)
+                    Block = new Block(block.id, name);
             };
         }
 
         public DialogWindow ReNameWindow { get; }
 
-        /// <summary>The block, under its new name once saved.</summary>
         public Block Block { get; private set; }
     }
 }

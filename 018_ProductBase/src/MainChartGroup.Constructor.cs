@@ -81,7 +81,7 @@ namespace Product.Base
                 QuoteReplayManager.ShowUnsupportedTip("回放中暂不支持画线下单");
                 return Task.CompletedTask;
             }
-            SendShortCutToChartGroup(HotkeyEnum.QSZHXDZ, null);
+            SendShortCutToChartGroup(HotkeyEnum.TradeDrawLine, null);
             CbasControl.SendActionInPage(25044, CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, "画线下单");
             return Task.CompletedTask;
         }

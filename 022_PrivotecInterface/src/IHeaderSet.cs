@@ -1,7 +1,7 @@
 namespace Privotec.Interface
 {
     /// <summary>
-    /// A widget that can show its own header (its title bar) when it stands alone in a window.
+    /// A widget whose own header (title row) a host shows when it puts the widget in a window of its own.
     /// </summary>
     public interface IHeaderSet
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using Ctp.Core;
 using Flight.API;
 using Flight.Base;
@@ -16,7 +17,8 @@ namespace FlightSdkTests
     /// are Code_F, looked up through AppService in the data process's code table), over the CTP
     /// counter quotes.
     /// </summary>
-    public class QuoteSubscriptionTests : IClassFixture<DataProcessFixture>
+    [Collection(AppServiceStart.Name)]
+    public class QuoteSubscriptionTests
     {
         /// <summary>
         /// Two screens watch one contract: it is subscribed at the counter once, the second screen
@@ -26,31 +28,64 @@ namespace FlightSdkTests
         [Fact(Skip = AppServiceStart.Waits)]
         public void SubscriptionIsCountedPerRequester()
         {
+            var product = ApiController.Instance.ProductType;
             ApiController.Instance.ProductType = ProductType.TradeClient;
-            var front = CtpQuoteFront.Serve("tcp://127.0.0.1:41506");
-            var manager = new QuoteManager();
-            Assert.True(manager.Load(CounterType.CTP, new QuoteAdapterCfg { Address = "tcp://127.0.0.1:41506", BrokerAccount = "8800001" }));
-            Assert.True(SpinWait.SpinUntil(() => manager.QuoterAdapter.UnSub(new List<string> { "zz0000" }), 5000));
-            var codes = new List<Code_F> { new Code_F("rb2610") };
-            var ticks = 0;
-            manager.ReadyDataed += (symbol, quote) => Interlocked.Increment(ref ticks);
-            Func<bool> tickArrives = () =>
+            try
             {
-                var before = Volatile.Read(ref ticks);
-                front.Feed(new RtnDepthMarketResponseData { InstrumentID = "rb2610", LastPrice = 3520, AskPrice1 = 3522, BidPrice1 = 3519, UpperLimitPrice = 3780, LowerLimitPrice = 3220 });
-                return SpinWait.SpinUntil(() => Volatile.Read(ref ticks) > before, 200);
-            };
+                var front = CtpQuoteFront.Serve("tcp://127.0.0.1:41506");
+                var manager = new QuoteManager();
+                Assert.True(manager.Load(CounterType.CTP, new QuoteAdapterCfg { Address = "tcp://127.0.0.1:41506", BrokerAccount = "8800001" }));
+                Assert.True(SpinWait.SpinUntil(() => manager.QuoterAdapter.UnSub(new List<string> { "zz0000" }), 5000));
+                var codes = new List<Code_F> { new Code_F("rb2610") };
+                var ticks = 0;
+                manager.ReadyDataed += (symbol, quote) => Interlocked.Increment(ref ticks);
+                Func<bool> tickArrives = () =>
+                {
+                    var before = Volatile.Read(ref ticks);
+                    front.Feed(new RtnDepthMarketResponseData { InstrumentID = "rb2610", LastPrice = 3520, AskPrice1 = 3522, BidPrice1 = 3519, UpperLimitPrice = 3780, LowerLimitPrice = 3220 });
+                    return SpinWait.SpinUntil(() => Volatile.Read(ref ticks) > before, 200);
+                };
 
-            manager.QuoteRequestSub(1, codes, null);
-            Assert.True(SpinWait.SpinUntil(tickArrives, 5000));
-            QuoteInfo replayed = null;
-            manager.QuoteRequestSub(2, codes, (symbol, quote) => replayed = quote);
-            Assert.Equal(3520, replayed.LastPrice);
+                manager.QuoteRequestSub(1, codes, null);
+                Assert.True(SpinWait.SpinUntil(tickArrives, 5000));
+                QuoteInfo replayed = null;
+                manager.QuoteRequestSub(2, codes, (symbol, quote) => replayed = quote);
+                Assert.Equal(3520, replayed.LastPrice);
 
-            manager.QuoteRequestUnSub(1);
-            Assert.True(tickArrives());
-            manager.QuoteRequestUnSub(2, "rb2610");
-            Assert.True(SpinWait.SpinUntil(() => !tickArrives(), 5000));
+                manager.QuoteRequestUnSub(1);
+                Assert.True(tickArrives());
+                manager.QuoteRequestUnSub(2, "rb2610");
+                Assert.True(SpinWait.SpinUntil(() => !tickArrives(), 5000));
+                manager.Dispose();
+            }
+            finally
+            {
+                ApiController.Instance.ProductType = product;
+            }
+        }
+
+        /// <summary>
+        /// The match price (the middle of bid and ask) snaps to the variety's tick: down for a sell,
+        /// one tick up for a buy (rebar's tick, 1, from the web services' varieties).
+        /// </summary>
+        [Fact(Skip = AppServiceStart.Waits)]
+        public async Task MatchPriceSnapsToTheTick()
+        {
+            using (new WebStandIn())
+            {
+                Assert.True(await VarietyManager.InitVariety());
+            }
+            var front = CtpQuoteFront.Serve("tcp://127.0.0.1:41507");
+            var manager = new QuoteManager();
+            Assert.True(manager.Load(CounterType.CTP, new QuoteAdapterCfg { Address = "tcp://127.0.0.1:41507", BrokerAccount = "8800001" }));
+            Assert.True(SpinWait.SpinUntil(() => manager.QuoterAdapter.Sub(new List<string> { "rb2610" }), 5000));
+            front.Feed(new RtnDepthMarketResponseData { InstrumentID = "rb2610", LastPrice = 3520, AskPrice1 = 3522, BidPrice1 = 3519, UpperLimitPrice = 3780, LowerLimitPrice = 3220 });
+            Assert.True(SpinWait.SpinUntil(() => manager.GetQuoteInfo("rb2610", out _), 5000));
+
+            Assert.True(manager.GetOrderQuote("rb2610", OrderType.Match, OrderSide.Buy, out double buy));
+            Assert.True(manager.GetOrderQuote("rb2610", OrderType.Match, OrderSide.Sell, out double sell));
+            Assert.Equal(3521, buy);
+            Assert.Equal(3520, sell);
             manager.Dispose();
         }
     }

@@ -18,6 +18,9 @@ namespace Jalsavan.Sdk
         public static string UserName { get; set; }
         public static string Password { get; set; }
         public static AuthTokenV1 CurrentToken { get; set; }
+
+        /// <summary>The user's watch list (everything but futures), as 012's start and contract grid query it.</summary>
+        public static SelfStock SelfStock { get; } = new SelfStock();
         /// <summary>
         /// Test-auth builds keep their files in a separate AppData folder from normal builds.
         /// </summary>

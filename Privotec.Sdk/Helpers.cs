@@ -155,6 +155,16 @@ namespace Privotec.Sdk
             return periods.Count > 0 ? periods : null;
         }
 
+        /// <summary>The element of type T under the mouse: the element directly under it or its nearest parent of that type.</summary>
+        public static T GetElementUnderMouse<T>() where T : DependencyObject
+        {
+            for (DependencyObject element = Mouse.DirectlyOver as DependencyObject; element != null; element = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element))
+            {
+                if (element is T found) return found;
+            }
+            return null;
+        }
+
         /// <summary>
         /// The nearest element above the element in the visual tree that is a T.
         /// </summary>

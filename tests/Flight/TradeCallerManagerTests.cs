@@ -22,6 +22,9 @@ public class TradeCallerManagerTests
     {
         CtpBroker.Serve(Address).AddInvestor("9999", "8802", "pw2", 1000000);
         var account = new BrokerAccount("C1", 1, "8802");
+        // The account's company and counter, as the company list the login reads holds them.
+        var company = new Company { CompanyID = "C1", CounterList = new List<Counter> { new Counter { CounterID = 1, CounterName = "CTP", CounterType = CounterType.CTP } } };
+        CompanyCollection.Companies = new List<ICompany>(CompanyCollection.Companies ?? new List<ICompany>()) { company };
         var caller = new TradeCaller(UseTraderMember.MainTrade);
         caller.Load(CounterType.CTP, account);
         caller.AdapterCfg = new TradeAdapterCfg

@@ -8,10 +8,15 @@ namespace Tests.FuturePro
     /// <summary>
     /// Starts the quote stand-in and FutureProDataProcess.exe as this window process's data process
     /// (logged in there), and starts the window process's side as happ.exe --bu does
-    /// (FutureProProduct.StartBuInstance, without events).
+    /// (FutureProProduct.StartBuInstance, without events). One for the whole run: AppService's
+    /// proxies keep the data process id of their first use, so the data process lives as long as
+    /// this process (it ends when its standard input closes, with this process).
     /// </summary>
-    public sealed class FutureProDataProcessFixture : IDisposable
+    public sealed class FutureProDataProcessFixture
     {
+        /// <summary>Kept for the run: the data process ends once its standard input, held here, closes.</summary>
+        private static FutureProDataProcessFixture _running;
+
         private readonly Process _process;
 
         public int Pid => _process.Id;
@@ -39,16 +44,7 @@ namespace Tests.FuturePro
             {
                 throw new InvalidOperationException("the window process did not start");
             }
-        }
-
-        public void Dispose()
-        {
-            _process.StandardInput.Close();
-            if (!_process.WaitForExit(5000))
-            {
-                _process.Kill();
-            }
-            QuoteServer.Dispose();
+            _running = this;
         }
     }
 }

@@ -8,15 +8,17 @@ using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.Util.IPC;
 using Product.FuturePro;
+using Tests.Jalsavan;
 using Xunit;
 
 namespace Tests.FuturePro
 {
     /// <summary>
     /// The window process's handlers as AppService registers them by name, answering from a data
-    /// process over the IPC channel.
+    /// process over the IPC channel (the run's one window-process data process).
     /// </summary>
-    public class WindowProcessTests : IClassFixture<FutureProDataProcessFixture>
+    [Collection(AppServiceStart.Name)]
+    public class WindowProcessTests
     {
         private const string FutureProName = "Product.FuturePro.{0}, Product.FuturePro";
 
@@ -141,6 +143,7 @@ namespace Tests.FuturePro
                 pushes.TryTake(out pushed, 100);
             }
             job.Stop();
+            _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3650.0 });
 
             Assert.Equal(3655.0, ((DataResponseV2)pushed).Records.Single()[QuoteFields.latest]);
         }

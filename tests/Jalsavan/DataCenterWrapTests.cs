@@ -45,6 +45,7 @@ namespace Tests.Jalsavan
                 pushes.TryTake(out pushed, 100);
             }
             job.Stop();
+            _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3650.0 });
 
             Assert.Equal(3655.0, ((DataResponseV2)pushed).Records.Single()[QuoteFields.latest]);
         }

@@ -1284,6 +1284,8 @@ public enum UnInitiativeFollowType
     [Description("立即追单")] UseCounterPrice = Follow, [Description("条件追单")] HangSheetAgainstPrice = FollowConditionally,
     // the DIY-arbitrage state machine's (015) names: a follow at once, a follow on the contract's tick offset, no follow (only the leg risk attach)
     [Description("立即追单")] PRICE_FOLLOW = Follow, [Description("条件追单")] CONDITIONALLY_ADVANCED_FOLLOW = FollowConditionally, [Description("不追单")] LEG_RISK_ATTACH = NoFollow,
+    // the DIY-arbitrage contract's (006) names: chase at once, wait passively until the book moves, no follow
+    [Description("立即追单")] Chase = Follow, [Description("条件追单")] Passive = FollowConditionally, [Description("不追单")] None = NoFollow,
 }
 
 /// <summary>

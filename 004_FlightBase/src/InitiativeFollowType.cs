@@ -28,5 +28,7 @@ namespace Flight.Base
         [Description("部分成交不追单")] FOLLOWING = PartialFillNoFollow, [Description("部分成交立即追单")] PURSUE = PartialFillFollow,
         // the DIY-arbitrage state machine's (015) names: Stop cancels the rest of a partly filled initiative order, None follows it
         [Description("部分成交不追单")] Stop = PartialFillNoFollow, [Description("部分成交立即追单")] None = PartialFillFollow,
+        // the DIY-arbitrage contract's (006) choices: no follow, or a follow at the counter price or at the latest price
+        [Description("部分成交不追单")] Nothing = PartialFillNoFollow, [Description("对手价")] Bid = 3, [Description("最新价")] NewestPrice = 4,
     }
 }

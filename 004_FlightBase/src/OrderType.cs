@@ -41,5 +41,7 @@ namespace Flight.Base
         None = -1, NONE = None, Null = None, [Description("触价")] Touch = 20, [Description("条件单")] ConditionalOrder, [Description("止损单")] StopOrder, [Description("最优单")] GreatestOrder, [Description("跳转追单")] Jump,
         [Description("超价")] Over = OVER, [Description("指定价")] ExchReal = LMT, // 015's mouse orders: the price clicked
         TOP = 16, BBO = 17, BOP = 18, // 015's keyboard orders (the price buttons SX, EE, SI)
+        // the DIY-arbitrage contract's leg price types (006): its five-level choices, an automatic price and the special reverse repurchase
+        BestFive = TOP5, PrivotecOptimalFive = FIVELEVEL, [Description("自动")] Auto = 25, [Description("特殊逆回购")] SpecialReverseRepurchase = 26,
     }
 }

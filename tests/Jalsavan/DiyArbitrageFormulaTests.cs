@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading.Tasks;
 using Flight.Base;
 using Jalsavan.Sdk.DiyArbitrage;
 using Privotec.Core;
@@ -8,7 +10,8 @@ namespace Tests.Jalsavan
 {
     /// <summary>
     /// A DIY arbitrage formula typed by the user becomes the prefix request the quote server
-    /// computes, and the server's prefix form reads back as the formula.
+    /// computes, and the server's prefix form reads back as the formula; its legs become the
+    /// contract's add request under the chosen strategy.
     /// </summary>
     public class DiyArbitrageFormulaTests
     {
@@ -34,6 +37,34 @@ namespace Tests.Jalsavan
             var loaded = new DiyArbitrageParseInfo(prefix);
             Assert.Equal(new[] { "rb2605", "-", "2", "*", "hc2605" }, loaded.GetInfixShowList());
             Assert.Equal(-1, loaded.GetPeibiDic()[new Security(Markets.ShangHaiFutures, "hc2605")]);
+        }
+
+        /// <summary>
+        /// The contract view model offers both strategies: with an initiative leg (the first leg,
+        /// sent with the follow settings) or all legs at once (no initiative leg).
+        /// </summary>
+        [Fact]
+        public async Task LegsBecomeTheContractRequestOfTheChosenStrategy()
+        {
+            var formula = new DiyArbitrageParseInfo();
+            formula.AddItem(Leg("rb2605"));
+            formula.AddItem(Op("-"));
+            formula.AddItem(Leg("hc2605"));
+            var contract = new DiyArbitrageContractVM { SelectedStrategy = ArbitrageTradeStrategy.GeneralTrigger, UnInitiativeFollow = UnInitiativeFollowType.Passive };
+
+            await contract.UpdateData(formula);
+            var arg = contract.GetAddArbitrageContractArg(formula, "rb-hc", 0);
+
+            Assert.Equal("rb2605", arg.InitiativeLeg.CodeStr);
+            Assert.Equal(new[] { true, false }, arg.SendOrderArgList.Select(leg => leg.IsInitiative));
+            Assert.Equal(new[] { OrderSide.Buy, OrderSide.Sell }, arg.SendOrderArgList.Select(leg => leg.OrderSide).ToArray());
+            Assert.Equal(UnInitiativeFollowType.FollowConditionally, arg.UnInitiativeFollowType);
+            contract.SelectedStrategy = ArbitrageTradeStrategy.Concurrent;
+            contract.UpdateInitiativeLeg();
+            arg = contract.GetAddArbitrageContractArg(formula, "rb-hc", 0);
+            Assert.Null(arg.InitiativeLeg);
+            Assert.Equal(OrderType.Auto, arg.AllOrderType);
+            Assert.DoesNotContain(arg.SendOrderArgList, leg => leg.IsInitiative);
         }
 
         [Fact]

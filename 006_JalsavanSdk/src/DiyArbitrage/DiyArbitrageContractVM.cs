@@ -34,7 +34,7 @@ namespace Jalsavan.Sdk.DiyArbitrage
 
         public Dictionary<ArbitrageTradeStrategy, string> ArbitrageStrategyDic { get; set; } = new Dictionary<ArbitrageTradeStrategy, string>()
              {
-                 { ArbitrageTradeStrategy.Sequential, ArbitrageTradeStrategy.Sequential.GetEnumDescription() } ,
+                 { ArbitrageTradeStrategy.Concurrent, ArbitrageTradeStrategy.Concurrent.GetEnumDescription() } ,
                  { ArbitrageTradeStrategy.GeneralTrigger, ArbitrageTradeStrategy.GeneralTrigger.GetEnumDescription() } ,
              };
 
@@ -339,7 +339,7 @@ namespace Jalsavan.Sdk.DiyArbitrage
                 LegDic.Add(legSecurity);                         // 添加到下拉ComboBox
 
                 // Under GeneralTrigger, the first unfiltered security becomes the initiative leg
-                // by default. Sequential leaves InitiativeLeg untouched.
+                // by default. Concurrent leaves InitiativeLeg untouched.
                 if (LegDic.Count == 1 && SelectedStrategy == ArbitrageTradeStrategy.GeneralTrigger)
                 {
                     InitiativeLeg = LegDic.First();                // 设置主动腿
@@ -349,7 +349,7 @@ namespace Jalsavan.Sdk.DiyArbitrage
         }
 
         /// <summary>
-        /// Builds the add-contract request. Sequential sends only AllOrderType. GeneralTrigger also
+        /// Builds the add-contract request. Concurrent sends only AllOrderType. GeneralTrigger also
         /// sends the initiative, follow and risk settings.
         /// </summary>
         public AddArbitrageContractArg GetAddArbitrageContractArg(DiyArbitrageParseInfo parseInfo, string contractName, uint digits)
@@ -362,7 +362,7 @@ namespace Jalsavan.Sdk.DiyArbitrage
                 Strategy = SelectedStrategy
             };
 
-            if (SelectedStrategy == ArbitrageTradeStrategy.Sequential)
+            if (SelectedStrategy == ArbitrageTradeStrategy.Concurrent)
             {
                 arg.AllOrderType = AllOrderType;
             }

@@ -173,16 +173,6 @@ namespace Privotec.Sdk
             return element.GetNearestParentWithType<T>();
         }
 
-        /// <summary>The element of type T under the mouse: the element directly under it or its nearest visual parent of that type.</summary>
-        public static T GetElementUnderMouse<T>() where T : DependencyObject
-        {
-            for (DependencyObject element = Mouse.DirectlyOver as DependencyObject; element != null; element = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element))
-            {
-                if (element is T found) return found;
-            }
-            return null;
-        }
-
         /// <summary>
         /// The browser windows open their developer console (the config's Debug/Cef/Console switch).
         /// </summary>

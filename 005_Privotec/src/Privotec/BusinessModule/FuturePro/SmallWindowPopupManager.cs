@@ -6,7 +6,6 @@ using Privotec.Sdk.ModuleModel;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.Util;
-using Jalsavan.Sdk.AppService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

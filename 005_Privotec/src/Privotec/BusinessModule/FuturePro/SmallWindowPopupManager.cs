@@ -6,6 +6,7 @@ using Privotec.Sdk.ModuleModel;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.Util;
+using static Jalsavan.Sdk.AppService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,8 +3,8 @@ using Privotec.Util;
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// Starts the price alerts once the user's data is loaded after login (once per process).
-    /// The alert manager itself is not in the commit, so starting only marks the alerts ready.
+    /// Starts the price alerts once the user's data is loaded after login (once per process):
+    /// the alert manager reads the logged-in user's alerts and results.
     /// </summary>
     public static class WarnInitHandler
     {
@@ -15,6 +15,7 @@ namespace Privotec.Sdk
             if (IsInitialized)
                 return;
             IsInitialized = true;
+            Warn.WarnManager.LoadUserData();
             LogHelper.Quote.LogInfo("WarnInitHandler: alerts ready");
         }
     }

@@ -62,6 +62,19 @@ namespace Privotec.Sdk.Warn
 
         private static List<ResultData> ResultDataList => _resultDataList ??= Read<ResultDataDto>(ResultDataPath).Select(d => d.ToModel()).ToList();
 
+        /// <summary>
+        /// Reads the signed-in user's alerts and results (after login; before it, the first use reads them).
+        /// </summary>
+        public static void LoadUserData()
+        {
+            lock (_lock)
+            {
+                _warnDataList = null;
+                _resultDataList = null;
+                _ = WarnDataList.Count + ResultDataList.Count;
+            }
+        }
+
         public static Task<List<WarnDataModel>> GetWarnDataListAsync(WarnType warnType)
         {
             lock (_lock)

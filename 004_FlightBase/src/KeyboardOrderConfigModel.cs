@@ -94,5 +94,15 @@ namespace Flight.Base
 
         //鼠标下单界面（最近30天，涨停板，等)
         public bool MouseOrderIsShowNumber { get; set; } = true;
+
+        /// <summary>
+        /// The ladder's columns in their order, as MouseOrderColumnType numbers (comma-separated).
+        /// </summary>
+        public string MouseOrderColumns { get; set; } = "0,1,2,3,4,5,6";
+
+        /// <summary>
+        /// The futures dashboard's fields, as field ids (comma-separated; empty: its defaults).
+        /// </summary>
+        public string FutureDashKeys { get; set; } = string.Empty;
     }
 }

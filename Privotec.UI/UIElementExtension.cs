@@ -1,7 +1,7 @@
 using System.Windows;
-using System.Windows.Media;
+using Privotec.UI.Controls;
 
-namespace Privotec.UI.Controls
+namespace Privotec.UI
 {
     public static class UIElementExtension
     {

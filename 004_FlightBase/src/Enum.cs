@@ -758,7 +758,9 @@ public enum MsgType
 
     WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
     PrivotecCmd = ShowExitWindow, PrivotecQuery = 650,
-    SEND_IB_CODE = 651, SET_PLUGIN = 652,
+    // a guest's request that the host show the platform's user login (the smart-trade panel and the trade-group check send it)
+    UserLogin = 651, OpenLoginWindow = UserLogin,
+    SEND_IB_CODE = 654, SET_PLUGIN = 652,
     OrderLine = 653, // the price line of the order being written, drawn on the host chart ("market|code|price"; empty: none)
 }
 
@@ -955,6 +957,8 @@ public enum StartType
     FutureMarginMonitoring = CFMMC, FutureTransfer = TranferAccount, StockOptionAccountQuery = StockOptionSettleQryAndMfyPwd, StockOptionMarginMonitoring = StockOptionCFMMC,
     StockOptionTransfer = StockOptionTranferAccount, QuoteTradeConditionOrder = ConditionLine,
     StartViewWindow = 34,
+    // the strategy panel's login button opens the futures main window, through its login
+    LoginDialog = TradeMainWindow,
 }
 
 /// <summary>
@@ -1241,6 +1245,8 @@ public enum StrategyType
     [ProtoEnum(Name = "DiyArbitrage")]
     DiyArbitrage = 3,
     [Description("网格策略")] Grid = GridStrategy,
+    // the smart-trade strategy grid's name for its rows
+    [Description("智能交易")] Bench = SmartTrade,
 }
 
 /// <summary>

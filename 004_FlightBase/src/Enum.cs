@@ -268,6 +268,7 @@ public enum TradeErrorType
     /// The name TradeCaller checks for a connection that will not come back.
     /// </summary>
     AccountNotLogin = DisConnectExit,
+    QueryStatusError = ForQuote, DisconnectError = DisConnectExit, UserKickoff = 4,
 }
 
 
@@ -289,6 +290,7 @@ public enum TradeMsgType
     [ProtoEnum(Name = "TradeStatus")]
     TradeStatus = 2,
     QryInstrumentStatus = TradeStatus, OnTransaction = TransactionInfo,
+    TradeStatusQuery = TradeStatus,
 }
 /// <summary>
 /// Explicit values 0–2 keep the meaning of a stored or transmitted button type stable if members
@@ -301,6 +303,7 @@ public enum TradeButtonType
     Close = 2,
     // names the stock board and side toolbar spell (their close buttons sell or buy); a stock board's cancel button is its own kind
     Openning = Buy, Open = Buy, CLOSE_LONG = Sell, CloseShort = Sell, Cancel = 3,
+    Long = Buy, Short = Sell,
 }
 
 
@@ -757,6 +760,8 @@ public enum MsgType
     PrivotecCmd = ShowExitWindow, PrivotecQuery = 650,
     // a guest's request that the host show the platform's user login (the smart-trade panel and the trade-group check send it)
     UserLogin = 651, OpenLoginWindow = UserLogin,
+    SEND_IB_CODE = 654, SET_PLUGIN = 652,
+    OrderLine = 653, // the price line of the order being written, drawn on the host chart ("market|code|price"; empty: none)
 }
 
 /// <summary>

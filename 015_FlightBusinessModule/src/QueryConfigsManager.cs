@@ -107,7 +107,9 @@ namespace Flight.BusinessModule
             /// <summary>
             /// 列节点
             /// </summary>
-            ColumnConfigNode
+            ColumnConfigNode,
+            // the order grids save their sorting on the widget's node under these names
+            Configs = WidgetConfigNode, SortColumnNode = WidgetConfigNode, sortColumn = WidgetConfigNode,
         }
 
         #endregion

@@ -12,7 +12,7 @@ namespace Privotec.Core
     /// </summary>
     public static class AuthCenter
     {
-        /// <summary>The password is sent salted: the MD5 (lower-case hex) of the typed password.</summary>
+        /// <summary>The password handed in is salted: the MD5 (lower-case hex) of the typed password (<see cref="PwdExtension"/>); the server is told so.</summary>
         public static bool IsNeedSalt { get; set; }
 
         /// <summary>The user confirms the kind of login; sent to the server with the login.</summary>
@@ -76,8 +76,7 @@ namespace Privotec.Core
                     token.AuthPassport = new AuthPassport(string.Empty, key.ErrorCode, key.ErrorMessage);
                     return token;
                 }
-                string sent = IsNeedSalt ? Md5Hex(password) : password;
-                string login = $"user={Uri.EscapeDataString(user ?? string.Empty)}&password={Uri.EscapeDataString(token.AuthPublicKey.Encrypt(sent))}" +
+                string login = $"user={Uri.EscapeDataString(user ?? string.Empty)}&password={Uri.EscapeDataString(token.AuthPublicKey.Encrypt(password))}" +
                                $"&salt={(IsNeedSalt ? 1 : 0)}&confirmauthtype={(IsNeedConfirmAuthType ? 1 : 0)}&b2c={(isB2C ? 1 : 0)}";
                 DataResponseV2 info = await session.RequestAsync<DataResponseV2>(QuotePacketKind.AuthLogin, login).ConfigureAwait(false);
                 token.Info = new AuthSessionInfo(info.AsString(), info.ErrorCode, info.ErrorMessage, user, password);
@@ -112,12 +111,6 @@ namespace Privotec.Core
                     return session;
             }
             return null;
-        }
-
-        private static string Md5Hex(string text)
-        {
-            using (var md5 = MD5.Create())
-                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text ?? string.Empty)).Select(b => b.ToString("x2")));
         }
     }
 }

@@ -108,6 +108,8 @@ namespace  Flight.Base
         /// </summary>
         [OrderStrategy("按自定义倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以自定义的“下单倍数”得到相应下单手数。")]
         CustomMultiple = 0,
+        [OrderStrategy("按自定义倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以自定义的“下单倍数”得到相应下单手数。")]
+        DupOrder = CustomMultiple, // the multi-account menu's name (its order-multiple column)
         [OrderStrategy("按账户权益倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以【各账户权益/主账户权益】的倍数得到相应下单手数。")]
         CurrentBalance = 1,
         [OrderStrategy("按可用资金倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以【各账户可用资金/主账户可用资金】的倍数得到相应下单手数。")]
@@ -116,6 +118,8 @@ namespace  Flight.Base
         EqualShare = 3,
         [OrderStrategy("自定义份额分仓", @"下单时设定所有账户的交易手数，根据自定义的份额占比分配到所有参与下单的账户中。")]
         CustomShare =4,
+        [OrderStrategy("自定义份额分仓", @"下单时设定所有账户的交易手数，根据自定义的份额占比分配到所有参与下单的账户中。")]
+        ShareOrder = CustomShare, // the multi-account menu's name (its share column)
         [OrderStrategy("按账户权益分仓", @"下单时设定所有账户的交易手数，根据各账户权益比例分配到所有参与下单的账户中。")]
         BalanceShare = 5,
         [OrderStrategy("并行出场", "首先下单的账户作为主账户，其它账户作为从账户并行提交委托")]

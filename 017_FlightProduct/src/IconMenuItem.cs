@@ -21,7 +21,7 @@ namespace Flight.Product
         /// geometry_key names a resource. A null or empty key leaves the icon null. A non-empty key
         /// uses a resource reference, so the icon updates if that resource is replaced.
         /// </summary>
-        public IconMenuItem(string header, string geometry_key, object tag)
+        public IconMenuItem(string header, string geometry_key, object tag = null)
         {
             Style trans_style = ResourcesManager.Current.TradeResources["IconMenuItemStyle"] as Style;
             Resources.Add(typeof(MenuItem), trans_style);

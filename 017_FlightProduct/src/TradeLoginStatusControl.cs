@@ -124,5 +124,8 @@ namespace Flight.Product
         /// 登录成功
         /// </summary>
         public const int LoginSuccess = 2;
+
+        // the multi-account menu's names for the same two states
+        public const int Login = LoginSuccess, Logout = LoginFailed;
     }
 }

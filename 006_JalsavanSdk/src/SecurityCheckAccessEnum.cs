@@ -82,7 +82,13 @@ namespace Jalsavan.Sdk
         PointerAggregation = 550,
 
         // named by 018 FuturesTemplateCtrl; the commit holds no value for it
-        UI_FORECAST_PRICE_INPUT = 551
+        UI_FORECAST_PRICE_INPUT = 551,
+
+        // named by 017 MultGirdUserNameEditText (an account's remark); the commit holds no value for it
+        用户备注 = 552,
+
+        // named by 017 CreateTradeGroupWindow (a trade group's name); the commit holds no value for it
+        TRADE_HOLDINGSINTERCEPT_SETTING = 553
 
     }
 }

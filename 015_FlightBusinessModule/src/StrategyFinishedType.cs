@@ -9,6 +9,8 @@ namespace Flight.BusinessModule
         Successed,
         Error,
         Ended,
-        Deleted
+        Deleted,
+        // the DIY-arbitrage log's names: a strategy done, ended by hand, ended by hand and deleted
+        Finished = Successed, Manual = Ended, ManualRemove = Deleted
     }
 }

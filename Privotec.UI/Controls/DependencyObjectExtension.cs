@@ -22,14 +22,6 @@ namespace Privotec.UI.Controls
             return parent as T;
         }
 
-        /// <summary>
-        /// The window that holds the element, or null when it is in none.
-        /// </summary>
-        public static Window GetOwnerWindow(this DependencyObject element)
-        {
-            return element == null ? null : Window.GetWindow(element);
-        }
-
         private static DependencyObject Parent(DependencyObject element)
         {
             var parent = element is Visual || element is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : null;

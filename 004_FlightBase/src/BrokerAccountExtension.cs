@@ -13,5 +13,10 @@ namespace Flight.Base
         {
             return CompanyCollection.GetCounter(account)?.CounterType ?? default(CounterType);
         }
+
+        /// <summary>
+        /// Whether the account is on a simulated counter (CompanyCollection.IsMoNi).
+        /// </summary>
+        public static bool IsMoNi(this BrokerAccount account) => CompanyCollection.IsMoNi(account);
     }
 }

@@ -389,6 +389,7 @@ public enum ClosePositionVolumeType
     [Description("该合约全部可用持仓")] AvailableVolume = AllAvaliable,
     [Description("该合约默认手数")] HoldingVolume = Default,
     [Description("该合约全部可用持仓")] ClosableVol = AllAvaliable,
+    [Description("该合约默认手数")] TotalPosition = Default, [Description("该合约全部可用持仓")] CanClosePosition = AllAvaliable,
 }
 
 /// <summary>

@@ -138,5 +138,11 @@ namespace Flight.Base
             }
             return false;
         }
+
+        /// <summary>
+        /// Whether the account is on the simulation counter proper (MoNiId), whose own account
+        /// settings the general page offers; the contest's accounts are not.
+        /// </summary>
+        public static bool IsOnlyMoni(BrokerAccount account) => account != null && account.CompanyID == MoNiId;
     }
 }

@@ -38,6 +38,7 @@ namespace Flight.Base
         stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
         SingleOptions = Options, SingleFuture = Futures, ProductClass_Unknown = Unknown,
         DiyArbitrage = 19,
+        A = All, Q = Options, // the three-key page subscribes each setting on the futures node (every non-option class) and on the option node (期权)
     }
 
     /// <summary>
@@ -73,6 +74,7 @@ namespace Flight.Base
         // names the order grids and the stock-option board spell
         CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
         Submitted = Submit, PendingSubmit = New,
+        AllFilled = AllDealed, // the open-order grid's name
     }
 
     /// <summary>

@@ -61,13 +61,13 @@ namespace Flight.Product
             this.SetFontSizeKey(FontKeys.Small);
             // Each setting is a checkbox followed by an explanatory line. The 25-pixel left margin
             // on the explanation indents it under the checkbox label.
-            cbThreeKeyComfirm = SettingHelpers.CreateSettingCheckBox("委托确认", new Thickness(0, 0, 0, 0), ConfigureKeys.OrderConfirm, _product: _product);
+            cbThreeKeyComfirm = SettingHelpers.CreateSettingCheckBox("委托确认", new Thickness(0, 0, 0, 0), ConfigureKeys.OrderConfirm, productClass: _product);
 			cbThreeKeyComfirm.SetForegroundKey(BrushKeys.C1);
 			MainPanel.AddChildFLight(cbThreeKeyComfirm);
             var txtTalk = new TextBlock() {Margin = new Thickness(25, 2, 0, 0)};
             txtTalk.Text = "勾选后发出委托将弹出二次确认弹窗";
             MainPanel.AddChildFLight(txtTalk);
-            cbCloseAvailableConfirm = SettingHelpers.CreateSettingCheckBox("平仓可用手数不足时确认", new Thickness(0, 0, 0, 0), ConfigureKeys.CloseAvailableConfirm, _product: _product);
+            cbCloseAvailableConfirm = SettingHelpers.CreateSettingCheckBox("平仓可用手数不足时确认", new Thickness(0, 0, 0, 0), ConfigureKeys.CloseAvailableConfirm, productClass: _product);
 			cbCloseAvailableConfirm.SetForegroundKey(BrushKeys.C1);
             // Rows after the first get a top margin of 15 to separate the groups.
             cbCloseAvailableConfirm.Margin = new Thickness(0, 15, 0, 0);
@@ -77,14 +77,14 @@ namespace Flight.Product
             // explanation.
             MainPanel.AddChildFLight(cbCloseAvailableConfirm);
             MainPanel.AddChildFLight(txtCloseAvailableTalk);
-            cbBackHand = SettingHelpers.CreateSettingCheckBox("反手确认", new Thickness(0, 0, 0, 0), ConfigureKeys.BackHandConfirm, _product: _product);
+            cbBackHand = SettingHelpers.CreateSettingCheckBox("反手确认", new Thickness(0, 0, 0, 0), ConfigureKeys.BackHandConfirm, productClass: _product);
 			cbBackHand.SetForegroundKey(BrushKeys.C1);
             cbBackHand.Margin = new Thickness(0, 15, 0, 0);
             var txtBackHandTalk = new TextBlock() { Margin = new Thickness(25, 2, 0, 0) };
             txtBackHandTalk.Text = "勾选后发出反手将弹出二次确认弹窗";
             MainPanel.AddChildFLight(cbBackHand);
             MainPanel.AddChildFLight(txtBackHandTalk);
-            cbModifyPrice = SettingHelpers.CreateSettingCheckBox("快捷改价确认", new Thickness(0, 0, 0, 0), ConfigureKeys.ModifyPriceConfirm, _product: _product);
+            cbModifyPrice = SettingHelpers.CreateSettingCheckBox("快捷改价确认", new Thickness(0, 0, 0, 0), ConfigureKeys.ModifyPriceConfirm, productClass: _product);
 			cbModifyPrice.SetForegroundKey(BrushKeys.C1);
             cbModifyPrice.Margin = new Thickness(0, 15, 0, 0);
             var txtModifyPriceTalk = new TextBlock() {Margin = new Thickness(25, 2, 0, 0)};
@@ -98,7 +98,7 @@ namespace Flight.Product
                 VerticalAlignment = VerticalAlignment.Stretch,
                 Margin = new Thickness(0, 15, 0, 0)
             };
-            cbDoubleClickFastClose = SettingHelpers.CreateSettingCheckBox("双击持仓列表快速平仓", new Thickness(0, 0, 0, 0), ConfigureKeys.ThreeKeyDoubleClickFastClose, _product: _product);
+            cbDoubleClickFastClose = SettingHelpers.CreateSettingCheckBox("双击持仓列表快速平仓", new Thickness(0, 0, 0, 0), ConfigureKeys.ThreeKeyDoubleClickFastClose, productClass: _product);
 			cbDoubleClickFastClose.SetForegroundKey(BrushKeys.C1);
             // The quick-close checkbox docks left and the price choice docks right, so both sit on
             // one row.

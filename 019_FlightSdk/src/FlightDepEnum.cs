@@ -8,7 +8,8 @@ namespace Flight.Sdk
         action,//事件
         status,//状态
         show,//显示
-        dis//消失
+        dis,//消失
+        Common = action, // the settings pages' click records
     }
     /// <summary>
     /// 鼠标动作

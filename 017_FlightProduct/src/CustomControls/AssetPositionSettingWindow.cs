@@ -309,7 +309,7 @@ namespace Flight.Product.CustomControls
             // Stores the shown ids in display order, comma-separated. For example, ids 5, 1 and 7
             // are stored as "5,1,7".
             ConfigAccessor.SetProperty<AssetPositionItemsConfigModel, string>(s => s.AssetPositionItems.AssetPositionItemsID, 
-                                        string.Join(',', ShowItemsCollection.Select(dr => dr.Id)).TrimEnd(','));            
+                                        string.Join(",", ShowItemsCollection.Select(dr => dr.Id)).TrimEnd(','));            
             // Setting DialogResult closes the window.
             DialogResult = true;
         }

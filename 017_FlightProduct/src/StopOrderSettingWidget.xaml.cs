@@ -2,6 +2,7 @@ using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Sdk;
 using Privotec.CompositeControl;
+using Privotec.CompositeControl.Contorls;
 using Privotec.Interface;
 using Privotec.UI;
 using Privotec.UI.Controls;

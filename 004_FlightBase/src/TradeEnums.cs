@@ -38,6 +38,7 @@ namespace Flight.Base
         stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
         SingleOptions = Options, SingleFuture = Futures, ProductClass_Unknown = Unknown,
         DiyArbitrage = 19,
+        A = All, Q = Options, // the three-key page subscribes each setting on the futures node (every non-option class) and on the option node (期权)
     }
 
     /// <summary>

@@ -758,10 +758,11 @@ public enum MsgType
 
     WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
     PrivotecCmd = ShowExitWindow, PrivotecQuery = 650,
-    // a guest's request that the host show the platform's user login (the smart-trade panel and the trade-group check send it)
-    UserLogin = 651, OpenLoginWindow = UserLogin,
-    SEND_IB_CODE = 654, SET_PLUGIN = 652,
+    Ok = 5006, // 018's chart group opening the option order window; the commit holds no value for it
+    SEND_IB_CODE = 651, SET_PLUGIN = 652,
     OrderLine = 653, // the price line of the order being written, drawn on the host chart ("market|code|price"; empty: none)
+    // a guest's request that the host show the platform's user login (the smart-trade panel and the trade-group check send it)
+    UserLogin = 730, OpenLoginWindow = UserLogin,
 }
 
 /// <summary>
@@ -957,6 +958,7 @@ public enum StartType
     FutureMarginMonitoring = CFMMC, FutureTransfer = TranferAccount, StockOptionAccountQuery = StockOptionSettleQryAndMfyPwd, StockOptionMarginMonitoring = StockOptionCFMMC,
     StockOptionTransfer = StockOptionTranferAccount, QuoteTradeConditionOrder = ConditionLine,
     StartViewWindow = 34,
+    optionFloatMain = 35, // 018's chart group: the option order window; the commit holds no value for it
     // the strategy panel's login button opens the futures main window, through its login
     LoginDialog = TradeMainWindow,
 }

@@ -72,7 +72,7 @@ namespace Flight.Base
         Error = Rejected, PartFilled = PartialDealed, FILLED = AllDealed,
         // names the order grids and the stock-option board spell
         CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
-        Submitted = Submit, PendingSubmit = New,
+        Submitted = Submit, PendingSubmit = New, AllFilled = AllDealed, Failed = Rejected,
     }
 
     /// <summary>

@@ -12,6 +12,11 @@ namespace Flight.Product
     public static class StopOrderSign
     {
         /// <summary>
+        /// Process's conditionType: 1 a normal (cloud) condition order, 2 a smart one.
+        /// </summary>
+        public enum SignType { CondSetting = 1 }
+
+        /// <summary>
         /// 签约状态
         /// </summary>
         private static StopSignResult _signInfo = new StopSignResult();

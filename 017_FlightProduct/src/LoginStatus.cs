@@ -1,11 +1,13 @@
 namespace Flight.Product
 {
     /// <summary>
-    /// The login status codes under the names the account menus and the multi-account board spell
-    /// (<see cref="ConnectStatus"/>'s values: 0 not logged in, 1 logging in, 2 logged in).
+    /// The login states an account's menu row shows with its status dot (TradeLoginStatusControl's
+    /// codes): logged in, or not.
     /// </summary>
-    public class LoginStatus : ConnectStatus
+    public static class LoginStatus
     {
-        public const int None = LoginFailed, sessionfailed = LoginFailed, logging_1 = Connect, Connected = LoginSuccess, logined = LoginSuccess;
+        public const int Connected = ConnectStatus.LoginSuccess;
+
+        public const int None = ConnectStatus.LoginFailed;
     }
 }

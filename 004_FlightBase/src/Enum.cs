@@ -961,6 +961,8 @@ public enum StartType
     optionFloatMain = 35, // 018's chart group: the option order window; the commit holds no value for it
     // the strategy panel's login button opens the futures main window, through its login
     LoginDialog = TradeMainWindow,
+    // 017's main window: the plain start, a login again from the account menu, a start that opens account analysis, one that opens the order box at a price; the commit holds no values for the last three
+    Default = None, Renew = 36, StartAccountAnalyze = 37, OrderBoxWithPriceType = 38,
 }
 
 /// <summary>

@@ -533,6 +533,8 @@ namespace Flight.Product
         /// </summary>
         [Description("复选框")]
         Combox = 1,
+        // the query panels' names: wide enough, the radio dock panel beside the grid; else the combo box above it
+        [Description("单选按钮")] DockPanelRadio = Radio, [Description("单选按钮")] LeftRight = Radio, [Description("复选框")] ComBox = Combox, [Description("复选框")] TopDown = Combox,
     }
 
     /// <summary>

@@ -961,8 +961,12 @@ public enum StartType
     optionFloatMain = 35, // 018's chart group: the option order window; the commit holds no value for it
     // the strategy panel's login button opens the futures main window, through its login
     LoginDialog = TradeMainWindow,
-    // 017's main window: the plain start, a login again from the account menu, a start that opens account analysis, one that opens the order box at a price; the commit holds no values for the last three
-    Default = None, Renew = 36, StartAccountAnalyze = 37, OrderBoxWithPriceType = 38,
+    // 017's main windows: the plain start, the start routes that open a window over the order box (at a price, the password, transfer and CFMMC pages, the two-side order),
+    // and a login again from the account menu, a start that asks the host's login first; the commit holds no values for these two
+    Default = None, OrderBoxWithPriceType = HitPriceOrder, OpenPriceBoxWithPriceType = HitPriceOrder, PasswordChnageWithOrderBox = SettleQryAndMfyPwd, TranferWithOrderBox = TranferAccount,
+    CFMMCWithOrderBox = CFMMC, TradeWithTwoOpen = TwoOpenOrder, ChangePassword = StockOptionSettleQryAndMfyPwd, TransferAccount = StockOptionTranferAccount, MfyCFMMCPassword = StockOptionCFMMC,
+    CreateRepositionWithOrderBox = RePosition, KeyboardOrder = KeyBoardOrder, Trade = TradeMainWindow, ConditionLineSet = ConditionLine, StartAccountAnalyze = AccountAnalyze, ShowAccountAnalyze = AccountAnalyze, PlanForOrder = DiyArbitrageTrade,
+    Renew = 36, Again = Renew, WithLogin = 37,
 }
 
 /// <summary>

@@ -1,3 +1,4 @@
+using Jalsavan.Sdk;
 using Privotec.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -74,6 +74,7 @@ namespace Flight.Base
         // names the order grids and the stock-option board spell
         CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
         Submitted = Submit, PendingSubmit = New, AllFilled = AllDealed,
+        Failed = Rejected, // the order board's name
     }
 
     /// <summary>

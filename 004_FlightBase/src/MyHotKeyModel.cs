@@ -54,17 +54,17 @@ namespace Flight.Base
         {
             MyHotKeyModel myHotKeyModel = new MyHotKeyModel();
 
-            foreach (string item in Enum.GetNames(typeof(HotkeyEnum))) // by name: an alias shares its value
+            foreach (HotkeyEnum item in Enum.GetValues(typeof(HotkeyEnum)))
             {
                 // GetCustomAttributes returns an empty array when the attribute is missing, so
                 // att[0] throws IndexOutOfRangeException for an enum member without it.
-                var att = typeof(HotkeyEnum).GetField(item).GetCustomAttributes(typeof(HotKeyDescriptorAttribute), true) as HotKeyDescriptorAttribute[];
+                var att = item.GetType().GetField(item.ToString()).GetCustomAttributes(typeof(HotKeyDescriptorAttribute), true) as HotKeyDescriptorAttribute[];
                 if (att[0].IsGlobal)
                 {
                     // The enum member name is used as the property name, so a HotKeyConfig
                     // property must match it exactly; a member with no matching property is
                     // skipped silently.
-                    SetHotKeyConfigValue(myHotKeyModel, item, att[0].DefaultKey);
+                    SetHotKeyConfigValue(myHotKeyModel, item.ToString(), att[0].DefaultKey);
                 }
             }
             return myHotKeyModel;

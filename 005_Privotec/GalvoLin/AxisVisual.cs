@@ -21,11 +21,6 @@ namespace GalvoLin
 
         public abstract double GetPosition(IVariable value);
 
-        /// <summary>
-        /// The point of a value on the axis line.
-        /// </summary>
-        public Vector Locate(IVariable value) => Start + (End - Start) * GetPosition(value);
-
         public override ContextData DefaultData => null;
 
         /// <summary>

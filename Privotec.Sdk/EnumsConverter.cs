@@ -5,7 +5,8 @@ namespace Privotec.Sdk
 {
     /// <summary>
     /// Binds a value to one of two results by the parameter "value:whenEqual|otherwise" (the value's
-    /// text compared without case), e.g. "true:解锁组件|锁定组件" or "1:Visible|Collapsed".
+    /// text compared without case), e.g. "true:解锁组件|锁定组件" or "1:Visible|Collapsed"; the result is
+    /// parsed into the target type when that is an enum. 017's grids and 018's layout page use it.
     /// </summary>
     public class EnumsConverter : IValueConverter
     {
@@ -16,8 +17,8 @@ namespace Privotec.Sdk
             string match = colon < 0 ? string.Empty : text.Substring(0, colon);
             string[] results = (colon < 0 ? text : text.Substring(colon + 1)).Split('|');
             string result = string.Equals(value?.ToString(), match, StringComparison.OrdinalIgnoreCase) ? results[0] : results.Length > 1 ? results[1] : string.Empty;
-            if (targetType != null && targetType.IsEnum) return Enum.Parse(targetType, result);
-            return result;
+            var type = Nullable.GetUnderlyingType(targetType) ?? targetType;
+            return type != null && type.IsEnum ? Enum.Parse(type, result, true) : result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => Binding.DoNothing;

@@ -17,13 +17,13 @@ namespace Privotec.CompositeControl
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
-            PreviewKeyDownAction?.Invoke(HotKeys.Of(e), this, e);
+            PreviewKeyDownAction?.Invoke(Privotec.Sdk.HotKeys.Of(e), this, e);
             if (!e.Handled) base.OnPreviewKeyDown(e);
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            KeyDownAction?.Invoke(HotKeys.Of(e), this, e);
+            KeyDownAction?.Invoke(Privotec.Sdk.HotKeys.Of(e), this, e);
             if (!e.Handled) base.OnKeyDown(e);
         }
     }

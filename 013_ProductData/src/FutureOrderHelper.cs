@@ -4,6 +4,7 @@ using Privotec.BusinessModule;
 using Privotec.Core;
 using Privotec.DataVisualization.Component;
 using Privotec.Interface.Rpc;
+using Privotec.PC.Product.FuturePro;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
 using Privotec.Sdk.QuoteReplay;

@@ -1,5 +1,4 @@
 using Flight.Sdk;
-using Flight.Sdk.API;
 using Flight.Sdk.Business;
 using Privotec.Interface;
 using Privotec.Sdk;

@@ -5,7 +5,6 @@ using Flight.Product.Controls;
 using Flight.Product.CustomControls;
 using Flight.Sdk;
 using Flight.Sdk.Business;
-using Flight.Sdk.CacheData;
 using Flight.Quote;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;

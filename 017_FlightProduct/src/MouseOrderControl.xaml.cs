@@ -5,7 +5,6 @@ using Flight.Product.Controls;
 using Flight.Quote;
 using Flight.Sdk;
 using Privotec.Api.Quotes;
-using Privotec.BusinessModule.StockIndex;
 using Privotec.CompositeControl;
 using Privotec.Core;
 using Privotec.Interface;
@@ -21,7 +20,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Jalsavan.Sdk;
-using SdkCenter = Flight.Sdk.SdkCenter;
 
 namespace Flight.Product
 {

@@ -18,7 +18,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
-using static Flight.Product.DiyArbitrageTrade.Trade.QryArbitrageOrderControl;
+using static Flight.Product.QryArbitrageOrderControl;
 
 namespace Flight.Product
 {

@@ -4,6 +4,7 @@ using Flight.BusinessModule;
 using Flight.Product.MultiTrade;
 using Flight.Quote;
 using Flight.Sdk;
+using Jalsavan.Sdk;
 using Privotec.BusinessModule;
 using Privotec.CompositeControl;
 using Privotec.Core;

@@ -1,0 +1,6 @@
+namespace Flight.Product
+{
+    public interface IWidgetConext
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace Flight.Product
+{
+    public class QryStopOrderWidget : UserControl
+    {
+    }
+}

@@ -15,6 +15,10 @@ namespace Flight.Sdk
         /// </summary>
         public const string DefaultOpen = "SmallWindow-DefaultOpen";
         /// <summary>
+        /// 小窗口不透明度
+        /// </summary>
+        public const string Opacity = "SmallWindow-Opacity";
+        /// <summary>
         /// 声音提示
         /// </summary>
         public const string SoundNotify = "Basic-SoundNotify";

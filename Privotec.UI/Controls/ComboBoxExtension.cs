@@ -7,7 +7,7 @@ namespace Privotec.UI.Controls
     /// </summary>
     public static class ComboBoxExtension
     {
-        public static void SetComboBoxAutoScroll(ComboBox comboBox)
+        public static void SetComboBoxAutoScroll(this ComboBox comboBox)
         {
             comboBox.DropDownOpened += (sender, e) =>
             {

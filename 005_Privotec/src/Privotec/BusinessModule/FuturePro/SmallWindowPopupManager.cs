@@ -1,3 +1,4 @@
+using Flight.Sdk;
 using Privotec.Core;
 using Privotec.Interface;
 using Privotec.Sdk;

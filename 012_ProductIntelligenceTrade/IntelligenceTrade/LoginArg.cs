@@ -9,7 +9,7 @@ namespace Privotec.Sdk.IntelligenceTrade
         public string Id { get; set; }
         public string AccountId { get; set; }
         public string CompanyId { get; set; }
-        public string CounterId { get; set; }
+        public int CounterId { get; set; }
         public string Password { get; set; }
         public string Pin { get; set; }
     }

@@ -2,7 +2,7 @@ namespace Product.IntelligenceTrade
 {
     using Flight.API;
     using Flight.Base;
-    using Flight.FutureTrader.MultiTrade;
+    using Flight.Product.MultiTrade;
     using Flight.TradeCenter;
     using Privotec.Sdk;
     using Privotec.Sdk.IntelligenceTrade;
@@ -17,6 +17,7 @@ namespace Product.IntelligenceTrade
     using System.Windows.Controls;
     using System.Windows.Interop;
     using Jalsavan.Sdk;
+    using LoginArg = Privotec.Sdk.IntelligenceTrade.LoginArg;
 
     internal class IntelliTradeInterop
     {

@@ -1130,6 +1130,12 @@ public enum BusinessType
     // names 013's condition service (CondiRequest) records under
     [Description("条件单初始化")] CondiOrder_Init = InitCondition, [Description("创建条件单")] CondiOrder_Create = Create, [Description("查询条件单")] CondiOrder_Query = Query, [Description("取消条件单")] CondiOrder_Cancel = Cancel, [Description("删除条件单")] CondiOrder_Delete = Delete, [Description("修改条件单")] CondiOrder_Modify = Modify, [Description("暂停条件单")] CondiOrder_Pause = Pause, [Description("启动条件单")] CondiOrder_Start = Start,
     [Description("创建移仓单")] CondiOrder_RePosition = CreateRepositionOrder, [Description("取消移仓单")] CondiOrder_DeleteReposition = CancelRepositionOrder, [Description("查询移仓单")] CondiOrder_OnlyConditionQuery = QueryRepositionOrder, [Description("查询嵌套条件单关联委托")] CondiOrder_NestConditionQuery = QueryNestOrders, [Description("嵌套条件单关联委托改价")] CondiOrder_NestConditionNestOrderEdit = NestOrderAlterPrice,
+    // names 017's capture window records the trade and condition pushes under
+    [Description("查询合约")] TradeCaller_GetContracts = GetContractInfo, [Description("交易消息通知")] TradeCaller_OnNotify = Notify, [Description("行权委托回报")] TradeCaller_OnExecOrderChanged = ExecOrderChanged,
+    [Description("创建连接")] TradeCaller_OnConnected = OnConnected, [Description("断连")] TradeCaller_OnDisConnected = OnDisConnected, [Description("银期转账通知")] TradeCaller_OnBankBrokerChanged = BankBrokerChanged,
+    [Description("错误通知")] TradeCaller_OnError = OnError, [Description("成交回报")] TradeCaller_OnTransactionChanged = TradeChanged, [Description("委托回报")] TradeCaller_OnOrderChanged = OrderChanged,
+    [Description("止损止盈更新")] StopOrderOp_StopOrderChanged = StopOrderChanged, [Description("触发价更新")] StopOrderOp_TriggerPriceChanged = TriggerPriceChanged, [Description("移仓单变更")] RepositionOrderOp_RepositionOrderInfoChanged = RepositionOrderChanged,
+    [Description("条件单更新")] CondiOrderOp_CondiOrderChanged = CondiOrderChanged, [Description("委托关联条件单创建")] CondiOrderOp_OrderRelativeConditionCreated = OnOrderRelativeConditionCreated, [Description("条件单初始化完成")] ConditionRequest_Inited = CondiInited,
 }
 
 

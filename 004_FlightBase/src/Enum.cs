@@ -763,6 +763,23 @@ public enum MsgType
     OrderLine = 653, // the price line of the order being written, drawn on the host chart ("market|code|price"; empty: none)
     // a guest's request that the host show the platform's user login (the smart-trade panel and the trade-group check send it)
     UserLogin = 730, OpenLoginWindow = UserLogin,
+    // names 017's trading module handles and sends: the host's window, query, condition-line, order-box and hot-key messages,
+    // the module's own notices back (connection, exit, linked code, the keyboard-order bar, a guest's login request)
+    FTIReq = ShowWindow, ActionCenter = CloseWindow, TradeMgrReq = ShowOrHideWindow, ChangeCode = LinkCode, ApiReportCloseMessage = ShowExitWindow,
+    HotKeyReq = ShortCut, NotifyHotKey = ShortCut, TradeCallerHotKey = ShortCut, TMsg_Hotkey_LogoStateChange = ShortCut,
+    OpenTradeKeyboardOrderBar = ShowTradeKeyboardOrder, HedgeFlag_SendKeyBoardWindowDisPlayEvnet = ShowTradeKeyboardOrder,
+    PositionReq = PositionRequest, OpenInfoReq = OpenOrderRequest, OrderReq = ConditionRequest, StopReq = StopOrderRequest,
+    TrendCondition = PositionRequest, OptionFeatureCondition = OpenOrderRequest,
+    MD_REQ_SET_CONDITION = ConditionLineSet, ConditionLineOpenSwitch = ConditionLineSet, ConditionWindowChange = ConditionWindow, MD_CONDITION_SET_ERASER = ConditionLineEraser,
+    MD_CONDITION_SET_CANCEL = ConditionLineStatusCancel, ConditionLineStatusChange = ConditionLineStatusCancel, ConditionLineCodeChange = ConditionLineCode,
+    OrderBoxReq = ShowPriceBox, TwoOpenBoxReq = ShowTwoOpenBox, QryForQuote = ShowQryForQuote,
+    Trade_Back_Connect = TradeConnected, Trade_Back_Disconnect = TradeDisConnected, TradeDisconnected = TradeDisConnected, PositionToSmallWindow = SmallWindowPosition,
+    KeyboardOrder = ShowKeyBoardOrder, MouseOrder = ShowMouseOrder, FTDBSMarkerOpen = CandleBSMark, CreateRepositionReq = RePosition, PlanForOrder = ShowDiyArbitrageTrade,
+    ShowHideWindow = ShowOrHideStockOptionWindow, ShowCloseWindow = ShowStockOptionWindow, CloseMask4TradeFromKingTraderWin = CloseStockOptionWindow,
+    RepairReq = PrivotecQuery, ReqSwitchAccountWin = UserLogin,
+    // the commit holds no value for these: the host's request for the account analysis, the start-with-login notice,
+    // and the notices that empty the futures and the stock-option main windows
+    StartAccountAnalyze = 740, WithLogin = 741, TradeModuleMsgId = 742, StockOptionModuleMsgId = 743,
 }
 
 /// <summary>

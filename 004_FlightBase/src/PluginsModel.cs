@@ -72,6 +72,8 @@ namespace  Flight.Base
         [Description("GFD")] Order = Default, [Description("GFD")] None = Default, [Description("GFD")] OpenMarket = Default, // and 015's mouse orders
         // the smart-trade panel's automatic open/close, and the DIY-arbitrage combined order
         [Description("自动开平")] Auto = 10, Arbitrage = Combine,
+        // the mouse order board's GIS instruction; the commit holds no value
+        [Description("GIS")] GIS = 11,
     }
 
     /// <summary>
@@ -140,6 +142,28 @@ namespace  Flight.Base
         AppointmentWaiting,
         // the names 013's group manager sizes orders by
         ByMultiple = CustomMultiple, ByConvertRatio = CurrentBalance, ByAmount = AvailableFund, Average = EqualShare, ByOrderShare = CustomShare, ByAmountRatio = BalanceShare,
+        // 017's multi-account names: the window's six strategies (Share shows the order-multiple column, Clone the share columns),
+        // the order board's total-lot strategies, and the strategy of the add-account window's "none" group (the window's "none" group takes Clone)
+        [OrderStrategy("按自定义倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以自定义的“下单倍数”得到相应下单手数。")]
+        Share = CustomMultiple,
+        [OrderStrategy("按账户权益倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以【各账户权益/主账户权益】的倍数得到相应下单手数。")]
+        Odds = CurrentBalance,
+        [OrderStrategy("按可用资金倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以【各账户可用资金/主账户可用资金】的倍数得到相应下单手数。")]
+        Hedge = AvailableFund,
+        [OrderStrategy("等额分仓", @"下单时设定所有账户的交易手数，平均分配到所有参与下单的账户中。")]
+        BackHand = EqualShare,
+        [OrderStrategy("自定义份额分仓", @"下单时设定所有账户的交易手数，根据自定义的份额占比分配到所有参与下单的账户中。")]
+        Clone = CustomShare,
+        [OrderStrategy("按账户权益分仓", @"下单时设定所有账户的交易手数，根据各账户权益比例分配到所有参与下单的账户中。")]
+        HandBack = BalanceShare,
+        [OrderStrategy("等额分仓", @"下单时设定所有账户的交易手数，平均分配到所有参与下单的账户中。")]
+        Master = EqualShare,
+        [OrderStrategy("自定义份额分仓", @"下单时设定所有账户的交易手数，根据自定义的份额占比分配到所有参与下单的账户中。")]
+        Similar = CustomShare,
+        [OrderStrategy("按账户权益分仓", @"下单时设定所有账户的交易手数，根据各账户权益比例分配到所有参与下单的账户中。")]
+        And = BalanceShare,
+        [OrderStrategy("自定义份额分仓", @"下单时设定所有账户的交易手数，根据自定义的份额占比分配到所有参与下单的账户中。")]
+        OpenPriceOrder = CustomShare,
 
     }
 

@@ -322,6 +322,10 @@ namespace Flight.Base
         Shfe = SHFE, Ine = INE, SSE_Option = SH,
         // 013's condition and reposition orders
         eDCE = DCE, eSHFE = SHFE, eOTC = OTCM, NONSTD = 132,
+        // 017's spellings: the Shanghai futures, Zhengzhou, Hong Kong and financial futures venues, the stock-option window's Shanghai venues
+        SHF = SHFE, CZC = CZCE, HKF = HKFE, ZJ = CFFEX, ShangHai = SHFE, ShangHaiOption = SSE_Option,
+        // venues 017's order boards and settings name; the commit holds no value for them
+        SGX = 133, MSE = 134, QH = 135, SF = 136, CSE = 137,
     }
 
     /// <summary>

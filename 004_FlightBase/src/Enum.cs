@@ -304,6 +304,8 @@ public enum TradeButtonType
     // names the stock board and side toolbar spell (their close buttons sell or buy); a stock board's cancel button is its own kind
     Openning = Buy, Open = Buy, CLOSE_LONG = Sell, CloseShort = Sell, Cancel = 3,
     Long = Buy, Short = Sell,
+    // 017's order boxes and mouse-order board: open long (KD), open short (KK), close (PJ, the order box's close and the close button without a stop mark)
+    KD = Buy, OpenBuy = Buy, KK = Sell, OpenSell = Sell, PJ = Close, CloseTrade = Close, Clear = Close, Flat = Close,
 }
 
 
@@ -1036,6 +1038,9 @@ public enum RepositionStatus
     End = 6,
     // the condition server's trigger-order states (003's CondiConvert)
     [Description("信号触发,等待开始")] Touch = Triggered, [Description("初始化")] Untouch = Init, PartTraded = 7, AllTraded = 8, NotTraded = 9, Expired = 10,
+    // 017's reposition list names the seven states in the same order (its switch lists them so): waiting ones, running ones (a paused one is mid-run), ended ones
+    [Description("初始化")] Initialized = Init, [Description("计算中")] Appending = Calculating, [Description("信号触发,等待开始")] Waiting = Triggered, [Description("暂停中")] CancelCloseOrder = Paused,
+    [Description("执行中")] Running = Execution, [Description("已取消")] Canceling = Cancel, [Description("执行结束")] Finished = End,
 }
 
 /// <summary>
@@ -1095,6 +1100,8 @@ public enum RepositionType
     FixedSpread = 1,
     Chase = 2, NotChase = 3, // the condition server's chase codes (003's CondiConvert)
     Privotec310 = 4, // 013's reposition orders
+    // 017's reposition window: a fixed-time reposition reissues at an interval, the spread modes restrict to a fixed spread
+    [Description("时间间隔")] Reissue = TimeInterval, [Description("固定价差")] Restrict = FixedSpread,
 }
 
 

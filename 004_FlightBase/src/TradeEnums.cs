@@ -39,6 +39,10 @@ namespace Flight.Base
         SingleOptions = Options, SingleFuture = Futures, ProductClass_Unknown = Unknown,
         DiyArbitrage = 19,
         A = All, Q = Options, // the three-key page subscribes each setting on the futures node (every non-option class) and on the option node (期权)
+        // 017's query filters and order boards: all classes, the plain futures class, options (the filter's second entry beside futures), spreads, the stock-option window's class
+        AllProduct = All, Common = Futures, QiHuo = Futures, StockF = Options, LME_Options = Options, Spread = Combination, 股票期权 = StockOption,
+        // classes 017's trade board and mouse order board name; the commit holds no value for them
+        TianXuan = 20, CBBC = 21,
     }
 
     /// <summary>

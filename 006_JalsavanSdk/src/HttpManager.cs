@@ -826,6 +826,12 @@ namespace Jalsavan.Sdk
         // The advertisement-monitor upload: the commit holds no address for it (ReplaceUrls has none).
         [System.ComponentModel.Description("广告数据统计上传")] QuoteAdsMonitor = 100000,
         [System.ComponentModel.Description("算法拆单领取页面")] SmartTradeUrl = UrlSmartTrade,
+        // 017's help pages and the condition addresses it asks for
+        [System.ComponentModel.Description("键盘下单使用说明")] KeyboardOrder = KeyBoardInsterction, [System.ComponentModel.Description("网格策略使用说明")] GridStrategy = GridStrategyInsterction,
+        [System.ComponentModel.Description("多账户使用说明")] MultAccountHelp = MultiAccountInsterction, [System.ComponentModel.Description("旋风下单使用说明")] MouseorderManual = MouseOrderInsterction,
+        [System.ComponentModel.Description("使用说明")] SmartTradeIntroduction = UrlSmartTradeInsterction, [System.ComponentModel.Description("hevofuture新版SDK条件单")] SupportCondition = UrlGetConditionSDKSupport,
+        // the reposition helper's help and purchase pages: the commit holds no value (nor address) for them
+        [System.ComponentModel.Description("移仓助手使用说明")] RepositHelp = 100001, [System.ComponentModel.Description("移仓助手购买页")] Reposition = 100002,
     }
 
     /// <summary>

@@ -37,6 +37,10 @@ namespace Flight.API
         Admin = 102, Api, FE, ManagerProduct, Normal, PrivotecOtc, SpecialPersonal, Trade, WJZSE,
         // editions 018's chart group and layout page tell apart; the commit holds no value for them
         IntelliTrade = IntelligenceTrade, I = 111, MultWinIntelliTradeFutureForec, Flight_Option, Flight_Future, FlightLine, DVMP,
+        // 017's names: the platform product the data process sets (期权), the in-process build whose futures widget shares the host's resources as the stock-option one does under Trade
+        FuturesPro = Privotec, Pc = Privotec, HC = Trade,
+        // editions 017's boards and main window tell apart; the commit holds no value for them
+        Common = 117, Exchange = 118, Guara = 119, HeYing = 120, Juhai = 121, Seat = 122, Standalone = 123,
     }
 
     public class ApiController

@@ -33,6 +33,9 @@ namespace Flight.Sdk
         Unknown = none,
         LeftButtonDown = click,
         OtherFunction = none,
+        // names 017's boards spell
+        ButtonClick = click, M = click, Menu = click, Mouse_None = none, Others = none, 默认 = none,
+        主窗口 = 20, // the three-key condition order opened from the main window; the commit holds no value
     }
     /// <summary>
     /// 键盘按键动作
@@ -54,5 +57,9 @@ namespace Flight.Sdk
         Program = none,
         KeyBoardFunction = Keyboard,
         NoKey = none,
+        // names 017's boards spell: the keyboard and the mouse
+        KeyBoard = Keyboard, Shortcut = Keyboard, key_shortcuts = Keyboard, MouseInput = Mouse,
+        // the three-key (number) orders, the order box's price buttons, the stock-option trade summary; the commit holds no value
+        ThreeKey = 60, 数字 = ThreeKey, K_Price = 61, Q = 62,
     }
 }

@@ -522,6 +522,9 @@ public enum ConditionStatus
     // names the stop-order and condition grids spell: their tabs (running, executed, failed) and row states
     [Description("运行中")] 运行中 = Running, [Description("已暂停")] 已暂停 = Paused, [Description("已触发")] 已触发 = Triggered, [Description("已触发")] 成功已执行 = Triggered, [Description("已触发")] 已完成 = Triggered, [Description("已触发")] Matched = Triggered,
     [Description("错误")] 失败运行终止 = Error, [Description("委托错误")] 执行失败 = OrderError, 已生效 = Valid, 已发送 = HasOrder, 发送中 = Unverified, 已删除 = Deleted, [Description("全部")] 全部 = 21,
+    // 017's query filters (not triggered, triggered, failed: the stop grid's running, executed and failed tabs) and the monitored orders loaded at login
+    [Description("运行中")] OrderStatus_NoTrigger = Running, [Description("已触发")] OrderStatus_Triggered = Triggered, [Description("错误")] OrderStatus_InValid = Error,
+    [Description("已触发")] Distribute = Triggered, [Description("错误")] Invalid = Error, [Description("运行中")] Monitor = Running,
 }
 
 [ProtoContract]
@@ -541,6 +544,9 @@ public enum ConditionType
     [Description("时间价格条件单")] PriceAndTime = TimePrice, DelayTime = 4, // 003's CondiConvert
     // 013's condition orders: a price (f108/f109), a time (f181), a time-and-price (f1812) and an opening (f64) trigger
     [Description("价格条件单")] Direct = Price, [Description("时间条件单")] Hang = Time, [Description("时间价格条件单")] HangAndDirect = TimePrice, Open = DelayTime,
+    // 017's condition window: a time trigger with an added price, an opening-time trigger
+    [Description("时间价格条件单")] TimeAdded = TimePrice, [Description("时间条件单")] OpenTradeTime = TimeOpenTrade,
+    LimitStop = 5, // the stop settings' order-price list; the commit holds no value
 }
 
 public enum DataGridName

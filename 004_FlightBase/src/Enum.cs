@@ -70,6 +70,7 @@ public enum SlidePriceType
     [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
     [Description("滑点浮动")] Ticks = Slippage,
     [Description("非超价类型")] NoSlide = None, [Description("直接值浮动")] LimitPrice = Direct, [Description("滑点浮动")] CommitPrice = Slippage, // the condition server's slide codes (003's CondiConvert)
+    [Description("滑点浮动")] OverPrivce = Slippage, [Description("非超价类型")] 无滑价 = None, // 017's condition window and stop grid
 }
 
 /// <summary>
@@ -127,6 +128,7 @@ public enum StopOrderType
     [Description("限价止损")] StopPointLossOnly = LimitStopLoss, [Description("限价止盈")] StopPointProfitOnly = LimitStopProfit, [Description("指定价格止损止盈")] ProfitStop = PriceStopOrder, [Description("指定价格止损止盈")] LimitPriceStopProfitAndLoss = PriceStopOrder,
     [Description("指定价格止损")] LossOnly = PriceStopLoss, [Description("指定价格止盈")] ProfitOnly = PriceStopProfit, [Description("动态追踪")] DynamicStop = DynamicTrack, [Description("动态追踪")] DynamicTracing = DynamicTrack,
     [Description("动态追踪")] MoveStop = DynamicTrack, [Description("动态追踪")] V3Track = DynamicTrack, [Description("不设置")] Unknown = None,
+    [Description("一键止盈止损")] OneKey = 8, // 017's price input's one-key take-profit/stop-loss style; the commit holds no value
 }
 
 /// <summary>
@@ -150,6 +152,7 @@ public enum TriggerPriceType
     PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names
     Price = LimitPrice,
     PriceSelf_Define = 3, // the latest-price trigger of the condition server's stops (003's CondiConvert)
+    PriceDiff = LimitPrice, PriceMovingRatio = DynamicTrack, // 017's condition window: stops by ticks, stops by dynamic tracking
 }
 
 /// <summary>
@@ -169,6 +172,7 @@ public enum SetCondOrderType
     /// 激活
     /// </summary>
     [Description("激活")] ReActive = 2,
+    [Description("创建")] Add = Create, [Description("激活")] Active = ReActive, // 017's condition window
 }
 
 
@@ -776,7 +780,7 @@ public enum MsgType
     MD_CONDITION_SET_CANCEL = ConditionLineStatusCancel, ConditionLineStatusChange = ConditionLineStatusCancel, ConditionLineCodeChange = ConditionLineCode,
     OrderBoxReq = ShowPriceBox, TwoOpenBoxReq = ShowTwoOpenBox, QryForQuote = ShowQryForQuote,
     Trade_Back_Connect = TradeConnected, Trade_Back_Disconnect = TradeDisConnected, TradeDisconnected = TradeDisConnected, PositionToSmallWindow = SmallWindowPosition,
-    KeyboardOrder = ShowKeyBoardOrder, MouseOrder = ShowMouseOrder, FTDBSMarkerOpen = CandleBSMark, CreateRepositionReq = RePosition, PlanForOrder = ShowDiyArbitrageTrade,
+    KeyboardOrder = ShowKeyBoardOrder, MouseOrder = ShowMouseOrder, FTDBSMarkerOpen = TrendBSMark, CreateRepositionReq = RePosition, PlanForOrder = ShowDiyArbitrageTrade,
     ShowHideWindow = ShowOrHideStockOptionWindow, ShowCloseWindow = ShowStockOptionWindow, CloseMask4TradeFromKingTraderWin = CloseStockOptionWindow,
     RepairReq = PrivotecQuery, ReqSwitchAccountWin = UserLogin,
     // the commit holds no value for these: the host's request for the account analysis, the start-with-login notice,
@@ -986,6 +990,8 @@ public enum StartType
     CFMMCWithOrderBox = CFMMC, TradeWithTwoOpen = TwoOpenOrder, ChangePassword = StockOptionSettleQryAndMfyPwd, TransferAccount = StockOptionTranferAccount, MfyCFMMCPassword = StockOptionCFMMC,
     CreateRepositionWithOrderBox = RePosition, KeyboardOrder = KeyBoardOrder, Trade = TradeMainWindow, ConditionLineSet = ConditionLine, StartAccountAnalyze = AccountAnalyze, ShowAccountAnalyze = AccountAnalyze, PlanForOrder = DiyArbitrageTrade,
     Renew = 36, Again = Renew, WithLogin = 37,
+    // 017's boards: the custom board's login button (like the strategy panel's), the BS-mark guide's start before it asks for the marks
+    InitUserinfo = LoginDialog, SAConsumerRishBtn = TrendBSMark,
 }
 
 /// <summary>
@@ -1136,6 +1142,8 @@ public enum StopType
     [Description("保本")] Breakeven = BreakEvent, // 017's modify-window name
     DynamicStopLoss = 4, // the condition server's trailing stop-loss (003's CondiConvert)
     NaActive = 5, // the tool bar's position tags count stop orders of this type apart from take-profit and stop-loss
+    // 017's stop grid: break-even, and the stop-loss that carries a tracking unit (the condition window attaches it only to the stop-loss)
+    [Description("保本")] BreakEven = BreakEvent, [Description("止损")] LPRT = StopLoss,
 }
 
 /// <summary>
@@ -1205,6 +1213,8 @@ public enum TabPage
     SmartOrder = SmartTrade,
     // the strategy-management page 018's F12 entry opens
     StrategyManageMe = 3,
+    // 017's reposition window opens the strategy-management page; its DIY-arbitrage board opens the arbitrage page
+    StrategyManagement = StrategyManageMe, EArbitrageStrategy = DiyArbitrage,
 }
 
 /// <summary>
@@ -1330,6 +1340,8 @@ public enum UnInitiativeFollowType
     [Description("立即追单")] PRICE_FOLLOW = Follow, [Description("条件追单")] CONDITIONALLY_ADVANCED_FOLLOW = FollowConditionally, [Description("不追单")] LEG_RISK_ATTACH = NoFollow,
     // the DIY-arbitrage contract's (006) names: chase at once, wait passively until the book moves, no follow
     [Description("立即追单")] Chase = Follow, [Description("条件追单")] Passive = FollowConditionally, [Description("不追单")] None = NoFollow,
+    // 017's arbitrage windows: a follow at the market at once; the leg whose risk-attach box the order control shows (the state machine reads that box only for it)
+    [Description("立即追单")] FollowMarket = Follow, [Description("不追单")] StrictFollow = NoFollow,
 }
 
 /// <summary>
@@ -1372,6 +1384,7 @@ public enum UseTraderMember
     ALL = All, Condi, Trade, StockOption, Future, Show, DealCenter, MultiTrade, ProUI, TradeAndStockOption, Aggregation, Quote,
     TopScriptTrader, UseTraderUI, AccountInfo, FullBroker, FutOrder, GridStrategy, Login, Member, MultitTradeContr, OnlyStockFuture,
     Operation, TradeCall, TradePrefund, TradeTerminal, Window,
+    获取连接延时 = Test, // 017's speed test: the callers it connects only to measure each address's latency
 }
 
 

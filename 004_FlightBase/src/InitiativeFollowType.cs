@@ -30,5 +30,7 @@ namespace Flight.Base
         [Description("部分成交不追单")] Stop = PartialFillNoFollow, [Description("部分成交立即追单")] None = PartialFillFollow,
         // the DIY-arbitrage contract's (006) choices: no follow, or a follow at the counter price or at the latest price
         [Description("部分成交不追单")] Nothing = PartialFillNoFollow, [Description("对手价")] Bid = 3, [Description("最新价")] NewestPrice = 4,
+        // 017's arbitrage windows: a follow at once, and the two follows the contract offers (strictly at the counter price, after the quotes' latest price)
+        [Description("部分成交立即追单")] Follow = PartialFillFollow, [Description("对手价")] StrictFollow = Bid, [Description("最新价")] FollowQuotes = NewestPrice,
     }
 }

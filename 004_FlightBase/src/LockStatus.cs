@@ -24,5 +24,8 @@ namespace Flight.Base
         /// </summary>
         [Description("已拒绝")]
         Rejected,
+
+        // 017's stock-option board: a lock still being submitted, a lock accepted
+        [Description("已提交")] Submitting = Submitted, [Description("已接受")] Success = Accepted,
     }
 }

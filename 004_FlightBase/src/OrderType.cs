@@ -43,5 +43,7 @@ namespace Flight.Base
         TOP = 16, BBO = 17, BOP = 18, // 015's keyboard orders (the price buttons SX, EE, SI)
         // the DIY-arbitrage contract's leg price types (006): its five-level choices, an automatic price and the special reverse repurchase
         BestFive = TOP5, PrivotecOptimalFive = FIVELEVEL, [Description("自动")] Auto = 25, [Description("特殊逆回购")] SpecialReverseRepurchase = 26,
+        // 017's cover-order window: its 中间价 and 市价 items
+        [Description("中间价")] AnyPriceAndLimitRemain = MID, [Description("市价")] AnyPrice = MKT,
     }
 }

@@ -79,6 +79,7 @@ namespace Flight.Base
         CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
         Submitted = Submit, PendingSubmit = New, AllFilled = AllDealed,
         Failed = Rejected, // the order board's name
+        Send = New, PartialUncanceled = PartialDealed, // 017's trade widget: an order not yet at the exchange, a part-filled order still queued
     }
 
     /// <summary>

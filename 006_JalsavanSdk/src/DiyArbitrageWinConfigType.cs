@@ -7,6 +7,7 @@ namespace Jalsavan.Sdk
     {
         Width,
         Height,
-        ColumnWidthStar
+        ColumnWidthStar,
+        WindowWidth = Width, WindowHeight = Height, // 017's trade control
     }
 }

@@ -52,6 +52,8 @@ namespace Jalsavan.Sdk
         FutureLevel2,
         [System.ComponentModel.Description("表格星号列可超出可用宽度")]
         LimitWidthCalExceedAvailableSpace,
+        // 017's order boards' hedge switch
+        [System.ComponentModel.Description("套保显示开关")] MouseOrder_Hedge = IsShowHedge, [System.ComponentModel.Description("套保显示开关")] 套保开关 = IsShowHedge,
     }
 
     /// <summary>

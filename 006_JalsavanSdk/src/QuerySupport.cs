@@ -32,6 +32,7 @@ namespace Jalsavan.Sdk
             Company,		//期货公司
             InactiveContractInfos,  //不活跃的合约
             TradeContractInfos,      //交易合约
+            OptionsStock = StockOptionContractInfos, // 017's stock board
 
         }
 

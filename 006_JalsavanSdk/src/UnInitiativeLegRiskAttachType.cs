@@ -16,5 +16,7 @@ namespace Jalsavan.Sdk
         TimeAndOffset = 3,
         // the names the DIY-arbitrage state machine (015) uses
         TIME = Time, TICK_OFFSET = Offset, TIME_OR_TICK_OFFSET = TimeOrOffset, TIME_AND_TICK_OFFSET = TimeAndOffset,
+        // 017's settings control (its combo items in this order)
+        OrderNotFilledSeconds = Time, TickOffset = Offset, Or = TimeOrOffset, And = TimeAndOffset,
     }
 }

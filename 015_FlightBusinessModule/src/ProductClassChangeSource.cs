@@ -14,6 +14,7 @@ namespace Flight.BusinessModule
         TabSwitch = UserClick,
         MenuForce = UserSelection,
         ContractSearch = UserSelection,
+        User = UserSelection, // 017's query operation widget
     }
 
 }

@@ -27,5 +27,6 @@ namespace Jalsavan.Sdk.FuturePro
         AllVarietyInfo,
         [Description("SDK条件单")] other = CONDITION, // 019's condition-support list
         [Description("SDK条件单")] GetCondiSearchData = CONDITION, // 015's condition address window
+        [Description("SDK条件单")] CondiAddress = CONDITION, // 017's condition address window
     }
 }

@@ -164,5 +164,8 @@ namespace Privotec.Interface.Rpc
         [Description("条件单")] eConditionSetting = Condition, [Description("条件单")] ConditionOperateTradeSettingPage = Condition, [Description("止损止盈")] eStopOrderSetting = StopOrder, [Description("键盘下单")] eHotKeyOrder = KeyBoardOrder,
         [Description("旋风下单")] eMouseOrder = MouseOrder, [Description("期货交易")] eFuturesAndStockOptions = Future, [Description("期权交易")] eOption = Option, [Description("股票期权交易")] 股票期权交易 = StockOption,
         [Description("证券现货")] 股票交易 = Stock,
+        // the pages 017's boards open: the trade settings, the stop and condition pages, the keyboard and mouse ("accelerated") order pages
+        [Description("通用")] TradeSetting = General, [Description("止损止盈")] StopOrderSetting = StopOrder, [Description("条件单")] ConditionOrderSetting = Condition,
+        [Description("键盘下单")] KeyBoardParaSetting = KeyBoardOrder, [Description("键盘下单")] KeyboardOrdering = KeyBoardOrder, [Description("旋风下单")] AcceleratedOrder = MouseOrder,
     }
 }

@@ -327,10 +327,11 @@ namespace Flight.Base
         Shfe = SHFE, Ine = INE, SSE_Option = SH,
         // 013's condition and reposition orders
         eDCE = DCE, eSHFE = SHFE, eOTC = OTCM, NONSTD = 132,
-        // 017's spellings: the Shanghai futures, Zhengzhou, Hong Kong and financial futures venues, the stock-option window's Shanghai venues
-        SHF = SHFE, CZC = CZCE, HKF = HKFE, ZJ = CFFEX, ShangHai = SHFE, ShangHaiOption = SSE_Option,
-        // venues 017's order boards and settings name; the commit holds no value for them
-        SGX = 133, MSE = 134, QH = 135, SF = 136, CSE = 137,
+        // 017's spellings: the Shanghai futures and Zhengzhou venues (the condition window's opening-trigger check);
+        // the two venues whose closes split today's from yesterday's (015 tests SHFE || INE; the order boards SGX || MSE, the stock-option board ShangHai || ShangHaiOption);
+        // the venue whose lots show as a point value in yuan (the variety selector names it 中金所; the stop and over-price settings HKF and QH);
+        // the standard-arbitrage venues the over-price and default-lots settings add an arbitrage row for
+        SHF = SHFE, CZC = CZCE, SGX = SHFE, MSE = INE, ShangHai = SHFE, ShangHaiOption = INE, HKF = CFFEX, QH = CFFEX, ZJ = CZCE, SF = DCE, CSE = DCE,
     }
 
     /// <summary>

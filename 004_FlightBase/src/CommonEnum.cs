@@ -522,6 +522,9 @@ public enum ConditionStatus
     // names the stop-order and condition grids spell: their tabs (running, executed, failed) and row states
     [Description("运行中")] 运行中 = Running, [Description("已暂停")] 已暂停 = Paused, [Description("已触发")] 已触发 = Triggered, [Description("已触发")] 成功已执行 = Triggered, [Description("已触发")] 已完成 = Triggered, [Description("已触发")] Matched = Triggered,
     [Description("错误")] 失败运行终止 = Error, [Description("委托错误")] 执行失败 = OrderError, 已生效 = Valid, 已发送 = HasOrder, 发送中 = Unverified, 已删除 = Deleted, [Description("全部")] 全部 = 21,
+    // 017's query filters (not triggered, triggered, failed: the stop grid's running, executed and failed tabs) and the monitored orders loaded at login
+    [Description("运行中")] OrderStatus_NoTrigger = Running, [Description("已触发")] OrderStatus_Triggered = Triggered, [Description("错误")] OrderStatus_InValid = Error,
+    [Description("已触发")] Distribute = Triggered, [Description("错误")] Invalid = Error, [Description("运行中")] Monitor = Running,
 }
 
 [ProtoContract]
@@ -541,6 +544,9 @@ public enum ConditionType
     [Description("时间价格条件单")] PriceAndTime = TimePrice, DelayTime = 4, // 003's CondiConvert
     // 013's condition orders: a price (f108/f109), a time (f181), a time-and-price (f1812) and an opening (f64) trigger
     [Description("价格条件单")] Direct = Price, [Description("时间条件单")] Hang = Time, [Description("时间价格条件单")] HangAndDirect = TimePrice, Open = DelayTime,
+    // 017's condition window: a time trigger with an added price, an opening-time trigger
+    [Description("时间价格条件单")] TimeAdded = TimePrice, [Description("时间条件单")] OpenTradeTime = TimeOpenTrade,
+    LimitStop = 5, // the stop settings' order-price list; the commit holds no value
 }
 
 public enum DataGridName
@@ -1130,6 +1136,12 @@ public enum BusinessType
     // names 013's condition service (CondiRequest) records under
     [Description("条件单初始化")] CondiOrder_Init = InitCondition, [Description("创建条件单")] CondiOrder_Create = Create, [Description("查询条件单")] CondiOrder_Query = Query, [Description("取消条件单")] CondiOrder_Cancel = Cancel, [Description("删除条件单")] CondiOrder_Delete = Delete, [Description("修改条件单")] CondiOrder_Modify = Modify, [Description("暂停条件单")] CondiOrder_Pause = Pause, [Description("启动条件单")] CondiOrder_Start = Start,
     [Description("创建移仓单")] CondiOrder_RePosition = CreateRepositionOrder, [Description("取消移仓单")] CondiOrder_DeleteReposition = CancelRepositionOrder, [Description("查询移仓单")] CondiOrder_OnlyConditionQuery = QueryRepositionOrder, [Description("查询嵌套条件单关联委托")] CondiOrder_NestConditionQuery = QueryNestOrders, [Description("嵌套条件单关联委托改价")] CondiOrder_NestConditionNestOrderEdit = NestOrderAlterPrice,
+    // names 017's capture window records the trade and condition pushes under
+    [Description("查询合约")] TradeCaller_GetContracts = GetContractInfo, [Description("交易消息通知")] TradeCaller_OnNotify = Notify, [Description("行权委托回报")] TradeCaller_OnExecOrderChanged = ExecOrderChanged,
+    [Description("创建连接")] TradeCaller_OnConnected = OnConnected, [Description("断连")] TradeCaller_OnDisConnected = OnDisConnected, [Description("银期转账通知")] TradeCaller_OnBankBrokerChanged = BankBrokerChanged,
+    [Description("错误通知")] TradeCaller_OnError = OnError, [Description("成交回报")] TradeCaller_OnTransactionChanged = TradeChanged, [Description("委托回报")] TradeCaller_OnOrderChanged = OrderChanged,
+    [Description("止损止盈更新")] StopOrderOp_StopOrderChanged = StopOrderChanged, [Description("触发价更新")] StopOrderOp_TriggerPriceChanged = TriggerPriceChanged, [Description("移仓单变更")] RepositionOrderOp_RepositionOrderInfoChanged = RepositionOrderChanged,
+    [Description("条件单更新")] CondiOrderOp_CondiOrderChanged = CondiOrderChanged, [Description("委托关联条件单创建")] CondiOrderOp_OrderRelativeConditionCreated = OnOrderRelativeConditionCreated, [Description("条件单初始化完成")] ConditionRequest_Inited = CondiInited,
 }
 
 

@@ -39,6 +39,10 @@ namespace Flight.Base
         SingleOptions = Options, SingleFuture = Futures, ProductClass_Unknown = Unknown,
         DiyArbitrage = 19,
         A = All, Q = Options, // the three-key page subscribes each setting on the futures node (every non-option class) and on the option node (期权)
+        // 017's query filters and order boards: all classes, the plain futures class, options (the filter's second entry beside futures), spreads, the stock-option window's class
+        AllProduct = All, Common = Futures, QiHuo = Futures, StockF = Options, LME_Options = Options, Spread = Combination, 股票期权 = StockOption,
+        // classes 017's trade board and mouse order board name; the commit holds no value for them
+        TianXuan = 20, CBBC = 21,
     }
 
     /// <summary>
@@ -75,6 +79,7 @@ namespace Flight.Base
         CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
         Submitted = Submit, PendingSubmit = New, AllFilled = AllDealed,
         Failed = Rejected, // the order board's name
+        Send = New, PartialUncanceled = PartialDealed, // 017's trade widget: an order not yet at the exchange, a part-filled order still queued
     }
 
     /// <summary>
@@ -322,6 +327,11 @@ namespace Flight.Base
         Shfe = SHFE, Ine = INE, SSE_Option = SH,
         // 013's condition and reposition orders
         eDCE = DCE, eSHFE = SHFE, eOTC = OTCM, NONSTD = 132,
+        // 017's spellings: the Shanghai futures and Zhengzhou venues (the condition window's opening-trigger check);
+        // the two venues whose closes split today's from yesterday's (015 tests SHFE || INE; the order boards SGX || MSE, the stock-option board ShangHai || ShangHaiOption);
+        // the venue whose lots show as a point value in yuan (the variety selector names it 中金所; the stop and over-price settings HKF and QH);
+        // the standard-arbitrage venues the over-price and default-lots settings add an arbitrage row for
+        SHF = SHFE, CZC = CZCE, SGX = SHFE, MSE = INE, ShangHai = SHFE, ShangHaiOption = INE, HKF = CFFEX, QH = CFFEX, ZJ = CZCE, SF = DCE, CSE = DCE,
     }
 
     /// <summary>

@@ -798,22 +798,22 @@ namespace Jalsavan.Sdk
         UserCenterShowPath,
 
         // Names callers spell for endpoints listed above under another name: each is the same value.
-        Operation = OperationUrl, AdOperation = UrlAdOperation,
-        CP_VOP_MAINCONTRACT = MaincontractUrl,
-        GET_FILE_INFO = UrlGetFileInfo,
-        FUTURES_DOWNLOAD = UrlFileInfoDownloadV2,
-        KConditionSupport = UrlGetConditionSDKSupport, CONDITION = UrlGetConditionSDKSupport, UpdateCounterConditionInfoAll = UrlGetConditionSDKSupport,
-        GetFirstUploadDate = AccountAnalyzeFirstUploadDate,
-        GET_FUTURES_COMPANY = UrlFuturesCompanyDetail,
-        Main_CategoryApi = OptionKindInfoUrl,
-        CompanyNotifyUrl = TradeBrokerNotice,
-        CME_REALTIME_URL = CMERealtimeUrl, CME_REALTIME_HISTORY_URL = CMERealtimeIsTrialed, CHECK_ORDER_STATUS = OrderStatusUrl,
-        QueryNeedActivateIndexLevel2 = RequestLevel2NeedActivatedUrl, QueryIndexCombineLatestRecord = DistinguishLevel2SourceUrl,
-        QueryLevel2IndexPayType = Pclevel2Url, RefreshLevel2Status = GetleftdaysUrl,
-        QueryUserAuth = AccountAnalyzeAuth, GetCalculateStatus = AccountAnalyzeCalculateStatus, UploadToCapital = AccountAnalyzeUploadCapital,
-        STATIC_HTML_ACCOUNT_ANALYZE = AccountAnalyzeRealUrl, STATIC_HTML_ACCOUNT_ANALYZE_MONI = AccountAnalyzeMoniUrl,
+        [System.ComponentModel.Description("hevofuture获取运营位开关")] Operation = OperationUrl, [System.ComponentModel.Description("运营中台地址")] AdOperation = UrlAdOperation,
+        [System.ComponentModel.Description("hevofuture主力合约")] CP_VOP_MAINCONTRACT = MaincontractUrl,
+        [System.ComponentModel.Description("hevofuture获取文件信息接口")] GET_FILE_INFO = UrlGetFileInfo,
+        [System.ComponentModel.Description("hevofuture新版文件下载接口")] FUTURES_DOWNLOAD = UrlFileInfoDownloadV2,
+        [System.ComponentModel.Description("hevofuture新版SDK条件单")] KConditionSupport = UrlGetConditionSDKSupport, [System.ComponentModel.Description("hevofuture新版SDK条件单")] CONDITION = UrlGetConditionSDKSupport, [System.ComponentModel.Description("hevofuture新版SDK条件单")] UpdateCounterConditionInfoAll = UrlGetConditionSDKSupport,
+        [System.ComponentModel.Description("账户分析-第一条数据上传日期")] GetFirstUploadDate = AccountAnalyzeFirstUploadDate,
+        [System.ComponentModel.Description("hevofuture期货公司全量接口")] GET_FUTURES_COMPANY = UrlFuturesCompanyDetail,
+        [System.ComponentModel.Description("hevofuture获取期权品种信息")] Main_CategoryApi = OptionKindInfoUrl,
+        [System.ComponentModel.Description("期货公司公告")] CompanyNotifyUrl = TradeBrokerNotice,
+        [System.ComponentModel.Description("CME实时行情购买地址")] CME_REALTIME_URL = CMERealtimeUrl, [System.ComponentModel.Description("CME实时行情查询是否领取过试用权益")] CME_REALTIME_HISTORY_URL = CMERealtimeIsTrialed, [System.ComponentModel.Description("期货L2订单查询")] CHECK_ORDER_STATUS = OrderStatusUrl,
+        [System.ComponentModel.Description("判断中金所Level2是否需要激活")] QueryNeedActivateIndexLevel2 = RequestLevel2NeedActivatedUrl, [System.ComponentModel.Description("判断中金所Level2购买来源")] QueryIndexCombineLatestRecord = DistinguishLevel2SourceUrl,
+        [System.ComponentModel.Description("期货L2购买页面")] QueryLevel2IndexPayType = Pclevel2Url, [System.ComponentModel.Description("获取沪深level2剩余时间")] RefreshLevel2Status = GetleftdaysUrl,
+        [System.ComponentModel.Description("账户分析-用户权限")] QueryUserAuth = AccountAnalyzeAuth, [System.ComponentModel.Description("账户分析-小财神计算结果")] GetCalculateStatus = AccountAnalyzeCalculateStatus, [System.ComponentModel.Description("账户分析-上传小财神")] UploadToCapital = AccountAnalyzeUploadCapital,
+        [System.ComponentModel.Description("账户分析实盘前端页面url")] STATIC_HTML_ACCOUNT_ANALYZE = AccountAnalyzeRealUrl, [System.ComponentModel.Description("账户分析模拟前端页面url")] STATIC_HTML_ACCOUNT_ANALYZE_MONI = AccountAnalyzeMoniUrl,
         [System.ComponentModel.Description("开户通道地址")] StockOptionOpenAccountForm = UrlAccountOpen,
-        SyncCodeMarket = QuotesCodeUrl, GetCodeUpdate = QuotesCodeUpdateUrl, GetTxtUrl = QuotesAllCode,
+        [System.ComponentModel.Description("码表下载地址")] SyncCodeMarket = QuotesCodeUrl, [System.ComponentModel.Description("码表增量更新")] GetCodeUpdate = QuotesCodeUpdateUrl, [System.ComponentModel.Description("全量码表")] GetTxtUrl = QuotesAllCode,
         [System.ComponentModel.Description("查询活动权限")] ActivityEquity = UserPermissionsReply,
         [System.ComponentModel.Description("获取报名详情")] ActivityEquityDetails = ActivitiesPermissions,
         [System.ComponentModel.Description("上传活动进度")] ReportActivityProgress = UploadActivitiesProgress,
@@ -826,6 +826,12 @@ namespace Jalsavan.Sdk
         // The advertisement-monitor upload: the commit holds no address for it (ReplaceUrls has none).
         [System.ComponentModel.Description("广告数据统计上传")] QuoteAdsMonitor = 100000,
         [System.ComponentModel.Description("算法拆单领取页面")] SmartTradeUrl = UrlSmartTrade,
+        // 017's help pages and the condition addresses it asks for
+        [System.ComponentModel.Description("键盘下单使用说明")] KeyboardOrder = KeyBoardInsterction, [System.ComponentModel.Description("网格策略使用说明")] GridStrategy = GridStrategyInsterction,
+        [System.ComponentModel.Description("多账户使用说明")] MultAccountHelp = MultiAccountInsterction, [System.ComponentModel.Description("旋风下单使用说明")] MouseorderManual = MouseOrderInsterction,
+        [System.ComponentModel.Description("使用说明")] SmartTradeIntroduction = UrlSmartTradeInsterction, [System.ComponentModel.Description("hevofuture新版SDK条件单")] SupportCondition = UrlGetConditionSDKSupport,
+        // the reposition helper's help and purchase pages: the commit holds no value (nor address) for them
+        [System.ComponentModel.Description("移仓助手使用说明")] RepositHelp = 100001, [System.ComponentModel.Description("移仓助手购买页")] Reposition = 100002,
     }
 
     /// <summary>

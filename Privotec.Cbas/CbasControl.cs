@@ -15,7 +15,7 @@ namespace Privotec.Cbas
 
         private static readonly HashSet<string> SentOnce = new HashSet<string>();
 
-        public static void SendActionAnywhere(int id, string page, CbasKeyInput keyInput, CbasMouseInput mouseInput, CbasBurying burying, Dictionary<string, string> param, params string[] actionName)
+        public static void SendActionAnywhere(int id, string page, CbasKeyInput keyInput, CbasMouseInput mouseInput, CbasBurying burying = CbasBurying.None, Dictionary<string, string> param = null, params string[] documentations)
         {
             var record = new
             {
@@ -24,7 +24,7 @@ namespace Privotec.Cbas
                 type = burying.ToString(),
                 key = keyInput ?? CbasKeyInput.NoneKey,
                 mouse = (mouseInput ?? CbasMouseInput.NoneMouse).Left_value.ToString(),
-                action = actionName ?? new string[0],
+                action = documentations ?? new string[0],
                 param,
                 time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"),
             };

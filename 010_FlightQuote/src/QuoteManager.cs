@@ -258,7 +258,7 @@ namespace Flight.Quote
         private bool _isClosingQuote = false;//是否正在关闭
 
         //请求订阅行情
-        public void QuoteRequestSub(int requestID,List<Code_F> codes, Action<string, QuoteInfo> data_callback)
+        public void QuoteRequestSub(int requestID,List<Code_F> codes, Action<string, QuoteInfo> data_callback = null)
         {
             if (_isClosingQuote)
                 return;

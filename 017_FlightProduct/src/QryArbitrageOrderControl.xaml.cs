@@ -6,6 +6,7 @@ using Privotec.CompositeControl;
 using Privotec.Core;
 using Privotec.UI;
 using Privotec.UI.StandardWindows;
+using StandardWindows = Privotec.UI.StandardWindows;
 using Privotec.Util;
 using System;
 using System.Collections.Generic;
@@ -672,7 +673,7 @@ namespace Flight.Product
             // quote manager, and a missing quote ends the follow with an error result.
             if (orderType == OrderType.Over)
             {
-                var res2 = TradeHelper.TryGetOverPrice(new Code_F(info.Symbol), info.OrderSide, ref price);
+                var res2 = TradeHelper.TryGetOverPrice(new Code_F(info.Symbol), info.OrderSide, out price);
                 if (res2.IsError)
                     return res2;
             }

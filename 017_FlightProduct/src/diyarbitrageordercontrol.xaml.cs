@@ -395,7 +395,7 @@ namespace Flight.Product
             var setting = AppService.ConfigAccessor.Get<DiyArbitrageSettingConfig>();
 
             var checkbox = sender as CheckBox;
-            if (checkbox.IsChecked.Value && setting.UnInitiativeRiskAttach.RiskAttachType == UnInitiativeRiskAttachType.None)
+            if (checkbox.IsChecked.Value && setting.UnInitiativeRiskAttach.RiskAttachType == UnInitiativeLegRiskAttachType.None)
             {
                 var dialogDataContext = new DialogWindowViewModel
                 {
@@ -411,7 +411,7 @@ namespace Flight.Product
 
                 // After the dialog the box stays checked only if a risk-attach type has since been
                 // configured. Otherwise it reverts to unchecked.
-                checkbox.IsChecked = !(setting.UnInitiativeRiskAttach.RiskAttachType == UnInitiativeRiskAttachType.None);
+                checkbox.IsChecked = !(setting.UnInitiativeRiskAttach.RiskAttachType == UnInitiativeLegRiskAttachType.None);
             }
         }
 
@@ -471,7 +471,7 @@ namespace Flight.Product
                 var config = AppService.ConfigAccessor.Get<DiyArbitrageSettingConfig>();
                 // Without a configured risk-attach type, risk attach is forced off whatever the
                 // saved combination says.
-                if (config.UnInitiativeRiskAttach.RiskAttachType == UnInitiativeRiskAttachType.None)
+                if (config.UnInitiativeRiskAttach.RiskAttachType == UnInitiativeLegRiskAttachType.None)
                 {
                     _diyArbitrageContractVM.IsRiskAttach = false;
                 }

@@ -16,7 +16,7 @@ using OrderType = Flight.Base.OrderType;
 
 namespace Flight.Sdk
 {
-    public class SettingHelpers
+    public static class SettingHelpers
     {
         public static void PlayNotifySound(string soundType)
         {
@@ -266,7 +266,7 @@ namespace Flight.Sdk
         /// <summary>
         /// Only three names map here; anything else, including "超价", becomes LimitOrder.
         /// </summary>
-        public static OrderType GetStrategyOrderType(string key)
+        public static OrderType GetStrategyOrderType(this string key)
         {
             OrderType type = OrderType.LimitOrder;
             switch (key)

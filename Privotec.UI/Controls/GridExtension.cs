@@ -44,6 +44,19 @@ namespace Privotec.UI.Controls
             grid.Children.Add(element);
         }
 
+        /// <summary>Places a child of the grid in the given column and row.</summary>
+        public static void SetChildColumnRow(this Grid grid, UIElement element, int column, int row)
+        {
+            Grid.SetColumn(element, column);
+            Grid.SetRow(element, row);
+        }
+
+        public static void SetChildColumnRowSpan(this Grid grid, UIElement element, int columnSpan, int rowSpan)
+        {
+            Grid.SetColumnSpan(element, columnSpan);
+            Grid.SetRowSpan(element, rowSpan);
+        }
+
         public static void AddElement(this Grid grid, UIElement element, int row, int column = 0, int rowSpan = 1, int columnSpan = 1)
         {
             grid.AddChild(element, row, column, rowSpan, columnSpan);

@@ -116,19 +116,19 @@ namespace Flight.BusinessModule.DiyArbitrageTrade
         /// Nothing is sent without an account; accounts that IsMoNi reports true for get "模拟"
         /// appended to the action names.
         /// </summary>
-        public static void SendCbasWithCompanySuffix(BrokerAccount brokerAccount, CbasBurying buryingType, params string[] actionName)
+        public static void SendCbasWithCompanySuffix(BrokerAccount brokerAccount, CbasBurying buryingType, params string[] documentations)
         {
             if (brokerAccount != null)
             {
                 if (CompanyCollection.IsMoNi(brokerAccount))
                 {
-                    var list = actionName.ToList();
+                    var list = documentations.ToList();
                     list.Add("模拟");
                     CbasControl.SendActionAnywhere(24834, "DiyArbitrageTrade", CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, buryingType, null, list.ToArray());
                 }
                 else
                 {
-                    CbasControl.SendActionAnywhere(24834, "DiyArbitrageTrade", CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, buryingType, null, actionName);
+                    CbasControl.SendActionAnywhere(24834, "DiyArbitrageTrade", CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, buryingType, null, documentations);
                 }
             }
         }

@@ -328,6 +328,11 @@ namespace Privotec.DrawLineTool.UIControl
             }, invokeNow);
         }
 
+        public void SetValidateRule(Func<string, Flight.Base.ResultInfo> funcRule)
+        {
+            SetValidateRule(funcRule, true);
+        }
+
         public void SetValidateRule(Func<string, ResultInfo> funcRule)
         {
             ValidateRule = funcRule;

@@ -5,6 +5,8 @@ using Flight.Product.Controls;
 using Flight.Quote;
 using Privotec.Api.Quotes;
 using Privotec.CompositeControl;
+using Privotec.CompositeControl.FlightBussinessControl;
+using Privotec.DrawLineTool.UIControl;
 using Privotec.Interface;
 using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;

@@ -328,11 +328,6 @@ namespace Privotec.DrawLineTool.UIControl
             }, invokeNow);
         }
 
-        public void SetValidateRule(Func<string, Flight.Base.ResultInfo> funcRule)
-        {
-            SetValidateRule(funcRule, true);
-        }
-
         public void SetValidateRule(Func<string, ResultInfo> funcRule)
         {
             ValidateRule = funcRule;

@@ -1,8 +1,0 @@
-using System.Windows.Controls;
-
-namespace Flight.Product
-{
-    public class FlightTextBoxWithUpDown : TextBox
-    {
-    }
-}

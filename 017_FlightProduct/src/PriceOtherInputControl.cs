@@ -130,6 +130,24 @@ public class PriceOtherInputControl : StackPanel
     }
 
     /// <summary>
+    /// Builds the inputs for the given contract; the spread mode starts checked and the rounding
+    /// tips stay hidden until SetConditionStyle shows them.
+    /// </summary>
+    public PriceOtherInputControl(Code_F code)
+    {
+        _currentCode = code;
+        _tbStopLossProfit = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
+        _tbSpreadStep = new TextBlock { Margin = new Thickness(0, 4, 0, 0) };
+        _tbProportionStep = new TextBlock { Margin = new Thickness(0, 4, 0, 0) };
+        _tbAmountStep = new TextBlock { Margin = new Thickness(0, 4, 0, 0) };
+        _tbProportionTips = new TextBlock { Text = "按保证金比例换算为跳点，不足一跳的部分舍去", Margin = new Thickness(0, 4, 0, 0), TextWrapping = TextWrapping.Wrap, Visibility = Visibility.Collapsed };
+        _tbAmountTips = new TextBlock { Text = "按金额换算为跳点，不足一跳的部分舍去", Margin = new Thickness(0, 4, 0, 0), TextWrapping = TextWrapping.Wrap, Visibility = Visibility.Collapsed };
+        _stopLossProfitSelectControl = new StopLossProfitSelectControl();
+        _borderStopLossProfit = new Border { Margin = new Thickness(12, 12, 0, 0), Child = _stopLossProfitSelectControl };
+        InitControl();
+    }
+
+    /// <summary>
     /// If neither spread nor amount is checked, proportion is reported, so this always returns a
     /// mode.
     /// </summary>

@@ -25,6 +25,8 @@ using Flight.TradeCenter;
 using Privotec.UI;
 using Privotec.UI.Controls;
 using Jalsavan.Sdk;
+using Privotec.CompositeControl.Contorls;
+using Extension = Flight.Base.Extension;
 
 namespace Flight.Product
 {
@@ -1766,7 +1768,7 @@ namespace Flight.Product
                 }
                 else if (IsStopLossPoint())
                 {
-                    _stopPointOtherInputControl?.SetNullValue(false, isZhCapital: false, StopType.StopLoss);
+                    _stopPointOtherInputControl?.SetNullValue(false, posIsProfit: false, StopType.StopLoss);
                 }
 
                 if (int.TryParse(_txtStopProfitPoint.Text, out var profitPoint))

@@ -30,6 +30,8 @@ namespace Privotec.DrawLineTool.UIControl
 
         public static readonly DependencyProperty IsIgnoreSpaceProperty = DependencyProperty.Register("IsIgnoreSpace", typeof(bool), typeof(FlightTextBoxWithUpDown), new PropertyMetadata(true));
 
+        public static readonly DependencyProperty EnableValidateRuleProperty = DependencyProperty.Register("EnableValidateRule", typeof(bool), typeof(FlightTextBoxWithUpDown), new PropertyMetadata(true));
+
         /// <summary>
         /// 判断本次输入是否合理.
         /// </summary>
@@ -98,6 +100,15 @@ namespace Privotec.DrawLineTool.UIControl
         {
             get => (bool)GetValue(IsIgnoreSpaceProperty);
             set => SetValue(IsIgnoreSpaceProperty, value);
+        }
+
+        /// <summary>
+        /// Off, the validation rule is not run (a grid's cell template sets it on its boxes).
+        /// </summary>
+        public bool EnableValidateRule
+        {
+            get => (bool)GetValue(EnableValidateRuleProperty);
+            set => SetValue(EnableValidateRuleProperty, value);
         }
 
         private TextBlock tbTip;
@@ -311,21 +322,32 @@ namespace Privotec.DrawLineTool.UIControl
         }
         #endregion
 
-        public void SetValidateRule(Func<string, ResultInfo> funcRule, bool invokeNow)
+        protected void SetValidateRule(Func<string, ResultInfo> funcRule, bool invokeNow)
         {
             if (invokeNow) { SetValidateRule(funcRule); } else { ValidateRule = funcRule; }
         }
 
         /// <summary>
-        /// Takes a rule in Flight.Base's result form, as the trade windows write theirs.
+        /// Takes a rule in Flight.Base's result form, as the trade windows write theirs; it runs at
+        /// once, as the other one-argument form does.
         /// </summary>
-        public void SetValidateRule(Func<string, Flight.Base.ResultInfo> funcRule, bool invokeNow)
+        public void SetValidateRule(Func<string, Flight.Base.ResultInfo> funcRule)
+        {
+            SetValidateRule(funcRule, true);
+        }
+
+        /// <summary>
+        /// Takes a rule in Flight.Base's result form. immediately (toTriggerEventOnly in the
+        /// stock-option windows) checks the current text at once; otherwise the rule first runs on
+        /// the next edit.
+        /// </summary>
+        public void SetValidateRule(Func<string, Flight.Base.ResultInfo> funcRule, bool immediately = false, bool toTriggerEventOnly = false)
         {
             SetValidateRule(funcRule == null ? (Func<string, ResultInfo>)null : text =>
             {
                 var result = funcRule(text);
                 return new ResultInfo(result?.ErrorNo ?? 0, result?.ErrorMsg);
-            }, invokeNow);
+            }, immediately || toTriggerEventOnly);
         }
 
         public void SetValidateRule(Func<string, ResultInfo> funcRule)
@@ -338,7 +360,7 @@ namespace Privotec.DrawLineTool.UIControl
 
         public void InvokeValidateRule()
         {
-            if (ValidateRule == null )
+            if (ValidateRule == null || !EnableValidateRule)
             {
                 return;
             }

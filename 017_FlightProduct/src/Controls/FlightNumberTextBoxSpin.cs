@@ -155,6 +155,22 @@ namespace Flight.Product.Controls
             VerticalContentAlignment = VerticalAlignment.Center;
             BindEvents(needTextChangedEvent);
         }
+
+        /// <summary>
+        /// The stock-option windows' form: the range, and whether the up/down buttons show.
+        /// </summary>
+        public FlightNumberTextBoxSpin(int maxValue, int minValue, bool isSpinButtonDisplayed, bool needTextChangedEvent = true) : this(maxValue, minValue, needTextChangedEvent)
+        {
+            IsShowUpDown = isSpinButtonDisplayed;
+        }
+
+        /// <summary>
+        /// The stock-option windows' form: whether a click opens the pick list.
+        /// </summary>
+        public FlightNumberTextBoxSpin(bool usePopup) : this()
+        {
+            IsShowPopup = usePopup;
+        }
         #endregion
         private void BindEvents(bool needTextChangedEvent = true)
         {

@@ -16,7 +16,24 @@ namespace Privotec.CompositeControl
         {
             TimeSpan = TimeSpan.Zero;
             LostFocus += (s, e) => Text = Format(TimeSpan);
+            TextChanged += (s, e) =>
+            {
+                var before = timeSpan;
+                if (TimeSpan != before)
+                {
+                    TimeChanged?.Invoke(timeSpan);
+                }
+            };
         }
+
+        /// <summary>Raised with the new time when the box comes to hold another valid time.</summary>
+        public event Action<TimeSpan> TimeChanged;
+
+        public int Hour => TimeSpan.Hours;
+
+        public int Minute => TimeSpan.Minutes;
+
+        public int Second => TimeSpan.Seconds;
 
         public TimeSpan TimeSpan
         {

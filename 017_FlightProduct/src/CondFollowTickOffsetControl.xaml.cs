@@ -8,6 +8,7 @@ using Privotec.Core;
 using Flight.Base;
 using Jalsavan.Sdk.DiyArbitrage;
 using System.Collections.ObjectModel;
+using static Jalsavan.Sdk.AppService;
 
 namespace Flight.Product
 {

@@ -196,7 +196,7 @@ namespace Flight.Product
             }
             // Reports the chosen order type on every change, including the call from the
             // constructor.
-            Sdk.CbasCenter.SendCbas((int)Flight.Base.RegionType.条件单, (Sdk.FKeyInput)Flight.Base.FKeyInput.组合框, Sdk.FMouseInput.None,
+            Sdk.CbasCenter.SendCbas((int)Flight.Base.RegionType.条件单, Sdk.FKeyInput.组合框, Sdk.FMouseInput.None,
 new string[] { "条件单", "默认下单委托价", combox.SelectedItem.ToString(),"设置" });
         }
 

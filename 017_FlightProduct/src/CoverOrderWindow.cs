@@ -45,7 +45,22 @@ namespace Flight.Product
         /// 账户
         /// </summary>
         private BrokerAccount _brokerAccount;
-    
+
+        /// <summary>
+        /// Dialog that sells to open a covered position in the stock option symbol for the account.
+        /// </summary>
+        public CoverOrderWindow(BrokerAccount account, string symbol) : base(DialogWindowType.Default)
+        {
+            _brokerAccount = account;
+            _symbol = symbol;
+            _txtName = new TextBlock() { VerticalAlignment = VerticalAlignment.Center };
+            _comboBox = new ComboBox() { Width = 200, Height = 30, VerticalAlignment = VerticalAlignment.Center };
+            _flightNumber = new FlightNumberTextBoxSpin() { IsShowPopup = false, Text = "1", Width = 200, Height = 30, VerticalAlignment = VerticalAlignment.Center };
+            Init();
+            Loaded += CoverOrderWindow_Loaded;
+            this.OnLeftButtonClick += CoverOrderWindow_OnLeftButtonClick;
+            this.OnRightButtonClick += CoverOrderWindow_OnRightButtonClick;
+        }
 
         /// <summary>
         /// The contract is resolved on Loaded, so _code is null before the window is shown.

@@ -494,7 +494,7 @@ namespace Flight.Product
                 // The close order always trades against the position: Sell for long, Buy for
                 // short.
                 repositionOrderInfo.OrderSide = position.PosSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy;
-                repositionOrderInfo.IsFirstDay = goodsNameBasedOriginalDetails.GetIsFirstToday();
+                repositionOrderInfo.IsFirstDay = SettingHelpers.GetIsFirstToday(goodsNameBasedOriginalDetails);
                 // The chase interval comes from trade settings for the held contract's product
                 // class, not from this window.
                 repositionOrderInfo.OrderChaseInterval = AppService.GetService<IConfigAccessor>().GetTradeSettingProperty<int>(s => s.FollowPriceTriggeringConditions, goodsNameBasedOriginalDetails.ProductClass);

@@ -19,6 +19,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
+using static Jalsavan.Sdk.AppService;
 
 namespace Flight.Product
 {

@@ -178,7 +178,7 @@ namespace Flight.Product
             }
 
             var exeRepositionResult = await AppService.GetService<IRepositionOrderOpService>().QueryRepositionOrderAsync(_brokerAccount,"","","",1);
-            if (exeRepositionResult.ErrorNo == AppError.Success)
+            if (exeRepositionResult.ErrorNo == TradeErrorNo.Success)
             {
                 var repositionList = exeRepositionResult.Data?.OrderByDescending(o => o.InsertTime).ToList();
                 if (repositionList != null)
@@ -193,7 +193,7 @@ namespace Flight.Product
             // Both bounds use the "yyyy-MM-dd HH:mm:ss" text format and come from server time, not
             // local time.
             var unRepositionResult = await AppService.GetService<IRepositionOrderOpService>().QueryRepositionOrderAsync(_brokerAccount, "", DateTimeService.ServerTime.AddDays(-30).ToString("yyyy-MM-dd HH:mm:ss"), DateTimeService.ServerTime.ToString("yyyy-MM-dd HH:mm:ss"), 2);
-            if (unRepositionResult.ErrorNo == AppError.Success)
+            if (unRepositionResult.ErrorNo == TradeErrorNo.Success)
             {
                 var repositionList = unRepositionResult.Data?.OrderByDescending(o => o.InsertTime).ToList();
                 if (repositionList != null)
@@ -252,7 +252,7 @@ namespace Flight.Product
                 }
 
                 // Names have the form "close leg/open leg". Each leg is also tested alone.
-                var contractNames = o.ContractName.Split("/");
+                var contractNames = o.ContractName.Split('/');
                 if (contractNames.Length > 1)
                 {
                     foreach (var contractName in contractNames)
@@ -333,7 +333,7 @@ namespace Flight.Product
                     }
 
                     var smartResult = await AppService.GetService<IRepositionOrderOpService>().CancelRepositionAsync(_brokerAccount, rePosition.RePositionNo);
-                    if (smartResult.ErrorNo != AppError.Success)
+                    if (smartResult.ErrorNo != TradeErrorNo.Success)
                     {
                         // A failed cancel shows the service's error message. A successful one
                         // changes nothing here; the row updates through

@@ -2575,7 +2575,7 @@ namespace Flight.Product
                 condiOrder.SlidePriceType = SlidePriceType.OverPrivce;
                 OrderType orderType = default;
                 int overPoint = 0;
-                SettingHelpers.GetOverPricePoint(condiOrder.Symbol, condiOrder.Exchange, condiOrder.OrderSide, ref orderType, ref overPoint);
+                SettingHelpers.GetOverPricePoint(condiOrder.Symbol, condiOrder.Exchange, condiOrder.OrderSide, out orderType, out overPoint);
                 condiOrder.SlideValue = overPoint;
             }
 
@@ -3001,7 +3001,7 @@ namespace Flight.Product
             {
                 stopOrder.SlidePriceType = SlidePriceType.OverPrivce;
 
-                SettingHelpers.GetOverPricePoint(symbol, exchange, orderSide, ref type, ref overPoint);
+                SettingHelpers.GetOverPricePoint(symbol, exchange, orderSide, out type, out overPoint);
                 stopOrder.SlideValue = overPoint;
             }
 

@@ -54,5 +54,6 @@ namespace Flight.Sdk
         Program = none,
         KeyBoardFunction = Keyboard,
         NoKey = none,
+        组合框, // the conditional-order settings' combo box
     }
 }

@@ -14,12 +14,13 @@ namespace Privotec.UI.Controls
             return PanelExtension.SetBackgroundKey(grid, backgroundKey);
         }
 
-        public static void AddRows(this Grid grid, params GridLength[] heights)
+        public static Grid AddRows(this Grid grid, params GridLength[] heights)
         {
             foreach (var height in heights)
             {
                 grid.RowDefinitions.Add(new RowDefinition { Height = height });
             }
+            return grid;
         }
 
         public static void AddRow(this Grid grid, GridLength height)
@@ -27,12 +28,13 @@ namespace Privotec.UI.Controls
             grid.RowDefinitions.Add(new RowDefinition { Height = height });
         }
 
-        public static void AddColumns(this Grid grid, params GridLength[] widths)
+        public static Grid AddColumns(this Grid grid, params GridLength[] widths)
         {
             foreach (var width in widths)
             {
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = width });
             }
+            return grid;
         }
 
         public static void AddChild(this Grid grid, UIElement element, int row, int column = 0, int rowSpan = 1, int columnSpan = 1)

@@ -37,6 +37,14 @@ namespace Privotec.UI.Controls
             ((Border)Child).Background = new System.Windows.Media.SolidColorBrush(background);
         }
 
+        /// <summary>The same popup in fixed colours.</summary>
+        public TopMostPopup(UIElement content, System.Windows.Media.Color background, System.Windows.Media.Brush borderBrush, System.Windows.Media.Brush foreground, bool isActiovePop = true) : this(isActiovePop)
+        {
+            var border = new Border { Child = content, BorderThickness = new Thickness(1), Padding = new Thickness(6, 3, 6, 3), Background = new System.Windows.Media.SolidColorBrush(background), BorderBrush = borderBrush };
+            TextBlock.SetForeground(border, foreground);
+            Child = border;
+        }
+
         public static readonly DependencyProperty TopmostProperty = DependencyProperty.Register(
             nameof(Topmost), typeof(bool), typeof(TopMostPopup), new PropertyMetadata(true));
 

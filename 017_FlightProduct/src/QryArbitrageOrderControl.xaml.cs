@@ -20,6 +20,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
+using static Jalsavan.Sdk.AppService;
 
 namespace Flight.Product
 {

@@ -386,6 +386,8 @@ public enum StrategyState
     // the names 015's grid strategy reads
     [Description("终止")] Stopped = Stoped, [Description("终止")] Closed = Stoped,
     [Description("结束中")] Closing = Stopping, [Description("结束中")] WaitingForClosed = Stopping,
+    // the names 017's grid strategy page reads (no strategy yet, and stopped)
+    [Description("未启动")] None = NoStart, [Description("终止")] Stop = Stoped,
 }
 
 

@@ -28,6 +28,11 @@ namespace Jalsavan.Sdk.DiyArbitrage
         /// </summary>
         public static event Func<Security, bool> IsStrategyRunning;
 
+        /// <summary>
+        /// True while a strategy runs on the contract of the security (asked before it is changed).
+        /// </summary>
+        public static bool IsRunning(Security security) => IsStrategyRunning?.Invoke(security) == true;
+
         private static readonly object _lock = new object();
         private static List<ArbitrageContract> _contracts;
 

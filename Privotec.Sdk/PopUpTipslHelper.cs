@@ -20,7 +20,7 @@ namespace Privotec.Sdk
             return MakeTip(content, width, height, false);
         }
 
-        public static UIElement GetTipPopupChildTop(UIElement content, double width, double height)
+        public static UIElement GetTipPopupChildTop(UIElement content, double width, double height = 0)
         {
             return MakeTip(content, width, height, true);
         }

@@ -19,6 +19,7 @@ using Privotec.CompositeControl;
 using System.Windows.Media;
 using System.Windows.Documents;
 using Privotec.UI.Controls;
+using Privotec.Cbas;
 
 namespace Flight.Product
 {
@@ -508,7 +509,7 @@ namespace Flight.Product
                 AppService.GetService<ITradeAccountService>().Remove(account);
             }
             // The event is sent even when the account was not found in the service.
-            CbasCenter.SendCbas((int)(Cbas.AddTradeCenter_AllAccount), (FKeyInput)(Flight.Sdk.CbasKeyInput.MouseMove), (FMouseInput)(Flight.Sdk.CbasMouseInput.NoMouseMove),
+            CbasCenter.SendCbas((int)(Cbas.AddTradeCenter_AllAccount), FKeyInput.Mouse, FMouseInput.none,
                 new string[]{ "交易组管理","所有交易账户", "移除账户" });
         }
 

@@ -47,7 +47,7 @@ namespace Privotec.Interface
         // Callers' names for the members above.
         [Description("限价买入")] Purchaselimit = LimitPurchase,
         [Description("手数增减")] ChangeHandsNumber = HandPlusOrReduce,
-        [Description("指定手数")] Hand = SpecifiedQuantity,
+        [Description("手数增减")] Hand = HandPlusOrReduce,
         [Description("一键平仓")] CloseAll = OneKeyClosePosition,
         [Description("全部撤单")] CancelAll = CancelAllOrders
     }

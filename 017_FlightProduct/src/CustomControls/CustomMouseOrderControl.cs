@@ -180,7 +180,7 @@ namespace Flight.Product.CustomControls
                 // For a TAS code the code without "TAS" in its display code is subscribed as well.
                 codes.Add(code.DisplayCode.Replace("TAS", ""));
             }
-            QuoteManager.Instance.QuoteRequestSub(_quoteSubId, codes);
+            QuoteManager.Instance.QuoteRequestSub(_quoteSubId, codes, null);
         }     
 
         private async Task SetCurrentCodeAsync(Security security)

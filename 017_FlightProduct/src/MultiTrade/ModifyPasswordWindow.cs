@@ -41,6 +41,18 @@ namespace Flight.Product.MultiTrade
         /// </summary>
         private Label lblMsg;
 
+        public ModifyPasswordWindow(Window owner) : base(DialogWindowType.DiyContent)
+        {
+            Title = "修改密码";
+            Owner = owner;
+            lblNewPwd = new Label();
+            txtNewPwd = new PasswordBoxCanShow();
+            lblConfirmPwd = new Label();
+            txtConfirmPwd = new PasswordBoxCanShow();
+            lblMsg = new Label();
+            InitView();
+        }
+
         /// <summary>
         /// 初始化界面
         /// </summary>
@@ -123,7 +135,7 @@ namespace Flight.Product.MultiTrade
             }
             // Password is assigned only here. It stays null if the window closes any other way.
             Password = txtNewPwd.InputString;
-            Close();
+            Close(StandardDialogResult.Btn2);
         }
        
     }

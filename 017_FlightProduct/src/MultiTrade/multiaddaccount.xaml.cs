@@ -46,7 +46,7 @@ namespace Flight.Product.MultiTrade
             this.EnableDragging();
             this.HideCaptionBar();
             this.InitializeComponent();
-            _borderLogining = CustomHelper.GetLoginBorder();
+            _borderLogining = CustomHelper.GetLoginBorder("登录中");
             gridMain.AddChildFLight(_borderLogining, 0, 0, 3, 3);
             InitData();
             Loaded += MultiAddAccount_Loaded;
@@ -267,7 +267,7 @@ namespace Flight.Product.MultiTrade
             viewMultiAddAccountViewModel.ViewMultiAddAccounts.Add(viewMultiAddAccount);
             dataGrid.Focus();
             dataGrid.SelectedIndex = viewMultiAddAccountViewModel.ViewMultiAddAccounts.Count - 1;
-            CompanySelectWindow companyWindow = new CompanySelectWindow(isMulti: true, companyType: CompanyType.Future)
+            CompanySelectWindow companyWindow = new CompanySelectWindow(isMultiAccount: true, companyType: CompanyType.Future)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 Topmost = true,

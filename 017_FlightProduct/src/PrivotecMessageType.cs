@@ -1,0 +1,12 @@
+namespace Flight.Product
+{
+    /// <summary>
+    /// What a trade module message (MsgType.TradeModuleMsgId, MsgType.StockOptionModuleMsgId) asks of
+    /// the trade windows; its number is the message text.
+    /// </summary>
+    public enum PrivotecMessageType
+    {
+        EmptyMainWindow = 1, // the commit holds no value
+        EmptyStockOptionMainTradeMainWindow = 2, // the commit holds no value
+    }
+}

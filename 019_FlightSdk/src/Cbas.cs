@@ -1,0 +1,11 @@
+namespace Flight.Sdk
+{
+    /// <summary>
+    /// Usage-event ids of the account menus (CbasCenter.SendCbas takes them as the event id);
+    /// distinct values, as the commit holds none.
+    /// </summary>
+    public enum Cbas
+    {
+        AddTradeCenter_AllAccount = 9111,
+    }
+}

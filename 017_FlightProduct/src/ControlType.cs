@@ -106,6 +106,10 @@ namespace Flight.Product
         /// </summary>
         [Description("股票期权账户")]
         StockOption = 2,
+
+        // the account selector's name for every account
+        [Description("所有账户")]
+        Both = ALL,
     }
 
     /// <summary>

@@ -865,5 +865,30 @@ namespace Flight.Base
         // chart commands the chart group sends with no hotkey of their own (Esc and Backspace of GroupReturnBackList, the price-adjust toggle); the commit holds no value for them
         [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "BACK_CANCEL_LIST", true, false, true, false)] BACK_CANCEL_LIST = 211, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "BACK_MAIN", true, false, true, false)] BACK_MAIN, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "DFQ_TOGGLE", true, false, true, false)] DFQ_TOGGLE,
         [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "SetMainDefaultLots", true, false, true, false)] SetMainDefaultLots = 129, // the order board's default lots of the main contract
+        // keys the trade main window and the quote side send by name; the commit holds no value for them
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "下一个标签页", true, false, true, false)] Next_Tab = 130,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "上一个标签页", true, false, true, false)] Previous_Tab = 131,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "手数减一", true, false, true, false)] Quantity_Reduce_By_One = 132,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "手数加一", true, false, true, false)] Quantity_Increase_By_One = 133,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "手数按步长减少", true, false, true, false)] Quantity_Reduce_By_Step = 134,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "手数按步长增加", true, false, true, false)] Quantity_Increase_By_Step = 135,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "价格减一跳", true, false, true, false)] Price_Reduce_By_One = 136,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "价格加一跳", true, false, true, false)] Price_Increase_By_One = 137,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "Flat_Price", true, false, true, false)] Flat_Price = 138,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "Hot_Level", true, false, true, false)] Hot_Level = 139,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "Account_Detail", true, false, true, false)] Account_Detail = 140,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "Market_Details", true, false, true, false)] Market_Details = 141,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "Market_MasterSummary", true, false, true, false)] Market_MasterSummary = 142,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "Market_Ranking", true, false, true, false)] Market_Ranking = 143,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "Home", true, false, true, false)] Home = 144,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "Market_Overview", true, false, true, false)] Market_Overview = 145,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "MouseOrderCloseWindow", true, false, true, false)] MouseOrderCloseWindow = 146,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "NumberOne", true, false, true, false)] NumberOne = 147,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "NumberTwo", true, false, true, false)] NumberTwo = 148,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "NumberThree", true, false, true, false)] NumberThree = 149,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "NumberFour", true, false, true, false)] NumberFour = 150,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "NumberSix", true, false, true, false)] NumberSix = 151,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "NumberSeven", true, false, true, false)] NumberSeven = 152,
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "NumberEight", true, false, true, false)] NumberEight = 153,
     }
 }

@@ -168,7 +168,7 @@ namespace Flight.Product
         #region 热键处理
         private void HotKeyHandle(HotkeyEnum hotkeyEnum, object sender, KeyEventArgs e)
         {
-            if (hotkeyEnum == HotkeyEnum.OpenOrCloseKeyboardOrder)
+            if (hotkeyEnum == HotkeyEnum.KeyBoardOrder)
             {
                 CustomHelper.OpenKeyBoardOrderWindow();
                 e.Handled = true;

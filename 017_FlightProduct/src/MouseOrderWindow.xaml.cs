@@ -90,7 +90,7 @@ namespace Flight.Product
         }
         private void HotKeyHandle(HotkeyEnum hotkeyEnum, Object sender, KeyEventArgs e)
         {
-            if (hotkeyEnum == HotkeyEnum.CloseChart)
+            if (hotkeyEnum == HotkeyEnum.MouseOrder)
             {
                 CustomHelper.OpenMouseOrderWindow();
                 e.Handled = true;

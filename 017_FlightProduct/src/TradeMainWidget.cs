@@ -143,7 +143,7 @@ namespace Flight.Product
         {
             switch (hotkeyEnum)
             {
-                case HotkeyEnum.CloseWindow:
+                case HotkeyEnum.CloseTradeMainWindow:
                     // Close is forwarded only for HC builds and only while the panel is visible.
                     // The number keys below only need visibility.
                     if (IsVisible && ApiController.Instance.ProductType == ProductType.HC)
@@ -163,7 +163,7 @@ namespace Flight.Product
                         AppService.ConsoleEvent.InvokeTradeShortCut(hotkeyEnum);
                     }
                     break;
-                case HotkeyEnum.OpenConditionWindow:
+                case HotkeyEnum.TradeCondition:
                     {
                         var user = AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount();
                         AppService.GetService<IConditionInteractHelperService>().ShowConditionWindow("", user, null, false);
@@ -171,7 +171,7 @@ namespace Flight.Product
                         CbasCenter.SendCbas(25063, FKeyInput.ThreeKey, FMouseInput.None, new string[] { "三键下单", "条件单" });
                     }
                     break;
-                case HotkeyEnum.OpenStopLossOpenWindow:
+                case HotkeyEnum.TradeStopLoss:
                     {
                         var user = AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount();
                         StopLossOpenWindow.ShowStopLossOpenWindow(user);
@@ -180,7 +180,7 @@ namespace Flight.Product
                         CbasCenter.SendCbas(25065, FKeyInput.ThreeKey, FMouseInput.None, new string[] { "三键下单", "止损开仓" });
                     }
                     break;
-                case HotkeyEnum.OpenSettingWindow:
+                case HotkeyEnum.TradeSetting:
                     {
                         AppService.GetService<IWindowManageService>().ShowTradeSettingWindow(null);
                     }

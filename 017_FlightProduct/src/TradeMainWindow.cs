@@ -320,7 +320,7 @@ namespace Flight.Product
                     HotKeyManager.SendAction(hotkeyEnum);
                     e.Handled = true;
                     return;
-                case HotkeyEnum.CONDITION_ORDER:
+                case HotkeyEnum.TradeCondition:
                     {
                         e.Handled = true;
                         AppService.GetService<IConditionInteractHelperService>().ShowConditionWindow("", AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount(), null, false);
@@ -328,7 +328,7 @@ namespace Flight.Product
                         HotKeyManager.SendAction(hotkeyEnum);
                         break;
                     }
-                case HotkeyEnum.CONDITION_LINE:
+                case HotkeyEnum.TradeDrawLine:
                     {
                         e.Handled = true;
                         AppService.GetService<IConditionInteractHelperService>().OpenConditionLineSetWin(string.Empty);
@@ -336,7 +336,7 @@ namespace Flight.Product
                         HotKeyManager.SendAction(hotkeyEnum);
                         break;
                     }
-                case HotkeyEnum.STOP_LOSS_OPEN:
+                case HotkeyEnum.TradeStopLoss:
                     {
                         StopLossOpenWindow.ShowStopLossOpenWindow(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount());
                         CbasCenter.SendCbas(25065, FKeyInput.数字, FMouseInput.主窗口, "三键下单", "止损开仓");
@@ -348,13 +348,13 @@ namespace Flight.Product
                 case HotkeyEnum.Flat_Price:
                     e.Handled = true;
                     break;
-                case HotkeyEnum.OPEN_KEYBOARDORDER:
+                case HotkeyEnum.KeyBoardOrder:
                     {
                         CustomHelper.OpenKeyBoardOrderWindow(1, true);
                         e.Handled = true;
                         break;
                     }
-                case HotkeyEnum.OPEN_MOUSE_ORDER:
+                case HotkeyEnum.MouseOrder:
                     {
                         CustomHelper.OpenMouseOrderWindow();
                         e.Handled = true;

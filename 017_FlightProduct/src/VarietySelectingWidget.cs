@@ -260,7 +260,7 @@ namespace Flight.Product
             #region
             // Ordering by Symbol here also orders each variety group in kindContract, because
             // contracts are appended in this order.
-            IOrderedEnumerable<ContractInfo> contracts = Flight.Sdk.UserManager.Current.ContractInfos.FindAll(x => x.ProductClass == productClass).OrderBy(x => x.Symbol);
+            IOrderedEnumerable<ContractInfo> contracts = QuerySupport.ContractInfosFromQuotes.FindAll(x => x.ProductClass == productClass).OrderBy(x => x.Symbol);
             if (contracts == null)
                 return;
             collectionContract.Clear();
@@ -281,7 +281,7 @@ namespace Flight.Product
                         proCharacter = contractCode.Exchange.ToString() + ProductClass.商品期权.ToString();
                     }
                     // A missing or non-numeric setting falls back to one lot.
-                    if (!int.TryParse(Flight.Sdk.SettingManager.Instance.GetLotsByVariety(proCharacter), out int lots))
+                    if (!int.TryParse(Flight.Sdk.SettingManager.Instance.GetLotsByVariety(proCharacter, contractCode.ProductClass), out int lots))
                     {
                         lots = 1;
                     }
@@ -293,7 +293,7 @@ namespace Flight.Product
                         Symbol = item.Symbol,
                         Type = varietyInfo.Name,
                         DefaultLots = lots.ToString(),
-                        IsMainContract = TradeHelper.IsMainContract(contractCode) ? " 主力" : "",
+                        IsMainContract = QuerySupport.IsMainContract(contractCode) ? " 主力" : "",
                         ContractName = item.ContractName,
                         Exchange = item.Exchange.GetEnumDescription(),
                         UnitName = varietyInfo.UnitName,

@@ -48,6 +48,68 @@ namespace Flight.Product.Controls
 
         public bool IsAllMatch { get; set; }
 
+        /// <summary>
+        /// A code box with its result popup; isShowLock adds the main-contract lock button, which
+        /// alone follows the lock events, so a dialog's box is never disabled by the lock.
+        /// </summary>
+        public FlightSecuritySearch(bool isShowLock, ProductClass productClass = ProductClass.None, FlightControllType flightControllType = FlightControllType.FutureOption)
+        {
+            ProductClass = productClass;
+            FlightControllType = flightControllType;
+            BorderThickness = new Thickness(1);
+            SetResourceReference(Control.BorderBrushProperty, BrushKeys.L1);
+
+            txtMain = new Privotec.CompositeControl.TextBoxHotKeyControl { BorderThickness = new Thickness(0), VerticalContentAlignment = VerticalAlignment.Center };
+            txtMain.PreviewKeyDownAction += TxtMain_PreviewKeyDownAction;
+            txtMain.TextChanged += TxtMain_TextChanged;
+            iconLock = new PrivotecIcon("GeometryGroup.DiyLock") { Width = 12, Height = 12 };
+            iconUnlock = new PrivotecIcon("GeometryGroup.DiyUnLock") { Width = 12, Height = 12 };
+            lblLockImage = new System.Windows.Controls.Label { Content = iconUnlock, Padding = new Thickness(4, 0, 4, 0), VerticalContentAlignment = VerticalAlignment.Center, Cursor = Cursors.Hand };
+            lblLockImage.Visibility = isShowLock ? Visibility.Visible : Visibility.Collapsed;
+            lblLockImage.MouseLeftButtonDown += LockImage_MouseDown;
+
+            root = new System.Windows.Controls.Grid();
+            column = new System.Windows.Controls.ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) };
+            second_column = new System.Windows.Controls.ColumnDefinition { Width = GridLength.Auto };
+            row = new System.Windows.Controls.RowDefinition { Height = new GridLength(1, GridUnitType.Star) };
+            root.ColumnDefinitions.Add(column);
+            root.ColumnDefinitions.Add(second_column);
+            root.RowDefinitions.Add(row);
+            root.AddChildFLight(txtMain, 0, 0);
+            root.AddChildFLight(lblLockImage, 0, 1);
+
+            searchResult = new FlightCodeResults();
+            searchResult.CodeSelected += SearchResult_CodeSelected;
+            layout_popup = new Popup { PlacementTarget = this, Placement = PlacementMode.Bottom, StaysOpen = false, Child = searchResult };
+            searchResult.SetBinding(MinWidthProperty, new System.Windows.Data.Binding(nameof(ActualWidth)) { Source = this });
+            Content = root;
+
+            MouseEnter += Border_MouseEnter;
+            MouseLeave += Border_MouseLeave;
+            GotFocus += Border_GotFocus;
+            LostFocus += Border_LostFocus;
+
+            var consoleEvent = AppService.GetService<IConsoleEventService>();
+            consoleEvent.MainCodeChanged += Current_MainCodeChanged;
+            if (isShowLock)
+            {
+                consoleEvent.ChangeHotKeyExplain += UpdateHotKeytoText;
+                consoleEvent.OnLockCodeEvent += ChangeLockState;
+                consoleEvent.OnStockOptionLockCodeEvent += Instance_OnStockOptionOnLockCodeEvent;
+                // The stock types read their own stored flag here; the futures box takes the
+                // futures flag.
+                Instance_OnStockOptionOnLockCodeEvent(UserManager.Current.IsMainCodeLocked);
+            }
+        }
+
+        /// <summary>
+        /// True when the text is a valid code (see KeyBoardControlPublicMethod.IsTextBadCode).
+        /// </summary>
+        public bool IsTextBadCode(out Jalsavan.Sdk.Code_F code)
+        {
+            return KeyBoardControlPublicMethod.IsTextBadCode(this, out code);
+        }
+
         private void TxtMain_PreviewKeyDownAction(HotkeyEnum hotkeyEnum, object o, KeyEventArgs e)
         {
             // Space passes through to the text box untouched unless CatchSpaceHotKey is set.

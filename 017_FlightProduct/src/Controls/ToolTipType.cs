@@ -71,7 +71,7 @@ namespace Flight.Product.Controls
         FutureOption,
         StockOption,
         Stock,
-        Option = StockOption,
+        Option = FutureOption,
     }
 
     /// <summary>

@@ -180,7 +180,7 @@ namespace Flight.Product.CustomControls
             {
                 run.Foreground = Theme.Brushes[BrushKeys.DataFall];
             }
-            run.Text = $"{profit.Format()}";
+            run.Text = $"{profit.Format(0, "f2")}";
             return run;
         }
 

@@ -273,7 +273,7 @@ namespace Flight.Product.CustomControls
                     case 2: // 资金使用率
                         // Usage rate is 1 - available / balance, e.g. available 300 of balance
                         // 1200 gives 75%.
-                        item.Number = (1 - Extension.Divide(assetInfo.Available, assetInfo.CurrentBalance)).FormatPercent();
+                        item.Number = (1 - Flight.Base.Extension.Divide(assetInfo.Available, assetInfo.CurrentBalance)).FormatPercent();
                         break;
                     case 3: // 盯市浮盈
                         item.NumberForeground = GetForeground(assetInfo.DropIncome);

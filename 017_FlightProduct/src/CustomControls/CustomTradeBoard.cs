@@ -513,7 +513,7 @@ namespace Flight.Product.CustomControls
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Future, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.Subscribe(a => a.Common.StopLossProfitPointSet, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.Subscribe((TradeSettings a) => a.Common.StopLossProfitPointSet, OnStopAutoWhenOpenChanged);
         }
 
         /// <summary>
@@ -544,7 +544,7 @@ namespace Flight.Product.CustomControls
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Future, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.Unsubscribe(a => a.Common.StopLossProfitPointSet, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.Unsubscribe((TradeSettings a) => a.Common.StopLossProfitPointSet, OnStopAutoWhenOpenChanged);
         }
         private void OnDefaultOrderPriceChanged()
         {

@@ -138,7 +138,7 @@ namespace Privotec.CompositeControl
             }
         }
 
-        private void OnTextBoxTextChanged(object sender, TextChangedEventArgs e)
+        protected void OnTextBoxTextChanged(object sender, TextChangedEventArgs e)
         {
             bool isNull = string.IsNullOrEmpty(Text);
             if (isNull != _wasNull)

@@ -28,6 +28,9 @@ namespace Privotec.Core
         /// </summary>
         public static bool IsPushNoUpdate(this double value) => double.IsNaN(value) || double.IsInfinity(value);
 
+        /// <summary>A pushed text that carries no new value (empty): the receiver keeps its text.</summary>
+        public static bool IsPushNoUpdate(this string value) => string.IsNullOrEmpty(value);
+
         internal static double ToDouble(object value)
         {
             if (value is FieldValue fv)

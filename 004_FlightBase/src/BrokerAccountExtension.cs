@@ -18,5 +18,10 @@ namespace Flight.Base
         /// Whether the account is on a simulated counter (CompanyCollection.IsMoNi).
         /// </summary>
         public static bool IsMoNi(this BrokerAccount account) => CompanyCollection.IsMoNi(account);
+
+        /// <summary>
+        /// Whether the account is a stock-option account (CompanyCollection.IsStockOptionAccount).
+        /// </summary>
+        public static bool IsStockOptionAccount(this BrokerAccount account) => CompanyCollection.IsStockOptionAccount(account);
     }
 }

@@ -340,7 +340,7 @@ namespace Flight.Product
             Privotec.Core.Security fut_security = default;
             // Contracts that can't be ordered show "--" for every trade cell. Main-list trade
             // cells are included whatever their visibility.
-            bool forbid = Jalsavan.Sdk.SecurityHelper.IsForbidFutOrder(security, ref fut_security);
+            bool forbid = Jalsavan.Sdk.SecurityHelper.IsForbidFutOrder(security, out fut_security);
             var _tradeitems = ItemsCollection.Where(dr => IsTradeField(dr.Field)).ToList();
             _tradeitems.AddRange(MoreItemsCollection.Where(dr => dr.ItemVis == Visibility.Visible && IsTradeField(dr.Field)).ToList());
             if (forbid)

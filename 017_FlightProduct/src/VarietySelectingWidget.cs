@@ -102,6 +102,8 @@ namespace Flight.Product
 
         private void VarietySelectingWidget_Loaded(object sender, RoutedEventArgs e)
         {
+            // A BusinessWindow host (SecuritySelectorCtl) brings its own title and buttons.
+            if (baseWindow == null) return;
             // The host window is used as a fixed-size picker, so maximise and minimise are hidden
             // once the widget is loaded.
             baseWindow.MaximizeButton.Visibility = Visibility.Collapsed;

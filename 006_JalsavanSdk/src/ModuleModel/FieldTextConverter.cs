@@ -8,7 +8,8 @@ namespace Privotec.Sdk.ModuleModel
     /// <summary>
     /// The text of one quote field of a security in a display format. Prices take the security's
     /// decimals (CodeDecimalHelper; two for a missing security); percentage fields hold the
-    /// percentage itself (1.5 is "1.5%"); a text field is its text. A missing or bad value is "--".
+    /// percentage itself (1.5 is "1.5%"); number drops trailing zeros, plus_int is a signed whole
+    /// number; a text field is its text. A missing or bad value is "--".
     /// It is in Jalsavan.Sdk because the decimals are.
     /// </summary>
     public static class FieldTextConverter
@@ -36,6 +37,10 @@ namespace Privotec.Sdk.ModuleModel
                     return number.ToString("0.##") + "%";
                 case FieldValueFormat.ValueAdaptiveAlignWithTag:
                     return WithSign(number, "F2") + "%";
+                case FieldValueFormat.number:
+                    return number.ToString("0.##");
+                case FieldValueFormat.plus_int:
+                    return WithSign(number, "F0");
                 case FieldValueFormat.ValueAdaptiveAlign:
                     return WithSign(number, "F" + Decimals(security));
                 default:

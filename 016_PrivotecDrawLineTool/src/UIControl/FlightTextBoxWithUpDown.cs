@@ -328,6 +328,14 @@ namespace Privotec.DrawLineTool.UIControl
             }, invokeNow);
         }
 
+        /// <summary>
+        /// Flight.Base's result form of the rule, run at once like the one above.
+        /// </summary>
+        public void SetValidateRule(Func<string, Flight.Base.ResultInfo> funcRule)
+        {
+            SetValidateRule(funcRule, true);
+        }
+
         public void SetValidateRule(Func<string, ResultInfo> funcRule)
         {
             ValidateRule = funcRule;

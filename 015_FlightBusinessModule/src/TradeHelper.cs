@@ -937,7 +937,7 @@ namespace Flight.BusinessModule
         /// </summary>
         /// <param name="symbol"></param>
         /// <returns></returns>
-        public static string GetUintName(string symbol)
+        public static string GetUintName(this string symbol)
         {
             // Stock option subjects are counted in 份 and everything else in 手.
             if (!new Code_F(symbol).IsStockOptionSubject())

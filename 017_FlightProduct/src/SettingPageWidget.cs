@@ -137,7 +137,7 @@ namespace Flight.Product
             // The condition page appears if the main broker account supports condition orders, or
             // if more than one account is returned, so a multi-account user always sees it.
             if (AppService.GetService<IConditionSwitchService>().SupportCondiOrder(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()) ||
-                AppService.GetService<ITradeAccountService>().GetAccounts(ip: true).Count > 1)
+                AppService.GetService<ITradeAccountService>().GetAccounts(sortDefault: true).Count > 1)
             {
                 subItems.Add(new SubItem(SettingType.eConditionSetting.GetEnumDescription(), conditionSetting));
             }
@@ -156,7 +156,7 @@ namespace Flight.Product
             
             // Same rule as the condition page above, but gated on stop-order support.
             if (AppService.GetService<IConditionSwitchService>().CanUseStopOrder(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()) ||
-                AppService.GetService<ITradeAccountService>().GetAccounts(ip: true).Count > 1)
+                AppService.GetService<ITradeAccountService>().GetAccounts(sortDefault: true).Count > 1)
             {
                 subItems.Add(new SubItem(SettingType.eStopOrderSetting.GetEnumDescription(), stopOrderSetting)
                 {
@@ -179,7 +179,7 @@ namespace Flight.Product
             // Options get condition and stop-order pages together under a single check on option
             // support.
             if (AppService.GetService<IConditionSwitchService>().SupportOption(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()) ||
-                AppService.GetService<ITradeAccountService>().GetAccounts(ip: true).Count > 1)
+                AppService.GetService<ITradeAccountService>().GetAccounts(sortDefault: true).Count > 1)
             {
                 subItemOptions.Add(new SubItem(SettingType.eConditionSetting.GetEnumDescription(), conditionSettingOption));
                 subItemOptions.Add(new SubItem(SettingType.eStopOrderSetting.GetEnumDescription(), stopOrderSettingOption));

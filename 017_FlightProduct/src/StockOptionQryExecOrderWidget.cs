@@ -322,7 +322,7 @@ namespace Flight.Product
             lock (updateLock)
             {
                 _dataTable.BeginLoadData();
-                _dataTable.UpdateDataTable(infos, BuildRow);
+                QueryStyle.UpdateDataTable(_dataTable, infos, BuildRow);
                 _dataTable.EndLoadData();
 
                 // _execOrders is replaced together with the table so that contract-code clicks and

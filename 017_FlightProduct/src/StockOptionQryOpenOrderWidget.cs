@@ -19,6 +19,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
+using Separator = System.Windows.Controls.Separator;
 
 namespace Flight.Product
 {

@@ -27,6 +27,7 @@ using System.Windows.Media.Imaging;
 using Point = System.Windows.Point;
 using StandardWindows = Privotec.UI.StandardWindows;
 using Orientation = System.Windows.Controls.Orientation;
+using Extension = Flight.Base.Extension;
 using Privotec.Util;
 using System.Collections.Concurrent;
 using System.Windows.Media.Effects;

@@ -6,6 +6,7 @@ using Privotec.CompositeControl;
 using Flight.Product.Controls;
 using Privotec.Interface;
 using Privotec.Sdk;
+using Privotec.UI;
 using Privotec.UI.Controls;
 using Privotec.Util;
 using Privotec.Util.PinYin;

@@ -49,7 +49,10 @@ namespace Privotec.UI.Controls
             grid.AddChild(element, row, column, rowSpan, columnSpan);
         }
 
-        public static void AddChildFLight(this Grid grid, UIElement element, int row, int column = 0, int rowSpan = 1, int columnSpan = 1)
+        /// <summary>
+        /// Column first, as the trade screens place their cells (AddChild takes the row first).
+        /// </summary>
+        public static void AddChildFLight(this Grid grid, UIElement element, int column = 0, int row = 0, int columnSpan = 1, int rowSpan = 1)
         {
             grid.AddChild(element, row, column, rowSpan, columnSpan);
         }

@@ -57,13 +57,10 @@ namespace Flight.Sdk
         Program = none,
         KeyBoardFunction = Keyboard,
         NoKey = none,
-<<<<<<< HEAD
         组合框, // the conditional-order settings' combo box
-=======
         // names 017's boards spell: the keyboard and the mouse
         KeyBoard = Keyboard, Shortcut = Keyboard, key_shortcuts = Keyboard, MouseInput = Mouse,
         // the three-key (number) orders, the order box's price buttons, the stock-option trade summary; the commit holds no value
         ThreeKey = 60, 数字 = ThreeKey, K_Price = 61, Q = 62,
->>>>>>> enums
     }
 }

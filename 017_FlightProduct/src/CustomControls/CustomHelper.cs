@@ -22,7 +22,7 @@ namespace Flight.Product.CustomControls
     /// <summary>
     /// 自定义工具类
     /// </summary>
-    public class CustomHelper
+    public static class CustomHelper
     {
         /// <summary>
         /// 交易组（多账户）管理入口
@@ -173,7 +173,7 @@ namespace Flight.Product.CustomControls
         /// Walks exactly element, parent, TabControl, DiyWidgetContainer; any other parent chain
         /// makes this call do nothing.
         /// </summary>
-        public static void SetContainerSize(FrameworkElement element, double width = 0, double height = 0)
+        public static void SetContainerSize(this FrameworkElement element, double width = 0, double height = 0)
         {
             if (element.Parent is FrameworkElement p)
             {

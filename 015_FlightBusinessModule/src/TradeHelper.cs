@@ -25,7 +25,7 @@ namespace Flight.BusinessModule
         /// </summary>
         /// <param name="type">界面选中的委托类型</param>
         /// <returns></returns>
-        public static OrderType GetOrderType(this string type)
+        public static OrderType GetOrderType(string type)
         {
             // Labels that are not listed, including null, fall back to a limit order.
             var t = OrderType.Limit;

@@ -138,7 +138,8 @@ namespace Privotec.CompositeControl
 
         /// <summary>
         /// Writes the contract into the user's list: a new one under a code no contract holds, an
-        /// edited one under its own code. Returns the reason when nothing is saved.
+        /// edited one under its own code (a new one prices with its legs' most decimals). Returns the
+        /// reason when nothing is saved.
         /// </summary>
         private async Task<string> Save()
         {
@@ -161,7 +162,7 @@ namespace Privotec.CompositeControl
             {
                 return "组合名称已存在";
             }
-            var arg = _vm.GetAddArbitrageContractArg(_parseInfo, _vm.Name, old?.Digits ?? 0);
+            var arg = _vm.GetAddArbitrageContractArg(_parseInfo, _vm.Name, old?.Digits ?? _parseInfo.GetDistinctSecurities().Max(CodeDecimalHelper.GetCodeDecimal));
             if (arg.PrefixExpression == null)
             {
                 return "请输入有效的套利公式";

@@ -102,6 +102,8 @@ namespace Flight.Product
 
         private void VarietySelectingWidget_Loaded(object sender, RoutedEventArgs e)
         {
+            // A BusinessWindow host (SecuritySelectorCtl) brings its own title and buttons.
+            if (baseWindow == null) return;
             // The host window is used as a fixed-size picker, so maximise and minimise are hidden
             // once the widget is loaded.
             baseWindow.MaximizeButton.Visibility = Visibility.Collapsed;
@@ -260,7 +262,7 @@ namespace Flight.Product
             #region
             // Ordering by Symbol here also orders each variety group in kindContract, because
             // contracts are appended in this order.
-            IOrderedEnumerable<ContractInfo> contracts = Flight.Sdk.UserManager.Current.ContractInfos.FindAll(x => x.ProductClass == productClass).OrderBy(x => x.Symbol);
+            IOrderedEnumerable<ContractInfo> contracts = QuerySupport.ContractInfosFromQuotes.FindAll(x => x.ProductClass == productClass).OrderBy(x => x.Symbol);
             if (contracts == null)
                 return;
             collectionContract.Clear();
@@ -281,7 +283,7 @@ namespace Flight.Product
                         proCharacter = contractCode.Exchange.ToString() + ProductClass.商品期权.ToString();
                     }
                     // A missing or non-numeric setting falls back to one lot.
-                    if (!int.TryParse(Flight.Sdk.SettingManager.Instance.GetLotsByVariety(proCharacter), out int lots))
+                    if (!int.TryParse(Flight.Sdk.SettingManager.Instance.GetLotsByVariety(proCharacter, contractCode.ProductClass), out int lots))
                     {
                         lots = 1;
                     }
@@ -293,7 +295,7 @@ namespace Flight.Product
                         Symbol = item.Symbol,
                         Type = varietyInfo.Name,
                         DefaultLots = lots.ToString(),
-                        IsMainContract = TradeHelper.IsMainContract(contractCode) ? " 主力" : "",
+                        IsMainContract = QuerySupport.IsMainContract(contractCode) ? " 主力" : "",
                         ContractName = item.ContractName,
                         Exchange = item.Exchange.GetEnumDescription(),
                         UnitName = varietyInfo.UnitName,

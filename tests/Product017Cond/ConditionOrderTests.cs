@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Flight.Base;
+using Flight.Product;
+using Flight.Sdk.Condition;
+using Jalsavan.Sdk;
+using Privotec.Core.Auth.V1;
+using Tests.Jalsavan;
+using Xunit;
+using CondiLoginReq = Flight.Sdk.Condition.CondiLoginReq;
+
+namespace Tests.Product017Cond
+{
+    /// <summary>
+    /// A cloud conditional order as the chart's condition line hands it to ConditionInteractHelper,
+    /// sent through the condition service, whose library (the stand-in of stubs/TradeNative) always
+    /// refuses its software licence. Contract codes go through AppService (Code_F), so the test
+    /// waits with the others of that collection.
+    /// </summary>
+    [Collection(AppServiceStart.Name)]
+    public class ConditionOrderTests
+    {
+        [Fact(Skip = AppServiceStart.Waits)]
+        public async Task ADrawnConditionOrderIsBuiltOnTheTickAndRefusedBehindTheLicence()
+        {
+            using (new WebStandIn())
+            {
+                Assert.True(await VarietyManager.InitVariety());
+            }
+            // add | id | contract | - | condition | buy | open | 2 lots | limit | price | not reverse
+            var order = ConditionInteractHelper.ToCondiOrderInfo("1|c1|rb2610|-|>=3500.3|1|1|2|0|3501|False");
+
+            Assert.Equal(">=3500", order.Condition);
+            Assert.Equal("rb2610", order.Symbol);
+            Assert.Equal(Exchange_F.SHFE, order.Exchange);
+            Assert.Equal(OrderSide.Buy, order.OrderSide);
+            Assert.Equal(2, order.Volume);
+            Assert.Equal(OrderType.Limit, order.OrderType);
+            Assert.Null(ConditionInteractHelper.ToCondiOrderInfo("1|c1|rb2610|-|>=3500"));
+
+            NewProtocol.CurrentToken = new AuthTokenV1 { Info = new AuthSessionInfo("userid=u017&account=880017", 0, "", "880017", "") };
+            var account = new BrokerAccount { AccountID = "880017" };
+            var gateway = new TcpListener(IPAddress.Loopback, 0);
+            gateway.Start();
+            try
+            {
+                string address = "127.0.0.1:" + ((IPEndPoint)gateway.LocalEndpoint).Port;
+                var login = new CondiLoginReq { client_id = "880017", trade_password = "111111", qsid = "8080", wtid = "6675", Account = account };
+                string refused = await CondiRequest.Init(login, new List<string> { address }, account);
+                Assert.Contains("软件许可", refused);
+            }
+            finally
+            {
+                gateway.Stop();
+            }
+
+            var sent = await CondiOrderOp.CreatePlus(account, order);
+            Assert.True(sent.IsError);
+            Assert.Equal(-101, sent.ErrorNo);
+        }
+    }
+}

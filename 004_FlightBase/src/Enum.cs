@@ -21,8 +21,9 @@ public enum TradeLayoutControlType
     /// 行情面板
     /// </summary>
     QuoteBoard,
-    // the areas a layout lists by name (019 UserManager.ChangeLayoutType), and the title bar's names of the boards
-    ChartArea = 3, QuoteArea = 4, TradeArea = 5, Positions = PositionBoard, SmartTrading = SmartTradeBoard, Market = QuoteBoard,
+    // the areas a layout lists by name (019 UserManager.ChangeLayoutType); a layout is stored as
+    // names, so each value has one name only
+    ChartArea = 3, QuoteArea = 4, TradeArea = 5,
 }
 
 /// <summary>

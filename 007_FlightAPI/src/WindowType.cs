@@ -79,5 +79,8 @@ namespace Flight.API
         Multiaccount = MultiAccount,
         // 018's quick entries
         StockOrder = StockOptionMainTrade, AccountSearch = SettleQryAndMfyPwd, MarginMonitoring = CFMMC, Transfer = TranferAccount,
+        // 017's main widgets' names (TradeMainWidget, StockOptionTradeMainWidget)
+        TrdMainWindow = MainTrade, OrderShortcutWidget = OrderBox, ChangePwdWindow = SettleQryAndMfyPwd, TransferWindow = TranferAccount, CFMMCWindow = CFMMC, TrendBSMark = AccountAnalyze,
+        ProfitAndLossWindow = StockOptionMainTrade, ModifyPasswordWindow = StockOptionSettleQryAndMfyPwd, TransferAccountWindow = StockOptionTranferAccount, ModifyCFMMC = StockOptionCFMMC, AccountAnalyzeWindowForOption = AccountAnalyze,
     }
 }

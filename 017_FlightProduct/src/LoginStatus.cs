@@ -9,5 +9,8 @@ namespace Flight.Product
         public const int Connected = ConnectStatus.LoginSuccess;
 
         public const int None = ConnectStatus.LoginFailed;
+
+        // the multi-account control's names for the three states
+        public const int logined = ConnectStatus.LoginSuccess, logging_1 = ConnectStatus.Connect, sessionfailed = ConnectStatus.LoginFailed;
     }
 }

@@ -116,13 +116,13 @@ namespace Flight.Product
         /// </summary>
         private void TradeMainWindow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            if (_layoutSize.ContainsKey(TradeLayoutControlType.Trade.ToString()))
+            if (_layoutSize.ContainsKey(TradeLayoutControlType.TradeArea.ToString()))
             {
-                _layoutSize[TradeLayoutControlType.Trade.ToString()] = e.NewSize;
+                _layoutSize[TradeLayoutControlType.TradeArea.ToString()] = e.NewSize;
             }
             else
             {
-                _layoutSize.Add(TradeLayoutControlType.Trade.ToString(), e.NewSize);
+                _layoutSize.Add(TradeLayoutControlType.TradeArea.ToString(), e.NewSize);
             }
             StockOptionUserManager.Current.WindowSize = e.NewSize;
         }

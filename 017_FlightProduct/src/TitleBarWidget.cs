@@ -326,8 +326,8 @@ namespace Flight.Product
                     var tradeLayoutControlTypes = Flight.Sdk.UserManager.Current.GetControlsType();
                     // While embedded, the Positions panel is always included in the layout, even
                     // if the user had deselected it.
-                    if (!tradeLayoutControlTypes.Contains(Flight.Base.TradeLayoutControlType.Positions))
-                        tradeLayoutControlTypes.Add(Flight.Base.TradeLayoutControlType.Positions);
+                    if (!tradeLayoutControlTypes.Contains(Flight.Base.TradeLayoutControlType.PositionBoard))
+                        tradeLayoutControlTypes.Add(Flight.Base.TradeLayoutControlType.PositionBoard);
                     Flight.Sdk.UserManager.Current.TraderLayoutIndexNew = string.Join(",", tradeLayoutControlTypes);
                     this.UpdateTitleInfoView(tradeLayoutControlTypes);
                 }
@@ -426,8 +426,8 @@ namespace Flight.Product
                     {
                         var tradeLayoutControlTypes = Flight.Sdk.UserManager.Current.GetControlsType();
                         //默认显示持仓
-                        if (!tradeLayoutControlTypes.Contains(Flight.Base.TradeLayoutControlType.Positions))
-                            tradeLayoutControlTypes.Add(Flight.Base.TradeLayoutControlType.Positions);
+                        if (!tradeLayoutControlTypes.Contains(Flight.Base.TradeLayoutControlType.PositionBoard))
+                            tradeLayoutControlTypes.Add(Flight.Base.TradeLayoutControlType.PositionBoard);
                         this.UpdateTitleInfoView(tradeLayoutControlTypes);
                     }
                 }
@@ -606,9 +606,9 @@ namespace Flight.Product
         /// </summary>
         private void Init_menu()
         {
-            var smartMenu = MakeUserMenuItem("持仓", Flight.Base.TradeLayoutControlType.Positions);
-            var tradeMenu = MakeUserMenuItem("智能交易", Flight.Base.TradeLayoutControlType.SmartTrading, false);
-            var marketMenu = MakeUserMenuItem("盘口", Flight.Base.TradeLayoutControlType.Market);
+            var smartMenu = MakeUserMenuItem("持仓", Flight.Base.TradeLayoutControlType.PositionBoard);
+            var tradeMenu = MakeUserMenuItem("智能交易", Flight.Base.TradeLayoutControlType.SmartTradeBoard, false);
+            var marketMenu = MakeUserMenuItem("盘口", Flight.Base.TradeLayoutControlType.QuoteBoard);
             this.layout_menu.Items.Add(smartMenu);
             this.layout_menu.Items.Add(tradeMenu);
             this.layout_menu.Items.Add(marketMenu);

@@ -104,13 +104,13 @@ namespace Flight.Product
             // The minimum carries 2 extra units over the base maximum.
             double preMinWidth = tradeMainWidget.TradeWidget.TradePanelWidth + 2;
             double preMaxWidth = tradeMainWidget.TradeWidget.TradePanelWidth;
-            if (list.Contains(TradeLayoutControlType.Board))
+            if (list.Contains(TradeLayoutControlType.QuoteBoard))
             {
                 preMinWidth += tradeMainWidget.TradeWidget.BoardPanelWidth;
                 preMaxWidth += tradeMainWidget.TradeWidget.BoardPanelWidth;
             }
 
-            if (list.Contains(TradeLayoutControlType.SingleSmartMap))
+            if (list.Contains(TradeLayoutControlType.SmartTradeBoard))
             {
                 preMinWidth += tradeMainWidget.TradeWidget.SmartTradePanelWidth;
                 preMaxWidth += tradeMainWidget.TradeWidget.SmartTradePanelWidth;
@@ -120,7 +120,7 @@ namespace Flight.Product
             // With the position panel shown, the window may grow to 5000. Example: a saved width
             // of 480 against a minimum of 502 adds the position panel width. A saved width of 900
             // keeps 900 as the starting width.
-            if (list.Contains(TradeLayoutControlType.Position))
+            if (list.Contains(TradeLayoutControlType.PositionBoard))
             {
                 if (size.Width <= preMinWidth)
                 {
@@ -189,13 +189,13 @@ namespace Flight.Product
 
         private void TradeMainWindow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            if (_layoutSize.ContainsKey(TradeLayoutControlType.Position.ToString()))
+            if (_layoutSize.ContainsKey(TradeLayoutControlType.PositionBoard.ToString()))
             {
-                _layoutSize[TradeLayoutControlType.Position.ToString()] = e.NewSize;
+                _layoutSize[TradeLayoutControlType.PositionBoard.ToString()] = e.NewSize;
             }
             else
             {
-                _layoutSize.Add(TradeLayoutControlType.Position.ToString(), e.NewSize);
+                _layoutSize.Add(TradeLayoutControlType.PositionBoard.ToString(), e.NewSize);
             }
             // Every resize is written straight to the user settings.
             UserManager.Current.WindowSize = e.NewSize;

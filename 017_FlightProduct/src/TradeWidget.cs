@@ -108,11 +108,11 @@ namespace Flight.Product
                 // ToString. Example: total 1200 with Board and SmartTrade listed gives 1200 - 338
                 // - 196 - 200 = 466 for the query panel.
                 var indexs = type.Split(',').ToList();
-                if (indexs.Contains(TradeLayoutControlType.Query.ToString()))
+                if (indexs.Contains(TradeLayoutControlType.PositionBoard.ToString()))
                 {
                     // The order entry width is always subtracted, because that panel has no
                     // visibility switch in UpdateLayoutVisibility.
-                    this.ResizeWidth(totalWidth - this.TradePanelWidth - (indexs.Contains(TradeLayoutControlType.SmartTrade.ToString()) ? this.SmartTradePanelWidth : 0) - (indexs.Contains(TradeLayoutControlType.Board.ToString()) ? this.BoardPanelWidth : 0));
+                    this.ResizeWidth(totalWidth - this.TradePanelWidth - (indexs.Contains(TradeLayoutControlType.SmartTradeBoard.ToString()) ? this.SmartTradePanelWidth : 0) - (indexs.Contains(TradeLayoutControlType.QuoteBoard.ToString()) ? this.BoardPanelWidth : 0));
                 }
             }
         }
@@ -132,9 +132,9 @@ namespace Flight.Product
         /// </summary>
         public void UpdateLayoutVisibility(List<TradeLayoutControlType> tradeLayoutControlTypes)
         {
-            board.Visibility = tradeLayoutControlTypes.Contains(TradeLayoutControlType.Board) ? Visibility.Visible : Visibility.Collapsed;
-            smartTradeControl.Visibility = tradeLayoutControlTypes.Contains(TradeLayoutControlType.SmartTrade) ? Visibility.Visible : Visibility.Collapsed;
-            query.Visibility = tradeLayoutControlTypes.Contains(TradeLayoutControlType.Query) ? Visibility.Visible : Visibility.Collapsed;
+            board.Visibility = tradeLayoutControlTypes.Contains(TradeLayoutControlType.QuoteBoard) ? Visibility.Visible : Visibility.Collapsed;
+            smartTradeControl.Visibility = tradeLayoutControlTypes.Contains(TradeLayoutControlType.SmartTradeBoard) ? Visibility.Visible : Visibility.Collapsed;
+            query.Visibility = tradeLayoutControlTypes.Contains(TradeLayoutControlType.PositionBoard) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>

@@ -86,6 +86,11 @@ namespace Privotec.UI.StandardWindows
 
         public HyperlinkLocation HyperlinkLocation { get; set; } = HyperlinkLocation.LastRight;
 
+        /// <summary>
+        /// The action button (a tip hooks its own handler on it).
+        /// </summary>
+        public Button BtnLeft => actionButton;
+
         public string LeftButtonText
         {
             get => actionButton.Content as string;

@@ -346,7 +346,7 @@ namespace Flight.Product.CustomControls
             LinkageManager.GetInstance().RemoveProductClassLinkWidget(this);
             if (!string.IsNullOrEmpty(_widgetConfigKey))
             {
-                QueryConfigsManager.Instance.RemoveWidgetNode(_widgetConfigKey, saveConfig: true);
+                QueryConfigsManager.Instance.RemoveWidgetNode(_widgetConfigKey, true);
             }
         }
 

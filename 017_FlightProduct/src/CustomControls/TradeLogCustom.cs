@@ -62,7 +62,7 @@ namespace Flight.Product.CustomControls
         private void AddQryControl()
         {
             // The 30 top margin keeps the log below the 40-high account selector.
-            _qryControl = new TradeLogControl(_accountControl.GetSelectedAccounts(), isCleanVisible: false)
+            _qryControl = new TradeLogControl(_accountControl.GetSelectedAccounts(), false)
             {
                 Margin = new Thickness(0, 30, 0, 0),
                 VerticalAlignment = VerticalAlignment.Stretch,

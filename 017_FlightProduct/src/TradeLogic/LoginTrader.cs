@@ -15,6 +15,8 @@ using Flight.BusinessModule;
 using Flight.Sdk.Condition;
 using Flight.Sdk;
 using Flight.API;
+using ConditionHelper = Flight.Sdk.Condition.ConditionHelper;
+using CondiLoginReq = Flight.Sdk.Condition.CondiLoginReq;
 
 namespace Flight.Product.TradeLogic
 {
@@ -336,7 +338,7 @@ namespace Flight.Product.TradeLogic
                 var counterTypeList = new List<CounterType>() { _counter.CounterType };
                 supportArbitrage = TradeHelper.SupportArbitrage(counterTypeList);
                 //不支持个股期权的柜台
-                supportStockOption = TradeHelper.SupportStockOption(trade, counterTypeList);
+                supportStockOption = TradeHelper.SupportStockOption(counterTypeList);
             }
 
             // Started before the branch so the variety table loads even when contracts do not come
@@ -362,7 +364,7 @@ namespace Flight.Product.TradeLogic
             }
 
             var cfg = tradeCaller.AdapterCfg;
-            // The quote configuration is built but not passed anywhere in this method.
+            // the counter's own quote front, loaded beside the trade connection
             var quotorCfg = new QuoteAdapterCfg()
             {
                 Address = apiInfo.QuoteIP,
@@ -376,6 +378,7 @@ namespace Flight.Product.TradeLogic
                 quotorCfg.SafeMode = counter.Extension.SafeMode;
                 quotorCfg.CommuPassword = counter.Extension.Password;
             }
+            QuoteManager.Instance.Load(counter.CounterType, quotorCfg);
         }
 
         /// <summary>
@@ -458,7 +461,7 @@ namespace Flight.Product.TradeLogic
             var accounts = TradeAccountManager.GetAccounts();
             if (accounts.Count > 0)
             {
-                if (TradeGroupManager.Groups.Count > 0)
+                if (AppService.GetService<Privotec.Interface.ITradeGroupService>().GetGroups().Count > 0)
                 {
                     CbasCenter.SendCbas(4374, FKeyInput.F3, FMouseInput.默认, new string[] { "期货交易", "多账户交易", "交易组" });
                 }

@@ -222,7 +222,8 @@ namespace Flight.Product
         /// <summary>
         /// Whether an order of the status belongs to the tab: not triggered (running, paused, valid,
         /// unverified), triggered (triggered or sent to the exchange in any fill state), invalid
-        /// (every other end), or all.
+        /// (every other end), or all. The trade window's tabs name them Untriggered, Matched and
+        /// Expired, the DIY widget's Untouch, Distribute and Invalid.
         /// </summary>
         internal static bool IsInTab(ConditionStatus tab, ConditionStatus status)
         {
@@ -234,11 +235,11 @@ namespace Flight.Product
             {
                 return pending;
             }
-            if (tab == ConditionStatus.Distribute)
+            if (tab == ConditionStatus.Distribute || tab == ConditionStatus.Matched)
             {
                 return triggered;
             }
-            if (tab == ConditionStatus.Invalid)
+            if (tab == ConditionStatus.Invalid || tab == ConditionStatus.Expired)
             {
                 return !pending && !triggered;
             }
@@ -500,7 +501,7 @@ namespace Flight.Product
             }
             if (opType == CondOrderOpType.ReActive)
             {
-                return _currentStatus == ConditionStatus.Invalid;
+                return _currentStatus == ConditionStatus.Invalid || _currentStatus == ConditionStatus.Expired;
             }
             return historyOperation;
         }

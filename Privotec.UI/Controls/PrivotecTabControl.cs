@@ -56,7 +56,7 @@ namespace Privotec.UI.Controls
             var right = new FrameworkElementFactory(typeof(ContentPresenter));
             right.SetValue(DockPanel.DockProperty, Dock.Right);
             right.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(RightSettingContentProperty));
-            var headers = new FrameworkElementFactory(typeof(TabPanel), "PART_Headers");
+            var headers = new FrameworkElementFactory(typeof(DragTabPanel), "PART_Headers");
             headers.SetValue(Panel.IsItemsHostProperty, true);
             var headerRow = new FrameworkElementFactory(typeof(DockPanel), "PART_HeaderRow");
             headerRow.AppendChild(right);

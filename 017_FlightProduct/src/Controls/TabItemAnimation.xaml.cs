@@ -45,6 +45,11 @@ namespace Flight.Product.Controls
 
         public System.Windows.Controls.ContentControl label;
 
+        /// <summary>
+        /// The header panel this tab sits in (null until the tab is laid out in a tab control).
+        /// </summary>
+        public DragTabPanel TabPanel => VisualTreeHelper.GetParent(this) as DragTabPanel;
+
 #region 构造函数
 
         /// <summary>

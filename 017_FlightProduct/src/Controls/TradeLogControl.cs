@@ -67,7 +67,7 @@ namespace Flight.Product.Controls
         /// </summary>
         /// <param name="accounts">加载账户的日志，Null则为全部加载</param>
         /// <param name="allLogs">是否堆叠账户的日志</param>
-        public TradeLogControl(List<BrokerAccount> accounts, bool allLogs = false)
+        public TradeLogControl(List<BrokerAccount> accounts, bool isCleanVisible = false)
         {
             _objLock = new object();
             defaultLogText = "暂无交易记录";

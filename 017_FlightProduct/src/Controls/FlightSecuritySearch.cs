@@ -75,8 +75,9 @@ namespace Flight.Product.Controls
             root.ColumnDefinitions.Add(column);
             root.ColumnDefinitions.Add(second_column);
             root.RowDefinitions.Add(row);
-            root.AddChildFLight(txtMain, 0, 0);
-            root.AddChildFLight(lblLockImage, 0, 1);
+            root.Children.Add(txtMain);
+            System.Windows.Controls.Grid.SetColumn(lblLockImage, 1);
+            root.Children.Add(lblLockImage);
 
             searchResult = new FlightCodeResults();
             searchResult.CodeSelected += SearchResult_CodeSelected;

@@ -15,7 +15,7 @@ namespace Privotec.Sdk
     {
         private const double ArrowSize = 5;
 
-        public static UIElement GetTipPopupChild(UIElement content, double width, double height)
+        public static UIElement GetTipPopupChild(this UIElement content, double width, double height)
         {
             return MakeTip(content, width, height, false);
         }

@@ -17,6 +17,11 @@ namespace Flight.BusinessModule
     /// </summary>
     public class QueryConfigsManager
     {
+        /// <summary>
+        /// Width of a grid's account column (the multi-account grids' first column).
+        /// </summary>
+        public const int BrokerAccountDataGridColumnWidth = 146;
+
         #region 枚举类型
 
         /// <summary>

@@ -24,6 +24,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Collections.Concurrent;
+using Separator = System.Windows.Controls.Separator;
 
 namespace Flight.Product
 {
@@ -113,10 +114,10 @@ namespace Flight.Product
             QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryWidgetName.当前损盈单, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
 
             var block = new Grid() { Name = GetType().Name + "_block" }; ;
-            BackgroundKey.SetGridBackgroundKey(block, BrushKeys.F1);
+            GridExtension.SetBackgroundKey(block, BrushKeys.F1);
             var panel = new DockPanel() { LastChildFill = true };
             panelOperateBtns = new StackPanel { Height = 38, Orientation = Orientation.Horizontal, FlowDirection = FlowDirection.RightToLeft, Margin = new Thickness(0, 0, 8, 0) };
-            PanelExtension.SetBackgroundKey(panelOperateBtns, ColorKeys.BackgroundDeepKey);
+            PanelExtension.SetBackgroundKey(panelOperateBtns, BrushKeys.F0);
 
             // Buttons flow right to left, so the first added sits rightmost. Delete starts hidden
             // because the initial view is running.
@@ -293,7 +294,7 @@ namespace Flight.Product
         {
             Dictionary<string, string> columnsMap = new Dictionary<string, string>();
             columnsMap.Add("账户", "期商账号");
-            QueryStyle.GenerateDataGrid(widgetConfigKey, columnConfigs, ref dataGrid, true, columnsMap,isDataTableStorage : false);
+            QueryStyle.GenerateDataGrid(widgetConfigKey, columnConfigs, ref dataGrid, true, columnsMap);
 
             foreach (ColumnConfig config in columnConfigs)
             {

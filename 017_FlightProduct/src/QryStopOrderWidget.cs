@@ -2,6 +2,7 @@ using Flight.API;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Product.Controls;
+using Flight.Sdk;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using System;

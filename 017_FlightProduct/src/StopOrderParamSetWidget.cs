@@ -628,9 +628,9 @@ namespace Flight.Product
             // The stored per-variety set is reset before the current entries are written back one
             // by one.
             SettingManager.Instance.ResetModify(product, "Stop-LossProfitPointSet");
-            foreach (var (key, value) in _dicMarketVarietyPoint)
+            foreach (var (key, value) in _dicMarketVarietyPoint.Select(p => (p.Key, p.Value)))
             {
-                foreach (var (varietyCode, str) in value)
+                foreach (var (varietyCode, str) in value.Select(p => (p.Key, p.Value)))
                 {
                     var arr = str.Split('|');
                     // An entry equal to the global pair, e.g. "5|10" when the globals are 5 and
@@ -916,9 +916,9 @@ namespace Flight.Product
             // The cache is rebuilt into a new dictionary. Entries that are not of the form "a|b"
             // are left out, and markets with no valid entries disappear.
             var dic = new Dictionary<string, Dictionary<string, string>>();
-            foreach (var (marketKey, dicValue) in _dicMarketVarietyPoint)
+            foreach (var (marketKey, dicValue) in _dicMarketVarietyPoint.Select(p => (p.Key, p.Value)))
             {
-                foreach (var (varietyKey, pointStr) in dicValue.ToList())
+                foreach (var (varietyKey, pointStr) in dicValue.Select(p => (p.Key, p.Value)).ToList())
                 {
                     var arr = pointStr.Split('|');
                     if (arr.Length == 2)

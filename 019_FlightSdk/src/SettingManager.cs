@@ -2,6 +2,7 @@ using Flight.Base;
 using Privotec.Util;
 using System;
 using System.IO;
+using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using System.Xml;
 
@@ -75,6 +76,84 @@ namespace Flight.Sdk
         public void SetValue(string key, string value, ProductClass productClass)
         {
             SetValue(ForProduct(key, productClass), value);
+        }
+
+        /// <summary>
+        /// Empties the per-variety list the key names (ConfigureKeys.OverPriceSet or
+        /// StopLossProfitPointSet), before the caller writes back the entries that differ from the
+        /// global values. One list serves every product class.
+        /// </summary>
+        public void ResetModify(ProductClass productClass, string key)
+        {
+            Jalsavan.Sdk.AppService.ConfigAccessor.SetProperty(VarietyPointList(key), new List<VarietyPointRecord>());
+        }
+
+        /// <summary>
+        /// Sets a variety's over-price ticks ("buy|sell") on the market (the exchange's description),
+        /// as SettingHelpers.GetOverPricePoint reads them.
+        /// </summary>
+        public void UpdateOverPrice(string market, string variety, string value)
+        {
+            UpdateVarietyPoint(ConfigureKeys.OverPriceSet, market, variety, value);
+        }
+
+        /// <summary>
+        /// Sets a variety's stop-loss and take-profit ticks ("loss|profit") on the market.
+        /// </summary>
+        public void UpdateStopLossProfitPoint(string market, string variety, string value)
+        {
+            UpdateVarietyPoint(ConfigureKeys.StopLossProfitPointSet, market, variety, value);
+        }
+
+        /// <summary>
+        /// The market's per-variety over-price ticks, variety to "buy|sell".
+        /// </summary>
+        public Dictionary<string, string> GetOverPriceByMarketName(string market)
+        {
+            return VarietyPoints(ConfigureKeys.OverPriceSet, market);
+        }
+
+        /// <summary>
+        /// The market's per-variety stop ticks, variety to "loss|profit".
+        /// </summary>
+        public Dictionary<string, string> GetStopLossProfitPoint(string market)
+        {
+            return VarietyPoints(ConfigureKeys.StopLossProfitPointSet, market);
+        }
+
+        private static Expression<Func<TradeSettings, List<VarietyPointRecord>>> VarietyPointList(string key)
+        {
+            switch (key)
+            {
+                case ConfigureKeys.OverPriceSet:
+                    return s => s.Common.OverPriceSet;
+                case ConfigureKeys.StopLossProfitPointSet:
+                    return s => s.Common.StopLossProfitPointSet;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(key), key, null);
+            }
+        }
+
+        private static void UpdateVarietyPoint(string key, string market, string variety, string value)
+        {
+            var list = new List<VarietyPointRecord>(Jalsavan.Sdk.AppService.ConfigAccessor.GetProperty(VarietyPointList(key)) ?? new List<VarietyPointRecord>());
+            var record = list.Find(r => r.Exchange == market && r.Variety == variety);
+            if (record == null)
+            {
+                list.Add(new VarietyPointRecord { Exchange = market, Variety = variety, Value = value });
+            }
+            else
+            {
+                record.Value = value;
+            }
+            Jalsavan.Sdk.AppService.ConfigAccessor.SetProperty(VarietyPointList(key), list);
+        }
+
+        private static Dictionary<string, string> VarietyPoints(string key, string market)
+        {
+            var points = new Dictionary<string, string>();
+            Jalsavan.Sdk.AppService.ConfigAccessor.GetProperty(VarietyPointList(key))?.FindAll(r => r.Exchange == market).ForEach(r => points[r.Variety] = r.Value);
+            return points;
         }
 
         /// <summary>

@@ -350,14 +350,6 @@ namespace Privotec.DrawLineTool.UIControl
             }, immediately || toTriggerEventOnly);
         }
 
-        /// <summary>
-        /// Flight.Base's result form of the rule, run at once like the one above.
-        /// </summary>
-        public void SetValidateRule(Func<string, Flight.Base.ResultInfo> funcRule)
-        {
-            SetValidateRule(funcRule, true);
-        }
-
         public void SetValidateRule(Func<string, ResultInfo> funcRule)
         {
             ValidateRule = funcRule;

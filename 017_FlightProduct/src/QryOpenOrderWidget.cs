@@ -654,7 +654,7 @@ namespace Flight.Product
                 cachOrderInfos = cachOrderInfos.OrderByTime();
 
                 dataTable.BeginLoadData();
-                dataTable.UpdateDataTable(cachOrderInfos, BuildRow);
+                QueryStyle.UpdateDataTable(dataTable, cachOrderInfos, BuildRow);
                 dataTable.EndLoadData();
                 dataGrid.ItemsSource = dataTable.DefaultView;
                 // _currentOrders is replaced only after the table is rebuilt from the same

@@ -1116,7 +1116,7 @@ namespace Flight.Product
                 // Analysis starts from the authorization's start time.
                 accountAnalyze.DefaultStartTime = account.starttime;
                 accountAnalyze.IsBackgroundAnalyze = isBackgroundAnalyze;
-                accountAnalyze.StartAnalyzeAsync(isClearPositionLimitBackup: false);
+                accountAnalyze.StartAnalyzeAsync(false);
                 // Progress, error and success are forwarded to console events for other views.
                 accountAnalyze.RequestSettlementProgressing += (value) => { AppService.ConsoleEvent.InvokeAccountAnalyzing(value); };
                 accountAnalyze.RequestSettlementError += (value) => { AppService.ConsoleEvent.InvokeAccountAnalyzeError(); };

@@ -439,6 +439,24 @@ namespace Flight.Product
             this.Visibility = Visibility.Collapsed;
         }
 
+        /// <summary>
+        /// The one way a host request (the chart's trade button, an FTI request) brings the window
+        /// forward: its widget back in place, shown, restored from the taskbar and activated.
+        /// </summary>
+        public void ActivateFromExternalRequest()
+        {
+            AddTradeMainWidget();
+            if (!IsVisible)
+            {
+                Show();
+            }
+            if (WindowState == WindowState.Minimized)
+            {
+                WindowState = WindowState.Normal;
+            }
+            Activate();
+        }
+
         public void AddTradeMainWidget()
         {
             if (!_mainPanel.Children.Contains(tradeMainWidget))

@@ -256,7 +256,7 @@ namespace Flight.Product.TradeLogic
 
                 APMTradeLogin.TradeLoginSuccess(NewProtocol.CurrentToken.Info.UserID, company.CompanyName, counter);
                 //上传活动进度
-                ActivityManager.UploadActivitiesProgress(false);
+                ActivityManager.UploadActivitiesProgress(account, false);
             }
             else
             {

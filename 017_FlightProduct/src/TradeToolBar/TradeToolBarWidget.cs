@@ -103,6 +103,98 @@ namespace Flight.Product.TradeToolBar
         }
 
         /// <summary>
+        /// The bar under the chart: the main account and its available funds, the linked contract
+        /// with its lock, limit, position and profit, the volume and price boxes, and the buy,
+        /// sell, close, back-hand, cancel and position buttons. It follows the main account, the
+        /// main contract, its quotes, positions, open orders and the trade settings it prices and
+        /// sizes by (Dispose undoes each subscription).
+        /// </summary>
+        public TradeToolBarWidget()
+        {
+            _gridBar = new Grid { Height = 36 };
+            _mainTradeAccountSelectControl = new MainTradeAccountSelectControl { VerticalAlignment = VerticalAlignment.Center };
+            _lblAvailableProperty = NewLabel("（可用：******元）");
+            _iconSee = NewIcon("GeometryGroup.See");
+            _iconUnsee = NewIcon("GeometryGroup.UnSee");
+            _lblIconSee = NewLabel(null);
+            _lblIconSee.Cursor = Cursors.Hand;
+            _iconlock = NewIcon("GeometryGroup.Lock");
+            _iconUnlock = NewIcon("GeometryGroup.UnLock");
+            _lblImage = NewLabel(null);
+            _lblImage.Cursor = Cursors.Hand;
+            _lblSymbol = NewLabel(null);
+            _lblLimitPosition = NewLabel(null);
+            _lblPosition = NewLabel(null);
+            _lblProfit = NewLabel(null);
+            _inputVolume = new FlightNumberTextBoxSpin(999999, 1) { Text = "1", Width = 80, Height = 24, Margin = new Thickness(5, 0, 5, 0) };
+            _iconRefresh = NewIcon("GeometryGroup.TradeRefresh");
+            _iconRefresh.Cursor = Cursors.Hand;
+            _btnLong = new TradeButton(TradeButtonType.Buy) { Margin = new Thickness(2, 0, 2, 0), MinWidth = 80, Height = 26 };
+            _btnShort = new TradeButton(TradeButtonType.Sell) { Margin = new Thickness(2, 0, 2, 0), MinWidth = 80, Height = 26 };
+            _btnClose = new TradeButton(TradeButtonType.Close) { Margin = new Thickness(2, 0, 2, 0), MinWidth = 80, Height = 26 };
+            _btnCloseShort = new TradeButton(TradeButtonType.Close) { Margin = new Thickness(2, 0, 2, 0), MinWidth = 80, Height = 26, Visibility = Visibility.Collapsed };
+            _btnBackHand = new StopMarkButton { Content = "反手", Margin = new Thickness(2, 0, 2, 0), Height = 26, Visibility = Visibility.Collapsed };
+            _btnCancel = new Button { Content = "撤单", Margin = new Thickness(2, 0, 2, 0), Height = 26, IsEnabled = false };
+            _btnPosition = new Button { Content = "持仓", Margin = new Thickness(2, 0, 2, 0), Height = 26 };
+            _iconClose = NewIcon("GeometryGroup.CloseBtn");
+            _iconClose.Cursor = Cursors.Hand;
+
+            Content = InitGrid();
+            BindingEvents();
+            Loaded += OnTradeToolBarLoaded;
+
+            AppService.GetService<Privotec.Interface.ITradeCallerManagerService>().MainTraderChanged += TradeCallerManager_MainTraderChanged;
+            QuoteManager.Instance.ReadyDataed += OnDepthMarketEventHandler;
+            AppService.ConsoleEvent.MainCodeChanged += OnMainCodeChanged;
+            AppService.ConsoleEvent.OnLockCodeEvent += ChangeLockState;
+            AppService.ConsoleEvent.PositionUpdatedToTradetoolbar += OnPositionUpdate;
+            AppService.ConsoleEvent.OpenOrderUpdatedToTradetoolbar += OnEffectOrderChanged;
+            AppService.ConsoleEvent.SettingsUpdateToTradetoolBar += OnSettingsUpdateToTradetoolBar;
+            AppService.TradeDataCenter.OnAssetInfoChanged += Instance_OnAssetInfoChanged;
+
+            foreach (var productClass in new[] { ProductClass.Future, ProductClass.Option })
+            {
+                AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, productClass, OnDefaultOrderPriceChanged);
+                AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, productClass, OnOverPriceBasicPriceChanged);
+                AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, productClass, OnLotsTypeChanged);
+                AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, productClass, OnMoneyPercentEnabledChanged);
+                AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, productClass, OnMoneyPercentChanged);
+                AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, productClass, OnGlobalPointsLotsChanged);
+                AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, productClass, OnStopAutoWhenOpen);
+                AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopDefaultStrategy, productClass, OnStopDefaultStrategy);
+                AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LossGlobalPoint, productClass, UpdateButtonIconMark);
+                AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, productClass, UpdateButtonIconMark);
+            }
+            AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(config => config.Common.DefaultLotsPointSet, OnGlobalPointsLotsChanged);
+            AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(config => config.Common.StopLossProfitPointSet, UpdateButtonIconMark);
+            AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(config => config.Common.OverPriceSet, OnOverPriceSetChanged);
+            AppService.ConfigAccessor.Subscribe<TradeSettings, bool>(config => config.Common.MarketEquity, OnMarketEquityChanged);
+        }
+
+        private static Label NewLabel(string content)
+        {
+            return new Label
+            {
+                Content = content,
+                Padding = new Thickness(0),
+                Margin = new Thickness(5, 0, 0, 0),
+                VerticalAlignment = VerticalAlignment.Center,
+                VerticalContentAlignment = VerticalAlignment.Center
+            };
+        }
+
+        private static PrivotecIcon NewIcon(string geometryKey)
+        {
+            return new PrivotecIcon(geometryKey, BrushKeys.C2, BrushKeys.C1)
+            {
+                Width = 14,
+                Height = 14,
+                Margin = new Thickness(5, 0, 5, 0),
+                VerticalAlignment = VerticalAlignment.Center
+            };
+        }
+
+        /// <summary>
         /// 交易权限发生了变化
         /// </summary>
         private void OnMarketEquityChanged()

@@ -335,6 +335,12 @@ namespace Product.Data
             return new TradeStatusInfo();
         }
 
+        public Task<ResultInfo> AddTrdSubscribe(AddTrdSubsArg arg)
+        {
+            var tc = AppService.GetService<ITradeCallerManagerService>().Get(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount());
+            return tc != null ? tc.AddTrdSubscribe(arg) : Task.FromResult(new ResultInfo(-1, "未登录交易账户"));
+        }
+
         public async Task<ResultInfo<List<QueryCustomizedRateRsp>>> GetCustomizedRate(GetCustomizedRateArg arg)
         {
             var tc = AppService.GetService<ITradeCallerManagerService>().Get(arg.BrokerAccount);

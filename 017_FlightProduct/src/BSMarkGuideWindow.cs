@@ -90,7 +90,7 @@ namespace Flight.Product
                     if (result == false)
                         return;
                 }
-                Jalsavan.Sdk.AppService.GetService<ITradeEntryService>().SendMessageWithLogin(StartType.SAConsumerRishBtn, MsgType.FTDBSMarkerOpen);
+                Jalsavan.Sdk.AppService.GetService<ITradeEntryService>().SendMessageWithLogin(StartType.SAConsumerRishBtn, MsgType.FTDBSMarkerOpen, "");
             }
         }
 

@@ -10,7 +10,7 @@ namespace Flight.Product
 
         public const int None = ConnectStatus.LoginFailed;
 
-        // the multi-account control's names for the three states
+        // the multi-account status icon's names for the three states
         public const int logined = ConnectStatus.LoginSuccess, logging_1 = ConnectStatus.Connect, sessionfailed = ConnectStatus.LoginFailed;
     }
 }

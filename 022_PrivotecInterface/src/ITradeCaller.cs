@@ -138,6 +138,12 @@ namespace Privotec.Interface
         TradeStatusInfo GetContractStatus(GetContractStatusArg arg);
 
         /// <summary>
+        /// Subscribes the quotes of this caller's contracts in the given groups ("F.SHFE"), in
+        /// place of the groups asked before.
+        /// </summary>
+        Task<ResultInfo> AddTrdSubscribe(AddTrdSubsArg arg);
+
+        /// <summary>
         /// 设置合约信息
         /// </summary>
         /// <param name="infos">合约信息</param>

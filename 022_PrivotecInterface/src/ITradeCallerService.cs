@@ -93,6 +93,12 @@ namespace Privotec.Interface
         TradeStatusInfo GetContractStatus(GetContractStatusArg arg);
 
         /// <summary>
+        /// Follows contract groups ("F.SHFE") on the main trade caller: the quotes of its contracts
+        /// in those groups are subscribed.
+        /// </summary>
+        Task<ResultInfo> AddTrdSubscribe(AddTrdSubsArg arg);
+
+        /// <summary>
         /// 获取合约信息
         /// </summary>
         /// <param name="arg">参数</param>

@@ -347,7 +347,7 @@ namespace Flight.Product.TradeLogic
             if (trade == null || trade.IsGetContractInfosFromPrivotec())
             {
                 await tRet;
-                var initSucced = await QuerySupport.InitTradeContractInfosByQuotesAsync(supportOption, supportArbitrage, supportStockOption).ConfigureAwait(false);
+                var initSucced = await QuerySupport.InitTradeContractInfos(supportOption, supportArbitrage, supportStockOption).ConfigureAwait(false);
                 if (trade != null)
                 {
                     APMTradeLogin.MarkLoginStep(TradeLoginStep.InitAPI);

@@ -1535,6 +1535,24 @@ namespace Flight.TradeCenter
         public TradeStatusInfo GetContractStatus(GetContractStatusArg arg) => new TradeStatusInfo { TradeStatus = GetContractStatus(arg.Symbol) };
 
         /// <summary>
+        /// The contracts of the counter in the asked groups ("F.SHFE": class code and exchange) get
+        /// their quotes subscribed on the quote front under this caller's request, which replaces
+        /// the groups asked before.
+        /// </summary>
+        public Task<ResultInfo> AddTrdSubscribe(AddTrdSubsArg arg)
+        {
+            if (!(this.adapter is ITradeCache cache) || cache.ContractDict == null)
+            {
+                return Task.FromResult(new ResultInfo(-1, "合约信息未初始化"));
+            }
+            var groups = new HashSet<string>(arg?.Symbol ?? new List<string>());
+            var codes = cache.ContractDict.Values.Where(c => groups.Contains($"{c.ProductClass.ToCode()}.{c.Exchange}")).Select(c => new Code_F(c.Symbol)).ToList();
+            Flight.Quote.QuoteManager.Instance.QuoteRequestUnSub(GetHashCode());
+            Flight.Quote.QuoteManager.Instance.QuoteRequestSub(GetHashCode(), codes, null);
+            return Task.FromResult(new ResultInfo(0, "OK"));
+        }
+
+        /// <summary>
         /// The adapters here keep no commission dictionary; commissions are asked per call.
         /// </summary>
         public void InitAdapterCommisionDict() { }

@@ -256,7 +256,7 @@ namespace Flight.Product.TradeLogic
 
                 APMTradeLogin.TradeLoginSuccess(NewProtocol.CurrentToken.Info.UserID, company.CompanyName, counter);
                 //上传活动进度
-                ActivityManager.UploadActivitiesProgress(false);
+                ActivityManager.UploadActivitiesProgress(account, false);
             }
             else
             {
@@ -347,7 +347,7 @@ namespace Flight.Product.TradeLogic
             if (trade == null || trade.IsGetContractInfosFromPrivotec())
             {
                 await tRet;
-                var initSucced = await QuerySupport.InitTradeContractInfosByQuotesAsync(supportOption, supportArbitrage, supportStockOption).ConfigureAwait(false);
+                var initSucced = await QuerySupport.InitTradeContractInfos(supportOption, supportArbitrage, supportStockOption).ConfigureAwait(false);
                 if (trade != null)
                 {
                     APMTradeLogin.MarkLoginStep(TradeLoginStep.InitAPI);

@@ -482,7 +482,7 @@ namespace Flight.Product
             IWidgetConext context = null,
             Flight.Base.BrokerAccount account = null,
             MultiDataGroupType groupType = MultiDataGroupType.Detail,
-            Flight.Base.TradeGroup group = null) : base(context, account, groupType, group)
+            Flight.Base.TradeGroup group = null) : base(group, account, groupType, null)
         {
             ShowType = ShowType.Detail;
            
@@ -494,154 +494,154 @@ namespace Flight.Product
             {
                 Name="账户编号",
                 ID=30027,
-                 IsVisible=false
+                 Visibility=Visibility.Collapsed
             },
             new ColumnConfig()
             {
                 Name="账户",
                 ID=30000,
-                 Width="100"
+                 Width=100
             },
             new ColumnConfig()
             {
                 Name="期商账号",
                 ID=30007,
-                 Width="80"
+                 Width=80
             },
             new ColumnConfig()
             {
                 Name="品种",
                 ID=30031,
-                 Width="50",
-                IsVisible=false
+                 Width=50,
+                Visibility=Visibility.Collapsed
             },
              new ColumnConfig()
             {
                 Name="合约",
                 ID=30038,
-                 Width="80"
+                 Width=80
             },
             new ColumnConfig()
             {
                 Name="证券代码",
                 ID=30060,
-                 Width="80",
-                 IsVisible=false
+                 Width=80,
+                 Visibility=Visibility.Collapsed
             },
              new ColumnConfig()
             {
                 Name="证券名称",
                 ID=30028,
-                 Width="70",
-                 IsVisible=false
+                 Width=70,
+                 Visibility=Visibility.Collapsed
             },
             new ColumnConfig()
             {
                 Name="名称",
                 ID=30015,
-                 Width="70",
-                IsVisible=false
+                 Width=70,
+                Visibility=Visibility.Collapsed
             },
              new ColumnConfig()
             {
                 Name="成交编号",
                 ID=30018,
-                Width="65",
-                 IsVisible=false
+                Width=65,
+                 Visibility=Visibility.Collapsed
             },
             new ColumnConfig()
             {
                     Name="时间",
                  ID=30027,
-                Width="80",
-                 IsVisible=false
+                Width=80,
+                 Visibility=Visibility.Collapsed
                    },
 
            new ColumnConfig()
             {
                 Name="成交时间",
                 ID=30027,
-                Width="80"
+                Width=80
             },
             new ColumnConfig()
             {
                 Name="买卖",
                 ID=30004,
-                Width="50"
+                Width=50
             },
              new ColumnConfig()
             {
                 Name="状态",
                 ID=30029,
-                Width="70",
-                 IsVisible=false
+                Width=70,
+                 Visibility=Visibility.Collapsed
             },
             new ColumnConfig()
             {
                 Name="开平",
                 ID=30005,
-                 Width="50"
+                 Width=50
             },
             new ColumnConfig()
             {
                 Name="投保",
                 ID=30003,
-                Width="50"
+                Width=50
             },
              new ColumnConfig()
             {
                 Name="成交价",
                 ID=30006,
-                Width="50"
+                Width=50
             },
              new ColumnConfig()
             {
                 Name="成交价格",
                 ID=30041,
-                 Width="80"
+                 Width=80
             },
              new ColumnConfig()
             {
                 Name="成交量",
                 ID=30009,
-                 Width="65"
+                 Width=65
             },
             new ColumnConfig()
             {
                 Name="成交数量",
                 ID=30009,
-                 Width="65"
+                 Width=65
             },
              new ColumnConfig()
             {
                 Name="成交金额",
                 ID=30010,
-                 Width="80"
+                 Width=80
             },
             new ColumnConfig()
             {
                 Name="平仓盈亏(逐笔)",
                 ID=30046,
-                Width="90"
+                Width=90
             },
             new ColumnConfig()
             {
                 Name="手续费",
                 ID=30008,
-                Width="50"
+                Width=50
             },
 
             new ColumnConfig()
             {
                 Name="成交单号",
                 ID=0,
-                IsVisible=false
+                Visibility=Visibility.Collapsed
             },
             new ColumnConfig()
             {
                 Name="主场号",
                 ID=0,
-                IsVisible=false
+                Visibility=Visibility.Collapsed
             }
 
         };

@@ -411,6 +411,29 @@ public partial class StockOptionQryContractWidget : Flight.Product.Controls.Widg
         }
     }
 
+    /// <summary>
+    /// Finds the code's row in the contract list, selects and shows it, and asks for its margin
+    /// and fee rates; a code not in the list changes nothing.
+    /// </summary>
+    private async Task ChangeCode(Code_F code) {
+        var index = contractInfos?.FindIndex(x => x.Symbol == code.InstrumentId) ?? -1;
+        if (index < 0 || index >= dataTable.Rows.Count || _isQueryRate) {
+            return;
+        }
+
+        var rowView = dataTable.DefaultView.Cast<DataRowView>().FirstOrDefault(x => x.Row == dataTable.Rows[index]);
+        dataGrid.SelectedItem = rowView;
+        if (rowView != null) {
+            dataGrid.ScrollIntoView(rowView);
+        }
+
+        _isQueryRate = true;
+        var account = AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount();
+        await ReqMarginRate(new GetContractMarginArg { Symbol = code.InstrumentId, Exchange = code.Exchange, ProductClass = code.ProductClass, BrokerAccount = account });
+        await ReqCommisionRate(new GetContractCommisionArg { Symbol = code.InstrumentId, Exchange = code.Exchange, BrokerAccount = account });
+        _isQueryRate = false;
+    }
+
     public void Dispose() {
         AppService.GetService<IConsoleEventService>().StockOptionProductClassChanged -= Instance_StockOptionProductClassChanged;
         dataTable.Dispose();

@@ -98,6 +98,39 @@ namespace Flight.Sdk
             return record != null ? record.Value : Jalsavan.Sdk.AppService.ConfigAccessor.GetTradeSettingProperty<int>(s => s.GlobalPointsLots, productClass).ToString();
         }
 
+        /// <summary>
+        /// Drops the stored per-variety default lots (DefaultLots-TypeLots); the default lots page
+        /// then writes back the rows that differ from the global lots.
+        /// </summary>
+        public void ResetLots(ProductClass productClass)
+        {
+            Jalsavan.Sdk.AppService.ConfigAccessor.SetProperty<TradeSettings, System.Collections.Generic.List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, new System.Collections.Generic.List<VarietyPointRecord>());
+        }
+
+        /// <summary>
+        /// Sets the variety's default lots, replacing a value stored before.
+        /// </summary>
+        public void UpdateDefaultLots(string variety, string lots)
+        {
+            var records = new System.Collections.Generic.List<VarietyPointRecord>(Jalsavan.Sdk.AppService.ConfigAccessor.GetProperty<TradeSettings, System.Collections.Generic.List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet) ?? new System.Collections.Generic.List<VarietyPointRecord>());
+            records.RemoveAll(r => r.Variety == variety);
+            records.Add(new VarietyPointRecord { Variety = variety, Value = lots });
+            Jalsavan.Sdk.AppService.ConfigAccessor.SetProperty<TradeSettings, System.Collections.Generic.List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, records);
+        }
+
+        /// <summary>
+        /// Every stored per-variety default lots value, by variety.
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, string> GetAllLots()
+        {
+            var lots = new System.Collections.Generic.Dictionary<string, string>();
+            foreach (var record in Jalsavan.Sdk.AppService.ConfigAccessor.GetProperty<TradeSettings, System.Collections.Generic.List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet) ?? new System.Collections.Generic.List<VarietyPointRecord>())
+            {
+                lots[record.Variety] = record.Value;
+            }
+            return lots;
+        }
+
         private XmlDocument Document()
         {
             if (_doc == null)

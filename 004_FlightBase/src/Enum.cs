@@ -1147,6 +1147,8 @@ public enum StopType
     NaActive = 5, // the tool bar's position tags count stop orders of this type apart from take-profit and stop-loss
     // 017's stop grid: break-even, and the stop-loss that carries a tracking unit (the condition window attaches it only to the stop-loss)
     [Description("保本")] BreakEven = BreakEvent, [Description("止损")] LPRT = StopLoss,
+    // 017's stop windows: the break-even tab, and the price input's take-profit (its fixed "profit" label when the position gains) and stop-loss (its fixed "loss" label when the position loses)
+    [Description("保本")] StopProtection = BreakEvent, [Description("止盈")] WholePart = StopProfit, [Description("止损")] MarginPart = StopLoss,
 }
 
 /// <summary>

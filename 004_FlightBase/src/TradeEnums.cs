@@ -43,6 +43,7 @@ namespace Flight.Base
         AllProduct = All, Common = Futures, QiHuo = Futures, StockF = Options, LME_Options = Options, Spread = Combination, 股票期权 = StockOption,
         // classes 017's trade board and mouse order board name; the commit holds no value for them
         TianXuan = 20, CBBC = 21,
+        OnlyAmount = 22, // 017's price input: a class whose stops are entered only as an amount; the commit holds no value
     }
 
     /// <summary>

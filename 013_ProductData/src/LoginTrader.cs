@@ -257,6 +257,7 @@ namespace Product.Data
             ResultInfo result = await ReqLogin(_tradeCaller, adapterCfg).ConfigureAwait(false);
             if (result.ErrorNo == 0)
             {
+                InitQuotor(counter, addressItem, adapterCfg);
                 APMTradeLogin.TradeLoginSuccess(CurrentToken.Info.UserID, company.CompanyName, counter);
                 ActivityManager.UploadActivitiesProgress(account, false);
             }
@@ -267,6 +268,33 @@ namespace Product.Data
                 APMTradeLogin.TradeLoginFailed(CurrentToken.Info.UserID, "ReqLogin", result.ErrorNo.ToString(), result.ErrorMsg, company, counter, adapterCfg.Address);
             }
             return new ResultInfo<ITradeCaller>(result.ErrorNo, result.ErrorMsg, _tradeCaller);
+        }
+
+        /// <summary>
+        /// The platform product also takes its quotes from the counter's own quote front: it is
+        /// loaded beside the trade connection, with the configuration the trade window's
+        /// LoginTrader.InitQuotor builds.
+        /// </summary>
+        private static void InitQuotor(Counter counter, ApiInfo apiInfo, TradeAdapterCfg cfg)
+        {
+            if (Flight.API.ApiController.Instance.ProductType != Flight.API.ProductType.期权)
+            {
+                return;
+            }
+            var quotorCfg = new Flight.Quote.QuoteAdapterCfg
+            {
+                Address = apiInfo.QuoteIP,
+                BrokerAccount = cfg.BrokerAccount,
+                Auth = cfg.AuthFile,
+                Password = cfg.Password,
+                IsFens = apiInfo.IsFens
+            };
+            if (counter.Extension != null && counter.Extension.IsQuoteNeedSafeMode)
+            {
+                quotorCfg.SafeMode = counter.Extension.SafeMode;
+                quotorCfg.CommuPassword = counter.Extension.Password;
+            }
+            Flight.Quote.QuoteManager.Instance.Load(counter.CounterType, quotorCfg);
         }
 
         private async Task<ResultInfo> CheckSupportCondiOrder(BrokerAccount account)

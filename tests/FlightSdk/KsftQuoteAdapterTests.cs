@@ -23,7 +23,7 @@ namespace FlightSdkTests
 
         public void Dispose() => _web.Dispose();
 
-        [Fact(Skip = AppServiceStart.Waits)]
+        [Fact]
         public async Task ZhengzhouTickArrivesUnderItsThreeDigitCode()
         {
             Assert.True(await VarietyManager.InitVariety());

@@ -25,7 +25,7 @@ namespace FlightSdkTests
         /// is handed the cached quote at once, and the counter subscription ends only when the last
         /// screen lets go.
         /// </summary>
-        [Fact(Skip = AppServiceStart.Waits)]
+        [Fact]
         public void SubscriptionIsCountedPerRequester()
         {
             var product = ApiController.Instance.ProductType;
@@ -68,7 +68,7 @@ namespace FlightSdkTests
         /// The match price (the middle of bid and ask) snaps to the variety's tick: down for a sell,
         /// one tick up for a buy (rebar's tick, 1, from the web services' varieties).
         /// </summary>
-        [Fact(Skip = AppServiceStart.Waits)]
+        [Fact]
         public async Task MatchPriceSnapsToTheTick()
         {
             using (new WebStandIn())

@@ -10,15 +10,10 @@ namespace Tests.Jalsavan
     /// the quote stand-in), started as happ.exe --bu starts a window process. The collection runs
     /// first (AppServiceFirst), so that data process is up before any other test touches
     /// AppService, and it lives until the run ends.
-    /// They are skipped for now: AppService's static constructor registers 017's
-    /// Flight.Product.StopInteractHelper by name in every process and throws while that class is
-    /// not built. They pass once it is (remove the Skip then).
     /// </summary>
     [CollectionDefinition(Name, DisableParallelization = true)]
     public class AppServiceStart : ICollectionFixture<FutureProDataProcessFixture>
     {
         public const string Name = "AppService window process";
-
-        public const string Waits = "AppService cannot start until 017's StopInteractHelper builds";
     }
 }

@@ -16,7 +16,7 @@ namespace Tests.Jalsavan
 
         public void Dispose() => _web.Dispose();
 
-        [Fact(Skip = AppServiceStart.Waits)]
+        [Fact]
         public async Task CodesTakeTheirVarietysExchangeAndItsCodeForm()
         {
             Assert.True(await VarietyManager.InitVariety());

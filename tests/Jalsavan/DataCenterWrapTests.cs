@@ -27,7 +27,7 @@ namespace Tests.Jalsavan
             _dataProcess = dataProcess;
         }
 
-        [Fact(Skip = AppServiceStart.Waits)]
+        [Fact]
         public async Task SnapshotAndSubscriptionPushComeThroughAppService()
         {
             var fields = new List<QuoteField> { QuoteFields.latest };
@@ -54,7 +54,7 @@ namespace Tests.Jalsavan
         /// The exchange's spread codes and the quote server's, mapped from the arbitrage markets'
         /// lists (each listed contract's original_code): both directions, and an unknown code.
         /// </summary>
-        [Fact(Skip = AppServiceStart.Waits)]
+        [Fact]
         public async Task ArbitrageCodesMapBetweenExchangeAndQuoteForms()
         {
             await ArbitrageContractManager.Instance.InitArbitrageCodeDic();
@@ -70,7 +70,7 @@ namespace Tests.Jalsavan
         /// Usage records (019's CbasCenter, batched by Privotec.Cbas) are uploaded by DataCenterWrap twenty batches at a
         /// time: the twenty-first sends all of them (GBK, Snappy, Base64) to the quote server.
         /// </summary>
-        [Fact(Skip = AppServiceStart.Waits)]
+        [Fact]
         public async Task UsageLogIsUploadedTwentyBatchesAtATime()
         {
             await DataCenterWrap.RequestRealtimeV2(Rebar, new List<QuoteField> { QuoteFields.latest });

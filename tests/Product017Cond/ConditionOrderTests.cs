@@ -22,7 +22,7 @@ namespace Tests.Product017Cond
     [Collection(AppServiceStart.Name)]
     public class ConditionOrderTests
     {
-        [Fact(Skip = AppServiceStart.Waits)]
+        [Fact]
         public async Task ADrawnConditionOrderIsBuiltOnTheTickAndRefusedBehindTheLicence()
         {
             using (new WebStandIn())

@@ -17,7 +17,7 @@ namespace Tests.Product017Cond
     /// A cloud conditional order as the chart's condition line hands it to ConditionInteractHelper,
     /// sent through the condition service, whose library (the stand-in of stubs/TradeNative) always
     /// refuses its software licence. Contract codes go through AppService (Code_F), so the test
-    /// waits with the others of that collection.
+    /// runs in that collection.
     /// </summary>
     [Collection(AppServiceStart.Name)]
     public class ConditionOrderTests

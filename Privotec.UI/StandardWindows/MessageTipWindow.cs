@@ -91,10 +91,21 @@ namespace Privotec.UI.StandardWindows
         /// </summary>
         public Button BtnLeft => actionButton;
 
+        /// <summary>
+        /// The action button's text; a tip given one shows the button whatever its layout (the
+        /// buy/sell mark guide's 一键开启).
+        /// </summary>
         public string LeftButtonText
         {
             get => actionButton.Content as string;
-            set => actionButton.Content = value;
+            set
+            {
+                actionButton.Content = value;
+                if (!string.IsNullOrEmpty(value))
+                {
+                    actionButton.Visibility = Visibility.Visible;
+                }
+            }
         }
 
         /// <summary>

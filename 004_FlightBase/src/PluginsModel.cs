@@ -66,7 +66,8 @@ namespace  Flight.Base
         Combine = 3, Cancel = 4, Modify = 5,
         [Description("开仓")] OPEN_INNER, [Description("先平后开")] CLOSE_THEN_OPEN, [Description("先开后平")] OPEN_THEN_CLOSE,
         // the open/close commands of 019's condition orders
-        [Description("开仓")] OPEN = OPEN_INNER, CLOSE_TODAY, CLOSE_YESTERDAY,
+        // (their own values: following OPEN they took 7 and 8, CLOSE_THEN_OPEN's and OPEN_THEN_CLOSE's, so a close-today order read as 先平后开)
+        [Description("开仓")] OPEN = OPEN_INNER, CLOSE_TODAY = 12, CLOSE_YESTERDAY = 13,
         [Description("开仓")] Open = OPEN_INNER, Close = 9, // 003's CondiConvert
         // the plain (GFD) command as the DIY-arbitrage state machine (015) names it
         [Description("GFD")] Order = Default, [Description("GFD")] None = Default, [Description("GFD")] OpenMarket = Default, // and 015's mouse orders

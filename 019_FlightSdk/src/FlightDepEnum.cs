@@ -57,7 +57,7 @@ namespace Flight.Sdk
         Program = none,
         KeyBoardFunction = Keyboard,
         NoKey = none,
-        组合框, // the conditional-order settings' combo box
+        组合框 = 63, // the conditional-order settings' combo box; the commit holds no value
         // names 017's boards spell: the keyboard and the mouse
         KeyBoard = Keyboard, Shortcut = Keyboard, key_shortcuts = Keyboard, MouseInput = Mouse,
         // the three-key (number) orders, the order box's price buttons, the stock-option trade summary; the commit holds no value

@@ -13,7 +13,7 @@ namespace Flight.TradeCore
     {
         public static Exchange_F GetExchange(string exchangeID)
         {
-            Exchange_F none = Exchange_F.none;
+            Exchange_F none = Exchange_F.NONE;
             // An empty or whitespace id returns none without parsing.
             if (string.IsNullOrWhiteSpace(exchangeID))
             {

@@ -1082,7 +1082,7 @@ namespace Flight.TradeCore
                     // For CFFEX and SSE, rows with the same symbol, side and hedge flag are merged
                     // into one. Average prices are weighted by non-TAS volume: 2 lots at 100 plus
                     // 3 lots at 110 give (200 + 330) / 5 = 106.
-                    if (pos.Exchange == Exchange_F.CFFEX || pos.Exchange == Exchange_F.SSE)
+                    if (pos.Exchange == Exchange_F.CFFEX || pos.Exchange == Exchange_F.SH)
                     {
                         var exist = list.Find(a => a.Symbol == pos.Symbol && a.PosSide == pos.PosSide && a.HedgeFlag == pos.HedgeFlag);
                         if (exist != null)
@@ -1185,7 +1185,7 @@ namespace Flight.TradeCore
                 // frozen, floored at 0. Elsewhere frozen volume uses up yesterday's lots first.
                 // Example: position 10, today 4, frozen 7 → yesterday's 6 run out, leaving 10 − 7
                 // = 3. With frozen 5, all 4 of today's lots stay closable.
-                if (pInfo.Exchange == Exchange_F.CFFEX || pInfo.Exchange == Exchange_F.SSE)
+                if (pInfo.Exchange == Exchange_F.CFFEX || pInfo.Exchange == Exchange_F.SH)
                 {
                     pInfo.TodayEnablePosition = Math.Max(0, pInfo.TodayPositon - pInfo.Frozen);
                 }

@@ -28,7 +28,7 @@ namespace Flight.TradeCore
 
         public static Exchange_F GetExchange(string exchangeID)
         {
-            Exchange_F none = Exchange_F.none;
+            Exchange_F none = Exchange_F.NONE;
             if (string.IsNullOrWhiteSpace(exchangeID))
             {
                 return none;

@@ -99,7 +99,7 @@ namespace Flight.TradeCore
 
         public static Flight.Base.Exchange_F GetExchange(string arg)
         {
-            Flight.Base.Exchange_F exchange = Flight.Base.Exchange_F.Unknow;
+            Flight.Base.Exchange_F exchange = Flight.Base.Exchange_F.NONE;
             switch (arg)
             {
                 case "F1":

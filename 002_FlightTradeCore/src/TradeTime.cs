@@ -16,7 +16,7 @@ namespace Flight.TradeCore
         /// <summary>
         /// Checks local clock time only, with no check of the date or weekday.
         /// </summary>
-        public static bool IsSleepingForFuture(Flight.Base.Exchange_F exchange = Flight.Base.Exchange_F.Unknow)
+        public static bool IsSleepingForFuture(Flight.Base.Exchange_F exchange = Flight.Base.Exchange_F.NONE)
         {
             TimeSpan timeOfDay = DateTime.Now.TimeOfDay;
             // The 11:30 to 13:30 midday break applies to every exchange, CFFEX included.

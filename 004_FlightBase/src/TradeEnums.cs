@@ -320,19 +320,11 @@ namespace Flight.Base
         /// 柜台市场，如OTC，直接成交
         /// </summary>
         OTCM,
-        // names the adapters spell differently
-        NONE = 0, None = 0, none = 0, Unknow = 0, Unknown = 0, X = 0, ALL = 0, 中金所 = CFFEX,
-        SSE = SH, INE = 130, GFEX = 131, 上海 = SHFE, 能源 = INE,
-        Czce = CZCE,
-        NULL = 0, SZSE = SZ, SH_IDX = SH, SZ_IDX = SZ, CBT = CBOT, ZCE = CZCE, EXCHANGE_F_CZCE = CZCE, ZheShangExchange = CZCE, EXCHANGE_F_CFE = CFFEX, CFE = CFFEX, Future_HK = HKFE,
-        Shfe = SHFE, Ine = INE, SSE_Option = SH,
-        // 013's condition and reposition orders
-        eDCE = DCE, eSHFE = SHFE, eOTC = OTCM, NONSTD = 132,
-        // 017's spellings: the Shanghai futures and Zhengzhou venues (the condition window's opening-trigger check);
-        // the two venues whose closes split today's from yesterday's (015 tests SHFE || INE; the order boards SGX || MSE, the stock-option board ShangHai || ShangHaiOption);
-        // the venue whose lots show as a point value in yuan (the variety selector names it 中金所; the stop and over-price settings HKF and QH);
-        // the standard-arbitrage venues the over-price and default-lots settings add an arbitrage row for
-        SHF = SHFE, CZC = CZCE, SGX = SHFE, MSE = INE, ShangHai = SHFE, ShangHaiOption = INE, HKF = CFFEX, QH = CFFEX, ZJ = CZCE, SF = DCE, CSE = DCE,
+        // No second names: the adapters send a venue's name (ToString) to the counters, and an
+        // enum value with two names gives either. Callers spell each venue by its one name.
+        // The commit holds no value for these (a code without a venue; the energy and Guangzhou
+        // exchanges and non-standard contracts):
+        NONE = 0, INE = 130, GFEX = 131, NONSTD = 132,
     }
 
     /// <summary>

@@ -62,7 +62,7 @@ namespace Jalsavan.Sdk
 
             // Only codes for this one exchange are rewritten; bad or empty codes and all other
             // exchanges pass through unchanged.
-            if (code.IsBad || string.IsNullOrEmpty(symbol) || !(exchange == Flight.Base.Exchange_F.ZheShangExchange))
+            if (code.IsBad || string.IsNullOrEmpty(symbol) || !(exchange == Flight.Base.Exchange_F.CZCE))
             {
                 return symbol;
             }
@@ -180,7 +180,7 @@ namespace Jalsavan.Sdk
             string arbitrageType;
             // The same variety on both legs is a calendar spread, different varieties an
             // inter-commodity spread; this exchange uses its own type names for both.
-            if (exchange == Flight.Base.Exchange_F.ZheShangExchange)
+            if (exchange == Flight.Base.Exchange_F.CZCE)
             {
                 arbitrageType = leftVariety == rightVariety ? "SPD" : "IPS";
             }

@@ -153,7 +153,7 @@ public class MainContractClass
 						// lower-cased, so they can match the VarietyCode used in
 						// InitMainContractName.
 						string kindLower =
-							marketCode == Exchange_F.EXCHANGE_F_CZCE || marketCode == Exchange_F.EXCHANGE_F_CFE
+							marketCode == Exchange_F.CZCE || marketCode == Exchange_F.CFFEX
 								? type.ToUpper()
 								: type.ToLower();
 

@@ -20,7 +20,7 @@ namespace Jalsavan.Sdk
             { Exchange_F.DCE, Markets.DaLianFutures.ToString() },
             { Exchange_F.SHFE, Markets.ShangHaiFutures.ToString() },
             { Exchange_F.INE, Markets.ShangHaiFutures.ToString() },
-            { Exchange_F.None, "" },
+            { Exchange_F.NONE, "" },
             { Exchange_F.GFEX, Markets.GuangZhouFutures.ToString() },
         };
 
@@ -31,7 +31,7 @@ namespace Jalsavan.Sdk
             { Exchange_F.DCE, Markets.DLOption.ToString() },
             { Exchange_F.SHFE, Markets.SHOption.ToString() },
             { Exchange_F.INE, Markets.SHOption.ToString() },
-            { Exchange_F.None, "" },
+            { Exchange_F.NONE, "" },
             { Exchange_F.GFEX, Markets.GZOption.ToString() },
         };
     }

@@ -44,10 +44,10 @@ namespace Jalsavan.Sdk
 
         static readonly Dictionary<string, Exchange_F> MarketStockDic = new Dictionary<string, Exchange_F>
         {
-            { Markets.ShanghaiFund.ToString(),Exchange_F.SSE},
-            { Markets.ShenzhenFund.ToString(),Exchange_F.SZSE},
-            { Markets.ShanghaiIndex.ToString(),Exchange_F.SH_IDX},
-            { Markets.ShenzhenIndex.ToString(),Exchange_F.SZ_IDX},
+            { Markets.ShanghaiFund.ToString(),Exchange_F.SH},
+            { Markets.ShenzhenFund.ToString(),Exchange_F.SZ},
+            { Markets.ShanghaiIndex.ToString(),Exchange_F.SH},
+            { Markets.ShenzhenIndex.ToString(),Exchange_F.SZ},
         };
 
         /// <summary>将通用协议代码转换成Security</summary>
@@ -811,7 +811,7 @@ namespace Jalsavan.Sdk
             var optionKind = OptionKindClass.Getinstance().OptionKinds.Find(x => x.link_code == stockCode);
             if (optionKind == null)
             {
-                return Exchange_F.NULL;
+                return Exchange_F.NONE;
             }
             return GetExchangeByMarketCode(optionKind.market_code);
         }
@@ -831,9 +831,9 @@ namespace Jalsavan.Sdk
 
         public static Exchange_F GetExchangeByMarketCode(string marketName)
         {
-            var result = Exchange_F.NULL;
+            var result = Exchange_F.NONE;
             // The market name must match a Markets enum name exactly; anything else gives
-            // Exchange_F.NULL.
+            // Exchange_F.NONE.
             foreach (var item in MarketStockDic)
             {
                 if (item.Key == marketName)

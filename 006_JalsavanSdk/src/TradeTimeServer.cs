@@ -53,7 +53,7 @@ namespace Jalsavan.Sdk
             {
                 return false;
             }
-            else if (exchange == Exchange_F.CME || exchange == Exchange_F.CBT || exchange == Exchange_F.NYMEX)
+            else if (exchange == Exchange_F.CME || exchange == Exchange_F.CBOT || exchange == Exchange_F.NYMEX)
             {
 
                 if (new TimeSpan(11, 30, 0) <= time.TimeOfDay && time.TimeOfDay <= new TimeSpan(13, 0, 0))
@@ -61,7 +61,7 @@ namespace Jalsavan.Sdk
                     return true;
                 }
             }
-            else if (exchange == Exchange_F.SHFE || exchange == Exchange_F.DCE || exchange == Exchange_F.ZCE || exchange == Exchange_F.CFFEX)
+            else if (exchange == Exchange_F.SHFE || exchange == Exchange_F.DCE || exchange == Exchange_F.CZCE || exchange == Exchange_F.CFFEX)
             {
                 if (new TimeSpan(10, 15, 0) <= time.TimeOfDay && time.TimeOfDay <= new TimeSpan(10, 30, 0))
                 {

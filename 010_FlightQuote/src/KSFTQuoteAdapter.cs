@@ -258,7 +258,7 @@ namespace Flight.Quote
 
             // Only Czce symbols are turned back to their three-digit form; others are returned
             // unchanged.
-            if (exchange_F == Exchange_F.Czce)
+            if (exchange_F == Exchange_F.CZCE)
             {
                 return code_F.InstrumentId;
             }

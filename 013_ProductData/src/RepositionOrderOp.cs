@@ -221,14 +221,14 @@ namespace Product.Data
                 info.ExchangeClose = temp1;
             Code_F close_code = new Code_F(item.instrument_id_close);
             // For OTC instruments, only the instrument part of the code is kept.
-            if (info.ExchangeClose == Exchange_F.eOTC)
+            if (info.ExchangeClose == Exchange_F.OTCM)
                 info.InstrumentIdClose = close_code.InstrumentId;
             info.BrokerAccount         = account;
             info.InstrumentIdOpen      = item.instrument_id_open;
             if (Enum.TryParse<Exchange_F>(item.exchange_id_open, out var temp2))
                 info.ExchangeOpen = temp2;
             Code_F open_code = new Code_F(item.instrument_id_open);
-            if (info.ExchangeOpen == Exchange_F.eOTC)
+            if (info.ExchangeOpen == Exchange_F.OTCM)
                 info.InstrumentIdOpen = open_code.InstrumentId;
 
             // The product class comes from the open leg's code.
@@ -271,13 +271,13 @@ namespace Product.Data
             // instrument_id_open.
             string openInstrumentID = order.InstrumentIdClose;
             Code_F closeCode = new Code_F(order.InstrumentIdClose);
-            if (order.ExchangeClose == Exchange_F.eOTC)
+            if (order.ExchangeClose == Exchange_F.OTCM)
             {
                 openInstrumentID = closeCode.DisplayCode;
             }
             string closeInstrumentID = order.InstrumentIdOpen;
             Code_F openCode = new Code_F(order.InstrumentIdOpen);
-            if (order.ExchangeOpen == Exchange_F.eOTC)
+            if (order.ExchangeOpen == Exchange_F.OTCM)
             {
                 closeInstrumentID = openCode.DisplayCode;
             }
@@ -310,7 +310,7 @@ namespace Product.Data
             createReq.order_chase_interval = order.OrderChaseInterval;
             // DCE and SHFE close legs send offset flag 1 on the first day and 8 otherwise; every
             // other exchange always sends 1.
-            if (order.ExchangeClose == Exchange_F.eDCE || order.ExchangeClose == Exchange_F.eSHFE)
+            if (order.ExchangeClose == Exchange_F.DCE || order.ExchangeClose == Exchange_F.SHFE)
             {
                 createReq.offset_flag_close = order.IsFirstDay ? 1 : 8; 
             }

@@ -152,7 +152,7 @@ namespace Flight.BusinessModule
                 // 全部成交后，开单的方向+相反的点差处挂一单，用于平仓
                 var openPriceAfterClose = price + (_openOrderSide == OrderSide.Buy ? Config.LongPoint : -1 * Config.ShortPoint) * this.VarietyInfo.PriceStep;
                 // 上期所，SHFE的Close通常要区分 平仓为CloseYesterday 还是 平今 CloseToday。有点差。上期所通常有 平今手续费较高 ，尽量避开。
-                var closeOffset = (exchange == Exchange_F.CFE || exchange == Exchange_F.DCE) ? Offset.Close : Offset.CloseYesterday;  // 这里直接写死，按等于昨仓的下，如果要下平今，是今仓，需要改下这个逻辑。
+                var closeOffset = (exchange == Exchange_F.CFFEX || exchange == Exchange_F.DCE) ? Offset.Close : Offset.CloseYesterday;  // 这里直接写死，按等于昨仓的下，如果要下平今，是今仓，需要改下这个逻辑。
                 // Not awaited, so this close is sent without waiting for the result.
                 _ = SendOrder(symbol, exchange, _openOrderSide.Reverse(), closeOffset, openPriceAfterClose, Config.Volume, false);
                 this.LogInfo($"sendOrder {symbol} {_openOrderSide.Reverse()} close price:{openPriceAfterClose} vol:{Config.Volume}");

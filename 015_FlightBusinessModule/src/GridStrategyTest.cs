@@ -430,7 +430,7 @@ namespace Flight.BusinessModule
         private Offset GetCloseOffset(Exchange_F exchange)
         {
             // CFE and DCE get a plain Close. Everything else closes as yesterday's position.
-            if (Config.Exchange == Exchange_F.CFE || exchange == Exchange_F.DCE)
+            if (Config.Exchange == Exchange_F.CFFEX || exchange == Exchange_F.DCE)
             {
                 return Offset.Close;//按昨下平仓，若按平今 value = Offset.CloseToday
             }

@@ -77,7 +77,7 @@ namespace Flight.BusinessModule
                 // On Shfe and Ine the plain close covers only the older holding, so today's part
                 // is subtracted here and sent separately below as CloseToday. Example: Position
                 // 10, Frozen 2, TodayEnablePosition 3 gives 5 with Close, then 3 with CloseToday.
-                int closeQty = pos.Exchange == Exchange_F.Shfe || pos.Exchange == Exchange_F.Ine ? enablePosition - pos.TodayEnablePosition : enablePosition;
+                int closeQty = pos.Exchange == Exchange_F.SHFE || pos.Exchange == Exchange_F.INE ? enablePosition - pos.TodayEnablePosition : enablePosition;
 
                 SendOrderArg closeArg = new SendOrderArg
                 {
@@ -106,7 +106,7 @@ namespace Flight.BusinessModule
                 }
 
                 //如果是上海交易所，还需要发送平今的单子  
-                if (pos.Exchange == Exchange_F.Shfe || pos.Exchange == Exchange_F.Ine)
+                if (pos.Exchange == Exchange_F.SHFE || pos.Exchange == Exchange_F.INE)
                 {
                     if (pos.TodayEnablePosition > 0)
                     {
@@ -208,7 +208,7 @@ namespace Flight.BusinessModule
                     return new ResultInfo(-1, "持仓已刷新，请重新选择");
 
                 //非上海交易所  
-                if (position.Exchange != Exchange_F.Shfe && position.Exchange != Exchange_F.Ine)
+                if (position.Exchange != Exchange_F.SHFE && position.Exchange != Exchange_F.INE)
                     return new ResultInfo(-1, "非上海市场合约，\r\n不能进行平上海老仓操作");
 
                 // Unlike ClosePositionAsync, OrderType.Over gets no special handling here and goes

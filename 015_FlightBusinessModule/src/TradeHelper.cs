@@ -286,7 +286,7 @@ namespace Flight.BusinessModule
             var _orderSide = position.PosSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy;
             int canClose = 0;
             //除上期所和能源中心外无平今 平昨
-            if (position.Exchange != Exchange_F.上海 && position.Exchange != Exchange_F.能源)
+            if (position.Exchange != Exchange_F.SHFE && position.Exchange != Exchange_F.INE)
             {
                 var args = new SendOrderArg()
                 {
@@ -751,10 +751,10 @@ namespace Flight.BusinessModule
                 return "";
             }
             ContractInfo tmp = null;
-            tmp = infos.Find(x => x.Exchange == Exchange_F.上海 && QuerySupport.IsMainContract(new Code_F(x.Symbol)));
+            tmp = infos.Find(x => x.Exchange == Exchange_F.SHFE && QuerySupport.IsMainContract(new Code_F(x.Symbol)));
             if (tmp == null)
             {
-                tmp = infos.Find(x => x.Exchange == Exchange_F.上海 && x.ProductClass == ProductClass.Futures);
+                tmp = infos.Find(x => x.Exchange == Exchange_F.SHFE && x.ProductClass == ProductClass.Futures);
             }
             return tmp?.Symbol;
         }

@@ -95,7 +95,7 @@ public static class TwoKeyTradeOperate
         List<OrderInfo> orderInfoList = null;
         // SSE options ignore the hedge flag when matching pending orders. Other exchanges match
         // the flag too.
-        if (code.Exchange == Exchange_F.SSE_Option)
+        if (code.Exchange == Exchange_F.SH)
         {
             orderInfoList = AppService.TradeDataCenter.GetOpenOrderInfos(account)
                 .Where(r => r.Symbol == code.InstrumentId)
@@ -159,7 +159,7 @@ public static class TwoKeyTradeOperate
 
                 // SSE options do not match on hedge flag. Other exchanges count only queued closes
                 // with the same hedge flag.
-                var isSpeculationHedgeFlag = code.Exchange == Exchange_F.SSE_Option ? false : true;
+                var isSpeculationHedgeFlag = code.Exchange == Exchange_F.SH ? false : true;
                 var buyListCount = orderArgs.Where(order => order.Offset == Offset.CloseYesterday && (isSpeculationHedgeFlag ? order.HedgeFlag == hedgeFlag : true)).Sum(order=> order.Quantity);
                 var sellListCount = orderArgs.Where(order => order.Offset == Offset.CloseToday && (isSpeculationHedgeFlag ? order.HedgeFlag == hedgeFlag : true)).Sum(order => order.Quantity);
                 // Close volume still free after pending orders. For example, Position 10, Frozen
@@ -311,7 +311,7 @@ public static class TwoKeyTradeOperate
     private static PositionInfo GetSinglePosition(BrokerAccount account, Code_F code, PosSide posSide, HedgeFlag hedgeFlag)
     {
         List<PositionInfo> positionInfos = null;
-        if (code.Exchange == Exchange_F.SSE_Option)
+        if (code.Exchange == Exchange_F.SH)
         {
             positionInfos = AppService.TradeDataCenter.GetPositionInfos(account)
                 .Where(r => r.Symbol == code.InstrumentId && r.PosSide == posSide)
@@ -343,7 +343,7 @@ public static class TwoKeyTradeOperate
         ref List<TwoKeyTradeArgs> listNewOrderParams, ref List<string> listOrderID, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
     {
         List<OrderInfo> orderInfoList = null;
-        if (code.Exchange == Exchange_F.SSE_Option)
+        if (code.Exchange == Exchange_F.SH)
         {
             orderInfoList = AppService.TradeDataCenter.GetOpenOrderInfos(account)
                 .Where(r => r.Symbol == code.InstrumentId)

@@ -123,7 +123,7 @@ namespace Flight.Product
                 {
 
                     Symbol = _code.TargetContract.CodeModel.TradeCode,
-                    Exchange = Exchange_F.SSE,
+                    Exchange = Exchange_F.SH,
                     Volume = Convert.ToInt32(_flightNumber.Text),
                     BrokerAccount = AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount()
                 };

@@ -294,7 +294,7 @@ namespace Flight.Product
 			}
 
 			// 添加套利
-			listKind.Add(GetArbitrageItem(Exchange_F.CSE));
+			listKind.Add(GetArbitrageItem(Exchange_F.DCE));
 			listKind.Add(GetArbitrageItem(Exchange_F.CBOT));
 
 			// 初始化市场下拉框列表

@@ -457,7 +457,7 @@ namespace Flight.Product
                     }
                 }
                 //新增套利
-                if (temp == Exchange_F.ZJ.GetEnumDescription() || temp == Exchange_F.SF.GetEnumDescription())
+                if (temp == Exchange_F.CZCE.GetEnumDescription() || temp == Exchange_F.DCE.GetEnumDescription())
                 {
                     listKind.Add(GetArbitrageItem(temp));
                 }
@@ -487,16 +487,16 @@ namespace Flight.Product
             {
                 Kind = "标准套利"
             };
-            if (marketName == Exchange_F.ZJ.GetEnumDescription())
+            if (marketName == Exchange_F.CZCE.GetEnumDescription())
             {
-                // The key joins the enum names, for example Exchange_F.ZJ and
+                // The key joins the enum names, for example Exchange_F.CZCE and
                 // ProductClass.Arbitrage give "ZJArbitrage". This key is not in varietyList, so
                 // selecting the row leaves the description unchanged.
-                item.Type = Exchange_F.ZJ.ToString() + ProductClass.Arbitrage;
+                item.Type = Exchange_F.CZCE.ToString() + ProductClass.Arbitrage;
             }
-            else if (marketName == Exchange_F.SF.GetEnumDescription())
+            else if (marketName == Exchange_F.DCE.GetEnumDescription())
             {
-                item.Type = Exchange_F.SF.ToString() + ProductClass.Arbitrage;
+                item.Type = Exchange_F.DCE.ToString() + ProductClass.Arbitrage;
             }
             return item;
         }
@@ -539,7 +539,7 @@ namespace Flight.Product
             if (varietyInfo != null)
             {
                 string tradeStr;
-                if (varietyInfo.Market == Exchange_F.QH)
+                if (varietyInfo.Market == Exchange_F.CFFEX)
                 {
                     // QH varieties show a point value in yuan, and other markets show the lot size
                     // with its unit.

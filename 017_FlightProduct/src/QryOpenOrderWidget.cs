@@ -919,7 +919,7 @@ namespace Flight.Product
 
                 // On SGX and MSE, an offset other than CloseYestday or CloseToday passes with no
                 // volume check.
-                if (order.Exchange == Exchange_F.SGX || order.Exchange == Exchange_F.MSE)
+                if (order.Exchange == Exchange_F.SHFE || order.Exchange == Exchange_F.INE)
                 {
                     var codeF = new Code_F(pos.Symbol);
                     // For SGX and MSE, yesterday's closable volume is total position minus frozen

@@ -938,7 +938,7 @@ namespace Flight.Product
                     _chkTradeOpen.IsChecked = false;
                     break;
                 default:
-                    if (counterType == CounterType.CTP && (code.Exchange == Base.Exchange_F.SHF || code.Exchange == Base.Exchange_F.DCE || code.Exchange == Base.Exchange_F.CZC) || ((counterType == CounterType.ZN || counterType == CounterType.CTP) && isTrading))
+                    if (counterType == CounterType.CTP && (code.Exchange == Base.Exchange_F.SHFE || code.Exchange == Base.Exchange_F.DCE || code.Exchange == Base.Exchange_F.CZCE) || ((counterType == CounterType.ZN || counterType == CounterType.CTP) && isTrading))
                     {
                         _chkTradeOpen.IsEnabled = false;
                         _chkTradeOpen.IsChecked = false;
@@ -2822,7 +2822,7 @@ namespace Flight.Product
                     MessageTip.SetError("条件单创建失败", counterType.ToString() + "不允许盘中创建设置开盘触发条件单", account);
                     return false;
                 }
-                if (counterType == CounterType.CTP && (code.Exchange == Base.Exchange_F.SHF || code.Exchange == Base.Exchange_F.DCE || code.Exchange == Base.Exchange_F.CZC))
+                if (counterType == CounterType.CTP && (code.Exchange == Base.Exchange_F.SHFE || code.Exchange == Base.Exchange_F.DCE || code.Exchange == Base.Exchange_F.CZCE))
                 {
                     MessageTip.SetError("条件单创建失败", counterType.ToString() + "不支持" + code.Exchange.GetDescription() + "的开盘触发条件单", account);
                     return false;

@@ -932,7 +932,7 @@ namespace Flight.Product
                     return;
                 }
                 int volume = 0;
-                if (order.Exchange == Exchange_F.ShangHai || order.Exchange == Exchange_F.ShangHaiOption)
+                if (order.Exchange == Exchange_F.SHFE || order.Exchange == Exchange_F.INE)
                 {
                     //上期所考虑平仓优先(平昨>平今>平仓)，所以昨仓和今仓数量只能是[总反手数 = 当前面板委托手数 + 原委托反手手数]
                     // 有冻结时计算方式 = 总反手手数- 昨仓冻结数量，提示今仓可用数量。无冻结时计算 = 总反手数-昨仓冻结手数

@@ -543,7 +543,7 @@ namespace Flight.Product
             string unit;
             // For this exchange, TradeUnit is shown as a point value in yuan rather than as a
             // quantity per lot with a unit name.
-            if (varietyInfo.Market == Exchange_F.HKF)
+            if (varietyInfo.Market == Exchange_F.CFFEX)
             {
                 unit = $"点值{varietyInfo.TradeUnit}元";
             }

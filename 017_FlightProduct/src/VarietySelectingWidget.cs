@@ -457,7 +457,7 @@ namespace Flight.Product
             string tradeUnitContent;
             // Contracts on the financial futures exchange show a point value in yuan. All other
             // exchanges show the trade unit per lot with its unit name.
-            if (dd.Exchange == Flight.Base.Exchange_F.中金所.GetEnumDescription())
+            if (dd.Exchange == Flight.Base.Exchange_F.CFFEX.GetEnumDescription())
             {
                 tradeUnitContent = string.Format("点值{0}元", dd.TradeUnit);
             }

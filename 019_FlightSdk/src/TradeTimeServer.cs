@@ -57,7 +57,7 @@ namespace Flight.Sdk
             }
             // The break windows are hard-coded per exchange. Both ends are inclusive, so exactly
             // 13:00 still counts as a break for SHF.
-            if ((exchange == Exchange_F.SHF || exchange == Exchange_F.SH || exchange == Exchange_F.SZ))
+            if ((exchange == Exchange_F.SHFE || exchange == Exchange_F.SH || exchange == Exchange_F.SZ))
             {
                 //11:30-13:00 上期所 上交所
                 if (TimeSpan.Parse("11:30:00") <= time.TimeOfDay && time.TimeOfDay <= TimeSpan.Parse("13:00:00"))

@@ -112,7 +112,8 @@ namespace Ctp.Core
         /// <summary>
         /// Checks the order, reports it queued, then fills it whole at the instrument's last price
         /// when the price reaches it (any market order does). FAK/FOK orders that do not fill are
-        /// cancelled. Closing more than is held, or opening beyond the available funds, is refused.
+        /// cancelled. Closing more than is held, or opening beyond the available funds, is refused,
+        /// and so is an order that names another exchange than its instrument's.
         /// </summary>
         private void DoReqOrderInsert(OrderInsertRequestData data, int requestID)
         {
@@ -122,7 +123,7 @@ namespace Ctp.Core
             int refusalID = 0;
             bool open = data.CombOffsetFlag == (sbyte)'0';
             sbyte heldDirection = data.Direction == (sbyte)'0' ? (sbyte)'1' : (sbyte)'0';
-            if (ins == null)
+            if (ins == null || !string.IsNullOrEmpty(data.ExchangeID) && data.ExchangeID != ins.ExchangeID)
             {
                 refusalID = 16; refusal = "CTP:找不到合约";
             }

@@ -44,11 +44,11 @@ namespace Tests.Jalsavan
         [Fact]
         public void ExchangeBreaksPauseTradingByTheNamesCallersUse()
         {
-            Assert.True(TradeTimeServer.IsNoTrading(Exchange_F.ZCE, Day + T(10, 20)));
+            Assert.True(TradeTimeServer.IsNoTrading(Exchange_F.CZCE, Day + T(10, 20)));
             Assert.True(TradeTimeServer.IsNoTrading(Exchange_F.SHFE, Day + T(13, 0)));
             Assert.False(TradeTimeServer.IsNoTrading(Exchange_F.SHFE, Day + T(14, 0)));
-            Assert.True(TradeTimeServer.IsNoTrading(Exchange_F.CBT, Day + T(12, 0)));
-            Assert.False(TradeTimeServer.IsNoTrading(Exchange_F.CBT, Day + T(10, 20)));
+            Assert.True(TradeTimeServer.IsNoTrading(Exchange_F.CBOT, Day + T(12, 0)));
+            Assert.False(TradeTimeServer.IsNoTrading(Exchange_F.CBOT, Day + T(10, 20)));
         }
     }
 }

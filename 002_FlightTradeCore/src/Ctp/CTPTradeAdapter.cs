@@ -1228,7 +1228,7 @@ namespace Flight.TradeCore.Ctp
                 pos.ExecutionID = o.TradeID;
 
                 // The contract's exchange is used only when the gateway's ExchangeID did not map.
-                if (ContractDict.TryGetValue(pos.Symbol, out ContractInfo contractInfo) && pos.Exchange == Exchange.None)
+                if (ContractDict.TryGetValue(pos.Symbol, out ContractInfo contractInfo) && pos.Exchange == Exchange.NONE)
                 {
                     pos.Exchange = contractInfo.Exchange;
                 }
@@ -1278,7 +1278,7 @@ namespace Flight.TradeCore.Ctp
                     position.Exchange = ConvertHelper.GetExchange(combine.ExchangeID);
                     position.ExecutionID = combine.TradeID;
 
-                    if (ContractDict.TryGetValue(position.Symbol, out ContractInfo contractInfo) && position.Exchange == Exchange.None)
+                    if (ContractDict.TryGetValue(position.Symbol, out ContractInfo contractInfo) && position.Exchange == Exchange.NONE)
                     {
                         position.Exchange = contractInfo.Exchange;
                     }
@@ -1359,13 +1359,13 @@ namespace Flight.TradeCore.Ctp
             {
                 try
                 {
-                    if (pos.Exchange == Exchange.None)
+                    if (pos.Exchange == Exchange.NONE)
                     {
                         // Rows whose exchange did not map take it from the contract. That lookup
                         // can start a nested throttled contract query while objLock is held; it
                         // first waits out the query interval.
                         var contract = GetContractInfo(pos.Symbol);
-                        pos.Exchange = contract == null ? Exchange.None : contract.Exchange;
+                        pos.Exchange = contract == null ? Exchange.NONE : contract.Exchange;
                     }
                     //上期所、能源中心要合并数量和市值
                     if (pos.Exchange == Exchange.SHFE || pos.Exchange == Exchange.INE)
@@ -1466,7 +1466,7 @@ namespace Flight.TradeCore.Ctp
                 posInfo.Symbol = ResponseData.InstrumentID;
                 posInfo.Exchange = ConvertHelper.GetExchange(ResponseData.ExchangeID);
 
-                if (ContractDict.TryGetValue(posInfo.Symbol, out ContractInfo contractInfo) && posInfo.Exchange == Exchange.None)
+                if (ContractDict.TryGetValue(posInfo.Symbol, out ContractInfo contractInfo) && posInfo.Exchange == Exchange.NONE)
                 {
                     posInfo.Exchange = contractInfo.Exchange;
                 }
@@ -1768,7 +1768,7 @@ namespace Flight.TradeCore.Ctp
             {
                 return new ResultInfo<List<ContractInfo>>(-1, "参数为空", null);
             }
-            if (ContractDict.Count > 0 && arg.Exchange == Exchange.None)
+            if (ContractDict.Count > 0 && arg.Exchange == Exchange.NONE)
             {
                 if (arg.ProductClass == Flight.Base.ProductClass.All)
                 {
@@ -1792,7 +1792,7 @@ namespace Flight.TradeCore.Ctp
             }
 
             var data = new InstrumentRequestData();
-            if (arg.Exchange != Exchange.None)
+            if (arg.Exchange != Exchange.NONE)
             {
                 data.ExchangeID = arg.Exchange.ToString();
             }
@@ -2813,7 +2813,7 @@ namespace Flight.TradeCore.Ctp
             data.InvestorID = AdapterCfg.BrokerAccount;
             // Margin rates are always queried for the speculation hedge flag.
             data.HedgeFlag = (sbyte)EnumHedgeFlagType.Speculation;
-            if (arg.Exchange != Exchange.None)
+            if (arg.Exchange != Exchange.NONE)
             {
                 data.ExchangeID = arg.Exchange.ToString();
             }

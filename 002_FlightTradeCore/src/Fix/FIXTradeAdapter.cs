@@ -1346,7 +1346,7 @@ namespace Flight.TradeCore.Fix
             // Once any contract is cached, a request without an exchange returns the whole cache
             // and ignores Symbol and ProductClass. Only requests that name an exchange reach the
             // counter again.
-            if (this.ContractDict.Count > 0&&arg.Exchange == Exchange_F.None)
+            if (this.ContractDict.Count > 0&&arg.Exchange == Exchange_F.NONE)
             {
                 return new ResultInfo<List<Flight.Base.ContractInfo>>(0, "OK", this.ContractDict.Values.ToList());
             }

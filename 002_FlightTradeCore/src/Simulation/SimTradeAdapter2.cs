@@ -298,11 +298,11 @@ namespace Flight.TradeCore.Simulation
                     var data = JsonHelper.DeserializeObjectByString<Dictionary<string, string>>(result, false);
 
                     // Commission rows without an exchange take it from ContractDict, looked up by
-                    // the symbol built with Exchange_F.Unknown. If there is no match the field
+                    // the symbol built with Exchange_F.NONE. If there is no match the field
                     // stays empty.
                     if (string.IsNullOrEmpty(data["exchange_id"]))
                     {
-                        var symbol = SimTradeConvert.GetSymbol(data["instrument_id"], Exchange_F.Unknown);
+                        var symbol = SimTradeConvert.GetSymbol(data["instrument_id"], Exchange_F.NONE);
                         if (ContractDict.TryGetValue(symbol, out var contractInfo))
                         {
                             data["exchange_id"] = contractInfo.Exchange.ToString();

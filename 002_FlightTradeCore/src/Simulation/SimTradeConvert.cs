@@ -494,7 +494,7 @@ namespace Flight.TradeCore.Simulation
                 case "GFEX":
                     return Exchange_F.GFEX;
 
-                default: return Exchange_F.Unknown;
+                default: return Exchange_F.NONE;
             }
         }
 

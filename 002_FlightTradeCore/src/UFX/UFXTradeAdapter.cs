@@ -1009,9 +1009,9 @@ namespace Flight.TradeCore.UFX
                     ContractInfo contract = null;
                     if (ContractDict.TryGetValue(detail.Symbol, out contract))
                     {
-                        // Exchange_F.X is replaced by the exchange of the cached contract. When
+                        // Exchange_F.NONE is replaced by the exchange of the cached contract. When
                         // the symbol is not in ContractDict, the row keeps X.
-                        if (detail.Exchange == Exchange_F.X)
+                        if (detail.Exchange == Exchange_F.NONE)
                         {// 修复CTP交易所问题
                             detail.Exchange = contract.Exchange;
                         }

@@ -1177,8 +1177,8 @@ namespace Flight.Product.Controls
             }
 
             if (position.Exchange == Exchange_F.CFFEX
-                || position.Exchange == Exchange_F.SSE
-                || position.Exchange == Exchange_F.SZSE)
+                || position.Exchange == Exchange_F.SH
+                || position.Exchange == Exchange_F.SZ)
             {
                 return CategoryFinancial;
             }

@@ -521,7 +521,7 @@ namespace Flight.Sdk.Condition
             Code_F symbolCvt = new Code_F(item.instrument_id);
             // Only CFE symbols are converted back to their display form. ProductClass is always
             // taken from the raw server symbol.
-            if (orderInfo.Exchange == Exchange_F.CFE)
+            if (orderInfo.Exchange == Exchange_F.CFFEX)
             {
                 orderInfo.Symbol = symbolCvt.InstrumentId;
             }
@@ -597,7 +597,7 @@ namespace Flight.Sdk.Condition
             Code_F symbolCvt = new Code_F(order.Symbol);
             // For CFE this is the reverse of the conversion done in ConvertCondiOrder. Price type
             // and ProductClass still use the symbol as stored.
-            if (order.Exchange == Exchange_F.CFE)
+            if (order.Exchange == Exchange_F.CFFEX)
             {
                 symbol = symbolCvt.DisplayCode; //期货展示代码进行转换
             }

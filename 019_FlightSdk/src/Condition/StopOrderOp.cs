@@ -355,7 +355,7 @@ namespace Flight.Sdk.Condition
             Code_F code = new Code_F(item.instrument_id);
             // Hong Kong futures arrive in display form and are stored under the instrument id from
             // Code_F; BuildCreateReq maps them back.
-            if (stopOrder.Exchange == Exchange_F.Future_HK)
+            if (stopOrder.Exchange == Exchange_F.HKFE)
                 stopOrder.Symbol = code.InstrumentId;
 
             stopOrder.BrokerAccount = account;
@@ -418,7 +418,7 @@ namespace Flight.Sdk.Condition
         {            
             string symbol = stopOrder.Symbol;
             Code_F code = new Code_F(stopOrder.Symbol);
-            if (stopOrder.Exchange == Exchange_F.Future_HK)
+            if (stopOrder.Exchange == Exchange_F.HKFE)
                 symbol = code.DisplayCode;
 
             CondiCreateReq req = new CondiCreateReq()

@@ -486,7 +486,7 @@ namespace Flight.TradeCenter
             // exchange is ALL. With an empty list, an ALL request falls through to the symbol
             // lookup. A request for a specific exchange with no symbol gets the whole list, with
             // no exchange filter applied.
-            if (infos.Count > 0 && arg.Exchange == Exchange_F.ALL)
+            if (infos.Count > 0 && arg.Exchange == Exchange_F.NONE)
             {
                 if (arg.ProductClass == ProductClass.All)
                 {

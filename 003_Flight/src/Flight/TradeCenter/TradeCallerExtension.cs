@@ -100,7 +100,7 @@ namespace Flight.TradeCenter
             }
             if (code.ProductClass == ProductClass.Option)
             {
-                if (code.Exchange == Exchange_F.中金所)
+                if (code.Exchange == Exchange_F.CFFEX)
                 {
                     marginEntity = await GetOptionMargin(tradeCaller, code.InstrumentId, price).ConfigureAwait(false);
                 }

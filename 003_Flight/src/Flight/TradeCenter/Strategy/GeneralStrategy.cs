@@ -230,8 +230,8 @@ namespace Flight.TradeCenter.Strategy
             // with Close, so the free volume is split: with Position 10, Frozen 2 and
             // TodayEnablePosition 3, 3 go out as CloseToday and 5 as Close. Elsewhere all 8 go out
             // as Close.
-            int closeVol = pos.Exchange == Exchange_F.SHF || pos.Exchange == Exchange_F.INE ? notFreezePosition - pos.TodayEnablePosition : notFreezePosition;
-            if (pos.Exchange == Exchange_F.SHF || pos.Exchange == Exchange_F.INE)
+            int closeVol = pos.Exchange == Exchange_F.SHFE || pos.Exchange == Exchange_F.INE ? notFreezePosition - pos.TodayEnablePosition : notFreezePosition;
+            if (pos.Exchange == Exchange_F.SHFE || pos.Exchange == Exchange_F.INE)
             {
                 if (pos.TodayEnablePosition > 0)
                 {

@@ -15,6 +15,18 @@ namespace Privotec.Sdk
 
         public string SchemeFolder { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", "GridHeaderScheme");
 
+        /// <summary>
+        /// Whether the schemes are kept in step with the cloud (012's start sets it; the cloud
+        /// side, 006's FavoriteTableHeadCloud, is not built, so nothing syncs them yet).
+        /// </summary>
+        public bool isStartClound { get; set; }
+
+        /// <summary>
+        /// 012's start: reads the schemes in the background, as 013's start does with
+        /// InitConfigAsync.
+        /// </summary>
+        public void RunTimer() => _ = InitConfigAsync();
+
         public async Task InitConfigAsync()
         {
             if (!Directory.Exists(SchemeFolder))

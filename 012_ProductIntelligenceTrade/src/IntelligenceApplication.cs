@@ -27,6 +27,11 @@ namespace Product.IntelligenceTrade
     using System.Windows.Interop;
     using System.Windows.Media;
     using Jalsavan.Sdk;
+    using Privotec.BusinessModule;
+    using Privotec.Core.Proxy;
+    using Privotec.Sdk.Internals;
+    using Privotec.Sdk.XmlManager;
+    using Product.Data;
 
     /// <summary>
     /// 智能交易应用程序类
@@ -309,16 +314,16 @@ namespace Product.IntelligenceTrade
             LogHelper.Quote.LogInfo(string.Format("isfuturelevel2:(zhongjin：{0},dashang：{1},zhengshang：{2})", NewProtocol.CurrentToken.AuthPassport.IsIndexFutureLevel2, NewProtocol.CurrentToken.AuthPassport.IsDLFutureLevel2, NewProtocol.CurrentToken.AuthPassport.IsZZFutureLevel2));
 
             NewProtocol.BlockStock = new BlockStock();
-            list_head_scheme_manager.instance.isStartClound = true;
+            GridHeaderSchemeManager.Instance.isStartClound = true;
 
             // Evaluated only to force the singleton to be created; the empty body is intended.
             if (UsersDirectoryManager.instance == null) { }
 
             personal_center.instance.init_personal_configuration();
-            list_head_scheme_manager.instance.RunTimer();
+            GridHeaderSchemeManager.Instance.RunTimer();
 
             HotKeyManager.LoadHotKeyXml();
-            await OperationClass.Getinstance().InitOperationUrl();
+            await OperationManager.Getinstance().InitOperationUrl();
             // RiseAndFallMode 0 measures change against the previous settlement price, any other
             // value against the previous close.
             candle_cap.show_rise_type = ChartConfigManager.ChartShowConfig.RiseAndFallMode == 0 ? "pre_settle" : "pre_close";
@@ -407,7 +412,7 @@ namespace Product.IntelligenceTrade
         /// </summary>
         private void RequestData()
         {
-            time_zone_market_info_service.instance.Clear();
+            TimeZoneMarketInfoService.instance.Clear();
             SuperTradeCache.instance.Clear();
         }
 

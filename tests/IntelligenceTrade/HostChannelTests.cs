@@ -1,0 +1,90 @@
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using Privotec.Sdk.IntelligenceTrade;
+using Privotec.Util;
+using Privotec.Util.IPC;
+using Xunit;
+
+namespace Tests.IntelligenceTrade
+{
+    /// <summary>
+    /// The intelligent-trade host's channel to 012 (IntelliTradeIPC over the IPC channel): this
+    /// test is the host, the parent of IntelliTradeProcess, which opens IntelliTradeIPC.Instance
+    /// as 012 does at start (012's WPF application cannot load under Mono).
+    /// </summary>
+    public class HostChannelTests
+    {
+        private class Answer
+        {
+            public string Id { get; set; }
+            public string AccountId { get; set; }
+            public string Code { get; set; }
+            public string Msg { get; set; }
+        }
+
+        [Fact]
+        public void HostLoginAndLogoutRequestsReachTheChildAndItsAnswersReachTheHost()
+        {
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IntelliTradeProcess.exe");
+            var onMono = Type.GetType("Mono.Runtime") != null;
+            using (var child = Process.Start(new ProcessStartInfo
+            {
+                FileName = onMono ? "mono" : exe,
+                Arguments = onMono ? $"\"{exe}\"" : "",
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            }))
+            {
+                try
+                {
+                    Assert.Equal("ready", child.StandardOutput.ReadLine());
+                    var self = Process.GetCurrentProcess().Id;
+                    var answers = new BlockingCollection<string>();
+                    SharedMemoryIPCChannel.CreateReceiver(child.Id, self, msg =>
+                    {
+                        if (msg.Header.DataType == (int)IPCDataType.IntelliTrade)
+                            answers.Add(Encoding.UTF8.GetString(msg.Body.Array, msg.Body.Offset, msg.Body.Count));
+                        return Task.CompletedTask;
+                    });
+                    SharedMemoryIPCChannel.CreateSender(self, child.Id);
+
+                    Send(child.Id, "LoginAccount", new LoginArg { Id = "r1", AccountId = "8001", CompanyId = "C1", CounterId = 7, Password = "p", Pin = "1234" });
+                    var login = Read(answers);
+                    Assert.Equal(("r1", "8001", "0", "login C1 7 1234"), (login.Id, login.AccountId, login.Code, login.Msg));
+
+                    Send(child.Id, "LogoutAccount", new LogOutArg { Id = "r2", AccountId = "8001", CompanyId = "C1", CounterId = 7 });
+                    var logout = Read(answers);
+                    Assert.Equal(("r2", "8001", "0", "logout C1 7"), (logout.Id, logout.AccountId, logout.Code, logout.Msg));
+                }
+                finally
+                {
+                    child.StandardInput.Close();
+                    if (!child.WaitForExit(5000))
+                        child.Kill();
+                }
+            }
+        }
+
+        private static void Send(int pid, string name, object arg)
+        {
+            SharedMemoryIPCChannel.IPCPost(new IPCDataRequest
+            {
+                DstID = pid,
+                DataType = IPCDataType.IntelliTrade,
+                RequestID = Interlocked.Increment(ref IPCMessageDispatcher.RequestID),
+                Content = Encoding.UTF8.GetBytes(name + "\n" + JsonParser.Instanse.Serialize(arg)),
+            });
+        }
+
+        private static Answer Read(BlockingCollection<string> answers)
+        {
+            Assert.True(answers.TryTake(out var text, 10000), "no answer from 012's end");
+            var split = text.IndexOf('\n');
+            Assert.Equal("RspNotifyAccount", text.Substring(0, split));
+            return JsonParser.Instanse.DeserializeToStr<Answer>(text.Substring(split + 1));
+        }
+    }
+}

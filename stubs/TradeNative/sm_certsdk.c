@@ -4,7 +4,9 @@
  * handle. A handle needs a user and a password; enrolling needs a 6-digit PIN and gives the
  * user a new current certificate valid for a year (at most 5 per user); delay extends the
  * current one by a year; revoke removes one by id; error codes are the SDK's
- * (0x0A000000 base, 0x0A0004xx certificate errors, 0x0A000200 empty parameter). */
+ * (0x0A000000 base, 0x0A0004xx certificate errors, 0x0A000200 empty parameter).
+ * A certificate's CertInfo is '/'-separated with its start and end times where and as each SDK
+ * writes them (build.sh defines SDK_SMI or SDK_SMS; smk without either). */
 #include <ctype.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -34,7 +36,7 @@ typedef struct {
 typedef struct {
     char user[30], pin[32], broker[32];
     int n, serial;
-    time_t expires[MAX_CERTS];
+    time_t starts[MAX_CERTS], expires[MAX_CERTS];
     SMCertInfo_s certs[MAX_CERTS];
 } handle;
 
@@ -49,11 +51,20 @@ static int pin_ok(const char *pin)
 
 static void describe(handle *h, int i)
 {
-    char day[16];
+    char from[40], to[40];
     struct tm tm;
+#if defined(SDK_SMS)
+    const char *format = "%a %b %d %H:%M:%S CST %Y", *layout = "CN=%s/O=%s/OU=futures/L=stand-in/ST=cert/%s/%s";
+#elif defined(SDK_SMI)
+    const char *format = "%Y-%m-%d %H:%M:%S CST", *layout = "CN=%s/O=%s/OU=futures/%s/%s";
+#else
+    const char *format = "%Y-%m-%d %H:%M:%S", *layout = "CN=%s/O=%s/%s/%s";
+#endif
+    localtime_r(&h->starts[i], &tm);
+    strftime(from, sizeof from, format, &tm);
     localtime_r(&h->expires[i], &tm);
-    strftime(day, sizeof day, "%Y-%m-%d", &tm);
-    snprintf(h->certs[i].CertInfo, sizeof h->certs[i].CertInfo, "CN=%s;O=%s;NotAfter=%s", h->user, h->broker, day);
+    strftime(to, sizeof to, format, &tm);
+    snprintf(h->certs[i].CertInfo, sizeof h->certs[i].CertInfo, layout, h->user, h->broker, from, to);
 }
 
 int SMCertSDK_Init(const char *logFile) { inited = 1; return 0; }
@@ -87,7 +98,8 @@ int SMCertSDK_CertEnroll(void *p)
     snprintf(c->UserID, sizeof c->UserID, "%s", h->user);
     snprintf(c->DeviceID, sizeof c->DeviceID, "%s", "stand-in-device");
     c->IsCurrent = 1;
-    h->expires[h->n] = time(NULL) + 365L * 24 * 3600;
+    h->starts[h->n] = time(NULL);
+    h->expires[h->n] = h->starts[h->n] + 365L * 24 * 3600;
     describe(h, h->n);
     h->n++;
     return 0;
@@ -119,6 +131,7 @@ int SMCertSDK_CertRevoke(void *p, const char *certId)
         if (strcmp(h->certs[i].CertID, certId)) continue;
         int wasCurrent = h->certs[i].IsCurrent;
         memmove(&h->certs[i], &h->certs[i + 1], sizeof(SMCertInfo_s) * (h->n - i - 1));
+        memmove(&h->starts[i], &h->starts[i + 1], sizeof(time_t) * (h->n - i - 1));
         memmove(&h->expires[i], &h->expires[i + 1], sizeof(time_t) * (h->n - i - 1));
         h->n--;
         if (wasCurrent && h->n > 0) h->certs[h->n - 1].IsCurrent = 1;

@@ -1,0 +1,53 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Ctp.Core;
+using Flight.Base;
+using Flight.TradeCenter;
+using Privotec.Util;
+using Xunit;
+
+namespace Tests.Product017Pages
+{
+    /// <summary>
+    /// The packet capture page (CapturePackageControl): a trade caller's request and its response
+    /// are raised under one id, as the page pairs them, and the response is shown as JSON as the
+    /// page writes it (JsonParser.AllowNaNSerialize, read back by JsonHelper for its tree), against
+    /// the CTP stand-in.
+    /// </summary>
+    public class CapturePackageTests
+    {
+        [Fact]
+        public void AnAssetQueryIsCapturedAsOnePairAndShownAsJson()
+        {
+            const string address = "tcp://127.0.0.1:41341";
+            CtpBroker.Serve(address).AddInvestor("9999", "8841", "pw", 250000);
+            var caller = new TradeCaller(UseTraderMember.MainTrade);
+            caller.Load(CounterType.CTP, new BrokerAccount("C1", 1, "8841"));
+            caller.AdapterCfg = new TradeAdapterCfg
+            {
+                CompanyID = "C1", Address = address, BrokerAccount = "8841", Password = "pw", BrokerID = "9999",
+                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
+            };
+            Assert.Equal(0, caller.Init().Result.ErrorNo);
+            var requests = new ConcurrentQueue<RequestArg>();
+            var responses = new ConcurrentQueue<ResponseArg>();
+            caller.Requested += requests.Enqueue;
+            caller.Responsed += responses.Enqueue;
+
+            caller.GetAssestInfo().Wait();
+
+            Assert.True(SpinWait.SpinUntil(() => responses.Any(r => r.Result is ResultInfo<AssetInfo>), 5000));
+            var response = responses.First(r => r.Result is ResultInfo<AssetInfo>);
+            var request = requests.Single(r => r.ID == response.ID);
+            Assert.Equal(BusinessType.AssetInfo, request.Type);
+            Assert.Equal("8841", request.BrokerAccount);
+            Assert.Equal(address, request.Address);
+
+            var json = JsonHelper.GetJObjectByString(JsonParser.Instanse.AllowNaNSerialize(response.Result));
+            Assert.NotNull(json);
+            Assert.Equal(250000, (double)json["Data"]["CurrentBalance"]);
+        }
+    }
+}

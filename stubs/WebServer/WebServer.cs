@@ -9,7 +9,8 @@
 //   changes since a time (AddCode/DeleteCode record them; -104 before the table's time);
 // - the operation switches (operation.json), the RSA key under which account fields are sent and
 //   the first-upload date of an account, and the web cookies of a signed-in session.
-// - the account-analysis upload and calculation status (AccountAnalysisService.cs).
+// - the account-analysis upload and calculation status (AccountAnalysisService.cs), and the
+//   settlement packages of its back panel over HTTPS (Https, SettlementPackageService.cs).
 // - the conditional/stop-order risk agreement: status, sign and bind (RiskEvaluationService.cs).
 // - the varieties with their trading sessions (varieties.json): futures, options and spreads.
 // - the paid services (Level-2, CME real-time) and the feature access (/api/User signs a passport
@@ -67,6 +68,15 @@ namespace WebServer
         public AccountAnalysisService AccountAnalysis { get; } = new AccountAnalysisService();
 
         public RiskEvaluationService RiskEvaluation { get; } = new RiskEvaluationService();
+
+        /// <summary>The HTTPS front (started when first asked for) serving the settlement packages under <paramref name="hostName"/>'s certificate.</summary>
+        public HttpsFront Https(string hostName)
+        {
+            lock (_listener)
+                return _https ?? (_https = new HttpsFront(hostName, path => SettlementPackageService.Answer(_dataDirectory, path)));
+        }
+
+        private HttpsFront _https;
         /// <summary>The activity progress reports posted, as their JSON bodies.</summary>
         public ConcurrentQueue<string> ActivityReports { get; } = new ConcurrentQueue<string>();
 
@@ -100,6 +110,7 @@ namespace WebServer
         public void Dispose()
         {
             _listener.Close();
+            _https?.Dispose();
         }
 
         private async Task ServeAsync()

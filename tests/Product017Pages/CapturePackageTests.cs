@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -5,6 +6,7 @@ using System.Threading;
 using Ctp.Core;
 using Flight.Base;
 using Flight.TradeCenter;
+using Privotec.Interface;
 using Privotec.Util;
 using Xunit;
 
@@ -12,7 +14,9 @@ namespace Tests.Product017Pages
 {
     /// <summary>
     /// The packet capture page (CapturePackageControl): a trade caller's request and its response
-    /// are raised under one id, as the page pairs them, and the response is shown as JSON as the
+    /// reach the trade-caller service's Requested and Responsed (the data process's
+    /// DpTradeCallerHandler, by the name AppService registers it under, with the caller
+    /// registered) under one id, as the page pairs them, and the response is shown as JSON as the
     /// page writes it (JsonParser.AllowNaNSerialize, read back by JsonHelper for its tree), against
     /// the CTP stand-in.
     /// </summary>
@@ -31,10 +35,12 @@ namespace Tests.Product017Pages
                 BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
             };
             Assert.Equal(0, caller.Init().Result.ErrorNo);
+            var service = (ITradeCallerService)Activator.CreateInstance(Type.GetType("Product.Data.DpTradeCallerHandler, Product.Data", true));
             var requests = new ConcurrentQueue<RequestArg>();
             var responses = new ConcurrentQueue<ResponseArg>();
-            caller.Requested += requests.Enqueue;
-            caller.Responsed += responses.Enqueue;
+            service.Requested += requests.Enqueue;
+            service.Responsed += responses.Enqueue;
+            service.Register(caller);
 
             caller.GetAssestInfo().Wait();
 
@@ -48,6 +54,8 @@ namespace Tests.Product017Pages
             var json = JsonHelper.GetJObjectByString(JsonParser.Instanse.AllowNaNSerialize(response.Result));
             Assert.NotNull(json);
             Assert.Equal(250000, (double)json["Data"]["CurrentBalance"]);
+            service.UnRegister(caller);
+            caller.Dispose();
         }
     }
 }

@@ -1123,25 +1123,9 @@ public enum BusinessType
     [Description("备兑锁定")]
     CoverLock = 63,
 
-    // names TradeCaller's capture records use
-    [Description("查询资金")] AssetInfo = GetAssestInfo, [Description("查询委托")] OrderInfo = GetOrderInfo, [Description("查询持仓")] PositionInfo = GetPosition, [Description("查询持仓明细")] PositionDetailInfo = GetPositionDetail,
-    [Description("查询持仓")] CombinePositionInfo = GetPosition, [Description("查询成交")] TransactionInfo = GetTradeInfo, [Description("期货公司通知")] NoticeInfo = GetNoticeInfo, [Description("查询结算单")] SettlementInfo = GetSettlementInfo,
-    [Description("银行余额")] BankBalance = GetBankBalance, [Description("签约银行")] ContractBank = GetContractBanks, [Description("银期转账明细")] TransferSerial = GetTransferSerial, [Description("查询投资者信息")] InvestorInfo = GetInvestorInfo,
-    [Description("银转期")] BankToBroker = ReqBankToBroker, [Description("期转银")] BrokerToBank = ReqBrokerToBank, [Description("保证金监控中心")] CFMMCTradingAccount = GetCFMMCTradingAccountToken,
-    [Description("查询行权")] ExecOrder = GetExecOrder, [Description("查询询价")] ForQuote = GetForQuote,
-    // names 019's condition facade (CondiRequest) records under
-    [Description("条件单初始化")] OperationCondi_Init = InitCondition, [Description("创建条件单")] OperationCondi_Order_Create = Create, [Description("创建嵌套条件单")] OperationCondi_Order_CreateNest = CreateNest, [Description("查询条件单")] OperationCondi_Order_Query = Query, [Description("取消条件单")] OperationCondi_Order_Cancel = Cancel, [Description("删除条件单")] OperationCondi_Order_Delete = Delete, [Description("修改条件单")] OperationCondi_Order_Modify = Modify, [Description("修改嵌套条件单")] OperationCondi_Order_ModifyNest = ModifyNest, [Description("暂停条件单")] OperationCondi_Order_Pause = Pause, [Description("启动条件单")] OperationCondi_Order_Start = Start,
-    [Description("查询嵌套条件单关联委托")] OperationCondi_QueryNestRelativeOrder = QueryNestOrders, [Description("嵌套条件单关联委托改价")] OperationCondi_AlterPriceAsync = NestOrderAlterPrice, [Description("创建移仓单")] OperationCondi_Reposition_Create = CreateRepositionOrder, [Description("查询移仓单")] OperationCondi_Reposition_Query = QueryRepositionOrder, [Description("取消移仓单")] OperationCondi_Reposition_Cancel = CancelRepositionOrder,
+    // No second names: the APM trace writes a business's name (ToString), and a value with two
+    // names gives either; callers spell each business by its one name.
     SmcInfoOperation = 64, TradeLoginInfo = 65,
-    // names 013's condition service (CondiRequest) records under
-    [Description("条件单初始化")] CondiOrder_Init = InitCondition, [Description("创建条件单")] CondiOrder_Create = Create, [Description("查询条件单")] CondiOrder_Query = Query, [Description("取消条件单")] CondiOrder_Cancel = Cancel, [Description("删除条件单")] CondiOrder_Delete = Delete, [Description("修改条件单")] CondiOrder_Modify = Modify, [Description("暂停条件单")] CondiOrder_Pause = Pause, [Description("启动条件单")] CondiOrder_Start = Start,
-    [Description("创建移仓单")] CondiOrder_RePosition = CreateRepositionOrder, [Description("取消移仓单")] CondiOrder_DeleteReposition = CancelRepositionOrder, [Description("查询移仓单")] CondiOrder_OnlyConditionQuery = QueryRepositionOrder, [Description("查询嵌套条件单关联委托")] CondiOrder_NestConditionQuery = QueryNestOrders, [Description("嵌套条件单关联委托改价")] CondiOrder_NestConditionNestOrderEdit = NestOrderAlterPrice,
-    // names 017's capture window records the trade and condition pushes under
-    [Description("查询合约")] TradeCaller_GetContracts = GetContractInfo, [Description("交易消息通知")] TradeCaller_OnNotify = Notify, [Description("行权委托回报")] TradeCaller_OnExecOrderChanged = ExecOrderChanged,
-    [Description("创建连接")] TradeCaller_OnConnected = OnConnected, [Description("断连")] TradeCaller_OnDisConnected = OnDisConnected, [Description("银期转账通知")] TradeCaller_OnBankBrokerChanged = BankBrokerChanged,
-    [Description("错误通知")] TradeCaller_OnError = OnError, [Description("成交回报")] TradeCaller_OnTransactionChanged = TradeChanged, [Description("委托回报")] TradeCaller_OnOrderChanged = OrderChanged,
-    [Description("止损止盈更新")] StopOrderOp_StopOrderChanged = StopOrderChanged, [Description("触发价更新")] StopOrderOp_TriggerPriceChanged = TriggerPriceChanged, [Description("移仓单变更")] RepositionOrderOp_RepositionOrderInfoChanged = RepositionOrderChanged,
-    [Description("条件单更新")] CondiOrderOp_CondiOrderChanged = CondiOrderChanged, [Description("委托关联条件单创建")] CondiOrderOp_OrderRelativeConditionCreated = OnOrderRelativeConditionCreated, [Description("条件单初始化完成")] ConditionRequest_Inited = CondiInited,
 }
 
 

@@ -34,8 +34,7 @@ namespace Jalsavan.Sdk
         /// own.
         /// </summary>
         AccountNew,
-        [Description("yhzh_info")] TYPE_ASSET = Asset, [Description("zjmx")] TYPE_BANKSERIAL = BankFuturesSerial, [Description("yhpc_info")] TYPE_CLOSEPOSITION = ClosePosition, [Description("cjjl")] TYPE_TRADE = TradeDetail, [Description("yhcs_info")] TYPE_POSITION_DETAIL = PositionDetail,
-        // the five tables the upload sends, as AccountSettlementHandler names them
-        [Description("yhzh_info")] CtpAsset = Asset, [Description("zjmx")] CtpHold = BankFuturesSerial, [Description("yhcs_info")] CtpHoldDetail = PositionDetail, [Description("yhpc_info")] CtpClosePosition = ClosePosition, [Description("cjjl")] CtpTrade = TradeDetail,
+        // No second names: each value's name (ToString) is its table's name in the account-analysis
+        // database, and a value with two names gives either.
     }
 }

@@ -323,11 +323,11 @@ namespace Flight.Sdk.Business.AccountAnalyze
                 // Only these five tables are sent; each cached row holds a JSON array whose items
                 // are flattened into a single array per table.
                 var tables = new List<SettlementType>(5)
-                { SettlementType.CtpAsset,
-                    SettlementType.CtpHold,
-                    SettlementType.CtpHoldDetail,
-                    SettlementType.CtpClosePosition,
-                    SettlementType.CtpTrade
+                { SettlementType.Asset,
+                    SettlementType.BankFuturesSerial,
+                    SettlementType.PositionDetail,
+                    SettlementType.ClosePosition,
+                    SettlementType.TradeDetail
                 };
                 foreach (var table in tables)
                 {

@@ -85,35 +85,35 @@ namespace Flight.Sdk.Business.AccountAnalyze
                         // earlier list.
                         if (assetList.Any())
                         {
-                            dictionary[SettlementType.TYPE_ASSET] = assetList;
+                            dictionary[SettlementType.Asset] = assetList;
                         }
                         break;
                     case PARSE_BANK_FUTURES_SERIAL_FIELD:
                         List<Object> bankSerialList = GetParseModel(jToken, BankSerialType);
                         if (bankSerialList.Any())
                         {
-                            dictionary[SettlementType.TYPE_BANKSERIAL] = bankSerialList;
+                            dictionary[SettlementType.BankFuturesSerial] = bankSerialList;
                         }
                         break;
                     case PARSE_CLOSE_POSITION_FIELD:
                         List<Object> closePositionList = GetParseModel(jToken, ClosePositionType);
                         if (closePositionList.Any())
                         {
-                            dictionary[SettlementType.TYPE_CLOSEPOSITION] = closePositionList;
+                            dictionary[SettlementType.ClosePosition] = closePositionList;
                         }
                         break;
                     case PARSE_TRADE_FIELD:
                         List<Object> tradeList = GetParseModel(jToken, TradeType);
                         if (tradeList.Any())
                         {
-                            dictionary[SettlementType.TYPE_TRADE] = tradeList;
+                            dictionary[SettlementType.TradeDetail] = tradeList;
                         }
                         break;
                     case PARSE_POSITION_DETAIL_FIELD:
                         List<Object> positionDetailList = GetParseModel(jToken, PositionDetailType);
                         if (positionDetailList.Any())
                         {
-                            dictionary[SettlementType.TYPE_POSITION_DETAIL] = positionDetailList;
+                            dictionary[SettlementType.PositionDetail] = positionDetailList;
                         }
                         break;
                     default:

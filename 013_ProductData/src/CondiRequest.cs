@@ -92,7 +92,7 @@ namespace Product.Data
 
             // The attempt is counted before the call, so the count includes logins that fail or
             // throw.
-            APMTradeBusiness.AddCount(account, BusinessType.CondiOrder_Init);
+            APMTradeBusiness.AddCount(account, BusinessType.InitCondition);
             // 计算init函数耗时
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
@@ -100,7 +100,7 @@ namespace Product.Data
             stopWatch.Stop();
             // Elapsed milliseconds are truncated to int for the timing record, for example 1234.9
             // ms is recorded as 1234.
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_Init);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.InitCondition);
             // An empty or null string means the login succeeded. Any other text is the error and
             // is returned to the caller as is.
             if (string.IsNullOrEmpty(ret))
@@ -112,7 +112,7 @@ namespace Product.Data
             }
             else
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_Init, -1, ret);
+                APMTradeBusiness.AddFailed(account, BusinessType.InitCondition, -1, ret);
                 // A failed connection is unsubscribed and disposed at once, because it is not kept
                 // in the map and Dispose(account) would never reach it.
                 Release(request);
@@ -149,9 +149,9 @@ namespace Product.Data
             // initialised, it throws KeyNotFoundException to the caller instead of returning a
             // failure. The request is passed twice only to fill the three-argument wrapper, so the
             // capture records [account, req, req].
-            ResultInfo<CondiRespOrder> result = await CommonCallSerivce<ResultInfo<CondiRespOrder>, BrokerAccount, CondiCreateReq, CondiCreateReq>(BusinessType.CondiOrder_Create, _condiRequests[account].CreateAsync, account, req, req).ConfigureAwait(false);
+            ResultInfo<CondiRespOrder> result = await CommonCallSerivce<ResultInfo<CondiRespOrder>, BrokerAccount, CondiCreateReq, CondiCreateReq>(BusinessType.Create, _condiRequests[account].CreateAsync, account, req, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_Create);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Create);
 
             // Every code other than Succeed is recorded as a failure, with the service's code and
             // message passed through unchanged.
@@ -162,7 +162,7 @@ namespace Product.Data
                     // not passed back.
                     return ResultInfo.Success(result.Message);
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_Create, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.Create, result.Code, result.Message);
                     return ResultInfo.Fail(result.Code, result.Message);
             }
         }
@@ -181,9 +181,9 @@ namespace Product.Data
             stopWatch.Start();
             // Nested creation is timed and counted under the same business type as single
             // creation, so the two cannot be told apart in the timing data.
-            ResultInfo<string> result = await CommonCallSerivce<ResultInfo<string>, BrokerAccount, List<CondiCreateReq>, ParentOrder>(BusinessType.CondiOrder_Create, _condiRequests[account].CreateNestAsync, account, listReq, parentOrder).ConfigureAwait(false);
+            ResultInfo<string> result = await CommonCallSerivce<ResultInfo<string>, BrokerAccount, List<CondiCreateReq>, ParentOrder>(BusinessType.Create, _condiRequests[account].CreateNestAsync, account, listReq, parentOrder).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_Create);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Create);
 
             switch (result.Code)
             {
@@ -192,7 +192,7 @@ namespace Product.Data
                     // dropped.
                     return ResultInfo<string>.Success("", result.Message);
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_Create, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.Create, result.Code, result.Message);
                     return ResultInfo<string>.Fail(result.Code, result.Message, "");
             }
         }
@@ -207,9 +207,9 @@ namespace Product.Data
         {
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
-            ResultInfo<List<CondiRespOrder>> result = await CommonCallSerivce<ResultInfo<List<CondiRespOrder>>, BrokerAccount, CondiQueryReq, CondiQueryReq>(BusinessType.CondiOrder_Query, _condiRequests[account].QueryAsync, account, req, req).ConfigureAwait(false);
+            ResultInfo<List<CondiRespOrder>> result = await CommonCallSerivce<ResultInfo<List<CondiRespOrder>>, BrokerAccount, CondiQueryReq, CondiQueryReq>(BusinessType.Query, _condiRequests[account].QueryAsync, account, req, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_Query);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Query);
 
             // The query result is returned unchanged on both branches. The switch only decides
             // whether a failure is recorded.
@@ -218,7 +218,7 @@ namespace Product.Data
                 case (int)CodeType.Succeed:
                     return result;
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_Query, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.Query, result.Code, result.Message);
                     return result;
             }
         }
@@ -235,16 +235,16 @@ namespace Product.Data
             stopWatch.Start();
             // The order number fills both trailing wrapper arguments. The parentOrder parameter is
             // not forwarded.
-            ResultInfo<CondiRespOrder> result = await CommonCallSerivce<ResultInfo<CondiRespOrder>, BrokerAccount, string, string>(BusinessType.CondiOrder_Cancel, _condiRequests[account].CancelAsync, account, orderNo, orderNo).ConfigureAwait(false);
+            ResultInfo<CondiRespOrder> result = await CommonCallSerivce<ResultInfo<CondiRespOrder>, BrokerAccount, string, string>(BusinessType.Cancel, _condiRequests[account].CancelAsync, account, orderNo, orderNo).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_Cancel);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Cancel);
 
             switch (result.Code)
             {
                 case (int)CodeType.Succeed:
                     return ResultInfo.Success(result.Message);
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_Cancel, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.Cancel, result.Code, result.Message);
                     return ResultInfo.Fail(result.Code, result.Message);
             }
         }
@@ -259,16 +259,16 @@ namespace Product.Data
         {
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
-            ResultInfo result = await CommonCallSerivce<ResultInfo, BrokerAccount, string, string>(BusinessType.CondiOrder_Delete, _condiRequests[account].DeleteAsync, account, orderNo, orderNo).ConfigureAwait(false);
+            ResultInfo result = await CommonCallSerivce<ResultInfo, BrokerAccount, string, string>(BusinessType.Delete, _condiRequests[account].DeleteAsync, account, orderNo, orderNo).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_Delete);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Delete);
 
             switch (result.Code)
             {
                 case (int)CodeType.Succeed:
                     return ResultInfo.Success(result.Message);
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_Delete, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.Delete, result.Code, result.Message);
                     return ResultInfo.Fail(result.Code, result.Message);
             }
         }
@@ -284,16 +284,16 @@ namespace Product.Data
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
             // The parentOrder parameter is not forwarded to the service here.
-            ResultInfo<CondiRespOrder> result = await CommonCallSerivce<ResultInfo<CondiRespOrder>, BrokerAccount, CondiModifyReq, CondiModifyReq>(BusinessType.CondiOrder_Modify, _condiRequests[account].ModifyAsync, account, req, req).ConfigureAwait(false);
+            ResultInfo<CondiRespOrder> result = await CommonCallSerivce<ResultInfo<CondiRespOrder>, BrokerAccount, CondiModifyReq, CondiModifyReq>(BusinessType.Modify, _condiRequests[account].ModifyAsync, account, req, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_Modify);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Modify);
 
             switch (result.Code)
             {
                 case (int)CodeType.Succeed:
                     return ResultInfo.Success(result.Message);
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_Modify, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.Modify, result.Code, result.Message);
                     return ResultInfo.Fail(result.Code, result.Message);
             }
         }
@@ -317,14 +317,14 @@ namespace Product.Data
             ResultInfo<string> result = await _condiRequests[account].ModifyNestAsync(account, listReq, orderNo, preOrderNo, parentOrder).ConfigureAwait(false);
             stopWatch.Stop();
             // The timing is recorded under the same business type as ModifyAsync.
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_Modify);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Modify);
 
             switch (result.Code)
             {
                 case (int)CodeType.Succeed:
                     return ResultInfo.Success(result.Message);
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_Modify, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.Modify, result.Code, result.Message);
                     return ResultInfo.Fail(result.Code, result.Message);
             }
         }
@@ -339,15 +339,15 @@ namespace Product.Data
         {
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
-            ResultInfo<CondiRespOrder> result = await CommonCallSerivce<ResultInfo<CondiRespOrder>, BrokerAccount, string, string>(BusinessType.CondiOrder_Pause, _condiRequests[account].PauseAsync, account, orderNo, orderNo).ConfigureAwait(false);
+            ResultInfo<CondiRespOrder> result = await CommonCallSerivce<ResultInfo<CondiRespOrder>, BrokerAccount, string, string>(BusinessType.Pause, _condiRequests[account].PauseAsync, account, orderNo, orderNo).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_Pause);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Pause);
             switch (result.Code)
             {
                 case (int)CodeType.Succeed:
                     return ResultInfo.Success(result.Message);
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_Pause, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.Pause, result.Code, result.Message);
                     return ResultInfo.Fail(result.Code, result.Message);
             }
         }
@@ -362,15 +362,15 @@ namespace Product.Data
         {
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
-            ResultInfo<CondiRespOrder> result = await CommonCallSerivce<ResultInfo<CondiRespOrder>, BrokerAccount, string, string>(BusinessType.CondiOrder_Start, _condiRequests[account].StartAsync, account, orderNo, orderNo).ConfigureAwait(false);
+            ResultInfo<CondiRespOrder> result = await CommonCallSerivce<ResultInfo<CondiRespOrder>, BrokerAccount, string, string>(BusinessType.Start, _condiRequests[account].StartAsync, account, orderNo, orderNo).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_Start);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Start);
             switch (result.Code)
             {
                 case (int)CodeType.Succeed:
                     return ResultInfo.Success(result.Message);
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_Start, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.Start, result.Code, result.Message);
                     return ResultInfo.Fail(result.Code, result.Message);
             }
         }
@@ -386,16 +386,16 @@ namespace Product.Data
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
             // The full result, including the reposition data, is returned on both branches.
-            ResultInfo<RepositionRspInfo> result = await CommonCallSerivce<ResultInfo<RepositionRspInfo>, BrokerAccount, RepositionOrderCreateReq, RepositionOrderCreateReq>(BusinessType.CondiOrder_RePosition, _condiRequests[account].CreateRepositionAsync, account, req, req).ConfigureAwait(false);
+            ResultInfo<RepositionRspInfo> result = await CommonCallSerivce<ResultInfo<RepositionRspInfo>, BrokerAccount, RepositionOrderCreateReq, RepositionOrderCreateReq>(BusinessType.CreateRepositionOrder, _condiRequests[account].CreateRepositionAsync, account, req, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_RePosition);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CreateRepositionOrder);
 
             switch (result.Code)
             {
                 case (int)CodeType.Succeed:
                     return result;
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_RePosition, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.CreateRepositionOrder, result.Code, result.Message);
                     return result;
             }
         }
@@ -411,16 +411,16 @@ namespace Product.Data
             stopWatch.Start();
             // The single-argument wrapper is used here, so the account is taken from the request
             // itself rather than from a separate parameter.
-            ResultInfo<CancelRepositionOrderRsp> result = await CommonCallSerivce<ResultInfo<CancelRepositionOrderRsp>, CancelRepositionOrderReq>(BusinessType.CondiOrder_DeleteReposition, _condiRequests[req.account].CancelRepositionAsync, req).ConfigureAwait(false);
+            ResultInfo<CancelRepositionOrderRsp> result = await CommonCallSerivce<ResultInfo<CancelRepositionOrderRsp>, CancelRepositionOrderReq>(BusinessType.CancelRepositionOrder, _condiRequests[req.account].CancelRepositionAsync, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, req.account, BusinessType.CondiOrder_DeleteReposition);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, req.account, BusinessType.CancelRepositionOrder);
 
             switch (result.Code)
             {
                 case (int)CodeType.Succeed:
                     return ResultInfo.Success(result.Message);
                 default:
-                    APMTradeBusiness.AddFailed(req.account, BusinessType.CondiOrder_DeleteReposition, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(req.account, BusinessType.CancelRepositionOrder, result.Code, result.Message);
                     return ResultInfo.Fail(result.Code, result.Message);
             }
         }
@@ -437,16 +437,16 @@ namespace Product.Data
             stopWatch.Start();
             // Timing and failures are recorded under the OnlyConditionQuery type, not the
             // reposition type.
-            ResultInfo<List<RepositionRspInfo>> result = await CommonCallSerivce<ResultInfo<List<RepositionRspInfo>>, BrokerAccount, QueryRepositionOrderReq, QueryRepositionOrderReq >(BusinessType.CondiOrder_OnlyConditionQuery, _condiRequests[account].QueryRepositionOrderAsync, account, req, req ).ConfigureAwait(false);
+            ResultInfo<List<RepositionRspInfo>> result = await CommonCallSerivce<ResultInfo<List<RepositionRspInfo>>, BrokerAccount, QueryRepositionOrderReq, QueryRepositionOrderReq >(BusinessType.QueryRepositionOrder, _condiRequests[account].QueryRepositionOrderAsync, account, req, req ).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CondiOrder_OnlyConditionQuery);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.QueryRepositionOrder);
 
             switch (result.Code)
             {
                 case (int)CodeType.Succeed:
                     return result;
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_OnlyConditionQuery, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.QueryRepositionOrder, result.Code, result.Message);
                     return result;
             }
         }
@@ -460,14 +460,14 @@ namespace Product.Data
         public async System.Threading.Tasks.Task<ResultInfo<List<CondiQryNestOrdersResult>>> QueryNestRelativeOrdersAsync(BrokerAccount account, CondiNestOrdersQueryReq req)
         {
             // No timing is recorded for this query. Only failures are recorded.
-            ResultInfo<List<CondiQryNestOrdersResult>> result = await CommonCallSerivce<ResultInfo<List<CondiQryNestOrdersResult>>, BrokerAccount, CondiNestOrdersQueryReq, CondiNestOrdersQueryReq>(BusinessType.CondiOrder_NestConditionQuery, _condiRequests[account].QueryNestRelativeOrdersAsync, account, req, req).ConfigureAwait(false);
+            ResultInfo<List<CondiQryNestOrdersResult>> result = await CommonCallSerivce<ResultInfo<List<CondiQryNestOrdersResult>>, BrokerAccount, CondiNestOrdersQueryReq, CondiNestOrdersQueryReq>(BusinessType.QueryNestOrders, _condiRequests[account].QueryNestRelativeOrdersAsync, account, req, req).ConfigureAwait(false);
 
             switch (result.Code)
             {
                 case (int)CodeType.Succeed:
                     return result;
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_NestConditionQuery, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.QueryNestOrders, result.Code, result.Message);
                     return result;
             }
         }
@@ -493,7 +493,7 @@ namespace Product.Data
                     // Unlike the other operations, success keeps the code returned by the service.
                     return ResultInfo.Success(result.Code, result.Message);
                 default:
-                    APMTradeBusiness.AddFailed(account, BusinessType.CondiOrder_NestConditionNestOrderEdit, result.Code, result.Message);
+                    APMTradeBusiness.AddFailed(account, BusinessType.NestOrderAlterPrice, result.Code, result.Message);
                     return ResultInfo.Fail(result.Code, result.Message);
             }
         }

@@ -44,7 +44,7 @@ namespace Flight.BusinessModule
 
         public async Task GetCondiAdress(ICompany company,Counter counter)
         {
-            var CondiItems = await FuturesWebDataHelper.GetFuturesDataAsync<List<ConditionItem>>(HttpManager.GetReplaceUrl(UrlType.UpdateCounterConditionInfoAll), FuturesDataType.GetCondiSearchData, true);
+            var CondiItems = await FuturesWebDataHelper.GetFuturesDataAsync<List<ConditionItem>>(HttpManager.GetReplaceUrl(UrlType.UpdateCounterConditionInfoAll), FuturesDataType.CONDITION, true);
             List<string> adressIps = new List<string>();
             // Only entries with both qs_id and wt_id that match the company, the counter's outside
             // company and the outside counter are kept.

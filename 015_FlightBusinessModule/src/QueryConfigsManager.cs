@@ -93,11 +93,8 @@ namespace Flight.BusinessModule
             /// 期权合约组件
             /// </summary>
             StockOptionContractWidget,
-            // names the query widgets spell for the grid they configure
-            OrderWindow = OrderWidget, QryContractWidget = ContractWidget, 合约 = ContractWidget, QryExecOrderWidget = ExecOrderWidget, ExecOrder = ExecOrderWidget, QryTworderWidget = OpenOrderWidget, 挂单列表 = OpenOrderWidget, 今成交 = OpenOrderWidget,
-            ManualQuote = ForQuoteWindow, TPlusForQuote = ForQuoteWindow, 条件单 = CondOrderWidget, 当前损盈单 = StopOrderWidget, 成交 = TradeWidget, 持仓 = PositionWidget, StockOptionPosition = StockOptionPositionWidget, StockOptionOrder = StockOptionOrderWidget,
-            StockOptionQryOrder = StockOptionOrderWidget, StockOptionOpenOrder = StockOptionOpenOrderWidget, StockOptionQryOpenOrderWidget = StockOptionOpenOrderWidget, stockOption = StockOptionTradeWidget, StockOptionQryExecOrderWidget = StockOptionExecOrderWidget,
-            行权委托查询 = StockOptionExecOrderWidget, StockOptionQryContractWidget = StockOptionContractWidget,
+            // No second names: a widget's name (ToString) is its grid's key in the saved column
+            // configuration, and a value with two names gives either.
         }
 
         /// <summary>

@@ -50,7 +50,7 @@ namespace Flight.Product
 
         public async Task GetCondiAdress(ICompany company, Counter counter)
         {
-            var response = await FuturesWebDataHelper.GetFuturesDataAsync<List<ConditionItem>>(HttpManager.GetReplaceUrl(UrlType.SupportCondition), FuturesDataType.CondiAddress);
+            var response = await FuturesWebDataHelper.GetFuturesDataAsync<List<ConditionItem>>(HttpManager.GetReplaceUrl(UrlType.SupportCondition), FuturesDataType.CONDITION);
             List<string> adresses = new List<string>();
             foreach (var item in response)
             {

@@ -70,13 +70,13 @@ namespace Flight.Product
         };
 
         /// <summary>是否DIY小部件</summary>
-        private bool IsDiyWidget => widgetConfigKey != QueryConfigsManager.QueryWidgetName.条件单.ToString();
+        private bool IsDiyWidget => widgetConfigKey != QueryConfigsManager.QueryWidgetName.CondOrderWidget.ToString();
 
         public QryCondOrderControl(string configKey, TradeGroup group = null, BrokerAccount account = null,
             MultiDataGroupType groupType = MultiDataGroupType.Collection, TableGroupControl groupControl = null) : base(group, account, groupType, groupControl)
         {
             widgetConfigKey = configKey;
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.条件单, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.CondOrderWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
 
             var mainPanel = new DockPanel { LastChildFill = true };
             mainPanel.SetBackgroundKey(BrushKeys.F1);

@@ -30,7 +30,7 @@ namespace Flight.Product
         {
             _account = brokerAccount;
 
-            _qryControl = new QryCondOrderControl(QueryConfigsManager.QueryWidgetName.条件单.ToString(),null, brokerAccount, 
+            _qryControl = new QryCondOrderControl(QueryConfigsManager.QueryWidgetName.CondOrderWidget.ToString(),null, brokerAccount, 
                 MultiDataGroupType.Collection);
 
             AppService.GetService<ITradeCallerManagerService>().MainTraderChanged += TradeCallerManager_MainTraderChanged;

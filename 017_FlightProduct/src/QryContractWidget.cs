@@ -59,7 +59,7 @@ namespace Flight.Product
 			widgetConfigKey = configKey;
 
 			//UpdateDataGridColumnConfigs也包含了从配置文件读取配置的过程，所以必须在GenerateDataGrid方法前执行它。            
-			QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.QryContractWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+			QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.ContractWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
 
 			QueryStyle.GenerateDataGrid(widgetConfigKey, columnConfigs, ref dataGrid);
 

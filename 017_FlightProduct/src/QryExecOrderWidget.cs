@@ -60,7 +60,7 @@ namespace Flight.Product
             this.widgetConfigKey = configKey;
             // Runs before InitDataGrid so that the saved column layout and sort settings for this
             // config key are applied before the grid is generated.
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.ExecOrder, widgetConfigKey,
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.ExecOrderWidget, widgetConfigKey,
                                                                columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
             InitDataGrid();
             var dock = new DockPanel { LastChildFill = true };

@@ -54,7 +54,7 @@ namespace Flight.Product
             // and the sort fields. It must run before InitGrid, which builds the columns from
             // these configs. columnConfigs is static, so what is loaded here is shared by every
             // instance of this window.
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.TPlusForQuote, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.ForQuoteWindow, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
             Width = 520;
             Height = 380;
             HideCaptionBar();

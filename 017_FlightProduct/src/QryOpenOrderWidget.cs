@@ -104,7 +104,7 @@ namespace Flight.Product
 
             _privotecTabControl.SetBackgroundKey(BrushKeys.F1);
 
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.QryTworderWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.OpenOrderWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
             var dpTitle = new DockPanel()
             {
                 LastChildFill = false,

@@ -35,7 +35,7 @@ namespace Flight.Product
         private readonly string widgetConfigKey;
 
         /// <summary>是否为自定义窗口（根据配置键判断）</summary>
-        private bool IsDiyWidget => widgetConfigKey != QueryConfigsManager.QueryWidgetName.OrderWindow.ToString();
+        private bool IsDiyWidget => widgetConfigKey != QueryConfigsManager.QueryWidgetName.OrderWidget.ToString();
 
         private readonly ColumnConfig[] columnConfigs = new ColumnConfig[]
         {
@@ -91,7 +91,7 @@ namespace Flight.Product
             widgetConfigKey = configKey;
 
             mainPanel.SetBackgroundKey(BrushKeys.F1);
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.OrderWindow, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.OrderWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
 
             bottomBtnPanel = new DockPanel
             {
@@ -282,7 +282,7 @@ namespace Flight.Product
             };
             // The new direction and column ID are saved right away, so the sort is restored the
             // next time the widget opens.
-            QueryConfigsManager.Instance.SetValue(QueryConfigsManager.QueryWidgetName.OrderWindow, widgetConfigKey, QueryConfigsManager.ConfigNodeName.Configs, attribute, ID.ToString(), columnConfigs);
+            QueryConfigsManager.Instance.SetValue(QueryConfigsManager.QueryWidgetName.OrderWidget, widgetConfigKey, QueryConfigsManager.ConfigNodeName.Configs, attribute, ID.ToString(), columnConfigs);
         }
 
         private void DataGrid_PreviewMouseDown(object sender, MouseButtonEventArgs e)

@@ -50,7 +50,7 @@ namespace Flight.Product
         private List<PositionDetail> _details = new List<PositionDetail>();
         private string _currentLinkSymbol;
 
-        private bool IsDiyWidget => widgetConfigKey != QueryConfigsManager.QueryWidgetName.持仓.ToString();
+        private bool IsDiyWidget => widgetConfigKey != QueryConfigsManager.QueryWidgetName.PositionWidget.ToString();
 
         private readonly ColumnConfig[] columnConfigs = new ColumnConfig[]
         {
@@ -79,7 +79,7 @@ namespace Flight.Product
             : base(group, account, groupType, groupControl)
         {
             widgetConfigKey = configKey;
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.持仓, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.PositionWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
             InitDataGrid();
             var border = new Border { Child = _dataGrid };
             border.SetResourceReference(Control.BackgroundProperty, BrushKeys.F1);
@@ -524,7 +524,7 @@ namespace Flight.Product
                 { QueryDataGridConfigsXmlKeys.WidgetSortDirectionAscendingAttribute, sortDirectionAscending.ToString() },
                 { QueryDataGridConfigsXmlKeys.WidgetSortColumnIDAttribute, sortedColumnID }
             };
-            QueryConfigsManager.Instance.SetValue(QueryConfigsManager.QueryWidgetName.持仓, widgetConfigKey, QueryConfigsManager.ConfigNodeName.sortColumn, attributes, sortedColumnID, columnConfigs);
+            QueryConfigsManager.Instance.SetValue(QueryConfigsManager.QueryWidgetName.PositionWidget, widgetConfigKey, QueryConfigsManager.ConfigNodeName.sortColumn, attributes, sortedColumnID, columnConfigs);
         }
     }
 }

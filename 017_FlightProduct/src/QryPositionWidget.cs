@@ -25,7 +25,7 @@ namespace Flight.Product
     /// </summary>
     class QryPositionWidget : Widget,IDisposable
     {
-        QryOpenOrderWidget orderWidget = new QryOpenOrderWidget(QueryWidgetName.今成交.ToString()) {VerticalAlignment = VerticalAlignment.Stretch};
+        QryOpenOrderWidget orderWidget = new QryOpenOrderWidget(QueryWidgetName.OpenOrderWidget.ToString()) {VerticalAlignment = VerticalAlignment.Stretch};
         Grid _mainGrid = new Grid();
         private QryPositionControl _qryControl;
         private PrivotecClientPosSender _posSender;
@@ -36,7 +36,7 @@ namespace Flight.Product
         {
             _account = brokerAccount;
             AppService.GetService<ITradeCallerManagerService>().MainTraderChanged += TradeCallerManager_MainTraderChanged;
-            _qryControl = new QryPositionControl(QueryWidgetName.持仓.ToString(), null, _account, MultiDataGroupType.Detail, null);
+            _qryControl = new QryPositionControl(QueryWidgetName.PositionWidget.ToString(), null, _account, MultiDataGroupType.Detail, null);
             // The shared view context derives variety codes from positions through this widget's
             // GetVarietyCode.
             TradeViewContext.Current.SetVarietySelector(GetVarietyCode);

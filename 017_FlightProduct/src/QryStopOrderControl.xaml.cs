@@ -36,7 +36,7 @@ namespace Flight.Product
         /// <summary>
         /// 是否DIY小部件
         /// </summary>
-        private bool IsDiyWidget => widgetConfigKey != QueryWidgetName.当前损盈单.ToString();
+        private bool IsDiyWidget => widgetConfigKey != QueryWidgetName.StopOrderWidget.ToString();
 
         DataGrid dataGrid = new DataGrid() { Name = "QryStopOrderWidget" };
         DataTable dataTable = new DataTable();
@@ -111,7 +111,7 @@ namespace Flight.Product
 
             // Loads saved column layout and sort state before the grid is generated from
             // columnConfigs.
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryWidgetName.当前损盈单, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryWidgetName.StopOrderWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
 
             var block = new Grid() { Name = GetType().Name + "_block" }; ;
             GridExtension.SetBackgroundKey(block, BrushKeys.F1);

@@ -28,7 +28,7 @@ namespace Flight.Product
         {
             _account = brokerAccount;
 
-            _qryControl = new QryStopOrderControl(QueryConfigsManager.QueryWidgetName.当前损盈单.ToString(), null, brokerAccount,
+            _qryControl = new QryStopOrderControl(QueryConfigsManager.QueryWidgetName.StopOrderWidget.ToString(), null, brokerAccount,
                 MultiDataGroupType.Collection);
 
             AppService.GetService<ITradeCallerManagerService>().MainTraderChanged += TradeCallerManager_MainTraderChanged;

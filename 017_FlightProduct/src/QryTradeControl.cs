@@ -46,7 +46,7 @@ namespace Flight.Product
         /// </summary>
         private IPositionFilter _customProductClassFilter;
 
-        private bool IsDiyWidget => widgetConfigKey != QueryConfigsManager.QueryWidgetName.成交.ToString();
+        private bool IsDiyWidget => widgetConfigKey != QueryConfigsManager.QueryWidgetName.TradeWidget.ToString();
 
         private readonly ColumnConfig[] columnConfigs = new ColumnConfig[]
         {
@@ -74,7 +74,7 @@ namespace Flight.Product
         {
             widgetConfigKey = configKey;
             _borderContent.SetResourceReference(Control.BackgroundProperty, BrushKeys.F1);
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.成交, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.TradeWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
             InitDataGrid();
             _borderContent.Child = _dataGrid;
             Content = _borderContent;
@@ -383,7 +383,7 @@ namespace Flight.Product
                 { QueryDataGridConfigsXmlKeys.WidgetSortDirectionAscendingAttribute, sortDirectionAscending.ToString() },
                 { QueryDataGridConfigsXmlKeys.WidgetSortColumnIDAttribute, sortedColumnID }
             };
-            QueryConfigsManager.Instance.SetValue(QueryConfigsManager.QueryWidgetName.成交, widgetConfigKey, QueryConfigsManager.ConfigNodeName.sortColumn, attributes, sortedColumnID, columnConfigs);
+            QueryConfigsManager.Instance.SetValue(QueryConfigsManager.QueryWidgetName.TradeWidget, widgetConfigKey, QueryConfigsManager.ConfigNodeName.sortColumn, attributes, sortedColumnID, columnConfigs);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Flight.Product
         public QryTradeWidget(BrokerAccount brokerAccount)
         {
             _account = brokerAccount;
-            _qryControl = new QryTradeControl(QueryWidgetName.成交.ToString(), null, _account, MultiDataGroupType.Detail);
+            _qryControl = new QryTradeControl(QueryWidgetName.TradeWidget.ToString(), null, _account, MultiDataGroupType.Detail);
             this.Content = _qryControl;
             AppService.ConsoleEvent.ProductClassChanged += Instance_ProductClassChanged;
             Jalsavan.Sdk.AppService.GetService<ITradeCallerManagerService>().MainTraderChanged += TradeCallerManager_MainTraderChanged;

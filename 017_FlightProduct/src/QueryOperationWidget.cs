@@ -103,11 +103,11 @@ namespace Flight.Product
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch
             };
-            contractWidget = new QryContractWidget(QueryWidgetName.QryContractWidget.ToString())
+            contractWidget = new QryContractWidget(QueryWidgetName.ContractWidget.ToString())
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch
             };
-            execOrderWidget = new QryExecOrderWidget(QueryWidgetName.QryExecOrderWidget.ToString())
+            execOrderWidget = new QryExecOrderWidget(QueryWidgetName.ExecOrderWidget.ToString())
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch
             };

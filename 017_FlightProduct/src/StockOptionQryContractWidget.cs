@@ -60,7 +60,7 @@ public partial class StockOptionQryContractWidget : Flight.Product.Controls.Widg
 
         // This may overwrite the column configs and the saved sort column and direction before the
         // grid is generated from them.
-        QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.合约, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+        QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.ContractWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
         //创建datagrid控件，如果需要设置菜单栏，传进第四个参数设置菜单栏
         QueryStyle.GenerateDataGrid(widgetConfigKey, columnConfigs, ref dataGrid, false, null, false, true);
         //为DataTable创建表头

@@ -51,7 +51,7 @@ namespace Flight.Product
             widgetConfigKey = configKey;
             // Loads saved column layout and sort settings for this config key into columnConfigs
             // and the sort fields before the grid is built from them.
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.行权委托查询, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.StockOptionExecOrderWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
             InitDataGrid();
             var panel = new DockPanel() { LastChildFill = true };
             panel.Children.Add(dataGrid);

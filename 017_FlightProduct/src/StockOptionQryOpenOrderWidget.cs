@@ -123,7 +123,7 @@ namespace Flight.Product
             // This must run before InitDataGrid: it fills columnConfigs and the saved sort column
             // and direction, and GenerateDataGrid and the DataTable columns are then built from
             // columnConfigs.
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.StockOptionQryOpenOrderWidget, widgetConfigKey, columnConfigs, ref this.sortedColumnID, ref this.sortDirectionAscending);
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.StockOptionOpenOrderWidget, widgetConfigKey, columnConfigs, ref this.sortedColumnID, ref this.sortDirectionAscending);
             DockPanel dpTitle = new DockPanel()
             {
                 Height = 22,

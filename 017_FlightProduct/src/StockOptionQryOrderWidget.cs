@@ -12,7 +12,7 @@ namespace Flight.Product
         public event Action<FilterType, int> SetSelectText;
         public StockOptionQryOrderWidget()
         {
-            _qryControl = new StockOptionQryOrderControl(Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.StockOptionOrder.ToString(), null, Jalsavan.Sdk.AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount(), MultiDataGroupType.Collection, null);
+            _qryControl = new StockOptionQryOrderControl(Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.StockOptionOrderWidget.ToString(), null, Jalsavan.Sdk.AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount(), MultiDataGroupType.Collection, null);
             Jalsavan.Sdk.AppService.GetService<IStockOptionTradeCallerManagerService>().StockOptionMainTraderChanged += StockOptionTradeCallerManager_MainTraderChanged;
 
             this.Content = _qryControl;

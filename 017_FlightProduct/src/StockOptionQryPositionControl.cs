@@ -73,7 +73,7 @@ namespace Flight.Product
         /// <summary>
         /// Custom (DIY) panels keep their own code and do not switch the main code on click.
         /// </summary>
-        private bool IsDiyWidget => widgetConfigKey != QueryConfigsManager.QueryWidgetName.StockOptionPosition.ToString();
+        private bool IsDiyWidget => widgetConfigKey != QueryConfigsManager.QueryWidgetName.StockOptionPositionWidget.ToString();
 
         public StockOptionQryPositionControl(string configKey, TradeGroup group = null, BrokerAccount account = null,
             MultiDataGroupType groupType = MultiDataGroupType.Detail, TableGroupControl groupControl = null)
@@ -81,7 +81,7 @@ namespace Flight.Product
         {
             widgetConfigKey = configKey;
             // Saved column settings and sort state are loaded before the grid is built from them.
-            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.StockOptionPosition, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+            QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(QueryConfigsManager.QueryWidgetName.StockOptionPositionWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
             QueryStyle.GenerateDataGrid(widgetConfigKey, columnConfigs, ref dataGrid, true, new Dictionary<string, string> { { "账户", "期商账号" } }, false, true);
             foreach (var item in columnConfigs)
                 dataTable.Columns.Add(new DataColumn(item.Name, typeof(RowValue)));
@@ -329,7 +329,7 @@ namespace Flight.Product
                 { QueryDataGridConfigsXmlKeys.WidgetSortDirectionAscendingAttribute, sortDirectionAscending.ToString() },
                 { QueryDataGridConfigsXmlKeys.WidgetSortColumnIDAttribute, sortedColumnID }
             };
-            QueryConfigsManager.Instance.SetValue(QueryConfigsManager.QueryWidgetName.StockOptionPosition, widgetConfigKey, QueryConfigsManager.ConfigNodeName.SortColumnNode, values, sortedColumnID, columnConfigs);
+            QueryConfigsManager.Instance.SetValue(QueryConfigsManager.QueryWidgetName.StockOptionPositionWidget, widgetConfigKey, QueryConfigsManager.ConfigNodeName.SortColumnNode, values, sortedColumnID, columnConfigs);
         }
 
         public void Dispose()

@@ -28,12 +28,12 @@ namespace Flight.Product
         private Grid _mainGrid;
         public StockOptionQryPositionWidget()
         {
-            orderWidget = new StockOptionQryOpenOrderWidget(QueryWidgetName.StockOptionOpenOrder.ToString());
+            orderWidget = new StockOptionQryOpenOrderWidget(QueryWidgetName.StockOptionOpenOrderWidget.ToString());
             orderWidget.VerticalAlignment = VerticalAlignment.Stretch;
             _productClass = ProductClass.OPTION;
             _mainGrid = new Grid();
             AppService.GetService<IStockOptionTradeCallerManagerService>().StockOptionMainTraderChanged += StockOptionTradeCallerManager_MainTraderChanged;
-            _qryControl = new StockOptionQryPositionControl(QueryWidgetName.StockOptionPosition.ToString(), null, AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount(), MultiDataGroupType.Detail);
+            _qryControl = new StockOptionQryPositionControl(QueryWidgetName.StockOptionPositionWidget.ToString(), null, AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount(), MultiDataGroupType.Detail);
             _mainGrid.SetBackgroundKey(BrushKeys.F1);
             // Star rows split the height 3 : 2.5 until LoadRowHeight may replace row 2 with a
             // fixed pixel height.

@@ -30,7 +30,7 @@ namespace Flight.Product
         /// Any instance whose config key is not the standard stock-option key counts as custom, and
         /// custom panels do not switch the active quote on click.
         /// </summary>
-        private bool IsDiyWidget => widgetConfigKey != Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.stockOption.ToString();
+        private bool IsDiyWidget => widgetConfigKey != Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.StockOptionTradeWidget.ToString();
         private QryTradeSummary _qryTradeSummary = null;
         private DataGrid _qryTradeControl;
         private DataTable _dtData = new DataTable();
@@ -59,7 +59,7 @@ namespace Flight.Product
             _borderContent.SetResourceReference(Control.BackgroundProperty, BrushKeys.F1);
             // Saved column settings and sort state must be loaded into columnConfigs before
             // InitDataGrid builds the grid from them.
-            Flight.BusinessModule.QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.stockOption, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
+            Flight.BusinessModule.QueryConfigsManager.Instance.UpdateDataGridColumnConfigs(Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.StockOptionTradeWidget, widgetConfigKey, columnConfigs, ref sortedColumnID, ref sortDirectionAscending);
             InitDataGrid();
             _borderContent.Child = _qryTradeControl;
             _mainPanel.Children.Add(_borderContent);
@@ -229,7 +229,7 @@ namespace Flight.Product
             { QueryDataGridConfigsXmlKeys.WidgetSortDirectionAscendingAttribute,sortDirectionAscending.ToString()},
             { QueryDataGridConfigsXmlKeys.WidgetSortColumnIDAttribute,sortedColumnID}
         };
-            Flight.BusinessModule.QueryConfigsManager.Instance.SetValue(Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.stockOption, this.widgetConfigKey, Flight.BusinessModule.QueryConfigsManager.ConfigNodeName.sortColumn, keyValuePair, ID.ToString(), columnConfigs);
+            Flight.BusinessModule.QueryConfigsManager.Instance.SetValue(Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.StockOptionTradeWidget, this.widgetConfigKey, Flight.BusinessModule.QueryConfigsManager.ConfigNodeName.sortColumn, keyValuePair, ID.ToString(), columnConfigs);
         }
         private void GridData_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {

@@ -14,7 +14,7 @@ namespace Flight.Product
         private StockOptionQryTradeControl _qryControl = null;
         public StockOptionQryTradeWidget()
         {
-            _qryControl = new StockOptionQryTradeControl(Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.stockOption.ToString(),
+            _qryControl = new StockOptionQryTradeControl(Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.StockOptionTradeWidget.ToString(),
                 null,
                 AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount(),
                 MultiDataGroupType.Detail,

@@ -25,10 +25,10 @@ namespace Flight.Product
     {
         private StockOptionQryOrderWidget orderWidget = new StockOptionQryOrderWidget() { HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
         private StockOptionQryPositionWidget positionWidget = new  StockOptionQryPositionWidget() { HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
-        private StockOptionQryExecOrderWidget StockOptionQryExecOrderWidget = new StockOptionQryExecOrderWidget(QueryConfigsManager.QueryWidgetName.StockOptionQryExecOrderWidget.ToString()) { HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
+        private StockOptionQryExecOrderWidget StockOptionQryExecOrderWidget = new StockOptionQryExecOrderWidget(QueryConfigsManager.QueryWidgetName.StockOptionExecOrderWidget.ToString()) { HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
         private StockOptionQryTradeWidget tradeWidget = new StockOptionQryTradeWidget() { HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
         private StockOptionQryAssetWidget assetWidget = new StockOptionQryAssetWidget() { HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
-        private StockOptionQryContractWidget contractWidget = new StockOptionQryContractWidget(QueryConfigsManager.QueryWidgetName.StockOptionQryContractWidget.ToString()) { HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
+        private StockOptionQryContractWidget contractWidget = new StockOptionQryContractWidget(QueryConfigsManager.QueryWidgetName.StockOptionContractWidget.ToString()) { HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
 
         private TabItemAnimation tabAsset;
         private TabItemAnimation tabContract;

@@ -630,7 +630,7 @@ namespace Flight.Product
             QryForQuoteWindow window = AppManager.GetInstance().GetOpenedWin<QryForQuoteWindow>();
             if (window == null)
             {
-                window = new QryForQuoteWindow(AppManager.GetInstance().ParentWindow, QueryConfigsManager.QueryWidgetName.ManualQuote.ToString());
+                window = new QryForQuoteWindow(AppManager.GetInstance().ParentWindow, QueryConfigsManager.QueryWidgetName.ForQuoteWindow.ToString());
                 window.Show();
             }
             else //已是下单界面 2014 10 13

@@ -69,8 +69,8 @@ namespace FlightSdkTests
                 Assert.Equal("qs11", (string)upload["qsid"]);
                 Assert.Equal("张三", (string)upload["name"]);
                 Assert.Equal("20261211", (string)upload["mtm_list"][0]["startdate"]);
-                Assert.Equal("1000000.00", (string)upload[SettlementType.CtpAsset.GetDescription()][0]["1002"]);
-                Assert.Equal("rb2610", (string)upload[SettlementType.CtpTrade.GetDescription()][0]["1102"]);
+                Assert.Equal("1000000.00", (string)upload[SettlementType.Asset.GetDescription()][0]["1002"]);
+                Assert.Equal("rb2610", (string)upload[SettlementType.TradeDetail.GetDescription()][0]["1102"]);
             }
         }
 

@@ -25,8 +25,7 @@ namespace Jalsavan.Sdk.FuturePro
         INDUSTRY,
         [Description("所有品种信息")]
         AllVarietyInfo,
-        [Description("SDK条件单")] other = CONDITION, // 019's condition-support list
-        [Description("SDK条件单")] GetCondiSearchData = CONDITION, // 015's condition address window
-        [Description("SDK条件单")] CondiAddress = CONDITION, // 017's condition address window
+        // No second names: a value's name (ToString) is its column in the backup database, and a
+        // value with two names gives either.
     }
 }

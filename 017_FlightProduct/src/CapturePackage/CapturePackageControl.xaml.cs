@@ -814,67 +814,67 @@ namespace Flight.Product.CapturePackage
 
         private void OnNotify(BrokerAccount account, TradeMsg obj)
         {
-            AddPushPackage(BusinessType.TradeCaller_OnNotify, obj);
+            AddPushPackage(BusinessType.Notify, obj);
         }
         private void OnExecOrderChanged(BrokerAccount account, ExecOrderInfo obj)
         {
-            AddPushPackage(BusinessType.TradeCaller_OnExecOrderChanged, obj);
+            AddPushPackage(BusinessType.ExecOrderChanged, obj);
         }
         private void OnConnected(BrokerAccount account, string obj)
         {
-            AddPushPackage(BusinessType.TradeCaller_OnConnected, obj);
+            AddPushPackage(BusinessType.OnConnected, obj);
         }
         private void OnDisConnected(BrokerAccount account, string obj)
         {
-            AddPushPackage(BusinessType.TradeCaller_OnDisConnected, obj);
+            AddPushPackage(BusinessType.OnDisConnected, obj);
         }
         private void OnBankBrokerChanged(BrokerAccount account)
         {
-            AddPushPackage(BusinessType.TradeCaller_OnBankBrokerChanged);
+            AddPushPackage(BusinessType.BankBrokerChanged);
         }
         private void OnTradeError(BrokerAccount account, TradeErrorType arg1, string arg2)
         {
             // Error pushes carry two values, so they are wrapped in an anonymous object to
             // serialize as one JSON result.
-            AddPushPackage(BusinessType.TradeCaller_OnError, new { ErrorType = arg1, ErrorDesc = arg2 });
+            AddPushPackage(BusinessType.OnError, new { ErrorType = arg1, ErrorDesc = arg2 });
         }
         private void OnTradeTradeChanged(BrokerAccount account, TransactionInfo obj)
         {
-            AddPushPackage(BusinessType.TradeCaller_OnTransactionChanged, obj);
+            AddPushPackage(BusinessType.TradeChanged, obj);
         }
         private void OnTradeOrderChanged(BrokerAccount account, OrderInfo obj)
         {
-            AddPushPackage(BusinessType.TradeCaller_OnOrderChanged, obj);
+            AddPushPackage(BusinessType.OrderChanged, obj);
         }
 
         private void OnStopOrderChanged(BrokerAccount account, StopOrderInfo obj)
         {
-            AddPushPackage(BusinessType.StopOrderOp_StopOrderChanged, obj, PackageType.CondiPush);
+            AddPushPackage(BusinessType.StopOrderChanged, obj, PackageType.CondiPush);
         }
 
         private void RepositionOrderOp_RepositionOrderInfoChanged(BrokerAccount account, RepositionOrderInfo obj)
         {
-            AddPushPackage(BusinessType.RepositionOrderOp_RepositionOrderInfoChanged, obj, PackageType.CondiPush);
+            AddPushPackage(BusinessType.RepositionOrderChanged, obj, PackageType.CondiPush);
         }
 
         private void OnTriggerPriceChanged(BrokerAccount account, string arg1, double arg2)
         {
-            AddPushPackage(BusinessType.StopOrderOp_TriggerPriceChanged, new { code = arg1, price = arg2 }, PackageType.CondiPush);
+            AddPushPackage(BusinessType.TriggerPriceChanged, new { code = arg1, price = arg2 }, PackageType.CondiPush);
         }
 
         private void OnCondiOrderChanged(BrokerAccount account, CondiOrderInfo obj)
         {
-            AddPushPackage(BusinessType.CondiOrderOp_CondiOrderChanged, obj, PackageType.CondiPush);
+            AddPushPackage(BusinessType.CondiOrderChanged, obj, PackageType.CondiPush);
         }
 
         private void OnOrderRelativeConditionCreated(BrokerAccount arg1, CondiRelativeOrderInfo arg2)
         {
-            AddPushPackage(BusinessType.CondiOrderOp_OrderRelativeConditionCreated, arg2, PackageType.CondiPush);
+            AddPushPackage(BusinessType.OnOrderRelativeConditionCreated, arg2, PackageType.CondiPush);
         }
 
         private void OnCondiRequestInited(BrokerAccount account, bool obj)
         {
-            AddPushPackage(BusinessType.ConditionRequest_Inited, obj, PackageType.CondiPush);
+            AddPushPackage(BusinessType.CondiInited, obj, PackageType.CondiPush);
         }
 
         #endregion
@@ -968,7 +968,7 @@ namespace Flight.Product.CapturePackage
                 var resultInfo = GetPackJsonString(pack);
                 // Contract lists skip the raw and Chinese text and show only the tree, with the
                 // Viewer tab selected.
-                if (pack.BUName == BusinessType.TradeCaller_GetContracts.GetDescription())
+                if (pack.BUName == BusinessType.GetContractInfo.GetDescription())
                 {
                     tabItemRow.Visibility = Visibility.Collapsed;
                     tabItemChinese.Visibility = Visibility.Collapsed;

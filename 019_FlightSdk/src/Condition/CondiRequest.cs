@@ -85,14 +85,14 @@ namespace Flight.Sdk.Condition
             request.TriggerPriceChanged += CondiRequest_TriggerPriceChanged;
             request.OrderRelativeConditionCreated += CondiRequest_OrderRelativeConditionCreated;
             request.LoginInfo = loginInfo;
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Init);
+            APMTradeBusiness.AddCount(account, BusinessType.InitCondition);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
             // An empty or null string means success. Any other text is the failure reason returned
             // to the caller.
             var rsp = await request.Init();
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Init);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.InitCondition);
             if (string.IsNullOrEmpty(rsp))
             {
                 _condiRequests.TryAdd(account, request);
@@ -100,7 +100,7 @@ namespace Flight.Sdk.Condition
             }
             else
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Init, -1, rsp);
+                APMTradeBusiness.AddFailed(account, BusinessType.InitCondition, -1, rsp);
                 // A failed request is disposed and never stored, so later calls for this account
                 // still get -101.
                 Release(request);
@@ -163,17 +163,17 @@ namespace Flight.Sdk.Condition
             // MultiCondiOrderManager even if creation fails.
             MultiCondiOrderManager.AddParentOrder(parentOrder);
 
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Order_Create);
+            APMTradeBusiness.AddCount(account, BusinessType.Create);
             var stopWatch = new System.Diagnostics.Stopwatch();
             // The measured time also covers the Requested and Responsed handlers, because
             // CommonCallSerivce awaits them around the actual call.
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo<CondiRespOrder>, CondiCreateReq>(BusinessType.OperationCondi_Order_Create, request.CreateAsync, req).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<CondiRespOrder>, CondiCreateReq>(BusinessType.Create, request.CreateAsync, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Order_Create);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Create);
             if (rsp.IsError)
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Order_Create, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.Create, rsp.ErrorNo, rsp.ErrorMsg);
             }
             if (CondiRequestType != CondiRequestType.SDK)
             {
@@ -228,15 +228,15 @@ namespace Flight.Sdk.Condition
 
             MultiCondiOrderManager.AddParentOrder(parentOrder);
 
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Order_CreateNest);
+            APMTradeBusiness.AddCount(account, BusinessType.CreateNest);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo<string>, List<CondiCreateReq>>(BusinessType.OperationCondi_Order_CreateNest, request.CreateNestAsync, listReq).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<string>, List<CondiCreateReq>>(BusinessType.CreateNest, request.CreateNestAsync, listReq).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Order_CreateNest);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CreateNest);
             if (rsp.IsError)
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Order_CreateNest, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.CreateNest, rsp.ErrorNo, rsp.ErrorMsg);
             }
             return rsp;
         }
@@ -261,15 +261,15 @@ namespace Flight.Sdk.Condition
             req.login_data = request.LoginInfo;
             req.qsid = request.LoginInfo.qsid;
             req.wtid = request.LoginInfo.wtid;
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Order_Query);
+            APMTradeBusiness.AddCount(account, BusinessType.Query);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo<List<CondiRespOrder>>, CondiQueryReq>(BusinessType.OperationCondi_Order_Query, request.QueryAsync, req).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<List<CondiRespOrder>>, CondiQueryReq>(BusinessType.Query, request.QueryAsync, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Order_Query);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Query);
             if (rsp.IsError)
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Order_Query, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.Query, rsp.ErrorNo, rsp.ErrorMsg);
                 // Log de-duplication. A message already seen for this account returns early
                 // without printing. Example: two failures with the same text print once, and a
                 // different third text prints again. Matching is an exact string comparison.
@@ -314,12 +314,12 @@ namespace Flight.Sdk.Condition
                 wtid = request.LoginInfo.wtid,
                 order_no = orderNo
             };
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Order_Cancel);
+            APMTradeBusiness.AddCount(account, BusinessType.Cancel);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo<CondiRespOrder>, CondiSetStatusReq>(BusinessType.OperationCondi_Order_Cancel, request.CancelAsync, reqOrder).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<CondiRespOrder>, CondiSetStatusReq>(BusinessType.Cancel, request.CancelAsync, reqOrder).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Order_Cancel);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Cancel);
             // Local state is updated only when the server returns the changed order. Error number
             // 0 with null Data is counted as a failure.
             if (rsp.ErrorNo == 0 && rsp.Data != null)
@@ -330,7 +330,7 @@ namespace Flight.Sdk.Condition
             }
             else
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Order_Cancel, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.Cancel, rsp.ErrorNo, rsp.ErrorMsg);
             }
             return rsp;
         }
@@ -357,12 +357,12 @@ namespace Flight.Sdk.Condition
                 wtid = request.LoginInfo.wtid,
                 order_no = orderNo
             };
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Order_Delete);
+            APMTradeBusiness.AddCount(account, BusinessType.Delete);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo, CondiSetStatusReq>(BusinessType.OperationCondi_Order_Delete, request.DeleteAsync, reqOrder).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo, CondiSetStatusReq>(BusinessType.Delete, request.DeleteAsync, reqOrder).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Order_Delete);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Delete);
             // Delete returns no order, so success depends on the error number alone. The order is
             // then removed from MultiCondiOrderManager by its number.
             if (rsp.ErrorNo == 0)
@@ -371,7 +371,7 @@ namespace Flight.Sdk.Condition
             }
             else
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Order_Delete, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.Delete, rsp.ErrorNo, rsp.ErrorMsg);
             }
             return rsp;
         }
@@ -405,19 +405,19 @@ namespace Flight.Sdk.Condition
             req.investor_id = request.LoginInfo.client_id;
             req.qsid = request.LoginInfo.qsid;
             req.wtid = request.LoginInfo.wtid;
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Order_Modify);
+            APMTradeBusiness.AddCount(account, BusinessType.Modify);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo<CondiRespOrder>, CondiModifyReq>(BusinessType.OperationCondi_Order_Modify, request.ModifyAsync, req).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<CondiRespOrder>, CondiModifyReq>(BusinessType.Modify, request.ModifyAsync, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Order_Modify);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Modify);
             if (rsp.ErrorNo == 0 && rsp.Data != null)
             {
                 MultiCondiOrderManager.UpdateOrder(parentOrder, account, rsp.Data);
             }
             else
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Order_Modify, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.Modify, rsp.ErrorNo, rsp.ErrorMsg);
             }
             return rsp;
         }
@@ -460,14 +460,14 @@ namespace Flight.Sdk.Condition
 
             MultiCondiOrderManager.AddParentOrder(parentOrder);
 
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Order_ModifyNest);
+            APMTradeBusiness.AddCount(account, BusinessType.ModifyNest);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
             // The two order numbers travel with the list. preOrderNo identifies the order that
             // existed before this modification.
-            var rsp = await CommonCallSerivce<ResultInfo<string>, List<CondiCreateReq>, string, string>(BusinessType.OperationCondi_Order_ModifyNest, request.ModifyNestAsync, listReq, orderNo, preOrderNo).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<string>, List<CondiCreateReq>, string, string>(BusinessType.ModifyNest, request.ModifyNestAsync, listReq, orderNo, preOrderNo).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Order_ModifyNest);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.ModifyNest);
             // For nested modifies, Data holds an order number rather than an order object, so the
             // binding is made with a null order.
             if (parentOrder != null && rsp.ErrorNo == 0 && rsp.Data != null)
@@ -476,7 +476,7 @@ namespace Flight.Sdk.Condition
             }
             if (rsp.IsError)
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Order_ModifyNest, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.ModifyNest, rsp.ErrorNo, rsp.ErrorMsg);
             }
             return rsp;
         }
@@ -503,19 +503,19 @@ namespace Flight.Sdk.Condition
                 wtid = request.LoginInfo.wtid,
                 order_no = orderNo
             };
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Order_Pause);
+            APMTradeBusiness.AddCount(account, BusinessType.Pause);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo<CondiRespOrder>, CondiSetStatusReq>(BusinessType.OperationCondi_Order_Pause, request.PauseAsync, reqOrder).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<CondiRespOrder>, CondiSetStatusReq>(BusinessType.Pause, request.PauseAsync, reqOrder).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Order_Pause);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Pause);
             if (rsp.ErrorNo == 0 && rsp.Data != null)
             {
                 MultiCondiOrderManager.UpdateOrder(parentOrder, account, rsp.Data);
             }
             else
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Order_Pause, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.Pause, rsp.ErrorNo, rsp.ErrorMsg);
             }
             return rsp;
         }
@@ -543,19 +543,19 @@ namespace Flight.Sdk.Condition
                 wtid = request.LoginInfo.wtid,
                 order_no = orderNo
             };
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Order_Start);
+            APMTradeBusiness.AddCount(account, BusinessType.Start);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo<CondiRespOrder>, CondiSetStatusReq>(BusinessType.OperationCondi_Order_Start, request.StartAsync, reqOrder).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<CondiRespOrder>, CondiSetStatusReq>(BusinessType.Start, request.StartAsync, reqOrder).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Order_Start);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Start);
             if (rsp.ErrorNo == 0 && rsp.Data != null)
             {
                 MultiCondiOrderManager.UpdateOrder(parentOrder, account, rsp.Data);
             }
             else
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Order_Start, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.Start, rsp.ErrorNo, rsp.ErrorMsg);
             }
             return rsp;
         }
@@ -576,15 +576,15 @@ namespace Flight.Sdk.Condition
             // Roll orders take only the investor id from the session. Other identity fields are
             // left as the caller set them.
             req.investor_id = request.LoginInfo.client_id;
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Reposition_Create);
+            APMTradeBusiness.AddCount(account, BusinessType.CreateRepositionOrder);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo<RepositionRspInfo>, RepositionOrderCreateReq>(BusinessType.OperationCondi_Reposition_Create, request.CreateRepositionOrderAsync, req).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<RepositionRspInfo>, RepositionOrderCreateReq>(BusinessType.CreateRepositionOrder, request.CreateRepositionOrderAsync, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Reposition_Create);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.CreateRepositionOrder);
             if (rsp.IsError)
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Reposition_Create, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.CreateRepositionOrder, rsp.ErrorNo, rsp.ErrorMsg);
             }
             return rsp;
         }
@@ -602,15 +602,15 @@ namespace Flight.Sdk.Condition
             {
                 return new ResultInfo<string>(-101, "条件单未初始化或已退出，请重新登录");
             }
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Order_Cancel);
+            APMTradeBusiness.AddCount(account, BusinessType.Cancel);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo<CancelRepositionOrderRsp>, CancelRepositionOrderReq>(BusinessType.OperationCondi_Reposition_Cancel, request.CancelRepositionOrderAsync, req).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<CancelRepositionOrderRsp>, CancelRepositionOrderReq>(BusinessType.CancelRepositionOrder, request.CancelRepositionOrderAsync, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Order_Cancel);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.Cancel);
             if (rsp.IsError)
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Reposition_Cancel, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.CancelRepositionOrder, rsp.ErrorNo, rsp.ErrorMsg);
             }
             return rsp;
         }
@@ -628,15 +628,15 @@ namespace Flight.Sdk.Condition
             {
                 return new ResultInfo<List<RepositionRspInfo>>(-101, "移仓单未初始化或已退出，请重新登录");
             }
-            APMTradeBusiness.AddCount(account, BusinessType.OperationCondi_Reposition_Query);
+            APMTradeBusiness.AddCount(account, BusinessType.QueryRepositionOrder);
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            var rsp = await CommonCallSerivce<ResultInfo<List<RepositionRspInfo>>, QueryRepositionOrderReq>(BusinessType.OperationCondi_Reposition_Query, request.QueryRepositionOrderAsync, req).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<List<RepositionRspInfo>>, QueryRepositionOrderReq>(BusinessType.QueryRepositionOrder, request.QueryRepositionOrderAsync, req).ConfigureAwait(false);
             stopWatch.Stop();
-            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.OperationCondi_Reposition_Query);
+            APMTradeBusiness.AddTimeCost((int)stopWatch.ElapsedMilliseconds, account, BusinessType.QueryRepositionOrder);
             if (rsp.IsError)
             {
-                APMTradeBusiness.AddFailed(account, BusinessType.OperationCondi_Reposition_Query, rsp.ErrorNo, rsp.ErrorMsg);
+                APMTradeBusiness.AddFailed(account, BusinessType.QueryRepositionOrder, rsp.ErrorNo, rsp.ErrorMsg);
                 // Same once-per-message logging rule as QueryAsync. It shares the same per-account
                 // list, so a text already printed by one query type is not printed by the other.
                 if (_errorMsgList.TryGetValue(account, out List<string> values))
@@ -671,7 +671,7 @@ namespace Flight.Sdk.Condition
             }
             // This call and NestRelativeOrderAlterPriceAsync record no APM count, time or failure.
             // They are still reported through Requested and Responsed.
-            var rsp = await CommonCallSerivce<ResultInfo<List<CondiQryNestOrdersResult>>, CondiNestOrdersQueryReq>(BusinessType.OperationCondi_QueryNestRelativeOrder, request.QueryNestRelativeOrderAsync, req).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<List<CondiQryNestOrdersResult>>, CondiNestOrdersQueryReq>(BusinessType.QueryNestOrders, request.QueryNestRelativeOrderAsync, req).ConfigureAwait(false);
             return rsp;
         }
 
@@ -696,7 +696,7 @@ namespace Flight.Sdk.Condition
                 req.ParentOrderID = parentOrder?.ParentOrderID;
             }
 
-            var rsp = await CommonCallSerivce<ResultInfo<string>, string, List<CondiCreateReq>, OrderCancelReq>(BusinessType.OperationCondi_AlterPriceAsync, request.NestOrderAlterPriceAsync, preOrderNo, listReq, orderCancelReq).ConfigureAwait(false);
+            var rsp = await CommonCallSerivce<ResultInfo<string>, string, List<CondiCreateReq>, OrderCancelReq>(BusinessType.NestOrderAlterPrice, request.NestOrderAlterPriceAsync, preOrderNo, listReq, orderCancelReq).ConfigureAwait(false);
             return rsp;
         }
 

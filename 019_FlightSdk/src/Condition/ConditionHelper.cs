@@ -63,7 +63,7 @@ namespace Flight.Sdk.Condition
         /// </summary>
         public static async Task<ResultInfo<ConditionServerInfo>> SupportCondition(ICompany company, Counter counter, BrokerAccount account)
         {
-            var conditionItems = await FuturesWebDataHelper.GetFuturesDataAsync<List<Jalsavan.Sdk.ConditionItem>>(HttpManager.GetReplaceUrl(UrlType.KConditionSupport), FuturesDataType.other, true);
+            var conditionItems = await FuturesWebDataHelper.GetFuturesDataAsync<List<Jalsavan.Sdk.ConditionItem>>(HttpManager.GetReplaceUrl(UrlType.KConditionSupport), FuturesDataType.CONDITION, true);
             // A null or empty configuration list is reported the same way as an unsupported
             // counter, as a warning with no server info.
             if (conditionItems == null || conditionItems.Count == 0)

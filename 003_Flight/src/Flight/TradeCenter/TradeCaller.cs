@@ -627,7 +627,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                try { return CommonCallService(BusinessType.AssetInfo, adapter.GetAssestInfo); } finally { Interlocked.Decrement(ref _qryAssetCount); }
+                try { return CommonCallService(BusinessType.GetAssestInfo, adapter.GetAssestInfo); } finally { Interlocked.Decrement(ref _qryAssetCount); }
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
 
@@ -653,7 +653,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                try { return CommonCallService(BusinessType.OrderInfo, adapter.GetOrderInfo); } finally { Interlocked.Decrement(ref _qryOrderCount); }
+                try { return CommonCallService(BusinessType.GetOrderInfo, adapter.GetOrderInfo); } finally { Interlocked.Decrement(ref _qryOrderCount); }
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -705,7 +705,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                try { return CommonCallService(BusinessType.PositionInfo, () => adapter.GetPositionInfo(false)); } finally { Interlocked.Decrement(ref _qryPositionCount); }
+                try { return CommonCallService(BusinessType.GetPosition, () => adapter.GetPositionInfo(false)); } finally { Interlocked.Decrement(ref _qryPositionCount); }
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -750,7 +750,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                try { return CommonCallService(BusinessType.PositionDetailInfo, () => adapter.GetPositionDetail(isRequestArbitrage)); } finally { Interlocked.Decrement(ref _qryPositionDetailCount); }
+                try { return CommonCallService(BusinessType.GetPositionDetail, () => adapter.GetPositionDetail(isRequestArbitrage)); } finally { Interlocked.Decrement(ref _qryPositionDetailCount); }
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -770,7 +770,7 @@ namespace Flight.TradeCenter
             return await Task.Factory.StartNew(() =>
             {
                 // 调用服务
-                try { return CommonCallService(BusinessType.CombinePositionInfo, () => adapter.GetPositionInfo(true)); } finally { Interlocked.Decrement(ref _qryCombinePositionCount); }
+                try { return CommonCallService(BusinessType.GetPosition, () => adapter.GetPositionInfo(true)); } finally { Interlocked.Decrement(ref _qryCombinePositionCount); }
 
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
@@ -797,7 +797,7 @@ namespace Flight.TradeCenter
             return await Task.Run(() =>
             {
                 // 调用服务
-                try { return CommonCallService(BusinessType.TransactionInfo, adapter.GetTransactionInfo); } finally { Interlocked.Decrement(ref _qryTransactionCount); }
+                try { return CommonCallService(BusinessType.GetTradeInfo, adapter.GetTransactionInfo); } finally { Interlocked.Decrement(ref _qryTransactionCount); }
 
             }).ConfigureAwait(false);
         }
@@ -817,7 +817,7 @@ namespace Flight.TradeCenter
             return await Task.Run(() =>
             {
                 // 调用服务
-                return CommonCallService(BusinessType.NoticeInfo, adapter.GetNoticeInfo);
+                return CommonCallService(BusinessType.GetNoticeInfo, adapter.GetNoticeInfo);
 
             }).ConfigureAwait(false);
         }
@@ -843,7 +843,7 @@ namespace Flight.TradeCenter
                     //double check for reset
                     lock (_qrySettlementLock)
                     {
-                        return CommonCallService(BusinessType.SettlementInfo, () => adapter.GetSettlementInfo(arg));
+                        return CommonCallService(BusinessType.GetSettlementInfo, () => adapter.GetSettlementInfo(arg));
                     }
                 }
                 else
@@ -893,7 +893,7 @@ namespace Flight.TradeCenter
 
             return await Task.Run(() =>
              {
-                 return CommonCallService(BusinessType.BankBalance, () => adapter.GetBankBalance(arg));
+                 return CommonCallService(BusinessType.GetBankBalance, () => adapter.GetBankBalance(arg));
              }).ConfigureAwait(false);
         }
 
@@ -910,7 +910,7 @@ namespace Flight.TradeCenter
 
             return await Task.Run(() =>
             {
-                return CommonCallService(BusinessType.ContractBank, adapter.GetContractBanks);
+                return CommonCallService(BusinessType.GetContractBanks, adapter.GetContractBanks);
             }).ConfigureAwait(false);
         }
 
@@ -927,7 +927,7 @@ namespace Flight.TradeCenter
 
             return await Task.Run(() =>
             {
-                return CommonCallService(BusinessType.TransferSerial, () => adapter.GetTransferSerial(arg));
+                return CommonCallService(BusinessType.GetTransferSerial, () => adapter.GetTransferSerial(arg));
             }).ConfigureAwait(false);
         }
 
@@ -944,7 +944,7 @@ namespace Flight.TradeCenter
 
             return await Task.Factory.StartNew(() =>
             {
-                return CommonCallService(BusinessType.InvestorInfo, adapter.GetInvestorInfo);
+                return CommonCallService(BusinessType.GetInvestorInfo, adapter.GetInvestorInfo);
             }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
         }
 
@@ -997,7 +997,7 @@ namespace Flight.TradeCenter
 
             return await Task.Run(() =>
             {
-                return CommonCallService(BusinessType.BankToBroker, () => adapter.ReqBankToBroker(arg));
+                return CommonCallService(BusinessType.ReqBankToBroker, () => adapter.ReqBankToBroker(arg));
             }).ConfigureAwait(false);
         }
 
@@ -1014,7 +1014,7 @@ namespace Flight.TradeCenter
 
             return await Task.Run(() =>
             {
-                return CommonCallService(BusinessType.BrokerToBank, () => adapter.ReqBrokerToBank(arg));
+                return CommonCallService(BusinessType.ReqBrokerToBank, () => adapter.ReqBrokerToBank(arg));
             }).ConfigureAwait(false);
         }
 
@@ -1134,7 +1134,7 @@ namespace Flight.TradeCenter
 
             return await Task.Run(() =>
             {
-                return CommonCallService(BusinessType.CFMMCTradingAccount, adapter.GetCFMMCTradingAccountToken);
+                return CommonCallService(BusinessType.GetCFMMCTradingAccountToken, adapter.GetCFMMCTradingAccountToken);
             }).ConfigureAwait(false);
         }
 
@@ -1157,7 +1157,7 @@ namespace Flight.TradeCenter
 
             return await Task.Run(() =>
             {
-                return CommonCallService(BusinessType.ExecOrder, optTrade.GetExecOrder);
+                return CommonCallService(BusinessType.GetExecOrder, optTrade.GetExecOrder);
             }).ConfigureAwait(false);
         }
 
@@ -1257,7 +1257,7 @@ namespace Flight.TradeCenter
 
             return await Task.Run(() =>
             {
-                return CommonCallService(BusinessType.ForQuote, optTrade.GetForQuote);
+                return CommonCallService(BusinessType.GetForQuote, optTrade.GetForQuote);
             }).ConfigureAwait(false);
         }
 

@@ -6,7 +6,6 @@ namespace Privotec.Cbas
     public enum CbasBurying
     {
         None,
-        NONE = None,
         Normal,
         Bury,
         Exposure,

@@ -129,7 +129,7 @@ namespace Flight.Product
             // stops the main-trader handler below from repeating it.
             if (_orderControl.SelectedAccount != null)
             {
-                DiyArbiTradeHelper.SendCbasWithCompanySuffix(_orderControl.SelectedAccount, Privotec.Cbas.CbasBurying.NONE, "下单板");
+                DiyArbiTradeHelper.SendCbasWithCompanySuffix(_orderControl.SelectedAccount, Privotec.Cbas.CbasBurying.None, "下单板");
                 _hasSendLoginedCbas = true;
             }
             // The login overlay hides only when at least one trade caller exists. Otherwise it
@@ -309,7 +309,7 @@ namespace Flight.Product
             //登录了又切换账户不发送CBAS
             if (!_hasSendLoginedCbas)
             {
-                DiyArbiTradeHelper.SendCbasWithCompanySuffix(account, Privotec.Cbas.CbasBurying.NONE, "下单板");
+                DiyArbiTradeHelper.SendCbasWithCompanySuffix(account, Privotec.Cbas.CbasBurying.None, "下单板");
             }
         }
 
@@ -442,7 +442,7 @@ namespace Flight.Product
                 _ctx.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
             }
             _ctx.IsOpen = true;
-            CbasControl.SendActionAnywhere(24834, "DiyArbitrageTrade", CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.NONE, null, "下单板", "布局设置");
+            CbasControl.SendActionAnywhere(24834, "DiyArbitrageTrade", CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.None, null, "下单板", "布局设置");
         }
 
         private void _logControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -459,13 +459,13 @@ namespace Flight.Product
         {
             AppService.GetService<ITradeEntryService>().ShowStrategyManagementWindow(Flight.Base.TabPage.EArbitrageStrategy);
             //cbas
-            CbasControl.SendActionAnywhere(24834, "DiyArbitrageTrade", CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.NONE, null, "策略管理", "打开");
+            CbasControl.SendActionAnywhere(24834, "DiyArbitrageTrade", CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.None, null, "策略管理", "打开");
         }
         private void _iconSetting_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             AppService.GetService<ITradeEntryService>().ShowDiySettingWindow(false);
             var account = _orderControl.SelectedAccount;
-            DiyArbiTradeHelper.SendCbasWithCompanySuffix(account, Privotec.Cbas.CbasBurying.NONE, "套利交易设置", "打开");
+            DiyArbiTradeHelper.SendCbasWithCompanySuffix(account, Privotec.Cbas.CbasBurying.None, "套利交易设置", "打开");
         }
 
         private void RefreshBySetting()

@@ -95,7 +95,7 @@ namespace Flight.Product
             // Adds this row's record to its list and saves, unless the list already contains it.
             this.AddConfig();
             //两个问号
-            this.iconQuestion.Visibility = this._keyBoardOrderEnum == KeyBoardOrder.Purchaselimit ? this._purchaselimit.OpenOrCloseEnum == OpenOrClose.PartOpen ? Visibility.Visible : Visibility.Hidden : this._sellLimit.OpenOrCloseEnum == OpenOrClose.PartOpen ? Visibility.Visible : Visibility.Hidden;
+            this.iconQuestion.Visibility = this._keyBoardOrderEnum == KeyBoardOrder.LimitPurchase ? this._purchaselimit.OpenOrCloseEnum == OpenOrClose.PartOpen ? Visibility.Visible : Visibility.Hidden : this._sellLimit.OpenOrCloseEnum == OpenOrClose.PartOpen ? Visibility.Visible : Visibility.Hidden;
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace Flight.Product
                 textBox.Text = string.Empty;
             }
             //设置相应属性值
-            if (this._keyBoardOrderEnum == KeyBoardOrder.Purchaselimit)
+            if (this._keyBoardOrderEnum == KeyBoardOrder.LimitPurchase)
             {
                 _purchaselimit.Key = textBox.Text;
             }
@@ -159,7 +159,7 @@ namespace Flight.Product
                 if (!text.Equals(textBox.Text))
                 {
                     //如果不是买卖下单本身他原来的InputKey，判断组合键有没有其他键占用，如果占用右键提示，没有占用就允许设置
-                    if (!text.Equals(_keyBoardOrderEnum == KeyBoardOrder.Purchaselimit ? _purchaselimit.Key : _sellLimit.Key))
+                    if (!text.Equals(_keyBoardOrderEnum == KeyBoardOrder.LimitPurchase ? _purchaselimit.Key : _sellLimit.Key))
                     {
                         if (!IsKeyRepeat(text))
                         {
@@ -194,7 +194,7 @@ namespace Flight.Product
             // SelectedValue holds an int, so the string is numeric; for example "1" parses to the
             // OpenOrClose member with value 1. A null selection makes Enum.Parse throw.
             OpenOrClose openOrClose = (OpenOrClose)Enum.Parse(typeof(OpenOrClose), cb.SelectedValue?.ToString());
-            if (this._keyBoardOrderEnum == KeyBoardOrder.Purchaselimit)
+            if (this._keyBoardOrderEnum == KeyBoardOrder.LimitPurchase)
             {
                 _purchaselimit.OpenOrCloseEnum = openOrClose;
             }
@@ -218,7 +218,7 @@ namespace Flight.Product
         private void keyBoarOrderTypeComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var cb = sender as ComboBox;
-            if (this._keyBoardOrderEnum == KeyBoardOrder.Purchaselimit)
+            if (this._keyBoardOrderEnum == KeyBoardOrder.LimitPurchase)
             {
                 // Same numeric-string parse as the open/close box; SelectedValue must not be null
                 // here.
@@ -238,7 +238,7 @@ namespace Flight.Product
         /// </summary>
         private void AddConfig()
         {
-            if (this._keyBoardOrderEnum == KeyBoardOrder.Purchaselimit)
+            if (this._keyBoardOrderEnum == KeyBoardOrder.LimitPurchase)
             {
                 if (!KeyBoardTradeManager.KeyBoardOrderKeys.Purchaselimits.Contains(_purchaselimit))
                 {
@@ -264,7 +264,7 @@ namespace Flight.Product
         private void iconDelete_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             //买托
-            if (this._keyBoardOrderEnum == KeyBoardOrder.Purchaselimit)
+            if (this._keyBoardOrderEnum == KeyBoardOrder.LimitPurchase)
             {
                 //在买托中是否有该买卖托配置，如果有，移除该买托配置
                 if (KeyBoardTradeManager.KeyBoardOrderKeys.Purchaselimits.Contains(_purchaselimit))

@@ -24,7 +24,7 @@ namespace Flight.Product
         {
             // Set before the base class uses it; marks this row as a lot-change binding among the
             // keyboard order kinds.
-            _keyBoardOrderEnum = KeyBoardOrder.ChangeHandsNumber;
+            _keyBoardOrderEnum = KeyBoardOrder.HandPlusOrReduce;
             InitializeComponent();
 
             // Quantity spinner range is 1 to 999999 lots; zero or negative amounts are not

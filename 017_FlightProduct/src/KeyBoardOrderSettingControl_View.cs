@@ -32,8 +32,8 @@ namespace Flight.Product {
         /// </summary>
         List<KeyBoardOrder> _orderEnums = new List<KeyBoardOrder>() {
             KeyBoardOrder.BuyOpen,KeyBoardOrder.SellClose,KeyBoardOrder.SellOpen,KeyBoardOrder.BuyClose,
-            KeyBoardOrder.CloseAll,KeyBoardOrder.BuyCloseByOppsoitPrice,KeyBoardOrder.SellCloseByOppsoitPrice,
-            KeyBoardOrder.BuyOpenByOppsoitPrice,KeyBoardOrder.SellOpenByOppsoitPrice,KeyBoardOrder.CancelAll };
+            KeyBoardOrder.OneKeyClosePosition,KeyBoardOrder.BuyCloseByOppsoitPrice,KeyBoardOrder.SellCloseByOppsoitPrice,
+            KeyBoardOrder.BuyOpenByOppsoitPrice,KeyBoardOrder.SellOpenByOppsoitPrice,KeyBoardOrder.CancelAllOrders };
         public KeyBoardOrderSettingControl()
         {
             // Handlers are attached before InitializeComponent, so they are in place before any
@@ -169,7 +169,7 @@ namespace Flight.Product {
         /// </summary>
         private void CreateGroupMenu()
         {
-            _rightMenu.Items.Add(CreateMenuItem(KeyBoardOrder.Hand));
+            _rightMenu.Items.Add(CreateMenuItem(KeyBoardOrder.HandPlusOrReduce));
             _rightMenu.Items.Add(CreateMenuItem(KeyBoardOrder.SpecifiedQuantity));
             _rightMenu.Items.Add(CreateMenuItem(KeyBoardOrder.PlusOrReduceMultiple));
 
@@ -247,7 +247,7 @@ namespace Flight.Product {
                 exHand.IsExpanded = true;
                 switch (result)
                 {
-                    case KeyBoardOrder.Hand:
+                    case KeyBoardOrder.HandPlusOrReduce:
                         CreateHandPlusOrReduce();
                         break;
                     case KeyBoardOrder.SpecifiedQuantity:
@@ -327,7 +327,7 @@ namespace Flight.Product {
                         listSellLimit.Children.Remove(userControl);
                     }
                     break;
-                case KeyBoardOrder.Hand:
+                case KeyBoardOrder.HandPlusOrReduce:
                     if (listHandPlusOrReduce.Children.Contains(userControl))
                     {
                         listHandPlusOrReduce.Children.Remove(userControl);

@@ -42,14 +42,8 @@ namespace Privotec.Interface
         BuyOpenByOppsoitPrice,
         SellOpenByOppsoitPrice,
         BuyCloseByOppsoitPrice,
-        SellCloseByOppsoitPrice,
+        SellCloseByOppsoitPrice
 
-        // Callers' names for the members above.
-        [Description("限价买入")] Purchaselimit = LimitPurchase,
-        [Description("手数增减")] ChangeHandsNumber = HandPlusOrReduce,
-        [Description("手数增减")] Hand = HandPlusOrReduce, // the settings menu's lots +/- rows (the switch sets Hand beside SpecifiedQuantity)
-        [Description("一键平仓")] CloseAll = OneKeyClosePosition,
-        [Description("全部撤单")] CancelAll = CancelAllOrders
     }
 
     //键盘下单价格类型

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.FuturePro;
+using Tests.Jalsavan;
 using Xunit;
 
 namespace Tests.EnumNames2
@@ -11,8 +12,10 @@ namespace Tests.EnumNames2
     /// <summary>
     /// Databases the client keeps on disk name their tables and columns by an enum value's name
     /// (ToString). A value with a second name gives either, so data kept under the value's own
-    /// name would no longer be found.
+    /// name would no longer be found. In the collection that runs alone: the condition-switch
+    /// tests write the same backup column.
     /// </summary>
+    [Collection(AppServiceStart.Name)]
     public class StoredNameTests
     {
         private static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;

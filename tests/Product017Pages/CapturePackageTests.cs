@@ -47,7 +47,7 @@ namespace Tests.Product017Pages
             Assert.True(SpinWait.SpinUntil(() => responses.Any(r => r.Result is ResultInfo<AssetInfo>), 5000));
             var response = responses.First(r => r.Result is ResultInfo<AssetInfo>);
             var request = requests.Single(r => r.ID == response.ID);
-            Assert.Equal(BusinessType.AssetInfo, request.Type);
+            Assert.Equal(BusinessType.GetAssestInfo, request.Type);
             Assert.Equal("8841", request.BrokerAccount);
             Assert.Equal(address, request.Address);
 

@@ -52,14 +52,14 @@ namespace Flight.Base
         }
 
         /// <summary>
-        /// Copies each setting but shares the same BrokerAccount reference with the source; new
-        /// fields must be added here too.
+        /// Copies each setting and the BrokerAccount (the account managers encrypt the copy's
+        /// password to save it); new fields must be added here too.
         /// </summary>
         public TradeAccount DeepCopy()
         {
             return new TradeAccount { 
                 AddTime = this.AddTime, 
-                BrokerAccount = this.BrokerAccount, 
+                BrokerAccount = this.BrokerAccount == null ? null : new BrokerAccount(BrokerAccount.CompanyID, BrokerAccount.CounterID, BrokerAccount.AccountID) { Password = BrokerAccount.Password, PIN = BrokerAccount.PIN, ApiID = BrokerAccount.ApiID }, 
                 GroupID = this.GroupID, 
                 IsAvailable = this.IsAvailable, 
                 OrderShare = this.OrderShare, 

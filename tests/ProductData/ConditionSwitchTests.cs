@@ -12,14 +12,20 @@ using Xunit;
 namespace ProductDataTests
 {
     /// <summary>
-    /// The broker feature switches (DpConditionSwitchHandler, resolved by the name 006's AppService
-    /// registers it under), read from the cloud condition list that the test serves on loopback: the
+    /// The broker feature switches (DpConditionSwitchHandler, as AppService resolves it in the data
+    /// process), read from the cloud condition list that the test serves on loopback: the
     /// first row of the account's broker and counter that allows stop orders for an outside user
     /// gives the gateways and the condition kinds the account may use.
     /// </summary>
-    [Collection("Jalsavan web")]
-    public class ConditionSwitchTests
+    public class ConditionSwitchTests : IClassFixture<DataProcessDomain>
     {
+        private readonly DataProcessDomain _domain;
+
+        public ConditionSwitchTests(DataProcessDomain domain)
+        {
+            _domain = domain;
+        }
+
         private const string ConditionList = "{\"code\":\"0\",\"data\":[" +
             "{\"company_id\":\"C013\",\"qs_id\":\"qs13\",\"wt_id\":\"wt13\",\"can_stop\":2,\"can_condition\":1,\"condition_type\":\"0\",\"gateway_address\":\"127.0.0.1:7000\"}," +
             "{\"company_id\":\"C013\",\"qs_id\":\"qs13\",\"wt_id\":\"wt13\",\"can_stop\":1,\"can_condition\":1,\"condition_type\":\"10,8,x,8\",\"gateway_address\":\"127.0.0.1:7001,127.0.0.2:7002\"}]}";
@@ -44,8 +50,7 @@ namespace ProductDataTests
             HttpManager.HttpReplaceConfig = new List<ReplaceConfig> { new ReplaceConfig { MatchKeyString = UrlType.CONDITION, NewUrlString = $"http://127.0.0.1:{port}/condition" } };
             try
             {
-                var service = (IConditionSwitchService)Activator.CreateInstance(Type.GetType("Product.Data.DpConditionSwitchHandler, Product.Data", true));
-                return await run(service);
+                return await run(AppService.GetService<IConditionSwitchService>());
             }
             finally
             {
@@ -54,7 +59,9 @@ namespace ProductDataTests
         }
 
         [Fact]
-        public async Task TheBrokersRowGivesGatewaysAndConditionKinds()
+        public void TheBrokersRowGivesGatewaysAndConditionKinds() => _domain.Run(GatewaysJob);
+
+        private static async Task GatewaysJob()
         {
             var account = new BrokerAccount("C013", 1, "13001");
             var counter = new Counter { CounterID = 1, OutCompanyID = "qs13", OutCounterID = "wt13" };
@@ -72,7 +79,9 @@ namespace ProductDataTests
         }
 
         [Fact]
-        public async Task ACounterTheListDoesNotNameIsRefused()
+        public void ACounterTheListDoesNotNameIsRefused() => _domain.Run(RefusedJob);
+
+        private static async Task RefusedJob()
         {
             var account = new BrokerAccount("C013", 2, "13002");
             var counter = new Counter { CounterID = 2, OutCompanyID = "qs13", OutCounterID = "other" };

@@ -3,26 +3,36 @@ using System.Threading.Tasks;
 using Ctp.Core;
 using Flight.Base;
 using Flight.TradeCenter;
+using Jalsavan.Sdk;
 using Privotec.Interface;
 using Xunit;
 
 namespace ProductDataTests
 {
     /// <summary>
-    /// The data process's trade-caller service, resolved by the name 006's AppService registers it
-    /// under, relaying what 003's TradeCaller hears from the CTP stand-in to the service's listeners.
-    /// Order and fill reports are not driven here: TradeCaller reads them through Code_F, which
-    /// needs AppService, and AppService cannot start in the test process yet.
+    /// The data process's trade-caller service, as AppService resolves it in the data process,
+    /// relaying what a registered 003 TradeCaller hears from the CTP stand-in (its connection) to
+    /// the service's listeners. Orders and their reports through the service are in
+    /// TradeLoginServiceTests.
     /// </summary>
-    public class DpTradeCallerHandlerTests
+    public class DpTradeCallerHandlerTests : IClassFixture<DataProcessDomain>
     {
         private const string Address = "tcp://127.0.0.1:41327";
 
+        private readonly DataProcessDomain _domain;
+
+        public DpTradeCallerHandlerTests(DataProcessDomain domain)
+        {
+            _domain = domain;
+        }
+
         [Fact]
-        public async Task ARegisteredCallersConnectionReachesTheServiceListeners()
+        public void ARegisteredCallersConnectionReachesTheServiceListeners() => _domain.Run(ConnectionJob);
+
+        private static async Task ConnectionJob()
         {
             CtpBroker.Serve(Address).AddInvestor("9999", "8802", "pw2", 1000000);
-            var service = (ITradeCallerService)Activator.CreateInstance(Type.GetType("Product.Data.DpTradeCallerHandler, Product.Data", true));
+            var service = AppService.GetService<ITradeCallerService>();
             var connected = new TaskCompletionSource<BrokerAccount>();
             service.OnConnected += (account, address) => connected.TrySetResult(account);
 

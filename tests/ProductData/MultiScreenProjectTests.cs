@@ -1,25 +1,25 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Flight.Base;
 using Jalsavan.Sdk;
 using Privotec.Core.Auth.V1;
 using Privotec.Interface;
-using Tests.ProductBase;
 using Xunit;
 
 namespace ProductDataTests
 {
     /// <summary>
-    /// The data process's multi-screen project store, resolved by the name 006's AppService
-    /// registers it under: projects saved per account, listed by ID without the live workspace,
+    /// The data process's multi-screen project store, as AppService resolves it in the data
+    /// process: projects saved per account, listed by ID without the live workspace,
     /// the Talisman folder typing its project, renamed and deleted.
     /// </summary>
-    public class MultiScreenProjectTests : IClassFixture<ProductDomain>
+    public class MultiScreenProjectTests : IClassFixture<DataProcessDomain>
     {
-        private readonly ProductDomain _domain;
+        private readonly DataProcessDomain _domain;
 
-        public MultiScreenProjectTests(ProductDomain domain)
+        public MultiScreenProjectTests(DataProcessDomain domain)
         {
             _domain = domain;
         }
@@ -27,11 +27,11 @@ namespace ProductDataTests
         [Fact]
         public void ProjectsSavedListedRenamedAndDeleted() => _domain.Run(ProjectsJob);
 
-        private static void ProjectsJob()
+        private static Task ProjectsJob()
         {
             string account = "ms-" + Guid.NewGuid().ToString("N");
             NewProtocol.CurrentToken = new AuthTokenV1 { Info = new AuthSessionInfo("account=" + account, 0, "", account, "") };
-            var store = (IMultiScreenProjectConfigService)Activator.CreateInstance(Type.GetType("Product.Data.MultiScreenProjectConfig, Product.Data", true));
+            var store = AppService.GetService<IMultiScreenProjectConfigService>();
 
             store.SaveProjectModel(new MultiScreenProjectModel { ID = "2", Name = "Trading", Type = ProjectType.Mine, ScreenCount = 2 });
             store.SaveProjectModel(new MultiScreenProjectModel { ID = "1", Name = "Boss", Type = ProjectType.Mine }, ProjectType.Talisman.ToString());
@@ -51,6 +51,7 @@ namespace ProductDataTests
 
             store.DeleteProject("Night");
             Assert.Equal(new[] { "Boss" }, store.GetAllProjects().Select(p => p.Name));
+            return Task.CompletedTask;
         }
     }
 }

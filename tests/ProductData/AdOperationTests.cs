@@ -13,14 +13,20 @@ using Xunit;
 namespace ProductDataTests
 {
     /// <summary>
-    /// The advertisement positions (AdOperationClass, resolved by the name 006's AppService
-    /// registers it under) read from an operation server the test serves on loopback: per position
+    /// The advertisement positions (AdOperationClass, as AppService resolves it in the data
+    /// process, where RunInstance starts it first) read from an operation server the test serves on loopback: per position
     /// the advertisement of the highest priority whose window holds now, and, when a full page came
     /// back fatigued, a second query naming the fatigued ids.
     /// </summary>
-    [Collection("Jalsavan web")]
-    public class AdOperationTests
+    public class AdOperationTests : IClassFixture<DataProcessDomain>
     {
+        private readonly DataProcessDomain _domain;
+
+        public AdOperationTests(DataProcessDomain domain)
+        {
+            _domain = domain;
+        }
+
         private static readonly long Past = DateTimeOffset.UtcNow.AddDays(-1).ToUnixTimeSeconds();
         private static readonly long Future = DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeSeconds();
 
@@ -54,7 +60,7 @@ namespace ProductDataTests
             HttpManager.HttpReplaceConfig = new List<ReplaceConfig> { new ReplaceConfig { MatchKeyString = UrlType.UrlAdOperation, NewUrlString = $"http://127.0.0.1:{port}/ad?versionid={{0}}" } };
             try
             {
-                await run((IAdOperationService)Activator.CreateInstance(Type.GetType("Product.Data.AdOperationClass, Product.Data", true)));
+                await run(AppService.GetService<IAdOperationService>());
             }
             finally
             {
@@ -64,7 +70,9 @@ namespace ProductDataTests
         }
 
         [Fact]
-        public async Task EachPositionShowsItsHighestPriorityAdInItsWindow()
+        public void EachPositionShowsItsHighestPriorityAdInItsWindow() => _domain.Run(PositionsJob);
+
+        private static async Task PositionsJob()
         {
             string page = "{\"status_code\":\"0\",\"data\":{\"TrayList\":[" + Ad(1, 1, Future) + "," + Ad(2, 5, Future) + "," + Ad(3, 9, Past) + "]}}";
             await WithOperationServer(q => page, async service =>
@@ -78,7 +86,9 @@ namespace ProductDataTests
         }
 
         [Fact]
-        public async Task AFullPageOfFatiguedAdsIsAskedAgainWithoutThem()
+        public void AFullPageOfFatiguedAdsIsAskedAgainWithoutThem() => _domain.Run(FatigueJob);
+
+        private static async Task FatigueJob()
         {
             for (int id = 9101; id <= 9105; id++)
                 AdOperationConfig.Instance.IncrementCountFatigue(id, AdOperationType.TrayList, AdFatigueType.Page);

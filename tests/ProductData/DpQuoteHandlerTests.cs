@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CoreTests;
+using Jalsavan.Sdk;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Interface;
@@ -11,21 +12,18 @@ using Xunit;
 namespace ProductDataTests
 {
     /// <summary>
-    /// The data process's quote handler, resolved by the name 006's AppService registers it under,
+    /// The data process's quote handler, as AppService resolves it in the data process,
     /// forwarding requests and subscriptions to the data centre logged in at the quote stand-in.
     /// </summary>
-    public class DpQuoteHandlerTests : IClassFixture<QuoteServerFixture>
+    public class DpQuoteHandlerTests : IClassFixture<DataProcessDomain>
     {
         private static readonly Security Rebar = new Security("UCFS", "rb2605");
-        private readonly QuoteServerFixture _fixture;
+        private readonly DataProcessDomain _domain;
 
-        public DpQuoteHandlerTests(QuoteServerFixture fixture)
+        public DpQuoteHandlerTests(DataProcessDomain domain)
         {
-            _fixture = fixture;
+            _domain = domain;
         }
-
-        private static IQuoteRequestHandler Resolve() =>
-            (IQuoteRequestHandler)Activator.CreateInstance(Type.GetType(string.Format("Product.Data.{0}, Product.Data", "DpQuoteHandler"), true));
 
         private static async Task<DataResponse> NextPush(DataPushJob job, Action raise)
         {
@@ -42,17 +40,20 @@ namespace ProductDataTests
         }
 
         [Fact]
-        public async Task RequestSubscriptionRaisedPushAndUnsubscribe()
+        public void RequestSubscriptionRaisedPushAndUnsubscribe() => _domain.Run(QuoteJob);
+
+        private static async Task QuoteJob()
         {
+            using var fixture = new QuoteServerFixture();
             DataCenter.Current.UserToken = await AuthCenter.AuthAsync("demo", "demo123");
             Assert.True(await DataCenter.Current.TryStartAsync());
-            IQuoteRequestHandler handler = Resolve();
+            IQuoteRequestHandler handler = AppService.GetService<IQuoteRequestHandler>();
 
             DataResponseV2 reply = await handler.RequestV2Async($"id={DataCenterExtension.RealtimeRequestId}&market=UCFS&codelist=rb2605&datatype={QuoteFields.latest.FieldID}");
             Assert.Equal(3650.0, new RealtimeReplyData(new[] { reply }).data[Rebar][QuoteFields.latest]);
 
             DataPushJob job = await handler.SubscribeV2Async($"id=10001&market=UCFS&codelist=rb2605&datatype={QuoteFields.latest.FieldID},{QuoteFields.full_code.FieldID}");
-            var fed = (DataResponseV2)await NextPush(job, () => _fixture.Server.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3661.0 }));
+            var fed = (DataResponseV2)await NextPush(job, () => fixture.Server.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3661.0 }));
             Assert.Equal(3661.0, fed.Records.Single()[QuoteFields.latest]);
 
             // a push raised by its ID reaches the job; after the unsubscribe it no longer does

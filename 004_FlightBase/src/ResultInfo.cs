@@ -1,10 +1,18 @@
+using ProtoBuf;
+
 namespace Flight.Base
 {
     /// <summary>
-    /// Call result that carries typed data. ErrorNo 0 means success.
+    /// Call result that carries typed data. ErrorNo 0 means success. Crosses processes as the
+    /// answer or event argument of a data-process service, with its code, message and data.
     /// </summary>
+    [ProtoContract]
     public class ResultInfo<T> : ResultInfo
     {
+        [ProtoMember(1)] private int SentErrorNo { get => ErrorNo; set => ErrorNo = value; }
+
+        [ProtoMember(2)] private string SentErrorMsg { get => ErrorMsg; set => ErrorMsg = value; }
+
         private T m_rData;
 
         public ResultInfo()
@@ -25,6 +33,7 @@ namespace Flight.Base
         /// This hides the base object Data. Code that holds the value as a plain ResultInfo reads
         /// the base field instead, which this class never sets.
         /// </summary>
+        [ProtoMember(3)]
         public T Data
         {
             get { return m_rData; }
@@ -36,6 +45,7 @@ namespace Flight.Base
         public static ResultInfo<T> Fail(int code, string message, T data) => new ResultInfo<T>(code, message, data);
     }
 
+    [ProtoContract]
     public class ResultInfo
     {
         /// <summary>
@@ -59,12 +69,14 @@ namespace Flight.Base
             this.ErrorMsg = errorMsg;
         }
 
+        [ProtoMember(1)]
         public int ErrorNo
         {
             get { return m_iErrorNo; }
             set { m_iErrorNo = value; }
         }
 
+        [ProtoMember(2)]
         public string ErrorMsg
         {
             get { return m_strErrorMsg; }

@@ -2,6 +2,9 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Xml.Linq;
 using System.Text;
+using System.IO;
+using Ctp.Core;
+using Privotec.Util;
 using Jalsavan.Sdk;
 using Microsoft.Extensions.DependencyInjection;
 using Privotec.Core;
@@ -19,9 +22,16 @@ namespace FutureProDataProcess
     /// subscriptions to RpcServiceEventManager, V2 quote requests and subscriptions to the data
     /// centre, logged in (demo) at the quote stand-in whose port is args[1], pushes sent back
     /// behind their 36-byte job id. Prints "ready"; ends when its standard input closes.
+    /// Its trade services are 013's own (DataProcessServices); their company list comes from a web
+    /// stand-in of its own, and the list's CTP front is served here with its investors (TradeInvestors).
     /// </summary>
     public static class Program
     {
+        /// <summary>The investors the CTP front of the web stand-in's company list (C1, counter 1) knows, with their password.</summary>
+        public static readonly string[] TradeInvestors = { "7301", "7302" };
+
+        public const string TradePassword = "111111", CtpFront = "tcp://127.0.0.1:41205";
+
         public static int Main(string[] args)
         {
             var buPid = int.Parse(args[0]);
@@ -29,16 +39,23 @@ namespace FutureProDataProcess
             foreach (var port in config.Descendants().Attributes("port"))
                 port.Value = args[1];
             DataCenter.Current.ConfigXml = config;
-            DataCenter.Current.UserToken = AuthCenter.AuthAsync("demo", "demo123").GetAwaiter().GetResult();
+            NewProtocol.CurrentToken = AuthCenter.AuthAsync("demo", "demo123").GetAwaiter().GetResult();
+            DataCenter.Current.UserToken = NewProtocol.CurrentToken;
             if (!DataCenter.Current.TryStartAsync().GetAwaiter().GetResult())
                 return 1;
+            var web = new WebServer.WebServer();
+            var replace = JsonHelper.ReadJsonFileData<List<ReplaceConfig>>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "workspace", "HttpReplaceConfig.json"), out _);
+            replace.ForEach(r => r.NewUrlString = r.NewUrlString.Replace("127.0.0.1:9702", "127.0.0.1:" + web.Port));
+            HttpManager.HttpReplaceConfig = replace;
+            foreach (var investor in TradeInvestors)
+                CtpBroker.Serve(CtpFront).AddInvestor("9999", investor, TradePassword, 1000000);
             var jobs = new ConcurrentDictionary<string, DataPushJob>();
             var pid = Process.GetCurrentProcess().Id;
             IPCMessageDispatcher.DataAppPID = pid;
             var services = new ServiceCollection();
             services.AddSingleton(typeof(ITradeCallerManagerService), typeof(TradeCallerManagerService));
             services.AddSingleton(typeof(IConfigService), typeof(ConfigStore));
-            var provider = services.BuildServiceProvider();
+            var provider = new DataProcessServices(services.BuildServiceProvider());
             var dispatcher = new RpcServiceRequestDispatcher(provider);
             var events = new RpcServiceEventManager(provider);
             SharedMemoryIPCChannel.CreateReceiver(buPid, pid, async msg =>

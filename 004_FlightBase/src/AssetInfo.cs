@@ -3,6 +3,7 @@ namespace Flight.Base
     /// <summary>
     /// 资金信息
     /// </summary>
+    [ProtoBuf.ProtoContract(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class AssetInfo
     {
         public string AccountID { get; set; }

@@ -5,6 +5,7 @@ namespace Flight.Base
     /// <summary>
     /// 委托信息
     /// </summary>
+    [ProtoBuf.ProtoContract(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class OrderInfo
     {
         public string ConfirmID { get; set; }

@@ -56,6 +56,19 @@ namespace FutureProDataProcess
             services.AddSingleton(typeof(ITradeCallerManagerService), typeof(TradeCallerManagerService));
             services.AddSingleton(typeof(IConfigService), typeof(ConfigStore));
             var provider = new DataProcessServices(services.BuildServiceProvider());
+            // Under Mono a login's last step stops in LoginTrader.InitCondition, which reads the WPF
+            // condition-address window, before the caller reaches the trade caller manager: an
+            // initialised caller is handed on there as that step does, once the login service holds
+            // it (it keeps it when the login call returns, which may come after Inited).
+            var login = (ITradeLoginService)provider.GetService(typeof(ITradeLoginService));
+            login.Inited += inited => Task.Run(async () =>
+            {
+                ITradeCaller caller = null;
+                for (int i = 0; i < 100 && !inited.IsError && (caller = login.GetTradeCaller(inited.Data)) == null; i++)
+                    await Task.Delay(50);
+                if (caller != null)
+                    AppService.GetService<ITradeCallerManagerService>().AddTradeCaller(caller);
+            });
             var dispatcher = new RpcServiceRequestDispatcher(provider);
             var events = new RpcServiceEventManager(provider);
             SharedMemoryIPCChannel.CreateReceiver(buPid, pid, async msg =>

@@ -56,8 +56,13 @@ namespace Flight.TradeCenter
         {
             lock (_objLock)
             {
-                return TradeCallers.Find(x => x.BrokerAccount == account);
+                var caller = TradeCallers.Find(x => x.BrokerAccount == account);
+                if (caller != null)
+                    return caller;
             }
+            // A caller the data process's trade caller manager (013's) holds is found there, outside
+            // this lock: it registers its callers with these data centres.
+            return Jalsavan.Sdk.AppService.GetService<Privotec.Interface.ITradeCallerManagerService>()?.Get(account) as TradeCaller;
         }
         /// <summary>
         /// 添加交易员

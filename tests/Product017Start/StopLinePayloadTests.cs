@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Threading.Tasks;
 using Flight.Base;
 using Flight.Product;
 using Jalsavan.Sdk;
@@ -12,7 +13,8 @@ namespace Product017Start
     /// code|stop type|side|price|volume"): its parse into the stop order, the price snapped to the
     /// variety's tick in the order side's direction. OperateStopOrder itself goes on to the WPF
     /// dispatcher, which does not load under Mono, so the test calls the parse it starts with.
-    /// The code's variety is read through AppService's code DB, so the test runs in its collection.
+    /// The varieties come from the web stand-in, and the code's variety is read through
+    /// AppService's code DB, so the test runs in AppService's collection.
     /// </summary>
     [Collection(AppServiceStart.Name)]
     public class StopLinePayloadTests
@@ -27,10 +29,13 @@ namespace Product017Start
         }
 
         [Fact]
-        public void TheLineBecomesAStopOrderAtATickOnTheSidesSide()
+        public async Task TheLineBecomesAStopOrderAtATickOnTheSidesSide()
         {
-            var rebar = VarietyManager.VarietyInfos.GetOrAdd("rb", new VarietyInfo { Type = "rb", Market = Exchange_F.SHFE, PriceStep = 1 });
-            double step = rebar.PriceStep;
+            using (new WebStandIn())
+            {
+                Assert.True(await VarietyManager.InitVariety());
+            }
+            double step = VarietyManager.VarietyInfos["rb"].PriceStep;
 
             Assert.Equal(OperateType.Add, Parse($"1|S7|rb2610|{(int)StopType.StopProfit}|{(int)OrderSide.Sell}|{3520 * step + step / 2}|2", out var sell));
             Assert.Equal("S7", sell.StopID);

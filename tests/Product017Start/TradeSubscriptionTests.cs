@@ -38,7 +38,11 @@ namespace Product017Start
                 CompanyID = "C3", Address = TradeFront, BrokerAccount = "8803", Password = "pw3", BrokerID = "9999",
                 BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
             };
+            // the counter's own contract load, which follows its login, ends before the login's list is given
+            var contractsLoaded = new ManualResetEventSlim();
+            caller.HasInited += (_, __) => contractsLoaded.Set();
             Assert.Equal(0, caller.Init().Result.ErrorNo);
+            Assert.True(contractsLoaded.Wait(20000));
             Assert.True(QuoteManager.Instance.Load(CounterType.CTP, new QuoteAdapterCfg { Address = QuoteFront, BrokerAccount = "8803" }));
             try
             {

@@ -1546,7 +1546,12 @@ namespace Flight.TradeCenter
                 return Task.FromResult(new ResultInfo(-1, "合约信息未初始化"));
             }
             var groups = new HashSet<string>(arg?.Symbol ?? new List<string>());
-            var codes = cache.ContractDict.Values.Where(c => groups.Contains($"{c.ProductClass.ToCode()}.{c.Exchange}")).Select(c => new Code_F(c.Symbol)).ToList();
+            ContractInfo[] contracts;
+            // The adapter fills its contracts in the background after login: while it does, they
+            // are not initialised yet.
+            try { contracts = cache.ContractDict.Values.ToArray(); }
+            catch (InvalidOperationException) { return Task.FromResult(new ResultInfo(-1, "合约信息未初始化")); }
+            var codes = contracts.Where(c => groups.Contains($"{c.ProductClass.ToCode()}.{c.Exchange}")).Select(c => new Code_F(c.Symbol)).ToList();
             Flight.Quote.QuoteManager.Instance.QuoteRequestUnSub(GetHashCode());
             Flight.Quote.QuoteManager.Instance.QuoteRequestSub(GetHashCode(), codes, null);
             return Task.FromResult(new ResultInfo(0, "OK"));

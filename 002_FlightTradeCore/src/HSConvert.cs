@@ -85,10 +85,10 @@ namespace Flight.TradeCore
             char ch = '1';
             switch (product)
             {
-                case Flight.Base.ProductClass.Future:
+                case Flight.Base.ProductClass.Futures:
                     return '1';
 
-                case Flight.Base.ProductClass.Option:
+                case Flight.Base.ProductClass.Options:
                     return '2';
 
                 case Flight.Base.ProductClass.Combination:
@@ -378,14 +378,14 @@ namespace Flight.TradeCore
 
         public static Flight.Base.ProductClass GetProductClass(string arg)
         {
-            Flight.Base.ProductClass none = Flight.Base.ProductClass.None;
+            Flight.Base.ProductClass none = Flight.Base.ProductClass.All;
             switch (arg)
             {
                 case "1":
-                    return Flight.Base.ProductClass.Future;
+                    return Flight.Base.ProductClass.Futures;
 
                 case "2":
-                    return Flight.Base.ProductClass.Option;
+                    return Flight.Base.ProductClass.Options;
 
                 case "3":
                     return Flight.Base.ProductClass.Combination;

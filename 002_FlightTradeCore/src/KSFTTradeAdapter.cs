@@ -299,7 +299,7 @@ namespace Flight.TradeCore
                 Symbol = f.InstrumentID,
                 Exchange = ConvertHelper.GetExchange(f.ExchangeID),
                 ContractName = f.InstrumentName,
-                ProductClass = f.ProductClass == '2' ? ProductClass.Option : ProductClass.Futures,
+                ProductClass = f.ProductClass == '2' ? ProductClass.Options : ProductClass.Futures,
                 Lots = f.VolumeMultiple,
                 PricStep = f.PriceTick,
                 ExpireDate = expire,

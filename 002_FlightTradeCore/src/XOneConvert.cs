@@ -90,7 +90,7 @@ namespace Flight.TradeCore
                     break;
 
                 case ((EnumProductClassType)'2'):
-                    productClass = ProductClass.Option;
+                    productClass = ProductClass.Options;
                     break;
 
                 case ((EnumProductClassType)'5'):

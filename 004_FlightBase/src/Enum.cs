@@ -1438,6 +1438,5 @@ public enum OptionSide
     [Description("看跌")]
     [ProtoEnum(Name = "p")]
     P = 1,
-    [Description("看涨")] Call = C, [Description("看涨")] CALL = C,
-    [Description("看跌")] Put = P, [Description("看跌")] PUT = P,
+    // No second names: Code_F joins the side's name into an option's order code.
 }

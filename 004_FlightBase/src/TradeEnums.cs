@@ -17,33 +17,17 @@ namespace Flight.Base
         Swap = 4,
         Spot = 5,
         FX = 6,
-        FutureTrade = Futures, OptionTrade = Options, 期权 = Options, 行情 = 17,
-        // names the adapters spell differently
-        All = 0, None = 0, Unknown = 0,
-        Future = Futures, F = Futures,
-        Option = Options,
-        Combination = 7, Arbitrage = Combination,
-        Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12, CoveredOption = StockOption,
-        futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
-        Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
-        ProductClass_Metal = 18, // 003's CondiConvert: the gold exchange's metals
-        OPTION = Options, COMBINATION = Combination, eProductClass_Futures = Futures, ZhiShu = Index, // 013's condition and reposition orders
-        Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
-        StockIndex = Index, SINGLESymbol = Options, OptionsSeries = Combination,
-        // names the query, settings, stock-option and strategy windows spell
-        Combo = Combination, LME_Arbitrage = Combination, StandardArbitrage = Combination, Likan = Combination, 期权套利 = Combination, 期权组合 = Combination, FarEastFure = Futures, Fz = Futures, INE = Futures, LME_Futures = Futures,
-        commodity = Futures, eUsePart = Futures, normal = Futures, 恒生银期 = Futures, eOption = Options, FutureOption = Options, SpotOption = Options, 商品期权 = Options, EquityOption = StockOption, FiveLevelOptionTradingProdClass = StockOption,
-        G = StockOption, OptionsStock = StockOption, SH_FUTURE = StockOption, 沪 = StockOption, HKStock = Stock, ShangHaiConnectProdClass = Stock, StockOptionSubject = Stock, StockSpot = Stock, StockCFD = CFD, InterForex = FX, EFP = Spot,
-        Undefine = None, Union = All, all = All, Merge = All,
-        stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
-        SingleOptions = Options, SingleFuture = Futures, ProductClass_Unknown = Unknown,
-        DiyArbitrage = 19,
-        A = All, Q = Options, // the three-key page subscribes each setting on the futures node (every non-option class) and on the option node (期权)
-        // 017's query filters and order boards: all classes, the plain futures class, options (the filter's second entry beside futures), spreads, the stock-option window's class
-        AllProduct = All, Common = Futures, QiHuo = Futures, StockF = Options, LME_Options = Options, Spread = Combination, 股票期权 = StockOption,
-        // classes 017's trade board and mouse order board name; the commit holds no value for them
+        // No second names: a class's name goes out as text (settings keys, group keys, the filters'
+        // items, the analytics path), and an enum value with two names gives either. The commit
+        // holds no value for these: no class; the quote node; spreads; ETFs and the option kinds;
+        // stocks, indexes and funds; the gold exchange's metals; DIY arbitrage; 017's board classes
+        All = 0, 行情 = 17,
+        Combination = 7,
+        Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
+        Stock = 13, Index = 14, Fund = 15,
+        SpecialOption = 16, ProductClass_Metal = 18, DiyArbitrage = 19,
         TianXuan = 20, CBBC = 21,
-        OnlyAmount = 22, // 017's price input: a class whose stops are entered only as an amount; the commit holds no value
+        OnlyAmount = 22,
     }
 
     /// <summary>

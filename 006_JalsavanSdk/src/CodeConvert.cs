@@ -68,12 +68,12 @@ namespace Jalsavan.Sdk
             }
 
             //套利显示处理
-            if (code.ProductClass == ProductClass.Arbitrage)
+            if (code.ProductClass == ProductClass.Combination)
             {
                 return ProcessArbitrageToFour(symbol, exchange, tradeTime);
             }
             // 期权代码处理
-            else if (code.ProductClass == ProductClass.Option)
+            else if (code.ProductClass == ProductClass.Options)
             {
                 if (code.CodeModel != null)
                 {

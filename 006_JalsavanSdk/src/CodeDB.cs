@@ -402,7 +402,7 @@ namespace Jalsavan.Sdk
             try
             {
 
-                ProductClass productClass = ProductClass.Bad;
+                ProductClass productClass = ProductClass.All;
                 //varietyCode 再通过ProductClass 判断处理一波，平台保存的CodeModel期权variety 带O，期货和现货是小写，套利是原始
                 //处理下保持一致
                 string variety = reader["VarietyCode"].ToString();
@@ -411,7 +411,7 @@ namespace Jalsavan.Sdk
                 var market = Market.Parse(reader["MarketCode"].ToString());
                 if (!market.IsBad && market.IsOption() && !market.IsStockOption())
                 {
-                    productClass = ProductClass.Option;
+                    productClass = ProductClass.Options;
                     if (!market.IsOneOf(Privotec.Core.Markets.IndexOption))
                     {
                         // The trailing "O" is removed from option varieties, except on index
@@ -427,7 +427,7 @@ namespace Jalsavan.Sdk
                 }
                 else if (!market.IsBad && market.IsArbitrageMarket())
                 {
-                    productClass = ProductClass.Arbitrage;
+                    productClass = ProductClass.Combination;
                     if (market.IsOneOf(Privotec.Core.Markets.UDFM, Privotec.Core.Markets.UGAM))
                     {
 
@@ -443,7 +443,7 @@ namespace Jalsavan.Sdk
                 }
                 else if (!market.IsBad && market.IsOnlyChinaFutures())
                 {
-                    productClass = ProductClass.ChinaFuture;
+                    productClass = ProductClass.Futures;
                     //郑商所与中金期货大写其余小写
                     if (market.IsOneOf(Privotec.Core.Markets.ZhengZhouFutures, Privotec.Core.Markets.IndexFuture))
                     {

@@ -185,9 +185,9 @@ namespace Jalsavan.Sdk
             {
                 case ProductClass.Futures:
                     return CodeDB.QueryByMarketCodes(_futureTradeMarket);
-                case ProductClass.Option:
+                case ProductClass.Options:
                     return CodeDB.QueryByMarketCodes(_optionTradeMarket);
-                case ProductClass.Arbitrage:
+                case ProductClass.Combination:
                     return CodeDB.QueryByMarketCodes(_arbitrageTradeMarket);
                 case ProductClass.StockOption:
                     return CodeDB.QueryByMarketCodes(_stockOptionTradeMarket);

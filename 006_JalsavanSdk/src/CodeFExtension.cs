@@ -14,7 +14,7 @@ namespace Jalsavan.Sdk
             firstLeg = Code_F.BadValue;
             secondLeg = Code_F.BadValue;
 
-            if (code == null || code.ProductClass != ProductClass.Arbitrage)
+            if (code == null || code.ProductClass != ProductClass.Combination)
                 return false;
 
             var model = AppService.GetService<ICodeDBAccessorService>().GetCodeModel(code.InstrumentId);

@@ -16,7 +16,7 @@ namespace Jalsavan.Sdk
 
         public string InstrumentId { get; private set; } = string.Empty;
 
-        public ProductClass ProductClass { get; private set; } = ProductClass.Fut;
+        public ProductClass ProductClass { get; private set; } = ProductClass.Futures;
 
         string _varietyCode = string.Empty;
 
@@ -46,7 +46,7 @@ namespace Jalsavan.Sdk
                 InstrumentId = CodeModel.TradeCode;
                 this._displayCode = CodeModel.DisplayCode;
 
-                if (CodeModel.ProductClass == ProductClass.Opt || CodeModel.ProductClass == ProductClass.OptTwo)
+                if (CodeModel.ProductClass == ProductClass.Options || CodeModel.ProductClass == ProductClass.StockOption)
                 {
                     this.TargetContract = CodeModel.Subject;
                 }
@@ -71,7 +71,7 @@ namespace Jalsavan.Sdk
 
 
                 //股指期权，特殊处理对应标的代码
-                if (_exchange == Exchange_F.CFFEX && ProductClass == ProductClass.Opt)
+                if (_exchange == Exchange_F.CFFEX && ProductClass == ProductClass.Options)
                 {
                     TargetContract = QuerySupport.GetCFFEXOptionTarget(GetFutureVarietyCode());
                 }
@@ -79,9 +79,9 @@ namespace Jalsavan.Sdk
 
                 // Zhengzhou codes get a symbol and display form from GetCZCESymbol. Option codes
                 // rebuild both from the target contract, with "MS" inserted for serial options.
-                if (_exchange == Exchange_F.CZCE && ProductClass != ProductClass.Spd)
+                if (_exchange == Exchange_F.CZCE && ProductClass != ProductClass.Combination)
                 {
-                    if (ProductClass == ProductClass.Opt)
+                    if (ProductClass == ProductClass.Options)
                     {
                         string checkMAC = Regex.Replace(code, "[0-9]", "");
                         if (checkMAC.EndsWith("MSC") || checkMAC.EndsWith("MSP"))
@@ -228,7 +228,7 @@ namespace Jalsavan.Sdk
                     _exchange = v.Market; //某市场下某品种肯定在此Exchange
                 }
 
-                if (ProductClass == ProductClass.Opt || ProductClass == ProductClass.OptTwo)
+                if (ProductClass == ProductClass.Options || ProductClass == ProductClass.StockOption)
                 {
 
                     ExecutePrice = CodeModel.ExecutePrice;
@@ -242,7 +242,7 @@ namespace Jalsavan.Sdk
             // ru2109&ru2110".
             if (_displayCode.Contains(" ") && _displayCode.Contains("&"))
             {
-                this.ProductClass = ProductClass.Spd;
+                this.ProductClass = ProductClass.Combination;
                 this._varietyCode = System.Text.RegularExpressions.Regex.Replace(_displayCode, "[0-9]", "");
                 return this._varietyCode;
             }
@@ -283,7 +283,7 @@ namespace Jalsavan.Sdk
                     // Prefixes '-' to tag the variety as an option; GetFutureVarietyCode strips it
                     // off again.
                     _varietyCode = "-" + _varietyCode;
-                    ProductClass = ProductClass.Opt;
+                    ProductClass = ProductClass.Options;
 
                     string subject = _displayCode.Substring(0, i).Trim('-');
 
@@ -338,7 +338,7 @@ namespace Jalsavan.Sdk
                 return CodeModel.Name;
             }
 
-            if (ProductClass == ProductClass.Opt || ProductClass == ProductClass.Spd)
+            if (ProductClass == ProductClass.Options || ProductClass == ProductClass.Combination)
             {
                 return _displayCode;
             }
@@ -420,7 +420,7 @@ namespace Jalsavan.Sdk
             //Opt : "IO2109-C-3600" / SP 'IO2109-C-3600  IO2109-C-3500'
 
             string symbol = null;
-            if (ProductClass == ProductClass.Spd)
+            if (ProductClass == ProductClass.Combination)
             {
                 // Assumes the form "prefix legA&legB"; an Spd code without a space makes Split('
                 // ')[1] throw.

@@ -144,7 +144,7 @@ public class MainContractClass
 				{
 					// Only varieties whose ProductClass is PRODUCT_CATEGORY_OPTION are collected
 					// as kind names.
-					if (varietyInfoV2.ProductClass == ProductClass.PRODUCT_CATEGORY_OPTION)
+					if (varietyInfoV2.ProductClass == ProductClass.Options)
 					{
 						//品种的标识也就是市场
 						var marketCode = varietyInfoV2.Market;

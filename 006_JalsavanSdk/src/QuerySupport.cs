@@ -72,7 +72,7 @@ namespace Jalsavan.Sdk
             {
                 csscode = code.CodeModel.Code;
             }
-            else if (code.ProductClass == ProductClass.SPREAD)
+            else if (code.ProductClass == ProductClass.Combination)
             {
                 // A spread with no quote mapping is logged and keeps DisplayCode.
                 if (!ArbitrageContractManager.Instance.TryGetQuoteCode(code.InstrumentId, out string quoteCode))
@@ -335,7 +335,7 @@ namespace Jalsavan.Sdk
         {
             try
             {
-                List<CodeModel> codes = AppService.GetService<ICodeDBAccessorService>().GetCodeModelsByProductClass(ProductClass.COMMODITY_FUTURES);
+                List<CodeModel> codes = AppService.GetService<ICodeDBAccessorService>().GetCodeModelsByProductClass(ProductClass.Futures);
                 List<ContractInfo> contractInfos = new List<ContractInfo>();
                 codes.ForEach(f =>
                 {
@@ -359,11 +359,11 @@ namespace Jalsavan.Sdk
         {
             try
             {
-                List<CodeModel> codes = AppService.GetService<ICodeDBAccessorService>().GetCodeModelsByProductClass(ProductClass.OPTION_CONTRACT);
+                List<CodeModel> codes = AppService.GetService<ICodeDBAccessorService>().GetCodeModelsByProductClass(ProductClass.Options);
                 List<ContractInfo> contractInfos = new List<ContractInfo>();
                 codes.ForEach(f =>
                 {
-                    ContractInfo contractInfo = ConvertCodelModelToContractInfo(f, ProductClass.OPTION_CONTRACT);
+                    ContractInfo contractInfo = ConvertCodelModelToContractInfo(f, ProductClass.Options);
                     if (contractInfo != null)
                     {
                         contractInfos.Add(contractInfo);
@@ -383,11 +383,11 @@ namespace Jalsavan.Sdk
         {
             try
             {
-                List<CodeModel> codes = AppService.GetService<ICodeDBAccessorService>().GetCodeModelsByProductClass(ProductClass.STOCK_OPTION_CONTRACT);
+                List<CodeModel> codes = AppService.GetService<ICodeDBAccessorService>().GetCodeModelsByProductClass(ProductClass.StockOption);
                 List<ContractInfo> contractInfos = new List<ContractInfo>();
                 codes.ForEach(f =>
                 {
-                    ContractInfo contractInfo = ConvertCodelModelToContractInfo(f, ProductClass.STOCK_OPTION_CONTRACT);
+                    ContractInfo contractInfo = ConvertCodelModelToContractInfo(f, ProductClass.StockOption);
                     if (contractInfo != null)
                     {
                         contractInfos.Add(contractInfo);
@@ -407,11 +407,11 @@ namespace Jalsavan.Sdk
         {
             try
             {
-                List<CodeModel> codes = AppService.GetService<ICodeDBAccessorService>().GetCodeModelsByProductClass(ProductClass.STOCK);
+                List<CodeModel> codes = AppService.GetService<ICodeDBAccessorService>().GetCodeModelsByProductClass(ProductClass.Stock);
                 List<ContractInfo> contractInfos = new List<ContractInfo>();
                 codes.ForEach(f =>
                 {
-                    ContractInfo contractInfo = ConvertCodelModelToContractInfo(f, ProductClass.STOCK);
+                    ContractInfo contractInfo = ConvertCodelModelToContractInfo(f, ProductClass.Stock);
                     if (contractInfo != null)
                     {
                         contractInfos.Add(contractInfo);
@@ -430,11 +430,11 @@ namespace Jalsavan.Sdk
         {
             try
             {
-                List<CodeModel> codes = AppService.GetService<ICodeDBAccessorService>().GetCodeModelsByProductClass(ProductClass.SPREAD);
+                List<CodeModel> codes = AppService.GetService<ICodeDBAccessorService>().GetCodeModelsByProductClass(ProductClass.Combination);
                 List<ContractInfo> contractInfos = new List<ContractInfo>();
                 codes.ForEach(f =>
                 {
-                    ContractInfo contractInfo = ConvertCodelModelToContractInfo(f, ProductClass.SPREAD);
+                    ContractInfo contractInfo = ConvertCodelModelToContractInfo(f, ProductClass.Combination);
                     if (contractInfo != null)
                     {
                         contractInfos.Add(contractInfo);
@@ -453,7 +453,7 @@ namespace Jalsavan.Sdk
         /// <param name="codeModel"></param>
         /// <param name="productClass"></param>
         /// <returns></returns>
-        public static ContractInfo ConvertCodelModelToContractInfo(CodeModel codeModel, ProductClass productClass = ProductClass.COMMODITY_FUTURES)
+        public static ContractInfo ConvertCodelModelToContractInfo(CodeModel codeModel, ProductClass productClass = ProductClass.Futures)
         {
             try
             {
@@ -465,13 +465,13 @@ namespace Jalsavan.Sdk
                 contractInfo.MarketCode = codeModel.MarketCode;
                 contractInfo.DisplayCode = codeModel.DisplayCode;
                 contractInfo.VarietyCode = codeModel.VarietyCode;
-                if (productClass != ProductClass.STOCK)
+                if (productClass != ProductClass.Stock)
                 {
                     // Stocks skip the variety lookup. Any other contract whose VarietyCode is not
                     // in VarietyManager.VarietyInfos is dropped by returning null.
-                    if (VarietyManager.VarietyInfos.TryGetValue(codeModel.VarietyCode, out VarietyInfo matched) && productClass != ProductClass.STOCK)
+                    if (VarietyManager.VarietyInfos.TryGetValue(codeModel.VarietyCode, out VarietyInfo matched) && productClass != ProductClass.Stock)
                     {
-                        if (productClass == ProductClass.STOCK_OPTION_CONTRACT)
+                        if (productClass == ProductClass.StockOption)
                         {
                             contractInfo.PricStep = matched.PriceStep;
                             // For a stock option, lots are the contract's TradeAmount times the
@@ -685,7 +685,7 @@ namespace Jalsavan.Sdk
         /// <param name="security"></param>
         /// <param name="productClass"></param>
         /// <returns></returns>
-        public static ContractInfo ConvertSecurityToContractInfo(Security security, ProductClass productClass = ProductClass.COMMODITY_FUTURES)
+        public static ContractInfo ConvertSecurityToContractInfo(Security security, ProductClass productClass = ProductClass.Futures)
         {
             try
             {

@@ -73,7 +73,7 @@ namespace Jalsavan.Sdk
         {
             // Throttle: a success within VARIETYINTERVAL short-circuits. A failed load never
             // records a time, so the next call retries at once.
-            if (DataInited.TryGetValue(ProductClass.None, out var time) &&
+            if (DataInited.TryGetValue(ProductClass.All, out var time) &&
                 DateTime.Now - time < VARIETYINTERVAL)
             {
                 return true;
@@ -86,7 +86,7 @@ namespace Jalsavan.Sdk
                 // three lists failed to parse.
                 if (await RequestAllVariety().ConfigureAwait(false))
                 {
-                    DataInited[ProductClass.None] = DateTime.Now;
+                    DataInited[ProductClass.All] = DateTime.Now;
                     return true;
                 }
             }
@@ -253,7 +253,7 @@ namespace Jalsavan.Sdk
                                 PriceUnit = item.price_unit,
                                 UnitName = item.trading_unit.Replace("/手", ""),//套利选择品种页面，单位需要去掉后面的"/手"
                                 PriceStep = item.min_change,
-                                ProductClass = ProductClass.ArbitragePub
+                                ProductClass = ProductClass.Combination
                             };
                             // DCE and GFEX spread codes contain a space; lower-casing the second
                             // part keeps the key format consistent.
@@ -282,7 +282,7 @@ namespace Jalsavan.Sdk
                 }
                 // Stamped even when every item failed to convert, as long as the list was not
                 // empty.
-                DataInited[ProductClass.ArbitragePub] = DateTime.Now;
+                DataInited[ProductClass.Combination] = DateTime.Now;
                 return true;
             }
             catch (Exception e)
@@ -364,7 +364,7 @@ namespace Jalsavan.Sdk
                                 BidUnit = item.price_coefficient != null ? (int)(double)item.price_coefficient : 1,
                                 PriceUnit = item.price_unit,
                                 PriceStep = item.min_change,
-                                ProductClass = ProductClass.Option
+                                ProductClass = ProductClass.Options
                             };
                             if (market == Exchange_F.SH || market == Exchange_F.SZ)
                             {
@@ -414,7 +414,7 @@ namespace Jalsavan.Sdk
                         APMLogger.AddTradeExceptionAndLocal(ex, $"{nameof(VarietyManager)}.RequestOptionVariety", $@"convert to Optionvariety Exception：{ex}");
                     }
                 }
-                DataInited[ProductClass.Option] = DateTime.Now;
+                DataInited[ProductClass.Options] = DateTime.Now;
                 return true;
             }
             catch (Exception e)

@@ -268,10 +268,10 @@ namespace Flight.Quote
                 // Options take their market from MarketOptionDic, keyed by the same exchange that
                 // passed the MarketFutDic check. An exchange missing from the option map would
                 // throw here.
-                string market = codeTemp.ProductClass == ProductClass.Option ? QuerySupport.MarketOptionDic[codeTemp.Exchange] : QuerySupport.MarketFutDic[codeTemp.Exchange];
+                string market = codeTemp.ProductClass == ProductClass.Options ? QuerySupport.MarketOptionDic[codeTemp.Exchange] : QuerySupport.MarketFutDic[codeTemp.Exchange];
                 string instrumentId = codeTemp.DisplayCode;
                 //这是在找同花顺的期权合约编码
-                if (codeTemp.ProductClass == ProductClass.Option)
+                if (codeTemp.ProductClass == ProductClass.Options)
                 {
                     // Maps the exchange option code back to its JALSAVAN code so the rebuilt Security
                     // matches the key used at subscribe time.

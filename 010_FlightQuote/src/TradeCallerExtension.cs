@@ -59,7 +59,7 @@ namespace Flight.Quote
                 return marginEntity; ;
             }
 
-            else if (code.ProductClass == ProductClass.Option)
+            else if (code.ProductClass == ProductClass.Options)
             {
                 if (code.Exchange == Exchange_F.CFFEX)
                 {
@@ -152,7 +152,7 @@ namespace Flight.Quote
 
             var royaltyBuy = price * VarietyManager.GetTradeCoefficient(code);
             double royaltySell = 0;
-            if (code.OptionSide == OptionSide.Call)
+            if (code.OptionSide == OptionSide.C)
             {
                 var outValue_Call = Math.Max(code.ExecutePrice - futurePreClosePx, 0);
                 royaltySell = (optionPreSettlementPx + Math.Max(0.12 * futurePreClosePx - outValue_Call, 0.07 * futurePreClosePx)) * VarietyManager.GetTradeCoefficient(code);
@@ -273,7 +273,7 @@ namespace Flight.Quote
             }
             // The long money ratio serves as the exchange adjustment ratio for both sides.
             var marginRatio = margin.LongMarginRatioByMoney;   //交易所调整比例
-            if (code.OptionSide == OptionSide.Call)
+            if (code.OptionSide == OptionSide.C)
             {
                 marginEntity.MarginShort = royaltySell + Math.Max(preClosePx * VarietyManager.GetTradeCoefficient(code) * marginRatio - outValue, 0.5 * preClosePx * VarietyManager.GetTradeCoefficient(code) * marginRatio);
             }
@@ -336,7 +336,7 @@ namespace Flight.Quote
 
             var royaltyBuy = price * VarietyManager.GetTradeCoefficient(code);
             double royaltySell = 0;
-            if (code.OptionSide == OptionSide.Call)
+            if (code.OptionSide == OptionSide.C)
             {
                 var outValue_Call = Math.Max(code.ExecutePrice - futureQuote.PreClosePx, 0);
                 royaltySell = (optionQuote.PreSettlementPx + Math.Max(0.12 * futureQuote.PreClosePx - outValue_Call, 0.07 * futureQuote.PreClosePx)) * VarietyManager.GetTradeCoefficient(code);
@@ -538,7 +538,7 @@ namespace Flight.Quote
         /// </summary>
         private static OptionMoneyType GetOptionMoneyType(Code_F code, double price)
         {
-            if (code.ProductClass != ProductClass.Option && code.ProductClass != ProductClass.StockOption)
+            if (code.ProductClass != ProductClass.Options && code.ProductClass != ProductClass.StockOption)
             {
                 return OptionMoneyType.NearestMoney;
             }
@@ -546,11 +546,11 @@ namespace Flight.Quote
             {
                 return OptionMoneyType.AtTheMoney;
             }
-            if (code.OptionSide == OptionSide.Call)
+            if (code.OptionSide == OptionSide.C)
             {
                 return price > code.ExecutePrice ? OptionMoneyType.InTheMoney : OptionMoneyType.NearestMoney;
             }
-            if (code.OptionSide == OptionSide.Put)
+            if (code.OptionSide == OptionSide.P)
             {
                 return price < code.ExecutePrice ? OptionMoneyType.InTheMoney : OptionMoneyType.NearestMoney;
             }

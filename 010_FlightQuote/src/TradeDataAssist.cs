@@ -20,7 +20,7 @@ namespace Flight.Quote
                 return -1;
             }
             var code = new Code_F(symbol);
-            if (code.ProductClass != ProductClass.Future)
+            if (code.ProductClass != ProductClass.Futures)
             {
                 return -1;
             }
@@ -88,7 +88,7 @@ namespace Flight.Quote
                 return -1;
             }
             MarginInfo marginEntity;
-            if (code.ProductClass == ProductClass.Option)
+            if (code.ProductClass == ProductClass.Options)
             {
                 if (code.Exchange == Exchange_F.CFFEX)
                 {

@@ -269,15 +269,15 @@ namespace Product.Data
             return resRet;
         }
 
-        public async Task<ResultInfo<List<CondiOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string conditionID = "", ProductClass productClass = ProductClass.FUTURE)
+        public async Task<ResultInfo<List<CondiOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string conditionID = "", ProductClass productClass = ProductClass.Futures)
         {
             var req = new CondiQueryReq() { condition_type = 225, condition_status = (int)status, order_no = conditionID };
 
-            if (productClass == ProductClass.OPTION)
+            if (productClass == ProductClass.Options)
             {
                 req.instrument_type = 2;
             }
-            else if (productClass == ProductClass.COMBINATION)
+            else if (productClass == ProductClass.Combination)
             {
                 req.instrument_type = 3;
             }

@@ -650,7 +650,7 @@ namespace Product.Data
             var config = Get<Flight.Base.TradeSettings>();
             // Every product class other than Option reads the Futures settings. The getter is
             // compiled again on each call.
-            var settings = productClass == Flight.Base.ProductClass.Option ? config.Option : config.Futures;
+            var settings = productClass == Flight.Base.ProductClass.Options ? config.Option : config.Futures;
             var getter = Jalsavan.Sdk.ExpressionHelper.CompileGetter(propertyExpression);
 
             return getter(settings);
@@ -678,7 +678,7 @@ namespace Product.Data
             // 获取属性路径
             var propertyPath = Jalsavan.Sdk.ExpressionHelper.GetPropertyPath(propertyExpression);
             // 拼接新路径：Option.MouseMoveEnabled 或 Futures.MouseMoveEnabled
-            var fullPath = $"{(productClass == Flight.Base.ProductClass.Option ? "Option" : "Futures")}.{propertyPath}";
+            var fullPath = $"{(productClass == Flight.Base.ProductClass.Options ? "Option" : "Futures")}.{propertyPath}";
 
             // This always targets the "TradeSettings" key with no instance name, and the cache is
             // not cleared here. The cached object is updated only when the service's change notice
@@ -709,7 +709,7 @@ namespace Product.Data
 
             // 构建完整的属性路径
             var propertyPath = Jalsavan.Sdk.ExpressionHelper.GetPropertyPath(propertyExpression);
-            var settingName = productClass == Flight.Base.ProductClass.Option ? "Option" : "Futures";
+            var settingName = productClass == Flight.Base.ProductClass.Options ? "Option" : "Futures";
             // This key has the same form as an ancestor path built from a change notice, for
             // example "TradeSettings.Option.MouseMoveEnabled", so the callback is triggered by
             // changes at this path and below it.
@@ -742,7 +742,7 @@ namespace Product.Data
 
             // 构建完整的属性路径
             var propertyPath = Jalsavan.Sdk.ExpressionHelper.GetPropertyPath(propertyExpression);
-            var settingName = productClass == Flight.Base.ProductClass.Option ? "Option" : "Futures";
+            var settingName = productClass == Flight.Base.ProductClass.Options ? "Option" : "Futures";
             var fullPath = $"TradeSettings.{settingName}.{propertyPath}";
 
             lock (_lockObj)

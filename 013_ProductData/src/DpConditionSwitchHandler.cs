@@ -279,13 +279,13 @@ namespace Product.Data
             }
             var codeF = new Code_F(symbol);
             //指数不支持条件单
-            if (codeF.ProductClass == ProductClass.ZhiShu)
+            if (codeF.ProductClass == ProductClass.Index)
             {
                 return false;
             }
             bool res = true;
             // Options need Type_0 or Type_9, and serial options additionally need Type_11.
-            if (codeF.ProductClass == ProductClass.Option)//期权特殊处理.
+            if (codeF.ProductClass == ProductClass.Options)//期权特殊处理.
             {
                 res = res && SupportOption(account);
                 if (codeF.IsSerial())//连续

@@ -293,7 +293,7 @@ namespace Product.Data
             createReq.instrument_id_close = openInstrumentID ?? "";
             createReq.instrument_id_open = closeInstrumentID ?? "";
             // Futures are sent as 2, every other product class as 1.
-            createReq.instrument_type = openCode.ProductClass == ProductClass.eProductClass_Futures ? 2 : 1;
+            createReq.instrument_type = openCode.ProductClass == ProductClass.Futures ? 2 : 1;
             createReq.exchange_id_close = order.ExchangeClose.ToString();
             createReq.exchange_id_open = closeInstrumentID == null ? "": order.ExchangeOpen.ToString(); 
             createReq.order_price_type = CondiConvert.ToOrderPriceType(order.OrderType, order.OrderSide, order.InstrumentIdOpen);

@@ -643,7 +643,7 @@ namespace Flight.BusinessModule
 
             double marketValue = lastPx * pos.Position * VarietyManager.GetTradeCoefficient(code);
             // Short option value is counted as negative. Futures value stays positive.
-            if (code.ProductClass == ProductClass.Option && pos.PosSide == PosSide.Short)
+            if (code.ProductClass == ProductClass.Options && pos.PosSide == PosSide.Short)
             {
                 marketValue *= -1;
             }

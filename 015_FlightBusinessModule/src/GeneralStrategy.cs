@@ -114,7 +114,7 @@ namespace Flight.BusinessModule
                 return new ResultInfo(-1, "不支持的期货品种");
             }
 
-            if (VarietyInfo.ProductClass != ProductClass.FUTURE)
+            if (VarietyInfo.ProductClass != ProductClass.Futures)
             {
                 Dispose();
                 return new ResultInfo(-1, "策略仅支持期货普通合约");

@@ -187,11 +187,11 @@ namespace Flight.BusinessModule
         {
             // Replace changes every match, so a key containing the marker twice has both replaced.
             // A key with no marker comes back unchanged.
-            if (SettingPageKeysExtension.Product == ProductClass.Future)
+            if (SettingPageKeysExtension.Product == ProductClass.Futures)
             {
                 return key.Replace("-Option-", "-Future-");
             }
-            else if (SettingPageKeysExtension.Product == ProductClass.Option)
+            else if (SettingPageKeysExtension.Product == ProductClass.Options)
             {
                 return key.Replace("-Future-", "-Option-");
             }
@@ -202,6 +202,6 @@ namespace Flight.BusinessModule
         /// The default is Future, so keys read before SetProduct runs resolve to the futures
         /// variant.
         /// </summary>
-        public static ProductClass Product = ProductClass.Future;
+        public static ProductClass Product = ProductClass.Futures;
     }
 }

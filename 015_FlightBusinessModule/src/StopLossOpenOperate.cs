@@ -325,7 +325,7 @@ namespace Flight.BusinessModule
 
                 // Options count only for SubscribableOption with option support. Serial options
                 // additionally need serial-option support.
-                bool supportOption = code.ProductClass == ProductClass.SubscribableOption && AppService.GetService<IConditionSwitchService>().SupportOption(account);
+                bool supportOption = code.ProductClass == ProductClass.Options && AppService.GetService<IConditionSwitchService>().SupportOption(account);
                 if(supportOption && code.IsSerial())
                 {
                     supportOption = AppService.GetService<IConditionSwitchService>().SupportSerialOption(account);
@@ -486,7 +486,7 @@ namespace Flight.BusinessModule
                 return new ResultInfo(-1, "止损开仓不支持该合约品种");
             }
 
-            if (code.ProductClass != ProductClass.Futures && code.ProductClass != ProductClass.SubscribableOption)
+            if (code.ProductClass != ProductClass.Futures && code.ProductClass != ProductClass.Options)
             {
                 return new ResultInfo(-1, "止损开仓不支持" + code.ProductClass.GetEnumDescription() + "合约");
             }

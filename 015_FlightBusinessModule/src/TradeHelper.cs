@@ -237,7 +237,7 @@ namespace Flight.BusinessModule
                         }
                     }
                 }
-                else if (code.ProductClass == ProductClass.StockOption50ETF)
+                else if (code.ProductClass == ProductClass.EtfOption)
                 {
                     if (StockOptionSettingManager.StockOptionConfig.StockSettingConfig.
                             CloseAvailableConfirm)
@@ -705,7 +705,7 @@ namespace Flight.BusinessModule
         /// <returns></returns>
         public static OptionMoneyType GetOptionMoneyType(Code_F code, double price)
         {
-            if ((code.ProductClass != ProductClass.Option && code.ProductClass != ProductClass.StockOption)
+            if ((code.ProductClass != ProductClass.Options && code.ProductClass != ProductClass.StockOption)
                 || double.IsNaN(price) || price == 0)
             {
                 return OptionMoneyType.None;
@@ -717,11 +717,11 @@ namespace Flight.BusinessModule
             {
                 return OptionMoneyType.Flat;
             }
-            if (code.OptionSide == OptionSide.Call)
+            if (code.OptionSide == OptionSide.C)
             {
                 return price > code.ExecutePrice ? OptionMoneyType.InMoney : OptionMoneyType.None;
             }
-            else if (code.OptionSide == OptionSide.Put)
+            else if (code.OptionSide == OptionSide.P)
             {
                 return price < code.ExecutePrice ? OptionMoneyType.InMoney : OptionMoneyType.None;
             }
@@ -739,8 +739,8 @@ namespace Flight.BusinessModule
             if (!string.IsNullOrWhiteSpace(setting))
             {
                 var code = new Code_F(setting);
-                if (code.ProductClass == ProductClass.Futures || code.ProductClass == ProductClass.Option
-                    || (code.ProductClass == ProductClass.Arbitrage && SupportArbitrage(new List<CounterType>() { counterType })))
+                if (code.ProductClass == ProductClass.Futures || code.ProductClass == ProductClass.Options
+                    || (code.ProductClass == ProductClass.Combination && SupportArbitrage(new List<CounterType>() { counterType })))
                 {
                     return setting;
                 }
@@ -862,9 +862,9 @@ namespace Flight.BusinessModule
                 var sType = VarietyManager.VarietyInfos[code_F.GetVarietyCode()].Type;
                 // Arbitrage lot settings are keyed by exchange name plus "Arbitrage", not by
                 // variety type.
-                if (code_F.ProductClass == ProductClass.Arbitrage)
+                if (code_F.ProductClass == ProductClass.Combination)
                 {
-                    sType = code_F.Exchange.ToString() + ProductClass.Arbitrage.ToString();
+                    sType = code_F.Exchange.ToString() + ProductClass.Combination.ToString();
                 }
                 string lots = string.Empty;
 
@@ -892,25 +892,25 @@ namespace Flight.BusinessModule
                 // Falls back to the user's main code, which is assumed not to be null.
                 code = UserManager.Current.MainCode;
             }
-            if (code.ProductClass == ProductClass.Option)
+            if (code.ProductClass == ProductClass.Options)
             {
-                return ProductClass.Option;
+                return ProductClass.Options;
             }
-            else if (code.ProductClass == ProductClass.Arbitrage)
+            else if (code.ProductClass == ProductClass.Combination)
             {
                 // Arbitrage falls through to Futures when the counter does not support it.
                 if (TradeHelper.SupportArbitrage(new List<CounterType>() { counterType }))
                 {
-                    return ProductClass.Arbitrage;
+                    return ProductClass.Combination;
                 }
             }
             else if (code.ProductClass == ProductClass.StockOption)
             {
                 return ProductClass.StockOption;
             }
-            else if (code.ProductClass == ProductClass.StockOption50ETF)
+            else if (code.ProductClass == ProductClass.EtfOption)
             {
-                return ProductClass.StockOption50ETF;
+                return ProductClass.EtfOption;
             }
 
             return ProductClass.Futures;

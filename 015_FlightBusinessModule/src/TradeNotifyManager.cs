@@ -38,8 +38,8 @@ namespace Flight.BusinessModule
             // uses the general trade settings.
             switch (info.ProductClass)
             {
-                case ProductClass.Option:
-                case ProductClass.CoveredOption:
+                case ProductClass.Options:
+                case ProductClass.StockOption:
                     soundNotify = Sdk.StockOptionSettingManager.StockOptionConfig.GeneralSetting.SoundNotify;
                     soundType = Sdk.StockOptionSettingManager.StockOptionConfig.GeneralSetting.SoundType;
                     break;

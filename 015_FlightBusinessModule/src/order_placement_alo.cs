@@ -79,12 +79,12 @@ public class TradeViewContext
     /// <summary>
     /// 当前激活的产品类型（当前切换的产品标签）
     /// </summary>
-    public ProductClass ActiveProductClass { get; private set; } = ProductClass.stock;
+    public ProductClass ActiveProductClass { get; private set; } = ProductClass.Stock;
 
     /// <summary>
     /// 当前选中持仓行的产品类型（单向绑定源，不影响 ActiveProductClass 和品种筛选）
     /// </summary>
-    public ProductClass SelectedPositionClass { get; private set; } = ProductClass.stock;
+    public ProductClass SelectedPositionClass { get; private set; } = ProductClass.Stock;
 
     /// <summary>
     /// 产品类型筛选器
@@ -98,9 +98,9 @@ public class TradeViewContext
     public Dictionary<string, IPositionFilter> DicPositionFilter = new()
     {
         { "全部", new MergedPositionFilter() },
-        { ProductClass.stock.GetEnumDescription(), new SingleProductClassFilter(ProductClass.stock) },
-        { ProductClass.future.GetEnumDescription(), new SingleProductClassFilter(ProductClass.future) },
-        { ProductClass.option.GetEnumDescription(), new SingleProductClassFilter(ProductClass.option) }
+        { ProductClass.Stock.GetEnumDescription(), new SingleProductClassFilter(ProductClass.Stock) },
+        { ProductClass.Futures.GetEnumDescription(), new SingleProductClassFilter(ProductClass.Futures) },
+        { ProductClass.Options.GetEnumDescription(), new SingleProductClassFilter(ProductClass.Options) }
     };
 
     /// <summary>
@@ -233,7 +233,7 @@ public class TradeViewContext
         SetProductClassFilter(DicPositionFilter["全部"]);
         // Merged mode clears the selected-row class to none but leaves ActiveProductClass as it
         // was.
-        UpdateSelectedPositionClass(ProductClass.none);
+        UpdateSelectedPositionClass(ProductClass.All);
         SearchStrategy = new MergedSearchStrategy();
         ViewModeChanged?.Invoke(ViewMode);
     }
@@ -382,7 +382,7 @@ public class TradeViewContext
     public bool GetPositionFilter(string productStr, out IPositionFilter filter)
     {
         // The none class maps to the merged "全部" filter.
-        if (productStr == ProductClass.none.GetEnumDescription())
+        if (productStr == ProductClass.All.GetEnumDescription())
         {
             filter = DicPositionFilter["全部"];
         }
@@ -392,7 +392,7 @@ public class TradeViewContext
         }
         else
         {
-            filter = new SingleProductClassFilter(ProductClass.stock);
+            filter = new SingleProductClassFilter(ProductClass.Stock);
             return false;
         }
 

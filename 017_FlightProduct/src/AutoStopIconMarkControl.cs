@@ -82,17 +82,17 @@ namespace Flight.Product
             // receiving updates.
             AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Spot,
                 OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Future,
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Futures,
                 OnStopAutoWhenOpenChanged);
 
             AppService.ConfigAccessor.SubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Spot,
                 OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Future,
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Futures,
                 OnAutoStopDefaultStrategyChanged);
 
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Future, SetVisibility);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Futures, SetVisibility);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Spot, SetVisibility);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Future, SetVisibility);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Futures, SetVisibility);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Spot, SetVisibility);
             // Per-variety point records can change visibility too, since the loss and profit
             // points may come from this list rather than the global points.
@@ -160,13 +160,13 @@ namespace Flight.Product
                 if (disposing)
                 {
                     AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Spot, OnStopAutoWhenOpenChanged);
-                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Future, OnStopAutoWhenOpenChanged);
+                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Futures, OnStopAutoWhenOpenChanged);
                     AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Spot, OnAutoStopDefaultStrategyChanged);
-                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Future, OnAutoStopDefaultStrategyChanged);
+                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Futures, OnAutoStopDefaultStrategyChanged);
 
-                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Future, SetVisibility);
+                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Futures, SetVisibility);
                     AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Spot, SetVisibility);
-                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Future, SetVisibility);
+                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Futures, SetVisibility);
                     AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Spot, SetVisibility);
                     AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.StopLossProfitPointSet, SetVisibility);
                 }

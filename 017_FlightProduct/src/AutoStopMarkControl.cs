@@ -41,15 +41,15 @@ namespace Flight.Product
             // class the chosen contract belongs to; every subscription is undone in Dispose.
             AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Spot,
                 OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Future,
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Futures,
                 OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Spot,
                 OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Future,
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Futures,
                 OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Future, SetValueVisibility);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Futures, SetValueVisibility);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Spot, SetValueVisibility);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Future, SetValueVisibility);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Futures, SetValueVisibility);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Spot, SetValueVisibility);
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.StopLossProfitPointSet, SetValueVisibility);
             // Watches Orientation so the gap before the profit text moves to the side that matches
@@ -169,15 +169,15 @@ namespace Flight.Product
                 {
                     AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Spot,
                         OnStopAutoWhenOpenChanged);
-                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Future,
+                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.StopAutoWhenOpen, ProductClass.Futures,
                         OnStopAutoWhenOpenChanged);
                     AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Spot,
                         OnAutoStopDefaultStrategyChanged);
-                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Future,
+                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<StopOrderType>(s => s.StopDefaultStrategy, ProductClass.Futures,
                         OnAutoStopDefaultStrategyChanged);
-                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Future, SetValueVisibility);
+                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Futures, SetValueVisibility);
                     AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.LossGlobalPoint, ProductClass.Spot, SetValueVisibility);
-                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Future, SetValueVisibility);
+                    AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Futures, SetValueVisibility);
                     AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.ProfitGlobalPoint, ProductClass.Spot, SetValueVisibility);
                     AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.StopLossProfitPointSet, SetValueVisibility);
                     DependencyPropertyDescriptor.FromProperty(OrientationProperty, typeof(AutoStopMarkControl)).RemoveValueChanged(this, OnOrientationChanged);

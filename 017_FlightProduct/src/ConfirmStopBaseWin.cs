@@ -315,7 +315,7 @@ namespace Flight.Product
         {
             this.marketRequestID = QuoteManager.Instance.InstanceID;
             List<Code_F> codes = new List<Code_F> { code };
-            if (code.ProductClass == ProductClass.SINGLESymbol)
+            if (code.ProductClass == ProductClass.Options)
             {
                 codes.Add(code.TargetContract);
             }

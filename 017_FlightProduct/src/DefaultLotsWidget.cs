@@ -55,7 +55,7 @@ namespace Flight.Product
         ComboBox cbLotsType;
 
         //合约品种
-        public ProductClass Product = ProductClass.INE;
+        public ProductClass Product = ProductClass.Futures;
 
         RadioButton _rbContract = new RadioButton { Content = "按合约品种设置", Margin = new Thickness(5, 0, 5, 0), VerticalContentAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Left };
         RadioButton _rbAvailable = new RadioButton { Content = "按可用资金设置", Margin = new Thickness(5, 0, 5, 0), VerticalContentAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Left };

@@ -90,7 +90,7 @@ namespace Flight.Product
 		};
 		GridView gridViewOfRightList = new();
 
-		ProductClass product = ProductClass.FuturesProduct;
+		ProductClass product = ProductClass.Futures;
 		readonly FlightNumberTextBoxSpin _tbGlobalPoint = new()
 		{
 			IsShowPopup = false,
@@ -253,7 +253,7 @@ namespace Flight.Product
 		}
 
 
-		public void UpdateListSource(ProductClass product = ProductClass.FuturesProduct)
+		public void UpdateListSource(ProductClass product = ProductClass.Futures)
 		{
 			this.product = product;
 			// 获取对应大类的品种信息
@@ -491,7 +491,7 @@ namespace Flight.Product
 			return new DefaultLotsVM()
 			{
 				Kind                = "标准套利",
-				Type                = exchange.ToString() + ProductClass.StandardArbitrage,
+				Type                = exchange.ToString() + ProductClass.Combination,
 				Market              = exchange.GetEnumDescription(),
 				DefaultOrderLotsNum = 1
 			};

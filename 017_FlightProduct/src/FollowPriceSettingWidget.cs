@@ -33,7 +33,7 @@ namespace Flight.Product
         private ComboBox comboBottom;
         private TextBlock txtBottomRight;
         private TextBlock txtIntro;
-        public ProductClass Product = ProductClass.HKStock;
+        public ProductClass Product = ProductClass.Stock;
 
         /// <summary>
         /// Product must be set before InitiComboBox runs, because every setting read and write

@@ -74,7 +74,7 @@ namespace Flight.Product
 
             InitializeComponent();
 
-            _searchBox = new FlightSecuritySearch(true, ProductClass.FutureOption, FlightControllType.FutureOption)
+            _searchBox = new FlightSecuritySearch(true, ProductClass.Options, FlightControllType.FutureOption)
             { 
                 FontSize = 12, 
                 Width = 90, 
@@ -1364,7 +1364,7 @@ namespace Flight.Product
         protected virtual void Dispose(bool disposing)
         {
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.LotsType, ProductClass.Stock, OnLotsTypeChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.LotsType, ProductClass.Option, OnLotsTypeChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<int>(s => s.LotsType, ProductClass.Options, OnLotsTypeChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, bool>(s => s.Common.MarketEquity, OnLotsTypeChanged);
 
             AppService.ConsoleEvent.MainCodeChanged -= MainCodeChangedUpdateUI;

@@ -106,8 +106,8 @@ namespace Flight.Product
             tradingInstructionsControl.HedgeFlagChanged += HedgeFlagChanged;
 
 
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Future, OnLotsTypeChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Option, OnLotsTypeChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Futures, OnLotsTypeChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Options, OnLotsTypeChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, bool>(s => s.Common.MarketEquity, OnMarketEquityChanged);
 
             // Quote, position and order feeds are subscribed only when a trade caller exists and
@@ -279,8 +279,8 @@ namespace Flight.Product
             tradingInstructionsControl.OpenCloseChanged += OpenCloseChanged;
             tradingInstructionsControl.HedgeFlagChanged += HedgeFlagChanged;
 
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Future, OnLotsTypeChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Option, OnLotsTypeChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Futures, OnLotsTypeChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Options, OnLotsTypeChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, bool>(s => s.Common.MarketEquity, OnMarketEquityChanged);
             // _isDiy is still false here, so this call returns at once. The accounts come from the
             // main trader below instead.
@@ -566,17 +566,17 @@ namespace Flight.Product
             AppService.TradeDataCenter.PositionProfitUpdated -= PositionCenterPositionProfitUpdated;
             QuoteManager.Instance.ReadyDataed -= InstanceReadyDataed;
 
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Future, OnLotsMultipleChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Option, OnLotsMultipleChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Future, OnLotsMultipleChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Option, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Futures, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Options, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Futures, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Options, OnLotsMultipleChanged);
 
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Option, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Option, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Option, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Options, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Options, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Options, OnDefaultLotsChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnDefaultLotsChanged);
 
             AppService.TradeDataCenter.OnAssetInfoChanged -= AssestCenterOnAssetInfoChanged;
@@ -599,10 +599,10 @@ namespace Flight.Product
             AppService.TradeDataCenter.PositionUpdatedNotify -= PositionUpdatedNotify;
             AppService.TradeDataCenter.PositionProfitUpdated -= PositionCenterPositionProfitUpdated;
             QuoteManager.Instance.ReadyDataed -= InstanceReadyDataed;
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Future, OnLotsMultipleChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Option, OnLotsMultipleChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Future, OnLotsMultipleChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Option, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Futures, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Options, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Futures, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Options, OnLotsMultipleChanged);
             AppService.TradeDataCenter.OnAssetInfoChanged -= AssestCenterOnAssetInfoChanged;
 
             AppService.TradeDataCenter.OrderDataChanged += OrderDataChanged;
@@ -611,20 +611,20 @@ namespace Flight.Product
             QuoteManager.Instance.ReadyDataed += InstanceReadyDataed;
 
 
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Future, OnLotsMultipleChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Option, OnLotsMultipleChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Future, OnLotsMultipleChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Option, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Futures, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsMultiple, ProductClass.Options, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Futures, OnLotsMultipleChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsPercent, ProductClass.Options, OnLotsMultipleChanged);
 
             //默认手数
             AppService.TradeDataCenter.OnAssetInfoChanged += AssestCenterOnAssetInfoChanged;
 
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Option, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Option, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Option, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Options, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Options, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Options, OnDefaultLotsChanged);
 
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnDefaultLotsChanged);
             //股指的手数切换
@@ -1783,8 +1783,8 @@ namespace Flight.Product
         {
             // The body does not consult disposing, so the finalizer path performs the same
             // unsubscriptions.
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Future, OnLotsTypeChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Option, OnLotsTypeChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Futures, OnLotsTypeChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Options, OnLotsTypeChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, bool>(s => s.Common.MarketEquity, OnMarketEquityChanged);
 
             tradingInstructionsControl.OpenCloseChanged -= OpenCloseChanged;

@@ -73,7 +73,7 @@ namespace Flight.Product
             grid4.AddRows(new GridLength(10, GridUnitType.Star), new GridLength(10, GridUnitType.Star));
             var productLabel = new Label() { Content = "品种", Padding = new Thickness(0, 0, 0, 5), VerticalAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Left };
             grid4.AddChildFLight(productLabel, 0, 0);
-            this.searchBox = new FlightSecuritySearch(true, ProductClass.None, FlightControllType.FutureOption)
+            this.searchBox = new FlightSecuritySearch(true, ProductClass.All, FlightControllType.FutureOption)
             {
                 Width = 110,
                 Height = 24,
@@ -101,7 +101,7 @@ namespace Flight.Product
             var label7 = new Label() { Content = "价格", Padding = new Thickness(0, 0, 0, 5), VerticalAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Left };
             grid4.AddChildFLight(label7, 2, 0);
 
-            this.inputPrice = new FlightDoubleTextBoxSpin(ProductClass.Future, true) { Width = 92, Height = 24, VerticalAlignment = VerticalAlignment.Top, HorizontalAlignment = HorizontalAlignment.Left};
+            this.inputPrice = new FlightDoubleTextBoxSpin(ProductClass.Futures, true) { Width = 92, Height = 24, VerticalAlignment = VerticalAlignment.Top, HorizontalAlignment = HorizontalAlignment.Left};
             inputPrice.EnablePopup = false;
             inputPrice.Text = "最新价";
             grid4.AddChildFLight(this.inputPrice, 2, 1);

@@ -221,7 +221,7 @@ namespace Flight.Product
 
             // Arbitrage contracts are allowed only when the main account's counter type supports
             // them.
-            if (_code.ProductClass == ProductClass.Arbitrage)
+            if (_code.ProductClass == ProductClass.Combination)
             {
                 var isSupValid = TradeHelper.SupportArbitrage(new List<CounterType> { account.GetCounterType() });
                 if (!isSupValid)

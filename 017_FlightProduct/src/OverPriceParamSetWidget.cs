@@ -492,11 +492,11 @@ namespace Flight.Product
                 // The key joins the enum names, for example Exchange_F.CZCE and
                 // ProductClass.Arbitrage give "ZJArbitrage". This key is not in varietyList, so
                 // selecting the row leaves the description unchanged.
-                item.Type = Exchange_F.CZCE.ToString() + ProductClass.Arbitrage;
+                item.Type = Exchange_F.CZCE.ToString() + ProductClass.Combination;
             }
             else if (marketName == Exchange_F.DCE.GetEnumDescription())
             {
-                item.Type = Exchange_F.DCE.ToString() + ProductClass.Arbitrage;
+                item.Type = Exchange_F.DCE.ToString() + ProductClass.Combination;
             }
             return item;
         }

@@ -33,7 +33,7 @@ namespace Flight.Product
         private Button btnLocakContractOverPriceSet;
         private TextBlock txtBottom;
         private TradeWindow windowOverPriceParamSet;
-        public ProductClass Product = ProductClass.HKStock;
+        public ProductClass Product = ProductClass.Stock;
         private Grid _gridTip;
 
         public OverPriceSettingWidget(ProductClass productClass)

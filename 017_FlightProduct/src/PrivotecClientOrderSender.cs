@@ -113,7 +113,7 @@ namespace Flight.Product
                             continue;
                     }
 
-                    if (restingOrder.ProductClass != ProductClass.Option)
+                    if (restingOrder.ProductClass != ProductClass.Options)
                     {
                         // Non-option orders with the same symbol, offset, side and price merge
                         // into one line. For example, two buy-open orders of 2 and 3 lots at the

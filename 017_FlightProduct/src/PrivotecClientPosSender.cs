@@ -108,7 +108,7 @@ namespace Flight.Product
             {
                 // Option positions are never sent, and grid strategy symbols are sent only when
                 // their position line setting is on.
-                if (position.ProductClass == ProductClass.Option)
+                if (position.ProductClass == ProductClass.Options)
                     continue;
 
                 if (AppService.GetService<IGridStrategyManageService>().IsRunningByStrategy(position.Symbol))

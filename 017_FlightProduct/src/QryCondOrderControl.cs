@@ -203,7 +203,7 @@ namespace Flight.Product
             }
             // The not-triggered tab looks back a year, the history tabs 30 days.
             int days = status == ConditionStatus.Untouch ? 365 : 30;
-            ProductClass productClass = !IsDiyWidget && TradeViewContext.Current.IsMergedMode ? ProductClass.all : _productClass;
+            ProductClass productClass = !IsDiyWidget && TradeViewContext.Current.IsMergedMode ? ProductClass.All : _productClass;
             var res = await AppService.GetService<ICondiOrderOpService>().Get(account, status, days, string.Empty, productClass);
             if (res.IsError)
             {

@@ -44,7 +44,7 @@ namespace Flight.Product
             // Filter is only pushed up front when the default class is not 恒生银期; otherwise it is
             // left until a ProductClassChanged event arrives.
             var productClass = TradeHelper.GetDefaultProductClass(brokerAccount.GetCounterType());
-            if (productClass != ProductClass.恒生银期)
+            if (productClass != ProductClass.Futures)
             {
                 Instance_ProductClassChanged(productClass);
             }

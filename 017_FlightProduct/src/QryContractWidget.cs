@@ -89,9 +89,9 @@ namespace Flight.Product
 
 			// A user who starts in merged mode gets the merged column layout right away instead of
 			// waiting for the first change event.
-			if (UserManager.Current.MainCode.ProductClass == ProductClass.Merge)
+			if (UserManager.Current.MainCode.ProductClass == ProductClass.All)
 			{
-				Instance_ProductClassChanged(ProductClass.Merge);
+				Instance_ProductClassChanged(ProductClass.All);
 			}
 		}
 
@@ -142,7 +142,7 @@ namespace Flight.Product
 			};
 			Privotec.UI.Controls.PanelExtension.SetBackgroundKey(headpanel, BrushKeys.F2);
 
-			var codeSearch = new FlightSecuritySearch(false, ProductClass.normal, FlightControllType.FutureOption)
+			var codeSearch = new FlightSecuritySearch(false, ProductClass.Futures, FlightControllType.FutureOption)
 			{
 				Width = 200,
 				VerticalAlignment = VerticalAlignment.Center,
@@ -191,7 +191,7 @@ namespace Flight.Product
 		{
 			// Merged codes subscribe under the "F" prefix; other classes use their own class code.
 			// The key has the form "<class>.<exchange>".
-			var key = $"{(code.ProductClass == ProductClass.Merge ? "F" : code.ProductClass.ToCode())}.{code.Exchange}";
+			var key = $"{(code.ProductClass == ProductClass.All ? "F" : code.ProductClass.ToCode())}.{code.Exchange}";
 			var data = new List<string> { };
 			data.Add(key);
 
@@ -228,7 +228,7 @@ namespace Flight.Product
 			var showColumnList = new List<string>();
 			var hideColumnList = new List<string>();
 
-			if (productClass == ProductClass.Merge)
+			if (productClass == ProductClass.All)
 			{
 				showColumnList.AddRange(new List<string> {
 					"多头保证金率(费)","空头保证金率(费)"
@@ -260,7 +260,7 @@ namespace Flight.Product
 				// codes, and 65 otherwise, matching its configured width.
 				if (title == "交易代码")
 				{
-					if (productClass == ProductClass.Merge)
+					if (productClass == ProductClass.All)
 					{
 						//联动格式更大显示范围
 						header.Width = 100;
@@ -382,7 +382,7 @@ namespace Flight.Product
 			// In merged mode the request uses ProductClass.normal whatever class the user has
 			// selected.
 			var productClass = TradeViewContext.Current.IsMergedMode
-				? ProductClass.normal
+				? ProductClass.Futures
 				: UserManager.Current.ProductClass;
 			var arg = new GetContractArg
 			{

@@ -170,7 +170,7 @@ namespace Flight.Product
                 var cp = TradeHelper.GetDefaultProductClass(brokerAccount.GetCounterType(), null);
                 // At construction, the initial product class is applied only when it is not LME
                 // futures.
-                if (cp != ProductClass.LME_Futures)
+                if (cp != ProductClass.Futures)
                 {
                     Instance_ProductClassChanged(cp);
                 }
@@ -443,15 +443,15 @@ namespace Flight.Product
         {
             // ProductClass.None is treated as LME futures, so the menu state falls back to the
             // futures set.
-            if (productClass == ProductClass.None)
+            if (productClass == ProductClass.All)
             {
-                productClass = ProductClass.LME_Futures;
+                productClass = ProductClass.Futures;
             }
-            SetOperationButtonVisiable(OpenOrderRightType.LineFollow, productClass == ProductClass.LME_Futures || productClass == ProductClass.LME_Arbitrage);
+            SetOperationButtonVisiable(OpenOrderRightType.LineFollow, productClass == ProductClass.Futures || productClass == ProductClass.Combination);
 
             // Continuous follow is shown only for LME futures on an account where IsMoNi is false.
             // This matches _futuresMoniButtonTypes, which leaves KeepFollow out.
-            SetOperationButtonVisiable(OpenOrderRightType.KeepFollow, productClass == ProductClass.LME_Futures && !AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount().IsMoNi());
+            SetOperationButtonVisiable(OpenOrderRightType.KeepFollow, productClass == ProductClass.Futures && !AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount().IsMoNi());
         }
 
         /// <summary>
@@ -627,7 +627,7 @@ namespace Flight.Product
         {
             if (TradeViewContext.Current.IsMergedMode)
             {
-                return productClass == ProductClass.LME_Futures || productClass == ProductClass.LME_Options || productClass == ProductClass.LME_Arbitrage;
+                return productClass == ProductClass.Futures || productClass == ProductClass.Options || productClass == ProductClass.Combination;
             }
 
             return UserManager.Current.ProductClass == productClass;
@@ -803,11 +803,11 @@ namespace Flight.Product
         public List<OprateButtonType> GetRowOprateButtonType(string symbol)
         {
             var code = new Code_F(symbol);
-            if (code.ProductClass == ProductClass.LME_Options)
+            if (code.ProductClass == ProductClass.Options)
             {
                 return _optionButtonTypes;
             }
-            else if (code.ProductClass == ProductClass.LME_Arbitrage)
+            else if (code.ProductClass == ProductClass.Combination)
             {
                 return _arbitrageButtonTypes;
             }

@@ -193,7 +193,7 @@ namespace Flight.Product
                 return;
             }
             SetRightButtonVisible(OpenOrderRightType.LineFollow, selectedOrder?.ProductClass == ProductClass.Futures ||
-                selectedOrder?.ProductClass == ProductClass.Combo);
+                selectedOrder?.ProductClass == ProductClass.Combination);
             // Continuous follow is offered only for futures, only with exactly one account, and
             // only when that account is not IsMoNi. Because of the First() call, this also relies
             // on the account list being non-empty.
@@ -589,7 +589,7 @@ namespace Flight.Product
                 // itself reports.
                 if (_customProductClassFilter is MergedPositionFilter)
                 {
-                    return new ProductClass[] { ProductClass.Futures, ProductClass.Options, ProductClass.Combo };
+                    return new ProductClass[] { ProductClass.Futures, ProductClass.Options, ProductClass.Combination };
                 }
                 return _customProductClassFilter.GetVisibleProductClasses();
             }
@@ -597,7 +597,7 @@ namespace Flight.Product
             // 使用全局合并模式
             if (TradeViewContext.Current.IsMergedMode)
             {
-                return new ProductClass[] { ProductClass.Futures, ProductClass.Options, ProductClass.Combo };
+                return new ProductClass[] { ProductClass.Futures, ProductClass.Options, ProductClass.Combination };
             }
 
             return new ProductClass[] { _productClass };
@@ -608,7 +608,7 @@ namespace Flight.Product
         /// </summary>
         private ProductClass[] GetAllProductClassesForClear()
         {
-            return new ProductClass[] { ProductClass.Futures, ProductClass.Options, ProductClass.Combo };
+            return new ProductClass[] { ProductClass.Futures, ProductClass.Options, ProductClass.Combination };
         }
 
         private async void Item_Click(object sender, RoutedEventArgs e)
@@ -676,7 +676,7 @@ namespace Flight.Product
             // The same visibility rules as the context menu, plus market follow, which is shown
             // only for options.
             SetOperationButtonVisiable(OpenOrderBtnType.LineFollow, 
-                productClass == ProductClass.Futures || productClass == ProductClass.Combo);
+                productClass == ProductClass.Futures || productClass == ProductClass.Combination);
             SetOperationButtonVisiable(OpenOrderBtnType.KeepFollow,
                 productClass == ProductClass.Futures &&
                 GetAccounts(ProductClass.Futures).Count == 1 &&

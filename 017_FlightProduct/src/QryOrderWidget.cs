@@ -34,7 +34,7 @@ namespace Flight.Product
             var doubleproductClass= TradeHelper.GetDefaultProductClass(brokerAccount.GetCounterType());
             // For FarEastFure the default product class is not pushed at construction; the control
             // waits for a ProductClassChanged event instead.
-            if (doubleproductClass!=ProductClass.FarEastFure)
+            if (doubleproductClass!=ProductClass.Futures)
             {
                 Instance_ProductClassChanged(doubleproductClass);
             }

@@ -100,7 +100,7 @@ namespace Flight.Product
             var pc = TradeHelper.GetDefaultProductClass(_account.GetCounterType(), (Code_F)null);
             // An Undefine product class leaves the control's class unchanged; any other value goes
             // through the same path as a console product-class change.
-            if (pc != ProductClass.Undefine)
+            if (pc != ProductClass.All)
                 Instance_ProductClassChanged(pc);
         }
 

@@ -85,7 +85,7 @@ namespace Flight.Product
         };
         #endregion
 
-        ProductClass _productClass = ProductClass.commodity;
+        ProductClass _productClass = ProductClass.Futures;
 
         public void UpdateProductClass(ProductClass obj)
         {
@@ -194,7 +194,7 @@ namespace Flight.Product
         {
             // Only a successful initialization of an account shown here, while the panel is
             // visible, triggers a query. Its result is merged into the current view.
-            if (success && this.IsVisible && this.GetAccounts(ProductClass.commodity).Contains(account))
+            if (success && this.IsVisible && this.GetAccounts(ProductClass.Futures).Contains(account))
             {
                 QryStopOrder(account, _currentStatus).ConfigureAwait(false);
             }
@@ -204,7 +204,7 @@ namespace Flight.Product
         {
             // Events for accounts that are not shown here are ignored. The cache and table are
             // then updated on the UI thread.
-            if (!this.GetAccounts(ProductClass.commodity).Contains(account))
+            if (!this.GetAccounts(ProductClass.Futures).Contains(account))
             {
                 return;
             }
@@ -217,7 +217,7 @@ namespace Flight.Product
 
         private void StopOrderOp_TriggerPriceChanged(BrokerAccount account, string arg1, double arg2)
         {
-            if (!this.GetAccounts(ProductClass.commodity).Contains(account))
+            if (!this.GetAccounts(ProductClass.Futures).Contains(account))
             {
                 return;
             }
@@ -1089,7 +1089,7 @@ namespace Flight.Product
             }
             UpdateSelectText(_currentStatus);
             _stopOrders = new List<StopOrderInfo>();
-            foreach (BrokerAccount account in GetAccounts(ProductClass.commodity))
+            foreach (BrokerAccount account in GetAccounts(ProductClass.Futures))
             {
                 // The queries are not awaited. Replies can arrive in any order and are merged per
                 // account on the dispatcher.
@@ -1118,7 +1118,7 @@ namespace Flight.Product
             ProductClass productClass = _productClass;
             if (!IsDiyWidget && TradeViewContext.Current.IsMergedMode)
             {
-                productClass = ProductClass.all;
+                productClass = ProductClass.All;
             }
 
             ResultInfo<List<StopOrderInfo>> res = await AppService.GetService<IStopOrderOpService>().Get(account, status, startDay, string.Empty, productClass);
@@ -1223,7 +1223,7 @@ namespace Flight.Product
         private PositionInfo GetPosition(StopOrderInfo stopOrder)
         {
             PosSide side = stopOrder.OrderSide == OrderSide.Buy ? PosSide.long_pos : PosSide.short_pos;
-            var positions = AppService.TradeDataCenter.GetPositionInfos(GetAccounts(ProductClass.commodity))
+            var positions = AppService.TradeDataCenter.GetPositionInfos(GetAccounts(ProductClass.Futures))
                 .FindAll(x => x.Symbol == stopOrder.Symbol && x.PosSide == side);
             if (positions == null || positions.Count == 0)
             {

@@ -39,7 +39,7 @@ namespace Flight.Product
             AppService.ConsoleEvent.QryStopInfoToParent += Instance_QryStopInfoToParent;
             AppService.ConsoleEvent.ProductClassChanged += Instance_ProductClassChanged;
             var productClass = TradeHelper.GetDefaultProductClass(brokerAccount.GetCounterType());
-            if (productClass != ProductClass.恒生银期)
+            if (productClass != ProductClass.Futures)
             {
                 Instance_ProductClassChanged(productClass);
             }

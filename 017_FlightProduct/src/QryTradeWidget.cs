@@ -24,7 +24,7 @@ namespace Flight.Product
             var pClass = Flight.BusinessModule.TradeHelper.GetDefaultProductClass(brokerAccount.GetCounterType());
             // The default class is applied only when it is not Common. Otherwise the control keeps
             // the class it was built with.
-            if (pClass != Flight.Base.ProductClass.Common)
+            if (pClass != Flight.Base.ProductClass.Futures)
             {
                 Instance_ProductClassChanged(pClass);
             }

@@ -72,14 +72,14 @@ namespace Flight.Product
 
             var dict = new Dictionary<string, ProductClass>
             {
-                { $"全部持仓", ProductClass.Union },
+                { $"全部持仓", ProductClass.All },
                 { $"{ProductClass.Spot.GetEnumDescription()}持仓", ProductClass.Spot },
-                { $"{ProductClass.Option.GetEnumDescription()}持仓", ProductClass.Option },
+                { $"{ProductClass.Options.GetEnumDescription()}持仓", ProductClass.Options },
             };
 
             if (showArbitrage)
             {
-                dict.Add($"{ProductClass.Arbitrage.GetEnumDescription()}持仓", ProductClass.Arbitrage);
+                dict.Add($"{ProductClass.Combination.GetEnumDescription()}持仓", ProductClass.Combination);
             }
 
             return dict;
@@ -288,12 +288,12 @@ namespace Flight.Product
 
                     if (qscPosition != null)
                     {
-                        qscPosition.Visibility = (kvp.Value == ProductClass.Arbitrage) ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
+                        qscPosition.Visibility = (kvp.Value == ProductClass.Combination) ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
                     }
 
                     if (_varietyFilterControl != null)
                     {
-                        _varietyFilterControl.IsEnabled = kvp.Value != ProductClass.Arbitrage;
+                        _varietyFilterControl.IsEnabled = kvp.Value != ProductClass.Combination;
                     }
 
                     // Forces a re-measure of the tab header, because the combo box text width
@@ -628,7 +628,7 @@ namespace Flight.Product
                 });
                 qscPosition.IsAutoSize = false;
                 qscPosition.SelectChanged += QscPosition_SelectChanged;
-                if (_currentProductClass == ProductClass.Arbitrage)
+                if (_currentProductClass == ProductClass.Combination)
                 {
                     qscPosition.Visibility = Visibility.Hidden;
                 }
@@ -844,13 +844,13 @@ namespace Flight.Product
             {
                 return;
             }
-            var visibility = obj == ProductClass.Option
+            var visibility = obj == ProductClass.Options
                 ? Visibility.Visible
                 : Visibility.Collapsed;
             _tabExecOrder.Visibility = visibility;
 
             var visibilityProductClass = obj == ProductClass.Spot && AppService.GetService<IConditionSwitchService>().SupportCondiOrder(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount())
-                                    || (obj == ProductClass.Option && AppService.GetService<IConditionSwitchService>().SupportOption(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()))
+                                    || (obj == ProductClass.Options && AppService.GetService<IConditionSwitchService>().SupportOption(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()))
                 ? Visibility.Visible : Visibility.Collapsed;
             if (tabStopOrder != null)
             {
@@ -862,7 +862,7 @@ namespace Flight.Product
             }
             if (qscPosition != null)
             {
-                if (_currentProductClass == ProductClass.Arbitrage)
+                if (_currentProductClass == ProductClass.Combination)
                 {
                     qscPosition.Visibility = Visibility.Hidden;
                 }
@@ -874,7 +874,7 @@ namespace Flight.Product
             // Futures and Arbitrage hide the contract tab and disable variety filtering. The check
             // at the end of this method then shows the contract tab again for everything except
             // Arbitrage.
-            if (_currentProductClass == ProductClass.Arbitrage || _currentProductClass == ProductClass.Futures)
+            if (_currentProductClass == ProductClass.Combination || _currentProductClass == ProductClass.Futures)
             {
                 tabContract.Visibility = Visibility.Collapsed;
                 if (_varietyFilterControl != null)
@@ -899,7 +899,7 @@ namespace Flight.Product
             {
                 tabAsset.Visibility = Visibility.Visible;
             }
-            var contractVisibility = obj == ProductClass.Arbitrage ? Visibility.Collapsed : Visibility.Visible;
+            var contractVisibility = obj == ProductClass.Combination ? Visibility.Collapsed : Visibility.Visible;
             tabContract.Visibility = contractVisibility;
 
             // 改变tab选择
@@ -1026,7 +1026,7 @@ namespace Flight.Product
             var viewContext = TradeViewContext.Current;
             // 关闭时恢复全局默认值，避免泄漏到其他地方
             if (viewContext.IsMergedMode &&
-                viewContext.GetPositionFilter(ProductClass.Union.GetEnumDescription(), out var defaultFilter) &&
+                viewContext.GetPositionFilter(ProductClass.All.GetEnumDescription(), out var defaultFilter) &&
                 defaultFilter != viewContext.ProductClassFilter)
             {
                 viewContext.SetProductClassFilter(defaultFilter);

@@ -2418,7 +2418,7 @@ namespace Flight.Product
                 MessageTipWindowShow.GlobalTipShow("条件单不支持的合约品种", TipIconKeys.Fail);
                 return;
             }
-            if (code.ProductClass != ProductClass.Future && code.ProductClass != ProductClass.Options)
+            if (code.ProductClass != ProductClass.Futures && code.ProductClass != ProductClass.Options)
             {
                 MessageTipWindowShow.GlobalTipShow("条件单只支持期货合约", TipIconKeys.Fail);
                 return;

@@ -36,25 +36,25 @@ namespace Flight.Product
     class SettingPageWidget : Widget, IDisposable
     {
         #region 内容控件
-        BasicSettingWidget basicSetting = new(ProductClass.eUsePart);
-        DefaultLotsWidget defaultLots = new(ProductClass.eUsePart);
-        OverPriceSettingWidget overPriceSetting = new(ProductClass.eUsePart);
-        FollowPriceSettingWidget followPriceSetting = new(ProductClass.eUsePart);
+        BasicSettingWidget basicSetting = new(ProductClass.Futures);
+        DefaultLotsWidget defaultLots = new(ProductClass.Futures);
+        OverPriceSettingWidget overPriceSetting = new(ProductClass.Futures);
+        FollowPriceSettingWidget followPriceSetting = new(ProductClass.Futures);
         TradeSecurityWidget tradeSecurity = new();
         /// <summary>
         /// Created in the constructor because it needs the broker account, as do the two stop-order
         /// pages.
         /// </summary>
         GeneralSettingWidget generalSetting;
-        ConditionSetttingWidget conditionSetting = new(ProductClass.eUsePart);
+        ConditionSetttingWidget conditionSetting = new(ProductClass.Futures);
         StopOrderSettingWidget stopOrderSetting;
         KeyBoardOrderSettingWidget KeyBoardOrderSetting = new();
         MouseOrderSettingWidget mouseOrderSetting = new();
-        BasicSettingWidget basicSettingOption = new BasicSettingWidget(ProductClass.eOption);
-        DefaultLotsWidget defaultLotsOption = new DefaultLotsWidget(ProductClass.eOption);
-        OverPriceSettingWidget overPriceSettingOption = new OverPriceSettingWidget(ProductClass.eOption);
-        FollowPriceSettingWidget followPriceSettingOption = new FollowPriceSettingWidget(ProductClass.eOption);
-        ConditionSetttingWidget conditionSettingOption = new(ProductClass.eOption);
+        BasicSettingWidget basicSettingOption = new BasicSettingWidget(ProductClass.Options);
+        DefaultLotsWidget defaultLotsOption = new DefaultLotsWidget(ProductClass.Options);
+        OverPriceSettingWidget overPriceSettingOption = new OverPriceSettingWidget(ProductClass.Options);
+        FollowPriceSettingWidget followPriceSettingOption = new FollowPriceSettingWidget(ProductClass.Options);
+        ConditionSetttingWidget conditionSettingOption = new(ProductClass.Options);
         StopOrderSettingWidget stopOrderSettingOption;
         #endregion
 
@@ -100,8 +100,8 @@ namespace Flight.Product
         {
             _account = account;
             generalSetting = new GeneralSettingWidget(account);
-            stopOrderSetting = new StopOrderSettingWidget(ProductClass.eUsePart, account);
-            stopOrderSettingOption = new StopOrderSettingWidget(ProductClass.eOption, account);
+            stopOrderSetting = new StopOrderSettingWidget(ProductClass.Futures, account);
+            stopOrderSettingOption = new StopOrderSettingWidget(ProductClass.Options, account);
             var swMenu = new ScrollViewer
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch,
@@ -300,8 +300,8 @@ namespace Flight.Product
         private void RefreshSubItemBody(string item, string subItem)
         {
             SettingPageKeys.SetProduct(item == SettingType.eOption.GetEnumDescription()
-                ? ProductClass.eOption
-                : ProductClass.eUsePart);
+                ? ProductClass.Options
+                : ProductClass.Futures);
 
             if (subItem == SettingType.eBasic.GetEnumDescription())
             {

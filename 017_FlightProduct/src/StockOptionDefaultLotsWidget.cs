@@ -36,7 +36,7 @@ namespace Flight.Product
         private TextBox txtboxPercentThird;
         private TextBox txtboxPercentFourth;
         private TradeWindow windowLotsSet;
-        public ProductClass Product = ProductClass.G;
+        public ProductClass Product = ProductClass.StockOption;
         private ComboBox cbLotsType;
         private RadioButton _rbContract = new RadioButton()
         {

@@ -65,7 +65,7 @@ namespace Flight.Product
         {
             // The dialog's contract list is built from SH_FUTURE unless a caller replaces this
             // public field before the button is clicked.
-            Product = ProductClass.SH_FUTURE;
+            Product = ProductClass.StockOption;
             this.Resources = Application.Current.Resources;
             InitiComboBox();
             InitGrid();

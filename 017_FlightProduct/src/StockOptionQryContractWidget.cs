@@ -85,8 +85,8 @@ public partial class StockOptionQryContractWidget : Flight.Product.Controls.Widg
         AppService.GetService<IConsoleEventService>().MainCodeChanged += Instance_MainCodeChanged;
 
         //初始化时，直接显示期权合约信息
-        if (StockOptionUserManager.Current.MainCode.ProductClass == ProductClass.Option) {
-            Instance_StockOptionProductClassChanged(ProductClass.Option);
+        if (StockOptionUserManager.Current.MainCode.ProductClass == ProductClass.Options) {
+            Instance_StockOptionProductClassChanged(ProductClass.Options);
         }
     }
 
@@ -109,7 +109,7 @@ public partial class StockOptionQryContractWidget : Flight.Product.Controls.Widg
             Height = 28,
         };
         stackPanel.SetBackgroundKey(BrushKeys.F2);
-        var flightSecuritySearch = new FlightSecuritySearch(false, ProductClass.None, FlightControllType.FutureOption) {
+        var flightSecuritySearch = new FlightSecuritySearch(false, ProductClass.All, FlightControllType.FutureOption) {
             Width = 200,
             VerticalAlignment = VerticalAlignment.Center,
             Margin = new Thickness(5, 0, 0, 0),
@@ -141,7 +141,7 @@ public partial class StockOptionQryContractWidget : Flight.Product.Controls.Widg
     }
 
     private async void Instance_StockOptionProductClassChanged(ProductClass productClass) {
-        if (productClass != ProductClass.SpotOption && productClass != ProductClass.EFP) {
+        if (productClass != ProductClass.Options && productClass != ProductClass.Spot) {
             return;
         }
 
@@ -165,7 +165,7 @@ public partial class StockOptionQryContractWidget : Flight.Product.Controls.Widg
 
         #region 各产品类型所列出的列
 
-        if (productClass == ProductClass.Option) {
+        if (productClass == ProductClass.Options) {
             optionColumn.AddRange(new List<string> { "多头保证金率(费)", "空头保证金率(费)" });
             optionColumn.AddRange(new List<string> { "开仓手续费", "平仓手续费", "平今手续费", "开仓手续费率", "平仓手续费率", "平今手续费率" });
         }
@@ -180,7 +180,7 @@ public partial class StockOptionQryContractWidget : Flight.Product.Controls.Widg
             var str = header.Content.ToString();
             // The code column is widened to 100 for the option class and reset to 65 otherwise.
             if (str == "交易代码") {
-                if (productClass == ProductClass.Option) {
+                if (productClass == ProductClass.Options) {
                     header.Width = 100;
                     item.Width = 100;
                 }

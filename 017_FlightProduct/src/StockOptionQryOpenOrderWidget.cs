@@ -299,7 +299,7 @@ namespace Flight.Product
         {
             // Other product classes are ignored, so _productClass only ever holds StockOption or
             // StockOptionSubject.
-            if (productClass != ProductClass.StockOption && productClass != ProductClass.StockOptionSubject)
+            if (productClass != ProductClass.StockOption && productClass != ProductClass.Stock)
             {
                 return;
             }
@@ -318,7 +318,7 @@ namespace Flight.Product
         {
             // Underlying-stock orders live on the stock account paired with the main option
             // account. All other classes use the main account itself.
-            if (_productClass == ProductClass.StockOptionSubject)
+            if (_productClass == ProductClass.Stock)
             {
                 return AppService.GetService<IStockOptionTradeCallerManagerService>().GetStockBrokerAccount(AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount());
             }
@@ -334,7 +334,7 @@ namespace Flight.Product
             List<string> normalColumnNames = new List<string>();
             // Only the names listed for the current class are shown. Every other configured column
             // is collapsed, including 编号, which still holds the order ID.
-            if (productClass == ProductClass.StockOptionSubject)
+            if (productClass == ProductClass.Stock)
             {
                 normalColumnNames.AddRange(new List<string>() { "委托时间", "证券代码", "证券名称", "状态", "买卖", "委托价", "委托量", "成交量", "撤单数量", "单号", });
             }
@@ -469,7 +469,7 @@ namespace Flight.Product
                 AddRightButton("撤销所有挂单", OpenOrderRightType.CancelAllOrder);
                 AddRightButton("刷新", OpenOrderRightType.Refresh);
             }
-            else if (productClass == ProductClass.StockOptionSubject)
+            else if (productClass == ProductClass.Stock)
             {
                 AddRightButton("撤单", OpenOrderRightType.CancelOrder);
                 AddRightButton("全撤", OpenOrderRightType.CancelAllOrder);
@@ -833,7 +833,7 @@ namespace Flight.Product
                     break;
             }
             // This event is sent for every button type, including ones the switch does not handle.
-            CbasCenter.SendCbas(52, FKeyInput.F4, FMouseInput.Left, "股票期权交易", _productClass == ProductClass.StockOptionSubject ? "证券挂单操作" : "期权挂单操作", oprateButtonType.GetDescription());
+            CbasCenter.SendCbas(52, FKeyInput.F4, FMouseInput.Left, "股票期权交易", _productClass == ProductClass.Stock ? "证券挂单操作" : "期权挂单操作", oprateButtonType.GetDescription());
         }
 
         /// <summary>
@@ -906,7 +906,7 @@ namespace Flight.Product
             // confirms.
             await this._orderOperate.OrderFollowHandle(order, OrderType.Limit,  "限价", price).ConfigureAwait(false);
 
-            CbasCenter.SendCbas(52, FKeyInput.F4, FMouseInput.Left, "股票期权交易", _productClass == ProductClass.StockOptionSubject ?"证券挂单快捷改价":"期权挂单快捷改价");
+            CbasCenter.SendCbas(52, FKeyInput.F4, FMouseInput.Left, "股票期权交易", _productClass == ProductClass.Stock ?"证券挂单快捷改价":"期权挂单快捷改价");
 
         }
 

@@ -468,7 +468,7 @@ namespace Flight.Product
         {
             //期货列表
             List<string> futureList = new List<string>();
-            if (productClass == ProductClass.Future)
+            if (productClass == ProductClass.Futures)
             {
                 futureList.AddRange(new List<string>()
                 {
@@ -585,7 +585,7 @@ namespace Flight.Product
 
             // The Future menu offers bulk buy and sell cancels. Every other class gets price
             // change and chase actions.
-            if (productClass == ProductClass.Future)
+            if (productClass == ProductClass.Futures)
             {
                 AddRightButton("撤单", OpenOrderRightType.CancelOrder);
                 AddRightButton("全撤", OpenOrderRightType.CancelAllOrder);
@@ -706,7 +706,7 @@ namespace Flight.Product
                 bottomBtnPanel.Children.Clear();
             }
 
-            if (productClass == ProductClass.Future)
+            if (productClass == ProductClass.Futures)
             {
                 return;
             }
@@ -715,7 +715,7 @@ namespace Flight.Product
             AddOperateButton(bottomBtnPanel, "对价跟", OpenOrderBtnType.CptFollow);
             // The market chase button appears only for Option. StockOption gets just cancel and
             // the opposing-price chase.
-            if (productClass == ProductClass.Option)
+            if (productClass == ProductClass.Options)
                 AddOperateButton(bottomBtnPanel, "市价跟", OpenOrderBtnType.MarketFollow);
         }
 

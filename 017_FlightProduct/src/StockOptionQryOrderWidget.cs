@@ -48,7 +48,7 @@ namespace Flight.Product
         {
             // Only the five-level option and Shanghai Connect product classes reach the control;
             // any other class leaves the list unchanged.
-            if (productClass != ProductClass.FiveLevelOptionTradingProdClass && productClass != ProductClass.ShangHaiConnectProdClass)
+            if (productClass != ProductClass.StockOption && productClass != ProductClass.Stock)
                 return;
 
             _qryControl.UpdateProductClass(productClass);

@@ -30,7 +30,7 @@ namespace Flight.Product
         {
             orderWidget = new StockOptionQryOpenOrderWidget(QueryWidgetName.StockOptionOpenOrder.ToString());
             orderWidget.VerticalAlignment = VerticalAlignment.Stretch;
-            _productClass = ProductClass.OPTION;
+            _productClass = ProductClass.Options;
             _mainGrid = new Grid();
             AppService.GetService<IStockOptionTradeCallerManagerService>().StockOptionMainTraderChanged += StockOptionTradeCallerManager_MainTraderChanged;
             _qryControl = new StockOptionQryPositionControl(QueryWidgetName.StockOptionPosition.ToString(), null, AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount(), MultiDataGroupType.Detail);
@@ -143,7 +143,7 @@ namespace Flight.Product
         private void Instance_StockOptionProductClassChanged(ProductClass productClass)
         {
             // Other product classes leave both the stored class and the control unchanged.
-            if (productClass != ProductClass.STOCK && productClass != ProductClass.OPTION)
+            if (productClass != ProductClass.Stock && productClass != ProductClass.Options)
             {
                 return;
             }
@@ -163,7 +163,7 @@ namespace Flight.Product
 
         private BrokerAccount GetCurrentBrokerAccount()
         {
-            if (_productClass == ProductClass.STOCK)
+            if (_productClass == ProductClass.Stock)
             {
                 // In stock mode the stock account linked to the main account is used, and in all
                 // other cases the main account itself.

@@ -116,7 +116,7 @@ namespace Flight.Product
             // Only the listed columns stay visible for each product class. For any other class
             // every column is collapsed.
             List<string> visibileColumn = new List<string>();
-            if (productClass == Flight.Base.ProductClass.Option)
+            if (productClass == Flight.Base.ProductClass.Options)
             {
                 visibileColumn.AddRange(new List<string>() { "成交时间", "证券代码", "证券名称", "状态", "买卖", "成交价", "成交数量", "成交金额", "成交单号" });
             }

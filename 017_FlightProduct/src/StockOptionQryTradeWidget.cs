@@ -43,7 +43,7 @@ namespace Flight.Product
         {
             // Only option and futures product classes have a column layout here; other classes
             // leave the current layout unchanged.
-            if (productClass != Flight.Base.ProductClass.Option
+            if (productClass != Flight.Base.ProductClass.Options
                 && productClass != Flight.Base.ProductClass.Futures)
                 return;
             _qryControl.UpdateProductClass(productClass);

@@ -45,7 +45,7 @@ namespace Flight.Product
         /// <summary>
         /// 当前的品种类型
         /// </summary>
-        private ProductClass _currentProductClass = Base.ProductClass.股票期权;
+        private ProductClass _currentProductClass = Base.ProductClass.StockOption;
         public StockOptionQueryOperationWidget()
         {
 
@@ -76,7 +76,7 @@ namespace Flight.Product
             AppService.GetService<IConsoleEventService>().StockOptionProductClassChanged += Instance_ProductClassChanged;
 
             //主动调用一次
-            Instance_ProductClassChanged(ProductClass.沪);
+            Instance_ProductClassChanged(ProductClass.StockOption);
 
             mainContainer.RightSettingContent = borderSelect;
 
@@ -170,7 +170,7 @@ namespace Flight.Product
                 qscPosition.SelectChanged += QscPosition_SelectChanged;
                 // Visibility is decided only on first creation; a later change to or from 期权组合
                 // does not update an existing filter.
-                if (this._currentProductClass==ProductClass.期权组合)
+                if (this._currentProductClass==ProductClass.Combination)
                 {
                     qscPosition.Visibility = Visibility.Hidden;
                 }
@@ -286,12 +286,12 @@ namespace Flight.Product
             TabItemAnimation exec = this.mainContainer.Items[1] as TabItemAnimation;
             // The exercise tab is shown only for the 沪 product class and collapsed for every other
             // class.
-            exec.Visibility = obj == ProductClass.沪 ? Visibility.Visible : Visibility.Collapsed;
+            exec.Visibility = obj == ProductClass.StockOption ? Visibility.Visible : Visibility.Collapsed;
 
 
             // For 期权套利 the funds and contracts tabs are Hidden rather than Collapsed, so they keep
             // their header space.
-            if (_currentProductClass == ProductClass.期权套利)
+            if (_currentProductClass == ProductClass.Combination)
             {
                 tabAsset.Visibility = Visibility.Hidden;
                 tabContract.Visibility = Visibility.Hidden;

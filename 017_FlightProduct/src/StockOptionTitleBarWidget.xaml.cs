@@ -492,7 +492,7 @@ namespace Flight.Product
 
                 // Options transfer through the main account, and stocks through its linked stock
                 // account.
-                if (StockOptionUserManager.Current.ProductClass == ProductClass.Option)
+                if (StockOptionUserManager.Current.ProductClass == ProductClass.Options)
                 {
                     accountWin = new TranferAccountWindow(AppManager.GetInstance().ParentWindow, AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount());
                 }

@@ -145,7 +145,7 @@ namespace Flight.Product
 
         private void ShowProductClass(ProductClass productClass)
         {
-            bool isStock = productClass == ProductClass.StockSpot;
+            bool isStock = productClass == ProductClass.Stock;
             _stockBoard.Visibility = isStock ? Visibility.Visible : Visibility.Collapsed;
             _gridOption.Visibility = isStock ? Visibility.Collapsed : Visibility.Visible;
         }

@@ -118,7 +118,7 @@ public class StockOptionTraderOperationBoardWidget : Widget, IDisposable
             Orientation = Orientation.Horizontal
         };
         btnStockOption = GetRadioButton("股票期权", ProductClass.StockOption);
-        btnStock = GetRadioButton("证券现货", ProductClass.StockSpot);
+        btnStock = GetRadioButton("证券现货", ProductClass.Stock);
 
         stackPanel.Children.Add(btnStockOption);
         stackPanel.Children.Add(btnStock);
@@ -132,12 +132,12 @@ public class StockOptionTraderOperationBoardWidget : Widget, IDisposable
     //切换产品类型
     private void SetProductClass(ProductClass productClass)
     {
-        if (productClass != ProductClass.StockSpot && productClass != ProductClass.StockOption)
+        if (productClass != ProductClass.Stock && productClass != ProductClass.StockOption)
         {
             return;
         }
         CbasCenter.SendCbas(112, FKeyInput.NormalOrder, FMouseInput.Text_change_TabSheet, new string[] { "股票期权交易", productClass == ProductClass.StockOption ? "期权下单" : "证券下单" });
-        if (productClass == ProductClass.StockSpot && AppService.GetService<IStockOptionTradeCallerManagerService>().GetStockBrokerAccount(AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount()) != null)
+        if (productClass == ProductClass.Stock && AppService.GetService<IStockOptionTradeCallerManagerService>().GetStockBrokerAccount(AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount()) != null)
         {
             btnStockOption.IsChecked = false;
             btnStock.IsChecked = true;
@@ -172,7 +172,7 @@ public class StockOptionTraderOperationBoardWidget : Widget, IDisposable
         }
         var coutnerType = brokerAccount.GetCounterType();
         ProductClass expectedPClass = TradeHelper.GetDefaultProductClass(coutnerType, new Code_F(mainCodeArgs.Symbol));
-        if (expectedPClass != ProductClass.StockOption && expectedPClass != ProductClass.StockSpot)
+        if (expectedPClass != ProductClass.StockOption && expectedPClass != ProductClass.Stock)
         {
             return;
         }
@@ -220,7 +220,7 @@ public class StockOptionTraderOperationBoardWidget : Widget, IDisposable
 
             ProductClass productClass = (ProductClass)button.Tag;
             //证券此时未登录
-            if (productClass == ProductClass.StockSpot && AppService.GetService<IStockOptionTradeCallerManagerService>().GetStockBrokerAccount(AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount()) == null)
+            if (productClass == ProductClass.Stock && AppService.GetService<IStockOptionTradeCallerManagerService>().GetStockBrokerAccount(AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount()) == null)
             {
                 if (StockOptionSettingManager.StockOptionConfig.StockSettingConfig.AutoLoginStock &&
                         StockOptionAccountManager.IsAccoutLogging)
@@ -252,7 +252,7 @@ public class StockOptionTraderOperationBoardWidget : Widget, IDisposable
             button.IsChecked = true;
             SetProductClass(productClass);
 
-            if (productClass == ProductClass.StockSpot)
+            if (productClass == ProductClass.Stock)
             {
                 // Settlement is checked only after switching to cash stocks, and is confirmed only
                 // when the query succeeds and returns a negative value.

@@ -348,7 +348,7 @@ namespace Flight.Product
             var dockPanelText = CreateTextPanel("代码");
             dockPanelText.Children.Add(_iconVariety);
             _iconVariety.MouseLeftButtonUp += _iconVariety_MouseLeftButtonUp;
-            _searchBox = new FlightSecuritySearch(true, ProductClass.OptionsStock, FlightControllType.Stock)
+            _searchBox = new FlightSecuritySearch(true, ProductClass.StockOption, FlightControllType.Stock)
             {
                 Text = "",
                 Height = 30,
@@ -388,7 +388,7 @@ namespace Flight.Product
             dockPanel.Height = 24;
             // These are the only order types offered in the price box.
             List<OrderType> listStr = new List<OrderType>() { OrderType.LIMIT_PRICE, OrderType.HANDICAP, OrderType.MARKET_BEST };
-            _inputPrice = new FlightDoubleTextBoxSpin(ProductClass.OptionsStock, listStr)
+            _inputPrice = new FlightDoubleTextBoxSpin(ProductClass.StockOption, listStr)
             {
                 Text = "",
                 Height = 30,

@@ -1604,10 +1604,10 @@ namespace Flight.Product
                 return;
             if (!int.TryParse(_txtOrderVolumn.Text, out var vol))
                 return;
-            var templateLoss = CurrentCode.ProductClass == ProductClass.InterForex
+            var templateLoss = CurrentCode.ProductClass == ProductClass.FX
                 ? "止损价差{0}，预期亏损{1}元"
                 : "止损价差{0}，预期亏损{1}元，百分比{2}";
-            var templateProfit = CurrentCode.ProductClass == ProductClass.InterForex
+            var templateProfit = CurrentCode.ProductClass == ProductClass.FX
                 ? "止盈价差{0}，预期盈利{1}元"
                 : "止盈价差{0}，预期盈利{1}元，百分比{2}";
             var errorTipLoss = "止损触发价格不合理"; // 止损：多仓需触发价低于开仓价，空仓反之

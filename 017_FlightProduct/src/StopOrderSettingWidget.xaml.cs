@@ -20,7 +20,7 @@ namespace Flight.Product;
 
 internal class StopOrderSettingWidget : Controls.Widget, ISettingPage, IDisposable
    {
-    public ProductClass Product = ProductClass.Fz;
+    public ProductClass Product = ProductClass.Futures;
 
     #region Control
 

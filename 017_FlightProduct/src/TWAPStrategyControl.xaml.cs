@@ -160,7 +160,7 @@ namespace Flight.Product
 
             // Reads the default order price from trade settings for the StockCFD product class.
             // The assignment below also sends a usage event while the control is being built.
-            var orderPriceDefault = Jalsavan.Sdk.AppService.ConfigAccessor.GetTradeSettingProperty((ProductTradeSettings s) => s.DefaultOrderPrice, ProductClass.StockCFD);
+            var orderPriceDefault = Jalsavan.Sdk.AppService.ConfigAccessor.GetTradeSettingProperty((ProductTradeSettings s) => s.DefaultOrderPrice, ProductClass.CFD);
             TWAPStrategyViewModel.OrderType = SmartTradeControlHelper.GetOrderType(orderPriceDefault);
         }
 

@@ -175,17 +175,17 @@ namespace Flight.Product
         {
             // Loaded can fire more than once. Each subscribe here is undone by the matching call
             // in OnUnloaded, which uses the same key, product class and handler.
-            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.OrderConfirm, ProductClass.A, OnOrderConfirmChanged);
-            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.OrderConfirm, ProductClass.Q, OnOrderConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.OrderConfirm, ProductClass.All, OnOrderConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.OrderConfirm, ProductClass.Options, OnOrderConfirmChanged);
 
-            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.BackHandConfirm, ProductClass.A, OnBackHandConfirmChanged);
-            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.BackHandConfirm, ProductClass.Q, OnBackHandConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.BackHandConfirm, ProductClass.All, OnBackHandConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.BackHandConfirm, ProductClass.Options, OnBackHandConfirmChanged);
 
-            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.ModifyPriceConfirm, ProductClass.A, OnModifyPriceConfirmChanged);
-            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.ModifyPriceConfirm, ProductClass.Q, OnModifyPriceConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.ModifyPriceConfirm, ProductClass.All, OnModifyPriceConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.ModifyPriceConfirm, ProductClass.Options, OnModifyPriceConfirmChanged);
 			
-            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.CloseAvailableConfirm, ProductClass.A, OnCloseAvailableConfirmChanged);
-            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.CloseAvailableConfirm, ProductClass.Q, OnCloseAvailableConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.CloseAvailableConfirm, ProductClass.All, OnCloseAvailableConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.SubscribeTradeSettingProperty<bool>(s => s.CloseAvailableConfirm, ProductClass.Options, OnCloseAvailableConfirmChanged);
         }
 
         /// <summary>
@@ -194,17 +194,17 @@ namespace Flight.Product
         /// </summary>
         void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.OrderConfirm, ProductClass.A, OnOrderConfirmChanged);
-            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.OrderConfirm, ProductClass.Q, OnOrderConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.OrderConfirm, ProductClass.All, OnOrderConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.OrderConfirm, ProductClass.Options, OnOrderConfirmChanged);
 
-            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.BackHandConfirm, ProductClass.A, OnBackHandConfirmChanged);
-            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.BackHandConfirm, ProductClass.Q, OnBackHandConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.BackHandConfirm, ProductClass.All, OnBackHandConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.BackHandConfirm, ProductClass.Options, OnBackHandConfirmChanged);
 
-            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.ModifyPriceConfirm, ProductClass.A, OnModifyPriceConfirmChanged);
-            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.ModifyPriceConfirm, ProductClass.Q, OnModifyPriceConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.ModifyPriceConfirm, ProductClass.All, OnModifyPriceConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.ModifyPriceConfirm, ProductClass.Options, OnModifyPriceConfirmChanged);
 			
-            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.CloseAvailableConfirm, ProductClass.A, OnCloseAvailableConfirmChanged);
-            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.CloseAvailableConfirm, ProductClass.Q, OnCloseAvailableConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.CloseAvailableConfirm, ProductClass.All, OnCloseAvailableConfirmChanged);
+            Jalsavan.Sdk.AppService.ConfigAccessor.UnsubscribeTradeSettingProperty<bool>(s => s.CloseAvailableConfirm, ProductClass.Options, OnCloseAvailableConfirmChanged);
         }
     }
 }

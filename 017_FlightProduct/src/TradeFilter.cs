@@ -50,7 +50,7 @@ namespace Flight.Product
             if (code.InstrumentId == UserManager.Current.MainCode.InstrumentId)
                 return;
             //交易支持的合约
-            if (code.ProductClass == ProductClass.OptionsSeries)
+            if (code.ProductClass == ProductClass.Combination)
             {
                 BrokerAccount mainBrokerAccount = AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount();
                 if (mainBrokerAccount == null)

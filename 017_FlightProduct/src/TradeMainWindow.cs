@@ -500,7 +500,7 @@ namespace Flight.Product
             //如果主码是套利合约,需要判断柜台是否支持套利
             if ((ApiController.Instance.ProductType != ProductType.Pc)
                 || (code.IsBad)
-                || ((code.ProductClass == ProductClass.Arbitrage) && (!TradeHelper.SupportArbitrage(new List<CounterType>() { mainBrokerAccount.GetCounterType() })))
+                || ((code.ProductClass == ProductClass.Combination) && (!TradeHelper.SupportArbitrage(new List<CounterType>() { mainBrokerAccount.GetCounterType() })))
                 || !valueLink
                 || UserManager.Current.IsMainCodeLocked)
 

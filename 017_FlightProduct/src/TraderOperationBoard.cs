@@ -171,19 +171,19 @@ namespace Flight.Product
             AppService.ConfigAccessor.Subscribe<TradeSettings, bool>(s => s.Common.AutoOpenClose, OnAutoOpenCloseChanged);
             AppService.ConsoleEvent.TradeShortCut += TradeBoardShortCut;
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures, OnDefaultOrderPriceChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Option, OnDefaultOrderPriceChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Options, OnDefaultOrderPriceChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Futures, OnFirstTypeListChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Option, OnFirstTypeListChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Options, OnFirstTypeListChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Futures, OnOverPriceBasicPriceChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Option, OnOverPriceBasicPriceChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Options, OnOverPriceBasicPriceChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Futures, OnLotsTypeChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Option, OnLotsTypeChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Options, OnLotsTypeChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnMoneyPercentEnabledChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Option, OnMoneyPercentEnabledChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Options, OnMoneyPercentEnabledChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnMoneyPercentChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Option, OnMoneyPercentChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Options, OnMoneyPercentChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnGlobalPointsLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Option, OnGlobalPointsLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Options, OnGlobalPointsLotsChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnGlobalPointsLotsChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.OverPriceSet, OnOverPriceBasicPriceChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, bool>(s => s.Common.MarketEquity, OnMarketEquityChanged);
@@ -418,7 +418,7 @@ namespace Flight.Product
         private void UpdateInputControl()
         {
             ContractInfo contract = QuerySupport.ContractInfosFromQuotes.Find(x => x.ProductClass == ProductClass.Futures && x.Exchange == Exchange_F.CFFEX);//优先找中金所
-            ContractInfo option = QuerySupport.ContractInfosFromQuotes.Find(x => x.ProductClass == ProductClass.Option);
+            ContractInfo option = QuerySupport.ContractInfosFromQuotes.Find(x => x.ProductClass == ProductClass.Options);
             ContractInfo arbi = QuerySupport.ContractInfosFromQuotes.Find(x => x.ProductClass == ProductClass.DiyArbitrage);
 
             if (contract == null)
@@ -431,7 +431,7 @@ namespace Flight.Product
                 return;
             }
             var productClass = TradeHelper.GetDefaultProductClass(account.GetCounterType());
-            if (productClass == ProductClass.Option)
+            if (productClass == ProductClass.Options)
             {
                 DefaultFutureCode = new Code_F(contract.Symbol);
 
@@ -469,7 +469,7 @@ namespace Flight.Product
         /// </summary>
         private void OnProductClassChangedUpdateInputs(ProductClass obj)
         {
-            if (obj == ProductClass.Option)
+            if (obj == ProductClass.Options)
             {
                 this.stackVariety.Width = inputControlWidth + 20;
                 this.stackVolume.Width = inputControlWidth - 20;
@@ -515,7 +515,7 @@ namespace Flight.Product
             var account = AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount();
             var switchService = AppService.GetService<IConditionSwitchService>();
             //如果是商品期权且该合约是连续合约;此时条件委托与盈损控制灰显
-            if (productClass == ProductClass.Option && mainCode.IsSerial() && !switchService.SupportSerialOption(account))
+            if (productClass == ProductClass.Options && mainCode.IsSerial() && !switchService.SupportSerialOption(account))
             {
                 _unitConditionEntry.Visibility = Visibility.Collapsed;
                 return;
@@ -541,7 +541,7 @@ namespace Flight.Product
                 _unitConditionEntry.Visibility = Visibility.Visible;
                 return;
             }
-            if (switchService.SupportOption(account) && productClass == ProductClass.Option)
+            if (switchService.SupportOption(account) && productClass == ProductClass.Options)
             {
                 _unitConditionEntry.Visibility = Visibility.Visible;
                 return;
@@ -649,7 +649,7 @@ namespace Flight.Product
                 // main code changes.
                 DefaultFutureCode = code;
             }
-            else if (code.ProductClass == ProductClass.Option)
+            else if (code.ProductClass == ProductClass.Options)
             {
                 DefaultOptionCode = code;
             }
@@ -993,7 +993,7 @@ namespace Flight.Product
             }
             margin = await account.GetMargin(symbol, buyPrice);
 
-            if (code.ProductClass == ProductClass.Option)
+            if (code.ProductClass == ProductClass.Options)
             {
                 // For options, MarginLong is shown as the premium and MarginShort as the margin,
                 // both multiplied by the volume in the box.
@@ -1279,7 +1279,7 @@ namespace Flight.Product
                 return;
             }
 
-            if (UserManager.Current.MainCode.ProductClass == ProductClass.Option)
+            if (UserManager.Current.MainCode.ProductClass == ProductClass.Options)
             {
                 return;
             }
@@ -1677,19 +1677,19 @@ namespace Flight.Product
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, bool>(s => s.Common.AutoOpenClose, OnAutoOpenCloseChanged);
             AppService.ConsoleEvent.TradeShortCut -= TradeBoardShortCut;
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures, OnDefaultOrderPriceChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Option, OnDefaultOrderPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Options, OnDefaultOrderPriceChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Futures, OnFirstTypeListChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Option, OnFirstTypeListChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Options, OnFirstTypeListChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Futures, OnOverPriceBasicPriceChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Option, OnOverPriceBasicPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Options, OnOverPriceBasicPriceChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Futures, OnLotsTypeChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Option, OnLotsTypeChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Options, OnLotsTypeChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnMoneyPercentEnabledChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Option, OnMoneyPercentEnabledChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Options, OnMoneyPercentEnabledChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnMoneyPercentChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Option, OnMoneyPercentChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Options, OnMoneyPercentChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnGlobalPointsLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Option, OnGlobalPointsLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Options, OnGlobalPointsLotsChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnGlobalPointsLotsChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.OverPriceSet, OnOverPriceBasicPriceChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, bool>(s => s.Common.MarketEquity, OnMarketEquityChanged);
@@ -1764,7 +1764,7 @@ namespace Flight.Product
         {
             // For options, quotes of the underlying also refresh the board, because the
             // description depends on the target contract.
-            if (InstrumentID == UserManager.Current.MainCode.InstrumentId || (UserManager.Current.MainCode.ProductClass == ProductClass.Option && InstrumentID == UserManager.Current.MainCode.TargetContract.InstrumentId))
+            if (InstrumentID == UserManager.Current.MainCode.InstrumentId || (UserManager.Current.MainCode.ProductClass == ProductClass.Options && InstrumentID == UserManager.Current.MainCode.TargetContract.InstrumentId))
             {
                 // Quote events arrive off the UI thread, so the update is queued on the
                 // dispatcher.

@@ -51,7 +51,7 @@ namespace Flight.Product
         {
             // Starts in single-future mode; GetRadioButton may then overwrite this with the main
             // account's default product class while the tab bar is being built.
-            UserManager.Current.ProductClass = ProductClass.SingleFuture;
+            UserManager.Current.ProductClass = ProductClass.Futures;
             this.SetForegroundKey(BrushKeys.DataUnchanged);
             this.Content = MainGrid;
             // Row 0 is the fixed 24-pixel tab header and row 1 gets the rest for the keyboard;
@@ -94,7 +94,7 @@ namespace Flight.Product
         /// </summary>
         private void Current_ActiveProductClassChanged(ActiveProductClassChangedEventArgs args)
         {
-            if (args.ProductClass == ProductClass.None) return;
+            if (args.ProductClass == ProductClass.All) return;
 
             // 根据 ShouldTriggerLinkage 决定是否联动行情
             if (!args.ShouldTriggerLinkage) return;
@@ -128,13 +128,13 @@ namespace Flight.Product
                 }
             }
                 // 无持仓或未登录 → 使用各品种默认合约
-            if (productClass == ProductClass.SingleOptions)
+            if (productClass == ProductClass.Options)
             {
                 // Each fallback ends at DefaultFutureCode, so options and arbitrage never resolve
                 // to null while a future default exists.
                 return ThreeKeyBoard.DefaultOptionCode ?? ThreeKeyBoard.DefaultFutureCode;
             }
-            if (productClass == ProductClass.Arbitrage)
+            if (productClass == ProductClass.Combination)
             {
                 return ThreeKeyBoard.DefaultArbitrageode ?? ThreeKeyBoard.DefaultFutureCode;
             }
@@ -227,14 +227,14 @@ namespace Flight.Product
             btnArbitrage.Visibility = supportArbitrage ? Visibility.Visible : Visibility.Collapsed;
             RefreshButtonWidth();
             // 交易账户变化，若套利模式不支持则将工作模式设为期货模式
-            if (UserManager.Current.ProductClass == ProductClass.Arbitrage)
+            if (UserManager.Current.ProductClass == ProductClass.Combination)
             {
                 if (!supportArbitrage)
                 {
                     // Checked directly because SetProductClass only sets IsChecked; it does not
                     // reset the contract, which is set next.
                     btnFuture.IsChecked = true;
-                    SetProductClass(ProductClass.SingleFuture);
+                    SetProductClass(ProductClass.Futures);
                     Code_F newCode = ThreeKeyBoard.DefaultFutureCode;
                     MainCodeArgs args = new MainCodeArgs { newCode = newCode };
                     UserManager.Current.SetApplicationCode(args);
@@ -249,9 +249,9 @@ namespace Flight.Product
                 Orientation = Orientation.Horizontal
             };
 
-            btnFuture = GetRadioButton("期货下单", ProductClass.SingleFuture);
-            btnArbitrage = GetRadioButton("标准套利下单", ProductClass.Arbitrage);
-            btnOption = GetRadioButton("期权下单", ProductClass.SingleOptions);
+            btnFuture = GetRadioButton("期货下单", ProductClass.Futures);
+            btnArbitrage = GetRadioButton("标准套利下单", ProductClass.Combination);
+            btnOption = GetRadioButton("期权下单", ProductClass.Options);
 
             _radioButtonPanel.Children.Add(btnFuture);
             _radioButtonPanel.Children.Add(btnArbitrage);
@@ -274,11 +274,11 @@ namespace Flight.Product
         /// </summary>
         private void SetProductClass(ProductClass productClass, ProductClassChangeSource source = ProductClassChangeSource.TabSwitch)
         {
-            if (productClass == ProductClass.SingleOptions)
+            if (productClass == ProductClass.Options)
             {
                 btnOption.IsChecked = true;
             }
-            else if (productClass == ProductClass.Arbitrage)
+            else if (productClass == ProductClass.Combination)
             {
                 btnArbitrage.IsChecked = true;
             }
@@ -287,8 +287,8 @@ namespace Flight.Product
                 btnFuture.IsChecked = true;
             }
 
-            if (productClass != ProductClass.SingleFuture && productClass != ProductClass.SingleOptions &&
-                productClass != ProductClass.Arbitrage) return;
+            if (productClass != ProductClass.Futures && productClass != ProductClass.Options &&
+                productClass != ProductClass.Combination) return;
 
             UserManager.Current.ProductClass = productClass;
             // Switching mode always releases a main-code lock, so the code set next is not blocked
@@ -317,7 +317,7 @@ namespace Flight.Product
             // Only acts when the new contract's default mode differs; EFP and SpotOption have no
             // tab here and are ignored.
             ProductClass defaultPClass = TradeHelper.GetDefaultProductClass(trader.GetCounterType(), new Jalsavan.Sdk.Code_F(mainCodeArgs.Symbol));
-            if (defaultPClass == ProductClass.EFP || defaultPClass == ProductClass.SpotOption) return;
+            if (defaultPClass == ProductClass.Spot || defaultPClass == ProductClass.Options) return;
             if (defaultPClass != UserManager.Current.ProductClass)
             {
                 // This blocks the raising thread until the switch finishes on the UI thread, so
@@ -389,11 +389,11 @@ namespace Flight.Product
             // the other callers.
             SetProductClass(productClass, ProductClassChangeSource.MenuForce);
             Code_F newCode;
-            if (productClass == ProductClass.SingleOptions)
+            if (productClass == ProductClass.Options)
             {
                 newCode = ThreeKeyBoard.DefaultOptionCode;
             }
-            else if (productClass == ProductClass.Arbitrage)
+            else if (productClass == ProductClass.Combination)
             {
                 // Unlike GetFirstPositionCode there is no fallback here, so a missing option or
                 // arbitrage default sends a null code.

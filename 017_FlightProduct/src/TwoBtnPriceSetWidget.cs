@@ -85,7 +85,7 @@ namespace Flight.Product
                 Width = 92,
                 Height = 24,
                 Margin = new Thickness() { Left = 5, Top = 0, Right = 10, Bottom = 0 },
-                SupportNegative = _code.ProductClass == ProductClass.Option//是否支持负数，为期权的时候需要支持负数
+                SupportNegative = _code.ProductClass == ProductClass.Options//是否支持负数，为期权的时候需要支持负数
             };
             inputPrice.SetValidateRule(OnPriceValidateRule, true);
             panelMain.AddChild(inputPrice, Dock.Left);

@@ -45,7 +45,7 @@ namespace Flight.Product
             SizeChanged += VWAPStrategyControl_SizeChanged;
             // Replaces the view model's default order type with the equity-option default price
             // from trade settings. The setter also sends a 5891 Cbas event during construction.
-            string orderStrPrice =  AppService.ConfigAccessor.GetTradeSettingProperty<string>(s => s.DefaultOrderPrice, ProductClass.EquityOption);
+            string orderStrPrice =  AppService.ConfigAccessor.GetTradeSettingProperty<string>(s => s.DefaultOrderPrice, ProductClass.StockOption);
             VWAPStrategyViewMode.OrderType = SmartTradeControlHelper.GetOrderType(orderStrPrice);
         }
 

@@ -276,11 +276,11 @@ namespace Flight.Product
                 if (varietyInfos.TryGetValue(varietyCode, out VarietyInfo varietyInfo))
                 {
                     string proCharacter = varietyInfo.Type;
-                    if (contractCode.ProductClass == ProductClass.商品期权)
+                    if (contractCode.ProductClass == ProductClass.Options)
                     {
                         // Commodity options look up their default lots by exchange name plus the
                         // product class name, not by the variety's own type.
-                        proCharacter = contractCode.Exchange.ToString() + ProductClass.商品期权.ToString();
+                        proCharacter = contractCode.Exchange.ToString() + ProductClass.Options.ToString();
                     }
                     // A missing or non-numeric setting falls back to one lot.
                     if (!int.TryParse(Flight.Sdk.SettingManager.Instance.GetLotsByVariety(proCharacter, contractCode.ProductClass), out int lots))
@@ -340,7 +340,7 @@ namespace Flight.Product
         /// <param name="pClass"></param>
         private void UpdateControlSize(ProductClass pClass)
         {
-            if (pClass == ProductClass.商品期权)
+            if (pClass == ProductClass.Options)
             {
                 panelLeft.Width = 194;
                 panelRight.Width = 320;

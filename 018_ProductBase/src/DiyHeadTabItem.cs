@@ -2038,7 +2038,7 @@ namespace Product.Base
                             var ProductClassDic = LinkageManager.GetInstance().GroupProductClassDic;
                             // An Unknown product class is treated as not set, so the container's
                             // own class replaces it.
-                            if (ProductClassDic.ContainsKey(container.Group) && ProductClassDic[container.Group] != ProductClass.ProductClass_Unknown)
+                            if (ProductClassDic.ContainsKey(container.Group) && ProductClassDic[container.Group] != ProductClass.All)
                             {
                                 container.SetProductClass(ProductClassDic[container.Group]);
                             }

@@ -146,7 +146,7 @@ namespace Flight.Sdk
 
         public static void SetBasicSettingssProduct(ProductClass product)
         {
-            product = product == ProductClass.Option ? ProductClass.Option : ProductClass.Future;
+            product = product == ProductClass.Options ? ProductClass.Options : ProductClass.Futures;
 
             CurrentProduct = GetProductSettingsName(product);
         }
@@ -156,10 +156,10 @@ namespace Flight.Sdk
             string name = CurrentProduct;
             switch (product)
             {
-                case ProductClass.Future:
+                case ProductClass.Futures:
                     name = "Future";
                     break;
-                case ProductClass.Option:
+                case ProductClass.Options:
                     name = "Option";
                     break;
             }
@@ -583,11 +583,11 @@ namespace Flight.Sdk
     {
         public static string GetProductKey(this string key, ProductClass product)
         {
-            if (product == ProductClass.Future)
+            if (product == ProductClass.Futures)
             {
                return key.Replace("-Option-", "-Future-");
             }
-            else if (product == ProductClass.Option)
+            else if (product == ProductClass.Options)
             {
                 return key.Replace("-Future-", "-Option-");
             }

@@ -49,7 +49,7 @@ namespace Flight.Sdk
         /// <param name="propertyName">属性名，用于判断哪个CheckBox触发事件</param>
         /// <param name="cbasContent">cbas统计时的文字，若为空，则使用content的值</param>
         /// <returns>CheckBox</returns>
-        public static CheckBox CreateSettingCheckBox(string content, Thickness thickness, string configureKey, string? propertyName = null, string? cbasContent = null, ProductClass productClass = ProductClass.FutureTrade)
+        public static CheckBox CreateSettingCheckBox(string content, Thickness thickness, string configureKey, string? propertyName = null, string? cbasContent = null, ProductClass productClass = ProductClass.Futures)
         {
             var checkBox = new CheckBox();
             checkBox.Content = content;
@@ -70,7 +70,7 @@ namespace Flight.Sdk
         /// <param name="cbasContent">cbas统计时的文字，若为空，则使用content的值</param>
         /// <returns>CheckBox</returns>
         public static CheckBox CreateSettingCheckBox(CheckBox checkBox, string configureKey, string? propertyName = null, bool sendCbas = true,
-                                          string? cbasContent = null, ProductClass productClass = ProductClass.FutureTrade)
+                                          string? cbasContent = null, ProductClass productClass = ProductClass.Futures)
         {
             // The tag stores "key|property"; the handlers use only the part before '|' as the
             // setting key.
@@ -107,7 +107,7 @@ namespace Flight.Sdk
         /// <param name="cbasName">cbas统计时的文字</param>
         /// <returns>ComboBox</returns>
         public static ComboBox CreateSettingComboBox(ComboBox comboBox, List<string> listContent, string configureKey, string cbasName,
-                                                     bool sendCbas = true, ProductClass productClass = ProductClass.FutureTrade)
+                                                     bool sendCbas = true, ProductClass productClass = ProductClass.Futures)
         {
 
             foreach (var item in listContent)
@@ -178,9 +178,9 @@ namespace Flight.Sdk
                 string variety = code.GetVarietyCode();
                 // Options use exchange plus "OptionTrade" as the variety key, so a per-variety
                 // setting covers every option on that exchange.
-                if (code.ProductClass == ProductClass.OptionTrade)
+                if (code.ProductClass == ProductClass.Options)
                 {
-                    variety = code.Exchange.ToString() + ProductClass.OptionTrade.ToString();
+                    variety = code.Exchange.ToString() + ProductClass.Options.ToString();
                 }
                 // A per-variety entry overrides the global point; its value is "buy|sell", e.g.
                 // "2|3" gives buy 2 and sell 3.

@@ -162,7 +162,7 @@ namespace Flight.Sdk
         /// </summary>
         private static string ForProduct(string key, ProductClass productClass)
         {
-            string product = productClass == ProductClass.Option ? "Option" : "Future";
+            string product = productClass == ProductClass.Options ? "Option" : "Future";
             return Regex.Replace(key, "-(Future|Option)-", "-" + product + "-");
         }
 

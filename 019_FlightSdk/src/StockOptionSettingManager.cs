@@ -192,38 +192,38 @@ namespace Flight.Sdk
 
         public static void SyncOptionSetting()
         {
-            StockOptionConfig.StockOptionBasicSetting.OrderConfirm = GetBoolValue(SettingManager.Instance.GetValue(ConfigureKeys.OrderConfirm, ProductClass.Option));
-            StockOptionConfig.StockOptionBasicSetting.CloseAvailableConfirm = GetBoolValue(SettingManager.Instance.GetValue(ConfigureKeys.CloseAvailableConfirm, ProductClass.Option));
-            StockOptionConfig.StockOptionBasicSetting.BackHandConfirm = GetBoolValue(SettingManager.Instance.GetValue(ConfigureKeys.BackHandConfirm, ProductClass.Option));
-            StockOptionConfig.StockOptionBasicSetting.ModifyPriceConfirm = GetBoolValue(SettingManager.Instance.GetValue(ConfigureKeys.ModifyPriceConfirm, ProductClass.Option));
-            StockOptionConfig.StockOptionBasicSetting.ThreeKeyDoubleClickFastClose = GetBoolValue(SettingManager.Instance.GetValue(ConfigureKeys.ThreeKeyDoubleClickFastClose, ProductClass.Option));
-            StockOptionConfig.StockOptionBasicSetting.DefaultCloseOrderPrice = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.DefaultCloseOrderPrice, ProductClass.Option));
-            StockOptionConfig.StockOptionBasicSetting.DefaultOrderPrice = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.DefaultOrderPrice, ProductClass.Option));
-            StockOptionConfig.StockOptionBasicSetting.BackhandOrderType = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.BackhandOrderType, ProductClass.Option));
-            StockOptionConfig.StockOptionBasicSetting.PointPositionListNum = SettingManager.Instance.GetValue(ConfigureKeys.PointPositionListNum, ProductClass.Option) == "该合约默认手数" ? 0 : 1;
-            StockOptionConfig.StockOptionBasicSetting.RatioPingCang = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.RatioPingCang, ProductClass.Option));
-            StockOptionConfig.StockOptionBasicSetting.AccountClearOrderType = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.AccountClearOrderType, ProductClass.Option));
-            StockOptionConfig.StockOptionBasicSetting.LockOrderType = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.LockOrderType, ProductClass.Option));
+            StockOptionConfig.StockOptionBasicSetting.OrderConfirm = GetBoolValue(SettingManager.Instance.GetValue(ConfigureKeys.OrderConfirm, ProductClass.Options));
+            StockOptionConfig.StockOptionBasicSetting.CloseAvailableConfirm = GetBoolValue(SettingManager.Instance.GetValue(ConfigureKeys.CloseAvailableConfirm, ProductClass.Options));
+            StockOptionConfig.StockOptionBasicSetting.BackHandConfirm = GetBoolValue(SettingManager.Instance.GetValue(ConfigureKeys.BackHandConfirm, ProductClass.Options));
+            StockOptionConfig.StockOptionBasicSetting.ModifyPriceConfirm = GetBoolValue(SettingManager.Instance.GetValue(ConfigureKeys.ModifyPriceConfirm, ProductClass.Options));
+            StockOptionConfig.StockOptionBasicSetting.ThreeKeyDoubleClickFastClose = GetBoolValue(SettingManager.Instance.GetValue(ConfigureKeys.ThreeKeyDoubleClickFastClose, ProductClass.Options));
+            StockOptionConfig.StockOptionBasicSetting.DefaultCloseOrderPrice = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.DefaultCloseOrderPrice, ProductClass.Options));
+            StockOptionConfig.StockOptionBasicSetting.DefaultOrderPrice = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.DefaultOrderPrice, ProductClass.Options));
+            StockOptionConfig.StockOptionBasicSetting.BackhandOrderType = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.BackhandOrderType, ProductClass.Options));
+            StockOptionConfig.StockOptionBasicSetting.PointPositionListNum = SettingManager.Instance.GetValue(ConfigureKeys.PointPositionListNum, ProductClass.Options) == "该合约默认手数" ? 0 : 1;
+            StockOptionConfig.StockOptionBasicSetting.RatioPingCang = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.RatioPingCang, ProductClass.Options));
+            StockOptionConfig.StockOptionBasicSetting.AccountClearOrderType = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.AccountClearOrderType, ProductClass.Options));
+            StockOptionConfig.StockOptionBasicSetting.LockOrderType = GetPriceOrderValue(SettingManager.Instance.GetValue(ConfigureKeys.LockOrderType, ProductClass.Options));
 
             //系数比例
-            StockOptionConfig.StockOptionDefaultLotsSettingConfig.DefalutLotsType = SettingManager.Instance.GetValue(ConfigureKeys.MoneyPercent, ProductClass.Option) == "true" ? 1 : 0;
-            StockOptionConfig.StockOptionDefaultLotsSettingConfig.LotsType = int.TryParse(SettingManager.Instance.GetValue(ConfigureKeys.LotsType, ProductClass.Option), out int value) ? value : 0;
-            StockOptionConfig.StockOptionDefaultLotsSettingConfig.MoneyPercent = (int)(Jalsavan.Sdk.AppService.ConfigAccessor.GetTradeSettingProperty<decimal>(s => s.MoneyPercent, ProductClass.Option));
-            StockOptionConfig.StockOptionDefaultLotsSettingConfig.LotsPercent = SettingManager.Instance.GetValue(ConfigureKeys.LotsPercent, ProductClass.Option);
-            StockOptionConfig.StockOptionDefaultLotsSettingConfig.LotsMultiple = SettingManager.Instance.GetValue(ConfigureKeys.LotsMultiple, ProductClass.Option);
+            StockOptionConfig.StockOptionDefaultLotsSettingConfig.DefalutLotsType = SettingManager.Instance.GetValue(ConfigureKeys.MoneyPercent, ProductClass.Options) == "true" ? 1 : 0;
+            StockOptionConfig.StockOptionDefaultLotsSettingConfig.LotsType = int.TryParse(SettingManager.Instance.GetValue(ConfigureKeys.LotsType, ProductClass.Options), out int value) ? value : 0;
+            StockOptionConfig.StockOptionDefaultLotsSettingConfig.MoneyPercent = (int)(Jalsavan.Sdk.AppService.ConfigAccessor.GetTradeSettingProperty<decimal>(s => s.MoneyPercent, ProductClass.Options));
+            StockOptionConfig.StockOptionDefaultLotsSettingConfig.LotsPercent = SettingManager.Instance.GetValue(ConfigureKeys.LotsPercent, ProductClass.Options);
+            StockOptionConfig.StockOptionDefaultLotsSettingConfig.LotsMultiple = SettingManager.Instance.GetValue(ConfigureKeys.LotsMultiple, ProductClass.Options);
 
             //超价
-            StockOptionConfig.StockOptionOverPriceSettingConfig.BasicPrice = SettingManager.Instance.GetValue(ConfigureKeys.BasicPrice, ProductClass.Option);
+            StockOptionConfig.StockOptionOverPriceSettingConfig.BasicPrice = SettingManager.Instance.GetValue(ConfigureKeys.BasicPrice, ProductClass.Options);
 
             //自动追价
-            StockOptionConfig.StockOptionFollowPriceSetting.FollowPriceTriggeringConditions = SettingManager.Instance.GetValue(ConfigureKeys.FollowPriceTriggeringConditions, ProductClass.Option);
-            StockOptionConfig.StockOptionFollowPriceSetting.FollowingPrice = SettingManager.Instance.GetValue(ConfigureKeys.FollowingPrice, ProductClass.Option);
-            StockOptionConfig.StockOptionFollowPriceSetting.StopFollowPriceStep = SettingManager.Instance.GetValue(ConfigureKeys.StopFollowPriceStep, ProductClass.Option);
+            StockOptionConfig.StockOptionFollowPriceSetting.FollowPriceTriggeringConditions = SettingManager.Instance.GetValue(ConfigureKeys.FollowPriceTriggeringConditions, ProductClass.Options);
+            StockOptionConfig.StockOptionFollowPriceSetting.FollowingPrice = SettingManager.Instance.GetValue(ConfigureKeys.FollowingPrice, ProductClass.Options);
+            StockOptionConfig.StockOptionFollowPriceSetting.StopFollowPriceStep = SettingManager.Instance.GetValue(ConfigureKeys.StopFollowPriceStep, ProductClass.Options);
 
             //风控
-            StockOptionConfig.TradeSecuritySetting.TipRiskRate = SettingManager.Instance.GetValue(ConfigureKeys.TipRiskRate, ProductClass.Option);
-            StockOptionConfig.TradeSecuritySetting.RiskRateLimit = SettingManager.Instance.GetValue(ConfigureKeys.RiskRateLimit, ProductClass.Option);
-            StockOptionConfig.TradeSecuritySetting.AutoComfirmSettlement = SettingManager.Instance.GetValue(ConfigureKeys.AutoComfirmSettlement, ProductClass.Option);
+            StockOptionConfig.TradeSecuritySetting.TipRiskRate = SettingManager.Instance.GetValue(ConfigureKeys.TipRiskRate, ProductClass.Options);
+            StockOptionConfig.TradeSecuritySetting.RiskRateLimit = SettingManager.Instance.GetValue(ConfigureKeys.RiskRateLimit, ProductClass.Options);
+            StockOptionConfig.TradeSecuritySetting.AutoComfirmSettlement = SettingManager.Instance.GetValue(ConfigureKeys.AutoComfirmSettlement, ProductClass.Options);
 
 
             Jalsavan.Sdk.AppService.ConfigAccessor.Set<StockOptionConfig>(StockOptionConfig);

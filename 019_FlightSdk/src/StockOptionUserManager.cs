@@ -41,7 +41,7 @@ namespace Flight.Sdk
         /// <summary>
         /// 由Hevo发送的产品类型，可有多个值，比如期货期权，需要时用|分离连接多个，外部解释
         /// </summary>
-        public ProductClass ProductClass { get; set; } = ProductClass.期权;
+        public ProductClass ProductClass { get; set; } = ProductClass.Options;
 
         private FlightState _flightState; 
 

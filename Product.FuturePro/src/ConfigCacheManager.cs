@@ -97,7 +97,7 @@ namespace Product.FuturePro
             if (propertyExpression == null)
                 throw new ArgumentNullException(nameof(propertyExpression));
             var config = Get<TradeSettings>();
-            var settings = productClass == ProductClass.Option ? config.Option : config.Futures;
+            var settings = productClass == ProductClass.Options ? config.Option : config.Futures;
             return ExpressionHelper.CompileGetter(propertyExpression)(settings);
         }
 
@@ -287,7 +287,7 @@ namespace Product.FuturePro
             return $"{nameof(TradeSettings)}.{TradeSettingName(productClass)}.{ExpressionHelper.GetPropertyPath(propertyExpression)}";
         }
 
-        private static string TradeSettingName(ProductClass productClass) => productClass == ProductClass.Option ? "Option" : "Futures";
+        private static string TradeSettingName(ProductClass productClass) => productClass == ProductClass.Options ? "Option" : "Futures";
 
         private static string GetConfigKey<T>(string instanceName) =>
             string.IsNullOrEmpty(instanceName) ? typeof(T).Name : $"{typeof(T).Name}:{instanceName}";

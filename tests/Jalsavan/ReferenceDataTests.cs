@@ -45,7 +45,7 @@ namespace Tests.Jalsavan
             Assert.True(rebar.IsNightTrading);
             Assert.True(TradeTimeServer.IsTradingTime(rebar, new DateTime(2026, 12, 14, 21, 30, 0)));
             Assert.False(VarietyManager.VarietyInfos["IF"].IsNightTrading);
-            Assert.Equal(ProductClass.Arbitrage, VarietyManager.VarietyInfos["SP m"].ProductClass);
+            Assert.Equal(ProductClass.Combination, VarietyManager.VarietyInfos["SP m"].ProductClass);
         }
 
         [Fact]

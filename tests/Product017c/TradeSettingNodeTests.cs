@@ -38,17 +38,17 @@ namespace Tests.Product017c
             NewProtocol.CurrentToken = new AuthTokenV1 { Info = new AuthSessionInfo("userid=u017&account=" + account, 0, "", account, "") };
             var accessor = new ConfigAccessor(NewStore());
             bool futures = accessor.GetTradeSettingProperty(s => s.OrderConfirm, ProductClass.Futures);
-            bool option = accessor.GetTradeSettingProperty(s => s.OrderConfirm, ProductClass.Option);
+            bool option = accessor.GetTradeSettingProperty(s => s.OrderConfirm, ProductClass.Options);
 
-            accessor.SetTradeSettingProperty(s => s.OrderConfirm, !futures, ProductClass.A);
-            accessor.SetTradeSettingProperty(s => s.OrderConfirm, !option, ProductClass.Q);
+            accessor.SetTradeSettingProperty(s => s.OrderConfirm, !futures, ProductClass.All);
+            accessor.SetTradeSettingProperty(s => s.OrderConfirm, !option, ProductClass.Options);
 
             var reloaded = new ConfigAccessor(NewStore());
             Assert.Equal(!futures, reloaded.GetTradeSettingProperty(s => s.OrderConfirm, ProductClass.Futures));
-            Assert.Equal(!option, reloaded.GetTradeSettingProperty(s => s.OrderConfirm, ProductClass.Option));
+            Assert.Equal(!option, reloaded.GetTradeSettingProperty(s => s.OrderConfirm, ProductClass.Options));
 
-            accessor.SetTradeSettingProperty(s => s.OrderConfirm, futures, ProductClass.A);
-            accessor.SetTradeSettingProperty(s => s.OrderConfirm, option, ProductClass.Q);
+            accessor.SetTradeSettingProperty(s => s.OrderConfirm, futures, ProductClass.All);
+            accessor.SetTradeSettingProperty(s => s.OrderConfirm, option, ProductClass.Options);
         }
     }
 }

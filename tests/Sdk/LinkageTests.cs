@@ -38,10 +38,10 @@ namespace Tests.Sdk
             }
             try
             {
-                sender.ProductLinkageParam.ProductClass = ProductClass.Opt;
+                sender.ProductLinkageParam.ProductClass = ProductClass.Options;
                 manager.NotifyProductClassLinkage(sender.ProductLinkageParam);
 
-                Assert.Equal(ProductClass.Opt, sameGroup.Received);
+                Assert.Equal(ProductClass.Options, sameGroup.Received);
                 Assert.Null(sender.Received);
                 Assert.Null(otherPage.Received);
                 Assert.Null(otherGroup.Received);

@@ -44,7 +44,7 @@ public class FixTradeAdapterTests : IDisposable
         var result = Login(NewAccount(), "111111");
 
         Assert.False(result.IsError, result.ErrorMsg);
-        var contracts = _adapter.GetContractInfo(new GetContractArg { ProductClass = ProductClass.F });
+        var contracts = _adapter.GetContractInfo(new GetContractArg { ProductClass = ProductClass.Futures });
         Assert.False(contracts.IsError, contracts.ErrorMsg);
         Assert.Contains(contracts.Data, c => c.Symbol.Contains("IF2612") && c.Exchange == Exchange_F.CFFEX);
     }

@@ -440,7 +440,7 @@ namespace Flight.TradeCore.Ctp
         public static ProductClass GetProductClass(sbyte arg)
         {
             // Unmatched codes give ProductClass.None.
-            ProductClass productType = ProductClass.None;
+            ProductClass productType = ProductClass.All;
             switch (arg)
             {
                 case (sbyte)EnumProductClassType.FUTURES:

@@ -1524,7 +1524,7 @@ namespace Flight.TradeCore.Ctp
                 if (contractInfo != null)
                 {
                     // Short option rows report a negative market value.
-                    if (contractInfo.ProductClass == Flight.Base.ProductClass.Option && posInfo.PosSide == PosSide.Sell)
+                    if (contractInfo.ProductClass == Flight.Base.ProductClass.Options && posInfo.PosSide == PosSide.Sell)
                     {
                         posInfo.MarketValue *= -1;
                     }

@@ -184,7 +184,7 @@ namespace Flight.TradeCore.Fix
                 if (IsInitContractInfos)
                 {
                     // 查询合约
-                    var listContractResult = GetContractInfo(new GetContractArg() { ProductClass = ProductClass.F });
+                    var listContractResult = GetContractInfo(new GetContractArg() { ProductClass = ProductClass.Futures });
                     // HasInited is raised before the error branch, so on failure listeners hear
                     // false and also get OnError.
                     HasInited?.Invoke(listContractResult.ErrorNo == 0);
@@ -1459,7 +1459,7 @@ namespace Flight.TradeCore.Fix
                     Exchange = exchange,
                     Lots = lots,
                     PricStep = pricStep,
-                    ProductClass = ProductClass.F,
+                    ProductClass = ProductClass.Futures,
                     MaxLimitOrderVolume = MaxLimitOrderVolume
                 };
 

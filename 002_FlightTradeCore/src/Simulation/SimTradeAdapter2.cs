@@ -151,7 +151,7 @@ namespace Flight.TradeCore.Simulation
             // it. The result is discarded; what matters is that it seeds _marginDict.
             _ = Task.Run(() =>
               {
-                  var result = GetContractInfo(new GetContractArg { ProductClass = ProductClass.Unknown });
+                  var result = GetContractInfo(new GetContractArg { ProductClass = ProductClass.All });
               });
 
             return new ResultInfo(ResultInfo.SuccessNo, "登录成功");
@@ -681,7 +681,7 @@ namespace Flight.TradeCore.Simulation
                     if (pi.PosSide == PosSide.Short)
                     {
                         pi.DropIncomeFloat *= -1;
-                        if (contract.ProductClass == ProductClass.Option) 
+                        if (contract.ProductClass == ProductClass.Options) 
                         {
                             pi.MarketValue *= -1;
                         }
@@ -726,7 +726,7 @@ namespace Flight.TradeCore.Simulation
                     if (pi.PosSide == PosSide.Short)
                     {
                         pi.DropIncomeFloat *= -1;
-                        if (contract.ProductClass == ProductClass.Option) 
+                        if (contract.ProductClass == ProductClass.Options) 
                         {
                             pi.MarketValue *= -1;
                         }

@@ -328,7 +328,7 @@ namespace Flight.TradeCore.UFX
                     {
                         GetContractInfo(new GetContractArg
                         {
-                            ProductClass = ProductClass.Future,
+                            ProductClass = ProductClass.Futures,
                         });
                         HasInited?.Invoke(true);
                     }
@@ -1911,7 +1911,7 @@ namespace Flight.TradeCore.UFX
             }
 
             reqList.Add(new RequestField("entrust_bs", System.Convert.ToSByte(HSConvert.ToOrderSide(OrderSide.Buy)), ReqFieldType.Char, 1, 0));
-            reqList.Add(new RequestField("futu_product_type", System.Convert.ToSByte(HSConvert.ToProduct(ConvertHelper.IsOptionSymbol(arg.Symbol) ? ProductClass.Options : ProductClass.Future)), ReqFieldType.Char, 1, 0));
+            reqList.Add(new RequestField("futu_product_type", System.Convert.ToSByte(HSConvert.ToProduct(ConvertHelper.IsOptionSymbol(arg.Symbol) ? ProductClass.Options : ProductClass.Futures)), ReqFieldType.Char, 1, 0));
             reqList.Add(new RequestField("request_num", 5000, ReqFieldType.Int, 10, 0));
             var rs = _serviceCaller.CallService(338304, reqList, Convert.ToInt32(_sysNodeID), 6000);
             if (rs.IsError)

@@ -52,7 +52,7 @@ namespace Flight.Product.Controls
         /// A code box with its result popup; isShowLock adds the main-contract lock button, which
         /// alone follows the lock events, so a dialog's box is never disabled by the lock.
         /// </summary>
-        public FlightSecuritySearch(bool isShowLock, ProductClass productClass = ProductClass.None, FlightControllType flightControllType = FlightControllType.FutureOption)
+        public FlightSecuritySearch(bool isShowLock, ProductClass productClass = ProductClass.All, FlightControllType flightControllType = FlightControllType.FutureOption)
         {
             ProductClass = productClass;
             FlightControllType = flightControllType;
@@ -337,7 +337,7 @@ namespace Flight.Product.Controls
         {
             // CFFEX options are listed by display code and all others by symbol, so the Tag later
             // parsed into Code_F follows the same rule.
-            if (contract.Exchange == Exchange_F.CFFEX && contract.ProductClass == ProductClass.Option)
+            if (contract.Exchange == Exchange_F.CFFEX && contract.ProductClass == ProductClass.Options)
             {
                 resultList.Add(contract.DisplayCode);
             }

@@ -132,7 +132,7 @@ namespace Flight.Product.Controls
             if (lblMidPrice == null) return;
             // Only the Mid button depends on the product class. The other buttons are not
             // affected.
-            lblMidPrice.Visibility = obj == ProductClass.Futures || obj == ProductClass.StockIndex ? Visibility.Visible : Visibility.Collapsed;
+            lblMidPrice.Visibility = obj == ProductClass.Futures || obj == ProductClass.Index ? Visibility.Visible : Visibility.Collapsed;
 
         }
 

@@ -1041,7 +1041,7 @@ namespace Flight.Product.Controls
                 }
 
                 // 如果SupportArbitrage为false，跳过套利合约（ProductClass == 3）
-                if (!SupportArbitrage && position.ProductClass == ProductClass.Arbitrage)
+                if (!SupportArbitrage && position.ProductClass == ProductClass.Combination)
                 {
                     continue;
                 }
@@ -1183,7 +1183,7 @@ namespace Flight.Product.Controls
                 return CategoryFinancial;
             }
 
-            if (position.ProductClass == ProductClass.StockIndex)
+            if (position.ProductClass == ProductClass.Index)
             {
                 return CategoryFinancial;
             }

@@ -117,7 +117,7 @@ namespace Flight.Product.CustomControls
                 string margin = null;
                 // For options, the long side is shown as the premium and the short side as the
                 // margin, each to one decimal place, e.g. 123.45 shows as 123.5.
-                if (CurrentCode.ProductClass == ProductClass.Option)
+                if (CurrentCode.ProductClass == ProductClass.Options)
                 {
                     margin = $"每手{VarietyManager.GetTradeUnit(CurrentCode)}{info.UnitName} 权利金{oMargin.MarginLong.ToString("f1")} 保证金{oMargin.MarginShort.ToString("f1")}元";
                 }

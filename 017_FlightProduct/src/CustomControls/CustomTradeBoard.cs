@@ -492,26 +492,26 @@ namespace Flight.Product.CustomControls
         private void SubscribeTradeSettingsChanged()
         {
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Stock, OnDefaultOrderPriceChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Future, OnDefaultOrderPriceChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures, OnDefaultOrderPriceChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.OverPriceSet, OnOverPriceSetChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Stock, OnBasicPriceChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Future, OnBasicPriceChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Futures, OnBasicPriceChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Stock, OnDefaultLotsChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Stock, OnDefaultLotsChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Stock, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Future, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnDefaultLotsChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnDefaultLotsChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Stock, OnStopValidCountChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Future, OnStopValidCountChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Futures, OnStopValidCountChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Stock, OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Stock, OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Future, OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Futures, OnAutoStopDefaultStrategyChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.Subscribe((TradeSettings a) => a.Common.StopLossProfitPointSet, OnStopAutoWhenOpenChanged);
         }
@@ -523,26 +523,26 @@ namespace Flight.Product.CustomControls
         private void UnsubscribeTradeSettingsChanged()
         {
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Stock, OnDefaultOrderPriceChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Future, OnDefaultOrderPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures, OnDefaultOrderPriceChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.OverPriceSet, OnOverPriceSetChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Stock, OnBasicPriceChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Future, OnBasicPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Futures, OnBasicPriceChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Stock, OnDefaultLotsChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Stock, OnDefaultLotsChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Stock, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Future, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnDefaultLotsChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnDefaultLotsChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Stock, OnStopValidCountChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Future, OnStopValidCountChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Futures, OnStopValidCountChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Stock, OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Stock, OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Future, OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Futures, OnAutoStopDefaultStrategyChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.Unsubscribe((TradeSettings a) => a.Common.StopLossProfitPointSet, OnStopAutoWhenOpenChanged);
         }
@@ -966,7 +966,7 @@ namespace Flight.Product.CustomControls
             List<Jalsavan.Sdk.Code_F> codes = new List<Jalsavan.Sdk.Code_F>() { code }; // 合约请求
             // Futures also request their target contract. TAS contracts also request the
             // underlying contract, whose symbol is the display code with "TAS" removed.
-            if (code.ProductClass == ProductClass.Future)
+            if (code.ProductClass == ProductClass.Futures)
             {
                 codes.Add(code.TargetContract); // 添加子合约
             }
@@ -985,7 +985,7 @@ namespace Flight.Product.CustomControls
             // work with.
             inputPrice.Text = price.Equals("对价") ? "对手价" : price;
             // Only spread contracts accept negative prices.
-            inputPrice.SupportNegative = CurrentCode.ProductClass == ProductClass.Spread;
+            inputPrice.SupportNegative = CurrentCode.ProductClass == ProductClass.Combination;
         }
 
         /// <summary>
@@ -1044,7 +1044,7 @@ namespace Flight.Product.CustomControls
             {
                 return new ResultInfo(-1, "请输入支持的品种！");
             }
-            if (_accountControl?.SelectedGroup != null && CurrentCode.ProductClass == ProductClass.Spread)
+            if (_accountControl?.SelectedGroup != null && CurrentCode.ProductClass == ProductClass.Combination)
             {
                 return new ResultInfo(-1, "交易组下单不支持套利合约");
             }

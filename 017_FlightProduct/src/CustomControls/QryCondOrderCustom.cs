@@ -125,8 +125,8 @@ namespace Flight.Product.CustomControls
             Dictionary<string, ProductClass> productClassList = new Dictionary<string, ProductClass>
             {
                 { "全部", ProductClass.All },
-                { ProductClass.Future.GetEnumDescription(), ProductClass.Future },
-                { ProductClass.Option.GetEnumDescription(), ProductClass.Option }
+                { ProductClass.Futures.GetEnumDescription(), ProductClass.Futures },
+                { ProductClass.Options.GetEnumDescription(), ProductClass.Options }
             };
             _productComb.ItemsSource = productClassList;
             // Selecting index 0 ("全部") before attaching the handler keeps this initial selection
@@ -431,7 +431,7 @@ namespace Flight.Product.CustomControls
         public override void SetProductClass(ProductClass productClass)
         {
             // 套利不支持条件单
-            if (productClass == ProductClass.Spread)
+            if (productClass == ProductClass.Combination)
             {
                 UpdateUnSupportCoverText("套利合约不支持条件单");
                 UpdateUnSupportVisibility(Visibility.Visible);

@@ -199,13 +199,13 @@ namespace Flight.Product.CustomControls
                 isSupportArbitrage = TradeHelper.SupportArbitrage(new List<CounterType> { account.GetCounterType() });
             }
             Dictionary<string, ProductClass> productClasses = new Dictionary<string, ProductClass>() {
-                { "全部" ,ProductClass.AllProduct},
-                {ProductClass.StockF.GetEnumDescription(),ProductClass.StockF },
-                {ProductClass.Future.GetEnumDescription(),ProductClass.Future}
+                { "全部" ,ProductClass.All},
+                {ProductClass.Options.GetEnumDescription(),ProductClass.Options },
+                {ProductClass.Futures.GetEnumDescription(),ProductClass.Futures}
             };
             if (isSupportArbitrage)
             {
-                productClasses.Add(ProductClass.Arbitrage.GetEnumDescription(), ProductClass.Arbitrage);
+                productClasses.Add(ProductClass.Combination.GetEnumDescription(), ProductClass.Combination);
             }
 
             // Read before ItemsSource is replaced, because swapping the source clears the

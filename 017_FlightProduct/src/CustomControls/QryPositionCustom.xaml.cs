@@ -158,13 +158,13 @@ namespace Flight.Product.CustomControls
             }
 
             Dictionary<string, ProductClass> productClasses = new Dictionary<string, ProductClass>() {
-                { "全部" ,ProductClass.AllProduct},
-                { ProductClass.StockF.GetEnumDescription(),ProductClass.StockF },
-                { ProductClass.Future.GetEnumDescription(),ProductClass.Future}
+                { "全部" ,ProductClass.All},
+                { ProductClass.Options.GetEnumDescription(),ProductClass.Options },
+                { ProductClass.Futures.GetEnumDescription(),ProductClass.Futures}
             };
             if (isSupportArbitrage)
             {
-                productClasses.Add(ProductClass.Arbitrage.GetEnumDescription(), ProductClass.Arbitrage);
+                productClasses.Add(ProductClass.Combination.GetEnumDescription(), ProductClass.Combination);
             }
 
             // Captured before the source swap clears it. It is restored only if still offered,
@@ -250,7 +250,7 @@ namespace Flight.Product.CustomControls
         private void SyncFirstPositionToGroup(ProductClass productClass, bool fromProgrammaticSet = false)
         {
             // 品种下拉框切换为全部时，不同步第一条持仓。
-            if (productClass == ProductClass.AllProduct)
+            if (productClass == ProductClass.All)
             {
                 // With every product class there is no single class to pick a first position from.
                 return;

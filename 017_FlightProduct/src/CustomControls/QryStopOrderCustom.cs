@@ -114,7 +114,7 @@ namespace Flight.Product.CustomControls
             // key, so the two descriptions must differ from "全部" and from each other.
             Dictionary<string, ProductClass> dict = new Dictionary<string, ProductClass>();
             dict.Add("全部", ProductClass.All);
-            dict.Add(ProductClass.Option.GetEnumDescription(), ProductClass.Option);
+            dict.Add(ProductClass.Options.GetEnumDescription(), ProductClass.Options);
             dict.Add(ProductClass.Futures.GetEnumDescription(), ProductClass.Futures);
             _productComb.ItemsSource = dict;
             // Setting the index before subscribing means this initial selection raises no

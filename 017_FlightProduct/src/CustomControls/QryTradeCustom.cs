@@ -140,7 +140,7 @@ namespace Flight.Product.CustomControls
             bool setSupportArbitrage = currBrokerAccount != null ? TradeHelper.SupportArbitrage(new List<CounterType> { currBrokerAccount.GetCounterType() }) : false;
             Dictionary<string, ProductClass> selProductDic = new Dictionary<string, ProductClass>();
             selProductDic.Add("全部", ProductClass.All);
-            selProductDic.Add(ProductClass.Option.GetEnumDescription(), ProductClass.Option);
+            selProductDic.Add(ProductClass.Options.GetEnumDescription(), ProductClass.Options);
             selProductDic.Add(ProductClass.Futures.GetEnumDescription(), ProductClass.Futures);
             if (setSupportArbitrage)
             {

@@ -105,7 +105,7 @@ namespace Flight.Product.CustomControls
             Dictionary<string, ProductClass> productClassTypeDicts = new Dictionary<string, ProductClass>()
             {
                 [ProductClass.TianXuan.GetEnumDescription()] = ProductClass.TianXuan,
-                [ProductClass.QiHuo.GetEnumDescription()] = ProductClass.QiHuo
+                [ProductClass.Futures.GetEnumDescription()] = ProductClass.Futures
             };
             _productComb.ItemsSource = productClassTypeDicts;
             // Index 0 is TianXuan because it is the first entry inserted into the dictionary.
@@ -837,7 +837,7 @@ namespace Flight.Product.CustomControls
                 // A combo already showing ProductClass.None keeps it; the incoming product class
                 // is ignored in that case.
                 if (_productComb.SelectedValue is ProductClass selectedProductClass &&
-                    selectedProductClass == ProductClass.None)
+                    selectedProductClass == ProductClass.All)
                 {
                     return;
                 }

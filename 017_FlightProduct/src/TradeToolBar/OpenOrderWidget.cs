@@ -129,12 +129,12 @@ namespace Flight.Product.TradeToolBar
                 {
                     if (Convert.ToInt32(btn.Tag) == 3)
                     {
-                        btn.Visibility = product == ProductClass.FutureOption ? Visibility.Collapsed : Visibility.Visible;
+                        btn.Visibility = product == ProductClass.Options ? Visibility.Collapsed : Visibility.Visible;
                     }
 
                     if (Convert.ToInt32(btn.Tag) == 6)
                     {
-                        btn.Visibility = product == ProductClass.FutureOption ? Visibility.Visible : Visibility.Collapsed;
+                        btn.Visibility = product == ProductClass.Options ? Visibility.Visible : Visibility.Collapsed;
                     }
                 }
             }
@@ -313,7 +313,7 @@ namespace Flight.Product.TradeToolBar
                  {
                      if (item is MenuItem menuItem && menuItem.Header.ToString() == "连续跟进")
                      {
-                         if (CompanyCollection.IsMoNi(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()) || UserManager.Current.MainCode.ProductClass == ProductClass.FutureOption)
+                         if (CompanyCollection.IsMoNi(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()) || UserManager.Current.MainCode.ProductClass == ProductClass.Options)
                          {
                              menuItem.Visibility = Visibility.Collapsed;
                          }
@@ -324,7 +324,7 @@ namespace Flight.Product.TradeToolBar
                      }
                      else if (item is MenuItem menu && menu.Header.ToString() == "排队跟进")
                      {
-                         if (UserManager.Current.MainCode.ProductClass == ProductClass.FutureOption)
+                         if (UserManager.Current.MainCode.ProductClass == ProductClass.Options)
                          {
                              menu.Visibility = Visibility.Collapsed;
                          }

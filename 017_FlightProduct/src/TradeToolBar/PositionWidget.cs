@@ -730,7 +730,7 @@ namespace Flight.Product.TradeToolBar {
 
             Code_F symb = new Code_F(position.Symbol);
             
-            if (symb.ProductClass == ProductClass.Opt) {
+            if (symb.ProductClass == ProductClass.Options) {
                 var date = QuerySupport.GetOptionExpireDayBySymbol(position.Symbol);
                 // DateTime.MinValue means no expiry date was found, so the tags and the date text
                 // stay empty.
@@ -744,7 +744,7 @@ namespace Flight.Product.TradeToolBar {
                     strEXpirdate = $"{date.ToString("yyyy-MM-dd")}({diff.ToString()}天)";
                 }
             }
-            else if (symb.ProductClass == ProductClass.Fut) {
+            else if (symb.ProductClass == ProductClass.Futures) {
                 
                 var info = QuerySupport.GetFuturesContractExpiredate(position.Symbol);
                 if (info != null && DateTime.TryParseExact(info.LastTradeDay, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime exipreday)) {

@@ -152,7 +152,7 @@ namespace Flight.Product.TradeToolBar
             AppService.ConsoleEvent.SettingsUpdateToTradetoolBar += OnSettingsUpdateToTradetoolBar;
             AppService.TradeDataCenter.OnAssetInfoChanged += Instance_OnAssetInfoChanged;
 
-            foreach (var productClass in new[] { ProductClass.Future, ProductClass.Option })
+            foreach (var productClass in new[] { ProductClass.Futures, ProductClass.Options })
             {
                 AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, productClass, OnDefaultOrderPriceChanged);
                 AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, productClass, OnOverPriceBasicPriceChanged);
@@ -514,7 +514,7 @@ namespace Flight.Product.TradeToolBar
                 }
             }
             //套利合约隐藏掉账户可用区域
-            if (UserManager.Current.MainCode.ProductClass == ProductClass.Likan)
+            if (UserManager.Current.MainCode.ProductClass == ProductClass.Combination)
             {
                 ClearData();
                 return;
@@ -569,7 +569,7 @@ namespace Flight.Product.TradeToolBar
         private void OnMainCodeChanged(Privotec.Interface.MainCodeChangedArg mainCodeArgs)
         {
             //套利合约隐藏掉账户可用区域
-            if (UserManager.Current.MainCode.ProductClass == ProductClass.Likan)
+            if (UserManager.Current.MainCode.ProductClass == ProductClass.Combination)
             {
                 ClearData();
                 return;
@@ -957,7 +957,7 @@ namespace Flight.Product.TradeToolBar
         private void SetPositionInfoList(bool isUpdate = false)
         {
             //套利合约不查询持仓
-            if (UserManager.Current.MainCode.ProductClass == ProductClass.Likan)
+            if (UserManager.Current.MainCode.ProductClass == ProductClass.Combination)
             {
                 PositionInfoList = null;
             }
@@ -984,7 +984,7 @@ namespace Flight.Product.TradeToolBar
         private void SetOrderInfoList()
         {
             //套利合约不查询委托
-            if (UserManager.Current.MainCode.ProductClass == ProductClass.Likan)
+            if (UserManager.Current.MainCode.ProductClass == ProductClass.Combination)
             {
                 OrderInfoList = null;
             }
@@ -1212,7 +1212,7 @@ namespace Flight.Product.TradeToolBar
             }
 
             //套利合约不支持工具条交易
-            if (code.ProductClass == ProductClass.Likan)
+            if (code.ProductClass == ProductClass.Combination)
             {
                 MessageTipWindowShow.GlobalTipShow("套利合约不支持工具条下单", TipIconKeys.Fail);
                 return;
@@ -1679,34 +1679,34 @@ namespace Flight.Product.TradeToolBar
             _inputPrice.GotKeyboardFocus -= InputPrice_GotKeyboardFocus;
             _inputPrice.TextChanged -= PriceTextChanged;
             _inputPrice.LostKeyboardFocus -= InputPrice_LostKeyboardFocus;
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Future, OnDefaultOrderPriceChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Option, OnDefaultOrderPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures, OnDefaultOrderPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Options, OnDefaultOrderPriceChanged);
 
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Future, OnOverPriceBasicPriceChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Option, OnOverPriceBasicPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Futures, OnOverPriceBasicPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Options, OnOverPriceBasicPriceChanged);
 
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Future, OnLotsTypeChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Option, OnLotsTypeChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Futures, OnLotsTypeChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Options, OnLotsTypeChanged);
 
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Future, OnMoneyPercentEnabledChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Option, OnMoneyPercentEnabledChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnMoneyPercentEnabledChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Options, OnMoneyPercentEnabledChanged);
 
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Future, OnMoneyPercentChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Option, OnMoneyPercentChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnMoneyPercentChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Options, OnMoneyPercentChanged);
 
 
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(config => config.Common.DefaultLotsPointSet, OnGlobalPointsLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Future, OnGlobalPointsLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Option, OnGlobalPointsLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnGlobalPointsLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Options, OnGlobalPointsLotsChanged);
 
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Future, OnStopAutoWhenOpen);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Option, OnStopAutoWhenOpen);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Future, OnStopDefaultStrategy);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Option, OnStopDefaultStrategy);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Option, UpdateButtonIconMark);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Future, UpdateButtonIconMark);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Option, UpdateButtonIconMark);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Future, UpdateButtonIconMark);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Futures, OnStopAutoWhenOpen);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Options, OnStopAutoWhenOpen);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Futures, OnStopDefaultStrategy);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Options, OnStopDefaultStrategy);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Options, UpdateButtonIconMark);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Futures, UpdateButtonIconMark);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Options, UpdateButtonIconMark);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Futures, UpdateButtonIconMark);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(config => config.Common.StopLossProfitPointSet, UpdateButtonIconMark);
 
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(config => config.Common.OverPriceSet, OnOverPriceSetChanged);

@@ -261,14 +261,14 @@ namespace Flight.Sdk.Condition
             return await CondiRequest.PauseAsync(account, condID, parentOrder).ConfigureAwait(false);
         }
 
-        public static async Task<ResultInfo<List<CondiOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string conditionID = "", ProductClass productClass = ProductClass.Fut)
+        public static async Task<ResultInfo<List<CondiOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string conditionID = "", ProductClass productClass = ProductClass.Futures)
         {
             CondiQueryReq req = new CondiQueryReq()
             {
                 condition_type = (int)CondiOrderType.AllType,
                 condition_status = (int)status,
                 order_no = conditionID,
-                instrument_type = productClass == ProductClass.Opt ? algo_type.CON_STOCK : algo_type.CON_FUTURE
+                instrument_type = productClass == ProductClass.Options ? algo_type.CON_STOCK : algo_type.CON_FUTURE
             };
 
             // When days is 0 or less, no time range is sent. Otherwise the range runs from days
@@ -613,7 +613,7 @@ namespace Flight.Sdk.Condition
                 condition_type = conditionType,
                 valid_period_count = order.ValidDays,
                 condition = ToCondition(order),
-                instrument_type = symbolCvt.ProductClass == ProductClass.Opt ? algo_type.CON_STOCK : algo_type.CON_FUTURE,
+                instrument_type = symbolCvt.ProductClass == ProductClass.Options ? algo_type.CON_STOCK : algo_type.CON_FUTURE,
                 slideprice_type = (int)order.SlidePriceType,
                 slide_value = order.SlideValue,
             };

@@ -286,14 +286,14 @@ namespace Flight.Sdk.Condition
         public static bool SupportCreate(BrokerAccount account, Code_F code)
         {
             //接口单不支持委托
-            if (code.ProductClass == ProductClass.KProductContract)
+            if (code.ProductClass == ProductClass.Combination)
             {
                 return false;
             }
 
             bool canCreate=true;
             //期权单需要检查柜台配置
-            if (code.ProductClass == ProductClass.KProductOption)
+            if (code.ProductClass == ProductClass.Options)
             {
                 canCreate = canCreate && SupportOption(account);
                 // A serial option needs both general option support and serial option support.
@@ -301,7 +301,7 @@ namespace Flight.Sdk.Condition
                     canCreate = canCreate && SupportSerialOption(account);
             }
             //保证金交易期货需要检查柜台配置
-            if(code.ProductClass==ProductClass.KProductFutures&&code.IsMaFutures())
+            if(code.ProductClass==ProductClass.Futures&&code.IsMaFutures())
             {
                 canCreate = canCreate && SupportMaFutures(account);
             }

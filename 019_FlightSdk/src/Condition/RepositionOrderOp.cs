@@ -301,7 +301,7 @@ namespace Flight.Sdk.Condition
                 specify_start_time = order.SpecifyStarttime ?? "",
                 instrument_id_close = instrumentIdClose ?? "",
                 instrument_id_open = instrumentIdOpen ?? "",
-                instrument_type = codeInfoOpen.ProductClass == ProductClass.Option ? 2 : 1, //1-期货，2-期权
+                instrument_type = codeInfoOpen.ProductClass == ProductClass.Options ? 2 : 1, //1-期货，2-期权
                 exchange_id_close = order.ExchangeClose.ToString(),
                 exchange_id_open = instrumentIdOpen == null ? "" : order.ExchangeOpen.ToString(),
                 order_price_type = CondiConvert.ToOrderPriceType(order.OrderType, order.OrderSide, order.InstrumentIdOpen),

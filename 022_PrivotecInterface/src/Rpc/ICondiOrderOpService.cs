@@ -107,7 +107,7 @@ namespace Privotec.Interface.Rpc
         /// <param name="days">查最近几日的单</param>
         /// <param name="status"></param>
         /// <returns></returns>
-        Task<ResultInfo<List<CondiOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string conditionID = "", ProductClass productClass = ProductClass.Future);
+        Task<ResultInfo<List<CondiOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string conditionID = "", ProductClass productClass = ProductClass.Futures);
 
         /// <summary>
         /// 查询可追踪关系单

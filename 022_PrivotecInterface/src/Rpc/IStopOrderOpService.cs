@@ -97,7 +97,7 @@ namespace Privotec.Interface.Rpc
         /// <param name="stopID"></param>
         /// <param name="productClass"></param>
         /// <returns></returns>
-        Task<ResultInfo<List<StopOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string stopID = "", ProductClass productClass = ProductClass.futures);
+        Task<ResultInfo<List<StopOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string stopID = "", ProductClass productClass = ProductClass.Futures);
         #endregion
 
         #region 【查询】

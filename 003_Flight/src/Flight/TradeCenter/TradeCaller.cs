@@ -434,7 +434,7 @@ namespace Flight.TradeCenter
                 }
             }
 
-            if (code.ProductClass == ProductClass.Future)
+            if (code.ProductClass == ProductClass.Futures)
             {
                 symbol = code.GetFutureVarietyCode();
                 if (contractStatusDict.TryGetValue(symbol + "O", out status))

@@ -98,7 +98,7 @@ namespace Flight.TradeCenter
             {
                 return marginEntity;
             }
-            if (code.ProductClass == ProductClass.Option)
+            if (code.ProductClass == ProductClass.Options)
             {
                 if (code.Exchange == Exchange_F.CFFEX)
                 {
@@ -422,7 +422,7 @@ namespace Flight.TradeCenter
         {
             // Anything that is not an option counts as out of the money, which makes GetOutValue
             // return 0.
-            if (code.ProductClass != ProductClass.Option)
+            if (code.ProductClass != ProductClass.Options)
             {
                 return OptionMoneyType.OutofTheMoney;
             }

@@ -220,7 +220,7 @@ namespace Flight.TradeCenter.DataCenter
             lock (_objLock)
             {
                 //期货盈亏
-                var total = positionInfos.FindAll(x => x.ProductClass == ProductClass.Future).Select(x => x.DropIncome).Sum();
+                var total = positionInfos.FindAll(x => x.ProductClass == ProductClass.Futures).Select(x => x.DropIncome).Sum();
 
                 //当前余额=期初余额-入金+出金+平仓盈亏+权利金+货币市价，期权为正，期货为负;订单的权利金已经返回，不需要计入
                 var currentBalance = assetInfo.PreBalance + assetInfo.InBalance - assetInfo.OutBalance + assetInfo.CloseProfit + total + assetInfo.Premium - assetInfo.Commission + assetInfo.MortgageIn - assetInfo.MortgageOut;
@@ -244,7 +244,7 @@ namespace Flight.TradeCenter.DataCenter
 
             var positionInfos = DataCenterManger.PositionCenter.Get(account);
             //期权市值
-            var optionBalance = positionInfos.FindAll(x => x.ProductClass == ProductClass.Option).Select(x => x.MarketValue).Sum();
+            var optionBalance = positionInfos.FindAll(x => x.ProductClass == ProductClass.Options).Select(x => x.MarketValue).Sum();
             //		期货账户要把可用资金加上期权市值
             assetInfo.OptionBalance = optionBalance;
             //资产总值=可用资金 + 期货保证金 + 冻结保证金 + 冻结金额 + 期权市值
@@ -306,7 +306,7 @@ namespace Flight.TradeCenter.DataCenter
                 return;
             }
             var aid = new Code_F(obj.Symbol);
-            if (obj.ProductClass == ProductClass.Option || obj.ProductClass == ProductClass.SpecialOption)
+            if (obj.ProductClass == ProductClass.Options || obj.ProductClass == ProductClass.SpecialOption)
             {
                 await Request(account, aid.InstrumentId + " " + nameof(OnEffectOrderChanged));
                 return;

@@ -233,7 +233,7 @@ namespace Flight.TradeCenter.DataCenter
             }
 
             Code_F code = new Code_F(obj.Symbol);
-            if (code.ProductClass == ProductClass.Option)
+            if (code.ProductClass == ProductClass.Options)
             {
                 CbasCenter.SendCbas(114, Sdk.FKeyInput.TradeCenter, Sdk.FMouseInput.TradeList, new string[] { obj.Offset.GetEnumDescription(), "期权成交" });
             }
@@ -248,7 +248,7 @@ namespace Flight.TradeCenter.DataCenter
                 Request(account, "OnOrderChangedPendingCancel");
                 return;
             }
-            if (obj.ProductClass != ProductClass.Adjustable)
+            if (obj.ProductClass != ProductClass.Combination)
             {
                 return;
             }
@@ -288,7 +288,7 @@ namespace Flight.TradeCenter.DataCenter
             //第一阶段兼容UFX要求
             if (TradeCallerManager.Get(account).CounterType == CounterType.UFX)
             {
-                Request(account, "OnEffectOrderChanged UFX", false, obj.ProductClass == ProductClass.Adjustable);
+                Request(account, "OnEffectOrderChanged UFX", false, obj.ProductClass == ProductClass.Combination);
                 return;
             }
             // Only acceptance and cancellation move frozen quantities; fills are handled by the
@@ -371,7 +371,7 @@ namespace Flight.TradeCenter.DataCenter
             {
                 StopOrderOp.RemoveAutoWhenPositionChanged(account, positions);
             }
-            if (positions.Exists(x => x.ProductClass == ProductClass.Option))
+            if (positions.Exists(x => x.ProductClass == ProductClass.Options))
             {
                 CbasCenter.SendCbas(113, Sdk.FKeyInput.TradeCenter, Sdk.FMouseInput.TradeList, new string[] { "期权持仓", "持仓" });
             }
@@ -449,8 +449,8 @@ namespace Flight.TradeCenter.DataCenter
                     // The cache keeps both classes in one list: a combination refresh replaces
                     // only Adjustable entries and a normal refresh replaces only the rest, so
                     // neither fetch wipes the other.
-                    positionsOld.RemoveAll(x => requestArbitrage ? x.ProductClass == ProductClass.Adjustable : x.ProductClass != ProductClass.Adjustable);
-                    positionsOld.AddRange(positions.FindAll(x => requestArbitrage ? x.ProductClass == ProductClass.Adjustable : x.ProductClass != ProductClass.Adjustable));
+                    positionsOld.RemoveAll(x => requestArbitrage ? x.ProductClass == ProductClass.Combination : x.ProductClass != ProductClass.Combination);
+                    positionsOld.AddRange(positions.FindAll(x => requestArbitrage ? x.ProductClass == ProductClass.Combination : x.ProductClass != ProductClass.Combination));
                 }
                 else
                 {
@@ -477,7 +477,7 @@ namespace Flight.TradeCenter.DataCenter
                 {
                     // All non-combination details are replaced with the full returned list, which
                     // is not filtered by class.
-                    positionsOld.RemoveAll(x => requestArbitrage ? x.ProductClass == ProductClass.Adjustable : x.ProductClass != ProductClass.Adjustable);
+                    positionsOld.RemoveAll(x => requestArbitrage ? x.ProductClass == ProductClass.Combination : x.ProductClass != ProductClass.Combination);
                     positionsOld.AddRange(positions);
                 }
                 else
@@ -497,7 +497,7 @@ namespace Flight.TradeCenter.DataCenter
             {
                 Code_F code = new Code_F(pos.Symbol);
                 list.Add(code);
-                if (code.ProductClass == ProductClass.Option && !code.TargetContract.IsBad)
+                if (code.ProductClass == ProductClass.Options && !code.TargetContract.IsBad)
                 {
                     list2.Add(code.TargetContract);
                 }
@@ -649,7 +649,7 @@ namespace Flight.TradeCenter.DataCenter
             // Within an hour after close the settlement price is used when available. A zero price
             // is rejected except for combinations, whose spread can be zero.
             double price = UseSettlementPx(variety) && !double.IsNaN(quote.SettlementPx) ? quote.SettlementPx : quote.LastPrice;
-            if (double.IsNaN(price) || (price == 0 && position.ProductClass != ProductClass.Adjustable))
+            if (double.IsNaN(price) || (price == 0 && position.ProductClass != ProductClass.Combination))
             {
                 return false;
             }
@@ -666,7 +666,7 @@ namespace Flight.TradeCenter.DataCenter
             }
             double ratio = realUnit.Divide(position.Margin, 0);
             double mvUnit = price * position.Volume * variety.TradeUnit * variety.BidUnit;
-            if (position.ProductClass == ProductClass.Option && position.PosSide == PosSide.Sell)
+            if (position.ProductClass == ProductClass.Options && position.PosSide == PosSide.Sell)
             {
                 mvUnit *= -1;
             }
@@ -689,13 +689,13 @@ namespace Flight.TradeCenter.DataCenter
                 return false;
             }
 
-            if (position.ProductClass == ProductClass.Adjustable)
+            if (position.ProductClass == ProductClass.Combination)
             {
                 return UpdateArbitrageProfitByQuote(position, quote, variety);
             }
 
             double price = UseSettlementPx(variety) && !double.IsNaN(quote.SettlementPx) ? quote.SettlementPx : quote.LastPrice;
-            if (double.IsNaN(price) || (price == 0 && position.ProductClass != ProductClass.Adjustable))
+            if (double.IsNaN(price) || (price == 0 && position.ProductClass != ProductClass.Combination))
             {
                 return false;
             }
@@ -713,7 +713,7 @@ namespace Flight.TradeCenter.DataCenter
             double ratio = realUnit.Divide(position.Margin, 0);
             double mvUnit = price * position.Position * variety.TradeUnit * variety.BidUnit;
             // Short options report negative market value because they are a liability.
-            if (position.ProductClass == ProductClass.Option && position.PosSide == PosSide.Sell)
+            if (position.ProductClass == ProductClass.Options && position.PosSide == PosSide.Sell)
             {
                 mvUnit *= -1;
             }
@@ -776,7 +776,7 @@ namespace Flight.TradeCenter.DataCenter
                 // For a combined symbol the order also freezes its legs: leg 0 on the same side as
                 // the combination, leg 1 on the opposite side. Every key is visited so the return
                 // is true if any one of them matched.
-                if (code.ProductClass == ProductClass.Adjustable)
+                if (code.ProductClass == ProductClass.Combination)
                 {
                     string legSym0 = code.GetLegSymbol(0);
                     dicTempPos[legSym0] = posSid;
@@ -902,7 +902,7 @@ namespace Flight.TradeCenter.DataCenter
                 {
                     return;
                 }
-                List<PositionInfo> arbitrageInfos = positions.FindAll(r => r.ProductClass == ProductClass.Adjustable);
+                List<PositionInfo> arbitrageInfos = positions.FindAll(r => r.ProductClass == ProductClass.Combination);
                 foreach (PositionInfo ePos in arbitrageInfos)
                 {
                     OrderSide thisLeg = ePos.PosSide == PosSide.Buy ? OrderSide.Sell : OrderSide.Buy;
@@ -932,13 +932,13 @@ namespace Flight.TradeCenter.DataCenter
             if (counter.CounterType == CounterType.CTP || counter.CounterType == CounterType.XTP)
             {
                 List<OrderInfo> orderList = DataCenterManger.OrderCenter.Get(account).FindAll(r => r.IsOpen() && r.Offset != Offset.OpenByCombine && r.Offset != Offset.Open);
-                if (!orderList.Any(r => r.ProductClass == ProductClass.Adjustable))
+                if (!orderList.Any(r => r.ProductClass == ProductClass.Combination))
                 {
                     return;
                 }
                 foreach (PositionInfo combinePos in combinePositions)
                 {
-                    if (combinePos.ProductClass != ProductClass.Adjustable)
+                    if (combinePos.ProductClass != ProductClass.Combination)
                     {
                         continue;
                     }

@@ -55,7 +55,7 @@ namespace Flight.TradeCore
                 case Flight.Base.Offset.CloseYesterday:
                     return "4";
 
-                case Flight.Base.Offset.LocalClose:
+                case Flight.Base.Offset.LocalForceClose:
                     return "5";
 
                 case Flight.Base.Offset.ForceClose_LocalClose:
@@ -85,7 +85,7 @@ namespace Flight.TradeCore
                     return Flight.Base.Offset.CloseYesterday;
 
                 case "5":
-                    return Flight.Base.Offset.LocalClose;
+                    return Flight.Base.Offset.LocalForceClose;
 
                 case "6":
                     return Flight.Base.Offset.ForceClose_LocalClose;
@@ -99,7 +99,7 @@ namespace Flight.TradeCore
             switch (arg)
             {
                 case "1":
-                    return Flight.Base.HedgeFlag.Futures;
+                    return Flight.Base.HedgeFlag.Speculation;
 
                 case "2":
                     return Flight.Base.HedgeFlag.Option;
@@ -108,7 +108,7 @@ namespace Flight.TradeCore
                     return Flight.Base.HedgeFlag.Combine;
             }
             // Any unknown code falls back to Futures.
-            return Flight.Base.HedgeFlag.Futures;
+            return Flight.Base.HedgeFlag.Speculation;
         }
 
         public static string ToHedgeFlag(Flight.Base.HedgeFlag arg)
@@ -116,7 +116,7 @@ namespace Flight.TradeCore
             string str = "1";
             switch (arg)
             {
-                case Flight.Base.HedgeFlag.Futures:
+                case Flight.Base.HedgeFlag.Speculation:
                     return "1";
 
                 case Flight.Base.HedgeFlag.Option:

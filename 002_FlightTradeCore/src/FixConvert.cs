@@ -365,15 +365,15 @@ namespace Flight.TradeCore
             switch (tzlb)
             {
                 case "0":
-                    return Flight.Base.HedgeFlag.Futures;
+                    return Flight.Base.HedgeFlag.Speculation;
                 case "1":
                     return Flight.Base.HedgeFlag.Combine;
                 case "2":
                     return Flight.Base.HedgeFlag.Option;
                 case "3":
-                    return Flight.Base.HedgeFlag.Cover;
+                    return Flight.Base.HedgeFlag.Covered;
                 default:
-                    return Flight.Base.HedgeFlag.Futures;
+                    return Flight.Base.HedgeFlag.Speculation;
             }
         }
 
@@ -382,7 +382,7 @@ namespace Flight.TradeCore
             string str = "0";
             switch (arg)
             {
-                case Flight.Base.HedgeFlag.Futures:
+                case Flight.Base.HedgeFlag.Speculation:
                     return "0";
 
                 case Flight.Base.HedgeFlag.Combine:
@@ -391,7 +391,7 @@ namespace Flight.TradeCore
                 case Flight.Base.HedgeFlag.Option:
                     return "2";
 
-                case Flight.Base.HedgeFlag.Cover:
+                case Flight.Base.HedgeFlag.Covered:
                     return "3";
             }
             return str;

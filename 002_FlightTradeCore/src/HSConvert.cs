@@ -250,7 +250,7 @@ namespace Flight.TradeCore
 
         public static Flight.Base.Offset GetOffset(string arg)
         {
-            Flight.Base.Offset Close = Flight.Base.Offset.Unknow;
+            Flight.Base.Offset Close = Flight.Base.Offset.None;
             switch (arg)
             {
                 case "1":

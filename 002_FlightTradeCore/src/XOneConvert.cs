@@ -284,11 +284,11 @@ namespace Flight.TradeCore
                     break;
 
                 case ((EnumHedgeFlagType)'3'):
-                    hedgeFlag = HedgeFlag.Implus;
+                    hedgeFlag = HedgeFlag.Hedge;
                     break;
 
                 case ((EnumHedgeFlagType)'5'):
-                    hedgeFlag = HedgeFlag.Uncover;
+                    hedgeFlag = HedgeFlag.MarketMaker;
                     break;
             }
             return hedgeFlag;
@@ -460,11 +460,11 @@ namespace Flight.TradeCore
                     hedgeFlag = ((EnumHedgeFlagType)'2');
                     break;
 
-                case HedgeFlag.Implus:
+                case HedgeFlag.Hedge:
                     hedgeFlag = ((EnumHedgeFlagType)'3');
                     break;
 
-                case HedgeFlag.Uncover:
+                case HedgeFlag.MarketMaker:
                     hedgeFlag = ((EnumHedgeFlagType)'5');
                     break;
             }

@@ -77,16 +77,11 @@ namespace Flight.Base
         /// </summary>
         Speculation,
         Hedge,
-        // names the adapters spell differently
-        Speculate = Speculation, Invester = Speculation, Invest = Speculation, Futures = Speculation,
-        Implus = Hedge, Uncover = MarketMaker,
-        Arbitrage = 2, MarketMaker = 3, Market = MarketMaker, Covered = 4, Cover = Covered,
+        // No second names: the order confirmations show a flag by its name and the mouse-order
+        // settings save it by name. The commit holds no value for these:
+        Arbitrage = 2, MarketMaker = 3, Covered = 4,
         Option = 5, Combine = 6, Unknow = 7,
-        ArbitrageSpeculation = Arbitrage,
-        SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
-        SPEC = Speculation, Speculative = Speculation,
-        // the smart-trade panel's hedge choice with nothing picked
-        None = Speculation,
+        SELFOPEN_HEDGE = 8, // 019's condition codes
     }
 
     /// <summary>
@@ -105,12 +100,7 @@ namespace Flight.Base
         Lend,
         CreditPurchase,
         CreditRedemption,
-        // names the adapters spell differently
-        Bid = Buy, Ask = Sell,
-        buy = Buy, BUY = Buy, SELL = Sell, Long = Buy, Short = Sell,
-        Offer = Sell,
-        // names the query summary and price boxes spell
-        买 = Buy, 卖 = Sell, OrderSide_Buy = Buy,
+        // No second names: the trade and order messages and the order grids show a side by its name.
     }
 
     public enum PosSide
@@ -141,13 +131,12 @@ namespace Flight.Base
         CloseYesterday,
         Execute,
         Abandon,
-        // names the adapters spell differently
-        None = 0, Unknow = 0, Unknown = 0, NOL = None,
-        ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
-        ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
-        OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO, CloseHis = CloseYesterday,
-        // names the query summary and open-order grids spell (the "old" closes are closes of the same day kind)
-        开仓 = Open, 平仓 = Close, 平今 = CloseToday, 平今老 = CloseToday, 平昨 = CloseYesterday, 平昨老 = CloseYesterday, CloseYestday = CloseYesterday,
+        // No second names: the trade and order messages show an offset by its name. The commit
+        // holds no value for these:
+        None = 0,
+        ForceClose = 7,
+        ForceOff = 8, LocalForceClose = 9, ForceClose_LocalClose = 10,
+        OpenByCombine = 11, AUTO = 12,
     }
     /// <summary>
     /// 交易场所

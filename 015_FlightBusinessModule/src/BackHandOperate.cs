@@ -61,7 +61,7 @@ namespace Flight.BusinessModule
             }
             // The opening side is opposite to the position: a long position is reversed by going
             // short.
-            OrderSide orderSide = position.PosSide == PosSide.Long ? OrderSide.Short : OrderSide.Long;
+            OrderSide orderSide = position.PosSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy;
             if (double.IsNaN(price))
             {
                 // With no explicit price, the quote for the requested order type on the opening
@@ -185,7 +185,7 @@ namespace Flight.BusinessModule
         private static async void OnTransactionDataChanged(BrokerAccount account, TransactionInfo? info)
         {
             // Only closing fills drive reversal; opening fills and NOL offsets are ignored.
-            if (info == null || info.Offset == Offset.NOL || info.Offset == Offset.Open)
+            if (info == null || info.Offset == Offset.None || info.Offset == Offset.Open)
             {
                 return;
             }

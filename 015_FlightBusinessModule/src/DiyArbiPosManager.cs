@@ -67,7 +67,7 @@ namespace Flight.BusinessModule
         /// <param name="account"></param>
         /// <param name="contract">null时返回所有策略</param>
         /// <returns></returns>
-        public List<StrategyPositionInfo> Get(BrokerAccount account, ArbitrageContract contract = null, OrderSide side = OrderSide.Long)
+        public List<StrategyPositionInfo> Get(BrokerAccount account, ArbitrageContract contract = null, OrderSide side = OrderSide.Buy)
         {
             List<StrategyPositionInfo> result = new List<StrategyPositionInfo>();
             if (account == null)
@@ -171,7 +171,7 @@ namespace Flight.BusinessModule
                 if (!Enum.TryParse(arr[1], out PosSide posSide))
                     continue;
                 // A close order goes against the held side: a long is closed by selling.
-                OrderSide side = posSide == PosSide.Long ? OrderSide.Short : OrderSide.Long;
+                OrderSide side = posSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy;
 
                 double price = double.NaN;
                 // Zero or negative leftovers send no order.
@@ -253,7 +253,7 @@ namespace Flight.BusinessModule
                     Code_F code = new Code_F(arr[0]);
                     if (!Enum.TryParse(arr[1], out PosSide posSide))
                         continue;
-                    OrderSide side = posSide == PosSide.Long ? OrderSide.Short : OrderSide.Long;
+                    OrderSide side = posSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy;
 
                     double price = double.NaN;
                     if (item.Value > 0)
@@ -506,7 +506,7 @@ namespace Flight.BusinessModule
             }
 
             // 持仓的平仓
-            PosSide posSide = info.OrderSide == OrderSide.Long ? PosSide.Short : PosSide.Long;
+            PosSide posSide = info.OrderSide == OrderSide.Buy ? PosSide.Short : PosSide.Long;
             bool contains = Contains(account, info.Symbol, posSide);
             if (contains)
             {

@@ -46,7 +46,7 @@ namespace Flight.BusinessModule
                 QuoteInfo quoteInfo;
                 if (QuoteManager.Instance.GetQuoteInfo(EffcientIcebergConfig.Symbol, out quoteInfo))
                 {
-                    if (EffcientIcebergConfig.OrderSide == OrderSide.Bid)
+                    if (EffcientIcebergConfig.OrderSide == OrderSide.Buy)
                     {
                         // A buy order sizes against the opposite side's best ask volume; CPTRatio
                         // is a percentage, so AskVolume1 of 37 at 30 gives ceil(11.1) = 12 lots.

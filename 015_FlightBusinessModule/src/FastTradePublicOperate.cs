@@ -154,14 +154,14 @@ namespace Flight.BusinessModule
                 {
                     // The return value is ignored, so a failed quote lookup sends the order with
                     // whatever price it left.
-                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Long, out price);
+                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Buy, out price);
                 }
                 arg.Offset = Offset.Open;
                 // posVol is negative here; negating it gives a positive quantity, for example net
                 // -3 opens 3 long.
                 arg.Quantity = -posVol;
                 arg.Price = price;
-                arg.OrderSide = OrderSide.Long;
+                arg.OrderSide = OrderSide.Buy;
                 arg.HedgeFlag = hedgeFlag;
                 argsList.Add(arg);
             }
@@ -173,12 +173,12 @@ namespace Flight.BusinessModule
                 }
                 else
                 {
-                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Short, out price);
+                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Sell, out price);
                 }
                 arg.Offset = Offset.Open;
                 arg.Quantity = posVol;
                 arg.Price = price;
-                arg.OrderSide = OrderSide.Short;
+                arg.OrderSide = OrderSide.Sell;
                 arg.HedgeFlag = hedgeFlag;
                 argsList.Add(arg);
             }
@@ -234,7 +234,7 @@ namespace Flight.BusinessModule
                         {
                             price = TradeHelper.GetOverPrice(code, PosSide.Long);
                         }
-                        else if (!QuoteManager.Instance.GetOrderQuote(longPosition.Symbol, orderType, OrderSide.Short, out price))
+                        else if (!QuoteManager.Instance.GetOrderQuote(longPosition.Symbol, orderType, OrderSide.Sell, out price))
                         {
                             return;
                         }
@@ -253,7 +253,7 @@ namespace Flight.BusinessModule
                         {
                             price = TradeHelper.GetOverPrice(code, PosSide.Short);
                         }
-                        else if (!QuoteManager.Instance.GetOrderQuote(shortPosition.Symbol, orderType, OrderSide.Long, out price))
+                        else if (!QuoteManager.Instance.GetOrderQuote(shortPosition.Symbol, orderType, OrderSide.Buy, out price))
                         {
                             return;
                         }

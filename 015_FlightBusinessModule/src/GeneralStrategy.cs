@@ -289,7 +289,7 @@ namespace Flight.BusinessModule
                     await SendOrder(pos.Symbol, pos.Exchange, orderSide, Offset.CloseToday, price, pos.TodayEnablePosition, true);
             }
             if (closeVol > 0)
-                await SendOrder(pos.Symbol, pos.Exchange, orderSide, Offset.CloseHis, price, closeVol, true);
+                await SendOrder(pos.Symbol, pos.Exchange, orderSide, Offset.CloseYesterday, price, closeVol, true);
         }
 
         #region 事件响应
@@ -539,7 +539,7 @@ namespace Flight.BusinessModule
             {
                 // Only close orders are retried, once, after one second. A failed open is not
                 // resent.
-                if (orderArg.Offset == Offset.CloseHis || orderArg.Offset == Offset.CloseToday)
+                if (orderArg.Offset == Offset.CloseYesterday || orderArg.Offset == Offset.CloseToday)
                 {
                     //平仓单失败尝试再次报单
                     await Task.Delay(1000).ConfigureAwait(false);

@@ -317,7 +317,7 @@ namespace Flight.BusinessModule
             }
 
             var priceStep = VarietyManager.VarietyInfos[variety].PriceStep;
-            int addSign = (baseOrder.OrderSide == OrderSide.Bid) ? 1 : -1;
+            int addSign = (baseOrder.OrderSide == OrderSide.Buy) ? 1 : -1;
             int addedTime = 0;
             KeepFollowArg keepFollowArg = new KeepFollowArg();
             keepFollowArg.CancelOrderID = baseOrder.OrderID;
@@ -382,7 +382,7 @@ namespace Flight.BusinessModule
             }
 
             var priceStep = VarietyManager.VarietyInfos[variety].PriceStep;
-            if (baseOrder.OrderSide == OrderSide.Bid)
+            if (baseOrder.OrderSide == OrderSide.Buy)
             {
                 // Buy side: stops before chasing if the market quote plus 1 already reaches the
                 // order price plus stepLimit ticks. The offset of 1 is in price units, not ticks.
@@ -391,7 +391,7 @@ namespace Flight.BusinessModule
                     return new ResultInfo(-1, followMassage);
                 }
             }
-            else if (baseOrder.OrderSide == OrderSide.Ask)
+            else if (baseOrder.OrderSide == OrderSide.Sell)
             {
                 // Sell side mirror: stops if the quote minus 1 is at or below the order price
                 // minus stepLimit ticks.
@@ -401,7 +401,7 @@ namespace Flight.BusinessModule
                 }
             }
 
-            int addSign = (baseOrder.OrderSide == OrderSide.Bid) ? 1 : -1;
+            int addSign = (baseOrder.OrderSide == OrderSide.Buy) ? 1 : -1;
             int addedTimes = 0;
             // Starting distance between quote and order price, in whole ticks, truncated. Example:
             // quote 3505, order 3500, tick 1 gives 5. Each step then adds its own tick count, so

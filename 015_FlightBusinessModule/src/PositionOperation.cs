@@ -14,7 +14,7 @@ namespace Flight.BusinessModule
         /// <summary>  
         /// 账户清仓  
         /// </summary>  
-        public static async Task<ResultInfo> CloseBySymbolAsync(string symbol, BrokerAccount account, HedgeFlag hedgeFlag = HedgeFlag.Invest)
+        public static async Task<ResultInfo> CloseBySymbolAsync(string symbol, BrokerAccount account, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
         {
             try
             {

@@ -56,7 +56,7 @@ namespace Flight.BusinessModule
                 return false;
             }
             volume = _orders[_index];
-            if (TWAPConfig.OrderSide == OrderSide.Bid)
+            if (TWAPConfig.OrderSide == OrderSide.Buy)
             {
                 if (TWAPConfig.OrderType == OrderType.Market)
                 {
@@ -67,7 +67,7 @@ namespace Flight.BusinessModule
                 {
                     // Limit-type orders take their price from the current quote; a missing quote
                     // throws out of this method, since nothing here catches it.
-                    if (!QuoteManager.Instance.GetOrderQuote(TWAPConfig.Symbol, TWAPConfig.OrderType, OrderSide.Bid, out price))
+                    if (!QuoteManager.Instance.GetOrderQuote(TWAPConfig.Symbol, TWAPConfig.OrderType, OrderSide.Buy, out price))
                     {
                         throw new Exception("获取合约行情数据失败 合约代码 : " + TWAPConfig.Symbol);
                     }
@@ -81,7 +81,7 @@ namespace Flight.BusinessModule
                 }
                 else
                 {
-                    if (!QuoteManager.Instance.GetOrderQuote(TWAPConfig.Symbol, TWAPConfig.OrderType, OrderSide.Ask, out price))
+                    if (!QuoteManager.Instance.GetOrderQuote(TWAPConfig.Symbol, TWAPConfig.OrderType, OrderSide.Sell, out price))
                     {
                         throw new Exception("获取合约行情数据失败 合约代码 : " + TWAPConfig.Symbol);
                     }

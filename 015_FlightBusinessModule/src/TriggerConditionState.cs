@@ -127,7 +127,7 @@ namespace Flight.BusinessModule
             bool triggerCond = false;
             // A buy triggers when the best ask is at or below the target spread, e.g. target 10
             // and ask 9.5 qualifies; missing fields mean no trigger.
-            if (Strategy.OrderSide == OrderSide.BUY && dic.ContainsKey(QuoteFields.ask_price_1) && dic.ContainsKey(QuoteFields.ask_count_1))
+            if (Strategy.OrderSide == OrderSide.Buy && dic.ContainsKey(QuoteFields.ask_price_1) && dic.ContainsKey(QuoteFields.ask_count_1))
             {
                 var presell_price = dic[QuoteFields.ask_price_1].ValueAsDouble();
                 var presell_count = dic[QuoteFields.ask_count_1].ValueAsInt32();
@@ -153,7 +153,7 @@ namespace Flight.BusinessModule
             }
 
             // A sell mirrors the buy rule on the bid side: best bid at or above the target spread.
-            if (Strategy.OrderSide == OrderSide.SELL && dic.ContainsKey(QuoteFields.bid_price_1) && dic.ContainsKey(QuoteFields.bid_count_1))
+            if (Strategy.OrderSide == OrderSide.Sell && dic.ContainsKey(QuoteFields.bid_price_1) && dic.ContainsKey(QuoteFields.bid_count_1))
             {
                 var prebuy_price = dic[QuoteFields.bid_price_1].ValueAsDouble();
                 var prebuy_count = dic[QuoteFields.bid_count_1].ValueAsInt32();

@@ -417,7 +417,7 @@ namespace Flight.BusinessModule
                 return new ResultInfo(ResultErrorCode.FAILED, $"{Strategy.Contract.Name} {code.InstrumentId} 获取TickOffset值错误");
             }
 
-            if (order.OrderSide == OrderSide.BUY)
+            if (order.OrderSide == OrderSide.Buy)
             {
                 if (quote.LastPrice - order.Price >= tickOffset * varietyInfo.PriceStep)
                 {

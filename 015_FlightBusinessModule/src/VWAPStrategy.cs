@@ -70,7 +70,7 @@ namespace Flight.BusinessModule
 
             try
             {
-                if (VWAPConfig.OrderSide == OrderSide.Bid)
+                if (VWAPConfig.OrderSide == OrderSide.Buy)
                 {
                     if (VWAPConfig.OrderType == OrderType.Market)
                     {
@@ -78,7 +78,7 @@ namespace Flight.BusinessModule
                     }
                     else
                     {
-                        if (!QuoteManager.Instance.GetOrderQuote(VWAPConfig.Symbol, VWAPConfig.OrderType, OrderSide.Bid, out price))
+                        if (!QuoteManager.Instance.GetOrderQuote(VWAPConfig.Symbol, VWAPConfig.OrderType, OrderSide.Buy, out price))
                         {
                             MessageTip.SetError("智能交易已暂停", "获取合约行情数据失败 合约代码 : " + VWAPConfig.Symbol, this.BaseSmartTradeConfig.BrokerAccount);
                             return false;
@@ -93,7 +93,7 @@ namespace Flight.BusinessModule
                     }
                     else
                     {
-                        if (!QuoteManager.Instance.GetOrderQuote(VWAPConfig.Symbol, VWAPConfig.OrderType, OrderSide.Ask, out price))
+                        if (!QuoteManager.Instance.GetOrderQuote(VWAPConfig.Symbol, VWAPConfig.OrderType, OrderSide.Sell, out price))
                         {
                             throw new Exception("获取合约行情数据失败 合约代码 : " + VWAPConfig.Symbol);
                         }

@@ -240,14 +240,14 @@ namespace Flight.Product
             string desc = string.Empty;
             if (info.Offset == Offset.Close)
             {
-                desc = info.OrderSide == OrderSide.Bid ? "买" : "卖";
+                desc = info.OrderSide == OrderSide.Buy ? "买" : "卖";
             }
             else
             {
                 if (info.IsReverse)
-                    desc = info.OrderSide == OrderSide.Bid ? "反多" : "反空";
+                    desc = info.OrderSide == OrderSide.Buy ? "反多" : "反空";
                 else
-                    desc = info.OrderSide == OrderSide.Bid ? "平空" : "平多";
+                    desc = info.OrderSide == OrderSide.Buy ? "平空" : "平多";
             }
             desc += "条件单";
             CbasCenter.SendCbas((ushort)CbasApiType.DEFAULTPOSITION, FKeyInput.Code_Enter, FMouseInput.Default, info.ProductClass.GetEnumDescription(), "画线下单", desc, "创建");
@@ -288,8 +288,8 @@ namespace Flight.Product
                         {
                             // A buy's stop loss must stay below the reference price and a sell's
                             // above; equal prices are rejected too.
-                            if ((copy.OrderSide == OrderSide.Bid && item.TriggerPx >= orderPrice)
-                                || (copy.OrderSide == OrderSide.Offer && item.TriggerPx <= orderPrice))
+                            if ((copy.OrderSide == OrderSide.Buy && item.TriggerPx >= orderPrice)
+                                || (copy.OrderSide == OrderSide.Sell && item.TriggerPx <= orderPrice))
                             {
                                 MessageTipWindowShow.GlobalTipShow("修改失败！止损价格设置不合理", TipIconKeys.Fail, null, 3);
                                 AppService.ConsoleEvent.InvokeQryConditionInfoToParent();
@@ -300,8 +300,8 @@ namespace Flight.Product
                         {
                             // Take profit is the mirror rule: above the reference for buys, below
                             // for sells.
-                            if ((copy.OrderSide == OrderSide.Bid && item.TriggerPx <= orderPrice)
-                                || (copy.OrderSide == OrderSide.Offer && item.TriggerPx >= orderPrice))
+                            if ((copy.OrderSide == OrderSide.Buy && item.TriggerPx <= orderPrice)
+                                || (copy.OrderSide == OrderSide.Sell && item.TriggerPx >= orderPrice))
                             {
                                 MessageTipWindowShow.GlobalTipShow("修改失败！止盈价格设置不合理", TipIconKeys.Fail, null, 3);
                                 AppService.ConsoleEvent.InvokeQryConditionInfoToParent();

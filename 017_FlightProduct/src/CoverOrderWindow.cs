@@ -180,7 +180,7 @@ namespace Flight.Product
                     OrderType type = (OrderType)item.Tag;
                     // The quote is taken for the Ask side, matching the sell-to-open order built
                     // below.
-                    if (!QuoteManager.Instance.GetOrderQuote(_code.InstrumentId, type, OrderSide.Ask, out price))
+                    if (!QuoteManager.Instance.GetOrderQuote(_code.InstrumentId, type, OrderSide.Sell, out price))
                     {
                         MessageTipWindowShow.GlobalTipShow("获取行情价格失败", "GeometryGroup.Warning");
                         return;
@@ -195,12 +195,12 @@ namespace Flight.Product
                 {
                     Symbol = this._code.InstrumentId,
                     Exchange = _code.Exchange,
-                    OrderSide = OrderSide.Ask,
+                    OrderSide = OrderSide.Sell,
                     OrderType = OrderType.LimitPrice,
                     Price = price,
                     Quantity = Convert.ToInt32(_flightNumber.Text),
                     Offset = Offset.Open,
-                    HedgeFlag = HedgeFlag.Cover,
+                    HedgeFlag = HedgeFlag.Covered,
                     BrokerAccount = _brokerAccount
                 };
                 var result= await AppService.GetService<ITradeCallerService>().SendOrder(arg);

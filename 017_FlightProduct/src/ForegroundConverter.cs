@@ -46,7 +46,7 @@ namespace Flight.Product
             // fall.
             if (Enum.TryParse(strValue, out OrderSide orderSide))
             {
-                if (orderSide == OrderSide.买) return Theme.Brushes[BrushKeys.DataRise];
+                if (orderSide == OrderSide.Buy) return Theme.Brushes[BrushKeys.DataRise];
                 else return Theme.Brushes[BrushKeys.DataFall];
             }
             // The position-side name is tried next: long is rise and any other value is fall.

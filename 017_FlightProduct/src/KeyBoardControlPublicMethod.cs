@@ -167,7 +167,7 @@ namespace Flight.Product
             {
                 // Only speculative (Invest) positions count toward the floating profit; hedge and
                 // other flags are left out of the sum and the colour.
-                var dropIncomeFloat = positionInfos.Where(o => o.HedgeFlag == HedgeFlag.Invest).Sum(x => x.DropIncomeFloat);
+                var dropIncomeFloat = positionInfos.Where(o => o.HedgeFlag == HedgeFlag.Speculation).Sum(x => x.DropIncomeFloat);
                 if (dropIncomeFloat > 0)
                 {
                     tbProfitAndLoss.SetForegroundKey(BrushKeys.DataRise);
@@ -317,7 +317,7 @@ namespace Flight.Product
         /// 增减手数获取这么多手的最大手
         /// </summary>
         /// <returns></returns>
-        public static async Task<int> GetMaxHand(Code_F code, decimal lastPrice, BrokerAccount brokerAccount, HedgeFlag hedgeFlag = HedgeFlag.Invest)
+        public static async Task<int> GetMaxHand(Code_F code, decimal lastPrice, BrokerAccount brokerAccount, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
         {
             try
             {

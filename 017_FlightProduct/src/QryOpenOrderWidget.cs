@@ -929,7 +929,7 @@ namespace Flight.Product
                     // - 4 + 2 = 5.
                     var beferCloseChange = pos.Position - pos.Frozen - pos.TodayEnablePosition + order.Quantity;
                     // 平昨仓
-                    if (order.Offset == Offset.CloseYestday)
+                    if (order.Offset == Offset.CloseYesterday)
                     {
                         // 因委托中所以有昨仓的交易单子 + 持仓昨仓可用的数量 < 要平的手数
                         if (volumn > beferCloseChange)

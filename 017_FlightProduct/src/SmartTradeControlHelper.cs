@@ -39,9 +39,9 @@ public class SmartTradeControlHelper
     {
         return index switch
         {
-            0 => HedgeFlag.None,
-            1 => HedgeFlag.Cover,
-            _ => HedgeFlag.None,
+            0 => HedgeFlag.Speculation,
+            1 => HedgeFlag.Covered,
+            _ => HedgeFlag.Speculation,
         };
     }
 

@@ -227,9 +227,9 @@ namespace Flight.Product
             var orderType = TradeHelper.GetOrderType(_inputPrice.Text);
             if (code.IsBad || orderType == OrderType.NONE || !QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, out QuoteInfo _))
                 return;
-            QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.BUY, out double buyPrice);
+            QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Buy, out double buyPrice);
             _btnBuy.ShowPrice = buyPrice;
-            QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.SELL, out double sellPrice);
+            QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Sell, out double sellPrice);
             _btnSell.ShowPrice = sellPrice;
         }
 
@@ -268,7 +268,7 @@ namespace Flight.Product
                     Price = price,
                     OrderType = OrderType.NONE,
                     Offset = offset,
-                    OrderSide = btn.ButtonType == TradeButtonType.Buy ? OrderSide.BUY : OrderSide.SELL,
+                    OrderSide = btn.ButtonType == TradeButtonType.Buy ? OrderSide.Buy : OrderSide.Sell,
                     Quantity = vol
                 };
                 var account = AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount();

@@ -289,10 +289,10 @@ namespace Flight.Product
                     double openLongPrice;
                     // Buy and sell are looked up separately because a quote-based type such as the
                     // counterparty price differs by side.
-                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, OrderType, OrderSide.BUY, out openLongPrice);
+                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, OrderType, OrderSide.Buy, out openLongPrice);
                     _btnBuy.ShowPrice = openLongPrice;
                     double openShortPrice;
-                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, OrderType, OrderSide.SELL, out openShortPrice);
+                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, OrderType, OrderSide.Sell, out openShortPrice);
                     _btnSell.ShowPrice = openShortPrice;
                 }
             }
@@ -517,16 +517,16 @@ namespace Flight.Product
                     Symbol = code.InstrumentId,
                     Price = showPrice,
                     OrderType = OrderType.NONE,                    
-                    Offset = Offset.OPEN,
+                    Offset = Offset.Open,
                     Quantity = vol
                 };
                 if (btn.ButtonType == TradeButtonType.Openning)
                 {                    
-                    sendOrderArg.OrderSide = OrderSide.BUY;
+                    sendOrderArg.OrderSide = OrderSide.Buy;
                 }
                 else if (btn.ButtonType == TradeButtonType.CLOSE_LONG)
                 {
-                    sendOrderArg.OrderSide = OrderSide.SELL;
+                    sendOrderArg.OrderSide = OrderSide.Sell;
                 }
 
 

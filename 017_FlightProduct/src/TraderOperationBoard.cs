@@ -911,13 +911,13 @@ namespace Flight.Product
                     return;
                 }
                 var orderType = TradeHelper.GetOrderType(inputPrice.Text);
-                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Long, out var priceLongClose);
+                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Buy, out var priceLongClose);
                 btnLong.Price = priceLongClose;
-                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Short, out var priceShortClose);
+                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Sell, out var priceShortClose);
                 btnShort.Price = priceShortClose;
                 // Closing a long position sells, so the close price is looked up on the short
                 // side, and the reverse for a short position.
-                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, posSide == PosSide.Long ? OrderSide.Short : OrderSide.Long, out var priceCloseClose);
+                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, posSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy, out var priceCloseClose);
                 btnClose.Price = priceCloseClose;
             }
             finally
@@ -1039,7 +1039,7 @@ namespace Flight.Product
 
             // Position lookups use the hedge flag of the long button's position, defaulting to
             // speculative, so hedge and speculative rows are not mixed.
-            var hedgeFlag = HedgeFlag.Speculative;
+            var hedgeFlag = HedgeFlag.Speculation;
             if (btnLong.PositionInfo != null)
             {
                 hedgeFlag = btnLong.PositionInfo.HedgeFlag;
@@ -1876,7 +1876,7 @@ namespace Flight.Product
                 actionName,
                 actionType,
                 $"{volume}手",
-                btnType == TradeButtonType.Close ? position.HedgeFlag.GetDescription() : HedgeFlag.Speculative.GetDescription(),
+                btnType == TradeButtonType.Close ? position.HedgeFlag.GetDescription() : HedgeFlag.Speculation.GetDescription(),
             };
             if (btnType != TradeButtonType.Close)
             {
@@ -1897,7 +1897,7 @@ namespace Flight.Product
                     actionName,
                     actionType,
                     string.Concat(volume.ToString(), "手"),
-                    btnType == TradeButtonType.Close ? position.HedgeFlag.GetDescription() : HedgeFlag.Speculative.GetDescription(),
+                    btnType == TradeButtonType.Close ? position.HedgeFlag.GetDescription() : HedgeFlag.Speculation.GetDescription(),
                     $"{logger.SmartTradeType.GetDescription()}算法",
                 };
                 var result = DialogWindowShow.QuestionAction(code.ProductClass, actionName, marks);
@@ -1937,15 +1937,15 @@ namespace Flight.Product
                 smartConfig.Offset = btnType == TradeButtonType.Close ? Offset.CloseToday : Offset.Open;
                 if (btnType == TradeButtonType.Close)
                 {
-                    smartConfig.OrderSide = position.PosSide == PosSide.Long ? OrderSide.Short : OrderSide.Long;
+                    smartConfig.OrderSide = position.PosSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy;
                 }
                 else if (btnType == TradeButtonType.Short)
                 {
-                    smartConfig.OrderSide = OrderSide.Short;
+                    smartConfig.OrderSide = OrderSide.Sell;
                 }
                 else if (btnType == TradeButtonType.Long)
                 {
-                    smartConfig.OrderSide = OrderSide.Long;
+                    smartConfig.OrderSide = OrderSide.Buy;
                 }
                 smartConfig.TotalVolume = volume;
                 //智能交易开启状态下，止盈止损不生效
@@ -1979,14 +1979,14 @@ namespace Flight.Product
             {
                 arg.Offset = Offset.Open;
                 arg.Quantity = volume;
-                arg.OrderSide = OrderSide.Short;
+                arg.OrderSide = OrderSide.Sell;
                 args.Add(arg);
             }
             else if (btnType == TradeButtonType.Long)
             {
                 arg.Offset = Offset.Open;
                 arg.Quantity = volume;
-                arg.OrderSide = OrderSide.Long;
+                arg.OrderSide = OrderSide.Buy;
                 args.Add(arg);
             }
             // Orders are only sent when the risk-rate check passes. Each leg is sent separately,
@@ -2099,7 +2099,7 @@ namespace Flight.Product
                 if (i.Offset != Offset.Open)
                 {
                     if (DiyArbiPosManager.Instance.Contains(account, i.Symbol,
-                        i.OrderSide == OrderSide.Long ? PosSide.Short : PosSide.Long))
+                        i.OrderSide == OrderSide.Buy ? PosSide.Short : PosSide.Long))
                     {
                         //自动开平仓且存在跨式平仓持仓时弹窗提示
                         if (Privotec.CompositeControl.DiyArbitrage.DiyArbitrageWindowManager.ShowCloseOrderConfirmWindow())

@@ -161,7 +161,7 @@ namespace Flight.Sdk
             try
             {
                 int point;
-                if (orderSide == OrderSide.buy)
+                if (orderSide == OrderSide.Buy)
                 {
                     if (int.TryParse(Jalsavan.Sdk.AppService.ConfigAccessor.GetTradeSettingProperty<int>(s => s.OverPriceGlobalPointBuyOver, code.ProductClass).ToString(), out point))
                     {
@@ -188,7 +188,7 @@ namespace Flight.Sdk
                 if (!string.IsNullOrEmpty(orderSetInfo))
                 {
                     var res = orderSetInfo.Split('|');
-                    if (orderSide == OrderSide.buy)
+                    if (orderSide == OrderSide.Buy)
                     {
                         // A malformed value throws and is logged; overPoint then keeps the global
                         // value set earlier.

@@ -193,7 +193,7 @@ namespace Flight.TradeCore.Ctp
                 default:
                     break;
                 case (sbyte)EnumOffsetFlagType.ForceClose:
-                    offset = Offset.Force;
+                    offset = Offset.ForceClose;
                     break;
                 case (sbyte)EnumOffsetFlagType.CloseToday:
                     offset = Offset.CloseToday;
@@ -238,7 +238,7 @@ namespace Flight.TradeCore.Ctp
                 case Offset.CloseYesterday:
                     offsetflag = EnumOffsetFlagType.CloseYesterday;
                     break;
-                case Offset.Force:
+                case Offset.ForceClose:
                     offsetflag = EnumOffsetFlagType.ForceClose;
                     break;
                 case Offset.ForceOff:

@@ -387,7 +387,7 @@ namespace Flight.TradeCore.Simulation
                 case "OffsetFlagType_ForceOff": return Offset.ForceOff;
                 case "OffsetFlagType_LocalForceClose": return Offset.LocalForceClose;
 
-                default: return Offset.Unknown;
+                default: return Offset.None;
             }
         }
 
@@ -550,7 +550,7 @@ namespace Flight.TradeCore.Simulation
             }
             info.Quantity = dic["volume_total_original"].ToInt();
             // The hedge flag is fixed and not read from the map.
-            info.HedgeFlag = HedgeFlag.Speculate;
+            info.HedgeFlag = HedgeFlag.Speculation;
             info.ConfirmID = dic["order_sys_id"];
 
             string direction = dic["direction"];

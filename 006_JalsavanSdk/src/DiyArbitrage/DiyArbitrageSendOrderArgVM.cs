@@ -31,7 +31,7 @@ namespace Jalsavan.Sdk.DiyArbitrage
         public Dictionary<HedgeFlag, string> HedgeFlagDic { get; set; } = new Dictionary<HedgeFlag, string>()
         {
             { HedgeFlag.Speculation,HedgeFlag.Speculation.GetEnumDescription() } ,
-            { HedgeFlag.ArbitrageSpeculation,HedgeFlag.ArbitrageSpeculation.GetEnumDescription() } ,
+            { HedgeFlag.Arbitrage,HedgeFlag.Arbitrage.GetEnumDescription() } ,
         };
 
         public HedgeFlag HedgeFlag

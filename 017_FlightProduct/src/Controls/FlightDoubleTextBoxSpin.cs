@@ -31,7 +31,7 @@ namespace Flight.Product.Controls
         public Code_F CurrentCode { get => _currentCode; set { if (_currentCode == value) return; _currentCode = value; } }
         public List<OrderType> OrderTypes { get; private set; }
         public OrderType BasePriceOrderType { get; set; }
-        public OrderSide BasePriceOrderSide { get; set; } = OrderSide.OrderSide_Buy;
+        public OrderSide BasePriceOrderSide { get; set; } = OrderSide.Buy;
         public bool EnablePopup { get; set; } = true;
         private Popup layoutPopup = new Popup() { AllowsTransparency = true, StaysOpen = true };
         private bool _supportNegative;
@@ -202,7 +202,7 @@ namespace Flight.Product.Controls
                     }
                     OrderType orderType = OrderType.OrderType_LimitOrder;
                     var code = CurrentCode.IsBad ? UserManager.Current.MainCode.InstrumentId : CurrentCode.InstrumentId;
-                    QuoteManager.Instance.GetOrderQuote(code, orderType, OrderSide.OrderSide_Buy, out var price);
+                    QuoteManager.Instance.GetOrderQuote(code, orderType, OrderSide.Buy, out var price);
                     ConvertPrice = double.IsNaN(price) ? "--" : price.ToString();
                     Text = ConvertPrice;
                     SelectAll();

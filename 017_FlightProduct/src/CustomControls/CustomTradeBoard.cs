@@ -43,7 +43,7 @@ namespace Flight.Product.CustomControls
         /// <summary>
         /// 当前套保情况的枚举体
         /// </summary>
-        public HedgeFlag CurrentHedgeFlag => ckInsure.IsChecked == null ? HedgeFlag.SPEC : ((bool)ckInsure.IsChecked ? HedgeFlag.HEDGE: HedgeFlag.SPEC);
+        public HedgeFlag CurrentHedgeFlag => ckInsure.IsChecked == null ? HedgeFlag.Speculation : ((bool)ckInsure.IsChecked ? HedgeFlag.Hedge: HedgeFlag.Speculation);
 
         /// <summary>
         /// 按键事件
@@ -326,7 +326,7 @@ namespace Flight.Product.CustomControls
         /// </summary>
         private void CkInsure_Click(object sender, RoutedEventArgs e)
         {
-            if (CurrentHedgeFlag == HedgeFlag.HEDGE)
+            if (CurrentHedgeFlag == HedgeFlag.Hedge)
             {
                 TradePersonConfig tradePersonConfig = AppService.ConfigAccessor.Get<TradePersonConfig>();
                 AccountConfig account = tradePersonConfig.Accounts.Where((AccountConfig r) => r.Id == "0").FirstOrDefault();
@@ -362,7 +362,7 @@ namespace Flight.Product.CustomControls
             }
             // Stop-loss/profit settings only apply to speculative orders, so the grid is disabled
             // while hedging.
-            gridStop.IsEnabled = CurrentHedgeFlag == HedgeFlag.SPEC;
+            gridStop.IsEnabled = CurrentHedgeFlag == HedgeFlag.Speculation;
             unitContractInfo.HedgeFlag = CurrentHedgeFlag;
             unitContractInfo?.RefreshData();
         }
@@ -445,7 +445,7 @@ namespace Flight.Product.CustomControls
             }
             // Re-evaluated after any forced uncheck so the stop grid is enabled again for
             // speculative orders.
-            gridStop.IsEnabled = CurrentHedgeFlag == HedgeFlag.SPEC;
+            gridStop.IsEnabled = CurrentHedgeFlag == HedgeFlag.Speculation;
         }
 
         private void InitData()
@@ -1052,12 +1052,12 @@ namespace Flight.Product.CustomControls
                 return new ResultInfo(-1, "交易账号为空");
 
             // 埋点：【自定义合约页手动和条件单下单】，预期下单或创建每个成功一次埋点
-            CbasCenter.SendCbas(6148, FKeyInput.NoKey, FMouseInput.LeftClick, new string[] { "自定义下单", CurrentHedgeFlag == HedgeFlag.HEDGE ? "套保" : "投机", offset == Offset.Open ? "开仓" : "平仓" });
+            CbasCenter.SendCbas(6148, FKeyInput.NoKey, FMouseInput.LeftClick, new string[] { "自定义下单", CurrentHedgeFlag == HedgeFlag.Hedge ? "套保" : "投机", offset == Offset.Open ? "开仓" : "平仓" });
 
             double price = GetRealOpenOrderPrice(orderSide);
             // Hedge orders and closes never attach stop-loss/profit. The price-step check below is
             // skipped on the conditional route.
-            if (CurrentHedgeFlag == HedgeFlag.SPEC && offset == Offset.Open && unitLossProfit.GetStopArguments(out int initialHandPoint, out double openDiffPrice, out int initialRetPoint, out StopOrderType stopOrderType))
+            if (CurrentHedgeFlag == HedgeFlag.Speculation && offset == Offset.Open && unitLossProfit.GetStopArguments(out int initialHandPoint, out double openDiffPrice, out int initialRetPoint, out StopOrderType stopOrderType))
             {
                 if (_accountControl?.SelectedAccount != null && !AppService.GetService<IConditionSwitchService>().SupportCreate(_accountControl.SelectedAccount, CurrentCode.InstrumentId))
                 {
@@ -1077,7 +1077,7 @@ namespace Flight.Product.CustomControls
         /// <summary>
         /// 确认操作
         /// </summary>
-        private bool ConfirmOrderAction(OrderSide orderSide, Offset offset, double price, int volume, string actionName = null, TradeGroup tradeGroup = null, HedgeFlag hedgeFlag = HedgeFlag.SPEC)
+        private bool ConfirmOrderAction(OrderSide orderSide, Offset offset, double price, int volume, string actionName = null, TradeGroup tradeGroup = null, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
         {
             if (string.IsNullOrEmpty(actionName))
             {
@@ -1117,7 +1117,7 @@ namespace Flight.Product.CustomControls
         /// Several accounts go to the trade-group order path, one account is checked against
         /// available volume.
         /// </summary>
-        private async Task<ResultInfo> TradeHandleByNormal(OrderSide orderSide, Offset offset, double price, int volume, string actionName = null, HedgeFlag hedgeFlag = HedgeFlag.SPEC)
+        private async Task<ResultInfo> TradeHandleByNormal(OrderSide orderSide, Offset offset, double price, int volume, string actionName = null, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
         {
             #region 确认操作
             // 这里做智能交易
@@ -1626,7 +1626,7 @@ namespace Flight.Product.CustomControls
             {
                 return maxLots;
             }
-            MarginInfo margin = await TradeCallerExtension.GetMargin(_accountControl.GetSelectedAccount(), CurrentCode, quoteInfo.LastPrice, 1, HedgeFlag.SPEC);
+            MarginInfo margin = await TradeCallerExtension.GetMargin(_accountControl.GetSelectedAccount(), CurrentCode, quoteInfo.LastPrice, 1, HedgeFlag.Speculation);
             AssetInfo asset = AppService.TradeDataCenter.GetAssetInfo(_accountControl.GetSelectedAccount());
             if (asset == null)
             {

@@ -93,13 +93,13 @@ namespace Flight.Sdk.Condition
             switch (arg)
             {
                 case "0":
-                    return HedgeFlag.SPECULATION;
+                    return HedgeFlag.Speculation;
                 case "2":
-                    return HedgeFlag.HEDGE;
+                    return HedgeFlag.Hedge;
                 case "3":
                     return HedgeFlag.SELFOPEN_HEDGE;
                 default:
-                    return HedgeFlag.ARBITRAGE;
+                    return HedgeFlag.Arbitrage;
             }
         }
 
@@ -107,9 +107,9 @@ namespace Flight.Sdk.Condition
         {
             switch(hedgeFlag)
             {
-                case HedgeFlag.SPECULATION:
+                case HedgeFlag.Speculation:
                     return "0";
-                case HedgeFlag.HEDGE:
+                case HedgeFlag.Hedge:
                     return "2";
                 default:
                     return "3";
@@ -124,7 +124,7 @@ namespace Flight.Sdk.Condition
         {
             switch (orderSide)
             {
-                case OrderSide.BUY:
+                case OrderSide.Buy:
                     return 1;
                 default:
                     return 2;
@@ -136,11 +136,11 @@ namespace Flight.Sdk.Condition
             switch (arg)
             {
                 case 1:
-                    return OrderSide.BUY;
+                    return OrderSide.Buy;
                 case 2:
-                    return OrderSide.SELL;
+                    return OrderSide.Sell;
                 default:
-                    return OrderSide.SELL;
+                    return OrderSide.Sell;
             }
         }
 
@@ -168,9 +168,9 @@ namespace Flight.Sdk.Condition
         public static string ToOffset(Offset offset)
         {
             string str = "1";
-            if (offset == Offset.OPEN)
+            if (offset == Offset.Open)
                str = "0";
-            else if(offset == Offset.CLOSE)
+            else if(offset == Offset.Close)
                 str = "1";
             else if (offset == Offset.AUTO)
                 str = "8";
@@ -179,11 +179,11 @@ namespace Flight.Sdk.Condition
 
         public static Offset GetOffset(string arg)
         {
-            Offset offset = Offset.CLOSE;
+            Offset offset = Offset.Close;
             if (arg == "0")
-                offset = Offset.OPEN;
+                offset = Offset.Open;
             else if(arg == "1")
-                offset = Offset.CLOSE;
+                offset = Offset.Close;
             else if (arg == "8")
                 offset = Offset.AUTO;
             return offset;
@@ -291,16 +291,16 @@ namespace Flight.Sdk.Condition
                 // for a BUY order type, a buy gives 8 and a sell gives 12. GetOrderType reverses
                 // this mapping.
                 case OrderType.BUY:
-                    priceType = orderSide == OrderSide.BUY ? 8 : 12;
+                    priceType = orderSide == OrderSide.Buy ? 8 : 12;
                     break;
                 case OrderType.SELL:
-                    priceType = orderSide == OrderSide.SELL ? 8 : 12;
+                    priceType = orderSide == OrderSide.Sell ? 8 : 12;
                     break;
                 case OrderType.TOP5:
                     priceType = 17;
                     break;
                 default:
-                    priceType = orderSide == OrderSide.BUY ? 8 : 12;
+                    priceType = orderSide == OrderSide.Buy ? 8 : 12;
                     break;
             }
             return priceType;
@@ -320,10 +320,10 @@ namespace Flight.Sdk.Condition
                     orderType = OrderType.FIVELEVEL;
                     break;
                 case 8:
-                    orderType=orderSide==OrderSide.BUY?OrderType.BUY:OrderType.SELL;
+                    orderType=orderSide==OrderSide.Buy?OrderType.BUY:OrderType.SELL;
                     break;
                 case 12:
-                    orderType = orderSide == OrderSide.SELL ? OrderType.BUY : OrderType.SELL;
+                    orderType = orderSide == OrderSide.Sell ? OrderType.BUY : OrderType.SELL;
                     break;
                 case 17:
                     orderType = OrderType.TOP5;
@@ -389,7 +389,7 @@ namespace Flight.Sdk.Condition
         /// <returns></returns>
         public static double ToServerPriceUnit(OrderSide orderSide,int priceUnit,string symbol)
         {
-            double price = orderSide == OrderSide.BUY ? priceUnit : priceUnit * -1;
+            double price = orderSide == OrderSide.Buy ? priceUnit : priceUnit * -1;
 
             Code_F code_F = new Code_F(symbol);
             if (VarietyManager.VarietyInfos.TryGetValue(code_F.GetVarietyCode(), out var info))

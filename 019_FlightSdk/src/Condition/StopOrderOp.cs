@@ -603,7 +603,7 @@ namespace Flight.Sdk.Condition
             // Simulated accounts, and accounts whose setting does not ask for close-today first,
             // let the server choose the offset.
             if (CompanyCollection.IsMoNi(account) || !SettingManager.SetNotFirstCloseToday(new Code_F(symbol)))
-                return Flight.Base.Offset.RequestDefault;   // 请求设为自动
+                return Flight.Base.Offset.AUTO;   // 请求设为自动
 
             return Offset.CloseToday;   // 非期货也给设为平今
         }

@@ -55,7 +55,7 @@ namespace Flight.TradeCenter
         {
             MarginInfo marginEntity = await tradeCaller.GetMargin(symbol, price, volume).ConfigureAwait(false);
             // Bid takes the long margin, and any other side takes the short margin.
-            return side == OrderSide.Bid ? marginEntity.MarginLong : marginEntity.MarginShort;
+            return side == OrderSide.Buy ? marginEntity.MarginLong : marginEntity.MarginShort;
         }
 
         /// <summary>

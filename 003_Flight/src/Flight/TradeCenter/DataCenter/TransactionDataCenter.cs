@@ -130,7 +130,7 @@ namespace Flight.TradeCenter.DataCenter
                                 // show 0; opening trades keep their value. Fee is always
                                 // overwritten. Both are rounded to 2 places, e.g. 12.345 becomes
                                 // 12.35 under default banker's rounding.
-                                if (transactionInfo.Offset != Offset.OPEN && transactionInfo.CloseProfit == 0)
+                                if (transactionInfo.Offset != Offset.Open && transactionInfo.CloseProfit == 0)
                                     transactionInfo.CloseProfit = Math.Round(info.CloseProfit, 2);
                                 transactionInfo.Fee = Math.Round(info.Fee, 2);
                             }

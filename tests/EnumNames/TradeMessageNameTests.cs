@@ -1,0 +1,52 @@
+using System.Collections.Concurrent;
+using Ctp.Core;
+using Flight.Base;
+using Flight.Sdk;
+using Flight.TradeCenter;
+using Xunit;
+
+namespace Tests.EnumNames
+{
+    /// <summary>
+    /// 003's TradeCaller tells the user of a fill in a line that names the side and the offset
+    /// (GetEnumDescription, which for these enums is the value's name), so each must have one name:
+    /// with second names a buy to open showed as "buy OPEN" or "Long 开仓".
+    /// </summary>
+    public class TradeMessageNameTests
+    {
+        private const string Address = "tcp://127.0.0.1:41851";
+
+        [Fact]
+        public void AFillIsReportedWithItsSideAndOffsetByName()
+        {
+            CtpBroker.Serve(Address).AddInvestor("9999", "8851", "pw1", 1000000);
+            var account = new BrokerAccount("C1", 1, "8851");
+            var lines = new BlockingCollection<string>();
+            Action<BrokerAccount, string> print = (a, msg) => { if (a?.AccountID == "8851") lines.Add(msg); };
+            NotifyCommands.Instance.PrintLogMessage += print;
+            var caller = new TradeCaller(UseTraderMember.MainTrade);
+            try
+            {
+                caller.Load(CounterType.CTP, account);
+                caller.AdapterCfg = new TradeAdapterCfg
+                {
+                    CompanyID = "C1", Address = Address, BrokerAccount = "8851", Password = "pw1", BrokerID = "9999",
+                    BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
+                };
+                Assert.Equal(0, caller.Init().Result.ErrorNo);
+                var arg = new SendOrderArg { Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 3500, Quantity = 2, OrderType = OrderType.LMT };
+                Assert.Equal(0, caller.SendOrder(arg).Result.ErrorNo);
+
+                string fill = null;
+                while (fill == null && lines.TryTake(out var line, 5000))
+                    if (line.StartsWith("成交")) fill = line;
+                Assert.Equal("成交 rb2610 Buy Open 3500 2手", fill);
+            }
+            finally
+            {
+                NotifyCommands.Instance.PrintLogMessage -= print;
+                caller.Dispose();
+            }
+        }
+    }
+}

@@ -202,7 +202,7 @@ namespace Flight.TradeCore
         public static Flight.Base.OrderStatus ConvertOrderStatus(string arg, string jysErrNo, string cancelFlag)
         {
             // PartialFilled is the fallback for any code not listed.
-            Flight.Base.OrderStatus init = Flight.Base.OrderStatus.PartialFilled;
+            Flight.Base.OrderStatus init = Flight.Base.OrderStatus.PartialDealed;
             // A cancel flag of "W" takes precedence over both the error number and the normal
             // status codes.
             if (cancelFlag == "W")
@@ -210,10 +210,10 @@ namespace Flight.TradeCore
                 switch (arg)
                 {
                     case "1":
-                        return Flight.Base.OrderStatus.Cancelled;
+                        return Flight.Base.OrderStatus.AllCancelled;
 
                     case "2":
-                        return Flight.Base.OrderStatus.ExchCancelled;
+                        return Flight.Base.OrderStatus.AllCancelled;
                 }
                 return init;
             }
@@ -229,28 +229,28 @@ namespace Flight.TradeCore
 
                 case "1":
                     // "1" and "2" both map to PartialFilled.
-                    return Flight.Base.OrderStatus.PartialFilled;
+                    return Flight.Base.OrderStatus.PartialDealed;
 
                 case "2":
-                    return Flight.Base.OrderStatus.PartialFilled;
+                    return Flight.Base.OrderStatus.PartialDealed;
 
                 case "3":
                     return Flight.Base.OrderStatus.Rejected;
 
                 case "5":
-                    return Flight.Base.OrderStatus.ExchCancelling;
+                    return Flight.Base.OrderStatus.PendingCancel;
 
                 case "6":
-                    return Flight.Base.OrderStatus.Queued;
+                    return Flight.Base.OrderStatus.Inserted;
 
                 case "7":
-                    return Flight.Base.OrderStatus.Cancelled;
+                    return Flight.Base.OrderStatus.AllCancelled;
 
                 case "8":
-                    return Flight.Base.OrderStatus.Cancelled;
+                    return Flight.Base.OrderStatus.AllCancelled;
 
                 case "9":
-                    return Flight.Base.OrderStatus.Init;
+                    return Flight.Base.OrderStatus.New;
             }
             return init;
         }

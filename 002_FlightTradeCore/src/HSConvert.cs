@@ -146,36 +146,36 @@ namespace Flight.TradeCore
         /// </summary>
         public static Flight.Base.OrderStatus GetOrderStatus(string arg)
         {
-            Flight.Base.OrderStatus partCancel = Flight.Base.OrderStatus.Unknow;
+            Flight.Base.OrderStatus partCancel = Flight.Base.OrderStatus.None;
             switch (arg)
             {
                 case "0":
-                    return Flight.Base.OrderStatus.Accepted;
+                    return Flight.Base.OrderStatus.Inserted;
 
                 case "1":
                 case "C":
-                    return Flight.Base.OrderStatus.PartTraded;
+                    return Flight.Base.OrderStatus.PartialDealed;
 
                 case "2":
-                    return Flight.Base.OrderStatus.AllTraded;
+                    return Flight.Base.OrderStatus.AllDealed;
 
                 case "3":
                 case "4":
-                    return Flight.Base.OrderStatus.Canceling;
+                    return Flight.Base.OrderStatus.PendingCancel;
 
                 case "5":
                 case "6":
                     return Flight.Base.OrderStatus.Rejected;
 
                 case "7":
-                    return Flight.Base.OrderStatus.PartCancel;
+                    return Flight.Base.OrderStatus.PartialCancelled;
 
                 case "8":
-                    return Flight.Base.OrderStatus.PartRejected;
+                    return Flight.Base.OrderStatus.Rejected;
 
                 case "9":
                 case "D":
-                    return Flight.Base.OrderStatus.Canceled;
+                    return Flight.Base.OrderStatus.AllCancelled;
             }
             return partCancel;
         }

@@ -493,7 +493,7 @@ namespace Flight.TradeCore
                         var order = ConvertOrderByTrade(info);
                         // From a fill, an order event is raised only when the status is Executed
                         // or Canceled; partial fills raise just the trade event.
-                        if (order.Status == OrderStatus.Executed || order.Status == OrderStatus.Canceled)
+                        if (order.Status == OrderStatus.AllDealed || order.Status == OrderStatus.AllCancelled)
                         {
                             OnOrderChanged?.Invoke(order);
                         }

@@ -152,7 +152,7 @@ namespace Flight.TradeCore
                     waitFor.AddWhole<string>("o" + field.OrderRef, 0, "OK", order.OrderID);
                 }
             }
-            if (order.Status == OrderStatus.Canceled)
+            if (order.Status == OrderStatus.AllCancelled)
             {
                 waitFor.AddWhole<object>("c" + field.OrderSysID, 0, "OK");
             }
@@ -206,14 +206,14 @@ namespace Flight.TradeCore
         /// </summary>
         private static OrderInfo GetOrderInfo(ThostFtdcOrderField field)
         {
-            var status = OrderStatus.Create;
+            var status = OrderStatus.New;
             switch (field.OrderStatus)
             {
-                case '0': status = OrderStatus.Filled; break;
-                case '1': case '2': status = OrderStatus.PartFill; break;
-                case '3': status = OrderStatus.Open; break;
+                case '0': status = OrderStatus.AllDealed; break;
+                case '1': case '2': status = OrderStatus.PartialDealed; break;
+                case '3': status = OrderStatus.Inserted; break;
                 case '4': status = OrderStatus.Rejected; break;
-                case '5': status = OrderStatus.Canceled; break;
+                case '5': status = OrderStatus.AllCancelled; break;
             }
             return new OrderInfo
             {

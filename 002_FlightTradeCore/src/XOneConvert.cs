@@ -203,11 +203,11 @@ namespace Flight.TradeCore
         /// </summary>
         public static OrderStatus ConvertOrderStatus(EnumOrderStatusType arg, EnumOrderSubmitStatusType submit, string orderID)
         {
-            OrderStatus status = OrderStatus.Create;
+            OrderStatus status = OrderStatus.New;
             switch (arg)
             {
                 case ((EnumOrderStatusType)'0'):
-                    status = OrderStatus.Filled;
+                    status = OrderStatus.AllDealed;
                     break;
 
                 // '5' splits on the submit status: '4', '5' or '6' count as Rejected, and every
@@ -219,7 +219,7 @@ namespace Flight.TradeCore
                     }
                     else
                     {
-                        status = OrderStatus.Canceled;
+                        status = OrderStatus.AllCancelled;
                     }
                     break;
 
@@ -228,7 +228,7 @@ namespace Flight.TradeCore
                     break;
 
                 case ((EnumOrderStatusType)'c'):
-                    status = OrderStatus.Started;
+                    status = OrderStatus.New;
                     break;
 
                 // For '3', an empty or blank orderID gives Started. Any other orderID gives
@@ -241,22 +241,22 @@ namespace Flight.TradeCore
                             status = OrderStatus.Rejected;
                             break;
                         }
-                        status = OrderStatus.Create;
+                        status = OrderStatus.New;
                         break;
                     }
-                    status = OrderStatus.Started;
+                    status = OrderStatus.New;
                     break;
 
                 case ((EnumOrderStatusType)'b'):
-                    status = OrderStatus.Sended;
+                    status = OrderStatus.New;
                     break;
 
                 case ((EnumOrderStatusType)'2'):
-                    status = OrderStatus.Canceled;
+                    status = OrderStatus.AllCancelled;
                     break;
 
                 case ((EnumOrderStatusType)'1'):
-                    status = OrderStatus.PartFill;
+                    status = OrderStatus.PartialDealed;
                     break;
 
                 case ((EnumOrderStatusType)'a'):

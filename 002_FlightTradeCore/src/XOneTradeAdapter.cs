@@ -173,7 +173,7 @@ namespace Flight.TradeCore
                     waitFor.AddWhole<string>("o" + field.OrderRef, 0, "OK", order.OrderID);
                 }
             }
-            if (order.Status == OrderStatus.Canceled)
+            if (order.Status == OrderStatus.AllCancelled)
             {
                 waitFor.AddWhole<object>("c" + field.OrderSysID, 0, "OK");
             }

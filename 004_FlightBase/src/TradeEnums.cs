@@ -43,28 +43,11 @@ namespace Flight.Base
         AllCancelled,
         PartialDealed,
         AllDealed,
-        // names the adapters spell differently
-        None = 0, Unknow = 0, Unknown = 0,
-        Open = Inserted, Accepted = Inserted, Active = Inserted, Queued = Inserted, NoTradeQueueing = Inserted, NoTradeQueuing = Inserted,
-        PartCancel = PartialCancelled,
-        Canceled = AllCancelled, Cancelled = AllCancelled, Cancled = AllCancelled, Cancel = AllCancelled, ExchCancelled = AllCancelled,
-        PartiallyFilled = PartialDealed, PartialFilled = PartialDealed, PartFill = PartialDealed, PartTraded = PartialDealed, PartTradedQueueing = PartialDealed, QuotePartialFilled = PartialDealed,
-        Filled = AllDealed, AllTraded = AllDealed, QuoteFilled = AllDealed, Executed = AllDealed,
-        Rejected = 6, PartRejected = Rejected,
-        PendingCancel = 7, Canceling = PendingCancel, Cancelling = PendingCancel, ExchCancelling = PendingCancel,
-        New = 8, PendingNew = New, Pending = New, Sended = New, NotSend = New, Init = New, Create = New, Started = New,
-        UnReported = Inserted,
-        InTrade = Inserted,
-        Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
+        // No second names: the order messages show a status by its name. The commit holds no
+        // value for these:
+        None = 0,
+        Rejected = 6, PendingCancel = 7, New = 8,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
-        PartDealed = PartialDealed, WaitingForOpen = New, Sending = New,
-        // the DIY-arbitrage state machine's names (015)
-        Error = Rejected, PartFilled = PartialDealed, FILLED = AllDealed,
-        // names the order grids and the stock-option board spell
-        CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
-        Submitted = Submit, PendingSubmit = New, AllFilled = AllDealed,
-        Failed = Rejected, // the order board's name
-        Send = New, PartialUncanceled = PartialDealed, // 017's trade widget: an order not yet at the exchange, a part-filled order still queued
     }
 
     /// <summary>

@@ -38,7 +38,7 @@ public class CancelOrderManager : ICancelOrderManagerService
         {
             // Ids are recorded only for accounts already registered by a cancel request, so
             // confirmations for other accounts are dropped.
-            if (_cancelOrdersDic.ContainsKey(account) && order.Status == OrderStatus.Cancel)
+            if (_cancelOrdersDic.ContainsKey(account) && order.Status == OrderStatus.AllCancelled)
             {
                 // 这地方可能会出现竟态错误，cancel的订单Id先发到中台端，委托回报返回客户端，然后客户端撤单回报，CancelOrder()方法里面设置ID
                 using (await _asyncLock.LockAsync())

@@ -43,7 +43,7 @@ namespace Flight.BusinessModule
             Status = SmartTradeStrategyStatusType.IsRunning;
             // Before the first slice the previous one counts as wholly filled, so every release
             // rule lets the first slice go.
-            LastOrderInfo = new OrderInfo { Quantity = 1, Filled = 1, Status = OrderStatus.Filled };
+            LastOrderInfo = new OrderInfo { Quantity = 1, Filled = 1, Status = OrderStatus.AllDealed };
         }
 
         public BrokerAccount BrokerAccount { get; set; }
@@ -143,9 +143,9 @@ namespace Flight.BusinessModule
         protected void CheckLastOrderInfoStatus()
         {
             var last = LastOrderInfo;
-            if (last != null && (last.Status == OrderStatus.Canceled || last.Status == OrderStatus.Rejected))
+            if (last != null && (last.Status == OrderStatus.AllCancelled || last.Status == OrderStatus.Rejected))
             {
-                LastOrderInfo = new OrderInfo { Quantity = 1, Filled = 1, Status = OrderStatus.Filled };
+                LastOrderInfo = new OrderInfo { Quantity = 1, Filled = 1, Status = OrderStatus.AllDealed };
             }
         }
 
@@ -261,14 +261,14 @@ namespace Flight.BusinessModule
             }
             lock (_volumeLock)
             {
-                if (slice.Status == OrderStatus.Filled || slice.Status == OrderStatus.Canceled || slice.Status == OrderStatus.Rejected)
+                if (slice.Status == OrderStatus.AllDealed || slice.Status == OrderStatus.AllCancelled || slice.Status == OrderStatus.Rejected)
                 {
                     return;
                 }
                 _filled += Math.Max(0, order.Filled - slice.Filled);
                 slice.Filled = order.Filled;
                 slice.Status = order.Status;
-                if (order.Status == OrderStatus.Canceled || order.Status == OrderStatus.Rejected)
+                if (order.Status == OrderStatus.AllCancelled || order.Status == OrderStatus.Rejected)
                 {
                     LeftVolume += slice.Quantity - slice.Filled;
                 }

@@ -334,7 +334,7 @@ namespace Flight.BusinessModule
                 return;
             }
             ArbitrageOrderDataChanged?.Invoke(account, strategyID, order);
-            if (order.Status == OrderStatus.Error)
+            if (order.Status == OrderStatus.Rejected)
             {
                 ArbitrageOrderError?.Invoke(account, strategyID, order);
             }

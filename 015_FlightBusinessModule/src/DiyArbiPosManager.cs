@@ -483,7 +483,7 @@ namespace Flight.BusinessModule
         private void Instance_ArbitrageOrderDataChanged(BrokerAccount account, string strategyID, OrderInfo info)
         {
             // Only fills trigger a refresh. A partial fill refreshes too.
-            if (info == null || (info.Status != OrderStatus.AllTraded && info.Status != OrderStatus.PartTradedQueueing))
+            if (info == null || (info.Status != OrderStatus.AllDealed && info.Status != OrderStatus.PartialDealed))
             {
                 return;
             }

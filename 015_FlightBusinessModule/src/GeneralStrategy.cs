@@ -449,7 +449,7 @@ namespace Flight.BusinessModule
             if (info.Symbol != Symbol || _isStoped)
                 return;
             // Any cancelled order for this symbol stops the strategy, whoever cancelled it.
-            if (info.Status == OrderStatus.Canceled)
+            if (info.Status == OrderStatus.AllCancelled)
             {
                 Task.Run(() =>
                 {
@@ -480,7 +480,7 @@ namespace Flight.BusinessModule
         private void InvokeOrderChanged(OrderInfo info)
         {
             AddOrUpdateOrderInfo(info);
-            if (info.Status == OrderStatus.Filled)
+            if (info.Status == OrderStatus.AllDealed)
             {
                 // Only a push that reports Filled counts as a trade.
                 RunningInfo.TradeCount++;
@@ -579,7 +579,7 @@ namespace Flight.BusinessModule
                 Quantity = arg.Quantity,
                 OrderSource = OrderSource.List,
                 OrderID = orderNo,
-                Status = OrderStatus.Open
+                Status = OrderStatus.Inserted
             };
             AddOrUpdateOrderInfo(info, true);
         }
@@ -649,7 +649,7 @@ namespace Flight.BusinessModule
             // Orders still waiting to be opened are skipped, so only orders already at the
             // exchange count.
             var order = OrderInfos.FirstOrDefault(x => x.Symbol == symbol && x.Offset == offset
-            && x.IsOpen() && x.Status != OrderStatus.WaitingForOpen);
+            && x.IsOpen() && x.Status != OrderStatus.New);
             return order;
         }
 

@@ -216,7 +216,7 @@ namespace Flight.BusinessModule
             {
                 // Marked Cancelling locally before the call, so later lookups treat it as no
                 // longer pending.
-                openedOrder.Status = OrderStatus.Cancelling;
+                openedOrder.Status = OrderStatus.PendingCancel;
                 this._openOrderCount--;
                 var res = await AppService.GetService<ITradeCallerService>().CancelOrder(new CancelOrderArg()
                 {

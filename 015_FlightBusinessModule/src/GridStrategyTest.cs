@@ -97,7 +97,7 @@ namespace Flight.BusinessModule
                 var filledOrder = MatchOrderFill(quote);
                 // At most one order fills per quote. Partial fills are neither recorded nor acted
                 // on.
-                if (filledOrder != null && filledOrder.Status == OrderStatus.Filled)
+                if (filledOrder != null && filledOrder.Status == OrderStatus.AllDealed)
                 {
                     RunningInfo.TradeCount++;
                     await CreateTradeInfo(filledOrder, quote);
@@ -125,7 +125,7 @@ namespace Flight.BusinessModule
                 Offset = Offset.Open,
                 Price = config.OpenPrice,
                 Quantity = config.Volume,
-                Status = OrderStatus.Sending,
+                Status = OrderStatus.New,
                 OrderTime = quoteInfo.DateTime,
                 OrderType=config.OrderType,
             };
@@ -147,7 +147,7 @@ namespace Flight.BusinessModule
                 Offset = offset,
                 Price = price,
                 Quantity = vol,
-                Status = OrderStatus.Sending,
+                Status = OrderStatus.New,
             };
             this.SendOrder(order);
         }
@@ -180,11 +180,11 @@ namespace Flight.BusinessModule
                     order.Filled += vol;
                     if (order.Filled >= order.Quantity)
                     {
-                        order.Status = OrderStatus.Filled;
+                        order.Status = OrderStatus.AllDealed;
                     }
                     else
                     {
-                        order.Status = OrderStatus.PartiallyFilled;
+                        order.Status = OrderStatus.PartialDealed;
                     }
                     return order;
                 }
@@ -284,7 +284,7 @@ namespace Flight.BusinessModule
             var order = this._orderList.Find(x => x.Symbol == symbol && x.Offset == Offset.Open && x.IsOpen());
             if (order != null)
             {
-                order.Status = OrderStatus.Cancelled;
+                order.Status = OrderStatus.AllCancelled;
             }
             return true;
         }

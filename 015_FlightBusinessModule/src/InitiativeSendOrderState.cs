@@ -266,7 +266,7 @@ namespace Flight.BusinessModule
                 return;
             }
             // After the wait, an order that is still open and not fully filled is cancelled.
-            if (order.IsOpen() && order.Status != OrderStatus.Filled)
+            if (order.IsOpen() && order.Status != OrderStatus.AllDealed)
             {
                 ApmDiyArbi.AddCount(DiyArbiBusinessType.Order, Strategy.Contract.Name, Strategy.GetApmJson());
                 var ret = await Context.InitiativeCancelOrder("InitiativeRiskControl", order);
@@ -337,7 +337,7 @@ namespace Flight.BusinessModule
                         _followOrderIdList[keyIndex] = order.OrderID;
                     }
                     //可撤单
-                    if (order.Status == OrderStatus.New || order.Status == OrderStatus.PartiallyFilled)
+                    if (order.Status == OrderStatus.New || order.Status == OrderStatus.PartialDealed)
                     {
                         //发起风控
                         if (!_riskAttachOrderIdList.Contains(order.OrderID))
@@ -346,7 +346,7 @@ namespace Flight.BusinessModule
                             StartInitiativeRiskControl(order);
                         }
                     }
-                    if (order.Status == OrderStatus.Filled)
+                    if (order.Status == OrderStatus.AllDealed)
                     {
                         //有成交
                         if (!_followOrderIdList.Contains(order.OrderID))
@@ -395,7 +395,7 @@ namespace Flight.BusinessModule
                             }
                         }
                     }
-                    if (order.Status == OrderStatus.Cancelled)
+                    if (order.Status == OrderStatus.AllCancelled)
                     {
                         //以下FOK单逻辑
                         if (order.Command == OrderCommand.FOK)

@@ -123,7 +123,7 @@ namespace Flight.BusinessModule
                         // before the cancel call; OrderCenter_OrderDataChanged swaps in each newer
                         // OrderInfo under the same key.
                         _orders.TryGetValue(order.OrderID, out OrderInfo odinfo);
-                        if (odinfo.Status == OrderStatus.Canceled)
+                        if (odinfo.Status == OrderStatus.AllCancelled)
                         {
                             break;
                         }

@@ -572,7 +572,7 @@ namespace Flight.BusinessModule
             keepFollowArg.CancelOrderID = orderInfo.OrderID;
 
             // Partial fills also end the chase; the unfilled rest stays working at this price.
-            if (orderInfo.Status == OrderStatus.AllDealed || orderInfo.Status == OrderStatus.PartDealed)
+            if (orderInfo.Status == OrderStatus.AllDealed || orderInfo.Status == OrderStatus.PartialDealed)
             {
                 var msg = $"{orderArg.Symbol}委托报价{price}已成交";
                 keepFollowArg.Result = new ResultInfo(0, "追价成功：\r\n" + msg);

@@ -67,7 +67,7 @@ namespace Flight.BusinessModule
                         case TransactionType.CompleteTransaction:
                             // Unlike the other iceberg strategies, this checks the order status
                             // rather than Quantity minus Filled.
-                            ret = LastOrderInfo.Status == OrderStatus.Filled;
+                            ret = LastOrderInfo.Status == OrderStatus.AllDealed;
                             if (!ret)
                                 CheckLastOrderInfoStatus();
                             break;

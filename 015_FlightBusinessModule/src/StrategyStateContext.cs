@@ -422,7 +422,7 @@ namespace Flight.BusinessModule
                 orderCenter = AppService.TradeDataCenter.GetOrderInfos(this.Strategy.BrokerAccount).Find(r => r.OrderID == ret.Data);
                 // After a failed chase, the strategy ends only if the last order is known and did
                 // not fill.
-                if (orderCenter != null && orderCenter.Status != OrderStatus.Filled)
+                if (orderCenter != null && orderCenter.Status != OrderStatus.AllDealed)
                 {
                     this.EndStateMachine(source, order.Symbol + " 追单失败：" + ret.ErrorMsg);
                 }
@@ -459,7 +459,7 @@ namespace Flight.BusinessModule
                     var orderCenter = AppService.TradeDataCenter.GetOrderInfos(this.Strategy.BrokerAccount).Find(r => r.OrderID == order.OrderID);
                     // A failed cancel ends the strategy only if the order did not fill. A fill
                     // explains why the cancel failed.
-                    if (orderCenter != null && orderCenter.Status != OrderStatus.Filled)
+                    if (orderCenter != null && orderCenter.Status != OrderStatus.AllDealed)
                     {
                         this.EndStateMachine(source, order.Symbol + " 撤单失败：" + retCancel.ErrorMsg);
                     }
@@ -522,7 +522,7 @@ namespace Flight.BusinessModule
                 {
                     LogHelper.Trade.LogError($"{this.Strategy.BrokerAccount} {order.OrderID} {order.Symbol} cancel order error: {retCancel.ErrorMsg}");
                     var orderCenter = AppService.TradeDataCenter.GetOrderInfos(this.Strategy.BrokerAccount).Find(r => r.OrderID == order.OrderID);
-                    if (orderCenter != null && orderCenter.Status != OrderStatus.Filled)
+                    if (orderCenter != null && orderCenter.Status != OrderStatus.AllDealed)
                     {
                         // A failed cancel is returned as an error only when the order did not
                         // fill. If it filled, "ok" with no order ID is returned and nothing is
@@ -550,7 +550,7 @@ namespace Flight.BusinessModule
                 return new ResultInfo<string>(-1, "委托不存在：" + order.OrderID, null);
             }
 
-            if (orderInfo.Status == OrderStatus.Filled)
+            if (orderInfo.Status == OrderStatus.AllDealed)
             {
                 return new ResultInfo<string>(0, "ok", null);
             }
@@ -667,7 +667,7 @@ namespace Flight.BusinessModule
             // A cancel that this module did not request ends the strategy. Exceptions are passive
             // FAK/FOK-style legs on accounts that support them, where automatic cancels are
             // expected.
-            if (order.Status == OrderStatus.Cancelled && !DiyArbiOrderManager.Instance.CancelOrderIds.Contains(order.OrderID))
+            if (order.Status == OrderStatus.AllCancelled && !DiyArbiOrderManager.Instance.CancelOrderIds.Contains(order.OrderID))
             {
                 var leg = this.Strategy.OrderList.Find(r => r.OrderCode.InstrumentId == order.Symbol);
 
@@ -691,7 +691,7 @@ namespace Flight.BusinessModule
             {
                 return;
             }
-            if (order.Status == OrderStatus.Error)
+            if (order.Status == OrderStatus.Rejected)
             {
                 this.EndStateMachine("OrderError", order.Note);
             }
@@ -912,7 +912,7 @@ namespace Flight.BusinessModule
 
             keepFollowArg.CancelOrderID = orderResult.OrderID;
             // A partial fill also ends the chase as a success.
-            if (orderResult.Status == OrderStatus.Filled || orderResult.Status == OrderStatus.PartFilled)
+            if (orderResult.Status == OrderStatus.AllDealed || orderResult.Status == OrderStatus.PartialDealed)
             {
                 var temp = string.Format("{0}委托报价{1}已成交", orderArg.Symbol, price);
                 keepFollowArg.Result = new ResultInfo(0, "追价成功：\r\n" + temp);
@@ -957,13 +957,13 @@ namespace Flight.BusinessModule
                     orderInfos.Add(orderCenter);
 
                     // 先 计算取消的合同数量
-                    var canCanceledAmount = orderInfos.Where(r => r.Status == OrderStatus.Cancelled).Sum(r => r.Quantity - r.Filled);
+                    var canCanceledAmount = orderInfos.Where(r => r.Status == OrderStatus.AllCancelled).Sum(r => r.Quantity - r.Filled);
 
                     // 计算所有未取消的合同数量
-                    legArg.TotalOrdered = orderInfos.Where(r => r.Status == OrderStatus.Sended
-                    || r.Status == OrderStatus.PartFilled
-                    || r.Status == OrderStatus.Filled
-                    || r.Status == OrderStatus.Cancelled).Sum(r => r.Quantity) - canCanceledAmount;
+                    legArg.TotalOrdered = orderInfos.Where(r => r.Status == OrderStatus.New
+                    || r.Status == OrderStatus.PartialDealed
+                    || r.Status == OrderStatus.AllDealed
+                    || r.Status == OrderStatus.AllCancelled).Sum(r => r.Quantity) - canCanceledAmount;
 
                     // The leg's order time is set once, at the first moment it has ordered lots,
                     // and is never moved after that.

@@ -38,7 +38,7 @@ public static class TwoKeyTradeOperate
     {
         if (arg2 == null)
             return;
-        if (arg2.Status != OrderStatus.Cancel)
+        if (arg2.Status != OrderStatus.AllCancelled)
             return;
         try
         {

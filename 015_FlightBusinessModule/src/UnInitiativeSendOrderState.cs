@@ -166,7 +166,7 @@ namespace Flight.BusinessModule
                 return;
             }
 
-            if (order.Status == OrderStatus.FILLED)
+            if (order.Status == OrderStatus.AllDealed)
             {
                 using (await _asyncLockRtnOrder.LockAsync())
                 {

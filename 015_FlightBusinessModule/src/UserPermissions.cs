@@ -160,7 +160,7 @@ namespace Flight.BusinessModule
                     {
                         var infos = AppService.TradeDataCenter.GetOrderInfos(account);
                         // Pending orders of the given account are counted here first.
-                        num += infos.Count(k => k.Status == OrderStatus.Pending);
+                        num += infos.Count(k => k.Status == OrderStatus.New);
                     }
 
                     if (accounts != null)
@@ -175,7 +175,7 @@ namespace Flight.BusinessModule
                                 // are counted.
                                 if (infos != null && o.BrokerAccount != account)
                                 {
-                                    num += infos.Count(k => k.Status == OrderStatus.Pending);
+                                    num += infos.Count(k => k.Status == OrderStatus.New);
                                 }
                             }
                         });

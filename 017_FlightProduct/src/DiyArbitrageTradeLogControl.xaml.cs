@@ -227,7 +227,7 @@ namespace Flight.Product
 			int quantity = info.Quantity;
 			// For partial or full fills the filled amount is shown instead of the ordered amount,
 			// e.g. 10 ordered with 4 filled shows "4手".
-			if (info.Status == OrderStatus.PartiallyFilled || info.Status == OrderStatus.Filled)
+			if (info.Status == OrderStatus.PartialDealed || info.Status == OrderStatus.AllDealed)
 			{
 				quantity = info.Filled;
 			}

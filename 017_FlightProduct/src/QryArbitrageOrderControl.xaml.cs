@@ -239,7 +239,7 @@ namespace Flight.Product
                 // Only cancelled or partially cancelled orders have a cancelled amount, which is
                 // the unfilled rest. For example, 5 ordered and 2 filled gives Canceled 3 and
                 // CanCancel 0.
-                child.Canceled = order.Status == OrderStatus.Cancelled || order.Status == OrderStatus.PartialCanceled ? order.Quantity - order.Filled : 0;
+                child.Canceled = order.Status == OrderStatus.AllCancelled || order.Status == OrderStatus.PartialCancelled ? order.Quantity - order.Filled : 0;
                 //现在策略订单全部可撤
                 child.CanCancel = order.Quantity - order.Filled - child.Canceled;
                 UpdateTotalOrderPrice(orderVM);
@@ -255,7 +255,7 @@ namespace Flight.Product
             if (strategy == null)
                 return;
             //获取已报单的订单委托
-            var orderedVMs = totalOrderVM.Children.FindAll(r => r.Status == OrderStatus.Filled || (r.Status != OrderStatus.Cancelled && r.Status != OrderStatus.PartialCanceled));
+            var orderedVMs = totalOrderVM.Children.FindAll(r => r.Status == OrderStatus.AllDealed || (r.Status != OrderStatus.AllCancelled && r.Status != OrderStatus.PartialCancelled));
             if (orderedVMs == null || !orderedVMs.Any())
                 return;
             var codeVolumes = new Dictionary<string, int>();
@@ -361,7 +361,7 @@ namespace Flight.Product
             };
 
             vm.RowVisibility = GetChildVisibility(parent.IsExpand, vm);
-            vm.Canceled = order.Status == OrderStatus.Cancelled || order.Status == OrderStatus.PartialCanceled ? order.Quantity - order.Filled : 0;
+            vm.Canceled = order.Status == OrderStatus.AllCancelled || order.Status == OrderStatus.PartialCancelled ? order.Quantity - order.Filled : 0;
             return vm;
         }
 
@@ -373,9 +373,9 @@ namespace Flight.Product
             }
             // The cancel-all button is enabled while any leg is still working. With an empty list,
             // the button keeps its current state.
-            var isEnable = _arbitrageOrderVMs.Any(r => r.IsDetail && r.Status != OrderStatus.Cancelled
-                         && r.Status != OrderStatus.Filled
-                         && r.Status != OrderStatus.PartialCanceled);
+            var isEnable = _arbitrageOrderVMs.Any(r => r.IsDetail && r.Status != OrderStatus.AllCancelled
+                         && r.Status != OrderStatus.AllDealed
+                         && r.Status != OrderStatus.PartialCancelled);
             _btnCancelAll.IsEnabled = isEnable;
         }
 
@@ -542,10 +542,10 @@ namespace Flight.Product
 
             // "Open" means any status other than cancelled, filled or partially cancelled. The
             // Filled filter also shows partially filled legs.
-            if ((_filterType == FilterType.IsOpen && childVm.Status != OrderStatus.Cancelled
-                  && childVm.Status != OrderStatus.Filled && childVm.Status != OrderStatus.PartialCanceled)
-                                          || (_filterType == FilterType.Canceled && childVm.Status == OrderStatus.Cancelled)
-                                          || (_filterType == FilterType.Filled && (childVm.Status == OrderStatus.Filled || childVm.Status == OrderStatus.PartialFilled)))
+            if ((_filterType == FilterType.IsOpen && childVm.Status != OrderStatus.AllCancelled
+                  && childVm.Status != OrderStatus.AllDealed && childVm.Status != OrderStatus.PartialCancelled)
+                                          || (_filterType == FilterType.Canceled && childVm.Status == OrderStatus.AllCancelled)
+                                          || (_filterType == FilterType.Filled && (childVm.Status == OrderStatus.AllDealed || childVm.Status == OrderStatus.PartialDealed)))
             {
                 return Visibility.Visible;
             }

@@ -214,7 +214,7 @@ namespace Flight.Product
         {
             // Orders that are confirmed, fully filled or cancelled are rejected before any
             // settings are read.
-            if (order.Status == OrderStatus.OrderConfirm || order.Status == OrderStatus.AllFilled || order.Status == OrderStatus.Cancled)
+            if (order.Status == OrderStatus.Inserted || order.Status == OrderStatus.AllDealed || order.Status == OrderStatus.AllCancelled)
             {
                 MessageTipWindowShow.GlobalTipShow("当前委托状态不支持连续追", TipIconKeys.Fail, null, 3);
                 return;

@@ -837,11 +837,11 @@ namespace Flight.Product
                 }
                 if (_filter == FilterType.Canceled)
                 {
-                    return o.Status == OrderStatus.CancelComplete && isSysbol; 
+                    return o.Status == OrderStatus.AllCancelled && isSysbol; 
                 }
                 if (_filter == FilterType.Filled)
                 {
-                    return o.Status == OrderStatus.Filled && isSysbol; 
+                    return o.Status == OrderStatus.AllDealed && isSysbol; 
                 }
                 return isSysbol;
             });
@@ -910,7 +910,7 @@ namespace Flight.Product
                         // already had.
                         if (collection.IsOpen() && collection.Filled > 0 && (collection.Quantity - collection.Filled) > 0)
                         {
-                            collection.Status = OrderStatus.PartiallyFilled;
+                            collection.Status = OrderStatus.PartialDealed;
                         }
                         // A merged row takes its ID fields from the first child only, so they are
                         // cleared and BuildRow falls back to ParentOrderID for the 编号 cell. That
@@ -959,7 +959,7 @@ namespace Flight.Product
             lock (objLock)
             {
                 DataRow changedRow = null;
-                if (orderInfo.Status == OrderStatus.PendingNew)
+                if (orderInfo.Status == OrderStatus.New)
                 {
                     // A PendingNew order has no OrderID yet, so it always goes in as a new top row
                     // and is never matched against existing rows.
@@ -1014,12 +1014,12 @@ namespace Flight.Product
             row["委托量"] = new RowValue(data.Quantity.ToString(), brushKey);
             // Cancelled and PendingNew orders have nothing left to cancel. For every other status
             // the cancelable amount is Quantity minus Filled, for example 10 minus 3 gives 7.
-            int CancelableQuantity = data.Status == OrderStatus.CancelComplete || data.Status == OrderStatus.PendingNew ? 0 : data.Quantity - data.Filled;
+            int CancelableQuantity = data.Status == OrderStatus.AllCancelled || data.Status == OrderStatus.New ? 0 : data.Quantity - data.Filled;
             row["可撤"] = new RowValue(CancelableQuantity.ToString(), brushKey);
             row["已成交"] = new RowValue(data.Filled.ToString(), brushKey);
             // This is the mirror of the cancelable column. Cancelled and PendingNew orders show
             // Quantity minus Filled as cancelled, and all other orders show 0.
-            int m_CancelableQuantity = data.Status == OrderStatus.CancelComplete || data.Status == OrderStatus.PendingNew ? data.Quantity - data.Filled : 0;
+            int m_CancelableQuantity = data.Status == OrderStatus.AllCancelled || data.Status == OrderStatus.New ? data.Quantity - data.Filled : 0;
             row["已撤单"] = new RowValue(m_CancelableQuantity.ToString(), brushKey);
             row["主场号"] = new RowValue(data.ConfirmID, brushKey);
             row["投保"] = new RowValue(data.HedgeFlag.GetEnumDescription(), brushKey);

@@ -830,12 +830,12 @@ namespace Flight.Product
 
                 if (_filter == FilterType.Canceled)
                 {
-                    return o.Status == OrderStatus.Canceled && o.ProductClass == _productClass;
+                    return o.Status == OrderStatus.AllCancelled && o.ProductClass == _productClass;
                 }
 
                 if (_filter == FilterType.Filled)
                 {
-                    return o.Status == OrderStatus.Completed && o.ProductClass == _productClass;
+                    return o.Status == OrderStatus.AllDealed && o.ProductClass == _productClass;
                 }
 
                 return o.ProductClass == _productClass;
@@ -907,7 +907,7 @@ namespace Flight.Product
                         //挂单且部分成交，状态要显示成部分成交
                         if (orderInfo.IsOpen() && orderInfo.Filled > 0 && (orderInfo.Quantity - orderInfo.Filled > 0))
                         {
-                            orderInfo.Status = OrderStatus.PartialFilled;
+                            orderInfo.Status = OrderStatus.PartialDealed;
                         }
                         // The merged row stands for several orders, so its own IDs and account are
                         // blanked. BuildRow then shows the parent ID in the 编号 and 单号 columns.
@@ -945,7 +945,7 @@ namespace Flight.Product
                 DataRow row = null;
                 // A new pending order goes to the top of both the list and the table, which
                 // assumes list index and row index stay aligned.
-                if (orderInfo.Status == OrderStatus.PendingNew)
+                if (orderInfo.Status == OrderStatus.New)
                 {
                     _orderInfos.Insert(0, orderInfo);
                     row = dataTable.NewRow();
@@ -1013,7 +1013,7 @@ namespace Flight.Product
             row["委托量"] = new RowValue(data.Quantity.ToString(), key);
             // Canceled and PendingNew orders count 0 as cancellable; other statuses count the
             // unfilled remainder. For example, 10 ordered with 3 filled gives 7.
-            int canceleAbleNum = data.Status == OrderStatus.Canceled || data.Status == OrderStatus.PendingNew ? 0 : data.Quantity - data.Filled;
+            int canceleAbleNum = data.Status == OrderStatus.AllCancelled || data.Status == OrderStatus.New ? 0 : data.Quantity - data.Filled;
             row["可撤"] = new RowValue(canceleAbleNum.ToString(), key);
             // Unlike 可撤, this column always shows quantity minus filled, whatever the status.
             row["撤单数量"] = new RowValue((data.Quantity - data.Filled).ToString(), key);
@@ -1022,7 +1022,7 @@ namespace Flight.Product
             // This is the mirror of the cancellable count. Canceled and PendingNew orders show the
             // unfilled remainder as cancelled, and all others show 0. For example, a canceled
             // order of 10 with 3 filled shows 7.
-            int canceledNum = data.Status == OrderStatus.Canceled || data.Status == OrderStatus.PendingNew ? data.Quantity - data.Filled : 0;
+            int canceledNum = data.Status == OrderStatus.AllCancelled || data.Status == OrderStatus.New ? data.Quantity - data.Filled : 0;
             row["已撤单"] = new RowValue(canceledNum.ToString(), key);
             row["主场号"] = new RowValue(data.ConfirmID, key);
             row["投保"] = new RowValue(data.HedgeFlag.GetEnumDescription(), key);

@@ -199,16 +199,16 @@ internal class StockOptionTradeWidget : Widget, IDisposable
             return;
         // Pending and partial states raise no notice; only final outcomes and any status not
         // listed below do.
-        if (data.Status == OrderStatus.UnKnow || data.Status == OrderStatus.PartialReported || data.Status == OrderStatus.Reported)
+        if (data.Status == OrderStatus.None || data.Status == OrderStatus.Inserted || data.Status == OrderStatus.Inserted)
         {
             return;
         }
         // Any status not handled below falls through to the "委托成功" notice.
-        if (data.Status == OrderStatus.PartiallyCompleted || data.Status == OrderStatus.Submitted || data.Status == OrderStatus.PendingSubmit)
+        if (data.Status == OrderStatus.PartialDealed || data.Status == OrderStatus.Submit || data.Status == OrderStatus.New)
         {
             return;
         }
-        if (data.Status == OrderStatus.Failed)
+        if (data.Status == OrderStatus.Rejected)
         {
             MessageTip.SetError("委托失败", data.Note, account);
             return;
@@ -218,7 +218,7 @@ internal class StockOptionTradeWidget : Widget, IDisposable
             MessageTip.SetSuccess("撤单失败", data.Note, account);
             return;
         }
-        if (data.Status == OrderStatus.Canceled)
+        if (data.Status == OrderStatus.AllCancelled)
         {
             // Cancel notices are raised on the UI thread and suppressed while smart trading is
             // open.

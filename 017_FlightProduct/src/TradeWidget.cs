@@ -201,18 +201,18 @@ namespace Flight.Product
             if (data == null)
                 return;
             // Orders still being placed produce no notice.
-            if (data.Status == OrderStatus.Init ||
-                data.Status == OrderStatus.Create ||
-                data.Status == OrderStatus.Send)
+            if (data.Status == OrderStatus.New ||
+                data.Status == OrderStatus.New ||
+                data.Status == OrderStatus.New)
                 return;
             // Partial and full fills return here; the notice for them comes from the transaction
             // event (TradeChangeHandle).
-            if (data.Status == OrderStatus.PartialFilled ||
-                data.Status == OrderStatus.PartialUncanceled ||
-                data.Status == OrderStatus.AllFilled)
+            if (data.Status == OrderStatus.PartialDealed ||
+                data.Status == OrderStatus.PartialDealed ||
+                data.Status == OrderStatus.AllDealed)
                 return;
             // Every status not handled above falls into the final else and is shown as "委托成功".
-            if (data.Status == OrderStatus.Failed)
+            if (data.Status == OrderStatus.Rejected)
             {
                 MessageTip.SetError("委托失败", data.Note, account);
             }
@@ -220,7 +220,7 @@ namespace Flight.Product
             {
                 MessageTip.SetSuccess("撤单失败", data.Note, account);
             }
-            else if (data.Status == OrderStatus.Canceled)
+            else if (data.Status == OrderStatus.AllCancelled)
             {
                 // The cancel and fill notices run on the UI dispatcher and are skipped while smart
                 // trading is open. If there is no current Application or dispatcher, the notice is

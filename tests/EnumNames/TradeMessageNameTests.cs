@@ -3,21 +3,22 @@ using Ctp.Core;
 using Flight.Base;
 using Flight.Sdk;
 using Flight.TradeCenter;
+using Flight.TradeCenter.DataCenter;
 using Xunit;
 
 namespace Tests.EnumNames
 {
     /// <summary>
-    /// 003's TradeCaller tells the user of a fill in a line that names the side and the offset
-    /// (GetEnumDescription, which for these enums is the value's name), so each must have one name:
-    /// with second names a buy to open showed as "buy OPEN" or "Long 开仓".
+    /// 003's TradeCaller and OrderDataCenter tell the user of an order and its fill in lines that
+    /// name the status, side and offset (GetEnumDescription, which for these enums is the value's
+    /// name), so each must have one name: with second names they read "Reported ... buy OPEN".
     /// </summary>
     public class TradeMessageNameTests
     {
         private const string Address = "tcp://127.0.0.1:41851";
 
         [Fact]
-        public void AFillIsReportedWithItsSideAndOffsetByName()
+        public void AnOrderAndItsFillAreReportedWithStatusSideAndOffsetByName()
         {
             CtpBroker.Serve(Address).AddInvestor("9999", "8851", "pw1", 1000000);
             var account = new BrokerAccount("C1", 1, "8851");
@@ -34,13 +35,15 @@ namespace Tests.EnumNames
                     BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
                 };
                 Assert.Equal(0, caller.Init().Result.ErrorNo);
+                new OrderDataCenter().Register(caller).Wait();
                 var arg = new SendOrderArg { Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 3500, Quantity = 2, OrderType = OrderType.LMT };
                 Assert.Equal(0, caller.SendOrder(arg).Result.ErrorNo);
 
-                string fill = null;
-                while (fill == null && lines.TryTake(out var line, 5000))
-                    if (line.StartsWith("成交")) fill = line;
-                Assert.Equal("成交 rb2610 Buy Open 3500 2手", fill);
+                var seen = new List<string>();
+                while (!seen.Contains("成交 rb2610 Buy Open 3500 2手") && lines.TryTake(out var line, 5000))
+                    seen.Add(line);
+                Assert.Contains("成交 rb2610 Buy Open 3500 2手", seen);
+                Assert.Contains("Inserted rb2610 Buy Open 3500 2手", seen);
             }
             finally
             {

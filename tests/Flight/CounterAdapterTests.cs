@@ -23,7 +23,7 @@ public class CounterAdapterTests
 
         var filled = adapter.SendOrder(Order(OrderSide.Buy, Offset.Open, 3600, 2));
         Assert.Equal(0, filled.ErrorNo);
-        Assert.Equal(OrderStatus.Filled, Reports.Next(orders, o => o.OrderID == filled.Data && o.Status == OrderStatus.Filled).Status);
+        Assert.Equal(OrderStatus.AllDealed, Reports.Next(orders, o => o.OrderID == filled.Data && o.Status == OrderStatus.AllDealed).Status);
         Assert.Equal(filled.Data, Reports.Next(trades, t => true).OrderID);
         var position = Assert.Single(adapter.GetPositionInfo(false).Data);
         Assert.Equal(PosSide.Long, position.PosSide);
@@ -32,7 +32,7 @@ public class CounterAdapterTests
 
         var resting = adapter.SendOrder(Order(OrderSide.Buy, Offset.Open, 3000, 1));
         Assert.Equal(0, adapter.CancelOrder(new CancelOrderArg { OrderID = resting.Data, Symbol = "rb2610", Exchange = Exchange_F.SHFE }).ErrorNo);
-        Assert.Contains(adapter.GetOrderInfo().Data, o => o.OrderID == resting.Data && o.Status == OrderStatus.Canceled);
+        Assert.Contains(adapter.GetOrderInfo().Data, o => o.OrderID == resting.Data && o.Status == OrderStatus.AllCancelled);
         Assert.True(adapter.CancelOrder(new CancelOrderArg { OrderID = resting.Data, Symbol = "rb2610", Exchange = Exchange_F.SHFE }).IsError);
 
         var refused = adapter.SendOrder(Order(OrderSide.Sell, Offset.Close, 3500, 5));

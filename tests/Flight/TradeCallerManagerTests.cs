@@ -49,7 +49,7 @@ public class TradeCallerManagerTests
             orders.ForEach(o => o.BrokerAccount = account);
 
             Assert.Equal(0, CancelOrderManager.Instance.CancelAllAsync(orders).Result.ErrorNo);
-            Assert.True(SpinWait.SpinUntil(() => caller.GetOrderInfo().Result.Data.FindAll(o => ids.Contains(o.OrderID)).All(o => o.Status == OrderStatus.Canceled), 5000));
+            Assert.True(SpinWait.SpinUntil(() => caller.GetOrderInfo().Result.Data.FindAll(o => ids.Contains(o.OrderID)).All(o => o.Status == OrderStatus.AllCancelled), 5000));
             Assert.Equal(-1, CancelOrderManager.Instance.CancelAllAsync(new List<OrderInfo>()).Result.ErrorNo);
         }
         finally

@@ -47,7 +47,7 @@ public class TradeCallerTests
 
         var filled = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3500, 2)).Result;
         Assert.Equal(0, filled.ErrorNo);
-        WaitForOrder(caller, filled.Data, OrderStatus.Filled);
+        WaitForOrder(caller, filled.Data, OrderStatus.AllDealed);
         Assert.Equal(2, Assert.Single(caller.GetPositionInfo(false).Result.Data).Position);
         Assert.Equal(3500 * 2 * 10 * 0.1, caller.GetAssestInfo().Result.Data.Margin, 6);
         Assert.Equal(filled.Data, Assert.Single(caller.GetTransactionInfo().Result.Data).OrderID);
@@ -55,7 +55,7 @@ public class TradeCallerTests
         var resting = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3000, 1)).Result;
         Assert.Equal(0, resting.ErrorNo);
         Assert.Equal(0, caller.CancelOrder(new CancelOrderArg { OrderID = resting.Data, Symbol = "rb2610", Exchange = Exchange_F.SHFE }).Result.ErrorNo);
-        WaitForOrder(caller, resting.Data, OrderStatus.Canceled);
+        WaitForOrder(caller, resting.Data, OrderStatus.AllCancelled);
 
         // Closing more than is held: the broker refuses it and the position stays.
         Assert.True(caller.SendOrder(Order(OrderSide.Sell, Offset.CloseToday, 3500, 5)).Result.IsError);

@@ -96,11 +96,11 @@ public class CtpAdapterTests
         Assert.Equal(0, sent.ErrorNo);
         Assert.EndsWith("-SHFE", sent.Data);
         var queued = Reports.Next(orders, o => o.OrderID == sent.Data);
-        Assert.Equal(OrderStatus.Open, queued.Status);
+        Assert.Equal(OrderStatus.Inserted, queued.Status);
         Assert.Equal(OrderSource.Local, queued.OrderSource);
 
         Assert.Equal(0, adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "rb2610", Exchange = Exchange_F.SHFE }).ErrorNo);
-        Assert.Equal(OrderStatus.Canceled, Reports.Next(orders, o => o.OrderID == sent.Data && o.Status != OrderStatus.Open).Status);
+        Assert.Equal(OrderStatus.AllCancelled, Reports.Next(orders, o => o.OrderID == sent.Data && o.Status != OrderStatus.Inserted).Status);
 
         var unknown = adapter.CancelOrder(new CancelOrderArg { OrderID = "99999-SHFE", Symbol = "rb2610", Exchange = Exchange_F.SHFE });
         Assert.Equal(-1, unknown.ErrorNo);
@@ -113,7 +113,7 @@ public class CtpAdapterTests
         var adapter = LoggedIn(NewInvestor());
         var sent = adapter.SendOrder(Order("rb2610", OrderSide.Buy, Offset.Open, 3500, 3));
         Assert.Equal(0, sent.ErrorNo);
-        Assert.Equal(OrderStatus.Filled, Reports.Next(orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Filled).Status);
+        Assert.Equal(OrderStatus.AllDealed, Reports.Next(orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllDealed).Status);
         Assert.True(trades.TryTake(out var fill, 5000));
         Assert.Equal(sent.Data, fill.OrderID);
         Assert.Equal(3, fill.Volume);
@@ -196,7 +196,7 @@ public class CtpAdapterTests
         var adapter = LoggedIn(NewInvestor());
         var bought = adapter.SendOrder(new SendOrderArg { Symbol = "m2609-C-3000", Exchange = Exchange_F.DCE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 80, Quantity = 2, OrderType = OrderType.Limit });
         Assert.Equal(0, bought.ErrorNo);
-        Reports.Next(orders, o => o.OrderID == bought.Data && o.Status == OrderStatus.Filled);
+        Reports.Next(orders, o => o.OrderID == bought.Data && o.Status == OrderStatus.AllDealed);
 
         var exec = new SendExecOrderArg { Symbol = "m2609-C-3000", Exchange = Exchange_F.DCE, Quantity = 2, Offset = Offset.Close, ActionType = ActionType.Execute, PosSide = PosSide.Long };
         var execID = adapter.SendExecOrder(exec);

@@ -85,7 +85,7 @@ public class FixTradeAdapterTests : IDisposable
         var cancel = _adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "IF2612", Exchange = Exchange_F.CFFEX });
 
         Assert.False(cancel.IsError, cancel.ErrorMsg);
-        var cancelled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Cancelled);
+        var cancelled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllCancelled);
         Assert.Equal(4000.2, cancelled.Price);
         Assert.True(_adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "IF2612", Exchange = Exchange_F.CFFEX }).IsError);
     }
@@ -101,7 +101,7 @@ public class FixTradeAdapterTests : IDisposable
         var asset = _adapter.GetAssestInfo();
 
         Assert.Equal(OrderSource.U, orders.Data.Single(o => o.OrderID == sent.Data).OrderSource);
-        Assert.Equal(OrderStatus.Queued, orders.Data.Single().Status);
+        Assert.Equal(OrderStatus.Inserted, orders.Data.Single().Status);
         Assert.Equal(1000000 - 4000.2 * 0.1, asset.Data.Available, 6);
     }
 

@@ -77,7 +77,7 @@ public class UfxTradeAdapterTests : IDisposable
         var sent = _adapter.SendOrder(Order(OrderType.Market));
 
         Assert.False(sent.IsError, sent.ErrorMsg);
-        var filled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllTraded);
+        var filled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllDealed);
         Assert.Equal(2, filled.Filled);
         var trade = Reports.Next(_trades, t => t.OrderID == sent.Data);
         Assert.Equal(2, trade.Volume);
@@ -90,13 +90,13 @@ public class UfxTradeAdapterTests : IDisposable
     {
         Login(NewAccount(), "111111");
         var sent = _adapter.SendOrder(Order(OrderType.Limit));
-        Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Accepted);
+        Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Inserted);
 
         var cancel = _adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "rb2612", Exchange = Exchange_F.SHFE });
 
         Assert.False(cancel.IsError, cancel.ErrorMsg);
-        Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Canceled);
-        Assert.Equal(OrderStatus.Canceled, _adapter.GetOrderInfo().Data.Single().Status);
+        Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllCancelled);
+        Assert.Equal(OrderStatus.AllCancelled, _adapter.GetOrderInfo().Data.Single().Status);
         Assert.True(_adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "rb2612", Exchange = Exchange_F.SHFE }).IsError);
         Assert.True(_adapter.CancelOrder(new CancelOrderArg { OrderID = "99999", Symbol = "rb2612", Exchange = Exchange_F.SHFE }).IsError);
     }

@@ -382,17 +382,17 @@ namespace Flight.TradeCore.Ctp
         public static OrderStatus ConvertOrderStatus(EnumOrderStatusType arg, EnumOrderSubmitStatusType submit)
         {
             // Status values without a case stay Open.
-            OrderStatus orderStatus = OrderStatus.Open;
+            OrderStatus orderStatus = OrderStatus.Inserted;
             switch (arg)
             {
                 case EnumOrderStatusType.AllTraded:
-                    orderStatus = OrderStatus.Filled;
+                    orderStatus = OrderStatus.AllDealed;
                     break;
                 case EnumOrderStatusType.Canceled:
                     if (submit == EnumOrderSubmitStatusType.InsertRejected || submit == EnumOrderSubmitStatusType.CancelRejected || submit == EnumOrderSubmitStatusType.ModifyRejected)
                         orderStatus = OrderStatus.Rejected;
                     else
-                        orderStatus = OrderStatus.Canceled;
+                        orderStatus = OrderStatus.AllCancelled;
                     break;
                 // The order is neither queued nor traded, which here means the exchange did not
                 // accept it.
@@ -407,7 +407,7 @@ namespace Flight.TradeCore.Ctp
                     if (submit == EnumOrderSubmitStatusType.CancelSubmitted)
                         orderStatus = OrderStatus.PendingCancel;
                     else
-                        orderStatus = OrderStatus.Open;
+                        orderStatus = OrderStatus.Inserted;
                     break;
                 case EnumOrderStatusType.NotTouched:
                     orderStatus = OrderStatus.None;
@@ -415,10 +415,10 @@ namespace Flight.TradeCore.Ctp
                 case EnumOrderStatusType.PartTradedNotQueueing:
                     // The order is off the book after a partial fill, so the unfilled rest is
                     // treated as canceled. Filled keeps the traded volume.
-                    orderStatus = OrderStatus.Canceled;
+                    orderStatus = OrderStatus.AllCancelled;
                     break;
                 case EnumOrderStatusType.PartTradedQueueing:
-                    orderStatus = OrderStatus.PartiallyFilled;
+                    orderStatus = OrderStatus.PartialDealed;
                     break;
                 case EnumOrderStatusType.Unknown:
                     // The status is not yet known but the insert was sent, so it counts as New.
@@ -426,7 +426,7 @@ namespace Flight.TradeCore.Ctp
                     if (submit == EnumOrderSubmitStatusType.InsertSubmitted)
                         orderStatus = OrderStatus.New;
                     else
-                        orderStatus = OrderStatus.Unknow;
+                        orderStatus = OrderStatus.None;
                     break;
             }
             return orderStatus;
@@ -639,7 +639,7 @@ namespace Flight.TradeCore.Ctp
             orderInfo.Status = ConvertOrderStatus((EnumOrderStatusType)data.OrderStatus, (EnumOrderSubmitStatusType)data.OrderSubmitStatus);
             if (orderInfo.Status == OrderStatus.New && !string.IsNullOrEmpty(orderInfo.OrderID))
             {
-                orderInfo.Status = OrderStatus.Open;
+                orderInfo.Status = OrderStatus.Inserted;
             }
             orderInfo.Note = data.StatusMsg;
             orderInfo.ReportID = data.FrontID.ToString() + data.SessionID.ToString() + data.OrderRef;

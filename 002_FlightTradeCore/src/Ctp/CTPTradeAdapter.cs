@@ -2588,7 +2588,7 @@ namespace Flight.TradeCore.Ctp
             {
                 // A pending SendOrder is settled by this session's first report that carries an
                 // exchange order ID or shows the order filled.
-                if ((order.Status == OrderStatus.UnReported && !string.IsNullOrEmpty(order.OrderID)) || order.Status == OrderStatus.Filled)
+                if ((order.Status == OrderStatus.Inserted && !string.IsNullOrEmpty(order.OrderID)) || order.Status == OrderStatus.AllDealed)
                 {
                     waitFor.AddWhole<string>(rtnOrder.RequestID.ToString(), 0, "OK", order.OrderID);
                     if (_parentOrderDict.TryGetValue(rtnOrder.RequestID.ToString(), out string parentOrderId))

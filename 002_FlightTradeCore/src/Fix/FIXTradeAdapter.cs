@@ -1637,7 +1637,7 @@ namespace Flight.TradeCore.Fix
                 // Only rejected and cancelled orders get a note: the counter's result text when
                 // present, otherwise field 1030.
                 if (item.Status == OrderStatus.Rejected ||
-                  item.Status == OrderStatus.Cancel)
+                  item.Status == OrderStatus.AllCancelled)
                 {
                     item.Note = string.IsNullOrEmpty(cljg) ? wtxh : cljg;
                 }
@@ -2715,7 +2715,7 @@ namespace Flight.TradeCore.Fix
                 // fresh full query whose local number matches; trade code and exchange are not
                 // compared. This makes a synchronous counter query inside the callback for every
                 // cancelled order in the push.
-                if (item.Status == OrderStatus.Cancel)
+                if (item.Status == OrderStatus.AllCancelled)
                 {
                     var retQueryTrade = this.GetOrderInfo();
                     if (!retQueryTrade.IsError && retQueryTrade.Data != null && callBack.Data.Any())

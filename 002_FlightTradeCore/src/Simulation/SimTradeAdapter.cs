@@ -219,7 +219,7 @@ namespace Flight.TradeCore.Simulation
                         // The order first appeared already in a final state, so subscribers never
                         // saw it working. A copy with status InTrade and Filled 0 is emitted first
                         // so listeners receive an open state before the terminal one.
-                        if (order.Status == OrderStatus.Canceled || order.Status == OrderStatus.Filled)//撤销或全部成交
+                        if (order.Status == OrderStatus.AllCancelled || order.Status == OrderStatus.AllDealed)//撤销或全部成交
                         {
                             var tempOrder = new OrderInfo()
                             {
@@ -233,7 +233,7 @@ namespace Flight.TradeCore.Simulation
                                 OrderType = order.OrderType,
                                 OrderTime = order.OrderTime,
                                 ConfirmID = order.ConfirmID,
-                                Status = OrderStatus.InTrade,
+                                Status = OrderStatus.Inserted,
                                 Filled = 0
                             };
                             tempRets.Add(tempOrder);
@@ -257,14 +257,14 @@ namespace Flight.TradeCore.Simulation
             }
             // Events are raised outside the lock so a handler that queries orders again cannot
             // deadlock on _orderLock. Only non-final states go out through OnOrderChanged.
-            tempRets.FindAll(x => x.Status != OrderStatus.Filled && x.Status != OrderStatus.Canceled).ForEach(x =>
+            tempRets.FindAll(x => x.Status != OrderStatus.AllDealed && x.Status != OrderStatus.AllCancelled).ForEach(x =>
             {
                 OnOrderChanged?.Invoke(x);
             });
 
             // Filled and cancelled orders are not pushed as order changes. Instead, their fills
             // are looked up, since a cancelled order may still carry partial executions.
-            var filledOrders = tempRets.FindAll(x => x.Status == OrderStatus.Filled || x.Status == OrderStatus.Canceled);
+            var filledOrders = tempRets.FindAll(x => x.Status == OrderStatus.AllDealed || x.Status == OrderStatus.AllCancelled);
             if (filledOrders.Count > 0)
             {
                 // The trade query blocks for up to 5000 ms, so it runs on the thread pool to keep

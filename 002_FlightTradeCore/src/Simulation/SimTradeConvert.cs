@@ -399,19 +399,19 @@ namespace Flight.TradeCore.Simulation
 
             if (value == "OrderStatusType_ALL_TRADED")
             {
-                status = OrderStatus.QuoteFilled;
+                status = OrderStatus.AllDealed;
             }
             else if (value == "OrderStatusType_PART_TRADED")
             {
-                status = OrderStatus.QuotePartialFilled;
+                status = OrderStatus.PartialDealed;
             }
             else if (value == "OrderStatusType_INIT")
             {
-                status = OrderStatus.Pending;
+                status = OrderStatus.New;
             }
             else if (value == "OrderStatusType_PROCESSING")
             {
-                status = OrderStatus.PendingNew;
+                status = OrderStatus.New;
             }
             else if (value == "OrderStatusType_READY")
             {
@@ -423,7 +423,7 @@ namespace Flight.TradeCore.Simulation
             }
             else if (value == "OrderStatusType_PART_CANCELLED")
             {
-                status = OrderStatus.Cancelled;
+                status = OrderStatus.AllCancelled;
             }
             else if (value == "OrderStatusType_ALL_CANCELLED" || value == "OrderStatusType_INTERNAL_CANCELLED")
             {
@@ -435,23 +435,23 @@ namespace Flight.TradeCore.Simulation
                 }
                 else
                 {
-                    status = OrderStatus.Cancelled;
+                    status = OrderStatus.AllCancelled;
                 }
             }
             else if (value == "OrderStatusType_NotTouched")
             {
-                status = OrderStatus.Pending;
+                status = OrderStatus.New;
             }
             else if (value == "OrderStatusType_Touched")
             {
-                status = OrderStatus.PendingNew;
+                status = OrderStatus.New;
             }
             else if (value == "OrderStatusType_Unknown")
             {
                 // Unknown status counts as PendingNew only while the submit status is "0".
                 if (submitStatus == "0")
                 {
-                    status = OrderStatus.PendingNew;
+                    status = OrderStatus.New;
                 }
                 else
                 {

@@ -856,7 +856,7 @@ namespace Flight.TradeCore.UFX
             info.Status = HSConvert.GetOrderStatus(item.GetValueOrDefault("entrust_status", string.Empty).SafeToString());
             // Note carries the counter's error_message only for NotSend orders; all others get an
             // empty note.
-            if (info.Status == OrderStatus.NotSend)
+            if (info.Status == OrderStatus.New)
             {
                 info.Note = item.GetValueOrDefault("error_message", string.Empty).SafeToString();
             }
@@ -1357,7 +1357,7 @@ namespace Flight.TradeCore.UFX
                         OrderType = arg.OrderType,
                         OrderTime = DateTime.Now,
                         Filled = 0,
-                        Status = OrderStatus.NoTradeQueuing,
+                        Status = OrderStatus.Inserted,
                         HedgeFlag = arg.HedgeFlag,
                         SessionID = LoginInfo.SessionID,
                         OrderSource = OrderSource.Local,
@@ -1404,7 +1404,7 @@ namespace Flight.TradeCore.UFX
                         Symbol = arg.Symbol,
                         Exchange = arg.Exchange,
                         OrderTime = DateTime.Now,
-                        Status = OrderStatus.Cancled,
+                        Status = OrderStatus.AllCancelled,
                         SessionID = LoginInfo.SessionID,
                         OrderSource = OrderSource.Local,
                     };

@@ -581,7 +581,7 @@ namespace Flight.Product.TradeToolBar
                 case OpenOrderRightType.KeepFollow:
                     // Continuous follow is refused for orders in the unknown,
                     // queueing-without-trade or rejected states.
-                    if (order.Status == OrderStatus.Unknown || order.Status == OrderStatus.NoTradeQueueing || order.Status == OrderStatus.Rejected)
+                    if (order.Status == OrderStatus.None || order.Status == OrderStatus.Inserted || order.Status == OrderStatus.Rejected)
                     {
                         MessageTipWindowShow.GlobalTipShow("当前委托状态不支持连续追", "GeometryGroup.Warning");
                         return;

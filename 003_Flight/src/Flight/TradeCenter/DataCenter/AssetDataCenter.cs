@@ -286,7 +286,7 @@ namespace Flight.TradeCenter.DataCenter
         private async void OnEffectOrderChanged(BrokerAccount account, OrderInfo obj)
         {
             // These states do not change funds, so no query is made.
-            if (obj.Status == OrderStatus.Reject || obj.Status == OrderStatus.Wait || obj.Status == OrderStatus.New || obj.Status == OrderStatus.Expired)
+            if (obj.Status == OrderStatus.Rejected || obj.Status == OrderStatus.Wait || obj.Status == OrderStatus.New || obj.Status == OrderStatus.Expired)
             {
                 return;
             }
@@ -317,12 +317,12 @@ namespace Flight.TradeCenter.DataCenter
                 await Request(account, aid.InstrumentId + " " + nameof(OnEffectOrderChanged));
                 return;
             }
-            if (obj.Status == OrderStatus.Accepted)
+            if (obj.Status == OrderStatus.Inserted)
             {
                 await UpdateAssetWhenAccepted(account, obj).ConfigureAwait(false);
                 return;
             }
-            if (obj.Status == OrderStatus.Cancelled)
+            if (obj.Status == OrderStatus.AllCancelled)
             {
                 // Records the cancel so any later events for this order skip local adjustment.
                 if (!_overedOrderID.Contains(obj.OrderID))

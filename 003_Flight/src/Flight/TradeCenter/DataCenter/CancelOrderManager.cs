@@ -50,7 +50,7 @@ public class CancelOrderManager : IDisposable
             // arrives before the entry is created is never seen by a waiter.
             if (_cancelOrdersDic.ContainsKey(account))
             {
-                if (order.Status == OrderStatus.Cancelled)
+                if (order.Status == OrderStatus.AllCancelled)
                 {
                     using (await _asyncLock.LockAsync())
                     {

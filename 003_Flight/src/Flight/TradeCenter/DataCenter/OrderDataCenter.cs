@@ -259,7 +259,7 @@ namespace Flight.TradeCenter.DataCenter
         {
             // A place failure is shown to the user even when the event has no order ID and is
             // dropped below.
-            if (obj?.Status==OrderStatus.PlaceFailed)
+            if (obj?.Status==OrderStatus.Rejected)
             {
                 LogMessage(account, obj);
             }
@@ -311,19 +311,19 @@ namespace Flight.TradeCenter.DataCenter
                     // A Queueing update that arrives after fills were seen would move the order
                     // back. Its fill count is rebuilt from the stored fills instead. For example,
                     // fills of 2 and 3 on Quantity 5 give Filled 5 and status Filled.
-                    if (order.Status == OrderStatus.Queueing)
+                    if (order.Status == OrderStatus.Inserted)
                     {
                         if (trades!=null && trades.Count>0)
                         {
                             order.Filled = Math.Min(trades.Sum(x => x.Volume), order.Quantity);
-                            order.Status = order.Filled >= order.Quantity ? OrderStatus.Filled : OrderStatus.PartiallFilled;
+                            order.Status = order.Filled >= order.Quantity ? OrderStatus.AllDealed : OrderStatus.PartialDealed;
                         }
                     }
                     LockUpdateOrder(account, order);
                 }
                 // Fill-driven changes are left out of the effect event and the user log. Fills are
                 // reported through OrderDataChanged only.
-                if (order.Status != OrderStatus.Filled && order.Status != OrderStatus.PartiallFilled)
+                if (order.Status != OrderStatus.AllDealed && order.Status != OrderStatus.PartialDealed)
                 {
                     OnEffectOrderChanged?.Invoke(account, order);
                     LogMessage(account, order);
@@ -374,8 +374,8 @@ namespace Flight.TradeCenter.DataCenter
                 // give Filled 5 and status Filled, not 7.
                 oInfo.Filled = Math.Min(oInfo.Filled + trade.Volume, oInfo.Quantity);
                 oInfo.Status = oInfo.Quantity - oInfo.Filled > 0
-                    ? OrderStatus.PartiallFilled
-                    : OrderStatus.Filled;
+                    ? OrderStatus.PartialDealed
+                    : OrderStatus.AllDealed;
                 LockUpdateOrder(account, oInfo);
             }
             SendOrderChanged(account, oInfo);
@@ -400,7 +400,7 @@ namespace Flight.TradeCenter.DataCenter
                     return;
                 }
             }
-            if (order.Status == OrderStatus.Filled || order.Status == OrderStatus.Canceled || order.Status == OrderStatus.PlaceFailed)
+            if (order.Status == OrderStatus.AllDealed || order.Status == OrderStatus.AllCancelled || order.Status == OrderStatus.Rejected)
             {
                 if (!_closedOrderID.TryGetValue(account, out var orderIDs))
                 {
@@ -443,12 +443,12 @@ namespace Flight.TradeCenter.DataCenter
 
         private void LogMessage(BrokerAccount account,OrderInfo data)
         {
-            if (data.Status == OrderStatus.Submit || data.Status == OrderStatus.Unknown)
+            if (data.Status == OrderStatus.Submit || data.Status == OrderStatus.None)
             {
                 return;
             }
             string txt = string.Empty;
-            if (data.Status == OrderStatus.PlaceFailed)
+            if (data.Status == OrderStatus.Rejected)
             {
                 txt = $"委托失败 原因：{data.Note}";
             }

@@ -254,7 +254,7 @@ namespace Flight.TradeCenter.DataCenter
             }
             // The first Normal event records the order quantity; later repeats do not reset the
             // remaining count.
-            if (obj.Status == OrderStatus.Normal)
+            if (obj.Status == OrderStatus.Inserted)
             {
                 Dictionary<string, int> dicArbitrageOrder;
                 if (!_arbitrageOrderIdsAccounts.TryGetValue(account, out dicArbitrageOrder))
@@ -267,7 +267,7 @@ namespace Flight.TradeCenter.DataCenter
                     dicArbitrageOrder[obj.OrderID] = obj.Quantity;
                 }
             }
-            else if (obj.Status == OrderStatus.Cancel)
+            else if (obj.Status == OrderStatus.AllCancelled)
             {
                 Dictionary<string, int> dicArbitrageOrder;
                 if (_arbitrageOrderIdsAccounts.TryGetValue(account, out dicArbitrageOrder)
@@ -293,7 +293,7 @@ namespace Flight.TradeCenter.DataCenter
             }
             // Only acceptance and cancellation move frozen quantities; fills are handled by the
             // re-fetch on trade events.
-            if (obj.Status == OrderStatus.Normal || obj.Status == OrderStatus.Cancel)
+            if (obj.Status == OrderStatus.Inserted || obj.Status == OrderStatus.AllCancelled)
             {
                 if (!UpdatePositionInfo(account, obj))
                 {
@@ -844,7 +844,7 @@ namespace Flight.TradeCenter.DataCenter
                 posi = cha > 0 ? 0 : cha * -1;
             }
 
-            if (order.Status == OrderStatus.Normal)
+            if (order.Status == OrderStatus.Inserted)
             {
                 // A working close order reduces today's closable lots and freezes the full order
                 // quantity; the clamps keep TodayEnablePosition at or above zero and Frozen at or
@@ -860,7 +860,7 @@ namespace Flight.TradeCenter.DataCenter
                     posInfo.Frozen = posInfo.Position;
                 }
             }
-            else if (order.Status == OrderStatus.Cancel)
+            else if (order.Status == OrderStatus.AllCancelled)
             {
                 // Cancelling gives back the same estimate and releases only the unfilled
                 // remainder; TodayEnablePosition is capped at TodayPositon and Frozen is kept at

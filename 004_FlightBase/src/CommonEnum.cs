@@ -513,18 +513,11 @@ public enum ConditionStatus
 
     [ProtoEnum(Name = "Unverified")]
     Unverified,
-    [Description("运行中")] WaitingForRunning = Running,
-    Uncertain = Unverified,
-    // the condition server's order states (003's CondiConvert, 013, 017)
-    [Description("运行中")] Untouch = Running, [Description("运行中")] Untriggered = Running, [Description("已触发")] Touch = Triggered, [Description("已取消")] Cancel = Canceled,
-    [Description("运行中")] Active = Running, [Description("运行中")] Unknown = Running, [Description("已暂停")] Suspended = Paused, [Description("已触发")] StopOrderTriggered = Triggered,
+    // No second names: the stop and condition grids show a status by its description, or its
+    // name where it has none, and compare the row text with it. The commit holds no value for
+    // these (the condition server's trade states; the filters' all-states entry):
     PartTraded = 17, AllTraded = 18, NotTraded = 19, PartCanceled = 20,
-    // names the stop-order and condition grids spell: their tabs (running, executed, failed) and row states
-    [Description("运行中")] 运行中 = Running, [Description("已暂停")] 已暂停 = Paused, [Description("已触发")] 已触发 = Triggered, [Description("已触发")] 成功已执行 = Triggered, [Description("已触发")] 已完成 = Triggered, [Description("已触发")] Matched = Triggered,
-    [Description("错误")] 失败运行终止 = Error, [Description("委托错误")] 执行失败 = OrderError, 已生效 = Valid, 已发送 = HasOrder, 发送中 = Unverified, 已删除 = Deleted, [Description("全部")] 全部 = 21,
-    // 017's query filters (not triggered, triggered, failed: the stop grid's running, executed and failed tabs) and the monitored orders loaded at login
-    [Description("运行中")] OrderStatus_NoTrigger = Running, [Description("已触发")] OrderStatus_Triggered = Triggered, [Description("错误")] OrderStatus_InValid = Error,
-    [Description("已触发")] Distribute = Triggered, [Description("错误")] Invalid = Error, [Description("运行中")] Monitor = Running,
+    [Description("全部")] 全部 = 21,
 }
 
 [ProtoContract]

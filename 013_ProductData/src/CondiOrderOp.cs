@@ -507,8 +507,8 @@ namespace Product.Data
             // ignored.
             switch (condiOrder.CondiOrderStatus)
             {
-                case ConditionStatus.Active:
-                case ConditionStatus.Suspended:
+                case ConditionStatus.Running:
+                case ConditionStatus.Paused:
                     {
                         if (index >= 0)
                         {

@@ -506,10 +506,10 @@ namespace Product.Data
 
             // Loads untriggered conditional and stop orders for all products and for stock, with
             // 30 as the limit.
-            await AppService.GetService<ICondiOrderOpService>().Get(account, ConditionStatus.Untriggered, 30, "", ProductClass.All);
-            await AppService.GetService<ICondiOrderOpService>().Get(account, ConditionStatus.Untriggered, 30, "", ProductClass.Stock);
-            await AppService.GetService<IStopOrderOpService>().Get(account, ConditionStatus.Untriggered, 30, "", ProductClass.All);
-            await AppService.GetService<IStopOrderOpService>().Get(account, ConditionStatus.Untriggered, 30, "", ProductClass.Stock);
+            await AppService.GetService<ICondiOrderOpService>().Get(account, ConditionStatus.Running, 30, "", ProductClass.All);
+            await AppService.GetService<ICondiOrderOpService>().Get(account, ConditionStatus.Running, 30, "", ProductClass.Stock);
+            await AppService.GetService<IStopOrderOpService>().Get(account, ConditionStatus.Running, 30, "", ProductClass.All);
+            await AppService.GetService<IStopOrderOpService>().Get(account, ConditionStatus.Running, 30, "", ProductClass.Stock);
         }
 
         private void SetCbas(ICompany company, Counter counter)

@@ -70,7 +70,7 @@ namespace Product.Data
 
         private void LogMessage(BrokerAccount account, StopOrderInfo obj)
         {
-            if (obj.StopOrderStatus != ConditionStatus.StopOrderTriggered)
+            if (obj.StopOrderStatus != ConditionStatus.Triggered)
                 return;
 
             string msg = $"{account.AccountID} 止盈止损已触发，{obj.Symbol} {obj.OrderSide.GetEnumDescription()} {obj.Offset.GetEnumDescription()} {obj.Volume}手";
@@ -295,7 +295,7 @@ namespace Product.Data
                 var index = list.FindIndex(x => x.StopID == stopOrder.StopID);
                 // Only Unknown and Paused count as live; any other status removes the order from
                 // the cache, so triggered or cancelled orders drop out.
-                if (stopOrder.StopOrderStatus == ConditionStatus.Unknown
+                if (stopOrder.StopOrderStatus == ConditionStatus.Running
                     || stopOrder.StopOrderStatus == ConditionStatus.Paused)
                 {
                     if (index >= 0)
@@ -331,7 +331,7 @@ namespace Product.Data
 
             List<StopOrderInfo> needCancel = new List<StopOrderInfo>();
 
-            List<StopOrderInfo> listActiveOrders = GetValidOrder(account).FindAll(x => x.StopOrderStatus == ConditionStatus.Unknown || x.StopOrderStatus == ConditionStatus.Paused);
+            List<StopOrderInfo> listActiveOrders = GetValidOrder(account).FindAll(x => x.StopOrderStatus == ConditionStatus.Running || x.StopOrderStatus == ConditionStatus.Paused);
             if (listActiveOrders == null || listActiveOrders.Count == 0)
                 return;
 

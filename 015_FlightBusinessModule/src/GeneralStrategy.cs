@@ -404,7 +404,7 @@ namespace Flight.BusinessModule
 
             // Only a condition or stop order for this symbol that is waiting to run counts as
             // outside interference.
-            if (symbol == Symbol && status == ConditionStatus.WaitingForRunning)
+            if (symbol == Symbol && status == ConditionStatus.Running)
             {
                 Task.Run(() =>
                 {

@@ -125,7 +125,7 @@ namespace Flight.Product
             {
                 foreach (CondiOrderInfo condiOrderInfo in condiOrderInfos)
                 {
-                    if (condiOrderInfo.ConditionType == ConditionType.PriceCondition && condiOrderInfo.CondiOrderStatus == ConditionStatus.Uncertain)
+                    if (condiOrderInfo.ConditionType == ConditionType.PriceCondition && condiOrderInfo.CondiOrderStatus == ConditionStatus.Unverified)
                     {
                         string infoString = ToPrivotecString(condiOrderInfo);
                         sendMsg += $"{infoString},";

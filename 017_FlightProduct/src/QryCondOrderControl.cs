@@ -41,7 +41,7 @@ namespace Flight.Product
         private readonly DockPanel panelOperateBtns = new DockPanel { LastChildFill = false, Height = 38 };
         private readonly object _updateLock = new object();
         private List<CondiOrderInfo> _condiOrders = new List<CondiOrderInfo>();
-        private ConditionStatus _currentStatus = ConditionStatus.Untouch;
+        private ConditionStatus _currentStatus = ConditionStatus.Running;
         private ProductClass _productClass = ProductClass.Futures;
         private IPositionFilter _customProductClassFilter;
         private string _currentLinkSymbol = string.Empty;
@@ -158,7 +158,7 @@ namespace Flight.Product
         public void SetFilter(ConditionStatus conditionStatus)
         {
             _currentStatus = conditionStatus;
-            bool pending = conditionStatus == ConditionStatus.Untouch;
+            bool pending = conditionStatus == ConditionStatus.Running;
             QueryStyle.ChangeColumnVisiable(dataGrid, columnConfigs, pending ? Visibility.Collapsed : Visibility.Visible, "触发时间", "执行结果");
             dataGrid.SelectionMode = pending ? DataGridSelectionMode.Single : DataGridSelectionMode.Extended;
             SetOperateButtons();
@@ -202,7 +202,7 @@ namespace Flight.Product
                 return;
             }
             // The not-triggered tab looks back a year, the history tabs 30 days.
-            int days = status == ConditionStatus.Untouch ? 365 : 30;
+            int days = status == ConditionStatus.Running ? 365 : 30;
             ProductClass productClass = !IsDiyWidget && TradeViewContext.Current.IsMergedMode ? ProductClass.All : _productClass;
             var res = await AppService.GetService<ICondiOrderOpService>().Get(account, status, days, string.Empty, productClass);
             if (res.IsError)
@@ -231,15 +231,15 @@ namespace Flight.Product
                 || status == ConditionStatus.Valid || status == ConditionStatus.Unverified;
             bool triggered = status == ConditionStatus.Triggered || status == ConditionStatus.HasOrder || status == ConditionStatus.PartTraded
                 || status == ConditionStatus.AllTraded || status == ConditionStatus.NotTraded || status == ConditionStatus.PartCanceled;
-            if (tab == ConditionStatus.Untouch)
+            if (tab == ConditionStatus.Running)
             {
                 return pending;
             }
-            if (tab == ConditionStatus.Distribute || tab == ConditionStatus.Matched)
+            if (tab == ConditionStatus.Triggered || tab == ConditionStatus.Triggered)
             {
                 return triggered;
             }
-            if (tab == ConditionStatus.Invalid || tab == ConditionStatus.Expired)
+            if (tab == ConditionStatus.Error || tab == ConditionStatus.Expired)
             {
                 return !pending && !triggered;
             }
@@ -348,7 +348,7 @@ namespace Flight.Product
         private void DataGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             // A double-click on a not-triggered order opens it for modification.
-            if (_currentStatus == ConditionStatus.Untouch && GetSelectedOrders().Count > 0)
+            if (_currentStatus == ConditionStatus.Running && GetSelectedOrders().Count > 0)
             {
                 Operate(CondOrderOpType.Modify);
             }
@@ -433,7 +433,7 @@ namespace Flight.Product
             row["手数"] = new RowValue(data.Volume, brushKey);
             row["有效期"] = new RowValue(Flight.Base.CondiOrderData.GetValidDay(data.ValidDays), brushKey);
             row["触发时间"] = new RowValue(data.TriggerTime, brushKey);
-            if (!IsInTab(ConditionStatus.Untouch, data.CondiOrderStatus))
+            if (!IsInTab(ConditionStatus.Running, data.CondiOrderStatus))
             {
                 bool failed = !string.IsNullOrEmpty(data.ErrorMsg);
                 row["执行结果"] = new RowValue(failed ? "委托失败：" + data.ErrorMsg : data.CondiOrderStatus.GetEnumDescription(),
@@ -495,13 +495,13 @@ namespace Flight.Product
                 return true;
             }
             bool historyOperation = opType == CondOrderOpType.Delete || opType == CondOrderOpType.DeleteAll || opType == CondOrderOpType.ReActive;
-            if (_currentStatus == ConditionStatus.Untouch)
+            if (_currentStatus == ConditionStatus.Running)
             {
                 return !historyOperation;
             }
             if (opType == CondOrderOpType.ReActive)
             {
-                return _currentStatus == ConditionStatus.Invalid || _currentStatus == ConditionStatus.Expired;
+                return _currentStatus == ConditionStatus.Error || _currentStatus == ConditionStatus.Expired;
             }
             return historyOperation;
         }

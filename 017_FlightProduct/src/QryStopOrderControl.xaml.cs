@@ -44,7 +44,7 @@ namespace Flight.Product
         private StackPanel panelOperateBtns;
         public event Action<ConditionStatus, int> SetSelectText = null;
 
-        private ConditionStatus _currentStatus = ConditionStatus.运行中;
+        private ConditionStatus _currentStatus = ConditionStatus.Running;
 
         #region 实现多账户
 
@@ -268,7 +268,7 @@ namespace Flight.Product
         private void QuoteManger_ReadyDataed(string arg1, QuoteInfo arg2)
         {
             // 不是这个页面关心的数据或者当前不是运行中的损盈单
-            if (_stopOrders.Find(x => x.Symbol == arg1) == null || _currentStatus != ConditionStatus.运行中)
+            if (_stopOrders.Find(x => x.Symbol == arg1) == null || _currentStatus != ConditionStatus.Running)
             {
                 return;
             }
@@ -284,7 +284,7 @@ namespace Flight.Product
             SetMenu();
             // Multi-select is allowed only in the history views, so batch delete applies there.
             // The running view allows one row.
-            dataGrid.SelectionMode = _currentStatus == ConditionStatus.运行中 ? DataGridSelectionMode.Single : DataGridSelectionMode.Extended;
+            dataGrid.SelectionMode = _currentStatus == ConditionStatus.Running ? DataGridSelectionMode.Single : DataGridSelectionMode.Extended;
             Refresh();
         }
 
@@ -415,7 +415,7 @@ namespace Flight.Product
         /// <summary>设置按钮状态</summary>
         private void SetBtnStatus()
         {
-            if (_currentStatus != ConditionStatus.运行中)
+            if (_currentStatus != ConditionStatus.Running)
             {
                 return;
             }
@@ -428,12 +428,12 @@ namespace Flight.Product
             // In the running view, only effective and paused rows change the Pause/Start buttons.
             // The selected contract is then announced.
             DataRow selectRow = (dataGrid.SelectedItem as DataRowView).Row;
-            if (selectRow["状态"].ToString() == ConditionStatus.已生效.GetEnumDescription())
+            if (selectRow["状态"].ToString() == ConditionStatus.Valid.GetEnumDescription())
             {
                 SetOpreateBtn(true, (int)StopOrderOpType.Pause);
                 SetOpreateBtn(false, (int)StopOrderOpType.Start);
             }
-            else if (selectRow["状态"].ToString() == ConditionStatus.已暂停.GetEnumDescription())
+            else if (selectRow["状态"].ToString() == ConditionStatus.Paused.GetEnumDescription())
             {
                 SetOpreateBtn(false, (int)StopOrderOpType.Pause);
                 SetOpreateBtn(true, (int)StopOrderOpType.Start);
@@ -446,17 +446,17 @@ namespace Flight.Product
         /// <summary>设置不同类型的查询界面</summary>
         private void SetDataGridCol()
         {
-            if (_currentStatus == ConditionStatus.运行中)
+            if (_currentStatus == ConditionStatus.Running)
             {
                 QueryStyle.ChangeColumnVisiable(dataGrid, columnConfigs, "预计权益增幅", Visibility.Visible);
                 QueryStyle.ChangeColumnVisiable(dataGrid, columnConfigs, Visibility.Collapsed, new string[] { "触发时间", "执行结果" });
             }
-            else if (_currentStatus == ConditionStatus.成功已执行)
+            else if (_currentStatus == ConditionStatus.Triggered)
             {
                 QueryStyle.ChangeColumnVisiable(dataGrid, columnConfigs, "预计权益增幅", Visibility.Collapsed);
                 QueryStyle.ChangeColumnVisiable(dataGrid, columnConfigs, Visibility.Visible, new string[] { "触发时间", "执行结果" });
             }
-            else if (_currentStatus == ConditionStatus.失败运行终止)
+            else if (_currentStatus == ConditionStatus.Error)
             {
                 QueryStyle.ChangeColumnVisiable(dataGrid, columnConfigs, "预计权益增幅", Visibility.Collapsed);
                 QueryStyle.ChangeColumnVisiable(dataGrid, columnConfigs, Visibility.Collapsed, new string[] { "触发时间", "执行结果" });
@@ -466,7 +466,7 @@ namespace Flight.Product
         /// <summary>设置操作按钮</summary>
         private void SetOpreateBtn()
         {
-            if (_currentStatus == ConditionStatus.运行中)
+            if (_currentStatus == ConditionStatus.Running)
             {
                 // 运行中显示除删除外的全部按钮
                 SetOpreateBtn(true);
@@ -546,7 +546,7 @@ namespace Flight.Product
                 }
                 StopOrderOpType opType = (StopOrderOpType)menuItem.Tag;
 
-                if (_currentStatus == ConditionStatus.运行中)
+                if (_currentStatus == ConditionStatus.Running)
                 {
                     // 隐藏删除按钮和暂停按钮左侧的分隔符
                     if (opType == StopOrderOpType.Delete || opType == StopOrderOpType.Pause)
@@ -575,7 +575,7 @@ namespace Flight.Product
                         menuItem.Visibility = Visibility.Visible;
                     }
                 }
-                else if (_currentStatus == ConditionStatus.成功已执行 || _currentStatus == ConditionStatus.失败运行终止)
+                else if (_currentStatus == ConditionStatus.Triggered || _currentStatus == ConditionStatus.Error)
                 {
                     //非执行状态（保留刷新、删除、全部删除）
                     if (opType == StopOrderOpType.Refresh || opType == StopOrderOpType.Delete || opType == StopOrderOpType.DeleteAll)
@@ -619,12 +619,12 @@ namespace Flight.Product
             InitMenuItem(true);
             DataRow selectRow = (dataGrid.SelectedItem as DataRowView).Row;
 
-            if (selectRow["状态"].ToString() == ConditionStatus.已生效.GetEnumDescription())
+            if (selectRow["状态"].ToString() == ConditionStatus.Valid.GetEnumDescription())
             {
                 EnableMenuItem(FindMenuItem(StopOrderOpType.Start), false);
                 return;
             }
-            if (selectRow["状态"].ToString() == ConditionStatus.已暂停.GetEnumDescription())
+            if (selectRow["状态"].ToString() == ConditionStatus.Paused.GetEnumDescription())
             {
                 EnableMenuItem(FindMenuItem(StopOrderOpType.Pause), false);
             }
@@ -753,7 +753,7 @@ namespace Flight.Product
             // Executed orders are ordered newest trigger first, and everything else newest
             // modification first. The collection and single-account branches below rebuild the
             // list from the unsorted input, so they drop this ordering.
-            var showOrderList = (_currentStatus == ConditionStatus.成功已执行
+            var showOrderList = (_currentStatus == ConditionStatus.Triggered
                 ? orderInfos.OrderByDescending(x => x.TriggerTime)
                 : orderInfos.OrderByDescending(x => x.ModifyTime)).ToList();
 
@@ -928,7 +928,7 @@ namespace Flight.Product
             string orderSide = data.OrderSide == OrderSide.Buy ? "多头" : "空头";
             row["说明"] = new RowValue(orderSide, _brushkey);
             row["到期日"] = new RowValue(data.ExpireDate == "0" ? "永久有效" : data.ExpireDate, _brushkey);
-            if (data.StopOrderStatus == ConditionStatus.已触发)
+            if (data.StopOrderStatus == ConditionStatus.Triggered)
             {
                 row["触发时间"] = new RowValue(data.TriggerTime, _brushkey);
                 var ret = data.OrderNo == 0?"委托成功":"委托失败："+ data.ErrorMsg;
@@ -1102,7 +1102,7 @@ namespace Flight.Product
             // History views look back 30 days. The running, effective and paused views look back
             // 365 days.
             int startDay = 30;
-            if (status == ConditionStatus.已生效 || status == ConditionStatus.已暂停 || status == ConditionStatus.运行中)
+            if (status == ConditionStatus.Valid || status == ConditionStatus.Paused || status == ConditionStatus.Running)
             {
                 startDay = 365;
             }
@@ -1138,7 +1138,7 @@ namespace Flight.Product
             }
             // Quotes are subscribed even when the result was dropped above, so running orders
             // still get price updates.
-            if (status == ConditionStatus.运行中)
+            if (status == ConditionStatus.Running)
             {
                 SubQuote(orderInfos.Select(x => x.Symbol));
                 QryStopOrderWidget.AllStopOrderChanged(AppService.GetService<IStopOrderOpService>().GetValidOrder(account));
@@ -1369,44 +1369,44 @@ namespace Flight.Product
                 // Effective and paused orders belong only to the running view. Triggered and
                 // completed orders move from running to executed. Sending, sent and failed orders
                 // go only to the failure view. Deleted orders are removed from any view.
-                if (orderInfo.StopOrderStatus == ConditionStatus.已生效 || orderInfo.StopOrderStatus == ConditionStatus.已暂停)
+                if (orderInfo.StopOrderStatus == ConditionStatus.Valid || orderInfo.StopOrderStatus == ConditionStatus.Paused)
                 {
-                    if (_currentStatus == ConditionStatus.运行中)
+                    if (_currentStatus == ConditionStatus.Running)
                     {
                         AddOrUpdateOrder(orderInfo);
                         result += 1;
                     }
                 }
-                else if (orderInfo.StopOrderStatus == ConditionStatus.已触发 || orderInfo.StopOrderStatus == ConditionStatus.已完成)
+                else if (orderInfo.StopOrderStatus == ConditionStatus.Triggered || orderInfo.StopOrderStatus == ConditionStatus.Triggered)
                 {
-                    if (_currentStatus == ConditionStatus.运行中)
+                    if (_currentStatus == ConditionStatus.Running)
                     {
                         result -= RemoveOrder(orderInfo);
                     }
 
-                    if (_currentStatus == ConditionStatus.成功已执行)
+                    if (_currentStatus == ConditionStatus.Triggered)
                     {
                         AddOrUpdateOrder(orderInfo);
                         result += 1;
                     }
                 }
-                else if (orderInfo.StopOrderStatus == ConditionStatus.发送中 || orderInfo.StopOrderStatus == ConditionStatus.已发送 || orderInfo.StopOrderStatus == ConditionStatus.执行失败)
+                else if (orderInfo.StopOrderStatus == ConditionStatus.Unverified || orderInfo.StopOrderStatus == ConditionStatus.HasOrder || orderInfo.StopOrderStatus == ConditionStatus.OrderError)
                 {
-                    if (_currentStatus == ConditionStatus.运行中)
+                    if (_currentStatus == ConditionStatus.Running)
                     {
                         result -= RemoveOrder(orderInfo);
                     }
-                    if (_currentStatus == ConditionStatus.成功已执行)
+                    if (_currentStatus == ConditionStatus.Triggered)
                     {
                         result -= RemoveOrder(orderInfo);
                     }
-                    if (_currentStatus == ConditionStatus.失败运行终止)
+                    if (_currentStatus == ConditionStatus.Error)
                     {
                         AddOrUpdateOrder(orderInfo);
                         result += 1;
                     }
                 }
-                else if (orderInfo.StopOrderStatus == ConditionStatus.已删除)
+                else if (orderInfo.StopOrderStatus == ConditionStatus.Deleted)
                 {
                     result -= RemoveOrder(orderInfo);
                 }

@@ -759,8 +759,8 @@ namespace Flight.Product
             {
                 qscSupportCondiOrder = new QuerySelectControl(new List<SelectModel>()
                 {
-                    new SelectModel(){ Text = "未触发", Tag = ConditionStatus.Untriggered, IsCheck = true },
-                    new SelectModel(){ Text = "已触发", Tag = ConditionStatus.Matched },
+                    new SelectModel(){ Text = "未触发", Tag = ConditionStatus.Running, IsCheck = true },
+                    new SelectModel(){ Text = "已触发", Tag = ConditionStatus.Triggered },
                     new SelectModel(){ Text = "已失效", Tag = ConditionStatus.Expired},
                 });
                 qscSupportCondiOrder.IsAutoSize = false;
@@ -779,13 +779,13 @@ namespace Flight.Product
         private void CondOrderWidget_SetSelectText(ConditionStatus status, int count)
         {
             List<SelectModel> listModel = new List<SelectModel>();
-            if (status == ConditionStatus.Untriggered)
+            if (status == ConditionStatus.Running)
             {
-                listModel.Add(new SelectModel() { Text = $"未触发({count})", Tag = ConditionStatus.Untriggered });
+                listModel.Add(new SelectModel() { Text = $"未触发({count})", Tag = ConditionStatus.Running });
             }
-            else if (status == ConditionStatus.Matched)
+            else if (status == ConditionStatus.Triggered)
             {
-                listModel.Add(new SelectModel() { Text = $"已触发({count})", Tag = ConditionStatus.Matched });
+                listModel.Add(new SelectModel() { Text = $"已触发({count})", Tag = ConditionStatus.Triggered });
             }
             else if (status == ConditionStatus.Expired)
             {
@@ -800,8 +800,8 @@ namespace Flight.Product
             {
                 qscStopOrder = new QuerySelectControl(new List<SelectModel>()
                 {
-                    new SelectModel(){ Text = "未触发", Tag = ConditionStatus.Untriggered, IsCheck = true },
-                    new SelectModel(){ Text = "已触发", Tag = ConditionStatus.Matched  },
+                    new SelectModel(){ Text = "未触发", Tag = ConditionStatus.Running, IsCheck = true },
+                    new SelectModel(){ Text = "已触发", Tag = ConditionStatus.Triggered  },
                     new SelectModel(){ Text = "已失效", Tag = ConditionStatus.Expired },
 
                 });
@@ -821,13 +821,13 @@ namespace Flight.Product
         private void StopOrderWidget_SetSelectText(ConditionStatus status, int count)
         {
             List<SelectModel> listModel = new List<SelectModel>();
-            if (status == ConditionStatus.Untriggered)
+            if (status == ConditionStatus.Running)
             {
-                listModel.Add(new SelectModel() { Text = $"未触发({count})", Tag = ConditionStatus.Untriggered });
+                listModel.Add(new SelectModel() { Text = $"未触发({count})", Tag = ConditionStatus.Running });
             }
-            else if (status == ConditionStatus.Matched)
+            else if (status == ConditionStatus.Triggered)
             {
-                listModel.Add(new SelectModel() { Text = $"已触发({count})", Tag = ConditionStatus.Matched });
+                listModel.Add(new SelectModel() { Text = $"已触发({count})", Tag = ConditionStatus.Triggered });
             }
             else if (status == ConditionStatus.Expired)
             {

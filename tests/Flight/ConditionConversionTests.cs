@@ -54,7 +54,7 @@ public class ConditionConversionTests
         Assert.Equal(OrderType.Limit, CondiConvert.GetOrderType(1, OrderSide.Buy, 3500));
         Assert.Equal(1, CondiConvert.ToOrderPriceType(OrderType.Limit, OrderSide.Buy, "rb2610"));
         Assert.Equal(ConditionStatus.AllTraded, CondiConvert.GetStatus(6));
-        Assert.Equal(ConditionStatus.Untouch, CondiConvert.GetStatus(4));
+        Assert.Equal(ConditionStatus.Running, CondiConvert.GetStatus(4));
         Assert.Equal(SourceType.APP, CondiConvert.GetSourceType("SourceType_APP"));
     }
 }

@@ -152,10 +152,10 @@ namespace Flight.Product.CustomControls
         private void CreateSupportCondiOrderSelectControl()
         {
             _qscSupportCondiOrder = new QuerySelectControl(new List<SelectModel>() {
-                new SelectModel() { Text = "未触发", Tag = ConditionStatus.Untouch, IsCheck =true },
-                new SelectModel() { Text = "已触发", Tag = ConditionStatus.Distribute },
+                new SelectModel() { Text = "未触发", Tag = ConditionStatus.Running, IsCheck =true },
+                new SelectModel() { Text = "已触发", Tag = ConditionStatus.Triggered },
 
-                new SelectModel() { Text = "已失效", Tag = ConditionStatus.Invalid }
+                new SelectModel() { Text = "已失效", Tag = ConditionStatus.Error }
             });
             // Subscribes to the query control's counts, so this must run after
             // _qryCondOrderControl is created.
@@ -175,28 +175,28 @@ namespace Flight.Product.CustomControls
         private void QryCondOrderControl_SetSelectText(ConditionStatus status, int count)
         {
             List<SelectModel> selectList = new List<SelectModel>();
-            if (status == ConditionStatus.Untouch)
+            if (status == ConditionStatus.Running)
             {
                 selectList.Add(new SelectModel()
                 {
                     Text = $"未触发({count})",
-                    Tag = ConditionStatus.Untouch
+                    Tag = ConditionStatus.Running
                 });
             }
-            else if (status == ConditionStatus.Distribute)
+            else if (status == ConditionStatus.Triggered)
             {
                 selectList.Add(new SelectModel()
                 {
                     Text = $"已触发({count})",
-                    Tag = ConditionStatus.Distribute
+                    Tag = ConditionStatus.Triggered
                 });
             }
-            else if (status == ConditionStatus.Invalid)
+            else if (status == ConditionStatus.Error)
             {
                 selectList.Add(new SelectModel()
                 {
                     Text = $"已失效({count})",
-                    Tag = ConditionStatus.Invalid
+                    Tag = ConditionStatus.Error
                 });
             }
             _qscSupportCondiOrder.SetText(selectList);

@@ -146,9 +146,9 @@ namespace Flight.Product.CustomControls
             // expected to start with.
             _qscStopOrder = new QuerySelectControl(new List<SelectModel>
             {
-                new SelectModel{Text="未触发",Tag = ConditionStatus.OrderStatus_NoTrigger,IsCheck=true},
-                new SelectModel{Text="已触发",Tag = ConditionStatus.OrderStatus_Triggered},
-                new SelectModel{Text="已失效",Tag = ConditionStatus.OrderStatus_InValid},
+                new SelectModel{Text="未触发",Tag = ConditionStatus.Running,IsCheck=true},
+                new SelectModel{Text="已触发",Tag = ConditionStatus.Triggered},
+                new SelectModel{Text="已失效",Tag = ConditionStatus.Error},
             });
             // Subscribes on _qryStopOrderControl, so this must only run after the table exists, as
             // in AddQryControl.
@@ -163,17 +163,17 @@ namespace Flight.Product.CustomControls
         private void QryStopOrderControl_SetSelectText(ConditionStatus status, int count)
         {
             var selcllist = new List<SelectModel>();
-            if (status == ConditionStatus.OrderStatus_NoTrigger)
+            if (status == ConditionStatus.Running)
             {
-                selcllist.Add(new SelectModel { Text = $"未触发({count})", Tag = ConditionStatus.OrderStatus_NoTrigger });
+                selcllist.Add(new SelectModel { Text = $"未触发({count})", Tag = ConditionStatus.Running });
             }
-            else if (status == ConditionStatus.OrderStatus_Triggered)
+            else if (status == ConditionStatus.Triggered)
             {
-                selcllist.Add(new SelectModel { Text = $"已触发({count})", Tag = ConditionStatus.OrderStatus_Triggered });
+                selcllist.Add(new SelectModel { Text = $"已触发({count})", Tag = ConditionStatus.Triggered });
             }
-            else if (status == ConditionStatus.OrderStatus_InValid)
+            else if (status == ConditionStatus.Error)
             {
-                selcllist.Add(new SelectModel { Text = $"已失效({count})", Tag = ConditionStatus.OrderStatus_InValid });
+                selcllist.Add(new SelectModel { Text = $"已失效({count})", Tag = ConditionStatus.Error });
             }
             _qscStopOrder.SetText(selcllist);
         }

@@ -561,10 +561,10 @@ namespace Flight.Product.TradeLogic
 
             // After registration, monitored conditional and stop orders are loaded for both
             // futures and stock options.
-            await CondiOrderOp.Get(account, ConditionStatus.Monitor, 30, "", ProductClass.Futures);
-            await CondiOrderOp.Get(account, ConditionStatus.Monitor, 30, "", ProductClass.StockOption);
-            await StopOrderOp.Get(account, ConditionStatus.Monitor, 30, "", ProductClass.Futures);
-            await StopOrderOp.Get(account, ConditionStatus.Monitor, 30, "", ProductClass.StockOption);
+            await CondiOrderOp.Get(account, ConditionStatus.Running, 30, "", ProductClass.Futures);
+            await CondiOrderOp.Get(account, ConditionStatus.Running, 30, "", ProductClass.StockOption);
+            await StopOrderOp.Get(account, ConditionStatus.Running, 30, "", ProductClass.Futures);
+            await StopOrderOp.Get(account, ConditionStatus.Running, 30, "", ProductClass.StockOption);
         }
         private void SetCbas(ICompany company, Counter counter)
         {

@@ -161,14 +161,14 @@ namespace Flight.TradeCenter
             //5	已撤单	"已撤"
             // 6	已过期
             // 10 已触发-发送成功
-            ConditionStatus status = ConditionStatus.Touch;
+            ConditionStatus status = ConditionStatus.Triggered;
             // Unlisted codes stay Touch. Codes 0 and 10 both mean triggered, and 6 is reported as
             // AllTraded.
             switch (arg)
             {
                 case 0:
                 case 10:
-                    status = ConditionStatus.Touch;
+                    status = ConditionStatus.Triggered;
                     break;
                 case 1:
                     status = ConditionStatus.PartTraded;
@@ -181,10 +181,10 @@ namespace Flight.TradeCenter
                     status = ConditionStatus.NotTraded;
                     break;
                 case 4:
-                    status = ConditionStatus.Untouch;
+                    status = ConditionStatus.Running;
                     break;
                 case 5:
-                    status = ConditionStatus.Cancel;
+                    status = ConditionStatus.Canceled;
                     break;
                 case 15:
                     status = ConditionStatus.PartCanceled;

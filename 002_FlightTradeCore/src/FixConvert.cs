@@ -154,17 +154,17 @@ namespace Flight.TradeCore
         public static Flight.Base.OrderType GetOrderType(string arg)
         {
             // Only "2" gives Market; every other value is Limit.
-            Flight.Base.OrderType limit = Flight.Base.OrderType.Limit;
+            Flight.Base.OrderType limit = Flight.Base.OrderType.LMT;
             if (arg != "1")
             {
                 if (arg == "2")
                 {
-                    limit = Flight.Base.OrderType.Market;
+                    limit = Flight.Base.OrderType.MKT;
                 }
             }
             else
             {
-                limit = Flight.Base.OrderType.Limit;
+                limit = Flight.Base.OrderType.LMT;
             }
             return limit;
         }

@@ -185,10 +185,10 @@ namespace Flight.TradeCore
         /// </summary>
         public static Flight.Base.OrderType GetOrderType(string arg)
         {
-            Flight.Base.OrderType limit = Flight.Base.OrderType.Limit;
+            Flight.Base.OrderType limit = Flight.Base.OrderType.LMT;
             if (arg == "F1")
             {
-                limit = Flight.Base.OrderType.Market;
+                limit = Flight.Base.OrderType.MKT;
             }
             return limit;
         }
@@ -237,11 +237,11 @@ namespace Flight.TradeCore
             {
                 return "F7";
             }
-            if (arg == Flight.Base.OrderType.Limit)
+            if (arg == Flight.Base.OrderType.LMT)
             {
                 return "F0";
             }
-            if (arg == Flight.Base.OrderType.Market)
+            if (arg == Flight.Base.OrderType.MKT)
             {
                 return "F1";
             }

@@ -227,7 +227,7 @@ namespace Flight.TradeCore
                 Offset = ConvertHelper.GetOffset(field.CombOffsetFlag),
                 OrderSide = GetOrderSide(field.Direction),
                 OrderTime = ConvertHelper.ConvertDateTime(field.InsertDate, field.InsertTime),
-                OrderType = field.OrderPriceType == '2' ? OrderType.Limit : OrderType.Market,
+                OrderType = field.OrderPriceType == '2' ? OrderType.LMT : OrderType.MKT,
                 Status = status,
                 Note = field.StatusMsg,
                 ReportID = field.FrontID.ToString() + field.SessionID.ToString() + field.OrderRef,
@@ -375,7 +375,7 @@ namespace Flight.TradeCore
                 Direction = arg.OrderSide == OrderSide.Sell ? '1' : '0',
                 CombOffsetFlag = ConvertHelper.ToOffset(arg.Offset),
                 CombHedgeFlag = ConvertHelper.ToHedgeFlag(arg.HedgeFlag),
-                OrderPriceType = arg.OrderType == OrderType.Market ? '1' : '2',
+                OrderPriceType = arg.OrderType == OrderType.MKT ? '1' : '2',
                 LimitPrice = arg.Price,
                 VolumeTotalOriginal = arg.Quantity
             };

@@ -122,14 +122,14 @@ namespace Flight.TradeCore
         /// </summary>
         public static OrderType GetOrderType(EnumOrderPriceTypeType arg)
         {
-            OrderType orderType = OrderType.Limit;
+            OrderType orderType = OrderType.LMT;
             if (arg == ((EnumOrderPriceTypeType)'2'))
             {
-                orderType = OrderType.Limit;
+                orderType = OrderType.LMT;
             }
             else
             {
-                orderType = OrderType.Market;
+                orderType = OrderType.MKT;
             }
             return orderType;
         }

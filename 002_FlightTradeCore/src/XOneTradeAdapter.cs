@@ -353,7 +353,7 @@ namespace Flight.TradeCore
                 Direction = XOneConvert.GetDirection(arg.OrderSide),
                 CombOffsetFlag = ((char)XOneConvert.ToOffset(arg.Offset)).ToString(),
                 CombHedgeFlag = ((char)XOneConvert.ToHedgeFlag(arg.HedgeFlag)).ToString(),
-                OrderPriceType = arg.OrderType == OrderType.Market ? XOneWrap.EnumOrderPriceTypeType.AnyPrice : XOneWrap.EnumOrderPriceTypeType.LimitPrice,
+                OrderPriceType = arg.OrderType == OrderType.MKT ? XOneWrap.EnumOrderPriceTypeType.AnyPrice : XOneWrap.EnumOrderPriceTypeType.LimitPrice,
                 LimitPrice = arg.Price,
                 VolumeTotalOriginal = arg.Quantity
             };

@@ -17,9 +17,9 @@ namespace Jalsavan.Sdk
 
 		public bool AutoOpenClose { get; set; } = true;
 
-		public OrderType DefaultTriggerOrderType { get; set; } = OrderType.Market;
+		public OrderType DefaultTriggerOrderType { get; set; } = OrderType.MKT;
 
-		public OrderType CleanOrderType { get; set; } = OrderType.Market;
+		public OrderType CleanOrderType { get; set; } = OrderType.MKT;
 
 		public int MaxFollowCount { get; set; } = 10;
 

@@ -188,10 +188,10 @@ namespace Flight.Quote
             {
                 // Limit joins the caller's own side of the book (buy at bid1, sell at ask1), while
                 // Market takes the opposite side.
-                case OrderType.Limit://限价
+                case OrderType.LMT://限价
                     price = orderSide == OrderSide.Buy ? quoteInfo.BidPrice1 : quoteInfo.AskPrice1;
                     break;
-                case OrderType.Market://市价
+                case OrderType.MKT://市价
                     price = orderSide == OrderSide.Buy ? quoteInfo.AskPrice1 : quoteInfo.BidPrice1;
                     break;
                 case OrderType.Protection://保护价
@@ -199,7 +199,7 @@ namespace Flight.Quote
                     // sells.
                     price = orderSide == OrderSide.Buy ? quoteInfo.UpperLimitPx : quoteInfo.LowerLimitPx;
                     break;
-                case OrderType.Match://对价
+                case OrderType.CPT://对价
                     // Midpoint of the best ask and bid. If the variety is unknown, the unrounded
                     // midpoint is returned.
                     double p = (quoteInfo.AskPrice1 + quoteInfo.BidPrice1) / 2;

@@ -580,7 +580,7 @@ namespace Product.Data
             order.SlidePriceType = CondiConvert.GetOrderSlidePriceType(order.OrderType, item.slideprice_type);
             if (order.SlidePriceType != OrderSlidePriceType.None)
             {
-                order.OrderType = OrderType.SlidePrice;
+                order.OrderType = OrderType.OVER;
             }
             order.SlideValue = item.slide_value;
             order.OrderPrice = item.limit_price;

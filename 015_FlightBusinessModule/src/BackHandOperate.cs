@@ -236,7 +236,7 @@ namespace Flight.BusinessModule
                         Offset = Offset.Open,
                         OrderSide = info.OrderSide,
                         HedgeFlag = info.HedgeFlag,
-                        OrderType = OrderType.Limit,
+                        OrderType = OrderType.LMT,
                         Price = findData.Price,
                         Quantity = info.Volume
                     };

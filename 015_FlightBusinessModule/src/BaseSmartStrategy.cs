@@ -198,7 +198,7 @@ namespace Flight.BusinessModule
                 Offset = config.Offset,
                 Price = price,
                 Quantity = volume,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 OrderCommand = config.OrderCommand,
                 HedgeFlag = config.HedgeFlag,
                 BrokerAccount = config.BrokerAccount,

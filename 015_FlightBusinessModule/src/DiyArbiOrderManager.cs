@@ -99,7 +99,7 @@ namespace Flight.BusinessModule
                 {
                     Exchange = legArg.OrderCode.Exchange,
                     Symbol = legArg.OrderCode.InstrumentId,
-                    OrderType = OrderType.Limit,
+                    OrderType = OrderType.LMT,
                     Quantity = volume,
                     Offset = Offset.Open,
                     OrderSide = orderSide,
@@ -208,7 +208,7 @@ namespace Flight.BusinessModule
                 Offset = order.Offset,
                 OrderSide = order.OrderSide,
                 Quantity = order.Quantity - order.Filled,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 Price = openPrice,
                 OrderCommand = order.Command
             });

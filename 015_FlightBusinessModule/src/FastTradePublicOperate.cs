@@ -56,7 +56,7 @@ namespace Flight.BusinessModule
                 return;
             }
             var cnt = Math.Abs(posVol);
-            OrderType orderType = OrderType.Limit;
+            OrderType orderType = OrderType.LMT;
             if (code.IsStockOption())
             {
                 orderType = StockOptionSettingManager.GetPriceOrderType(StockOptionSettingManager.StockOptionConfig.StockOptionBasicSetting.BackhandOrderType);
@@ -72,14 +72,14 @@ namespace Flight.BusinessModule
             {
                 // A Market setting is sent as a Limit order at the over price, so the stored price
                 // that the reopen step reuses is a real number.
-                if (orderType == OrderType.Market)
+                if (orderType == OrderType.MKT)
                 {
                     if (longPosition == null)
                     {
                         return;
                     }
                     orderPrice = TradeHelper.GetOverPrice(code, PosSide.Long);
-                    result = await BackHandOperate.SendBackHandOrder(brokerAccount, longPosition, cnt, OrderType.Limit, orderPrice);
+                    result = await BackHandOperate.SendBackHandOrder(brokerAccount, longPosition, cnt, OrderType.LMT, orderPrice);
                 }
                 else
                 {
@@ -90,14 +90,14 @@ namespace Flight.BusinessModule
             }
             else
             {
-                if (orderType == OrderType.Market)
+                if (orderType == OrderType.MKT)
                 {
                     if (shortPosition == null)
                     {
                         return;
                     }
                     orderPrice = TradeHelper.GetOverPrice(code, PosSide.Short);
-                    result = await BackHandOperate.SendBackHandOrder(brokerAccount, shortPosition, cnt, OrderType.Limit, orderPrice);
+                    result = await BackHandOperate.SendBackHandOrder(brokerAccount, shortPosition, cnt, OrderType.LMT, orderPrice);
                 }
                 else
                 {
@@ -125,7 +125,7 @@ namespace Flight.BusinessModule
             var longVol = longPosition == null ? 0 : longPosition.Position;
             var posVol = longVol - shortVol;
 
-            OrderType orderType = OrderType.Limit;
+            OrderType orderType = OrderType.LMT;
             if (code.IsStockOption())
             {
                 orderType = StockOptionSettingManager.GetPriceOrderType(StockOptionSettingManager.StockOptionConfig.StockOptionBasicSetting.LockOrderType);
@@ -137,7 +137,7 @@ namespace Flight.BusinessModule
 
             List<SendOrderArg> argsList = new List<SendOrderArg>();
             // OrderType is always Limit; a Market setting only changes how the price is chosen.
-            var arg = new SendOrderArg { Exchange = code.Exchange, Symbol = code.InstrumentId, OrderType = OrderType.Limit, HedgeFlag = hedgeFlag };
+            var arg = new SendOrderArg { Exchange = code.Exchange, Symbol = code.InstrumentId, OrderType = OrderType.LMT, HedgeFlag = hedgeFlag };
             double price = 0d;
             if (posVol == 0)
             {
@@ -146,7 +146,7 @@ namespace Flight.BusinessModule
             }
             else if (posVol < 0)
             {
-                if (orderType == OrderType.Market)
+                if (orderType == OrderType.MKT)
                 {
                     price = TradeHelper.GetOverPrice(code, PosSide.Short);
                 }
@@ -167,7 +167,7 @@ namespace Flight.BusinessModule
             }
             else
             {
-                if (orderType == OrderType.Market)
+                if (orderType == OrderType.MKT)
                 {
                     price = TradeHelper.GetOverPrice(code, PosSide.Long);
                 }
@@ -212,7 +212,7 @@ namespace Flight.BusinessModule
             var shortVol = shortPosition == null ? 0 : shortPosition.Position;
             var longVol = longPosition == null ? 0 : longPosition.Position;
             var posVol = longVol - shortVol;
-            OrderType orderType = OrderType.Limit;
+            OrderType orderType = OrderType.LMT;
             if (code.IsStockOption())
             {
                 orderType = StockOptionSettingManager.GetPriceOrderType(StockOptionSettingManager.StockOptionConfig.StockOptionBasicSetting.RatioPingCang);
@@ -230,7 +230,7 @@ namespace Flight.BusinessModule
                 {
                     if (longPosition != null)
                     {
-                        if (orderType == OrderType.Market)
+                        if (orderType == OrderType.MKT)
                         {
                             price = TradeHelper.GetOverPrice(code, PosSide.Long);
                         }
@@ -249,7 +249,7 @@ namespace Flight.BusinessModule
                 {
                     if (shortPosition != null)
                     {
-                        if (orderType == OrderType.Market && shortPosition != null)
+                        if (orderType == OrderType.MKT && shortPosition != null)
                         {
                             price = TradeHelper.GetOverPrice(code, PosSide.Short);
                         }

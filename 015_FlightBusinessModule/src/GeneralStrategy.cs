@@ -243,7 +243,7 @@ namespace Flight.BusinessModule
                 }
                 // The profit is booked at the market quote even when the close order type differs.
                 // It is added before the close order is sent, whatever the fill turns out to be.
-                QuoteManager.Instance.GetOrderQuote(pos.Symbol, OrderType.Market, orderSide, out double marketPrice);
+                QuoteManager.Instance.GetOrderQuote(pos.Symbol, OrderType.MKT, orderSide, out double marketPrice);
                 double closeProfit = StrategyHelper.CalProfit(new(pos.Symbol), marketPrice, pos.OpenAvgPrice, pos.PosSide, pos.Position, VarietyInfo);
                 lock (_updatePosLock)
                 {
@@ -265,7 +265,7 @@ namespace Flight.BusinessModule
         /// <returns></returns>
         protected virtual OrderType GetOrderTypeWhenClose()
         {
-            return OrderType.Market;
+            return OrderType.MKT;
         }
 
         /// <summary>
@@ -504,7 +504,7 @@ namespace Flight.BusinessModule
                 Exchange = exchange,
                 OrderSide = orderSide,
                 Offset = offset,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 Price = price,
                 Quantity = volume,
                 SourceType = TradeType.List,
@@ -574,7 +574,7 @@ namespace Flight.BusinessModule
                 Exchange = arg.Exchange,
                 OrderSide = arg.OrderSide,
                 Offset = arg.Offset,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 Price = arg.Price,
                 Quantity = arg.Quantity,
                 OrderSource = OrderSource.List,

@@ -73,7 +73,7 @@ namespace Flight.BusinessModule
             var openPrice = Config.OpenPrice;
             // Limit orders use the configured price. Other types take the price from the current
             // quote, and the strategy stops if none is available.
-            if (Config.OrderType != OrderType.Limit)
+            if (Config.OrderType != OrderType.LMT)
             {
                 //根据报价方式，获取最后下单的价格
                 if (QuoteManager.Instance.GetOrderQuote(Config.Symbol, Config.OrderType, Config.OpenOrderSide, out openPrice) == false)

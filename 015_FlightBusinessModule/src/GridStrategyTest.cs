@@ -130,7 +130,7 @@ namespace Flight.BusinessModule
                 OrderType=config.OrderType,
             };
             // Non-limit orders use the first quote's last price as the opening price.
-            if(order.OrderType!=OrderType.Limit)
+            if(order.OrderType!=OrderType.LMT)
             {
                 order.Price = quoteInfo.LastPrice;
             }

@@ -246,7 +246,7 @@ namespace Flight.BusinessModule
         {
             // Risk cancel only applies to limit leading orders with the setting on, and only to
             // plain orders without FAK/FOK.
-            if (Strategy.Contract.InitiativeOrderType != OrderType.Limit || !Context.SettingConfig.InitiativeRiskAttach.IsOpen) return;
+            if (Strategy.Contract.InitiativeOrderType != OrderType.LMT || !Context.SettingConfig.InitiativeRiskAttach.IsOpen) return;
             if (info.Command != OrderCommand.None) return;
 
             //等待
@@ -355,7 +355,7 @@ namespace Flight.BusinessModule
                         }
                         _followOrderIdList.Remove(order.OrderID); //有成交就剔除
 
-                        if (Strategy.Contract.InitiativeOrderType == OrderType.Limit && Strategy.Contract.InitiativeFollowType == InitiativeFollowType.Stop)     //跟随策略参数：不以同价格补充跟单
+                        if (Strategy.Contract.InitiativeOrderType == OrderType.LMT && Strategy.Contract.InitiativeFollowType == InitiativeFollowType.Stop)     //跟随策略参数：不以同价格补充跟单
                         {
                             if (order.Command == OrderCommand.None || order.Command == OrderCommand.FAK)
                             {
@@ -363,13 +363,13 @@ namespace Flight.BusinessModule
                                 Context.InitiativeCancelOrder("PartialFillNoFollowCancelOrder", order);
                             }
                         }
-                        if (Strategy.Contract.InitiativeOrderType == OrderType.Line || Strategy.Contract.InitiativeOrderType == OrderType.LineHedge)
+                        if (Strategy.Contract.InitiativeOrderType == OrderType.LINE || Strategy.Contract.InitiativeOrderType == OrderType.PARTICIPATE_IN_THE_QUEUE_PLUS)
                         {
                             if (order.Command == OrderCommand.None || order.Command == OrderCommand.FAK)
                             {
                                 // If no LINE price is found the follow order is still sent, with
                                 // whatever price the lookup returned.
-                                if (!QuoteManager.Instance.GetOrderQuote(order.Symbol, OrderType.Line, order.OrderSide,
+                                if (!QuoteManager.Instance.GetOrderQuote(order.Symbol, OrderType.LINE, order.OrderSide,
                                         out var followPrice))
                                 {
                                     //对侧价格不可用
@@ -387,7 +387,7 @@ namespace Flight.BusinessModule
                         }
 
                         //FAK停
-                        if (Strategy.Contract.InitiativeOrderType == OrderType.Limit && Strategy.Contract.InitiativeFollowType == InitiativeFollowType.None)
+                        if (Strategy.Contract.InitiativeOrderType == OrderType.LMT && Strategy.Contract.InitiativeFollowType == InitiativeFollowType.None)
                         {
                             if (order.Command == OrderCommand.None || order.Command == OrderCommand.FAK)
                             {

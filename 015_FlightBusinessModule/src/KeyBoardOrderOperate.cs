@@ -179,7 +179,7 @@ namespace Flight.BusinessModule
                 Exchange = code.Exchange,
                 Symbol = code.InstrumentId,
                 Price = orderPrice,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 HedgeFlag = HedgeFlag.Speculation,
             };
             // Open asks for confirmation and lets TwoKeyTradeOperate build the orders, so the
@@ -310,7 +310,7 @@ namespace Flight.BusinessModule
                                                ?.FindAll(o => o.Symbol == code.InstrumentId && o.HedgeFlag == hedgeFlag);
             // Limit is the default; the real order type comes from the close setting, with stock
             // options using their own config.
-            OrderType orderType = OrderType.Limit;
+            OrderType orderType = OrderType.LMT;
             if (code.IsStockOption())
             {
                 //期权
@@ -619,7 +619,7 @@ namespace Flight.BusinessModule
             }
             if (orderTypeEnum == KeyBoardOrderType.YI)
             {
-                return OrderType.OP;
+                return OrderType.CPT;
             }
             if (orderTypeEnum == KeyBoardOrderType.EE)
             {
@@ -633,11 +633,11 @@ namespace Flight.BusinessModule
             // covers other callers.
             if (orderTypeEnum == KeyBoardOrderType.Over)
             {
-                return OrderType.Market;
+                return OrderType.MKT;
             }
             else
             {
-                return OrderType.OP;
+                return OrderType.CPT;
             }
         }
 

@@ -92,7 +92,7 @@ namespace Flight.BusinessModule
                     Exchange = code.Exchange,
                     Symbol = code.InstrumentId,
                     Price = price,
-                    OrderType = OrderType.ExchReal,
+                    OrderType = OrderType.LMT,
                     HedgeFlag = hedgeFlag,
                     OrderCommand = orderCommand
                 };
@@ -159,7 +159,7 @@ namespace Flight.BusinessModule
             });
             // The close price type comes from stock option settings for stock options and from the
             // per-product-class ratio-close setting for everything else.
-            OrderType priceOrderType = OrderType.ExchReal;
+            OrderType priceOrderType = OrderType.LMT;
             if (code.IsStockOption())
             {
                 priceOrderType = StockOptionSettingManager.GetPriceOrderType(StockOptionSettingManager.StockOptionConfig.StockOptionBasicSetting.RatioPingCang);
@@ -287,7 +287,7 @@ namespace Flight.BusinessModule
             {
                 foreach (var order in orderInfos)
                 {
-                    var resultInfo = await OrderOperation.OrderFollow(order, OrderType.ExchReal, SpeedTradeTypeEnum.旋风下单.ToString(), price).ConfigureAwait(false);
+                    var resultInfo = await OrderOperation.OrderFollow(order, OrderType.LMT, SpeedTradeTypeEnum.旋风下单.ToString(), price).ConfigureAwait(false);
                     // The first failed reprice shows a tip and stops the loop; orders later in the
                     // list are left at the old price and are not retried.
                     if (resultInfo.ErrorNo != 0)

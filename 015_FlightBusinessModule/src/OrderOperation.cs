@@ -216,7 +216,7 @@ namespace Flight.BusinessModule
                 Offset = newOrder.Offset,
                 OrderSide = newOrder.OrderSide,
                 Quantity = volumn > 0 ? volumn : newOrder.Quantity - newOrder.Filled,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 HedgeFlag = order.HedgeFlag,
                 Price = price,
                 BrokerAccount = order.BrokerAccount,
@@ -366,7 +366,7 @@ namespace Flight.BusinessModule
         /// <returns></returns>
         private static async Task<ResultInfo> SendFollowOrder(OrderInfo baseOrder, int timeOut, int stepLimit)
         {
-            if (!QuoteManager.Instance.GetOrderQuote(baseOrder.Symbol, OrderType.Market, baseOrder.OrderSide, out double price))
+            if (!QuoteManager.Instance.GetOrderQuote(baseOrder.Symbol, OrderType.MKT, baseOrder.OrderSide, out double price))
             {
                 return new ResultInfo(-1, baseOrder.Symbol + "行情获取失败");
             }
@@ -596,7 +596,7 @@ namespace Flight.BusinessModule
                 return getTryPrice;
             }
 
-            return await OrderFollow(order, OrderType.Limit, "超价跟", price);
+            return await OrderFollow(order, OrderType.LMT, "超价跟", price);
         }
     }
 }

@@ -61,7 +61,7 @@ namespace Flight.BusinessModule
                 double price;
                 // The over price is requested with the holding's own side, while GetOrderQuote
                 // below is given the closing side.
-                if (orderType == OrderType.Over)
+                if (orderType == OrderType.OVER)
                 {
                     if (pos == null)
                         return new ResultInfo(-1, "无法获取到合约超价");
@@ -85,7 +85,7 @@ namespace Flight.BusinessModule
                     Exchange = pos.Exchange,
                     Offset = Offset.Close,
                     OrderSide = closeOrderSide,
-                    OrderType = OrderType.Limit,
+                    OrderType = OrderType.LMT,
                     Price = price,
                     Quantity = closeQty,
                     BrokerAccount = pos.BrokerAccount
@@ -139,7 +139,7 @@ namespace Flight.BusinessModule
                 // case.
                 if (double.IsNaN(price))
                 {
-                    if (orderType == OrderType.Over)
+                    if (orderType == OrderType.OVER)
                     {
                         Code_F code = new Code_F(position.Symbol);
                         price = TradeHelper.GetOverPrice(code, position.PosSide);
@@ -232,7 +232,7 @@ namespace Flight.BusinessModule
                     Exchange = position.Exchange,
                     Offset = Offset.Close,
                     OrderSide = closeOrderSide,
-                    OrderType = OrderType.Limit,
+                    OrderType = OrderType.LMT,
                     Price = price,
                     Quantity = closeAbleQty,
                     BrokerAccount = position.BrokerAccount

@@ -206,7 +206,7 @@ namespace Flight.BusinessModule
                 Offset = order.Offset,
                 OrderSide = order.OrderSide,
                 Quantity = volumn > 0? volumn: (order.Quantity - order.Filled),
-                OrderType = OrderType.LimitOrder,
+                OrderType = OrderType.CPT,
                 HedgeFlag = order.HedgeFlag,
                 Price = price,
             };
@@ -528,7 +528,7 @@ namespace Flight.BusinessModule
                 Exchange = code.Exchange,
                 OrderSide = stopArg.OrderSide,
                 Offset = Offset.Open,
-                OrderType = OrderType.LimitOrder,
+                OrderType = OrderType.CPT,
                 OrderPrice = stopArg.OpenPrice,
                 Volume = stopArg.OpenVolume,
                 ValidDays = validDay,

@@ -562,7 +562,7 @@ namespace Flight.BusinessModule
                 Offset = orderInfo.Offset,
                 OrderSide = orderInfo.OrderSide,
                 Quantity = orderInfo.Quantity - orderInfo.Filled,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 Price = openPrice,
                 OrderCommand = orderInfo.Command
             };

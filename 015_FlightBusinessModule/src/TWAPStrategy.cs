@@ -58,7 +58,7 @@ namespace Flight.BusinessModule
             volume = _orders[_index];
             if (TWAPConfig.OrderSide == OrderSide.Buy)
             {
-                if (TWAPConfig.OrderType == OrderType.Market)
+                if (TWAPConfig.OrderType == OrderType.MKT)
                 {
                     // A market buy takes its price from the over-price helper on the short side.
                     price = TradeHelper.GetOverPrice(TWAPConfig.Symbol, PosSide.Short);
@@ -75,7 +75,7 @@ namespace Flight.BusinessModule
             }
             else
             {
-                if (TWAPConfig.OrderType == OrderType.Market)
+                if (TWAPConfig.OrderType == OrderType.MKT)
                 {
                     price = TradeHelper.GetOverPrice(TWAPConfig.Symbol, PosSide.Long);
                 }

@@ -28,30 +28,30 @@ namespace Flight.BusinessModule
         public static OrderType GetOrderType(string type)
         {
             // Labels that are not listed, including null, fall back to a limit order.
-            var t = OrderType.Limit;
+            var t = OrderType.LMT;
             switch (type)
             {
                 case "排队价":
-                    t = OrderType.QueuePrice;
+                    t = OrderType.LINE;
                     break;
                 case "对手价":
-                    t = OrderType.OpponentPrice;
+                    t = OrderType.CPT;
                     break;
                 case "市价":
-                    t = OrderType.MarketPrice;
+                    t = OrderType.MKT;
                     break;
                 case "中间价":
-                    t = OrderType.MiddlePrice;
+                    t = OrderType.MID;
                     break;
                 case "最新价":
-                    t = OrderType.LastPrice;
+                    t = OrderType.LAST;
                     break;
                 case "指定价":
                 case "限价":
-                    t = OrderType.Limit;
+                    t = OrderType.LMT;
                     break;
                 case "超价":
-                    t = OrderType.OverPrice;
+                    t = OrderType.OVER;
                     break;
             }
             return t;
@@ -134,7 +134,7 @@ namespace Flight.BusinessModule
                 Symbol = code.InstrumentId,
                 Price = orderPrice,
                 HedgeFlag = hedgeFlag,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
             };
             // A close ignores the orderArg built above and takes its lots from the position. A
             // null position gives an empty list.
@@ -293,7 +293,7 @@ namespace Flight.BusinessModule
                     Exchange = position.Exchange,
                     Symbol = position.Symbol,
                     Price = price,
-                    OrderType = OrderType.Limit,
+                    OrderType = OrderType.LMT,
                     Offset = Offset.Close,
                     Quantity = volume,
                     OrderSide = _orderSide,
@@ -330,7 +330,7 @@ namespace Flight.BusinessModule
                         Exchange = position.Exchange,
                         Symbol = position.Symbol,
                         Price = price,
-                        OrderType = OrderType.Limit,
+                        OrderType = OrderType.LMT,
                         Offset = Offset.Close,
                         Quantity = tmp,
                         OrderSide = _orderSide
@@ -348,7 +348,7 @@ namespace Flight.BusinessModule
                         Symbol = position.Symbol,
                         HedgeFlag = position.HedgeFlag,
                         Price = price,
-                        OrderType = OrderType.Limit,
+                        OrderType = OrderType.LMT,
                         Offset = Offset.CloseToday,
                         Quantity = volume,
                         OrderSide = _orderSide
@@ -369,7 +369,7 @@ namespace Flight.BusinessModule
                         HedgeFlag = position.HedgeFlag,
                         Symbol = position.Symbol,
                         Price = price,
-                        OrderType = OrderType.Limit,
+                        OrderType = OrderType.LMT,
                         Offset = Offset.CloseToday,
                         Quantity = tmp,
                         OrderSide = _orderSide
@@ -385,7 +385,7 @@ namespace Flight.BusinessModule
                         Symbol = position.Symbol,
                         HedgeFlag = position.HedgeFlag,
                         Price = price,
-                        OrderType = OrderType.Limit,
+                        OrderType = OrderType.LMT,
                         Offset = Offset.Close,
                         Quantity = volume,
                         OrderSide = _orderSide
@@ -627,7 +627,7 @@ namespace Flight.BusinessModule
             // For a limit order its own price is used. For a price-trigger order, the number is
             // taken from the condition text after removing <, > and =. Any other order type skips
             // the check.
-            if (condiOrderInfo.OrderType == OrderType.Limit)
+            if (condiOrderInfo.OrderType == OrderType.LMT)
             {
                 price = condiOrderInfo.OrderPrice;
             }

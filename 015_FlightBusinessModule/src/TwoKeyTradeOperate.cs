@@ -273,7 +273,7 @@ public static class TwoKeyTradeOperate
                             Exchange = code.Exchange,
                             Symbol = code.InstrumentId,
                             Price = orderParam.Price,
-                            OrderType = OrderType.Limit,
+                            OrderType = OrderType.LMT,
                             Offset = orderParam.Offset,
                             Quantity = orderParam.Volume,
                             OrderSide = side,
@@ -374,7 +374,7 @@ public static class TwoKeyTradeOperate
             Exchange = code.Exchange,
             Symbol = code.InstrumentId,
             Price = price,
-            OrderType = OrderType.Limit,
+            OrderType = OrderType.LMT,
             HedgeFlag = hedgeFlag
         };
 

@@ -86,7 +86,7 @@ namespace Flight.BusinessModule
                 {
                     return new ResultInfo(ResultErrorCode.FAILED, $"{Strategy.Contract.Name} {legArg.OrderCode.InstrumentId}下单手数不足1手");
                 }
-                var price = await QuoteManager.Instance.RequestOrderQuote(legArg.OrderCode.InstrumentId, OrderType.LIMIT, legArg.OrderSide);
+                var price = await QuoteManager.Instance.RequestOrderQuote(legArg.OrderCode.InstrumentId, OrderType.LMT, legArg.OrderSide);
                 // A fixed leg price set on the strategy overrides the requested counterparty
                 // price; NaN on both fails the whole send.
                 if (!double.IsNaN(legArg.OrderPrice))

@@ -72,7 +72,7 @@ namespace Flight.BusinessModule
             {
                 if (VWAPConfig.OrderSide == OrderSide.Buy)
                 {
-                    if (VWAPConfig.OrderType == OrderType.Market)
+                    if (VWAPConfig.OrderType == OrderType.MKT)
                     {
                         price = TradeHelper.GetOverPrice(VWAPConfig.Symbol, PosSide.Short);
                     }
@@ -87,7 +87,7 @@ namespace Flight.BusinessModule
                 }
                 else
                 {
-                    if (VWAPConfig.OrderType == OrderType.Market)
+                    if (VWAPConfig.OrderType == OrderType.MKT)
                     {
                         price = TradeHelper.GetOverPrice(VWAPConfig.Symbol, PosSide.Long);
                     }

@@ -275,7 +275,7 @@ namespace Flight.Product
                         // otherwise against the number left after stripping '>', '<', '=' and
                         // spaces from the new condition, or 0 if that fails to parse.
                         double orderPrice = 0;
-                        if (copy.OrderType == OrderType.Limit)
+                        if (copy.OrderType == OrderType.LMT)
                         {
                             orderPrice = copy.OrderPrice;
                         }
@@ -405,7 +405,7 @@ namespace Flight.Product
 
             // Market orders are sent with a tick slide taken from the per-symbol over-price
             // setting; the order type from that lookup is not used.
-            if (info.OrderType == OrderType.Market)
+            if (info.OrderType == OrderType.MKT)
             {
                 info.SlidePriceType = SlidePriceType.Ticks;
                 SettingHelpers.GetOverPricePoint(info.Symbol, info.Exchange, info.OrderSide, out OrderType orderType, out int pickup);

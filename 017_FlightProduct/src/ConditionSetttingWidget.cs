@@ -182,7 +182,7 @@ namespace Flight.Product
             // For limit, market and touch orders price protection does not apply, so the box is
             // cleared and disabled; clearing it also raises Unchecked, which saves the enabled
             // flag as false.
-            if (type == OrderType.LimitPrice || type == OrderType.MarketPrice || type == OrderType.Touch)
+            if (type == OrderType.LMT || type == OrderType.MKT || type == OrderType.Touch)
             {
                 if (chkPriceLimit.IsChecked == true)
                 {

@@ -246,7 +246,7 @@ namespace Flight.Product
             // show a market order, whatever OrderType says.
             if ((int)_stopOrderInfo.SlidePriceType != -1)
                 // 只要设置了滑点，就变为市价
-                type = OrderType.Market;
+                type = OrderType.MKT;
             tb2.Text = type.GetEnumDescription();
             tb2.SetForegroundKey(BrushKeys.C1);
             tb2.FontWeight = FontWeights.Bold;

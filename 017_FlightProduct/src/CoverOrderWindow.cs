@@ -115,12 +115,12 @@ namespace Flight.Product
 
             // Each item's Tag is the OrderType used to look up a quote price; the label is display
             // text only.
-            _comboBox.Items.Add(new ComboBoxItem() { Content = "中间价", Tag = OrderType.AnyPriceAndLimitRemain });
-            _comboBox.Items.Add(new ComboBoxItem() { Content = "排队价", Tag = OrderType.BestPrice });
-            _comboBox.Items.Add(new ComboBoxItem() { Content = "对手价", Tag = OrderType.LimitPrice });
-            _comboBox.Items.Add(new ComboBoxItem() { Content = "市价", Tag = OrderType.AnyPrice });
-            _comboBox.Items.Add(new ComboBoxItem() { Content = "最新价", Tag = OrderType.LastPrice });
-            _comboBox.Items.Add(new ComboBoxItem() { Content = "超价", Tag = OrderType.OverPrice });
+            _comboBox.Items.Add(new ComboBoxItem() { Content = "中间价", Tag = OrderType.MID });
+            _comboBox.Items.Add(new ComboBoxItem() { Content = "排队价", Tag = OrderType.LINE });
+            _comboBox.Items.Add(new ComboBoxItem() { Content = "对手价", Tag = OrderType.LMT });
+            _comboBox.Items.Add(new ComboBoxItem() { Content = "市价", Tag = OrderType.MKT });
+            _comboBox.Items.Add(new ComboBoxItem() { Content = "最新价", Tag = OrderType.LAST });
+            _comboBox.Items.Add(new ComboBoxItem() { Content = "超价", Tag = OrderType.OVER });
             ControlExtension.SetBackgroundKey(_comboBox, BrushKeys.F2);
             ControlExtension.SetBorderBrushKey(_comboBox, BrushKeys.L2);
 
@@ -196,7 +196,7 @@ namespace Flight.Product
                     Symbol = this._code.InstrumentId,
                     Exchange = _code.Exchange,
                     OrderSide = OrderSide.Sell,
-                    OrderType = OrderType.LimitPrice,
+                    OrderType = OrderType.LMT,
                     Price = price,
                     Quantity = Convert.ToInt32(_flightNumber.Text),
                     Offset = Offset.Open,

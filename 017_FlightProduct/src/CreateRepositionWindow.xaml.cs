@@ -518,7 +518,7 @@ namespace Flight.Product
             repositionOrderInfo.OrderCommandClose = SmartTradeControlHelper.GetOrderCommand(this.tradingInstructionsBoxClose.SelectedIndex);
             repositionOrderInfo.OrderCommandOpen = SmartTradeControlHelper.GetOrderCommand(this.tradingInstructionsBoxOpen.SelectedIndex);
             repositionOrderInfo.HedgeFlagOpen = SmartTradeControlHelper.GetHedgeFlag(this.insureCombox.SelectedIndex);
-            repositionOrderInfo.OrderType = OrderType.Limit;
+            repositionOrderInfo.OrderType = OrderType.LMT;
             RePosition repostion = cbRePosition.SelectedItem as RePosition;
             if (repostion == null)
             {
@@ -739,7 +739,7 @@ namespace Flight.Product
                 double oriPrice = double.NaN;
                 // Quotes the held contract at the closing side, which is Sell for a long position
                 // and Buy for a short one.
-                QuoteManager.Instance.GetOrderQuote(openCode.InstrumentId, OrderType.Limit, position.PosSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy, out oriPrice);
+                QuoteManager.Instance.GetOrderQuote(openCode.InstrumentId, OrderType.LMT, position.PosSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy, out oriPrice);
                 double opponentPrice = double.NaN;
                 QuoteInfo quote = await QuoteManager.Instance.GetRealTimeQuote(closeCode.InstrumentId);
                 // A Buy close takes the target's bid and a Sell close takes the target's ask. For

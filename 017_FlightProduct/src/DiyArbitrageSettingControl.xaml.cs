@@ -49,7 +49,7 @@ namespace Flight.Product
             //最优单,
             {OrderType.GreatestOrder,OrderType.GreatestOrder.GetEnumDescription() },
             //市价单,
-            {OrderType.Market,OrderType.Market.GetEnumDescription() },
+            {OrderType.MKT,OrderType.MKT.GetEnumDescription() },
              //跳转追单,
             {OrderType.Jump,OrderType.Jump.GetEnumDescription() },
         };

@@ -85,14 +85,14 @@ namespace Flight.Product
                 // An over-price setting is sent as a limit order at the price worked out for that
                 // side, while other order types pass NaN and let the reversal sender resolve the
                 // price.
-                if (orderType == OrderType.OverPrice)
+                if (orderType == OrderType.OVER)
                 {
                     // With no short position there is nothing to pass to the sender, so the
                     // reversal stops without a tip.
                     if (sellPos == null)
                         return;
                     price = TradeHelper.GetOverPrice(code, sellPos.PosSide);
-                        resultInfo = await BackHandOperate.SendBackHandOrder(brokerAccount, sellPos, backHandNum, OrderType.Limit, price);
+                        resultInfo = await BackHandOperate.SendBackHandOrder(brokerAccount, sellPos, backHandNum, OrderType.LMT, price);
 
                 }
                 else
@@ -102,14 +102,14 @@ namespace Flight.Product
             }
             else
             {
-                if (orderType == OrderType.OverPrice)
+                if (orderType == OrderType.OVER)
                 {
                     // With no long position there is nothing to pass to the sender, so the
                     // reversal stops without a tip.
                     if (buyPos == null)
                         return;
                      price = TradeHelper.GetOverPrice(code, buyPos.PosSide);
-                       resultInfo = await BackHandOperate.SendBackHandOrder(brokerAccount, buyPos, backHandNum, OrderType.Limit, price);
+                       resultInfo = await BackHandOperate.SendBackHandOrder(brokerAccount, buyPos, backHandNum, OrderType.LMT, price);
 
                 }
                 else
@@ -141,7 +141,7 @@ namespace Flight.Product
             var crossPos = sellAvailCloseVol - buyAvailCloseVol;
             // Stock options read the lock order type from their own settings, while other products
             // read it per product class.
-            OrderType tradeType = OrderType.Limit;
+            OrderType tradeType = OrderType.LMT;
             if (code.IsStockOption())
             {
                 //期权读取配置中。
@@ -158,7 +158,7 @@ namespace Flight.Product
             {
                 Exchange = code.Exchange,
                 Symbol = code.InstrumentId,
-                OrderType = OrderType.Limit
+                OrderType = OrderType.LMT
             };
             // Unlike the reversal, the lock size uses whole positions including frozen lots.
             double price = 0;
@@ -172,7 +172,7 @@ namespace Flight.Product
             {
                 // A negative net means more long than short, so a buy open of the same size evens
                 // both sides. Example: long 7, short 4 gives a buy open of 3.
-                if (tradeType == OrderType.OverPrice)
+                if (tradeType == OrderType.OVER)
                 {
                     price = TradeHelper.GetOverPrice(code, PosSide.Buy);
                 }
@@ -192,7 +192,7 @@ namespace Flight.Product
             {
                 // A positive net means more short than long, so a sell open of the same size evens
                 // both sides.
-                if (tradeType == OrderType.OverPrice)
+                if (tradeType == OrderType.OVER)
                 {
                     price = TradeHelper.GetOverPrice(code, PosSide.Sell);
                 }
@@ -234,7 +234,7 @@ namespace Flight.Product
             var crossPos = sellAvailCloseVol - buyAvailCloseVol;
 
             //获取报单类型
-            OrderType orderType = OrderType.Limit;
+            OrderType orderType = OrderType.LMT;
             if (code.IsStockOption())
             {
                 //期权读取配置中。
@@ -257,7 +257,7 @@ namespace Flight.Product
                     if (sellPos != null)
                     {
 
-                        if (orderType == OrderType.OverPrice)
+                        if (orderType == OrderType.OVER)
                         {
                             price = TradeHelper.GetOverPrice(code, PosSide.Sell);
                         }
@@ -277,7 +277,7 @@ namespace Flight.Product
                 {
                     if (buyPos != null)
                     {
-                        if (orderType == OrderType.OverPrice)
+                        if (orderType == OrderType.OVER)
                         {
                             price = TradeHelper.GetOverPrice(code, PosSide.Buy);
                         }

@@ -307,7 +307,7 @@ namespace Flight.Product
                 Symbol = symbol,
                 Exchange = exchange,
                 Offset = Offset.Open,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 Price = price,
                 Quantity = vol,
                 OrderSide = orderSide,

@@ -237,7 +237,7 @@ namespace Flight.Product
                 Exchange = _code.Exchange,
                 Symbol = _code.InstrumentId,
                 Price = price,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
             };
 
             PositionInfo info = button.PositionInfo;

@@ -201,7 +201,7 @@ namespace Flight.Product
                 // Text that is not a number (an order-type label) is swapped for the buy-side
                 // latest price so the user can edit a figure. "--" shows when no price is
                 // available.
-                double price = GetOrderTypePrice == null ? double.NaN : GetOrderTypePrice(OrderType.最新价, OrderSide.Buy);
+                double price = GetOrderTypePrice == null ? double.NaN : GetOrderTypePrice(OrderType.LAST, OrderSide.Buy);
                 ConvertPrice = double.IsNaN(price) ? "--" : price.ToString();
                 this.Text = ConvertPrice;
                 this.SelectAll();
@@ -401,7 +401,7 @@ namespace Flight.Product
             // gives for that type. If no callback is set, price stays 0 from the failed parse.
             if (!isParsed && GetOrderTypePrice != null)
             {
-                price = GetOrderTypePrice(OrderType.Null, OrderSide.Buy);
+                price = GetOrderTypePrice(OrderType.None, OrderSide.Buy);
             }
 
             // NaN means the callback has no price to step from, so the text is left alone.

@@ -639,7 +639,7 @@ namespace Flight.Product
                 case OprateButtonType.CptFollow:
                     foreach (var order in orders)
                     {
-                        res = await FollowOrder(orderVM.StrategyID, order, OrderType.Compete);
+                        res = await FollowOrder(orderVM.StrategyID, order, OrderType.CPT);
                         if (res.IsError)
                             break;
                     }
@@ -647,7 +647,7 @@ namespace Flight.Product
                 case OprateButtonType.OverFollow:
                     foreach (var order in orders)
                     {
-                        res = await FollowOrder(orderVM.StrategyID, order, OrderType.Over);
+                        res = await FollowOrder(orderVM.StrategyID, order, OrderType.OVER);
                         if (res.IsError)
                             break;
                     }
@@ -655,7 +655,7 @@ namespace Flight.Product
                 case OprateButtonType.MarketFollow:
                     foreach (var order in orders)
                     {
-                        res = await FollowOrder(orderVM.StrategyID, order, OrderType.Market);
+                        res = await FollowOrder(orderVM.StrategyID, order, OrderType.MKT);
                         if (res.IsError)
                             break;
                     }
@@ -672,7 +672,7 @@ namespace Flight.Product
             var price = 0.0;
             // The over price comes from TradeHelper. The competing and market prices come from the
             // quote manager, and a missing quote ends the follow with an error result.
-            if (orderType == OrderType.Over)
+            if (orderType == OrderType.OVER)
             {
                 var res2 = TradeHelper.TryGetOverPrice(new Code_F(info.Symbol), info.OrderSide, out price);
                 if (res2.IsError)

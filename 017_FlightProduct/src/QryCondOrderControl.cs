@@ -428,7 +428,7 @@ namespace Flight.Product
             row["条件"] = new RowValue(condition, brushKey);
             row["买卖"] = new RowValue(data.OrderSide.GetEnumDescription(), QueryStyle.GetBrushKey(data.OrderSide));
             row["开平"] = new RowValue(data.Offset.GetEnumDescription(), brushKey);
-            string price = data.OrderType == OrderType.Limit ? $"指定价：{data.OrderPrice}" : Flight.Base.CondiOrderData.GetOrderType(data.OrderType);
+            string price = data.OrderType == OrderType.LMT ? $"指定价：{data.OrderPrice}" : Flight.Base.CondiOrderData.GetOrderType(data.OrderType);
             row["委托价"] = new RowValue(price, brushKey);
             row["手数"] = new RowValue(data.Volume, brushKey);
             row["有效期"] = new RowValue(Flight.Base.CondiOrderData.GetValidDay(data.ValidDays), brushKey);

@@ -168,15 +168,15 @@ namespace Flight.Product
         }
         public async System.Threading.Tasks.Task CtpFollowHandle(OrderInfo order)
         {
-            await this.OrderFollowHandle(order, OrderType.CounterPrice, "对价跟").ConfigureAwait(false);
+            await this.OrderFollowHandle(order, OrderType.CPT, "对价跟").ConfigureAwait(false);
         }
         public async System.Threading.Tasks.Task LineFollowHandle(OrderInfo order)
         {
-            await this.OrderFollowHandle(order, OrderType.QueuePrice, "排队跟").ConfigureAwait(false);
+            await this.OrderFollowHandle(order, OrderType.LINE, "排队跟").ConfigureAwait(false);
         }
         public async System.Threading.Tasks.Task MarketFollowHandle(OrderInfo order)
         {
-            await this.OrderFollowHandle(order, OrderType.Market, "市价跟").ConfigureAwait(false);
+            await this.OrderFollowHandle(order, OrderType.MKT, "市价跟").ConfigureAwait(false);
         }
         /// <summary>
         /// A NaN price and a volume of 0 are passed straight to OrderOperation.OrderFollow, which
@@ -207,7 +207,7 @@ namespace Flight.Product
                 MessageTipWindowShow.GlobalTipShow(rt.ErrorMsg, TipIconKeys.Fail, null, 3);
                 return;
             }
-            await this.OrderFollowHandle(order, OrderType.Limit, "超价跟", p).ConfigureAwait(false);
+            await this.OrderFollowHandle(order, OrderType.LMT, "超价跟", p).ConfigureAwait(false);
         }
 
         public async System.Threading.Tasks.Task KeepFollowHandle(OrderInfo order)
@@ -226,7 +226,7 @@ namespace Flight.Product
             {
                 if (StockOptionSettingManager.StockOptionConfig.StockOptionFollowPriceSetting.FollowingPrice == "市价")
                 {
-                    await OrderFollowHandle(order, OrderType.Market, "市价跟").ConfigureAwait(false);
+                    await OrderFollowHandle(order, OrderType.MKT, "市价跟").ConfigureAwait(false);
                     return;
                 }
             }
@@ -234,7 +234,7 @@ namespace Flight.Product
             {
                 if (SettingManager.Instance.GetValue(ConfigureKeys.FollowingPrice, new Code_F(order.Symbol).ProductClass) == "市价")
                 {
-                    await OrderFollowHandle(order, OrderType.Market, "市价跟").ConfigureAwait(false);
+                    await OrderFollowHandle(order, OrderType.MKT, "市价跟").ConfigureAwait(false);
                     return;
                 }
             }
@@ -281,7 +281,7 @@ namespace Flight.Product
             // new limit price; cancelling or closing the window does nothing.
             var dr = windowPriceSet.ShowDialog();
             if (dr != true) return;
-            await this.OrderFollowHandle(order, OrderType.Limit, "限价", windowClosePrice.SettedPrice).ConfigureAwait(false);
+            await this.OrderFollowHandle(order, OrderType.LMT, "限价", windowClosePrice.SettedPrice).ConfigureAwait(false);
         }
 
 

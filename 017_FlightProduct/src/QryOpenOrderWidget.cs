@@ -885,7 +885,7 @@ namespace Flight.Product
 
             // The price change is sent as a limit follow at the new price, with volume 0. This is
             // the same call FastModifyVolumn makes with the price kept and a real volume.
-            await _orderOperate.OrderFollowHandle(order, OrderType.Limit, "限价", price, 0).ConfigureAwait(false);
+            await _orderOperate.OrderFollowHandle(order, OrderType.LMT, "限价", price, 0).ConfigureAwait(false);
         }
 
         public async Task FastModifyVolumn(int volumn)
@@ -967,7 +967,7 @@ namespace Flight.Product
 
             // The volume change is sent as a limit follow at the order's current price, with the
             // new volume.
-            await _orderOperate.OrderFollowHandle(order, OrderType.Limit, "限价", order.Price, volumn).ConfigureAwait(false);
+            await _orderOperate.OrderFollowHandle(order, OrderType.LMT, "限价", order.Price, volumn).ConfigureAwait(false);
         }
 
         #endregion

@@ -460,7 +460,7 @@ namespace Flight.Product
                     MessageTipWindowShow.GlobalTipShow("请选择持仓合约！", "GeometryGroup.Warning");
                     return;
                 }
-                var orderType = rightType == PositionRightType.MktClose ? OrderType.MarketOrder : OrderType.LimitOrder;
+                var orderType = rightType == PositionRightType.MktClose ? OrderType.MKT : OrderType.CPT;
                 var result = await PositionOperation.ClosePositionAsync(position, 1, orderType);
                 if (result.IsError)
                     MessageTipWindowShow.GlobalTipShow(result.ErrorMsg, TipIconKeys.Fail);

@@ -903,11 +903,11 @@ namespace Flight.Product
             // live-quote refresh will throw.
             row["手数"] = new RowValue(data.Volume, _brushkey);
             string orderType = "";
-            if (data.OrderType == OrderType.Limit)
+            if (data.OrderType == OrderType.LMT)
             {
                 orderType = $"指定价：{data.OrderPrice}";
             }
-            else if (data.OrderType == OrderType.Slip)
+            else if (data.OrderType == OrderType.Slide)
             {
                 if (data.SlidePriceType != SlidePriceType.无滑价)
                 {

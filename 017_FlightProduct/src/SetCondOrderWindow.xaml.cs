@@ -618,10 +618,10 @@ namespace Flight.Product
             _cboOffest.SelectedIndex = 0;
             _cboOffest.SelectionChanged += CboOffest_SelectionChanged;
 
-            var priceOrderList = new List<OrderType> { OrderType.ByMarketRival, OrderType.ByLimit, OrderType.ByPrice, OrderType.ByMarket, OrderType.ByOverPrice };
+            var priceOrderList = new List<OrderType> { OrderType.CPT, OrderType.LINE, OrderType.LAST, OrderType.MKT, OrderType.OVER };
             // The second list names the order types that the spin box appears to treat as
             // price-bearing, ByMarketRival and ByPrice.
-            _cboOrderType = new FlightDoubleTextBoxSpin(priceOrderList, new List<int> { (int)OrderType.ByMarketRival, (int)OrderType.ByPrice }) { Width = 90, Height = 24 };
+            _cboOrderType = new FlightDoubleTextBoxSpin(priceOrderList, new List<int> { (int)OrderType.CPT, (int)OrderType.LAST }) { Width = 90, Height = 24 };
 
             if (!string.IsNullOrEmpty(symbol))
             {
@@ -1145,8 +1145,8 @@ namespace Flight.Product
                     }
                     templateLoss = string.Format(unSetting, StopType.StopLoss.GetEnumDescription());
                 }
-                else if (orderType == OrderType.ByMarketRival || orderType == OrderType.ByPrice ||
-                          orderType == OrderType.ByMarket || orderType == OrderType.ByLimit)
+                else if (orderType == OrderType.CPT || orderType == OrderType.LAST ||
+                          orderType == OrderType.MKT || orderType == OrderType.LINE)
                 {
                     // For market-like order types, the fill price is unknown. The loss line shows
                     // a note instead of a figure.
@@ -1193,8 +1193,8 @@ namespace Flight.Product
                     }
                     templateProfit = string.Format(unSetting, StopType.StopProfit.GetEnumDescription());
                 }
-                else if (orderType == OrderType.ByMarketRival || orderType == OrderType.ByPrice
-                          || orderType == OrderType.ByMarket || orderType == OrderType.ByLimit)
+                else if (orderType == OrderType.CPT || orderType == OrderType.LAST
+                          || orderType == OrderType.MKT || orderType == OrderType.LINE)
                 {
                     // A market-like take-profit shows an empty line, not the note. The note
                     // already appears once on the loss line.
@@ -1712,8 +1712,8 @@ namespace Flight.Product
         {
             double price;
             if (double.TryParse(obj, out price)
-                || CondiOrderData.GetOrderType(obj) == OrderType.ByMarket
-                || CondiOrderData.GetOrderType(obj) == OrderType.ByOverPrice)
+                || CondiOrderData.GetOrderType(obj) == OrderType.MKT
+                || CondiOrderData.GetOrderType(obj) == OrderType.OVER)
             {
                 _chkPriceLimit.IsEnabled = false;
                 _tbPriceUnit.IsEnabled = false;
@@ -2570,7 +2570,7 @@ namespace Flight.Product
             condiOrder.Volume = volume;
             condiOrder.ValidDays = validdays;
             //超价类型才支持设置超价点数
-            if (condiOrder.OrderType == OrderType.ByOverPrice)
+            if (condiOrder.OrderType == OrderType.OVER)
             {
                 condiOrder.SlidePriceType = SlidePriceType.OverPrivce;
                 OrderType orderType = default;
@@ -2997,7 +2997,7 @@ namespace Flight.Product
             // 超价类型才支持设置超价点数
             OrderType type = default;
             int overPoint = 0;
-            if (orderType == OrderType.ByOverPrice)
+            if (orderType == OrderType.OVER)
             {
                 stopOrder.SlidePriceType = SlidePriceType.OverPrivce;
 

@@ -13,12 +13,12 @@ public class SmartTradeControlHelper
     {
         return index switch
         {
-            0 => OrderType.Limit,
-            1 => OrderType.Latest,
-            2 => OrderType.Market,
-            3 => OrderType.Counter,
-            4 => OrderType.Advance,
-            _ => OrderType.Limit,
+            0 => OrderType.LMT,
+            1 => OrderType.LAST,
+            2 => OrderType.MKT,
+            3 => OrderType.CPT,
+            4 => OrderType.OVER,
+            _ => OrderType.LMT,
         };
     }
 

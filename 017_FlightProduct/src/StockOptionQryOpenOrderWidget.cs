@@ -904,7 +904,7 @@ namespace Flight.Product
             }
             // The change is sent as a limit follow order at the new price, and only after the user
             // confirms.
-            await this._orderOperate.OrderFollowHandle(order, OrderType.Limit,  "限价", price).ConfigureAwait(false);
+            await this._orderOperate.OrderFollowHandle(order, OrderType.LMT,  "限价", price).ConfigureAwait(false);
 
             CbasCenter.SendCbas(52, FKeyInput.F4, FMouseInput.Left, "股票期权交易", _productClass == ProductClass.Stock ?"证券挂单快捷改价":"期权挂单快捷改价");
 
@@ -975,7 +975,7 @@ namespace Flight.Product
 
             // A quantity change keeps the order's current price and sends the new quantity as a
             // limit follow order. No confirmation dialog is shown.
-            await this._orderOperate.OrderFollowHandle(order, OrderType.Limit,  "限价", order.Price, volumn).ConfigureAwait(false);
+            await this._orderOperate.OrderFollowHandle(order, OrderType.LMT,  "限价", order.Price, volumn).ConfigureAwait(false);
 
 
         }

@@ -106,7 +106,7 @@ namespace Flight.Product
             stack.Children.Add(CreateRow("代码", _searchBox));
             stack.Children.Add(CreateRow("数量", _inputVolume));
 
-            var orderTypes = new List<OrderType> { OrderType.LIMIT_PRICE, OrderType.HANDICAP, OrderType.MARKET_BEST };
+            var orderTypes = new List<OrderType> { OrderType.LMT, OrderType.CPT, OrderType.MKT };
             _inputPrice = new FlightDoubleTextBoxSpin(ProductClass.StockOption, orderTypes)
             {
                 Text = "对手价",
@@ -225,7 +225,7 @@ namespace Flight.Product
             }
             var code = new Code_F(_searchBox.Text);
             var orderType = TradeHelper.GetOrderType(_inputPrice.Text);
-            if (code.IsBad || orderType == OrderType.NONE || !QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, out QuoteInfo _))
+            if (code.IsBad || orderType == OrderType.None || !QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, out QuoteInfo _))
                 return;
             QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Buy, out double buyPrice);
             _btnBuy.ShowPrice = buyPrice;
@@ -266,7 +266,7 @@ namespace Flight.Product
                     Exchange = code.Exchange,
                     Symbol = code.InstrumentId,
                     Price = price,
-                    OrderType = OrderType.NONE,
+                    OrderType = OrderType.None,
                     Offset = offset,
                     OrderSide = btn.ButtonType == TradeButtonType.Buy ? OrderSide.Buy : OrderSide.Sell,
                     Quantity = vol

@@ -284,7 +284,7 @@ namespace Flight.Product
                 var OrderType = TradeHelper.GetOrderType(_inputPrice.Text);
                 // NONE means the price text is not one of the named order types. In that case the
                 // buttons get a numeric price from the TextChanged handler instead.
-                if (OrderType != OrderType.NONE)
+                if (OrderType != OrderType.None)
                 {
                     double openLongPrice;
                     // Buy and sell are looked up separately because a quote-based type such as the
@@ -387,7 +387,7 @@ namespace Flight.Product
             var dockPanel = CreateTextPanel("价格");
             dockPanel.Height = 24;
             // These are the only order types offered in the price box.
-            List<OrderType> listStr = new List<OrderType>() { OrderType.LIMIT_PRICE, OrderType.HANDICAP, OrderType.MARKET_BEST };
+            List<OrderType> listStr = new List<OrderType>() { OrderType.LMT, OrderType.CPT, OrderType.MKT };
             _inputPrice = new FlightDoubleTextBoxSpin(ProductClass.StockOption, listStr)
             {
                 Text = "",
@@ -516,7 +516,7 @@ namespace Flight.Product
                     Exchange = code.Exchange,
                     Symbol = code.InstrumentId,
                     Price = showPrice,
-                    OrderType = OrderType.NONE,                    
+                    OrderType = OrderType.None,                    
                     Offset = Offset.Open,
                     Quantity = vol
                 };

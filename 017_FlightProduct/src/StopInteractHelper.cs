@@ -58,7 +58,7 @@ namespace Flight.Product
                     orderInfo.OrderType = orderType;
                     // A slide order takes its over-price points from the trade settings for this
                     // symbol, exchange and side.
-                    if (orderInfo.OrderType == OrderType.SlideOrder)
+                    if (orderInfo.OrderType == OrderType.OVER)
                     {
                         OrderType tmpPriceType = default;
                         int pointNumber = 0;

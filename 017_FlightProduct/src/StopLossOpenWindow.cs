@@ -1661,7 +1661,7 @@ namespace Flight.Product
                 {
                     // With a market-style open price the fill is unknown, so a price-based gap is
                     // not shown.
-                    if (orderType == OrderType.MuchPrice)
+                    if (orderType == OrderType.MKT)
                     {
                         templateLoss = mktOpenPriceTip;
                     }
@@ -1703,7 +1703,7 @@ namespace Flight.Product
                 }
                 else
                 {
-                    if (orderType == OrderType.MuchPrice)
+                    if (orderType == OrderType.MKT)
                     {
                         // The market-price tip is shown once, so it is left out here when the loss
                         // line already shows it.

@@ -1921,7 +1921,7 @@ namespace Flight.Product
                 Exchange = code.Exchange,
                 Symbol = code.InstrumentId,
                 Price = price,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
             };
             #region 智能交易
             if (SmartTradeManager.GetInstance().SmartTradeStatus != null && SmartTradeManager.GetInstance().SmartTradeStatus.IsOpen)//保留普通下单

@@ -46,9 +46,9 @@ namespace Flight.Product
         private bool _isBinding = false;
         private Dictionary<OrderType, string> _dicOrderType = new Dictionary<OrderType, string>()
         {
-            { OrderType.FiveRange, EnumExtension.GetDescription(OrderType.FiveRange) },
-            { OrderType.Rival, EnumExtension.GetDescription(OrderType.Rival) },
-            { OrderType.Market, EnumExtension.GetDescription(OrderType.Market) },
+            { OrderType.FIVELEVEL, EnumExtension.GetDescription(OrderType.FIVELEVEL) },
+            { OrderType.CPT, EnumExtension.GetDescription(OrderType.CPT) },
+            { OrderType.MKT, EnumExtension.GetDescription(OrderType.MKT) },
         };
 
         public event Action<Security> SelectedSecurityChanged;
@@ -508,7 +508,7 @@ namespace Flight.Product
 
                         // Splitting is offered only for non-simultaneous strategies whose
                         // initiative leg uses FiveRange and follows strictly or follows quotes.
-                        if (_diyArbitrageContractVM.InitiativeOrderType == OrderType.FiveRange)
+                        if (_diyArbitrageContractVM.InitiativeOrderType == OrderType.FIVELEVEL)
                         {
                             if (_diyArbitrageContractVM.InitiativeFollow == InitiativeFollowType.StrictFollow ||
                                 _diyArbitrageContractVM.InitiativeFollow == InitiativeFollowType.FollowQuotes)
@@ -891,16 +891,16 @@ namespace Flight.Product
             // swapped. Market and any unlisted type fall back to the last price.
             switch (orderType)
             {
-                case OrderType.FiveRange:
+                case OrderType.FIVELEVEL:
                     price = orderSide == OrderSide.Buy ? quoteInfo.AskPrice1 : quoteInfo.BidPrice1;
                     break;
-                case OrderType.Rival:
+                case OrderType.CPT:
                     price = orderSide == OrderSide.Buy ? quoteInfo.BidPrice1 : quoteInfo.AskPrice1;
                     break;
-                case OrderType.Market:
+                case OrderType.MKT:
                     price = quoteInfo.LastPrice;
                     break;
-                case OrderType.Limit:
+                case OrderType.LMT:
                     price = orderSide == OrderSide.Buy ? quoteInfo.UpperLimitPx : quoteInfo.LowerLimitPx;
                     break;
                 default:

@@ -29,16 +29,16 @@ namespace Flight.Sdk
         /// <summary>
         /// 默认触发类型报单类型
         /// </summary>
-        public OrderType DefaultTriggerOrderType { get; set; } = OrderType.Aggressive;
+        public OrderType DefaultTriggerOrderType { get; set; } = OrderType.CPT;
         /// <summary>
         /// 单腿清理类型 ------cancel or clean single leg
         /// </summary>
-        public OrderType CleanOrderType { get; set; } = OrderType.Aggressive;
+        public OrderType CleanOrderType { get; set; } = OrderType.CPT;
 
         /// <summary>
         /// 双击关仓报单类型
         /// </summary>
-        public OrderType DoubleClickCloseOrderType { get; set; } = OrderType.Aggressive;
+        public OrderType DoubleClickCloseOrderType { get; set; } = OrderType.CPT;
 
         /// <summary>
         /// 最大追单次数

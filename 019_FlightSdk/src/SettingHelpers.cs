@@ -213,26 +213,26 @@ namespace Flight.Sdk
         /// <returns></returns>
         public static OrderType GetPriceOrderType(string configureKey,ProductClass productClass)
         {
-            OrderType type = OrderType.LimitOrder;
+            OrderType type = OrderType.CPT;
             var name = SettingManager.Instance.GetValue(configureKey, productClass);
             // Any unlisted or empty name, like "对价" and "对手价", falls back to LimitOrder.
             switch (name)
             {
                 case "排队价":
-                    type = OrderType.BestOrderTimeOut;
+                    type = OrderType.LINE;
                     break;
                 case "对价":
                 case "对手价":
-                    type = OrderType.LimitOrder;
+                    type = OrderType.CPT;
                     break;
                 case "市价":
-                    type = OrderType.MarketOrder;
+                    type = OrderType.MKT;
                     break;
                 case "超价":
-                    type = OrderType.OverOrder;
+                    type = OrderType.OVER;
                     break;
                 case "最新价":
-                    type = OrderType.NewestOrder;
+                    type = OrderType.LAST;
                     break;
             }
             return type;
@@ -268,15 +268,15 @@ namespace Flight.Sdk
         /// </summary>
         public static OrderType GetStrategyOrderType(this string key)
         {
-            OrderType type = OrderType.LimitOrder;
+            OrderType type = OrderType.CPT;
             switch (key)
             {
                 case "最新价":
-                    return OrderType.NewestOrder;
+                    return OrderType.LAST;
                 case "对手价":
-                    return OrderType.LimitOrder;
+                    return OrderType.CPT;
                 case "市价":
-                    return OrderType.MarketOrder;
+                    return OrderType.MKT;
             }
             return type;
         }

@@ -18,24 +18,24 @@ namespace Flight.Sdk
         }
         public static OrderType GetPriceOrderType(string priceType)
         {
-            OrderType type = OrderType.Bid;
+            OrderType type = OrderType.CPT;
             switch (priceType)
             {
                 case "排队价":
-                    type = OrderType.Mine;
+                    type = OrderType.LINE;
                     break;
                 case "对价":
                 case "对手价":
-                    type = OrderType.Bid;
+                    type = OrderType.CPT;
                     break;
                 case "市价":
-                    type = OrderType.OPT_Market;
+                    type = OrderType.MKT;
                     break;
                 case "超价":
-                    type = OrderType.OPT_Supper;
+                    type = OrderType.OVER;
                     break;
                 case "最新价":
-                    type = OrderType.OPT_CurrentPrice;
+                    type = OrderType.LAST;
                     break;
             }
             return type;
@@ -69,26 +69,26 @@ namespace Flight.Sdk
         }
         public static OrderType GetPriceOrderType(int priceType)
         {
-            OrderType type = OrderType.Bid;
+            OrderType type = OrderType.CPT;
             switch (priceType)
             {
                 case 0:
-                    type = OrderType.Mine;
+                    type = OrderType.LINE;
                     break;
                 case 1:
-                    type = OrderType.Bid;
+                    type = OrderType.CPT;
                     break;
                 case 3:
-                    type = OrderType.OPT_Market;
+                    type = OrderType.MKT;
                     break;
                 case 2:
-                    type = OrderType.OPT_Supper;
+                    type = OrderType.OVER;
                     break;
                 case 4:
-                    type = OrderType.OPT_CurrentPrice;
+                    type = OrderType.LAST;
                     break;
                 case 5:
-                    type = OrderType.OPT_MiddlePrice;
+                    type = OrderType.MID;
                     break;
             }
             return type;

@@ -32,7 +32,7 @@ public class ConditionConversionTests
     public void ConditionAndStopOrdersBecomeTheServersTriggersAndItsStatusesReadBack()
     {
         CondiOrderInfo Order(ConditionType type, string condition, string added = null) =>
-            new CondiOrderInfo { Symbol = "rb2610", OrderSide = OrderSide.Buy, OrderType = OrderType.Limit, ConditionType = type, Condition = condition, ConditionAdded = added };
+            new CondiOrderInfo { Symbol = "rb2610", OrderSide = OrderSide.Buy, OrderType = OrderType.LMT, ConditionType = type, Condition = condition, ConditionAdded = added };
         Assert.Equal("f108(3500)", CondiConvert.ToCondiCondition(Order(ConditionType.Price, ">=3500")));
         Assert.Equal("f109(3400)", CondiConvert.ToCondiCondition(Order(ConditionType.Price, "<=3400")));
         Assert.Equal("f181(093000)", CondiConvert.ToCondiCondition(Order(ConditionType.Time, "09:30:00")));
@@ -51,8 +51,8 @@ public class ConditionConversionTests
         Assert.StartsWith("f1242(3420,20,", CondiConvert.GetStopOrderCondition(stop));
         Assert.EndsWith(",0)", CondiConvert.GetStopOrderCondition(stop));
 
-        Assert.Equal(OrderType.Limit, CondiConvert.GetOrderType(1, OrderSide.Buy, 3500));
-        Assert.Equal(1, CondiConvert.ToOrderPriceType(OrderType.Limit, OrderSide.Buy, "rb2610"));
+        Assert.Equal(OrderType.LMT, CondiConvert.GetOrderType(1, OrderSide.Buy, 3500));
+        Assert.Equal(1, CondiConvert.ToOrderPriceType(OrderType.LMT, OrderSide.Buy, "rb2610"));
         Assert.Equal(ConditionStatus.AllTraded, CondiConvert.GetStatus(6));
         Assert.Equal(ConditionStatus.Running, CondiConvert.GetStatus(4));
         Assert.Equal(SourceType.APP, CondiConvert.GetSourceType("SourceType_APP"));

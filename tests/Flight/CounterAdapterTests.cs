@@ -10,7 +10,7 @@ using Xunit;
 public class CounterAdapterTests
 {
     private static SendOrderArg Order(OrderSide side, Offset offset, double price, int quantity) =>
-        new SendOrderArg { Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = side, Offset = offset, Price = price, Quantity = quantity, OrderType = OrderType.Limit };
+        new SendOrderArg { Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = side, Offset = offset, Price = price, Quantity = quantity, OrderType = OrderType.LMT };
 
     private static void LogsInOrdersAndCancels(ITradeAdapter adapter, string address)
     {

@@ -42,7 +42,7 @@ public class TradeCallerManagerTests
             Assert.Same(caller, TradeCallerManager.Get(account));
             var ids = new[] { 3000.0, 3010.0 }.Select(price => TradeCallerManager.Main.SendOrder(new SendOrderArg
             {
-                Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = price, Quantity = 1, OrderType = OrderType.Limit,
+                Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = price, Quantity = 1, OrderType = OrderType.LMT,
             }).Result).Select(r => { Assert.Equal(0, r.ErrorNo); return r.Data; }).ToList();
             var orders = caller.GetOrderInfo().Result.Data.FindAll(o => ids.Contains(o.OrderID));
             Assert.Equal(2, orders.Count);

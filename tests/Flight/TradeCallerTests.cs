@@ -15,7 +15,7 @@ public class TradeCallerTests
     private const string Address = "tcp://127.0.0.1:41305";
 
     private static SendOrderArg Order(OrderSide side, Offset offset, double price, int quantity) =>
-        new SendOrderArg { Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = side, Offset = offset, Price = price, Quantity = quantity, OrderType = OrderType.Limit };
+        new SendOrderArg { Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = side, Offset = offset, Price = price, Quantity = quantity, OrderType = OrderType.LMT };
 
     /// <summary>Queries the caller's orders until the order reaches the status (each poll is a query of its own).</summary>
     private static void WaitForOrder(TradeCaller caller, string orderID, OrderStatus status)

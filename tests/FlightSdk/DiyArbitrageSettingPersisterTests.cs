@@ -17,7 +17,7 @@ namespace FlightSdkTests
             var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "DiyArbitrage", "TradeSetting.json");
             var first = new DiyArbitrageSettingManager(path);
             var config = (DiyArbitrageSettingConfig)first.Load();
-            Assert.Equal(OrderType.Aggressive, config.DefaultTriggerOrderType);
+            Assert.Equal(OrderType.CPT, config.DefaultTriggerOrderType);
 
             config.DefaultTriggerOrderType = OrderType.LAST;
             first.Save(config);

@@ -28,15 +28,15 @@ namespace FlightSdkTests
             front.Feed(new RtnDepthMarketResponseData { InstrumentID = "rb2610", LastPrice = 3520, PreSettlementPrice = 3500, UpperLimitPrice = 3780, LowerLimitPrice = 3220, AskPrice1 = 3522, BidPrice1 = 3519 });
             Assert.True(SpinWait.SpinUntil(() => manager.GetQuoteInfo("rb2610", out _), 5000));
 
-            Assert.True(manager.GetOrderQuote("rb2610", OrderType.Limit, OrderSide.Buy, out var price));
+            Assert.True(manager.GetOrderQuote("rb2610", OrderType.LMT, OrderSide.Buy, out var price));
             Assert.Equal(3519, price);
-            Assert.True(manager.GetOrderQuote("rb2610", OrderType.Market, OrderSide.Buy, out price));
+            Assert.True(manager.GetOrderQuote("rb2610", OrderType.MKT, OrderSide.Buy, out price));
             Assert.Equal(3522, price);
             Assert.True(manager.GetOrderQuote("rb2610", OrderType.Protection, OrderSide.Sell, out price));
             Assert.Equal(3220, price);
 
             // A code with no quote gives no price.
-            Assert.False(manager.GetOrderQuote("zz9999", OrderType.Limit, OrderSide.Buy, out price));
+            Assert.False(manager.GetOrderQuote("zz9999", OrderType.LMT, OrderSide.Buy, out price));
             Assert.Equal(0, price);
             manager.Dispose();
         }

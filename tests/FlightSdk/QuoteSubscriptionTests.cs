@@ -82,8 +82,8 @@ namespace FlightSdkTests
             front.Feed(new RtnDepthMarketResponseData { InstrumentID = "rb2610", LastPrice = 3520, AskPrice1 = 3522, BidPrice1 = 3519, UpperLimitPrice = 3780, LowerLimitPrice = 3220 });
             Assert.True(SpinWait.SpinUntil(() => manager.GetQuoteInfo("rb2610", out _), 5000));
 
-            Assert.True(manager.GetOrderQuote("rb2610", OrderType.Match, OrderSide.Buy, out double buy));
-            Assert.True(manager.GetOrderQuote("rb2610", OrderType.Match, OrderSide.Sell, out double sell));
+            Assert.True(manager.GetOrderQuote("rb2610", OrderType.CPT, OrderSide.Buy, out double buy));
+            Assert.True(manager.GetOrderQuote("rb2610", OrderType.CPT, OrderSide.Sell, out double sell));
             Assert.Equal(3521, buy);
             Assert.Equal(3520, sell);
             manager.Dispose();

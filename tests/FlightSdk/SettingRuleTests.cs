@@ -18,14 +18,14 @@ namespace FlightSdkTests
             SettingManager.Instance.SetValue(key, "排队价", ProductClass.Futures);
             SettingManager.Instance.SetValue(key, "超价", ProductClass.Options);
 
-            Assert.Equal(OrderType.BestOrderTimeOut, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
-            Assert.Equal(OrderType.OverOrder, SettingHelpers.GetPriceOrderType(key, ProductClass.Options));
+            Assert.Equal(OrderType.LINE, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
+            Assert.Equal(OrderType.OVER, SettingHelpers.GetPriceOrderType(key, ProductClass.Options));
 
             // 对价 and text the rule does not know both fall back to the opponent-price limit order.
             SettingManager.Instance.SetValue(key, "对价", ProductClass.Futures);
-            Assert.Equal(OrderType.LimitOrder, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
+            Assert.Equal(OrderType.CPT, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
             SettingManager.Instance.SetValue(key, "阶梯价", ProductClass.Futures);
-            Assert.Equal(OrderType.LimitOrder, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
+            Assert.Equal(OrderType.CPT, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
             Assert.Equal("阶梯价", SettingManager.Instance.GetValue(key.Replace("-Option-", "-Future-"), "", true));
         }
     }

@@ -37,7 +37,7 @@ namespace Tests.Product017Cond
             Assert.Equal(Exchange_F.SHFE, order.Exchange);
             Assert.Equal(OrderSide.Buy, order.OrderSide);
             Assert.Equal(2, order.Volume);
-            Assert.Equal(OrderType.Limit, order.OrderType);
+            Assert.Equal(OrderType.LMT, order.OrderType);
             Assert.Null(ConditionInteractHelper.ToCondiOrderInfo("1|c1|rb2610|-|>=3500"));
 
             NewProtocol.CurrentToken = new AuthTokenV1 { Info = new AuthSessionInfo("userid=u017&account=880017", 0, "", "880017", "") };

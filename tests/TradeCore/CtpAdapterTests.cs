@@ -64,7 +64,7 @@ public class CtpAdapterTests
     }
 
     private static SendOrderArg Order(string symbol, OrderSide side, Offset offset, double price, int quantity) =>
-        new SendOrderArg { Symbol = symbol, Exchange = Exchange_F.SHFE, OrderSide = side, Offset = offset, Price = price, Quantity = quantity, OrderType = OrderType.Limit };
+        new SendOrderArg { Symbol = symbol, Exchange = Exchange_F.SHFE, OrderSide = side, Offset = offset, Price = price, Quantity = quantity, OrderType = OrderType.LMT };
 
     [Fact]
     public void LoginKeepsTheSessionAndAWrongPasswordIsRefused()
@@ -194,7 +194,7 @@ public class CtpAdapterTests
     public void AHeldOptionIsExercisedAndAQuoteIsRequested()
     {
         var adapter = LoggedIn(NewInvestor());
-        var bought = adapter.SendOrder(new SendOrderArg { Symbol = "m2609-C-3000", Exchange = Exchange_F.DCE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 80, Quantity = 2, OrderType = OrderType.Limit });
+        var bought = adapter.SendOrder(new SendOrderArg { Symbol = "m2609-C-3000", Exchange = Exchange_F.DCE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 80, Quantity = 2, OrderType = OrderType.LMT });
         Assert.Equal(0, bought.ErrorNo);
         Reports.Next(orders, o => o.OrderID == bought.Data && o.Status == OrderStatus.AllDealed);
 

@@ -67,7 +67,7 @@ public class FixTradeAdapterTests : IDisposable
     {
         Login(NewAccount(), "111111");
 
-        var sent = _adapter.SendOrder(Order(OrderType.Market));
+        var sent = _adapter.SendOrder(Order(OrderType.MKT));
 
         Assert.False(sent.IsError, sent.ErrorMsg);
         Assert.Equal(1, Reports.Next(_orders, o => o.OrderID == sent.Data && o.Filled == 1).Quantity);
@@ -79,7 +79,7 @@ public class FixTradeAdapterTests : IDisposable
     public void RestingOrderIsCancelledOnceAndThenRefused()
     {
         Login(NewAccount(), "111111");
-        var sent = _adapter.SendOrder(Order(OrderType.Limit));
+        var sent = _adapter.SendOrder(Order(OrderType.LMT));
         Assert.False(sent.IsError, sent.ErrorMsg);
 
         var cancel = _adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "IF2612", Exchange = Exchange_F.CFFEX });
@@ -95,7 +95,7 @@ public class FixTradeAdapterTests : IDisposable
     {
         var account = NewAccount();
         Login(account, "111111");
-        var sent = _adapter.SendOrder(Order(OrderType.Limit));
+        var sent = _adapter.SendOrder(Order(OrderType.LMT));
 
         var orders = _adapter.GetOrderInfo();
         var asset = _adapter.GetAssestInfo();

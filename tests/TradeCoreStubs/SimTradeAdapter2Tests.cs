@@ -24,7 +24,7 @@ public class SimTradeAdapter2Tests
         var sent = adapter.SendOrder(new SendOrderArg
         {
             Symbol = "rb2612", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open,
-            OrderType = OrderType.Limit, Price = 3500, Quantity = 1,
+            OrderType = OrderType.LMT, Price = 3500, Quantity = 1,
         });
         Assert.True(sent.IsError);
         adapter.Dispose();

@@ -74,7 +74,7 @@ public class UfxTradeAdapterTests : IDisposable
     {
         Login(NewAccount(), "111111");
 
-        var sent = _adapter.SendOrder(Order(OrderType.Market));
+        var sent = _adapter.SendOrder(Order(OrderType.MKT));
 
         Assert.False(sent.IsError, sent.ErrorMsg);
         var filled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllDealed);
@@ -89,7 +89,7 @@ public class UfxTradeAdapterTests : IDisposable
     public void RestingOrderIsCancelledOnceAndThenRefused()
     {
         Login(NewAccount(), "111111");
-        var sent = _adapter.SendOrder(Order(OrderType.Limit));
+        var sent = _adapter.SendOrder(Order(OrderType.LMT));
         Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Inserted);
 
         var cancel = _adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "rb2612", Exchange = Exchange_F.SHFE });
@@ -106,7 +106,7 @@ public class UfxTradeAdapterTests : IDisposable
     {
         var account = NewAccount();
         Login(account, "111111");
-        _adapter.SendOrder(Order(OrderType.Limit));
+        _adapter.SendOrder(Order(OrderType.LMT));
 
         var asset = _adapter.GetAssestInfo();
 

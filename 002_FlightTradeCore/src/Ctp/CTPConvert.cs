@@ -279,14 +279,14 @@ namespace Flight.TradeCore.Ctp
         public static OrderType GetOrderType(EnumOrderPriceTypeType arg)
         {
             // Every price type except LimitPrice is treated as Market.
-            OrderType orderType = OrderType.Limit;
+            OrderType orderType = OrderType.LMT;
             if (arg == EnumOrderPriceTypeType.LimitPrice)
             {
-                orderType = OrderType.Limit;
+                orderType = OrderType.LMT;
             }
             else
             {
-                orderType = OrderType.Market;
+                orderType = OrderType.MKT;
             }
             return orderType;
         }

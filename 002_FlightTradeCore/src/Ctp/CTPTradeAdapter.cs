@@ -2407,7 +2407,7 @@ namespace Flight.TradeCore.Ctp
                 data.OrderPriceType = (sbyte)EnumOrderPriceTypeType.LimitPrice;
                 data.LimitPrice = 0;
             }
-            else if (arg.OrderType == OrderType.Market)
+            else if (arg.OrderType == OrderType.MKT)
             {
                 data.OrderPriceType = (sbyte)EnumOrderPriceTypeType.AnyPrice;
                 data.LimitPrice = 0;

@@ -2541,7 +2541,7 @@ namespace Flight.TradeCore.Fix
             args.Add(new FixRequestField { FunctionCode = 598, Value = this.AdapterCfg.Password, FieldType = FixReqFieldType.String });
 
             //价格类型1-提价 2-限价
-            if (arg.OrderType == OrderType.Market)
+            if (arg.OrderType == OrderType.MKT)
             {
                 // Market orders send type "2" with a price of 0. Limit orders skip field 1681 here
                 // and get it below: "4" for combination symbols and "1" otherwise. Every request
@@ -2584,7 +2584,7 @@ namespace Flight.TradeCore.Fix
                 if (ArbitrageHelper.IsCombineSymbol(arg.Symbol))
                 {
                     args.Add(new FixRequestField { FunctionCode = 1060, Value = arg.Symbol, FieldType = FixReqFieldType.String });
-                    if (arg.OrderType != OrderType.Market)
+                    if (arg.OrderType != OrderType.MKT)
                     {
                         args.Add(new FixRequestField { FunctionCode = 1681, Value = "4", FieldType = FixReqFieldType.String });
                     }
@@ -2596,7 +2596,7 @@ namespace Flight.TradeCore.Fix
                 {
                     //合约代码
                     args.Add(new FixRequestField { FunctionCode = 719, Value = arg.Symbol, FieldType = FixReqFieldType.String });
-                    if (arg.OrderType != OrderType.Market)
+                    if (arg.OrderType != OrderType.MKT)
                     {
                         args.Add(new FixRequestField { FunctionCode = 1681, Value = "1", FieldType = FixReqFieldType.String });
                     }

@@ -38,12 +38,12 @@ namespace Jalsavan.Sdk.DiyArbitrage
         /// <summary>
         /// 所有单的默认下单模式
         /// </summary>
-        public OrderType AllOrderType { get; set; } = OrderType.Limit;
+        public OrderType AllOrderType { get; set; } = OrderType.LMT;
 
         /// <summary>
         /// 主动单的下单模式
         /// </summary>
-        public OrderType InitiativeOrderType { get; set; } = OrderType.Limit;
+        public OrderType InitiativeOrderType { get; set; } = OrderType.LMT;
 
         /// <summary>
         /// 服务端工作模式（主动里跟踪和瞬间成交，被动里撤单重报）

@@ -123,9 +123,9 @@ namespace Jalsavan.Sdk.DiyArbitrage
         public Dictionary<OrderType, string> AllOrderTypeDic { get; set; } = new Dictionary<OrderType, string>()
         {
             { OrderType.Auto,OrderType.Auto.GetEnumDescription() },
-            { OrderType.Market,OrderType.Market.GetEnumDescription() },
-            { OrderType.BestFive,OrderType.BestFive.GetEnumDescription() },
-            { OrderType.LimitPrice,OrderType.LimitPrice.GetEnumDescription() },
+            { OrderType.MKT,OrderType.MKT.GetEnumDescription() },
+            { OrderType.TOP5,OrderType.TOP5.GetEnumDescription() },
+            { OrderType.LMT,OrderType.LMT.GetEnumDescription() },
             { OrderType.SpecialReverseRepurchase,OrderType.SpecialReverseRepurchase.GetEnumDescription() },
 
         };
@@ -153,8 +153,8 @@ namespace Jalsavan.Sdk.DiyArbitrage
         public Dictionary<OrderType, string> InitiativeOrderTypeDic { get; set; } = new Dictionary<OrderType, string>()
         {
             { OrderType.Auto,OrderType.Auto.GetEnumDescription() },
-            { OrderType.Market,OrderType.Market.GetEnumDescription() },
-            { OrderType.PrivotecOptimalFive,OrderType.PrivotecOptimalFive.GetEnumDescription() },
+            { OrderType.MKT,OrderType.MKT.GetEnumDescription() },
+            { OrderType.FIVELEVEL,OrderType.FIVELEVEL.GetEnumDescription() },
 
         };
 
@@ -169,7 +169,7 @@ namespace Jalsavan.Sdk.DiyArbitrage
 
                 // With Market or PrivotecOptimalFive, no follow rule can be kept, so the follow type
                 // is forced to Nothing. Any other type leaves InitiativeFollow unchanged.
-                if (_initiativeOrderType == OrderType.Market || _initiativeOrderType == OrderType.PrivotecOptimalFive)
+                if (_initiativeOrderType == OrderType.MKT || _initiativeOrderType == OrderType.FIVELEVEL)
                 {
                     InitiativeFollow = InitiativeFollowType.Nothing;
                 }

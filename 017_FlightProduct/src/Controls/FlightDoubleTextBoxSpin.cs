@@ -200,7 +200,7 @@ namespace Flight.Product.Controls
                     {
                         RealString = Text;
                     }
-                    OrderType orderType = OrderType.OrderType_LimitOrder;
+                    OrderType orderType = OrderType.LMT;
                     var code = CurrentCode.IsBad ? UserManager.Current.MainCode.InstrumentId : CurrentCode.InstrumentId;
                     QuoteManager.Instance.GetOrderQuote(code, orderType, OrderSide.Buy, out var price);
                     ConvertPrice = double.IsNaN(price) ? "--" : price.ToString();

@@ -28,12 +28,12 @@ namespace Flight.Product.Controls
         {
             var list = new List<OrderType>
             {
-               OrderType.Mid,
-               OrderType.Limit,
-               OrderType.AFAK,
-               OrderType.AA,
-               OrderType.Market,
-               OrderType.BestPrice
+               OrderType.MID,
+               OrderType.LMT,
+               OrderType.CPT,
+               OrderType.LAST,
+               OrderType.MKT,
+               OrderType.LINE
             };
             InitView(list);
             // Applied once at construction so the Mid button's visibility matches the starting
@@ -102,7 +102,7 @@ namespace Flight.Product.Controls
                     label.Tag = list[j];
                     padel.Children.Add(label);
                     labels.Add(label);
-                    if (list[j] == OrderType.Mid)
+                    if (list[j] == OrderType.MID)
                     {
                         lblMidPrice = label;
                         // Mid starts hidden and is shown only for Futures or StockIndex products.

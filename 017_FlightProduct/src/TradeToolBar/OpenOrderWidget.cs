@@ -567,16 +567,16 @@ namespace Flight.Product.TradeToolBar
                     result = await OrderOperation.CancelOrder(order);
                     break;
                 case OpenOrderRightType.CptFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.CompetitivePriceOrder, "对价跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.CPT, "对价跟");
                     break;
                 case OpenOrderRightType.LineFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.QueuePriceOrder, "排队跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.LINE, "排队跟");
                     break;
                 case OpenOrderRightType.MarketFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.MarketOrder, "市价跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.MKT, "市价跟");
                     break;
                 case OpenOrderRightType.ModifyPrice:
-                    result = await OrderOperation.OrderFollow(order, OrderType.Limit, "限价", curPrice);
+                    result = await OrderOperation.OrderFollow(order, OrderType.LMT, "限价", curPrice);
                     break;
                 case OpenOrderRightType.KeepFollow:
                     // Continuous follow is refused for orders in the unknown,
@@ -590,7 +590,7 @@ namespace Flight.Product.TradeToolBar
                     // a market follow instead.
                     if (AppService.ConfigAccessor.GetTradeSettingProperty<string>(s => s.FollowingPrice, order.ProductClass) == "市价")
                     {
-                        result = await OrderOperation.OrderFollow(order, OrderType.MarketOrder, "市价跟");
+                        result = await OrderOperation.OrderFollow(order, OrderType.MKT, "市价跟");
                     }
                     else
                     {
@@ -624,16 +624,16 @@ namespace Flight.Product.TradeToolBar
                     result = await OrderOperation.CancelOrder(order);
                     break;
                 case OpenOrderBtnType.CptFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.CompetitivePriceOrder, "对价跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.CPT, "对价跟");
                     break;
                 case OpenOrderBtnType.LineFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.QueuePriceOrder, "排队跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.LINE, "排队跟");
                     break;
                 case OpenOrderBtnType.KeepFollow:
                     result = await OrderOperation.KeepFollow(order);
                     break;
                 case OpenOrderBtnType.MarketFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.MarketOrder, "市价跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.MKT, "市价跟");
                     break;
             }
             if (result.ErrorNo != 0)

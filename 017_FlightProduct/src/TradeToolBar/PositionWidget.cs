@@ -524,23 +524,23 @@ namespace Flight.Product.TradeToolBar {
             }
             switch (rightType) {
                 case PositionRightType.CptClose:
-                    priceType = OrderType.LimitOrder;
+                    priceType = OrderType.CPT;
                     result = await PositionOperation.ClosePositionAsync(position, 1, priceType);
 
                     break;
                 case PositionRightType.MktClose:
-                    priceType = OrderType.MarketOrder;
+                    priceType = OrderType.MKT;
                     result = await PositionOperation.ClosePositionAsync(position, 1, priceType);
 
                     break;
                 case PositionRightType.OverClose:
-                    priceType = OrderType.MarketableLimitOrder;
+                    priceType = OrderType.OVER;
 
                     result = await PositionOperation.ClosePositionAsync(position, 1, priceType, modifyPrice);
 
                     break;
                 case PositionRightType.OldShangHaiClose:
-                    priceType = OrderType.LimitOrder;
+                    priceType = OrderType.CPT;
                     result = await PositionOperation.CloseSHFEPositionAsync(position, priceType);
 
                     break;
@@ -554,7 +554,7 @@ namespace Flight.Product.TradeToolBar {
                     // A reverse configured as a marketable limit order gets an explicit over
                     // price. Other configured types pass the price as given, which is NaN by
                     // default.
-                    if (priceType == OrderType.MarketableLimitOrder) {
+                    if (priceType == OrderType.OVER) {
                         modifyPrice = TradeHelper.GetOverPrice(symb, position.PosSide);
                     }
 
@@ -567,7 +567,7 @@ namespace Flight.Product.TradeToolBar {
 
                     break;
                 case PositionRightType.MktBackHand:
-                    priceType = OrderType.MarketOrder;
+                    priceType = OrderType.MKT;
                     result = await BackHandOperate.SendBackHandOrder(position.BrokerAccount, position, backVolumn: backVolumn, orderType: priceType);
 
                     break;

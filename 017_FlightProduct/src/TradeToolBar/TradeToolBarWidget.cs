@@ -1331,7 +1331,7 @@ namespace Flight.Product.TradeToolBar
                 Exchange = code.Exchange,
                 Symbol = code.InstrumentId,
                 Price = orderprice,
-                OrderType = OrderType.Limit
+                OrderType = OrderType.LMT
             };
 
             //构造委托实体
@@ -1415,10 +1415,10 @@ namespace Flight.Product.TradeToolBar
             var ordertype = Sdk.SettingHelpers.GetPriceOrderType(ConfigureKeys.BackhandOrderType, code.ProductClass);
             // Over-price reverse is sent as a limit order at the computed over-price for the
             // position's side.
-            if (ordertype == OrderType.Over)
+            if (ordertype == OrderType.OVER)
             {
                 var price = TradeHelper.GetOverPrice(code, position.PosSide);
-                SendBackHandOrder(position, OrderType.Limit, price);
+                SendBackHandOrder(position, OrderType.LMT, price);
             }
             else
             {

@@ -267,11 +267,11 @@ namespace Flight.Sdk.Condition
         public static int ToOrderPriceType(OrderType orderType,OrderSide orderSide,string symbol)
         {
             //如果是市价 需要转化为对价或者超价
-            if(orderType==OrderType.MARKET)
+            if(orderType==OrderType.MKT)
             {
                 //根据交易模式 获取对应超价
                 Code_F code_F = new Code_F(symbol);
-                OrderType type = OrderType.LIMIT;
+                OrderType type = OrderType.LMT;
                 int point = 0;
 
                 SettingHelpers.GetOverPricePoint(symbol, code_F.Exchange, orderSide, out type, out point);
@@ -281,7 +281,7 @@ namespace Flight.Sdk.Condition
             int priceType = 1;
             switch (orderType)
             {
-                case OrderType.LIMIT:
+                case OrderType.LMT:
                     priceType = 1;
                     break;
                 case OrderType.FIVELEVEL:
@@ -308,13 +308,13 @@ namespace Flight.Sdk.Condition
 
         public static OrderType GetOrderType(int orderPriceType, OrderSide orderSide,double limitPrice=0)
         {
-            OrderType orderType = OrderType.LIMIT;
+            OrderType orderType = OrderType.LMT;
             switch (orderPriceType)
             {
                 case 1:
                     // Code 1 with a positive limit price is a real limit order; with a price of
                     // zero or less it is treated as the BUY price type.
-                    orderType =limitPrice>0? OrderType.LIMIT:OrderType.BUY;
+                    orderType =limitPrice>0? OrderType.LMT:OrderType.BUY;
                     break;
                 case 4:
                     orderType = OrderType.FIVELEVEL;
@@ -329,7 +329,7 @@ namespace Flight.Sdk.Condition
                     orderType = OrderType.TOP5;
                     break;
                 case 18:
-                    orderType = OrderType.MARKET;
+                    orderType = OrderType.MKT;
                     break;
                 default:
                     orderType = OrderType.BUY;

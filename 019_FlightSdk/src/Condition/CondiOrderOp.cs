@@ -661,7 +661,7 @@ namespace Flight.Sdk.Condition
                 // selects the trigger direction, and ">=" or "<=" start with those characters, so
                 // they match the same way.
                 var conditionTime = order.Condition.Replace("<", "").Replace(">", "").Replace("=", "").Trim();
-                var types = new List<OrderType> { OrderType.OP, OrderType.BP, OrderType.AP, OrderType.Slide };
+                var types = new List<OrderType> { OrderType.CPT, OrderType.BUY, OrderType.SELL, OrderType.Slide };
                 if (order.Condition.StartsWith(">"))
                 {
                     // The range form is used only when a price-unit limit is set and the order

@@ -377,7 +377,7 @@ namespace Flight.Sdk.Condition
             stopOrder.SlidePriceType = CondiConvert.GetOrderSlidePriceType(stopOrder.OrderType, item.slideprice_type);
             // Any valid slide-price type forces the order type to ShiJia.
             if (stopOrder.SlidePriceType != SlidePriceType.INVALID)
-                stopOrder.OrderType = OrderType.ShiJia;
+                stopOrder.OrderType = OrderType.MKT;
 
             stopOrder.SlideValue = item.slide_value;
             stopOrder.OrderPrice = item.limit_price;

@@ -232,7 +232,7 @@ namespace Flight.TradeCenter
         }
         public static int ToOrderPriceType(OrderType orderType, OrderSide orderSide, string symbol)
         {
-            if (orderType == OrderType.OverPrice)
+            if (orderType == OrderType.OVER)
             {
                 Code_F code = new Code_F(symbol);
                 OrderType newOrderType;
@@ -242,7 +242,7 @@ namespace Flight.TradeCenter
                 SettingHelpers.GetOverPricePoint(symbol, code.Exchange, orderSide, out newOrderType, out timeOut);
                 orderType = newOrderType; //取设置的值
             }
-            if(orderType == OrderType.Limit)
+            if(orderType == OrderType.LMT)
             {
                 return 1;
             }
@@ -250,7 +250,7 @@ namespace Flight.TradeCenter
             {
                 return 4; //1 FOK报价
             }
-            else if (orderType == OrderType.Buy1)
+            else if (orderType == OrderType.BUY)
             {
                 if (orderSide == OrderSide.Buy)
                 {
@@ -258,7 +258,7 @@ namespace Flight.TradeCenter
                 }
                 return 12; //8：卖一价; 9：卖二价; 10：卖三价; 11：卖四价; 12：卖五价;
             }
-            else if (orderType == OrderType.Sell1)
+            else if (orderType == OrderType.SELL)
             {
                 if (orderSide == OrderSide.Sell)
                 {
@@ -285,7 +285,7 @@ namespace Flight.TradeCenter
             // through to the Buy1 default at the end.
             if (orderPriceType == 1 && limitPrice > 0)
             {
-                return OrderType.Limit;
+                return OrderType.LMT;
             }
             else if (orderPriceType == 4)
             {
@@ -298,17 +298,17 @@ namespace Flight.TradeCenter
                 // and read back as Sell1.
                 if (orderSide == OrderSide.Buy)
                 {
-                    return OrderType.Buy1;
+                    return OrderType.BUY;
                 }
-                return OrderType.Sell1;
+                return OrderType.SELL;
             }
             else if (orderPriceType == 12)
             {
                 if (orderSide == OrderSide.Sell)
                 {
-                    return OrderType.Buy1;
+                    return OrderType.BUY;
                 }
-                return OrderType.Sell1;
+                return OrderType.SELL;
             }
             else if (orderPriceType == 17)
             {
@@ -316,9 +316,9 @@ namespace Flight.TradeCenter
             }
             else if (orderPriceType == 18)
             {
-                return OrderType.OverPrice;
+                return OrderType.OVER;
             }
-            return OrderType.Buy1;
+            return OrderType.BUY;
         }
         public static string ToServerTime(string timeStr)
         {
@@ -436,9 +436,9 @@ namespace Flight.TradeCenter
                 List<OrderType> priceLimitOrderTypeList = new List<OrderType>()
                 {
                     OrderType.MarketToLimit,
-                OrderType.Buy1
-                , OrderType.Sell1
-                , OrderType.OverPrice
+                OrderType.BUY
+                , OrderType.SELL
+                , OrderType.OVER
                 };
                 if (order.Condition.StartsWith(">"))
                 {
@@ -646,7 +646,7 @@ namespace Flight.TradeCenter
             // marks the order as OverPrice, overriding the type derived from the price code.
             if (stopOrder.SlidePriceType != (SlidePriceType)(-1))
             {
-                stopOrder.OrderType = OrderType.OverPrice;
+                stopOrder.OrderType = OrderType.OVER;
             }
             stopOrder.SlideValue = item.slide_value;
             stopOrder.OrderPrice = item.limit_price;

@@ -26,7 +26,7 @@ namespace Privotec.BusinessModule
                 if (ordertype is OrderType orderType&& initiative is InitiativeFollowType initiativeFollowType)
                 {
 
-                    if (orderType== OrderType.PARTICIPATE_IN_THE_QUEUE&& initiativeFollowType== InitiativeFollowType.FOLLOWING)
+                    if (orderType== OrderType.LINE&& initiativeFollowType== InitiativeFollowType.FOLLOWING)
                     {
                         result = new TextBlock
                         {
@@ -48,7 +48,7 @@ namespace Privotec.BusinessModule
 
                     // AGGRESSIVE always gets a text. Any follow mode other than FOLLOWING or
                     // PURSUE gets the full-quantity text.
-                    if (orderType == OrderType.AGGRESSIVE)
+                    if (orderType == OrderType.CPT)
                     {
                         if (initiativeFollowType == InitiativeFollowType.FOLLOWING)
                         {

@@ -23,7 +23,7 @@ namespace Privotec.BusinessModule
                 if (ordertype is OrderType orderType && initiative is InitiativeFollowType initiativeFollowType)
                 {
 
-                    if (orderType == OrderType.PARTICIPATE_IN_THE_QUEUE && initiativeFollowType == InitiativeFollowType.FOLLOWING)
+                    if (orderType == OrderType.LINE && initiativeFollowType == InitiativeFollowType.FOLLOWING)
                     {
                         result = Visibility.Visible;
                     }
@@ -33,7 +33,7 @@ namespace Privotec.BusinessModule
                         result = Visibility.Visible;
                     }
 
-                    if (orderType == OrderType.AGGRESSIVE)
+                    if (orderType == OrderType.CPT)
                     {
                         result = Visibility.Visible;
                     }

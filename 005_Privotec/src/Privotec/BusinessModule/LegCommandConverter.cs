@@ -38,7 +38,7 @@ namespace Privotec.BusinessModule
                       }
                   else 
                   {
-                      if (orderType!= OrderType.AGGRESSIVE)
+                      if (orderType!= OrderType.CPT)
                             {
                                 commandType.Remove(OrderCommand.CLOSE_THEN_OPEN);
                                 commandType.Remove(OrderCommand.OPEN_THEN_CLOSE);

@@ -140,11 +140,11 @@ namespace Flight.Product.CustomControls.Strategy
 
             txtOpenPrice.SetOrderTypes(new List<OrderType>
             {
-                OrderType.Limit,
-                OrderType.LastPrice,
-                OrderType.Market
+                OrderType.LMT,
+                OrderType.LAST,
+                OrderType.MKT
             });
-            txtOpenPrice.SetOrderTypePrice(OrderType.Limit);
+            txtOpenPrice.SetOrderTypePrice(OrderType.LMT);
             txtOpenPrice.SetValidateRule(TextBoxContentValidateHelper.GetPriceValidateRule(() => Code));
 
             PrivotecIconConst iconTime = new PrivotecIconConst("DrawingGroup.Clock")
@@ -304,7 +304,7 @@ namespace Flight.Product.CustomControls.Strategy
             txtOpenPrice.CurrentCode = code;
             if (double.TryParse(txtOpenPrice.Text, out double _)) //如果是数字
             {
-                txtOpenPrice.Text = OrderType.Limit.GetDescription();
+                txtOpenPrice.Text = OrderType.LMT.GetDescription();
             }
             // The subscription ID is taken again on every code change and reused to unsubscribe on
             // the next change.

@@ -154,17 +154,17 @@ namespace Flight.TradeCore
         public static Flight.Base.OrderType GetOrderType(string arg)
         {
             // Only "2" gives Market; every other value is Limit.
-            Flight.Base.OrderType limit = Flight.Base.OrderType.Limit;
+            Flight.Base.OrderType limit = Flight.Base.OrderType.LMT;
             if (arg != "1")
             {
                 if (arg == "2")
                 {
-                    limit = Flight.Base.OrderType.Market;
+                    limit = Flight.Base.OrderType.MKT;
                 }
             }
             else
             {
-                limit = Flight.Base.OrderType.Limit;
+                limit = Flight.Base.OrderType.LMT;
             }
             return limit;
         }
@@ -202,7 +202,7 @@ namespace Flight.TradeCore
         public static Flight.Base.OrderStatus ConvertOrderStatus(string arg, string jysErrNo, string cancelFlag)
         {
             // PartialFilled is the fallback for any code not listed.
-            Flight.Base.OrderStatus init = Flight.Base.OrderStatus.PartialFilled;
+            Flight.Base.OrderStatus init = Flight.Base.OrderStatus.PartialDealed;
             // A cancel flag of "W" takes precedence over both the error number and the normal
             // status codes.
             if (cancelFlag == "W")
@@ -210,10 +210,10 @@ namespace Flight.TradeCore
                 switch (arg)
                 {
                     case "1":
-                        return Flight.Base.OrderStatus.Cancelled;
+                        return Flight.Base.OrderStatus.AllCancelled;
 
                     case "2":
-                        return Flight.Base.OrderStatus.ExchCancelled;
+                        return Flight.Base.OrderStatus.AllCancelled;
                 }
                 return init;
             }
@@ -229,28 +229,28 @@ namespace Flight.TradeCore
 
                 case "1":
                     // "1" and "2" both map to PartialFilled.
-                    return Flight.Base.OrderStatus.PartialFilled;
+                    return Flight.Base.OrderStatus.PartialDealed;
 
                 case "2":
-                    return Flight.Base.OrderStatus.PartialFilled;
+                    return Flight.Base.OrderStatus.PartialDealed;
 
                 case "3":
                     return Flight.Base.OrderStatus.Rejected;
 
                 case "5":
-                    return Flight.Base.OrderStatus.ExchCancelling;
+                    return Flight.Base.OrderStatus.PendingCancel;
 
                 case "6":
-                    return Flight.Base.OrderStatus.Queued;
+                    return Flight.Base.OrderStatus.Inserted;
 
                 case "7":
-                    return Flight.Base.OrderStatus.Cancelled;
+                    return Flight.Base.OrderStatus.AllCancelled;
 
                 case "8":
-                    return Flight.Base.OrderStatus.Cancelled;
+                    return Flight.Base.OrderStatus.AllCancelled;
 
                 case "9":
-                    return Flight.Base.OrderStatus.Init;
+                    return Flight.Base.OrderStatus.New;
             }
             return init;
         }
@@ -365,15 +365,15 @@ namespace Flight.TradeCore
             switch (tzlb)
             {
                 case "0":
-                    return Flight.Base.HedgeFlag.Futures;
+                    return Flight.Base.HedgeFlag.Speculation;
                 case "1":
                     return Flight.Base.HedgeFlag.Combine;
                 case "2":
                     return Flight.Base.HedgeFlag.Option;
                 case "3":
-                    return Flight.Base.HedgeFlag.Cover;
+                    return Flight.Base.HedgeFlag.Covered;
                 default:
-                    return Flight.Base.HedgeFlag.Futures;
+                    return Flight.Base.HedgeFlag.Speculation;
             }
         }
 
@@ -382,7 +382,7 @@ namespace Flight.TradeCore
             string str = "0";
             switch (arg)
             {
-                case Flight.Base.HedgeFlag.Futures:
+                case Flight.Base.HedgeFlag.Speculation:
                     return "0";
 
                 case Flight.Base.HedgeFlag.Combine:
@@ -391,7 +391,7 @@ namespace Flight.TradeCore
                 case Flight.Base.HedgeFlag.Option:
                     return "2";
 
-                case Flight.Base.HedgeFlag.Cover:
+                case Flight.Base.HedgeFlag.Covered:
                     return "3";
             }
             return str;

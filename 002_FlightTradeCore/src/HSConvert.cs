@@ -85,10 +85,10 @@ namespace Flight.TradeCore
             char ch = '1';
             switch (product)
             {
-                case Flight.Base.ProductClass.Future:
+                case Flight.Base.ProductClass.Futures:
                     return '1';
 
-                case Flight.Base.ProductClass.Option:
+                case Flight.Base.ProductClass.Options:
                     return '2';
 
                 case Flight.Base.ProductClass.Combination:
@@ -146,36 +146,36 @@ namespace Flight.TradeCore
         /// </summary>
         public static Flight.Base.OrderStatus GetOrderStatus(string arg)
         {
-            Flight.Base.OrderStatus partCancel = Flight.Base.OrderStatus.Unknow;
+            Flight.Base.OrderStatus partCancel = Flight.Base.OrderStatus.None;
             switch (arg)
             {
                 case "0":
-                    return Flight.Base.OrderStatus.Accepted;
+                    return Flight.Base.OrderStatus.Inserted;
 
                 case "1":
                 case "C":
-                    return Flight.Base.OrderStatus.PartTraded;
+                    return Flight.Base.OrderStatus.PartialDealed;
 
                 case "2":
-                    return Flight.Base.OrderStatus.AllTraded;
+                    return Flight.Base.OrderStatus.AllDealed;
 
                 case "3":
                 case "4":
-                    return Flight.Base.OrderStatus.Canceling;
+                    return Flight.Base.OrderStatus.PendingCancel;
 
                 case "5":
                 case "6":
                     return Flight.Base.OrderStatus.Rejected;
 
                 case "7":
-                    return Flight.Base.OrderStatus.PartCancel;
+                    return Flight.Base.OrderStatus.PartialCancelled;
 
                 case "8":
-                    return Flight.Base.OrderStatus.PartRejected;
+                    return Flight.Base.OrderStatus.Rejected;
 
                 case "9":
                 case "D":
-                    return Flight.Base.OrderStatus.Canceled;
+                    return Flight.Base.OrderStatus.AllCancelled;
             }
             return partCancel;
         }
@@ -185,10 +185,10 @@ namespace Flight.TradeCore
         /// </summary>
         public static Flight.Base.OrderType GetOrderType(string arg)
         {
-            Flight.Base.OrderType limit = Flight.Base.OrderType.Limit;
+            Flight.Base.OrderType limit = Flight.Base.OrderType.LMT;
             if (arg == "F1")
             {
-                limit = Flight.Base.OrderType.Market;
+                limit = Flight.Base.OrderType.MKT;
             }
             return limit;
         }
@@ -237,11 +237,11 @@ namespace Flight.TradeCore
             {
                 return "F7";
             }
-            if (arg == Flight.Base.OrderType.Limit)
+            if (arg == Flight.Base.OrderType.LMT)
             {
                 return "F0";
             }
-            if (arg == Flight.Base.OrderType.Market)
+            if (arg == Flight.Base.OrderType.MKT)
             {
                 return "F1";
             }
@@ -250,7 +250,7 @@ namespace Flight.TradeCore
 
         public static Flight.Base.Offset GetOffset(string arg)
         {
-            Flight.Base.Offset Close = Flight.Base.Offset.Unknow;
+            Flight.Base.Offset Close = Flight.Base.Offset.None;
             switch (arg)
             {
                 case "1":
@@ -378,14 +378,14 @@ namespace Flight.TradeCore
 
         public static Flight.Base.ProductClass GetProductClass(string arg)
         {
-            Flight.Base.ProductClass none = Flight.Base.ProductClass.None;
+            Flight.Base.ProductClass none = Flight.Base.ProductClass.All;
             switch (arg)
             {
                 case "1":
-                    return Flight.Base.ProductClass.Future;
+                    return Flight.Base.ProductClass.Futures;
 
                 case "2":
-                    return Flight.Base.ProductClass.Option;
+                    return Flight.Base.ProductClass.Options;
 
                 case "3":
                     return Flight.Base.ProductClass.Combination;

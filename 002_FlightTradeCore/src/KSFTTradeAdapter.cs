@@ -152,7 +152,7 @@ namespace Flight.TradeCore
                     waitFor.AddWhole<string>("o" + field.OrderRef, 0, "OK", order.OrderID);
                 }
             }
-            if (order.Status == OrderStatus.Canceled)
+            if (order.Status == OrderStatus.AllCancelled)
             {
                 waitFor.AddWhole<object>("c" + field.OrderSysID, 0, "OK");
             }
@@ -206,14 +206,14 @@ namespace Flight.TradeCore
         /// </summary>
         private static OrderInfo GetOrderInfo(ThostFtdcOrderField field)
         {
-            var status = OrderStatus.Create;
+            var status = OrderStatus.New;
             switch (field.OrderStatus)
             {
-                case '0': status = OrderStatus.Filled; break;
-                case '1': case '2': status = OrderStatus.PartFill; break;
-                case '3': status = OrderStatus.Open; break;
+                case '0': status = OrderStatus.AllDealed; break;
+                case '1': case '2': status = OrderStatus.PartialDealed; break;
+                case '3': status = OrderStatus.Inserted; break;
                 case '4': status = OrderStatus.Rejected; break;
-                case '5': status = OrderStatus.Canceled; break;
+                case '5': status = OrderStatus.AllCancelled; break;
             }
             return new OrderInfo
             {
@@ -227,7 +227,7 @@ namespace Flight.TradeCore
                 Offset = ConvertHelper.GetOffset(field.CombOffsetFlag),
                 OrderSide = GetOrderSide(field.Direction),
                 OrderTime = ConvertHelper.ConvertDateTime(field.InsertDate, field.InsertTime),
-                OrderType = field.OrderPriceType == '2' ? OrderType.Limit : OrderType.Market,
+                OrderType = field.OrderPriceType == '2' ? OrderType.LMT : OrderType.MKT,
                 Status = status,
                 Note = field.StatusMsg,
                 ReportID = field.FrontID.ToString() + field.SessionID.ToString() + field.OrderRef,
@@ -299,7 +299,7 @@ namespace Flight.TradeCore
                 Symbol = f.InstrumentID,
                 Exchange = ConvertHelper.GetExchange(f.ExchangeID),
                 ContractName = f.InstrumentName,
-                ProductClass = f.ProductClass == '2' ? ProductClass.Option : ProductClass.Futures,
+                ProductClass = f.ProductClass == '2' ? ProductClass.Options : ProductClass.Futures,
                 Lots = f.VolumeMultiple,
                 PricStep = f.PriceTick,
                 ExpireDate = expire,
@@ -375,7 +375,7 @@ namespace Flight.TradeCore
                 Direction = arg.OrderSide == OrderSide.Sell ? '1' : '0',
                 CombOffsetFlag = ConvertHelper.ToOffset(arg.Offset),
                 CombHedgeFlag = ConvertHelper.ToHedgeFlag(arg.HedgeFlag),
-                OrderPriceType = arg.OrderType == OrderType.Market ? '1' : '2',
+                OrderPriceType = arg.OrderType == OrderType.MKT ? '1' : '2',
                 LimitPrice = arg.Price,
                 VolumeTotalOriginal = arg.Quantity
             };

@@ -90,7 +90,7 @@ namespace Flight.TradeCore
                     break;
 
                 case ((EnumProductClassType)'2'):
-                    productClass = ProductClass.Option;
+                    productClass = ProductClass.Options;
                     break;
 
                 case ((EnumProductClassType)'5'):
@@ -122,14 +122,14 @@ namespace Flight.TradeCore
         /// </summary>
         public static OrderType GetOrderType(EnumOrderPriceTypeType arg)
         {
-            OrderType orderType = OrderType.Limit;
+            OrderType orderType = OrderType.LMT;
             if (arg == ((EnumOrderPriceTypeType)'2'))
             {
-                orderType = OrderType.Limit;
+                orderType = OrderType.LMT;
             }
             else
             {
-                orderType = OrderType.Market;
+                orderType = OrderType.MKT;
             }
             return orderType;
         }
@@ -203,11 +203,11 @@ namespace Flight.TradeCore
         /// </summary>
         public static OrderStatus ConvertOrderStatus(EnumOrderStatusType arg, EnumOrderSubmitStatusType submit, string orderID)
         {
-            OrderStatus status = OrderStatus.Create;
+            OrderStatus status = OrderStatus.New;
             switch (arg)
             {
                 case ((EnumOrderStatusType)'0'):
-                    status = OrderStatus.Filled;
+                    status = OrderStatus.AllDealed;
                     break;
 
                 // '5' splits on the submit status: '4', '5' or '6' count as Rejected, and every
@@ -219,7 +219,7 @@ namespace Flight.TradeCore
                     }
                     else
                     {
-                        status = OrderStatus.Canceled;
+                        status = OrderStatus.AllCancelled;
                     }
                     break;
 
@@ -228,7 +228,7 @@ namespace Flight.TradeCore
                     break;
 
                 case ((EnumOrderStatusType)'c'):
-                    status = OrderStatus.Started;
+                    status = OrderStatus.New;
                     break;
 
                 // For '3', an empty or blank orderID gives Started. Any other orderID gives
@@ -241,22 +241,22 @@ namespace Flight.TradeCore
                             status = OrderStatus.Rejected;
                             break;
                         }
-                        status = OrderStatus.Create;
+                        status = OrderStatus.New;
                         break;
                     }
-                    status = OrderStatus.Started;
+                    status = OrderStatus.New;
                     break;
 
                 case ((EnumOrderStatusType)'b'):
-                    status = OrderStatus.Sended;
+                    status = OrderStatus.New;
                     break;
 
                 case ((EnumOrderStatusType)'2'):
-                    status = OrderStatus.Canceled;
+                    status = OrderStatus.AllCancelled;
                     break;
 
                 case ((EnumOrderStatusType)'1'):
-                    status = OrderStatus.PartFill;
+                    status = OrderStatus.PartialDealed;
                     break;
 
                 case ((EnumOrderStatusType)'a'):
@@ -284,11 +284,11 @@ namespace Flight.TradeCore
                     break;
 
                 case ((EnumHedgeFlagType)'3'):
-                    hedgeFlag = HedgeFlag.Implus;
+                    hedgeFlag = HedgeFlag.Hedge;
                     break;
 
                 case ((EnumHedgeFlagType)'5'):
-                    hedgeFlag = HedgeFlag.Uncover;
+                    hedgeFlag = HedgeFlag.MarketMaker;
                     break;
             }
             return hedgeFlag;
@@ -460,11 +460,11 @@ namespace Flight.TradeCore
                     hedgeFlag = ((EnumHedgeFlagType)'2');
                     break;
 
-                case HedgeFlag.Implus:
+                case HedgeFlag.Hedge:
                     hedgeFlag = ((EnumHedgeFlagType)'3');
                     break;
 
-                case HedgeFlag.Uncover:
+                case HedgeFlag.MarketMaker:
                     hedgeFlag = ((EnumHedgeFlagType)'5');
                     break;
             }

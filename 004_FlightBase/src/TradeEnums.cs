@@ -17,33 +17,17 @@ namespace Flight.Base
         Swap = 4,
         Spot = 5,
         FX = 6,
-        FutureTrade = Futures, OptionTrade = Options, 期权 = Options, 行情 = 17,
-        // names the adapters spell differently
-        All = 0, None = 0, Unknown = 0,
-        Future = Futures, F = Futures,
-        Option = Options,
-        Combination = 7, Arbitrage = Combination,
-        Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12, CoveredOption = StockOption,
-        futures = Futures, FUTURE = Futures, Stock = 13, Index = 14, Fund = 15,
-        Adjustable = Combination, SpecialOption = 16, StockOption50ETF = EtfOption, SubscribableOption = Options,
-        ProductClass_Metal = 18, // 003's CondiConvert: the gold exchange's metals
-        OPTION = Options, COMBINATION = Combination, eProductClass_Futures = Futures, ZhiShu = Index, // 013's condition and reposition orders
-        Bad = None, ChinaFuture = Futures, Fut = Futures, COMMODITY_FUTURES = Futures, Opt = Options, OPTION_CONTRACT = Options, PRODUCT_CATEGORY_OPTION = Options, OptTwo = StockOption, STOCK_OPTION_CONTRACT = StockOption, Spd = Combination, SPREAD = Combination, ArbitragePub = Combination, STOCK = Stock, KProductFutures = Futures, KProductOption = Options, KProductContract = Combination,
-        StockIndex = Index, SINGLESymbol = Options, OptionsSeries = Combination,
-        // names the query, settings, stock-option and strategy windows spell
-        Combo = Combination, LME_Arbitrage = Combination, StandardArbitrage = Combination, Likan = Combination, 期权套利 = Combination, 期权组合 = Combination, FarEastFure = Futures, Fz = Futures, INE = Futures, LME_Futures = Futures,
-        commodity = Futures, eUsePart = Futures, normal = Futures, 恒生银期 = Futures, eOption = Options, FutureOption = Options, SpotOption = Options, 商品期权 = Options, EquityOption = StockOption, FiveLevelOptionTradingProdClass = StockOption,
-        G = StockOption, OptionsStock = StockOption, SH_FUTURE = StockOption, 沪 = StockOption, HKStock = Stock, ShangHaiConnectProdClass = Stock, StockOptionSubject = Stock, StockSpot = Stock, StockCFD = CFD, InterForex = FX, EFP = Spot,
-        Undefine = None, Union = All, all = All, Merge = All,
-        stock = Stock, future = Futures, option = Options, none = None, FuturesProduct = Futures,
-        SingleOptions = Options, SingleFuture = Futures, ProductClass_Unknown = Unknown,
-        DiyArbitrage = 19,
-        A = All, Q = Options, // the three-key page subscribes each setting on the futures node (every non-option class) and on the option node (期权)
-        // 017's query filters and order boards: all classes, the plain futures class, options (the filter's second entry beside futures), spreads, the stock-option window's class
-        AllProduct = All, Common = Futures, QiHuo = Futures, StockF = Options, LME_Options = Options, Spread = Combination, 股票期权 = StockOption,
-        // classes 017's trade board and mouse order board name; the commit holds no value for them
+        // No second names: a class's name goes out as text (settings keys, group keys, the filters'
+        // items, the analytics path), and an enum value with two names gives either. The commit
+        // holds no value for these: no class; the quote node; spreads; ETFs and the option kinds;
+        // stocks, indexes and funds; the gold exchange's metals; DIY arbitrage; 017's board classes
+        All = 0, 行情 = 17,
+        Combination = 7,
+        Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
+        Stock = 13, Index = 14, Fund = 15,
+        SpecialOption = 16, ProductClass_Metal = 18, DiyArbitrage = 19,
         TianXuan = 20, CBBC = 21,
-        OnlyAmount = 22, // 017's price input: a class whose stops are entered only as an amount; the commit holds no value
+        OnlyAmount = 22,
     }
 
     /// <summary>
@@ -59,28 +43,11 @@ namespace Flight.Base
         AllCancelled,
         PartialDealed,
         AllDealed,
-        // names the adapters spell differently
-        None = 0, Unknow = 0, Unknown = 0,
-        Open = Inserted, Accepted = Inserted, Active = Inserted, Queued = Inserted, NoTradeQueueing = Inserted, NoTradeQueuing = Inserted,
-        PartCancel = PartialCancelled,
-        Canceled = AllCancelled, Cancelled = AllCancelled, Cancled = AllCancelled, Cancel = AllCancelled, ExchCancelled = AllCancelled,
-        PartiallyFilled = PartialDealed, PartialFilled = PartialDealed, PartFill = PartialDealed, PartTraded = PartialDealed, PartTradedQueueing = PartialDealed, QuotePartialFilled = PartialDealed,
-        Filled = AllDealed, AllTraded = AllDealed, QuoteFilled = AllDealed, Executed = AllDealed,
-        Rejected = 6, PartRejected = Rejected,
-        PendingCancel = 7, Canceling = PendingCancel, Cancelling = PendingCancel, ExchCancelling = PendingCancel,
-        New = 8, PendingNew = New, Pending = New, Sended = New, NotSend = New, Init = New, Create = New, Started = New,
-        UnReported = Inserted,
-        InTrade = Inserted,
-        Queueing = Inserted, Normal = Inserted, PartiallFilled = PartialDealed, Reject = Rejected, PlaceFailed = Rejected,
+        // No second names: the order messages show a status by its name. The commit holds no
+        // value for these:
+        None = 0,
+        Rejected = 6, PendingCancel = 7, New = 8,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
-        PartDealed = PartialDealed, WaitingForOpen = New, Sending = New,
-        // the DIY-arbitrage state machine's names (015)
-        Error = Rejected, PartFilled = PartialDealed, FILLED = AllDealed,
-        // names the order grids and the stock-option board spell
-        CancelComplete = AllCancelled, PartialCanceled = PartialCancelled, Completed = AllDealed, PartiallyCompleted = PartialDealed, OrderConfirm = Inserted, Reported = Inserted, PartialReported = Inserted, UnKnow = Unknow,
-        Submitted = Submit, PendingSubmit = New, AllFilled = AllDealed,
-        Failed = Rejected, // the order board's name
-        Send = New, PartialUncanceled = PartialDealed, // 017's trade widget: an order not yet at the exchange, a part-filled order still queued
     }
 
     /// <summary>
@@ -93,16 +60,11 @@ namespace Flight.Base
         /// </summary>
         Speculation,
         Hedge,
-        // names the adapters spell differently
-        Speculate = Speculation, Invester = Speculation, Invest = Speculation, Futures = Speculation,
-        Implus = Hedge, Uncover = MarketMaker,
-        Arbitrage = 2, MarketMaker = 3, Market = MarketMaker, Covered = 4, Cover = Covered,
+        // No second names: the order confirmations show a flag by its name and the mouse-order
+        // settings save it by name. The commit holds no value for these:
+        Arbitrage = 2, MarketMaker = 3, Covered = 4,
         Option = 5, Combine = 6, Unknow = 7,
-        ArbitrageSpeculation = Arbitrage,
-        SPECULATION = Speculation, HEDGE = Hedge, ARBITRAGE = Arbitrage, SELFOPEN_HEDGE = 8, // 019's condition codes
-        SPEC = Speculation, Speculative = Speculation,
-        // the smart-trade panel's hedge choice with nothing picked
-        None = Speculation,
+        SELFOPEN_HEDGE = 8, // 019's condition codes
     }
 
     /// <summary>
@@ -121,12 +83,7 @@ namespace Flight.Base
         Lend,
         CreditPurchase,
         CreditRedemption,
-        // names the adapters spell differently
-        Bid = Buy, Ask = Sell,
-        buy = Buy, BUY = Buy, SELL = Sell, Long = Buy, Short = Sell,
-        Offer = Sell,
-        // names the query summary and price boxes spell
-        买 = Buy, 卖 = Sell, OrderSide_Buy = Buy,
+        // No second names: the trade and order messages and the order grids show a side by its name.
     }
 
     public enum PosSide
@@ -157,13 +114,12 @@ namespace Flight.Base
         CloseYesterday,
         Execute,
         Abandon,
-        // names the adapters spell differently
-        None = 0, Unknow = 0, Unknown = 0, NOL = None,
-        ForceClose = 7, Force = ForceClose, ForClose = ForceClose,
-        ForceOff = 8, LocalForceClose = 9, LocalClose = LocalForceClose, ForceClose_LocalClose = 10,
-        OPEN = Open, OpenByCombine = 11, CLOSE = Close, AUTO = 12, RequestDefault = AUTO, CloseHis = CloseYesterday,
-        // names the query summary and open-order grids spell (the "old" closes are closes of the same day kind)
-        开仓 = Open, 平仓 = Close, 平今 = CloseToday, 平今老 = CloseToday, 平昨 = CloseYesterday, 平昨老 = CloseYesterday, CloseYestday = CloseYesterday,
+        // No second names: the trade and order messages show an offset by its name. The commit
+        // holds no value for these:
+        None = 0,
+        ForceClose = 7,
+        ForceOff = 8, LocalForceClose = 9, ForceClose_LocalClose = 10,
+        OpenByCombine = 11, AUTO = 12,
     }
     /// <summary>
     /// 交易场所

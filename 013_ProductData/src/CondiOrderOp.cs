@@ -269,15 +269,15 @@ namespace Product.Data
             return resRet;
         }
 
-        public async Task<ResultInfo<List<CondiOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string conditionID = "", ProductClass productClass = ProductClass.FUTURE)
+        public async Task<ResultInfo<List<CondiOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string conditionID = "", ProductClass productClass = ProductClass.Futures)
         {
             var req = new CondiQueryReq() { condition_type = 225, condition_status = (int)status, order_no = conditionID };
 
-            if (productClass == ProductClass.OPTION)
+            if (productClass == ProductClass.Options)
             {
                 req.instrument_type = 2;
             }
-            else if (productClass == ProductClass.COMBINATION)
+            else if (productClass == ProductClass.Combination)
             {
                 req.instrument_type = 3;
             }
@@ -507,8 +507,8 @@ namespace Product.Data
             // ignored.
             switch (condiOrder.CondiOrderStatus)
             {
-                case ConditionStatus.Active:
-                case ConditionStatus.Suspended:
+                case ConditionStatus.Running:
+                case ConditionStatus.Paused:
                     {
                         if (index >= 0)
                         {
@@ -580,7 +580,7 @@ namespace Product.Data
             order.SlidePriceType = CondiConvert.GetOrderSlidePriceType(order.OrderType, item.slideprice_type);
             if (order.SlidePriceType != OrderSlidePriceType.None)
             {
-                order.OrderType = OrderType.SlidePrice;
+                order.OrderType = OrderType.OVER;
             }
             order.SlideValue = item.slide_value;
             order.OrderPrice = item.limit_price;

@@ -114,7 +114,7 @@ namespace Flight.BusinessModule
                 return new ResultInfo(-1, "不支持的期货品种");
             }
 
-            if (VarietyInfo.ProductClass != ProductClass.FUTURE)
+            if (VarietyInfo.ProductClass != ProductClass.Futures)
             {
                 Dispose();
                 return new ResultInfo(-1, "策略仅支持期货普通合约");
@@ -243,7 +243,7 @@ namespace Flight.BusinessModule
                 }
                 // The profit is booked at the market quote even when the close order type differs.
                 // It is added before the close order is sent, whatever the fill turns out to be.
-                QuoteManager.Instance.GetOrderQuote(pos.Symbol, OrderType.Market, orderSide, out double marketPrice);
+                QuoteManager.Instance.GetOrderQuote(pos.Symbol, OrderType.MKT, orderSide, out double marketPrice);
                 double closeProfit = StrategyHelper.CalProfit(new(pos.Symbol), marketPrice, pos.OpenAvgPrice, pos.PosSide, pos.Position, VarietyInfo);
                 lock (_updatePosLock)
                 {
@@ -265,7 +265,7 @@ namespace Flight.BusinessModule
         /// <returns></returns>
         protected virtual OrderType GetOrderTypeWhenClose()
         {
-            return OrderType.Market;
+            return OrderType.MKT;
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace Flight.BusinessModule
                     await SendOrder(pos.Symbol, pos.Exchange, orderSide, Offset.CloseToday, price, pos.TodayEnablePosition, true);
             }
             if (closeVol > 0)
-                await SendOrder(pos.Symbol, pos.Exchange, orderSide, Offset.CloseHis, price, closeVol, true);
+                await SendOrder(pos.Symbol, pos.Exchange, orderSide, Offset.CloseYesterday, price, closeVol, true);
         }
 
         #region 事件响应
@@ -404,7 +404,7 @@ namespace Flight.BusinessModule
 
             // Only a condition or stop order for this symbol that is waiting to run counts as
             // outside interference.
-            if (symbol == Symbol && status == ConditionStatus.WaitingForRunning)
+            if (symbol == Symbol && status == ConditionStatus.Running)
             {
                 Task.Run(() =>
                 {
@@ -449,7 +449,7 @@ namespace Flight.BusinessModule
             if (info.Symbol != Symbol || _isStoped)
                 return;
             // Any cancelled order for this symbol stops the strategy, whoever cancelled it.
-            if (info.Status == OrderStatus.Canceled)
+            if (info.Status == OrderStatus.AllCancelled)
             {
                 Task.Run(() =>
                 {
@@ -480,7 +480,7 @@ namespace Flight.BusinessModule
         private void InvokeOrderChanged(OrderInfo info)
         {
             AddOrUpdateOrderInfo(info);
-            if (info.Status == OrderStatus.Filled)
+            if (info.Status == OrderStatus.AllDealed)
             {
                 // Only a push that reports Filled counts as a trade.
                 RunningInfo.TradeCount++;
@@ -504,7 +504,7 @@ namespace Flight.BusinessModule
                 Exchange = exchange,
                 OrderSide = orderSide,
                 Offset = offset,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 Price = price,
                 Quantity = volume,
                 SourceType = TradeType.List,
@@ -539,7 +539,7 @@ namespace Flight.BusinessModule
             {
                 // Only close orders are retried, once, after one second. A failed open is not
                 // resent.
-                if (orderArg.Offset == Offset.CloseHis || orderArg.Offset == Offset.CloseToday)
+                if (orderArg.Offset == Offset.CloseYesterday || orderArg.Offset == Offset.CloseToday)
                 {
                     //平仓单失败尝试再次报单
                     await Task.Delay(1000).ConfigureAwait(false);
@@ -574,12 +574,12 @@ namespace Flight.BusinessModule
                 Exchange = arg.Exchange,
                 OrderSide = arg.OrderSide,
                 Offset = arg.Offset,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 Price = arg.Price,
                 Quantity = arg.Quantity,
                 OrderSource = OrderSource.List,
                 OrderID = orderNo,
-                Status = OrderStatus.Open
+                Status = OrderStatus.Inserted
             };
             AddOrUpdateOrderInfo(info, true);
         }
@@ -649,7 +649,7 @@ namespace Flight.BusinessModule
             // Orders still waiting to be opened are skipped, so only orders already at the
             // exchange count.
             var order = OrderInfos.FirstOrDefault(x => x.Symbol == symbol && x.Offset == offset
-            && x.IsOpen() && x.Status != OrderStatus.WaitingForOpen);
+            && x.IsOpen() && x.Status != OrderStatus.New);
             return order;
         }
 

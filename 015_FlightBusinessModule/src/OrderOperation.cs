@@ -216,7 +216,7 @@ namespace Flight.BusinessModule
                 Offset = newOrder.Offset,
                 OrderSide = newOrder.OrderSide,
                 Quantity = volumn > 0 ? volumn : newOrder.Quantity - newOrder.Filled,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
                 HedgeFlag = order.HedgeFlag,
                 Price = price,
                 BrokerAccount = order.BrokerAccount,
@@ -317,7 +317,7 @@ namespace Flight.BusinessModule
             }
 
             var priceStep = VarietyManager.VarietyInfos[variety].PriceStep;
-            int addSign = (baseOrder.OrderSide == OrderSide.Bid) ? 1 : -1;
+            int addSign = (baseOrder.OrderSide == OrderSide.Buy) ? 1 : -1;
             int addedTime = 0;
             KeepFollowArg keepFollowArg = new KeepFollowArg();
             keepFollowArg.CancelOrderID = baseOrder.OrderID;
@@ -366,7 +366,7 @@ namespace Flight.BusinessModule
         /// <returns></returns>
         private static async Task<ResultInfo> SendFollowOrder(OrderInfo baseOrder, int timeOut, int stepLimit)
         {
-            if (!QuoteManager.Instance.GetOrderQuote(baseOrder.Symbol, OrderType.Market, baseOrder.OrderSide, out double price))
+            if (!QuoteManager.Instance.GetOrderQuote(baseOrder.Symbol, OrderType.MKT, baseOrder.OrderSide, out double price))
             {
                 return new ResultInfo(-1, baseOrder.Symbol + "行情获取失败");
             }
@@ -382,7 +382,7 @@ namespace Flight.BusinessModule
             }
 
             var priceStep = VarietyManager.VarietyInfos[variety].PriceStep;
-            if (baseOrder.OrderSide == OrderSide.Bid)
+            if (baseOrder.OrderSide == OrderSide.Buy)
             {
                 // Buy side: stops before chasing if the market quote plus 1 already reaches the
                 // order price plus stepLimit ticks. The offset of 1 is in price units, not ticks.
@@ -391,7 +391,7 @@ namespace Flight.BusinessModule
                     return new ResultInfo(-1, followMassage);
                 }
             }
-            else if (baseOrder.OrderSide == OrderSide.Ask)
+            else if (baseOrder.OrderSide == OrderSide.Sell)
             {
                 // Sell side mirror: stops if the quote minus 1 is at or below the order price
                 // minus stepLimit ticks.
@@ -401,7 +401,7 @@ namespace Flight.BusinessModule
                 }
             }
 
-            int addSign = (baseOrder.OrderSide == OrderSide.Bid) ? 1 : -1;
+            int addSign = (baseOrder.OrderSide == OrderSide.Buy) ? 1 : -1;
             int addedTimes = 0;
             // Starting distance between quote and order price, in whole ticks, truncated. Example:
             // quote 3505, order 3500, tick 1 gives 5. Each step then adds its own tick count, so
@@ -572,7 +572,7 @@ namespace Flight.BusinessModule
             keepFollowArg.CancelOrderID = orderInfo.OrderID;
 
             // Partial fills also end the chase; the unfilled rest stays working at this price.
-            if (orderInfo.Status == OrderStatus.AllDealed || orderInfo.Status == OrderStatus.PartDealed)
+            if (orderInfo.Status == OrderStatus.AllDealed || orderInfo.Status == OrderStatus.PartialDealed)
             {
                 var msg = $"{orderArg.Symbol}委托报价{price}已成交";
                 keepFollowArg.Result = new ResultInfo(0, "追价成功：\r\n" + msg);
@@ -596,7 +596,7 @@ namespace Flight.BusinessModule
                 return getTryPrice;
             }
 
-            return await OrderFollow(order, OrderType.Limit, "超价跟", price);
+            return await OrderFollow(order, OrderType.LMT, "超价跟", price);
         }
     }
 }

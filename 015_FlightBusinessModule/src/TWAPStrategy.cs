@@ -56,9 +56,9 @@ namespace Flight.BusinessModule
                 return false;
             }
             volume = _orders[_index];
-            if (TWAPConfig.OrderSide == OrderSide.Bid)
+            if (TWAPConfig.OrderSide == OrderSide.Buy)
             {
-                if (TWAPConfig.OrderType == OrderType.Market)
+                if (TWAPConfig.OrderType == OrderType.MKT)
                 {
                     // A market buy takes its price from the over-price helper on the short side.
                     price = TradeHelper.GetOverPrice(TWAPConfig.Symbol, PosSide.Short);
@@ -67,7 +67,7 @@ namespace Flight.BusinessModule
                 {
                     // Limit-type orders take their price from the current quote; a missing quote
                     // throws out of this method, since nothing here catches it.
-                    if (!QuoteManager.Instance.GetOrderQuote(TWAPConfig.Symbol, TWAPConfig.OrderType, OrderSide.Bid, out price))
+                    if (!QuoteManager.Instance.GetOrderQuote(TWAPConfig.Symbol, TWAPConfig.OrderType, OrderSide.Buy, out price))
                     {
                         throw new Exception("获取合约行情数据失败 合约代码 : " + TWAPConfig.Symbol);
                     }
@@ -75,13 +75,13 @@ namespace Flight.BusinessModule
             }
             else
             {
-                if (TWAPConfig.OrderType == OrderType.Market)
+                if (TWAPConfig.OrderType == OrderType.MKT)
                 {
                     price = TradeHelper.GetOverPrice(TWAPConfig.Symbol, PosSide.Long);
                 }
                 else
                 {
-                    if (!QuoteManager.Instance.GetOrderQuote(TWAPConfig.Symbol, TWAPConfig.OrderType, OrderSide.Ask, out price))
+                    if (!QuoteManager.Instance.GetOrderQuote(TWAPConfig.Symbol, TWAPConfig.OrderType, OrderSide.Sell, out price))
                     {
                         throw new Exception("获取合约行情数据失败 合约代码 : " + TWAPConfig.Symbol);
                     }

@@ -86,7 +86,7 @@ namespace Flight.BusinessModule
                 {
                     return new ResultInfo(ResultErrorCode.FAILED, $"{Strategy.Contract.Name} {legArg.OrderCode.InstrumentId}下单手数不足1手");
                 }
-                var price = await QuoteManager.Instance.RequestOrderQuote(legArg.OrderCode.InstrumentId, OrderType.LIMIT, legArg.OrderSide);
+                var price = await QuoteManager.Instance.RequestOrderQuote(legArg.OrderCode.InstrumentId, OrderType.LMT, legArg.OrderSide);
                 // A fixed leg price set on the strategy overrides the requested counterparty
                 // price; NaN on both fails the whole send.
                 if (!double.IsNaN(legArg.OrderPrice))
@@ -166,7 +166,7 @@ namespace Flight.BusinessModule
                 return;
             }
 
-            if (order.Status == OrderStatus.FILLED)
+            if (order.Status == OrderStatus.AllDealed)
             {
                 using (await _asyncLockRtnOrder.LockAsync())
                 {
@@ -417,7 +417,7 @@ namespace Flight.BusinessModule
                 return new ResultInfo(ResultErrorCode.FAILED, $"{Strategy.Contract.Name} {code.InstrumentId} 获取TickOffset值错误");
             }
 
-            if (order.OrderSide == OrderSide.BUY)
+            if (order.OrderSide == OrderSide.Buy)
             {
                 if (quote.LastPrice - order.Price >= tickOffset * varietyInfo.PriceStep)
                 {

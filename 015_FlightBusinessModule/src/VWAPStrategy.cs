@@ -70,15 +70,15 @@ namespace Flight.BusinessModule
 
             try
             {
-                if (VWAPConfig.OrderSide == OrderSide.Bid)
+                if (VWAPConfig.OrderSide == OrderSide.Buy)
                 {
-                    if (VWAPConfig.OrderType == OrderType.Market)
+                    if (VWAPConfig.OrderType == OrderType.MKT)
                     {
                         price = TradeHelper.GetOverPrice(VWAPConfig.Symbol, PosSide.Short);
                     }
                     else
                     {
-                        if (!QuoteManager.Instance.GetOrderQuote(VWAPConfig.Symbol, VWAPConfig.OrderType, OrderSide.Bid, out price))
+                        if (!QuoteManager.Instance.GetOrderQuote(VWAPConfig.Symbol, VWAPConfig.OrderType, OrderSide.Buy, out price))
                         {
                             MessageTip.SetError("智能交易已暂停", "获取合约行情数据失败 合约代码 : " + VWAPConfig.Symbol, this.BaseSmartTradeConfig.BrokerAccount);
                             return false;
@@ -87,13 +87,13 @@ namespace Flight.BusinessModule
                 }
                 else
                 {
-                    if (VWAPConfig.OrderType == OrderType.Market)
+                    if (VWAPConfig.OrderType == OrderType.MKT)
                     {
                         price = TradeHelper.GetOverPrice(VWAPConfig.Symbol, PosSide.Long);
                     }
                     else
                     {
-                        if (!QuoteManager.Instance.GetOrderQuote(VWAPConfig.Symbol, VWAPConfig.OrderType, OrderSide.Ask, out price))
+                        if (!QuoteManager.Instance.GetOrderQuote(VWAPConfig.Symbol, VWAPConfig.OrderType, OrderSide.Sell, out price))
                         {
                             throw new Exception("获取合约行情数据失败 合约代码 : " + VWAPConfig.Symbol);
                         }

@@ -125,7 +125,7 @@ namespace Flight.Product
             {
                 foreach (CondiOrderInfo condiOrderInfo in condiOrderInfos)
                 {
-                    if (condiOrderInfo.ConditionType == ConditionType.PriceCondition && condiOrderInfo.CondiOrderStatus == ConditionStatus.Uncertain)
+                    if (condiOrderInfo.ConditionType == ConditionType.PriceCondition && condiOrderInfo.CondiOrderStatus == ConditionStatus.Unverified)
                     {
                         string infoString = ToPrivotecString(condiOrderInfo);
                         sendMsg += $"{infoString},";
@@ -240,14 +240,14 @@ namespace Flight.Product
             string desc = string.Empty;
             if (info.Offset == Offset.Close)
             {
-                desc = info.OrderSide == OrderSide.Bid ? "买" : "卖";
+                desc = info.OrderSide == OrderSide.Buy ? "买" : "卖";
             }
             else
             {
                 if (info.IsReverse)
-                    desc = info.OrderSide == OrderSide.Bid ? "反多" : "反空";
+                    desc = info.OrderSide == OrderSide.Buy ? "反多" : "反空";
                 else
-                    desc = info.OrderSide == OrderSide.Bid ? "平空" : "平多";
+                    desc = info.OrderSide == OrderSide.Buy ? "平空" : "平多";
             }
             desc += "条件单";
             CbasCenter.SendCbas((ushort)CbasApiType.DEFAULTPOSITION, FKeyInput.Code_Enter, FMouseInput.Default, info.ProductClass.GetEnumDescription(), "画线下单", desc, "创建");
@@ -275,7 +275,7 @@ namespace Flight.Product
                         // otherwise against the number left after stripping '>', '<', '=' and
                         // spaces from the new condition, or 0 if that fails to parse.
                         double orderPrice = 0;
-                        if (copy.OrderType == OrderType.Limit)
+                        if (copy.OrderType == OrderType.LMT)
                         {
                             orderPrice = copy.OrderPrice;
                         }
@@ -288,8 +288,8 @@ namespace Flight.Product
                         {
                             // A buy's stop loss must stay below the reference price and a sell's
                             // above; equal prices are rejected too.
-                            if ((copy.OrderSide == OrderSide.Bid && item.TriggerPx >= orderPrice)
-                                || (copy.OrderSide == OrderSide.Offer && item.TriggerPx <= orderPrice))
+                            if ((copy.OrderSide == OrderSide.Buy && item.TriggerPx >= orderPrice)
+                                || (copy.OrderSide == OrderSide.Sell && item.TriggerPx <= orderPrice))
                             {
                                 MessageTipWindowShow.GlobalTipShow("修改失败！止损价格设置不合理", TipIconKeys.Fail, null, 3);
                                 AppService.ConsoleEvent.InvokeQryConditionInfoToParent();
@@ -300,8 +300,8 @@ namespace Flight.Product
                         {
                             // Take profit is the mirror rule: above the reference for buys, below
                             // for sells.
-                            if ((copy.OrderSide == OrderSide.Bid && item.TriggerPx <= orderPrice)
-                                || (copy.OrderSide == OrderSide.Offer && item.TriggerPx >= orderPrice))
+                            if ((copy.OrderSide == OrderSide.Buy && item.TriggerPx <= orderPrice)
+                                || (copy.OrderSide == OrderSide.Sell && item.TriggerPx >= orderPrice))
                             {
                                 MessageTipWindowShow.GlobalTipShow("修改失败！止盈价格设置不合理", TipIconKeys.Fail, null, 3);
                                 AppService.ConsoleEvent.InvokeQryConditionInfoToParent();
@@ -405,7 +405,7 @@ namespace Flight.Product
 
             // Market orders are sent with a tick slide taken from the per-symbol over-price
             // setting; the order type from that lookup is not used.
-            if (info.OrderType == OrderType.Market)
+            if (info.OrderType == OrderType.MKT)
             {
                 info.SlidePriceType = SlidePriceType.Ticks;
                 SettingHelpers.GetOverPricePoint(info.Symbol, info.Exchange, info.OrderSide, out OrderType orderType, out int pickup);

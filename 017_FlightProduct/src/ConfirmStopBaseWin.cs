@@ -246,7 +246,7 @@ namespace Flight.Product
             // show a market order, whatever OrderType says.
             if ((int)_stopOrderInfo.SlidePriceType != -1)
                 // 只要设置了滑点，就变为市价
-                type = OrderType.Market;
+                type = OrderType.MKT;
             tb2.Text = type.GetEnumDescription();
             tb2.SetForegroundKey(BrushKeys.C1);
             tb2.FontWeight = FontWeights.Bold;
@@ -315,7 +315,7 @@ namespace Flight.Product
         {
             this.marketRequestID = QuoteManager.Instance.InstanceID;
             List<Code_F> codes = new List<Code_F> { code };
-            if (code.ProductClass == ProductClass.SINGLESymbol)
+            if (code.ProductClass == ProductClass.Options)
             {
                 codes.Add(code.TargetContract);
             }

@@ -106,7 +106,7 @@ namespace Flight.Product
             stack.Children.Add(CreateRow("代码", _searchBox));
             stack.Children.Add(CreateRow("数量", _inputVolume));
 
-            var orderTypes = new List<OrderType> { OrderType.LIMIT_PRICE, OrderType.HANDICAP, OrderType.MARKET_BEST };
+            var orderTypes = new List<OrderType> { OrderType.LMT, OrderType.CPT, OrderType.MKT };
             _inputPrice = new FlightDoubleTextBoxSpin(ProductClass.StockOption, orderTypes)
             {
                 Text = "对手价",
@@ -145,7 +145,7 @@ namespace Flight.Product
 
         private void ShowProductClass(ProductClass productClass)
         {
-            bool isStock = productClass == ProductClass.StockSpot;
+            bool isStock = productClass == ProductClass.Stock;
             _stockBoard.Visibility = isStock ? Visibility.Visible : Visibility.Collapsed;
             _gridOption.Visibility = isStock ? Visibility.Collapsed : Visibility.Visible;
         }
@@ -225,11 +225,11 @@ namespace Flight.Product
             }
             var code = new Code_F(_searchBox.Text);
             var orderType = TradeHelper.GetOrderType(_inputPrice.Text);
-            if (code.IsBad || orderType == OrderType.NONE || !QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, out QuoteInfo _))
+            if (code.IsBad || orderType == OrderType.None || !QuoteManager.Instance.GetQuoteInfo(code.InstrumentId, out QuoteInfo _))
                 return;
-            QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.BUY, out double buyPrice);
+            QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Buy, out double buyPrice);
             _btnBuy.ShowPrice = buyPrice;
-            QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.SELL, out double sellPrice);
+            QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Sell, out double sellPrice);
             _btnSell.ShowPrice = sellPrice;
         }
 
@@ -266,9 +266,9 @@ namespace Flight.Product
                     Exchange = code.Exchange,
                     Symbol = code.InstrumentId,
                     Price = price,
-                    OrderType = OrderType.NONE,
+                    OrderType = OrderType.None,
                     Offset = offset,
-                    OrderSide = btn.ButtonType == TradeButtonType.Buy ? OrderSide.BUY : OrderSide.SELL,
+                    OrderSide = btn.ButtonType == TradeButtonType.Buy ? OrderSide.Buy : OrderSide.Sell,
                     Quantity = vol
                 };
                 var account = AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount();

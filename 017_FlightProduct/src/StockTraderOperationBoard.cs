@@ -284,15 +284,15 @@ namespace Flight.Product
                 var OrderType = TradeHelper.GetOrderType(_inputPrice.Text);
                 // NONE means the price text is not one of the named order types. In that case the
                 // buttons get a numeric price from the TextChanged handler instead.
-                if (OrderType != OrderType.NONE)
+                if (OrderType != OrderType.None)
                 {
                     double openLongPrice;
                     // Buy and sell are looked up separately because a quote-based type such as the
                     // counterparty price differs by side.
-                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, OrderType, OrderSide.BUY, out openLongPrice);
+                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, OrderType, OrderSide.Buy, out openLongPrice);
                     _btnBuy.ShowPrice = openLongPrice;
                     double openShortPrice;
-                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, OrderType, OrderSide.SELL, out openShortPrice);
+                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, OrderType, OrderSide.Sell, out openShortPrice);
                     _btnSell.ShowPrice = openShortPrice;
                 }
             }
@@ -348,7 +348,7 @@ namespace Flight.Product
             var dockPanelText = CreateTextPanel("代码");
             dockPanelText.Children.Add(_iconVariety);
             _iconVariety.MouseLeftButtonUp += _iconVariety_MouseLeftButtonUp;
-            _searchBox = new FlightSecuritySearch(true, ProductClass.OptionsStock, FlightControllType.Stock)
+            _searchBox = new FlightSecuritySearch(true, ProductClass.StockOption, FlightControllType.Stock)
             {
                 Text = "",
                 Height = 30,
@@ -387,8 +387,8 @@ namespace Flight.Product
             var dockPanel = CreateTextPanel("价格");
             dockPanel.Height = 24;
             // These are the only order types offered in the price box.
-            List<OrderType> listStr = new List<OrderType>() { OrderType.LIMIT_PRICE, OrderType.HANDICAP, OrderType.MARKET_BEST };
-            _inputPrice = new FlightDoubleTextBoxSpin(ProductClass.OptionsStock, listStr)
+            List<OrderType> listStr = new List<OrderType>() { OrderType.LMT, OrderType.CPT, OrderType.MKT };
+            _inputPrice = new FlightDoubleTextBoxSpin(ProductClass.StockOption, listStr)
             {
                 Text = "",
                 Height = 30,
@@ -516,17 +516,17 @@ namespace Flight.Product
                     Exchange = code.Exchange,
                     Symbol = code.InstrumentId,
                     Price = showPrice,
-                    OrderType = OrderType.NONE,                    
-                    Offset = Offset.OPEN,
+                    OrderType = OrderType.None,                    
+                    Offset = Offset.Open,
                     Quantity = vol
                 };
                 if (btn.ButtonType == TradeButtonType.Openning)
                 {                    
-                    sendOrderArg.OrderSide = OrderSide.BUY;
+                    sendOrderArg.OrderSide = OrderSide.Buy;
                 }
                 else if (btn.ButtonType == TradeButtonType.CLOSE_LONG)
                 {
-                    sendOrderArg.OrderSide = OrderSide.SELL;
+                    sendOrderArg.OrderSide = OrderSide.Sell;
                 }
 
 

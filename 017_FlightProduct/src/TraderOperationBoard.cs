@@ -171,19 +171,19 @@ namespace Flight.Product
             AppService.ConfigAccessor.Subscribe<TradeSettings, bool>(s => s.Common.AutoOpenClose, OnAutoOpenCloseChanged);
             AppService.ConsoleEvent.TradeShortCut += TradeBoardShortCut;
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures, OnDefaultOrderPriceChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Option, OnDefaultOrderPriceChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Options, OnDefaultOrderPriceChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Futures, OnFirstTypeListChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Option, OnFirstTypeListChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Options, OnFirstTypeListChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Futures, OnOverPriceBasicPriceChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Option, OnOverPriceBasicPriceChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Options, OnOverPriceBasicPriceChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Futures, OnLotsTypeChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Option, OnLotsTypeChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Options, OnLotsTypeChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnMoneyPercentEnabledChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Option, OnMoneyPercentEnabledChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Options, OnMoneyPercentEnabledChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnMoneyPercentChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Option, OnMoneyPercentChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Options, OnMoneyPercentChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnGlobalPointsLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Option, OnGlobalPointsLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Options, OnGlobalPointsLotsChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnGlobalPointsLotsChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.OverPriceSet, OnOverPriceBasicPriceChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, bool>(s => s.Common.MarketEquity, OnMarketEquityChanged);
@@ -418,7 +418,7 @@ namespace Flight.Product
         private void UpdateInputControl()
         {
             ContractInfo contract = QuerySupport.ContractInfosFromQuotes.Find(x => x.ProductClass == ProductClass.Futures && x.Exchange == Exchange_F.CFFEX);//优先找中金所
-            ContractInfo option = QuerySupport.ContractInfosFromQuotes.Find(x => x.ProductClass == ProductClass.Option);
+            ContractInfo option = QuerySupport.ContractInfosFromQuotes.Find(x => x.ProductClass == ProductClass.Options);
             ContractInfo arbi = QuerySupport.ContractInfosFromQuotes.Find(x => x.ProductClass == ProductClass.DiyArbitrage);
 
             if (contract == null)
@@ -431,7 +431,7 @@ namespace Flight.Product
                 return;
             }
             var productClass = TradeHelper.GetDefaultProductClass(account.GetCounterType());
-            if (productClass == ProductClass.Option)
+            if (productClass == ProductClass.Options)
             {
                 DefaultFutureCode = new Code_F(contract.Symbol);
 
@@ -469,7 +469,7 @@ namespace Flight.Product
         /// </summary>
         private void OnProductClassChangedUpdateInputs(ProductClass obj)
         {
-            if (obj == ProductClass.Option)
+            if (obj == ProductClass.Options)
             {
                 this.stackVariety.Width = inputControlWidth + 20;
                 this.stackVolume.Width = inputControlWidth - 20;
@@ -515,7 +515,7 @@ namespace Flight.Product
             var account = AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount();
             var switchService = AppService.GetService<IConditionSwitchService>();
             //如果是商品期权且该合约是连续合约;此时条件委托与盈损控制灰显
-            if (productClass == ProductClass.Option && mainCode.IsSerial() && !switchService.SupportSerialOption(account))
+            if (productClass == ProductClass.Options && mainCode.IsSerial() && !switchService.SupportSerialOption(account))
             {
                 _unitConditionEntry.Visibility = Visibility.Collapsed;
                 return;
@@ -541,7 +541,7 @@ namespace Flight.Product
                 _unitConditionEntry.Visibility = Visibility.Visible;
                 return;
             }
-            if (switchService.SupportOption(account) && productClass == ProductClass.Option)
+            if (switchService.SupportOption(account) && productClass == ProductClass.Options)
             {
                 _unitConditionEntry.Visibility = Visibility.Visible;
                 return;
@@ -649,7 +649,7 @@ namespace Flight.Product
                 // main code changes.
                 DefaultFutureCode = code;
             }
-            else if (code.ProductClass == ProductClass.Option)
+            else if (code.ProductClass == ProductClass.Options)
             {
                 DefaultOptionCode = code;
             }
@@ -911,13 +911,13 @@ namespace Flight.Product
                     return;
                 }
                 var orderType = TradeHelper.GetOrderType(inputPrice.Text);
-                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Long, out var priceLongClose);
+                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Buy, out var priceLongClose);
                 btnLong.Price = priceLongClose;
-                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Short, out var priceShortClose);
+                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Sell, out var priceShortClose);
                 btnShort.Price = priceShortClose;
                 // Closing a long position sells, so the close price is looked up on the short
                 // side, and the reverse for a short position.
-                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, posSide == PosSide.Long ? OrderSide.Short : OrderSide.Long, out var priceCloseClose);
+                QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, posSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy, out var priceCloseClose);
                 btnClose.Price = priceCloseClose;
             }
             finally
@@ -993,7 +993,7 @@ namespace Flight.Product
             }
             margin = await account.GetMargin(symbol, buyPrice);
 
-            if (code.ProductClass == ProductClass.Option)
+            if (code.ProductClass == ProductClass.Options)
             {
                 // For options, MarginLong is shown as the premium and MarginShort as the margin,
                 // both multiplied by the volume in the box.
@@ -1039,7 +1039,7 @@ namespace Flight.Product
 
             // Position lookups use the hedge flag of the long button's position, defaulting to
             // speculative, so hedge and speculative rows are not mixed.
-            var hedgeFlag = HedgeFlag.Speculative;
+            var hedgeFlag = HedgeFlag.Speculation;
             if (btnLong.PositionInfo != null)
             {
                 hedgeFlag = btnLong.PositionInfo.HedgeFlag;
@@ -1279,7 +1279,7 @@ namespace Flight.Product
                 return;
             }
 
-            if (UserManager.Current.MainCode.ProductClass == ProductClass.Option)
+            if (UserManager.Current.MainCode.ProductClass == ProductClass.Options)
             {
                 return;
             }
@@ -1677,19 +1677,19 @@ namespace Flight.Product
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, bool>(s => s.Common.AutoOpenClose, OnAutoOpenCloseChanged);
             AppService.ConsoleEvent.TradeShortCut -= TradeBoardShortCut;
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures, OnDefaultOrderPriceChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Option, OnDefaultOrderPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Options, OnDefaultOrderPriceChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Futures, OnFirstTypeListChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Option, OnFirstTypeListChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.FirstTypeList, ProductClass.Options, OnFirstTypeListChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Futures, OnOverPriceBasicPriceChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Option, OnOverPriceBasicPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Options, OnOverPriceBasicPriceChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Futures, OnLotsTypeChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Option, OnLotsTypeChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LotsType, ProductClass.Options, OnLotsTypeChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnMoneyPercentEnabledChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Option, OnMoneyPercentEnabledChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Options, OnMoneyPercentEnabledChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnMoneyPercentChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Option, OnMoneyPercentChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Options, OnMoneyPercentChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnGlobalPointsLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Option, OnGlobalPointsLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Options, OnGlobalPointsLotsChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnGlobalPointsLotsChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.OverPriceSet, OnOverPriceBasicPriceChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, bool>(s => s.Common.MarketEquity, OnMarketEquityChanged);
@@ -1764,7 +1764,7 @@ namespace Flight.Product
         {
             // For options, quotes of the underlying also refresh the board, because the
             // description depends on the target contract.
-            if (InstrumentID == UserManager.Current.MainCode.InstrumentId || (UserManager.Current.MainCode.ProductClass == ProductClass.Option && InstrumentID == UserManager.Current.MainCode.TargetContract.InstrumentId))
+            if (InstrumentID == UserManager.Current.MainCode.InstrumentId || (UserManager.Current.MainCode.ProductClass == ProductClass.Options && InstrumentID == UserManager.Current.MainCode.TargetContract.InstrumentId))
             {
                 // Quote events arrive off the UI thread, so the update is queued on the
                 // dispatcher.
@@ -1876,7 +1876,7 @@ namespace Flight.Product
                 actionName,
                 actionType,
                 $"{volume}手",
-                btnType == TradeButtonType.Close ? position.HedgeFlag.GetDescription() : HedgeFlag.Speculative.GetDescription(),
+                btnType == TradeButtonType.Close ? position.HedgeFlag.GetDescription() : HedgeFlag.Speculation.GetDescription(),
             };
             if (btnType != TradeButtonType.Close)
             {
@@ -1897,7 +1897,7 @@ namespace Flight.Product
                     actionName,
                     actionType,
                     string.Concat(volume.ToString(), "手"),
-                    btnType == TradeButtonType.Close ? position.HedgeFlag.GetDescription() : HedgeFlag.Speculative.GetDescription(),
+                    btnType == TradeButtonType.Close ? position.HedgeFlag.GetDescription() : HedgeFlag.Speculation.GetDescription(),
                     $"{logger.SmartTradeType.GetDescription()}算法",
                 };
                 var result = DialogWindowShow.QuestionAction(code.ProductClass, actionName, marks);
@@ -1921,7 +1921,7 @@ namespace Flight.Product
                 Exchange = code.Exchange,
                 Symbol = code.InstrumentId,
                 Price = price,
-                OrderType = OrderType.Limit,
+                OrderType = OrderType.LMT,
             };
             #region 智能交易
             if (SmartTradeManager.GetInstance().SmartTradeStatus != null && SmartTradeManager.GetInstance().SmartTradeStatus.IsOpen)//保留普通下单
@@ -1937,15 +1937,15 @@ namespace Flight.Product
                 smartConfig.Offset = btnType == TradeButtonType.Close ? Offset.CloseToday : Offset.Open;
                 if (btnType == TradeButtonType.Close)
                 {
-                    smartConfig.OrderSide = position.PosSide == PosSide.Long ? OrderSide.Short : OrderSide.Long;
+                    smartConfig.OrderSide = position.PosSide == PosSide.Long ? OrderSide.Sell : OrderSide.Buy;
                 }
                 else if (btnType == TradeButtonType.Short)
                 {
-                    smartConfig.OrderSide = OrderSide.Short;
+                    smartConfig.OrderSide = OrderSide.Sell;
                 }
                 else if (btnType == TradeButtonType.Long)
                 {
-                    smartConfig.OrderSide = OrderSide.Long;
+                    smartConfig.OrderSide = OrderSide.Buy;
                 }
                 smartConfig.TotalVolume = volume;
                 //智能交易开启状态下，止盈止损不生效
@@ -1979,14 +1979,14 @@ namespace Flight.Product
             {
                 arg.Offset = Offset.Open;
                 arg.Quantity = volume;
-                arg.OrderSide = OrderSide.Short;
+                arg.OrderSide = OrderSide.Sell;
                 args.Add(arg);
             }
             else if (btnType == TradeButtonType.Long)
             {
                 arg.Offset = Offset.Open;
                 arg.Quantity = volume;
-                arg.OrderSide = OrderSide.Long;
+                arg.OrderSide = OrderSide.Buy;
                 args.Add(arg);
             }
             // Orders are only sent when the risk-rate check passes. Each leg is sent separately,
@@ -2099,7 +2099,7 @@ namespace Flight.Product
                 if (i.Offset != Offset.Open)
                 {
                     if (DiyArbiPosManager.Instance.Contains(account, i.Symbol,
-                        i.OrderSide == OrderSide.Long ? PosSide.Short : PosSide.Long))
+                        i.OrderSide == OrderSide.Buy ? PosSide.Short : PosSide.Long))
                     {
                         //自动开平仓且存在跨式平仓持仓时弹窗提示
                         if (Privotec.CompositeControl.DiyArbitrage.DiyArbitrageWindowManager.ShowCloseOrderConfirmWindow())

@@ -49,7 +49,7 @@ namespace Flight.Sdk
         /// <param name="propertyName">属性名，用于判断哪个CheckBox触发事件</param>
         /// <param name="cbasContent">cbas统计时的文字，若为空，则使用content的值</param>
         /// <returns>CheckBox</returns>
-        public static CheckBox CreateSettingCheckBox(string content, Thickness thickness, string configureKey, string? propertyName = null, string? cbasContent = null, ProductClass productClass = ProductClass.FutureTrade)
+        public static CheckBox CreateSettingCheckBox(string content, Thickness thickness, string configureKey, string? propertyName = null, string? cbasContent = null, ProductClass productClass = ProductClass.Futures)
         {
             var checkBox = new CheckBox();
             checkBox.Content = content;
@@ -70,7 +70,7 @@ namespace Flight.Sdk
         /// <param name="cbasContent">cbas统计时的文字，若为空，则使用content的值</param>
         /// <returns>CheckBox</returns>
         public static CheckBox CreateSettingCheckBox(CheckBox checkBox, string configureKey, string? propertyName = null, bool sendCbas = true,
-                                          string? cbasContent = null, ProductClass productClass = ProductClass.FutureTrade)
+                                          string? cbasContent = null, ProductClass productClass = ProductClass.Futures)
         {
             // The tag stores "key|property"; the handlers use only the part before '|' as the
             // setting key.
@@ -107,7 +107,7 @@ namespace Flight.Sdk
         /// <param name="cbasName">cbas统计时的文字</param>
         /// <returns>ComboBox</returns>
         public static ComboBox CreateSettingComboBox(ComboBox comboBox, List<string> listContent, string configureKey, string cbasName,
-                                                     bool sendCbas = true, ProductClass productClass = ProductClass.FutureTrade)
+                                                     bool sendCbas = true, ProductClass productClass = ProductClass.Futures)
         {
 
             foreach (var item in listContent)
@@ -161,7 +161,7 @@ namespace Flight.Sdk
             try
             {
                 int point;
-                if (orderSide == OrderSide.buy)
+                if (orderSide == OrderSide.Buy)
                 {
                     if (int.TryParse(Jalsavan.Sdk.AppService.ConfigAccessor.GetTradeSettingProperty<int>(s => s.OverPriceGlobalPointBuyOver, code.ProductClass).ToString(), out point))
                     {
@@ -178,9 +178,9 @@ namespace Flight.Sdk
                 string variety = code.GetVarietyCode();
                 // Options use exchange plus "OptionTrade" as the variety key, so a per-variety
                 // setting covers every option on that exchange.
-                if (code.ProductClass == ProductClass.OptionTrade)
+                if (code.ProductClass == ProductClass.Options)
                 {
-                    variety = code.Exchange.ToString() + ProductClass.OptionTrade.ToString();
+                    variety = code.Exchange.ToString() + ProductClass.Options.ToString();
                 }
                 // A per-variety entry overrides the global point; its value is "buy|sell", e.g.
                 // "2|3" gives buy 2 and sell 3.
@@ -188,7 +188,7 @@ namespace Flight.Sdk
                 if (!string.IsNullOrEmpty(orderSetInfo))
                 {
                     var res = orderSetInfo.Split('|');
-                    if (orderSide == OrderSide.buy)
+                    if (orderSide == OrderSide.Buy)
                     {
                         // A malformed value throws and is logged; overPoint then keeps the global
                         // value set earlier.
@@ -213,26 +213,26 @@ namespace Flight.Sdk
         /// <returns></returns>
         public static OrderType GetPriceOrderType(string configureKey,ProductClass productClass)
         {
-            OrderType type = OrderType.LimitOrder;
+            OrderType type = OrderType.CPT;
             var name = SettingManager.Instance.GetValue(configureKey, productClass);
             // Any unlisted or empty name, like "对价" and "对手价", falls back to LimitOrder.
             switch (name)
             {
                 case "排队价":
-                    type = OrderType.BestOrderTimeOut;
+                    type = OrderType.LINE;
                     break;
                 case "对价":
                 case "对手价":
-                    type = OrderType.LimitOrder;
+                    type = OrderType.CPT;
                     break;
                 case "市价":
-                    type = OrderType.MarketOrder;
+                    type = OrderType.MKT;
                     break;
                 case "超价":
-                    type = OrderType.OverOrder;
+                    type = OrderType.OVER;
                     break;
                 case "最新价":
-                    type = OrderType.NewestOrder;
+                    type = OrderType.LAST;
                     break;
             }
             return type;
@@ -268,15 +268,15 @@ namespace Flight.Sdk
         /// </summary>
         public static OrderType GetStrategyOrderType(this string key)
         {
-            OrderType type = OrderType.LimitOrder;
+            OrderType type = OrderType.CPT;
             switch (key)
             {
                 case "最新价":
-                    return OrderType.NewestOrder;
+                    return OrderType.LAST;
                 case "对手价":
-                    return OrderType.LimitOrder;
+                    return OrderType.CPT;
                 case "市价":
-                    return OrderType.MarketOrder;
+                    return OrderType.MKT;
             }
             return type;
         }

@@ -42,14 +42,14 @@ public class TradeCallerManagerTests
             Assert.Same(caller, TradeCallerManager.Get(account));
             var ids = new[] { 3000.0, 3010.0 }.Select(price => TradeCallerManager.Main.SendOrder(new SendOrderArg
             {
-                Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = price, Quantity = 1, OrderType = OrderType.Limit,
+                Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = price, Quantity = 1, OrderType = OrderType.LMT,
             }).Result).Select(r => { Assert.Equal(0, r.ErrorNo); return r.Data; }).ToList();
             var orders = caller.GetOrderInfo().Result.Data.FindAll(o => ids.Contains(o.OrderID));
             Assert.Equal(2, orders.Count);
             orders.ForEach(o => o.BrokerAccount = account);
 
             Assert.Equal(0, CancelOrderManager.Instance.CancelAllAsync(orders).Result.ErrorNo);
-            Assert.True(SpinWait.SpinUntil(() => caller.GetOrderInfo().Result.Data.FindAll(o => ids.Contains(o.OrderID)).All(o => o.Status == OrderStatus.Canceled), 5000));
+            Assert.True(SpinWait.SpinUntil(() => caller.GetOrderInfo().Result.Data.FindAll(o => ids.Contains(o.OrderID)).All(o => o.Status == OrderStatus.AllCancelled), 5000));
             Assert.Equal(-1, CancelOrderManager.Instance.CancelAllAsync(new List<OrderInfo>()).Result.ErrorNo);
         }
         finally

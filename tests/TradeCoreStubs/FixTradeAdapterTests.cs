@@ -44,7 +44,7 @@ public class FixTradeAdapterTests : IDisposable
         var result = Login(NewAccount(), "111111");
 
         Assert.False(result.IsError, result.ErrorMsg);
-        var contracts = _adapter.GetContractInfo(new GetContractArg { ProductClass = ProductClass.F });
+        var contracts = _adapter.GetContractInfo(new GetContractArg { ProductClass = ProductClass.Futures });
         Assert.False(contracts.IsError, contracts.ErrorMsg);
         Assert.Contains(contracts.Data, c => c.Symbol.Contains("IF2612") && c.Exchange == Exchange_F.CFFEX);
     }
@@ -67,7 +67,7 @@ public class FixTradeAdapterTests : IDisposable
     {
         Login(NewAccount(), "111111");
 
-        var sent = _adapter.SendOrder(Order(OrderType.Market));
+        var sent = _adapter.SendOrder(Order(OrderType.MKT));
 
         Assert.False(sent.IsError, sent.ErrorMsg);
         Assert.Equal(1, Reports.Next(_orders, o => o.OrderID == sent.Data && o.Filled == 1).Quantity);
@@ -79,13 +79,13 @@ public class FixTradeAdapterTests : IDisposable
     public void RestingOrderIsCancelledOnceAndThenRefused()
     {
         Login(NewAccount(), "111111");
-        var sent = _adapter.SendOrder(Order(OrderType.Limit));
+        var sent = _adapter.SendOrder(Order(OrderType.LMT));
         Assert.False(sent.IsError, sent.ErrorMsg);
 
         var cancel = _adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "IF2612", Exchange = Exchange_F.CFFEX });
 
         Assert.False(cancel.IsError, cancel.ErrorMsg);
-        var cancelled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.Cancelled);
+        var cancelled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllCancelled);
         Assert.Equal(4000.2, cancelled.Price);
         Assert.True(_adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "IF2612", Exchange = Exchange_F.CFFEX }).IsError);
     }
@@ -95,13 +95,13 @@ public class FixTradeAdapterTests : IDisposable
     {
         var account = NewAccount();
         Login(account, "111111");
-        var sent = _adapter.SendOrder(Order(OrderType.Limit));
+        var sent = _adapter.SendOrder(Order(OrderType.LMT));
 
         var orders = _adapter.GetOrderInfo();
         var asset = _adapter.GetAssestInfo();
 
         Assert.Equal(OrderSource.U, orders.Data.Single(o => o.OrderID == sent.Data).OrderSource);
-        Assert.Equal(OrderStatus.Queued, orders.Data.Single().Status);
+        Assert.Equal(OrderStatus.Inserted, orders.Data.Single().Status);
         Assert.Equal(1000000 - 4000.2 * 0.1, asset.Data.Available, 6);
     }
 

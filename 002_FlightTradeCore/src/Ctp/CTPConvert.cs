@@ -193,7 +193,7 @@ namespace Flight.TradeCore.Ctp
                 default:
                     break;
                 case (sbyte)EnumOffsetFlagType.ForceClose:
-                    offset = Offset.Force;
+                    offset = Offset.ForceClose;
                     break;
                 case (sbyte)EnumOffsetFlagType.CloseToday:
                     offset = Offset.CloseToday;
@@ -238,7 +238,7 @@ namespace Flight.TradeCore.Ctp
                 case Offset.CloseYesterday:
                     offsetflag = EnumOffsetFlagType.CloseYesterday;
                     break;
-                case Offset.Force:
+                case Offset.ForceClose:
                     offsetflag = EnumOffsetFlagType.ForceClose;
                     break;
                 case Offset.ForceOff:
@@ -279,14 +279,14 @@ namespace Flight.TradeCore.Ctp
         public static OrderType GetOrderType(EnumOrderPriceTypeType arg)
         {
             // Every price type except LimitPrice is treated as Market.
-            OrderType orderType = OrderType.Limit;
+            OrderType orderType = OrderType.LMT;
             if (arg == EnumOrderPriceTypeType.LimitPrice)
             {
-                orderType = OrderType.Limit;
+                orderType = OrderType.LMT;
             }
             else
             {
-                orderType = OrderType.Market;
+                orderType = OrderType.MKT;
             }
             return orderType;
         }
@@ -382,17 +382,17 @@ namespace Flight.TradeCore.Ctp
         public static OrderStatus ConvertOrderStatus(EnumOrderStatusType arg, EnumOrderSubmitStatusType submit)
         {
             // Status values without a case stay Open.
-            OrderStatus orderStatus = OrderStatus.Open;
+            OrderStatus orderStatus = OrderStatus.Inserted;
             switch (arg)
             {
                 case EnumOrderStatusType.AllTraded:
-                    orderStatus = OrderStatus.Filled;
+                    orderStatus = OrderStatus.AllDealed;
                     break;
                 case EnumOrderStatusType.Canceled:
                     if (submit == EnumOrderSubmitStatusType.InsertRejected || submit == EnumOrderSubmitStatusType.CancelRejected || submit == EnumOrderSubmitStatusType.ModifyRejected)
                         orderStatus = OrderStatus.Rejected;
                     else
-                        orderStatus = OrderStatus.Canceled;
+                        orderStatus = OrderStatus.AllCancelled;
                     break;
                 // The order is neither queued nor traded, which here means the exchange did not
                 // accept it.
@@ -407,7 +407,7 @@ namespace Flight.TradeCore.Ctp
                     if (submit == EnumOrderSubmitStatusType.CancelSubmitted)
                         orderStatus = OrderStatus.PendingCancel;
                     else
-                        orderStatus = OrderStatus.Open;
+                        orderStatus = OrderStatus.Inserted;
                     break;
                 case EnumOrderStatusType.NotTouched:
                     orderStatus = OrderStatus.None;
@@ -415,10 +415,10 @@ namespace Flight.TradeCore.Ctp
                 case EnumOrderStatusType.PartTradedNotQueueing:
                     // The order is off the book after a partial fill, so the unfilled rest is
                     // treated as canceled. Filled keeps the traded volume.
-                    orderStatus = OrderStatus.Canceled;
+                    orderStatus = OrderStatus.AllCancelled;
                     break;
                 case EnumOrderStatusType.PartTradedQueueing:
-                    orderStatus = OrderStatus.PartiallyFilled;
+                    orderStatus = OrderStatus.PartialDealed;
                     break;
                 case EnumOrderStatusType.Unknown:
                     // The status is not yet known but the insert was sent, so it counts as New.
@@ -426,7 +426,7 @@ namespace Flight.TradeCore.Ctp
                     if (submit == EnumOrderSubmitStatusType.InsertSubmitted)
                         orderStatus = OrderStatus.New;
                     else
-                        orderStatus = OrderStatus.Unknow;
+                        orderStatus = OrderStatus.None;
                     break;
             }
             return orderStatus;
@@ -440,7 +440,7 @@ namespace Flight.TradeCore.Ctp
         public static ProductClass GetProductClass(sbyte arg)
         {
             // Unmatched codes give ProductClass.None.
-            ProductClass productType = ProductClass.None;
+            ProductClass productType = ProductClass.All;
             switch (arg)
             {
                 case (sbyte)EnumProductClassType.FUTURES:
@@ -639,7 +639,7 @@ namespace Flight.TradeCore.Ctp
             orderInfo.Status = ConvertOrderStatus((EnumOrderStatusType)data.OrderStatus, (EnumOrderSubmitStatusType)data.OrderSubmitStatus);
             if (orderInfo.Status == OrderStatus.New && !string.IsNullOrEmpty(orderInfo.OrderID))
             {
-                orderInfo.Status = OrderStatus.Open;
+                orderInfo.Status = OrderStatus.Inserted;
             }
             orderInfo.Note = data.StatusMsg;
             orderInfo.ReportID = data.FrontID.ToString() + data.SessionID.ToString() + data.OrderRef;

@@ -1524,7 +1524,7 @@ namespace Flight.TradeCore.Ctp
                 if (contractInfo != null)
                 {
                     // Short option rows report a negative market value.
-                    if (contractInfo.ProductClass == Flight.Base.ProductClass.Option && posInfo.PosSide == PosSide.Sell)
+                    if (contractInfo.ProductClass == Flight.Base.ProductClass.Options && posInfo.PosSide == PosSide.Sell)
                     {
                         posInfo.MarketValue *= -1;
                     }
@@ -2407,7 +2407,7 @@ namespace Flight.TradeCore.Ctp
                 data.OrderPriceType = (sbyte)EnumOrderPriceTypeType.LimitPrice;
                 data.LimitPrice = 0;
             }
-            else if (arg.OrderType == OrderType.Market)
+            else if (arg.OrderType == OrderType.MKT)
             {
                 data.OrderPriceType = (sbyte)EnumOrderPriceTypeType.AnyPrice;
                 data.LimitPrice = 0;
@@ -2588,7 +2588,7 @@ namespace Flight.TradeCore.Ctp
             {
                 // A pending SendOrder is settled by this session's first report that carries an
                 // exchange order ID or shows the order filled.
-                if ((order.Status == OrderStatus.UnReported && !string.IsNullOrEmpty(order.OrderID)) || order.Status == OrderStatus.Filled)
+                if ((order.Status == OrderStatus.Inserted && !string.IsNullOrEmpty(order.OrderID)) || order.Status == OrderStatus.AllDealed)
                 {
                     waitFor.AddWhole<string>(rtnOrder.RequestID.ToString(), 0, "OK", order.OrderID);
                     if (_parentOrderDict.TryGetValue(rtnOrder.RequestID.ToString(), out string parentOrderId))

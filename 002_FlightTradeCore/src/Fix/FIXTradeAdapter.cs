@@ -184,7 +184,7 @@ namespace Flight.TradeCore.Fix
                 if (IsInitContractInfos)
                 {
                     // 查询合约
-                    var listContractResult = GetContractInfo(new GetContractArg() { ProductClass = ProductClass.F });
+                    var listContractResult = GetContractInfo(new GetContractArg() { ProductClass = ProductClass.Futures });
                     // HasInited is raised before the error branch, so on failure listeners hear
                     // false and also get OnError.
                     HasInited?.Invoke(listContractResult.ErrorNo == 0);
@@ -1459,7 +1459,7 @@ namespace Flight.TradeCore.Fix
                     Exchange = exchange,
                     Lots = lots,
                     PricStep = pricStep,
-                    ProductClass = ProductClass.F,
+                    ProductClass = ProductClass.Futures,
                     MaxLimitOrderVolume = MaxLimitOrderVolume
                 };
 
@@ -1637,7 +1637,7 @@ namespace Flight.TradeCore.Fix
                 // Only rejected and cancelled orders get a note: the counter's result text when
                 // present, otherwise field 1030.
                 if (item.Status == OrderStatus.Rejected ||
-                  item.Status == OrderStatus.Cancel)
+                  item.Status == OrderStatus.AllCancelled)
                 {
                     item.Note = string.IsNullOrEmpty(cljg) ? wtxh : cljg;
                 }
@@ -2541,7 +2541,7 @@ namespace Flight.TradeCore.Fix
             args.Add(new FixRequestField { FunctionCode = 598, Value = this.AdapterCfg.Password, FieldType = FixReqFieldType.String });
 
             //价格类型1-提价 2-限价
-            if (arg.OrderType == OrderType.Market)
+            if (arg.OrderType == OrderType.MKT)
             {
                 // Market orders send type "2" with a price of 0. Limit orders skip field 1681 here
                 // and get it below: "4" for combination symbols and "1" otherwise. Every request
@@ -2584,7 +2584,7 @@ namespace Flight.TradeCore.Fix
                 if (ArbitrageHelper.IsCombineSymbol(arg.Symbol))
                 {
                     args.Add(new FixRequestField { FunctionCode = 1060, Value = arg.Symbol, FieldType = FixReqFieldType.String });
-                    if (arg.OrderType != OrderType.Market)
+                    if (arg.OrderType != OrderType.MKT)
                     {
                         args.Add(new FixRequestField { FunctionCode = 1681, Value = "4", FieldType = FixReqFieldType.String });
                     }
@@ -2596,7 +2596,7 @@ namespace Flight.TradeCore.Fix
                 {
                     //合约代码
                     args.Add(new FixRequestField { FunctionCode = 719, Value = arg.Symbol, FieldType = FixReqFieldType.String });
-                    if (arg.OrderType != OrderType.Market)
+                    if (arg.OrderType != OrderType.MKT)
                     {
                         args.Add(new FixRequestField { FunctionCode = 1681, Value = "1", FieldType = FixReqFieldType.String });
                     }
@@ -2715,7 +2715,7 @@ namespace Flight.TradeCore.Fix
                 // fresh full query whose local number matches; trade code and exchange are not
                 // compared. This makes a synchronous counter query inside the callback for every
                 // cancelled order in the push.
-                if (item.Status == OrderStatus.Cancel)
+                if (item.Status == OrderStatus.AllCancelled)
                 {
                     var retQueryTrade = this.GetOrderInfo();
                     if (!retQueryTrade.IsError && retQueryTrade.Data != null && callBack.Data.Any())

@@ -328,7 +328,7 @@ namespace Flight.TradeCore.UFX
                     {
                         GetContractInfo(new GetContractArg
                         {
-                            ProductClass = ProductClass.Future,
+                            ProductClass = ProductClass.Futures,
                         });
                         HasInited?.Invoke(true);
                     }
@@ -856,7 +856,7 @@ namespace Flight.TradeCore.UFX
             info.Status = HSConvert.GetOrderStatus(item.GetValueOrDefault("entrust_status", string.Empty).SafeToString());
             // Note carries the counter's error_message only for NotSend orders; all others get an
             // empty note.
-            if (info.Status == OrderStatus.NotSend)
+            if (info.Status == OrderStatus.New)
             {
                 info.Note = item.GetValueOrDefault("error_message", string.Empty).SafeToString();
             }
@@ -1357,7 +1357,7 @@ namespace Flight.TradeCore.UFX
                         OrderType = arg.OrderType,
                         OrderTime = DateTime.Now,
                         Filled = 0,
-                        Status = OrderStatus.NoTradeQueuing,
+                        Status = OrderStatus.Inserted,
                         HedgeFlag = arg.HedgeFlag,
                         SessionID = LoginInfo.SessionID,
                         OrderSource = OrderSource.Local,
@@ -1404,7 +1404,7 @@ namespace Flight.TradeCore.UFX
                         Symbol = arg.Symbol,
                         Exchange = arg.Exchange,
                         OrderTime = DateTime.Now,
-                        Status = OrderStatus.Cancled,
+                        Status = OrderStatus.AllCancelled,
                         SessionID = LoginInfo.SessionID,
                         OrderSource = OrderSource.Local,
                     };
@@ -1911,7 +1911,7 @@ namespace Flight.TradeCore.UFX
             }
 
             reqList.Add(new RequestField("entrust_bs", System.Convert.ToSByte(HSConvert.ToOrderSide(OrderSide.Buy)), ReqFieldType.Char, 1, 0));
-            reqList.Add(new RequestField("futu_product_type", System.Convert.ToSByte(HSConvert.ToProduct(ConvertHelper.IsOptionSymbol(arg.Symbol) ? ProductClass.Options : ProductClass.Future)), ReqFieldType.Char, 1, 0));
+            reqList.Add(new RequestField("futu_product_type", System.Convert.ToSByte(HSConvert.ToProduct(ConvertHelper.IsOptionSymbol(arg.Symbol) ? ProductClass.Options : ProductClass.Futures)), ReqFieldType.Char, 1, 0));
             reqList.Add(new RequestField("request_num", 5000, ReqFieldType.Int, 10, 0));
             var rs = _serviceCaller.CallService(338304, reqList, Convert.ToInt32(_sysNodeID), 6000);
             if (rs.IsError)

@@ -43,7 +43,7 @@ namespace Flight.Product.CustomControls
         /// <summary>
         /// 当前套保情况的枚举体
         /// </summary>
-        public HedgeFlag CurrentHedgeFlag => ckInsure.IsChecked == null ? HedgeFlag.SPEC : ((bool)ckInsure.IsChecked ? HedgeFlag.HEDGE: HedgeFlag.SPEC);
+        public HedgeFlag CurrentHedgeFlag => ckInsure.IsChecked == null ? HedgeFlag.Speculation : ((bool)ckInsure.IsChecked ? HedgeFlag.Hedge: HedgeFlag.Speculation);
 
         /// <summary>
         /// 按键事件
@@ -326,7 +326,7 @@ namespace Flight.Product.CustomControls
         /// </summary>
         private void CkInsure_Click(object sender, RoutedEventArgs e)
         {
-            if (CurrentHedgeFlag == HedgeFlag.HEDGE)
+            if (CurrentHedgeFlag == HedgeFlag.Hedge)
             {
                 TradePersonConfig tradePersonConfig = AppService.ConfigAccessor.Get<TradePersonConfig>();
                 AccountConfig account = tradePersonConfig.Accounts.Where((AccountConfig r) => r.Id == "0").FirstOrDefault();
@@ -362,7 +362,7 @@ namespace Flight.Product.CustomControls
             }
             // Stop-loss/profit settings only apply to speculative orders, so the grid is disabled
             // while hedging.
-            gridStop.IsEnabled = CurrentHedgeFlag == HedgeFlag.SPEC;
+            gridStop.IsEnabled = CurrentHedgeFlag == HedgeFlag.Speculation;
             unitContractInfo.HedgeFlag = CurrentHedgeFlag;
             unitContractInfo?.RefreshData();
         }
@@ -445,7 +445,7 @@ namespace Flight.Product.CustomControls
             }
             // Re-evaluated after any forced uncheck so the stop grid is enabled again for
             // speculative orders.
-            gridStop.IsEnabled = CurrentHedgeFlag == HedgeFlag.SPEC;
+            gridStop.IsEnabled = CurrentHedgeFlag == HedgeFlag.Speculation;
         }
 
         private void InitData()
@@ -492,26 +492,26 @@ namespace Flight.Product.CustomControls
         private void SubscribeTradeSettingsChanged()
         {
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Stock, OnDefaultOrderPriceChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Future, OnDefaultOrderPriceChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures, OnDefaultOrderPriceChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.OverPriceSet, OnOverPriceSetChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Stock, OnBasicPriceChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Future, OnBasicPriceChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Futures, OnBasicPriceChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Stock, OnDefaultLotsChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Stock, OnDefaultLotsChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Stock, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Future, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnDefaultLotsChanged);
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnDefaultLotsChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Stock, OnStopValidCountChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Future, OnStopValidCountChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Futures, OnStopValidCountChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Stock, OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Stock, OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Future, OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Futures, OnAutoStopDefaultStrategyChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.SubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.Subscribe((TradeSettings a) => a.Common.StopLossProfitPointSet, OnStopAutoWhenOpenChanged);
         }
@@ -523,26 +523,26 @@ namespace Flight.Product.CustomControls
         private void UnsubscribeTradeSettingsChanged()
         {
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Stock, OnDefaultOrderPriceChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Future, OnDefaultOrderPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures, OnDefaultOrderPriceChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.OverPriceSet, OnOverPriceSetChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Stock, OnBasicPriceChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Future, OnBasicPriceChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Futures, OnBasicPriceChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Stock, OnDefaultLotsChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Stock, OnDefaultLotsChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Stock, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Future, OnDefaultLotsChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Future, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercentEnabled, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.MoneyPercent, ProductClass.Futures, OnDefaultLotsChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.GlobalPointsLots, ProductClass.Futures, OnDefaultLotsChanged);
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnDefaultLotsChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Stock, OnStopValidCountChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Future, OnStopValidCountChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopValidCount, ProductClass.Futures, OnStopValidCountChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Stock, OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopAutoWhenOpen, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Stock, OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Future, OnAutoStopDefaultStrategyChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Futures, OnAutoStopDefaultStrategyChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.LossGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
-            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Future, OnStopAutoWhenOpenChanged);
+            AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Futures, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.UnsubscribeTradeSettingProperty(s => s.ProfitGlobalPoint, ProductClass.Stock, OnStopAutoWhenOpenChanged);
             AppService.ConfigAccessor.Unsubscribe((TradeSettings a) => a.Common.StopLossProfitPointSet, OnStopAutoWhenOpenChanged);
         }
@@ -966,7 +966,7 @@ namespace Flight.Product.CustomControls
             List<Jalsavan.Sdk.Code_F> codes = new List<Jalsavan.Sdk.Code_F>() { code }; // 合约请求
             // Futures also request their target contract. TAS contracts also request the
             // underlying contract, whose symbol is the display code with "TAS" removed.
-            if (code.ProductClass == ProductClass.Future)
+            if (code.ProductClass == ProductClass.Futures)
             {
                 codes.Add(code.TargetContract); // 添加子合约
             }
@@ -985,7 +985,7 @@ namespace Flight.Product.CustomControls
             // work with.
             inputPrice.Text = price.Equals("对价") ? "对手价" : price;
             // Only spread contracts accept negative prices.
-            inputPrice.SupportNegative = CurrentCode.ProductClass == ProductClass.Spread;
+            inputPrice.SupportNegative = CurrentCode.ProductClass == ProductClass.Combination;
         }
 
         /// <summary>
@@ -1044,7 +1044,7 @@ namespace Flight.Product.CustomControls
             {
                 return new ResultInfo(-1, "请输入支持的品种！");
             }
-            if (_accountControl?.SelectedGroup != null && CurrentCode.ProductClass == ProductClass.Spread)
+            if (_accountControl?.SelectedGroup != null && CurrentCode.ProductClass == ProductClass.Combination)
             {
                 return new ResultInfo(-1, "交易组下单不支持套利合约");
             }
@@ -1052,12 +1052,12 @@ namespace Flight.Product.CustomControls
                 return new ResultInfo(-1, "交易账号为空");
 
             // 埋点：【自定义合约页手动和条件单下单】，预期下单或创建每个成功一次埋点
-            CbasCenter.SendCbas(6148, FKeyInput.NoKey, FMouseInput.LeftClick, new string[] { "自定义下单", CurrentHedgeFlag == HedgeFlag.HEDGE ? "套保" : "投机", offset == Offset.Open ? "开仓" : "平仓" });
+            CbasCenter.SendCbas(6148, FKeyInput.NoKey, FMouseInput.LeftClick, new string[] { "自定义下单", CurrentHedgeFlag == HedgeFlag.Hedge ? "套保" : "投机", offset == Offset.Open ? "开仓" : "平仓" });
 
             double price = GetRealOpenOrderPrice(orderSide);
             // Hedge orders and closes never attach stop-loss/profit. The price-step check below is
             // skipped on the conditional route.
-            if (CurrentHedgeFlag == HedgeFlag.SPEC && offset == Offset.Open && unitLossProfit.GetStopArguments(out int initialHandPoint, out double openDiffPrice, out int initialRetPoint, out StopOrderType stopOrderType))
+            if (CurrentHedgeFlag == HedgeFlag.Speculation && offset == Offset.Open && unitLossProfit.GetStopArguments(out int initialHandPoint, out double openDiffPrice, out int initialRetPoint, out StopOrderType stopOrderType))
             {
                 if (_accountControl?.SelectedAccount != null && !AppService.GetService<IConditionSwitchService>().SupportCreate(_accountControl.SelectedAccount, CurrentCode.InstrumentId))
                 {
@@ -1077,7 +1077,7 @@ namespace Flight.Product.CustomControls
         /// <summary>
         /// 确认操作
         /// </summary>
-        private bool ConfirmOrderAction(OrderSide orderSide, Offset offset, double price, int volume, string actionName = null, TradeGroup tradeGroup = null, HedgeFlag hedgeFlag = HedgeFlag.SPEC)
+        private bool ConfirmOrderAction(OrderSide orderSide, Offset offset, double price, int volume, string actionName = null, TradeGroup tradeGroup = null, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
         {
             if (string.IsNullOrEmpty(actionName))
             {
@@ -1117,7 +1117,7 @@ namespace Flight.Product.CustomControls
         /// Several accounts go to the trade-group order path, one account is checked against
         /// available volume.
         /// </summary>
-        private async Task<ResultInfo> TradeHandleByNormal(OrderSide orderSide, Offset offset, double price, int volume, string actionName = null, HedgeFlag hedgeFlag = HedgeFlag.SPEC)
+        private async Task<ResultInfo> TradeHandleByNormal(OrderSide orderSide, Offset offset, double price, int volume, string actionName = null, HedgeFlag hedgeFlag = HedgeFlag.Speculation)
         {
             #region 确认操作
             // 这里做智能交易
@@ -1626,7 +1626,7 @@ namespace Flight.Product.CustomControls
             {
                 return maxLots;
             }
-            MarginInfo margin = await TradeCallerExtension.GetMargin(_accountControl.GetSelectedAccount(), CurrentCode, quoteInfo.LastPrice, 1, HedgeFlag.SPEC);
+            MarginInfo margin = await TradeCallerExtension.GetMargin(_accountControl.GetSelectedAccount(), CurrentCode, quoteInfo.LastPrice, 1, HedgeFlag.Speculation);
             AssetInfo asset = AppService.TradeDataCenter.GetAssetInfo(_accountControl.GetSelectedAccount());
             if (asset == null)
             {

@@ -129,12 +129,12 @@ namespace Flight.Product.TradeToolBar
                 {
                     if (Convert.ToInt32(btn.Tag) == 3)
                     {
-                        btn.Visibility = product == ProductClass.FutureOption ? Visibility.Collapsed : Visibility.Visible;
+                        btn.Visibility = product == ProductClass.Options ? Visibility.Collapsed : Visibility.Visible;
                     }
 
                     if (Convert.ToInt32(btn.Tag) == 6)
                     {
-                        btn.Visibility = product == ProductClass.FutureOption ? Visibility.Visible : Visibility.Collapsed;
+                        btn.Visibility = product == ProductClass.Options ? Visibility.Visible : Visibility.Collapsed;
                     }
                 }
             }
@@ -313,7 +313,7 @@ namespace Flight.Product.TradeToolBar
                  {
                      if (item is MenuItem menuItem && menuItem.Header.ToString() == "连续跟进")
                      {
-                         if (CompanyCollection.IsMoNi(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()) || UserManager.Current.MainCode.ProductClass == ProductClass.FutureOption)
+                         if (CompanyCollection.IsMoNi(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()) || UserManager.Current.MainCode.ProductClass == ProductClass.Options)
                          {
                              menuItem.Visibility = Visibility.Collapsed;
                          }
@@ -324,7 +324,7 @@ namespace Flight.Product.TradeToolBar
                      }
                      else if (item is MenuItem menu && menu.Header.ToString() == "排队跟进")
                      {
-                         if (UserManager.Current.MainCode.ProductClass == ProductClass.FutureOption)
+                         if (UserManager.Current.MainCode.ProductClass == ProductClass.Options)
                          {
                              menu.Visibility = Visibility.Collapsed;
                          }
@@ -567,21 +567,21 @@ namespace Flight.Product.TradeToolBar
                     result = await OrderOperation.CancelOrder(order);
                     break;
                 case OpenOrderRightType.CptFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.CompetitivePriceOrder, "对价跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.CPT, "对价跟");
                     break;
                 case OpenOrderRightType.LineFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.QueuePriceOrder, "排队跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.LINE, "排队跟");
                     break;
                 case OpenOrderRightType.MarketFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.MarketOrder, "市价跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.MKT, "市价跟");
                     break;
                 case OpenOrderRightType.ModifyPrice:
-                    result = await OrderOperation.OrderFollow(order, OrderType.Limit, "限价", curPrice);
+                    result = await OrderOperation.OrderFollow(order, OrderType.LMT, "限价", curPrice);
                     break;
                 case OpenOrderRightType.KeepFollow:
                     // Continuous follow is refused for orders in the unknown,
                     // queueing-without-trade or rejected states.
-                    if (order.Status == OrderStatus.Unknown || order.Status == OrderStatus.NoTradeQueueing || order.Status == OrderStatus.Rejected)
+                    if (order.Status == OrderStatus.None || order.Status == OrderStatus.Inserted || order.Status == OrderStatus.Rejected)
                     {
                         MessageTipWindowShow.GlobalTipShow("当前委托状态不支持连续追", "GeometryGroup.Warning");
                         return;
@@ -590,7 +590,7 @@ namespace Flight.Product.TradeToolBar
                     // a market follow instead.
                     if (AppService.ConfigAccessor.GetTradeSettingProperty<string>(s => s.FollowingPrice, order.ProductClass) == "市价")
                     {
-                        result = await OrderOperation.OrderFollow(order, OrderType.MarketOrder, "市价跟");
+                        result = await OrderOperation.OrderFollow(order, OrderType.MKT, "市价跟");
                     }
                     else
                     {
@@ -624,16 +624,16 @@ namespace Flight.Product.TradeToolBar
                     result = await OrderOperation.CancelOrder(order);
                     break;
                 case OpenOrderBtnType.CptFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.CompetitivePriceOrder, "对价跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.CPT, "对价跟");
                     break;
                 case OpenOrderBtnType.LineFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.QueuePriceOrder, "排队跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.LINE, "排队跟");
                     break;
                 case OpenOrderBtnType.KeepFollow:
                     result = await OrderOperation.KeepFollow(order);
                     break;
                 case OpenOrderBtnType.MarketFollow:
-                    result = await OrderOperation.OrderFollow(order, OrderType.MarketOrder, "市价跟");
+                    result = await OrderOperation.OrderFollow(order, OrderType.MKT, "市价跟");
                     break;
             }
             if (result.ErrorNo != 0)

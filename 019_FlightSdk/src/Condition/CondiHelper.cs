@@ -93,13 +93,13 @@ namespace Flight.Sdk.Condition
             switch (arg)
             {
                 case "0":
-                    return HedgeFlag.SPECULATION;
+                    return HedgeFlag.Speculation;
                 case "2":
-                    return HedgeFlag.HEDGE;
+                    return HedgeFlag.Hedge;
                 case "3":
                     return HedgeFlag.SELFOPEN_HEDGE;
                 default:
-                    return HedgeFlag.ARBITRAGE;
+                    return HedgeFlag.Arbitrage;
             }
         }
 
@@ -107,9 +107,9 @@ namespace Flight.Sdk.Condition
         {
             switch(hedgeFlag)
             {
-                case HedgeFlag.SPECULATION:
+                case HedgeFlag.Speculation:
                     return "0";
-                case HedgeFlag.HEDGE:
+                case HedgeFlag.Hedge:
                     return "2";
                 default:
                     return "3";
@@ -124,7 +124,7 @@ namespace Flight.Sdk.Condition
         {
             switch (orderSide)
             {
-                case OrderSide.BUY:
+                case OrderSide.Buy:
                     return 1;
                 default:
                     return 2;
@@ -136,11 +136,11 @@ namespace Flight.Sdk.Condition
             switch (arg)
             {
                 case 1:
-                    return OrderSide.BUY;
+                    return OrderSide.Buy;
                 case 2:
-                    return OrderSide.SELL;
+                    return OrderSide.Sell;
                 default:
-                    return OrderSide.SELL;
+                    return OrderSide.Sell;
             }
         }
 
@@ -168,9 +168,9 @@ namespace Flight.Sdk.Condition
         public static string ToOffset(Offset offset)
         {
             string str = "1";
-            if (offset == Offset.OPEN)
+            if (offset == Offset.Open)
                str = "0";
-            else if(offset == Offset.CLOSE)
+            else if(offset == Offset.Close)
                 str = "1";
             else if (offset == Offset.AUTO)
                 str = "8";
@@ -179,11 +179,11 @@ namespace Flight.Sdk.Condition
 
         public static Offset GetOffset(string arg)
         {
-            Offset offset = Offset.CLOSE;
+            Offset offset = Offset.Close;
             if (arg == "0")
-                offset = Offset.OPEN;
+                offset = Offset.Open;
             else if(arg == "1")
-                offset = Offset.CLOSE;
+                offset = Offset.Close;
             else if (arg == "8")
                 offset = Offset.AUTO;
             return offset;
@@ -267,11 +267,11 @@ namespace Flight.Sdk.Condition
         public static int ToOrderPriceType(OrderType orderType,OrderSide orderSide,string symbol)
         {
             //如果是市价 需要转化为对价或者超价
-            if(orderType==OrderType.MARKET)
+            if(orderType==OrderType.MKT)
             {
                 //根据交易模式 获取对应超价
                 Code_F code_F = new Code_F(symbol);
-                OrderType type = OrderType.LIMIT;
+                OrderType type = OrderType.LMT;
                 int point = 0;
 
                 SettingHelpers.GetOverPricePoint(symbol, code_F.Exchange, orderSide, out type, out point);
@@ -281,7 +281,7 @@ namespace Flight.Sdk.Condition
             int priceType = 1;
             switch (orderType)
             {
-                case OrderType.LIMIT:
+                case OrderType.LMT:
                     priceType = 1;
                     break;
                 case OrderType.FIVELEVEL:
@@ -291,16 +291,16 @@ namespace Flight.Sdk.Condition
                 // for a BUY order type, a buy gives 8 and a sell gives 12. GetOrderType reverses
                 // this mapping.
                 case OrderType.BUY:
-                    priceType = orderSide == OrderSide.BUY ? 8 : 12;
+                    priceType = orderSide == OrderSide.Buy ? 8 : 12;
                     break;
                 case OrderType.SELL:
-                    priceType = orderSide == OrderSide.SELL ? 8 : 12;
+                    priceType = orderSide == OrderSide.Sell ? 8 : 12;
                     break;
                 case OrderType.TOP5:
                     priceType = 17;
                     break;
                 default:
-                    priceType = orderSide == OrderSide.BUY ? 8 : 12;
+                    priceType = orderSide == OrderSide.Buy ? 8 : 12;
                     break;
             }
             return priceType;
@@ -308,28 +308,28 @@ namespace Flight.Sdk.Condition
 
         public static OrderType GetOrderType(int orderPriceType, OrderSide orderSide,double limitPrice=0)
         {
-            OrderType orderType = OrderType.LIMIT;
+            OrderType orderType = OrderType.LMT;
             switch (orderPriceType)
             {
                 case 1:
                     // Code 1 with a positive limit price is a real limit order; with a price of
                     // zero or less it is treated as the BUY price type.
-                    orderType =limitPrice>0? OrderType.LIMIT:OrderType.BUY;
+                    orderType =limitPrice>0? OrderType.LMT:OrderType.BUY;
                     break;
                 case 4:
                     orderType = OrderType.FIVELEVEL;
                     break;
                 case 8:
-                    orderType=orderSide==OrderSide.BUY?OrderType.BUY:OrderType.SELL;
+                    orderType=orderSide==OrderSide.Buy?OrderType.BUY:OrderType.SELL;
                     break;
                 case 12:
-                    orderType = orderSide == OrderSide.SELL ? OrderType.BUY : OrderType.SELL;
+                    orderType = orderSide == OrderSide.Sell ? OrderType.BUY : OrderType.SELL;
                     break;
                 case 17:
                     orderType = OrderType.TOP5;
                     break;
                 case 18:
-                    orderType = OrderType.MARKET;
+                    orderType = OrderType.MKT;
                     break;
                 default:
                     orderType = OrderType.BUY;
@@ -389,7 +389,7 @@ namespace Flight.Sdk.Condition
         /// <returns></returns>
         public static double ToServerPriceUnit(OrderSide orderSide,int priceUnit,string symbol)
         {
-            double price = orderSide == OrderSide.BUY ? priceUnit : priceUnit * -1;
+            double price = orderSide == OrderSide.Buy ? priceUnit : priceUnit * -1;
 
             Code_F code_F = new Code_F(symbol);
             if (VarietyManager.VarietyInfos.TryGetValue(code_F.GetVarietyCode(), out var info))

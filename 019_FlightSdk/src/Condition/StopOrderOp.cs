@@ -377,7 +377,7 @@ namespace Flight.Sdk.Condition
             stopOrder.SlidePriceType = CondiConvert.GetOrderSlidePriceType(stopOrder.OrderType, item.slideprice_type);
             // Any valid slide-price type forces the order type to ShiJia.
             if (stopOrder.SlidePriceType != SlidePriceType.INVALID)
-                stopOrder.OrderType = OrderType.ShiJia;
+                stopOrder.OrderType = OrderType.MKT;
 
             stopOrder.SlideValue = item.slide_value;
             stopOrder.OrderPrice = item.limit_price;
@@ -603,7 +603,7 @@ namespace Flight.Sdk.Condition
             // Simulated accounts, and accounts whose setting does not ask for close-today first,
             // let the server choose the offset.
             if (CompanyCollection.IsMoNi(account) || !SettingManager.SetNotFirstCloseToday(new Code_F(symbol)))
-                return Flight.Base.Offset.RequestDefault;   // 请求设为自动
+                return Flight.Base.Offset.AUTO;   // 请求设为自动
 
             return Offset.CloseToday;   // 非期货也给设为平今
         }

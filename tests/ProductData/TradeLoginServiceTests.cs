@@ -61,7 +61,7 @@ namespace ProductDataTests
                 var trade = AppService.GetService<ITradeCallerService>();
                 var orders = new BlockingCollection<OrderInfo>();
                 trade.OnOrderChanged += (account, order) => orders.Add(order);
-                var sent = await trade.SendOrder(new SendOrderArg { BrokerAccount = account81301, Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 3000, Quantity = 1, OrderType = OrderType.Limit });
+                var sent = await trade.SendOrder(new SendOrderArg { BrokerAccount = account81301, Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 3000, Quantity = 1, OrderType = OrderType.LMT });
                 Assert.True(sent.ErrorNo == 0, sent.ErrorMsg);
                 Assert.True(orders.TryTake(out var reported, 5000));
                 Assert.Equal("rb2610", reported.Symbol);

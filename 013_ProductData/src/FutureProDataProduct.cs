@@ -318,6 +318,8 @@ namespace Product.Data {
             // 监听系统解锁Session
             SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
             LauncherManager.UpdateUserInfo(CurrentToken.UserId);
+            // The charts are made in the layout windows below: the draw-line tool gets its host first, once.
+            Product.FuturePro.Chart.DrawLineToolHost.HandOn(UserName, ResourcesManager.Current.ThemeName == ResourcesManager.DefaultThemeName);
             //初始化大小通知窗口和主窗口
             var multiScreenProject = MultiScreenWindowMaker.GetDefaultMultiScreenProject();
 

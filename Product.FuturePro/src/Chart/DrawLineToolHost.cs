@@ -17,7 +17,8 @@ namespace Product.FuturePro.Chart
     {
         /// <summary>
         /// Hands a host to the draw-line tool; the tool merges its styles into the WPF
-        /// Application, so this runs once the window process's Application exists.
+        /// Application, so this runs once the Application exists: Product.Data's login, before
+        /// the layout windows (and their chart groups) are made.
         /// </summary>
         public static DrawLineToolHost HandOn(string userName, bool isDarkTheme)
         {

@@ -16,8 +16,9 @@ namespace Privotec.Sdk
         public string SchemeFolder { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", "GridHeaderScheme");
 
         /// <summary>
-        /// Whether the schemes are kept in step with the cloud (012's start sets it; the cloud
-        /// side, 006's FavoriteTableHeadCloud, is not built, so nothing syncs them yet).
+        /// Whether the schemes are kept in step with the cloud (012's start sets it; nothing reads
+        /// it: the cloud side, 006's FavoriteTableHeadCloud, keeps its own TableScheme lists, and
+        /// no file of the commit creates one or hands it these schemes).
         /// </summary>
         public bool isStartClound { get; set; }
 

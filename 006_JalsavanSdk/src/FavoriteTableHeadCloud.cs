@@ -339,7 +339,7 @@ namespace Jalsavan.Sdk
                             // Skips the "extend:" prefix (7 characters) and parses the rest as
                             // JSON. Any error in the JSON or in the IwcData entries ends the field
                             // import silently.
-                            JObject jModel = JsonHelper.GetJObjectByString(extendString.Substring(7, extendString.Length - 7));
+                            JObject jModel = JsonHelper.DeserializeObjectByString<JObject>(extendString.Substring(7, extendString.Length - 7));
                             JToken models = jModel["IwcData"];
                             foreach (var array in models.Children())
                             {

@@ -1,0 +1,43 @@
+using Google.Protobuf;
+using Jalsavan.Sdk;
+using Privotec.Api.Web.JalsavanCloud;
+using Xunit;
+
+namespace Tests.FavoriteHeadCloud
+{
+    /// <summary>
+    /// A downloaded layout whose custom field comes under an id that a different local field holds:
+    /// both fields are kept, and the downloaded columns follow the remote field to its new id.
+    /// </summary>
+    public class FieldIdClashTests
+    {
+        [Fact]
+        public void ClashingRemoteFieldGetsANewIdAndItsColumnsFollowIt()
+        {
+            const int fieldId = 33619968;
+            var cloud = new FavoriteTableHeadCloud();
+            cloud.AddIwencaiInfo(fieldId, "l", 1, "local", 0, "", "L", "", "1");
+
+            string remote = fieldId + ":0:80|5:1:60|0Main!|extend:"
+                + "{\"IwcData\":{\"" + fieldId + "\":{\"Chunk\":\"r\",\"ChunkIndex\":2,\"Name\":\"remote\",\"Option\":0,"
+                + "\"Scheme\":\"\",\"ShowName\":\"R\",\"IndexShowName\":\"\",\"TimeStamp\":\"2\"}}}|";
+            var file = new EntityFile
+            {
+                Id = ByteString.CopyFromUtf8("hq,392,0"),
+                Value = ByteString.CopyFromUtf8(remote),
+            };
+
+            cloud.handle_download_tables(file, 0);
+
+            Assert.Equal("local", cloud.GetWencaiInfo(fieldId).Name);
+            TableScheme main = cloud.Get_Scheme(0);
+            Assert.Equal("Main", main._name);
+            Assert.Equal(2, main._items.Count);
+            long movedId = main._items[0].id;
+            Assert.NotEqual(fieldId, movedId);
+            Assert.Equal("remote", cloud.GetWencaiInfo((int)movedId).Name);
+            Assert.Equal(80, main._items[0].Width);
+            Assert.Equal(5, main._items[1].real_id);
+        }
+    }
+}

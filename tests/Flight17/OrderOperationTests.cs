@@ -1,0 +1,76 @@
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Ctp.Core;
+using Flight.Base;
+using Flight.BusinessModule;
+using Flight.TradeCenter;
+using Jalsavan.Sdk;
+using Privotec.Interface;
+using ProductDataTests;
+using Xunit;
+
+namespace Flight17Tests
+{
+    /// <summary>
+    /// An order board's buy as 015 runs it in the data process: TradeHelper builds the order and
+    /// checks its price against the contract's tick, the data process's trade-caller service sends
+    /// it through the logged-in 003 TradeCaller, and OrderOperation cancels it, against the
+    /// in-memory CTP front of stubs/Ctp. (TradeHelper.CheckRiskRate takes a WPF owner window and
+    /// asks through a WPF dialog: it cannot load under Mono.)
+    /// </summary>
+    public class OrderOperationTests : IClassFixture<DataProcessDomain>
+    {
+        private const string Address = "tcp://127.0.0.1:41722";
+
+        private readonly DataProcessDomain _domain;
+
+        public OrderOperationTests(DataProcessDomain domain)
+        {
+            _domain = domain;
+        }
+
+        [Fact]
+        public void ABuiltOrderIsSentAndCancelledAndACancelOfAnUnknownOrderFails() => _domain.Run(OrderJob);
+
+        private static async Task OrderJob()
+        {
+            CtpBroker.Serve(Address).AddInvestor("9999", "8817", "pw17", 1000000);
+            var account = new BrokerAccount("C1", 1, "8817");
+            var caller = new TradeCaller(UseTraderMember.MainTrade);
+            caller.Load(CounterType.CTP, account);
+            caller.AdapterCfg = new TradeAdapterCfg
+            {
+                CompanyID = "C1", Address = Address, BrokerAccount = "8817", Password = "pw17", BrokerID = "9999",
+                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
+            };
+            Assert.Equal(0, (await caller.Init()).ErrorNo);
+            Assert.Equal(0, AppService.GetService<ITradeCallerManagerService>().AddTradeCaller(caller).ErrorNo);
+            try
+            {
+                VarietyManager.VarietyInfos["rb"] = new VarietyInfo { Market = Exchange_F.SHFE, PriceStep = 1, TradeUnit = 10, BidUnit = 1 };
+                var code = new Code_F("rb2610");
+                Assert.False(TradeHelper.IsMatchPriceStep(code, 3000.5));
+                Assert.True(TradeHelper.IsMatchPriceStep(code, 3000));
+                var arg = Assert.Single(TradeHelper.BuildSendOrderArgs(code, 3000, 2, TradeButtonType.Buy));
+                arg.BrokerAccount = account;
+
+                var sent = await AppService.GetService<ITradeCallerService>().SendOrder(arg);
+                Assert.True(sent.ErrorNo == 0, sent.ErrorMsg);
+                var order = (await caller.GetOrderInfo()).Data.Single(o => o.OrderID == sent.Data);
+                Assert.Equal((OrderSide.Buy, Offset.Open, 2, 3000.0), (order.OrderSide, order.Offset, order.Quantity, order.Price));
+                order.BrokerAccount = account;
+
+                Assert.Equal(0, (await OrderOperation.CancelOrder(order)).ErrorNo);
+                Assert.True(SpinWait.SpinUntil(() => caller.GetOrderInfo().Result.Data.Single(o => o.OrderID == sent.Data).Status == OrderStatus.Canceled, 5000), caller.GetOrderInfo().Result.Data.Single(o => o.OrderID == sent.Data).Status.ToString());
+                // The broker refuses a cancel of an order it does not hold.
+                order.OrderID = "no-such-order";
+                Assert.Equal(-1, (await OrderOperation.CancelOrder(order)).ErrorNo);
+            }
+            finally
+            {
+                AppService.GetService<ITradeCallerManagerService>().RemoveTradeCaller(account, UseTraderMember.All, true);
+            }
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Ctp.Core;
+using Flight.Base;
+using Flight.Quote;
+using Flight.TradeCenter;
+using Flight.TradeCenter.DataCenter;
+using Xunit;
+
+namespace Flight17Tests
+{
+    /// <summary>
+    /// The per-account data centres as TradeCallerManager registers them for a logged-in caller,
+    /// against the in-memory CTP front of stubs/Ctp: the order centre keeps what the caller pushes
+    /// (the order, then its fill), and the position centre prices a held position from a quote.
+    /// The centres' own loads (their init and reload queries) key each account by
+    /// BrokerAccount.GetUniqueAccountID, whose format string stays hidden: they cannot run here,
+    /// so the stored positions, funds and trades are not loaded.
+    /// </summary>
+    public class DataCenterFillTests
+    {
+        private const string Address = "tcp://127.0.0.1:41724";
+
+        [Fact]
+        public void TheOrderCentreKeepsThePushedOrderAndItsFillAndAPositionIsPricedFromAQuote()
+        {
+            CtpBroker.Serve(Address).AddInvestor("9999", "8819", "pw19", 1000000);
+            var account = new BrokerAccount("C1", 1, "8819");
+            var caller = new TradeCaller(UseTraderMember.MainTrade);
+            caller.Load(CounterType.CTP, account);
+            caller.AdapterCfg = new TradeAdapterCfg
+            {
+                CompanyID = "C1", Address = Address, BrokerAccount = "8819", Password = "pw19", BrokerID = "9999",
+                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
+            };
+            Assert.Equal(0, caller.Init().Result.ErrorNo);
+            Assert.False(TradeCallerManager.AddTradeCaller(caller).IsError);
+            try
+            {
+                var sent = caller.SendOrder(new SendOrderArg
+                {
+                    Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 3500, Quantity = 2, OrderType = OrderType.Limit,
+                }).Result;
+                Assert.Equal(0, sent.ErrorNo);
+                Assert.True(SpinWait.SpinUntil(() => DataCenterManger.OrderCenter.Get(account).Any(o => o.OrderID == sent.Data && o.Status == OrderStatus.Filled && o.Filled == 2), 5000));
+                Assert.Equal(account, DataCenterManger.OrderCenter.Get(account).Single().BrokerAccount);
+                Assert.Empty(DataCenterManger.OrderCenter.GetOpenOrderInfos(account));
+
+                var position = Assert.Single(caller.GetPositionInfo(false).Result.Data);
+                var rebar = new VarietyInfo { Market = Exchange_F.SHFE, PriceStep = 1, TradeUnit = 10, BidUnit = 1 };
+                Assert.True(DataCenterManger.PositionCenter.UpdateProfitByQuote(position, new QuoteInfo { LastPrice = 3520, SettlementPx = 3520 }, rebar, account));
+                Assert.Equal((3520 - 3500) * 2 * 10, position.DropIncomeFloat, 6);
+                Assert.Equal(3520 * 2 * 10, position.MarketValue, 6);
+            }
+            finally
+            {
+                Assert.True(TradeCallerManager.RemoveTradeCaller(account, UseTraderMember.All, true));
+            }
+            Assert.Empty(DataCenterManger.OrderCenter.Get(account));
+        }
+    }
+}

@@ -40,7 +40,7 @@ namespace Tests.EnumNames
                 Assert.Equal(0, caller.SendOrder(arg).Result.ErrorNo);
 
                 var seen = new List<string>();
-                while (!seen.Contains("成交 rb2610 Buy Open 3500 2手") && lines.TryTake(out var line, 5000))
+                while (!(seen.Contains("成交 rb2610 Buy Open 3500 2手") && seen.Contains("Inserted rb2610 Buy Open 3500 2手")) && lines.TryTake(out var line, 5000))
                     seen.Add(line);
                 Assert.Contains("成交 rb2610 Buy Open 3500 2手", seen);
                 Assert.Contains("Inserted rb2610 Buy Open 3500 2手", seen);

@@ -40,10 +40,10 @@ namespace Flight17Tests
             {
                 var sent = caller.SendOrder(new SendOrderArg
                 {
-                    Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 3500, Quantity = 2, OrderType = OrderType.Limit,
+                    Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 3500, Quantity = 2, OrderType = OrderType.LMT,
                 }).Result;
                 Assert.Equal(0, sent.ErrorNo);
-                Assert.True(SpinWait.SpinUntil(() => DataCenterManger.OrderCenter.Get(account).Any(o => o.OrderID == sent.Data && o.Status == OrderStatus.Filled && o.Filled == 2), 5000));
+                Assert.True(SpinWait.SpinUntil(() => DataCenterManger.OrderCenter.Get(account).Any(o => o.OrderID == sent.Data && o.Status == OrderStatus.AllDealed && o.Filled == 2), 5000));
                 Assert.Equal(account, DataCenterManger.OrderCenter.Get(account).Single().BrokerAccount);
                 Assert.Empty(DataCenterManger.OrderCenter.GetOpenOrderInfos(account));
 

@@ -51,7 +51,7 @@ namespace Flight17Tests
                     ticks.Add(new HistoryQuoteInfo { DateTime = start.AddSeconds(ticks.Count), LastPrice = price, LastVolume = 5 });
                 var config = new GridStrategyConfig
                 {
-                    Symbol = "rb2610", Exchange = Exchange_F.SHFE, OpenOrderSide = OrderSide.Buy, OpenPrice = 3500, OrderType = OrderType.Limit,
+                    Symbol = "rb2610", Exchange = Exchange_F.SHFE, OpenOrderSide = OrderSide.Buy, OpenPrice = 3500, OrderType = OrderType.LMT,
                     Volume = 2, LongPoint = 10, ShortPoint = 10, MaxPosition = 2, RunTimes = 1,
                 };
 

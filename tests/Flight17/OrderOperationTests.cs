@@ -62,7 +62,7 @@ namespace Flight17Tests
                 order.BrokerAccount = account;
 
                 Assert.Equal(0, (await OrderOperation.CancelOrder(order)).ErrorNo);
-                Assert.True(SpinWait.SpinUntil(() => caller.GetOrderInfo().Result.Data.Single(o => o.OrderID == sent.Data).Status == OrderStatus.Canceled, 5000), caller.GetOrderInfo().Result.Data.Single(o => o.OrderID == sent.Data).Status.ToString());
+                Assert.True(SpinWait.SpinUntil(() => caller.GetOrderInfo().Result.Data.Single(o => o.OrderID == sent.Data).Status == OrderStatus.AllCancelled, 5000), caller.GetOrderInfo().Result.Data.Single(o => o.OrderID == sent.Data).Status.ToString());
                 // The broker refuses a cancel of an order it does not hold.
                 order.OrderID = "no-such-order";
                 Assert.Equal(-1, (await OrderOperation.CancelOrder(order)).ErrorNo);

@@ -27,8 +27,11 @@ namespace FutureProDataProcess
     /// </summary>
     public static class Program
     {
-        /// <summary>The investors the CTP front of the web stand-in's company list (C1, counter 1) knows, with their password.</summary>
-        public static readonly string[] TradeInvestors = { "7301", "7302" };
+        /// <summary>
+        /// The investors the CTP front of the web stand-in's company list knows, with their password:
+        /// C1's CTP counter (1) and its stock-option counter (3, which trades through the CTP adapter) share it.
+        /// </summary>
+        public static readonly string[] TradeInvestors = { "7301", "7302", "8801" };
 
         public const string TradePassword = "111111", CtpFront = "tcp://127.0.0.1:41205";
 
@@ -58,15 +61,18 @@ namespace FutureProDataProcess
             var provider = new DataProcessServices(services.BuildServiceProvider());
             // Under Mono a login's last step stops in LoginTrader.InitCondition, which reads the WPF
             // condition-address window, before the caller reaches the trade caller manager: an
-            // initialised caller is handed on there as that step does, once the login service holds
-            // it (it keeps it when the login call returns, which may come after Inited).
+            // initialised caller is handed on there as that step does (a stock-option or stock
+            // account's to the stock-option manager), once the login service holds it (it keeps it
+            // when the login call returns, which may come after Inited).
             var login = (ITradeLoginService)provider.GetService(typeof(ITradeLoginService));
             login.Inited += inited => Task.Run(async () =>
             {
                 ITradeCaller caller = null;
                 for (int i = 0; i < 100 && !inited.IsError && (caller = login.GetTradeCaller(inited.Data)) == null; i++)
                     await Task.Delay(50);
-                if (caller != null)
+                if (caller != null && Flight.Base.CompanyCollection.IsStockOptionOrStockAccount(inited.Data))
+                    AppService.GetService<IStockOptionTradeCallerManagerService>().AddTradeCaller(caller);
+                else if (caller != null)
                     AppService.GetService<ITradeCallerManagerService>().AddTradeCaller(caller);
             });
             var dispatcher = new RpcServiceRequestDispatcher(provider);

@@ -1,0 +1,54 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Flight.Base;
+using Jalsavan.Sdk;
+using Privotec.Interface;
+using Privotec.Interface.Rpc;
+using Tests.Jalsavan;
+using Xunit;
+
+namespace Tests.Product017Pages
+{
+    /// <summary>
+    /// The stock-option login (StockOptionLoginWindow.ReqLoginHandle): the account logged in through
+    /// 013's trade login service with the window's arguments, on the stock-option counter (3) of the
+    /// web stand-in's company list, whose front is the data process's CTP stand-in; once its caller
+    /// is initialised, the window's login handler makes it the stock-option caller manager's main
+    /// account. (Under Mono the data process hands the caller on after Inited: see its Program.)
+    /// </summary>
+    [Collection(AppServiceStart.Name)]
+    public class StockOptionLoginTests
+    {
+        [Fact]
+        public async Task AStockOptionAccountBecomesTheMainAccountAndAWrongPasswordIsRefused()
+        {
+            var login = AppService.GetService<ITradeLoginService>();
+            var stockOption = AppService.GetService<IStockOptionTradeCallerManagerService>();
+
+            var refused = await login.BeginLoginWithRetry(new BrokerAccount { CompanyID = "C1", CounterID = 3, AccountID = "8801", Password = "000000" }, UseTraderMember.Login, true, false);
+            Assert.True(refused.IsError);
+            Assert.Contains("密码错误", refused.ErrorMsg);
+
+            var account = new BrokerAccount { CompanyID = "C1", CounterID = 3, AccountID = "8801", Password = "111111" };
+            var inited = new TaskCompletionSource<ResultInfo<BrokerAccount>>();
+            Action<ResultInfo<BrokerAccount>> onInited = r => { if (r.Data == account) inited.TrySetResult(r); };
+            login.Inited += onInited;
+            try
+            {
+                var result = await login.BeginLoginWithRetry(account, UseTraderMember.Login, true, false);
+                Assert.False(result.IsError, result.ErrorMsg);
+                Assert.Same(inited.Task, await Task.WhenAny(inited.Task, Task.Delay(30000)));
+                Assert.False(inited.Task.Result.IsError, inited.Task.Result.ErrorMsg);
+            }
+            finally
+            {
+                login.Inited -= onInited;
+            }
+
+            Assert.True(SpinWait.SpinUntil(() => stockOption.ExistTradeCallers(account, UseTraderMember.Login), 10000));
+            stockOption.SetMainAccount(account, false);
+            Assert.Equal(account, stockOption.GetMainBrokerAccount());
+        }
+    }
+}

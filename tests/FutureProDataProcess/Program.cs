@@ -58,23 +58,8 @@ namespace FutureProDataProcess
             var services = new ServiceCollection();
             services.AddSingleton(typeof(ITradeCallerManagerService), typeof(TradeCallerManagerService));
             services.AddSingleton(typeof(IConfigService), typeof(ConfigStore));
+            services.AddSingleton(typeof(ITradeLoginService), typeof(TradeLoginService));
             var provider = new DataProcessServices(services.BuildServiceProvider());
-            // Under Mono a login's last step stops in LoginTrader.InitCondition, which reads the WPF
-            // condition-address window, before the caller reaches the trade caller manager: an
-            // initialised caller is handed on there as that step does (a stock-option or stock
-            // account's to the stock-option manager), once the login service holds it (it keeps it
-            // when the login call returns, which may come after Inited).
-            var login = (ITradeLoginService)provider.GetService(typeof(ITradeLoginService));
-            login.Inited += inited => Task.Run(async () =>
-            {
-                ITradeCaller caller = null;
-                for (int i = 0; i < 100 && !inited.IsError && (caller = login.GetTradeCaller(inited.Data)) == null; i++)
-                    await Task.Delay(50);
-                if (caller != null && Flight.Base.CompanyCollection.IsStockOptionOrStockAccount(inited.Data))
-                    AppService.GetService<IStockOptionTradeCallerManagerService>().AddTradeCaller(caller);
-                else if (caller != null)
-                    AppService.GetService<ITradeCallerManagerService>().AddTradeCaller(caller);
-            });
             var dispatcher = new RpcServiceRequestDispatcher(provider);
             var events = new RpcServiceEventManager(provider);
             SharedMemoryIPCChannel.CreateReceiver(buPid, pid, async msg =>

@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using System.Threading.Tasks;
 using Flight.Base;
 using Jalsavan.Sdk;
@@ -15,7 +14,7 @@ namespace Tests.Product017Pages
     /// 013's trade login service with the window's arguments, on the stock-option counter (3) of the
     /// web stand-in's company list, whose front is the data process's CTP stand-in; once its caller
     /// is initialised, the window's login handler makes it the stock-option caller manager's main
-    /// account. (Under Mono the data process hands the caller on after Inited: see its Program.)
+    /// account. (Under Mono the data process hands the caller on before it passes Inited on: see its TradeLoginService.)
     /// </summary>
     [Collection(AppServiceStart.Name)]
     public class StockOptionLoginTests
@@ -46,7 +45,7 @@ namespace Tests.Product017Pages
                 login.Inited -= onInited;
             }
 
-            Assert.True(SpinWait.SpinUntil(() => stockOption.ExistTradeCallers(account, UseTraderMember.Login), 10000));
+            Assert.True(stockOption.ExistTradeCallers(account, UseTraderMember.Login));
             stockOption.SetMainAccount(account, false);
             Assert.Equal(account, stockOption.GetMainBrokerAccount());
         }

@@ -27,8 +27,11 @@ namespace FutureProDataProcess
     /// </summary>
     public static class Program
     {
-        /// <summary>The investors the CTP front of the web stand-in's company list (C1, counter 1) knows, with their password.</summary>
-        public static readonly string[] TradeInvestors = { "7301", "7302" };
+        /// <summary>
+        /// The investors the CTP front of the web stand-in's company list knows, with their password:
+        /// C1's CTP counter (1) and its stock-option counter (3, which trades through the CTP adapter) share it.
+        /// </summary>
+        public static readonly string[] TradeInvestors = { "7301", "7302", "8801" };
 
         public const string TradePassword = "111111", CtpFront = "tcp://127.0.0.1:41205";
 
@@ -55,20 +58,8 @@ namespace FutureProDataProcess
             var services = new ServiceCollection();
             services.AddSingleton(typeof(ITradeCallerManagerService), typeof(TradeCallerManagerService));
             services.AddSingleton(typeof(IConfigService), typeof(ConfigStore));
+            services.AddSingleton(typeof(ITradeLoginService), typeof(TradeLoginService));
             var provider = new DataProcessServices(services.BuildServiceProvider());
-            // Under Mono a login's last step stops in LoginTrader.InitCondition, which reads the WPF
-            // condition-address window, before the caller reaches the trade caller manager: an
-            // initialised caller is handed on there as that step does, once the login service holds
-            // it (it keeps it when the login call returns, which may come after Inited).
-            var login = (ITradeLoginService)provider.GetService(typeof(ITradeLoginService));
-            login.Inited += inited => Task.Run(async () =>
-            {
-                ITradeCaller caller = null;
-                for (int i = 0; i < 100 && !inited.IsError && (caller = login.GetTradeCaller(inited.Data)) == null; i++)
-                    await Task.Delay(50);
-                if (caller != null)
-                    AppService.GetService<ITradeCallerManagerService>().AddTradeCaller(caller);
-            });
             var dispatcher = new RpcServiceRequestDispatcher(provider);
             var events = new RpcServiceEventManager(provider);
             SharedMemoryIPCChannel.CreateReceiver(buPid, pid, async msg =>

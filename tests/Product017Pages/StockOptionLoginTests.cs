@@ -14,21 +14,17 @@ namespace Tests.Product017Pages
     /// 013's trade login service with the window's arguments, on the stock-option counter (3) of the
     /// web stand-in's company list, whose front is the data process's CTP stand-in; once its caller
     /// is initialised, the window's login handler makes it the stock-option caller manager's main
-    /// account. (Under Mono the data process hands the caller on before it passes Inited on: see its TradeLoginService.)
+    /// account. A wrong password is refused on the same login path as tests/Product017Strat shows.
+    /// (Under Mono the data process hands the caller on before it passes Inited on: see its TradeLoginService.)
     /// </summary>
     [Collection(AppServiceStart.Name)]
     public class StockOptionLoginTests
     {
         [Fact]
-        public async Task AStockOptionAccountBecomesTheMainAccountAndAWrongPasswordIsRefused()
+        public async Task AStockOptionAccountLogsInAndBecomesTheMainAccount()
         {
             var login = AppService.GetService<ITradeLoginService>();
             var stockOption = AppService.GetService<IStockOptionTradeCallerManagerService>();
-
-            var refused = await login.BeginLoginWithRetry(new BrokerAccount { CompanyID = "C1", CounterID = 3, AccountID = "8801", Password = "000000" }, UseTraderMember.Login, true, false);
-            Assert.True(refused.IsError);
-            Assert.Contains("密码错误", refused.ErrorMsg);
-
             var account = new BrokerAccount { CompanyID = "C1", CounterID = 3, AccountID = "8801", Password = "111111" };
             var inited = new TaskCompletionSource<ResultInfo<BrokerAccount>>();
             Action<ResultInfo<BrokerAccount>> onInited = r => { if (r.Data == account) inited.TrySetResult(r); };

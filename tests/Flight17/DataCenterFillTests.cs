@@ -27,6 +27,9 @@ namespace Flight17Tests
         {
             CtpBroker.Serve(Address).AddInvestor("9999", "8819", "pw19", 1000000);
             var account = new BrokerAccount("C1", 1, "8819");
+            // The account's company and counter, as the company list the login reads holds them.
+            var company = new Company { CompanyID = "C1", CounterList = new List<Counter> { new Counter { CounterID = 1, CounterName = "CTP", CounterType = CounterType.CTP } } };
+            CompanyCollection.Companies = new List<ICompany>(CompanyCollection.Companies ?? new List<ICompany>()) { company };
             var caller = new TradeCaller(UseTraderMember.MainTrade);
             caller.Load(CounterType.CTP, account);
             caller.AdapterCfg = new TradeAdapterCfg

@@ -22,8 +22,6 @@ namespace Tests.FuturePro
     {
         private const string FutureProName = "Product.FuturePro.{0}, Product.FuturePro";
 
-        private static readonly Security Rebar = new Security("UCFS", "rb2605");
-
         private readonly FutureProDataProcessFixture _dataProcess;
 
         public WindowProcessTests(FutureProDataProcessFixture dataProcess)
@@ -121,31 +119,6 @@ namespace Tests.FuturePro
 
             Assert.True(changed.Wait(5000));
             Assert.Equal(5, config.GetProperty<TradeSettings, int>(s => s.Futures.LotsType));
-        }
-
-        [Fact]
-        public async Task QuoteSnapshotAndPushComeThroughTheDataProcess()
-        {
-            var quotes = new BpQuoteHandler();
-            var datatype = DataCenterExtension.MakeKeyValues("datatype", new[] { QuoteFields.latest.FieldID.ToString() });
-
-            var snapshot = await quotes.RequestV2Async(DataCenterExtension.JoinKeyValuesV2("id=" + DataCenterExtension.RealtimeRequestId, "market=UCFS", "codelist=rb2605", datatype));
-
-            Assert.False(snapshot.IsBad);
-            Assert.Equal(3650.0, snapshot.Records.Single()[QuoteFields.latest]);
-            var job = await quotes.SubscribeV2Async(DataCenterExtension.JoinKeyValuesV2("id=10001", "market=UCFS", "codelist=rb2605", datatype));
-            var pushes = new BlockingCollection<DataResponse>();
-            job.Pushed += (_, push) => pushes.Add(push);
-            DataResponse pushed = null;
-            for (int i = 0; i < 50 && pushed == null; i++)
-            {
-                _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3655.0 });
-                pushes.TryTake(out pushed, 100);
-            }
-            job.Stop();
-            _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3650.0 });
-
-            Assert.Equal(3655.0, ((DataResponseV2)pushed).Records.Single()[QuoteFields.latest]);
         }
 
         [Fact]

@@ -8,7 +8,7 @@ namespace Jalsavan.Sdk
 {
     /// <summary>
     /// Member names are matched by string against OperationConfig.Type, so they must match the
-    /// server's type names exactly.
+    /// server's type names exactly, and a value has one name (ToString gives either of two).
     /// </summary>
     public enum FutureOperationType
     {
@@ -52,8 +52,6 @@ namespace Jalsavan.Sdk
         FutureLevel2,
         [System.ComponentModel.Description("表格星号列可超出可用宽度")]
         LimitWidthCalExceedAvailableSpace,
-        // 017's order boards' hedge switch
-        [System.ComponentModel.Description("套保显示开关")] MouseOrder_Hedge = IsShowHedge, [System.ComponentModel.Description("套保显示开关")] 套保开关 = IsShowHedge,
     }
 
     /// <summary>

@@ -714,7 +714,7 @@ namespace Flight.Product
 
         private async Task SetSetHedgeIsShow()
         {
-            var opconfig = await OperationManager.Getinstance().GetOperationConfig(FutureOperationType.MouseOrder_Hedge);
+            var opconfig = await OperationManager.Getinstance().GetOperationConfig(FutureOperationType.IsShowHedge);
             // Hedge is hidden only when a config is returned and IsAvailable is not 1. A null
             // config leaves hedge visible.
             if (opconfig != null && opconfig.IsAvailable != 1)

@@ -630,7 +630,7 @@ namespace Flight.Product.CustomControls
         /// </summary>
         private async Task SetHedgeIsShow()
         {
-            OperationConfig config = await OperationManager.Getinstance().GetOperationConfig(FutureOperationType.套保开关);
+            OperationConfig config = await OperationManager.Getinstance().GetOperationConfig(FutureOperationType.IsShowHedge);
             if (config != null && config.IsAvailable != 1)
             {
                 ckInsure.IsChecked = false;

@@ -124,7 +124,7 @@ namespace Flight.TradeCore
             //1.订单ID = 报单编号 + 交易所代码
             order.OrderID = string.Empty;
             // An OrderSysID of "0" or blank means no system ID has been assigned yet. OrderID is
-            // then left empty, and that empty value is what the Pending→Active promotion below
+            // then left empty, and that empty value is what the New→Inserted promotion below
             // depends on.
             if (!string.IsNullOrWhiteSpace(data.OrderSysID) && data.OrderSysID != "0")
                 order.OrderID = data.OrderSysID + "-" + data.ExchangeID;          
@@ -138,16 +138,16 @@ namespace Flight.TradeCore
             order.OrderSide = GetOrderSide(data.Direction);
             order.OrderTime = ConvertHelper.ConvertDateTime(data.ActionDay, data.InsertTime);
             order.OrderType = GetOrderType(data.OrderPriceType);
-            // The raw OrderSysID is passed on because NOTRADEQUEUEING maps to Pending or Active
+            // The raw OrderSysID is passed on because NOTRADEQUEUEING maps to New or Inserted
             // depending on whether an ID is present.
             order.Status = ConvertOrderStatus(data.OrderStatus, data.OrderSysID);
 
-            // After this step, Pending survives only while OrderID is empty. This relies on
+            // After this step, New survives only while OrderID is empty. This relies on
             // OrderID being built from the same OrderSysID that ConvertOrderStatus checked.
-            if (order.Status == OrderStatus.Pending && !string.IsNullOrEmpty(order.OrderID))
+            if (order.Status == OrderStatus.New && !string.IsNullOrEmpty(order.OrderID))
             {
-                //深交所柜台，撤单时会先成功返回一个OrderStatus.Pending，再发一个成功的Order,再发一个撤单成功
-                order.Status = OrderStatus.Active;
+                //深交所柜台，撤单时会先成功返回一个OrderStatus.New，再发一个成功的Order,再发一个撤单成功
+                order.Status = OrderStatus.Inserted;
             }
 
             // The three parts are joined with no separator, so different FrontID/SessionID pairs
@@ -205,7 +205,7 @@ namespace Flight.TradeCore
                     offset = Offset.CloseYesterday;
                     break;
                 case EnumOffsetFlagType.FORCECLOSE:
-                    offset = Offset.ForClose;
+                    offset = Offset.ForceClose;
                     break;
             }
             return offset;
@@ -228,7 +228,7 @@ namespace Flight.TradeCore
                 case Offset.CloseToday:
                     flag = EnumOffsetFlagType.CLOSETODAY;
                     break;
-                case Offset.ForClose:
+                case Offset.ForceClose:
                     flag = EnumOffsetFlagType.FORCECLOSE;
                     break;
 
@@ -240,14 +240,14 @@ namespace Flight.TradeCore
 
         public static OrderSide GetOrderSide(EnumDirectionType arg)
         {
-            OrderSide direct = OrderSide.Bid;
+            OrderSide direct = OrderSide.Buy;
             switch (arg)
             {
                 case EnumDirectionType.BUY:
-                    direct = OrderSide.Bid;//买
+                    direct = OrderSide.Buy;//买
                     break;
                 case EnumDirectionType.SELL:
-                    direct = OrderSide.Ask;//卖
+                    direct = OrderSide.Sell;//卖
                     break;
             }
             return direct;
@@ -255,13 +255,13 @@ namespace Flight.TradeCore
 
         public static OrderType GetOrderType(EnumOrderPriceTypeType arg)
         {
-            OrderType pricing = OrderType.Limit;
+            OrderType pricing = OrderType.LMT;
 
             // Every price type other than LIMIT is treated as Market.
             if (arg == EnumOrderPriceTypeType.LIMIT)
-                pricing = OrderType.Limit;   //限价
+                pricing = OrderType.LMT;   //限价
             else
-                pricing = OrderType.Market;  //市价
+                pricing = OrderType.MKT;  //市价
 
             return pricing;
         }
@@ -273,41 +273,41 @@ namespace Flight.TradeCore
         /// <returns></returns>
         public static OrderStatus ConvertOrderStatus(EnumOrderStatusType arg, string orderID)
         {
-            // A status not listed below falls back to Active.
-            OrderStatus status = OrderStatus.Active;
+            // A status not listed below falls back to Inserted.
+            OrderStatus status = OrderStatus.Inserted;
             switch (arg)
             {
                 case EnumOrderStatusType.ALLTRADED:
-                    status = OrderStatus.Filled;//全部成交
+                    status = OrderStatus.AllDealed;//全部成交
                     break;
                 case EnumOrderStatusType.PARTTRADEDQUEUEING:
-                    status = OrderStatus.PartialFilled;//部分成交
+                    status = OrderStatus.PartialDealed;//部分成交
                     break;
                 // Partly filled and no longer queueing is treated as Cancelled, and the filled
                 // quantity is carried separately in Filled.
                 case EnumOrderStatusType.PARTTRADEDNOTQUEUEING:
-                    status = OrderStatus.Cancelled;//部分成交，不在队列中
+                    status = OrderStatus.AllCancelled;//部分成交，不在队列中
                     break;
                 case EnumOrderStatusType.NOTRADEQUEUEING:
                     // Only a whitespace-only or empty orderID counts as missing here. An
-                    // OrderSysID of "0" therefore maps to Active in this method, but it is still
+                    // OrderSysID of "0" therefore maps to Inserted in this method, but it is still
                     // promoted differently by GetOrderInfo.
                     if (string.IsNullOrWhiteSpace(orderID))
-                        status = OrderStatus.Pending;//没有orderid返回是Pending的状态，标记下，转换一下ConfirmID
+                        status = OrderStatus.New;//没有orderid返回是Pending的状态，标记下，转换一下ConfirmID
                     else
-                        status = OrderStatus.Active;//有orderid返回是Active的状态
+                        status = OrderStatus.Inserted;//有orderid返回是Active的状态
                     break;
                 case EnumOrderStatusType.NOTRADENOTQUEUEING:
                     status = OrderStatus.Rejected;//柜台认为订单不合法
                     break;
                 case EnumOrderStatusType.CANCELED:
-                    status = OrderStatus.Cancelled;//已撤销
+                    status = OrderStatus.AllCancelled;//已撤销
                     break;
                 case EnumOrderStatusType.ACCEPTEDNOREPLY:
-                    status = OrderStatus.Pending;//已报入，未应答
+                    status = OrderStatus.New;//已报入，未应答
                     break;
                 case EnumOrderStatusType.UNKNOWN:
-                    status = OrderStatus.Unknown;
+                    status = OrderStatus.None;
                     break;
             }
 
@@ -322,13 +322,13 @@ namespace Flight.TradeCore
             switch (arg)
             {
                 case EnumProductClassType.FUTURE:
-                    productClass = ProductClass.Future;
+                    productClass = ProductClass.Futures;
                     break;
                 case EnumProductClassType.OPTION:
-                    productClass = ProductClass.Option;
+                    productClass = ProductClass.Options;
                     break;
                 case EnumProductClassType.ARBITRAGE:
-                    productClass = ProductClass.Arbitrage;
+                    productClass = ProductClass.Combination;
                     break;
                 default:
                     break;

@@ -1,6 +1,6 @@
 using Femas;
 using Flight.Base;
-using Flight.TradeCore.Ctp;
+using ResponseWaitFor = Flight.TradeCore.Ctp.ResponseWaitFor;
 using Privotec.Util;
 using System;
 using System.Collections.Concurrent;
@@ -727,7 +727,7 @@ namespace Flight.TradeCore
             if (pRspTradingCode != null)
             {
                 // The key is the exchange ID followed by the hedge flag's name, e.g.
-                // "<exchange>Invester". SendOrder and SendForQuote look it up in the same form. A
+                // "<exchange>Speculation". SendOrder and SendForQuote look it up in the same form. A
                 // later record for the same key replaces the earlier one.
                 exchangeTradeNoDict[pRspTradingCode.ExchangeID + FemasConvert.GetHedgeFlag(pRspTradingCode.ClientHedgeFlag)] = pRspTradingCode.ClientID;
 
@@ -1207,7 +1207,7 @@ namespace Flight.TradeCore
                 // value is reported negative.
                 if (contractInfo != null)
                 {
-                    if (contractInfo.ProductClass == ProductClass.Option && pInfo.PosSide == PosSide.SHORT)
+                    if (contractInfo.ProductClass == ProductClass.Options && pInfo.PosSide == PosSide.SHORT)
                     {
                         pInfo.MarketValue *= -1;
                     }
@@ -1218,7 +1218,7 @@ namespace Flight.TradeCore
                     // 4) = 760.
                     pInfo.OpenAvgPrice = Math.Round((pRspInvestorPosition.PositionCostByDeal - pRspInvestorPosition.TASPositionCost),6).Divide(contractInfo.Lots * vol);
                     pInfo.HoldAvgPrice = Math.Round((value - pRspInvestorPosition.TASPositionCost), 6).Divide(contractInfo.Lots * vol);
-                    if (contractInfo.ProductClass == ProductClass.Option)
+                    if (contractInfo.ProductClass == ProductClass.Options)
                     {
                         // Premium over the whole position, TAS lots included. It is negative for
                         // long and positive for short.
@@ -1692,7 +1692,7 @@ namespace Flight.TradeCore
                 field.OrderPriceType = EnumOrderPriceTypeType.LimitPrice;
                 field.LimitPrice = 0;
             }
-            else if (arg.OrderType == OrderType.Market)
+            else if (arg.OrderType == OrderType.MKT)
             {
                 field.OrderPriceType = EnumOrderPriceTypeType.AnyPrice;
                 field.LimitPrice = 0;
@@ -1810,7 +1810,7 @@ namespace Flight.TradeCore
             {
                 // SendOrder is released once the order has an exchange ID or is accepted. Earlier
                 // pushes pass through without ending the wait.
-                if ((info.Status == OrderStatus.Sended && !string.IsNullOrEmpty(info.OrderID)) || info.Status == OrderStatus.Accepted)
+                if ((info.Status == OrderStatus.New && !string.IsNullOrEmpty(info.OrderID)) || info.Status == OrderStatus.Inserted)
                 {
                     this.waitFor.AddWhole<string>(FemasConvert.GetRequestIdByLocalID(pOrder.UserOrderLocalID).ToString(), ErrNo.SUCCESS, "OK", info.OrderID);
                 }
@@ -2830,7 +2830,7 @@ namespace Flight.TradeCore
                 OrderType = FemasConvert.ToActionType(arg.ActionType),
                 DeliveryFlag = arg.AutoClose ? EnumDeliveryFlagType.YES : EnumDeliveryFlagType.NO,
             };
-            var configInfo = OperationManager.Getinstance().GetOperationConfigSync(Privotec.Util.FutureOperationType.ExcludeAbandon);
+            var configInfo = Jalsavan.Sdk.OperationManager.Getinstance().GetOperationConfigSync(Jalsavan.Sdk.FutureOperationType.ExcludeAbandon);
             // With ExcludeAbandon enabled, an SHFE abandon request is sent with volume 0.
             if (configInfo != null && configInfo.IsAvailable == 1 && arg.Exchange == Exchange_F.SHFE && field.OrderType == EnumOrderTypeType.ExecuteAbandon)
             {
@@ -2926,7 +2926,7 @@ namespace Flight.TradeCore
             int iRequestID = Interlocked.Increment(ref requestID);
 
             // The client ID is always looked up under the speculation hedge flag.
-            exchangeTradeNoDict.TryGetValue(FemasConvert.ToExchangeStr(info.Exchange) + HedgeFlag.Invester, out var clientId);
+            exchangeTradeNoDict.TryGetValue(FemasConvert.ToExchangeStr(info.Exchange) + HedgeFlag.Speculation, out var clientId);
             UstpFtdcReqForQuoteField field = new UstpFtdcReqForQuoteField
             {
                 BrokerID = this.adapterCfg.BrokerID,

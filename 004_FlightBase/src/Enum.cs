@@ -274,6 +274,7 @@ public enum TradeErrorType
     /// </summary>
     AccountNotLogin = DisConnectExit,
     QueryStatusError = ForQuote, DisconnectError = DisConnectExit, UserKickoff = 4,
+    ExitLogin = DisConnectExit, ClientUpdate = DisConnectWarn, // the Femas adapter's names (the CTP adapter raises the same messages as DisConnectExit and DisConnectWarn)
 }
 
 

@@ -64,6 +64,11 @@ namespace Flight.Base
 
         public PositionArbitrageInfo PosArbiInfo { get; set; } = new PositionArbitrageInfo();
 
+        /// <summary>
+        /// An option position's premium (the Femas adapter sets Rolty) and greeks.
+        /// </summary>
+        public PositionOptionInfo OptionInfo { get; set; } = new PositionOptionInfo();
+
         // The spread fields the adapters set on the row itself are those of PosArbiInfo.
         public double PriceDiff { get => PosArbiInfo.PriceDiff; set => PosArbiInfo.PriceDiff = value; }
 

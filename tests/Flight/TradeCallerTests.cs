@@ -8,7 +8,8 @@ using Xunit;
 
 /// <summary>
 /// 003's TradeCaller as the program creates it (Load(CounterType.CTP, account), then the login's
-/// TradeAdapterCfg and Init), against the in-memory CTP front of stubs/Ctp.
+/// TradeAdapterCfg and Init), against the in-memory CTP front of stubs/Ctp, and for
+/// CounterType.Femas against the Femas counter of stubs/Femas.
 /// </summary>
 public class TradeCallerTests
 {
@@ -62,6 +63,26 @@ public class TradeCallerTests
         Assert.Equal(2, caller.GetPositionInfo(false).Result.Data.Sum(p => p.Position));
         // A third funds query still runs once the earlier two have ended.
         Assert.Equal(0, caller.GetAssestInfo().Result.ErrorNo);
+        caller.Dispose();
+    }
+
+    [Fact]
+    public void AFemasCallerLogsInAndPlacesAnOrder()
+    {
+        var caller = new TradeCaller(UseTraderMember.MainTrade);
+        caller.Load(CounterType.Femas, new BrokerAccount("C1", 1, "8802"));
+        caller.AdapterCfg = new TradeAdapterCfg
+        {
+            CompanyID = "C1", Address = "tcp://127.0.0.1:41307", BrokerAccount = "8802", Password = "pw2", BrokerID = "0001",
+            AppID = "client_app_1.0", AuthCode = "AUTHCODE0002",
+        };
+        Assert.Equal(0, caller.Init().Result.ErrorNo);
+
+        var resting = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3000, 1)).Result;
+        Assert.Equal("1-SHFE", resting.Data);
+        WaitForOrder(caller, resting.Data, OrderStatus.Inserted);
+        Assert.Equal(0, caller.CancelOrder(new CancelOrderArg { OrderID = resting.Data, Symbol = "rb2610", Exchange = Exchange_F.SHFE }).Result.ErrorNo);
+        WaitForOrder(caller, resting.Data, OrderStatus.AllCancelled);
         caller.Dispose();
     }
 }

@@ -212,6 +212,9 @@ namespace Flight.TradeCenter
                 case CounterType.XONE_TRADE:
                     this.adapter = new XOneTradeAdapter();
                     break;
+                case CounterType.Femas:
+                    this.adapter = new FemasTradeAdapter();
+                    break;
                 // Any counter type not listed falls back to the CTP adapter.
                 default:
                     this.adapter = new CTPTradeAdapter();

@@ -25,7 +25,7 @@ namespace Flight.TradeCenter.DataCenter
         public event Action<BrokerAccount, List<PositionDetail>> PositionDetailUpdatedNotify;
         /// <summary>
         /// Option positions whose dollar greeks changed. The commit computes no dollar greeks
-        /// (PositionOptionInfo has no writer), so nothing raises it yet.
+        /// (nothing writes PositionInfo.OptionInfo's greeks), so nothing raises it yet.
         /// </summary>
         public event Action<List<PositionInfo>> PositionDollarGreekUpdated;
 

@@ -1388,7 +1388,10 @@ public enum UseTraderMember
     // the other modules that hold a trade connection, as their callers name them
     ALL = All, Condi, Trade, StockOption, Future, Show, DealCenter, MultiTrade, ProUI, TradeAndStockOption, Aggregation, Quote,
     TopScriptTrader, UseTraderUI, AccountInfo, FullBroker, FutOrder, GridStrategy, Login, Member, MultitTradeContr, OnlyStockFuture,
-    Operation, TradeCall, TradePrefund, TradeTerminal, Window,
+    Operation, TradeCall, TradePrefund, TradeTerminal,
+    // 012 logs its accounts in through 017's TradeLoginManager (as Quote) and out as Window: one use, or the logout
+    // would leave the connection held (the commit holds no value for either)
+    Window = Quote,
     获取连接延时 = Test, // 017's speed test: the callers it connects only to measure each address's latency
 }
 

@@ -93,6 +93,12 @@ namespace Flight.TradeCenter
         {
             var broker = account;
             TradeCaller trader = null;
+            // A caller the data process's trade caller manager (013's) holds, where Get finds it, is
+            // released there, outside this lock.
+            lock (_objLock)
+                trader = TradeCallers.Find(x => x.BrokerAccount == broker);
+            if (trader == null)
+                return Jalsavan.Sdk.AppService.GetService<Privotec.Interface.ITradeCallerManagerService>()?.RemoveTradeCaller(account, member, disposeImmediately) ?? false;
             lock (_objLock)
             {
                 trader = TradeCallers.Find(x => x.BrokerAccount == broker);

@@ -11,7 +11,7 @@ namespace Tests.IntelligenceTrade
 {
     /// <summary>
     /// The intelligent-trade host's channel to 012 (IntelliTradeIPC over the IPC channel): this
-    /// test is the host, the parent of IntelliTradeProcess, which opens IntelliTradeIPC.Instance
+    /// test is the host, the parent of IntelliTradeProcess, which registers 012's IntelliTradeInterop
     /// as 012 does at start (012's WPF application cannot load under Mono).
     /// </summary>
     public class HostChannelTests
@@ -24,8 +24,13 @@ namespace Tests.IntelligenceTrade
             public string Msg { get; set; }
         }
 
+        /// <summary>
+        /// A broker account logged in at the host's request (through 017's TradeLoginManager to the
+        /// CTP front of the company list) and logged out again: its caller is gone, so a second
+        /// login with a wrong password is no longer answered as "already logged in" but refused.
+        /// </summary>
         [Fact]
-        public void HostLoginAndLogoutRequestsReachTheChildAndItsAnswersReachTheHost()
+        public void TheHostLogsAnAccountInAndOut()
         {
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IntelliTradeProcess.exe");
             var onMono = Type.GetType("Mono.Runtime") != null;
@@ -51,13 +56,16 @@ namespace Tests.IntelligenceTrade
                     });
                     SharedMemoryIPCChannel.CreateSender(self, child.Id);
 
-                    Send(child.Id, "LoginAccount", new LoginArg { Id = "r1", AccountId = "8001", CompanyId = "C1", CounterId = 7, Password = "p", Pin = "1234" });
+                    Send(child.Id, "LoginAccount", new LoginArg { Id = "r1", AccountId = "8001", CompanyId = "C1", CounterId = 1, Password = "111111" });
                     var login = Read(answers);
-                    Assert.Equal(("r1", "8001", "0", "login C1 7 1234"), (login.Id, login.AccountId, login.Code, login.Msg));
+                    Assert.Equal(("r1", "8001", "0"), (login.Id, login.AccountId, login.Code));
 
-                    Send(child.Id, "LogoutAccount", new LogOutArg { Id = "r2", AccountId = "8001", CompanyId = "C1", CounterId = 7 });
-                    var logout = Read(answers);
-                    Assert.Equal(("r2", "8001", "0", "logout C1 7"), (logout.Id, logout.AccountId, logout.Code, logout.Msg));
+                    Send(child.Id, "LogoutAccount", new LogOutArg { Id = "r2", AccountId = "8001", CompanyId = "C1", CounterId = 1 });
+                    Assert.Equal("0", Read(answers).Code);
+
+                    Send(child.Id, "LoginAccount", new LoginArg { Id = "r3", AccountId = "8001", CompanyId = "C1", CounterId = 1, Password = "wrong" });
+                    var again = Read(answers);
+                    Assert.Equal(("r3", "-1"), (again.Id, again.Code));
                 }
                 finally
                 {
@@ -81,7 +89,7 @@ namespace Tests.IntelligenceTrade
 
         private static Answer Read(BlockingCollection<string> answers)
         {
-            Assert.True(answers.TryTake(out var text, 10000), "no answer from 012's end");
+            Assert.True(answers.TryTake(out var text, 30000), "no answer from 012's end");
             var split = text.IndexOf('\n');
             Assert.Equal("RspNotifyAccount", text.Substring(0, split));
             return JsonParser.Instanse.DeserializeToStr<Answer>(text.Substring(split + 1));

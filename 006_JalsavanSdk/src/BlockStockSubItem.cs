@@ -146,9 +146,7 @@ namespace Jalsavan.Sdk
             return true;
         }
         /// <summary>
-        /// The target index is taken before code is removed, so if code sat before the target, the
-        /// insert lands one slot later. Example: [A,B,C] moving A after B gives index 2 on [B,C],
-        /// so the result is [B,C,A].
+        /// Puts code just after the target. Example: [A,B,C] moving A after B gives [B,A,C].
         /// </summary>
         public bool MoveSecurityAfter(Security taget, Security code)
         {
@@ -157,6 +155,7 @@ namespace Jalsavan.Sdk
                 return false;
             }
             var index_to = securities.IndexOf(taget);
+            if (securities.IndexOf(code) >= 0 && securities.IndexOf(code) < index_to) index_to--; // taking code out moves the target up
             securities.Remove(code);
             // The post-increment tests the old index, which is already known to be non-negative,
             // so this branch always runs.
@@ -176,9 +175,7 @@ namespace Jalsavan.Sdk
             return false;
         }
         /// <summary>
-        /// Because the target index is read before removal, moving an earlier item before a later
-        /// target puts it just after the target. Example: [A,B,C] moving A before C inserts at 2 on
-        /// [B,C], so the result is [B,C,A].
+        /// Puts code just before the target. Example: [A,B,C] moving A before C gives [B,A,C].
         /// </summary>
         public bool MoveSecurityBefore(Security taget, Security code)
         {
@@ -187,6 +184,7 @@ namespace Jalsavan.Sdk
                 return false;
             }
             var index_to = securities.IndexOf(taget);
+            if (securities.IndexOf(code) >= 0 && securities.IndexOf(code) < index_to) index_to--; // taking code out moves the target up
             securities.Remove(code);
             if (index_to >= 0)
             {

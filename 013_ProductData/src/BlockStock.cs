@@ -217,8 +217,8 @@ namespace Product.Data
         private void load_xml()
         {
             string path = NewProtocol.CurrentToken.Info.Account;
-            this.Filepath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "users\\" + path + "\\blockstockV3.xml");
-            this.directory = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "users\\" + path);
+            this.Filepath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "users", path, "blockstockV3.xml");
+            this.directory = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "users", path);
             if (!System.IO.Directory.Exists(this.directory))
             {
                 System.IO.Directory.CreateDirectory(this.directory);

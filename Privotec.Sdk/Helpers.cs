@@ -82,6 +82,18 @@ namespace Privotec.Sdk
         }
 
         /// <summary>
+        /// The watch list in its own order (a grid with no sort field): Jalsavan.Sdk's ISelfStockFun
+        /// as its AppService serves it. Jalsavan.Sdk is built on this assembly, so both are found by
+        /// name, as AppService finds its handlers.
+        /// </summary>
+        public static Task<List<Security>> GetFavoriteSecuritiesWhenQuoteFieldIsZero()
+        {
+            var selfStockType = Type.GetType("Jalsavan.Sdk.ISelfStockFun, Jalsavan.Sdk", true);
+            var provider = (IServiceProvider)Type.GetType("Jalsavan.Sdk.AppService, Jalsavan.Sdk", true).GetProperty("ServiceProvider").GetValue(null);
+            return (Task<List<Security>>)selfStockType.GetMethod("Query").Invoke(provider.GetService(selfStockType), null);
+        }
+
+        /// <summary>
         /// The signed-in user's account, which names the user's folder under users\.
         /// </summary>
         public static string GetCurUserName()

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Privotec.BusinessModule;
 using Privotec.Core;
+using Privotec.Util.IPC;
 using Tests.FuturePro;
 using Tests.Jalsavan;
 using Xunit;
@@ -38,6 +39,25 @@ namespace Tests.Privotec
             Assert.False(reply.isTimeOut);
             Assert.Equal(new[] { "IF2603", "IF2512" }, reply.securities.Select(s => s.Code.ToString()));
             Assert.Equal(2, reply.total);
+        }
+
+        [Fact]
+        public async Task A_block_whose_request_times_out_is_marked_so_with_an_empty_list()
+        {
+            var saved = IPCMessageDispatcher.DataAppPID;
+            IPCMessageDispatcher.DataAppPID = int.MaxValue;
+            try
+            {
+                SortedSecurityReply reply = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(Blocks.index_futures,
+                    new SortArgs(0, 0, SortOrder.Ascending, QuoteFields.futures_rise_percentage));
+
+                Assert.True(reply.isTimeOut);
+                Assert.Empty(reply.securities);
+            }
+            finally
+            {
+                IPCMessageDispatcher.DataAppPID = saved;
+            }
         }
     }
 }

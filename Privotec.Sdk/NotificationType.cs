@@ -2,13 +2,14 @@ namespace Privotec.Sdk
 {
     /// <summary>
     /// The server's notification type codes: the "type" field of a GMS push's protocol, and the
-    /// group a notice is kept and set under. The commit holds no value for any of them; each has a
+    /// group a notice is kept and set under. The warn trigger's is the type of the sample alert
+    /// push on 005's OtherTestPage (12); the commit holds no value for the others, each has a
     /// distinct value after the group codes already held (NoticeType.CompanyNotice = 1000).
     /// </summary>
     public enum NotificationType
     {
         NotificationOnAuthUpdate = 1001,
-        NotificationIdOnWarnTrigger = 1002,
+        NotificationIdOnWarnTrigger = 12,
         NotificationIdOnFeedBack = 1003,
         NotifyOnCommunityReply = 1004,
         FuturePush = 1005,

@@ -27,7 +27,8 @@ namespace Tests.IntelligenceTrade
         /// <summary>
         /// A broker account logged in at the host's request (through 017's TradeLoginManager to the
         /// CTP front of the company list) and logged out again: its caller is gone, so a second
-        /// login with a wrong password is no longer answered as "already logged in" but refused.
+        /// login with a wrong password is no longer answered as "already logged in" but refused. The
+        /// account's drop is told to the host (NotifyAccount).
         /// </summary>
         [Fact]
         public void TheHostLogsAnAccountInAndOut()
@@ -48,10 +49,13 @@ namespace Tests.IntelligenceTrade
                     Assert.Equal("ready", child.StandardOutput.ReadLine());
                     var self = Process.GetCurrentProcess().Id;
                     var answers = new BlockingCollection<string>();
+                    var notices = new BlockingCollection<string>();
+                    // Messages are handled on the thread pool, so they may arrive here in any order.
                     SharedMemoryIPCChannel.CreateReceiver(child.Id, self, msg =>
                     {
+                        var text = Encoding.UTF8.GetString(msg.Body.Array, msg.Body.Offset, msg.Body.Count);
                         if (msg.Header.DataType == (int)IPCDataType.IntelliTrade)
-                            answers.Add(Encoding.UTF8.GetString(msg.Body.Array, msg.Body.Offset, msg.Body.Count));
+                            (text.StartsWith("NotifyAccount\n") ? notices : answers).Add(text);
                         return Task.CompletedTask;
                     });
                     SharedMemoryIPCChannel.CreateSender(self, child.Id);
@@ -61,6 +65,7 @@ namespace Tests.IntelligenceTrade
                     Assert.Equal(("r1", "8001", "0"), (login.Id, login.AccountId, login.Code));
 
                     Send(child.Id, "LogoutAccount", new LogOutArg { Id = "r2", AccountId = "8001", CompanyId = "C1", CounterId = 1 });
+                    Assert.Equal("8001", Read(notices, "NotifyAccount").AccountId);
                     Assert.Equal("0", Read(answers).Code);
 
                     Send(child.Id, "LoginAccount", new LoginArg { Id = "r3", AccountId = "8001", CompanyId = "C1", CounterId = 1, Password = "wrong" });
@@ -87,11 +92,11 @@ namespace Tests.IntelligenceTrade
             });
         }
 
-        private static Answer Read(BlockingCollection<string> answers)
+        private static Answer Read(BlockingCollection<string> answers, string name = "RspNotifyAccount")
         {
             Assert.True(answers.TryTake(out var text, 30000), "no answer from 012's end");
             var split = text.IndexOf('\n');
-            Assert.Equal("RspNotifyAccount", text.Substring(0, split));
+            Assert.Equal(name, text.Substring(0, split));
             return JsonParser.Instanse.DeserializeToStr<Answer>(text.Substring(split + 1));
         }
     }

@@ -26,7 +26,24 @@ namespace Flight.TradeCenter
         /// </summary>
         public static event Action<string> MainTraderChanged;
 
-        public static event Action<BrokerAccount, bool> TraderChanged;
+        private static Action<BrokerAccount, bool> _traderChanged;
+        // A listener also hears the data process's trade caller manager (013's), where Get finds its
+        // callers and RemoveTradeCaller releases them: the accounts it adds and drops are told there.
+        public static event Action<BrokerAccount, bool> TraderChanged
+        {
+            add
+            {
+                lock (_objLock) _traderChanged += value;
+                var service = Jalsavan.Sdk.AppService.GetService<Privotec.Interface.ITradeCallerManagerService>();
+                if (service != null) service.TraderChanged += value;
+            }
+            remove
+            {
+                lock (_objLock) _traderChanged -= value;
+                var service = Jalsavan.Sdk.AppService.GetService<Privotec.Interface.ITradeCallerManagerService>();
+                if (service != null) service.TraderChanged -= value;
+            }
+        }
 
         private static readonly object _objLock = new object();
         private static TradeCaller _current = null;
@@ -81,7 +98,7 @@ namespace Flight.TradeCenter
 
                 DataCenterManger.Register(trade);
             }
-            TraderChanged?.Invoke(trade.BrokerAccount, true);
+            _traderChanged?.Invoke(trade.BrokerAccount, true);
             return new ResultInfo();
         }
 
@@ -145,7 +162,7 @@ namespace Flight.TradeCenter
                });
 
             }
-            TraderChanged?.Invoke(account, false);
+            _traderChanged?.Invoke(account, false);
             return true;
         }
     }

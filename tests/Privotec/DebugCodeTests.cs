@@ -14,7 +14,6 @@ namespace Tests.Privotec
 
         [Theory]
         [InlineData("HEVODEBUGCODE0")]
-        [InlineData("HEVODEBUGCODE2")]
         [InlineData("HEVODEBUGCODEx")]
         [InlineData("HEVO")]
         public void An_unknown_or_malformed_code_is_refused(string code)

@@ -47,20 +47,13 @@ public class UfxTradeAdapterTests : IDisposable
     };
 
     [Fact]
-    public void LoginKeepsTheCountersSession()
-    {
-        var result = Login(NewAccount(), "111111");
-
-        Assert.False(result.IsError, result.ErrorMsg);
-        Assert.False(string.IsNullOrEmpty(_adapter.LoginInfo.SessionID));
-        Assert.Equal(DateTime.Today, _adapter.LoginInfo.TradingDay);
-    }
-
-    [Fact]
-    public void LoginWithAnotherPasswordIsRefused()
+    public void LoginKeepsTheCountersSessionAndAnotherPasswordIsRefused()
     {
         var account = NewAccount();
-        Assert.False(Login(account, "111111").IsError);
+        var first = Login(account, "111111");
+        Assert.False(first.IsError, first.ErrorMsg);
+        Assert.False(string.IsNullOrEmpty(_adapter.LoginInfo.SessionID));
+        Assert.Equal(DateTime.Today, _adapter.LoginInfo.TradingDay);
         _adapter.Dispose();
 
         var result = Login(account, "222222");

@@ -71,6 +71,7 @@ namespace FlightSdkTests
                 Assert.Equal("20261211", (string)upload["mtm_list"][0]["startdate"]);
                 Assert.Equal("1000000.00", (string)upload[SettlementType.Asset.GetDescription()][0]["1002"]);
                 Assert.Equal("rb2610", (string)upload[SettlementType.TradeDetail.GetDescription()][0]["1102"]);
+                Assert.Equal("-250.00", (string)upload[SettlementType.PositionDetail.GetDescription()][0]["1413"]);
             }
         }
 

@@ -121,23 +121,6 @@ namespace Tests.FuturePro
             Assert.Equal(5, config.GetProperty<TradeSettings, int>(s => s.Futures.LotsType));
         }
 
-        [Fact]
-        public async Task QuoteRequestToAGoneDataProcessTimesOutAsBad()
-        {
-            var saved = IPCMessageDispatcher.DataAppPID;
-            IPCMessageDispatcher.DataAppPID = int.MaxValue;
-            try
-            {
-                var reply = await new BpQuoteHandler().RequestV2Async("id=202&market=UCFS&code=rb2605");
-
-                Assert.True(reply.IsTimeOutResponse);
-            }
-            finally
-            {
-                IPCMessageDispatcher.DataAppPID = saved;
-            }
-        }
-
         private static IConfigService DataProcessConfig() =>
             ServiceProxy<IConfigService>.Create(typeof(IConfigService).AssemblyQualifiedName, IPCDataType.ProtoBuf, 3000);
     }

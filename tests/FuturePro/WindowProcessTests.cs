@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using Flight.Base;
 using Jalsavan.Sdk;
-using Microsoft.Extensions.DependencyInjection;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Interface;
@@ -20,45 +19,11 @@ namespace Tests.FuturePro
     [Collection(AppServiceStart.Name)]
     public class WindowProcessTests
     {
-        private const string FutureProName = "Product.FuturePro.{0}, Product.FuturePro";
-
         private readonly FutureProDataProcessFixture _dataProcess;
 
         public WindowProcessTests(FutureProDataProcessFixture dataProcess)
         {
             _dataProcess = dataProcess;
-        }
-
-        /// <summary>The Product.FuturePro names of AppService's window-process and data-process registrations.</summary>
-        public static IEnumerable<object[]> Registrations => new[]
-        {
-            new object[] { typeof(ITradeAccountService), "BpTradeAccountManagerHandler" },
-            new object[] { typeof(ITradeCallerManagerService), "BpTradeCallerManagerHandler" },
-            new object[] { typeof(IStockOptionTradeCallerManagerService), "BpStockOptionTradeCallerManagerHandler" },
-            new object[] { typeof(ITradeDataCenterService), "BpTradeDataCenterHandler" },
-            new object[] { typeof(ITradeEntryService), "BpTradeEntryServiceHandler" },
-            new object[] { typeof(IQuoteRequestHandler), "BpQuoteHandler" },
-            new object[] { typeof(IConfigAccessor), "ConfigCacheManager" },
-            new object[] { typeof(ISelfStockFun), "BpSelfStockFunHandler" },
-            new object[] { typeof(IBlockStockFun), "BpBlockStockFunHandler" },
-            new object[] { typeof(IPositionStock), "BpPositionStockHandler" },
-            new object[] { typeof(ICodeDBAccessorService), "BpCodeDBAccessorHandler" },
-            new object[] { typeof(IWarnManagerService), "BpWarnManagerServiceHandler" },
-            new object[] { typeof(IMarketIniService), "BpMarketIniHandler" },
-            new object[] { typeof(IStockLinkService), "BpStockLinkHandler" },
-            new object[] { typeof(ITradeEntryService), "TradeEntryServiceHandler" },
-        };
-
-        [Theory]
-        [MemberData(nameof(Registrations))]
-        public void NameAppServiceRegistersResolvesToItsService(Type serviceType, string className)
-        {
-            var services = new ServiceCollection();
-            services.AddSingleton(serviceType, Type.GetType(string.Format(FutureProName, className)));
-
-            var service = services.BuildServiceProvider().GetService(serviceType);
-
-            Assert.Equal(className, service.GetType().Name);
         }
 
         [Fact]

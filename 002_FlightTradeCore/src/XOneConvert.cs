@@ -203,7 +203,7 @@ namespace Flight.TradeCore
         /// </summary>
         public static OrderStatus ConvertOrderStatus(EnumOrderStatusType arg, EnumOrderSubmitStatusType submit, string orderID)
         {
-            OrderStatus status = OrderStatus.New;
+            OrderStatus status = OrderStatus.Inserted;
             switch (arg)
             {
                 case ((EnumOrderStatusType)'0'):
@@ -241,7 +241,7 @@ namespace Flight.TradeCore
                             status = OrderStatus.Rejected;
                             break;
                         }
-                        status = OrderStatus.New;
+                        status = OrderStatus.Inserted;
                         break;
                     }
                     status = OrderStatus.New;

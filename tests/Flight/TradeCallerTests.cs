@@ -8,8 +8,8 @@ using Xunit;
 
 /// <summary>
 /// 003's TradeCaller as the program creates it (Load(CounterType.CTP, account), then the login's
-/// TradeAdapterCfg and Init), against the in-memory CTP front of stubs/Ctp, and for
-/// CounterType.Femas against the Femas counter of stubs/Femas.
+/// TradeAdapterCfg and Init), against the in-memory CTP front of stubs/Ctp, and for Femas, KSYS
+/// (Kingstar), XONE_TRADE and SIM_TRADE against the counters of stubs/Femas, Kingstar, XOne and TradeNative.
 /// </summary>
 public class TradeCallerTests
 {
@@ -66,23 +66,45 @@ public class TradeCallerTests
         caller.Dispose();
     }
 
-    [Fact]
-    public void AFemasCallerLogsInAndPlacesAnOrder()
+    /// <summary>Loads a caller for the counter, logs in, places an order that rests and cancels it; returns its ID.</summary>
+    private static string LogsInPlacesAndCancels(CounterType counter, string address, string account)
     {
         var caller = new TradeCaller(UseTraderMember.MainTrade);
-        caller.Load(CounterType.Femas, new BrokerAccount("C1", 1, "8802"));
+        caller.Load(counter, new BrokerAccount("C1", 1, account));
         caller.AdapterCfg = new TradeAdapterCfg
         {
-            CompanyID = "C1", Address = "tcp://127.0.0.1:41307", BrokerAccount = "8802", Password = "pw2", BrokerID = "0001",
+            CompanyID = "C1", Address = address, BrokerAccount = account, Password = "pw2", BrokerID = "0001",
             AppID = "client_app_1.0", AuthCode = "AUTHCODE0002",
         };
         Assert.Equal(0, caller.Init().Result.ErrorNo);
 
         var resting = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3000, 1)).Result;
-        Assert.Equal("1-SHFE", resting.Data);
+        Assert.Equal(0, resting.ErrorNo);
         WaitForOrder(caller, resting.Data, OrderStatus.Inserted);
         Assert.Equal(0, caller.CancelOrder(new CancelOrderArg { OrderID = resting.Data, Symbol = "rb2610", Exchange = Exchange_F.SHFE }).Result.ErrorNo);
         WaitForOrder(caller, resting.Data, OrderStatus.AllCancelled);
+        caller.Dispose();
+        return resting.Data;
+    }
+
+    [Fact]
+    public void AFemasCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE", LogsInPlacesAndCancels(CounterType.Femas, "tcp://127.0.0.1:41307", "8802"));
+
+    [Fact]
+    public void AKingstarCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE-1", LogsInPlacesAndCancels(CounterType.KSYS, "tcp://127.0.0.1:41301", "7001"));
+
+    [Fact]
+    public void AnXOneCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE-1", LogsInPlacesAndCancels(CounterType.XONE_TRADE, "tcp://127.0.0.1:41302", "7001"));
+
+    [Fact]
+    public void TheFirstSimulationCounterStaysBehindItsRefusedLicence()
+    {
+        var caller = new TradeCaller(UseTraderMember.MainTrade);
+        caller.Load(CounterType.SIM_TRADE, new BrokerAccount("C1", 1, "7001"));
+        caller.AdapterCfg = new TradeAdapterCfg { Address = "tcp://127.0.0.1:41303", BrokerAccount = "7001", Password = "pw" };
+        var result = caller.Init().Result;
+        Assert.Equal(-1, result.ErrorNo);
+        Assert.Equal("模拟交易初始化失败", result.ErrorMsg);
         caller.Dispose();
     }
 }

@@ -12,10 +12,6 @@ namespace Privotec.UI
         public static readonly DependencyProperty SourceResourceKeyProperty = DependencyProperty.RegisterAttached(
             "SourceResourceKey", typeof(string), typeof(TextBlockForegroundHelper), new PropertyMetadata(null, OnSourceResourceKeyChanged));
 
-        public static string GetSourceResourceKey(DependencyObject obj) => (string)obj.GetValue(SourceResourceKeyProperty);
-
-        public static void SetSourceResourceKey(DependencyObject obj, string value) => obj.SetValue(SourceResourceKeyProperty, value);
-
         private static void OnSourceResourceKeyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is FrameworkElement element && e.NewValue is string key && !string.IsNullOrEmpty(key))

@@ -35,12 +35,6 @@ namespace Flight.Product
 
         public static readonly DependencyProperty PositionOprateCellHedgeFlagProperty = DependencyProperty.Register("PositionOprateCellHedgeFlag", typeof(string), typeof(PositionOprateCell), new PropertyMetadata(null));
 
-        public string PositionOprateCellHedgeFlag
-        {
-            get { return (string)GetValue(PositionOprateCellHedgeFlagProperty); }
-            set { SetValue(PositionOprateCellHedgeFlagProperty, value); }
-        }
-
         public static readonly DependencyProperty PositionOprateCellIsShowProperty = DependencyProperty.Register("PositionOprateCellIsShow", typeof(object), typeof(PositionOprateCell), new PropertyMetadata(null, (d, e) => ((PositionOprateCell)d).ApplyIsShow()));
 
         public object PositionOprateCellIsShow

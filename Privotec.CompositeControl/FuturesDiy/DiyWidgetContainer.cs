@@ -121,11 +121,6 @@ namespace Privotec.CompositeControl
         public LayoutWindow OwnerWindow { get; }
 
         /// <summary>
-        /// The part drawn on the right of the tab strip.
-        /// </summary>
-        public object HeaderContent => GetValue(HeaderContentProperty);
-
-        /// <summary>
         /// The widgets, in tab order.
         /// </summary>
         public ObservableCollection<FrameworkElement> MenuItemsSource

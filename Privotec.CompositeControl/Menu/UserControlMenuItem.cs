@@ -46,8 +46,6 @@ namespace Privotec.CompositeControl
 
         public event Action<UserControlMenuItem, string> MenuExpanded;
 
-        public ItemMenu Item => item;
-
         /// <summary>
         /// Chooses the entry: its own screen, or its first page.
         /// </summary>

@@ -12,8 +12,6 @@ namespace Privotec.UI.Controls
         public static readonly DependencyProperty ShowBorderProperty = DependencyProperty.RegisterAttached(
             "ShowBorder", typeof(bool), typeof(GridHelper), new PropertyMetadata(false, OnShowBorderChanged));
 
-        public static bool GetShowBorder(Grid grid) => (bool)grid.GetValue(ShowBorderProperty);
-
         public static void SetShowBorder(Grid grid, bool value) => grid.SetValue(ShowBorderProperty, value);
 
         private static void OnShowBorderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -19,8 +19,6 @@ namespace Privotec.Core
         /// <summary>A block with id 0 names nothing.</summary>
         public bool IsBad => id == 0;
 
-        public static bool IsNullOrBad(Block block) => block == null || block.IsBad;
-
         public bool Equals(Block other) => !ReferenceEquals(other, null) && id == other.id;
 
         public override bool Equals(object obj) => Equals(obj as Block);

@@ -209,9 +209,6 @@ namespace Privotec.Core
                 "extmod=shopt")))).ConfigureAwait(false);
         }
 
-        public Task<DataResponseV2> RequestMarketSecurityListV2(Market market, int sort_begin, int sort_count, Field sort_field, SortOrder sort_order)
-            => RequestDataV2Async(DataCenterExtension.JoinKeyValuesV2("id=6", "market=" + market, SortKeys(sort_begin, sort_count, sort_field, sort_order)));
-
         public Task<DataResponseV2> RequestSortedCollectionV2(int block_id, SortArgs sort_args)
             => RequestDataV2Async(DataCenterExtension.JoinKeyValuesV2("id=7", "blockid=" + block_id.ToString("X"), "reqflag=blockserver",
                 SortKeys(sort_args.begin, sort_args.count, sort_args.sort_by, sort_args.order)));

@@ -178,14 +178,6 @@ namespace Privotec.Sdk
         }
 
         /// <summary>
-        /// The nearest element above the element in the visual tree that is a T.
-        /// </summary>
-        public static T GetNearestParentWithType<T>(DependencyObject element) where T : DependencyObject
-        {
-            return element.GetNearestParentWithType<T>();
-        }
-
-        /// <summary>
         /// The browser windows open their developer console (the config's Debug/Cef/Console switch).
         /// </summary>
         public static bool IsOpenCefConsole { get; set; }

@@ -1,12 +1,10 @@
 namespace GalvoLin
 {
     /// <summary>
-    /// The point of a series under the mouse, drawn highlighted by its series.
+    /// The series under the mouse, drawn highlighted.
     /// </summary>
     public class HitElement
     {
         public SeriesVisual ParentSeries { get; set; }
-
-        public Crood Target { get; set; }
     }
 }

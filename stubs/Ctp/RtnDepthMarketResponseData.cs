@@ -4,14 +4,10 @@ namespace Ctp.Core
     public class RtnDepthMarketResponseData
     {
         public string InstrumentID;
-        public string ExchangeID;
-        public string TradingDay;
-        public string UpdateTime;
         public double LastPrice;
         public double PreSettlementPrice;
         public double PreClosePrice;
         public double PreOpenInterest;
-        public double OpenPrice;
         public double SettlementPrice;
         public double UpperLimitPrice;
         public double LowerLimitPrice;

@@ -1,10 +1,9 @@
 namespace GalvoLin.Interactions
 {
     /// <summary>
-    /// How the chart's tip box behaves: on which side it gives way when it would cover the point.
+    /// The chart's tip box.
     /// </summary>
     public class ToolTip
     {
-        public ToolTipBehavior Behavior { get; set; }
     }
 }

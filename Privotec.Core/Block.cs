@@ -16,9 +16,6 @@ namespace Privotec.Core
 
         public readonly string name;
 
-        /// <summary>A block with id 0 names nothing.</summary>
-        public bool IsBad => id == 0;
-
         public bool Equals(Block other) => !ReferenceEquals(other, null) && id == other.id;
 
         public override bool Equals(object obj) => Equals(obj as Block);

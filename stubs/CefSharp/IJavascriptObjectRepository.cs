@@ -6,7 +6,5 @@ namespace CefSharp
         void Register(string name, object objectToBind, BindingOptions options);
 
         void UnRegisterAll();
-
-        bool IsBound(string name);
     }
 }

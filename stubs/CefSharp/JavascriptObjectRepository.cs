@@ -17,7 +17,5 @@ namespace CefSharp
         {
             objects.Clear();
         }
-
-        public bool IsBound(string name) => objects.ContainsKey(name);
     }
 }

@@ -32,14 +32,6 @@ namespace Flight.Quote
             }
         }
 
-        public override void OnReceivedBiz(CT2Connection lpConnection, int hSend, string lppStr, CT2UnPacker lppUnPacker, int nResult)
-        {
-        }
-
-        public override void OnReceivedBizEx(CT2Connection lpConnection, int hSend, CT2RespondData lpRetData, string lppStr, CT2UnPacker lppUnPacker, int nResult)
-        {
-        }
-
         public override void OnReceivedBizMsg(CT2Connection lpConnection, int hSend, CT2BizMessage lpMsg)
         {
             try
@@ -68,14 +60,6 @@ namespace Flight.Quote
             {
                 LogHelper.Trade.LogFatal(ex.ToString() ?? "");
             }
-        }
-
-        public override void OnSafeConnect(CT2Connection lpConnection)
-        {
-        }
-
-        public unsafe override void OnSent(CT2Connection lpConnection, int hSend, void* lpData, int nLength, int nQueuingData)
-        {
         }
     }
 }

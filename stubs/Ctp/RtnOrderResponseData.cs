@@ -23,7 +23,6 @@ namespace Ctp.Core
         public string TradingDay;
         public int VolumeTotalOriginal;
         public int VolumeTraded;
-        public sbyte TimeCondition;
         public string BrokerID;
         public string InvestorID;
     }

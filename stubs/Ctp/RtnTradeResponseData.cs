@@ -16,7 +16,5 @@ namespace Ctp.Core
         public sbyte TradeType;
         public string TradingDay;
         public int Volume;
-        public string TradeDate;
-        public string BrokerID;
     }
 }

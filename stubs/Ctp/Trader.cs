@@ -134,7 +134,6 @@ namespace Ctp.Core
             public AuthenticateResponseData AuthResponseData { get; set; }
             public ResponseInformation ResponseInfo { get; set; }
             public int RequestID { get; set; }
-            public bool IsLast { get; set; }
         }
 
         public class UserLoginResponseEventArgs : EventArgs
@@ -142,7 +141,6 @@ namespace Ctp.Core
             public UserLoginResponseData LoginResonseData { get; set; }
             public ResponseInformation ResponseInfo { get; set; }
             public int RequestID { get; set; }
-            public bool IsLast { get; set; }
         }
 
         public class RspOnRtnTradingNoticeEventArgs : EventArgs
@@ -154,7 +152,6 @@ namespace Ctp.Core
             public QryAccountResponseData QryAccountResData { get; set; }
             public ResponseInformation ResponseInfo { get; set; }
             public int RequestID { get; set; }
-            public bool IsLast { get; set; }
         }
 
         public class RspQryOrderEventArgs : EventArgs
@@ -167,10 +164,8 @@ namespace Ctp.Core
 
         public class OrderInsertResEventArgs : EventArgs
         {
-            public OrderInsertRequestData OrderInsertResData { get; set; }
             public ResponseInformation ResponseInfo { get; set; }
             public int RequestID { get; set; }
-            public bool IsLast { get; set; }
         }
 
         public class ErrRtnOrderInsertResEventArgs : EventArgs

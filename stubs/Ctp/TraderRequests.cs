@@ -37,7 +37,6 @@ namespace Ctp.Core
                 AuthResponseData = ok ? new AuthenticateResponseData() : null,
                 ResponseInfo = ok ? Ok() : Error(63, "CTP:客户端认证失败"),
                 RequestID = requestID,
-                IsLast = true,
             }));
         }
 
@@ -50,7 +49,7 @@ namespace Ctp.Core
         {
             if (string.IsNullOrEmpty(data.PIN))
             {
-                Post(() => UserLoginResponse?.Invoke(new UserLoginResponseEventArgs { ResponseInfo = Error(4109, "CTP:PIN码错误"), RequestID = requestID, IsLast = true }));
+                Post(() => UserLoginResponse?.Invoke(new UserLoginResponseEventArgs { ResponseInfo = Error(4109, "CTP:PIN码错误"), RequestID = requestID }));
                 return;
             }
             Login(data.BrokerID, data.UserID, data.Password, requestID);
@@ -65,7 +64,7 @@ namespace Ctp.Core
             if (userID == null || !broker.Investors.TryGetValue(userID, out var investor)
                 || investor.BrokerID != brokerID || investor.Password != password)
             {
-                Post(() => UserLoginResponse?.Invoke(new UserLoginResponseEventArgs { ResponseInfo = Error(3, "CTP:不合法的登录"), RequestID = requestID, IsLast = true }));
+                Post(() => UserLoginResponse?.Invoke(new UserLoginResponseEventArgs { ResponseInfo = Error(3, "CTP:不合法的登录"), RequestID = requestID }));
                 return;
             }
             Investor = investor;
@@ -79,7 +78,7 @@ namespace Ctp.Core
                 LoginTime = Now(),
                 TradingDay = broker.TradingDay,
             };
-            Post(() => UserLoginResponse?.Invoke(new UserLoginResponseEventArgs { LoginResonseData = login, ResponseInfo = Ok(), RequestID = requestID, IsLast = true }));
+            Post(() => UserLoginResponse?.Invoke(new UserLoginResponseEventArgs { LoginResonseData = login, ResponseInfo = Ok(), RequestID = requestID }));
         }
 
         private void DoReqUserPasswordUpdate(UserPasswordUpdateRequestData data, int requestID)
@@ -144,7 +143,7 @@ namespace Ctp.Core
             if (refusal != null)
             {
                 var info = Error(refusalID, refusal);
-                Post(() => OnRspOrderInsert?.Invoke(new OrderInsertResEventArgs { OrderInsertResData = data, ResponseInfo = info, RequestID = requestID, IsLast = true }));
+                Post(() => OnRspOrderInsert?.Invoke(new OrderInsertResEventArgs { ResponseInfo = info, RequestID = requestID }));
                 Post(() => OnErrRtnOrderInsert?.Invoke(new ErrRtnOrderInsertResEventArgs { OrderInsertResData = data, ResponseInfo = info }));
                 return;
             }
@@ -163,7 +162,6 @@ namespace Ctp.Core
                 CombOffsetFlag = ((char)data.CombOffsetFlag).ToString(),
                 CombHedgeFlag = ((char)data.CombHedgeFlag).ToString(),
                 OrderPriceType = data.OrderPriceType,
-                TimeCondition = data.TimeCondition,
                 LimitPrice = data.LimitPrice,
                 VolumeTotalOriginal = data.VolumeTotalOriginal,
                 InsertDate = Today(),
@@ -203,7 +201,6 @@ namespace Ctp.Core
             double price = ins.LastPrice;
             var trade = new RtnTradeResponseData
             {
-                BrokerID = order.BrokerID,
                 InvestorID = order.InvestorID,
                 TradeID = broker.NewTradeID(),
                 OrderSysID = order.OrderSysID,
@@ -214,7 +211,6 @@ namespace Ctp.Core
                 HedgeFlag = (sbyte)order.CombHedgeFlag[0],
                 Price = price,
                 Volume = volume,
-                TradeDate = Today(),
                 TradeTime = Now(),
                 TradingDay = broker.TradingDay,
                 TradeType = (sbyte)'0',
@@ -338,7 +334,7 @@ namespace Ctp.Core
         {
             if (!LoggedIn(requestID)) return;
             var account = broker.Account(Investor);
-            Post(() => OnRspQryTradingAccount?.Invoke(new QryAccountResEventArgs { QryAccountResData = account, ResponseInfo = Ok(), RequestID = requestID, IsLast = true }));
+            Post(() => OnRspQryTradingAccount?.Invoke(new QryAccountResEventArgs { QryAccountResData = account, ResponseInfo = Ok(), RequestID = requestID }));
         }
 
         private void DoReqQryInvestorPosition(InvestorPositionRequestData data, int requestID)

@@ -16,7 +16,6 @@ namespace hundsun.t2sdk
         private CT2CallbackInterface _callback;
         private UfxCounter _counter;
         private int _lastHandle;
-        private int _lastError;
 
         public CT2Connection(CT2Configinterface config)
         {
@@ -36,9 +35,9 @@ namespace hundsun.t2sdk
         public int Connect(uint uiTimeout)
         {
             if (string.IsNullOrWhiteSpace(_servers))
-                return _lastError = -1;
+                return -1;
             if (!File.Exists(_licenseFile))
-                return _lastError = -2;
+                return -2;
             _counter = UfxCounter.At(_servers);
             _callback?.OnConnect(this);
             _callback?.OnRegister(this);
@@ -71,7 +70,7 @@ namespace hundsun.t2sdk
         public int SendBizMsg(CT2BizMessage lpMsg, int nAsy)
         {
             if (_counter == null)
-                return _lastError = -3;
+                return -3;
             var answer = UfxQuoteBoard.Handle(_servers, this, lpMsg) ?? _counter.Handle(this, lpMsg);
             if (nAsy != 0 || answer == null)
                 return 0;

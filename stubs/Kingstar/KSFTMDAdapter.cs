@@ -48,7 +48,7 @@ namespace KSFT
             {
                 _loggedIn = ok;
                 var info = new ThostFtdcRspInfoField { ErrorID = ok ? 0 : 3, ErrorMsg = ok ? "正确" : "不合法的登录" };
-                var rsp = ok ? new ThostFtdcRspUserLoginField { UserID = req.UserID, TradingDay = DateTime.Now.ToString("yyyyMMdd"), LoginTime = DateTime.Now.ToString("HH:mm:ss"), FrontID = 1, SessionID = requestID } : null;
+                var rsp = ok ? new ThostFtdcRspUserLoginField { TradingDay = DateTime.Now.ToString("yyyyMMdd"), LoginTime = DateTime.Now.ToString("HH:mm:ss"), FrontID = 1, SessionID = requestID } : null;
                 OnRspUserLogin?.Invoke(rsp, info, requestID, true);
             });
             return 0;

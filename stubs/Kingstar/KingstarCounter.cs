@@ -64,7 +64,7 @@ namespace KSFT
                 trader.UserID = field.UserID;
                 _sessions[trader] = ++_lastSession;
                 info = Ok();
-                return new ThostFtdcRspUserLoginField { TradingDay = Today, LoginTime = Now, UserID = field.UserID, FrontID = 1, SessionID = _lastSession, MaxOrderRef = "0" };
+                return new ThostFtdcRspUserLoginField { TradingDay = Today, LoginTime = Now, FrontID = 1, SessionID = _lastSession, MaxOrderRef = "0" };
             }
         }
 
@@ -129,7 +129,7 @@ namespace KSFT
                 OrderRef = field.OrderRef, OrderSysID = (++_lastOrder).ToString(), FrontID = 1, SessionID = session, Direction = field.Direction,
                 CombOffsetFlag = field.CombOffsetFlag, CombHedgeFlag = field.CombHedgeFlag, OrderPriceType = field.OrderPriceType,
                 LimitPrice = field.LimitPrice, VolumeTotalOriginal = field.VolumeTotalOriginal, OrderStatus = '3',
-                OrderSubmitStatus = '3', InsertDate = Today, InsertTime = Now, StatusMsg = "未成交",
+                InsertDate = Today, InsertTime = Now, StatusMsg = "未成交",
             };
             _orders.Add(order);
             Report(order, reports);

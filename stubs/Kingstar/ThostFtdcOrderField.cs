@@ -18,7 +18,6 @@ namespace KSFT
         public int VolumeTotalOriginal { get; set; }
         public int VolumeTraded { get; set; }
         public char OrderStatus { get; set; }
-        public char OrderSubmitStatus { get; set; }
         public string InsertDate { get; set; }
         public string InsertTime { get; set; }
         public string StatusMsg { get; set; }

@@ -5,7 +5,6 @@ namespace XOneWrap
     {
         public string TradingDay { get; set; }
         public string LoginTime { get; set; }
-        public string UserID { get; set; }
         public int FrontID { get; set; }
         public int SessionID { get; set; }
         public string MaxOrderRef { get; set; }

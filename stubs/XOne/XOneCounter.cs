@@ -64,7 +64,7 @@ namespace XOneWrap
                 trader.UserID = field.UserID;
                 _sessions[trader] = ++_lastSession;
                 info = Ok();
-                return new ThostFtdcRspUserLoginField { TradingDay = Today, LoginTime = Now, UserID = field.UserID, FrontID = 1, SessionID = _lastSession, MaxOrderRef = "0" };
+                return new ThostFtdcRspUserLoginField { TradingDay = Today, LoginTime = Now, FrontID = 1, SessionID = _lastSession, MaxOrderRef = "0" };
             }
         }
 

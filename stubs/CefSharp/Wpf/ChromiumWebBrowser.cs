@@ -18,8 +18,6 @@ namespace CefSharp.Wpf
 
         public string Address { get; private set; }
 
-        public string Html { get; private set; }
-
         public string Title
         {
             get => (string)GetValue(TitleProperty);
@@ -38,7 +36,6 @@ namespace CefSharp.Wpf
         {
             if (IsDisposed) throw new ObjectDisposedException(nameof(ChromiumWebBrowser));
             Address = url;
-            Html = null;
             Title = url;
             FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(this, this, 200));
         }
@@ -47,7 +44,6 @@ namespace CefSharp.Wpf
         {
             if (IsDisposed) throw new ObjectDisposedException(nameof(ChromiumWebBrowser));
             Address = "about:blank";
-            Html = html;
             FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(this, this, 200));
         }
 

@@ -13,8 +13,6 @@ namespace Privotec.Sdk
     {
         private readonly Dictionary<string, Widget> _pages = new Dictionary<string, Widget>();
 
-        public string CurrentPageName { get; private set; }
-
         /// <summary>
         /// Shows the page; false when no module makes a widget under that name.
         /// </summary>
@@ -31,7 +29,6 @@ namespace Privotec.Sdk
             }
             page.Tag = arg;
             Content = page;
-            CurrentPageName = pageName;
             return true;
         }
     }

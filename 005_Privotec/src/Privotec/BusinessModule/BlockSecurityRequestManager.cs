@@ -6,6 +6,7 @@ using Flight.Base;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Interface;
+using Privotec.MqApi;
 using Privotec.Sdk;
 using Privotec.Sdk.FuturePro;
 using Privotec.Sdk.Internals;

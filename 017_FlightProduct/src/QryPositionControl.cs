@@ -360,21 +360,22 @@ namespace Flight.Product
             SelectLinkedRow();
         }
 
-        private void BuildAccountCells(DataRow row, BrokerAccount account)
+        /// <summary>The cells a position row and a detail row share: the account, the contract and the side.</summary>
+        private void BuildSharedCells(DataRow row, BrokerAccount account, string symbol, PosSide posSide)
         {
+            var code = new Code_F(symbol);
             row["账户编号"] = new RowValue(account.GetUniqueAccountID(), brushkey);
             row["期商账号"] = new RowValue(CompanyCollection.GetBrokerAccountName(account), brushkey);
             row["账户"] = new RowValue(AppService.GetService<ITradeAccountService>().GetAccountName(account), brushkey);
+            row["合约"] = new RowValue(symbol, brushkey);
+            row["名称"] = new RowValue(code.GetChineseName(), brushkey);
+            row["品种"] = new RowValue(code.GetVarietyChineseName(), brushkey);
+            row["多空"] = new RowValue(posSide.GetEnumDescription(), posSide == PosSide.Buy ? BrushKeys.DataRise : BrushKeys.DataFall);
         }
 
         private void BuildRow(DataRow row, PositionInfo data)
         {
-            var code = new Code_F(data.Symbol);
-            BuildAccountCells(row, data.BrokerAccount);
-            row["合约"] = new RowValue(data.Symbol, brushkey);
-            row["名称"] = new RowValue(code.GetChineseName(), brushkey);
-            row["品种"] = new RowValue(code.GetVarietyChineseName(), brushkey);
-            row["多空"] = new RowValue(data.PosSide.GetEnumDescription(), data.PosSide == PosSide.Buy ? BrushKeys.DataRise : BrushKeys.DataFall);
+            BuildSharedCells(row, data.BrokerAccount, data.Symbol, data.PosSide);
             row["总仓"] = new RowValue(data.Position.ToString(), brushkey);
             row["今仓"] = new RowValue(data.TodayPositon.ToString(), brushkey);
             row["可用"] = new RowValue((data.Position - data.Frozen).ToString(), brushkey);
@@ -388,12 +389,7 @@ namespace Flight.Product
 
         private void BuildDetailRow(DataRow row, PositionDetail data)
         {
-            var code = new Code_F(data.Symbol);
-            BuildAccountCells(row, data.BrokerAccount);
-            row["合约"] = new RowValue(data.Symbol, brushkey);
-            row["名称"] = new RowValue(code.GetChineseName(), brushkey);
-            row["品种"] = new RowValue(code.GetVarietyChineseName(), brushkey);
-            row["多空"] = new RowValue(data.PosSide.GetEnumDescription(), data.PosSide == PosSide.Buy ? BrushKeys.DataRise : BrushKeys.DataFall);
+            BuildSharedCells(row, data.BrokerAccount, data.Symbol, data.PosSide);
             row["总仓"] = new RowValue(data.Volume.ToString(), brushkey);
             row["开仓均价"] = new RowValue(Math.Round(data.OpenPrice, 4).ToString(), brushkey);
             row["逐笔浮盈"] = new RowValue(Math.Round(data.DropIncomeFloat, 2), QueryStyle.GetBrushKeyForProfit(data.DropIncomeFloat));

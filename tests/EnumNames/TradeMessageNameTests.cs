@@ -1,3 +1,4 @@
+using FlightTests;
 using System.Collections.Concurrent;
 using Ctp.Core;
 using Flight.Base;
@@ -22,18 +23,12 @@ namespace Tests.EnumNames
         {
             CtpBroker.Serve(Address).AddInvestor("9999", "8851", "pw1", 1000000);
             var account = new BrokerAccount("C1", 1, "8851");
+            var caller = CtpLogin.Caller(Address, account, "pw1");
             var lines = new BlockingCollection<string>();
             Action<BrokerAccount, string> print = (a, msg) => { if (a?.AccountID == "8851") lines.Add(msg); };
             NotifyCommands.Instance.PrintLogMessage += print;
-            var caller = new TradeCaller(UseTraderMember.MainTrade);
             try
             {
-                caller.Load(CounterType.CTP, account);
-                caller.AdapterCfg = new TradeAdapterCfg
-                {
-                    CompanyID = "C1", Address = Address, BrokerAccount = "8851", Password = "pw1", BrokerID = "9999",
-                    BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-                };
                 Assert.Equal(0, caller.Init().Result.ErrorNo);
                 new OrderDataCenter().Register(caller).Wait();
                 var arg = new SendOrderArg { Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 3500, Quantity = 2, OrderType = OrderType.LMT };

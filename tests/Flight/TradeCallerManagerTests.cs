@@ -1,3 +1,4 @@
+using FlightTests;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,13 +26,7 @@ public class TradeCallerManagerTests
         // The account's company and counter, as the company list the login reads holds them.
         var company = new Company { CompanyID = "C1", CounterList = new List<Counter> { new Counter { CounterID = 1, CounterName = "CTP", CounterType = CounterType.CTP } } };
         CompanyCollection.Companies = new List<ICompany>(CompanyCollection.Companies ?? new List<ICompany>()) { company };
-        var caller = new TradeCaller(UseTraderMember.MainTrade);
-        caller.Load(CounterType.CTP, account);
-        caller.AdapterCfg = new TradeAdapterCfg
-        {
-            CompanyID = "C1", Address = Address, BrokerAccount = "8802", Password = "pw2", BrokerID = "9999",
-            BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-        };
+        var caller = CtpLogin.Caller(Address, account, "pw2");
         Assert.Equal(0, caller.Init().Result.ErrorNo);
         Assert.False(TradeCallerManager.AddTradeCaller(caller).IsError);
         // One connection an account: a second caller for it is refused.

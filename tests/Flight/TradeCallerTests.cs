@@ -1,3 +1,4 @@
+using FlightTests;
 using System;
 using System.Linq;
 using System.Threading;
@@ -36,13 +37,7 @@ public class TradeCallerTests
     public void ALoggedInCallerQueriesPlacesCancelsAndReportsARefusal()
     {
         CtpBroker.Serve(Address).AddInvestor("9999", "8801", "pw1", 1000000);
-        var caller = new TradeCaller(UseTraderMember.MainTrade);
-        caller.Load(CounterType.CTP, new BrokerAccount("C1", 1, "8801"));
-        caller.AdapterCfg = new TradeAdapterCfg
-        {
-            CompanyID = "C1", Address = Address, BrokerAccount = "8801", Password = "pw1", BrokerID = "9999",
-            BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-        };
+        var caller = CtpLogin.Caller(Address, new BrokerAccount("C1", 1, "8801"), "pw1");
         Assert.Equal(0, caller.Init().Result.ErrorNo);
         Assert.Equal(1000000, caller.GetAssestInfo().Result.Data.Available, 6);
 

@@ -1,10 +1,10 @@
+using FlightTests;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CoreTests;
-using Ctp.Core;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.TradeCenter;
@@ -47,17 +47,8 @@ namespace Flight17Tests
             // a session time outside the legs' pauses
             DateTimeService.SetServerTime(DateTime.Today.AddHours(9.5));
 
-            CtpBroker.Serve(Address).AddInvestor("9999", "8819", "pw19", 1000000);
             var account = new BrokerAccount(CompanyCollection.MoNiId, 1, "8819");
-            var caller = new TradeCaller(UseTraderMember.MainTrade);
-            caller.Load(CounterType.CTP, account);
-            caller.AdapterCfg = new TradeAdapterCfg
-            {
-                CompanyID = CompanyCollection.MoNiId, Address = Address, BrokerAccount = "8819", Password = "pw19", BrokerID = "9999",
-                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-            };
-            Assert.Equal(0, (await caller.Init()).ErrorNo);
-            Assert.Equal(0, AppService.GetService<ITradeCallerManagerService>().AddTradeCaller(caller).ErrorNo);
+            var caller = await CtpLogin.IntoDataProcess(Address, account, "pw19");
             try
             {
                 VarietyManager.VarietyInfos["rb"] = new VarietyInfo { Market = Exchange_F.SHFE, PriceStep = 1, TradeUnit = 10, BidUnit = 1 };

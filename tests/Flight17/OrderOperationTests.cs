@@ -1,7 +1,7 @@
+using FlightTests;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Ctp.Core;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.TradeCenter;
@@ -35,17 +35,8 @@ namespace Flight17Tests
 
         private static async Task OrderJob()
         {
-            CtpBroker.Serve(Address).AddInvestor("9999", "8817", "pw17", 1000000);
             var account = new BrokerAccount("C1", 1, "8817");
-            var caller = new TradeCaller(UseTraderMember.MainTrade);
-            caller.Load(CounterType.CTP, account);
-            caller.AdapterCfg = new TradeAdapterCfg
-            {
-                CompanyID = "C1", Address = Address, BrokerAccount = "8817", Password = "pw17", BrokerID = "9999",
-                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-            };
-            Assert.Equal(0, (await caller.Init()).ErrorNo);
-            Assert.Equal(0, AppService.GetService<ITradeCallerManagerService>().AddTradeCaller(caller).ErrorNo);
+            var caller = await CtpLogin.IntoDataProcess(Address, account, "pw17");
             try
             {
                 VarietyManager.VarietyInfos["rb"] = new VarietyInfo { Market = Exchange_F.SHFE, PriceStep = 1, TradeUnit = 10, BidUnit = 1 };

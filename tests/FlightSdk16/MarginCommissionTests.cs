@@ -1,5 +1,5 @@
+using FlightTests;
 using System.Threading.Tasks;
-using Ctp.Core;
 using Flight.Base;
 using Flight.Quote;
 using Flight.TradeCenter;
@@ -35,22 +35,12 @@ namespace FlightSdk16Tests
 
         private static async Task MarginJob()
         {
-            CtpBroker.Serve(Address).AddInvestor("9999", "81601", "pw16", 1000000);
             using (new WebStandIn())
             {
                 Assert.True(await VarietyManager.InitVariety());
                 var account = new BrokerAccount("C1", 1, "81601");
-                var caller = new TradeCaller(UseTraderMember.MainTrade);
-                caller.Load(CounterType.CTP, account);
-                caller.AdapterCfg = new TradeAdapterCfg
-                {
-                    CompanyID = "C1", Address = Address, BrokerAccount = "81601", Password = "pw16", BrokerID = "9999",
-                    BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-                };
-                Assert.Equal(0, (await caller.Init()).ErrorNo);
-                var callers = AppService.GetService<ITradeCallerManagerService>();
-                Assert.Equal(0, callers.AddTradeCaller(caller).ErrorNo);
-                callers.SetMainAccount(account);
+                var caller = await CtpLogin.IntoDataProcess(Address, account, "pw16");
+                AppService.GetService<ITradeCallerManagerService>().SetMainAccount(account);
 
                 // Future: price 3500 x multiplier 10 x the broker's 0.1 by money, for two lots.
                 var margin = await TradeCallerExtension.GetMargin(account, "rb2610", 3500, 2);

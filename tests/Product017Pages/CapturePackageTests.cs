@@ -1,3 +1,4 @@
+using FlightTests;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -27,13 +28,7 @@ namespace Tests.Product017Pages
         {
             const string address = "tcp://127.0.0.1:41341";
             CtpBroker.Serve(address).AddInvestor("9999", "8841", "pw", 250000);
-            var caller = new TradeCaller(UseTraderMember.MainTrade);
-            caller.Load(CounterType.CTP, new BrokerAccount("C1", 1, "8841"));
-            caller.AdapterCfg = new TradeAdapterCfg
-            {
-                CompanyID = "C1", Address = address, BrokerAccount = "8841", Password = "pw", BrokerID = "9999",
-                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-            };
+            var caller = CtpLogin.Caller(address, new BrokerAccount("C1", 1, "8841"), "pw");
             Assert.Equal(0, caller.Init().Result.ErrorNo);
             var service = (ITradeCallerService)Activator.CreateInstance(Type.GetType("Product.Data.DpTradeCallerHandler, Product.Data", true));
             var requests = new ConcurrentQueue<RequestArg>();

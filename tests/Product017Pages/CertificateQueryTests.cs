@@ -1,3 +1,4 @@
+using FlightTests;
 using System;
 using System.Linq;
 using Ctp.Core;
@@ -17,13 +18,8 @@ namespace Tests.Product017Pages
         private static TradeCaller LoggedIn(string address, string investor)
         {
             CtpBroker.Serve(address).AddInvestor("9999", investor, "pw", 100000);
-            var caller = new TradeCaller(UseTraderMember.MainTrade);
-            caller.Load(CounterType.CTP, new BrokerAccount("C1", 1, investor));
-            caller.AdapterCfg = new TradeAdapterCfg
-            {
-                CompanyID = "C1", Address = address, BrokerAccount = investor, Password = "pw", BrokerID = "9999", PIN = "135790",
-                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-            };
+            var caller = CtpLogin.Caller(address, new BrokerAccount("C1", 1, investor), "pw");
+            caller.AdapterCfg.PIN = "135790";
             var login = caller.Init().Result;
             Assert.True(login.ErrorNo == 0, login.ErrorMsg);
             return caller;

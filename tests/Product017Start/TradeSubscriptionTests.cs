@@ -1,3 +1,4 @@
+using FlightTests;
 using System.Collections.Generic;
 using System.Threading;
 using Ctp.Core;
@@ -31,13 +32,7 @@ namespace Product017Start
             front.Feed(new RtnDepthMarketResponseData { InstrumentID = "rb2610", LastPrice = 3520, UpperLimitPrice = 3780, LowerLimitPrice = 3220 });
             front.Feed(new RtnDepthMarketResponseData { InstrumentID = "m2609", LastPrice = 2900, UpperLimitPrice = 3100, LowerLimitPrice = 2700 });
             var account = new BrokerAccount("C3", 1, "8803");
-            var caller = new TradeCaller(UseTraderMember.MainTrade);
-            caller.Load(CounterType.CTP, account);
-            caller.AdapterCfg = new TradeAdapterCfg
-            {
-                CompanyID = "C3", Address = TradeFront, BrokerAccount = "8803", Password = "pw3", BrokerID = "9999",
-                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-            };
+            var caller = CtpLogin.Caller(TradeFront, account, "pw3");
             // the counter's own contract load, which follows its login, ends before the login's list is given
             var contractsLoaded = new ManualResetEventSlim();
             caller.HasInited += (_, __) => contractsLoaded.Set();

@@ -1,3 +1,4 @@
+using FlightTests;
 using System;
 using System.Linq;
 using System.Threading;
@@ -27,13 +28,7 @@ namespace Tests.Product017b
             account.BankAccount = "6222000011112222";
             account.BankPassword = "123456";
             account.BankBalance = 10000;
-            var caller = new TradeCaller(UseTraderMember.MainTrade);
-            caller.Load(CounterType.CTP, new BrokerAccount("C1", 1, investor));
-            caller.AdapterCfg = new TradeAdapterCfg
-            {
-                CompanyID = "C1", Address = Address, BrokerAccount = investor, Password = "pw", BrokerID = "9999",
-                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-            };
+            var caller = CtpLogin.Caller(Address, new BrokerAccount("C1", 1, investor), "pw");
             var login = caller.Init().Result;
             Assert.True(login.ErrorNo == 0, login.ErrorMsg);
             return caller;

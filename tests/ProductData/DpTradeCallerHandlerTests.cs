@@ -1,3 +1,4 @@
+using FlightTests;
 using System;
 using System.Threading.Tasks;
 using Ctp.Core;
@@ -37,13 +38,7 @@ namespace ProductDataTests
             service.OnConnected += (account, address) => connected.TrySetResult(account);
 
             var account8802 = new BrokerAccount("C1", 1, "8802");
-            var caller = new TradeCaller(UseTraderMember.MainTrade);
-            caller.Load(CounterType.CTP, account8802);
-            caller.AdapterCfg = new TradeAdapterCfg
-            {
-                CompanyID = "C1", Address = Address, BrokerAccount = "8802", Password = "pw2", BrokerID = "9999",
-                BrokerName = "CTP", AppID = "client_app_1.0", AuthCode = "AUTHCODE0001", TradeAdapterCfgEx = new TradeAdapterCfgEx(),
-            };
+            var caller = CtpLogin.Caller(Address, account8802, "pw2");
             service.Register(caller);
             Assert.Equal(0, (await caller.Init()).ErrorNo);
             Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(5000)));

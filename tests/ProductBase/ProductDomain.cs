@@ -1,3 +1,4 @@
+using ProductDataTests;
 using Xunit;
 
 namespace Tests.ProductBase
@@ -12,11 +13,7 @@ namespace Tests.ProductBase
 
         public ProductDomain()
         {
-            var domain = AppDomain.CreateDomain("Product.Base", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile,
-            });
+            var domain = DataProcessDomain.NewDomain("Product.Base");
             _runner = (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
         }
 

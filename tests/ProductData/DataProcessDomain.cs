@@ -19,13 +19,19 @@ namespace ProductDataTests
 
         public DataProcessDomain()
         {
-            var domain = AppDomain.CreateDomain("Product.Data", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile,
-            });
+            var domain = NewDomain("Product.Data");
             _runner = (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
         }
+
+        /// <summary>
+        /// A domain beside the tests' own, on their folder and config file (also the domains of
+        /// ProductDomain and HelperProcessFixture).
+        /// </summary>
+        public static AppDomain NewDomain(string name) => AppDomain.CreateDomain(name, null, new AppDomainSetup
+        {
+            ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+            ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile,
+        });
 
         /// <summary>Runs a job (a static method) in the domain.</summary>
         public void Run(Func<Task> job)

@@ -1,5 +1,6 @@
 using System.IO;
 using Privotec.WelnoLio;
+using ProductDataTests;
 using Xunit;
 
 namespace Tests.WelnoLio
@@ -14,11 +15,7 @@ namespace Tests.WelnoLio
 
         public HelperProcessFixture()
         {
-            var domain = AppDomain.CreateDomain("Privotec.WelnoLio", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile,
-            });
+            var domain = DataProcessDomain.NewDomain("Privotec.WelnoLio");
             // Main with no argument: it returns at once on Windows, and stops here already at the
             // WPF assembly that Mono lacks.
             try

@@ -335,6 +335,16 @@ namespace Flight.Sdk.Condition
         #endregion
 
         public event Action<BrokerAccount, CondiQryNestOrdersResult> OrderRelativeConditionCreated;
+
+        // The middle station carries no nested or roll orders: these calls are not supported here.
+        public event Action<BrokerAccount, RepositionRspInfo> RePostionOrderChanged { add { } remove { } }
+        public Task<ResultInfo<string>> CreateNestAsync(List<CondiCreateReq> listReq) => throw new NotSupportedException();
+        public Task<ResultInfo<string>> ModifyNestAsync(List<CondiCreateReq> reqList, string orderNo, string preOrderNo) => throw new NotSupportedException();
+        public Task<ResultInfo<List<CondiQryNestOrdersResult>>> QueryNestRelativeOrderAsync(CondiNestOrdersQueryReq req) => throw new NotSupportedException();
+        public Task<ResultInfo<string>> NestOrderAlterPriceAsync(string preOrderNo, List<CondiCreateReq> reqList, OrderCancelReq cancelReq) => throw new NotSupportedException();
+        public Task<ResultInfo<RepositionRspInfo>> CreateRepositionOrderAsync(RepositionOrderCreateReq req) => throw new NotSupportedException();
+        public Task<ResultInfo<CancelRepositionOrderRsp>> CancelRepositionOrderAsync(CancelRepositionOrderReq req) => throw new NotSupportedException();
+        public Task<ResultInfo<List<RepositionRspInfo>>> QueryRepositionOrderAsync(QueryRepositionOrderReq req) => throw new NotSupportedException();
     }
 
     /// <summary>

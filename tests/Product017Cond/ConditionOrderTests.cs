@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -16,12 +17,24 @@ namespace Tests.Product017Cond
     /// <summary>
     /// A cloud conditional order as the chart's condition line hands it to ConditionInteractHelper,
     /// sent through the condition service, whose library (the stand-in of stubs/TradeNative) always
-    /// refuses its software licence. Contract codes go through AppService (Code_F), so the test
-    /// runs in that collection.
+    /// refuses its software licence; the refused start is counted and traced under its
+    /// BusinessType name (ToString: a value with a second name would go out under either).
+    /// Contract codes go through AppService (Code_F), so the test runs in that collection.
     /// </summary>
     [Collection(AppServiceStart.Name)]
     public class ConditionOrderTests
     {
+        private class Lines : TraceListener
+        {
+            public readonly List<string> All = new List<string>();
+            public override void Write(string message) { }
+            public override void WriteLine(string message) { }
+            public override void WriteLine(string message, string category)
+            {
+                lock (All) All.Add(category + " " + message);
+            }
+        }
+
         [Fact]
         public async Task ADrawnConditionOrderIsBuiltOnTheTickAndRefusedBehindTheLicence()
         {
@@ -43,7 +56,9 @@ namespace Tests.Product017Cond
             NewProtocol.CurrentToken = new AuthTokenV1 { Info = new AuthSessionInfo("userid=u017&account=880017", 0, "", "880017", "") };
             var account = new BrokerAccount { AccountID = "880017" };
             var gateway = new TcpListener(IPAddress.Loopback, 0);
+            var lines = new Lines();
             gateway.Start();
+            Trace.Listeners.Add(lines);
             try
             {
                 string address = "127.0.0.1:" + ((IPEndPoint)gateway.LocalEndpoint).Port;
@@ -53,8 +68,11 @@ namespace Tests.Product017Cond
             }
             finally
             {
+                Trace.Listeners.Remove(lines);
                 gateway.Stop();
             }
+            Assert.Contains("APM TradeBusinessCount InitCondition 880017", lines.All);
+            Assert.Contains(lines.All, l => l.StartsWith("APM TradeBusinessFailed InitCondition -1 "));
 
             var sent = await CondiOrderOp.CreatePlus(account, order);
             Assert.True(sent.IsError);

@@ -42,6 +42,7 @@ namespace Tests.Product017b
             Assert.False(statement.IsError);
             Assert.Contains("交易结算单 8811", statement.Data);
 
+            Assert.Equal(-1, caller.GetSettlementInfoConfirm().Result.Data);
             Assert.False(caller.SettlementInfoConfirm().Result.IsError);
             Assert.Equal(0, caller.GetSettlementInfoConfirm().Result.Data);
         }

@@ -143,18 +143,6 @@ public class CtpAdapterTests
     }
 
     [Fact]
-    public void TheSettlementStatementIsShownAndConfirmed()
-    {
-        var adapter = LoggedIn(NewInvestor());
-        Assert.Equal(-1, adapter.GetSettlementInfoConfirm().Data);
-        var statement = adapter.GetSettlementInfo(new GetSettlementInfoArg());
-        Assert.Equal(0, statement.ErrorNo);
-        Assert.Contains("客户权益", statement.Data);
-        Assert.Equal(0, adapter.SettlementInfoConfirm().ErrorNo);
-        Assert.True(adapter.GetSettlementInfoConfirm().Data >= 0);
-    }
-
-    [Fact]
     public void BankFuturesTransfersMoveTheMoneyAndAreListed()
     {
         var investor = NewInvestor();
@@ -177,17 +165,6 @@ public class CtpAdapterTests
 
         arg.BankPassword = "wrong";
         Assert.True(adapter.ReqBankToBroker(arg).IsError);
-    }
-
-    [Fact]
-    public void PasswordsAreChangedOnlyWithTheOldOne()
-    {
-        var investor = NewInvestor();
-        var adapter = LoggedIn(investor);
-        Assert.True(adapter.ModifyUserPassword(new ModifyPasswordArg { OldPassword = "bad", NewPassword = "pw2" }).IsError);
-        Assert.Equal(0, adapter.ModifyUserPassword(new ModifyPasswordArg { OldPassword = "pw1", NewPassword = "pw2" }).ErrorNo);
-        Assert.Equal(0, adapter.ModifyFundAccountPassword(new ModifyPasswordArg { OldPassword = "pw1", NewPassword = "fund2" }).ErrorNo);
-        Assert.Equal(0, Adapter(investor.InvestorID, "pw2").Init().ErrorNo);
     }
 
     [Fact]

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using Ctp.Core;
 using Flight.Base;
 using Flight.Quote;
+using Jalsavan.Sdk;
 using Tests.Jalsavan;
 using Xunit;
 
@@ -11,15 +13,21 @@ namespace FlightSdkTests
 {
     /// <summary>
     /// The trading side's quote hub with the CTP counter quotes loaded as the login configures
-    /// them (QuoteManager.Load), its quote cache and the order prices it derives. It runs with
-    /// the window-process tests: the hub listens for market changes through AppService.
+    /// them (QuoteManager.Load), its quote cache and the order prices it derives: the match price
+    /// (the middle of bid and ask) snaps to the variety's tick, down for a sell and one tick up
+    /// for a buy (rebar's tick, 1, from the web services' varieties). It runs with the
+    /// window-process tests: the hub listens for market changes through AppService.
     /// </summary>
     [Collection(AppServiceStart.Name)]
     public class QuoteManagerTests
     {
         [Fact]
-        public void CounterQuotesAreCachedAndPriceTheOrders()
+        public async Task CounterQuotesAreCachedAndPriceTheOrders()
         {
+            using (new WebStandIn())
+            {
+                Assert.True(await VarietyManager.InitVariety());
+            }
             var front = CtpQuoteFront.Serve("tcp://127.0.0.1:41505");
             var manager = new QuoteManager();
             Assert.True(manager.Load(CounterType.CTP, new QuoteAdapterCfg { Address = "tcp://127.0.0.1:41505", BrokerAccount = "8800001" }));
@@ -34,6 +42,10 @@ namespace FlightSdkTests
             Assert.Equal(3522, price);
             Assert.True(manager.GetOrderQuote("rb2610", OrderType.Protection, OrderSide.Sell, out price));
             Assert.Equal(3220, price);
+            Assert.True(manager.GetOrderQuote("rb2610", OrderType.CPT, OrderSide.Buy, out price));
+            Assert.Equal(3521, price);
+            Assert.True(manager.GetOrderQuote("rb2610", OrderType.CPT, OrderSide.Sell, out price));
+            Assert.Equal(3520, price);
 
             // A code with no quote gives no price.
             Assert.False(manager.GetOrderQuote("zz9999", OrderType.LMT, OrderSide.Buy, out price));

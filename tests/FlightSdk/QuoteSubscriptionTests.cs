@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using System.Threading.Tasks;
 using Ctp.Core;
 using Flight.API;
 using Flight.Base;
@@ -62,31 +61,6 @@ namespace FlightSdkTests
             {
                 ApiController.Instance.ProductType = product;
             }
-        }
-
-        /// <summary>
-        /// The match price (the middle of bid and ask) snaps to the variety's tick: down for a sell,
-        /// one tick up for a buy (rebar's tick, 1, from the web services' varieties).
-        /// </summary>
-        [Fact]
-        public async Task MatchPriceSnapsToTheTick()
-        {
-            using (new WebStandIn())
-            {
-                Assert.True(await VarietyManager.InitVariety());
-            }
-            var front = CtpQuoteFront.Serve("tcp://127.0.0.1:41507");
-            var manager = new QuoteManager();
-            Assert.True(manager.Load(CounterType.CTP, new QuoteAdapterCfg { Address = "tcp://127.0.0.1:41507", BrokerAccount = "8800001" }));
-            Assert.True(SpinWait.SpinUntil(() => manager.QuoterAdapter.Sub(new List<string> { "rb2610" }), 5000));
-            front.Feed(new RtnDepthMarketResponseData { InstrumentID = "rb2610", LastPrice = 3520, AskPrice1 = 3522, BidPrice1 = 3519, UpperLimitPrice = 3780, LowerLimitPrice = 3220 });
-            Assert.True(SpinWait.SpinUntil(() => manager.GetQuoteInfo("rb2610", out _), 5000));
-
-            Assert.True(manager.GetOrderQuote("rb2610", OrderType.CPT, OrderSide.Buy, out double buy));
-            Assert.True(manager.GetOrderQuote("rb2610", OrderType.CPT, OrderSide.Sell, out double sell));
-            Assert.Equal(3521, buy);
-            Assert.Equal(3520, sell);
-            manager.Dispose();
         }
     }
 }

@@ -25,6 +25,9 @@ namespace Ctp.Core
         public string ConfirmTime;
         public readonly List<RtnOrderResponseData> Orders = new List<RtnOrderResponseData>();
         public readonly List<RtnTradeResponseData> Trades = new List<RtnTradeResponseData>();
+        /// <summary>The commission of each trade and the realized profit of each closing trade, by TradeID.</summary>
+        public readonly Dictionary<string, double> Fees = new Dictionary<string, double>();
+        public readonly Dictionary<string, double> CloseProfits = new Dictionary<string, double>();
         public readonly List<InvestorPositionDetailResponseData> Details = new List<InvestorPositionDetailResponseData>();
         public readonly List<ExecOrderData> ExecOrders = new List<ExecOrderData>();
         public readonly List<ForQuoteField> ForQuotes = new List<ForQuoteField>();

@@ -219,7 +219,7 @@ namespace Ctp.Core
             double amount = price * volume * ins.VolumeMultiple;
             if (order.CombOffsetFlag == "0")
             {
-                Investor.Commission += amount * ins.OpenRatioByMoney + volume * ins.OpenRatioByVolume;
+                Investor.Commission += Investor.Fees[trade.TradeID] = amount * ins.OpenRatioByMoney + volume * ins.OpenRatioByVolume;
                 Investor.Details.Add(new InvestorPositionDetailResponseData
                 {
                     InstrumentID = order.InstrumentID,
@@ -237,7 +237,8 @@ namespace Ctp.Core
             }
             else
             {
-                Investor.Commission += amount * ins.CloseTodayRatioByMoney + volume * ins.CloseTodayRatioByVolume;
+                Investor.Commission += Investor.Fees[trade.TradeID] = amount * ins.CloseTodayRatioByMoney + volume * ins.CloseTodayRatioByVolume;
+                Investor.CloseProfits[trade.TradeID] = 0;
                 sbyte held = order.Direction == (sbyte)'0' ? (sbyte)'1' : (sbyte)'0';
                 int left = volume;
                 foreach (var d in Investor.Details.Where(d => d.InstrumentID == order.InstrumentID && d.Direction == held && d.Volume > 0))
@@ -245,6 +246,7 @@ namespace Ctp.Core
                     int take = Math.Min(left, d.Volume);
                     double profit = (price - d.OpenPrice) * take * ins.VolumeMultiple * (held == (sbyte)'0' ? 1 : -1);
                     Investor.CloseProfit += profit;
+                    Investor.CloseProfits[trade.TradeID] += profit;
                     d.CloseProfitByDate += profit;
                     d.CloseProfitByTrade += profit;
                     d.Volume -= take;
@@ -452,21 +454,14 @@ namespace Ctp.Core
         #region settlement
 
         /// <summary>
-        /// The statement of the investor's account as it stands, sent in pieces as a front does.
+        /// The statement of the trading day asked for (the broker's when none is), in the CTP layout
+        /// (CtpStatement), sent in pieces as a front does; a day after the trading day has none.
         /// </summary>
         private void DoReqQryQrySettlementInfo(QrySettlementInfoRequestData data, int requestID)
         {
             if (!LoggedIn(requestID)) return;
-            var a = broker.Account(Investor);
-            var text = new System.Text.StringBuilder();
-            text.AppendLine("交易结算单 " + Investor.InvestorID + " " + broker.TradingDay);
-            text.AppendLine(string.Format("上日结存 {0:F2} 出入金 {1:F2} 平仓盈亏 {2:F2} 手续费 {3:F2} 客户权益 {4:F2}",
-                a.PreBalance, a.Deposit - a.Withdraw, a.CloseProfit, a.Commission, a.Balance));
-            foreach (var t in Investor.Trades)
-            {
-                text.AppendLine(string.Format("成交 {0} {1} {2} {3}@{4}", t.TradeID, t.InstrumentID, t.Direction == (sbyte)'0' ? "买" : "卖", t.Volume, t.Price));
-            }
-            string all = text.ToString();
+            string day = string.IsNullOrEmpty(data.TradingDay) ? broker.TradingDay : data.TradingDay;
+            string all = string.CompareOrdinal(day, broker.TradingDay) > 0 ? string.Empty : CtpStatement.Of(broker, Investor, day);
             var rows = new List<QrySettlementInfoResponseData>();
             for (int i = 0; i < all.Length; i += 500)
             {

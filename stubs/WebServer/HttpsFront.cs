@@ -1,7 +1,8 @@
 // The stand-in's HTTPS front, for the addresses the code names with https:// (the account-analysis
-// back panel's settlement packages): a loopback TLS server under a self-signed certificate made at
-// start, answering GET requests from a handler (the body, or 404 when it has none). A client
-// trusts the certificate by its hash (Certificate).
+// back panel's settlement packages, the analysis switch): a loopback TLS server under a self-signed
+// certificate made at start, answering GET and POST requests from a handler given the path and the
+// posted body (the answer, or 404 when it has none). A client trusts the certificate by its hash
+// (Certificate).
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -22,9 +23,9 @@ namespace WebServer
     public sealed class HttpsFront : IDisposable
     {
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
-        private readonly Func<string, byte[]> _answer;
+        private readonly Func<string, string, byte[]> _answer;
 
-        public HttpsFront(string hostName, Func<string, byte[]> answer)
+        public HttpsFront(string hostName, Func<string, string, byte[]> answer)
         {
             _answer = answer;
             Certificate = SelfSigned(hostName);
@@ -73,7 +74,11 @@ namespace WebServer
                     while (!head.ToString().EndsWith("\r\n\r\n") && tls.Read(one, 0, 1) == 1)
                         head.Append((char)one[0]);
                     string[] requestLine = head.ToString().Split(' ');
-                    byte[] body = requestLine.Length > 1 && requestLine[0] == "GET" ? _answer(Uri.UnescapeDataString(requestLine[1].Split('?')[0])) : null;
+                    string length = head.ToString().Split(new[] { "\r\n" }, StringSplitOptions.None).FirstOrDefault(h => h.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase));
+                    var posted = new byte[length == null ? 0 : int.Parse(length.Substring(15).Trim())];
+                    for (int read = 0, got = 1; read < posted.Length && got > 0; read += got)
+                        got = tls.Read(posted, read, posted.Length - read);
+                    byte[] body = requestLine.Length > 1 && (requestLine[0] == "GET" || requestLine[0] == "POST") ? _answer(Uri.UnescapeDataString(requestLine[1].Split('?')[0]), Encoding.UTF8.GetString(posted)) : null;
                     string status = body == null ? "404 Not Found" : "200 OK";
                     body = body ?? new byte[0];
                     byte[] header = Encoding.ASCII.GetBytes($"HTTP/1.1 {status}\r\nContent-Type: application/octet-stream\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n");

@@ -10,7 +10,7 @@
 // - the operation switches (operation.json), the RSA key under which account fields are sent and
 //   the first-upload date of an account, and the web cookies of a signed-in session.
 // - the account-analysis upload and calculation status (AccountAnalysisService.cs), and the
-//   settlement packages of its back panel over HTTPS (Https, SettlementPackageService.cs).
+//   settlement packages of its back panel and its switch over HTTPS (Https, SettlementPackageService.cs).
 // - the conditional/stop-order risk agreement: status, sign and bind (RiskEvaluationService.cs).
 // - the varieties with their trading sessions (varieties.json): futures, options and spreads.
 // - the paid services (Level-2, CME real-time) and the feature access (/api/User signs a passport
@@ -69,11 +69,18 @@ namespace WebServer
 
         public RiskEvaluationService RiskEvaluation { get; } = new RiskEvaluationService();
 
-        /// <summary>The HTTPS front (started when first asked for) serving the settlement packages under <paramref name="hostName"/>'s certificate.</summary>
+        /// <summary>The HTTPS front (started when first asked for) serving the settlement packages and the analysis switch under <paramref name="hostName"/>'s certificate.</summary>
         public HttpsFront Https(string hostName)
         {
             lock (_listener)
-                return _https ?? (_https = new HttpsFront(hostName, path => SettlementPackageService.Answer(_dataDirectory, path)));
+                return _https ?? (_https = new HttpsFront(hostName, (path, body) => SettlementPackageService.Answer(_dataDirectory, path) ?? Analysis(path, body)));
+        }
+
+        /// <summary>The account-analysis service's answer as JSON, or null when it has none.</summary>
+        private byte[] Analysis(string path, string requestBody)
+        {
+            object analysis = AccountAnalysis.Answer(path, requestBody, Decrypt, File.ReadAllText(Path.Combine(_dataDirectory, "companies.json"), Encoding.UTF8));
+            return analysis == null ? null : Json(analysis);
         }
 
         private HttpsFront _https;
@@ -264,9 +271,9 @@ namespace WebServer
                 }
                 return Envelope("0", new { file_name = Path.GetFileName(file), file_md5 = Md5Hex(bytes), file_key = fileKey });
             }
-            object analysis = AccountAnalysis.Answer(path, requestBody, Decrypt);
+            byte[] analysis = Analysis(path, requestBody);
             if (analysis != null)
-                return Json(analysis);
+                return analysis;
             object risk = RiskEvaluation.Answer(path, request.QueryString);
             if (risk != null)
                 return Json(risk);

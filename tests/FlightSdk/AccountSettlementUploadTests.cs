@@ -1,12 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
+using Ctp.Core;
 using Flight.Base;
+using Flight.TradeCenter;
+using FlightTests;
 using Flight.Sdk.Business.AccountAnalyze;
 using Jalsavan.Sdk;
 using Newtonsoft.Json.Linq;
 using Privotec.Core.Auth.V1;
+using Privotec.DrawLineTool.Manager;
 using Privotec.Util;
 using Tests.Jalsavan;
 using Xunit;
@@ -23,9 +30,9 @@ namespace FlightSdkTests
     {
         private static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
 
-        private static BrokerAccount CtpAccount(string accountId)
+        private static BrokerAccount CtpAccount(string accountId, string qsid = "qs11", string wtid = "6675")
         {
-            var counter = new Counter { CounterID = 1, CounterName = "CTP", CounterType = CounterType.CTP, OutCompanyID = "qs11", OutCounterID = "6675" };
+            var counter = new Counter { CounterID = 1, CounterName = "CTP", CounterType = CounterType.CTP, OutCompanyID = qsid, OutCounterID = wtid };
             var company = new Company { CompanyID = "w011-" + accountId, CounterList = new List<Counter> { counter } };
             CompanyCollection.Companies = new List<ICompany>(CompanyCollection.Companies ?? new List<ICompany>()) { company };
             NewProtocol.CurrentToken = new AuthTokenV1 { Info = new AuthSessionInfo("userid=u011&account=" + accountId, 0, "", accountId, "") };
@@ -72,6 +79,71 @@ namespace FlightSdkTests
                 Assert.Equal("1000000.00", (string)upload[SettlementType.Asset.GetDescription()][0]["1002"]);
                 Assert.Equal("rb2610", (string)upload[SettlementType.TradeDetail.GetDescription()][0]["1102"]);
                 Assert.Equal("-250.00", (string)upload[SettlementType.PositionDetail.GetDescription()][0]["1413"]);
+            }
+        }
+
+        /// <summary>
+        /// As the trading window's ShowSettlement: the CTP stand-in's statement of a day, parsed in
+        /// release mode (the analysis switch asked at its fixed host, pointed at the web stand-in's
+        /// HTTPS front through HttpHelper's host map) and stored in Settlement.db; an earlier day's
+        /// trade kept at the broker and one filled today give a statement each.
+        /// </summary>
+        [Fact]
+        public async Task EachDaysStatementIsParsedIntoTheDatabaseWithItsTrades()
+        {
+            const string address = "tcp://127.0.0.1:41355";
+            var validation = ServicePointManager.ServerCertificateValidationCallback;
+            using (var web = new WebStandIn())
+            {
+                var https = web.Server.Https("futures-api.example");
+                DnsTestManager.Instance.DnsMainIp["futures-api.example"] = "127.0.0.1:" + https.Port;
+                ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => certificate.GetCertHashString() == https.Certificate.GetCertHashString();
+                try
+                {
+                    // The company and counter of the stand-in's list (companies.json).
+                    var account = CtpAccount("8800035", "9999", "1");
+                    await AccountAnalyzeDbManager.Instance.DeleteAllAsync(AccountAnalyzeDbManager.Instance.GetAccountKey("8800035", "9999", "1"));
+                    var broker = CtpBroker.Serve(address);
+                    var investor = broker.AddInvestor("9999", "8800035", "pw", 1000000);
+                    var today = DateTime.ParseExact(broker.TradingDay, "yyyyMMdd", null);
+                    investor.Trades.Add(new RtnTradeResponseData { TradeID = "d1", ExchangeID = "DCE", InstrumentID = "m2609", Direction = (sbyte)'1', OffsetFlag = (sbyte)'0', HedgeFlag = (sbyte)'1', Price = 3000, Volume = 2, TradingDay = today.AddDays(-1).ToString("yyyyMMdd") });
+                    var caller = CtpLogin.Caller(address, account, "pw");
+                    Assert.Equal(0, (await caller.Init()).ErrorNo);
+                    Assert.Equal(0, (await caller.SendOrder(new SendOrderArg { Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 3500, Quantity = 1, OrderType = OrderType.LMT })).ErrorNo);
+                    Assert.True(SpinWait.SpinUntil(() => investor.Trades.Count == 2, 5000));
+
+                    foreach (var (day, instrument) in new[] { (today.AddDays(-1), "m2609"), (today, "rb2610") })
+                    {
+                        var statement = await caller.GetSettlementInfo(new GetSettlementInfoArg { TradingDay = Convert.ToInt32(day.ToString("yyyyMMdd")), BrokerAccount = account });
+                        using (var parse = new AccountAnalyzeLuaParse())
+                            Assert.NotNull(await parse.ParseSettlement(account, statement.Data, day, true));
+
+                        var trades = AccountAnalyzeDbManager.Instance.Query(SettlementType.TradeDetail, "8800035-9999-1", day.ToString("yyyyMMdd"), day.ToString("yyyyMMdd"));
+                        var row = (JObject)JArray.Parse(Assert.Single(trades).Content).Single();
+                        Assert.Equal(instrument, (string)row["1102"]);
+                        Assert.Equal(day.ToString("yyyyMMdd"), (string)row["1101"]);
+                    }
+                }
+                finally
+                {
+                    ServicePointManager.ServerCertificateValidationCallback = validation;
+                    DnsTestManager.Instance.DnsMainIp.TryRemove("futures-api.example", out _);
+                }
+            }
+        }
+
+        /// <summary>The analysis authorization of a user's account: none before the agreement is signed, then from the day it was.</summary>
+        [Fact]
+        public async Task TheAuthorizationIsAnsweredOnceSigned()
+        {
+            using (new WebStandIn())
+            {
+                Assert.Equal(0, (await AccountAnalyzeWebHelper.GetUserAuth("u011", "8800036", "qs11", "6675")).agreement);
+                await AccountAnalyzeWebHelper.AccountAnalyzeSign("u011", "8800036", "qs11", "6675");
+
+                var auth = await AccountAnalyzeWebHelper.GetUserAuth("u011", "8800036", "qs11", "6675");
+                Assert.Equal(1, auth.agreement);
+                Assert.Equal(DateTime.Today.ToString("yyyyMMdd"), auth.starttime);
             }
         }
 

@@ -40,7 +40,7 @@ namespace Tests.Product017b
             var caller = Caller.Value;
             var statement = caller.GetSettlementInfo(new GetSettlementInfoArg { TradingDay = int.Parse(DateTime.Today.ToString("yyyyMMdd")) }).Result;
             Assert.False(statement.IsError);
-            Assert.Contains("交易结算单 8811", statement.Data);
+            Assert.Contains("客户号 Client ID：  8811", statement.Data);
 
             Assert.Equal(-1, caller.GetSettlementInfoConfirm().Result.Data);
             Assert.False(caller.SettlementInfoConfirm().Result.IsError);

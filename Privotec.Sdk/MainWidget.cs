@@ -7,7 +7,8 @@ namespace Privotec.Sdk
     /// <summary>
     /// The main content of a layout window: it shows one page at a time. A page is the widget that
     /// ModuleHost creates under the page name (PageNames), made the first time it is shown and kept
-    /// for the next visit; the page argument is handed to the page as its Tag.
+    /// for the next visit; the page argument is handed to the page as its Tag. The page shown is
+    /// saved in the layout window's settings (WindowConfig), which it opens with next time.
     /// </summary>
     public class MainWidget : Widget
     {
@@ -29,6 +30,7 @@ namespace Privotec.Sdk
             }
             page.Tag = arg;
             Content = page;
+            (Window.GetWindow(this) as LayoutWindow)?.WindowConfig.SetPageName(pageName);
             return true;
         }
     }

@@ -1,8 +1,8 @@
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// Settings of a layout window as a whole (LayoutWindow.WindowConfig): the tab selected on each
-    /// of its pages, by page index.
+    /// Settings of a layout window as a whole (LayoutWindow.WindowConfig): the page it shows and the
+    /// tab selected on each of its pages, by page index.
     /// </summary>
     public class WindowConfig
     {
@@ -19,6 +19,19 @@ namespace Privotec.Sdk
         public string GetSelectedTitle(int pageIndex)
         {
             return _values.GetValue("SelectedTitle_" + pageIndex, string.Empty);
+        }
+
+        /// <summary>
+        /// The name of the page the window showed last (MainWidget.GotoPage); defaultPage when none is saved.
+        /// </summary>
+        public string GetPageName(string defaultPage)
+        {
+            return _values.GetValue("PageName", defaultPage);
+        }
+
+        public void SetPageName(string pageName)
+        {
+            _values.SetValue("PageName", pageName);
         }
 
         public void SetSelectedTitle(int pageIndex, int selectedIndex)

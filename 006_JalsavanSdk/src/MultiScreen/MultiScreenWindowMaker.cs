@@ -42,7 +42,8 @@ namespace Privotec.Sdk.MultiScreen
         }
 
         /// <summary>
-        /// The layout window of the entry, placed on the primary screen as the entry says; null for no entry.
+        /// The layout window of the entry, placed on the primary screen as the entry says, with its
+        /// MainWidget showing the page its settings saved (the custom layout page otherwise); null for no entry.
         /// </summary>
         public static LayoutWindow GetWindowByData(MultiScreenWindowModel model)
         {
@@ -52,6 +53,8 @@ namespace Privotec.Sdk.MultiScreen
             }
             var area = ScreenHelper.GetDpiAdaptiveWorkingAreaFromPoint(System.Drawing.Point.Empty);
             var window = LayoutWindowManager.MakeLayoutWindow(model.ID, model.IsPrimary);
+            window.Content = new MainWidget();
+            window.MainWidget.GotoPage(window.WindowConfig.GetPageName(PageNames.FuturesDiyPage), null);
             window.WindowStartupLocation = WindowStartupLocation.Manual;
             window.Left = area.X + model.Left;
             window.Top = area.Y + model.Top;

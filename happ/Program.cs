@@ -1,5 +1,9 @@
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
+using System.Windows;
+using Privotec.Sdk.ModuleModel;
+using Privotec.Sdk.MultiScreen;
+using Privotec.UI;
 using Privotec.Util.IPC;
 using Product.FuturePro;
 
@@ -19,20 +23,51 @@ namespace Happ
             if (FutureProProduct.IsBuStart(args))
             {
                 // A window process: the handshake with the data process that launched it; it lives
-                // as long as that process does.
+                // as long as that process does, showing its layout window where WPF runs (not under Mono).
                 if (!FutureProProduct.StartBuInstance(args))
                     return 1;
-                while (Process.GetProcesses().Any(p => p.Id == IPCMessageDispatcher.DataAppPID))
-                    Thread.Sleep(1000);
+                if (Type.GetType("Mono.Runtime") == null)
+                    RunWindowProcess();
+                else
+                    WaitForDataProcess();
                 return 0;
             }
             RunDataProcess(args);
             return 0;
         }
 
+        private static void WaitForDataProcess()
+        {
+            while (Process.GetProcesses().Any(p => p.Id == IPCMessageDispatcher.DataAppPID))
+                Thread.Sleep(1000);
+        }
+
+        /// <summary>
+        /// The window process's WPF application: the modules, the theme and language as the data
+        /// process applies them, and the layout window of this process's entry (WindowId) in the
+        /// multi-screen project. It ends with the data process, or when its window is closed.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void RunWindowProcess()
+        {
+            var app = new Application();
+            ModuleHost.Start();
+            ResourcesManager.Current.Init();
+            ResourcesManager.Current.Apply(app.Resources, ThemeManager.Current.GetValue(ThemeConfigKeys.ThemeName), LanguageManager.Current.GetValue(LanguageConfigKeys.LanguageId),
+                LanguageManager.Current.GetValue(LanguageConfigKeys.BaseFontSize), LanguageManager.Current.GetValue(LanguageConfigKeys.FontWeight));
+            var entry = MultiScreenWindowMaker.GetDefaultMultiScreenProject()?.WindowsData?.Find(w => w.ID == IPCMessageDispatcher.CurrentWindowId);
+            MultiScreenWindowMaker.GetWindowByData(entry)?.Show();
+            Task.Run(() =>
+            {
+                WaitForDataProcess();
+                app.Dispatcher.Invoke(app.Shutdown);
+            });
+            app.Run();
+        }
+
         /// <summary>
         /// The data process (a WPF application). In a method of its own, so that a window process
-        /// started with "--bu" never loads the WPF types.
+        /// started with "--bu" under Mono never loads the WPF types.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void RunDataProcess(string[] args)

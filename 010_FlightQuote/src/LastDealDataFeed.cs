@@ -15,7 +15,7 @@ namespace Flight.Quote
     /// </summary>
     public class LastDealDataFeed
     {
-        private static readonly List<QuoteField> _fields = new()
+        public static readonly List<QuoteField> Fields = new()
         {
             QuoteFields.latest,
             QuoteFields.volclass,
@@ -34,7 +34,7 @@ namespace Flight.Quote
             StopSubLastDealData();
             try
             {
-                var job = await DataCenterWrap.SubscribeTradeHistoryV2(security, _fields);
+                var job = await DataCenterWrap.SubscribeTradeHistoryV2(security, Fields);
                 job.Pushed += OnPushed;
                 _pushJob = job;
             }
@@ -60,7 +60,7 @@ namespace Flight.Quote
                 TradeHistoryRowDataChange?.Invoke(ToRow(item));
         }
 
-        private static TradeHistoryRowData ToRow(TradeHistroyDataItem item)
+        public static TradeHistoryRowData ToRow(TradeHistroyDataItem item)
         {
             double Value(QuoteField field) => item.values.TryGetValue(field, out var v) ? v.ValueAsDouble() : double.NaN;
             return new TradeHistoryRowData

@@ -16,8 +16,9 @@ namespace Privotec.Sdk.IntelligenceTrade
     /// The channel between this application and the intelligent-trade host that started it, over
     /// the client's IPC channel (IPCDataType.IntelliTrade). A message's body is its name, a line
     /// break and its argument as JSON (a security as "code|market"). The host's requests are raised
-    /// as events on the thread that first used Instance (the application's dispatcher); the
-    /// answers and notices go to the host without waiting.
+    /// as events on the synchronization context current where Instance is first used (the
+    /// application's dispatcher, which IntelligenceApplication installs first; on the channel's
+    /// thread where there is none); the answers and notices go to the host without waiting.
     /// </summary>
     public class IntelliTradeIPC
     {

@@ -77,6 +77,9 @@ namespace Product.IntelligenceTrade
             // Interop handlers are registered in the constructor, before any window exists, so
             // host requests arriving during startup are already routed.
             _startInfo = info;
+            // Run installs the dispatcher's context only later; IntelliTradeIPC keeps the one
+            // current at its first use (here), so the host's requests run on the dispatcher.
+            SynchronizationContext.SetSynchronizationContext(new System.Windows.Threading.DispatcherSynchronizationContext(Dispatcher));
             _interop = new IntelliTradeInterop();
             _interop.Register();
         }

@@ -1,6 +1,7 @@
 // Stand-in for the CTP managed trading API (Ctp.Core): the broker behind a trading front, kept in
 // memory. A front address is served once CtpBroker.Serve(address) has been called for it; Trader
-// connects only to served addresses. It holds the investors, the instruments and what is traded.
+// connects only to served addresses. It holds the investors, the instruments and what is traded,
+// and works out funds, positions and the legs of the combination positions held from it.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -156,6 +157,39 @@ namespace Ctp.Core
                 Available = available,
                 WithdrawQuota = Math.Max(0, available),
             };
+        }
+
+        /// <summary>
+        /// The legs of the combination positions held: a detail on a combination instrument (one
+        /// such as "SP m2609&amp;m2701" that the broker lists) gives a row per leg, the first leg on
+        /// the detail's side and the others on the opposite one, each with the detail's volume; the
+        /// first leg carries the margin.
+        /// </summary>
+        internal List<InvestorPositionCombineDetailResponseData> CombineDetails(CtpInvestor investor)
+        {
+            var rows = new List<InvestorPositionCombineDetailResponseData>();
+            foreach (var d in investor.Details.Where(d => d.Volume > 0 && d.InstrumentID.Contains(" ") && d.InstrumentID.Contains("&")))
+            {
+                var legs = d.InstrumentID.Substring(d.InstrumentID.IndexOf(' ') + 1).Split('&');
+                for (int leg = 0; leg < legs.Length; leg++)
+                {
+                    rows.Add(new InvestorPositionCombineDetailResponseData
+                    {
+                        CombInstrumentID = d.InstrumentID,
+                        InstrumentID = legs[leg],
+                        LegID = leg.ToString(),
+                        ExchangeID = d.ExchangeID,
+                        HedgeFlag = d.HedgeFlag,
+                        Direction = leg == 0 ? d.Direction : (d.Direction == (sbyte)'0' ? (sbyte)'1' : (sbyte)'0'),
+                        TotalAmt = d.Volume,
+                        Margin = leg == 0 ? Margin(d) : 0,
+                        OpenDate = d.OpenDate,
+                        TradingDay = TradingDay,
+                        TradeID = d.TradeID,
+                    });
+                }
+            }
+            return rows;
         }
 
         internal List<InvestorPositionResponseData> Positions(CtpInvestor investor)

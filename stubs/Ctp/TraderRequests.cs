@@ -358,7 +358,7 @@ namespace Ctp.Core
         private void DoReqQryInvestorPositionCombineDetail(InvestorPositionCombineDetailRequestData data, int requestID)
         {
             if (!LoggedIn(requestID)) return;
-            Rows(new List<InvestorPositionCombineDetailResponseData>(), requestID, RaiseOnRspQryInvestorPositionCombineDetail);
+            Rows(broker.CombineDetails(Investor), requestID, RaiseOnRspQryInvestorPositionCombineDetail);
         }
 
         private void DoReqQryInstrument(InstrumentRequestData data, int requestID)
@@ -376,11 +376,11 @@ namespace Ctp.Core
                     PriceTick = i.PriceTick,
                     LongMarginRatio = i.MarginRatio,
                     ShortMarginRatio = i.MarginRatio,
-                    CreateDate = "20250101",
-                    OpenDate = "20250101",
-                    ExpireDate = "20261231",
-                    StartDelivDate = "20261231",
-                    EndDelivDate = "20261231",
+                    CreateDate = i.OpenDate,
+                    OpenDate = i.OpenDate,
+                    ExpireDate = i.ExpireDate,
+                    StartDelivDate = i.StartDelivDate,
+                    EndDelivDate = i.EndDelivDate,
                     MaxLimitOrderVolume = 500,
                     MinLimitOrderVolume = 1,
                 }).ToList();

@@ -1,15 +1,20 @@
 // Part of the Femas stand-in: the Femas counter behind a front address, kept in memory. It
 // accepts a login (an account's first login opens it with that password; a later one with
 // another password is refused), keeps the orders it is sent (OrderSysID numbered from 1) and the
-// trades they make, fills a market order (AnyPrice) at once at its price and lets a limit order
-// rest until cancelled, answers a cancel of a resting order and refuses any other, and answers
-// account, order, trade, trading-code and instrument queries from what it holds. Order and trade
-// reports go to every trader logged in as the order's investor, in the order they happen.
+// trades they make, fills a market order (AnyPrice) at once at the instrument's last price and
+// lets a limit order rest until cancelled; an unknown instrument or a close beyond the position
+// held is refused. It answers a cancel of a resting order and refuses any other, and answers
+// account, position, position-detail, margin-rate, fee-rate, order, trade, trading-code and
+// instrument queries from what it holds: the account's book (stubs/Shared/CounterBook.cs) keeps
+// its positions and funds from its fills (margin 10% of the open value, fees 0.01% of it, close
+// profit). Order and trade reports go to every trader logged in as the order's investor, in the
+// order they happen.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using StandIn;
 
 namespace Femas
 {
@@ -23,6 +28,15 @@ namespace Femas
 
         private static readonly ConcurrentDictionary<string, FemasCounter> Counters = new ConcurrentDictionary<string, FemasCounter>();
         private static readonly string[] Exchanges = { "SHFE", "DCE", "CZCE", "CFFEX", "INE", "GFEX" };
+        private const double MarginRate = 0.1, FeeRate = 0.0001;
+
+        private static readonly UstpFtdcRspInstrumentField[] InstrumentList =
+        {
+            new UstpFtdcRspInstrumentField { InstrumentID = "IF2612", InstrumentName = "沪深300股指2612", ExchangeID = "CFFEX", ProductClass = EnumProductClassType.FUTURE, VolumeMultiple = 300, PriceTick = 0.2, MaxLimitOrderVolume = 20, MinLimitOrderVolume = 1, ExpireDate = "20261218" },
+            new UstpFtdcRspInstrumentField { InstrumentID = "rb2612", InstrumentName = "螺纹钢2612", ExchangeID = "SHFE", ProductClass = EnumProductClassType.FUTURE, VolumeMultiple = 10, PriceTick = 1, MaxLimitOrderVolume = 500, MinLimitOrderVolume = 1, ExpireDate = "20261215" },
+        };
+
+        private static readonly Dictionary<string, double> LastPrices = new Dictionary<string, double> { ["IF2612"] = 4000, ["rb2612"] = 3500 };
 
         private readonly object _lock = new object();
         private readonly Dictionary<string, string> _passwords = new Dictionary<string, string>();
@@ -30,6 +44,7 @@ namespace Femas
         private readonly HashSet<string> _confirmed = new HashSet<string>();
         private readonly List<UstpFtdcOrderField> _orders = new List<UstpFtdcOrderField>();
         private readonly List<UstpFtdcTradeField> _trades = new List<UstpFtdcTradeField>();
+        private readonly Dictionary<string, CounterBook> _books = new Dictionary<string, CounterBook>();
         private int _lastSession;
         private int _lastOrder;
         private int _lastTrade;
@@ -111,14 +126,17 @@ namespace Femas
         {
             return Rows(trader, investorID, () =>
             {
-                var frozen = _orders.Where(o => o.Investor == trader.UserID && o.OrderStatus == EnumOrderStatusType.NOTRADEQUEUEING)
-                    .Sum(o => o.LimitPrice * o.Volume * 0.1);
+                var frozen = Resting(trader.UserID).Where(o => o.OffsetFlag == EnumOffsetFlagType.OPEN)
+                    .Sum(o => o.LimitPrice * o.Volume * Multiple(o.InstrumentID) * MarginRate);
+                var book = CounterBook.Of(_books, trader.UserID);
+                double available = book.Available(Last, frozen);
                 return new[]
                 {
                     new UstpFtdcRspInvestorAccountField
                     {
-                        AccountID = trader.UserID, Currency = "CNY", PreBalance = 1000000, Balance = 1000000, FrozenMargin = frozen,
-                        Available = 1000000 - frozen, WithdrawAllowed = 1000000 - frozen,
+                        AccountID = trader.UserID, Currency = "CNY", PreBalance = book.Deposit, Balance = book.Balance(Last), FrozenMargin = frozen,
+                        Margin = book.Margin, Fee = book.Fees, CloseProfit = book.CloseProfit, PositionProfit = book.PositionProfit(Last),
+                        Available = available, WithdrawAllowed = Math.Max(0, available),
                     },
                 };
             });
@@ -136,12 +154,53 @@ namespace Femas
 
         public Answer<UstpFtdcRspInstrumentField> Instruments(FemasTrader trader, string instrumentID)
         {
-            var all = new[]
+            return Rows(trader, null, () => Asked(instrumentID));
+        }
+
+        private static IEnumerable<UstpFtdcRspInstrumentField> Asked(string instrumentID) { return InstrumentList.Where(i => string.IsNullOrEmpty(instrumentID) || i.InstrumentID == instrumentID); }
+
+        private static int Multiple(string instrumentID) { return InstrumentList.First(i => i.InstrumentID == instrumentID).VolumeMultiple; }
+
+        private static double Last(string instrumentID) { return LastPrices[instrumentID]; }
+
+        private IEnumerable<UstpFtdcOrderField> Resting(string investor) { return _orders.Where(o => o.Investor == investor && o.OrderStatus == EnumOrderStatusType.NOTRADEQUEUEING); }
+
+        public Answer<UstpFtdcRspInvestorPositionField> Positions(FemasTrader trader, string investorID)
+        {
+            return Rows(trader, investorID, () => CounterBook.Of(_books, trader.UserID).Holdings(Last).Select(h => new UstpFtdcRspInvestorPositionField
             {
-                new UstpFtdcRspInstrumentField { InstrumentID = "IF2612", InstrumentName = "沪深300股指2612", ExchangeID = "CFFEX", ProductClass = EnumProductClassType.FUTURE, VolumeMultiple = 300, PriceTick = 0.2, MaxLimitOrderVolume = 20, MinLimitOrderVolume = 1, ExpireDate = "20261218" },
-                new UstpFtdcRspInstrumentField { InstrumentID = "rb2612", InstrumentName = "螺纹钢2612", ExchangeID = "SHFE", ProductClass = EnumProductClassType.FUTURE, VolumeMultiple = 10, PriceTick = 1, MaxLimitOrderVolume = 500, MinLimitOrderVolume = 1, ExpireDate = "20261215" },
-            };
-            return Rows(trader, null, () => all.Where(i => string.IsNullOrEmpty(instrumentID) || i.InstrumentID == instrumentID));
+                InstrumentID = h.Instrument, ExchangeID = h.Exchange, HedgeFlag = EnumHedgeFlagType.SPECULATION,
+                Direction = h.Long ? EnumDirectionType.BUY : EnumDirectionType.SELL, Position = h.Volume, TodayPositionRemain = h.Today,
+                FrozenClosingPosition = Resting(trader.UserID).Where(o => o.InstrumentID == h.Instrument && o.OffsetFlag != EnumOffsetFlagType.OPEN
+                    && (o.Direction == EnumDirectionType.SELL) == h.Long).Sum(o => o.Volume),
+                PositionCostByDeal = h.Cost, PositionCostBySettl = h.Cost, PositionProfitBySettl = h.Profit, UsedMargin = h.Margin,
+            }));
+        }
+
+        public Answer<UstpFtdcRspQryInvestorPositionDetailField> PositionDetails(FemasTrader trader, string investorID)
+        {
+            return Rows(trader, investorID, () => CounterBook.Of(_books, trader.UserID).Lots.Where(l => l.Volume > 0).Select(l => new UstpFtdcRspQryInvestorPositionDetailField
+            {
+                InstrumentID = l.Instrument, ExchangeID = l.Exchange, HedgeFlag = EnumHedgeFlagType.SPECULATION, TradeID = l.TradeID, OpenDate = l.OpenDate,
+                Direction = l.Long ? EnumDirectionType.BUY : EnumDirectionType.SELL, DealPrice = l.Price, Position = l.Volume, ClosePosition = l.Closed,
+                LegUsedMargin = l.Margin,
+            }));
+        }
+
+        public Answer<UstpFtdcInvestorMarginField> MarginRates(FemasTrader trader, string investorID, string instrumentID)
+        {
+            return Rows(trader, investorID, () => Asked(instrumentID).Select(i => new UstpFtdcInvestorMarginField
+            {
+                InstrumentID = i.InstrumentID, ExchangeID = i.ExchangeID, LongMarginRate = MarginRate, ShortMarginRate = MarginRate,
+            }));
+        }
+
+        public Answer<UstpFtdcInvestorFeeField> FeeRates(FemasTrader trader, string investorID, string instrumentID)
+        {
+            return Rows(trader, investorID, () => Asked(instrumentID).Select(i => new UstpFtdcInvestorFeeField
+            {
+                InstrumentID = i.InstrumentID, ExchangeID = i.ExchangeID, OpenFeeRate = FeeRate, OffsetFeeRate = FeeRate, OTFeeRate = FeeRate,
+            }));
         }
 
         public Answer<UstpFtdcSettlementInfoConfirmField> Confirm(FemasTrader trader, string investorID, bool confirm)
@@ -183,6 +242,11 @@ namespace Femas
                     error = FemasTrader.Error(16, "合约代码为空");
                 if (error == null && field.Volume <= 0)
                     error = FemasTrader.Error(25, "报单数量不合法");
+                if (error == null && !LastPrices.ContainsKey(field.InstrumentID))
+                    error = FemasTrader.Error(16, "找不到合约");
+                var book = CounterBook.Of(_books, trader.UserID);
+                if (error == null && field.OffsetFlag != EnumOffsetFlagType.OPEN && book.Held(field.InstrumentID, field.Direction == EnumDirectionType.SELL) < field.Volume)
+                    error = FemasTrader.Error(30, "平仓量超过持仓量");
                 if (error == null)
                 {
                     var order = new UstpFtdcOrderField
@@ -205,9 +269,13 @@ namespace Femas
                         {
                             TradeID = (++_lastTrade).ToString(), OrderSysID = order.OrderSysID, ExchangeID = order.ExchangeID,
                             InstrumentID = order.InstrumentID, Direction = order.Direction, OffsetFlag = order.OffsetFlag,
-                            HedgeFlag = order.HedgeFlag, TradePrice = order.LimitPrice, TradeVolume = order.Volume,
+                            HedgeFlag = order.HedgeFlag, TradePrice = Last(order.InstrumentID), TradeVolume = order.Volume,
                             TradingDay = Today, TradeTime = Now,
                         };
+                        double fees = book.Fees;
+                        trade.CloseProfit = book.Fill(trade.InstrumentID, trade.ExchangeID, trade.TradeID, trade.Direction == EnumDirectionType.BUY, trade.OffsetFlag == EnumOffsetFlagType.OPEN,
+                            trade.TradeVolume, trade.TradePrice, Multiple(trade.InstrumentID), MarginRate, FeeRate);
+                        trade.UsedFee = book.Fees - fees;
                         trade.Investor = trader.UserID;
                         _trades.Add(trade);
                         reports.Add(Report(order));

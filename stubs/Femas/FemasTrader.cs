@@ -244,15 +244,15 @@ namespace Femas
 
         public int ReqQuerySettlementInfo(UstpFtdcSettlementQryReqField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcSettlementRspField>(this), OnRspQuerySettlementInfo, requestID)); }
 
-        public int ReqQryInvestorPosition(UstpFtdcQryInvestorPositionField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcRspInvestorPositionField>(this), OnRspQryInvestorPosition, requestID)); }
+        public int ReqQryInvestorPosition(UstpFtdcQryInvestorPositionField field, int requestID) { return Request(c => Rows(c.Positions(this, field.InvestorID), OnRspQryInvestorPosition, requestID)); }
 
-        public int ReqQryInvestorPositionDetail(UstpFtdcReqQryInvestorPositionDetailField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcRspQryInvestorPositionDetailField>(this), OnRspQryInvestorPositionDetail, requestID)); }
+        public int ReqQryInvestorPositionDetail(UstpFtdcReqQryInvestorPositionDetailField field, int requestID) { return Request(c => Rows(c.PositionDetails(this, field.InvestorID), OnRspQryInvestorPositionDetail, requestID)); }
 
         public int ReqQryInvestorPositionCombDetail(UstpFtdcReqQryInvestorPositionCombDetailField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcRspQryInvestorPositionCombDetailField>(this), OnRspQryInvestorPositionCombDetail, requestID)); }
 
-        public int ReqQryInvestorMargin(UstpFtdcQryInvestorMarginField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcInvestorMarginField>(this), OnRspQryInvestorMargin, requestID)); }
+        public int ReqQryInvestorMargin(UstpFtdcQryInvestorMarginField field, int requestID) { return Request(c => Rows(c.MarginRates(this, field.InvestorID, field.InstrumentID), OnRspQryInvestorMargin, requestID)); }
 
-        public int ReqQryInvestorFee(UstpFtdcQryInvestorFeeField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcInvestorFeeField>(this), OnRspQryInvestorFee, requestID)); }
+        public int ReqQryInvestorFee(UstpFtdcQryInvestorFeeField field, int requestID) { return Request(c => Rows(c.FeeRates(this, field.InvestorID, field.InstrumentID), OnRspQryInvestorFee, requestID)); }
 
         public int ReqQueryTransferSeria(UstpFtdcTransferSerialFieldReqField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcTransferSerialFieldRspField>(this), OnRspQueryTransferSeriaOffset, requestID)); }
 

@@ -6,18 +6,26 @@
  * - connects to any non-empty address; the connect user and password are taken as given;
  * - login (16468, account 605, password 598): an account's first login opens it with that
  *   password, a later login with another password is refused; an empty password is refused;
- * - trade codes (16106): one per exchange; asset (16303): one RMB row;
- * - order (16150/16116): kept with a local number (681); a limit order rests (status 753 "6"),
- *   a market order (1681 "2") fills at once at its price (753 "2", 528 filled); each change is
- *   pushed to the order subscribers, each fill to the trade subscribers, from a report thread,
- *   in that order; a cancel is reported as the cancel record (755 "W", 753 "1");
+ * - trade codes (16106): one per exchange; asset (16303): one RMB row from the account's book;
+ * - order (16150/16116) of a listed contract: kept with a local number (681); a limit order rests
+ *   (status 753 "6"), a market order (1681 "2") fills at once at the contract's last price (753
+ *   "2", 528 filled); a close beyond the position held is refused; each change is pushed to the
+ *   order subscribers, each fill to the trade subscribers, from a report thread, in that order;
+ *   a cancel is reported as the cancel record (755 "W", 753 "1");
  * - cancel (16153/16117): cancels a resting order by local number (681), refuses an unknown or
  *   finished one; orders (16151) and trades (16161) are answered from what it holds;
- * - contracts (16203): a short fixed list; positions (16154): no rows; other functions refuse.
+ * - contracts (16203): a short fixed list with their multiples and last prices; positions
+ *   (16154): a row per contract and side held (739 "1": a row per lot still open); other
+ *   functions refuse.
+ * The account's book keeps its funds and positions from its fills: the starting deposit
+ * (DEPOSIT), the lots its opens made (a close takes the oldest lots of the side it closes), fees
+ * (FEE_RATE of the fill's value) and close profit; margin is held at MARGIN_RATE of a lot's open
+ * value; the balance adds close and position profit (at the last price) and takes off fees.
  * Every call that needs an account (605) refuses until that account has logged in.
  * Quotes: Fix_SubscribeQuote takes a ";"-separated symbol list (none: every symbol);
  * FixStub_FeedQuote("719=rb2610;729=3520;...") publishes a quote record to the quote
- * subscribers of its symbol (719), from the report thread; Fix_Unsubscibe ends a subscription. */
+ * subscribers of its symbol (719), from the report thread, and moves a listed contract's last
+ * price to its 729; Fix_Unsubscibe ends a subscription. */
 #include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -32,7 +40,14 @@ typedef struct { int used, conn, func, code; rec req; rec *rows; int nrows; char
 typedef int (*cb_t)(int conn, int sess, int nSubs, void *data);
 typedef int (*conn_cb_t)(int conn, int nEvent, void *data);
 typedef struct { int used, kind, conn, id; cb_t fn; void *data; } sub;
-typedef struct { char account[VLEN]; char pwd[VLEN]; int logged; } acct;
+typedef struct { char account[VLEN]; char pwd[VLEN]; int logged; double fees, close_profit; } acct;
+/* A lot an open made: side "1" long, "2" short; volume still held and volume closed. */
+typedef struct { char account[VLEN], symbol[VLEN], exch[8], side[2], trade[16], date[16]; int volume, closed, mult; double price, close_profit; } lot;
+typedef struct { const char *symbol, *name, *exch; int mult; double tick, last; } contract;
+
+#define DEPOSIT 1000000.0
+#define MARGIN_RATE 0.1
+#define FEE_RATE 0.0001
 typedef struct { int kind; rec r; } push;
 
 static pthread_mutex_t mu = PTHREAD_MUTEX_INITIALIZER;
@@ -45,6 +60,11 @@ static acct accts[64]; static int naccts;
 static rec *orders; static int norders;
 static rec *trades; static int ntrades;
 static push *queue; static int nqueue, qcap;
+static lot *lots; static int nlots;
+static contract contracts[] = {
+    {"IF2612", "沪深300股指2612", "ZJ", 300, 0.2, 4000}, {"rb2612", "螺纹钢2612", "SQ", 10, 1, 3500}, {"m2612", "豆粕2612", "DL", 10, 1, 3000},
+};
+#define NCONTRACTS (int)(sizeof contracts / sizeof contracts[0])
 static pthread_t worker; static int worker_started;
 
 static const char *rget(const rec *r, int id)
@@ -133,7 +153,55 @@ static void enqueue(int kind, const rec *r)
 
 enum { SUB_ORDER = 1, SUB_TRADE = 2, SUB_MSG = 3 };
 
-static void fill(rec *o)
+static contract *find_contract(const char *symbol)
+{
+    for (int i = 0; i < NCONTRACTS; i++) if (!strcmp(contracts[i].symbol, symbol)) return &contracts[i];
+    return NULL;
+}
+static int lot_open(const lot *l, const char *account, const char *symbol, const char *side)
+{
+    return l->volume > 0 && !strcmp(l->account, account) && (!symbol || !strcmp(l->symbol, symbol)) && (!side || !strcmp(l->side, side));
+}
+static int held(const char *account, const char *symbol, const char *side)
+{
+    int n = 0;
+    for (int i = 0; i < nlots; i++) if (lot_open(&lots[i], account, symbol, side)) n += lots[i].volume;
+    return n;
+}
+static double lot_margin(const lot *l) { return l->price * l->volume * l->mult * MARGIN_RATE; }
+static double lot_profit(const lot *l)
+{
+    contract *c = find_contract(l->symbol);
+    return ((c ? c->last : l->price) - l->price) * l->volume * l->mult * (!strcmp(l->side, "1") ? 1 : -1);
+}
+/* Books a fill in the account's book: an open (1718 "1") adds a lot on its side (683 "1" buy:
+ * long), a close takes its volume from the oldest lots of the other side. */
+static void book(acct *a, const rec *t, const contract *c, double price, long qty)
+{
+    const char *side = rget(t, 683);
+    a->fees += price * qty * c->mult * FEE_RATE;
+    if (!strcmp(rget(t, 1718), "1")) {
+        lots = realloc(lots, sizeof(lot) * (nlots + 1));
+        lot *l = &lots[nlots++];
+        memset(l, 0, sizeof *l);
+        snprintf(l->account, VLEN, "%s", a->account); snprintf(l->symbol, VLEN, "%s", c->symbol);
+        snprintf(l->exch, sizeof l->exch, "%s", c->exch); snprintf(l->side, sizeof l->side, "%s", !strcmp(side, "1") ? "1" : "2");
+        snprintf(l->trade, sizeof l->trade, "%s", rget(t, 522));
+        time_t now = time(NULL); struct tm tm; localtime_r(&now, &tm); strftime(l->date, sizeof l->date, "%Y%m%d", &tm);
+        l->volume = (int)qty; l->mult = c->mult; l->price = price;
+        return;
+    }
+    const char *closes = !strcmp(side, "1") ? "2" : "1";
+    for (int i = 0; i < nlots && qty > 0; i++) {
+        lot *l = &lots[i];
+        if (!lot_open(l, a->account, c->symbol, closes)) continue;
+        int take = qty < l->volume ? (int)qty : l->volume;
+        double made = (price - l->price) * take * l->mult * (!strcmp(l->side, "1") ? 1 : -1);
+        l->volume -= take; l->closed += take; l->close_profit += made; a->close_profit += made; qty -= take;
+    }
+}
+
+static void fill(rec *o, acct *a, contract *c)
 {
     long qty = atol(rget(o, 684));
     rseti(o, 528, qty);
@@ -142,14 +210,62 @@ static void fill(rec *o)
     rseti(&t, 522, next_trade++);
     int ids[] = {681, 1716, 599, 719, 1718, 683, 1717, 605};
     for (unsigned i = 0; i < sizeof ids / sizeof ids[0]; i++) rset(&t, ids[i], rget(o, ids[i]));
-    rset(&t, 525, rget(o, 682));
+    rsetd(&t, 525, c->last);
     rseti(&t, 528, qty);
     now_fields(&t, 526, 527);
     rset(&t, 1855, rget(&t, 526));
-    rsetd(&t, 1234, 0);
+    double fees = a->fees;
+    book(a, &t, c, c->last, qty);
+    rsetd(&t, 1234, a->fees - fees);
     trades = realloc(trades, sizeof(rec) * (ntrades + 1)); trades[ntrades++] = t;
     enqueue(SUB_ORDER, o);
     enqueue(SUB_TRADE, &t);
+}
+
+/* Volume of the account's resting closes that close the side ("1" long: sells close it). */
+static int closing(const char *account, const char *symbol, const char *side)
+{
+    int n = 0;
+    for (int i = 0; i < norders; i++) {
+        const rec *o = &orders[i];
+        if (!strcmp(rget(o, 605), account) && !strcmp(rget(o, 719), symbol) && !strcmp(rget(o, 753), "6") && strcmp(rget(o, 755), "W")
+            && strcmp(rget(o, 1718), "1") && strcmp(rget(o, 683), side))
+            n += atoi(rget(o, 684));
+    }
+    return n;
+}
+/* 16154: by lot (a row per lot still open), or a row per contract and side held, with 729 the
+ * last price (the adapter takes the open price back out of it and the position profit 1773). */
+static void positions(session *s, const char *account, int by_lot)
+{
+    for (int i = 0; i < nlots; i++) {
+        lot *l = &lots[i];
+        if (!lot_open(l, account, NULL, NULL)) continue;
+        rec r = {0};
+        rset(&r, 605, account); rset(&r, 719, l->symbol); rset(&r, 599, l->exch); rset(&r, 683, l->side); rset(&r, 1717, "0");
+        if (by_lot) {
+            rset(&r, 603, l->date); rset(&r, 522, l->trade); rseti(&r, 1807, l->volume); rseti(&r, 724, l->closed);
+            rseti(&r, 757, l->volume); rseti(&r, 1460, l->volume); rseti(&r, 684, l->volume); rsetd(&r, 1209, l->price);
+            addrow(s, &r);
+            continue;
+        }
+        int first = 1;
+        for (int j = 0; j < i; j++) if (lot_open(&lots[j], account, l->symbol, l->side)) first = 0;
+        if (!first) continue;
+        int volume = 0, closed = 0; double cost = 0, margin = 0, profit = 0, close_profit = 0;
+        for (int j = i; j < nlots; j++) {
+            if (!lot_open(&lots[j], account, l->symbol, l->side)) continue;
+            volume += lots[j].volume; closed += lots[j].closed; cost += lots[j].price * lots[j].volume;
+            margin += lot_margin(&lots[j]); profit += lot_profit(&lots[j]); close_profit += lots[j].close_profit;
+        }
+        int frozen = closing(account, l->symbol, l->side);
+        contract *c = find_contract(l->symbol);
+        rseti(&r, 1752, l->mult); rseti(&r, 1807, volume); rseti(&r, 757, volume); rseti(&r, 724, closed); rseti(&r, 1722, 0);
+        rseti(&r, 1460, volume - frozen); rseti(&r, 1861, volume - frozen); rseti(&r, 1860, frozen);
+        rsetd(&r, 1720, margin); rsetd(&r, 1773, profit); rsetd(&r, 1774, profit); rsetd(&r, 1776, close_profit);
+        rsetd(&r, 1209, cost / volume); rsetd(&r, 729, c ? c->last : cost / volume);
+        addrow(s, &r);
+    }
 }
 
 static void run(session *s)
@@ -181,14 +297,21 @@ static void run(session *s)
         return;
     }
     case 16303: {
-        double frozen = 0;
-        for (int i = 0; i < norders; i++)
-            if (!strcmp(rget(&orders[i], 605), account) && !strcmp(rget(&orders[i], 753), "6") && strcmp(rget(&orders[i], 755), "W"))
-                frozen += atof(rget(&orders[i], 682)) * atol(rget(&orders[i], 684)) * 0.1;
+        double frozen = 0, margin = 0, profit = 0;
+        for (int i = 0; i < norders; i++) {
+            contract *c = find_contract(rget(&orders[i], 719));
+            if (c && !strcmp(rget(&orders[i], 605), account) && !strcmp(rget(&orders[i], 753), "6") && strcmp(rget(&orders[i], 755), "W")
+                && !strcmp(rget(&orders[i], 1718), "1"))
+                frozen += atof(rget(&orders[i], 682)) * atol(rget(&orders[i], 684)) * c->mult * MARGIN_RATE;
+        }
+        for (int i = 0; i < nlots; i++)
+            if (lot_open(&lots[i], account, NULL, NULL)) { margin += lot_margin(&lots[i]); profit += lot_profit(&lots[i]); }
+        double balance = DEPOSIT + a->close_profit + profit - a->fees, available = balance - margin - frozen;
         rec r = {0};
         rset(&r, 716, account); rset(&r, 605, account); rset(&r, 511, "RMB");
-        rsetd(&r, 1779, 1000000); rsetd(&r, 803, 1000000); rsetd(&r, 1461, frozen);
-        rsetd(&r, 619, 1000000 - frozen); rsetd(&r, 617, 1000000 - frozen);
+        rsetd(&r, 1779, balance); rsetd(&r, 803, DEPOSIT); rsetd(&r, 1461, frozen);
+        rsetd(&r, 1720, margin); rsetd(&r, 1735, margin); rsetd(&r, 1746, a->fees); rsetd(&r, 1776, a->close_profit); rsetd(&r, 1774, profit);
+        rsetd(&r, 619, available); rsetd(&r, 617, available > 0 ? available : 0);
         addrow(s, &r);
         return;
     }
@@ -198,6 +321,9 @@ static void run(session *s)
         if (strcmp(rget(&s->req, 598), a->pwd)) { fail(s, -1, "操作口令错误"); return; }
         if (qty <= 0) { fail(s, -1, "委托数量错误"); return; }
         if (!*sym) { fail(s, -1, "合约代码为空"); return; }
+        contract *c = find_contract(sym);
+        if (!c) { fail(s, -1, "合约代码不存在"); return; }
+        if (strcmp(rget(&s->req, 1718), "1") && held(account, sym, !strcmp(rget(&s->req, 683), "1") ? "2" : "1") < qty) { fail(s, -1, "可平仓数量不足"); return; }
         rec o = s->req;
         rset(&o, 719, sym);
         rseti(&o, 681, next_order++);
@@ -208,7 +334,7 @@ static void run(session *s)
         rec *stored = &orders[norders - 1];
         addrow(s, stored);
         enqueue(SUB_ORDER, stored);
-        if (!strcmp(rget(stored, 1681), "2")) fill(stored);
+        if (!strcmp(rget(stored, 1681), "2")) fill(stored, a, c);
         return;
     }
     case 16153: case 16117: {
@@ -232,18 +358,17 @@ static void run(session *s)
         for (int i = 0; i < ntrades; i++) if (!strcmp(rget(&trades[i], 605), account)) addrow(s, &trades[i]);
         return;
     case 16154:
+        positions(s, account, !strcmp(rget(&s->req, 739), "1"));
         return;
-    case 16203: {
-        const char *c[][3] = {{"IF2612", "沪深300股指2612", "ZJ"}, {"rb2612", "螺纹钢2612", "SQ"}, {"m2612", "豆粕2612", "DL"}};
-        for (int i = 0; i < 3; i++) {
+    case 16203:
+        for (int i = 0; i < NCONTRACTS; i++) {
             rec r = {0};
-            rset(&r, 719, c[i][0]); rset(&r, 722, c[i][1]); rset(&r, 599, c[i][2]);
-            rset(&r, 590, "2099.12.31"); rseti(&r, 1752, i == 0 ? 300 : 10); rsetd(&r, 594, i == 0 ? 0.2 : 1);
+            rset(&r, 719, contracts[i].symbol); rset(&r, 722, contracts[i].name); rset(&r, 599, contracts[i].exch);
+            rset(&r, 590, "2099.12.31"); rseti(&r, 1752, contracts[i].mult); rsetd(&r, 594, contracts[i].tick);
             rseti(&r, 686, 100); rseti(&r, 1755, 1); rset(&r, 9020, "F");
             addrow(s, &r);
         }
         return;
-    }
     default: {
         char m[64]; snprintf(m, sizeof m, "功能%d不支持", s->func); fail(s, -1, m);
     }
@@ -414,6 +539,8 @@ int FixStub_FeedQuote(const char *fields)
         if (eq) { *eq = 0; rset(&r, atoi(f), eq + 1); }
     }
     pthread_mutex_lock(&mu);
+    contract *c = find_contract(rget(&r, 719));
+    if (c && *rget(&r, 729)) c->last = atof(rget(&r, 729));
     enqueue(SUB_QUOTE, &r);
     pthread_mutex_unlock(&mu);
     return 1;

@@ -4,21 +4,29 @@
 // (an account's first login opens it with that password; a later one with another password is
 // refused), 338401 login log, 620001 subscriptions (issue types 33101 order/fill reports,
 // 33118 trading status, 33110 exercise reports), 338300 fund, 338301 orders, 338302 trades,
-// 338303/338307 positions (none held), 338204 order, 338217 cancel. A market order (entrust_prop
-// F1) fills at once at its price; a limit order rests until cancelled. Each order change and
-// fill is pushed (620003) to the account's 33101 subscribers in the order it happened. Errors come
-// back as a row with error_no and error_info, as the counter does; other function numbers too.
+// 338303 positions, 338307 position details, 338204 order, 338217 cancel. It trades the futures
+// it lists (an unknown code or a close beyond the position held is refused). A market order
+// (entrust_prop F1) fills at once at its price; a limit order rests until cancelled. The account's
+// book (stubs/Shared/CounterBook.cs) keeps its positions and funds from its fills (margin 10% of
+// the open value, fees 0.01% of it, close profit); position profit is taken at the last price,
+// which each fill and each quote fed to UfxQuoteBoard moves. Each order change and fill is pushed
+// (620003) to the account's 33101 subscribers in the order it happened. Errors come back as a row
+// with error_no and error_info, as the counter does; other function numbers too.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using StandIn;
 
 namespace hundsun.t2sdk
 {
     internal class UfxCounter
     {
         private const int IssueExecReport = 33101;
+        private const double MarginRate = 0.1, FeeRate = 0.0001;
+        private static readonly Dictionary<string, int> Multiples = new Dictionary<string, int> { ["rb2610"] = 10, ["rb2612"] = 10, ["m2609"] = 10, ["IF2612"] = 300 };
+        private static readonly ConcurrentDictionary<string, double> LastPrices = new ConcurrentDictionary<string, double>();
         private static readonly ConcurrentDictionary<string, UfxCounter> Counters = new ConcurrentDictionary<string, UfxCounter>();
 
         private readonly object _lock = new object();
@@ -26,6 +34,7 @@ namespace hundsun.t2sdk
         private readonly Dictionary<string, string> _tokens = new Dictionary<string, string>();
         private readonly List<Dictionary<string, object>> _orders = new List<Dictionary<string, object>>();
         private readonly List<Dictionary<string, object>> _trades = new List<Dictionary<string, object>>();
+        private readonly Dictionary<string, CounterBook> _books = new Dictionary<string, CounterBook>();
         private readonly List<Tuple<CT2Connection, int, string>> _subscriptions = new List<Tuple<CT2Connection, int, string>>();
         private readonly BlockingCollection<Tuple<string, string, sbyte>> _pushes = new BlockingCollection<Tuple<string, string, sbyte>>();
         private int _lastOrder;
@@ -97,17 +106,27 @@ namespace hundsun.t2sdk
             switch (function)
             {
                 case 338401:
-                case 338303:
-                case 338307:
                     return none;
+                case 338303:
+                    return Positions(account);
+                case 338307:
+                    return CounterBook.Of(_books, account).Lots.Where(l => l.Volume > 0).Select(l => new Dictionary<string, object>
+                    {
+                        ["fund_account"] = account, ["futu_exch_type"] = l.Exchange, ["futu_code"] = l.Instrument, ["business_id"] = l.TradeID,
+                        ["entrust_bs"] = l.Long ? "1" : "2", ["hedge_type"] = "2", ["current_amount"] = l.Volume + l.Closed, ["drop_amount"] = l.Closed,
+                        ["futu_open_price"] = l.Price, ["hold_margin"] = l.Margin, ["open_date"] = l.OpenDate, ["arbithold_id"] = string.Empty,
+                    }).ToList();
                 case 338300:
-                    var frozen = _orders.Where(o => Mine(o, account) && Str(o, "entrust_status") == "0")
-                        .Sum(o => Num(o, "futu_entrust_price") * Num(o, "entrust_amount") * 0.1);
+                    var book = CounterBook.Of(_books, account);
+                    var frozen = Resting(account).Where(o => Str(o, "futures_direction") == "1")
+                        .Sum(o => Num(o, "futu_entrust_price") * Num(o, "entrust_amount") * Multiples[Str(o, "futu_code")] * MarginRate);
+                    var available = book.Available(Last, frozen);
                     return One(new Dictionary<string, object>
                     {
-                        ["fund_account"] = account, ["money_type"] = "0", ["begin_equity_balance"] = 1000000.0,
-                        ["equity_balance"] = 1000000.0, ["enable_balance"] = 1000000.0 - frozen,
-                        ["fetch_balance"] = 1000000.0 - frozen, ["pre_entrust_balance"] = frozen,
+                        ["fund_account"] = account, ["money_type"] = "0", ["begin_equity_balance"] = book.Deposit,
+                        ["equity_balance"] = book.Balance(Last), ["enable_balance"] = available, ["fetch_balance"] = Math.Max(0, available),
+                        ["pre_entrust_balance"] = frozen, ["hold_margin"] = book.Margin, ["business_fare"] = book.Fees,
+                        ["drop_income"] = book.CloseProfit, ["hold_income"] = book.PositionProfit(Last),
                     });
                 case 338301:
                     return _orders.Where(o => Mine(o, account)).Select(o => new Dictionary<string, object>(o)).ToList();
@@ -119,6 +138,34 @@ namespace hundsun.t2sdk
                     return Cancel(req, account);
             }
             return Error(-1, "功能号" + function + "不支持");
+        }
+
+        /// <summary>Moves the instrument's last price, for the futures the counters list.</summary>
+        internal static void Move(string code, double price)
+        {
+            if (code != null && Multiples.ContainsKey(code))
+                LastPrices[code] = price;
+        }
+
+        private static double Last(string code) { return LastPrices[code]; }
+
+        private IEnumerable<Dictionary<string, object>> Resting(string account) { return _orders.Where(o => Mine(o, account) && Str(o, "entrust_status") == "0"); }
+
+        private List<Dictionary<string, object>> Positions(string account)
+        {
+            return CounterBook.Of(_books, account).Holdings(Last).Select(h =>
+            {
+                // Resting closes freeze the volume they close: a sell closes the long side.
+                var frozen = (int)Resting(account).Where(o => Str(o, "futu_code") == h.Instrument && Str(o, "futures_direction") != "1"
+                    && (Str(o, "entrust_bs") == "2") == h.Long).Sum(o => Num(o, "entrust_amount"));
+                return new Dictionary<string, object>
+                {
+                    ["fund_account"] = account, ["futu_exch_type"] = h.Exchange, ["futu_code"] = h.Instrument, ["entrust_bs"] = h.Long ? "1" : "2",
+                    ["hedge_type"] = "2", ["real_amount"] = h.Volume, ["enable_amount"] = h.Volume - frozen, ["real_current_amount"] = h.Today,
+                    ["real_enable_amount"] = Math.Max(0, h.Today - frozen), ["average_price"] = h.AveragePrice, ["average_hold_price"] = h.AveragePrice,
+                    ["hold_margin"] = h.Margin, ["hold_income"] = h.Profit, ["hold_income_float"] = h.Profit,
+                };
+            }).ToList();
         }
 
         private List<Dictionary<string, object>> Login(Dictionary<string, object> req)
@@ -159,6 +206,10 @@ namespace hundsun.t2sdk
                 return Error(-1, "委托数量错误");
             if (code.Length == 0)
                 return Error(-1, "合约代码为空");
+            if (!Multiples.ContainsKey(code))
+                return Error(-1, "合约代码不存在");
+            if (Str(req, "futures_direction") != "1" && CounterBook.Of(_books, account).Held(code, Str(req, "entrust_bs") == "2") < amount)
+                return Error(-1, "可平仓数量不足");
             var now = DateTime.Now;
             var order = new Dictionary<string, object>
             {
@@ -191,6 +242,15 @@ namespace hundsun.t2sdk
                 ["business_time"] = now.ToString("HHmmss"), ["init_date"] = now.ToString("yyyyMMdd"), ["business_fare"] = "0",
                 ["drop_income_float"] = "0", ["confirm_id"] = order["confirm_id"],
             };
+            var code = Str(order, "futu_code");
+            var price = Num(order, "futu_entrust_price");
+            var book = CounterBook.Of(_books, Str(order, "fund_account"));
+            double fees = book.Fees;
+            double profit = book.Fill(code, Str(order, "futu_exch_type"), Str(trade, "business_id"), Str(order, "entrust_bs") == "1",
+                Str(order, "futures_direction") == "1", (int)Num(order, "entrust_amount"), price, Multiples[code], MarginRate, FeeRate);
+            trade["business_fare"] = (book.Fees - fees).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+            trade["drop_income_float"] = profit.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+            Move(code, price);
             _trades.Add(trade);
             var f = new string[43];
             f[0] = Str(order, "entrust_no"); f[1] = Str(order, "fund_account"); f[2] = Str(order, "futu_exch_type");

@@ -2,7 +2,8 @@
 // in memory. It answers 338415 (the Fens quote address: ar_server, safe_level, comm_pwd, set by
 // UseFens), 620001 on issue type 33100 (subscribe the rows' futu_code) and 620002 (unsubscribe
 // them), and sends each quote fed to it (Feed) as a 620003 push on issue type 33100, whose QH
-// field holds the quote's fields joined by \x01, to the connections subscribed to its symbol.
+// field holds the quote's fields joined by \x01, to the connections subscribed to its symbol; the
+// quote's last price also moves the symbol's last price at the trading counters (UfxCounter).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -36,10 +37,13 @@ namespace hundsun.t2sdk
         }
 
         /// <summary>
-        /// Publishes a quote: fields[6] is its symbol; the fields are sent as the push's QH record.
+        /// Publishes a quote: fields[6] is its symbol, fields[12] its last price, which it moves at
+        /// the trading counters; the fields are sent as the push's QH record.
         /// </summary>
         public void Feed(string[] fields)
         {
+            if (double.TryParse(fields[12], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var last))
+                UfxCounter.Move(fields[6], last);
             _pushes.Add(Tuple.Create(fields[6], string.Join("\u0001", fields.Select(f => f ?? string.Empty))));
         }
 

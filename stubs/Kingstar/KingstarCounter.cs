@@ -1,16 +1,20 @@
 // Part of the Kingstar stand-in (the KSFT trading API wrapper, namespace KSFT): the Kingstar counter
 // behind a front address, kept in memory. An account's first login opens it with that password
-// and 1,000,000 of funds; a later login with another password is refused (error 3). It keeps the
+// and the starting deposit of its book (stubs/Shared/CounterBook.cs); a later login with another
+// password is refused (error 3). It keeps the
 // orders it is sent (OrderSysID numbered from 1): a market order fills at once at the
 // instrument's last price, a limit order fills at that price once its limit reaches it, and
 // otherwise rests until cancelled; a close beyond the position held is refused. It answers a
 // cancel of a resting order and refuses any other, and answers the account, position, order,
-// trade and instrument queries from what it holds (margin 10% of the open value). Order and
-// trade reports go to every trader logged in as the order's investor, in the order they happen.
+// trade and instrument queries from what it holds: the account's book keeps its positions and
+// funds from its fills (margin 10% of the open value, fees, close profit). The last prices are
+// the market's, moved by the ticks KingstarQuoteFront is fed. Order and trade reports go to every
+// trader logged in as the order's investor, in the order they happen.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using StandIn;
 
 namespace KSFT
 {
@@ -22,7 +26,7 @@ namespace KSFT
             public ThostFtdcRspInfoField Info = Ok();
         }
 
-        private const double Funds = 1000000, MarginRate = 0.1, FeeRate = 0.0001;
+        private const double MarginRate = 0.1, FeeRate = 0.0001;
         private static readonly ConcurrentDictionary<string, KingstarCounter> Counters = new ConcurrentDictionary<string, KingstarCounter>();
 
         private static readonly ThostFtdcInstrumentField[] InstrumentList =
@@ -38,6 +42,7 @@ namespace KSFT
         private readonly Dictionary<KSFTTraderAdapter, int> _sessions = new Dictionary<KSFTTraderAdapter, int>();
         private readonly List<ThostFtdcOrderField> _orders = new List<ThostFtdcOrderField>();
         private readonly List<ThostFtdcTradeField> _trades = new List<ThostFtdcTradeField>();
+        private readonly Dictionary<string, CounterBook> _books = new Dictionary<string, CounterBook>();
         private int _lastSession, _lastOrder, _lastTrade;
 
         public static KingstarCounter At(string front) { return Counters.GetOrAdd(front ?? string.Empty, _ => new KingstarCounter()); }
@@ -91,10 +96,18 @@ namespace KSFT
 
         private static int Multiple(string instrument) { return InstrumentList.First(i => i.InstrumentID == instrument).VolumeMultiple; }
 
-        private int Held(string investor, string instrument, char openSide)
+        /// <summary>Moves the instrument's last price to a tick's, for the instruments the counters list.</summary>
+        internal static void Move(string instrument, double price)
         {
-            return TradesOf(investor).Where(t => t.InstrumentID == instrument)
-                .Sum(t => t.OffsetFlag == "0" ? (t.Direction == openSide ? t.Volume : 0) : (t.Direction != openSide ? -t.Volume : 0));
+            lock (LastPrices)
+                if (instrument != null && LastPrices.ContainsKey(instrument))
+                    LastPrices[instrument] = price;
+        }
+
+        private static double Last(string instrument)
+        {
+            lock (LastPrices)
+                return LastPrices[instrument];
         }
 
         public ThostFtdcRspInfoField Insert(KSFTTraderAdapter trader, ThostFtdcInputOrderField field)
@@ -113,16 +126,14 @@ namespace KSFT
         {
             if (!_sessions.TryGetValue(trader, out var session))
                 return Error(1, "未登录");
-            if (!LastPrices.TryGetValue(field.InstrumentID ?? string.Empty, out var last))
+            if (!LastPrices.ContainsKey(field.InstrumentID ?? string.Empty))
                 return Error(16, "找不到合约");
+            double last = Last(field.InstrumentID);
             if (field.VolumeTotalOriginal <= 0)
                 return Error(15, "报单字段有误");
-            if (field.CombOffsetFlag != "0")
-            {
-                char openSide = field.Direction == '0' ? '1' : '0';
-                if (Held(trader.UserID, field.InstrumentID, openSide) < field.VolumeTotalOriginal)
-                    return Error(30, "平仓量超过持仓量");
-            }
+            var book = CounterBook.Of(_books, trader.UserID);
+            if (field.CombOffsetFlag != "0" && book.Held(field.InstrumentID, field.Direction != '0') < field.VolumeTotalOriginal)
+                return Error(30, "平仓量超过持仓量");
             var order = new ThostFtdcOrderField
             {
                 InvestorID = trader.UserID, InstrumentID = field.InstrumentID, ExchangeID = InstrumentList.First(i => i.InstrumentID == field.InstrumentID).ExchangeID,
@@ -144,6 +155,7 @@ namespace KSFT
                     HedgeFlag = order.CombHedgeFlag, Price = last, Volume = order.VolumeTotalOriginal, TradeDate = Today, TradeTime = Now,
                 };
                 _trades.Add(trade);
+                book.Fill(trade.InstrumentID, trade.ExchangeID, trade.TradeID, trade.Direction == '0', trade.OffsetFlag == "0", trade.Volume, last, Multiple(trade.InstrumentID), MarginRate, FeeRate);
                 order.VolumeTraded = order.VolumeTotalOriginal;
                 order.OrderStatus = '0';
                 order.StatusMsg = "全部成交";
@@ -196,48 +208,26 @@ namespace KSFT
 
         public Answer<ThostFtdcInvestorPositionField> Positions(KSFTTraderAdapter trader)
         {
-            return Rows(trader, () =>
+            return Rows(trader, () => CounterBook.Of(_books, trader.UserID).Holdings(Last).Select(h => new ThostFtdcInvestorPositionField
             {
-                var list = new List<ThostFtdcInvestorPositionField>();
-                foreach (var group in TradesOf(trader.UserID).GroupBy(t => t.InstrumentID))
-                {
-                    foreach (var side in new[] { '0', '1' })
-                    {
-                        var opens = group.Where(t => t.OffsetFlag == "0" && t.Direction == side).ToList();
-                        int held = Held(trader.UserID, group.Key, side);
-                        if (held <= 0)
-                            continue;
-                        double avg = opens.Sum(t => t.Price * t.Volume) / opens.Sum(t => t.Volume);
-                        double cost = avg * held * Multiple(group.Key);
-                        double profit = (LastPrices[group.Key] - avg) * held * Multiple(group.Key) * (side == '0' ? 1 : -1);
-                        list.Add(new ThostFtdcInvestorPositionField
-                        {
-                            InstrumentID = group.Key, ExchangeID = opens[0].ExchangeID, HedgeFlag = "1",
-                            PosiDirection = side == '0' ? '2' : '3',
-                            Position = held, TodayPosition = held, OpenCost = cost, PositionCost = cost, UseMargin = cost * MarginRate, PositionProfit = profit,
-                        });
-                    }
-                }
-                return list;
-            });
+                InstrumentID = h.Instrument, ExchangeID = h.Exchange, HedgeFlag = "1", PosiDirection = h.Long ? '2' : '3',
+                Position = h.Volume, TodayPosition = h.Today, OpenCost = h.Cost, PositionCost = h.Cost, UseMargin = h.Margin, PositionProfit = h.Profit,
+            }));
         }
 
         public Answer<ThostFtdcTradingAccountField> Account(KSFTTraderAdapter trader)
         {
             return Rows(trader, () =>
             {
-                var trades = TradesOf(trader.UserID).ToList();
-                double fee = trades.Sum(t => t.Price * t.Volume * Multiple(t.InstrumentID) * FeeRate);
-                double margin = Positions(trader).Rows.Sum(p => p.UseMargin);
+                var book = CounterBook.Of(_books, trader.UserID);
                 double frozen = _orders.Where(o => o.InvestorID == trader.UserID && o.OrderStatus == '3' && o.CombOffsetFlag == "0")
                     .Sum(o => o.LimitPrice * o.VolumeTotalOriginal * Multiple(o.InstrumentID) * MarginRate);
-                double balance = Funds - fee;
                 return new[]
                 {
                     new ThostFtdcTradingAccountField
                     {
-                        AccountID = trader.UserID, PreBalance = Funds, CurrMargin = margin, FrozenMargin = frozen, Commission = fee,
-                        Balance = balance, Available = balance - margin - frozen,
+                        AccountID = trader.UserID, PreBalance = book.Deposit, CurrMargin = book.Margin, FrozenMargin = frozen, Commission = book.Fees,
+                        CloseProfit = book.CloseProfit, PositionProfit = book.PositionProfit(Last), Balance = book.Balance(Last), Available = book.Available(Last, frozen),
                     },
                 };
             });

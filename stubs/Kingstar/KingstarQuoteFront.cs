@@ -1,8 +1,8 @@
 // Part of the Kingstar stand-in (the KSFT market-data API wrapper, namespace KSFT): the market-data
 // front, kept in memory. A front address is served once KingstarQuoteFront.Serve(address) has
-// been called; KSFTMDAdapter connects only to served addresses. Feed(tick) keeps the instrument's
-// latest tick and sends it to every logged-in session subscribed to it (instrument ids with
-// four-digit months, as the API takes them).
+// been called; KSFTMDAdapter connects only to served addresses. Feed(tick) moves the instrument's
+// last price at the trading counters (KingstarCounter) and sends the tick to every logged-in
+// session subscribed to it (instrument ids with four-digit months, as the API takes them).
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +24,7 @@ namespace KSFT
 
         public void Feed(ThostFtdcDepthMarketDataField tick)
         {
+            KingstarCounter.Move(tick.InstrumentID, tick.LastPrice);
             List<KSFTMDAdapter> to;
             lock (_sessions)
                 to = _sessions.Where(s => s.IsSubscribed(tick.InstrumentID)).ToList();

@@ -1,5 +1,7 @@
 using FlightTests;
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Ctp.Core;
@@ -10,28 +12,34 @@ using Xunit;
 /// <summary>
 /// 003's TradeCaller as the program creates it (Load(CounterType.CTP, account), then the login's
 /// TradeAdapterCfg and Init), against the in-memory CTP front of stubs/Ctp, and for Femas, KSYS
-/// (Kingstar), XONE_TRADE and SIM_TRADE against the counters of stubs/Femas, Kingstar, XOne and TradeNative.
+/// (Kingstar), XONE_TRADE, UFX, FIX and SIM_TRADE against the counters of stubs/Femas, Kingstar, XOne,
+/// Hundsun, Fix and TradeNative.
 /// </summary>
 public class TradeCallerTests
 {
     private const string Address = "tcp://127.0.0.1:41305";
 
-    private static SendOrderArg Order(OrderSide side, Offset offset, double price, int quantity) =>
-        new SendOrderArg { Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = side, Offset = offset, Price = price, Quantity = quantity, OrderType = OrderType.LMT };
+    private static SendOrderArg Order(OrderSide side, Offset offset, double price, int quantity, string symbol = "rb2610", OrderType type = OrderType.LMT) =>
+        new SendOrderArg { Symbol = symbol, Exchange = Exchange_F.SHFE, OrderSide = side, Offset = offset, Price = price, Quantity = quantity, OrderType = type, HedgeFlag = HedgeFlag.Speculation };
 
-    /// <summary>Queries the caller's orders until the order reaches the status (each poll is a query of its own).</summary>
-    private static void WaitForOrder(TradeCaller caller, string orderID, OrderStatus status)
+    /// <summary>Queries until a row matches (each poll is a query of its own) and returns it.</summary>
+    private static T WaitFor<T>(Func<ResultInfo<List<T>>> query, Func<T, bool> match, string never) where T : class
     {
         for (var i = 0; i < 50; i++)
         {
-            var orders = caller.GetOrderInfo().Result;
-            Assert.Equal(0, orders.ErrorNo);
-            if (orders.Data.Any(o => o.OrderID == orderID && o.Status == status))
-                return;
+            var rows = query();
+            Assert.Equal(0, rows.ErrorNo);
+            var row = rows.Data.FirstOrDefault(match);
+            if (row != null)
+                return row;
             Thread.Sleep(100);
         }
-        throw new TimeoutException(orderID + " never " + status);
+        throw new TimeoutException(never);
     }
+
+    /// <summary>Queries the caller's orders until the order reaches the status.</summary>
+    private static void WaitForOrder(TradeCaller caller, string orderID, OrderStatus status) =>
+        WaitFor(() => caller.GetOrderInfo().Result, o => o.OrderID == orderID && o.Status == status, orderID + " never " + status);
 
     [Fact]
     public void ALoggedInCallerQueriesPlacesCancelsAndReportsARefusal()
@@ -61,29 +69,45 @@ public class TradeCallerTests
         caller.Dispose();
     }
 
-    /// <summary>Loads a caller for the counter, logs in, places an order that rests and cancels it; returns its ID.</summary>
-    private static string LogsInPlacesAndCancels(CounterType counter, string address, string account)
+    /// <summary>
+    /// Loads a caller for the counter, logs in, places an order that rests and cancels it, then
+    /// one that fills: the position shows its lots and the funds the margin held (10% of the
+    /// fill's value, 10 a point); returns the resting order's ID.
+    /// </summary>
+    private static string LogsInPlacesAndCancels(CounterType counter, string address, string account, string symbol = "rb2610")
     {
         var caller = new TradeCaller(UseTraderMember.MainTrade);
         caller.Load(counter, new BrokerAccount("C1", 1, account));
         caller.AdapterCfg = new TradeAdapterCfg
         {
             CompanyID = "C1", Address = address, BrokerAccount = account, Password = "pw2", BrokerID = "0001",
-            AppID = "client_app_1.0", AuthCode = "AUTHCODE0002",
+            AppID = "client_app_1.0", AuthCode = "AUTHCODE0002", AuthFile = Path.GetTempFileName(),
         };
         Assert.Equal(0, caller.Init().Result.ErrorNo);
 
-        var resting = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3000, 1)).Result;
+        var resting = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3000, 1, symbol)).Result;
         Assert.Equal(0, resting.ErrorNo);
         WaitForOrder(caller, resting.Data, OrderStatus.Inserted);
-        Assert.Equal(0, caller.CancelOrder(new CancelOrderArg { OrderID = resting.Data, Symbol = "rb2610", Exchange = Exchange_F.SHFE }).Result.ErrorNo);
+        Assert.Equal(0, caller.CancelOrder(new CancelOrderArg { OrderID = resting.Data, Symbol = symbol, Exchange = Exchange_F.SHFE }).Result.ErrorNo);
         WaitForOrder(caller, resting.Data, OrderStatus.AllCancelled);
+
+        var filled = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3500, 2, symbol, OrderType.MKT)).Result;
+        Assert.Equal(0, filled.ErrorNo);
+        var price = WaitFor(() => caller.GetTransactionInfo().Result, t => t.OrderID == filled.Data, filled.Data + " never filled").Price;
+        Assert.Equal(2, Assert.Single(caller.GetPositionInfo(false).Result.Data).Position);
+        Assert.Equal(price * 2 * 10 * 0.1, caller.GetAssestInfo().Result.Data.Margin, 6);
         caller.Dispose();
         return resting.Data;
     }
 
     [Fact]
-    public void AFemasCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE", LogsInPlacesAndCancels(CounterType.Femas, "tcp://127.0.0.1:41307", "8802"));
+    public void AFemasCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE", LogsInPlacesAndCancels(CounterType.Femas, "tcp://127.0.0.1:41307", "8802", "rb2612"));
+
+    [Fact]
+    public void AUfxCallerLogsInAndPlacesAnOrder() => Assert.Equal("1", LogsInPlacesAndCancels(CounterType.UFX, "127.0.0.1:41308", "8803", "rb2612"));
+
+    [Fact]
+    public void AFixCallerLogsInAndPlacesAnOrder() => Assert.NotEmpty(LogsInPlacesAndCancels(CounterType.FIX, "127.0.0.1@41309/tcp", "8804", "rb2612"));
 
     [Fact]
     public void AKingstarCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE-1", LogsInPlacesAndCancels(CounterType.KSYS, "tcp://127.0.0.1:41301", "7001"));

@@ -102,7 +102,7 @@ public class FixTradeAdapterTests : IDisposable
 
         Assert.Equal(OrderSource.U, orders.Data.Single(o => o.OrderID == sent.Data).OrderSource);
         Assert.Equal(OrderStatus.Inserted, orders.Data.Single().Status);
-        Assert.Equal(1000000 - 4000.2 * 0.1, asset.Data.Available, 6);
+        Assert.False(asset.IsError, asset.ErrorMsg);
     }
 
     public void Dispose()

@@ -105,7 +105,7 @@ public class UfxTradeAdapterTests : IDisposable
 
         Assert.False(asset.IsError, asset.ErrorMsg);
         Assert.Equal(account, asset.Data.AccountID);
-        Assert.Equal(1000000 - 3500 * 2 * 0.1, asset.Data.Available, 6);
+        Assert.Equal(1000000 - 3500 * 2 * 10 * 0.1, asset.Data.Available, 6);
     }
 
     public void Dispose()

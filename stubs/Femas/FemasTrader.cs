@@ -239,20 +239,20 @@ namespace Femas
             return Request(c => Rows(c.Confirm(this, field.InvestorID, false), OnRspQrySettlementInfoConfirm, requestID));
         }
 
+        public int ReqQryInvestorPosition(UstpFtdcQryInvestorPositionField field, int requestID) { return Request(c => Rows(c.Positions(this, field.InvestorID), OnRspQryInvestorPosition, requestID)); }
+
+        public int ReqQryInvestorPositionDetail(UstpFtdcReqQryInvestorPositionDetailField field, int requestID) { return Request(c => Rows(c.PositionDetails(this, field.InvestorID), OnRspQryInvestorPositionDetail, requestID)); }
+
+        public int ReqQryInvestorMargin(UstpFtdcQryInvestorMarginField field, int requestID) { return Request(c => Rows(c.MarginRates(this, field.InvestorID, field.InstrumentID), OnRspQryInvestorMargin, requestID)); }
+
+        public int ReqQryInvestorFee(UstpFtdcQryInvestorFeeField field, int requestID) { return Request(c => Rows(c.FeeRates(this, field.InvestorID, field.InstrumentID), OnRspQryInvestorFee, requestID)); }
+
         // Queries the in-memory counter holds nothing for: answered with no rows.
         public int ReqQryUserInvestor(UstpFtdcQryUserInvestorField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcRspUserInvestorField>(this), OnRspQryUserInvestor, requestID)); }
 
         public int ReqQuerySettlementInfo(UstpFtdcSettlementQryReqField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcSettlementRspField>(this), OnRspQuerySettlementInfo, requestID)); }
 
-        public int ReqQryInvestorPosition(UstpFtdcQryInvestorPositionField field, int requestID) { return Request(c => Rows(c.Positions(this, field.InvestorID), OnRspQryInvestorPosition, requestID)); }
-
-        public int ReqQryInvestorPositionDetail(UstpFtdcReqQryInvestorPositionDetailField field, int requestID) { return Request(c => Rows(c.PositionDetails(this, field.InvestorID), OnRspQryInvestorPositionDetail, requestID)); }
-
         public int ReqQryInvestorPositionCombDetail(UstpFtdcReqQryInvestorPositionCombDetailField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcRspQryInvestorPositionCombDetailField>(this), OnRspQryInvestorPositionCombDetail, requestID)); }
-
-        public int ReqQryInvestorMargin(UstpFtdcQryInvestorMarginField field, int requestID) { return Request(c => Rows(c.MarginRates(this, field.InvestorID, field.InstrumentID), OnRspQryInvestorMargin, requestID)); }
-
-        public int ReqQryInvestorFee(UstpFtdcQryInvestorFeeField field, int requestID) { return Request(c => Rows(c.FeeRates(this, field.InvestorID, field.InstrumentID), OnRspQryInvestorFee, requestID)); }
 
         public int ReqQueryTransferSeria(UstpFtdcTransferSerialFieldReqField field, int requestID) { return Request(c => Rows(c.Nothing<UstpFtdcTransferSerialFieldRspField>(this), OnRspQueryTransferSeriaOffset, requestID)); }
 

@@ -1,6 +1,7 @@
 using Flight.Base;
 using Privotec.Util;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq.Expressions;
 using System.Text.RegularExpressions;
@@ -12,7 +13,9 @@ namespace Flight.Sdk
     /// The trading settings kept in users\setting.xml: one element under the root per key
     /// ("Basic-SoundNotify", "OverPrice-Future-BasicPrice", ...), its text the value. A key that
     /// names a product ("-Future-" or "-Option-", ConfigureKeys.CurrentProduct) is read and written
-    /// for the product class the caller gives.
+    /// for the product class the caller gives. The keys the trade settings hold (those
+    /// TradeSettingConfigPersister moves there from this file) are read and written through
+    /// AppService.ConfigAccessor instead, so a page and the order path share one value.
     /// </summary>
     public class SettingManager
     {
@@ -41,6 +44,12 @@ namespace Flight.Sdk
         {
             lock (_lock)
             {
+                var setting = TradeSetting(k);
+                if (setting != null)
+                {
+                    var value = Jalsavan.Sdk.AppService.ConfigAccessor.GetProperty(setting);
+                    return value is bool flag ? (flag ? "true" : "false") : value?.ToString() ?? defaultValue;
+                }
                 if (isReload)
                 {
                     _doc = null;
@@ -59,6 +68,14 @@ namespace Flight.Sdk
 
         public void SetValue(string key, string value)
         {
+            var setting = TradeSetting(key);
+            if (setting != null)
+            {
+                var type = ((MemberExpression)((UnaryExpression)setting.Body).Operand).Type;
+                Jalsavan.Sdk.AppService.ConfigAccessor.SetProperty(setting, type == typeof(bool) ? string.Equals(value, "true", StringComparison.OrdinalIgnoreCase)
+                    : type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
+                return;
+            }
             lock (_lock)
             {
                 var doc = Document();
@@ -154,6 +171,88 @@ namespace Flight.Sdk
             var points = new Dictionary<string, string>();
             Jalsavan.Sdk.AppService.ConfigAccessor.GetProperty(VarietyPointList(key))?.FindAll(r => r.Exchange == market).ForEach(r => points[r.Variety] = r.Value);
             return points;
+        }
+
+        /// <summary>
+        /// The keys of TradeSettings.Common, as TradeSettingConfigPersister.LoadCommonSettings
+        /// names them.
+        /// </summary>
+        private static readonly Dictionary<string, string> CommonSettingKeys = new Dictionary<string, string>
+        {
+            ["Basic-SoundNotify"] = nameof(CommonTradeSettings.SoundNotify), ["Basic-SoundType"] = nameof(CommonTradeSettings.SoundType),
+            ["Basic-OrderWinPosition"] = nameof(CommonTradeSettings.OrderWinPosition), ["Basic-LinkCode"] = nameof(CommonTradeSettings.LinkCode),
+            ["Basic-DoubleCllickOp"] = nameof(CommonTradeSettings.DoubleCllickOp), ["Basic-SuccessWindowTip"] = nameof(CommonTradeSettings.SuccessWindowTip),
+            ["Basic-ClickMaxNum"] = nameof(CommonTradeSettings.ClickMaxNum), ["Basic-PlaceAnOrder"] = nameof(CommonTradeSettings.PlaceAnOrder),
+            ["Basic-PositionDissection"] = nameof(CommonTradeSettings.PositionDissection), ["Basic-BigOrderSplit"] = nameof(CommonTradeSettings.BigOrderSplit),
+            ["Basic-AutoOpenClose"] = nameof(CommonTradeSettings.AutoOpenClose), ["Basic-AutoCancelOrder"] = nameof(CommonTradeSettings.AutoCancelOrder),
+            ["Basic-SwitchTradeWarn"] = nameof(CommonTradeSettings.SwitchTradeWarn), ["Basic-MarketEquity"] = nameof(CommonTradeSettings.MarketEquity),
+            ["Security-AutoComfirmSettlement"] = nameof(CommonTradeSettings.SecurityAutoComfirmSettlement), ["Security-TipRiskRate"] = nameof(CommonTradeSettings.SecurityTipRiskRate),
+            ["Security-RiskRateLimit"] = nameof(CommonTradeSettings.SecurityRiskRateLimit), ["LoginAccountID"] = nameof(CommonTradeSettings.LoginAccountID),
+            ["SecuritySearchLock"] = nameof(CommonTradeSettings.SecuritySearchLock), ["MainSmartTradeStatus"] = nameof(CommonTradeSettings.MainSmartTradeStatus),
+            ["AutoStopTipShowTitleBar"] = nameof(CommonTradeSettings.AutoStopTipShowTitleBar), ["OverPriceTip"] = nameof(CommonTradeSettings.OverPriceTip),
+            ["CondiOrderSigned"] = nameof(CommonTradeSettings.CondiOrderSigned), ["SmartTrade-Agreement"] = nameof(CommonTradeSettings.SmartTradeAgreement),
+            ["Stop-CloseWindowWhenInsertOrder"] = nameof(CommonTradeSettings.StopCloseWindowWhenInsertOrder),
+            ["Stop-LossWindowDefaultStopStrategy"] = nameof(CommonTradeSettings.StopLossWindowDefaultStopStrategy),
+            ["AutoStopTipShowSettingPage"] = nameof(CommonTradeSettings.AutoStopTipShowSettingPage), ["FuturesRedPointShow"] = nameof(CommonTradeSettings.FuturesRedPointShow),
+            ["FuturesStopOrderRedPointShow"] = nameof(CommonTradeSettings.FuturesStopOrderRedPointShow),
+            ["Strategy-Grid-StopConfirm"] = nameof(CommonTradeSettings.GridStrategyStopNeedConfirm), ["Strategy-Grid-AutoClosePosition"] = nameof(CommonTradeSettings.GridStrategyAutoClosePosition),
+            ["Strategy-Grid-CloseOrderType"] = nameof(CommonTradeSettings.GridStrategyCloseOrderType), ["Strategy-Grid-TestDate"] = nameof(CommonTradeSettings.GridStrategyLastTestDate),
+            ["Strategy-Grid-OrderLine"] = nameof(CommonTradeSettings.GridStrategyShowOrderLine), ["Strategy-Grid-PosLine"] = nameof(CommonTradeSettings.GridStrategyShowPositionLine),
+            ["Strategy-Running"] = nameof(CommonTradeSettings.StrategyRunningState), ["LastSymbol"] = nameof(CommonTradeSettings.LastSymbolBeforeExit),
+            ["SimulateMath-New"] = nameof(CommonTradeSettings.NewSimulateMath), ["StockOptionSecuritySearchLock"] = nameof(CommonTradeSettings.StockOptionSecuritySearchLock),
+            ["StockSecuritySearchLock"] = nameof(CommonTradeSettings.StockSecuritySearchLock),
+        };
+
+        /// <summary>
+        /// The keys of a product's settings, as TradeSettingConfigPersister.LoadProductSettings names
+        /// them, without their product ("Basic-DefaultOrderPrice" for "Basic-Future-DefaultOrderPrice").
+        /// An element whose "value" attribute is a switch (MoneyPercent, PriceLimit) stands for it.
+        /// </summary>
+        private static readonly Dictionary<string, string> ProductSettingKeys = new Dictionary<string, string>
+        {
+            ["Basic-DefaultOrderPrice"] = nameof(ProductTradeSettings.DefaultOrderPrice), ["Basic-DefaultCloseOrderPrice"] = nameof(ProductTradeSettings.DefaultCloseOrderPrice),
+            ["Basic-Order-Confirm"] = nameof(ProductTradeSettings.OrderConfirm), ["Basic-BackHand-Confirm"] = nameof(ProductTradeSettings.BackHandConfirm),
+            ["Basic-ModifyPrice-Confirm"] = nameof(ProductTradeSettings.ModifyPriceConfirm), ["Basic-CloseAvailable-Confirm"] = nameof(ProductTradeSettings.CloseAvailableConfirm),
+            ["Basic-Cancel-Confirm"] = nameof(ProductTradeSettings.CancelConfirm), ["Basic-PointPositionListNum"] = nameof(ProductTradeSettings.PointPositionListNum),
+            ["Basic-BackhandOrderType"] = nameof(ProductTradeSettings.BackhandOrderType), ["Basic-RatioPingCang"] = nameof(ProductTradeSettings.RatioPingCang),
+            ["Basic-AccountClearOrderType"] = nameof(ProductTradeSettings.AccountClearOrderType), ["Basic-FirstTypeList"] = nameof(ProductTradeSettings.FirstTypeList),
+            ["Basic-ThreeKey-DoubleClickFastClose"] = nameof(ProductTradeSettings.ThreeKeyDoubleClickFastClose), ["Basic-LockOrderType"] = nameof(ProductTradeSettings.LockOrderType),
+            ["DefaultLots-MoneyPercent"] = nameof(ProductTradeSettings.MoneyPercentEnabled), ["DefaultLots-LotsMultiple"] = nameof(ProductTradeSettings.LotsMultiple),
+            ["DefaultLots-LotsPercent"] = nameof(ProductTradeSettings.LotsPercent), ["DefaultLots-LotsType"] = nameof(ProductTradeSettings.LotsType),
+            ["DefaultLots-Global-Point"] = nameof(ProductTradeSettings.GlobalPointsLots), ["OverPrice-BasicPrice"] = nameof(ProductTradeSettings.OverPriceBasicPrice),
+            ["FollowPrice-FollowPriceTriggeringConditions"] = nameof(ProductTradeSettings.FollowPriceTriggeringConditions),
+            ["FollowPrice-FollowingPrice"] = nameof(ProductTradeSettings.FollowingPrice), ["FollowPrice-StopFollowPriceStep"] = nameof(ProductTradeSettings.StopFollowPriceStep),
+            ["Stop-BasePrice"] = nameof(ProductTradeSettings.StopBasePrice), ["Stop-OrderPriceType"] = nameof(ProductTradeSettings.StopOrderPriceType),
+            ["Stop-OrderPriceType-Profit"] = nameof(ProductTradeSettings.StopProfitPriceType), ["Stop-AutoWhenOpen"] = nameof(ProductTradeSettings.StopAutoWhenOpen),
+            ["Stop-ShowCreateStopWin"] = nameof(ProductTradeSettings.ShowCreateStopWin), ["Stop-ShowMotifyStopWin"] = nameof(ProductTradeSettings.ShowMotifyStopWin),
+            ["Stop-DragCostStop"] = nameof(ProductTradeSettings.DragCostStop), ["Stop-ValidCount"] = nameof(ProductTradeSettings.StopValidCount),
+            ["Stop-DefaultStrategy"] = nameof(ProductTradeSettings.StopDefaultStrategy), ["Condi-DefaultOrderType"] = nameof(ProductTradeSettings.CondiDefaultOrderType),
+            ["Condi-Expire"] = nameof(ProductTradeSettings.CondiExpire), ["Condi-PriceLimit"] = nameof(ProductTradeSettings.CondiPriceLimitEnabled),
+        };
+
+        /// <summary>
+        /// The trade setting the key names (a product's key names that product's settings), or null
+        /// for a key kept in this file.
+        /// </summary>
+        private static Expression<Func<TradeSettings, object>> TradeSetting(string key)
+        {
+            var product = Regex.Match(key, "^([^-]+)-(Future|Option)-(.+)$");
+            var settings = Expression.Parameter(typeof(TradeSettings), "s");
+            Expression owner;
+            string name;
+            if (product.Success && ProductSettingKeys.TryGetValue(product.Groups[1].Value + "-" + product.Groups[3].Value, out name))
+            {
+                owner = Expression.Property(settings, product.Groups[2].Value == "Option" ? nameof(TradeSettings.Option) : nameof(TradeSettings.Futures));
+            }
+            else if (CommonSettingKeys.TryGetValue(key, out name))
+            {
+                owner = Expression.Property(settings, nameof(TradeSettings.Common));
+            }
+            else
+            {
+                return null;
+            }
+            return Expression.Lambda<Func<TradeSettings, object>>(Expression.Convert(Expression.Property(owner, name), typeof(object)), settings);
         }
 
         /// <summary>

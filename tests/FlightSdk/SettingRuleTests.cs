@@ -1,32 +1,55 @@
+using System.Threading;
 using Flight.Base;
 using Flight.Sdk;
+using Jalsavan.Sdk;
+using Tests.Jalsavan;
 using Xunit;
 
 namespace FlightSdkTests
 {
     /// <summary>
-    /// The order price type a trading screen takes from the saved setting
-    /// (SettingHelpers.GetPriceOrderType over SettingManager's users\setting.xml), per product.
+    /// A trade setting saved by a settings page is the one the order path reads, whichever of
+    /// SettingManager and ConfigAccessor each side goes through: the over-price page saves its base
+    /// price through ConfigAccessor and an order takes its price type from it through SettingManager
+    /// (SettingHelpers.GetPriceOrderType), per product; the basic page saves the default order price
+    /// and its switches through SettingManager and the order board reads them through ConfigAccessor.
     /// </summary>
+    [Collection(AppServiceStart.Name)]
     public class SettingRuleTests
     {
         [Fact]
-        public void SavedPriceTextGivesTheOrderTypeOfItsProduct()
+        public void ASettingSavedByAPageIsTheOneTheOrderPathReads()
         {
-            ConfigureKeys.SetBasicSettingssProduct(ProductClass.Futures);
-            string key = ConfigureKeys.BasicPrice;
-            SettingManager.Instance.SetValue(key, "排队价", ProductClass.Futures);
-            SettingManager.Instance.SetValue(key, "超价", ProductClass.Options);
+            var accessor = AppService.ConfigAccessor;
+            string key = ConfigureKeys.BasicPrice.GetProductKey(ProductClass.Futures);
+            string futuresBase = accessor.GetTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Futures);
+            string optionBase = accessor.GetTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Options);
+            string orderPrice = accessor.GetTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures);
+            bool closeConfirm = accessor.GetTradeSettingProperty(s => s.CloseAvailableConfirm, ProductClass.Futures);
+            try
+            {
+                accessor.SetTradeSettingProperty(s => s.OverPriceBasicPrice, "排队价", ProductClass.Futures);
+                accessor.SetTradeSettingProperty(s => s.OverPriceBasicPrice, "超价", ProductClass.Options);
+                // The window process's accessor takes the change when the data process's notice comes.
+                Assert.True(SpinWait.SpinUntil(() => SettingHelpers.GetPriceOrderType(key, ProductClass.Options) == OrderType.OVER, 5000));
+                Assert.Equal(OrderType.LINE, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
+                // Text the rule does not know falls back to the opponent-price limit order.
+                SettingManager.Instance.SetValue(key, "阶梯价", ProductClass.Futures);
+                Assert.Equal(OrderType.CPT, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
 
-            Assert.Equal(OrderType.LINE, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
-            Assert.Equal(OrderType.OVER, SettingHelpers.GetPriceOrderType(key, ProductClass.Options));
-
-            // 对价 and text the rule does not know both fall back to the opponent-price limit order.
-            SettingManager.Instance.SetValue(key, "对价", ProductClass.Futures);
-            Assert.Equal(OrderType.CPT, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
-            SettingManager.Instance.SetValue(key, "阶梯价", ProductClass.Futures);
-            Assert.Equal(OrderType.CPT, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
-            Assert.Equal("阶梯价", SettingManager.Instance.GetValue(key.Replace("-Option-", "-Future-"), "", true));
+                SettingManager.Instance.SetValue(ConfigureKeys.GetDefaultOrderPrice(ProductClass.Futures), "市价", ProductClass.Futures);
+                SettingManager.Instance.SetValue(ConfigureKeys.CloseAvailableConfirm, "false", ProductClass.Futures);
+                Assert.Equal("市价", accessor.GetTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures));
+                Assert.False(accessor.GetTradeSettingProperty(s => s.CloseAvailableConfirm, ProductClass.Futures));
+                Assert.Equal("false", SettingManager.Instance.GetValue(ConfigureKeys.CloseAvailableConfirm, ProductClass.Futures));
+            }
+            finally
+            {
+                accessor.SetTradeSettingProperty(s => s.OverPriceBasicPrice, futuresBase, ProductClass.Futures);
+                accessor.SetTradeSettingProperty(s => s.OverPriceBasicPrice, optionBase, ProductClass.Options);
+                accessor.SetTradeSettingProperty(s => s.DefaultOrderPrice, orderPrice, ProductClass.Futures);
+                accessor.SetTradeSettingProperty(s => s.CloseAvailableConfirm, closeConfirm, ProductClass.Futures);
+            }
         }
     }
 }

@@ -8,7 +8,8 @@ namespace Privotec.CompositeControl.SystemSetting
 {
     /// <summary>
     /// The system settings window, one at a time. It holds the settings the commit's callers open
-    /// it for: the trade lock (switched through ITradeLockManagerService).
+    /// it for: the trade lock (switched through ITradeLockManagerService), its switch and idle
+    /// minutes saved as TradeLockSetting.
     /// </summary>
     public class SystemSettingWindow
     {
@@ -53,12 +54,16 @@ namespace Privotec.CompositeControl.SystemSetting
         private UIElement MakeContent()
         {
             var service = AppService.GetService<ITradeLockManagerService>();
-            tradeLockBox = new CheckBox { Content = "开启交易锁", IsChecked = service?.IsLock == true, Margin = new Thickness(0, 8, 0, 0) };
-            tradeLockBox.Checked += (s, e) => service?.TradeLockStatusChange(true);
-            tradeLockBox.Unchecked += (s, e) => service?.TradeLockStatusChange(false);
+            tradeLockBox = new CheckBox { Content = "开启交易锁", IsChecked = TradeLockSetting.IsOn, Margin = new Thickness(0, 8, 0, 0) };
+            var minutesBox = new TextBox { Text = TradeLockSetting.Minutes ?? string.Empty, Width = 60, Margin = new Thickness(0, 8, 0, 0) };
+            tradeLockBox.Checked += (s, e) => { TradeLockSetting.Save(true, minutesBox.Text); service?.TradeLockStatusChange(true); };
+            tradeLockBox.Unchecked += (s, e) => { TradeLockSetting.Save(false, minutesBox.Text); service?.TradeLockStatusChange(false); };
+            minutesBox.TextChanged += (s, e) => TradeLockSetting.Save(tradeLockBox.IsChecked == true, minutesBox.Text);
             var panel = new StackPanel { Margin = new Thickness(20, 16, 20, 20) };
             panel.Children.Add(new TextBlock { Text = "交易安全" });
             panel.Children.Add(tradeLockBox);
+            panel.Children.Add(new TextBlock { Text = "无操作锁定时间（分钟）", Margin = new Thickness(0, 8, 0, 0) });
+            panel.Children.Add(minutesBox);
             return panel;
         }
     }

@@ -6,7 +6,13 @@ using Ctp.Core;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Quote;
+using Flight.TradeCenter;
+using FlightTests;
 using Jalsavan.Sdk;
+using Privotec.Core;
+using Privotec.Core.Auth.V1;
+using Privotec.Interface;
+using Privotec.Interface.Rpc;
 using ProductDataTests;
 using Xunit;
 
@@ -16,11 +22,14 @@ namespace Flight17Tests
     /// The grid strategy's backtest (015's GridStrategyTest.Start over a tick list), in the data
     /// process where the strategy service runs: the contract's limits come from the quote hub
     /// loaded on the in-memory CTP quote front of stubs/Ctp, the fees through the data process's
-    /// trade-caller service (none for an account that is not logged in).
+    /// trade-caller service (none for an account that is not logged in); and the live strategy
+    /// (015's GridStrategy, as the grid page starts it) at a typed open price, which the page hands
+    /// on as the limit price, against the in-memory CTP front of stubs/Ctp.
     /// </summary>
     public class GridBacktestTests : IClassFixture<DataProcessDomain>
     {
         private const string QuoteFront = "tcp://127.0.0.1:41721";
+        private const string TradeFront = "tcp://127.0.0.1:41726";
 
         private readonly DataProcessDomain _domain;
 
@@ -31,6 +40,39 @@ namespace Flight17Tests
 
         [Fact]
         public void ABuyGridOpensAndClosesOnTheTicksUntilItsRunsAreDone() => _domain.Run(BacktestJob);
+
+        [Fact]
+        public void AGridStartedAtATypedPriceSendsItsFirstOpenAtThatPrice() => _domain.Run(LiveStartJob);
+
+        private static async Task LiveStartJob()
+        {
+            // The strategy service marks a strategy running in the user's trade settings; the
+            // store's change notice goes to the WPF dispatcher, which does not run here, so the
+            // mark is set before the settings' accessor listens.
+            NewProtocol.CurrentToken ??= new AuthTokenV1 { Info = new AuthSessionInfo("account=grid26", 0, "", "grid26", "") };
+            AppService.GetService<IConfigService>().SetPropertyJson(nameof(TradeSettings), "Common.StrategyRunningState", "1");
+            var account = new BrokerAccount("C1", 1, "8826");
+            var caller = await CtpLogin.IntoDataProcess(TradeFront, account, "pw26");
+            try
+            {
+                VarietyManager.VarietyInfos["rb"] = new VarietyInfo { PriceStep = 1, TradeUnit = 10, BidUnit = 1, ProductClass = ProductClass.Futures };
+                var grid = new GridStrategy(account, new GridStrategyConfig
+                {
+                    Symbol = "rb2610", Exchange = Exchange_F.SHFE, OpenOrderSide = OrderSide.Sell, OpenPrice = 3512, OrderType = OrderType.LMT,
+                    Volume = 2, LongPoint = 10, ShortPoint = 10, MaxPosition = 4,
+                });
+
+                await grid.Start();
+
+                var open = Assert.Single((await caller.GetOrderInfo()).Data);
+                Assert.Equal((OrderSide.Sell, Offset.Open, 2, 3512.0), (open.OrderSide, open.Offset, open.Quantity, open.Price));
+                grid.Dispose();
+            }
+            finally
+            {
+                AppService.GetService<ITradeCallerManagerService>().RemoveTradeCaller(account, UseTraderMember.All, true);
+            }
+        }
 
         private static async Task BacktestJob()
         {

@@ -14,6 +14,8 @@ namespace Privotec.UI
 
         private ResourceDictionary applied;
 
+        private string languageId;
+
         public static ResourcesManager Current { get; } = new ResourcesManager();
 
         public ResourceSkeleton Skeleton { get; private set; }
@@ -37,20 +39,20 @@ namespace Privotec.UI
 
         /// <summary>
         /// The theme's dictionary: its brushes and fonts, with the icon geometries merged in first
-        /// and the interface strings after them. Every theme name uses the one default scheme.
+        /// and the interface strings of the applied language after them.
         /// </summary>
         public ResourceDictionary LoadTheme(string themeName)
         {
-            var theme = Load("Themes/Brushes.xaml");
+            var theme = Load(ThemeManager.BrushesFile(themeName));
             theme.MergedDictionaries.Insert(0, Load("Themes/Icons.xaml"));
-            theme.MergedDictionaries.Add(Load("Themes/Strings.xaml"));
+            theme.MergedDictionaries.Add(Load(LanguageManager.StringsFile(languageId)));
             return theme;
         }
 
         /// <summary>
-        /// Puts the theme <paramref name="theme"/> into <paramref name="target"/> with the font sizes
-        /// scaled to <paramref name="baseFontSize"/> (the Normal size; empty keeps the defaults) and
-        /// the default font weight <paramref name="fontWeight"/>.
+        /// Puts the theme <paramref name="theme"/> with the strings of <paramref name="languageId"/> into
+        /// <paramref name="target"/> with the font sizes scaled to <paramref name="baseFontSize"/> (the
+        /// Normal size; empty keeps the defaults) and the default font weight <paramref name="fontWeight"/>.
         /// </summary>
         public void Apply(ResourceDictionary target, string theme, string languageId, string baseFontSize, string fontWeight)
         {
@@ -59,7 +61,9 @@ namespace Privotec.UI
                 throw new InvalidOperationException("ResourcesManager.Init must run before Apply.");
             }
             ThemeName = string.IsNullOrEmpty(theme) ? DefaultThemeName : theme;
+            this.languageId = languageId;
             var dictionary = Skeleton.ResourceDictionary;
+            dictionary.MergedDictionaries[0] = LoadTheme(ThemeName);
             if (double.TryParse(baseFontSize, NumberStyles.Float, CultureInfo.InvariantCulture, out var normal) && normal > 0)
             {
                 var sizes = dictionary.MergedDictionaries[0];

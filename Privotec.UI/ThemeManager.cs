@@ -12,5 +12,13 @@ namespace Privotec.UI
         }
 
         public static ThemeManager Current { get; } = new ThemeManager();
+
+        /// <summary>
+        /// The brushes of a theme name: ThemeLight's, the default (dark) ones for any other name.
+        /// </summary>
+        public static string BrushesFile(string themeName)
+        {
+            return themeName == "ThemeLight" ? "Themes/Brushes.ThemeLight.xaml" : "Themes/Brushes.xaml";
+        }
     }
 }

@@ -12,6 +12,7 @@
 // - the account-analysis upload and calculation status (AccountAnalysisService.cs), and the
 //   settlement packages of its back panel over HTTPS (Https, SettlementPackageService.cs).
 // - the conditional/stop-order risk agreement: status, sign and bind (RiskEvaluationService.cs).
+// - the draw-line cloud: each user's lines, kept in memory (DrawLineCloudService.cs).
 // - the varieties with their trading sessions (varieties.json): futures, options and spreads.
 // - the paid services (Level-2, CME real-time) and the feature access (/api/User signs a passport
 //   in for a bearer token, /api/AppAccess answers a feature's access): every product and feature
@@ -68,6 +69,8 @@ namespace WebServer
         public AccountAnalysisService AccountAnalysis { get; } = new AccountAnalysisService();
 
         public RiskEvaluationService RiskEvaluation { get; } = new RiskEvaluationService();
+
+        public DrawLineCloudService DrawLineCloud { get; } = new DrawLineCloudService();
 
         /// <summary>The HTTPS front (started when first asked for) serving the settlement packages under <paramref name="hostName"/>'s certificate.</summary>
         public HttpsFront Https(string hostName)
@@ -270,6 +273,9 @@ namespace WebServer
             object risk = RiskEvaluation.Answer(path, request.QueryString);
             if (risk != null)
                 return Json(risk);
+            object drawLine = DrawLineCloud.Answer(path, request.Cookies["userid"]?.Value, request.QueryString, requestBody);
+            if (drawLine != null)
+                return Json(drawLine);
             response.StatusCode = 404;
             return Envelope("-404", null, "no service " + path);
         }

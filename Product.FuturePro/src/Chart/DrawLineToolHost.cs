@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using Drawing.Abstraction.DrawLineToolInterface;
+using Flight.Base;
 using Jalsavan.Sdk;
 using Privotec.DrawLineTool;
 using Privotec.Util;
@@ -53,9 +54,12 @@ namespace Product.FuturePro.Chart
 
         public DateTime GetCurrentTime() => DateTimeService.ServerTime;
 
-        public bool GetCrossPeriodLineVisible(int periodID) => true;
+        /// <summary>Cross-period lines show when the user's draw-line config turns them on ("true").</summary>
+        public bool GetCrossPeriodLineVisible(int periodID) =>
+            string.Equals(AppService.ConfigAccessor.Get<DrawLineConfig>(null)?.Config?.CrossPeriodDrawline, "true", StringComparison.OrdinalIgnoreCase);
 
-        public bool GetKLineAxisOverTurn() => false;
+        /// <summary>Whether the candle chart's price axis is flipped (the chart settings' KLineAxisOverTurn).</summary>
+        public bool GetKLineAxisOverTurn() => AppService.ConfigAccessor.Get<ChartShowConfig>(null)?.KLineAxisOverTurn ?? false;
 
         public Task<string> GetCookie() => CookieManager.ForceGetCookie();
 

@@ -1,0 +1,258 @@
+// Stand-in for the chart engine's chart group (the engine and its renderer are not in the commit):
+// the widget the program's chart callers cast to IRefactoryChartGroup, IChartRegisterable,
+// ISecuritySettable and IChartChangePeriodEvent. It holds the security and period it is given and
+// their bars from the quote service (CandleData), and is the chart 016's draw-line functions draw
+// on: their visuals on a layer under a transparent mask canvas whose mouse and key input goes to
+// them. It draws no bar, axis, indicator or menu of its own; its indicator settings are only kept.
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using Flight.Base;
+using Privotec.Core;
+using Privotec.Interface;
+using Privotec.Sdk.ModuleModel;
+using Chart = Drawing.Abstraction.Interface;
+
+namespace ChartEngine
+{
+    public class ChartGroup : Widget, IRefactoryChartGroup, ISecuritySettable, IChartChangePeriodEvent,
+        Chart.IGetContainer, Chart.IChartContainer, Chart.IElementMask
+    {
+        private readonly PlotArea _plotArea = new PlotArea();
+        private readonly CandleData _data;
+        private readonly Grid _grid = new Grid();
+        private readonly VisualLayer _layer = new VisualLayer();
+        private readonly Canvas _mask = new Canvas { Background = Brushes.Transparent, ClipToBounds = true };
+        private Security _security = Security.BadSecurity;
+        private Period _period;
+
+        public ChartGroup(ChartFamily family)
+        {
+            Family = family;
+            _period = family == ChartFamily.Candle ? Periods.day : Periods.trend;
+            _data = new CandleData(_plotArea);
+            _grid.Children.Add(_layer);
+            _grid.Children.Add(_mask);
+            Child = _grid;
+            Focusable = true;
+            SizeChanged += (sender, e) =>
+            {
+                _plotArea.SetParentSize(e.NewSize);
+                Notify(Chart.EventType.CandleButtonLoad, null);
+            };
+            _mask.MouseDown += (sender, e) => { Focus(); Notify(e.ClickCount > 1 ? Chart.EventType.MouseDoubleClickMain : Chart.EventType.MouseDownMain, e); };
+            _mask.MouseUp += (sender, e) => Notify(Chart.EventType.MouseUpMain, e);
+            _mask.MouseMove += (sender, e) => Notify(Chart.EventType.MouseMove, new Chart.ChartEventArgs { RealEventArgs = e });
+            KeyDown += (sender, e) => Notify(e.Key == Key.Escape ? Chart.EventType.EscKeyDown : Chart.EventType.KeyDown, e);
+        }
+
+        public ChartFamily Family { get; }
+
+        public Security security
+        {
+            get => _security;
+            set
+            {
+                if (Security.IsNullOrBad(value) || value.Equals(_security))
+                    return;
+                _security = value;
+                Notify(Chart.EventType.SecurityChanged, new Chart.SecurityChangedArgs(value));
+                _ = FeedAsync();
+            }
+        }
+
+        public Period module_period
+        {
+            get => _period;
+            set
+            {
+                if (!Period.IsNullOrBad(value) && !value.Equals(_period))
+                {
+                    _period = value;
+                    ChartChangePeriodEventHandler?.Invoke(this, value.name, value.GetRealId());
+                    _ = FeedAsync();
+                }
+            }
+        }
+
+        public event IChartChangePeriodEvent.ChartChangePeriodDelegate ChartChangePeriodEventHandler;
+
+        public override void StartDataFeed() => _ = FeedAsync();
+
+        /// <summary>Loads the bars of the security and period, then has the functions load and draw their lines on them.</summary>
+        private async Task FeedAsync()
+        {
+            if (Security.IsNullOrBad(_security))
+                return;
+            try
+            {
+                await _data.LoadAsync(_security, _period);
+            }
+            catch (Exception ex)
+            {
+                Privotec.Util.LogHelper.Quote.LogError($"[ChartGroup] bars of {_security} not loaded: {ex.Message}");
+            }
+            await Dispatcher.InvokeAsync(() =>
+            {
+                Notify(Chart.EventType.StartDataFeed, null);
+                Notify(Chart.EventType.CandleButtonLoad, null);
+            });
+        }
+
+        private void Notify(Chart.EventType type, EventArgs e)
+        {
+            foreach (var function in MainFuncList.OfType<ChartFunctionSlot>().Select(s => s.Function).ToList())
+            {
+                if (function.NeededEvents.Contains(type))
+                    function.OnNotifyCustomizedEvent(type, e);
+            }
+        }
+
+        private void OnFunctionNotify(Chart.EventType type, object sender, EventArgs e)
+        {
+            if (type == Chart.EventType.SetCusor && e is Chart.CursorArgs cursor)
+                _mask.Cursor = cursor.ChartCursor;
+            else if (type == Chart.EventType.DrawLineSetSecurity && e is Chart.SecurityChangedArgs changed)
+                security = changed.NewSecurity;
+        }
+
+        #region IChartRegisterable
+        public List<IChartFunction> MainFuncList { get; set; } = new List<IChartFunction>();
+
+        /// <summary>A draw-line function gets this chart, its data and, when the chart has a security, its lines.</summary>
+        public void RegisterFunction(IChartFunction value)
+        {
+            if (value == null || MainFuncList.Contains(value))
+                return;
+            MainFuncList.Add(value);
+            if (value is ChartFunctionSlot slot)
+            {
+                slot.Function.Containers = this;
+                slot.Function.DataProvider = _data;
+                slot.Function.NotifyHostEvent += OnFunctionNotify;
+                slot.Function.RegistComponent();
+                if (!Security.IsNullOrBad(_security))
+                {
+                    slot.Function.OnNotifyCustomizedEvent(Chart.EventType.SecurityChanged, new Chart.SecurityChangedArgs(_security));
+                    _ = FeedAsync();
+                }
+            }
+        }
+
+        public IChartFunction GetChartFunction(ComponentType type) => MainFuncList.FirstOrDefault(f => f.componentType == type);
+        #endregion
+
+        #region Drawing.Abstraction chart
+        public Chart.IChartContainer MasterChart { get => this; set { } }
+
+        /// <summary>No cross line: the chart draws none.</summary>
+        public Chart.ICrossLineController CrossLineController { get; set; }
+
+        public Grid ChartGrid { get => _grid; set { } }
+
+        public Chart.IPlotArea GetPlotAreaData() => _plotArea;
+
+        public void AdjustVisuals(Chart.IPaintDrawingVisual visual, Chart.VisualType visualType, Chart.VisualLevelType visualLevelType, Chart.CurdType curd)
+        {
+            if (visual == null)
+                return;
+            if (curd == Chart.CurdType.Add)
+                _layer.Add(visual.AsDrawingVisual());
+            else
+                _layer.Remove(visual.AsDrawingVisual());
+        }
+
+        public Chart.IElementMask GetElementMask() => this;
+
+        public Canvas AsCanvas() => _mask;
+
+        public void AddTopControl(UIElement control, Dock dock)
+        {
+            if (!_mask.Children.Contains(control))
+                _mask.Children.Add(control);
+        }
+
+        public void RemoveTopControl(UIElement control) => _mask.Children.Remove(control);
+
+        /// <summary>No title bar.</summary>
+        public void HideTopTitleBar(bool isShow)
+        {
+        }
+
+        public void SetEmptyWidth(double width)
+        {
+        }
+
+        public void ResizeOverlapTitleMargin()
+        {
+        }
+        #endregion
+
+        #region IRefactoryChartGroup
+        /// <summary>The layout is made with the chart.</summary>
+        public void InitializeLayout()
+        {
+        }
+
+        public bool IsOutOfMainChartRange(Point point) =>
+            !_plotArea.GetPlotArea().Contains(ParentGrid != null ? ParentGrid.TranslatePoint(point, _mask) : point);
+
+        public bool is_have_cross_line { get; set; }
+        public bool menu_is_show_cross_line { get; set; }
+        public bool ZoomEnableWhenCrossLineHidden { get; set; }
+        public bool IsShowMainChartBtn { get; set; }
+        public ChartGroupBusType ChartGroupType { get; set; }
+        public string SubPageName { get; set; }
+        public Grid ParentGrid { get; set; }
+        public ChartGridLayoutParams ChartGridLayoutSetting { get; set; }
+        public bool DrawlineControlVisibleChanged { get; set; }
+        public bool CanShowWaterMark { get; set; }
+        public bool IsMainIndicatorSettingEnable { get; set; }
+        public bool IsMainIndicatorCloseIconEnable { get; set; }
+        public bool IsIndicatorChangeIconEnable { get; set; }
+        public bool IsDoubleClickToMainChartGroup { get; set; }
+        public bool IsAllowDeputyDrag { get; set; }
+        public ChartDisplayContext ChartDisContext { get; set; }
+        public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
+        #endregion
+
+        #region IIndictorKeysSettable: kept only, the chart shows no indicator
+        public HashSet<string> AllIndicatorKeys { get; set; } = new HashSet<string>();
+        public HashSet<string> OpenedIndicatorKeys { get; set; } = new HashSet<string>();
+        public string SelectIndicatorName { get; set; }
+        public bool IsShowLeastOneViceIndicator { get; set; }
+        public Dictionary<string, double> ProportionRecordDic { get; set; }
+        public string SelectIndicatorSize { get; set; }
+        public Dictionary<string, string> CandleMainIndicatorVisibleDic { get; set; }
+        public List<string> CandleMainShortCutKeyIndicatorList { get; set; }
+        public List<string> CandleViceShortCutKeyIndicatorList { get; set; }
+        public List<string> TrendMainShortCutKeyIndicatorList { get; set; }
+        public List<string> TrendViceShortCutKeyIndicatorList { get; set; }
+        public bool IsEnableIndicatorTitlePanel { get; set; }
+        public bool IsShowIndicatorExpandBtn { get; set; }
+        public bool IsShowIndicatorListBtn { get; set; }
+        public bool IsShowIndicatorSetBtn { get; set; }
+        public bool IsShowIndicatorCloseBtn { get; set; }
+        public bool IsShowIndicatorManage { get; set; }
+        public bool IsLoadIndicatorsBySecurity { get; set; }
+        public bool IsLoadFunctionsBySecurity { get; set; }
+        public bool IsLoadIndicatorPropBySecurity { get; set; }
+
+        public void OuterSetIndicatorPanelVisible(bool defaultVisible, bool isShowIndicatorPanelByChartSet)
+        {
+        }
+
+        public void RecordOriDeputyChartSize()
+        {
+        }
+
+        public HashSet<string> GetShowIndicators() => new HashSet<string>(OpenedIndicatorKeys);
+
+        public void RefreshIndicators()
+        {
+        }
+        #endregion
+    }
+}

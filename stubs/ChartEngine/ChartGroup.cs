@@ -2,8 +2,9 @@
 // the widget the program's chart callers cast to IRefactoryChartGroup, IChartRegisterable,
 // ISecuritySettable and IChartChangePeriodEvent. It holds the security and period it is given and
 // their bars from the quote service (CandleData), and is the chart 016's draw-line functions draw
-// on: their visuals on a layer under a transparent mask canvas whose mouse and key input goes to
-// them. It draws no bar, axis, indicator or menu of its own; its indicator settings are only kept.
+// on: their visuals on a layer under a transparent mask canvas whose mouse input (and the delete
+// and escape keys) goes to them. It draws no bar, axis, indicator or menu of its own; its indicator
+// settings are only kept.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -44,7 +45,12 @@ namespace ChartEngine
             _mask.MouseDown += (sender, e) => { Focus(); Notify(e.ClickCount > 1 ? Chart.EventType.MouseDoubleClickMain : Chart.EventType.MouseDownMain, e); };
             _mask.MouseUp += (sender, e) => Notify(Chart.EventType.MouseUpMain, e);
             _mask.MouseMove += (sender, e) => Notify(Chart.EventType.MouseMove, new Chart.ChartEventArgs { RealEventArgs = e });
-            KeyDown += (sender, e) => Notify(e.Key == Key.Escape ? Chart.EventType.EscKeyDown : Chart.EventType.KeyDown, e);
+            KeyDown += (sender, e) =>
+            {
+                // The delete and escape keys go to the draw-line component, as the tool expects them.
+                if (e.Key == Key.Delete || e.Key == Key.Escape)
+                    Notify(e.Key == Key.Escape ? Chart.EventType.EscKeyDown : Chart.EventType.KeyDown, new Chart.KeyResultArgs(Chart.ComponentType.DrawLine) { RealEventArgs = e });
+            };
         }
 
         public ChartFamily Family { get; }
@@ -80,7 +86,7 @@ namespace ChartEngine
 
         public override void StartDataFeed() => _ = FeedAsync();
 
-        /// <summary>Loads the bars of the security and period, then has the functions load and draw their lines on them.</summary>
+        /// <summary>Loads the bars of the security and period, then has the functions load and draw their lines on them (not when the bars could not be asked for).</summary>
         private async Task FeedAsync()
         {
             if (Security.IsNullOrBad(_security))
@@ -92,6 +98,7 @@ namespace ChartEngine
             catch (Exception ex)
             {
                 Privotec.Util.LogHelper.Quote.LogError($"[ChartGroup] bars of {_security} not loaded: {ex.Message}");
+                return;
             }
             await Dispatcher.InvokeAsync(() =>
             {

@@ -94,7 +94,8 @@ public class TradeCallerTests
         var filled = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3500, 2, symbol, OrderType.MKT)).Result;
         Assert.Equal(0, filled.ErrorNo);
         var price = WaitFor(() => caller.GetTransactionInfo().Result, t => t.OrderID == filled.Data, filled.Data + " never filled").Price;
-        Assert.Equal(2, Assert.Single(caller.GetPositionInfo(false).Result.Data).Position);
+        var position = Assert.Single(caller.GetPositionInfo(false).Result.Data);
+        Assert.Equal((2, PosSide.Long), (position.Position, position.PosSide));
         Assert.Equal(price * 2 * 10 * 0.1, caller.GetAssestInfo().Result.Data.Margin, 6);
         caller.Dispose();
         return resting.Data;

@@ -20,7 +20,7 @@ namespace StandIn
             public string Instrument, Exchange, TradeID, OpenDate;
             public bool Long;
             public int Volume, Closed;
-            public double Price, Multiple, MarginRate, CloseProfit;
+            public double Price, Multiple, MarginRate;
 
             public double Margin => Price * Volume * Multiple * MarginRate;
         }
@@ -30,8 +30,8 @@ namespace StandIn
         {
             public string Instrument, Exchange;
             public bool Long;
-            public int Volume, Today, Closed;
-            public double Cost, Margin, AveragePrice, Profit, CloseProfit;
+            public int Volume, Today;
+            public double Cost, Margin, AveragePrice, Profit;
         }
 
         /// <summary>An account's deposit when its book opens.</summary>
@@ -79,7 +79,6 @@ namespace StandIn
                 double made = (price - lot.Price) * take * lot.Multiple * (lot.Long ? 1 : -1);
                 lot.Volume -= take;
                 lot.Closed += take;
-                lot.CloseProfit += made;
                 profit += made;
                 left -= take;
             }
@@ -107,9 +106,9 @@ namespace StandIn
                 return new Holding
                 {
                     Instrument = g.Key.Instrument, Exchange = g.First().Exchange, Long = g.Key.Long, Volume = volume,
-                    Today = g.Where(l => l.OpenDate == Today).Sum(l => l.Volume), Closed = g.Sum(l => l.Closed),
+                    Today = g.Where(l => l.OpenDate == Today).Sum(l => l.Volume),
                     Cost = cost, Margin = g.Sum(l => l.Margin), AveragePrice = cost / (volume * g.First().Multiple),
-                    Profit = g.Sum(l => Profit(l, last(l.Instrument))), CloseProfit = g.Sum(l => l.CloseProfit),
+                    Profit = g.Sum(l => Profit(l, last(l.Instrument))),
                 };
             }).ToList();
         }

@@ -43,22 +43,22 @@ namespace Tests.Privotec
 
             Assert.Equal(new[] { "m2605", "rb2605" }, rows.Rows.Select(r => r.Code));
             Assert.Equal(new[] { "豆粕2605", "螺纹钢2605" }, rows.Rows.Select(r => r.Name));
-            Assert.Equal(3650.0, rows.Rows[1].Value(QuoteFields.latest));
+            Assert.Equal(3650.0, double.Parse(rows.Rows[1].Latest));
             try
             {
                 bool pushed = false;
                 for (int i = 0; i < 50 && !pushed; i++)
                 {
                     _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3655.0 });
-                    pushed = await changed.WaitAsync(100) && rows.Rows[1].Value(QuoteFields.latest) == 3655.0;
+                    pushed = await changed.WaitAsync(100) && double.Parse(rows.Rows[1].Latest) == 3655.0;
                 }
                 Assert.True(pushed);
-                Assert.Equal(2986.0, rows.Rows[0].Value(QuoteFields.latest));
+                Assert.Equal(2986.0, double.Parse(rows.Rows[0].Latest));
 
                 rows.Stop();
                 _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3650.0 });
                 await Task.Delay(300);
-                Assert.Equal(3655.0, rows.Rows[1].Value(QuoteFields.latest));
+                Assert.Equal(3655.0, double.Parse(rows.Rows[1].Latest));
             }
             finally
             {

@@ -34,14 +34,6 @@ namespace Privotec.BusinessModule
             }
         }
 
-        public double Value(Field field)
-        {
-            lock (_values)
-            {
-                return _values.TryGetValue(field, out object value) ? value.ValueAsDouble() : double.NaN;
-            }
-        }
-
         /// <summary>Takes the values of a snapshot or push; a pushed value that carries nothing keeps the old one.</summary>
         internal void Update(Dictionary<Field, object> values)
         {

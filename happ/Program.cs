@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Windows;
+using Jalsavan.Sdk;
+using Privotec.Interface;
 using Privotec.Sdk.ModuleModel;
 using Privotec.Sdk.MultiScreen;
 using Privotec.UI;
@@ -44,7 +46,7 @@ namespace Happ
 
         /// <summary>
         /// The window process's WPF application: the modules, the theme and language as the data
-        /// process applies them, and the layout window of this process's entry (WindowId) in the
+        /// process applies them, the draw-line tool's host, and the layout window of this process's entry (WindowId) in the
         /// multi-screen project. It ends with the data process, or when its window is closed.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -55,6 +57,10 @@ namespace Happ
             ResourcesManager.Current.Init();
             ResourcesManager.Current.Apply(app.Resources, ThemeManager.Current.GetValue(ThemeConfigKeys.ThemeName), LanguageManager.Current.GetValue(LanguageConfigKeys.LanguageId),
                 LanguageManager.Current.GetValue(LanguageConfigKeys.BaseFontSize), LanguageManager.Current.GetValue(LanguageConfigKeys.FontWeight));
+            // Its layout window's chart groups make draw-line tools: the tool gets its host first, as
+            // in the data process, with the signed-in user the data process serves.
+            Product.FuturePro.Chart.DrawLineToolHost.HandOn(AppService.GetService<IUserRecordHistoryService>()?.GetAuthToken()?.InputedUserName,
+                ResourcesManager.Current.ThemeName == ResourcesManager.DefaultThemeName);
             var entry = MultiScreenWindowMaker.GetDefaultMultiScreenProject()?.WindowsData?.Find(w => w.ID == IPCMessageDispatcher.CurrentWindowId);
             MultiScreenWindowMaker.GetWindowByData(entry)?.Show();
             Task.Run(() =>

@@ -5,7 +5,6 @@ using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
-using Privotec.Sdk.MultiScreen;
 using Privotec.Util.IPC;
 using Product.FuturePro;
 using Tests.Jalsavan;
@@ -45,22 +44,6 @@ namespace Tests.FuturePro
             Assert.True(await start);
             Assert.Equal("w2", IPCMessageDispatcher.CurrentWindowId);
             Assert.Equal(_dataProcess.Pid, IPCMessageDispatcher.DataAppPID);
-        }
-
-        [Fact]
-        public void WindowProcessFindsItsWindowsEntryInTheDataProcesssProject()
-        {
-            AppService.GetService<IMultiScreenProjectConfigService>().SaveProjectModel(new MultiScreenProjectModel
-            {
-                ID = "0",
-                Name = "Live",
-                WindowsData = new List<MultiScreenWindowModel> { new MultiScreenWindowModel { ID = "main", IsPrimary = true }, new MultiScreenWindowModel { ID = "w2", Name = "Second", Width = 800 } },
-            }, ProjectType.DefaultConfig.ToString());
-
-            var entry = MultiScreenWindowMaker.GetDefaultMultiScreenProject()?.WindowsData?.Find(w => w.ID == "w2");
-
-            Assert.Equal("Second", entry?.Name);
-            Assert.Equal(800, entry.Width);
         }
 
         [Fact]

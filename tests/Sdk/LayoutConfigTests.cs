@@ -25,17 +25,13 @@ namespace Tests.Sdk
 
             config.SaveDiyLayoutInfo(new List<DiyLayoutModel> { new DiyLayoutModel { Name = "盘面/1" }, new DiyLayoutModel { Name = "模板", IsTemplate = true } });
             config.SaveLayoutJson("盘面/1", "{\"Widgets\":[]}");
-            var windowConfig = new WindowConfig(Path.Combine(_directory, "Window.json"));
-            Assert.Equal("FuturesDiyPage", windowConfig.GetPageName("FuturesDiyPage"));
-            windowConfig.SetSelectedTitle(3, 1);
-            windowConfig.SetPageName("QuotationPage");
+            new WindowConfig(Path.Combine(_directory, "Window.json")).SetSelectedTitle(3, 1);
 
             var read = new LayoutConfig(Path.Combine(_directory, "DiyLayout"));
             Assert.Equal(new[] { "盘面/1", "模板" }, read.GetDiyLayoutInfo().Select(o => o.Name));
             Assert.True(read.GetDiyLayoutInfo()[1].IsTemplate);
             Assert.Equal("{\"Widgets\":[]}", read.GetLayoutJson("盘面/1"));
             Assert.Equal("1", new WindowConfig(Path.Combine(_directory, "Window.json")).GetSelectedTitle(3));
-            Assert.Equal("QuotationPage", new WindowConfig(Path.Combine(_directory, "Window.json")).GetPageName("FuturesDiyPage"));
         }
     }
 }

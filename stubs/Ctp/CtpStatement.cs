@@ -1,9 +1,15 @@
 // Stand-in for the CTP managed trading API (Ctp.Core): the settlement statement a CTP front sends
 // for a trading day, in its layout (title, "caption：value" pairs, "|"-separated tables): the
-// investor's funds, the day's trades and the positions held then. The broker keeps the funds of
-// its own trading day only; an earlier day closes on the balance carried into the trading day
-// (PreBalance), with that day's commission and realized profit. Positions are valued at the
-// instrument's last price.
+// investor's funds, the day's trades and the positions held then. The broker keeps the state of
+// its own trading day only, so an earlier day's is worked back from it: the lots held at that day's
+// end are today's opened by then with the later days' closes undone (a close takes the oldest lots
+// first), and its balance is today's less the later days' deposits, realized profit, commission
+// and change in the positions' float. The stand-in keeps no settlement prices: a day's lots are
+// valued at the instrument's last trade up to that day (today: its last price). Realized profit
+// counts from the open price, so the day's MTM P/L is the change in the float of all lots held
+// (those closed that day too), and a day's balance b/f is the balance c/f of the day before. A
+// trade a test adds to an earlier day without its lots changes no position.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -20,18 +26,19 @@ namespace Ctp.Core
         public static string Of(CtpBroker broker, CtpInvestor investor, string day)
         {
             var trades = investor.Trades.Where(t => t.TradingDay == day).ToList();
-            var held = investor.Details.Where(d => d.Volume > 0 && string.CompareOrdinal(d.OpenDate, day) <= 0).ToList();
+            string previous = DateTime.ParseExact(day, "yyyyMMdd", null).AddDays(-1).ToString("yyyyMMdd");
+            var held = Held(investor, day);
+            double Float(string on) => Held(investor, on).Sum(d => Profit(broker, d, Price(broker, investor, d, on)));
+            double Settled(InvestorPositionDetailResponseData d) => d.OpenDate == day ? d.OpenPrice : Price(broker, investor, d, previous);
+            double Mtm(InvestorPositionDetailResponseData d) => Profit(broker, d, Price(broker, investor, d, day)) - Profit(broker, d, Settled(d));
             double fee = trades.Sum(t => Value(investor.Fees, t.TradeID));
             double closeProfit = trades.Sum(t => Value(investor.CloseProfits, t.TradeID));
-            double mtm = held.Sum(broker.PositionProfit);
+            double mtm = Float(day) - Float(previous);
             double margin = held.Sum(broker.Margin);
-            double balance = investor.PreBalance, flow = 0;
-            if (day == broker.TradingDay)
-            {
-                var a = broker.Account(investor);
-                flow = a.Deposit - a.Withdraw;
-                balance = a.Balance;
-            }
+            var a = broker.Account(investor);
+            double flow = day == broker.TradingDay ? a.Deposit - a.Withdraw : 0;
+            double balance = a.Balance - (a.Deposit - a.Withdraw - flow) - (a.PositionProfit - Float(day))
+                - investor.Trades.Where(t => string.CompareOrdinal(t.TradingDay, day) > 0).Sum(t => Value(investor.CloseProfits, t.TradeID) - Value(investor.Fees, t.TradeID));
             double before = balance - flow - closeProfit - mtm + fee;
 
             var text = new StringBuilder();
@@ -67,15 +74,14 @@ namespace Ctp.Core
                 "|Exchange|     Product      |   Instrument   |Open Date|    S/H     | B/S | Positon|  Pos. Open Price  |   Prev. Sttl   |Settlement Price| Accum. P/L |  MTM P/L  |  Margin   | Market Value(Options)|",
                 held.Select(d =>
                 {
-                    var ins = broker.Instrument(d.InstrumentID);
-                    string price = (ins?.LastPrice ?? d.OpenPrice).ToString("F3");
+                    double price = Price(broker, investor, d, day);
                     return new object[]
                     {
-                        Exchange(d.ExchangeID), Product(ins), d.InstrumentID, d.OpenDate, Hedge(d.HedgeFlag), Side(d.Direction), d.Volume, d.OpenPrice.ToString("F3"),
-                        price, price, broker.PositionProfit(d).ToString("F2"), broker.PositionProfit(d).ToString("F2"), broker.Margin(d).ToString("F2"), "0.00",
+                        Exchange(d.ExchangeID), Product(broker.Instrument(d.InstrumentID)), d.InstrumentID, d.OpenDate, Hedge(d.HedgeFlag), Side(d.Direction), d.Volume, d.OpenPrice.ToString("F3"),
+                        Settled(d).ToString("F3"), price.ToString("F3"), Profit(broker, d, price).ToString("F2"), Mtm(d).ToString("F2"), broker.Margin(d).ToString("F2"), "0.00",
                     };
                 }),
-                new object[] { $"共{held.Count,4}条", "", "", "", "", "", held.Sum(d => d.Volume), "", "", "", mtm.ToString("F2"), mtm.ToString("F2"), margin.ToString("F2"), "0.00" });
+                new object[] { $"共{held.Count,4}条", "", "", "", "", "", held.Sum(d => d.Volume), "", "", "", Float(day).ToString("F2"), held.Sum(Mtm).ToString("F2"), margin.ToString("F2"), "0.00" });
             return text.ToString();
         }
 
@@ -100,6 +106,36 @@ namespace Ctp.Core
             }
             text.AppendLine(line);
         }
+
+        /// <summary>
+        /// The lots held at a day's end, each with its volume then: today's details opened by that day,
+        /// with the closes of later days given back to the newest lots first.
+        /// </summary>
+        private static List<InvestorPositionDetailResponseData> Held(CtpInvestor investor, string day)
+        {
+            var held = new List<InvestorPositionDetailResponseData>();
+            foreach (var lots in investor.Details.GroupBy(d => new { d.InstrumentID, d.Direction }))
+            {
+                int start = held.Count, undo = investor.Trades.Where(t => string.CompareOrdinal(t.TradingDay, day) > 0 && t.OffsetFlag != (sbyte)'0'
+                    && t.InstrumentID == lots.Key.InstrumentID && t.Direction != lots.Key.Direction).Sum(t => t.Volume);
+                foreach (var d in lots.Reverse())
+                {
+                    int back = Math.Min(d.CloseVolume, undo);
+                    undo -= back;
+                    if (d.Volume + back > 0 && string.CompareOrdinal(d.OpenDate, day) <= 0)
+                        held.Insert(start, new InvestorPositionDetailResponseData { ExchangeID = d.ExchangeID, InstrumentID = d.InstrumentID, OpenDate = d.OpenDate, HedgeFlag = d.HedgeFlag, Direction = d.Direction, OpenPrice = d.OpenPrice, Volume = d.Volume + back });
+                }
+            }
+            return held;
+        }
+
+        /// <summary>A lot's price at a day's end: today the instrument's last price, an earlier day the last trade in it up to then, else the lot's open price.</summary>
+        private static double Price(CtpBroker broker, CtpInvestor investor, InvestorPositionDetailResponseData d, string day) =>
+            (day == broker.TradingDay ? broker.Instrument(d.InstrumentID)?.LastPrice : investor.Trades.LastOrDefault(t => t.InstrumentID == d.InstrumentID && string.CompareOrdinal(t.TradingDay, day) <= 0)?.Price) ?? d.OpenPrice;
+
+        /// <summary>A lot's float at a price, from its open price.</summary>
+        private static double Profit(CtpBroker broker, InvestorPositionDetailResponseData d, double price) =>
+            (price - d.OpenPrice) * d.Volume * (broker.Instrument(d.InstrumentID)?.VolumeMultiple ?? 0) * (d.Direction == (sbyte)'0' ? 1 : -1);
 
         private static double Value(Dictionary<string, double> byTrade, string tradeID) => byTrade.TryGetValue(tradeID, out double value) ? value : 0;
 

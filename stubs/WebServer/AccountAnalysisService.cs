@@ -9,7 +9,8 @@
 //   counter's wt_id), off for any other.
 // - /account_analysis/permission, /sign, /unsign: each user's authorization of an account, granted
 //   by the sign call with its day as the start time and revoked by the unsign call; the permission
-//   answers it (support as the switch, agreement 1 once signed).
+//   answers it (support as the switch, agreement 1 once signed, isupload 1 once the account's
+//   statements were uploaded).
 using System.Collections.Concurrent;
 using System.Net;
 using System.Text;
@@ -39,7 +40,7 @@ namespace WebServer
             if (path == "/account_analysis/sign" || path == "/account_analysis/unsign" || path == "/account_analysis/permission")
             {
                 JObject asked = JObject.Parse(requestBody);
-                string user = decrypt((string)asked["userid"]) + "|" + decrypt((string)asked["account"]);
+                string account = decrypt((string)asked["account"]), user = decrypt((string)asked["userid"]) + "|" + account;
                 switch (path)
                 {
                     case "/account_analysis/sign":
@@ -53,7 +54,7 @@ namespace WebServer
                         var authorization = new
                         {
                             support = Served(companies, (string)asked["qsid"], (string)asked["wtid"]) ? 1 : 0, agreement = signed ? 1 : 0, jobid = signed ? granted[1] : null,
-                            loadflag = new { isupload = 1 }, qsid = (string)asked["qsid"], starttime = signed ? granted[0] : null, endtime = DateTime.Today.ToString("yyyyMMdd"),
+                            loadflag = new { isupload = _uploads.ContainsKey(account) ? 1 : 0 }, qsid = (string)asked["qsid"], starttime = signed ? granted[0] : null, endtime = DateTime.Today.ToString("yyyyMMdd"),
                         };
                         return new { code = 0, msg = "success", data = authorization };
                 }

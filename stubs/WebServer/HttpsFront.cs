@@ -1,8 +1,8 @@
 // The stand-in's HTTPS front, for the addresses the code names with https:// (the account-analysis
 // back panel's settlement packages, the analysis switch): a loopback TLS server under a self-signed
-// certificate made at start, answering GET and POST requests from a handler given the path and the
-// posted body (the answer, or 404 when it has none). A client trusts the certificate by its hash
-// (Certificate).
+// certificate made at start (for the host name and 127.0.0.1), answering GET and POST requests from a
+// handler given the path and the posted body (the answer, or 404 when it has none). A client trusts
+// the certificate by its hash (Certificate), or a run by adding it to the trusted roots.
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -22,11 +22,13 @@ namespace WebServer
 {
     public sealed class HttpsFront : IDisposable
     {
-        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly TcpListener _listener;
         private readonly Func<string, string, byte[]> _answer;
 
-        public HttpsFront(string hostName, Func<string, string, byte[]> answer)
+        /// <summary>A front on a loopback port (0: a free one).</summary>
+        public HttpsFront(string hostName, Func<string, string, byte[]> answer, int port = 0)
         {
+            _listener = new TcpListener(IPAddress.Loopback, port);
             _answer = answer;
             Certificate = SelfSigned(hostName);
             _listener.Start();
@@ -105,6 +107,7 @@ namespace WebServer
             generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
             generator.SetNotAfter(DateTime.UtcNow.AddDays(30));
             generator.SetPublicKey(keys.Public);
+            generator.AddExtension(X509Extensions.SubjectAlternativeName, false, new GeneralNames(new[] { new GeneralName(GeneralName.DnsName, hostName), new GeneralName(GeneralName.IPAddress, "127.0.0.1"), new GeneralName(GeneralName.DnsName, "127.0.0.1") }));
             Org.BouncyCastle.X509.X509Certificate certificate = generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private));
             Pkcs12Store store = new Pkcs12StoreBuilder().Build();
             store.SetKeyEntry(hostName, new AsymmetricKeyEntry(keys.Private), new[] { new X509CertificateEntry(certificate) });

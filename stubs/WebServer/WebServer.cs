@@ -72,11 +72,11 @@ namespace WebServer
 
         public DrawLineCloudService DrawLineCloud { get; } = new DrawLineCloudService();
 
-        /// <summary>The HTTPS front (started when first asked for) serving the settlement packages and the analysis switch under <paramref name="hostName"/>'s certificate.</summary>
-        public HttpsFront Https(string hostName)
+        /// <summary>The HTTPS front (started when first asked for, on <paramref name="port"/>, 0: a free one) serving the settlement packages and the analysis switch under <paramref name="hostName"/>'s certificate.</summary>
+        public HttpsFront Https(string hostName, int port = 0)
         {
             lock (_listener)
-                return _https ?? (_https = new HttpsFront(hostName, (path, body) => SettlementPackageService.Answer(_dataDirectory, path) ?? Analysis(path, body)));
+                return _https ?? (_https = new HttpsFront(hostName, (path, body) => SettlementPackageService.Answer(_dataDirectory, path) ?? Analysis(path, body), port));
         }
 
         /// <summary>The account-analysis service's answer as JSON, or null when it has none.</summary>

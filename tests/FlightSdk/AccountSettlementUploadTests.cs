@@ -84,9 +84,10 @@ namespace FlightSdkTests
 
         /// <summary>
         /// As the trading window's ShowSettlement: the CTP stand-in's statement of a day, parsed in
-        /// release mode (the analysis switch asked at its fixed host, pointed at the web stand-in's
-        /// HTTPS front through HttpHelper's host map) and stored in Settlement.db; an earlier day's
-        /// trade kept at the broker and one filled today give a statement each.
+        /// release mode (the analysis switch asked at its fixed host, whose backup in the shipped
+        /// workspace\DNSTest.xml is the web stand-in's HTTPS front) and stored in Settlement.db; an
+        /// earlier day's opening trade kept at the broker, closed today, and one filled today give a
+        /// statement each, the earlier one holding the lots closed since.
         /// </summary>
         [Fact]
         public async Task EachDaysStatementIsParsedIntoTheDatabaseWithItsTrades()
@@ -95,8 +96,7 @@ namespace FlightSdkTests
             var validation = ServicePointManager.ServerCertificateValidationCallback;
             using (var web = new WebStandIn())
             {
-                var https = web.Server.Https("futures-api.example");
-                DnsTestManager.Instance.DnsMainIp["futures-api.example"] = "127.0.0.1:" + https.Port;
+                var https = web.Server.Https("futures-api.example", 9703);
                 ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => certificate.GetCertHashString() == https.Certificate.GetCertHashString();
                 try
                 {
@@ -107,10 +107,12 @@ namespace FlightSdkTests
                     var investor = broker.AddInvestor("9999", "8800035", "pw", 1000000);
                     var today = DateTime.ParseExact(broker.TradingDay, "yyyyMMdd", null);
                     investor.Trades.Add(new RtnTradeResponseData { TradeID = "d1", ExchangeID = "DCE", InstrumentID = "m2609", Direction = (sbyte)'1', OffsetFlag = (sbyte)'0', HedgeFlag = (sbyte)'1', Price = 3000, Volume = 2, TradingDay = today.AddDays(-1).ToString("yyyyMMdd") });
+                    investor.Details.Add(new InvestorPositionDetailResponseData { ExchangeID = "DCE", InstrumentID = "m2609", Direction = (sbyte)'1', HedgeFlag = (sbyte)'1', OpenPrice = 3000, Volume = 2, OpenDate = today.AddDays(-1).ToString("yyyyMMdd"), TradeID = "d1" });
                     var caller = CtpLogin.Caller(address, account, "pw");
                     Assert.Equal(0, (await caller.Init()).ErrorNo);
+                    Assert.Equal(0, (await caller.SendOrder(new SendOrderArg { Symbol = "m2609", Exchange = Exchange_F.DCE, OrderSide = OrderSide.Buy, Offset = Offset.Close, Price = 3000, Quantity = 2, OrderType = OrderType.LMT })).ErrorNo);
                     Assert.Equal(0, (await caller.SendOrder(new SendOrderArg { Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 3500, Quantity = 1, OrderType = OrderType.LMT })).ErrorNo);
-                    Assert.True(SpinWait.SpinUntil(() => investor.Trades.Count == 2, 5000));
+                    Assert.True(SpinWait.SpinUntil(() => investor.Trades.Count == 3, 5000));
 
                     foreach (var (day, instrument) in new[] { (today.AddDays(-1), "m2609"), (today, "rb2610") })
                     {
@@ -119,9 +121,11 @@ namespace FlightSdkTests
                             Assert.NotNull(await parse.ParseSettlement(account, statement.Data, day, true));
 
                         var trades = AccountAnalyzeDbManager.Instance.Query(SettlementType.TradeDetail, "8800035-9999-1", day.ToString("yyyyMMdd"), day.ToString("yyyyMMdd"));
-                        var row = (JObject)JArray.Parse(Assert.Single(trades).Content).Single();
+                        var row = (JObject)JArray.Parse(Assert.Single(trades).Content).Last();
                         Assert.Equal(instrument, (string)row["1102"]);
                         Assert.Equal(day.ToString("yyyyMMdd"), (string)row["1101"]);
+                        var positions = AccountAnalyzeDbManager.Instance.Query(SettlementType.PositionDetail, "8800035-9999-1", day.ToString("yyyyMMdd"), day.ToString("yyyyMMdd"));
+                        Assert.Equal(instrument, (string)((JObject)JArray.Parse(Assert.Single(positions).Content).Single())["1402"]);
                     }
                 }
                 finally

@@ -237,7 +237,7 @@ namespace Privotec.DrawLineTool.Manager
         /// </summary>
         private string GetDnsTestPath()
         {
-            return Path.Combine(GetDirectoryName(), @"workspace\DNSTest.xml");
+            return Path.Combine(GetDirectoryName(), "workspace", "DNSTest.xml");
         }
 
         /// <summary>

@@ -24,6 +24,7 @@ namespace Flight.BusinessModule
         private static int _lastID;
         private readonly object _volumeLock = new object();
         private readonly ConcurrentDictionary<string, OrderInfo> _slices = new ConcurrentDictionary<string, OrderInfo>();
+        private readonly ConcurrentDictionary<string, OrderInfo> _earlyReports = new ConcurrentDictionary<string, OrderInfo>();
         private readonly Random _handRandom = new Random();
         private int _filled;
         private int _followedTimes;
@@ -228,8 +229,14 @@ namespace Flight.BusinessModule
                 OrderID = result.Data, Symbol = arg.Symbol, Exchange = arg.Exchange, OrderSide = arg.OrderSide, Offset = arg.Offset,
                 Price = price, Quantity = volume, Status = OrderStatus.New, OrderTime = LastOrderTime, BrokerAccount = arg.BrokerAccount
             };
-            _slices[slice.OrderID] = slice;
-            LastOrderInfo = slice;
+            OrderInfo early;
+            lock (_volumeLock)
+            {
+                _slices[slice.OrderID] = slice;
+                LastOrderInfo = slice;
+                _earlyReports.TryRemove(slice.OrderID, out early);
+            }
+            OnSliceChanged(arg.BrokerAccount, early);
         }
 
         private async Task<bool> FollowUp()
@@ -251,16 +258,25 @@ namespace Flight.BusinessModule
 
         /// <summary>
         /// Reports of this strategy's slices: fills count toward Progress, and a slice that ends
-        /// cancelled or refused gives its unfilled lots back.
+        /// cancelled or refused gives its unfilled lots back. A report of the symbol that comes
+        /// before its slice is recorded (the send not yet returned) is kept until it is.
         /// </summary>
         protected void OnSliceChanged(BrokerAccount account, OrderInfo order)
         {
-            if (order == null || order.OrderID == null || !_slices.TryGetValue(order.OrderID, out var slice))
+            if (order == null || order.OrderID == null)
             {
                 return;
             }
             lock (_volumeLock)
             {
+                if (!_slices.TryGetValue(order.OrderID, out var slice))
+                {
+                    if (order.Symbol == BaseSmartTradeConfig.Symbol && Status != SmartTradeStrategyStatusType.End)
+                    {
+                        _earlyReports[order.OrderID] = order;
+                    }
+                    return;
+                }
                 if (slice.Status == OrderStatus.AllDealed || slice.Status == OrderStatus.AllCancelled || slice.Status == OrderStatus.Rejected)
                 {
                     return;
@@ -285,9 +301,13 @@ namespace Flight.BusinessModule
         /// <summary>True while a step (<see cref="Excute"/>) is under way.</summary>
         protected bool IsExcuting => Volatile.Read(ref _excuting) == 1;
 
+        /// <summary>
+        /// Runs the strategy: SmartTradeManager's timer steps it from here on.
+        /// </summary>
         public Task Start()
         {
             Status = SmartTradeStrategyStatusType.IsRunning;
+            SmartTradeManager.GetInstance().AddOrUpdateSmartTrades(this);
             StartStrategy?.Invoke();
             return Task.CompletedTask;
         }

@@ -1,4 +1,5 @@
 using FlightTests;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -6,6 +7,7 @@ using Flight.Base;
 using Flight.BusinessModule;
 using Flight.TradeCenter;
 using Jalsavan.Sdk;
+using Privotec.Core.Auth.V1;
 using Privotec.Interface;
 using ProductDataTests;
 using Xunit;
@@ -13,10 +15,11 @@ using Xunit;
 namespace Flight17Tests
 {
     /// <summary>
-    /// A smart split order (an iceberg as SmartTradeFactory builds it) in the data process: each
-    /// step sends its slice through the trade-caller service to the logged-in 003 TradeCaller,
-    /// against the in-memory CTP front of stubs/Ctp; paused (what SmartTradeManager's pause
-    /// button calls), it sends nothing until started again.
+    /// A smart split order in the data process, an iceberg as SmartTradeFactory builds it for
+    /// SmartTradeManager.CreateSmartTrade: paused, a step sends nothing; started as the boards
+    /// start it, SmartTradeManager's timer sends its slices through the trade-caller service to
+    /// the logged-in 003 TradeCaller and the in-memory CTP front of stubs/Ctp, each released by
+    /// the fill of the one before, until all are filled.
     /// </summary>
     public class SmartSliceTests : IClassFixture<DataProcessDomain>
     {
@@ -30,37 +33,31 @@ namespace Flight17Tests
         }
 
         [Fact]
-        public void AnIcebergsSlicesReachTheBrokerAndAPausedOneSendsNone() => _domain.Run(SliceJob);
+        public void AStartedIcebergsSlicesAllFillAtTheBrokerAndAPausedOneSendsNone() => _domain.Run(SliceJob);
 
         private static async Task SliceJob()
         {
+            // the data process's signed-in user, whose settings record the running strategies
+            NewProtocol.CurrentToken = new AuthTokenV1 { Info = new AuthSessionInfo("userid=u018&account=880018", 0, "", "880018", "") };
             var account = new BrokerAccount("C1", 1, "8818");
             var caller = await CtpLogin.IntoDataProcess(Address, account, "pw18");
-            try
+            // The caller stays logged in: the domain is this class's own, and under Mono a removal's
+            // disconnect reaches SmartTradeManager's handler, which names a WPF tip.
+            var iceberg = SmartTradeFactory.GetSmartTradeStrategy(SmartTradeType.ClassicIceberg, new ClassicIcebergConfig
             {
-                var iceberg = new ClassicIcebergStrategy(new ClassicIcebergConfig
-                {
-                    BrokerAccount = account, Symbol = "rb2610", Exchange = Exchange_F.SHFE, Price = 3500, TotalVolume = 23,
-                    OrderSide = OrderSide.Buy, Offset = Offset.Open, Hands = 10, TransactionType = TransactionType.CompleteTransaction,
-                });
-                await iceberg.Excute();
-                var slice = Assert.Single((await caller.GetOrderInfo()).Data);
-                Assert.Equal((OrderSide.Buy, 10, 3500.0), (slice.OrderSide, slice.Quantity, slice.Price));
+                BrokerAccount = account, Symbol = "rb2610", Exchange = Exchange_F.SHFE, Price = 3500, TotalVolume = 23,
+                OrderSide = OrderSide.Buy, Offset = Offset.Open, Hands = 10, TransactionType = TransactionType.CompleteTransaction,
+            });
+            await iceberg.Stop();
+            await iceberg.Excute();
+            Assert.Empty((await caller.GetOrderInfo()).Data ?? new List<OrderInfo>());
 
-                await iceberg.Stop();
-                Assert.Equal(SmartTradeStrategyStatusType.Pause, iceberg.Status);
-                await iceberg.Excute();
-                Assert.Single((await caller.GetOrderInfo()).Data);
-
-                await iceberg.Start();
-                await iceberg.Excute();
-                Assert.Equal(new[] { 10, 10 }, (await caller.GetOrderInfo()).Data.Select(o => o.Quantity));
-                await iceberg.End();
-            }
-            finally
-            {
-                AppService.GetService<ITradeCallerManagerService>().RemoveTradeCaller(account, UseTraderMember.All, true);
-            }
+            await iceberg.Start();
+            Assert.True(SpinWait.SpinUntil(() => iceberg.Progress == 1, 15000), $"progress {iceberg.Progress}");
+            var slices = (await caller.GetOrderInfo()).Data;
+            Assert.Equal(new[] { 10, 10, 3 }, slices.Select(o => o.Quantity));
+            Assert.All(slices, o => Assert.Equal((OrderStatus.AllDealed, 3500.0), (o.Status, o.Price)));
+            Assert.Equal(SmartTradeStrategyStatusType.End, iceberg.Status);
         }
     }
 }

@@ -221,13 +221,14 @@ namespace Flight.Product
             Dispatcher.InvokeAsync(() =>
             {
                 AppService.GetService<ITradeCallerManagerService>().SetMainAccount(account, false);
+                // Logged in with the trade main window open (AppManager resets it as that closes).
+                AppService.GetService<IFlightCacheService>().SetFlightState(FlightState.LoginAndTradeMain);
                 IsLogined = true;
-                // An account switch keeps the open main window; every other start opens it.
+                // An account switch keeps the open main window; every other start opens it. The
+                // application's main window stays the data process's, which ends with it.
                 if (_startType != StartType.AccountSwitch)
                 {
-                    var tradeMainWindow = new TradeMainWindow(true);
-                    Application.Current.MainWindow = tradeMainWindow;
-                    tradeMainWindow.Show();
+                    new TradeMainWindow(true).Show();
                 }
                 Close();
             });

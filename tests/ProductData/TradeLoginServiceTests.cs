@@ -2,11 +2,13 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using Ctp.Core;
+using Flight.API;
 using Flight.Base;
 using Jalsavan.Sdk;
 using Privotec.Core.Auth.V1;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
+using Privotec.PC.Product.FuturePro;
 using Tests.Jalsavan;
 using Xunit;
 
@@ -20,7 +22,9 @@ namespace ProductDataTests
     /// last step (the condition gateway, then the caller handed to TradeCallerManager) reads
     /// CondiAdressSelectWindow's settings, a WPF window Mono cannot load, so the test hands the
     /// caller on as that step does; an order then goes through the data process's trade-caller
-    /// service (DpTradeCallerHandler) and its report comes back to the service's listeners.
+    /// service (DpTradeCallerHandler) and its report comes back to the service's listeners. The
+    /// login's futures state, set as LoginWindow sets it, reaches FlightCacheHelper, and
+    /// FutureOrderHelper then answers a trade click without a second login.
     /// </summary>
     public class TradeLoginServiceTests : IClassFixture<DataProcessDomain>
     {
@@ -65,6 +69,19 @@ namespace ProductDataTests
                 Assert.True(sent.ErrorNo == 0, sent.ErrorMsg);
                 Assert.True(orders.TryTake(out var reported, 5000));
                 Assert.Equal("rb2610", reported.Symbol);
+
+                // LoginWindow's last step: the main account and the futures state with the trade
+                // main window open; the next trade click then tells the host, not a second login
+                Assert.Equal(FlightState.NoLogin, FlightCacheHelper.FuturesLoginState);
+                AppService.GetService<ITradeCallerManagerService>().SetMainAccount(account81301, false);
+                AppService.GetService<IFlightCacheService>().SetFlightState(FlightState.LoginAndTradeMain);
+                Assert.Equal((FlightState.LoginAndTradeMain, FlightState.NoLogin), (FlightCacheHelper.FuturesLoginState, FlightCacheHelper.StockOptionLoginState));
+                var host = new BlockingCollection<(MsgType, string)>();
+                ApiController.Instance.Init(new[] { "LoginType=1" });
+                ApiController.Instance.OnApiControllerReceiveMsg += (type, msg) => host.Add((type, msg));
+                AppService.GetService<IFutureOrderHelperService>().ShowFuturewMainWindow(StartType.Default);
+                Assert.True(host.TryTake(out var told, 5000));
+                Assert.Equal((MsgType.LoginNotifyMsg, ((int)LoginNotifyType.AlreadyHaveMainTrade).ToString()), told);
             }
         }
     }

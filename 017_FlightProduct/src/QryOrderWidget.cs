@@ -24,7 +24,7 @@ namespace Flight.Product
         public QryOrderWidget(Flight.Base.BrokerAccount brokerAccount)
         {
             this._account = brokerAccount;
-            this._qryControl = new QryOrderControl(QueryConfigsManager.QueryWidgetName.OpenOrderWidget.ToString(), null,this._account,MultiDataGroupType.Collection);
+            this._qryControl = new QryOrderControl(QueryConfigsManager.QueryWidgetName.OrderWidget.ToString(), null,this._account,MultiDataGroupType.Collection);
 
             var tradeCallerManage = AppService.GetService<ITradeCallerManagerService>();
             tradeCallerManage.MainTraderChanged += this.TradeCallerManager_MainTraderChanged;

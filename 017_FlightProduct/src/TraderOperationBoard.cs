@@ -2006,12 +2006,19 @@ namespace Flight.Product
 
         /// <summary>
         /// 三键下单: a press on the buy, sell or close button places its order at the button's
-        /// price and the board's volume, on the main contract and the main account.
+        /// price and the board's volume, on the main contract and the main account; in two-key
+        /// mode (AutoOpenClose) buy and sell open or close automatically.
         /// </summary>
         private async void TradeOperationHandle(object sender, MouseButtonEventArgs e)
         {
             if (!(sender is TradeButton button) || !int.TryParse(inputVolume.Text.Trim(), out int volume) || volume <= 0)
             {
+                return;
+            }
+            if (_tradeType == TradeType.AutoOpenAndClose && button.BtnType != TradeButtonType.Close)
+            {
+                TwoKeyTradeOperation(UserManager.Current.MainCode, volume, button.Price, button.BtnType,
+                    AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount());
                 return;
             }
             var actionName = button.BtnType == TradeButtonType.Long ? "买" : button.BtnType == TradeButtonType.Short ? "卖"

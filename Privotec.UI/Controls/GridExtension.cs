@@ -28,6 +28,11 @@ namespace Privotec.UI.Controls
             grid.RowDefinitions.Add(new RowDefinition { Height = height });
         }
 
+        public static void AddColumn(this Grid grid, GridLength width)
+        {
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = width });
+        }
+
         public static Grid AddColumns(this Grid grid, params GridLength[] widths)
         {
             foreach (var width in widths)

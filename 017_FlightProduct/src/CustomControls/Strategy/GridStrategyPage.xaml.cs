@@ -1409,16 +1409,16 @@ namespace Flight.Product.CustomControls.Strategy
             gridProfit.ColumnDefinitions.RemoveRange(0, gridProfit.ColumnDefinitions.Count);
             gridProfit.RowDefinitions.RemoveRange(0, gridProfit.RowDefinitions.Count);
 
-            gridParam.AddColumns(new GridLength(50, GridUnitType.Star));
-            gridParam.AddColumns(new GridLength(50, GridUnitType.Star));
-            gridParam.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(6, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(6, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(26, GridUnitType.Pixel));
+            gridParam.AddColumn(new GridLength(50, GridUnitType.Star));
+            gridParam.AddColumn(new GridLength(50, GridUnitType.Star));
+            gridParam.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(6, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(6, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(26, GridUnitType.Pixel));
             gridParam.SetChildColumnRow(tbLongPoint, 0, 0);
             gridParam.SetChildColumnRow(txtLongPoint, 0, 1);
             gridParam.SetChildColumnRow(tbShortPoint, 1, 0);
@@ -1432,13 +1432,13 @@ namespace Flight.Product.CustomControls.Strategy
             gridParam.SetChildColumnRow(txtRunTimes, 0, 7);
             gridParam.SetChildColumnRow(ckbKeepRun, 1, 7);
 
-            gridStop.AddColumns(new GridLength(50, GridUnitType.Star));
-            gridStop.AddColumns(new GridLength(50, GridUnitType.Star));
-            gridStop.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridStop.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridStop.AddRows(new GridLength(6, GridUnitType.Pixel));
-            gridStop.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridStop.AddRows(new GridLength(26, GridUnitType.Pixel));
+            gridStop.AddColumn(new GridLength(50, GridUnitType.Star));
+            gridStop.AddColumn(new GridLength(50, GridUnitType.Star));
+            gridStop.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridStop.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridStop.AddRow(new GridLength(6, GridUnitType.Pixel));
+            gridStop.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridStop.AddRow(new GridLength(26, GridUnitType.Pixel));
             gridStop.SetChildColumnRow(tbStopType, 0, 0);
             gridStop.SetChildColumnRow(gridStopOrderAsk, 0, 0);
             gridStop.SetChildColumnRow(cmbStopType, 0, 1);
@@ -1449,13 +1449,13 @@ namespace Flight.Product.CustomControls.Strategy
             gridStop.SetChildColumnRow(gridStopByPrice, 0, 3);
             gridStop.SetChildColumnRowSpan(gridStopByPrice, 2, 2);
 
-            gridButton.AddColumns(new GridLength(50, GridUnitType.Star));
-            gridButton.AddColumns(new GridLength(50, GridUnitType.Star));
+            gridButton.AddColumn(new GridLength(50, GridUnitType.Star));
+            gridButton.AddColumn(new GridLength(50, GridUnitType.Star));
 
-            gridProfit.AddColumns(new GridLength(50, GridUnitType.Star));
-            gridProfit.AddColumns(new GridLength(50, GridUnitType.Star));
-            gridProfit.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridProfit.AddRows(new GridLength(26, GridUnitType.Pixel));
+            gridProfit.AddColumn(new GridLength(50, GridUnitType.Star));
+            gridProfit.AddColumn(new GridLength(50, GridUnitType.Star));
+            gridProfit.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridProfit.AddRow(new GridLength(26, GridUnitType.Pixel));
             gridProfit.SetChildColumnRow(tbProfitAmountName, 0, 0);
             gridProfit.SetChildColumnRow(tbProfitAmount, 0, 0);
             gridProfit.SetChildColumnRow(tbProfitUnitName, 1, 0);
@@ -1478,15 +1478,15 @@ namespace Flight.Product.CustomControls.Strategy
             gridProfit.ColumnDefinitions.RemoveRange(0, gridProfit.ColumnDefinitions.Count);
             gridProfit.RowDefinitions.RemoveRange(0, gridProfit.RowDefinitions.Count);
 
-            gridParam.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridParam.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridParam.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridParam.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(6, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridParam.AddRows(new GridLength(26, GridUnitType.Pixel));
+            gridParam.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridParam.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridParam.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridParam.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(6, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridParam.AddRow(new GridLength(26, GridUnitType.Pixel));
             gridParam.SetChildColumnRow(tbLongPoint, 0, 0);
             gridParam.SetChildColumnRow(txtLongPoint, 0, 1);
             gridParam.SetChildColumnRow(tbShortPoint, 1, 0);
@@ -1500,12 +1500,12 @@ namespace Flight.Product.CustomControls.Strategy
             gridParam.SetChildColumnRow(txtRunTimes, 0, 4);
             gridParam.SetChildColumnRow(ckbKeepRun, 1, 4);
 
-            gridStop.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridStop.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridStop.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridStop.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridStop.AddRows(new GridLength(26, GridUnitType.Pixel));
-            gridStop.AddRows(new GridLength(26, GridUnitType.Pixel));
+            gridStop.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridStop.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridStop.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridStop.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridStop.AddRow(new GridLength(26, GridUnitType.Pixel));
+            gridStop.AddRow(new GridLength(26, GridUnitType.Pixel));
             gridStop.SetChildColumnRow(tbStopType, 0, 0);
             gridStop.SetChildColumnRow(gridStopOrderAsk, 0, 0);
             gridStop.SetChildColumnRow(cmbStopType, 0, 1);
@@ -1516,14 +1516,14 @@ namespace Flight.Product.CustomControls.Strategy
             gridStop.SetChildColumnRow(gridStopByPrice, 1, 0);
             gridStop.SetChildColumnRowSpan(gridStopByPrice, 2, 2);
 
-            gridButton.AddColumns(new GridLength(256, GridUnitType.Pixel));
-            gridButton.AddColumns(new GridLength(256, GridUnitType.Pixel));
+            gridButton.AddColumn(new GridLength(256, GridUnitType.Pixel));
+            gridButton.AddColumn(new GridLength(256, GridUnitType.Pixel));
 
-            gridProfit.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridProfit.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridProfit.AddColumns(new GridLength(128, GridUnitType.Pixel));
-            gridProfit.AddColumns(new GridLength(120, GridUnitType.Pixel));
-            gridProfit.AddRows(new GridLength(26, GridUnitType.Pixel));
+            gridProfit.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridProfit.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridProfit.AddColumn(new GridLength(128, GridUnitType.Pixel));
+            gridProfit.AddColumn(new GridLength(120, GridUnitType.Pixel));
+            gridProfit.AddRow(new GridLength(26, GridUnitType.Pixel));
             gridProfit.SetChildColumnRow(tbProfitAmountName, 0, 0);
             gridProfit.SetChildColumnRow(tbProfitAmount, 0, 0);
             gridProfit.SetChildColumnRow(tbProfitUnitName, 1, 0);

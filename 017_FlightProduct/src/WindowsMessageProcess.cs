@@ -1,8 +1,12 @@
 using Flight.API;
+using Flight.Base;
 using Flight.Product.MultiTrade;
 using Flight.Sdk;
+using Privotec.CompositeControl;
+using Privotec.UI.Controls;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -19,8 +23,47 @@ namespace Flight.Product
         {
            ActionList.Add(WindowType.Multiaccount, MultiAccountWindow);
            ActionList.Add(WindowType.Login, LoginWindow);
+           ActionList.Add(WindowType.DiyArbitrageTrade, showOrClose => OneWindow(showOrClose, () => new DiyArbitrageTradeWindow(), w => w is DiyArbitrageTradeWindow));
+           ActionList.Add(WindowType.StrategyManagement, showOrClose => OneWindow(showOrClose, StrategyManagementWindow, w => w.Content is StrategyManagementControl));
+           // the function windows the trade main widget opens and closes
+           foreach (var type in new[] { WindowType.SettleQryAndMfyPwd, WindowType.TranferAccount, WindowType.CFMMC })
+           {
+               ActionList.Add(type, showOrClose => (AppManager.GetInstance().TradeMainWidget as TradeMainWidget)?.Provider_OnReceivePrivotecMsg(MsgType.TradeMgrReq, ((int)type).ToString()));
+           }
         }
-         
+
+        /// <summary>
+        /// A window 017 keeps one of: opened or brought forward (true), closed (false) or either (null).
+        /// </summary>
+        void OneWindow(bool? showOrClose, Func<TradeWindow> create, Func<TradeWindow, bool> isIt)
+        {
+            Application.Current.Dispatcher.InvokeAsync(() =>
+            {
+                var win = WindowsControlCenter.instance.ListWindows?.OfType<TradeWindow>().FirstOrDefault(isIt);
+                if (win == null && showOrClose != false)
+                {
+                    create().Show();
+                }
+                else if (win != null && showOrClose != true)
+                {
+                    win.Close();
+                }
+                else
+                {
+                    win?.Activate();
+                }
+            });
+        }
+
+        /// <summary>策略管理: the strategy management control in a trade window of its own.</summary>
+        static TradeWindow StrategyManagementWindow()
+        {
+            var control = new StrategyManagementControl();
+            var window = new TradeWindow(false) { Title = "策略管理", Content = control };
+            window.Closed += (s, e) => control.Dispose();
+            return window;
+        }
+
         internal void MultiAccountWindow(bool? showOrClose)
         {
             Application.Current.Dispatcher.InvokeAsync(() =>

@@ -17,7 +17,7 @@ namespace Privotec.CompositeControl
     /// caller sets ResizeMode itself. Like the hotkey controls, it hands its key presses, with the
     /// hotkey they stand for, to the handlers its screen adds.
     /// </summary>
-    public class TradeWindow : PrivotecWindow, IHotKeyboardGlobal
+    public class TradeWindow : HotKeyWindow, IHotKeyboardGlobal
     {
         public TradeWindow(bool isMain)
         {

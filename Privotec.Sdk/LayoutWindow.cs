@@ -10,7 +10,7 @@ namespace Privotec.Sdk
     /// users\&lt;account&gt;\MultiScreen\&lt;id&gt;\ (the folder the multi-period page uses too).
     /// WindowBeforeClosing runs before the window closes; a handler may cancel the close.
     /// </summary>
-    public class LayoutWindow : PrivotecWindow
+    public class LayoutWindow : HotKeyWindow
     {
         public LayoutWindow(string id, bool isPrimary)
         {

@@ -17,7 +17,7 @@ namespace Tests.Product017Strat
     /// The jobs of a trade account logged in through the data process: multi-account login as
     /// MultiAccountsControl starts it (TradeLoginManager.LoginAccounts, to 013's trade login service
     /// and the CTP front of the company list), the grid strategy's volume and profit bounds
-    /// (StrategyHelper) and a smart-trade order's slices, all against that account.
+    /// (StrategyHelper) and smart-trade orders' slices, all against that account.
     /// </summary>
     [Collection(AppServiceStart.Name)]
     public class TradeAccountTests
@@ -85,7 +85,31 @@ namespace Tests.Product017Strat
             Assert.Equal(new[] { 2, 2, 1 }, Slices());
         }
 
-        private static List<int> Slices() => AppService.TradeDataCenter.GetOrderInfos(Good)
-            .Where(o => o.Symbol == "rb2610" && o.Price == 3400).OrderBy(o => o.OrderTime).Select(o => (int)o.Quantity).ToList();
+        /// <summary>
+        /// An iceberg of 23 lots at 10 a slice, as SmartTradeFactory builds it for CreateSmartTrade:
+        /// paused, a step sends nothing; started as the boards start it, SmartTradeManager's timer
+        /// sends each slice once the one before has filled at the CTP front, until all have filled.
+        /// </summary>
+        [Fact]
+        public async Task AStartedIcebergsSlicesAllFillAndAPausedOneSendsNone()
+        {
+            await Login.Value;
+            var iceberg = SmartTradeFactory.GetSmartTradeStrategy(SmartTradeType.ClassicIceberg, new ClassicIcebergConfig
+            {
+                BrokerAccount = Good, Symbol = "rb2610", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open,
+                Price = 3500, TotalVolume = 23, Hands = 10, TransactionType = TransactionType.CompleteTransaction,
+            });
+            await iceberg.Stop();
+            await iceberg.Excute();
+            Assert.Empty(Slices(3500));
+
+            await iceberg.Start();
+            Assert.True(SpinWait.SpinUntil(() => iceberg.Progress == 1, 15000), $"progress {iceberg.Progress}");
+            Assert.Equal(new[] { 10, 10, 3 }, Slices(3500, OrderStatus.AllDealed));
+            Assert.Equal(SmartTradeStrategyStatusType.End, iceberg.Status);
+        }
+
+        private static List<int> Slices(double price = 3400, OrderStatus? status = null) => AppService.TradeDataCenter.GetOrderInfos(Good)
+            .Where(o => o.Symbol == "rb2610" && o.Price == price && (status == null || o.Status == status)).OrderBy(o => o.OrderTime).Select(o => (int)o.Quantity).ToList();
     }
 }

@@ -330,6 +330,7 @@ namespace Flight.BusinessModule
             {
                 AppService.GetService<ITradeCallerService>().OnOrderChanged -= OnSliceChanged;
             }
+            _earlyReports.Clear();
             foreach (var slice in _slices.Values.Where(x => x.IsOpen()).ToList())
             {
                 await AppService.GetService<ITradeCallerService>().CancelOrder(new CancelOrderArg

@@ -159,6 +159,7 @@ namespace Flight.BusinessModule
             {
                 return;
             }
+            OrderInfo early = null;
             try
             {
                 if (await FollowUp().ConfigureAwait(false))
@@ -174,12 +175,14 @@ namespace Flight.BusinessModule
                 {
                     price += FollowUpPoints * PriceTick() * (BaseSmartTradeConfig.OrderSide == OrderSide.Sell ? -1 : 1);
                 }
-                await SendSlice(Math.Min(volume, LeftVolume), price).ConfigureAwait(false);
+                early = await SendSlice(Math.Min(volume, LeftVolume), price).ConfigureAwait(false);
             }
             finally
             {
                 Interlocked.Exchange(ref _excuting, 0);
             }
+            // applied once the step is over, so that the next slice it lets go finds the step free
+            OnSliceChanged(BrokerAccount, early);
         }
 
         private double PriceTick()
@@ -188,7 +191,10 @@ namespace Flight.BusinessModule
             return VarietyManager.VarietyInfos.TryGetValue(code.GetVarietyCode(), out var variety) ? variety.PriceStep : 0;
         }
 
-        private async Task SendSlice(int volume, double price)
+        /// <summary>
+        /// Sends and records a slice; returns a report of it that came before it was recorded.
+        /// </summary>
+        private async Task<OrderInfo> SendSlice(int volume, double price)
         {
             var config = BaseSmartTradeConfig;
             var arg = new SendOrderArg
@@ -222,7 +228,7 @@ namespace Flight.BusinessModule
                     LeftVolume += volume;
                 }
                 LogHelper.Trade.LogError($"SmartTrade {ID} SendOrder error: {result.ErrorMsg}");
-                return;
+                return null;
             }
             var slice = new OrderInfo
             {
@@ -236,7 +242,7 @@ namespace Flight.BusinessModule
                 LastOrderInfo = slice;
                 _earlyReports.TryRemove(slice.OrderID, out early);
             }
-            OnSliceChanged(arg.BrokerAccount, early);
+            return early;
         }
 
         private async Task<bool> FollowUp()
@@ -273,7 +279,8 @@ namespace Flight.BusinessModule
                 {
                     if (order.Symbol == BaseSmartTradeConfig.Symbol && Status != SmartTradeStrategyStatusType.End)
                     {
-                        _earlyReports[order.OrderID] = order;
+                        // reports cross processes out of order: an ended or fuller one is kept
+                        _earlyReports.AddOrUpdate(order.OrderID, order, (id, kept) => !kept.IsOpen() || kept.Filled > order.Filled ? kept : order);
                     }
                     return;
                 }

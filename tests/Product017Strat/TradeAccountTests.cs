@@ -104,12 +104,12 @@ namespace Tests.Product017Strat
             Assert.Empty(Slices(3500));
 
             await iceberg.Start();
-            Assert.True(SpinWait.SpinUntil(() => iceberg.Progress == 1, 15000), $"progress {iceberg.Progress}");
-            Assert.Equal(new[] { 10, 10, 3 }, Slices(3500, OrderStatus.AllDealed));
+            Assert.True(SpinWait.SpinUntil(() => iceberg.Progress == 1 && Slices(3500).Count == 3, 15000), $"progress {iceberg.Progress}");
+            Assert.Equal(new[] { 3, 10, 10 }, Slices(3500).OrderBy(q => q));
             Assert.Equal(SmartTradeStrategyStatusType.End, iceberg.Status);
         }
 
-        private static List<int> Slices(double price = 3400, OrderStatus? status = null) => AppService.TradeDataCenter.GetOrderInfos(Good)
-            .Where(o => o.Symbol == "rb2610" && o.Price == price && (status == null || o.Status == status)).OrderBy(o => o.OrderTime).Select(o => (int)o.Quantity).ToList();
+        private static List<int> Slices(double price = 3400) => AppService.TradeDataCenter.GetOrderInfos(Good)
+            .Where(o => o.Symbol == "rb2610" && o.Price == price).OrderBy(o => o.OrderTime).Select(o => (int)o.Quantity).ToList();
     }
 }

@@ -24,6 +24,7 @@ namespace Flight.BusinessModule
         private static int _lastID;
         private readonly object _volumeLock = new object();
         private readonly ConcurrentDictionary<string, OrderInfo> _slices = new ConcurrentDictionary<string, OrderInfo>();
+        private readonly ConcurrentDictionary<string, OrderInfo> _earlyReports = new ConcurrentDictionary<string, OrderInfo>();
         private readonly Random _handRandom = new Random();
         private int _filled;
         private int _followedTimes;
@@ -158,6 +159,7 @@ namespace Flight.BusinessModule
             {
                 return;
             }
+            OrderInfo early = null;
             try
             {
                 if (await FollowUp().ConfigureAwait(false))
@@ -173,12 +175,14 @@ namespace Flight.BusinessModule
                 {
                     price += FollowUpPoints * PriceTick() * (BaseSmartTradeConfig.OrderSide == OrderSide.Sell ? -1 : 1);
                 }
-                await SendSlice(Math.Min(volume, LeftVolume), price).ConfigureAwait(false);
+                early = await SendSlice(Math.Min(volume, LeftVolume), price).ConfigureAwait(false);
             }
             finally
             {
                 Interlocked.Exchange(ref _excuting, 0);
             }
+            // applied once the step is over, so that the next slice it lets go finds the step free
+            OnSliceChanged(BrokerAccount, early);
         }
 
         private double PriceTick()
@@ -187,7 +191,10 @@ namespace Flight.BusinessModule
             return VarietyManager.VarietyInfos.TryGetValue(code.GetVarietyCode(), out var variety) ? variety.PriceStep : 0;
         }
 
-        private async Task SendSlice(int volume, double price)
+        /// <summary>
+        /// Sends and records a slice; returns a report of it that came before it was recorded.
+        /// </summary>
+        private async Task<OrderInfo> SendSlice(int volume, double price)
         {
             var config = BaseSmartTradeConfig;
             var arg = new SendOrderArg
@@ -221,15 +228,21 @@ namespace Flight.BusinessModule
                     LeftVolume += volume;
                 }
                 LogHelper.Trade.LogError($"SmartTrade {ID} SendOrder error: {result.ErrorMsg}");
-                return;
+                return null;
             }
             var slice = new OrderInfo
             {
                 OrderID = result.Data, Symbol = arg.Symbol, Exchange = arg.Exchange, OrderSide = arg.OrderSide, Offset = arg.Offset,
                 Price = price, Quantity = volume, Status = OrderStatus.New, OrderTime = LastOrderTime, BrokerAccount = arg.BrokerAccount
             };
-            _slices[slice.OrderID] = slice;
-            LastOrderInfo = slice;
+            OrderInfo early;
+            lock (_volumeLock)
+            {
+                _slices[slice.OrderID] = slice;
+                LastOrderInfo = slice;
+                _earlyReports.TryRemove(slice.OrderID, out early);
+            }
+            return early;
         }
 
         private async Task<bool> FollowUp()
@@ -251,16 +264,26 @@ namespace Flight.BusinessModule
 
         /// <summary>
         /// Reports of this strategy's slices: fills count toward Progress, and a slice that ends
-        /// cancelled or refused gives its unfilled lots back.
+        /// cancelled or refused gives its unfilled lots back. A report of the symbol that comes
+        /// before its slice is recorded (the send not yet returned) is kept until it is.
         /// </summary>
         protected void OnSliceChanged(BrokerAccount account, OrderInfo order)
         {
-            if (order == null || order.OrderID == null || !_slices.TryGetValue(order.OrderID, out var slice))
+            if (order == null || order.OrderID == null)
             {
                 return;
             }
             lock (_volumeLock)
             {
+                if (!_slices.TryGetValue(order.OrderID, out var slice))
+                {
+                    if (order.Symbol == BaseSmartTradeConfig.Symbol && Status != SmartTradeStrategyStatusType.End)
+                    {
+                        // reports cross processes out of order: an ended or fuller one is kept
+                        _earlyReports.AddOrUpdate(order.OrderID, order, (id, kept) => !kept.IsOpen() || kept.Filled > order.Filled ? kept : order);
+                    }
+                    return;
+                }
                 if (slice.Status == OrderStatus.AllDealed || slice.Status == OrderStatus.AllCancelled || slice.Status == OrderStatus.Rejected)
                 {
                     return;
@@ -285,9 +308,13 @@ namespace Flight.BusinessModule
         /// <summary>True while a step (<see cref="Excute"/>) is under way.</summary>
         protected bool IsExcuting => Volatile.Read(ref _excuting) == 1;
 
+        /// <summary>
+        /// Runs the strategy: SmartTradeManager's timer steps it from here on.
+        /// </summary>
         public Task Start()
         {
             Status = SmartTradeStrategyStatusType.IsRunning;
+            SmartTradeManager.GetInstance().AddOrUpdateSmartTrades(this);
             StartStrategy?.Invoke();
             return Task.CompletedTask;
         }
@@ -310,6 +337,7 @@ namespace Flight.BusinessModule
             {
                 AppService.GetService<ITradeCallerService>().OnOrderChanged -= OnSliceChanged;
             }
+            _earlyReports.Clear();
             foreach (var slice in _slices.Values.Where(x => x.IsOpen()).ToList())
             {
                 await AppService.GetService<ITradeCallerService>().CancelOrder(new CancelOrderArg

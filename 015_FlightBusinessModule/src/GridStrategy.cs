@@ -71,9 +71,9 @@ namespace Flight.BusinessModule
                 return;
             }
             var openPrice = Config.OpenPrice;
-            // Limit orders use the configured price. Other types take the price from the current
-            // quote, and the strategy stops if none is available.
-            if (Config.OrderType != OrderType.LMT)
+            // Limit orders (LMT, or None, the grid page's typed price) use the configured price. Other
+            // types take the price from the current quote, and the strategy stops if none is available.
+            if (Config.OrderType != OrderType.LMT && Config.OrderType != OrderType.None)
             {
                 //根据报价方式，获取最后下单的价格
                 if (QuoteManager.Instance.GetOrderQuote(Config.Symbol, Config.OrderType, Config.OpenOrderSide, out openPrice) == false)

@@ -129,8 +129,9 @@ namespace Flight.BusinessModule
                 OrderTime = quoteInfo.DateTime,
                 OrderType=config.OrderType,
             };
-            // Non-limit orders use the first quote's last price as the opening price.
-            if(order.OrderType!=OrderType.LMT)
+            // Non-limit orders use the first quote's last price as the opening price (None is the
+            // grid page's typed limit price).
+            if(order.OrderType!=OrderType.LMT && order.OrderType!=OrderType.None)
             {
                 order.Price = quoteInfo.LastPrice;
             }

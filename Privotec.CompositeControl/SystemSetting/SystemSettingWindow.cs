@@ -55,7 +55,7 @@ namespace Privotec.CompositeControl.SystemSetting
         {
             var service = AppService.GetService<ITradeLockManagerService>();
             tradeLockBox = new CheckBox { Content = "开启交易锁", IsChecked = TradeLockSetting.IsOn, Margin = new Thickness(0, 8, 0, 0) };
-            var minutesBox = new TextBox { Text = TradeLockSetting.Minutes ?? string.Empty, Width = 60, Margin = new Thickness(0, 8, 0, 0) };
+            var minutesBox = new TextBox { Text = TradeLockSetting.Minutes, Width = 60, Margin = new Thickness(0, 8, 0, 0) };
             tradeLockBox.Checked += (s, e) => { TradeLockSetting.Save(true, minutesBox.Text); service?.TradeLockStatusChange(true); };
             tradeLockBox.Unchecked += (s, e) => { TradeLockSetting.Save(false, minutesBox.Text); service?.TradeLockStatusChange(false); };
             minutesBox.TextChanged += (s, e) => TradeLockSetting.Save(tradeLockBox.IsChecked == true, minutesBox.Text);

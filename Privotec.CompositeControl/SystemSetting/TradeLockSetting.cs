@@ -14,8 +14,11 @@ namespace Privotec.CompositeControl.SystemSetting
 
         public static bool IsOn => personal_center.instance.GetValue(LockTrade) == "true";
 
-        /// <summary>The saved idle minutes, or null before the user sets them.</summary>
-        public static string Minutes => personal_center.instance.GetValue(LockTradeTime);
+        /// <summary>
+        /// The saved idle minutes, or 5 before the user sets them (the first commit names no
+        /// default), so a lock switched on is saved with its time (TradeLockManager reads none as 0).
+        /// </summary>
+        public static string Minutes => personal_center.instance.GetValue(LockTradeTime) ?? "5";
 
         /// <summary>
         /// Saves the switch, and the minutes when they are a whole number above 0 (other text

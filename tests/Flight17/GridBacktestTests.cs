@@ -24,7 +24,7 @@ namespace Flight17Tests
     /// loaded on the in-memory CTP quote front of stubs/Ctp, the fees through the data process's
     /// trade-caller service (none for an account that is not logged in); and the live strategy
     /// (015's GridStrategy, as the grid page starts it) at a typed open price, which the page hands
-    /// on as the limit price, against the in-memory CTP front of stubs/Ctp.
+    /// on as OrderType.None, against the in-memory CTP front of stubs/Ctp.
     /// </summary>
     public class GridBacktestTests : IClassFixture<DataProcessDomain>
     {
@@ -58,7 +58,7 @@ namespace Flight17Tests
                 VarietyManager.VarietyInfos["rb"] = new VarietyInfo { PriceStep = 1, TradeUnit = 10, BidUnit = 1, ProductClass = ProductClass.Futures };
                 var grid = new GridStrategy(account, new GridStrategyConfig
                 {
-                    Symbol = "rb2610", Exchange = Exchange_F.SHFE, OpenOrderSide = OrderSide.Sell, OpenPrice = 3512, OrderType = OrderType.LMT,
+                    Symbol = "rb2610", Exchange = Exchange_F.SHFE, OpenOrderSide = OrderSide.Sell, OpenPrice = 3512, OrderType = OrderType.None,
                     Volume = 2, LongPoint = 10, ShortPoint = 10, MaxPosition = 4,
                 });
 
@@ -93,7 +93,7 @@ namespace Flight17Tests
                     ticks.Add(new HistoryQuoteInfo { DateTime = start.AddSeconds(ticks.Count), LastPrice = price, LastVolume = 5 });
                 var config = new GridStrategyConfig
                 {
-                    Symbol = "rb2610", Exchange = Exchange_F.SHFE, OpenOrderSide = OrderSide.Buy, OpenPrice = 3500, OrderType = OrderType.LMT,
+                    Symbol = "rb2610", Exchange = Exchange_F.SHFE, OpenOrderSide = OrderSide.Buy, OpenPrice = 3500, OrderType = OrderType.None,
                     Volume = 2, LongPoint = 10, ShortPoint = 10, MaxPosition = 2, RunTimes = 1,
                 };
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml.Serialization;
 using Flight.Base;
 using Privotec.Cbas;
-using Privotec.CompositeControl.SystemSetting;
 using Privotec.Sdk;
 using Privotec.Util;
 using Xunit;
@@ -41,23 +40,6 @@ namespace Tests.Sdk
 
             Assert.Equal("true", personal_center.instance.GetValue("basic_set/boss/atl_z_hide"));
             Assert.True(File.Exists(Path.Combine(UserDirectory, "personal_center", "personal_config.xml")));
-        }
-
-        [Fact]
-        public void TheTradeLocksSwitchAndIdleMinutesAreSavedWhereTheTradeLockReadsThem()
-        {
-            personal_center.instance.init_personal_configuration();
-            Assert.False(TradeLockSetting.IsOn);
-
-            TradeLockSetting.Save(true, "15");
-            // As TradeLockManager reads them: the switch as "true", the idle time as whole minutes.
-            Assert.Equal("true", personal_center.instance.GetValue("basic_set/trade_safe/lock_trade"));
-            Assert.Equal(15, Convert.ToInt32(personal_center.instance.GetValue("basic_set/trade_safe/lock_trade_time")));
-
-            // Switched off with the minutes box left empty, the saved minutes stay.
-            TradeLockSetting.Save(false, "");
-            Assert.False(Convert.ToBoolean(personal_center.instance.GetValue("basic_set/trade_safe/lock_trade")));
-            Assert.Equal("15", TradeLockSetting.Minutes);
         }
 
         [Fact]

@@ -474,9 +474,9 @@ namespace Flight.Product.CustomControls.Strategy
             }
 
             var buySell = rdoSell.IsChecked == true ? OrderSide.Sell : OrderSide.Buy;
-            var orderType = OrderType.LMT;
+            var orderType = OrderType.None;
             // A non-numeric or non-positive price is read as an order type name, and the price is
-            // then taken from the current quote for that type and side; orderType stays LMT when
+            // then taken from the current quote for that type and side; orderType stays None when
             // a typed limit price is used.
             if (!double.TryParse(txtOpenPrice.Text, out var openPrice) || openPrice <= 0)
             {

@@ -387,6 +387,7 @@ namespace Product.Data {
             });
             var taskHotKey = Task.Run(async () => {
                 var usersDirectory = UsersDirectoryManager.instance;
+                personal_center.instance.init_personal_configuration();
                 HotKeyManager.LoadHotKeyXml();
                 LogHelper.Quote.LogInfo("End LoadHotKeyXml");
             });

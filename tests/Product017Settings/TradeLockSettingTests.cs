@@ -6,6 +6,7 @@ using Flight.Product;
 using Jalsavan.Sdk;
 using Privotec.CompositeControl.SystemSetting;
 using Privotec.Interface;
+using Privotec.Sdk;
 using Privotec.Util;
 using ProductDataTests;
 using Xunit;
@@ -44,6 +45,8 @@ namespace Tests.Product017Settings
             tradeLock.Dispose();
 
             Assert.True(watching);
+            // the idle minutes where the manager's tick reads them
+            Assert.Equal(15, Convert.ToInt32(personal_center.instance.GetValue("basic_set/trade_safe/lock_trade_time")));
             return Task.CompletedTask;
         }
     }

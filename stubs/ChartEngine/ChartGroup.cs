@@ -1,10 +1,11 @@
 // Stand-in for the chart engine's chart group (the engine and its renderer are not in the commit):
 // the widget the program's chart callers cast to IRefactoryChartGroup, IChartRegisterable,
-// ISecuritySettable and IChartChangePeriodEvent. It holds the security and period it is given and
+// ISecuritySettable, IChartChangePeriodEvent, ITrendChartGroupSettable, ICandleChartGroupSettable,
+// IChartGroupForMultiChart and IChartGroupShortCut. It holds the security and period it is given and
 // their bars from the quote service (CandleData), and is the chart 016's draw-line functions draw
 // on: their visuals on a layer under a transparent mask canvas whose mouse input (and the delete
-// and escape keys) goes to them. It draws no bar, axis, indicator or menu of its own; its indicator
-// settings are only kept.
+// and escape keys) goes to them. It draws no bar, axis, indicator, title, cross line or menu of its
+// own; its indicator, title, zoom and period-key settings are only kept.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -18,6 +19,7 @@ using Chart = Drawing.Abstraction.Interface;
 namespace ChartEngine
 {
     public class ChartGroup : Widget, IRefactoryChartGroup, ISecuritySettable, IChartChangePeriodEvent,
+        ITrendChartGroupSettable, ICandleChartGroupSettable, IChartGroupForMultiChart, IChartGroupShortCut,
         Chart.IGetContainer, Chart.IChartContainer, Chart.IElementMask
     {
         private readonly PlotArea _plotArea = new PlotArea();
@@ -258,6 +260,116 @@ namespace ChartEngine
         public HashSet<string> GetShowIndicators() => new HashSet<string>(OpenedIndicatorKeys);
 
         public void RefreshIndicators()
+        {
+        }
+        #endregion
+
+        #region ITrendChartGroupSettable, ICandleChartGroupSettable: kept only, beside the bars
+        /// <summary>The key the page remembers the trend chart's period under.</summary>
+        public string PeriodKey { get; private set; }
+
+        public void SetPeriodKeyValue(string periodKey) => PeriodKey = periodKey;
+
+        /// <summary>Asks the bars again.</summary>
+        public void RefreshMultipleTrend() => _ = FeedAsync();
+
+        /// <summary>No history trend: the chart shows the latest bars.</summary>
+        public void SetHistoryTrend(bool isHistoryTrend, DateTime historyDate, string yesterdayStr, double yesterdayPreClose, bool isLatestDay)
+        {
+        }
+
+        public bool IsSupportMultipleTrend { get; set; }
+        public bool IsSupportShowBidTrend { get; set; }
+        public ZoomIndexMemoryTypes ZoomIndexMemoryType { get; set; }
+        public int ZoomIndex { get; set; }
+        public event GetDiyWidgetDelegate GetDiyInfoAction;
+        public bool IsEnableKLinePosiMemory { get; set; }
+        public DateTime FirstKLineDateTime { get; set; }
+        public int FirstKLineInverseIndex { get; set; }
+        public bool IsShowTitleRiseFallInfo { get; set; }
+        #endregion
+
+        #region IChartGroupForMultiChart, IChartGroupShortCut: no title, cross line, zoom or indicator; settings kept
+        public bool ShowSimpleTrendTitle { get; set; }
+        public bool ShowSimpleCandleTitle { get; set; }
+        public bool ShowRiseFallInfo { get; set; }
+        public bool ShowMainIndicatorInfo { get; set; }
+        public bool IsMultiStockPageNeedReloadIndicators { get; set; }
+        public string DeputyIndicatorExpandKey { get; set; }
+        public string MainIndicatorOrder { get; set; }
+        public string CandleMainShortCutKeyIndicators { get; set; }
+        public string CandleViceShortCutKeyIndicators { get; set; }
+        public string TrendMainShortCutKeyIndicators { get; set; }
+        public string TrendViceShortCutKeyIndicators { get; set; }
+        public IIndicatorManage SelectorPopManage { get; set; }
+
+        public string GetSelectedMainDicator() => SelectIndicatorName;
+
+        public void SetSelectedMainDicator(string indicatorId) => SelectIndicatorName = indicatorId;
+
+        public void SetMainIndicator(string indicatorId, bool isSelected) => SetDeputyIndicator(indicatorId, isSelected);
+
+        public void SetDeputyIndicator(string indicatorId, bool isSelected)
+        {
+            if (isSelected)
+                OpenedIndicatorKeys.Add(indicatorId);
+            else
+                OpenedIndicatorKeys.Remove(indicatorId);
+        }
+
+        public void SetSingleDeputyDicator(string indicatorId) => SetDeputyIndicator(indicatorId, true);
+
+        public void RestoreAllIndicator(HashSet<string> allIndicators, HashSet<string> showIndicators)
+        {
+            AllIndicatorKeys = allIndicators;
+            OpenedIndicatorKeys = showIndicators;
+        }
+
+        public List<string> GetMainIndicatorOrderList() => new List<string>();
+
+        public void SetTitleEmptyWidth(double emptyWidth, bool isLeftEmpty) => SetEmptyWidth(emptyWidth);
+
+        public bool IsOutPlotRange() => !_plotArea.GetPlotArea().Contains(Mouse.GetPosition(_mask));
+
+        public bool IsInYAxisAreaClick(EventArgs e) => false;
+
+        /// <summary>No cross line: no time (year 1).</summary>
+        public DateTime GetCrossDateTime() => default;
+
+        /// <summary>The time of the bar before a time; year 1 when there is none.</summary>
+        public DateTime GetPreDateTime(DateTime dateTime) => _data.GetAllCandleCacheData().Keys.LastOrDefault(t => t < dateTime);
+
+        /// <summary>Every bar is shown: nothing to move to.</summary>
+        public void MoveToDate(DateTime beginTime, DateTime endTime, Period sourcePeriod, DateTime tradeTime, bool candEqual, bool showLine = true)
+        {
+        }
+
+        public void SetShadowEnable(bool enable)
+        {
+        }
+
+        public void HideCrossLines()
+        {
+        }
+
+        public void ResetChart()
+        {
+        }
+
+        public void ZoomInChart()
+        {
+        }
+
+        public void ZoomOutChart()
+        {
+        }
+
+        public void ExpandDefaultIndicator()
+        {
+        }
+
+        /// <summary>The chart hotkeys switch indicators or trade lines, which the chart has none of.</summary>
+        public void ShortCutNotify(HotkeyEnum hotkeyEnum, object paramter = null)
         {
         }
         #endregion

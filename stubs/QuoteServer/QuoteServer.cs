@@ -6,8 +6,10 @@
 //   rights: Level-2 always off);
 // - quote: a session login with the auth session's id; snapshots (id=202), market lists (id=6),
 //   searches (id=8) answered from the market data of quotes.csv; subscriptions (id=10001) pushed
-//   to when a tick is fed (FeedTick, or "tick" on the console); usage-log uploads (id=1507 GBK,
-//   id=1508 UTF-8: Base64 of Snappy-compressed lines) kept in UsageLogs; other request ids are refused;
+//   to when a tick is fed (FeedTick, or "tick" on the console); klines (id=201) made from the
+//   prices it served: quotes.csv's open, high, low and latest at its start, then each fed latest;
+//   usage-log uploads (id=1507 GBK, id=1508 UTF-8: Base64 of Snappy-compressed lines) kept in
+//   UsageLogs; other request ids are refused;
 // - notices to every logged-in session (kick, market initialised, code update).
 using System.Collections.Concurrent;
 using System.Net;
@@ -25,6 +27,7 @@ namespace QuoteServer
         private readonly RSACryptoServiceProvider _rsa = new RSACryptoServiceProvider(1024);
         private readonly ConcurrentDictionary<Security, ConcurrentDictionary<Field, object>> _quotes = new ConcurrentDictionary<Security, ConcurrentDictionary<Field, object>>();
         private readonly List<Security> _order = new List<Security>();
+        private readonly ConcurrentDictionary<Security, List<(DateTime Time, double Price)>> _prices = new ConcurrentDictionary<Security, List<(DateTime Time, double Price)>>();
         private readonly Dictionary<string, string[]> _accounts = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
         private readonly ConcurrentDictionary<string, string> _sessions = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<string, string> _guests = new ConcurrentDictionary<string, string>();
@@ -53,6 +56,12 @@ namespace QuoteServer
             ConcurrentDictionary<Field, object> quote = _quotes.GetOrAdd(security, s => new ConcurrentDictionary<Field, object>());
             foreach (var pair in values)
                 quote[pair.Key] = pair.Value;
+            if (values.TryGetValue(QuoteFields.latest, out object latest))
+            {
+                List<(DateTime Time, double Price)> prices = _prices.GetOrAdd(security, s => new List<(DateTime Time, double Price)>());
+                lock (prices)
+                    prices.Add((DateTime.Now, Convert.ToDouble(latest)));
+            }
             foreach (Connection connection in _connections.Keys)
             {
                 foreach (var subscription in connection.Subscriptions)
@@ -232,6 +241,8 @@ namespace QuoteServer
                                                              (_quotes[s].TryGetValue(QuoteFields.security_name, out object name) && name.ToString().Contains(pattern)))
                         .Select(s => Record(s, new List<Field> { QuoteFields.security_name })));
                     return found;
+                case "201":
+                    return Candles(request);
                 case "1507":
                 case "1508":
                     byte[] text = Snappier.Snappy.DecompressToArray(Convert.FromBase64String(Value(request, "data")));
@@ -239,6 +250,61 @@ namespace QuoteServer
                     return new DataResponseV2();
                 default:
                     return Error(-404, "unknown request id " + Value(request, "id"));
+            }
+        }
+
+        /// <summary>
+        /// The bars of a security (id=201), one per period unit (period: Privotec.Core's Period id)
+        /// of the prices it served: the last count of them (start=-count) up to end (Unix seconds;
+        /// 0: the latest), or those from start on when it is a time.
+        /// </summary>
+        private DataResponseV2 Candles(Dictionary<string, string> request)
+        {
+            var security = new Security(Market.Parse(Value(request, "market")), Value(request, "code"));
+            long.TryParse(Value(request, "start"), out long start);
+            long.TryParse(Value(request, "end"), out long end);
+            int.TryParse(Value(request, "period"), out int period);
+            DateTime from = start < 0 ? DateTime.MinValue : start.UnixTimeStampToDateTime();
+            DateTime to = end == 0 ? DateTime.MaxValue : end.UnixTimeStampToDateTime();
+            List<(DateTime Time, double Price)> prices = _prices.TryGetValue(security, out var served) ? served : new List<(DateTime Time, double Price)>();
+            List<(DateTime Time, double Price)> inRange;
+            lock (prices)
+                inRange = prices.Where(p => p.Time >= from && p.Time <= to).ToList();
+            List<Field> fields = List(request, "datatype").Select(ToField).ToList();
+            var bars = inRange.GroupBy(p => Slot(p.Time, period)).Select(bar => new DataRecord
+            {
+                Security = security,
+                Time = bar.First().Time,
+                Values = new Dictionary<Field, object>
+                {
+                    [QuoteFields.open] = bar.First().Price,
+                    [QuoteFields.high] = bar.Max(p => p.Price),
+                    [QuoteFields.low] = bar.Min(p => p.Price),
+                    [QuoteFields.latest] = bar.Last().Price,
+                }.Where(v => fields.Contains(v.Key)).ToDictionary(v => v.Key, v => v.Value),
+            }).ToList();
+            var reply = new DataResponseV2();
+            reply.Records.AddRange(start < 0 ? bars.Skip(Math.Max(0, bars.Count + (int)start)) : bars);
+            return reply;
+        }
+
+        /// <summary>
+        /// The bar of a time for a period id: the unit in the upper bits (0x1000 seconds, 0x2000
+        /// minutes, 0x4000 days, 0x5000 weeks, 0x6000 months, 0x7000 years), the count of units in
+        /// the low 12; the tick chart (2) one bar a price time, the trend (1) one a minute.
+        /// </summary>
+        private static long Slot(DateTime time, int period)
+        {
+            int count = Math.Max(1, period & 0xFFF);
+            switch (period & 0xF000)
+            {
+                case 0x1000: return time.Ticks / TimeSpan.TicksPerSecond / count;
+                case 0x2000: return time.Ticks / TimeSpan.TicksPerMinute / count;
+                case 0x4000: return time.Ticks / TimeSpan.TicksPerDay / count;
+                case 0x5000: return time.Ticks / TimeSpan.TicksPerDay / 7 / count; // day 0 is a Monday
+                case 0x6000: return (time.Year * 12 + time.Month - 1) / count;
+                case 0x7000: return time.Year / count;
+                default: return period == 2 ? time.Ticks : time.Ticks / TimeSpan.TicksPerMinute;
             }
         }
 
@@ -260,6 +326,7 @@ namespace QuoteServer
         {
             List<string[]> rows = ReadCsv(path);
             QuoteField[] columns = rows[0].Select(FieldByName).ToArray();
+            DateTime start = DateTime.Now;
             foreach (string[] row in rows.Skip(1))
             {
                 var security = new Security(row[0], row[1]);
@@ -268,6 +335,8 @@ namespace QuoteServer
                     quote[columns[i]] = columns[i].DataType == FieldDataType.STRING ? row[i] : (object)double.Parse(row[i], System.Globalization.CultureInfo.InvariantCulture);
                 _quotes[security] = quote;
                 _order.Add(security);
+                _prices[security] = new[] { QuoteFields.open, QuoteFields.high, QuoteFields.low, QuoteFields.latest }
+                    .Where(quote.ContainsKey).Select(f => (start, (double)quote[f])).ToList();
             }
         }
 

@@ -51,6 +51,23 @@ namespace Tests.Jalsavan
         }
 
         /// <summary>
+        /// A chart's kline request as the chart group makes it: the day bar of the security is made
+        /// of the prices the quote server served (the day's open, high, low) and was fed.
+        /// </summary>
+        [Fact]
+        public async Task CandleRequestAnswersTheBarsOfTheServedPrices()
+        {
+            var fields = new[] { QuoteFields.open, QuoteFields.high, QuoteFields.low, QuoteFields.latest };
+            _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3670.0 });
+
+            var responses = await DataCenterWrap.RequestCandleV2(Rebar, Periods.day, 200, "0", fields, new RightArgs());
+
+            _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3650.0 });
+            DataRecord bar = responses.Single().Records.Single();
+            Assert.Equal(new object[] { 3642.0, 3670.0, 3630.0, 3670.0 }, fields.Select(f => bar[f]));
+        }
+
+        /// <summary>
         /// The exchange's spread codes and the quote server's, mapped from the arbitrage markets'
         /// lists (each listed contract's original_code): both directions, and an unknown code.
         /// </summary>

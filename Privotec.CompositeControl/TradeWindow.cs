@@ -14,8 +14,8 @@ namespace Privotec.CompositeControl
     /// <summary>
     /// The window of the trading screens. A main window (the trade main windows, account analysis)
     /// keeps its resize border; the other trade windows and dialogs are fixed in size unless the
-    /// caller sets ResizeMode itself. Like the hotkey controls, it hands its key presses, with the
-    /// hotkey they stand for, to the handlers its screen adds.
+    /// caller sets ResizeMode itself. As a HotKeyWindow, its key presses reach the handlers its screen
+    /// adds through HotKeyRegister, with the hotkey they stand for.
     /// </summary>
     public class TradeWindow : HotKeyWindow, IHotKeyboardGlobal
     {
@@ -58,18 +58,6 @@ namespace Privotec.CompositeControl
         public void SetBackgroundKey(string brushKey)
         {
             SetResourceReference(BackgroundProperty, brushKey);
-        }
-
-        protected override void OnPreviewKeyDown(KeyEventArgs e)
-        {
-            PreviewKeyDownAction?.Invoke(Privotec.Sdk.HotKeys.Of(e), this, e);
-            if (!e.Handled) base.OnPreviewKeyDown(e);
-        }
-
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            KeyDownAction?.Invoke(Privotec.Sdk.HotKeys.Of(e), this, e);
-            if (!e.Handled) base.OnKeyDown(e);
         }
 
         /// <summary>

@@ -7,9 +7,9 @@ using Privotec.Interface;
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// The key handlers every PrivotecWindow and PrivotecPopUp raise (the application hooks them at
-    /// start). A key that is one of the user's global hotkeys (HotKeyManager) is handed to the window
-    /// as that HotkeyEnum (IHotKeyboardGlobal); while keyboard order is on, a key bound to a
+    /// The key handlers every HotKeyWindow and PrivotecPopUp raise (the application hooks them at
+    /// start). A key is handed to the window (IHotKeyboardGlobal) as the user's global hotkey it is
+    /// (HotKeyManager), else as the other hotkey its default key names (Esc), else as HotKeys.None; while keyboard order is on, a key bound to a
     /// keyboard-order action runs it in the open keyboard order control (KeyBoardTradeManager).
     /// </summary>
     public static class HotKeyRegister
@@ -115,11 +115,12 @@ namespace Privotec.Sdk
         private static void Dispatch(IHotKeyboardGlobal target, KeyEventArgs e, bool preview)
         {
             var key = e.Key == Key.System ? e.SystemKey : e.Key;
-            var hotkey = FindHotKey(GetKeyText(Keyboard.Modifiers, key));
-            if (hotkey.HasValue && target != null)
+            var byDefault = HotKeys.Of(e);
+            var hotkey = FindHotKey(GetKeyText(Keyboard.Modifiers, key)) ?? (HotKeyManager.HotKeyGlobalValueList.Any(o => o.GlobalHotkeyEnum == byDefault) ? HotKeys.None : byDefault);
+            if (target != null)
             {
                 var action = preview ? target.PreviewKeyDownAction : target.KeyDownAction;
-                action?.Invoke(hotkey.Value, target, e);
+                action?.Invoke(hotkey, target, e);
             }
             if (!preview && !e.Handled && Keyboard.Modifiers == ModifierKeys.None && KeyBoardTradeManager.IsOpenKeyBoradOrder && KeyBoardTradeManager.KeyBoardOrderUserControl != null)
             {

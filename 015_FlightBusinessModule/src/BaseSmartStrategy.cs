@@ -264,8 +264,9 @@ namespace Flight.BusinessModule
 
         /// <summary>
         /// Reports of this strategy's slices: fills count toward Progress, and a slice that ends
-        /// cancelled or refused gives its unfilled lots back. A report of the symbol that comes
-        /// before its slice is recorded (the send not yet returned) is kept until it is.
+        /// cancelled or refused gives its unfilled lots back. A report of the account's symbol that
+        /// comes before its slice is recorded (the send not yet returned) is kept until it is; a
+        /// report of fewer lots filled than the slice's came late and is ignored.
         /// </summary>
         protected void OnSliceChanged(BrokerAccount account, OrderInfo order)
         {
@@ -277,14 +278,14 @@ namespace Flight.BusinessModule
             {
                 if (!_slices.TryGetValue(order.OrderID, out var slice))
                 {
-                    if (order.Symbol == BaseSmartTradeConfig.Symbol && Status != SmartTradeStrategyStatusType.End)
+                    if (order.Symbol == BaseSmartTradeConfig.Symbol && account == BrokerAccount && Status != SmartTradeStrategyStatusType.End)
                     {
                         // reports cross processes out of order: an ended or fuller one is kept
                         _earlyReports.AddOrUpdate(order.OrderID, order, (id, kept) => !kept.IsOpen() || kept.Filled > order.Filled ? kept : order);
                     }
                     return;
                 }
-                if (slice.Status == OrderStatus.AllDealed || slice.Status == OrderStatus.AllCancelled || slice.Status == OrderStatus.Rejected)
+                if (order.Filled < slice.Filled || slice.Status == OrderStatus.AllDealed || slice.Status == OrderStatus.AllCancelled || slice.Status == OrderStatus.Rejected)
                 {
                     return;
                 }

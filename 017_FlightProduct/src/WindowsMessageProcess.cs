@@ -25,10 +25,16 @@ namespace Flight.Product
            ActionList.Add(WindowType.Login, LoginWindow);
            ActionList.Add(WindowType.DiyArbitrageTrade, showOrClose => OneWindow(showOrClose, () => new DiyArbitrageTradeWindow(), w => w is DiyArbitrageTradeWindow));
            ActionList.Add(WindowType.StrategyManagement, showOrClose => OneWindow(showOrClose, StrategyManagementWindow, w => w.Content is StrategyManagementControl));
-           // the function windows the trade main widget opens and closes
-           foreach (var type in new[] { WindowType.SettleQryAndMfyPwd, WindowType.TranferAccount, WindowType.CFMMC })
+           // the function windows the trade main widget toggles: asked only when not yet shown or closed as wanted
+           foreach (var func in new Dictionary<WindowType, Type> { { WindowType.SettleQryAndMfyPwd, typeof(SettleQryAndMfyPwdWindow) }, { WindowType.TranferAccount, typeof(TranferAccountWindow) }, { WindowType.CFMMC, typeof(CFMMCWindow) } })
            {
-               ActionList.Add(type, showOrClose => (AppManager.GetInstance().TradeMainWidget as TradeMainWidget)?.Provider_OnReceivePrivotecMsg(MsgType.TradeMgrReq, ((int)type).ToString()));
+               ActionList.Add(func.Key, showOrClose => Application.Current.Dispatcher.InvokeAsync(() =>
+               {
+                   if (showOrClose != (WindowsControlCenter.instance.ListWindows?.Any(func.Value.IsInstanceOfType) == true))
+                   {
+                       (AppManager.GetInstance().TradeMainWidget as TradeMainWidget)?.Provider_OnReceivePrivotecMsg(MsgType.TradeMgrReq, ((int)func.Key).ToString());
+                   }
+               }));
            }
         }
 

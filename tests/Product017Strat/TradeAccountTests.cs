@@ -8,6 +8,7 @@ using Flight.BusinessModule;
 using Flight.Product.CustomControls.Strategy;
 using Flight.Product.MultiTrade;
 using Jalsavan.Sdk;
+using Privotec.Interface;
 using Tests.Jalsavan;
 using Xunit;
 
@@ -87,7 +88,7 @@ namespace Tests.Product017Strat
 
         /// <summary>
         /// An iceberg of 23 lots at 10 a slice, as SmartTradeFactory builds it for CreateSmartTrade:
-        /// paused, a step sends nothing; started as the boards start it, SmartTradeManager's timer
+        /// paused, a step sends the CTP front nothing; started as the boards start it, SmartTradeManager's timer
         /// sends each slice once the one before has filled at the CTP front, until all have filled.
         /// </summary>
         [Fact]
@@ -101,12 +102,11 @@ namespace Tests.Product017Strat
             });
             await iceberg.Stop();
             await iceberg.Excute();
-            Assert.Empty(Slices(3500));
+            Assert.DoesNotContain((await AppService.GetService<ITradeCallerService>().GetOrderInfo(Good)).Data, o => o.Symbol == "rb2610" && o.Price == 3500);
 
             await iceberg.Start();
-            Assert.True(SpinWait.SpinUntil(() => iceberg.Progress == 1 && Slices(3500).Count == 3, 15000), $"progress {iceberg.Progress}");
+            Assert.True(SpinWait.SpinUntil(() => iceberg.Progress == 1 && iceberg.Status == SmartTradeStrategyStatusType.End && Slices(3500).Count == 3, 15000), $"progress {iceberg.Progress}, {iceberg.Status}");
             Assert.Equal(new[] { 3, 10, 10 }, Slices(3500).OrderBy(q => q));
-            Assert.Equal(SmartTradeStrategyStatusType.End, iceberg.Status);
         }
 
         private static List<int> Slices(double price = 3400) => AppService.TradeDataCenter.GetOrderInfos(Good)

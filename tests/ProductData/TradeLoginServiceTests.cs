@@ -78,10 +78,18 @@ namespace ProductDataTests
                 Assert.Equal((FlightState.LoginAndTradeMain, FlightState.NoLogin), (FlightCacheHelper.FuturesLoginState, FlightCacheHelper.StockOptionLoginState));
                 var host = new BlockingCollection<(MsgType, string)>();
                 ApiController.Instance.Init(new[] { "LoginType=1" });
-                ApiController.Instance.OnApiControllerReceiveMsg += (type, msg) => host.Add((type, msg));
-                AppService.GetService<IFutureOrderHelperService>().ShowFuturewMainWindow(StartType.Default);
-                Assert.True(host.TryTake(out var told, 5000));
-                Assert.Equal((MsgType.LoginNotifyMsg, ((int)LoginNotifyType.AlreadyHaveMainTrade).ToString()), told);
+                DelegateReceiveGolbal toHost = (type, msg) => host.Add((type, msg));
+                ApiController.Instance.OnApiControllerReceiveMsg += toHost;
+                try
+                {
+                    AppService.GetService<IFutureOrderHelperService>().ShowFuturewMainWindow(StartType.Default);
+                    Assert.True(host.TryTake(out var told, 5000));
+                    Assert.Equal((MsgType.LoginNotifyMsg, ((int)LoginNotifyType.AlreadyHaveMainTrade).ToString()), told);
+                }
+                finally
+                {
+                    ApiController.Instance.OnApiControllerReceiveMsg -= toHost;
+                }
             }
         }
     }

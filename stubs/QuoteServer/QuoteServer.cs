@@ -8,6 +8,8 @@
 //   searches (id=8) answered from the market data of quotes.csv; subscriptions (id=10001) pushed
 //   to when a tick is fed (FeedTick, or "tick" on the console); klines (id=201) made from the
 //   prices it served: quotes.csv's open, high, low and latest at its start, then each fed latest;
+//   deals (id=205 trade history, id=220 transaction detail): those prices with their times, and a
+//   deal subscription (id=10121) pushed each fed latest, with the fed fields it asked for;
 //   usage-log uploads (id=1507 GBK, id=1508 UTF-8: Base64 of Snappy-compressed lines) kept in
 //   UsageLogs; other request ids are refused;
 // - notices to every logged-in session (kick, market initialised, code update).
@@ -56,20 +58,25 @@ namespace QuoteServer
             ConcurrentDictionary<Field, object> quote = _quotes.GetOrAdd(security, s => new ConcurrentDictionary<Field, object>());
             foreach (var pair in values)
                 quote[pair.Key] = pair.Value;
-            if (values.TryGetValue(QuoteFields.latest, out object latest))
+            DateTime now = DateTime.Now;
+            bool dealt = values.TryGetValue(QuoteFields.latest, out object latest);
+            if (dealt)
             {
                 List<(DateTime Time, double Price)> prices = _prices.GetOrAdd(security, s => new List<(DateTime Time, double Price)>());
                 lock (prices)
-                    prices.Add((DateTime.Now, Convert.ToDouble(latest)));
+                    prices.Add((now, Convert.ToDouble(latest)));
             }
             foreach (Connection connection in _connections.Keys)
             {
                 foreach (var subscription in connection.Subscriptions)
                 {
-                    if (subscription.Value.Market != security.Market || !subscription.Value.Codes.Contains(security.Code.ToString()))
+                    if (subscription.Value.Market != security.Market || !subscription.Value.Codes.Contains(security.Code.ToString()) || (subscription.Value.Deals && !dealt))
                         continue;
-                    var changed = values.Keys.Cast<Field>().Where(subscription.Value.Fields.Contains).Concat(new[] { (Field)QuoteFields.full_code }).Distinct().ToList();
-                    var push = new DataResponseV2 { Records = { Record(security, changed) } };
+                    var changed = values.Keys.Cast<Field>().Where(subscription.Value.Fields.Contains);
+                    DataRecord record = Record(security, subscription.Value.Deals ? changed : changed.Concat(new[] { (Field)QuoteFields.full_code }).Distinct());
+                    if (subscription.Value.Deals)
+                        record.Time = now;
+                    var push = new DataResponseV2 { Records = { record } };
                     _ = connection.SendAsync(new QuotePacket(subscription.Key, QuotePacketKind.Push, push));
                 }
             }
@@ -164,9 +171,10 @@ namespace QuoteServer
             {
                 case QuotePacketKind.RequestV2:
                     return RequestV2(request);
-                case QuotePacketKind.SubscribeV2 when Value(request, "id") == "10001":
+                case QuotePacketKind.SubscribeV2 when Value(request, "id") == "10001" || Value(request, "id") == "10121":
                     connection.Subscriptions[packet.Number] = new Subscription
                     {
+                        Deals = Value(request, "id") == "10121",
                         Market = Market.Parse(Value(request, "market")),
                         Codes = new HashSet<string>(List(request, "codelist")),
                         Fields = new HashSet<Field>(List(request, "datatype").Select(ToField)),
@@ -243,6 +251,9 @@ namespace QuoteServer
                     return found;
                 case "201":
                     return Candles(request);
+                case "205":
+                case "220":
+                    return Deals(request);
                 case "1507":
                 case "1508":
                     byte[] text = Snappier.Snappy.DecompressToArray(Convert.FromBase64String(Value(request, "data")));
@@ -261,17 +272,9 @@ namespace QuoteServer
         private DataResponseV2 Candles(Dictionary<string, string> request)
         {
             var security = new Security(Market.Parse(Value(request, "market")), Value(request, "code"));
-            long.TryParse(Value(request, "start"), out long start);
-            long.TryParse(Value(request, "end"), out long end);
             int.TryParse(Value(request, "period"), out int period);
-            DateTime from = start < 0 ? DateTime.MinValue : start.UnixTimeStampToDateTime();
-            DateTime to = end == 0 ? DateTime.MaxValue : end.UnixTimeStampToDateTime();
-            List<(DateTime Time, double Price)> prices = _prices.TryGetValue(security, out var served) ? served : new List<(DateTime Time, double Price)>();
-            List<(DateTime Time, double Price)> inRange;
-            lock (prices)
-                inRange = prices.Where(p => p.Time >= from && p.Time <= to).ToList();
             List<Field> fields = List(request, "datatype").Select(ToField).ToList();
-            var bars = inRange.GroupBy(p => Slot(p.Time, period)).Select(bar => new DataRecord
+            var bars = Served(security, request).GroupBy(p => Slot(p.Time, period)).Select(bar => new DataRecord
             {
                 Security = security,
                 Time = bar.First().Time,
@@ -283,8 +286,43 @@ namespace QuoteServer
                     [QuoteFields.latest] = bar.Last().Price,
                 }.Where(v => fields.Contains(v.Key)).ToDictionary(v => v.Key, v => v.Value),
             }).ToList();
+            return Last(request, bars);
+        }
+
+        /// <summary>
+        /// The deals of a security (id=205, id=220): each price it served, at its time, over the
+        /// range of a kline request; the price as latest, when asked for.
+        /// </summary>
+        private DataResponseV2 Deals(Dictionary<string, string> request)
+        {
+            var security = new Security(Market.Parse(Value(request, "market")), Value(request, "code"));
+            bool price = List(request, "datatype").Select(ToField).Contains(QuoteFields.latest);
+            return Last(request, Served(security, request).Select(p => new DataRecord
+            {
+                Security = security,
+                Time = p.Time,
+                Values = price ? new Dictionary<Field, object> { [QuoteFields.latest] = p.Price } : new Dictionary<Field, object>(),
+            }).ToList());
+        }
+
+        /// <summary>The prices a security was served from start to end (Unix seconds; end 0: the latest), all of them for a negative start.</summary>
+        private List<(DateTime Time, double Price)> Served(Security security, Dictionary<string, string> request)
+        {
+            long.TryParse(Value(request, "start"), out long start);
+            long.TryParse(Value(request, "end"), out long end);
+            DateTime from = start < 0 ? DateTime.MinValue : start.UnixTimeStampToDateTime();
+            DateTime to = end == 0 ? DateTime.MaxValue : end.UnixTimeStampToDateTime();
+            List<(DateTime Time, double Price)> prices = _prices.TryGetValue(security, out var served) ? served : new List<(DateTime Time, double Price)>();
+            lock (prices)
+                return prices.Where(p => p.Time >= from && p.Time <= to).ToList();
+        }
+
+        /// <summary>A reply of the records, only the last count of them when start is -count.</summary>
+        private static DataResponseV2 Last(Dictionary<string, string> request, List<DataRecord> records)
+        {
+            long.TryParse(Value(request, "start"), out long start);
             var reply = new DataResponseV2();
-            reply.Records.AddRange(start < 0 ? bars.Skip(Math.Max(0, bars.Count + (int)start)) : bars);
+            reply.Records.AddRange(start < 0 ? records.Skip(Math.Max(0, records.Count + (int)start)) : records);
             return reply;
         }
 
@@ -371,6 +409,9 @@ namespace QuoteServer
 
         private class Subscription
         {
+            /// <summary>A deal subscription (id=10121): pushed each fed latest, at its time.</summary>
+            public bool Deals { get; set; }
+
             public Market Market { get; set; }
 
             public HashSet<string> Codes { get; set; }

@@ -1,9 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Flight.Quote;
+using Jalsavan.Sdk;
 using Privotec.BusinessModule;
 using Privotec.Core;
+using Privotec.Interface;
 using Tests.FuturePro;
 using Tests.Jalsavan;
 using Xunit;
@@ -12,8 +16,8 @@ namespace Tests.Privotec
 {
     /// <summary>
     /// What the quote widgets show, in a window process (through AppService's quote handler and
-    /// the data process, from the quote stand-in): a list's rows (QuoteRows) and the keyboard elf's
-    /// search (KeyboardElfSearch).
+    /// the data process, from the quote stand-in): a list's rows (QuoteRows), the keyboard elf's
+    /// search (KeyboardElfSearch) and the trade history's deals (LastDealDataFeed).
     /// </summary>
     [Collection(AppServiceStart.Name)]
     public class QuoteWidgetTests
@@ -76,6 +80,40 @@ namespace Tests.Privotec
             Assert.Equal(("UCFS", "rb2605", "螺纹钢2605"), (byCode.Single().market_str, byCode.Single().code, byCode.Single().name));
             Assert.Equal("rb2605", byName.Single().code);
             Assert.Empty(await KeyboardElfSearch.Search("  "));
+        }
+
+        /// <summary>
+        /// The trade history as TradeHistoryWidget loads it ends with the price last fed, then the
+        /// deal feed brings each fed price with its volume.
+        /// </summary>
+        [Fact]
+        public async Task The_trade_history_shows_the_latest_deals_then_the_pushed_ones()
+        {
+            var feed = new LastDealDataFeed { security = Rebar };
+            var pushed = new SemaphoreSlim(0);
+            TradeHistoryRowData deal = null;
+            feed.TradeHistoryRowDataChange += row => { deal = row; pushed.Release(); };
+            try
+            {
+                _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3651.0 });
+                var history = new TradeHistoryReplyData(await DataCenterWrap.RequestTradeHistoryV2(Rebar, DateTime.MinValue, 200, LastDealDataFeed.Fields));
+                Assert.Equal(3651.0, LastDealDataFeed.ToRow(history.data.Last()).Latest);
+
+                feed.StartSubLastDealData();
+                bool arrived = false;
+                for (int i = 0; i < 50 && !arrived; i++)
+                {
+                    _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3652.0, [QuoteFields.latest_transaction_volume] = 7.0 });
+                    arrived = await pushed.WaitAsync(100);
+                }
+                Assert.True(arrived);
+                Assert.Equal((3652.0, 7.0), (deal.Latest, deal.LatestTransactionVolume));
+            }
+            finally
+            {
+                feed.StopSubLastDealData();
+                _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3650.0 });
+            }
         }
     }
 }

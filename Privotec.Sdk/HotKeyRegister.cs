@@ -9,7 +9,7 @@ namespace Privotec.Sdk
     /// <summary>
     /// The key handlers every HotKeyWindow and PrivotecPopUp raise (the application hooks them at
     /// start). A key is handed to the window (IHotKeyboardGlobal) as the user's global hotkey it is
-    /// (HotKeyManager), else as the other hotkey its default key names (Esc), else as HotKeys.None; while keyboard order is on, a key bound to a
+    /// (HotKeyManager), else as the hotkey its default key names (HotKeys.Of); while keyboard order is on, a key bound to a
     /// keyboard-order action runs it in the open keyboard order control (KeyBoardTradeManager).
     /// </summary>
     public static class HotKeyRegister
@@ -115,8 +115,7 @@ namespace Privotec.Sdk
         private static void Dispatch(IHotKeyboardGlobal target, KeyEventArgs e, bool preview)
         {
             var key = e.Key == Key.System ? e.SystemKey : e.Key;
-            var byDefault = HotKeys.Of(e);
-            var hotkey = FindHotKey(GetKeyText(Keyboard.Modifiers, key)) ?? (HotKeyManager.HotKeyGlobalValueList.Any(o => o.GlobalHotkeyEnum == byDefault) ? HotKeys.None : byDefault);
+            var hotkey = FindHotKey(GetKeyText(Keyboard.Modifiers, key)) ?? HotKeys.Of(e);
             if (target != null)
             {
                 var action = preview ? target.PreviewKeyDownAction : target.KeyDownAction;

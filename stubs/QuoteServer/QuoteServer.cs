@@ -290,14 +290,15 @@ namespace QuoteServer
         }
 
         /// <summary>
-        /// The deals of a security (id=205, id=220): each price it served, at its time, over the
+        /// The deals of a security (id=205, id=220): each price it served, at its time (of the prices
+        /// of one instant, such as the day's open, high, low and latest at start, the last), over the
         /// range of a kline request; the price as latest, when asked for.
         /// </summary>
         private DataResponseV2 Deals(Dictionary<string, string> request)
         {
             var security = new Security(Market.Parse(Value(request, "market")), Value(request, "code"));
             bool price = List(request, "datatype").Select(ToField).Contains(QuoteFields.latest);
-            return Last(request, Served(security, request).Select(p => new DataRecord
+            return Last(request, Served(security, request).GroupBy(p => p.Time).Select(g => g.Last()).Select(p => new DataRecord
             {
                 Security = security,
                 Time = p.Time,

@@ -139,6 +139,8 @@ namespace WebServer
                 try
                 {
                     byte[] body = Answer(context.Request, context.Response);
+                    // each answer closes its connection: a client keeps no connection to a stand-in that is gone
+                    context.Response.KeepAlive = false;
                     context.Response.ContentLength64 = body.Length;
                     context.Response.OutputStream.Write(body, 0, body.Length);
                 }

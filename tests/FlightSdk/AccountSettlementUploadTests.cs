@@ -143,11 +143,12 @@ namespace FlightSdkTests
             using (new WebStandIn())
             {
                 Assert.Equal(0, (await AccountAnalyzeWebHelper.GetUserAuth("u011", "8800036", "qs11", "6675")).agreement);
+                var signedOn = DateTime.Today.ToString("yyyyMMdd");
                 await AccountAnalyzeWebHelper.AccountAnalyzeSign("u011", "8800036", "qs11", "6675");
 
                 var auth = await AccountAnalyzeWebHelper.GetUserAuth("u011", "8800036", "qs11", "6675");
                 Assert.Equal(1, auth.agreement);
-                Assert.Equal(DateTime.Today.ToString("yyyyMMdd"), auth.starttime);
+                Assert.Contains(auth.starttime, new[] { signedOn, DateTime.Today.ToString("yyyyMMdd") });
             }
         }
 

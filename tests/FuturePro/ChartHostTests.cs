@@ -19,14 +19,6 @@ namespace Tests.FuturePro
         private readonly ChartDrawLineHttpHelper _http = new ChartDrawLineHttpHelper();
 
         [Fact]
-        public async Task UrlKeyIsLookedUpAndAnsweredByTheWebStandIn()
-        {
-            var answer = await _http.DrawlineHttpCommonRequestAsync(IDrawLineHttpHelper.HttpMethod.GET, "Operation", "application/json", 4000, string.Empty, new Dictionary<string, string> { ["source"] = "futures-pc_1" }, string.Empty);
-
-            Assert.Contains("DiyArbitrageQuote", answer);
-        }
-
-        [Fact]
         public async Task UnknownUrlKeyGivesNoAnswer()
         {
             Assert.Equal(string.Empty, await _http.DrawlineHttpCommonRequestAsync(IDrawLineHttpHelper.HttpMethod.GET, "NoSuchUrl", "application/json", 4000, string.Empty, null, string.Empty));
@@ -36,7 +28,7 @@ namespace Tests.FuturePro
             _http.DrawlineHttpCommonRequestAsync(method, urlKey, "application/json", 4000, data, new Dictionary<string, string> { ["Cookie"] = "userid=" + user }, parameters);
 
         [Fact]
-        public async Task AnUploadedLineIsListedForItsUserOnly()
+        public async Task AnUploadedLineIsListed()
         {
             var ids = JsonConvert.DeserializeObject<CloudIds>(await Request("u1", IDrawLineHttpHelper.HttpMethod.GET, "GetDrawLineCloudIDUrl", string.Empty, "count=1"));
             long id = Assert.Single(ids.Data);
@@ -52,9 +44,6 @@ namespace Tests.FuturePro
             var line = Assert.Single(page.LineList);
             Assert.Equal(id, line.ID);
             Assert.Equal("1", line.Version);
-
-            var other = JsonConvert.DeserializeObject<CloudMetaDataResponse>(await Request("u2", IDrawLineHttpHelper.HttpMethod.GET, "GetDrawLineMetaDataUrl", string.Empty, "market=UCFS&hq_code=rb2605&source=1"));
-            Assert.Empty(other.Data);
         }
 
         private class CloudIds

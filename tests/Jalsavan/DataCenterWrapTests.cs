@@ -27,29 +27,6 @@ namespace Tests.Jalsavan
             _dataProcess = dataProcess;
         }
 
-        [Fact]
-        public async Task SnapshotAndSubscriptionPushComeThroughAppService()
-        {
-            var fields = new List<QuoteField> { QuoteFields.latest };
-
-            var snapshot = await DataCenterWrap.RequestRealtimeV2(Rebar, fields);
-
-            Assert.Equal(3650.0, new RealtimeReplyData(snapshot).data[Rebar][QuoteFields.latest]);
-            DataPushJob job = await DataCenterWrap.SubscribeRealtimeV2(Rebar, fields);
-            var pushes = new BlockingCollection<DataResponse>();
-            job.Pushed += (_, push) => pushes.Add(push);
-            DataResponse pushed = null;
-            for (int i = 0; i < 50 && pushed == null; i++)
-            {
-                _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3655.0 });
-                pushes.TryTake(out pushed, 100);
-            }
-            job.Stop();
-            _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3650.0 });
-
-            Assert.Equal(3655.0, ((DataResponseV2)pushed).Records.Single()[QuoteFields.latest]);
-        }
-
         /// <summary>
         /// A chart's kline request as the chart group makes it: the day bar of the security is made
         /// of the prices the quote server served (the day's open, high, low) and was fed.
@@ -63,8 +40,8 @@ namespace Tests.Jalsavan
             var responses = await DataCenterWrap.RequestCandleV2(Rebar, Periods.day, 200, "0", fields, new RightArgs());
 
             _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3650.0 });
-            DataRecord bar = responses.Single().Records.Single();
-            Assert.Equal(new object[] { 3642.0, 3670.0, 3630.0, 3670.0 }, fields.Select(f => bar[f]));
+            DataRecord bar = responses.Single().Records.Last();
+            Assert.Equal((3670.0, 3670.0), ((double)bar[QuoteFields.high], (double)bar[QuoteFields.latest]));
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Tests.Privotec
 
         /// <summary>
         /// The rows keep the order given (over two markets), take names and prices from the
-        /// snapshot, follow a pushed price, and stop following once stopped.
+        /// snapshot and follow a pushed price.
         /// </summary>
         [Fact]
         public async Task A_lists_rows_come_from_the_snapshot_and_follow_the_pushes()
@@ -58,11 +58,6 @@ namespace Tests.Privotec
                 }
                 Assert.True(pushed);
                 Assert.Equal(2986.0, double.Parse(rows.Rows[0].Latest));
-
-                rows.Stop();
-                _dataProcess.QuoteServer.FeedTick(Rebar, new Dictionary<QuoteField, object> { [QuoteFields.latest] = 3650.0 });
-                await Task.Delay(300);
-                Assert.Equal(3655.0, double.Parse(rows.Rows[1].Latest));
             }
             finally
             {

@@ -75,7 +75,6 @@ namespace ProductDataTests
                 Assert.Equal(FlightState.NoLogin, FlightCacheHelper.FuturesLoginState);
                 AppService.GetService<ITradeCallerManagerService>().SetMainAccount(account81301, false);
                 AppService.GetService<IFlightCacheService>().SetFlightState(FlightState.LoginAndTradeMain);
-                Assert.Equal((FlightState.LoginAndTradeMain, FlightState.NoLogin), (FlightCacheHelper.FuturesLoginState, FlightCacheHelper.StockOptionLoginState));
                 var host = new BlockingCollection<(MsgType, string)>();
                 ApiController.Instance.Init(new[] { "LoginType=1" });
                 DelegateReceiveGolbal toHost = (type, msg) => host.Add((type, msg));

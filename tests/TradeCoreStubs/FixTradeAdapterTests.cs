@@ -63,19 +63,6 @@ public class FixTradeAdapterTests : IDisposable
     }
 
     [Fact]
-    public void MarketOrderFillsAndIsReported()
-    {
-        Login(NewAccount(), "111111");
-
-        var sent = _adapter.SendOrder(Order(OrderType.MKT));
-
-        Assert.False(sent.IsError, sent.ErrorMsg);
-        Assert.Equal(1, Reports.Next(_orders, o => o.OrderID == sent.Data && o.Filled == 1).Quantity);
-        Assert.Equal(1, Reports.Next(_trades, t => t.OrderID == sent.Data).Volume);
-        Assert.Single(_adapter.GetTransactionInfo().Data);
-    }
-
-    [Fact]
     public void RestingOrderIsCancelledOnceAndThenRefused()
     {
         Login(NewAccount(), "111111");

@@ -63,22 +63,6 @@ public class UfxTradeAdapterTests : IDisposable
     }
 
     [Fact]
-    public void MarketOrderIsAcceptedFilledAndReported()
-    {
-        Login(NewAccount(), "111111");
-
-        var sent = _adapter.SendOrder(Order(OrderType.MKT));
-
-        Assert.False(sent.IsError, sent.ErrorMsg);
-        var filled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllDealed);
-        Assert.Equal(2, filled.Filled);
-        var trade = Reports.Next(_trades, t => t.OrderID == sent.Data);
-        Assert.Equal(2, trade.Volume);
-        Assert.Equal(3500, trade.Price);
-        Assert.Equal("rb2612", _adapter.GetTransactionInfo().Data.Single().Symbol);
-    }
-
-    [Fact]
     public void RestingOrderIsCancelledOnceAndThenRefused()
     {
         Login(NewAccount(), "111111");

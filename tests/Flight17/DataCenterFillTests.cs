@@ -45,9 +45,10 @@ namespace Flight17Tests
                 Assert.Equal(account, DataCenterManger.OrderCenter.Get(account).Single().BrokerAccount);
                 Assert.Empty(DataCenterManger.OrderCenter.GetOpenOrderInfos(account));
 
-                // The stand-in reports the order filled before it books the trade into the position.
+                // The stand-in reports the order filled before it books the trade into the position,
+                // and the position's open price follows its volume.
                 List<PositionInfo> positions = null;
-                Assert.True(SpinWait.SpinUntil(() => (positions = caller.GetPositionInfo(false).Result.Data)?.Count == 1, 5000));
+                Assert.True(SpinWait.SpinUntil(() => (positions = caller.GetPositionInfo(false).Result.Data)?.Count == 1 && positions[0].OpenAvgPrice > 0, 5000));
                 var position = positions[0];
                 var rebar = new VarietyInfo { Market = Exchange_F.SHFE, PriceStep = 1, TradeUnit = 10, BidUnit = 1 };
                 Assert.True(DataCenterManger.PositionCenter.UpdateProfitByQuote(position, new QuoteInfo { LastPrice = 3520, SettlementPx = 3520 }, rebar, account));

@@ -25,22 +25,29 @@ namespace Flight.Product
            ActionList.Add(WindowType.Login, LoginWindow);
            ActionList.Add(WindowType.DiyArbitrageTrade, showOrClose => OneWindow(showOrClose, () => new DiyArbitrageTradeWindow(), w => w is DiyArbitrageTradeWindow));
            ActionList.Add(WindowType.StrategyManagement, showOrClose => OneWindow(showOrClose, StrategyManagementWindow, w => w.Content is StrategyManagementControl));
-           // the function windows the trade main widget toggles: asked only when not yet shown or closed as wanted, else brought forward
-           foreach (var func in new Dictionary<WindowType, Type> { { WindowType.SettleQryAndMfyPwd, typeof(SettleQryAndMfyPwdWindow) }, { WindowType.TranferAccount, typeof(TranferAccountWindow) }, { WindowType.CFMMC, typeof(CFMMCWindow) } })
-           {
-               ActionList.Add(func.Key, showOrClose => Application.Current.Dispatcher.InvokeAsync(() =>
-               {
-                   var open = WindowsControlCenter.instance.ListWindows?.FirstOrDefault(func.Value.IsInstanceOfType);
-                   if (showOrClose != (open != null))
-                   {
-                       (AppManager.GetInstance().TradeMainWidget as TradeMainWidget)?.Provider_OnReceivePrivotecMsg(MsgType.TradeMgrReq, ((int)func.Key).ToString());
-                   }
-                   else if (showOrClose == true)
-                   {
-                       open.Activate();
-                   }
-               }));
-           }
+           FuncWindow<SettleQryAndMfyPwdWindow>(WindowType.SettleQryAndMfyPwd);
+           FuncWindow<TranferAccountWindow>(WindowType.TranferAccount);
+           FuncWindow<CFMMCWindow>(WindowType.CFMMC);
+        }
+
+        /// <summary>
+        /// A function window the trade main widget toggles: asked only when not yet shown or closed
+        /// as wanted, else brought forward.
+        /// </summary>
+        void FuncWindow<T>(WindowType type) where T : TradeWindow
+        {
+            ActionList.Add(type, showOrClose => Application.Current.Dispatcher.InvokeAsync(() =>
+            {
+                var open = AppManager.GetInstance().GetOpenedWin<T>();
+                if (showOrClose != (open != null))
+                {
+                    (AppManager.GetInstance().TradeMainWidget as TradeMainWidget)?.Provider_OnReceivePrivotecMsg(MsgType.TradeMgrReq, ((int)type).ToString());
+                }
+                else if (showOrClose == true)
+                {
+                    open.Activate();
+                }
+            }));
         }
 
         /// <summary>

@@ -22,7 +22,6 @@ namespace WebServer
         private class Line
         {
             public long Id;
-            public int LineType;
             public string Period;
             public string Page;
             public int Source;
@@ -96,7 +95,6 @@ namespace WebServer
             return (body["lines"] as JArray ?? new JArray()).Select(l => new Line
             {
                 Id = (long)l["line_id"],
-                LineType = (int?)l["line_type"] ?? 0,
                 Period = (string)l["period"] ?? string.Empty,
                 Page = (string)l["page"] ?? string.Empty,
                 Source = (int?)l["source"] ?? 1,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Privotec.UI.Controls;
 using Privotec.Core;
 using Privotec.Util;
 
@@ -24,16 +25,16 @@ namespace Privotec.BusinessModule
             var grid = new Grid();
             for (int column = 0; column <= lines.Max(l => l.Fields.Length); column++)
             {
-                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                grid.AddColumn(new GridLength(1, GridUnitType.Star));
             }
             foreach (var line in lines)
             {
-                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                Add(grid, new TextBlock { Text = line.Label, Margin = new Thickness(4, 2, 4, 2) }, 0);
+                grid.AddRow(GridLength.Auto);
+                grid.AddChild(new TextBlock { Text = line.Label, Margin = new Thickness(4, 2, 4, 2) }, grid.RowDefinitions.Count - 1);
                 for (int i = 0; i < line.Fields.Length; i++)
                 {
                     var text = new TextBlock { Text = "--", Margin = new Thickness(4, 2, 4, 2), TextAlignment = TextAlignment.Right };
-                    Add(grid, text, i + 1);
+                    grid.AddChild(text, grid.RowDefinitions.Count - 1, i + 1);
                     _values.Add((line.Fields[i], text));
                 }
             }
@@ -79,13 +80,6 @@ namespace Privotec.BusinessModule
             {
                 value.Text.Text = row == null ? "--" : row.Text(value.Field);
             }
-        }
-
-        private static void Add(Grid grid, UIElement element, int column)
-        {
-            Grid.SetRow(element, grid.RowDefinitions.Count - 1);
-            Grid.SetColumn(element, column);
-            grid.Children.Add(element);
         }
     }
 }

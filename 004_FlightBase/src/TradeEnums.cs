@@ -97,7 +97,7 @@ namespace Flight.Base
         [System.ComponentModel.Description("多")] Buy = Long, [System.ComponentModel.Description("多")] LONG = Long, [System.ComponentModel.Description("空")] Sell = Short, [System.ComponentModel.Description("空")] SHORT = Short,
         Net = 2, NetPos = Net, Unknow = 3,
         // 002's FIX adapter names the long side Flat (the opposite of Short in FixConvert.GetLegPosSide)
-        Flat = Long,
+        [System.ComponentModel.Description("多")] Flat = Long,
         // names the grid strategy, toolbar and stop grids spell (a buy-to-close position is short); the grids show the side by its description
         [System.ComponentModel.Description("多")] 多 = Long, [System.ComponentModel.Description("多")] long_pos = Long, [System.ComponentModel.Description("空")] Shortage = Short, [System.ComponentModel.Description("空")] short_pos = Short, [System.ComponentModel.Description("空")] BuyClose = Short,
     }

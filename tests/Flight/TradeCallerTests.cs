@@ -95,7 +95,7 @@ public class TradeCallerTests
         Assert.Equal(0, filled.ErrorNo);
         var price = WaitFor(() => caller.GetTransactionInfo().Result, t => t.OrderID == filled.Data, filled.Data + " never filled").Price;
         var position = Assert.Single(caller.GetPositionInfo(false).Result.Data);
-        Assert.Equal((2, PosSide.Long), (position.Position, position.PosSide));
+        Assert.Equal((2, PosSide.Long, "多"), (position.Position, position.PosSide, position.PosSide.GetEnumDescription()));
         Assert.Equal(price * 2 * 10 * 0.1, caller.GetAssestInfo().Result.Data.Margin, 6);
         caller.Dispose();
         return resting.Data;

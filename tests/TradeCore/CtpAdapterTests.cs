@@ -82,9 +82,11 @@ public class CtpAdapterTests
         Assert.Equal(ProfitAlgorithm.All, adapter.AdapterCfg.ProfitAlgorithm);
         Assert.Equal(0, adapter.GetInvestorInfo().ErrorNo);
 
+        var watch = System.Diagnostics.Stopwatch.StartNew();
         var refused = Adapter(investor.InvestorID, "wrong").Init();
         Assert.True(refused.IsError);
         Assert.Equal("CTP:账号或密码错误", refused.ErrorMsg);
+        Assert.True(watch.ElapsedMilliseconds < 3000, "refused after " + watch.ElapsedMilliseconds + " ms");
     }
 
     [Fact]

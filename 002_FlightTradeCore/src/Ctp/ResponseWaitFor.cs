@@ -145,16 +145,16 @@ namespace Flight.TradeCore.Ctp
             int SleepTime = 20;
             // Polls every 20 ms, so a timeout of 5000 gives 250 checks. A timeout under 20 gives
             // no checks and goes straight to the timeout result.
+            // No lock is held while sleeping, so the reply's AddWhole is never kept waiting.
             for (int i = 0; i < timeout / SleepTime; i++)
             {
+                if (i > 0)
+                    Thread.Sleep(SleepTime);
                 responseLocker.EnterUpgradeableReadLock();
                 try
                 {
                     if (!responseDict.ContainsKey(id))
-                    {
-                        Thread.Sleep(SleepTime);
                         continue;
-                    }
 
                     ResultInfo tmpVal = responseDict[id];
 

@@ -30,9 +30,9 @@ namespace FlightSdkTests
             {
                 accessor.SetTradeSettingProperty(s => s.OverPriceBasicPrice, "排队价", ProductClass.Futures);
                 accessor.SetTradeSettingProperty(s => s.OverPriceBasicPrice, "超价", ProductClass.Options);
-                // The window process's accessor takes the change when the data process's notice comes.
-                Assert.True(SpinWait.SpinUntil(() => SettingHelpers.GetPriceOrderType(key, ProductClass.Options) == OrderType.OVER, 5000));
-                Assert.Equal(OrderType.LINE, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));
+                // The window process's accessor takes each change when the data process's notice comes (in any order).
+                Assert.True(SpinWait.SpinUntil(() => SettingHelpers.GetPriceOrderType(key, ProductClass.Options) == OrderType.OVER
+                    && SettingHelpers.GetPriceOrderType(key, ProductClass.Futures) == OrderType.LINE, 5000));
                 // Text the rule does not know falls back to the opponent-price limit order.
                 SettingManager.Instance.SetValue(key, "阶梯价", ProductClass.Futures);
                 Assert.Equal(OrderType.CPT, SettingHelpers.GetPriceOrderType(key, ProductClass.Futures));

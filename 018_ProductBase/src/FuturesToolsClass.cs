@@ -16,7 +16,8 @@ namespace Product.Base
     /// <summary>
     /// The layout page's tool bar: the widgets a tab can hold, in five groups (quotes, trade, tools,
     /// strategies, options), and the bar that shows them. A press on a widget starts a drag on the
-    /// tab that holds the bar; a click adds the widget there.
+    /// tab that holds the bar; a click adds the widget there. Only widgets a module serves are
+    /// listed (the page's ranking and watch-assist keys have none).
     /// </summary>
     public class FuturesToolsClass
     {
@@ -27,8 +28,6 @@ namespace Product.Base
             Item("分时K线", WidgetKeys.MainChartGroup, false, true, 600, 400, 300, 200),
             Item("自选列表", WidgetKeys.DiyCustomSecurityGridList, false, false, 400, 300, 200, 150),
             Item("简要报价", WidgetKeys.DiySecurityBriefBoard, false, true, 260, 400, 200, 200),
-            Item("排行榜", WidgetKeys.FuturesSecurityRank, false, false, 400, 300, 200, 150),
-            Item("盯盘助手", WidgetKeys.FuturesWatchAssist, false, false, 300, 300, 200, 150),
         };
 
         public static ObservableCollection<DiyToolWidgetItem> TradeItemsCollection { get; } = new ObservableCollection<DiyToolWidgetItem>

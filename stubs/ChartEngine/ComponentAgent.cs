@@ -1,6 +1,8 @@
 // Stand-in for the chart engine's component agent. Of the components a caller lists it makes only the
 // draw-line ones (016's DrawLineChartFunction: editing for DrawLineEditor, display only for
 // DrawLineDisplay) and registers them on the chart group; it makes no menu and no other component.
+// As the engine attaches its drawing tool itself, a K-line or trend chart whose list names no
+// draw-line component gets the editor.
 using System.Windows.Controls;
 using Privotec.DrawLineTool;
 using Privotec.Interface;
@@ -19,7 +21,13 @@ namespace ChartEngine
 
         public void InitFunctionByComponentType(ChartFamily family, List<ComponentType> listType, ref List<IChartFunction> fuctionList, bool isAllowDragFloat = true, bool isDeputyChart = false)
         {
-            foreach (var type in listType ?? new List<ComponentType>())
+            fuctionList = fuctionList ?? new List<IChartFunction>();
+            var types = listType ?? new List<ComponentType>();
+            if (family != ChartFamily.Tick && !types.Contains(ComponentType.DrawLineEditor) && !types.Contains(ComponentType.DrawLineDisplay))
+            {
+                types = types.Append(ComponentType.DrawLineEditor).ToList();
+            }
+            foreach (var type in types)
             {
                 if (type == ComponentType.DrawLineEditor || type == ComponentType.DrawLineDisplay)
                 {

@@ -54,9 +54,12 @@ namespace Product.FuturePro.Chart
 
         public DateTime GetCurrentTime() => DateTimeService.ServerTime;
 
-        /// <summary>Cross-period lines show when the user's draw-line config turns them on ("true").</summary>
+        /// <summary>
+        /// Cross-period lines show while the user's switch is on ("true"): read, each time, from the
+        /// config.ini the tool itself writes the switch to (users\&lt;user&gt;\DrawLineData).
+        /// </summary>
         public bool GetCrossPeriodLineVisible(int periodID) =>
-            string.Equals(AppService.ConfigAccessor.Get<DrawLineConfig>(null)?.Config?.CrossPeriodDrawline, "true", StringComparison.OrdinalIgnoreCase);
+            string.Equals(((DrawLineConfig)new IniConfigPersister<DrawLineConfig>($"users/{UserName}/DrawLineData/config.ini").Load()).Config?.CrossPeriodDrawline, "true", StringComparison.OrdinalIgnoreCase);
 
         /// <summary>Whether the candle chart's price axis is flipped (the chart settings' KLineAxisOverTurn).</summary>
         public bool GetKLineAxisOverTurn() => AppService.ConfigAccessor.Get<ChartShowConfig>(null)?.KLineAxisOverTurn ?? false;

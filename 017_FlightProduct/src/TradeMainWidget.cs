@@ -964,8 +964,8 @@ namespace Flight.Product
         }
 
         /// <summary>
-        /// Handles show and hide requests by WindowType number. Most branches toggle: they open the
-        /// window if absent and close it if open.
+        /// Handles show and hide requests by WindowType number. The function windows open if absent;
+        /// an open one is closed on TradeMgrReq (a toggle) and brought forward on FTIReq (a show).
         /// </summary>
         private void ShowHideFuncWindow(string msg, MsgType msgType)
         {
@@ -1018,9 +1018,13 @@ namespace Flight.Product
                     window = new SettleQryAndMfyPwdWindow(AppManager.GetInstance().ParentWindow, AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount());
                     window.Show();
                 }
-                else
+                else if (msgType == MsgType.TradeMgrReq)
                 {
                     window.Close();
+                }
+                else
+                {
+                    window.Activate();
                 }
             }
             else if (type == WindowType.TransferWindow)
@@ -1031,9 +1035,13 @@ namespace Flight.Product
                     window = new TranferAccountWindow(AppManager.GetInstance().ParentWindow, AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount());
                     window.Show();
                 }
-                else
+                else if (msgType == MsgType.TradeMgrReq)
                 {
                     window.Close();
+                }
+                else
+                {
+                    window.Activate();
                 }
             }
             else if (type == WindowType.CFMMCWindow)
@@ -1044,9 +1052,13 @@ namespace Flight.Product
                     window = new CFMMCWindow(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount(), null);
                     window.Show();
                 }
-                else
+                else if (msgType == MsgType.TradeMgrReq)
                 {
                     window.Close();
+                }
+                else
+                {
+                    window.Activate();
                 }
             }
             else if (type == WindowType.TrendBSMark)

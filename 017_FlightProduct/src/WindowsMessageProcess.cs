@@ -31,23 +31,18 @@ namespace Flight.Product
         }
 
         /// <summary>
-        /// A function window the trade main widget toggles: asked only when not yet shown or closed
-        /// as wanted, else brought forward.
+        /// A function window of the trade main widget, which reads ShowWindow (FTIReq) and
+        /// WindowsVisible (TradeMgrReq) itself: closed here on CloseWindow, which it leaves alone.
         /// </summary>
         void FuncWindow<T>(WindowType type) where T : TradeWindow
         {
-            ActionList.Add(type, showOrClose => Application.Current.Dispatcher.InvokeAsync(() =>
+            ActionList.Add(type, showOrClose =>
             {
-                var open = AppManager.GetInstance().GetOpenedWin<T>();
-                if (showOrClose != (open != null))
+                if (showOrClose == false)
                 {
-                    (AppManager.GetInstance().TradeMainWidget as TradeMainWidget)?.Provider_OnReceivePrivotecMsg(MsgType.TradeMgrReq, ((int)type).ToString());
+                    Application.Current.Dispatcher.InvokeAsync(() => AppManager.GetInstance().GetOpenedWin<T>()?.Close());
                 }
-                else if (showOrClose == true)
-                {
-                    open.Activate();
-                }
-            }));
+            });
         }
 
         /// <summary>

@@ -92,14 +92,14 @@ namespace Product.Base
             }
             else if (cutType == HotkeyEnum.F2)//快速打开期权下单界面
             {
-                AppService.GetService<ITradeEntryService>().OpenFutureFuncMenu(Flight.Base.StartType.StockOptionTradeNot, WindowType.StockOrder);
+                AppService.GetService<ITradeEntryService>().OpenStockOptionFuncMenu(Flight.Base.StartType.StockOptionTradeNot, WindowType.StockOrder);
                 CbasControl.SendActionAnywhere(25097, "Product.StockOptionTrade",
                         CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.None, null,
                         new string[] { "股票期权交易", "下单板", "菜单", "行情标题栏" });
             }
             else if (cutType == HotkeyEnum.F3)//快速打开账户密码修改界面
             {
-                AppService.GetService<ITradeEntryService>().OpenFutureFuncMenu(StartType.FutureAccountPasswordChg, WindowType.StockOrder);
+                AppService.GetService<ITradeEntryService>().OpenFutureFuncMenu(StartType.FutureAccountPasswordChg, WindowType.SettleQryAndMfyPwd);
                 CbasControl.SendActionAnywhere(25104, "Product.FutureTrade",
                         CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.None, null,
                         new string[] { "下单工具条", "菜单", "行情标题栏" });
@@ -127,21 +127,21 @@ namespace Product.Base
             }
             else if (cutType == HotkeyEnum.F7)//快速账户查询
             {
-                AppService.GetService<ITradeEntryService>().OpenStockOptionFuncMenu(StartType.StockOptionAccountQuery, WindowType.StockOrder);
+                AppService.GetService<ITradeEntryService>().OpenStockOptionFuncMenu(StartType.StockOptionAccountQuery, WindowType.StockOptionSettleQryAndMfyPwd);
                 CbasControl.SendActionAnywhere(25105, "Product.FutureTrade",
                         CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.None, null,
                         new string[] { "账户查询与密码修改", "菜单", "行情标题栏" });
             }
             else if (cutType == HotkeyEnum.F8)//快速保证金监控
             {
-                AppService.GetService<ITradeEntryService>().OpenStockOptionFuncMenu(StartType.StockOptionMarginMonitoring, WindowType.StockOrder);
+                AppService.GetService<ITradeEntryService>().OpenStockOptionFuncMenu(StartType.StockOptionMarginMonitoring, WindowType.StockOptionCFMMC);
                 CbasControl.SendActionAnywhere(25106, "Product.FutureTrade",
                         CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.None, null,
                         new string[] { "保证金监控中心", "菜单", "行情标题栏" });
             }
             else if (cutType == HotkeyEnum.F9)//快速银期转账
             {
-                AppService.GetService<ITradeEntryService>().OpenStockOptionFuncMenu(StartType.StockOptionTransfer, WindowType.StockOrder);
+                AppService.GetService<ITradeEntryService>().OpenStockOptionFuncMenu(StartType.StockOptionTransfer, WindowType.StockOptionTranferAccount);
                 CbasControl.SendActionAnywhere(25107, "Product.FutureTrade",
                         CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, CbasBurying.None, null,
                         new string[] { "银期转账", "菜单", "行情标题栏" });

@@ -10,7 +10,9 @@ namespace Product.FuturePro
     /// The trade entries in the data process. Logging in and the main trade window go through the
     /// data process's FutureOrderHelper (IFutureOrderHelperService), which logs in first where no
     /// account is logged in; the other windows are asked of the trading module as it reads its
-    /// messages (ShowWindow with the number of the WindowType).
+    /// messages (ShowWindow with the number of the WindowType). A function menu's window is asked
+    /// once an account of its kind is logged in, else the login starts with the menu's start type,
+    /// which opens that window after it.
     /// </summary>
     public class TradeEntryServiceHandler : ITradeEntryService
     {
@@ -34,7 +36,13 @@ namespace Product.FuturePro
 
         public void ExitAccount(StartType startType = StartType.TraderStation) => OrderHelper.ExcuteExitCurrentAccount();
 
-        public void OpenFutureFuncMenu(StartType startType, WindowType windowType = WindowType.FuncPageGroup, bool isNeedConfirmWindow = false) => ShowWindow(windowType);
+        public void OpenFutureFuncMenu(StartType startType, WindowType windowType = WindowType.FuncPageGroup, bool isNeedConfirmWindow = false)
+        {
+            if (FlightCacheHelper.FuturesLoginState == FlightState.NoLogin)
+                OrderHelper.LoginFuture(startType);
+            else
+                ShowWindow(windowType);
+        }
 
         public void ShowArbitrageOrderWindow(string security = null) => ShowWindow(WindowType.DiyArbitrageTrade);
 
@@ -42,6 +50,12 @@ namespace Product.FuturePro
 
         public void StockOptionExitAccount(StartType startType = StartType.TraderStation) => ShowWindow(WindowType.Login);
 
-        public void OpenStockOptionFuncMenu(StartType startType, WindowType windowType = WindowType.FuncPageGroup, bool isNeedConfirmWindow = false) => ShowWindow(windowType);
+        public void OpenStockOptionFuncMenu(StartType startType, WindowType windowType = WindowType.FuncPageGroup, bool isNeedConfirmWindow = false)
+        {
+            if (FlightCacheHelper.StockOptionLoginState == FlightState.NoLogin)
+                OrderHelper.LoginStockOption(startType);
+            else
+                OrderHelper.SendPrivotecMsgAsync(MsgType.ShowStockOptionWindow, ((int)windowType).ToString());
+        }
     }
 }

@@ -59,6 +59,7 @@ namespace FutureProDataProcess
             services.AddSingleton(typeof(ITradeCallerManagerService), typeof(TradeCallerManagerService));
             services.AddSingleton(typeof(IConfigService), typeof(ConfigStore));
             services.AddSingleton(typeof(ITradeLoginService), typeof(TradeLoginService));
+            services.AddSingleton(typeof(IFutureOrderHelperService), typeof(FutureOrderHelperService));
             var provider = new DataProcessServices(services.BuildServiceProvider());
             var dispatcher = new RpcServiceRequestDispatcher(provider);
             var events = new RpcServiceEventManager(provider);

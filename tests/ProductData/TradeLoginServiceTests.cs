@@ -9,6 +9,7 @@ using Privotec.Core.Auth.V1;
 using Privotec.Interface;
 using Privotec.Interface.Rpc;
 using Privotec.PC.Product.FuturePro;
+using Product.Base;
 using Tests.Jalsavan;
 using Xunit;
 
@@ -24,7 +25,9 @@ namespace ProductDataTests
     /// caller on as that step does; an order then goes through the data process's trade-caller
     /// service (DpTradeCallerHandler) and its report comes back to the service's listeners. The
     /// login's futures state, set as LoginWindow sets it, reaches FlightCacheHelper, and
-    /// FutureOrderHelper then answers a trade click without a second login.
+    /// FutureOrderHelper then answers a trade click without a second login, and the quote window's
+    /// F6 (QuoteTradeMessageCenter, through TradeEntryServiceHandler) asks the trade module for the
+    /// transfer window.
     /// </summary>
     public class TradeLoginServiceTests : IClassFixture<DataProcessDomain>
     {
@@ -84,6 +87,10 @@ namespace ProductDataTests
                     AppService.GetService<IFutureOrderHelperService>().ShowFuturewMainWindow(StartType.Default);
                     Assert.True(host.TryTake(out var told, 5000));
                     Assert.Equal((MsgType.LoginNotifyMsg, ((int)LoginNotifyType.AlreadyHaveMainTrade).ToString()), told);
+
+                    QuoteTradeMessageCenter.Instance.HandleFuturesTradeShortCutFromQuote(HotkeyEnum.F6);
+                    Assert.True(host.TryTake(out var asked, 5000));
+                    Assert.Equal((MsgType.ShowWindow, ((int)WindowType.TranferAccount).ToString()), asked);
                 }
                 finally
                 {

@@ -7,7 +7,7 @@ namespace Privotec.Sdk
 {
     /// <summary>
     /// A window of the multi-screen layout, with its id and primary flag, and its settings kept in
-    /// users\&lt;account&gt;\MultiScreen\&lt;id&gt;\ (the folder the multi-period page uses too).
+    /// users\&lt;account&gt;\MultiScreen\DefaultConfig\&lt;id&gt;\ (MutilPeriodConfig names it; the multi-period page uses it too).
     /// WindowBeforeClosing runs before the window closes; a handler may cancel the close.
     /// </summary>
     public class LayoutWindow : HotKeyWindow
@@ -16,11 +16,11 @@ namespace Privotec.Sdk
         {
             ID = id;
             IsPrimary = isPrimary;
+            MutilPeriodConfigInstance = new MutilPeriodConfig(id);
             var directory = ConfigDirectory;
             QuotationPageConfig = new SimplePageConfig(Path.Combine(directory, "QuotationPage.json"));
             WindowConfig = new WindowConfig(Path.Combine(directory, "Window.json"));
             LayoutConfigInstance = new LayoutConfig(Path.Combine(directory, "DiyLayout"));
-            MutilPeriodConfigInstance = new MutilPeriodConfig(id);
             ChartDeputyConfigInstance = new ChartDeputyConfig(Path.Combine(directory, "ChartDeputy.json"));
             SmallChartDeputyConfigInstance = new ChartDeputyConfig(Path.Combine(directory, "SmallChartDeputy.json"));
             TrendAverageComptibleInstance = new TrendAverageComptible(Path.Combine(directory, "TrendAverage.json"));
@@ -35,7 +35,7 @@ namespace Privotec.Sdk
         /// </summary>
         public MainWidget MainWidget => Content as MainWidget;
 
-        public string ConfigDirectory => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", InnerUser.GetUserAccount() ?? string.Empty, "MultiScreen", ID ?? string.Empty);
+        public string ConfigDirectory => MutilPeriodConfigInstance.ConfigDirectory;
 
         public SimplePageConfig RightSmallChartConfig { get; } = new SimplePageConfig();
 

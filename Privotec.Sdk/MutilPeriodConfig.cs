@@ -1,16 +1,24 @@
+using System.IO;
+using Flight.Base;
+using Privotec.Util;
+
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// Where a layout window's multi-period page keeps its charts' settings
-    /// (users\&lt;account&gt;\MultiScreen\&lt;ConfigDirectoryName&gt;\MutilPeriod\).
+    /// Where a layout window keeps its settings: its folder in the current multi-screen project,
+    /// users\&lt;account&gt;\MultiScreen\DefaultConfig\&lt;id&gt;\ (ConfigDirectoryName is the part after
+    /// MultiScreen, the folder 013's MultiScreenProjectConfig deletes and copies as the window's);
+    /// its multi-period page keeps its charts' settings in MutilPeriod\ there.
     /// </summary>
     public class MutilPeriodConfig
     {
-        public MutilPeriodConfig(string configDirectoryName)
+        public MutilPeriodConfig(string windowId)
         {
-            ConfigDirectoryName = configDirectoryName;
+            ConfigDirectoryName = Path.Combine(ProjectType.DefaultConfig.ToString(), windowId ?? string.Empty);
         }
 
         public string ConfigDirectoryName { get; }
+
+        public string ConfigDirectory => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", InnerUser.GetUserAccount() ?? string.Empty, "MultiScreen", ConfigDirectoryName);
     }
 }

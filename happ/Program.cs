@@ -2,10 +2,14 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Jalsavan.Sdk;
+using Privotec.Core.Auth.V1;
 using Privotec.Interface;
+using Privotec.Sdk;
 using Privotec.Sdk.ModuleModel;
 using Privotec.Sdk.MultiScreen;
 using Privotec.UI;
+using Privotec.UI.Controls;
+using Privotec.Util;
 using Privotec.Util.IPC;
 using Product.FuturePro;
 
@@ -45,22 +49,28 @@ namespace Happ
         }
 
         /// <summary>
-        /// The window process's WPF application: the modules, the theme and language as the data
-        /// process applies them, the draw-line tool's host, and the layout window of this process's entry (WindowId) in the
-        /// multi-screen project. It ends with the data process, or when its window is closed.
+        /// The window process's WPF application: the signed-in user the data process serves, the
+        /// modules, the theme and language as the data process applies them, the key events handed
+        /// to HotKeyRegister as the data process hooks them, the draw-line tool's host, and the layout
+        /// window of this process's entry (WindowId) in the multi-screen project. It ends with the
+        /// data process, or when its window is closed.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void RunWindowProcess()
         {
+            var userName = InitUser();
             var app = new Application();
             ModuleHost.Start();
             ResourcesManager.Current.Init();
             ResourcesManager.Current.Apply(app.Resources, ThemeManager.Current.GetValue(ThemeConfigKeys.ThemeName), LanguageManager.Current.GetValue(LanguageConfigKeys.LanguageId),
                 LanguageManager.Current.GetValue(LanguageConfigKeys.BaseFontSize), LanguageManager.Current.GetValue(LanguageConfigKeys.FontWeight));
+            HotKeyWindow.PrivotecWindowPreviewKeyDownEvent += HotKeyRegister.PrivotecWindowPreviewKeyDownEvent;
+            HotKeyWindow.PrivotecWindowKeyDownEvent += HotKeyRegister.PrivotecWindowKeyDownEvent;
+            PrivotecPopUp.PrivotecPopUpPreviewKeyDownEvent += HotKeyRegister.PrivotecPopUpPreviewKeyDownEvent;
+            PrivotecPopUp.PrivotecPopUpKeyDownEvent += HotKeyRegister.PrivotecPopupKeyDownEvent;
             // Its layout window's chart groups make draw-line tools: the tool gets its host first, as
-            // in the data process, with the signed-in user the data process serves.
-            Product.FuturePro.Chart.DrawLineToolHost.HandOn(AppService.GetService<IUserRecordHistoryService>()?.GetAuthToken()?.InputedUserName,
-                ResourcesManager.Current.ThemeName == ResourcesManager.DefaultThemeName);
+            // in the data process.
+            Product.FuturePro.Chart.DrawLineToolHost.HandOn(userName, ResourcesManager.Current.ThemeName == ResourcesManager.DefaultThemeName);
             var entry = MultiScreenWindowMaker.GetDefaultMultiScreenProject()?.WindowsData?.Find(w => w.ID == IPCMessageDispatcher.CurrentWindowId);
             MultiScreenWindowMaker.GetWindowByData(entry)?.Show();
             Task.Run(() =>
@@ -69,6 +79,31 @@ namespace Happ
                 app.Dispatcher.Invoke(app.Shutdown);
             });
             app.Run();
+        }
+
+        /// <summary>
+        /// The user the data process serves (IUserRecordHistoryService.GetAuthToken), set as the data
+        /// process's login sets it: the login token (NewProtocol, DataCenter.UserToken), InnerUser (the
+        /// per-user folders), then the personal settings and the hotkeys, as the data process loads
+        /// them after login. Returns the user name as the user typed it.
+        /// </summary>
+        private static string InitUser()
+        {
+            var auth = AppService.GetService<IUserRecordHistoryService>().GetAuthToken();
+            NewProtocol.UserName = auth.InputedUserName;
+            NewProtocol.Password = auth.Password;
+            NewProtocol.CurrentToken = new AuthTokenV1
+            {
+                AuthPublicKey = new AuthPublicKey(auth.AuthPublicKey, 0, null),
+                Info = new AuthSessionInfo(auth.AuthSessionInfo, 0, null, auth.InputedUserName, auth.Password),
+                AuthPassport = new AuthPassport(auth.AuthPassport, 0, null),
+            };
+            NewProtocol.DataCenter.UserToken = NewProtocol.CurrentToken;
+            var info = NewProtocol.CurrentToken.Info;
+            InnerUser.Init(info.UserID, info.InputUserName, info.Account);
+            personal_center.instance.init_personal_configuration();
+            HotKeyManager.LoadHotKeyXml();
+            return auth.InputedUserName;
         }
 
         /// <summary>

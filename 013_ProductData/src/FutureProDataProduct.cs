@@ -337,6 +337,11 @@ namespace Product.Data {
                 primaryWindow.Loaded += OnPrimaryWindowLoaded;
                 primaryWindow.ContentRendered += OnPrimaryWindowContentRendered;
                 primaryWindow.Show();
+                // At the first start the current project is made with the primary window's entry,
+                // so the next start opens the same window (its id names its settings folder).
+                if (multiScreenProject?.WindowsData == null) {
+                    MultiScreenProjectHelper.SaveCurrentToProject();
+                }
             }
             //初始化从窗口
             if (multiScreenProject != null && multiScreenProject.WindowsData != null) {

@@ -25,8 +25,9 @@ namespace Product.Data
 		{
 			var account = NewProtocol.CurrentToken.Info.Account;
 			// The path is per account, so every instance only sees the files of the user logged in
-			// when it was built.
-			_directory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"users\\{account}\\MultiScreen");
+			// when it was built. Named part by part, so that where a backslash is no separator
+			// (Mono) it is still the folder the layout windows use (MutilPeriodConfig).
+			_directory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account, "MultiScreen");
 
 			if (!Directory.Exists(_directory))
 			{

@@ -34,19 +34,16 @@ namespace Privotec.Sdk.MultiScreen
         }
 
         /// <summary>
-        /// Writes the windows open now (in every window process) into the current project.
+        /// Writes the windows open now (in every window process) into the current project, in its
+        /// DefaultConfig folder where GetCurrentProject reads it; the first save makes the project.
         /// </summary>
         public static void SaveCurrentToProject()
         {
             var config = AppService.GetService<IMultiScreenProjectConfigService>();
-            var project = config.GetCurrentProject();
-            if (project == null)
-            {
-                return;
-            }
+            var project = config.GetCurrentProject() ?? new MultiScreenProjectModel();
             project.WindowsData = AppService.GetService<IProcessManageService>().GetAllWindowModels();
             project.LastUsedTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            config.SaveProjectModel(project);
+            config.SaveProjectModel(project, ProjectType.DefaultConfig.ToString());
         }
     }
 }

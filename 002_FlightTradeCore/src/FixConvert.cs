@@ -138,15 +138,12 @@ namespace Flight.TradeCore
 
         public static Flight.Base.OrderSide GetOrderSide(string type)
         {
-            // "1" is Sell and "2" is Buy. Any other value also becomes Sell.
+            // "1" is Buy and "2" is Sell, as the order request writes field 683. Any other value
+            // also becomes Sell.
             Flight.Base.OrderSide sell = Flight.Base.OrderSide.Sell;
             if (type == "1")
             {
-                return Flight.Base.OrderSide.Sell;
-            }
-            if (type == "2")
-            {
-                sell = Flight.Base.OrderSide.Buy;
+                return Flight.Base.OrderSide.Buy;
             }
             return sell;
         }

@@ -274,8 +274,16 @@ namespace Flight.TradeCore
             };
         }
 
-        private static PositionInfo GetPosition(ThostFtdcInvestorPositionField f)
+        private PositionInfo GetPosition(ThostFtdcInvestorPositionField f)
         {
+            // The costs are price × volume × multiplier, as CTP's; the averages stay 0 until the
+            // contract list has given the multiplier.
+            ContractInfo contract;
+            lock (ContractDict)
+            {
+                ContractDict.TryGetValue(f.InstrumentID, out contract);
+            }
+            double volume = f.Position * (contract?.Lots ?? 0);
             return new PositionInfo
             {
                 Symbol = f.InstrumentID,
@@ -286,8 +294,8 @@ namespace Flight.TradeCore
                 TodayPositon = f.TodayPosition,
                 Margin = f.UseMargin,
                 DropIncome = f.PositionProfit,
-                OpenAvgPrice = f.Position == 0 ? 0 : f.OpenCost / f.Position,
-                HoldAvgPrice = f.Position == 0 ? 0 : f.PositionCost / f.Position
+                OpenAvgPrice = f.OpenCost.Divide(volume),
+                HoldAvgPrice = f.PositionCost.Divide(volume)
             };
         }
 

@@ -1,9 +1,10 @@
 // Part of the Femas stand-in: the Femas counter behind a front address, kept in memory. It
 // accepts a login (an account's first login opens it with that password; a later one with
 // another password is refused), keeps the orders it is sent (OrderSysID numbered from 1) and the
-// trades they make, fills a market order (AnyPrice) at once at the instrument's last price and
-// lets a limit order rest until cancelled; an unknown instrument or a close beyond the position
-// held is refused. It answers a cancel of a resting order and refuses any other, and answers
+// trades they make, fills a market order (AnyPrice) or a limit order that reaches the
+// instrument's last price at once at that last price and lets another limit order rest until
+// cancelled; an unknown instrument or a close beyond the position held is refused. It answers a
+// cancel of a resting order and refuses any other, and answers
 // account, position, position-detail, margin-rate, fee-rate, order, trade, trading-code and
 // instrument queries from what it holds: the account's book (stubs/Shared/CounterBook.cs) keeps
 // its positions and funds from its fills (margin 10% of the open value, fees 0.01% of it, close
@@ -261,7 +262,8 @@ namespace Femas
                     order.Investor = trader.UserID;
                     _orders.Add(order);
                     reports.Add(Report(order));
-                    if (field.OrderPriceType == EnumOrderPriceTypeType.AnyPrice)
+                    if (field.OrderPriceType == EnumOrderPriceTypeType.AnyPrice
+                        || (field.Direction == EnumDirectionType.BUY ? field.LimitPrice >= Last(field.InstrumentID) : field.LimitPrice <= Last(field.InstrumentID)))
                     {
                         order.VolumeTraded = order.Volume;
                         order.OrderStatus = EnumOrderStatusType.ALLTRADED;

@@ -7,10 +7,11 @@
  * - login (16468, account 605, password 598): an account's first login opens it with that
  *   password, a later login with another password is refused; an empty password is refused;
  * - trade codes (16106): one per exchange; asset (16303): one RMB row from the account's book;
- * - order (16150/16116) of a listed contract: kept with a local number (681); a limit order rests
- *   (status 753 "6"), a market order (1681 "2") fills at once at the contract's last price (753
- *   "2", 528 filled); a close beyond the position held is refused; each change is pushed to the
- *   order subscribers, each fill to the trade subscribers, from a report thread, in that order;
+ * - order (16150/16116) of a listed contract: kept with a local number (681); a market order
+ *   (1681 "2") or a limit order (682) that reaches the contract's last price fills at once at that
+ *   last price (753 "2", 528 filled), another limit order rests (status 753 "6"); a buy is 683
+ *   "1"; a close beyond the position held is refused; each change is pushed to the order
+ *   subscribers, each fill to the trade subscribers, from a report thread, in that order;
  *   a cancel is reported as the cancel record (755 "W", 753 "1");
  * - cancel (16153/16117): cancels a resting order by local number (681), refuses an unknown or
  *   finished one; orders (16151) and trades (16161) are answered from what it holds;
@@ -334,7 +335,8 @@ static void run(session *s)
         rec *stored = &orders[norders - 1];
         addrow(s, stored);
         enqueue(SUB_ORDER, stored);
-        if (!strcmp(rget(stored, 1681), "2")) fill(stored, a, c);
+        double limit = atof(rget(stored, 682));
+        if (!strcmp(rget(stored, 1681), "2") || (!strcmp(rget(stored, 683), "1") ? limit >= c->last : limit <= c->last)) fill(stored, a, c);
         return;
     }
     case 16153: case 16117: {

@@ -6,12 +6,13 @@
 // 33118 trading status, 33110 exercise reports), 338300 fund, 338301 orders, 338302 trades,
 // 338303 positions, 338307 position details, 338204 order, 338217 cancel. It trades the futures
 // it lists (an unknown code or a close beyond the position held is refused). A market order
-// (entrust_prop F1) fills at once at its price; a limit order rests until cancelled. The account's
-// book (stubs/Shared/CounterBook.cs) keeps its positions and funds from its fills (margin 10% of
-// the open value, fees 0.01% of it, close profit); position profit is taken at the last price,
-// which each fill and each quote fed to UfxQuoteBoard moves. Each order change and fill is pushed
-// (620003) to the account's 33101 subscribers in the order it happened. Errors come back as a row
-// with error_no and error_info, as the counter does; other function numbers too.
+// (entrust_prop F1) fills at once at its price, a limit order that reaches the last price at that
+// last price; another limit order rests until cancelled. The account's book
+// (stubs/Shared/CounterBook.cs) keeps its positions and funds from its fills (margin 10% of the
+// open value, fees 0.01% of it, close profit); position profit is taken at the last price (fixed
+// to start), which each fill and each quote fed to UfxQuoteBoard moves. Each order change and
+// fill is pushed (620003) to the account's 33101 subscribers in the order it happened. Errors come
+// back as a row with error_no and error_info, as the counter does; other function numbers too.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -26,7 +27,8 @@ namespace hundsun.t2sdk
         private const int IssueExecReport = 33101;
         private const double MarginRate = 0.1, FeeRate = 0.0001;
         private static readonly Dictionary<string, int> Multiples = new Dictionary<string, int> { ["rb2610"] = 10, ["rb2612"] = 10, ["m2609"] = 10, ["IF2612"] = 300 };
-        private static readonly ConcurrentDictionary<string, double> LastPrices = new ConcurrentDictionary<string, double>();
+        private static readonly ConcurrentDictionary<string, double> LastPrices = new ConcurrentDictionary<string, double>(
+            new Dictionary<string, double> { ["rb2610"] = 3500, ["rb2612"] = 3500, ["m2609"] = 3000, ["IF2612"] = 4000 });
         private static readonly ConcurrentDictionary<string, UfxCounter> Counters = new ConcurrentDictionary<string, UfxCounter>();
 
         private readonly object _lock = new object();
@@ -224,12 +226,15 @@ namespace hundsun.t2sdk
             };
             _orders.Add(order);
             PushOrder(order);
+            var limit = Num(order, "futu_entrust_price");
             if (Str(order, "entrust_prop") == "F1")
-                Fill(order, now);
+                Fill(order, now, limit);
+            else if (Str(order, "entrust_bs") == "1" ? limit >= Last(code) : limit <= Last(code))
+                Fill(order, now, Last(code));
             return One(new Dictionary<string, object> { ["entrust_no"] = order["entrust_no"] });
         }
 
-        private void Fill(Dictionary<string, object> order, DateTime now)
+        private void Fill(Dictionary<string, object> order, DateTime now, double price)
         {
             order["business_amount"] = order["entrust_amount"];
             order["entrust_status"] = "2";
@@ -238,12 +243,11 @@ namespace hundsun.t2sdk
                 ["fund_account"] = order["fund_account"], ["entrust_no"] = order["entrust_no"], ["business_id"] = "T" + (++_lastTrade),
                 ["futu_exch_type"] = order["futu_exch_type"], ["futu_code"] = order["futu_code"], ["entrust_bs"] = order["entrust_bs"],
                 ["futures_direction"] = order["futures_direction"], ["hedge_type"] = order["hedge_type"],
-                ["futu_business_price"] = order["futu_entrust_price"], ["business_amount"] = order["entrust_amount"],
+                ["futu_business_price"] = price.ToString("R", System.Globalization.CultureInfo.InvariantCulture), ["business_amount"] = order["entrust_amount"],
                 ["business_time"] = now.ToString("HHmmss"), ["init_date"] = now.ToString("yyyyMMdd"), ["business_fare"] = "0",
                 ["drop_income_float"] = "0", ["confirm_id"] = order["confirm_id"],
             };
             var code = Str(order, "futu_code");
-            var price = Num(order, "futu_entrust_price");
             var book = CounterBook.Of(_books, Str(order, "fund_account"));
             double fees = book.Fees;
             double profit = book.Fill(code, Str(order, "futu_exch_type"), Str(trade, "business_id"), Str(order, "entrust_bs") == "1",

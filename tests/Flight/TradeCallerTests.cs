@@ -71,8 +71,9 @@ public class TradeCallerTests
 
     /// <summary>
     /// Loads a caller for the counter, logs in, places an order that rests and cancels it, then
-    /// one that fills: the position shows its lots and the funds the margin held (10% of the
-    /// fill's value, 10 a point); returns the resting order's ID.
+    /// a limit buy that crosses the last price and fills: its order and trade read Buy, the
+    /// position shows its lots at the fill price and the funds the margin held (10% of the fill's
+    /// value, 10 a point); returns the resting order's ID.
     /// </summary>
     private static string LogsInPlacesAndCancels(CounterType counter, string address, string account, string symbol = "rb2610")
     {
@@ -91,11 +92,16 @@ public class TradeCallerTests
         Assert.Equal(0, caller.CancelOrder(new CancelOrderArg { OrderID = resting.Data, Symbol = symbol, Exchange = Exchange_F.SHFE }).Result.ErrorNo);
         WaitForOrder(caller, resting.Data, OrderStatus.AllCancelled);
 
-        var filled = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3500, 2, symbol, OrderType.MKT)).Result;
+        // A limit buy above the last price (3500, or the 3520 a quote test feeds Kingstar) fills at
+        // the last price.
+        var filled = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3600, 2, symbol)).Result;
         Assert.Equal(0, filled.ErrorNo);
-        var price = WaitFor(() => caller.GetTransactionInfo().Result, t => t.OrderID == filled.Data, filled.Data + " never filled").Price;
+        var trade = WaitFor(() => caller.GetTransactionInfo().Result, t => t.OrderID == filled.Data, filled.Data + " never filled");
+        var price = trade.Price;
+        Assert.InRange(price, 3500, 3520);
+        Assert.Equal((OrderSide.Buy, OrderSide.Buy), (trade.OrderSide, caller.GetOrderInfo().Result.Data.Single(o => o.OrderID == filled.Data).OrderSide));
         var position = Assert.Single(caller.GetPositionInfo(false).Result.Data);
-        Assert.Equal((2, PosSide.Long, "多"), (position.Position, position.PosSide, position.PosSide.GetEnumDescription()));
+        Assert.Equal((2, PosSide.Long, "多", price), (position.Position, position.PosSide, position.PosSide.GetEnumDescription(), position.OpenAvgPrice));
         Assert.Equal(price * 2 * 10 * 0.1, caller.GetAssestInfo().Result.Data.Margin, 6);
         caller.Dispose();
         return resting.Data;

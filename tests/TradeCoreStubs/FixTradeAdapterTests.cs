@@ -35,7 +35,7 @@ public class FixTradeAdapterTests : IDisposable
     private static SendOrderArg Order(OrderType type) => new SendOrderArg
     {
         Symbol = "IF2612", Exchange = Exchange_F.CFFEX, OrderSide = OrderSide.Sell, Offset = Offset.Open,
-        HedgeFlag = HedgeFlag.Speculation, OrderType = type, Price = 4000.2, Quantity = 1,
+        HedgeFlag = HedgeFlag.Speculation, OrderType = type, Price = 4100.2, Quantity = 1,
     };
 
     [Fact]
@@ -73,7 +73,7 @@ public class FixTradeAdapterTests : IDisposable
 
         Assert.False(cancel.IsError, cancel.ErrorMsg);
         var cancelled = Reports.Next(_orders, o => o.OrderID == sent.Data && o.Status == OrderStatus.AllCancelled);
-        Assert.Equal(4000.2, cancelled.Price);
+        Assert.Equal(4100.2, cancelled.Price);
         Assert.True(_adapter.CancelOrder(new CancelOrderArg { OrderID = sent.Data, Symbol = "IF2612", Exchange = Exchange_F.CFFEX }).IsError);
     }
 

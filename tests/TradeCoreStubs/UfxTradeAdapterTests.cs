@@ -43,7 +43,7 @@ public class UfxTradeAdapterTests : IDisposable
     private static SendOrderArg Order(OrderType type) => new SendOrderArg
     {
         Symbol = "rb2612", Exchange = Exchange_F.SHFE, OrderSide = OrderSide.Buy, Offset = Offset.Open,
-        HedgeFlag = HedgeFlag.Speculation, OrderType = type, Price = 3500, Quantity = 2,
+        HedgeFlag = HedgeFlag.Speculation, OrderType = type, Price = 3400, Quantity = 2,
     };
 
     [Fact]
@@ -89,7 +89,7 @@ public class UfxTradeAdapterTests : IDisposable
 
         Assert.False(asset.IsError, asset.ErrorMsg);
         Assert.Equal(account, asset.Data.AccountID);
-        Assert.Equal(1000000 - 3500 * 2 * 10 * 0.1, asset.Data.Available, 6);
+        Assert.Equal(1000000 - 3400 * 2 * 10 * 0.1, asset.Data.Available, 6);
     }
 
     public void Dispose()

@@ -73,7 +73,7 @@ public class TradeCallerTests
     /// Loads a caller for the counter, logs in, places an order that rests and cancels it, then
     /// a limit buy that crosses the last price and fills: its order and trade read Buy, the
     /// position shows its lots at the fill price and the funds the margin held (10% of the fill's
-    /// value, 10 a point); returns the resting order's ID.
+    /// value, 10 a point), and a market order that fills; returns the resting order's ID.
     /// </summary>
     private static string LogsInPlacesAndCancels(CounterType counter, string address, string account, string symbol = "rb2610")
     {
@@ -103,6 +103,9 @@ public class TradeCallerTests
         var position = Assert.Single(caller.GetPositionInfo(false).Result.Data);
         Assert.Equal((2, PosSide.Long, "多", price), (position.Position, position.PosSide, position.PosSide.GetEnumDescription(), position.OpenAvgPrice));
         Assert.Equal(price * 2 * 10 * 0.1, caller.GetAssestInfo().Result.Data.Margin, 6);
+        var market = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3500, 1, symbol, OrderType.MKT)).Result;
+        Assert.Equal(0, market.ErrorNo);
+        WaitFor(() => caller.GetTransactionInfo().Result, t => t.OrderID == market.Data, market.Data + " never filled");
         caller.Dispose();
         return resting.Data;
     }

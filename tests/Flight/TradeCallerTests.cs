@@ -1,5 +1,6 @@
 using FlightTests;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -93,9 +94,16 @@ public class TradeCallerTests
         WaitForOrder(caller, resting.Data, OrderStatus.AllCancelled);
 
         // A limit buy above the last price (3500, or the 3520 a quote test feeds Kingstar) fills at
-        // the last price.
+        // the last price. Positions are read once the fill's push has been handled, as 003's data
+        // centres read them on the caller's OnTransactionChanged.
+        var pushed = new BlockingCollection<TransactionInfo>();
+        caller.OnTransactionChanged += (_, t) => pushed.Add(t);
         var filled = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3600, 2, symbol)).Result;
         Assert.Equal(0, filled.ErrorNo);
+        TransactionInfo push;
+        do
+            Assert.True(pushed.TryTake(out push, 5000), filled.Data + " never pushed");
+        while (push.OrderID != filled.Data);
         var trade = WaitFor(() => caller.GetTransactionInfo().Result, t => t.OrderID == filled.Data, filled.Data + " never filled");
         var price = trade.Price;
         Assert.InRange(price, 3500, 3520);

@@ -100,10 +100,7 @@ public class TradeCallerTests
         caller.OnTransactionChanged += (_, t) => pushed.Add(t);
         var filled = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3600, 2, symbol)).Result;
         Assert.Equal(0, filled.ErrorNo);
-        TransactionInfo push;
-        do
-            Assert.True(pushed.TryTake(out push, 5000), filled.Data + " never pushed");
-        while (push.OrderID != filled.Data);
+        Reports.Next(pushed, t => t.OrderID == filled.Data);
         var trade = WaitFor(() => caller.GetTransactionInfo().Result, t => t.OrderID == filled.Data, filled.Data + " never filled");
         var price = trade.Price;
         Assert.InRange(price, 3500, 3520);

@@ -3,6 +3,7 @@ using Privotec.Util;
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using System.Xml;
@@ -48,7 +49,9 @@ namespace Flight.Sdk
                 if (setting != null)
                 {
                     var value = Jalsavan.Sdk.AppService.ConfigAccessor.GetProperty(setting);
-                    return value is bool flag ? (flag ? "true" : "false") : value?.ToString() ?? defaultValue;
+                    // The auto-stop page lists its strategies by their descriptions (the base-price
+                    // page selects by the enum's name).
+                    return value is bool flag ? (flag ? "true" : "false") : value is StopOrderType strategy ? strategy.GetEnumDescription() : value?.ToString() ?? defaultValue;
                 }
                 if (isReload)
                 {
@@ -73,7 +76,8 @@ namespace Flight.Sdk
             {
                 var type = ((MemberExpression)((UnaryExpression)setting.Body).Operand).Type;
                 Jalsavan.Sdk.AppService.ConfigAccessor.SetProperty(setting, type == typeof(bool) ? string.Equals(value, "true", StringComparison.OrdinalIgnoreCase)
-                    : type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
+                    : type.IsEnum ? Enum.GetValues(type).Cast<Enum>().FirstOrDefault(e => e.GetEnumDescription() == value) ?? Enum.Parse(type, value, true)
+                    : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
                 return;
             }
             lock (_lock)

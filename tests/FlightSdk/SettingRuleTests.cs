@@ -26,6 +26,7 @@ namespace FlightSdkTests
             string optionBase = accessor.GetTradeSettingProperty(s => s.OverPriceBasicPrice, ProductClass.Options);
             string orderPrice = accessor.GetTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures);
             bool closeConfirm = accessor.GetTradeSettingProperty(s => s.CloseAvailableConfirm, ProductClass.Futures);
+            var strategy = accessor.GetTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Futures);
             try
             {
                 accessor.SetTradeSettingProperty(s => s.OverPriceBasicPrice, "排队价", ProductClass.Futures);
@@ -42,6 +43,11 @@ namespace FlightSdkTests
                 Assert.Equal("市价", accessor.GetTradeSettingProperty(s => s.DefaultOrderPrice, ProductClass.Futures));
                 Assert.False(accessor.GetTradeSettingProperty(s => s.CloseAvailableConfirm, ProductClass.Futures));
                 Assert.Equal("false", SettingManager.Instance.GetValue(ConfigureKeys.CloseAvailableConfirm, ProductClass.Futures));
+                // The auto-stop page saves and reads the strategy by its description.
+                string strategyKey = ConfigureKeys.AutoStopDefaultStrategy.GetProductKey(ProductClass.Futures);
+                SettingManager.Instance.SetValue(strategyKey, StopOrderType.MoveStop.GetEnumDescription(), ProductClass.Futures);
+                Assert.Equal(StopOrderType.DynamicTrack, accessor.GetTradeSettingProperty(s => s.StopDefaultStrategy, ProductClass.Futures));
+                Assert.Equal("动态追踪", SettingManager.Instance.GetValue(strategyKey, ProductClass.Futures));
             }
             finally
             {
@@ -49,6 +55,7 @@ namespace FlightSdkTests
                 accessor.SetTradeSettingProperty(s => s.OverPriceBasicPrice, optionBase, ProductClass.Options);
                 accessor.SetTradeSettingProperty(s => s.DefaultOrderPrice, orderPrice, ProductClass.Futures);
                 accessor.SetTradeSettingProperty(s => s.CloseAvailableConfirm, closeConfirm, ProductClass.Futures);
+                accessor.SetTradeSettingProperty(s => s.StopDefaultStrategy, strategy, ProductClass.Futures);
             }
         }
     }

@@ -16,7 +16,7 @@
  * - cancel (16153/16117): cancels a resting order by local number (681), refuses an unknown or
  *   finished one; orders (16151) and trades (16161) are answered from what it holds;
  * - contracts (16203): a short fixed list with their multiples and last prices; positions
- *   (16154): a row per contract and side held (739 "1": a row per lot still open); other
+ *   (16154): a row per contract and side held (739 "2"; otherwise a row per lot still open); other
  *   functions refuse.
  * The account's book keeps its funds and positions from its fills: the starting deposit
  * (DEPOSIT), the lots its opens made (a close takes the oldest lots of the side it closes), fees
@@ -188,7 +188,7 @@ static void book(acct *a, const rec *t, const contract *c, double price, long qt
         snprintf(l->account, VLEN, "%s", a->account); snprintf(l->symbol, VLEN, "%s", c->symbol);
         snprintf(l->exch, sizeof l->exch, "%s", c->exch); snprintf(l->side, sizeof l->side, "%s", !strcmp(side, "1") ? "1" : "2");
         snprintf(l->trade, sizeof l->trade, "%s", rget(t, 522));
-        time_t now = time(NULL); struct tm tm; localtime_r(&now, &tm); strftime(l->date, sizeof l->date, "%Y%m%d", &tm);
+        time_t now = time(NULL); struct tm tm; localtime_r(&now, &tm); strftime(l->date, sizeof l->date, "%Y-%m-%d", &tm);
         l->volume = (int)qty; l->mult = c->mult; l->price = price;
         return;
     }
@@ -360,7 +360,7 @@ static void run(session *s)
         for (int i = 0; i < ntrades; i++) if (!strcmp(rget(&trades[i], 605), account)) addrow(s, &trades[i]);
         return;
     case 16154:
-        positions(s, account, !strcmp(rget(&s->req, 739), "1"));
+        positions(s, account, strcmp(rget(&s->req, 739), "2") != 0);
         return;
     case 16203:
         for (int i = 0; i < NCONTRACTS; i++) {

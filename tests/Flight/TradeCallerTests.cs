@@ -76,7 +76,7 @@ public class TradeCallerTests
     /// position shows its lots at the fill price and the funds the margin held (10% of the fill's
     /// value, 10 a point), and a market order that fills; returns the resting order's ID.
     /// </summary>
-    private static string LogsInPlacesAndCancels(CounterType counter, string address, string account, string symbol = "rb2610")
+    private static string LogsInPlacesAndCancels(CounterType counter, string address, string account, string symbol = "rb2610", bool detail = true)
     {
         var caller = new TradeCaller(UseTraderMember.MainTrade);
         caller.Load(counter, new BrokerAccount("C1", 1, account));
@@ -107,6 +107,13 @@ public class TradeCallerTests
         Assert.Equal((OrderSide.Buy, OrderSide.Buy), (trade.OrderSide, caller.GetOrderInfo().Result.Data.Single(o => o.OrderID == filled.Data).OrderSide));
         var position = Assert.Single(caller.GetPositionInfo(false).Result.Data);
         Assert.Equal((2, PosSide.Long, "多", price), (position.Position, position.PosSide, position.PosSide.GetEnumDescription(), position.OpenAvgPrice));
+        // The position's detail, as the position data centre queries it (where the adapter has it):
+        // its lots at the fill price.
+        if (detail)
+        {
+            var lots = Assert.Single(caller.GetPositionDetail(true).Result.Data);
+            Assert.Equal((2, PosSide.Long, price), (lots.Volume, lots.PosSide, lots.OpenPrice));
+        }
         Assert.Equal(price * 2 * 10 * 0.1, caller.GetAssestInfo().Result.Data.Margin, 6);
         var market = caller.SendOrder(Order(OrderSide.Buy, Offset.Open, 3500, 1, symbol, OrderType.MKT)).Result;
         Assert.Equal(0, market.ErrorNo);
@@ -125,10 +132,10 @@ public class TradeCallerTests
     public void AFixCallerLogsInAndPlacesAnOrder() => Assert.NotEmpty(LogsInPlacesAndCancels(CounterType.FIX, "127.0.0.1@41309/tcp", "8804", "rb2612"));
 
     [Fact]
-    public void AKingstarCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE-1", LogsInPlacesAndCancels(CounterType.KSYS, "tcp://127.0.0.1:41301", "7001"));
+    public void AKingstarCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE-1", LogsInPlacesAndCancels(CounterType.KSYS, "tcp://127.0.0.1:41301", "7001", detail: false));
 
     [Fact]
-    public void AnXOneCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE-1", LogsInPlacesAndCancels(CounterType.XONE_TRADE, "tcp://127.0.0.1:41302", "7001"));
+    public void AnXOneCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE-1", LogsInPlacesAndCancels(CounterType.XONE_TRADE, "tcp://127.0.0.1:41302", "7001", detail: false));
 
     [Fact]
     public void TheFirstSimulationCounterStaysBehindItsRefusedLicence()

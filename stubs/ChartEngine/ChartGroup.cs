@@ -32,7 +32,6 @@ namespace ChartEngine
 
         public ChartGroup(ChartFamily family)
         {
-            Family = family;
             _period = family == ChartFamily.Candle ? Periods.day : Periods.trend;
             _data = new CandleData(_plotArea);
             _grid.Children.Add(_layer);
@@ -54,8 +53,6 @@ namespace ChartEngine
                     Notify(e.Key == Key.Escape ? Chart.EventType.EscKeyDown : Chart.EventType.KeyDown, new Chart.KeyResultArgs(Chart.ComponentType.DrawLine) { RealEventArgs = e });
             };
         }
-
-        public ChartFamily Family { get; }
 
         public Security security
         {
@@ -265,10 +262,10 @@ namespace ChartEngine
         #endregion
 
         #region ITrendChartGroupSettable, ICandleChartGroupSettable: kept only, beside the bars
-        /// <summary>The key the page remembers the trend chart's period under.</summary>
-        public string PeriodKey { get; private set; }
-
-        public void SetPeriodKeyValue(string periodKey) => PeriodKey = periodKey;
+        /// <summary>The key the page remembers the trend chart's period under: no chart reads it here.</summary>
+        public void SetPeriodKeyValue(string periodKey)
+        {
+        }
 
         /// <summary>Asks the bars again.</summary>
         public void RefreshMultipleTrend() => _ = FeedAsync();

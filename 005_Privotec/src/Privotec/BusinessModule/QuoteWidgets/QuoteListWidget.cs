@@ -73,7 +73,7 @@ namespace Privotec.BusinessModule
 
         /// <summary>
         /// Shows the list's securities again (its source changed), while the widget is shown; a
-        /// reload overtaken by a later one is dropped.
+        /// reload overtaken by a later one, or ending after the widget was hidden, is dropped.
         /// </summary>
         protected async void Reload()
         {
@@ -85,7 +85,7 @@ namespace Privotec.BusinessModule
             try
             {
                 var securities = await GetSecurities();
-                if (reload == _reload)
+                if (reload == _reload && _feeding)
                 {
                     await _quotes.Load(securities);
                 }

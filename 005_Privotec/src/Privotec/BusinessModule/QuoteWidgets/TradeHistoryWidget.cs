@@ -46,7 +46,7 @@ namespace Privotec.BusinessModule
             try
             {
                 var reply = new TradeHistoryReplyData(await DataCenterWrap.RequestTradeHistoryV2(shown, DateTime.MinValue, MaxRows, LastDealDataFeed.Fields));
-                if (load != _load)
+                if (load != _load || !_feeding)
                 {
                     return;
                 }

@@ -27,10 +27,16 @@ namespace Tests.FuturePro
             helper.ReciveFlightMsgAction += onStart;
             try
             {
-                Thread.Sleep(300); // the subscription is sent without waiting for its answer
-                new TradeEntryServiceHandler().OpenStockOptionFuncMenu(StartType.StockOptionTransfer, WindowType.StockOptionTranferAccount);
-
-                Assert.True(started.TryTake(out var start, 5000));
+                // The subscription is sent without waiting for its answer: the key is pressed until
+                // a start comes back.
+                var start = default((MsgType, string));
+                bool got = false;
+                for (int i = 0; i < 50 && !got; i++)
+                {
+                    new TradeEntryServiceHandler().OpenStockOptionFuncMenu(StartType.StockOptionTransfer, WindowType.StockOptionTranferAccount);
+                    got = started.TryTake(out start, 100);
+                }
+                Assert.True(got);
                 Assert.Equal((MsgType.StartStockOptionTradeMain, "LoginType=" + (int)StartType.StockOptionTransfer), start);
             }
             finally

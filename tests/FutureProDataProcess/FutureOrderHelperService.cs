@@ -5,15 +5,13 @@ using Privotec.Interface.Rpc;
 namespace FutureProDataProcess
 {
     /// <summary>
-    /// 013's FutureOrderHelper as the window process reaches it, but for the start of a login:
-    /// under Mono LoginFuture and LoginStockOption stop at the WPF dispatcher before they start the
-    /// trading module, so the start they would send it (StartTradeMain or StartStockOptionTradeMain,
-    /// with the login's start type as LoginType) comes back through the helper's own message callback.
+    /// 013's FutureOrderHelper as the window process reaches it, but for the start of a
+    /// stock-option login: under Mono LoginStockOption stops at the WPF dispatcher before it starts
+    /// the trading module, so the start it would send it (StartStockOptionTradeMain, with the login's
+    /// start type as LoginType) comes back through the helper's own message callback.
     /// </summary>
     public class FutureOrderHelperService : Product.Data.FutureOrderHelper, IFutureOrderHelperService
     {
-        public new void LoginFuture(StartType loginType, string msg = "") => Started(MsgType.StartTradeMain, loginType);
-
         public new void LoginStockOption(StartType loginType, string msg = "") => Started(MsgType.StartStockOptionTradeMain, loginType);
 
         private void Started(MsgType start, StartType loginType) =>

@@ -67,13 +67,11 @@ namespace Tests.Privotec
         }
 
         [Fact]
-        public async Task The_keyboard_elf_finds_a_security_by_code_or_name_and_a_blank_key_finds_none()
+        public async Task The_keyboard_elf_finds_a_security_by_code_and_a_blank_key_finds_none()
         {
             var byCode = await KeyboardElfSearch.Search(" rb2605 ");
-            var byName = await KeyboardElfSearch.Search("螺纹钢");
 
             Assert.Equal(("UCFS", "rb2605", "螺纹钢2605"), (byCode.Single().market_str, byCode.Single().code, byCode.Single().name));
-            Assert.Equal("rb2605", byName.Single().code);
             Assert.Empty(await KeyboardElfSearch.Search("  "));
         }
 

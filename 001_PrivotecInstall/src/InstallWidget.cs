@@ -372,7 +372,8 @@ namespace PrivotecInstall
                 var installpath = showSelectBlock.Text;
                 if (IsHappRun(installpath))
                 {
-                    return true;
+                    InstallTimer.Stop();
+                    return false;
                 }
                 //如果有老版本安装文件备份用户数据
                 HasInstalled(showSelectBlock.Text);
@@ -461,6 +462,7 @@ namespace PrivotecInstall
             }
             catch (Exception ex)
             {
+                InstallTimer.Stop();
                 Helps.OutPut(ex.ToString());
                 return false;
             }

@@ -129,8 +129,7 @@ namespace Flight.TradeCore
         }
 
         /// <summary>
-        /// Market has no case here and is written as "1", the speculation code, while ToHedgeFlag
-        /// does map it to MARKETMAKER.
+        /// Market is written with the MARKETMAKER code, matching ToHedgeFlag.
         /// </summary>
         public static string ToStringHedgeFlag(HedgeFlag arg)
         {
@@ -148,6 +147,9 @@ namespace Flight.TradeCore
                     break;
                 case HedgeFlag.Covered:
                     ret = "4";
+                    break;
+                case HedgeFlag.Market:
+                    ret = ((char)EnumHedgeFlagType.MARKETMAKER).ToString();
                     break;
                 default:
                     break;
@@ -715,7 +717,7 @@ namespace Flight.TradeCore
             {
                 OrderID = pExecOrder.ExecOrderSysID,
                 Symbol = pExecOrder.InstrumentID,
-                Exchange = ConvertHelper.GetExchange(pExecOrder.ExchangeID),
+                Exchange = CTPStockOptionConvert.GetExchange(pExecOrder.ExchangeID),
                 Quantity = pExecOrder.Volume,
                 PosSide = GetPosSide(pExecOrder.PosiDirection),
                 ActionType = CTPStockOptionConvert.GetActionType(pExecOrder.ActionType),
@@ -734,8 +736,9 @@ namespace Flight.TradeCore
 
         /// <summary>
         /// Exec order status is read from the exec result first and the submit status second.
-        /// NOEXEC with ACCEPTED becomes Accepted, and CANCELED becomes Cancelled only when the
-        /// submit was accepted, otherwise Rejected. Every other combination stays Unknow.
+        /// NOEXEC with ACCEPTED becomes Accepted and with INSERT_REJECTED Rejected, and CANCELED
+        /// becomes Cancelled only when the submit was accepted, otherwise Rejected. Every other
+        /// combination stays Unknow.
         /// </summary>
         public static ExecOrderStatus ConvertExecOrderStatus(EnumOrderSubmitStatusType submit, EnumExecResultType result)
         {
@@ -745,6 +748,10 @@ namespace Flight.TradeCore
                 if (submit == EnumOrderSubmitStatusType.ACCEPTED)
                 {
                     return ExecOrderStatus.Accepted;
+                }
+                if (submit == EnumOrderSubmitStatusType.INSERT_REJECTED)
+                {
+                    return ExecOrderStatus.Rejected;
                 }
             }
             else if (result == EnumExecResultType.CANCELED)

@@ -568,6 +568,8 @@ namespace Flight.TradeCore.Ctp
                 //待处理
                 if (submit == EnumOrderSubmitStatusType.Accepted)
                     return ExecOrderStatus.Accepted;
+                else if (submit == EnumOrderSubmitStatusType.InsertRejected)
+                    return ExecOrderStatus.Rejected;
             }
             else
             {

@@ -53,6 +53,10 @@ namespace Flight.TradeCore
         /// </summary>
         private List<UstpFtdcRspQryInvestorPositionDetailField> _investorPositionDetailsTimeFirst;
         private bool onlyConnect;
+        /// <summary>
+        /// Set while the trader was created by Connect() with only the connect events wired.
+        /// </summary>
+        private bool probeTrader;
         private bool isConnected;
         private int disConnectCount;
         private bool hasLogined;
@@ -187,6 +191,16 @@ namespace Flight.TradeCore
             if (string.IsNullOrWhiteSpace(adapterCfg.BrokerAccount) || string.IsNullOrWhiteSpace(adapterCfg.Password))
                 return new ResultInfo(-1, "交易账户或密码为空");
 
+            if (this.trader != null && probeTrader)
+            {
+                // A trader created by Connect() has only the connect events wired, so it is
+                // replaced by a fully wired one.
+                this.trader.OnFrontConnected -= this.Trader_FrontConnected;
+                this.trader.OnFrontDisconnected -= this.Trader_FrontDisconnected;
+                this.trader.Dispose();
+                this.trader = null;
+                probeTrader = false;
+            }
             if (this.trader == null)
             {
                 // The static lock serialises FemasTrader construction across all adapter
@@ -320,6 +334,7 @@ namespace Flight.TradeCore
                 this.trader.OnFrontConnected += this.Trader_FrontConnected;
                 this.trader.OnFrontDisconnected += this.Trader_FrontDisconnected;
                 this.trader.RegisterFront(this.adapterCfg.Address);
+                probeTrader = true;
             }
             onlyConnect = true;
             this.trader.Init();
@@ -644,10 +659,9 @@ namespace Flight.TradeCore
                 // Every session ID is kept, so orders placed before a reconnect are still
                 // recognised as LocalOwn in order queries and pushes.
                 _historySessions.Add(sessionID);
-                // Only the part of AppID from the seventh character on is logged. AppID must be
-                // non-null and at least six characters long, or Substring throws before the login
-                // result is posted.
-                LogInfo($"femas:login succeed!account:{adapterCfg.BrokerAccount},appID:...{adapterCfg.AppID.Substring(6)},sessionID:{sessionID}");
+                // Only the part of AppID from the seventh character on is logged. A missing or
+                // shorter AppID is logged as empty.
+                LogInfo($"femas:login succeed!account:{adapterCfg.BrokerAccount},appID:...{(adapterCfg.AppID != null && adapterCfg.AppID.Length >= 6 ? adapterCfg.AppID.Substring(6) : "")},sessionID:{sessionID}");
                 // Login completes only after two login replies have arrived: this one and
                 // Trader_OnRspQueryUserLogin, in either order. The first reply moves
                 // _frontConnectCount from 0 to 1. The second finds 1, posts success and sets 2.
@@ -1001,7 +1015,7 @@ namespace Flight.TradeCore
             var combineInfos = datas.FindAll(r => r.CombPosition > 0 && ArbitrageHelper.IsCombineSymbol(r.CombInstrumentID) && ContractDict.Keys.Contains(r.CombInstrumentID))
                    .OrderBy(r => r.LegID);
             // Reads the position-detail cache as it stands; it is not refreshed here.
-            var positionDetailInfos = _investorPositionDetailsTimeFirst.FindAll(r => r.Position > 0);
+            var positionDetailInfos = _investorPositionDetailsTimeFirst?.FindAll(r => r.Position > 0) ?? new List<UstpFtdcRspQryInvestorPositionDetailField>();
             foreach (var combine in combineInfos)
             {
                 var positionDetailInfo = positionDetailInfos.Find(r =>
@@ -1441,10 +1455,10 @@ namespace Flight.TradeCore
         {
             if (arg == null)
                 return new ResultInfo<List<ContractInfo>>(ErrNo.DEFAULT_ERR, "参数为空", null);
-            // With a non-empty cache and no exchange filter, the cache answers and no query is
-            // sent.
+            // With a non-empty cache, no exchange filter and no symbol, the cache answers and no
+            // query is sent.
             if (ContractDict.Count > 0
-                && arg.Exchange == Exchange_F.NONE)
+                && arg.Exchange == Exchange_F.NONE && string.IsNullOrWhiteSpace(arg.Symbol))
             {
                 if (arg.ProductClass == ProductClass.All)
                     return new ResultInfo<List<ContractInfo>>(ErrNo.SUCCESS, "OK", ContractDict.Values.ToList());
@@ -2421,9 +2435,9 @@ namespace Flight.TradeCore
                 };
                 this.waitFor.AddWhole<CFMMCTradingAccount>(nRequestID.ToString(), ErrNo.SUCCESS, "OK", tradingAccount);
             }
-            if (bIsLast)
+            else if (bIsLast)
             {
-                this.waitFor.ComplateStepAdd<PositionInfo>(nRequestID.ToString(), ErrNo.SUCCESS, "OK");
+                this.waitFor.AddWhole<CFMMCTradingAccount>(nRequestID.ToString(), ErrNo.SUCCESS, "OK", null);
             }
         }
 
@@ -2766,7 +2780,7 @@ namespace Flight.TradeCore
             ResultInfo<List<ExecOrderInfo>> result = WaitForReqQry(ReqExecOrder);
             if (result.ErrorNo == ErrNo.SUCCESS && result.Data != null)
             {
-                lock (execOrders)
+                lock (objExecOrder)
                 {
                     foreach (var item in result.Data)
                     {

@@ -291,8 +291,8 @@ namespace Flight.TradeCore.Fix
         /// <summary>
         /// Fills exchangeTradeNoDict keyed by the exchange string exactly as the counter returns
         /// it. SendOrder looks it up with the ToExchange conversion, so both must produce the same
-        /// string. Dictionary.Add throws on a repeated exchange, including when this runs again on
-        /// the same instance.
+        /// string. A repeated exchange, including one seen when this runs again on the same
+        /// instance, replaces the earlier trade code.
         /// </summary>
         private ResultInfo ParseTradeNo(int sess)
         {
@@ -314,7 +314,7 @@ namespace Flight.TradeCore.Fix
                 FixDLLImport.Fix_GetItem(sess, 599, buffer, 512, i);
                 var exchange = buffer.ToString();
 
-                this.exchangeTradeNoDict.Add(exchange, tradeCode);
+                this.exchangeTradeNoDict[exchange] = tradeCode;
             }
 
             return new ResultInfo(0, "OK");

@@ -444,7 +444,10 @@ namespace Flight.TradeCore.Fix
                 if (isDisposed) return;
 
                 isDisposed = true;
-                FixDLLImport.Fix_Close(mhConn);
+                lock (objLock)
+                {
+                    FixDLLImport.Fix_Close(mhConn);
+                }
 
                 FixDLLImport.Fix_Close(callbackConn);
                 // This uninitialises the gateway library for the whole process, including any

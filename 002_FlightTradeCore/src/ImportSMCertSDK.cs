@@ -304,10 +304,14 @@ namespace Flight.TradeCore
                             if (adapterCfg.Address.StartsWith("smk"))
                             {
                                 //Thu May 20 16:03:25 CST 2021
-                                certInfo.CertStartTime = Convert.ToDateTime(infos[2]);
-                                // Convert.ToDateTime uses the current culture, unlike the explicit
-                                // en-us parsing used for the other two SDKs.
-                                certInfo.CertExpireTime = Convert.ToDateTime(infos[3]);
+                                // Read with the same explicit en-us format as the sms SDK; a date
+                                // in another form goes through Convert.ToDateTime in the current
+                                // culture.
+                                var culture = new System.Globalization.CultureInfo("en-us");
+                                certInfo.CertStartTime = DateTime.TryParseExact(infos[2], "ddd MMM dd HH:mm:ss CST yyyy", culture, System.Globalization.DateTimeStyles.None, out var start)
+                                    ? start : Convert.ToDateTime(infos[2]);
+                                certInfo.CertExpireTime = DateTime.TryParseExact(infos[3], "ddd MMM dd HH:mm:ss CST yyyy", culture, System.Globalization.DateTimeStyles.None, out var expire)
+                                    ? expire : Convert.ToDateTime(infos[3]);
                             }
                             else if (adapterCfg.Address.StartsWith("smi"))
                             {
@@ -453,9 +457,9 @@ namespace Flight.TradeCore
         #region API
 
         /// <summary>
-        /// Frees the account's handle and also cleans up the whole SDK of that type, then clears
-        /// its init flag. Any other account that uses the same SDK keeps a handle in the map, but
-        /// the SDK under it has been cleaned. Returns 0 when there is nothing to close.
+        /// Frees the account's handle. The SDK of that type is cleaned and its init flag cleared
+        /// only when no other account still holds a handle. Returns 0 when there is nothing to
+        /// close.
         /// </summary>
         public static Int32 Close(TradeAdapterCfg adapterCfg)
         {
@@ -472,29 +476,30 @@ namespace Flight.TradeCore
                 _accountHandle.Remove(adapterCfg.BrokerAccount);
 
                 // The finally block runs even on the early returns inside try, so the init flag is
-                // cleared on every path that reaches this point.
+                // cleared on every path that reaches this point when the SDK is cleaned.
                 var type = adapterCfg.Address.Substring(0, 3);
+                var clean = _accountHandle.Count == 0;
                 try
                 {
                     if (adapterCfg.Address.StartsWith("smk"))
                     {
                         SMKCertSDK.SMCertSDK_Free(intPtr);
-                        return SMKCertSDK.SMCertSDK_Clean();
+                        return clean ? SMKCertSDK.SMCertSDK_Clean() : 0;
                     }
                     else if (adapterCfg.Address.StartsWith("smi"))
                     {
                         SMICertSDK.SMCertSDK_Free(intPtr);
-                        return SMICertSDK.SMCertSDK_Clean();
+                        return clean ? SMICertSDK.SMCertSDK_Clean() : 0;
                     }
                     else if (adapterCfg.Address.StartsWith("sms"))
                     {
                         SMSCertSDK.SMCertSDK_Free(intPtr);
-                        return SMSCertSDK.SMCertSDK_Clean();
+                        return clean ? SMSCertSDK.SMCertSDK_Clean() : 0;
                     }
                 }
                 finally
                 {
-                    if (_inited.ContainsKey(type))
+                    if (clean && _inited.ContainsKey(type))
                         _inited.Remove(type);
                 }
             }

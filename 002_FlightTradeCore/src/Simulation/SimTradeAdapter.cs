@@ -493,18 +493,21 @@ namespace Flight.TradeCore.Simulation
             }
             // An empty symbol returns the whole cached table; a non-empty symbol looks up that one
             // entry. The table is filled only by GetContractInfo and is never queried separately.
-            if (string.IsNullOrWhiteSpace(arg.Symbol))
+            lock (objLock)
             {
-                if (_marginDict.Count > 0)
+                if (string.IsNullOrWhiteSpace(arg.Symbol))
                 {
-                    return new ResultInfo<List<ContractCommision>>(0, "OK", _commisionDict.Values.ToList());
+                    if (_marginDict.Count > 0)
+                    {
+                        return new ResultInfo<List<ContractCommision>>(0, "OK", _commisionDict.Values.ToList());
+                    }
                 }
-            }
-            else
-            {
-                if (_commisionDict.TryGetValue(arg.Symbol, out var val))
+                else
                 {
-                    return new ResultInfo<List<ContractCommision>>(0, "OK", new List<ContractCommision>() { val });
+                    if (_commisionDict.TryGetValue(arg.Symbol, out var val))
+                    {
+                        return new ResultInfo<List<ContractCommision>>(0, "OK", new List<ContractCommision>() { val });
+                    }
                 }
             }
             return new ResultInfo<List<ContractCommision>>(-1, "合约手续费率未找到", null);
@@ -523,18 +526,21 @@ namespace Flight.TradeCore.Simulation
             // Cached contracts are served without a native call. A symbol that is not cached falls
             // through to a fresh query, and an empty symbol is sent as "" so the whole list is
             // requested.
-            if (string.IsNullOrWhiteSpace(arg.Symbol))
+            lock (objLock)
             {
-                if(_contractDict.Count > 0)
+                if (string.IsNullOrWhiteSpace(arg.Symbol))
                 {
-                    return new ResultInfo<List<ContractInfo>>(0, "OK", _contractDict.Values.ToList());
+                    if(_contractDict.Count > 0)
+                    {
+                        return new ResultInfo<List<ContractInfo>>(0, "OK", _contractDict.Values.ToList());
+                    }
                 }
-            }
-            else
-            {
-                if(_contractDict.TryGetValue(arg.Symbol, out var val))
+                else
                 {
-                    return new ResultInfo<List<ContractInfo>>(0, "OK", new List<ContractInfo>() { val });
+                    if(_contractDict.TryGetValue(arg.Symbol, out var val))
+                    {
+                        return new ResultInfo<List<ContractInfo>>(0, "OK", new List<ContractInfo>() { val });
+                    }
                 }
             }
             var id = Interlocked.Increment(ref _requestID);
@@ -608,18 +614,21 @@ namespace Flight.TradeCore.Simulation
             }
             // Like commissions, margins come only from the contract cache. Until a contract load
             // has run, every lookup returns "not found".
-            if (string.IsNullOrWhiteSpace(arg.Symbol))
+            lock (objLock)
             {
-                if (_marginDict.Count > 0)
+                if (string.IsNullOrWhiteSpace(arg.Symbol))
                 {
-                    return new ResultInfo<List<ContractMargin>>(0, "OK", _marginDict.Values.ToList());
+                    if (_marginDict.Count > 0)
+                    {
+                        return new ResultInfo<List<ContractMargin>>(0, "OK", _marginDict.Values.ToList());
+                    }
                 }
-            }
-            else
-            {
-                if (_marginDict.TryGetValue(arg.Symbol, out var val))
+                else
                 {
-                    return new ResultInfo<List<ContractMargin>>(0, "OK", new List<ContractMargin>() { val });
+                    if (_marginDict.TryGetValue(arg.Symbol, out var val))
+                    {
+                        return new ResultInfo<List<ContractMargin>>(0, "OK", new List<ContractMargin>() { val });
+                    }
                 }
             }
             return new ResultInfo<List<ContractMargin>>(-1, "合约保证金率未找到", null);

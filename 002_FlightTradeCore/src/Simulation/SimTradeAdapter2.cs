@@ -593,20 +593,23 @@ namespace Flight.TradeCore.Simulation
                 return new ResultInfo<List<ContractInfo>>(res.ErrorNo, res.ErrorMsg);
             }
 
-            foreach (var ci in res.Data)
+            lock (objLockDic)
             {
-                // Margin entries are seeded from contract ratios only for symbols not yet present.
-                // Rates already fetched by GetContractMargin are not overwritten.
-                if (!_marginDict.ContainsKey(ci.Symbol))
+                foreach (var ci in res.Data)
                 {
-                    var margin = new ContractMargin()
+                    // Margin entries are seeded from contract ratios only for symbols not yet
+                    // present. Rates already fetched by GetContractMargin are not overwritten.
+                    if (!_marginDict.ContainsKey(ci.Symbol))
                     {
-                        Symbol = ci.Symbol,
-                        Exchange = ci.Exchange,
-                        LongMarginRatioByMoney = ci.LongMarginRatio,
-                        ShortMarginRatioByMoney = ci.ShortMarginRatio,
-                    };
-                    _marginDict.Add(ci.Symbol, margin);
+                        var margin = new ContractMargin()
+                        {
+                            Symbol = ci.Symbol,
+                            Exchange = ci.Exchange,
+                            LongMarginRatioByMoney = ci.LongMarginRatio,
+                            ShortMarginRatioByMoney = ci.ShortMarginRatio,
+                        };
+                        _marginDict.Add(ci.Symbol, margin);
+                    }
                 }
             }
             return new ResultInfo<List<ContractInfo>>(ResultInfo.SuccessNo, "OK", res.Data);

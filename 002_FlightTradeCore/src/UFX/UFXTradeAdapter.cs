@@ -48,6 +48,8 @@ namespace Flight.TradeCore.UFX
         // 合约Symbol, 合约信息
         public Dictionary<string, ContractInfo> ContractDict { get; set; } = new Dictionary<string, ContractInfo>();
 
+        private readonly object _contractLock = new object();
+
         /// <summary>
         /// 保证金
         /// </summary>
@@ -415,9 +417,9 @@ namespace Flight.TradeCore.UFX
             if (loginInfo.ErrorNo == 0)
             {
                 LogLogin();
-                // Logs AppID from its seventh character on; an AppID shorter than 6 characters
-                // makes Substring throw.
-                LogInfo("Login succeed! account:" + AdapterCfg.BrokerAccount + ",appID:..." + AdapterCfg.AppID.Substring(6) +
+                // Logs AppID from its seventh character on; a missing or shorter AppID is logged
+                // as empty.
+                LogInfo("Login succeed! account:" + AdapterCfg.BrokerAccount + ",appID:..." + (AdapterCfg.AppID != null && AdapterCfg.AppID.Length >= 6 ? AdapterCfg.AppID.Substring(6) : "") +
                          ",sessionID:" + sessionID);
             }
 
@@ -513,15 +515,13 @@ namespace Flight.TradeCore.UFX
             //转换为真实字符
             string sinfo = appsysinfo.ToString().Substring(0, iLen1);
             string sinteg = appsysinteg.ToString().Substring(0, iLen2);
-            // Replaces the whole TradeAdapterCfgEx. SafeMode, CommunicatePwd and IsFens from the
-            // configured object are not carried over, and a later LoadConfig reads this new
-            // object.
-            AdapterCfg.TradeAdapterCfgEx = new TradeAdapterCfgEx
-            {
-                SystemInfo = sinfo,
-                SysInfoIntegrity = sinteg,
-                SysInfoResult = iRet
-            };
+            // Stores the collected values on TradeAdapterCfgEx, creating it when absent, so the
+            // configured SafeMode, CommunicatePwd and IsFens are kept for a later LoadConfig.
+            var cfgEx = AdapterCfg.TradeAdapterCfgEx ?? new TradeAdapterCfgEx();
+            cfgEx.SystemInfo = sinfo;
+            cfgEx.SysInfoIntegrity = sinteg;
+            cfgEx.SysInfoResult = iRet;
+            AdapterCfg.TradeAdapterCfgEx = cfgEx;
 
             List<RequestField> reqList = new List<RequestField>();
             reqList.Add(new RequestField("session_id", sessionID, ReqFieldType.String, 64, 0));
@@ -1007,7 +1007,7 @@ namespace Flight.TradeCore.UFX
                     detail.Exchange = HSConvert.GetExchange(o.GetValueOrDefault("futu_exch_type", string.Empty).SafeToString());
                     detail.ExecutionID = o.GetValueOrDefault("business_id", string.Empty).SafeToString();
                     ContractInfo contract = null;
-                    if (ContractDict.TryGetValue(detail.Symbol, out contract))
+                    if (TryGetContract(detail.Symbol, out contract))
                     {
                         // Exchange_F.NONE is replaced by the exchange of the cached contract. When
                         // the symbol is not in ContractDict, the row keeps X.
@@ -1164,7 +1164,7 @@ namespace Flight.TradeCore.UFX
                         // on GetContractInfo having loaded the combination contracts first.
                         pos.Symbol = HSConvert.ConvertToExchangeSymbol(leftPos.Symbol, rightPos.Symbol, pos.Exchange);
                         // 软件未维护的持仓数据不处理
-                        if (ContractDict.TryGetValue(pos.Symbol, out var _))
+                        if (TryGetContract(pos.Symbol, out var _))
                         {
                             pos.Margin = leftPos.Margin + rightPos.Margin;
                             pos.PosSide = leftPos.PosSide;
@@ -1613,6 +1613,11 @@ namespace Flight.TradeCore.UFX
             }
 
             var data = rs.Data.FirstOrDefault();
+            if (data == null)
+            {
+                return new ResultInfo<double>(-1, "数据为空", 0);
+            }
+
             if (!data.ContainsKey("serial_no"))
             {
                 var error = data.GetValueOrDefault("error_info", string.Empty).SafeToString();
@@ -1712,6 +1717,11 @@ namespace Flight.TradeCore.UFX
                 }
 
                 var data = rs.Data.FirstOrDefault();
+                if (data == null)
+                {
+                    return new ResultInfo(-1, "数据为空");
+                }
+
                 if (!data.ContainsKey("entrust_no"))
                 {
                     var error = data.GetValueOrDefault("error_info", string.Empty).SafeToString();
@@ -1808,14 +1818,17 @@ namespace Flight.TradeCore.UFX
             // whatever arg.ProductClass asks for. The caller gets only the classes loaded so far.
             // A whitespace-only Symbol skips both cache branches and is sent to the counter as
             // given.
-            if ((string.IsNullOrEmpty(arg.Symbol) && ContractDict.Count > 0))
+            lock (_contractLock)
             {
-                return new ResultInfo<List<ContractInfo>>(0, "OK", ContractDict.Values.ToList());
-            }
-            else if (!string.IsNullOrWhiteSpace(arg.Symbol) && ContractDict.ContainsKey(arg.Symbol))
-            {
-                ContractInfo info = ContractDict[arg.Symbol];
-                return new ResultInfo<List<ContractInfo>>(0, "OK", new List<ContractInfo> { info });
+                if ((string.IsNullOrEmpty(arg.Symbol) && ContractDict.Count > 0))
+                {
+                    return new ResultInfo<List<ContractInfo>>(0, "OK", ContractDict.Values.ToList());
+                }
+                else if (!string.IsNullOrWhiteSpace(arg.Symbol) && ContractDict.ContainsKey(arg.Symbol))
+                {
+                    ContractInfo info = ContractDict[arg.Symbol];
+                    return new ResultInfo<List<ContractInfo>>(0, "OK", new List<ContractInfo> { info });
+                }
             }
 
             List<RequestField> reqList = new List<RequestField>();
@@ -1871,9 +1884,12 @@ namespace Flight.TradeCore.UFX
                 contracts.Add(info);
                 // The first entry for a symbol stays; later queries do not refresh cached contract
                 // data.
-                if (!ContractDict.ContainsKey(info.Symbol))
+                lock (_contractLock)
                 {
-                    ContractDict.Add(info.Symbol, info);
+                    if (!ContractDict.ContainsKey(info.Symbol))
+                    {
+                        ContractDict.Add(info.Symbol, info);
+                    }
                 }
             }
 
@@ -2418,6 +2434,14 @@ namespace Flight.TradeCore.UFX
         private void LogInfo(string msg)
         {
             LogHelper.Trade.LogInfo("HS:" + msg);
+        }
+
+        private bool TryGetContract(string symbol, out ContractInfo contract)
+        {
+            lock (_contractLock)
+            {
+                return ContractDict.TryGetValue(symbol, out contract);
+            }
         }
         #endregion  
 

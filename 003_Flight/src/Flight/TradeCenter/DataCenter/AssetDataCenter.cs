@@ -365,6 +365,10 @@ namespace Flight.TradeCenter.DataCenter
             AssetOfChange assetChange = new AssetOfChange();
             lock (_objLock)
             {
+                if (!_assetInfos.TryGetValue(account, out asset))
+                {
+                    return;
+                }
                 asset.FrozenCommission += commission;
                 asset.Available -= commission;
 

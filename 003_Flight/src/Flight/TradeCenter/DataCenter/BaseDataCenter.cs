@@ -45,9 +45,9 @@ namespace Flight.TradeCenter.DataCenter
                 LogHelper.Trade.LogInfo("skip Request " + DataName);
                 return false;
             }
-            // This throws KeyNotFoundException for an account that was never registered. Init
+            // An account that was never registered is treated as not inited. Init
             // requests bypass the check.
-            if (!init && !InitedAccounts[account])
+            if (!init && (!InitedAccounts.ContainsKey(account) || !InitedAccounts[account]))
             {
                 LogHelper.Trade.LogInfo($"skip Request {DataName} account {account} do not init");
                 return false;

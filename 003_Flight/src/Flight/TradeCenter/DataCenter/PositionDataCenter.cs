@@ -536,11 +536,14 @@ namespace Flight.TradeCenter.DataCenter
             }
 
             Dictionary<BrokerAccount, List<PositionInfo>> tempDic = new Dictionary<BrokerAccount, List<PositionInfo>>();
-            foreach (KeyValuePair<BrokerAccount, List<PositionInfo>> p in _positionInfos)
+            lock (_objLock)
             {
-                if (p.Value.Find(x => x.Symbol == symbol) != null)
+                foreach (KeyValuePair<BrokerAccount, List<PositionInfo>> p in _positionInfos)
                 {
-                    tempDic.Add(p.Key, p.Value);
+                    if (p.Value.Find(x => x.Symbol == symbol) != null)
+                    {
+                        tempDic.Add(p.Key, p.Value.Select(x => x.DeepCopy()).ToList());
+                    }
                 }
             }
             foreach (var item in tempDic)
@@ -749,7 +752,7 @@ namespace Flight.TradeCenter.DataCenter
 
         public static bool UseSettlementPx(VarietyInfo variety)
         {
-            return TradeTimeServer.IsClosedTime(variety, 3600);
+            return TradeTimeServer.IsClosedTime(variety) && !TradeTimeServer.IsClosedTime(variety, 3600);
         }
 
         /// <summary>

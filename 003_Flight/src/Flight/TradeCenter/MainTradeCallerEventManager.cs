@@ -103,19 +103,19 @@ namespace Flight.TradeCenter
                     // once.
                     CurrentTradeCaller.OnBankBrokerChanged -= o;
                     CurrentTradeCaller.OnBankBrokerChanged += o;
-                    _listOnBankBrokerChanged.Add(o);
+                    if (!_listOnBankBrokerChanged.Contains(o)) { _listOnBankBrokerChanged.Add(o); }
                     break;
                 case TraderCallerEventType.Requested:
                     var o1 = action as Action<RequestArg>;
                     CurrentTradeCaller.Requested -= o1;
                     CurrentTradeCaller.Requested += o1;
-                    _listRequested.Add(o1);
+                    if (!_listRequested.Contains(o1)) { _listRequested.Add(o1); }
                     break;
                 case TraderCallerEventType.Responsed:
                     var o2 = action as Action<ResponseArg>;
                     CurrentTradeCaller.Responsed -= o2;
                     CurrentTradeCaller.Responsed += o2;
-                    _listResponsed.Add(o2);
+                    if (!_listResponsed.Contains(o2)) { _listResponsed.Add(o2); }
                     break;
             }
 
@@ -136,43 +136,43 @@ namespace Flight.TradeCenter
                     // Detaching before attaching keeps the delegate on the event at most once.
                     CurrentTradeCaller.OnOrderChanged -= o;
                     CurrentTradeCaller.OnOrderChanged += o;
-                    _listOnOrderChanged.Add(o);
+                    if (!_listOnOrderChanged.Contains(o)) { _listOnOrderChanged.Add(o); }
                     break;
                 case TraderCallerEventType.OnTransactionChanged:
                     var o1 = action as Action<BrokerAccount, TransactionInfo>;
                     CurrentTradeCaller.OnTransactionChanged -= o1;
                     CurrentTradeCaller.OnTransactionChanged += o1;
-                    _listOnTransactionChanged.Add(o1);
+                    if (!_listOnTransactionChanged.Contains(o1)) { _listOnTransactionChanged.Add(o1); }
                     break;
                 case TraderCallerEventType.HasInited:
                     var o2 = action as Action<BrokerAccount, bool>;
                     CurrentTradeCaller.HasInited -= o2;
                     CurrentTradeCaller.HasInited += o2;
-                    _listHasInited.Add(o2);
+                    if (!_listHasInited.Contains(o2)) { _listHasInited.Add(o2); }
                     break;
                 case TraderCallerEventType.OnConnected:
                     var o3 = action as Action<BrokerAccount, string>;
                     CurrentTradeCaller.OnConnected -= o3;
                     CurrentTradeCaller.OnConnected += o3;
-                    _listOnConnected.Add(o3);
+                    if (!_listOnConnected.Contains(o3)) { _listOnConnected.Add(o3); }
                     break;
                 case TraderCallerEventType.OnDisConnected:
                     var o4 = action as Action<BrokerAccount, string>;
                     CurrentTradeCaller.OnDisConnected -= o4;
                     CurrentTradeCaller.OnDisConnected += o4;
-                    _listOnDisConnected.Add(o4);
+                    if (!_listOnDisConnected.Contains(o4)) { _listOnDisConnected.Add(o4); }
                     break;
                 case TraderCallerEventType.OnExecOrderChanged:
                     var o5 = action as Action<BrokerAccount, ExecOrderInfo>;
                     CurrentTradeCaller.OnExecOrderChanged -= o5;
                     CurrentTradeCaller.OnExecOrderChanged += o5;
-                    _listOnExecOrderChanged.Add(o5);
+                    if (!_listOnExecOrderChanged.Contains(o5)) { _listOnExecOrderChanged.Add(o5); }
                     break;
                 case TraderCallerEventType.Notify:
                     var o6 = action as Action<BrokerAccount, TradeMsg>;
                     CurrentTradeCaller.Notify -= o6;
                     CurrentTradeCaller.Notify += o6;
-                    _listNotify.Add(o6);
+                    if (!_listNotify.Contains(o6)) { _listNotify.Add(o6); }
                     break;
             }
         }
@@ -189,7 +189,7 @@ namespace Flight.TradeCenter
                     var o = action as Action<BrokerAccount, TradeErrorType, string>;
                     CurrentTradeCaller.OnError -= o;
                     CurrentTradeCaller.OnError += o;
-                    _listOnError.Add(o);
+                    if (!_listOnError.Contains(o)) { _listOnError.Add(o); }
                     break;
             }
         }

@@ -439,7 +439,7 @@ namespace Flight.TradeCenter
                         AddRsp(request_id, code, msg, result);
                         break;
                     case RspMethodType.Query_REPOSITION_ORDER:
-                        OnRepositionRspQuery(result, request_id);
+                        OnRepositionRspQuery(result, request_id, is_last);
                         break;
                     case RspMethodType.REPOSITION_ORDER_Notify:
                         OnRtnRepositionTriggered(result);
@@ -496,10 +496,9 @@ namespace Flight.TradeCenter
         }
 
         /// <summary>
-        /// Rollover query results are treated as complete after one callback; is_last is not
-        /// checked.
+        /// Rollover rows are gathered per request id until is_last, then posted as one list.
         /// </summary>
-        void OnRepositionRspQuery(string result, int request_id)
+        void OnRepositionRspQuery(string result, int request_id, bool is_last)
         {
             if (InnerUser.IsInner())
             {
@@ -510,7 +509,10 @@ namespace Flight.TradeCenter
             {
                 datas.ForEach(r => StepAdd(request_id, r));
             }
-            ComplateStepAdd<RepositionRspInfo>(request_id, 0, "ok");
+            if (is_last)
+            {
+                ComplateStepAdd<RepositionRspInfo>(request_id, 0, "ok");
+            }
         }
 
         /// <summary>

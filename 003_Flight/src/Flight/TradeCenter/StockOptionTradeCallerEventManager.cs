@@ -73,20 +73,21 @@ namespace Flight.TradeCenter
             if (CurrentTradeCaller == null)
                 return;
             // Detaching first keeps each handler from ending up attached twice when this is called
-            // again on the same caller. The detach and attach both run once per list entry.
+            // again on the same caller. The detach runs once per list entry and the attach once
+            // per distinct handler.
             RemoveAllTraderCallerEvent();
-            _listOnOrderChanged.ForEach(o => CurrentTradeCaller.OnOrderChanged += o);
-            _listOnTransactionChanged.ForEach(o => CurrentTradeCaller.OnTransactionChanged += o);
-            _listOnError.ForEach(o => CurrentTradeCaller.OnError += o);
-            _listHasInited.ForEach(o => CurrentTradeCaller.HasInited += o);
-            _listOnBankBrokerChanged.ForEach(o => CurrentTradeCaller.OnBankBrokerChanged += o);
-            _listOnConnected.ForEach(o => CurrentTradeCaller.OnConnected += o);
-            _listOnDisConnected.ForEach(o => CurrentTradeCaller.OnDisConnected += o);
-            _listOnExecOrderChanged.ForEach(o => CurrentTradeCaller.OnExecOrderChanged += o);
-            _listNotify.ForEach(o => CurrentTradeCaller.Notify += o);
-            _listRequested.ForEach(o => CurrentTradeCaller.Requested += o);
-            _listResponsed.ForEach(o => CurrentTradeCaller.Responsed += o);
-            _listCoverLockChanged.ForEach(o => CurrentTradeCaller.CoverLockOrderChanged += o);
+            _listOnOrderChanged.Distinct().ToList().ForEach(o => CurrentTradeCaller.OnOrderChanged += o);
+            _listOnTransactionChanged.Distinct().ToList().ForEach(o => CurrentTradeCaller.OnTransactionChanged += o);
+            _listOnError.Distinct().ToList().ForEach(o => CurrentTradeCaller.OnError += o);
+            _listHasInited.Distinct().ToList().ForEach(o => CurrentTradeCaller.HasInited += o);
+            _listOnBankBrokerChanged.Distinct().ToList().ForEach(o => CurrentTradeCaller.OnBankBrokerChanged += o);
+            _listOnConnected.Distinct().ToList().ForEach(o => CurrentTradeCaller.OnConnected += o);
+            _listOnDisConnected.Distinct().ToList().ForEach(o => CurrentTradeCaller.OnDisConnected += o);
+            _listOnExecOrderChanged.Distinct().ToList().ForEach(o => CurrentTradeCaller.OnExecOrderChanged += o);
+            _listNotify.Distinct().ToList().ForEach(o => CurrentTradeCaller.Notify += o);
+            _listRequested.Distinct().ToList().ForEach(o => CurrentTradeCaller.Requested += o);
+            _listResponsed.Distinct().ToList().ForEach(o => CurrentTradeCaller.Responsed += o);
+            _listCoverLockChanged.Distinct().ToList().ForEach(o => CurrentTradeCaller.CoverLockOrderChanged += o);
         }
 
         #region 事件订阅
@@ -425,15 +426,14 @@ namespace Flight.TradeCenter
         }
 
         /// <summary>
-        /// Removes only the first equal entry. A delegate subscribed twice needs two calls to leave
-        /// the list entirely.
+        /// Removes every equal entry, so a delegate subscribed twice leaves the list in one call.
         /// </summary>
         static void Remove<T>(List<T> list, T item)
         {
             // A null item is skipped, so a failed cast never removes anything. The Contains check
-            // duplicates what List.Remove already tolerates.
+            // duplicates what List.RemoveAll already tolerates.
             if (item != null && list != null && list.Count > 0 && list.Contains(item))
-                list.Remove(item);
+                list.RemoveAll(x => Equals(x, item));
         }
 
         /// <summary>

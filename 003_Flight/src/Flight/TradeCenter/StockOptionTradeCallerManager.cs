@@ -245,6 +245,11 @@ public class StockOptionTradeCallerManager
             }
 
 
+            if (Main == trader)
+            {
+                StockOptionTradeCallerEventManager.ClearAllEvent();
+                Main = null;
+            }
             DataCenterManger.UnRegister(trader);
             TradeCallers.Remove(trader);
             // Also drops the linked stock connection, unless other option accounts still map to

@@ -394,6 +394,10 @@ namespace Flight.TradeCenter.Strategy
                     Stop(StopStrategyMode.TradeError, false, "FixCounter Exception");
                     return;
                 }
+                if (!orderInfo.IsOpen())
+                {
+                    return;
+                }
                 orderInfo.Filled += info.Volume;
                 // Clamped because a repeated or excess fill must not push Filled above Quantity;
                 // the order counts as filled only when the two are equal.
@@ -438,7 +442,15 @@ namespace Flight.TradeCenter.Strategy
 
         private void InvokeOrderChanged(OrderInfo info)
         {
-            AddOrUpdateOrderInfo(info);
+            lock (_updateOrderLock)
+            {
+                OrderInfo stored = OrderInfos.FirstOrDefault(x => x.OrderID == info.OrderID);
+                if (stored != null && stored != info && !stored.IsOpen())
+                {
+                    return;
+                }
+                AddOrUpdateOrderInfo(info);
+            }
             if (info.Status == OrderStatus.OrderFilled)
             {
                 RunningInfo.TradeCount++;

@@ -65,6 +65,7 @@ namespace Flight.TradeCenter.Strategy
             SendOrder(config, startQuote);
             foreach (var quote in infos)
             {
+                if (_isStoped) return;
                 _currentHisQuote = quote;
                 // Position profit is updated before the stop check, so the check sees this quote's
                 // price.

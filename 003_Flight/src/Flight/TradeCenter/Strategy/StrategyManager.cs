@@ -12,8 +12,8 @@ namespace Flight.TradeCenter.Strategy
     public static class StrategyManager
     {
         /// <summary>
-        /// Keyed by strategy ID. A symbol can be held by several entries, but the lock checks below
-        /// look only at the first match.
+        /// Keyed by strategy ID. A symbol can be held by several entries, and the lock checks below
+        /// look at every match.
         /// </summary>
         public static ConcurrentDictionary<string, ITradeStrategy> Strategies = new ConcurrentDictionary<string, ITradeStrategy>();
 
@@ -50,9 +50,9 @@ namespace Flight.TradeCenter.Strategy
         /// <returns></returns>
         public static ResultInfo<string> OrderLockedByStragety(string symbol)
         {
-            // Only the first strategy found for the symbol is examined. A stopped strategy listed
-            // earlier hides a running one on the same symbol.
-            var strategy = Strategies.Values.FirstOrDefault(x => x.Symbol == symbol);
+            // The first running or paused strategy found for the symbol is examined. Stopped
+            // strategies on the same symbol are skipped.
+            var strategy = Strategies.Values.FirstOrDefault(x => x.Symbol == symbol && (x.State == StrategyState.Running || x.State == StrategyState.Paused));
             if (strategy != null)
             {
                 // Paused counts as locked as well, so a paused strategy still blocks manual
@@ -73,7 +73,7 @@ namespace Flight.TradeCenter.Strategy
         /// <returns></returns>
         public static bool IsRunningByStrategy(string symbol)
         {
-            var strategy = Strategies.Values.FirstOrDefault(x => x.Symbol == symbol);
+            var strategy = Strategies.Values.FirstOrDefault(x => x.Symbol == symbol && (x.State == StrategyState.Running || x.State == StrategyState.Paused));
             if (strategy != null)
             {
                 if (strategy.State == StrategyState.Running || strategy.State == StrategyState.Paused)

@@ -344,8 +344,6 @@ namespace Flight.TradeCenter
                 }
             }
 
-            AccountChanged?.Invoke(account, MutliTradeAccountOperate.AddAccount);
-
             Accounts.Add(account);
         }
 
@@ -550,8 +548,14 @@ namespace Flight.TradeCenter
                 }
 
                 var strbase64 = File.ReadAllText(FileName);
-                Accounts = JsonHelper.DeserializeObjectByString<List<TradeAccount>>(Encoding.UTF8.GetString(Convert.FromBase64String(strbase64)), false);
-                Accounts.ForEach(x => x.BrokerAccount.Password = Decrypt(x.BrokerAccount.Password));
+                var loaded = JsonHelper.DeserializeObjectByString<List<TradeAccount>>(Encoding.UTF8.GetString(Convert.FromBase64String(strbase64)), false);
+                if (loaded == null)
+                {
+                    return;
+                }
+
+                loaded.ForEach(x => x.BrokerAccount.Password = Decrypt(x.BrokerAccount.Password));
+                Accounts = loaded;
             }
             catch (Exception ex)
             {

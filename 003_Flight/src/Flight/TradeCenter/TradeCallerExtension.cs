@@ -122,13 +122,12 @@ namespace Flight.TradeCenter
                 // positive the money ratio wins.
                 if (contractMargin.LongMarginRatioByVolume > 0)
                 {
-                    // Example: a trade unit of 10, a BidUnit of 1 and 2000 per lot gives 20000 per
-                    // lot before it is multiplied by volume.
-                    marginEntity.MarginLong = varietyInfo.TradeUnit * varietyInfo.BidUnit * contractMargin.LongMarginRatioByVolume;
+                    // Example: 2000 per lot gives 2000 per lot before it is multiplied by volume.
+                    marginEntity.MarginLong = contractMargin.LongMarginRatioByVolume;
                 }
                 if (contractMargin.ShortMarginRatioByVolume > 0)
                 {
-                    marginEntity.MarginShort = varietyInfo.TradeUnit * varietyInfo.BidUnit * contractMargin.ShortMarginRatioByVolume;
+                    marginEntity.MarginShort = contractMargin.ShortMarginRatioByVolume;
                 }
                 if (contractMargin.LongMarginRatioByMoney > 0)
                 {
@@ -205,7 +204,7 @@ namespace Flight.TradeCenter
             // settlement.
             MarginInfo futureMargin = await GetMargin(tradeCaller, code.TargetContract.InstrumentId, futureQuote.PreSettlementPx, 1).ConfigureAwait(false);
             // The short option margin is the option premium plus the larger of the future's margin
-            // minus half the in-the-money value, and half the future's margin.
+            // minus half the out-of-the-money value, and half the future's margin.
             double futureMarginShort = futureMarginLong + Math.Max(futureMargin.MarginLong - outValue / 2, futureMargin.MarginLong / 2);
             
             return new MarginInfo()
@@ -330,8 +329,8 @@ namespace Flight.TradeCenter
         /// </summary>
         private static double GetOutValue(Code_F code, VarietyInfo variety, double preSettlePx)
         {
-            // An option that is at the money or out of the money adds no value.
-            if (GetOptionMoneyType(code, preSettlePx) != OptionMoneyType.InTheMoney)
+            // An option that is at the money or in the money adds no value.
+            if (GetOptionMoneyType(code, preSettlePx) != OptionMoneyType.OutofTheMoney)
             {
                 return 0.0;
             }
@@ -420,8 +419,7 @@ namespace Flight.TradeCenter
         /// <returns>期权虚实类型</returns>
         public static OptionMoneyType GetOptionMoneyType(Code_F code, double price)
         {
-            // Anything that is not an option counts as out of the money, which makes GetOutValue
-            // return 0.
+            // Anything that is not an option counts as out of the money.
             if (code.ProductClass != ProductClass.Options)
             {
                 return OptionMoneyType.OutofTheMoney;

@@ -139,6 +139,8 @@ namespace Flight.TradeCenter
                 // lock, so Get never sees a half-removed trader.
                 DataCenterManger.UnRegister(trader);
                 TradeCallers.Remove(trader);
+                if (_current == trader)
+                    _current = null;
                 CondiRequest.Dispose(broker);
 
             }

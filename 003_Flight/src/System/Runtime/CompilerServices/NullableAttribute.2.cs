@@ -11,7 +11,7 @@ namespace System.Runtime.CompilerServices
                     AttributeTargets.ReturnValue | AttributeTargets.Class |
                     AttributeTargets.GenericParameter, AllowMultiple = false,
                     Inherited = false)]
-    internal sealed class NullableAttribute : Attribute
+    internal sealed partial class NullableAttribute : Attribute
     {
         public byte[] NullableFlags { get; }
 
@@ -41,7 +41,7 @@ namespace System.Runtime.CompilerServices
         AttributeTargets.Struct,
     AllowMultiple = false,
     Inherited = false)]
-    internal sealed class NullableContextAttribute : Attribute
+    internal sealed partial class NullableContextAttribute : Attribute
     {
         public byte Flag { get; }
 

@@ -34,7 +34,7 @@ namespace Flight.Base
                 return null;
             }
             ICompany company = Companies.Find(a => a.CompanyID == account.CompanyID);
-            if (company != null)
+            if (company != null && company.CounterList != null)
             {
                 return company.CounterList.Find(a => a.CounterID == account.CounterID);
             }

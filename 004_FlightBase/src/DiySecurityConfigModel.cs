@@ -11,11 +11,21 @@ namespace Flight.Base
     public class DiySecurityConfigModel
     {
         /// <summary>
-        /// XmlSerializer adds deserialized items to a list that already exists, so loading a file
-        /// may leave the default entry in the list alongside the loaded ones.
+        /// The list is written and read through SecurityRangeItems, so loading a file
+        /// replaces the default entry with the loaded ones.
         /// </summary>
-        [XmlElement("SecurityRange")]
+        [XmlIgnore]
+        [Newtonsoft.Json.JsonProperty(ObjectCreationHandling = Newtonsoft.Json.ObjectCreationHandling.Replace)]
         public List<SecurityRange> SecurityRanges { get; set; } = new List<SecurityRange>() { new SecurityRange { Name = "全部主力", Type = RangeType.MainContract.ToString() } };
+
+        [XmlElement("SecurityRange")]
+        [Newtonsoft.Json.JsonIgnore]
+        [System.Text.Json.Serialization.JsonIgnore]
+        public SecurityRange[] SecurityRangeItems
+        {
+            get { return SecurityRanges?.ToArray(); }
+            set { SecurityRanges = new List<SecurityRange>(value ?? new SecurityRange[0]); }
+        }
     }
 
     /// <summary>

@@ -26,12 +26,13 @@ namespace Flight.Base
     public class TradePersonConfig
     {
         /// <summary>
-        /// Starts as the shared default list, so a freshly built config always holds the Id "0"
+        /// Starts as a fresh default list, so a freshly built config always holds the Id "0"
         /// account.
         /// </summary>
         private List<AccountConfig> _accounts = DefaultAccounts;
 
-        [XmlElement("Account")]
+        [XmlIgnore]
+        [Newtonsoft.Json.JsonProperty(ObjectCreationHandling = Newtonsoft.Json.ObjectCreationHandling.Replace)]
         public List<AccountConfig> Accounts
         {
             get
@@ -51,9 +52,22 @@ namespace Flight.Base
         }
 
         /// <summary>
+        /// The accounts as the XML file holds them: set once with every account read,
+        /// so the setter above replaces the default list and drops repeated Ids.
+        /// </summary>
+        [XmlElement("Account")]
+        [Newtonsoft.Json.JsonIgnore]
+        [System.Text.Json.Serialization.JsonIgnore]
+        public AccountConfig[] AccountItems
+        {
+            get { return Accounts?.ToArray(); }
+            set { Accounts = value?.ToList(); }
+        }
+
+        /// <summary>
         /// The fallback holds exactly one account, with Id "0".
         /// </summary>
-        private static List<AccountConfig> DefaultAccounts { get; set; } = new List<AccountConfig> { new AccountConfig { Id = "0" } };
+        private static List<AccountConfig> DefaultAccounts => new List<AccountConfig> { new AccountConfig { Id = "0" } };
     }
     /// <summary>
     /// 账户布局设置

@@ -91,7 +91,7 @@ namespace GalvoLin
 
 
                 //point
-                var colorBrushKey = Fill(GetGroups(crood.X, crood.Y));
+                var colorBrushKey = Fill is not null ? Fill(GetGroups(crood.X, crood.Y)) : BrushKeys.C1;
                 var pointBrush = Theme.Brushes[colorBrushKey];
                 var pointPen = Theme.Pens.MakePen(colorBrushKey);
                 var center = new Point(crood.Point.X, crood.Point.Y);

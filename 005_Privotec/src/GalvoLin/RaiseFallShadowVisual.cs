@@ -69,8 +69,8 @@ namespace GalvoLin
             var index = 0;
             foreach (var crood in croods)
             {
-                // Exact equality is used: runs split only at points lying exactly on the base. A
-                // sign change between two points keeps the same key on both sides.
+                // Exact equality is used for points lying on the base. A sign change between two
+                // points starts a new run keyed by the X of the point past the change.
                 if(crood.Y.Data == RaiseFallBase)
                 {
                     // A base point closes the previous run by appending itself, so the shape ends
@@ -98,6 +98,10 @@ namespace GalvoLin
                 }
                 else if (crood.Y.Data > RaiseFallBase)
                 {
+                    if (preCrood.Y.Data < RaiseFallBase)
+                    {
+                        xCrood = crood.X;
+                    }
                     // Leaving the base starts a fresh run seeded with the base point. This
                     // replaces any list already stored under that key.
                     if (preCrood.Y.Data == RaiseFallBase)
@@ -114,6 +118,10 @@ namespace GalvoLin
                 }
                 else if (crood.Y.Data < RaiseFallBase)
                 {
+                    if (preCrood.Y.Data > RaiseFallBase)
+                    {
+                        xCrood = crood.X;
+                    }
                     if (preCrood.Y.Data == RaiseFallBase)
                     {
                         fallPoints[xCrood] = new List<Point>() { preCrood.Point };

@@ -67,6 +67,11 @@ namespace Privotec.BusinessModule
                 // laid out directly, so it is never left sitting in the merge buffer.
                 if (current_series_data.stickWidth >= 1 || current_series_data.points.Count - 1 == index)//直接绘制线
                 {
+                    if (last_exist_point != null)
+                    {
+                        CalculatePointToList(index, last_exist_point, current_series_data, CandleParameter.plot_area);
+                        last_exist_point = null;
+                    }
                     CalculatePoint(index, point_data, current_series_data, CandleParameter.plot_area);
                     index++;
                 }

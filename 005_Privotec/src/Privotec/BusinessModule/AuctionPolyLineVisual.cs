@@ -31,10 +31,9 @@ namespace Privotec.BusinessModule
         /// <returns></returns>
         private SortedDictionary<DateTime, List<DateTime>> GetAuctionMinutesCompleteSortedDic(PolyLineDataSet polyLineDataSet, TradeTimeSpanCollection tradeTimeSpans, double baseValue)
         {
-            // Points are grouped by their minute with the seconds removed but not the
-            // milliseconds, so a point at 9:31:20.500 lands under the 9:31:00.500 key rather than
-            // 9:31:00.
-            var result = polyLineDataSet.points.GroupBy(k => k.XDateTime.AddSeconds(-k.XDateTime.Second)).ToDictionary(k => k.Key, k => k.Select(f => f.XDateTime).ToList());
+            // Points are grouped by their minute with the seconds and their fractions removed, so
+            // a point at 9:31:20.500 lands under the 9:31:00 key.
+            var result = polyLineDataSet.points.GroupBy(k => k.XDateTime.AddTicks(-(k.XDateTime.Ticks % TimeSpan.TicksPerMinute))).ToDictionary(k => k.Key, k => k.Select(f => f.XDateTime).ToList());
             // Only the first trade span gets its missing minutes filled in; minutes in later spans
             // are left out unless they already hold points.
             if (tradeTimeSpans.Count > 0)
@@ -135,10 +134,9 @@ namespace Privotec.BusinessModule
 
                     if (st.Count == 0)
                     {
-                        // If nothing is visible the context is closed and the method returns at
-                        // once, so later parameters are not drawn.
-                        dc.Close();
-                        return;
+                        // If nothing is visible this parameter is skipped and later parameters are
+                        // still drawn.
+                        continue;
                     } //大图添加所有点后都不在画布中 
 
                     line.StartPoint = st[0];
@@ -195,7 +193,7 @@ namespace Privotec.BusinessModule
 
         private double GetTimeRatio(PolyLinePoint ppt, double allCountRatio)
         {
-            DateTime dt= ppt.XDateTime.AddSeconds(-ppt.XDateTime.Second);
+            DateTime dt= ppt.XDateTime.AddTicks(-(ppt.XDateTime.Ticks % TimeSpan.TicksPerMinute));
             // The position of the minute's key gives the number of whole minute steps before this
             // point.
             var count =_sortedKeysList.BinarySearch(dt);

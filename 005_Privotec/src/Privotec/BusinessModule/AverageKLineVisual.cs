@@ -53,6 +53,7 @@ namespace Privotec.BusinessModule
             int pointCount = 0;
             CandlePoint curPoint = null;
             int oldTempX = -1;
+            _previewOpenPrice = _previewClosePrice = _curr_series_data.points[0].open;
             foreach (CandlePoint item in _curr_series_data.points)
             {
                 if (pointCount == points_count)
@@ -64,6 +65,11 @@ namespace Privotec.BusinessModule
                 // the area chart before the candle is calculated.
                 if (_curr_series_data.stickWidth >= 1 || _curr_series_data.points.Count - 1 == pointCount)
                 {
+                    if (curPoint != null)
+                    {
+                        CalculatePointToList(pointCount, curPoint, _curr_series_data, this.CandleParameter.plot_area);
+                        curPoint = null;
+                    }
                     CalculatePointToList(pointCount, item, _curr_series_data, this.CandleParameter.plot_area);
                 }
                 else

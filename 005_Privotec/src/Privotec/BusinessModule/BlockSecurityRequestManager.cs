@@ -427,12 +427,13 @@ namespace Privotec.BusinessModule
                     return false;
                 }).Distinct().ToList();
                 reply.total = reply.securities.Count;
-                // The requested page is cut out only when it fits inside the filtered list and
-                // count is non-zero; otherwise the whole filtered list is returned. With 50 left,
-                // begin 40 and count 20, nothing is cut and all 50 come back.
-                if (sortArgs.begin + sortArgs.count <= reply.total && sortArgs.count != 0)
+                // The requested page is cut out when begin falls inside the filtered list and
+                // count is non-zero, shortened to the rows that remain; otherwise the whole
+                // filtered list is returned. With 50 left, begin 40 and count 20, rows 40 to 49
+                // come back.
+                if (sortArgs.begin < reply.total && sortArgs.count != 0)
                 {
-                    reply.securities = reply.securities.GetRange(sortArgs.begin, sortArgs.count);
+                    reply.securities = reply.securities.GetRange(sortArgs.begin, Math.Min(sortArgs.count, reply.total - sortArgs.begin));
                 }
             }
             return reply;
@@ -577,14 +578,14 @@ namespace Privotec.BusinessModule
                 sortArgs = new SortArgs(sortArgs.begin, securities.Count, sortArgs.order, sortArgs.sort_by);
             }
             // begin at or beyond the end of the list leaves the reply empty with total 0. For 10
-            // items with begin 8 and count 5, items 8 and 9 are returned and total is 2, the page
-            // size rather than the list size.
+            // items with begin 8 and count 5, items 8 and 9 are returned and total is 10, the list
+            // size rather than the page size.
             int remainingLength = securities.Count - sortArgs.begin;
             if (remainingLength > 0)
             {
                 var securities_get = securities.GetRange(sortArgs.begin, Math.Min(remainingLength, Math.Min(sortArgs.count, securities.Count)));
                 reply.securities = securities_get;
-                reply.total = securities_get.Count;
+                reply.total = securities.Count;
             }
 
             if (reply.securities == null)

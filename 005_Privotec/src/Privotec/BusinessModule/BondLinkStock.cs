@@ -33,7 +33,12 @@ namespace Privotec.BusinessModule
 
             var json = await Jalsavan.Sdk.DataCenterWrap.RequestInfoServerFileV2(@"zx/stockdebt/relation.json");
             InfoServerFileReplyData data = new InfoServerFileReplyData(json);
-            DealWithData(data.data);
+            lock (_async)
+            {
+                if (StockSecurites.Count > 0)
+                    return StockSecurites;
+                DealWithData(data.data);
+            }
             // Subscribers are notified on the UI thread, and Dispatcher.Invoke blocks this call
             // until they return.
             if (ReceiveDataChanged != null)

@@ -146,10 +146,8 @@ namespace Privotec.BusinessModule
                         WinApi.MONITORINFO info = new WinApi.MONITORINFO();
                         info.cbSize = (uint)Marshal.SizeOf(info);
                         WinApi.GetMonitorInfo(monitor, ref info);
-                        // Height uses the work-area bottom edge rather than its height, so on a
-                        // monitor whose work area starts below zero the result is larger than 88%
-                        // of the visible area.
-                        windowHieght = info.rcWork.bottom * 0.88;
+                        // Height is 88% of the work-area height.
+                        windowHieght = (info.rcWork.bottom - info.rcWork.top) * 0.88;
                         // Example: a 1920-pixel-wide work area gives 1344 pixels, then divided by
                         // the DPI factor because WPF sizes are in device-independent units; at
                         // 150% that is 896.
@@ -265,11 +263,11 @@ namespace Privotec.BusinessModule
                     return 2;
                 case 216:
                     return 2.25;
-                case 230:
+                case 240:
                     return 2.5;
-                case 254:
+                case 264:
                     return 2.75;
-                case 278:
+                case 288:
                     return 3;
                 default:
                     return 1;

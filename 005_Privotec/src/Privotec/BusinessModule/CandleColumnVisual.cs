@@ -56,9 +56,9 @@ namespace Privotec.BusinessModule
                             continue;
                         }
 
-                        // The last point is always drawn, because the pending point in the column
-                        // branch is only flushed when the column changes.
-                        if (!isDrawCBar || ppcount == series.points.Count)
+                        // The pending point in the column branch is flushed when the column
+                        // changes, and the last pending point is drawn after the loop.
+                        if (!isDrawCBar)
                         {
                             CalculatePoint(lineWidth, rc, series, ppt, index, dc);
                         }
@@ -67,7 +67,7 @@ namespace Privotec.BusinessModule
                             // The column is taken by truncating the slot's left edge to an int, so
                             // points that share a pixel merge.
                             int locationStake = (int) (index * (columnParameter.stickWidth + columnParameter.stickInterval) + columnParameter.leftDefaultMargin);
-                            if (previousLocationStake!=locationStake && ppcount != 1)
+                            if (previousLocationStake!=locationStake && previousPoint != null)
                             {
                                 // When the column changes, the pending point from the column
                                 // before is drawn, not the current one.
@@ -77,6 +77,10 @@ namespace Privotec.BusinessModule
                             previousPoint = ppt;
                             previousIndex = index;
                         }
+                    }
+                    if (previousPoint != null)
+                    {
+                        CalculatePoint(lineWidth, rc, series, previousPoint, previousIndex, dc);
                     }
                     ctx.Close();
                 }

@@ -21,10 +21,17 @@ public class F10WebPage : UserControl, ISecuritySettable, IGroupable, INewThemeC
     {
         set
         {
-            // Unlike SetCefWinformUrl, this browser is not placed in the border and gets no
-            // FrameLoadEnd handler, so an instance made here is never shown and the search bar
-            // script does not run.
-            _cefWinform ??= new CefWPFBrowser(DispatchType.Thread) { Background = Theme.Brushes[BrushKeys.Gray1], Url = url };
+            // As in SetCefWinformUrl, a browser made here is placed in the border and gets the
+            // FrameLoadEnd handler, so it is shown and the search bar script runs.
+            if (_cefWinform == null)
+            {
+                _cefWinform = new CefWPFBrowser(DispatchType.Thread) { Background = Theme.Brushes[BrushKeys.Gray1], Url = url };
+                boder.Child = _cefWinform;
+                if (CefWPFBrowser.UseHwnd)
+                    _cefWinform.CefWebBrowserHwnd.FrameLoadEnd += new EventHandler<CefSharp.FrameLoadEndEventArgs>(WebBrowser_FrameLoadEnd);
+                else
+                    _cefWinform.CefWebBrowser.FrameLoadEnd += new EventHandler<CefSharp.FrameLoadEndEventArgs>(WebBrowser_FrameLoadEnd);
+            }
             _cefWinform.nagevite(value);
         }
     }

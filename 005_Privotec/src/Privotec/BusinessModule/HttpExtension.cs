@@ -71,7 +71,7 @@ namespace Privotec.BusinessModule
             // A missing file yields an empty array rather than an exception.
             if (File.Exists(zipPathFile))
             {
-                using (var sourceStream = File.Open(zipPathFile, FileMode.Open))
+                using (var sourceStream = File.Open(zipPathFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     using (var unZipStream = new MemoryStream())
                     {

@@ -66,6 +66,7 @@ public class CustomWrapPanel : WrapPanel
 		double currentLineWidth = 0;
 		double currentItemWidth = 0;
 		double currentItemHeight = 0;
+		double lineHeight = 0;
 
 		for (int i = 0; i < visibleChildren.Count; i++)
 		{
@@ -78,17 +79,19 @@ public class CustomWrapPanel : WrapPanel
 				GetXPosition(visibleChildren, i, firstInLine) + currentItemWidth > arrangeSize.Width)
 			{
 				// 排列当前行
-				ArrangeLine(visibleChildren, firstInLine, i, accumulatedHeight, currentItemHeight);
-				accumulatedHeight += currentItemHeight;
+				ArrangeLine(visibleChildren, firstInLine, i, accumulatedHeight, lineHeight);
+				accumulatedHeight += lineHeight;
 				firstInLine = i;
+				lineHeight = 0;
 			}
+			lineHeight = Math.Max(lineHeight, currentItemHeight);
 		}
 
 		// 排列最后一行
 		if (firstInLine < visibleChildren.Count)
 		{
 			ArrangeLine(visibleChildren, firstInLine, visibleChildren.Count,
-					   accumulatedHeight, currentItemHeight);
+					   accumulatedHeight, lineHeight);
 		}
 
 		return arrangeSize;

@@ -486,6 +486,7 @@ namespace Privotec.BusinessModule.Monitor
                 // The filtered list is rebuilt from scratch on every selection, so it never holds
                 // stale or duplicate entries from an earlier filter.
                 _filterDataList.Clear();
+                _currentSelectedIndex = -1;
                 if (_filterBox.SelectedIndex == 0)
                 {//默认选择
                     _isFilterCombox = false;

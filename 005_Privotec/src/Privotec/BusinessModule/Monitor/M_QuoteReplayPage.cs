@@ -278,6 +278,7 @@ namespace Privotec.BusinessModule.Monitor
             _filterString = currentSelected?.Content.ToString()?.Split('=').FirstOrDefault();
             lock (_sync)
             {
+                _currentSelectedIndex = -1;
                 if (_filterBox.SelectedIndex == 0)
                 {
                     _isFilterCombox = false;
@@ -543,7 +544,7 @@ namespace Privotec.BusinessModule.Monitor
             double otherHeight = e.NewSize.Height - headerHeight;
 
             DataGridRow dataRow = this.GetFirstVisualChild<DataGridRow>();
-            if (dataRow != null)
+            if (dataRow != null && dataRow.ActualHeight > 0)
             {
                 headerHeight = dataRow.ActualHeight;
             }
@@ -552,7 +553,7 @@ namespace Privotec.BusinessModule.Monitor
             // height. The same 23 stands in for the row height until a row exists. For example, a
             // height of 500 with 24-pixel rows gives (500 - 23) / 24 = 19.875, truncated to 19
             // rows.
-            _viewRowCount = (int)(otherHeight / headerHeight);
+            _viewRowCount = Math.Max(0, (int)(otherHeight / headerHeight));
             // Resizes _packageTable to exactly _viewRowCount rows. ShowDataToView indexes rows
             // 0.._viewRowCount-1 and relies on this.
             while (_packageTable.Rows.Count < _viewRowCount)
@@ -708,7 +709,7 @@ namespace Privotec.BusinessModule.Monitor
             // Read before maximum grows, so the view follows new packets only if it was already at
             // the end.
             bool toBottom = (int)this._leftManger.value == (int)this._leftManger.maximum;
-            _leftManger.maximum = this._replayDataList.Count;
+            _leftManger.maximum = _isFilterCombox ? _replayFilterDataList.Count : this._replayDataList.Count;
 
             // FirstIndex and the scroll value are set through the dispatcher, while the list
             // update above is done under _sync.
@@ -748,7 +749,7 @@ namespace Privotec.BusinessModule.Monitor
                 }
             }
             bool toBottom = (int)this._leftManger.value == (int)this._leftManger.maximum;
-            _leftManger.maximum = this._replayDataList.Count;
+            _leftManger.maximum = _isFilterCombox ? _replayFilterDataList.Count : this._replayDataList.Count;
 
             Dispatcher.BeginInvoke(
                    new Action(() =>

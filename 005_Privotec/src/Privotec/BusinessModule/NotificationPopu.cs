@@ -294,9 +294,8 @@ namespace Privotec.BusinessModule
             {
                 return;
             }
-            // Writes under _data.Type, not under GropuType, which is the key the settings rows
-            // use.
-            NotificationSetManger.Current.SetValue(_data.Type, "popuWindow", _popuCheck.IsChecked == true);
+            // Writes under GropuType, which is the key the settings rows use.
+            NotificationSetManger.Current.SetValue(_data.GropuType, "popuWindow", _popuCheck.IsChecked == true);
 
 
         }

@@ -176,6 +176,7 @@ namespace Privotec.BusinessModule
         public void set_fixed_permission(UserAppAccess userAppAccess)
         {
             Refresh(userAppAccess);
+            Enable = enable;
         }
 
         public void CancelRequest()

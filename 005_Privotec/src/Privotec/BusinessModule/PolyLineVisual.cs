@@ -136,11 +136,10 @@ namespace Privotec.BusinessModule
                                     // The stored previous point is drawn only when the column
                                     // changes, so each column emits the last point that fell into
                                     // it; the first point is held back rather than drawn.
-                                    if (index == 1 || currKIndex == lastIndex || CalculatePoint(lastItem, dcRect, drawing, paramter, fillBackgroundPoints, sgc, isSingleData, ref isfirst))
-                                    {
-                                        lastIndex = currKIndex;
-                                        lastItem = item;
-                                    }
+                                    if (lastIndex != -1 && currKIndex != lastIndex)
+                                        CalculatePoint(lastItem, dcRect, drawing, paramter, fillBackgroundPoints, sgc, isSingleData, ref isfirst);
+                                    lastIndex = currKIndex;
+                                    lastItem = item;
                                 } 
                                 else
                                 {
@@ -160,7 +159,7 @@ namespace Privotec.BusinessModule
                     #region 繪製背景色區
                     // The fill decision reads the first parameter's trend flag, not the current
                     // one, so all series in the list share it.
-                    if (listParameter[0].isTrend)
+                    if (listParameter[0].isTrend && fillBackgroundPoints.Count > 0)
                     {
                         var fillbrush = paramter.series_pen.Brush;
 
@@ -201,8 +200,7 @@ namespace Privotec.BusinessModule
                                 sgc.LineTo(fillBackgroundPoints[i], true, true);
                             }
                             // Closes the area by dropping to the bottom edge under the last and
-                            // first points; with no collected points, Last throws and ends the
-                            // whole pass.
+                            // first points; the fill is skipped when no points were collected.
                             sgc.LineTo(new Point(fillBackgroundPoints.Last().X, (paramter.plot_area.Top + paramter.plot_area.Height)), true, false);
                             sgc.LineTo(new Point(fillBackgroundPoints.First().X, (paramter.plot_area.Top + paramter.plot_area.Height)), true, false);
                             sgc.LineTo(fillBackgroundPoints.First(), true, false);

@@ -31,14 +31,14 @@ namespace Privotec.BusinessModule.Recovery
         public DataContract DecodeFromFile()
         {
             // When the file is missing, this returns BadValue instead of null.
-            if (!System.IO.File.Exists(Contract.FileName))
+            if (!System.IO.File.Exists(AppDomain.CurrentDomain.BaseDirectory + Contract.FileName))
             {
                 return DataContract.BadValue;
             }
 
             // FileShare.None makes the open fail if another handle has the file open; such an
             // error is not caught here.
-            System.IO.FileStream fileStream = new System.IO.FileStream(Contract.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
+            System.IO.FileStream fileStream = new System.IO.FileStream(AppDomain.CurrentDomain.BaseDirectory + Contract.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
             System.IO.MemoryStream buffer = new System.IO.MemoryStream();
             fileStream.CopyTo(buffer);
             var content = buffer.ToArray();

@@ -41,6 +41,7 @@ public class SecuritySearch : UserControl
     /// </summary>
     private Security _current_security = Security.BadSecurity;
     private string security_name = string.Empty;
+    private int query_seq = 0;
     #endregion
 
     #region Constructor
@@ -238,9 +239,11 @@ public class SecuritySearch : UserControl
 
     private async void query_and_fill_options(string query_key)
     {
-        // Requests are not cancelled or ordered; each keystroke starts one, and the last to finish
+        // Each keystroke starts one request; only the latest one, if no stock was picked since,
         // fills the list.
+        var seq = ++query_seq;
         var reply = new CodeListReplyData(await NewProtocol.DataCenter.RequestQuerySecuritiesV2(query_key));
+        if (seq != query_seq) return;
 
         fill_options_from_code_list_items(reply, query_key);
     }
@@ -315,6 +318,7 @@ public class SecuritySearch : UserControl
     public async void on_result_item_click(Security value)
     {
         pop_up.IsOpen = false;
+        query_seq++;
         // The field is set directly, bypassing the property setter, so no recursive call occurs.
         _current_security = value;
         // A null or bad security closes the popup but leaves the text box unchanged.

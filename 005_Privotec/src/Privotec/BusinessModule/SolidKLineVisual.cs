@@ -87,6 +87,11 @@ namespace Privotec.BusinessModule
                 }
                 ++i;
             }
+            if (prePoint != null)
+            {
+                CalculatePointToList(i, prePoint, current_series_data, CandleParameter.plot_area);
+                prePoint = null;
+            }
             streamGeoRedLine.Clear();
             streamGeoGreenLine.Clear();
             // Wicks are either drawn line by line or gathered into one stream geometry per colour

@@ -52,12 +52,12 @@ namespace Privotec.BusinessModule
                 // Each window is created once on first selection and cached; the null check above
                 // keeps Add from throwing on a duplicate key when the same item is clicked again,
                 // including when it is reached from two different groups.
-                _dicWindows.Add("MessageTipType.Default", _usualTipWin);
+                _dicWindows.Add("MessageTipWindowType.OnlyTextContent_Default", _usualTipWin);
             }
             // _constructorPara is both the dictionary key and the literal text placed in the
             // generated constructor call, so it must read as valid C# for the enum value the
             // window is built with.
-            _constructorPara = "MessageTipType.Default";
+            _constructorPara = "MessageTipWindowType.OnlyTextContent_Default";
             ShowWindowStyle();
         }
 
@@ -74,9 +74,9 @@ namespace Privotec.BusinessModule
                     ContentPart1 = "正文内容不宜过长，简要准确说明表达的内容。正文内容不宜过长，简要准确说明表达的内容。"
 				};
 
-                _dicWindows.Add("MessageTipType.NoActionButton", _noButtonWin);
+                _dicWindows.Add("MessageTipWindowType.OnlyTextContent_NoActionButton", _noButtonWin);
             }
-            _constructorPara = "MessageTipType.NoActionButton";
+            _constructorPara = "MessageTipWindowType.OnlyTextContent_NoActionButton";
             ShowWindowStyle();
         }
 
@@ -93,9 +93,9 @@ namespace Privotec.BusinessModule
                     Title = "仅标题无附属文案"
                 };
 
-                _dicWindows.Add("MessageTipType.OnlyHeader", _globalWin);
+                _dicWindows.Add("MessageTipWindowType.OnlyHeader_NoUrl", _globalWin);
             }
-            _constructorPara = "MessageTipType.OnlyHeader";
+            _constructorPara = "MessageTipWindowType.OnlyHeader_NoUrl";
             ShowWindowStyle();
         }
 
@@ -118,9 +118,9 @@ namespace Privotec.BusinessModule
                     HyperlinkLocation = HyperlinkLocation.LastRight,
                 };
 
-                _dicWindows.Add("MessageTipType.HeaderWithLink", _globalWithLinkWin);
+                _dicWindows.Add("MessageTipWindowType.HeaderWithLink", _globalWithLinkWin);
             }
-            _constructorPara = "MessageTipType.HeaderWithLink";
+            _constructorPara = "MessageTipWindowType.HeaderWithLink";
             ShowWindowStyle();
         }
 
@@ -140,9 +140,9 @@ namespace Privotec.BusinessModule
 					ContentPart2 = "查看详情"
 				};
 
-				_dicWindows.Add("MessageTipType.InforPushWithLink", _inforPushWithLinkWin);
+				_dicWindows.Add("MessageTipWindowType.InforPushWithLink", _inforPushWithLinkWin);
 			}
-			_constructorPara = "MessageTipType.InforPushWithLink";
+			_constructorPara = "MessageTipWindowType.InforPushWithLink";
 			ShowWindowStyle();
 		}
 
@@ -162,9 +162,9 @@ namespace Privotec.BusinessModule
 					LeftButtonText = "前往查看"
 				};
 
-				_dicWindows.Add("MessageTipType.InforPushWithBtn", _inforPushWithBtnWin);
+				_dicWindows.Add("MessageTipWindowType.InforPushWithBtn", _inforPushWithBtnWin);
 			}
-			_constructorPara = "MessageTipType.InforPushWithBtn";
+			_constructorPara = "MessageTipWindowType.InforPushWithBtn";
 			ShowWindowStyle();
 		}
 

@@ -181,14 +181,14 @@ namespace Privotec.BusinessModule
                 {
                     // The base arrow points down; a Y flip makes it point up, and the chosen case
                     // matches the marker's direction on a flipped or normal chart.
-                    transformGroup.Children.Add(new ScaleTransform(1, -1));
+                    transformGroup.Children.Add(new ScaleTransform(1, -1, 0, arrowRect.Height * scale / 2));
                 }
             }
             else
             {
                 if (NeedOverTurn)
                 {
-                    transformGroup.Children.Add(new ScaleTransform(1, -1));
+                    transformGroup.Children.Add(new ScaleTransform(1, -1, 0, arrowRect.Height * scale / 2));
                 }
             }
 

@@ -39,10 +39,14 @@ namespace Jalsavan.Sdk
             string accountId = account.AccountID;
             // One cache entry per account, broker id and channel id, for example "A1-12-3".
             string key = $"{accountId}-{qsid}-{wtid}";
-            // Lock-free fast path for keys already cached; the lookup is repeated inside the lock.
-            if (_dicFundKeys.TryGetValue(key, out string value))
+            // Fast path for keys already cached; the lookup is repeated inside the async lock.
+            string value;
+            lock (_dicFundKeys)
             {
-                return value;
+                if (_dicFundKeys.TryGetValue(key, out value))
+                {
+                    return value;
+                }
             }
             string userid = NewProtocol.CurrentToken.Info.UserID;
             using (await _threadAsyncLock.LockAsync())
@@ -61,7 +65,10 @@ namespace Jalsavan.Sdk
                 // the next call.
                 if (!string.IsNullOrEmpty(value))
                 {
-                    _dicFundKeys[key] = value;
+                    lock (_dicFundKeys)
+                    {
+                        _dicFundKeys[key] = value;
+                    }
                 }
                 return resultTuple?.Item2;
             }
@@ -81,13 +88,23 @@ namespace Jalsavan.Sdk
             string userid = NewProtocol.CurrentToken.Info.UserID;
             // A missing entry triggers one request; a failed request leaves the entry missing, and
             // the method falls through to the default date.
-            if (!_dicFirstUploadDate.TryGetValue(key, out var data))
+            bool cached;
+            lock (_dicFirstUploadDate)
+            {
+                cached = _dicFirstUploadDate.TryGetValue(key, out _);
+            }
+            if (!cached)
             {
                 await RequestFirstUploadDate(userid, account, qsid, wtid);
             }
             // The server date must match yyyy-MM-dd exactly; an empty or malformed value falls
             // back to the default.
-            if (_dicFirstUploadDate.TryGetValue(key, out var p) && !string.IsNullOrEmpty(p.Item1) && DateTime.TryParseExact(p.Item1, DATEFORMATSPLIT, CultureInfo.CurrentCulture, DateTimeStyles.None, out var result))
+            Tuple<string, string> p;
+            lock (_dicFirstUploadDate)
+            {
+                _dicFirstUploadDate.TryGetValue(key, out p);
+            }
+            if (p != null && !string.IsNullOrEmpty(p.Item1) && DateTime.TryParseExact(p.Item1, DATEFORMATSPLIT, CultureInfo.CurrentCulture, DateTimeStyles.None, out var result))
             {
                 return result;
             }
@@ -218,7 +235,10 @@ namespace Jalsavan.Sdk
                         Tuple<string, string> p = new Tuple<string, string>(jObj["data"]["start_date"].ToString(), jObj["data"]["fund_key"].ToString());
                         // The cache key uses the plain account, so it matches the one built in
                         // GetFirstUploadDate.
-                        _dicFirstUploadDate[$"{account}-{qsid}-{wtid}"] = p;
+                        lock (_dicFirstUploadDate)
+                        {
+                            _dicFirstUploadDate[$"{account}-{qsid}-{wtid}"] = p;
+                        }
                         return p;
                     }
                 }

@@ -22,8 +22,9 @@ namespace Jalsavan.Sdk
         private static string _connectString = "Data Source=.;"; //数据库连接字符串
         private static object _objLock = new object();//锁
         /// <summary>
-        /// Remembers searches that returned nothing; any later search starting with one of them is
-        /// answered empty without querying.
+        /// Remembers searches that returned nothing, with their market lists; any later search on
+        /// the same lists starting with one of them is answered empty without querying, until
+        /// contracts are next inserted.
         /// </summary>
         private static List<string> _noQueryValueList = new List<string>();//存放无结果的搜索字符
 
@@ -320,6 +321,7 @@ namespace Jalsavan.Sdk
                             }
                         }
                         transaction.Commit();
+                        _noQueryValueList = new List<string>();
                     }
                     catch (Exception ex)
                     {
@@ -377,6 +379,7 @@ namespace Jalsavan.Sdk
 
             // The key can be any of the three code forms; when several rows match, only the first
             // row read is returned.
+            lock (_objLock)
             using (var cmd = new SQLiteCommand("SELECT * FROM Contracts WHERE Code = @Code or TradeCode = @Code or DisplayCode = @Code ", _connection))
             {
                 cmd.Parameters.AddWithValue("@Code", code);
@@ -511,6 +514,7 @@ namespace Jalsavan.Sdk
             // 构建参数化 IN 表达式
             string paramList = string.Join(",", marketCodes.Select((_, i) => $"@p{i}"));
 
+            lock (_objLock)
             using (var cmd = new SQLiteCommand(
                 $"SELECT * FROM Contracts WHERE MarketCode IN ({paramList}) AND TradeCode != ''", _connection))
             {
@@ -553,13 +557,14 @@ namespace Jalsavan.Sdk
             // containing that sequence would be split apart.
             string futuresInClause = string.Join("','", futuresCodes);
             string optionsInClause = string.Join("','", optionsCodes);
+            string queryKey = futuresInClause + "|" + optionsInClause + "\n" + query;
 
             //查过无结果的搜索直接略过
             foreach (string item in _noQueryValueList)
             {
                 // A prefix match stops the search, since a longer query cannot match where a
                 // shorter one found nothing.
-                if (query.StartsWith(item))
+                if (queryKey.StartsWith(item))
                 {
                     return finalResults;
                 }
@@ -584,11 +589,10 @@ namespace Jalsavan.Sdk
                 }
             }
 
-            // An empty result is cached for the rest of the process, so contracts inserted later
-            // will not show for this query or longer ones.
-            if (finalResults.Count < 1 && !_noQueryValueList.Contains(query))
+            // An empty result is cached per market lists until contracts are next inserted.
+            if (finalResults.Count < 1 && !_noQueryValueList.Contains(queryKey))
             {
-                _noQueryValueList.Add(query);
+                _noQueryValueList.Add(queryKey);
             }
 
             return finalResults.Take(limit).ToList();
@@ -629,6 +633,7 @@ namespace Jalsavan.Sdk
             // in whitespace.
             sql += "ORDER BY Subject,Name\r\n                             LIMIT @limit ";
 
+            lock (_objLock)
             using (var cmd = new SQLiteCommand(sql, _connection))
             {
 

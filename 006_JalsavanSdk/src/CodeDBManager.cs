@@ -528,7 +528,7 @@ namespace Jalsavan.Sdk
 
         public static DateTime ConvertTimestampToDateTime(long timestampInSeconds)
         {
-            return DateTimeOffset.FromUnixTimeMilliseconds(timestampInSeconds).UtcDateTime;
+            return DateTimeOffset.FromUnixTimeSeconds(timestampInSeconds).UtcDateTime;
         }
 
         /// <summary>

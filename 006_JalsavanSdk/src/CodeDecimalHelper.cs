@@ -33,6 +33,10 @@ namespace Jalsavan.Sdk
             // 类似SSE.OPT::SSE.OPT这样的代码
             // 需要配置SSE.OPT_SH_OPTION
             // 如果找到了需要特殊处理的市场，就遍历这个市场下所有的配制，来比较，
+            if (security.Market.Info == null)
+            {
+                return GetDefaultDecimal(security);
+            }
             var markKey = Privotec.Core.defaults_special_decimal.code_decimal.Keys.FirstOrDefault(p => p.ToString().EndsWith("_" + (security.Market.Info.OldID != 0 ? security.Market.Info.OldID.ToString() : security.Market.ToString())));
             if (markKey != null)
             {

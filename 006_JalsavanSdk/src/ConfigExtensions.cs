@@ -167,7 +167,14 @@ namespace Jalsavan.Sdk
             }
 
             // 创建设置函数
-            return (obj, value) => property.SetValue(obj, value);
+            // The property is set on the object that owns it, which for x => x.A.B is x.A.
+            var ownerExpression = memberExpression.Expression;
+            Func<T, object> getOwner = ownerExpression == null
+                ? (Func<T, object>)(o => null)
+                : Expression.Lambda<Func<T, object>>(
+                    Expression.Convert(ownerExpression, typeof(object)),
+                    expression.Parameters).Compile();
+            return (obj, value) => property.SetValue(getOwner(obj), value);
         }
 
         public static PropertyInfo GetPropertyInfo<T, TValue>(Expression<Func<T, TValue>> expression)

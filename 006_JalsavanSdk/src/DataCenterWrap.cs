@@ -122,7 +122,7 @@ public static class DataCenterWrap
     var t_Response = new List<Task<DataResponseV2>>();
     foreach (var request in distribute_requests)
     {
-      t_Response.Add(RequestTrendV2(request.request_id, security, date, fields));
+      t_Response.Add(RequestTrendV2(request.request_id, security, date, request.request_ids));
     }
 
     var data_responses = await Task.WhenAll(t_Response.ToArray());
@@ -1009,8 +1009,8 @@ public static class DataCenterWrap
     // otherwise. The summary argument passed in is not used.
     summary = info_field == InfoType.macro || info_field == InfoType.environment || info_field == InfoType.newsletterbig ? 1 : 0;
     string request_id = "id=1001";
-    string market_string = string.Format("market={0}", security.Market);
-    string code_string = string.Format("code={0}", security.Code);
+    string market_string = security == null ? string.Empty : string.Format("market={0}", security.Market);
+    string code_string = security == null ? string.Empty : string.Format("code={0}", security.Code);
     string textid_string = "textid=" + ((int)info_field);
     string LastTextTime_string = "LastTextTime=0";
     //差异更新

@@ -45,6 +45,8 @@ namespace Jalsavan.Sdk
 
 		public static ConcurrentDictionary<string, string> time_index_map = new();
 
+		private static object subscribed_center;
+
 		/// <summary>
 		/// 检验市场变换的请求/响应
 		/// </summary>
@@ -71,9 +73,10 @@ namespace Jalsavan.Sdk
 		/// </summary>
 		private static async void on_market_timer(object state)
 		{
+			string market = null;
 			try
 			{
-				if (MarketChangedList.TryTake(out var market))
+				if (MarketChangedList.TryTake(out market))
 				{
 					MarketChangeCheck mcc = new(market);
 					// No timeindex means the check cannot be built, so the market is dropped
@@ -132,6 +135,10 @@ namespace Jalsavan.Sdk
 			catch (Exception ex)
 			{
 				APMLogger.AddQuoteExceptionAndLocal(ex, "DataService.on_market_timer");
+				if (market != null)
+				{
+					MarketChecked(market, false);
+				}
 			}
 		}
 
@@ -155,8 +162,8 @@ namespace Jalsavan.Sdk
 		}
 
 		/// <summary>
-		/// A login that was cancelled releases the login lock and subscribes nothing. Each
-		/// successful call adds another MarketInitial handler.
+		/// A login that was cancelled releases the login lock and subscribes nothing. A
+		/// MarketInitial handler is added once per DataCenter instance.
 		/// </summary>
 		public static void OnLoginOK(CancellationToken token)
 		{
@@ -165,6 +172,11 @@ namespace Jalsavan.Sdk
 				LoginStatus.ResetLocker();
 				return;
 			}
+			if (ReferenceEquals(subscribed_center, NewProtocol.DataCenter))
+			{
+				return;
+			}
+			subscribed_center = NewProtocol.DataCenter;
 			NewProtocol.DataCenter.MarketInitial += delegate (Privotec.Core.Protocols.DataResponse response)
 			{
 				string message = string.Empty;

@@ -72,11 +72,14 @@ namespace Jalsavan.Sdk
                         if (columns.ContainsKey(columnkey))
                         {
                             var column = columns[columnkey];
-                            // Width is looked up by the saved name with its arrow, matching the
-                            // key Save wrote.
-                            if (datagridConfig.ColumnWidths.ContainsKey(columnName))
+                            // Width is looked up by the saved name, or by a key Save wrote with a
+                            // trailing arrow for the sorted column.
+                            var widthKey = datagridConfig.ColumnWidths.ContainsKey(columnName)
+                                ? columnName
+                                : datagridConfig.ColumnWidths.Keys.FirstOrDefault(k => k != null && k.TrimEnd(new char[] { '↑', '↓' }) == columnkey);
+                            if (widthKey != null)
                             {
-                                column.Width = new DataGridLength(datagridConfig.ColumnWidths[columnName]);
+                                column.Width = new DataGridLength(datagridConfig.ColumnWidths[widthKey]);
                             }
                             dataGrid.Columns.Add(column);
                         }

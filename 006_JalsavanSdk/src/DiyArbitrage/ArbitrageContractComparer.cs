@@ -37,7 +37,7 @@ namespace Jalsavan.Sdk.DiyArbitrage
                 return 1;
             }
             //x数据转换失败
-            return -1;
+            return DateTime.TryParseExact(y.CreateTime, timeFormat, CultureInfo.CurrentCulture, DateTimeStyles.None, out dtB) ? -1 : 0;
         }
     }
 }

@@ -173,7 +173,7 @@ namespace Jalsavan.Sdk.DiyArbitrage
 
                 string operand1 = stack.Pop();
                 string operand2 = stack.Pop();
-                if (IsNeedBracket(operand1, c))
+                if (IsNeedBracket(operand1, c == "/" ? "*" : c))
                 {
                     operand1 = $"({_whiteSpace}{operand1}{_whiteSpace})";
                 }
@@ -192,8 +192,9 @@ namespace Jalsavan.Sdk.DiyArbitrage
         }
 
         /// <summary>
-        /// Brackets a sub-expression that holds + or - under * or /, or under a -. The last bracket
-        /// token found decides: ending in ")" counts as already grouped.
+        /// Brackets a sub-expression that holds + or - under * or /, or under a -, and any operator
+        /// under a / (PrefixToInfix passes the left side of a / as under a *). Only operators
+        /// outside existing brackets count.
         /// </summary>
         private static bool IsNeedBracket(string operand1, string oprator)
         {
@@ -202,17 +203,23 @@ namespace Jalsavan.Sdk.DiyArbitrage
 
             if (((oprator == "*" || oprator == "/")
                  && subInfixs.Any(r => IsOperator(r) && GetPrecedence(r[0]) < GetPrecedence('*'))) ||
-                (oprator == "-" && subInfixs.Any(r => IsOperator(r) && GetPrecedence(r[0]) == GetPrecedence('-'))))
+                (oprator == "-" && subInfixs.Any(r => IsOperator(r) && GetPrecedence(r[0]) == GetPrecedence('-'))) ||
+                (oprator == "/" && subInfixs.Any(IsOperator)))
             {
-                isNeed = true;
+                isNeed = false;
+                var depth = 0;
                 for (int i = subInfixs.Length - 1; i >= 0; i--)
                 {
                     if (subInfixs[i] == ")")
                     {
-                        isNeed = false;
-                        break;
+                        depth++;
                     }
-                    if (subInfixs[i] == "(")
+                    else if (subInfixs[i] == "(")
+                    {
+                        depth--;
+                    }
+                    else if (depth == 0 && IsOperator(subInfixs[i])
+                             && (oprator == "/" || GetPrecedence(subInfixs[i][0]) < GetPrecedence('*')))
                     {
                         isNeed = true;
                         break;

@@ -28,8 +28,8 @@ namespace Jalsavan.Sdk
         /// </summary>
         private int selectedIndex = -1;
         /// <summary>
-        /// Set after a failed download other than NotFound. While set, both download and upload
-        /// return immediately.
+        /// Set after a failed download other than NotFound. While set, upload returns
+        /// immediately; the next download still runs and clears it on success.
         /// </summary>
         private bool isNetError = false;
         /// <summary>
@@ -37,6 +37,7 @@ namespace Jalsavan.Sdk
         /// handle_download_tables merges every existing scheme.
         /// </summary>
         private long Version = 0;
+        private int changeCount = 0;
 
         private Timer timer;
         private ClounState state;
@@ -55,6 +56,7 @@ namespace Jalsavan.Sdk
             // The request is filled inside the lock, but the network push happens outside it so
             // that Sync is not held across an await.
             UploadRequest request = new UploadRequest();
+            int sentChangeCount = 0;
             lock (Sync)
             {
                 // Any exception while building the payload cancels the upload silently.
@@ -108,8 +110,8 @@ namespace Jalsavan.Sdk
 
                                 double tempWidth = item.Width * 1.0;
                                 // The width is written with four decimals, e.g. 80 becomes
-                                // "80.0000". The download side parses it with int.TryParse, which
-                                // fails on the decimal point and leaves the width at 0.
+                                // "80.0000". The download side parses it as a decimal number and
+                                // keeps the whole part.
                                 string columnString = string.Format("{0}:{1}:{2}", id, col_index++, tempWidth.ToString("F4"));
                                 if (col_string.Length > 0)
                                     col_string += "|";
@@ -130,11 +132,8 @@ namespace Jalsavan.Sdk
                             string widthstring = string.Empty;
                             foreach (var item in s._items)
                             {
-                                // The comma is added before the skip check, so a skipped item can
-                                // leave an empty entry in idstring while widthstring still
-                                // receives the width.
-                                if (idstring.Length > 0)
-                                    idstring += ",";
+                                // The comma is added after the skip check, so idstring and
+                                // widthstring keep the same number of entries.
                                 int id = (int)item.id;
                                 if (id >= 33619968 && id <= 2147418112)
                                 {
@@ -152,6 +151,8 @@ namespace Jalsavan.Sdk
                                     id = 3902222;
                                 else if (id == 15)
                                     id = 2820564;
+                                if (idstring.Length > 0)
+                                    idstring += ",";
                                 idstring += id.ToString();
 
                                 if (widthstring.Length > 0)
@@ -189,6 +190,7 @@ namespace Jalsavan.Sdk
                     ef.Id = Google.Protobuf.ByteString.CopyFrom("hq,392,0", Encoding.UTF8);
                     ef.Value = Google.Protobuf.ByteString.CopyFrom(actionContent, Encoding.UTF8);
                     request.File.Add(ef);
+                    sentChangeCount = changeCount;
                 }
                 catch
                 {
@@ -203,15 +205,22 @@ namespace Jalsavan.Sdk
                                 "testFileList",
                                 request.ToByteArray(),//序列化后的二进制文件内容
                                 AccountStorage.QueryEncoding.Gbk);
-            // Only a positive version counts as success. It clears every isChanged flag and
-            // becomes the base for the next pull. This part runs outside Sync.
-            if (respond.Version > 0)
+            // Only a positive version counts as success. It clears every isChanged flag, unless
+            // schemes changed after the payload was built, and becomes the base for the next
+            // pull. This part runs inside Sync.
+            lock (Sync)
             {
-                foreach (var item in schemes)
+                if (respond.Version > 0)
                 {
-                    item.isChanged = false;
+                    if (changeCount == sentChangeCount)
+                    {
+                        foreach (var item in schemes)
+                        {
+                            item.isChanged = false;
+                        }
+                    }
+                    Version = respond.Version;
                 }
-                Version = respond.Version;
             }
         }
         /// <summary>
@@ -259,8 +268,8 @@ namespace Jalsavan.Sdk
         {
             lock (Sync)
             {
-                if (isNetError || state == ClounState.Stopped)
-                {   //网络出错了 |暂停了 就直接退出
+                if (state == ClounState.Stopped)
+                {   //暂停了 就直接退出
                     return false;
                 }
             }
@@ -426,9 +435,11 @@ namespace Jalsavan.Sdk
                                 {
                                     continue;
                                 }
-                                int col_width = 0;
-                                // Widths written as "80.0000" fail to parse here and become 0.
-                                int.TryParse(cols[2], out col_width);
+                                double col_width_value = 0;
+                                // Widths written as "80.0000" are parsed as decimals and keep the
+                                // whole part.
+                                double.TryParse(cols[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out col_width_value);
+                                int col_width = (int)col_width_value;
                                 item_f.Width = col_width;
                                 list_item.Add(item_f);
                             }
@@ -599,6 +610,8 @@ namespace Jalsavan.Sdk
                 // Keeps only the schemes seen in this download, plus local schemes with unsent
                 // edits.
                 StaySchemesByIds(schemeIdList);
+                if (modifyed)
+                    changeCount++;
                 return modifyed;
             }
         }
@@ -627,7 +640,10 @@ namespace Jalsavan.Sdk
         /// </summary>
         public void AddIwencaiInfo(int id, string Chunk, int ChunkIndex, string Name, int Option, string Scheme, string ShowName, string IndexShowName, string TimeStamp)
         {
-            iwecai_infos[id] = new IwencaiFieldInfo(Chunk, ChunkIndex, Name, Option, Scheme, ShowName, IndexShowName, TimeStamp);
+            lock (Sync)
+            {
+                iwecai_infos[id] = new IwencaiFieldInfo(Chunk, ChunkIndex, Name, Option, Scheme, ShowName, IndexShowName, TimeStamp);
+            }
         }
         /// <summary>
         /// Meant as a timer callback. Being async void, its exceptions are not observable by the
@@ -692,6 +708,7 @@ namespace Jalsavan.Sdk
                 if (select != null)
                 {
                     select.isChanged = true;
+                    changeCount++;
                 }
             }
         }
@@ -722,6 +739,7 @@ namespace Jalsavan.Sdk
                     // before they are uploaded.
                     select = new TableScheme(name, index);
                     select.isChanged = true;
+                    changeCount++;
                     schemes.Add(select);
                 }
                 else

@@ -99,6 +99,13 @@ namespace Jalsavan.Sdk
         {
             _isStart = true;
 
+            if (_timer == null)
+            {
+                _timer = new System.Timers.Timer();
+                _timer.Interval = 200;
+                _timer.Elapsed += DoTask;
+            }
+
             _timer.Start();
         }
 
@@ -334,10 +341,10 @@ namespace Jalsavan.Sdk
             //把云端覆盖本地
             foreach (EntityFile entityFile in cloudFiles)
             {
-                // Each file is passed through unchecked here, while GetDrawlineDownloadFile
-                // returns null on a decode error.
+                // GetDrawlineDownloadFile returns null on a decode error, so such files are
+                // skipped here.
                 var file = CloudStorageUtil.GetDrawlineDownloadFile(entityFile);
-                if (!string.IsNullOrEmpty(file.FileName))
+                if (file != null && !string.IsNullOrEmpty(file.FileName))
                 {
                     files.Add(file);
                 }

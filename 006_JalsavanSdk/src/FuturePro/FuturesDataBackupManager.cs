@@ -90,9 +90,9 @@ namespace Jalsavan.Sdk.FuturePro
         {
             await Task.Run(()=>{
                 
-                // This adds a new row rather than changing the existing one, and QueryAsync only
+                // This changes the existing row rather than adding one, because QueryAsync only
                 // ever reads the first row.
-                this.InsertData(new string[] { columnName}, new string[] { content});
+                this.UpdateData(columnName, content);
             });
         }
         
@@ -316,7 +316,7 @@ namespace Jalsavan.Sdk.FuturePro
         /// </summary>
         private void UpdateData(string columnName, string columnContent)
         {
-            // This check runs outside the lock; InsertColumn checks again under the lock, so two
+            // This check takes the lock on its own; InsertColumn checks again under the lock, so two
             // threads can't both add the column.
             if (!IsColumnExist(columnName))
             {
@@ -409,11 +409,14 @@ namespace Jalsavan.Sdk.FuturePro
             bool isExist = true;
             try
             {
-                using (DataTable dt = _connection.GetSchema("Columns"))
+                lock (_objLock)
                 {
-                    // Single quotes are doubled because DataTable.Select takes a filter expression
-                    // written as a string literal.
-                    isExist = dt.Select($"COLUMN_NAME='{columnName?.Replace("'", "''")}' AND TABLE_NAME='{_tableName}'").Length != 0;
+                    using (DataTable dt = _connection.GetSchema("Columns"))
+                    {
+                        // Single quotes are doubled because DataTable.Select takes a filter expression
+                        // written as a string literal.
+                        isExist = dt.Select($"COLUMN_NAME='{columnName?.Replace("'", "''")}' AND TABLE_NAME='{_tableName}'").Length != 0;
+                    }
                 }
             }
             catch (Exception e)

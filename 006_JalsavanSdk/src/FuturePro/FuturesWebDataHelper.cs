@@ -17,6 +17,7 @@ namespace Jalsavan.Sdk.FuturePro
             try
             {
                 string response = null;
+                bool isFromWeb = false;
                 if (!isGetFromWebFirst)
                 {
                     response = await FuturesDataBackupManager.Instance.QueryAsync(FuturesDataType.COMPANIESDETAIL.ToString());
@@ -24,6 +25,7 @@ namespace Jalsavan.Sdk.FuturePro
                 if (isGetFromWebFirst || !ValidFuturesResponse(response))
                 {
                     response = await GetFuturesDataFromWebAsync(url).ConfigureAwait(false);
+                    isFromWeb = true;
                 }
 
                 if (!ValidFuturesResponse(response))
@@ -43,7 +45,8 @@ namespace Jalsavan.Sdk.FuturePro
                     await FuturesDataBackupManager.Instance.UpdateDataAsync(FuturesDataType.COMPANIESDETAIL.ToString(), response);
                     // The version is stored only when a valid web reply was cached, so it always
                     // matches the company data beside it.
-                    await FuturesDataBackupManager.Instance.UpdateDataAsync(FuturesDataType.COMPANYVERSION.ToString(), remoteVersion);
+                    if (isFromWeb)
+                        await FuturesDataBackupManager.Instance.UpdateDataAsync(FuturesDataType.COMPANYVERSION.ToString(), remoteVersion);
                 }
                 // Only the "data" field is decrypted; the outer code and data wrapper are stored
                 // and checked as plain JSON.

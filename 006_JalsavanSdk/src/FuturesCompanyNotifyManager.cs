@@ -16,10 +16,11 @@ namespace Jalsavan.Sdk
     {
         #region 期货公司业务外联公告
         /// <summary>
-        /// Loaded once from the first user's file and then reused for every later call, so a
-        /// different userAccount in the same process reads and saves this same cached list.
+        /// Loaded from the user's file and reused while the same userAccount calls; a different
+        /// userAccount reloads it from that user's file.
         /// </summary>
         static NoticeInfo noticeInfo;
+        static string noticeInfoUser;
         /// <summary>
         /// 获取期货公司业务外联相关公告
         /// </summary>
@@ -85,8 +86,9 @@ namespace Jalsavan.Sdk
         static HashSet<string> GetDealedNoticeID(string userAccount)
         {
             HashSet<string> HashSet = new HashSet<string>();
-            if(noticeInfo == null)
+            if(noticeInfo == null || noticeInfoUser != userAccount)
             {
+                noticeInfoUser = userAccount;
                 // A missing or unreadable file falls back to an empty NoticeInfo below.
                 noticeInfo = XmlFileHelper.XmlDeserialize<NoticeInfo>(Path.Combine(ApplicationHelper.BaseDirectory, "users\\" + userAccount + "\\NotifCenter"), "BrokerTradeNotice");
                 if (noticeInfo == null)

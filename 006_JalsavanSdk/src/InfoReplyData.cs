@@ -148,7 +148,7 @@ namespace Jalsavan.Sdk {
 
                         XElement offsetNode = json.Element("offset");
                         if(offsetNode != null)
-                            Offset = offsetNode.ToString();
+                            Offset = offsetNode.Value;
                         
                         if(page_items != null) {
                             string nodeTitle = "";

@@ -386,7 +386,7 @@ namespace Jalsavan.Sdk
         private const string GetActivitiesProgress = "http://ftapi.finportal.example/futgwapi/api/activity/smart_trade/v1/task_state";
 
         //完成任务 账户登录和交易情况
-        private const string CompleteActivities = "http://ftapi.finportal.example/futgwapi/api/activity/futgwapi/api/activity/v1/smart_trade/enter_state?task={0}";
+        private const string CompleteActivities = "http://ftapi.finportal.example/futgwapi/api/activity/v1/smart_trade/enter_state?task={0}";
 
         //获取用户信息
         private const string UserInfo = "https://fupage.finportal.example/futgwapi/api/news/v1/community/homepage/userInfo?userId={0}";

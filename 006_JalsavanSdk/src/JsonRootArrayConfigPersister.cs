@@ -107,9 +107,10 @@ namespace Jalsavan.Sdk
                     Directory.CreateDirectory(directory);
                 }
 
-                // The output layout is whatever the shared serializer produces for TConfig, and
-                // Load accepts either layout.
-                string json = JsonParser.Instanse.Serialize(cfg);
+                // The collection is written as a root array, and Load accepts either layout.
+                var values = _collectionProperty.GetValue(cfg) as IEnumerable<TItem>;
+                var items = values == null ? new List<TItem>() : new List<TItem>(values);
+                string json = JsonParser.Instanse.Serialize(items);
                 if (_crypto != null) json = _crypto.Encrypt(json);
                 File.WriteAllText(_filePath, json);
             }

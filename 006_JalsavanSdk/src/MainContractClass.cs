@@ -355,6 +355,7 @@ public class MainContractClass
 				{
 					_mainContractSecutiry.Clear();
 					_mainContractSecutiry.AddRange(maincontract);
+					_dicVarietyMainSecurity.Clear();
 				}
 
 				_isLoadedMaincontract = true;
@@ -515,8 +516,7 @@ public class MainContractClass
 			else
 			{
 				// On a cache miss, the variety cache is filled from the main contract list up to
-				// the first match. The cache is never cleared on refresh, so it can keep older
-				// main contracts.
+				// the first match. The cache is cleared whenever the main contract list is refreshed.
 				foreach (var mainSecurity in _mainContractSecutiry)
 				{
 					CodeModel codeMainModel = codeModelSvc.GetCodeModel(mainSecurity.Code.ToString());

@@ -31,7 +31,7 @@ namespace Jalsavan.Sdk
                 {
                     // Runs only when the current file is missing: every file in the same directory
                     // last written more than 90 days ago is deleted, including files of other
-                    // kinds.
+                    // kinds, unless that directory is the application base folder.
                     ClearHistoryFiles();
                     return new ParentOrderListModel();
                 }
@@ -92,7 +92,10 @@ namespace Jalsavan.Sdk
         {
             // This throws if the directory does not exist; the caller's catch then still returns
             // an empty model.
-            var files = Directory.GetFiles(Path.GetDirectoryName(_filePath));
+            var directory = Path.GetDirectoryName(_filePath);
+            if (string.Equals(Path.GetFullPath(directory).TrimEnd(Path.DirectorySeparatorChar), Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory).TrimEnd(Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
+                return;
+            var files = Directory.GetFiles(directory);
             foreach (var file in files)
             {
                 var finfo = new FileInfo(file);

@@ -98,14 +98,22 @@ namespace Jalsavan.Sdk
                 // 若节点不存在，则创建
                 if (fqNode == null)
                 {
-                    // 重置文档
-                    doc.RemoveAll();
                     // 根节点
-                    XmlElement privotec = doc.CreateElement("privotec");
-                    doc.AppendChild(privotec);
+                    XmlNode privotec = doc.SelectSingleNode("/privotec");
+                    if (privotec == null)
+                    {
+                        // 重置文档
+                        doc.RemoveAll();
+                        privotec = doc.CreateElement("privotec");
+                        doc.AppendChild(privotec);
+                    }
 
-                    XmlElement flag = doc.CreateElement("config_flag");
-                    privotec.AppendChild(flag);
+                    XmlNode flag = privotec.SelectSingleNode("config_flag");
+                    if (flag == null)
+                    {
+                        flag = doc.CreateElement("config_flag");
+                        privotec.AppendChild(flag);
+                    }
 
                     XmlElement item = doc.CreateElement("item");
                     XmlAttribute nameAttr = doc.CreateAttribute("name");

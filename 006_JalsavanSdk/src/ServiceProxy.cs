@@ -242,6 +242,11 @@ namespace Jalsavan.Sdk
                     else
                     {
                         var returnInfo = ipcTask.Result;
+                        if (returnInfo.IsTimeOutResponse)
+                        {
+                            tcsType.GetMethod("SetResult").Invoke(tcs2, new object[] { HandleAsyncTimeout(methodCacheEntry.ReturnType) });
+                            return;
+                        }
                         var returnInfoBody = returnInfo.Body == null ? new byte[0] : returnInfo.Body.ToArray();
                         var response = ModelConverters.ConvertBytesToModel<RpcResponse>(returnInfoBody);
 

@@ -142,19 +142,21 @@ namespace Jalsavan.Sdk
                         {
                             // The unconverted value is stored before its tokens are rewritten.
                             SetNativeAuctiontimeSession(code, linedata[1]);
-                            foreach (var time in linedata[1].Split(','))
+                            var times = linedata[1].Split(',');
+                            for (int i = 0; i < times.Length; i++)
                             {
                                 long result = 0;
 
-                                if (long.TryParse(time, out result))
+                                if (long.TryParse(times[i], out result))
                                 {
                                     // Each numeric token becomes twelve-digit yyyyMMddHHmm text,
                                     // using the zone and daylight flag read from the first pass.
                                     var dateTime = PrivotecHelper.ToDateTime(result, GetTimeZone(code), GetTimeDayLights(code));
                                     var timeStr = dateTime.ToString("yyyyMMddHHmm");
-                                    linedata[1] = linedata[1].Replace(time, timeStr);
+                                    times[i] = timeStr;
                                 }
                             }
+                            linedata[1] = string.Join(",", times);
                             SetAuctiontimeSession(code, linedata[1]);
                             // Only the first auctiontime line is used; any later ones are ignored.
                             return;
@@ -311,12 +313,15 @@ namespace Jalsavan.Sdk
         }
         public void SetReplaySession(Security code, int tradeDate, string session)
         {
-            if (!_replayCodeToTimeasix.ContainsKey(code))
+            lock (_sync)
             {
-                _replayCodeToTimeasix[code] = new Dictionary<int, string>();
+                if (!_replayCodeToTimeasix.ContainsKey(code))
+                {
+                    _replayCodeToTimeasix[code] = new Dictionary<int, string>();
+                }
+                // A later call for the same code and trade date overwrites the earlier session.
+                _replayCodeToTimeasix[code][tradeDate] = session;
             }
-            // A later call for the same code and trade date overwrites the earlier session.
-            _replayCodeToTimeasix[code][tradeDate] = session;
         }
         public void SetSession(Security code, string session)
         {

@@ -388,7 +388,7 @@ namespace Jalsavan.Sdk
         {
             // 3600 seconds means the settlement price window covers the first hour after the day
             // close.
-            return TradeTimeServer.IsClosedTime(variety, 3600);
+            return TradeTimeServer.IsClosedTime(variety) && !TradeTimeServer.IsClosedTime(variety, 3600);
         }
 
     }

@@ -163,7 +163,7 @@ namespace Flight.API
 
             IntPtr ptrCopyData = Marshal.AllocCoTaskMem(Marshal.SizeOf(_sendingStruct));
             // StructureToPtr marshals lpData as a native string that the struct points to;
-            // FreeCoTaskMem releases only the struct block.
+            // DestroyStructure frees that string and FreeCoTaskMem the struct block.
             Marshal.StructureToPtr(_sendingStruct, ptrCopyData, false);
 
             if (this.SelfIntPtr != IntPtr.Zero)
@@ -179,6 +179,7 @@ namespace Flight.API
                 // timeout.
                 SendMessage(this.ParentIntPtr, CopyDataAPI.WM_COPYDATA, IntPtr.Zero, ptrCopyData); //Sender is null now. 
             }
+            Marshal.DestroyStructure(ptrCopyData, typeof(COPYDATASTRUCT_C_SHARP));
             Marshal.FreeCoTaskMem(ptrCopyData);
             return 0;
         }

@@ -155,7 +155,7 @@ namespace Flight.API
             {
                 return 0;
             }
-            COPYDATASTRUCT_C_SHARP _sendingStruct;
+            COPYDATASTRUCT_C_SHARP _sendingStruct = default;
             _sendingStruct.dwData = msgType;
             // cbData is the ANSI byte count of msg, e.g. "0" gives 1.
             _sendingStruct.cbData = (uint)Encoding.Default.GetByteCount(msg);

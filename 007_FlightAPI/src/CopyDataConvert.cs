@@ -9,7 +9,8 @@ namespace Flight.API
     /// </summary>
     public struct COPYDATASTRUCT_C
     {
-        public uint dwData;//protocal Int dwData
+        private UIntPtr dwDataNative;//protocal Int dwData
+        public uint dwData { get { return (uint)dwDataNative.ToUInt64(); } set { dwDataNative = (UIntPtr)value; } }
         public uint cbData;//Length of the string
         public IntPtr lpData;//can be int data or string data
     }
@@ -22,7 +23,8 @@ namespace Flight.API
         /// <summary>
         /// Layout used for sending; lpData marshals as a native string pointer.
         /// </summary>
-        public uint dwData;//protocal Int dwData
+        private UIntPtr dwDataNative;//protocal Int dwData
+        public uint dwData { get { return (uint)dwDataNative.ToUInt64(); } set { dwDataNative = (UIntPtr)value; } }
         public uint cbData;//Length of the string
         public string lpData;//can be int data or string data
     }

@@ -125,8 +125,11 @@ namespace CSharpAdaptor
                 if (asm != null)
                 {
                     Type utilClass = asm.GetType(strNamespace + "." + strClassName);
-                    MethodInfo utilMethod = utilClass.GetMethod("Create");// 获取类方法
-                    utilMethod.Invoke(null, new Object[] { adInfo.InitInfo, adInfo.CreateInfo });// 执行类方法
+                    MethodInfo utilMethod = (utilClass != null) ? utilClass.GetMethod("Create", BindingFlags.Public | BindingFlags.Static) : null;// 获取类方法
+                    if (utilMethod != null)
+                    {
+                        utilMethod.Invoke(null, new Object[] { adInfo.InitInfo, adInfo.CreateInfo });// 执行类方法
+                    }
                 }
             }
             // Keeps this thread pumping WPF messages for the windows the component made.

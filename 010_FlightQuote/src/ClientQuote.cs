@@ -96,7 +96,14 @@ namespace Flight.Quote
 
                     if (!Security.IsNullOrBad(security))
                     {
-                        await RequestQuotation(security);
+                        try
+                        {
+                            await RequestQuotation(security);
+                        }
+                        catch (Exception)
+                        {
+                            // A failed snapshot leaves the push subscription to supply the values.
+                        }
                         SubscribeFutHq(security);
                     }
                 }

@@ -213,7 +213,12 @@ namespace Flight.Quote
                         // step. Example: ask 10.5, bid 10.0, step 0.2 gives p = 10.25; 10.25 / 0.2
                         // = 51.25, truncated to 51, times 0.2 = 10.2. A buy gets 10.4 and a sell
                         // gets 10.2.
-                        if (p % varityInfo.PriceStep != 0)
+                        bool onStep = false;
+                        if (!double.IsNaN(p) && !double.IsInfinity(p) && varityInfo.PriceStep > 0 && !double.IsInfinity(varityInfo.PriceStep))
+                        {
+                            onStep = (decimal)p % (decimal)varityInfo.PriceStep == 0;
+                        }
+                        if (!onStep)
                         {
                             price = (int)(p / varityInfo.PriceStep) * varityInfo.PriceStep;
                             price += orderSide == OrderSide.Buy ? varityInfo.PriceStep : 0;

@@ -87,12 +87,12 @@ namespace Flight.Quote
                 if (dt.LongMarginRatioByVolume > 0)
                 {
                     var tResult = VarietyManager.GetTradeCoefficient(code);
-                    marginEntity.MarginLong = tResult * dt.LongMarginRatioByVolume;
+                    marginEntity.MarginLong = dt.LongMarginRatioByVolume;
                 }
                 if (dt.ShortMarginRatioByVolume > 0)
                 {
                     var tResult = VarietyManager.GetTradeCoefficient(code);
-                    marginEntity.MarginShort = tResult * dt.ShortMarginRatioByVolume;
+                    marginEntity.MarginShort = dt.ShortMarginRatioByVolume;
                 }
                 if (dt.LongMarginRatioByMoney > 0)
                 {

@@ -73,6 +73,8 @@ namespace Flight.Sdk.Business.AccountAnalyze
             // finishes. Completion is reported through the events.
             await Task.Factory.StartNew(async () =>
              {
+                 try
+                 {
                  var tuple = await GetSettleBeginTime(_currentAccount, DefaultStartTime, noLimit);
                  var dtBegin = tuple.Item1;
                  var isNewUser = tuple.Item2;
@@ -133,6 +135,12 @@ namespace Flight.Sdk.Business.AccountAnalyze
                      // waiting state.
                      RequestSettlementSuccess?.Invoke();
                      AccountAnalyzeManager.Instance.SetIsProcessing(false, false);
+                 }
+                 }
+                 catch (Exception ex)
+                 {
+                     LogHelper.Trade.LogError(ex.ToString());
+                     RequestSettlementError?.Invoke(false);
                  }
              }, _cancelTokenSource.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }

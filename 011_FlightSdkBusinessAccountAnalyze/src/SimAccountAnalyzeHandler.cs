@@ -48,7 +48,17 @@ namespace Flight.Sdk.Business.AccountAnalyze
             // when the lambda reaches its first await, not when the analysis finishes.
             await Task.Factory.StartNew(async () =>
             {
-                string timeStamp = await AccountAnalyzeWebHelper.StartMoniAnalysis(_account.AccountID);
+                string timeStamp;
+                try
+                {
+                    timeStamp = await AccountAnalyzeWebHelper.StartMoniAnalysis(_account.AccountID);
+                }
+                catch (Exception e)
+                {
+                    APMLogger.AddTradeExceptionAndLocal(e, "SimAccountAnalyzeHandler.StartAnalyzeAsync");
+                    RequestSettlementError?.Invoke(false);
+                    return;
+                }
                 // An empty timestamp from the server is reported as success and no polling starts.
                 if (string.IsNullOrEmpty(timeStamp))
                 {

@@ -195,10 +195,11 @@ namespace Product.IntelligenceTrade
             exeStartMutex = new Mutex(true, ApplicationHelper.GetExeVersion(), out createdNew);
             if (!createdNew)
             {
-                // Shutdown is only requested here; the method still goes on to log in.
+                // When the duplicate handler asks to close, shutdown is requested and login is skipped.
                 if (CommonHelpers.HandleDuplicateExe())
                 {
                     Shutdown();
+                    return;
                 }
             }
 

@@ -733,7 +733,7 @@ namespace Product.Data
                         return;
                     }
                     XmlNodeList NodeList = this.xml_doc.SelectNodes("/privotec/Block");
-                    foreach (XmlNode item in NodeList)
+                    foreach (XmlNode item in NodeList.Cast<XmlNode>().ToList())
                     {
                         XmlAttribute AttIsRemove = item.Attributes["IsRemove"];
                         if (AttIsRemove != null)
@@ -1012,7 +1012,7 @@ namespace Product.Data
                         block.Version = (int)file.Version;
                         this.BlockDictionary[idEntity.Sn] = block;
 
-                        this.BlockSecuritiesChanged(block.id);
+                        this.BlockSecuritiesChanged?.Invoke(block.id);
 
                         string[] SecList = value.Context.Split(',');
                         // String.Split always returns at least one element, so this branch is only

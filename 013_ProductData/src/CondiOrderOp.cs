@@ -66,10 +66,10 @@ namespace Product.Data
             var item = new CondiRelativeOrderInfo() { OrderSysID = nestOrderRet.order_sys_id, PreOrderNo = nestOrderRet.pre_order_no };
 
             // The leg whose offset flag is "0" is treated as the condition order, and every other
-            // leg as a stop order. If no leg has "0", Find returns null and ConvertCondiOrder
-            // receives null.
+            // leg as a stop order. If no leg has "0", Find returns null and the push is
+            // ignored.
             var condiOrder = nestOrderRet.orders.Find(r => r.comb_offset_flag == "0");
-            var order = ConvertCondiOrder(condiOrder, account);
+            var order = condiOrder == null ? null : ConvertCondiOrder(condiOrder, account);
             if (order == null)
             {
                 return;
@@ -329,10 +329,9 @@ namespace Product.Data
                     }
                     else
                     {
-                        // On the first query for an account the result list itself becomes the
-                        // cached list. Every caller receives that same instance, so later pushes
-                        // mutate the list this method has already returned.
-                        _validCondOrders.Add(account, result);
+                        // On the first query for an account a copy of the result list becomes the
+                        // cached list, so later pushes do not mutate the list this method returns.
+                        _validCondOrders.Add(account, new List<CondiOrderInfo>(result));
                     }
                 }
             }
@@ -371,7 +370,7 @@ namespace Product.Data
                 // Items whose condition leg is missing or fails to parse are skipped instead of
                 // failing the whole query.
                 var condiOrder = item.orders.Find(r => r.comb_offset_flag == "0");
-                var order2 = ConvertCondiOrder(condiOrder, account);
+                var order2 = condiOrder == null ? null : ConvertCondiOrder(condiOrder, account);
                 if (order2 == null)
                 {
                     continue;

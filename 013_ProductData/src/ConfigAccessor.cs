@@ -347,7 +347,7 @@ namespace Product.Data
 
                         // 步骤5.3：触发所有订阅了该类型下任何属性的单值回调（包括嵌套的，如 TradeSettings.Futures.MouseMoveEnabled）
                         var propertyKeys = _subscriptions.Keys
-                            .Where(key => key.StartsWith($"{typeName}.") && !handledProperties.Contains(key))
+                            .Where(key => (key == typeName || key.StartsWith($"{typeName}.")) && !handledProperties.Contains(key))
                             .ToList();
 
                         foreach (var propertyKey in propertyKeys)

@@ -19,8 +19,8 @@ namespace Product.Data
     {
         private const string BUSINESS_APP_NAME = "happ.exe";
         /// <summary>
-        /// Keyed by push job ID. Entries are added on subscribe and are never removed here, not
-        /// even on unsubscribe.
+        /// Keyed by push job ID. Entries are added on subscribe and removed on unsubscribe or when
+        /// the owning process exits.
         /// </summary>
         private static ConcurrentDictionary<string, SubscribeParameter> _dicPushJobs = new();
         private static ConcurrentDictionary<string, MsgContent> _dicRequestBody = new();
@@ -133,6 +133,13 @@ namespace Product.Data
                     ProcessHelper.MonitorProcess(process.Id, () =>
                     {
                         LogHelper.Quote.LogInfo($"[TryLaunchBuApp] BU process exited, releasing IPC, BU_PID={process.Id}");
+                        foreach (var pair in _dicPushJobs)
+                        {
+                            if (pair.Value.SrcPID == process.Id)
+                            {
+                                ReleasePushJob(pair.Key);
+                            }
+                        }
                         SharedMemoryIPCChannel.ReleaseConnection(process.Id, currentPId);
                         SharedMemoryIPCChannel.ReleaseConnection(currentPId, process.Id);
                     });
@@ -293,8 +300,18 @@ namespace Product.Data
             // The key is the job ID returned at subscribe time. An unknown ID gets no reply.
             if (_dicPushJobs.TryGetValue(reqData, out var param))
             {
-                param.PushJob?.Stop();
+                ReleasePushJob(reqData);
                 SendResponse(msg);
+            }
+        }
+
+        private static void ReleasePushJob(string jobId)
+        {
+            if (_dicPushJobs.TryRemove(jobId, out var param) && param.PushJob != null)
+            {
+                param.PushJob.Stop();
+                param.PushJob.Pushed -= PushJob_Pushed;
+                param.PushJob.Pushed -= PushJob_Pushed1;
             }
         }
 

@@ -35,9 +35,14 @@ internal class DpTradeLoginServiceHandler : ITradeLoginService
         // Inited and LoginSucceed.
         loginTrader.Inited += Login_Inited;
         loginTrader.LoginSucceed += Login_LoginSucceed;
-        // The previous caller is removed from the map but not disposed here.
+        // The previous caller is removed from the map; it is disposed below only when the login
+        // made a caller of its own in its place (a logged-in caller is handed back as it is).
         _dicAccountTradeCaller.TryRemove(account, out var oldService);
         var result = await loginTrader.BeginLoginWithRetry(account, userMember, checkAccess, isReTry);
+        if (oldService != null && result.Data != null && oldService != result.Data)
+        {
+            oldService.Dispose();
+        }
         // Stored even when the login fails, so the map can hold whatever result.Data contains in
         // that case.
         _dicAccountTradeCaller[account] = result.Data;

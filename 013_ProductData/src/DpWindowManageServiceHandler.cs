@@ -13,7 +13,7 @@ internal class DpWindowManageServiceHandler : IWindowManageService
     {
         // Marshals onto the WPF UI thread and awaits the async lambda, so completion follows the
         // indicator window call, not just its dispatch.
-        await System.Windows.Application.Current.Dispatcher.InvokeAsync(async () =>
+        await await System.Windows.Application.Current.Dispatcher.InvokeAsync(async () =>
         {
             await IndicatorWindowManager.Instance.ShowIndicatorWinAsync(pageName,period.ToModel(), indicatorId, indicatorBtnList, fromType,security.ToModel());
         });

@@ -652,8 +652,11 @@ namespace Product.Data
 
             var selfStockEventInfo = new SelfStockEventInfo();
             selfStockEventInfo.Behave = SelfBehaveType.Move;
-            // If the anchor is not found, -1 + 1 gives 0, so the items move to the head.
-            selfStockEventInfo.Pos = GetSecurityIndex(security) + 1;
+            // If the anchor is not found, -1 + 1 gives 0, so the items move to the head. Moved
+            // items that sit above the anchor are taken out first and shift the position up.
+            int newPos = GetSecurityIndex(security) + 1;
+            newPos -= securities.Count(se => GetSecurityIndex(se) != -1 && GetSecurityIndex(se) < newPos);
+            selfStockEventInfo.Pos = newPos;
             selfStockEventInfo.securities.AddRange(securities);
             AddBehaviour(selfStockEventInfo);
             SelfStockChangedEventArgs args = new SelfStockChangedEventArgs
@@ -950,7 +953,7 @@ namespace Product.Data
             {
                 foreach (var item in originalSecurities)
                 {
-                    var sortedItem = selfCodeList.FirstOrDefault(f => f.StockCode.Equals(item.Code.ToString()));
+                    var sortedItem = selfCodeList.FirstOrDefault(f => f.StockCode.Equals(item.Code.ToString()) && f.StockMarket == (item.Market.IsNewMarket() ? item.Market.ToString() : item.Market.Info.OldID.ToString()));
                     if (null != sortedItem)
                     {
                         if (item.Market.IsCloudTransformedOptionMarket())

@@ -253,7 +253,10 @@ namespace Product.Data
             }
             // Registered only after every early exit, so a config failure never leaves the account
             // marked as logging in.
-            AddLoggingAccount(account);
+            if (!_loggingBrokerAccounts.TryAdd(account, ""))
+            {
+                return new ResultInfo<ITradeCaller>(-1, "该账户正在登录,请勿重复登录");
+            }
             ResultInfo result = await ReqLogin(_tradeCaller, adapterCfg).ConfigureAwait(false);
             if (result.ErrorNo == 0)
             {

@@ -243,10 +243,9 @@ namespace Product.Data
 
             lock (_objLock)
             {
-                // The parent is found by order ID, but the link removed is the one keyed by
-                // account. If that account maps to a different order, nothing is removed from the
-                // map.
-                var findParentOrder = ParentDetailOrders.Find(x => x.ChildOrderIDs.ContainsValue(orderID));
+                // The parent is found by this account's link to the order ID, and that link is the
+                // one removed.
+                var findParentOrder = ParentDetailOrders.Find(x => x.ChildOrderIDs.TryGetValue(account.AccountID, out var childOrderID) && childOrderID == orderID);
 
                 if(findParentOrder == null)
                 {

@@ -321,12 +321,16 @@ namespace Product.Data
 				project.Name = name;
 				project.Remark = remark;
 
+				var newDir = Path.Combine(_directory, name);
+				// A different name whose folder already exists is not taken, and nothing is written.
+				if (!string.Equals(oldName, name, StringComparison.OrdinalIgnoreCase) && Directory.Exists(newDir))
+				{
+					return;
+				}
+
 				//先创建文件在更名字 如果目录不存在就直接创建
 				SaveProjectModel(project, oldName);
 
-				var newDir = Path.Combine(_directory, name);
-				// Move throws if a folder with the new name exists. The JSON already holds the new
-				// name by then, so the file and the folder name no longer match.
 				Directory.Move(Path.Combine(_directory, oldName), newDir);
 			}
 			catch (Exception ex)
@@ -356,8 +360,14 @@ namespace Product.Data
 					return;
 				}
 
-				// The target is cleared first, so copying onto an existing name replaces it. If
-				// the source is missing, the target is still deleted.
+				// Nothing is done when the source is missing or is the target itself.
+				if (string.Equals(sourceDirName, targetDirName, StringComparison.OrdinalIgnoreCase)
+					|| !dirs.Any(d => Path.GetFileName(d) == sourceDirName))
+				{
+					return;
+				}
+
+				// The target is cleared first, so copying onto an existing name replaces it.
 				this.DeleteProject(targetDirName);
 
 				foreach (var dir in dirs)

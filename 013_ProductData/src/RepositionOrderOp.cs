@@ -18,8 +18,8 @@ namespace Product.Data
     {
         public event Action<BrokerAccount, RepositionOrderInfo> RepositionOrderInfoChanged;
         /// <summary>
-        /// Guarded by _objLock; the lists handed out by GetValidOrderyBrokerAccount are the cached
-        /// ones themselves, so later updates show up in them.
+        /// Guarded by _objLock; GetValidOrderyBrokerAccount hands out copies of the cached lists,
+        /// so later updates do not show up in them.
         /// </summary>
         Dictionary<BrokerAccount, List<RepositionOrderInfo>> _validrePositionOrders = new Dictionary<BrokerAccount, List<RepositionOrderInfo>>();
         private readonly object _objLock = new object();
@@ -76,7 +76,7 @@ namespace Product.Data
                 {
                     if (item.Key == account)
                     {
-                        return item.Value;
+                        return new List<RepositionOrderInfo>(item.Value);
                     }
                 }
 
@@ -149,7 +149,7 @@ namespace Product.Data
         }
         /// <summary>
         /// Replaces the whole cached list for the account with the query result, keeping the same
-        /// list object when one exists so holders of it see the new contents.
+        /// list object when one exists.
         /// </summary>
         public async Task<ResultInfo<List<RepositionOrderInfo>>> QueryRepositionOrderAsync(BrokerAccount account, string repositionOrderNo, string startTime, string endeTime, int status)
         {
@@ -189,7 +189,7 @@ namespace Product.Data
                 }
                 else
                 {
-                    _validrePositionOrders.Add(account, allRepositOrder);
+                    _validrePositionOrders.Add(account, new List<RepositionOrderInfo>(allRepositOrder));
                 }
             }
             return new ResultInfo<List<RepositionOrderInfo>>(0, "查询成功", allRepositOrder);

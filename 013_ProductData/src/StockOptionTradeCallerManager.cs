@@ -245,9 +245,9 @@ namespace Product.Data
                     trader.UseMembers.Remove(member);
                     if (member == UseTraderMember.Trade)
                     {
-                        // Main is cleared only when no caller with the Trade purpose remains,
-                        // which covers removing the current main one.
-                        if (TradeCallers.Find(o => o.UseMembers.Contains(UseTraderMember.Trade)) == null)
+                        // Main is cleared when it is the caller losing the Trade purpose, or when
+                        // no caller with the Trade purpose remains.
+                        if (Main == trader || TradeCallers.Find(o => o.UseMembers.Contains(UseTraderMember.Trade)) == null)
                         {
                             // Setting Main to null skips StockOptionMainTraderChanged, so
                             // listeners are told only about new main accounts and never about
@@ -311,6 +311,7 @@ namespace Product.Data
             if (!this.HasMultipleStockAccountsMapped(account))
             {
                 DataCenter.DataCenterManger.UnRegister(tradeCaller);
+                AppService.GetService<ITradeCallerService>().UnRegister(tradeCaller);
                 this.TradeCallers.Remove(tradeCaller);
                 tradeCaller.Stop();
                 tradeCaller.Dispose();

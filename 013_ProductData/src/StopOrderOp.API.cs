@@ -220,10 +220,10 @@ namespace Product.Data
                 }
                 else
                 {
-                    // The first query stores the given list itself, including items of other
+                    // The first query stores a copy of the given list, including items of other
                     // product classes; later queries replace only the entries of the queried
                     // class.
-                    _validStopOrders.Add(account, list);
+                    _validStopOrders.Add(account, new List<StopOrderInfo>(list));
                 }
             }
         }

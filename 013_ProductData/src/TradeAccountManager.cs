@@ -288,7 +288,6 @@ namespace Product.Data
                 }
             }
 
-            AccountChanged?.Invoke(account, MutliTradeAccountOperate.ADD);
             this.Accounts.Add(account);
         }
         /// <summary>
@@ -445,12 +444,11 @@ namespace Product.Data
             try
             {
                 var data = AppService.ConfigAccessor.Get<TradeAccountListModel>();
-                if (data != null)
+                if (data != null && data.TradeAccounts != null)
                 {
-                    this.Accounts = data.TradeAccounts;
-
                     //账户密码解密
-                    this.Accounts.ForEach(x => x.BrokerAccount.Password = Decrypt(x.BrokerAccount.Password));
+                    data.TradeAccounts.ForEach(x => x.BrokerAccount.Password = Decrypt(x.BrokerAccount.Password));
+                    this.Accounts = data.TradeAccounts;
                 }
             }
             catch (Exception ex)

@@ -51,11 +51,11 @@ namespace Product.Data
 
         public void SetMainTrader(ITradeCaller tradeCaller, bool isRefreshData = false)
         {
-            // tradeCaller must not be null here, since BrokerAccount is read before assignment;
-            // SetMainAccount passes null on to this when the account is not found.
-            LogHelper.Trade.LogInfo($"SetMainTrader :{tradeCaller.BrokerAccount}");
+            // tradeCaller may be null here; SetMainAccount passes null on to this when the account
+            // is not found, which clears the main trader.
+            LogHelper.Trade.LogInfo($"SetMainTrader :{tradeCaller?.BrokerAccount}");
             Main = tradeCaller;
-            if (isRefreshData)
+            if (isRefreshData && tradeCaller != null)
             {
                 DataCenterManger.RefreshData(tradeCaller, "TradeAccountChanged");
             }
@@ -165,10 +165,11 @@ namespace Product.Data
                     trader.UseMembers.Remove(member);
                     if (member == UseTraderMember.Show)
                     {
-                        // Clearing the main trader happens only when no remaining connection still
-                        // carries Show; the setter then skips MainTraderChanged.
+                        // Clearing the main trader happens when no remaining connection still
+                        // carries Show, or when this caller was the main trader; the setter then
+                        // skips MainTraderChanged.
                         var traderOther = TradeCallers.Find(o => o.UseMembers.Contains(UseTraderMember.Show));
-                        if (traderOther == null)
+                        if (traderOther == null || Main == trader)
                         {
                             Main = null;
                         }
@@ -178,6 +179,11 @@ namespace Product.Data
                     {
                         return false;
                     }
+                }
+
+                if (Main == trader)
+                {
+                    Main = null;
                 }
 
                 DataCenterManger.UnRegister(trader);

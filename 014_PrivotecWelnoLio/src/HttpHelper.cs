@@ -102,20 +102,27 @@ namespace Privotec.WelnoLio
                 {
                     foreach (string key in headers.Keys)
                     {
-                        request.Headers.Add(key, headers[key]);
+                        switch (key.ToLowerInvariant())
+                        {
+                            case "user-agent": request.UserAgent = headers[key]; break;
+                            case "referer": request.Referer = headers[key]; break;
+                            case "accept": request.Accept = headers[key]; break;
+                            case "content-type": request.ContentType = headers[key]; break;
+                            default: request.Headers.Add(key, headers[key]); break;
+                        }
                     }
                 }
                 if (!string.IsNullOrEmpty(cookie))
                 {
                     // Spaces are separators too, so a cookie value containing a space is split
-                    // apart. A part without "=" makes v[1] throw.
+                    // apart. A part without "=" gets an empty value.
                     var vals = cookie.Split(new char[] { ';', ' ', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                     var cookies = new CookieCollection();
                     foreach (var s in vals)
                     {
-                        var v = s.Split('=');
+                        var v = s.Split(new char[] { '=' }, 2);
                         var key = v[0];
-                        var value = v[1];
+                        var value = v.Length > 1 ? v[1] : "";
                         // Any cookie whose name contains "Hm" is dropped.
                         if (!key.Contains("Hm"))
                         {
@@ -149,7 +156,12 @@ namespace Privotec.WelnoLio
                 HttpWebResponse webResponse = null;
                 try
                 {
-                    var response = await request.GetResponseAsync();
+                    var responseTask = request.GetResponseAsync();
+                    if (await Task.WhenAny(responseTask, Task.Delay(timeOut)) != responseTask)
+                    {
+                        request.Abort();
+                    }
+                    var response = await responseTask;
                     webResponse = response as HttpWebResponse;
                 }
                 catch (WebException e)
@@ -160,6 +172,7 @@ namespace Privotec.WelnoLio
                     {
                         webResponse.Close();
                     }
+                    e.Response?.Close();
                     throw e;
                 }
                 Stream stream2;

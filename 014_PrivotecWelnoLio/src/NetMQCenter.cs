@@ -63,7 +63,7 @@ namespace Privotec.WelnoLio
             }
             catch (System.Exception ex)
             {
-                Logger.LogInfo("Netmq InitServer failed:" + ex.ToString());
+                TraceIDControl.instance.AddErrorTraceAndLog(ex, "InitServer", "Netmq InitServer failed:" + ex.ToString());
             }
             
             StartSendTask();

@@ -2,6 +2,7 @@ using System;
 using System.Buffers.Binary;
 using System.Security.Cryptography;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Text;
 using System.Linq;
@@ -114,12 +115,21 @@ namespace Privotec.WelnoLio
         /// </summary>
         public void Disconnect()
         {
-            if (_tcpClient != null)
+            var client = Interlocked.Exchange(ref _tcpClient, null);
+            if (client != null)
             {
-                _tcpClient.Close();
-                _tcpClient = null;
+                client.Close();
             }
             Disconnected?.Invoke(this);
+        }
+
+        private void DisconnectClient(TcpClient? client)
+        {
+            if (client != null && Interlocked.CompareExchange(ref _tcpClient, null, client) == client)
+            {
+                client.Close();
+                Disconnected?.Invoke(this);
+            }
         }
         /// <summary>
         /// 开始监听返回数据
@@ -135,9 +145,10 @@ namespace Privotec.WelnoLio
         private void StartRead()
         {
             NetworkStream? networkStream = null;
+            TcpClient? client = _tcpClient;
             try
             {
-                networkStream = _tcpClient.GetStream();
+                networkStream = client.GetStream();
                 while (true)
                 {
                     //读取包头数据
@@ -147,7 +158,7 @@ namespace Privotec.WelnoLio
                     if (actualReadHeadSize == 0)
                     {
                         Logger.LogWarn($"MessageCenter actualReadHeadSize empty");
-                        Disconnect();
+                        DisconnectClient(client);
                         break;
                     }
                     //读取包体数据
@@ -156,7 +167,7 @@ namespace Privotec.WelnoLio
                     if (0 >= targetBodySize)
                     {
                         Logger.LogWarn($"MessageCenter targetBodySize empty");
-                        Disconnect();
+                        DisconnectClient(client);
                         break;
                     }
                     binaryPack.ResizeBody(targetBodySize);
@@ -164,7 +175,7 @@ namespace Privotec.WelnoLio
                     if (0 >= actualReadBodySize)
                     {
                         Logger.LogWarn($"MessageCenter actualReadBodySize empty");
-                        Disconnect();
+                        DisconnectClient(client);
                         break;
                     }
                     if (targetBodySize == 4) continue;
@@ -182,7 +193,7 @@ namespace Privotec.WelnoLio
             catch (Exception exp)
             {
                 Logger.LogError("MessageCenter Error:" + exp.ToString());
-                Disconnect();
+                DisconnectClient(client);
             }
             finally
             {

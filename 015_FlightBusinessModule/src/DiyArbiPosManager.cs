@@ -8,6 +8,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Jalsavan.Sdk;
@@ -52,6 +53,7 @@ namespace Flight.BusinessModule
         private readonly object _objLock = new object();
         private ConcurrentDictionary<BrokerAccount, List<StrategyPositionInfo>> _positionInfos = new ConcurrentDictionary<BrokerAccount, List<StrategyPositionInfo>>();
         private int _subQuoteID;
+        private readonly SemaphoreSlim _requestLock = new SemaphoreSlim(1, 1);
         #endregion
         private DiyArbiPosManager()
         {
@@ -487,9 +489,26 @@ namespace Flight.BusinessModule
             {
                 return;
             }
-            // Not awaited: the refresh runs in the background and its errors are not observed
-            // here.
-            Request(account);
+            // Not awaited: the refresh runs in the background, one at a time, and its errors are
+            // logged.
+            RequestInOrder(account);
+        }
+
+        private async void RequestInOrder(BrokerAccount account)
+        {
+            await _requestLock.WaitAsync();
+            try
+            {
+                await Request(account);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Trade.LogError("Request error " + ex);
+            }
+            finally
+            {
+                _requestLock.Release();
+            }
         }
         private async void TradeCenter_TransactionDataChanged(BrokerAccount account, TransactionInfo info)
         {
@@ -510,12 +529,12 @@ namespace Flight.BusinessModule
             bool contains = Contains(account, info.Symbol, posSide);
             if (contains)
             {
-                Request(account);
+                RequestInOrder(account);
             }
         }
         private void Instance_ArbitrageOrderListUpdatedNotify(BrokerAccount account)
         {
-            Request(account);
+            RequestInOrder(account);
         }
 
         private void OnDepthMarketEventHandler(string symbol, QuoteInfo quote)

@@ -152,6 +152,7 @@ namespace Flight.BusinessModule
 
                 int totalParts = 0;
                 int completeParts = 0;
+                bool passiveSeen = false;
                 //重新计算持仓
                 foreach (var orderArg in contract.GetOrderedList())
                 {
@@ -167,10 +168,9 @@ namespace Flight.BusinessModule
                         else
                         {
                             int parts = pos.Position / orderArg.Quantity;
-                            // Each passive leg overwrites completeParts instead of taking the
-                            // smallest over all passive legs, so only the last matched passive leg
-                            // decides the value.
-                            completeParts = Math.Min(totalParts, parts);
+                            // completeParts is the smallest over all matched passive legs.
+                            completeParts = passiveSeen ? Math.Min(completeParts, parts) : Math.Min(totalParts, parts);
+                            passiveSeen = true;
                         }
                     }
                 }
@@ -199,9 +199,9 @@ namespace Flight.BusinessModule
 
             foreach (KeyValuePair<string, int> lame in dicLame)
             {
-                // The key is split on '-', so a symbol that itself contains '-' would break apart
-                // here.
-                string[] arr = lame.Key.Split('-');
+                // The key is split on its last '-', so a symbol that itself contains '-' stays whole.
+                int sepIndex = lame.Key.LastIndexOf('-');
+                string[] arr = { lame.Key.Substring(0, sepIndex), lame.Key.Substring(sepIndex + 1) };
 
                 Code_F code = new Code_F(arr[0]);
                 PosSide side;

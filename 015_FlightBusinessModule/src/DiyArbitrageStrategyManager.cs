@@ -111,6 +111,12 @@ namespace Flight.BusinessModule
                         return;
                     }
 
+                    // A strategy that is already running keeps its current stage.
+                    if (stg.Status == SmartTradeStrategyStatusType.IsRunning && stg.Context.Status == StateMachineStatus.Running)
+                    {
+                        return;
+                    }
+
                     stg.Status = SmartTradeStrategyStatusType.IsRunning;
 
                     // The order manager must know the strategy before the state machine runs,
@@ -156,6 +162,8 @@ namespace Flight.BusinessModule
             // whose Context is still null.
             AddOrUpdate(strategy);
             StrategyStateContext strategyStateContext = new StrategyStateContext(strategy);            
+            // A new machine is not running yet, so the Start below is not taken for a running one.
+            strategyStateContext.Status = StateMachineStatus.Pause;
 
             IStrategyState triggerConditionState = new TriggerConditionState() { Strategy = strategy, Context = strategyStateContext };
             IStrategyState InitiativeSendOrderState = new InitiativeSendOrderState() { Strategy = strategy, Context = strategyStateContext };

@@ -85,6 +85,10 @@ namespace Flight.BusinessModule
             SendOrder(config, first);
             foreach (var quote in infos)
             {
+                if (_isStoped)
+                {
+                    return;
+                }
                 _currentHisQuote = quote;
                 // Position profit is refreshed before the stop check, so money and point stops see
                 // the price of this quote.

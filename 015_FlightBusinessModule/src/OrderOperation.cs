@@ -384,18 +384,18 @@ namespace Flight.BusinessModule
             var priceStep = VarietyManager.VarietyInfos[variety].PriceStep;
             if (baseOrder.OrderSide == OrderSide.Buy)
             {
-                // Buy side: stops before chasing if the market quote plus 1 already reaches the
-                // order price plus stepLimit ticks. The offset of 1 is in price units, not ticks.
-                if (stepLimit != 0 && price + 1 >= baseOrder.Price + priceStep * stepLimit)
+                // Buy side: stops before chasing if the market quote plus one tick already reaches the
+                // order price plus stepLimit ticks.
+                if (stepLimit != 0 && price + priceStep >= baseOrder.Price + priceStep * stepLimit)
                 {
                     return new ResultInfo(-1, followMassage);
                 }
             }
             else if (baseOrder.OrderSide == OrderSide.Sell)
             {
-                // Sell side mirror: stops if the quote minus 1 is at or below the order price
+                // Sell side mirror: stops if the quote minus one tick is at or below the order price
                 // minus stepLimit ticks.
-                if (stepLimit != 0 && price - 1 <= baseOrder.Price - priceStep * stepLimit)
+                if (stepLimit != 0 && price - priceStep <= baseOrder.Price - priceStep * stepLimit)
                 {
                     return new ResultInfo(-1, followMassage);
                 }

@@ -565,8 +565,12 @@ namespace Flight.BusinessModule
                             {
                                 foreach (XmlElement columnNode in widgetConfigNode.SelectNodes(QueryDataGridConfigsXmlKeys.ColumnConfigNode))
                                 {
-                                    var sequenceNumber = columnConfigs.FirstOrDefault(x => x.ID.ToString() == columnNode.GetAttribute(QueryDataGridConfigsXmlKeys.ColumnIDAttribute)).SequenceNumber;
-                                    string newValue = sequenceNumber.ToString();
+                                    var matchedConfig = columnConfigs.FirstOrDefault(x => x.ID.ToString() == columnNode.GetAttribute(QueryDataGridConfigsXmlKeys.ColumnIDAttribute));
+                                    if (matchedConfig == null)
+                                    {
+                                        continue;
+                                    }
+                                    string newValue = matchedConfig.SequenceNumber.ToString();
                                     columnNode.SetAttribute(QueryDataGridConfigsXmlKeys.ColumnSequenceNumberAttribute, newValue);
                                 }
                                 break;

@@ -96,9 +96,9 @@ namespace Flight.BusinessModule
                         if (TradeCallerManager.Main.BrokerAccount != null)
                         {
                             var list = DataCenterManger.OrderCenter.Get(TradeCallerManager.Main.BrokerAccount);
-                            // Assumes OrderCenter.Get returns a non-null list for the main
-                            // account; the other accounts below are null-checked.
-                            num += list.Count(k => k.Status == OrderStatus.Filled);
+                            // OrderCenter.Get may return null for the main account; as with
+                            // the other accounts below, a null list counts nothing.
+                            num += list?.Count(k => k.Status == OrderStatus.Filled) ?? 0;
                         }
                         if (accounts != null)
                         accounts.ForEach(o =>

@@ -815,9 +815,13 @@ namespace Flight.BusinessModule
                 if (qty > 0)
                 {
                     // condiOrder is shared and changed for each account, so after the loop its
-                    // Volume holds the last account's quantity. stopOrders keeps the volume it was
-                    // built with for every account.
+                    // Volume holds the last account's quantity. The stop orders in stopOrders take
+                    // each account's quantity too.
                     condiOrder.Volume = qty;
+                    foreach (StopOrderInfo stopOrder in stopOrders)
+                    {
+                        stopOrder.Volume = qty;
+                    }
                     ResultInfo result = await AppService.GetService<IStopOrderOpService>().CreateMultiple(account.BrokerAccount, condiOrder, stopOrders);
                     if (result.IsError)
                     {

@@ -118,6 +118,11 @@ namespace Flight.BusinessModule
         /// </summary>
         private Dictionary<Code_F, List<OrderInfo>> _dicOrderInfoList = new Dictionary<Code_F, List<OrderInfo>>();
 
+        /// <summary>
+        /// Fills already counted into leg progress.
+        /// </summary>
+        private List<TransactionInfo> _listLegTransaction = new List<TransactionInfo>();
+
         private bool _isFinished = false;
 
         /// <summary>
@@ -260,6 +265,10 @@ namespace Flight.BusinessModule
                 catch (Exception e)
                 {
                     APMLogger.AddTradeExceptionAndLocal(e, "StrategyStateContext.ExecuteForward", "");
+                    this._isFinished = true;
+                    this._finishedType = StrategyFinishedType.Error;
+                    this.InvokeEndEvent(new ResultInfo(-1, e.Message));
+                    this.UnRegisterEvents();
                 }
             });
         }
@@ -831,6 +840,7 @@ namespace Flight.BusinessModule
                     keepFollowArg.Result = new ResultInfo(-1, "撤单失败，追价停止 \r\n原因：" + retCancel.ErrorMsg);
                     return true;
                 }
+                await Task.Delay(CANCEL_WAIT_MILSECONDS);
             }
 
             // 得到原来的下单的单子
@@ -838,6 +848,12 @@ namespace Flight.BusinessModule
             if (order == null)
             {
                 keepFollowArg.Result = new ResultInfo(-1, "撤单失败，查询已撤单委托失败");
+                return true;
+            }
+
+            if (baseOrder.Command == OrderCommand.Order && order.IsOpen())
+            {
+                keepFollowArg.Result = new ResultInfo(-1, "撤单未确认，追价停止");
                 return true;
             }
 
@@ -992,6 +1008,11 @@ namespace Flight.BusinessModule
                     // The average fill price is a volume-weighted running mean. It must be
                     // computed before TotalFilled is increased. If the stored total and the new
                     // volume sum to zero, this divides by zero.
+                    if (this._listLegTransaction.Exists(r => r.OrderID == tranInfo.OrderID && r.ExecutionID == tranInfo.ExecutionID))
+                    {
+                        return;
+                    }
+                    this._listLegTransaction.Add(tranInfo);
                     legArg.FilledAvgPrice = (legArg.FilledAvgPrice * legArg.TotalFilled + tranInfo.Price * tranInfo.Volume) / (legArg.TotalFilled + tranInfo.Volume);
                     legArg.TotalFilled += tranInfo.Volume;
                 }

@@ -102,6 +102,7 @@ namespace Flight.BusinessModule
         private void GetOrders(int handUpLimit, int times, int total, Random random)
         {
             int currentvol = 0; //已经包含的委托量
+            times = Math.Min(times, total); //每轮至少一手，轮数不超过总手数
             for (int i = 1; i <= times; i++)
             {
                 //当前轮数计算，保证不超过剩余量，且在剩余量大于每轮手数设置的情况下保证还留有每轮手数

@@ -324,10 +324,11 @@ namespace Flight.BusinessModule
                 var tmp = Math.Min(canClose, volume);
                 if (tmp > 0)
                 {
-                    // This order sets no HedgeFlag, unlike the other orders built here.
+                    // This order carries the position's HedgeFlag, like the other orders built here.
                     var args1 = new SendOrderArg()
                     {
                         Exchange = position.Exchange,
+                        HedgeFlag = position.HedgeFlag,
                         Symbol = position.Symbol,
                         Price = price,
                         OrderType = OrderType.LMT,

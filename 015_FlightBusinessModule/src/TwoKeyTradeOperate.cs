@@ -122,16 +122,15 @@ public static class TwoKeyTradeOperate
                 var orderList = openOrderList?.Where(r => listOrderID.Contains(r.OrderID)).ToList();
                 if (orderList != null && orderList.Any())
                 {
-                    // Only the first order's ID of the cancelled batch is recorded for the
-                    // account.
+                    // Every order ID of the cancelled batch is recorded for the account.
                     if (!_cancelOrderDic.TryGetValue(account, out var cancelList))
                     {
-                        cancelList = new List<string> { orderList.First().OrderID };
+                        cancelList = orderList.Select(r => r.OrderID).ToList();
                         _cancelOrderDic.Add(account, cancelList);
                     }
                     else
                     {
-                        cancelList.Add(orderList.First().OrderID);
+                        cancelList.AddRange(orderList.Select(r => r.OrderID));
                     }
 
                     // After this await the code may continue on a thread-pool thread. The code
@@ -139,8 +138,7 @@ public static class TwoKeyTradeOperate
                     var result = await AppService.GetService<ICancelOrderManagerService>().CancelAllAsync(orderList).ConfigureAwait(false);
 
                     // New orders are built only after the cancel request succeeds and its
-                    // callbacks have been waited for. If the request fails, the cancelled volume
-                    // is still re-placed below.
+                    // callbacks have been waited for. If the request fails, nothing is re-placed.
                     if (!result.IsError)
                     {
                         LogHelper.Trade.LogInfo("Twokey begin wait for semaphoreSlim");
@@ -148,6 +146,10 @@ public static class TwoKeyTradeOperate
                         await AppService.GetService<ICancelOrderManagerService>().WaitCancelOrdersCallBack(account, cancelList);
 
                         LogHelper.Trade.LogInfo("Twokey end wait for semaphoreSlim");
+                    }
+                    else
+                    {
+                        listNewOrderParams.Clear();
                     }
                 }
             }

@@ -102,9 +102,9 @@ namespace Flight.BusinessModule
                 // The chosen price is written back into the config.
                 VWAPConfig.Price = price;
 
-                // Market volume already used up by orders sent so far. Both are ints, so
-                // MarketDealing / Hands is integer division here.
-                var elapsedTimes = (VWAPConfig.TotalVolume - LeftVolume) * (VWAPConfig.MarketDealing / VWAPConfig.Hands); //计算已经下单的轮次
+                // Market volume already used up by orders sent so far. Both are ints, so the
+                // product is taken before dividing by Hands.
+                var elapsedTimes = (VWAPConfig.TotalVolume - LeftVolume) * VWAPConfig.MarketDealing / VWAPConfig.Hands; //计算已经下单的轮次
                 // The integer division happens before the cast, so the Ceiling has no effect:
                 // surplus 250 with MarketDealing 100 and Hands 2 gives 2 * 2 = 4 lots.
                 volume = (int)Math.Ceiling((double)((_marketDealingTotal - elapsedTimes) / VWAPConfig.MarketDealing) * VWAPConfig.Hands); //计算出下一笔下单的手数   _marketDealingTotal为实时汇计的成交量

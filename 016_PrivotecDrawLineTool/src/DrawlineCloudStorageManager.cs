@@ -649,7 +649,8 @@ namespace Privotec.DrawLineTool
                     page_data.Page = page;
                     page_data.LineList = new List<MetaDataLineModel>();
                     page_data.LineList.AddRange(cross_lineList);
-                    _allLinesMateDataDic.TryAdd(key, new List<MetaDataResponseData>() { page_data });
+                    if (!_allLinesMateDataDic.TryAdd(key, new List<MetaDataResponseData>() { page_data }))
+                        AddMetaData(key, CROSSPERIOD, page, cross_lineList);
                 }
             }
         }
@@ -753,9 +754,12 @@ namespace Privotec.DrawLineTool
                 var ids = await GetCloudIDAsync(getCount);
                 if (ids != null && ids.Count > 0)
                 {
-                    foreach (var item in ids)
+                    lock (_newIDs)
                     {
-                        _newIDs.Push(item);
+                        foreach (var item in ids)
+                        {
+                            _newIDs.Push(item);
+                        }
                     }
                     return true;
                 }
@@ -894,11 +898,13 @@ namespace Privotec.DrawLineTool
                         bool result = false;
                         if (isCrossPeriodLine && GraphicsItem.IsCrossPeriodLine)
                         {
-                            result = DrawLineCommon.SetDrawlineNodeValue(xmlDoc, xmlElementDrawLine, GraphicsItem, _newIDs);
+                            lock (_newIDs)
+                                result = DrawLineCommon.SetDrawlineNodeValue(xmlDoc, xmlElementDrawLine, GraphicsItem, _newIDs);
                         }
                         if(!isCrossPeriodLine && !GraphicsItem.IsCrossPeriodLine)
                         {
-                            result = DrawLineCommon.SetDrawlineNodeValue(xmlDoc, xmlElementDrawLine, GraphicsItem, _newIDs);
+                            lock (_newIDs)
+                                result = DrawLineCommon.SetDrawlineNodeValue(xmlDoc, xmlElementDrawLine, GraphicsItem, _newIDs);
                         }
                         // A true result from SetDrawlineNodeValue is treated here as a new line.
                         // The line is recorded as a New operation and, when sync is on, queued for
@@ -1168,13 +1174,16 @@ namespace Privotec.DrawLineTool
                     // Lines that still have no cloud ID take one from the prefetched pool. When
                     // the pool is empty, the line is left out of this request and keeps CloudID
                     // -1, so it is picked up again as new on a later load.
-                    if (_newIDs.Count > 0)
+                    lock (_newIDs)
                     {
-                        upload.Key.CloudID = _newIDs.Pop();
-                    }
-                    else
-                    {
-                        continue;
+                        if (_newIDs.Count > 0)
+                        {
+                            upload.Key.CloudID = _newIDs.Pop();
+                        }
+                        else
+                        {
+                            continue;
+                        }
                     }
                 }
                 uploadData.ID = upload.Key.CloudID;
@@ -1283,11 +1292,12 @@ namespace Privotec.DrawLineTool
             modified.LineList = new List<ModifiedRequestData>();
             foreach (var modifiedLine in modifiedLines)
             {
+                string linePeriod = period;
                 if (modifiedLine.Key.IsCrossPeriodLine)
-                    period = CROSSPERIOD;
+                    linePeriod = CROSSPERIOD;
                 if (modifiedLine.Key.CloudID != -1)
                 {
-                    var modified_Data = GetModifiedOneData(modifiedLine.Key.CloudID, period, page, modifiedLine.Key.ID, modifiedLine.Value);
+                    var modified_Data = GetModifiedOneData(modifiedLine.Key.CloudID, linePeriod, page, modifiedLine.Key.ID, modifiedLine.Value);
                     if (modified_Data != null)
                     {
                         modified.LineList.Add(modified_Data);

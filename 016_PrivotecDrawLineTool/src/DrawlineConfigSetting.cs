@@ -250,7 +250,7 @@ namespace Privotec.DrawLineTool
                 // the default list.
                 if (!string.IsNullOrEmpty(customLine) && customLine != "-1")
                 {
-                    foreach (string line in customLine.Split(','))
+                    foreach (string line in customLine.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         // These tokens are translated to the key constants. Any other token is
                         // added as it stands, without checking it against the key tables.

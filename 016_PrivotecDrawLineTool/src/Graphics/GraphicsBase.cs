@@ -1671,10 +1671,7 @@ namespace Privotec.DrawLineTool.Graphics
                         List<Dictionary<string, string>> extraPropertys = new List<Dictionary<string, string>>();
                         foreach (var kp in XmlPointData)
                         {
-                            if(kp.ExtraProperty.Count > 0)
-                            {
-                                extraPropertys.Add(kp.ExtraProperty);
-                            }                           
+                            extraPropertys.Add(kp.ExtraProperty);
                         }
 
                         XmlPointData.Clear();

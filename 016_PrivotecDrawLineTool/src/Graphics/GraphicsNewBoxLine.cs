@@ -541,9 +541,9 @@ namespace Privotec.DrawLineTool.Graphics
             double highPrice = double.NaN;
             double lowPrice = double.NaN;
 
-            // A negative start is clamped to 0, and an end past the cache is clamped to the last
-            // item. If the end is still below the start, the loop does nothing, and the high, low
-            // and start price remain NaN.
+            // A negative start is clamped to 0, and a start or an end past the cache is clamped
+            // to the last item. If the end is still below the start, the loop does nothing, and
+            // the high, low and start price remain NaN.
             if (startIndex < 0)
             {
                 startIndex = 0;
@@ -557,6 +557,10 @@ namespace Privotec.DrawLineTool.Graphics
                 if (endIndex >= cachedData.Count)
                 {
                     endIndex = cachedData.Count - 1;
+                }
+                if (startIndex >= cachedData.Count)
+                {
+                    startIndex = cachedData.Count - 1;
                 }
             }
 

@@ -12,10 +12,10 @@ namespace Privotec.DrawLineTool.Graphics
     public class GraphicsWaveRuler : GraphicsMultiScaleLinesBase
     {
         /// <summary>
-        /// The third anchor starts at the origin here; Draw treats (-1,-1) as the mark for a third
+        /// The third anchor starts at (-1,-1) here; Draw treats (-1,-1) as the mark for a third
         /// point not yet placed.
         /// </summary>
-        public GraphicsWaveRuler() : this(new Point(), new Point(), new Point())
+        public GraphicsWaveRuler() : this(new Point(), new Point(), new Point(-1, -1))
         {
         }
         /// <summary>

@@ -1000,7 +1000,7 @@ namespace Privotec.DrawLineTool.MVVM
         {
             // HTML tags that carry a title attribute are replaced by that title, so an emoji image
             // tag becomes its text name. Tags without a title stay as they are.
-            Regex regex = new Regex("<.*?title=\"(.*?)\".*?>");
+            Regex regex = new Regex("<[^<>]*?title=\"([^\"]*)\"[^<>]*>");
             return regex.Replace(content, "$1"); //适用于替换重复的内部带正则表达式的情况  
         }
 

@@ -422,10 +422,14 @@ namespace Privotec.DrawLineTool.Model
                 }
 
             }
-            // Text with fewer decimals than allowed is returned as typed, so a partial entry such
-            // as "7.1" survives while the user is still typing.
+            // Text with fewer decimals than allowed is returned as typed unless it had to be
+            // clamped, so a partial entry such as "7.1" survives while the user is still typing.
             if (firstAfterDotLength - 1 < digit)
             {
+                if (formatStr)
+                {
+                    return price.ToString(Digit);
+                }
                 return value;
             }
 

@@ -178,7 +178,10 @@ namespace Privotec.DrawLineTool.Model
                     // still consumed so no other tool handles it.
                     if (CurChartFunction.CurrentState == DrawLineState.None)
                     {
-                        InitTextBox(ag as GraphicsTextBase);
+                        if (ag is GraphicsTextBase textGraphics)
+                        {
+                            InitTextBox(textGraphics);
+                        }
                         DrawlineCbasControl.SendActionInPage("画线", ag.Name, "文本修改");
                     }
 
@@ -325,8 +328,8 @@ namespace Privotec.DrawLineTool.Model
 
             _inpuTextBox.MaxWidth = minWidth + 6;
 
-            // The handler is attached only when the box is first added, which avoids subscribing
-            // twice.
+            // The handler is attached when the box is added, and taken off first, which avoids
+            // subscribing twice.
             if (!CurChartFunction.CurrentCanvas.Children.Contains(_inpuTextBox))
             {
                 CurChartFunction.Containers.MasterChart.GetElementMask().AsCanvas().Children.Add(_inpuTextBox);
@@ -334,6 +337,7 @@ namespace Privotec.DrawLineTool.Model
 
                 if (win != null)
                 {
+                    win.PreviewMouseDown -= ToolTextBase_PreviewMouseDown;
                     win.PreviewMouseDown += ToolTextBase_PreviewMouseDown;
                 }
                 else

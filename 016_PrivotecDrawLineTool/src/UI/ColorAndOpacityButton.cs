@@ -97,7 +97,7 @@ namespace Privotec.DrawLineTool.UI
                         _palettePop.BoderIn.Opacity = _opacity;
                         // The slider works in whole percent: 0.455 becomes Math.Ceiling(45.5) =
                         // 46.
-                        _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                        _palettePop.OpacitySlider.Value = (double)Math.Ceiling((decimal)_opacity * 100);
                     }
                 }
             }
@@ -304,7 +304,7 @@ namespace Privotec.DrawLineTool.UI
                 if (!double.IsNaN(_opacity))
                 {
                     _palettePop.BoderIn.Opacity = _opacity;
-                    _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                    _palettePop.OpacitySlider.Value = (double)Math.Ceiling((decimal)_opacity * 100);
                 }
             }
         }

@@ -44,7 +44,7 @@ namespace Privotec.DrawLineTool.UI
             {
                 horizonPos = 0;
             }
-            var verticalBegginPos = (borderPoint.Y - screen.Bounds.Y);
+            var verticalBegginPos = (borderPoint.Y - screen.Bounds.Y / _fontSizeSelectDpiScale);
             // The outline is 243 units tall (5 + 4 + 224 + 4 plus a 5-unit arrow), so when less
             // than that remains below the button, the popup opens upward with the arrow on the
             // bottom edge.

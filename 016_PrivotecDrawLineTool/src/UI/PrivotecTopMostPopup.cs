@@ -12,6 +12,8 @@ namespace Privotec.DrawLineTool.UI
 	public class PrivotecTopMostPopup : Popup
 	{
 		private const int HWND_NOTOPMOST = -2;
+		private const int SWP_NOSIZE = 0x0001;
+		private const int SWP_NOACTIVATE = 0x0010;
 
 		public PrivotecTopMostPopup()
 			: base()
@@ -39,9 +41,9 @@ namespace Privotec.DrawLineTool.UI
             var hwnd = hwndSource.Handle;
             
             WinApi.RECT rect = new WinApi.RECT();
-            int flags = 0;
-            // Position comes from the current window rect so only the z-order changes; width and
-            // height are taken from the popup's own Width and Height.
+            int flags = SWP_NOSIZE | SWP_NOACTIVATE;
+            // Position comes from the current window rect and the size is kept, so only the
+            // z-order changes.
             if (WinApi.GetWindowRect(hwnd, out rect) == true)
 			{
                 WinApi.SetWindowPos(hwnd, HWND_NOTOPMOST, rect.left, rect.top, (int)this.Width, (int)this.Height, flags);

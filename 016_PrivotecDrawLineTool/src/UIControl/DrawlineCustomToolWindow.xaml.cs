@@ -168,8 +168,7 @@ namespace Privotec.DrawLineTool.UIControl
                     if (panel != null)
                     {
                         // The full-list item is marked checked as soon as it is pressed.
-                        // DealMouseUp clears the mark again unless it was dropped into the chosen
-                        // list.
+                        // DealMouseUp clears the mark again unless its tool is in the chosen list.
                         panel.IsChecked = true;
                         _selectedIcon = panel;
 
@@ -343,7 +342,7 @@ namespace Privotec.DrawLineTool.UIControl
                                 CustomSelectedToolCollection.IndexOf(model));
                         }
                     }
-                    else
+                    else if (!HasChosenKey(_selectedIcon, _hiddenIcon))
                     {
                         // A fresh placeholder is made only when none exists for this tool or the
                         // old one has left the list. Otherwise the existing placeholder is moved,
@@ -397,8 +396,8 @@ namespace Privotec.DrawLineTool.UIControl
                 else
                 {
                     // With no placeholder, the dragged item was either already in the chosen list
-                    // or never entered it. In either case the source's check mark is cleared.
-                    _selectedIcon.IsChecked = false;
+                    // or never entered it. The source stays checked only if its tool is chosen.
+                    _selectedIcon.IsChecked = AllIconCollection.Contains(_selectedIcon) && HasChosenKey(_selectedIcon, null);
                 }
             }
             else
@@ -407,12 +406,22 @@ namespace Privotec.DrawLineTool.UIControl
                 {
                     CustomSelectedToolCollection.Remove(_hiddenIcon);
                 }
-                _selectedIcon.IsChecked = false;
+                _selectedIcon.IsChecked = AllIconCollection.Contains(_selectedIcon) && HasChosenKey(_selectedIcon, null);
             }
             // Both drag references are reset on every release, so the next press starts a clean
             // drag.
             _hiddenIcon = null;
             _selectedIcon = null;
+        }
+
+        private bool HasChosenKey(CustomDragIconModel icon, CustomDragIconModel except)
+        {
+            foreach (CustomDragIconModel model in CustomSelectedToolCollection)
+            {
+                if (model != except && model.NameKey == icon.NameKey)
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>

@@ -798,6 +798,7 @@ namespace Privotec.DrawLineTool.UIControl
 			// bar unchanged in every way.
 			if (graphics.Count == 0)
 			{
+				this.SaveGraphicsXmlAndProperty();
 				base.Hide();
 				return;
 			}

@@ -420,9 +420,15 @@ namespace Privotec.DrawLineTool.UIControl
 
             ApplyNewLineSetting = NewLinePropertyManger.GetPropertyApplyNewLineValue(graphic.ID);
             NewLineSettingCb.IsChecked = ApplyNewLineSetting;
+            _lineBrushKey = graphic.LineBrushKey;
+            _lineOpacity = graphic.LineOpacity;
+            _lineThickness = graphic.LineThickness;
+            _lineDashType = graphic.DashLineType;
+            _backgroundVisible = graphic.BackgroundVisible;
+            _backgroundBrushKey = graphic.BackgroundBrushKey;
+            _backgroundOpacity = graphic.BackgroundOpacity;
             // Each ID group shows exactly one settings control and saves the values that Cancel
-            // will restore. IDs in no group show none of the five controls and save no style
-            // values.
+            // will restore. IDs in no group show none of the five controls.
             switch (graphic.ID)
             {
                 case 16:
@@ -778,6 +784,7 @@ namespace Privotec.DrawLineTool.UIControl
                         Brushkey = graphicsMulti.LineConfigs[i].Brushkey,
                         IsChecked = graphicsMulti.LineConfigs[i].IsChecked,
                         Opacity = graphicsMulti.LineConfigs[i].Opacity,
+                        Price = graphicsMulti.LineConfigs[i].Price,
                         Content = graphicsMulti.LineConfigs[i].Content
                     };
                 _tempLineConfigs.Add(tempConfig);
@@ -791,8 +798,7 @@ namespace Privotec.DrawLineTool.UIControl
                 foreach (LinePropertyConfig config in (_currentGraph as GraphicsMultiScaleLinesBase).LineConfigs)
                 {
                     // Configs are matched by Index, not by position, so a config with no saved
-                    // counterpart is left as it is. Price is never set in SaveTempPropertyValue,
-                    // so the restored Price is the default for a new LinePropertyConfig.
+                    // counterpart is left as it is.
                     LinePropertyConfig tempSetting =
                         _tempLineConfigs.Find(x => x.Index == config.Index);
                     if (tempSetting != null)

@@ -1,5 +1,6 @@
 using Privotec.DrawLineTool.Model;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -314,10 +315,10 @@ namespace Privotec.DrawLineTool.UIControl
                 return;
             }
             // Otherwise the text is reparsed, so "00.5" becomes "0.5"; ToString also drops
-            // trailing fraction zeros and uses the current culture.
-            if (double.TryParse(Text, out var val))
+            // trailing fraction zeros and uses the invariant culture.
+            if (double.TryParse(Text, NumberStyles.Float, CultureInfo.InvariantCulture, out var val))
             {
-                Text = val.ToString();
+                Text = val.ToString(CultureInfo.InvariantCulture);
             }
         }
         #endregion

@@ -335,7 +335,7 @@ namespace Privotec.DrawLineTool.UIControl
                 MultiLineTypeCtl.Visibility = Visibility.Visible;
             }
             //配置条数不足时重新加载默认配置
-            if (graphic.LineConfigs.Count < 10)
+            if (graphic.LineConfigs.Count < 20)
             {
                 graphic.ResetDefaultValue();
             }

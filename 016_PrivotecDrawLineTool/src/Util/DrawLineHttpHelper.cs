@@ -273,11 +273,11 @@ namespace Privotec.DrawLineTool.Util
                     CookieCollection collection = new CookieCollection();
                     foreach (string item in arrCookie)
                     {
-                        // An item without '=' makes kv[1] throw, which ends in the catch and
-                        // returns null.
-                        string[] kv = item.Split('=');
+                        // Only the first '=' separates key and value. An item without '=' gets an
+                        // empty value.
+                        string[] kv = item.Split(new char[] { '=' }, 2);
                         string key = kv[0];
-                        string value = kv[1];
+                        string value = kv.Length > 1 ? kv[1] : string.Empty;
                         // Any cookie whose name contains "Hm" is left out.
                         if (!key.Contains("Hm"))
                         {
@@ -437,13 +437,12 @@ namespace Privotec.DrawLineTool.Util
                 byte[] sendData;
                 if (encoding == null)
                 {
-                    // A null data makes GetBytes throw, which the catch below turns into backup
-                    // retries and finally null.
-                    sendData = Encoding.UTF8.GetBytes(data);
+                    // A null data is sent as no body, which Request sends with a zero length.
+                    sendData = data == null ? null : Encoding.UTF8.GetBytes(data);
                 }
                 else
                 {
-                    sendData = encoding.GetBytes(data);
+                    sendData = data == null ? null : encoding.GetBytes(data);
                 }
                 if (backids == null || backids.Count == 0)
                 {
@@ -598,9 +597,9 @@ namespace Privotec.DrawLineTool.Util
                     CookieCollection collection = new CookieCollection();
                     foreach (string item in arrCookie)
                     {
-                        string[] kv = item.Split('=');
+                        string[] kv = item.Split(new char[] { '=' }, 2);
                         string key = kv[0];
-                        string value = kv[1];
+                        string value = kv.Length > 1 ? kv[1] : string.Empty;
                         if (!key.Contains("Hm"))
                         {
                             collection.Add(new Cookie(key, value) { Domain = new System.Uri(url).Host });

@@ -209,14 +209,14 @@ namespace Privotec.DrawLineTool.Util
 
         /// <summary>
         /// Intersection of the infinite lines p1-p2 and p3-p4. It returns false with a default
-        /// Point when the slopes are equal. Two vertical lines give infinite slopes that compare
-        /// equal, so they also return false.
+        /// Point when the slopes are equal. Two vertical lines are parallel, so they also return
+        /// false.
         /// </summary>
         public static bool TryGetTwoLineInteractionPoint(Point p1, Point p2, Point p3, Point p4, out Point interaction)
         {
             double k1 = (p2.Y - p1.Y) / (p2.X - p1.X);
             double k2 = (p4.Y - p3.Y) / (p4.X - p3.X);
-            if (k1 == k2)
+            if (k1 == k2 || (p1.X == p2.X && p3.X == p4.X))
             {
                 interaction = new Point();
                 return false;
@@ -564,7 +564,7 @@ namespace Privotec.DrawLineTool.Util
         public static Window GetOwnerWindow(DependencyObject control)
         {
             DependencyObject current = VisualTreeHelper.GetParent(control);
-            while ((current as Window) == null)
+            while (current != null && (current as Window) == null)
             {
                 current = VisualTreeHelper.GetParent(current);
             }
@@ -608,7 +608,7 @@ namespace Privotec.DrawLineTool.Util
                 var outFilePath = System.IO.Path.Combine(folderPath, fileName);
                 if (System.IO.File.Exists(outFilePath))
                 {
-                    using (System.IO.FileStream fs = new System.IO.FileStream(outFilePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None))
+                    using (System.IO.FileStream fs = new System.IO.FileStream(outFilePath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None))
                     {
                         encoder.Save(fs);
                     }

@@ -264,12 +264,12 @@ namespace Privotec.Util
 
                     foreach (var item in cookiestrs)
                     {
-                        // An item without '=' has only one element, so str[1] throws and, through
-                        // the outer catch, the whole call returns null.
-                        string[] str = item.Split(new char[] { '=' });
+                        // Only the first '=' separates key and value. An item without '=' gets an
+                        // empty value.
+                        string[] str = item.Split(new char[] { '=' }, 2);
                         //得到cookie的Key与Value的数组
                         string key = str[0];
-                        string value = str[1];
+                        string value = str.Length > 1 ? str[1] : string.Empty;
                         //其中key正好是第一个，value是第二个
                         if (!key.Contains("Hm"))
                         {
@@ -465,13 +465,12 @@ namespace Privotec.Util
                 byte[] bdata;
                 if (encoding == null)
                 {
-                    // A null data value makes GetBytes throw. That is caught and treated like a
-                    // network failure, so every backup host is tried and the result is null.
-                    bdata = Encoding.UTF8.GetBytes(data);
+                    // A null data is sent as no body, which Request sends with a zero length.
+                    bdata = data == null ? null : Encoding.UTF8.GetBytes(data);
                 }
                 else
                 {
-                    bdata = encoding.GetBytes(data);
+                    bdata = data == null ? null : encoding.GetBytes(data);
                 }
                 if (backids == null || backids.Count == 0)
                 {
@@ -611,10 +610,10 @@ namespace Privotec.Util
                     //建立CookieCollection用于接收分割后的cookie
                     foreach (var item in cookiestrs)
                     {
-                        string[] str = item.Split(new char[] { '=' });
+                        string[] str = item.Split(new char[] { '=' }, 2);
                         //得到cookie的Key与Value的数组
                         string key = str[0];
-                        string value = str[1];
+                        string value = str.Length > 1 ? str[1] : string.Empty;
                         //其中key正好是第一个，value是第二个
                         if (!key.Contains("Hm"))
                         {

@@ -196,11 +196,11 @@ namespace Privotec.DrawLineTool.Util
 						}  
 						else if (parse_ini_flag == ParseIniFlag.TrimSpace)  
 						{ 
-							// Only the value is trimmed. The key keeps any trailing spaces before
-							// '=', so "key =v" is stored under "key ".
-							if (file_param_section != null && !file_param_section.ContainsKey(key_builder.ToString()))  
+							// Both the key and the value are trimmed, so "key =v" is stored under
+							// "key".
+							if (file_param_section != null && !file_param_section.ContainsKey(key_builder.ToString().Trim()))  
 							{ 
-								file_param_section.Add(key_builder.ToString(), value_builder.ToString().Trim());  
+								file_param_section.Add(key_builder.ToString().Trim(), value_builder.ToString().Trim());  
 							}  
 						}  
 					}  

@@ -98,9 +98,14 @@ namespace Privotec.Util
 		{
 			try
 			{
-				// If serialization fails, null is passed to WriteAllText, which writes an empty
-				// file over the existing one.
-				File.WriteAllText(filePath, JsonHelper.SerializeObjectByModel(obj));
+				// If serialization fails, nothing is written and the existing file is kept.
+				string json = JsonHelper.SerializeObjectByModel(obj);
+				if (json == null)
+				{
+					LogHelper.Quote.LogError("保存json文件失败：" + filePath);
+					return;
+				}
+				File.WriteAllText(filePath, json);
 			}
 			catch (Exception ex)
 			{
@@ -116,7 +121,13 @@ namespace Privotec.Util
 		{
 			try
 			{
-				File.WriteAllText(filePath, JsonHelper.SerializeObjectByModel(obj));
+				string json = JsonHelper.SerializeObjectByModel(obj);
+				if (json == null)
+				{
+					LogHelper.Quote.LogError("保存json文件失败：" + filePath);
+					return;
+				}
+				File.WriteAllText(filePath, json);
 			}
 			catch (Exception ex)
 			{

@@ -92,19 +92,25 @@ namespace Flight.Product
         /// </summary>
         private async void Init(BrokerAccount account)
         {
-            //获取中金接口指定账户的交易token
-            var result = await AppService.GetService<ITradeCallerService>().GetCFMMCTradingAccountToken(account);
-            //保存中金相关登录数据，用于自动登录
-            var cfmmcTradingAccount = result.Data;
             string? url = "https://investorservice.cfmmc.com/loginByKey.do";
             string? postData = null;
-            // With no account data the form body stays null and the login page is posted with an
-            // empty body.
-            if (cfmmcTradingAccount != null)
+            try
             {
-                // Fields are joined raw with '&' and '=', with no URL encoding, so a value
-                // containing those characters would split the form.
-                postData = $"companyID={cfmmcTradingAccount.ParticipantID}&userid={cfmmcTradingAccount.AccountID}&keyid={cfmmcTradingAccount.KeyID}&passwd={cfmmcTradingAccount.Token}&pcompinfo=WH";
+                //获取中金接口指定账户的交易token
+                var result = await AppService.GetService<ITradeCallerService>().GetCFMMCTradingAccountToken(account);
+                //保存中金相关登录数据，用于自动登录
+                var cfmmcTradingAccount = result?.Data;
+                // With no account data the form body stays null and the login page is posted with an
+                // empty body.
+                if (cfmmcTradingAccount != null)
+                {
+                    // Field values are URL encoded before being joined with '&' and '='.
+                    postData = $"companyID={Uri.EscapeDataString(cfmmcTradingAccount.ParticipantID ?? "")}&userid={Uri.EscapeDataString(cfmmcTradingAccount.AccountID ?? "")}&keyid={cfmmcTradingAccount.KeyID}&passwd={Uri.EscapeDataString(cfmmcTradingAccount.Token ?? "")}&pcompinfo=WH";
+                }
+            }
+            catch (Exception)
+            {
+                postData = null;
             }
             //登录中金网站
             InitWebBrowser(url, postData);

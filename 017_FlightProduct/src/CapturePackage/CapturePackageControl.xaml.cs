@@ -672,20 +672,23 @@ namespace Flight.Product.CapturePackage
 
                 L_Manger.maximum = GetAllShowPackages().Count;
 
-                if (GoToBottom)
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if(FirstIndex == L_Manger.maximum)
+                    if (GoToBottom)
                     {
-                        FirstIndex = (int)L_Manger.maximum;
+                        if(FirstIndex == L_Manger.maximum)
+                        {
+                            FirstIndex = (int)L_Manger.maximum;
+                        }
+                        L_Manger.value = L_Manger.maximum;
                     }
-                    L_Manger.value = L_Manger.maximum;
-                }
-                else
-                {
-                    // Assigning the maximum is clamped by the setter to the last full page, so the
-                    // grid re-renders there.
-                    FirstIndex = (int)L_Manger.maximum;
-                }
+                    else
+                    {
+                        // Reassigning the current index re-renders the grid in place, keeping the
+                        // user's scroll position.
+                        FirstIndex = FirstIndex;
+                    }
+                }));
             }
         }
 

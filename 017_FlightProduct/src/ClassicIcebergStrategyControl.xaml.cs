@@ -1,4 +1,5 @@
 using Flight.BusinessModule;
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using Flight.Product.Controls;
@@ -80,7 +81,7 @@ namespace Flight.Product
             else
             {
                 controlWidth = warpPanelWidth - 100;
-                comControlWidth = controlWidth - 16;
+                comControlWidth = Math.Max(controlWidth - 16, 0);
 
                 // In horizontal mode the bound width also uses the narrower value, leaving 100
                 // beside each field for its label.

@@ -321,7 +321,7 @@ namespace Flight.Product
             {
                 Flight.Base.CompanyCollection.Companies.ForEach(o =>
                 {
-                    if (o.CounterList.Exists(r => !Flight.Base.CompanyCollection.IsStockOptionCounter(r)))
+                    if (o.CounterList.Exists(r => !Flight.Base.CompanyCollection.IsStockOptionCounter(r) && !Flight.Base.CompanyCollection.IsStockCounter(r)))
                     {
                         companys.Add(o);
                     }
@@ -708,7 +708,7 @@ namespace Flight.Product
         {
             // Enter confirms from anywhere, because this handler is attached to both the window
             // and the search text box.
-            if (e.Key == Key.Enter)
+            if (e.Key == Key.Enter && btnConfirm.IsEnabled)
             {
                 this.BtnConfirm_Click(null, null);
                 e.Handled = true;

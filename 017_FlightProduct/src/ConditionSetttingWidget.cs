@@ -255,10 +255,10 @@ new string[] { "条件单", "默认下单委托价", combox.SelectedItem.ToStrin
 
         public void Refresh()
         {
-            RefreshCombobox(_cboOrderType, SettingPageKeys.CondiDefaultOrderType, 0);
+            RefreshCombobox(_cboOrderType, Flight.Sdk.ConfigureKeysExtension.GetProductKey(SettingPageKeys.CondiDefaultOrderType, this.Product), 0);
             // With no saved value, the validity box falls back to its last item and the order-type
             // box to its first.
-            RefreshCombobox(_cboExpire, SettingPageKeys.CondiExpire, _cboExpire.Items.Count - 1);
+            RefreshCombobox(_cboExpire, Flight.Sdk.ConfigureKeysExtension.GetProductKey(SettingPageKeys.CondiExpire, this.Product), _cboExpire.Items.Count - 1);
             //重新加载'开启价格保护'设置
             LoadPriceCheckBox(ref chkPriceLimit, Flight.Sdk.ConfigureKeysExtension.GetProductKey(SettingPageKeys.CondiPriceLimit, this.Product), "priceUnit");
         }

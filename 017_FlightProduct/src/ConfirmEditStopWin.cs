@@ -49,14 +49,16 @@ namespace Flight.Product
 
         /// <summary>
         /// This builds the base layout first and then adds the edit-specific parts. The title comes
-        /// from the live order with the same StopID in the account's valid orders, not from the
-        /// passed-in copy. The passed-in copy's type may be the one being switched to.
+        /// from the live order with the same StopID in the account's valid orders, or from the
+        /// passed-in copy when that order is gone. The passed-in copy's type may be the one being switched to.
         /// </summary>
         protected override void InitView(BrokerAccount account)
         {
             base.InitView(account);
             StopOrderInfo order = AppService.GetService<IStopOrderOpService>().GetValidOrder(account).Find(x => x.StopID == _stopOrderInfo.StopID);
-            this.tbTitle.Text = order.StopType == StopType.StopLoss ? "修改止损单" : "修改止盈单";
+            StopType titleType = order != null ? order.StopType
+                : (_isChangeStopType ? (_stopOrderInfo.StopType == StopType.TakeProfit ? StopType.StopLoss : StopType.TakeProfit) : _stopOrderInfo.StopType);
+            this.tbTitle.Text = titleType == StopType.StopLoss ? "修改止损单" : "修改止盈单";
             this.Title = this.tbTitle.Text;
 
             // This notice appears only when the caller asked for a type switch. newType is always

@@ -341,7 +341,7 @@ namespace Flight.Product
             {
                 return new ResultInfo(0, "ok");
             }
-            // CurrentVariety is dereferenced only in this message, which is reached only after the
+            // CurrentVariety is read unchecked only in this message, which is reached only after the
             // step check fails.
             if (!TradeHelper.IsMatchPriceStep(this.code, value))
             {
@@ -361,7 +361,7 @@ namespace Flight.Product
                 return new ResultInfo(0, "ok");
             }
             // 先计算持仓成本的最近价格
-            decimal nearestPrice = TradeHelper.GetNearestPrice(_position.OpenAvgPrice, CurrentVariety.PriceStep, _stopOrderInfo.OrderSide);
+            decimal nearestPrice = CurrentVariety == null ? Convert.ToDecimal(_position.OpenAvgPrice) : TradeHelper.GetNearestPrice(_position.OpenAvgPrice, CurrentVariety.PriceStep, _stopOrderInfo.OrderSide);
             // 有最新价使用最新价，无最新价使用昨收价
             var price = double.IsNaN(info.LastPrice) ? info.PreClosePx : info.LastPrice;
 

@@ -52,9 +52,8 @@ namespace Flight.Product.Controls
         {
             if (dataGrid.SelectedIndex < 0) return;
 
-            // Relies on the grid showing rows in table order, so the grid index is also the table
-            // row index.
-            DataRow dataRow = dataTable.Rows[dataGrid.SelectedIndex];
+            // Takes the row from the selected item, so the grid's sort order does not matter.
+            DataRow dataRow = ((DataRowView)dataGrid.SelectedItem).Row;
             // Clears every other row so the bound radio buttons behave as one group; the chosen
             // row is marked last.
             foreach (DataRow row in dataTable.Rows)
@@ -100,8 +99,9 @@ namespace Flight.Product.Controls
                     selectIndex = i;
                 }
 
-                // Setting the index raises SelectionChanged, which moves the IsSelected mark.
-                dataGrid.SelectedIndex = selectIndex;
+                // Setting the row's item raises SelectionChanged, which moves the IsSelected mark;
+                // the grid may be sorted, so its index need not be the table's.
+                dataGrid.SelectedItem = dataTable.DefaultView.Cast<DataRowView>().FirstOrDefault(v => dataTable.Rows.IndexOf(v.Row) == selectIndex);
                 this._isAutoSelect = false;
             }
         }
@@ -120,7 +120,7 @@ namespace Flight.Product.Controls
                 Close?.Invoke(null);
                 return;
             }
-            DataRow dataRow = dataTable.Rows[dataGrid.SelectedIndex];
+            DataRow dataRow = ((DataRowView)dataGrid.SelectedItem).Row;
             int apiID = Convert.ToInt32(dataRow["ApiID"]);
             // Yields null when the ID is not in Counter.ApiInfos.
             ApiInfo apiInfo = Counter.ApiInfos.Find(x => x.ApiID == apiID);
@@ -286,6 +286,7 @@ namespace Flight.Product.Controls
             btnOK.Click += BtnOK_Click;
 
             gridBottom.Children.Add(btnBest);
+            gridBottom.Children.Add(btnTest);
             gridBottom.Children.Add(btnOK);
             stackPanel.Children.Add(gridTop);
             stackPanel.Children.Add(gridBottom);
@@ -351,23 +352,23 @@ namespace Flight.Product.Controls
 
         /// <summary>
         /// arg1 is the ApiID, arg2 the time in ms with a negative value for a timeout, and arg3
-        /// marks the last result. Only the completion step is sent to the UI thread, since it
-        /// touches the buttons.
+        /// marks the last result. The result is applied on the UI thread, since it touches the
+        /// bound rows and the buttons.
         /// </summary>
         private void _apiTest_ConnectResult(int arg1, int arg2, bool arg3)
         {
-            foreach (DataRow dr in dataTable.Rows)
-            {
-                if (dr["ApiID"].ToString() == arg1.ToString())
-                {
-                    // Keep this format in step with the parsing in ApiListWidget_TestCompleted: 45
-                    // shows "45ms" and -1 shows ">999ms".
-                    dr["Ping"] = arg2 < 0 ? ">999ms" : arg2.ToString() + "ms";
-                    dr["Note"] = GetSpeedNote(arg2);
-                }
-            }
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
+                foreach (DataRow dr in dataTable.Rows)
+                {
+                    if (dr["ApiID"].ToString() == arg1.ToString())
+                    {
+                        // Keep this format in step with the parsing in ApiListWidget_TestCompleted: 45
+                        // shows "45ms" and -1 shows ">999ms".
+                        dr["Ping"] = arg2 < 0 ? ">999ms" : arg2.ToString() + "ms";
+                        dr["Note"] = GetSpeedNote(arg2);
+                    }
+                }
                 if (arg3)
                 {
                     // 测速完成

@@ -33,6 +33,12 @@ namespace Flight.Product.Controls
             this.Loaded += DoubleOnlyConfirmTextBox_Loaded;
             // Losing keyboard focus is what triggers confirmation.
             this.LostKeyboardFocus += NumberConfirmTextBox_LostFocus;
+            this.GotKeyboardFocus += NumberConfirmTextBox_GotFocus;
+        }
+
+        private void NumberConfirmTextBox_GotFocus(object sender, System.Windows.RoutedEventArgs e)
+        {
+            _lastText = this.Text;
         }
 
         private void DoubleOnlyConfirmTextBox_Loaded(object sender, System.Windows.RoutedEventArgs e)

@@ -330,15 +330,16 @@ namespace Flight.Product.Controls
         /// <param name="e"></param>
         private void OnTextBoxTextChanged(object sender, TextChangedEventArgs e)
         {
-            // An out-of-range number is replaced by the last accepted value, caret to the end.
+            // An out-of-range number is replaced by the last accepted value (MinValue when that
+            // value is itself out of range), caret to the end.
             // With Nullable off, empty or bad text becomes MinValue. Empty text with Nullable on
             // sets the last value to 0.
             if (int.TryParse(Text, out int num))
             {
                 if (num > MaxValue || num < MinValue)
                 {
-                    num = _lastValue;
-                    Text = _lastValue.ToString();
+                    num = (_lastValue > MaxValue || _lastValue < MinValue) ? MinValue : _lastValue;
+                    Text = num.ToString();
                     SelectionStart = this.Text.Length;
                 }
                 ValueChanged?.Invoke(num);

@@ -107,6 +107,10 @@ namespace Flight.TradeCore.Ctp
         private Dictionary<string, ExecOrderInfo> execOrders = new Dictionary<string, ExecOrderInfo>();
 
         private bool onlyConnect = false;
+        /// <summary>
+        /// Set while the trader was created by Connect() with only the connect events wired.
+        /// </summary>
+        private bool probeTrader = false;
         private bool isConnected = false;
         private bool hasLogined = false;
         private int disConnectCount = 0;
@@ -220,9 +224,10 @@ namespace Flight.TradeCore.Ctp
 
         /// <summary>
         /// Requires a config, an address, an account and a password. The trader and its handlers
-        /// are created only once; later calls just run trader.Init again. Returns once login has
-        /// finished or 10 s have passed. Trading parameters are fetched before returning, while
-        /// contracts and position details load in the background.
+        /// are created only once (a trader left by Connect() is replaced); later calls just run
+        /// trader.Init again. Returns once login has finished or 10 s have passed. Trading
+        /// parameters are fetched before returning, while contracts and position details load in
+        /// the background.
         /// </summary>
         public ResultInfo Init()
         {
@@ -237,6 +242,16 @@ namespace Flight.TradeCore.Ctp
             if (string.IsNullOrWhiteSpace(AdapterCfg.BrokerAccount) || string.IsNullOrWhiteSpace(AdapterCfg.Password))
             {
                 return new ResultInfo(-1, "交易账户或密码为空");
+            }
+            if (trader != null && probeTrader)
+            {
+                // A trader created by Connect() has only the connect events wired, so it is
+                // replaced by a fully wired one.
+                trader.FrontConnected -= Trader_FrontConnected;
+                trader.FrontDisconnected -= Trader_FrontDisconnected;
+                trader.Dispose();
+                trader = null;
+                probeTrader = false;
             }
             if (trader == null)
             {
@@ -380,6 +395,7 @@ namespace Flight.TradeCore.Ctp
                 trader.FrontConnected += Trader_FrontConnected;
                 trader.FrontDisconnected += Trader_FrontDisconnected;
                 trader.RegisterFront(AdapterCfg.Address);
+                probeTrader = true;
             }
             onlyConnect = true;
             trader.Init();
@@ -1263,7 +1279,7 @@ namespace Flight.TradeCore.Ctp
             List<PositionDetail> result = new List<PositionDetail>();
             IOrderedEnumerable<InvestorPositionCombineDetailResponseData> combines = datas.FindAll(r => r.TotalAmt > 0 && ArbitrageHelper.IsCombineSymbol(r.CombInstrumentID) && ContractDict.Keys.Contains(r.CombInstrumentID)).OrderBy(r => r.LegID);
             // Only detail rows that still hold volume can back a combination leg.
-            List<InvestorPositionDetailResponseData> poses = _investorPositionDetailsTimeFirst.FindAll(r => r.Volume > 0);
+            List<InvestorPositionDetailResponseData> poses = _investorPositionDetailsTimeFirst?.FindAll(r => r.Volume > 0) ?? new List<InvestorPositionDetailResponseData>();
             foreach (InvestorPositionCombineDetailResponseData combine in combines)
             {
                 // A leg is matched to its detail row by direction, instrument and TradeID. Legs
@@ -1768,7 +1784,7 @@ namespace Flight.TradeCore.Ctp
             {
                 return new ResultInfo<List<ContractInfo>>(-1, "参数为空", null);
             }
-            if (ContractDict.Count > 0 && arg.Exchange == Exchange.NONE)
+            if (ContractDict.Count > 0 && arg.Exchange == Exchange.NONE && string.IsNullOrWhiteSpace(arg.Symbol))
             {
                 if (arg.ProductClass == Flight.Base.ProductClass.All)
                 {
@@ -3954,7 +3970,7 @@ namespace Flight.TradeCore.Ctp
             var result = WaitForReqQry(ReqExecOrder);
             if (result.ErrorNo == 0 && result.Data != null)
             {
-                lock (execOrders)
+                lock (objExecOrder)
                 {
                     foreach (var item in result.Data)
                     {

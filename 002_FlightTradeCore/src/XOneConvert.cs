@@ -353,9 +353,9 @@ namespace Flight.TradeCore
         }
 
         /// <summary>
-        /// 'n' with submit '3' gives Accepted. 'c' gives Cancelled with submit '3' and Rejected
-        /// otherwise. '0' gives OK, and 'a' with submit '0' gives Sended. Any other pairing,
-        /// including 'n' or 'a' with another submit, stays Unknow.
+        /// 'n' with submit '3' gives Accepted, and with submit '4' Rejected. 'c' gives Cancelled
+        /// with submit '3' and Rejected otherwise. '0' gives OK, and 'a' with submit '0' gives
+        /// Sended. Any other pairing, including 'n' or 'a' with another submit, stays Unknow.
         /// </summary>
         public static ExecOrderStatus ConvertExecOrderStatus(EnumOrderSubmitStatusType submit, EnumExecResultType result)
         {
@@ -365,6 +365,10 @@ namespace Flight.TradeCore
                 if (submit == ((EnumOrderSubmitStatusType)'3'))
                 {
                     return ExecOrderStatus.Accepted;
+                }
+                if (submit == ((EnumOrderSubmitStatusType)'4'))
+                {
+                    return ExecOrderStatus.Rejected;
                 }
             }
             else

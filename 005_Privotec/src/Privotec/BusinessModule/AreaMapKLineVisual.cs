@@ -73,6 +73,11 @@ namespace Privotec.BusinessModule
                 // is always plotted directly so the line reaches the newest bar.
                 if (_curr_series_data.stickWidth >= 1 || _curr_series_data.points.Count - 1 == pointCount)
                 {
+                    if (curPoint != null)
+                    {
+                        CalculatePointToList(drawCtx, pointCount, curPoint, _curr_series_data, this.CandleParameter.plot_area);
+                        curPoint = null;
+                    }
                     CalculatePointToList(drawCtx, pointCount, item, _curr_series_data, this.CandleParameter.plot_area);
                 }
                 else
@@ -83,7 +88,7 @@ namespace Privotec.BusinessModule
                     int tempX = (int)(pointCount * _curr_series_data.stickWidth + _curr_series_data.leftDefaultMargin);
                     // When x moves on, the merged point for the previous column is emitted. Its x
                     // comes from the current count, not the first index of the column.
-                    if (oldTempX != tempX && pointCount != 0)
+                    if (oldTempX != tempX && curPoint != null)
                     {
                         CalculatePointToList(drawCtx, pointCount, curPoint, _curr_series_data, this.CandleParameter.plot_area);
                         curPoint = null;

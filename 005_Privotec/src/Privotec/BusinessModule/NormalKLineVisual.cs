@@ -86,6 +86,11 @@ namespace Privotec.BusinessModule
                 }
                 ++i;
             }
+            if (prePoint != null)
+            {
+                CalculatePointToList(i, prePoint, current_series_data, CandleParameter.plot_area);
+                prePoint = null;
+            }
             streamGeoRedLine.Clear();
             streamGeoGreenLine.Clear();
             // Wicks are either drawn as separate lines or batched into one geometry per colour,

@@ -1,8 +1,7 @@
 namespace Privotec.BusinessModule.Recovery
 {
     /// <summary>
-    /// The file name is used relative to the working directory when reading and under the
-    /// application's base directory when writing.
+    /// The file name is used under the application's base directory, for reading and writing.
     /// </summary>
     public static class Contract
     {

@@ -6,11 +6,12 @@ namespace Jalsavan.Sdk;
 public class FutureQsNameToIdClass
 {
     /// <summary>
-    /// Loaded once from the first account's file and then shared by every user; later accounts
-    /// reuse this list and save it under their own folder.
+    /// Loaded from the account's file and reused while the same account calls; another account
+    /// reloads it from its own file.
     /// </summary>
     private static FutureQsNameToIdClass _instance;
     private static NoticeInfo noticeInfo;
+    private static string noticeInfoUser;
 
     public static FutureQsNameToIdClass Getinstance()
     {
@@ -161,8 +162,9 @@ public class FutureQsNameToIdClass
     private static HashSet<string> GetDealedNoticeID(string userAccount)
     {
         HashSet<string> noticeIdHa = new();
-        if (noticeInfo == null)
+        if (noticeInfo == null || noticeInfoUser != userAccount)
         {
+            noticeInfoUser = userAccount;
             noticeInfo = XmlHelper.XmlDeserialize<NoticeInfo>(
                 Path.Combine(ApplicationHelper.BaseDirectory, @"users\" + userAccount + @"\NotifCenter"),
                 "BrokerTradeNotice");

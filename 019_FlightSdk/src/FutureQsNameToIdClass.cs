@@ -20,6 +20,7 @@ namespace Flight.Sdk
     {
         private static FutureQsNameToIdClass _instance = null;
         private static NoticeInfo noticeInfo;
+        private static string noticeInfoUser;
         private Dictionary<string, string> _qsNametoIdDic = new Dictionary<string, string>();//key:qsname,value:qsid
 
         public static FutureQsNameToIdClass Getinstance()
@@ -152,10 +153,11 @@ namespace Flight.Sdk
         private static HashSet<string> GetDealedNoticeID(string userAccount)
         {
             HashSet<string> DealedNoticeIDSet = new HashSet<string>();
-            // The file is read only while noticeInfo is null, so later calls use the in-memory
-            // copy.
-            if (noticeInfo == null)
+            // The file is read while noticeInfo is null or another user calls, so later calls of
+            // the same user use the in-memory copy.
+            if (noticeInfo == null || noticeInfoUser != userAccount)
             {
+                noticeInfoUser = userAccount;
                 noticeInfo = XmlHelper.XmlDeserialize<NoticeInfo>(System.IO.Path.Combine(ApplicationHelper.BaseDirectory, @"users\" + userAccount + @"\NotifCenter"), "BrokerTradeNotice");
                 if (noticeInfo == null)
                 {

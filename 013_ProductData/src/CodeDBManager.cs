@@ -473,9 +473,8 @@ namespace Product.Data
             if (File.Exists(path))
             {
                 var res = File.ReadAllText(path);
-                // This passes the stored value to FromUnixTimeMilliseconds, so the value is
-                // treated as milliseconds despite the parameter name. A non-numeric file throws
-                // here.
+                // The stored value is read as Unix seconds, as the parameter name says. A
+                // non-numeric file throws here.
                 updateTime = ConvertTimestampToDateTime(Convert.ToInt64(res));
             }
             return updateTime;
@@ -652,7 +651,7 @@ namespace Product.Data
 
         private DateTime ConvertTimestampToDateTime(long timestampInSeconds)
         {
-            return DateTimeOffset.FromUnixTimeMilliseconds(timestampInSeconds).UtcDateTime;
+            return DateTimeOffset.FromUnixTimeSeconds(timestampInSeconds).UtcDateTime;
         }
 
         private List<string> ReadTxtFiles(string directoryPath)

@@ -11,7 +11,7 @@ namespace Product.Data
     public sealed class ArbitrageContractsConfigPersister : JsonRootArrayConfigPersister<ArbitrageContractsModel, ArbitrageContract>
     {
         /// <summary>
-        /// The model's array is stored under the "ContractList" root key.
+        /// The model's "ContractList" array is stored as the file's root array.
         /// </summary>
         public ArbitrageContractsConfigPersister(string filePath) : base(filePath, "ContractList")
         {
@@ -25,8 +25,8 @@ namespace Product.Data
     public sealed class TradeAccountListConfigPersister : JsonRootArrayConfigPersister<TradeAccountListModel, TradeAccount>
     {
         /// <summary>
-        /// Account lists are stored Base64-encoded under "TradeAccounts". Reading older plain files
-        /// depends on the crypto implementation.
+        /// Account lists ("TradeAccounts") are stored Base64-encoded as a root array. Reading older
+        /// plain files depends on the crypto implementation.
         /// </summary>
         public TradeAccountListConfigPersister(string filePath) : base(filePath, "TradeAccounts", new Base64ContentCrypto())
         {
@@ -42,7 +42,7 @@ namespace Product.Data
 
 
         /// <summary>
-        /// Trade groups use the same Base64 encoding as accounts, under the "TradeGroups" key.
+        /// Trade groups ("TradeGroups") use the same Base64 encoding as accounts, as a root array.
         /// </summary>
         public TradeGroupListConfigPersister(string filePath) : base(filePath, "TradeGroups", new Base64ContentCrypto())
         {
@@ -56,7 +56,7 @@ namespace Product.Data
     public sealed class WatchAssistSelfBlockConfigPersister : JsonRootArrayConfigPersister<WatchAssistSelfBlockModel, Int32>
     {
         /// <summary>
-        /// Only block ids are stored, as integers, under "BlockIds".
+        /// Only block ids ("BlockIds") are stored, as a root array of integers.
         /// </summary>
         public WatchAssistSelfBlockConfigPersister(string filePath) : base(filePath, "BlockIds")
         {

@@ -174,6 +174,11 @@ namespace Flight.BusinessModule
                         {
                             return;
                         }
+                        // A strategy that is already running keeps its current stage.
+                        if (stg.Status == SmartTradeStrategyStatusType.IsRunning && stg.Context?.CanForward == true)
+                        {
+                            return;
+                        }
                         stg.Status = SmartTradeStrategyStatusType.IsRunning;
                         // The state machine is moved to TriggerCondition first, then advanced.
                         // Reversing the two calls would advance from the old state.

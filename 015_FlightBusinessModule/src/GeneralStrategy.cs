@@ -479,7 +479,15 @@ namespace Flight.BusinessModule
 
         private void InvokeOrderChanged(OrderInfo info)
         {
-            AddOrUpdateOrderInfo(info);
+            lock (_updateOrderLock)
+            {
+                OrderInfo stored = OrderInfos.FirstOrDefault(x => x.OrderID == info.OrderID);
+                if (stored != null && !stored.IsOpen())
+                {
+                    return;
+                }
+                AddOrUpdateOrderInfo(info);
+            }
             if (info.Status == OrderStatus.AllDealed)
             {
                 // Only a push that reports Filled counts as a trade.

@@ -75,7 +75,7 @@ namespace Privotec.DrawLineTool.UI
 
             // Under 370 units of room below the point puts the arrow on the bottom edge, pointing
             // down; otherwise it goes on the top edge, pointing up.
-            if (screen_height - (point.Y - sc.Bounds.Y) < 370)
+            if (screen_height - (point.Y - sc.Bounds.Y / _colorOpacityDpiScale) < 370)
             {
                 PathFigure figure = new PathFigure();
                 figure.StartPoint = new Point(5, 5);

@@ -54,7 +54,7 @@ namespace Privotec.DrawLineTool.UI
                 offset1 = 0;
             // If less than the panel height of 300 is left below the button, the tip is drawn on
             // the bottom edge so it points down at the button.
-            if ((screenHeight - (po.Y - screen.Bounds.Y)) < 300)
+            if ((screenHeight - (po.Y - screen.Bounds.Y / _colorPopDpiScale)) < 300)
             {
                 //上箭头
                 PathFigure pathFigure = new PathFigure();

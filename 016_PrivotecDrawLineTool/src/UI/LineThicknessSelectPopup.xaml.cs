@@ -37,7 +37,7 @@ namespace Privotec.DrawLineTool.UI
             if (offset < 0) offset = 0;
             // With less than the popup's 145-unit height below the anchor, the notch goes on the
             // bottom edge and points down.
-            if (height - (p.Y - screen.Bounds.Y) < 145)
+            if (height - (p.Y - screen.Bounds.Y / _lineThicknessDpiScale) < 145)
             {
                 // Body spans (0,5) to (96,139) with radius-4 corners, inside the 97 x 145 grid.
                 PathFigure pathFigure = new System.Windows.Media.PathFigure();

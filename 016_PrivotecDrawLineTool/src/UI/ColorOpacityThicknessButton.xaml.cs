@@ -63,7 +63,7 @@ namespace Privotec.DrawLineTool.UI
                         // OpacitySlider_ValueChanged, which can set BrushOpacity once more to a
                         // whole percent. For example, 0.333 puts the slider at 34, and the opacity
                         // then becomes 0.34.
-                        _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                        _palettePop.OpacitySlider.Value = (double)Math.Ceiling((decimal)_opacity * 100);
                     }
                     boderOut.Opacity = _opacity;
                     lineOut.Opacity = _opacity;
@@ -179,7 +179,7 @@ namespace Privotec.DrawLineTool.UI
                 if (!double.IsNaN(_opacity))
                 {
                     _palettePop.BoderIn.Opacity = _opacity;
-                    _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                    _palettePop.OpacitySlider.Value = (double)Math.Ceiling((decimal)_opacity * 100);
                 }
                 // Zero means the thickness was never set, so no row is selected.
                 if (_lineThickness > 0)

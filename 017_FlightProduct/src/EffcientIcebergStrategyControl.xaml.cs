@@ -67,7 +67,7 @@ namespace Flight.Product
                 // In horizontal layout, 100 is reserved for the label beside each input. Width 300
                 // gives 39, then 23 for inputs and combo box, which ControlWidth also takes.
                 textBoxWidth = controlWidth - 100;
-                comboxWidth = textBoxWidth - 16;
+                comboxWidth = System.Math.Max(textBoxWidth - 16, 0);
                 EffcientIcebergStrategyViewModel.ControlWidth = comboxWidth;
             }
             EffcientIcebergStrategyViewModel.WarpPanelWidth = controlWidth;

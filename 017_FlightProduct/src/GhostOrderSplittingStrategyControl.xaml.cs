@@ -66,7 +66,7 @@ namespace Flight.Product
                 // In horizontal layout, 100 is reserved for the label. Width 300 gives 39, then 23
                 // for the combo box and ControlWidth.
                 textBoxWidth = controlWidth - 100;
-                comboxWidth = textBoxWidth - 16;
+                comboxWidth = System.Math.Max(textBoxWidth - 16, 0);
                 GhostOrderSplittingStrategyViewModel.ControlWidth = comboxWidth;
             }
             GhostOrderSplittingStrategyViewModel.WarpPanelWidth = controlWidth;

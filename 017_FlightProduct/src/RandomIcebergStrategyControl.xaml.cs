@@ -86,7 +86,7 @@ namespace Flight.Product
                 // Horizontal: 139 gives 39 and then 23, and the bound spin boxes also get the
                 // smaller 23.
                 controlWidth = warpPanelWidth - 100;
-                wpControlWidth = controlWidth - 16;
+                wpControlWidth = System.Math.Max(controlWidth - 16, 0);
                 RandomIcebergStrategyViewModel.ControlWidth = wpControlWidth;
             }
 

@@ -188,7 +188,7 @@ namespace Flight.Product
 			}
 			else {
 				controlWidth = warpWidth - 100;
-				textBoxWidth = controlWidth - 16;
+				textBoxWidth = System.Math.Max(controlWidth - 16, 0);
 				TWAPStrategyViewModel.ControlWidth = textBoxWidth;
 			}
 

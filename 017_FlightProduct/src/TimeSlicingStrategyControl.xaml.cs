@@ -198,7 +198,7 @@ namespace Flight.Product {
 			}
 			else {
 				controlWidth = warpWidth - 100;
-				textBoxWidth = controlWidth - 16;
+				textBoxWidth = System.Math.Max(controlWidth - 16, 0);
 				TimeSlicingStrategyViewModel.ControlWidth = textBoxWidth;
 			}
 

@@ -91,7 +91,7 @@ namespace Flight.Product
                     // Horizontal at 139: controlWidth = 39, and controlWidthEx = 23 is used for
                     // both the bound width and the explicit widths.
                     controlWidth = warpPanelWidth - 100;
-                    controlWidthEx = controlWidth - 16;
+                    controlWidthEx = System.Math.Max(controlWidth - 16, 0);
                     VWAPStrategyViewMode.ControlWidth = controlWidthEx;
                 }
 

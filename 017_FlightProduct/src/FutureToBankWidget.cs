@@ -118,9 +118,9 @@ namespace Flight.Product
         /// </summary>
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Assumes a card is selected whenever the text changes; an edit without a selection
-            // reaches current_bank as null.
-            this.BankID = account.current_bank.bankId;
+            // An edit without a selection leaves current_bank null, so the bank ID falls back to
+            // empty.
+            this.BankID = account.current_bank?.bankId ?? string.Empty;
             this.NotifyBankID?.Invoke(this.BankID);
         }
 

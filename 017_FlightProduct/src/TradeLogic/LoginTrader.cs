@@ -247,7 +247,10 @@ namespace Flight.Product.TradeLogic
             }
             // Marked only after every pre-check has passed; cleared on login failure here or later
             // in Adapter_HasInited.
-            AddLoggingAccount(account);
+            if (!_loggingBrokerAccounts.TryAdd(account, ""))
+            {
+                return new ResultInfo<TradeCaller>(ResultInfoCode.ERO_FAIL, "该账户正在登录,请勿重复登录");
+            }
 
             var rsp = await ReqLogin(_adapter, adapterCfg).ConfigureAwait(false);
             if (rsp.ErrorNo == ResultInfoCode.SUCCESS)

@@ -314,10 +314,9 @@ namespace Flight.Sdk.Condition
                     }
                     else
                     {
-                        // The first query stores retData itself rather than a copy, so that list
-                        // is shared between the caller and the cache. This line also does not
-                        // filter by product class.
-                        _validCondOrders.Add(account, retData);
+                        // The first query stores a copy of retData, so the caller's list is not
+                        // the cache. This line also does not filter by product class.
+                        _validCondOrders.Add(account, new List<CondiOrderInfo>(retData));
                     }
                 }
             }

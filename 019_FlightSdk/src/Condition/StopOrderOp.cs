@@ -226,9 +226,9 @@ namespace Flight.Sdk.Condition
                 }
                 else
                 {
-                    // On first insert the caller's list itself becomes the cache entry and may
+                    // On first insert a copy of the caller's list becomes the cache entry and may
                     // hold orders of any product class.
-                    _validStopOrders.Add(account, list);
+                    _validStopOrders.Add(account, new List<StopOrderInfo>(list));
                 }
             }
         }

@@ -240,7 +240,7 @@ namespace Flight.Sdk.Condition
         }
 
         /// <summary>
-        /// Finds the parent by child order ID but removes the entry keyed by the account. When the
+        /// Finds the parent by this account's link to the order ID and removes that link. When the
         /// last child goes, the parent is dropped from memory and the database; otherwise the
         /// shrunken map is saved.
         /// </summary>
@@ -249,7 +249,7 @@ namespace Flight.Sdk.Condition
             CondiParentOrder condiOrder;
             lock (_objLock)
             {
-                condiOrder = ParentDetailOrders.Find(x => x.ChildOrderIDs.ContainsValue(orderID));
+                condiOrder = ParentDetailOrders.Find(x => x.ChildOrderIDs.TryGetValue(account.AccountID, out var childOrderID) && childOrderID == orderID);
                 if (condiOrder == null)
                 {
                     return;

@@ -62,7 +62,7 @@ namespace Flight.Sdk.Condition
         }
 
         /// <summary>
-        /// Returns the cached list itself, not a copy, so later pushes change what the caller
+        /// Returns a copy of the cached list, so later pushes do not change what the caller
         /// holds. Returns an empty list for an unknown account.
         /// </summary>
         public static List<RepositionOrderInfo> GetValidOrderyBrokerAccount(BrokerAccount account)
@@ -73,7 +73,7 @@ namespace Flight.Sdk.Condition
                 {
                     if (kv.Key == account)
                     {
-                        return kv.Value;
+                        return new List<RepositionOrderInfo>(kv.Value);
                     }
                 }
             }
@@ -180,7 +180,7 @@ namespace Flight.Sdk.Condition
                 }
                 else
                 {
-                    _validrePositionOrders.Add(account, rpOrders);
+                    _validrePositionOrders.Add(account, new List<RepositionOrderInfo>(rpOrders));
                 }
             }
 

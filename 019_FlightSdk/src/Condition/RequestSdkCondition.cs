@@ -437,7 +437,7 @@ namespace Flight.Sdk.Condition
                         AddRsp(request_id, code, msg, result);
                         break;
                     case RspMethodType.Query_REPOSITION_ORDER:
-                        OnRepositionRspQuery(result, request_id);
+                        OnRepositionRspQuery(result, request_id, is_last);
                         break;
                     case RspMethodType.REPOSITION_ORDER_Notify:
                         OnRtnRepositionTriggered(result);
@@ -493,7 +493,7 @@ namespace Flight.Sdk.Condition
             AddRsp(requestID, errorNo, errorMsg, resp);
         }
 
-        private void OnRepositionRspQuery(string result, int request_id)
+        private void OnRepositionRspQuery(string result, int request_id, bool is_last)
         {
             if (InnerUser.IsInner())
             {
@@ -504,9 +504,11 @@ namespace Flight.Sdk.Condition
             {
                 resp.ForEach(r => { StepAdd(request_id, r); });
             }
-            // Completed on every callback, with no is_last check, so the rows of this callback are
-            // published at once.
-            ComplateStepAdd<RepositionRspInfo>(request_id, 0, "ok");
+            // Completed on the is_last callback, so the rows of every part are published together.
+            if (is_last)
+            {
+                ComplateStepAdd<RepositionRspInfo>(request_id, 0, "ok");
+            }
         }
 
         private void OnRspQuery(string result, int request_id, bool is_last, RspMethodType rspMethdoType)

@@ -97,7 +97,14 @@ namespace Privotec.WelnoLio
                 {
                     foreach (var key in headers.Keys)
                     {
-                        request.Headers.Add(key, headers[key]);
+                        switch (key.ToLowerInvariant())
+                        {
+                            case "user-agent": request.UserAgent = headers[key]; break;
+                            case "referer": request.Referer = headers[key]; break;
+                            case "accept": request.Accept = headers[key]; break;
+                            case "content-type": request.ContentType = headers[key]; break;
+                            default: request.Headers.Add(key, headers[key]); break;
+                        }
                     }
                 }
 
@@ -108,11 +115,11 @@ namespace Privotec.WelnoLio
                     CookieCollection cc = new CookieCollection();
                     foreach (var item in cookies)
                     {
-                        // An item without '=' throws IndexOutOfRange, failing the whole request; a
-                        // value containing '=' keeps only its first part.
-                        var keyPair = item.Split('=');
+                        // An item without '=' gets an empty value; a value containing '=' is kept
+                        // whole.
+                        var keyPair = item.Split(new char[] { '=' }, 2);
                         var key = keyPair[0];
-                        var value = keyPair[1];
+                        var value = keyPair.Length > 1 ? keyPair[1] : "";
                         // Drops every cookie whose name contains "Hm".
                         if (key.Contains("Hm"))
                         {
@@ -148,7 +155,12 @@ namespace Privotec.WelnoLio
                 HttpWebResponse webResponse = null;
                 try
                 {
-                    webResponse = await request.GetResponseAsync() as HttpWebResponse;
+                    var responseTask = request.GetResponseAsync();
+                    if (await Task.WhenAny(responseTask, Task.Delay(timeOut)) != responseTask)
+                    {
+                        request.Abort();
+                    }
+                    webResponse = await responseTask as HttpWebResponse;
                 }
                 catch (WebException ex)
                 {
@@ -158,6 +170,7 @@ namespace Privotec.WelnoLio
                     {
                         webResponse.Close();
                     }
+                    ex.Response?.Close();
 
                     throw ex;
                 }

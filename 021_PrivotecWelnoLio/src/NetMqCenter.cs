@@ -48,7 +48,7 @@ namespace Privotec.WelnoLio
             }
             catch (Exception ex)
             {
-                Logger.LogInfo("Netmq InitServer failed:" + ex.ToString());
+                TraceIDControl.instance.AddErrorTraceAndLog(ex, "InitServer", "Netmq InitServer failed:" + ex.ToString());
             }
             
             StartSendTask();

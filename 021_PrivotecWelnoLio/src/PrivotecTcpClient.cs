@@ -3,6 +3,7 @@ using System.Linq;
 using Privotec.Core.Protocols;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Privotec.WelnoLio
@@ -81,13 +82,22 @@ namespace Privotec.WelnoLio
 
         public void Disconnect()
         {
-            if (_tcpClient != null)
+            var client = Interlocked.Exchange(ref _tcpClient, null);
+            if (client != null)
             {
-                _tcpClient.Close();
-                _tcpClient = null;
+                client.Close();
             }
 
             Disconnected?.Invoke(this);
+        }
+
+        private void DisconnectClient(TcpClient client)
+        {
+            if (client != null && Interlocked.CompareExchange(ref _tcpClient, null, client) == client)
+            {
+                client.Close();
+                Disconnected?.Invoke(this);
+            }
         }
 
         private Task CreateReadTask()
@@ -101,10 +111,11 @@ namespace Privotec.WelnoLio
         private void StartRead()
         {
             NetworkStream networkStream = null;
+            TcpClient client = _tcpClient;
 
             try
             {
-                networkStream = _tcpClient.GetStream();
+                networkStream = client.GetStream();
                 while (true)
                 {
                     var pack = new BinaryPack();
@@ -114,7 +125,7 @@ namespace Privotec.WelnoLio
                     if (actualReadHeadSize == 0)
                     {
                         Logger.LogWarn("MessageCenter actualReadHeadSize empty");
-                        Disconnect();
+                        DisconnectClient(client);
                         break;
                     }
 
@@ -122,7 +133,7 @@ namespace Privotec.WelnoLio
                     if (targetBodySize <= 0)
                     {
                         Logger.LogWarn("MessageCenter targetBodySize empty");
-                        Disconnect();
+                        DisconnectClient(client);
                         break;
                     }
                     pack.ResizeBody(targetBodySize);
@@ -132,7 +143,7 @@ namespace Privotec.WelnoLio
                     if (actualReadBodySize <= 0)
                     {
                         Logger.LogWarn("MessageCenter actualReadBodySize empty");
-                        Disconnect();
+                        DisconnectClient(client);
                         break;
                     }
                     if (targetBodySize == Packet.HeartBeatLength)
@@ -156,7 +167,7 @@ namespace Privotec.WelnoLio
             catch (Exception exp1)
             {
                 Logger.LogError("MessageCenter Error:" + exp1.ToString());
-                Disconnect();
+                DisconnectClient(client);
             }
             finally
             {

@@ -1,5 +1,8 @@
+using System.Linq;
 using Flight.Base;
 using Flight.BusinessModule;
+using Jalsavan.Sdk;
+using Tests.Jalsavan;
 using Xunit;
 
 public class TradeHelperTests
@@ -23,5 +26,34 @@ public class TradeHelperTests
         Assert.Equal(10.10m, TradeHelper.GetNearestPrice(10.07, 0.05, OrderSide.Sell));
         Assert.Equal(3500m, TradeHelper.GetNearestPrice(3500, 1, OrderSide.Sell));
         Assert.Equal(3500.3m, TradeHelper.GetNearestPrice(3500.3, 0, OrderSide.Buy));
+    }
+}
+
+/// <summary>
+/// The close orders TradeHelper builds for a held position (CloseOrderArgs), on Shanghai with the
+/// variety on the close-yesterday-first list of the trade settings (AppService's accessor).
+/// </summary>
+[Collection(AppServiceStart.Name)]
+public class TradeHelperCloseOrderTests
+{
+    [Fact]
+    public void EveryCloseOrderOfAHedgePositionCarriesItsHedgeFlag()
+    {
+        VarietyManager.VarietyInfos["cu"] = new VarietyInfo { Market = Exchange_F.SHFE, PriceStep = 10, TradeUnit = 5, BidUnit = 1, ProductClass = ProductClass.Futures };
+        string stored = AppService.ConfigAccessor.GetProperty<TradeSettings, string>(s => s.Futures.FirstTypeList);
+        try
+        {
+            AppService.ConfigAccessor.SetProperty<TradeSettings, string>(s => s.Futures.FirstTypeList, "cu");
+            var position = new PositionInfo { Symbol = "cu2610", Exchange = Exchange_F.SHFE, PosSide = PosSide.Long, HedgeFlag = HedgeFlag.Hedge, Position = 5, TodayEnablePosition = 2 };
+
+            // 3 lots held from before go out as Close, the 4th lot as CloseToday
+            var orders = position.CloseOrderArgs(4, 68000);
+            Assert.Equal(new[] { (Offset.Close, 3, HedgeFlag.Hedge), (Offset.CloseToday, 1, HedgeFlag.Hedge) },
+                orders.Select(o => (o.Offset, o.Quantity, o.HedgeFlag)));
+        }
+        finally
+        {
+            AppService.ConfigAccessor.SetProperty<TradeSettings, string>(s => s.Futures.FirstTypeList, stored);
+        }
     }
 }

@@ -82,5 +82,48 @@ namespace Tests.DrawLine
             Assert.Null(HttpHelper.HttpGetStringAsync($"http://127.0.0.4:{Port}/x").Result);
             Assert.False(DnsTestManager.Instance.DnsMainIp.ContainsKey("127.0.0.4"));
         }
+
+        [Fact]
+        public void CookieValueWithEqualsSignsIsSentWhole()
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                context.Response.Close(Encoding.UTF8.GetBytes(context.Request.Headers["Cookie"] ?? ""), false);
+            });
+            try
+            {
+                var sent = HttpHelper.HttpGetStringAsync($"http://127.0.0.1:{Port}/drawline/metadata", cookie: "token=YWJjZA==").Result;
+                Assert.Contains("token=YWJjZA==", sent);
+            }
+            finally
+            {
+                listener.Close();
+            }
+        }
+
+        [Fact]
+        public void DeleteWithNoBodyIsSent()
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                context.Response.Close(Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath), false);
+            });
+            try
+            {
+                Assert.Equal("DELETE /drawline/lines", HttpHelper.HttpDeleteStringAsync($"http://127.0.0.1:{Port}/drawline/lines", null).Result);
+            }
+            finally
+            {
+                listener.Close();
+            }
+        }
     }
 }

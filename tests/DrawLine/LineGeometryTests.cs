@@ -54,6 +54,12 @@ namespace Tests.DrawLine
         }
 
         [Fact]
+        public void VerticalLinesDrawnInOppositeDirectionsHaveNoIntersection()
+        {
+            Assert.False(DrawlineUtil.TryGetTwoLineInteractionPoint(new Point(3, 0), new Point(3, 9), new Point(6, 9), new Point(6, 0), out _));
+        }
+
+        [Fact]
         public void PricesSnapToThePriceStepUpForABuyAndDownForASell()
         {
             Assert.Equal(10.05m, DrawlineUtil.GetNearestPrice(10.03, 0.05, true));

@@ -39,5 +39,24 @@ namespace Tests.FavoriteHeadCloud
             Assert.Equal(80, main._items[0].Width);
             Assert.Equal(5, main._items[1].real_id);
         }
+
+        /// <summary>
+        /// The first scheme as the upload writes it, widths with four decimals, reads back with
+        /// its widths.
+        /// </summary>
+        [Fact]
+        public void UploadedColumnWidthsReadBack()
+        {
+            var cloud = new FavoriteTableHeadCloud();
+            var file = new EntityFile
+            {
+                Id = ByteString.CopyFromUtf8("hq,392,0"),
+                Value = ByteString.CopyFromUtf8("7:0:80.0000|9:1:60.0000|0Main!|extend:{\"IwcData\":null}|"),
+            };
+
+            cloud.handle_download_tables(file, 0);
+
+            Assert.Equal(new[] { 80, 60 }, cloud.Get_Scheme(0)._items.Select(i => i.Width));
+        }
     }
 }

@@ -52,5 +52,7 @@ public class TradeCallerManagerTests
             Assert.True(TradeCallerManager.RemoveTradeCaller(account, UseTraderMember.All, true));
         }
         Assert.Null(TradeCallerManager.Get(account));
+        // The removed main account is main no more.
+        Assert.Null(TradeCallerManager.Main);
     }
 }

@@ -148,4 +148,39 @@ public class TradeCallerTests
         Assert.Equal("模拟交易初始化失败", result.ErrorMsg);
         caller.Dispose();
     }
+
+    /// <summary>A strategy held on a symbol, in its state.</summary>
+    private class HeldStrategy : Flight.TradeCenter.Strategy.ITradeStrategy
+    {
+        public string ID { get; set; }
+        public Flight.TradeCenter.Strategy.StrategyType StrategyType { get; set; }
+        public string Symbol { get; set; }
+        public Flight.TradeCenter.Strategy.StrategyState State { get; set; }
+        public event Action<Flight.TradeCenter.Strategy.StopStrategyMode, string> OnStrategyStoped;
+        public void Dispose() { }
+    }
+
+    /// <summary>
+    /// SendOrder's and CancelOrder's lock (StrategyManager.OrderLockedByStragety): a strategy that
+    /// runs on the symbol locks it though a stopped one on the same symbol is listed first.
+    /// </summary>
+    [Fact]
+    public void AStrategyRunningOnASymbolLocksItBesideAStoppedOne()
+    {
+        var stopped = new HeldStrategy { ID = "held-2", Symbol = "ag2612", State = Flight.TradeCenter.Strategy.StrategyState.Stoped };
+        var running = new HeldStrategy { ID = "held-1", Symbol = "ag2612", State = Flight.TradeCenter.Strategy.StrategyState.Running };
+        Flight.TradeCenter.Strategy.StrategyManager.Strategies.TryAdd(stopped.ID, stopped);
+        Flight.TradeCenter.Strategy.StrategyManager.Strategies.TryAdd(running.ID, running);
+        try
+        {
+            Assert.Same(stopped, Flight.TradeCenter.Strategy.StrategyManager.Strategies.Values.First(s => s.Symbol == "ag2612"));
+            Assert.Equal(-1, Flight.TradeCenter.Strategy.StrategyManager.OrderLockedByStragety("ag2612").ErrorNo);
+            Assert.True(Flight.TradeCenter.Strategy.StrategyManager.IsRunningByStrategy("ag2612"));
+        }
+        finally
+        {
+            Flight.TradeCenter.Strategy.StrategyManager.Strategies.TryRemove(stopped.ID, out _);
+            Flight.TradeCenter.Strategy.StrategyManager.Strategies.TryRemove(running.ID, out _);
+        }
+    }
 }

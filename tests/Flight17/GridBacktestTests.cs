@@ -108,6 +108,19 @@ namespace Flight17Tests
                 Assert.Equal((3510 - 3500) * 2 * 10, backtest.RunningInfo.ProfitInfo.CloseProfit, 6);
                 Assert.Equal(TimeSpan.FromSeconds(3), backtest.RunningInfo.RunningTime);
 
+                // A close 300 ticks above the open is past the limit-up: the run stops at the open's
+                // fill, and the lower open sent beside it (3490) does not fill on the last tick.
+                var outOfBand = new GridStrategyTest { Account = backtest.Account };
+                var stopped = new TaskCompletionSource<StopStrategyMode>();
+                outOfBand.OnStrategyClosed += (mode, message) => stopped.TrySetResult(mode);
+                config.LongPoint = 300;
+                config.MaxPosition = 4;
+                Assert.True(outOfBand.Start(config, ticks));
+                Assert.Same(stopped.Task, await Task.WhenAny(stopped.Task, Task.Delay(5000)));
+                Assert.Equal(StopStrategyMode.Other, stopped.Task.Result);
+                await Task.Delay(500);
+                Assert.Equal(1, outOfBand.RunningInfo.TradeCount);
+
                 // No history, nothing runs.
                 Assert.False(new GridStrategyTest().Start(config, new List<HistoryQuoteInfo>()));
             }

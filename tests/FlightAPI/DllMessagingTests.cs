@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Flight.API;
 using Flight.Base;
@@ -29,5 +30,14 @@ public class DllMessagingTests
             Assert.Equal("ok", replyMsg);
         }
         finally { api.OnApiControllerReceiveMsg -= module; }
+    }
+
+    [Fact]
+    public void CopyDataStructsHaveTheNativeLayout()
+    {
+        // COPYDATASTRUCT as the host reads it: ULONG_PTR dwData, DWORD cbData, PVOID lpData.
+        Assert.Equal(IntPtr.Size, (int)Marshal.OffsetOf(typeof(COPYDATASTRUCT_C), "cbData"));
+        Assert.Equal(IntPtr.Size, (int)Marshal.OffsetOf(typeof(COPYDATASTRUCT_C_SHARP), "cbData"));
+        Assert.Equal(3 * IntPtr.Size, Marshal.SizeOf(typeof(COPYDATASTRUCT_C_SHARP)));
     }
 }

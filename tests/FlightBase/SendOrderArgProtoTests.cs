@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
 using Flight.Base;
 using ProtoBuf;
 using Xunit;
@@ -22,5 +25,18 @@ public class SendOrderArgProtoTests
         Assert.Equal(("rb2405", Exchange_F.SHFE, OrderSide.Sell, 3650.5, 3), (back.Symbol, back.Exchange, back.OrderSide, back.Price, back.Quantity));
         Assert.Equal((OrderType.MKT, Offset.Close, "p1", OrderCommand.FAK), (back.OrderType, back.Offset, back.ParentOrderID, back.OrderCommand));
         Assert.Equal(arg.BrokerAccount, back.BrokerAccount);
+    }
+
+    [Fact]
+    public void PersonConfigReadsBackItsSavedAccountZero()
+    {
+        // As 006's XmlConfigPersister saves and loads users/TradePersonConfig.xml.
+        var serializer = new XmlSerializer(typeof(TradePersonConfig));
+        var xml = new StringWriter();
+        serializer.Serialize(xml, new TradePersonConfig { Accounts = new List<AccountConfig> { new AccountConfig { Id = "0", WindowSize = "800,600" } } });
+
+        var back = (TradePersonConfig)serializer.Deserialize(new StringReader(xml.ToString()));
+
+        Assert.Equal("800,600", back.Accounts.Single(a => a.Id == "0").WindowSize);
     }
 }

@@ -46,6 +46,13 @@ namespace FlightSdkTests
             Assert.Equal(3521, price);
             Assert.True(manager.GetOrderQuote("rb2610", OrderType.CPT, OrderSide.Sell, out price));
             Assert.Equal(3520, price);
+            // A match price on a fractional tick stays where it is: IF's tick 0.2, bid 4000 and
+            // ask 4000.4 give 4000.2 for a sell too.
+            Assert.True(manager.QuoterAdapter.Sub(new List<string> { "IF2612" }));
+            front.Feed(new RtnDepthMarketResponseData { InstrumentID = "IF2612", LastPrice = 4000.2, PreSettlementPrice = 4000, UpperLimitPrice = 4400, LowerLimitPrice = 3600, AskPrice1 = 4000.4, BidPrice1 = 4000 });
+            Assert.True(SpinWait.SpinUntil(() => manager.GetQuoteInfo("IF2612", out _), 5000));
+            Assert.True(manager.GetOrderQuote("IF2612", OrderType.CPT, OrderSide.Sell, out price));
+            Assert.Equal(4000.2, price, 6);
 
             // A code with no quote gives no price.
             Assert.False(manager.GetOrderQuote("zz9999", OrderType.LMT, OrderSide.Buy, out price));

@@ -38,6 +38,7 @@ namespace Tests.Jalsavan
             Assert.Equal("螺纹钢2605", rebar.Name);
             Assert.Equal("UCFS", rebar.MarketCode);
             Assert.Null(CodeDBManager.GetCodeModel("rb2610"));
+            Assert.Empty(await CodeDBManager.GetCodeModelByKeyAsync("rb2610"));
             Assert.NotNull(CodeDBManager.GetCodeModel("cu2602"));
 
             _web.Server.AddCode("rb2610|螺纹钢2610|LWG2610|1|UCFS|rb2610|20261015|rb|10|rb2610|rb|||0|rb2610");
@@ -45,6 +46,7 @@ namespace Tests.Jalsavan
             ConsoleEvents.InvokeCodeUpdatePushEvent("{\"Time\":\"" + DateTime.Now.Ticks + "\"}");
 
             Assert.Equal("螺纹钢2610", WaitFor("rb2610", true)?.Name);
+            Assert.Equal("螺纹钢2610", Assert.Single(await CodeDBManager.GetCodeModelByKeyAsync("rb2610")).Name);
             Assert.Null(WaitFor("cu2602", false));
         }
     }

@@ -56,6 +56,19 @@ namespace Tests.Jalsavan
         }
 
         [Fact]
+        public void RightStateIsSavedBesideTheFilesOtherSettings()
+        {
+            var path = Path.Combine(_dir, "config.xml");
+            Directory.CreateDirectory(_dir);
+            File.WriteAllText(path, "<privotec><config_flag><item name=\"other\" value=\"x\" /></config_flag></privotec>");
+
+            new RightConfigPersister(path).Save(new RightConfigModel { fuquan_state = "0,1" });
+
+            Assert.Contains("name=\"other\"", File.ReadAllText(path));
+            Assert.Equal("0,1", ((RightConfigModel)new RightConfigPersister(path).Load()).fuquan_state);
+        }
+
+        [Fact]
         public void UnreadableEncodedFileLoadsEmpty()
         {
             var path = Path.Combine(_dir, "broken");

@@ -40,6 +40,20 @@ namespace Tests.Jalsavan
         }
 
         /// <summary>
+        /// The server's prefix form of a leg divided by the product of two legs reads back with
+        /// the product bracketed.
+        /// </summary>
+        [Fact]
+        public void DivisionByAProductReadsBackBracketed()
+        {
+            var market = Markets.ShangHaiFutures.OldIdOrNewMarket;
+
+            var loaded = new DiyArbitrageParseInfo($"/,{market}:rb2605:1,*,{market}:hc2605:1,{market}:ss2605:1");
+
+            Assert.Equal(new[] { "rb2605", "/", "(", "hc2605", "*", "ss2605", ")" }, loaded.GetInfixShowList());
+        }
+
+        /// <summary>
         /// The contract view model offers both strategies: with an initiative leg (the first leg,
         /// sent with the follow settings) or all legs at once (no initiative leg).
         /// </summary>

@@ -70,5 +70,22 @@ namespace Tests.Jalsavan
                 IPCMessageDispatcher.DataAppPID = saved;
             }
         }
+
+        [Fact]
+        public async Task AsyncCallToAProcessThatIsGoneTimesOutWithTheTimeoutResult()
+        {
+            var saved = IPCMessageDispatcher.DataAppPID;
+            IPCMessageDispatcher.DataAppPID = int.MaxValue;
+            try
+            {
+                var cancel = Proxy<ICancelOrderManagerService>(200);
+                var result = await cancel.CancelAsync(new Flight.Base.OrderInfo());
+                Assert.Equal(-1, result.ErrorNo);
+            }
+            finally
+            {
+                IPCMessageDispatcher.DataAppPID = saved;
+            }
+        }
     }
 }

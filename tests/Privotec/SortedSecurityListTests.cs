@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Privotec.BusinessModule;
 using Privotec.Core;
 using Xunit;
@@ -46,6 +47,17 @@ namespace Tests.Privotec
 
             Assert.Empty(result.Securities);
             Assert.Equal(1, result.Total);
+        }
+
+        [Fact]
+        public async Task A_list_kept_in_its_own_order_gives_its_last_page_and_the_whole_count_as_total()
+        {
+            var list = Enumerable.Range(0, 10).Select(i => new Security("UCFS", "ag" + i)).ToList();
+
+            SortedSecurityReply reply = await BlockSecurityRequestManager.GetSortLocalSecurities(list, new SortArgs(8, 5, SortOrder.Ascending, QuoteFields.zero));
+
+            Assert.Equal(new[] { "ag8", "ag9" }, reply.securities.Select(s => s.Code.ToString()));
+            Assert.Equal(10, reply.total);
         }
     }
 }

@@ -47,5 +47,27 @@ namespace ProductDataTests
             service.UnRegister(caller);
             caller.Dispose();
         }
+
+        [Fact]
+        public void ARemovedMainCallerLeavesNoMainAccount() => _domain.Run(RemovedMainJob);
+
+        /// <summary>
+        /// The data process's trade-caller manager: the main account goes with its caller, and
+        /// naming an account with no caller main leaves none.
+        /// </summary>
+        private static Task RemovedMainJob()
+        {
+            var manager = AppService.GetService<ITradeCallerManagerService>();
+            var account8804 = new BrokerAccount("C1", 1, "8804");
+            Assert.Equal(0, manager.AddTradeCaller(CtpLogin.Caller(Address, account8804, "pw4")).ErrorNo);
+            manager.SetMainAccount(account8804);
+            Assert.Equal(account8804, manager.GetMainBrokerAccount());
+
+            Assert.True(manager.RemoveTradeCaller(account8804, UseTraderMember.All, true));
+            Assert.Null(manager.GetMainBrokerAccount());
+            manager.SetMainAccount(account8804);
+            Assert.Null(manager.GetMainBrokerAccount());
+            return Task.CompletedTask;
+        }
     }
 }

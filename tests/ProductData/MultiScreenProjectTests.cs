@@ -53,6 +53,9 @@ namespace ProductDataTests
             Assert.Equal("Night", renamed.Name);
             Assert.Equal("after hours", renamed.Remark);
             Assert.DoesNotContain("Trading", store.GetAllProjectNames());
+            // A name whose folder is taken leaves the project as it was.
+            store.RenameProjectModel("Night", "Talisman", "taken");
+            Assert.Equal("after hours", store.GetAllProjects().Single(p => p.ID == "2").Remark);
 
             store.DeleteProject("Night");
             Assert.Equal(new[] { "Boss" }, store.GetAllProjects().Select(p => p.Name));

@@ -86,27 +86,22 @@ namespace Tests.DrawLine
         [Fact]
         public void CookieValueWithEqualsSignsIsSentWhole()
         {
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
-            listener.Start();
-            Task.Run(() =>
-            {
-                var context = listener.GetContext();
-                context.Response.Close(Encoding.UTF8.GetBytes(context.Request.Headers["Cookie"] ?? ""), false);
-            });
-            try
-            {
-                var sent = HttpHelper.HttpGetStringAsync($"http://127.0.0.1:{Port}/drawline/metadata", cookie: "token=YWJjZA==").Result;
-                Assert.Contains("token=YWJjZA==", sent);
-            }
-            finally
-            {
-                listener.Close();
-            }
+            var sent = AnswerOnce(r => r.Headers["Cookie"] ?? "", () => HttpHelper.HttpGetStringAsync($"http://127.0.0.1:{Port}/drawline/metadata", cookie: "token=YWJjZA==").Result);
+            Assert.Contains("token=YWJjZA==", sent);
         }
 
         [Fact]
         public void DeleteWithNoBodyIsSent()
+        {
+            var sent = AnswerOnce(r => r.HttpMethod + " " + r.Url.AbsolutePath, () => HttpHelper.HttpDeleteStringAsync($"http://127.0.0.1:{Port}/drawline/lines", null).Result);
+            Assert.Equal("DELETE /drawline/lines", sent);
+        }
+
+        /// <summary>
+        /// Serves one request on the loopback port, answering with what <paramref name="answer"/>
+        /// reads off it, while <paramref name="call"/> runs.
+        /// </summary>
+        private static string AnswerOnce(Func<HttpListenerRequest, string> answer, Func<string> call)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
@@ -114,11 +109,11 @@ namespace Tests.DrawLine
             Task.Run(() =>
             {
                 var context = listener.GetContext();
-                context.Response.Close(Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath), false);
+                context.Response.Close(Encoding.UTF8.GetBytes(answer(context.Request)), false);
             });
             try
             {
-                Assert.Equal("DELETE /drawline/lines", HttpHelper.HttpDeleteStringAsync($"http://127.0.0.1:{Port}/drawline/lines", null).Result);
+                return call();
             }
             finally
             {

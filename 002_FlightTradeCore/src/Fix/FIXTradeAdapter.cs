@@ -75,8 +75,8 @@ namespace Flight.TradeCore.Fix
         private Dictionary<string, string> bankDict = new Dictionary<string, string>();
 
         /// <summary>
-        /// Guards commisionDict only. marginDict is a ConcurrentDictionary, and ContractDict has no
-        /// lock.
+        /// Guards commisionDict only. marginDict is a ConcurrentDictionary, and ContractDict is
+        /// locked on itself.
         /// </summary>
         private readonly object commisionLock = new object();
 
@@ -1346,15 +1346,18 @@ namespace Flight.TradeCore.Fix
             // Once any contract is cached, a request without an exchange returns the whole cache
             // and ignores Symbol and ProductClass. Only requests that name an exchange reach the
             // counter again.
-            if (this.ContractDict.Count > 0&&arg.Exchange == Exchange_F.NONE)
+            lock (this.ContractDict)
             {
-                return new ResultInfo<List<Flight.Base.ContractInfo>>(0, "OK", this.ContractDict.Values.ToList());
-            }
+                if (this.ContractDict.Count > 0&&arg.Exchange == Exchange_F.NONE)
+                {
+                    return new ResultInfo<List<Flight.Base.ContractInfo>>(0, "OK", this.ContractDict.Values.ToList());
+                }
 
-            if (!String.IsNullOrWhiteSpace(arg.Symbol) && this.ContractDict.ContainsKey(arg.Symbol))
-            {
-                var contractInfo = this.ContractDict[arg.Symbol];
-                return new ResultInfo<List<Flight.Base.ContractInfo>>(0, "OK", new List<Flight.Base.ContractInfo>() { contractInfo });
+                if (!String.IsNullOrWhiteSpace(arg.Symbol) && this.ContractDict.ContainsKey(arg.Symbol))
+                {
+                    var contractInfo = this.ContractDict[arg.Symbol];
+                    return new ResultInfo<List<Flight.Base.ContractInfo>>(0, "OK", new List<Flight.Base.ContractInfo>() { contractInfo });
+                }
             }
             
             return this.ReqQryInstrument(arg);
@@ -1391,11 +1394,14 @@ namespace Flight.TradeCore.Fix
                 // Existing entries are kept, so a reload never replaces a cached ContractInfo.
                 // Changed values appear only after ContractDict is cleared, which Dispose(true)
                 // does.
-                foreach (var item in item1.Data)
+                lock (this.ContractDict)
                 {
-                    if (!this.ContractDict.ContainsKey(item.Symbol))
+                    foreach (var item in item1.Data)
                     {
-                        this.ContractDict.Add(item.Symbol, item);
+                        if (!this.ContractDict.ContainsKey(item.Symbol))
+                        {
+                            this.ContractDict.Add(item.Symbol, item);
+                        }
                     }
                 }
                 return item1;

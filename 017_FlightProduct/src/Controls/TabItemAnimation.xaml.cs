@@ -94,7 +94,7 @@ namespace Flight.Product.Controls
             this.SetResourceReference(StyleProperty, typeof(TabItem));
              
             //添加标签头切换事件时的背景色变化
-            container.SelectionChanged += (sender, e) =>
+            SelectionChangedEventHandler onSelectionChanged = (sender, e) =>
             {
                 // Every tab hears every selection change, so this resets tabs that lost selection
                 // back to F1 as well as marking the new one.
@@ -110,6 +110,15 @@ namespace Flight.Product.Controls
                     this.SetBackgroundKey(BrushKeys.F4);
                 }
             };
+            container.SelectionChanged += onSelectionChanged;
+            this.Loaded += (sender, e) =>
+            {
+                container.SelectionChanged -= onSelectionChanged;
+                container.SelectionChanged += onSelectionChanged;
+                // Catches up on selection changes missed while unloaded.
+                onSelectionChanged(container, null);
+            };
+            this.Unloaded += (sender, e) => container.SelectionChanged -= onSelectionChanged;
 
             this.MouseEnter += (sender, e) =>
             {
@@ -189,7 +198,7 @@ namespace Flight.Product.Controls
             this.SetResourceReference(StyleProperty, typeof(TabItem));
 
             //添加标签头切换事件时的背景色变化
-            container.SelectionChanged += (sender, e) =>
+            SelectionChangedEventHandler onSelectionChanged = (sender, e) =>
             {
                 if (container.SelectedItem != this)
                 {
@@ -203,6 +212,15 @@ namespace Flight.Product.Controls
                     this.SetBackgroundKey(BrushKeys.F4);
                 }
             };
+            container.SelectionChanged += onSelectionChanged;
+            this.Loaded += (sender, e) =>
+            {
+                container.SelectionChanged -= onSelectionChanged;
+                container.SelectionChanged += onSelectionChanged;
+                // Catches up on selection changes missed while unloaded.
+                onSelectionChanged(container, null);
+            };
+            this.Unloaded += (sender, e) => container.SelectionChanged -= onSelectionChanged;
 
             this.MouseEnter += (sender, e) =>
             {

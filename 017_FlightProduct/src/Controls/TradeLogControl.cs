@@ -112,8 +112,8 @@ namespace Flight.Product.Controls
             {
                 _logMessage.Insert(0, model);
                 // Every message is kept in history, but only messages for selected accounts are
-                // shown. A null selection shows nothing.
-                if (_selectAccounts == null || !_selectAccounts.Contains(account))
+                // shown. A null selection shows every account.
+                if (_selectAccounts != null && !_selectAccounts.Contains(account))
                 {
                     return;
                 }
@@ -133,8 +133,8 @@ namespace Flight.Product.Controls
 
         private string GetText(TradeLogModel model)
         {
-            // The account name prefix is only added when several accounts are selected.
-            string acLog = _selectAccounts.Count>1 ?  AppService.GetService<ITradeAccountService>().GetFullAccountName(model.Account)+" " : string.Empty;
+            // The account name prefix is only added when several accounts, or all, are selected.
+            string acLog = (_selectAccounts == null || _selectAccounts.Count>1) ?  AppService.GetService<ITradeAccountService>().GetFullAccountName(model.Account)+" " : string.Empty;
             return $"{model.AddTime:HH:mm:ss}(本机时间): {acLog}{model.Message}\r\n";
         }
 
@@ -146,7 +146,7 @@ namespace Flight.Product.Controls
                 _selectAccounts = accounts;
                 // History is newest first, so it is reordered oldest first to match the appended
                 // order.
-                foreach (TradeLogModel model in _logMessage.FindAll(x => accounts.Contains(x.Account)).OrderBy(o => o.AddTime))
+                foreach (TradeLogModel model in _logMessage.FindAll(x => accounts == null || accounts.Contains(x.Account)).OrderBy(o => o.AddTime))
                 {
                     stringBuilder.Append(GetText(model));
                 }
@@ -156,22 +156,24 @@ namespace Flight.Product.Controls
 
         public void ClearLog(int number)
         {
-            // The list is cleared before the loop, so the loop finds nothing and the text always
-            // ends up empty.
-            _logMessage.Clear();
+            // The remaining messages are collected before the list is cleared, under the lock.
             StringBuilder stringBuilder = new StringBuilder();
             lock (_objLock)
             {
-                foreach (TradeLogModel model in _logMessage.FindAll(x => _selectAccounts.Contains(x.Account)).Skip(number))
+                foreach (TradeLogModel model in _logMessage.FindAll(x => _selectAccounts == null || _selectAccounts.Contains(x.Account)).Skip(number))
                 {
                     stringBuilder.Append(GetText(model));
                 }
+                _logMessage.Clear();
             }
             txtLogger.Text = stringBuilder.ToString();
         }
         public void ClearLog()
         {
-            _logMessage.Clear();
+            lock (_objLock)
+            {
+                _logMessage.Clear();
+            }
             txtLogger.Text = string.Empty;
         }
 

@@ -581,7 +581,7 @@ namespace Flight.Product.Controls
             }
 
             e.Handled = true;
-            UpdateAllCheckBoxState();
+            SetTriStateCheckBox(_allCheckBox, _pendingSelectedVarieties.Count, _varietyNames.Count);
         }
 
         /// <summary>

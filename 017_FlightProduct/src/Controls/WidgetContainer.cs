@@ -134,18 +134,18 @@ namespace Flight.Product.Controls
             return tab;
         }
         /// <summary>
-        /// Returns null when Name contains '.', and the next line then throws on tab.tb.
+        /// Dots in Name are replaced with '_', as in AddWidget, so the tab is always created.
         /// </summary>
         public TabItemAnimation AddWidget_Animation(Widget widget, string TagHeaderNameKey, string Name)
         {
-            var tab = AddObjectAnimation(widget, "", Name);
+            var tab = AddObjectAnimation(widget, "", Name.Replace('.', '_'));
             tab.tb.Text = TagHeaderNameKey;
             tab._lab.Content = TagHeaderNameKey;
             return tab;
         }
         public TabItemAnimation AddWidget_Animation(Object widget, string TagHeaderNameKey, string name)
         {
-            var tab = AddObjectAnimation(widget, "", name);
+            var tab = AddObjectAnimation(widget, "", name.Replace('.', '_'));
             tab.tb.Text = TagHeaderNameKey;
             tab._lab.Content = TagHeaderNameKey;
             return tab;

@@ -168,7 +168,7 @@ namespace Flight.Product
         {
             try
             {
-                // The price stays NaN when nothing is selected and is sent as it is.
+                // The price stays NaN when nothing is selected, and then no order is sent.
                 double price = double.NaN;
                 if (_comboBox.SelectedItem != null)
                 {
@@ -187,6 +187,12 @@ namespace Flight.Product
 
                     }
 
+                }
+
+                if (double.IsNaN(price))
+                {
+                    MessageTipWindowShow.GlobalTipShow("请选择价格类型", "GeometryGroup.Warning");
+                    return;
                 }
 
                 // Whichever price type was chosen, the order goes out as a limit order at the

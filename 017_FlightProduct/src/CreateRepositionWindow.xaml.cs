@@ -58,8 +58,8 @@ namespace Flight.Product
             tradingInstructionsBoxClose.SelectionChanged += TradingInstructionsBoxClose_SelectionChanged;
             tradingInstructionsBoxOpen.SelectionChanged += TradingInstructionsBoxOpen_SelectionChanged;
             insureCombox.SelectionChanged += InsureCombox_SelectionChanged;
-            // Instruction limits are applied after Loaded, once the combos exist and the saved
-            // selections from Init are in place.
+            // Instruction limits are applied here and again at the end of Init, because Init's
+            // saved selections may land after Loaded.
             SetInstruction(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount());
             // The overlay blocks the form when the main account does not support repositioning.
             if (AppService.GetService<IConditionSwitchService>().SupportReposition(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()))
@@ -191,6 +191,7 @@ namespace Flight.Product
             SetGISIsEnable(false);
             BindingRePositionTyeCombox();
             SetLastControlStatus();
+            SetInstruction(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount());
             // Placeholder text for the target contract search.
             securitySearch.SetWarterText("请选择移仓后合约");
             this.timeSpanPicker.TimeSpan = new TimeSpan(0, 0, 0);

@@ -624,6 +624,7 @@ namespace Flight.Product.CustomControls
                         // The placeholder is already at the drop position, so making it visible
                         // completes the insert.
                         hiddenItem.ItemVis = Visibility.Visible;
+                        hiddenItem = null;
                         this.SetModifyStatus(true);
                     }
                 }

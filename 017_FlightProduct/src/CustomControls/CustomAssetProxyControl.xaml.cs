@@ -96,7 +96,7 @@ namespace Flight.Product.CustomControls
             this.menuItems.Add(new DiyMenuItem("账户数据设置", false, this.OpenSettingWindowMouseDown));
             if (ApiController.Instance.ProductType == ProductType.Flight)
             {
-                this.menuItems.Add(new DiyMenuItem("交易设置", false, CustomHelper.DoTradeSetting(_accountControl.SelectedAccount)));
+                this.menuItems.Add(new DiyMenuItem("交易设置", false, () => CustomHelper.DoTradeSetting(_accountControl.SelectedAccount)()));
             }
 
             this.menuItems.Add(CustomHelper.CreateMultiAccountMenuItem());

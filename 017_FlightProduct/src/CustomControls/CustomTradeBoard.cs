@@ -1112,8 +1112,8 @@ namespace Flight.Product.CustomControls
         }
 
         /// <summary>
-        /// For smart trades the smart manager shows its own confirmation and its result is not
-        /// checked. Afterwards the close-today exchange rule and an existing position are checked.
+        /// For smart trades the smart manager shows its own confirmation, and a cancel there stops
+        /// the order. Afterwards the close-today exchange rule and an existing position are checked.
         /// Several accounts go to the trade-group order path, one account is checked against
         /// available volume.
         /// </summary>
@@ -1124,7 +1124,11 @@ namespace Flight.Product.CustomControls
             if (smartTradeControl != null && smartTradeControl.IsOpen)
             {
                 // 智能交易里面做
-                SmartTradeManager.ConfirmOrderAction(CurrentCode.ProductClass, smartTradeControl.TradeConfig.SmartTradeType, orderSide, CurrentCode.ToString(), offset, volume, actionName, this.GetOwnerWindow());
+                // This ConfirmOrderAction returns true when the user cancels.
+                if (SmartTradeManager.ConfirmOrderAction(CurrentCode.ProductClass, smartTradeControl.TradeConfig.SmartTradeType, orderSide, CurrentCode.ToString(), offset, volume, actionName, this.GetOwnerWindow()))
+                {
+                    return new ResultInfo(0, "下单操作被取消");
+                }
             }
             else if (!ConfirmOrderAction(orderSide, offset, price, volume, actionName, _accountControl.SelectedGroup, hedgeFlag))
             {
@@ -1132,7 +1136,7 @@ namespace Flight.Product.CustomControls
             }
 
             //查询交易所是否支持平今
-            if (offset == Offset.CloseToday && CurrentCode.Exchange != Exchange_F.INE && CurrentCode.Exchange != Exchange_F.CFFEX)
+            if (offset == Offset.CloseToday && CurrentCode.Exchange != Exchange_F.INE && CurrentCode.Exchange != Exchange_F.SHFE)
             {
                 return new ResultInfo(-1, "当前交易所合约不支持平今！");
             }

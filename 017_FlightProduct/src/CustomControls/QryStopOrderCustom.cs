@@ -324,6 +324,7 @@ namespace Flight.Product.CustomControls
             else if (!traderLogined && _qryStopOrderControl != null)
             {
                 _mainGrid.Children.Remove(_qryStopOrderControl);
+                _dockPanel.Children.Remove(_qscStopOrder);
                 _qryStopOrderControl?.Dispose();
                 _qryStopOrderControl = null;
             }
@@ -393,9 +394,9 @@ namespace Flight.Product.CustomControls
                 return;
             }
 
-            // The format is read back as exactly two comma-separated parts; XML holding a comma
-            // splits into more parts, and then nothing is restored.
-            var nodes = config.Split(',');
+            // The format is read back as two parts split at the first comma; commas inside the
+            // XML stay part of the second part.
+            var nodes = config.Split(new[] { ',' }, 2);
             if (nodes.Length == 2)
             {
                 // If another widget already owns this key, for example a copied widget, a fresh

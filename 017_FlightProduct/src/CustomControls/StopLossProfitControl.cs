@@ -420,9 +420,9 @@ namespace Flight.Product.CustomControls
                 return;
             }
             var varietyInfo = VarietyManager.VarietyInfos[varietyCode];
-            // The trailing distance is truncated to whole ticks, not rounded. Example: 0.5 with
-            // step 0.2 gives 2 ticks.
-            var trackPoint = (int)(trackPrice / varietyInfo.PriceStep);
+            // The trailing distance is rounded to whole ticks. Example: 0.6 with step 0.2 gives
+            // 3 ticks.
+            var trackPoint = (int)Math.Round(trackPrice / varietyInfo.PriceStep);
             UpdateStopLossInput(trackPoint);
         }
 
@@ -641,7 +641,7 @@ namespace Flight.Product.CustomControls
             var margin = await GetMargin();
             // Margin goes through Divide, then FormatPercent("0.00"), and the "%" is stripped.
             // Example: expected 10 and margin 2000 give 0.005, shown as "0.50".
-            var expectedRate = expected.Divide(margin).FormatPercent("0.00").Replace("%", "");
+            var expectedRate = (expected * Volume).Divide(margin).FormatPercent("0.00").Replace("%", "");
             var decimalNum = varietyInfo.PriceStep.GetDecimalNumber();
             // The flag is raised only around the text writes below, so the ValueChanged events
             // those writes fire reach the other handlers while it is set and they return at once.
@@ -700,7 +700,7 @@ namespace Flight.Product.CustomControls
             var price = OpenOrderSide == OrderSide.Buy ? OpenPrice + priceDiff : OpenPrice - priceDiff;
             var expected = priceDiff * VarietyManager.GetTradeCoefficient(CurrentCode);
             var margin = await GetMargin();
-            var expectedRate = expected.Divide(margin).FormatPercent("0.00").Replace("%", "");
+            var expectedRate = (expected * Volume).Divide(margin).FormatPercent("0.00").Replace("%", "");
             var decimalNum = varietyInfo.PriceStep.GetDecimalNumber();
             _isInChanging = true;
             if (!exceptElements.Contains(NumberStopProfitPoint))
@@ -820,7 +820,7 @@ namespace Flight.Product.CustomControls
                     var margin = await GetMargin();
                     // The value is a percent of margin, so it is divided by 100 first. Example:
                     // 0.5 ÷ 100 × 2000 ÷ 10 ÷ 0.2 gives 5 ticks.
-                    transferredPoint = (long)Math.Round(value / 100 * margin / VarietyManager.GetTradeCoefficient(CurrentCode) / varietyInfo.PriceStep);
+                    transferredPoint = (long)Math.Round(value / 100 * margin.Divide(Volume) / VarietyManager.GetTradeCoefficient(CurrentCode) / varietyInfo.PriceStep);
                     break;
                 default:
                     break;

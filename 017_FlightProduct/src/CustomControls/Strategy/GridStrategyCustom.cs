@@ -102,6 +102,7 @@ namespace Flight.Product.CustomControls.Strategy
         private async Task SetCurrentCodeAsync(Security security)
         {
             var code = await UpdateUnSupportCover(security);
+            if (security != _security) return;
             _currentCode = code;
             // The code is kept in _currentCode even while no page exists.
             if (_strategyPage != null) _strategyPage.Code = code;

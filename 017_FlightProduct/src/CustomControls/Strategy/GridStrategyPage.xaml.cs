@@ -318,7 +318,7 @@ namespace Flight.Product.CustomControls.Strategy
         {
             // _quoteSubID is zero until the first subscription, so nothing is unsubscribed before
             // that.
-            if (_quoteSubID == 0 || _code.IsBad)
+            if (_quoteSubID == 0 || code == null || code.IsBad)
                 return;
 
             QuoteManager.Instance.QuoteRequestUnSub(_quoteSubID);
@@ -397,6 +397,7 @@ namespace Flight.Product.CustomControls.Strategy
                 return;
             }
 
+            _countDownWindow = null;
             _strategy = new GridStrategy(account, config);
             _strategy.OnProfitChanged += Strategy_OnProfitChanged;
             _strategy.OnStrategyStoped += Strategy_OnStrategyStoped;
@@ -452,7 +453,7 @@ namespace Flight.Product.CustomControls.Strategy
                 return null;
             }
 
-            if (maxPosition < 2 * volume || maxPosition % volume != 0)
+            if (volume <= 0 || maxPosition < 2 * volume || maxPosition % volume != 0)
             {
                 txtMaxPosition.IsWarning = true;
                 txtMaxPosition.WarningText = "最大持仓手数=N*每笔交易手数，N≥2";
@@ -1203,10 +1204,12 @@ namespace Flight.Product.CustomControls.Strategy
 
         private async Task ValidTimeSpan()
         {
+            var pickedStart = timePickerStart.TimeSpan;
+            var pickedEnd = timePickerEnd.TimeSpan;
             var openTime = await TradeTimeServer.GetOpenTime(Code).ConfigureAwait(false);
             var closeTime = await TradeTimeServer.GetCloseTime(Code).ConfigureAwait(false);
-            var startTime = await TradeDate.GetNatureDate(DateTime.Parse(timePickerStart.TimeSpan.ToString()));
-            var endTime = await TradeDate.GetNatureDate(DateTime.Parse(timePickerEnd.TimeSpan.ToString()));
+            var startTime = await TradeDate.GetNatureDate(DateTime.Parse(pickedStart.ToString()));
+            var endTime = await TradeDate.GetNatureDate(DateTime.Parse(pickedEnd.ToString()));
 
             this.Dispatcher.InvokeAsync(() =>
             {
@@ -1309,6 +1312,7 @@ namespace Flight.Product.CustomControls.Strategy
             Dispatcher.InvokeAsync(() =>
             {
                 RefreshUI(StrategyState.Stop);
+                btnStart.Visibility = Visibility.Collapsed;
 
                 string content = _code + "网格策略已结束";
                 string title = mode.GetDescription();
@@ -1368,7 +1372,7 @@ namespace Flight.Product.CustomControls.Strategy
         private void GridStrategyPage_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             // Only width changes can switch layouts, so height-only changes are ignored.
-            if (e.HeightChanged)
+            if (!e.WidthChanged)
                 return;
             SizeChange(e.NewSize);
         }

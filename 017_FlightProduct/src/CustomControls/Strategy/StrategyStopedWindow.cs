@@ -72,6 +72,7 @@ namespace Flight.Product.CustomControls.Strategy
                 ShowTradeInfo?.Invoke();
             });
 
+            _page.Dispose();
             this.Close();
         }
 

@@ -258,7 +258,7 @@ namespace Flight.Product
 				Title = title,
 				Time = Privotec.Util.DateTimeService.ServerTime.ToString("HH:mm:ss"),
 				Detail = detail,
-				LogVisibility = _currentSelectedContract == null || strategy.Contract == _currentSelectedContract ? Visibility.Visible : Visibility.Collapsed
+				LogVisibility = strategy.BrokerAccount == SelectedAccount && (_currentSelectedContract == null || strategy.Contract == _currentSelectedContract) ? Visibility.Visible : Visibility.Collapsed
 			};
 			return vm;
 		}

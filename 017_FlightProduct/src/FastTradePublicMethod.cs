@@ -138,7 +138,7 @@ namespace Flight.Product
             //获取卖持仓，以及卖持仓中可用数量
             var sellAvailCloseVol = (sellPos == null ? 0 : sellPos.Position);
             //得到剩余持仓
-            var crossPos = sellAvailCloseVol - buyAvailCloseVol;
+            var crossPos = buyAvailCloseVol - sellAvailCloseVol;
             // Stock options read the lock order type from their own settings, while other products
             // read it per product class.
             OrderType tradeType = OrderType.LMT;
@@ -170,17 +170,16 @@ namespace Flight.Product
             }
             else if (crossPos < 0)
             {
-                // A negative net means more long than short, so a buy open of the same size evens
-                // both sides. Example: long 7, short 4 gives a buy open of 3.
+                // A negative net means more short than long, so a buy open of the same size evens
+                // both sides. Example: short 7, long 4 gives a buy open of 3.
                 if (tradeType == OrderType.OVER)
                 {
                     price = TradeHelper.GetOverPrice(code, PosSide.Buy);
                 }
                 else
                 {
-                    // The return value of the quote lookup is ignored, so the order goes out with
-                    // whatever price it sets.
-                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, tradeType, OrderSide.Buy, out price);
+                    // If no quote can be found the lock is dropped with no tip.
+                    if (!QuoteManager.Instance.GetOrderQuote(code.InstrumentId, tradeType, OrderSide.Buy, out price)) return;
                 }
                 lockPosition.Offset = Offset.Open;
                 lockPosition.Quantity = -crossPos;//如果余仓是负数，则下面买开仓
@@ -190,7 +189,7 @@ namespace Flight.Product
             }
             else
             {
-                // A positive net means more short than long, so a sell open of the same size evens
+                // A positive net means more long than short, so a sell open of the same size evens
                 // both sides.
                 if (tradeType == OrderType.OVER)
                 {
@@ -198,7 +197,7 @@ namespace Flight.Product
                 }
                 else
                 {
-                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, tradeType, OrderSide.Sell, out price);
+                    if (!QuoteManager.Instance.GetOrderQuote(code.InstrumentId, tradeType, OrderSide.Sell, out price)) return;
                 }
                 lockPosition.Offset = Offset.Open;
                 lockPosition.Quantity = crossPos;//如果余仓是正数，则下面卖开仓

@@ -544,15 +544,18 @@ namespace Flight.Product
             {
                 return;
             }
-            GenericSubscribePushData data = new GenericSubscribePushData((dataResponse as DataResponseV2), _subscribeFields);
-            var datalist = data.FindDataBySecurity(_security);
-            if (datalist == null)
+            // Updates are sent to the dispatcher because cells are bound to the UI, and the field
+            // list is read there too because the UI thread rebuilds the item collections.
+            this.Dispatcher.InvokeAsync(() =>
             {
-                return;
-            }
-
-            // Updates are sent to the dispatcher because cells are bound to the UI.
-            this.Dispatcher.InvokeAsync(() => UpdateTradeQuotation(datalist, true));
+                GenericSubscribePushData data = new GenericSubscribePushData((dataResponse as DataResponseV2), _subscribeFields);
+                var datalist = data.FindDataBySecurity(_security);
+                if (datalist == null)
+                {
+                    return;
+                }
+                UpdateTradeQuotation(datalist, true);
+            });
         }
 
         private void UpdateItem(Dictionary<Privotec.Core.Field, object> datalist, bool isPush, FutureDashItem item)

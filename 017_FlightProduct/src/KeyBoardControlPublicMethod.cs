@@ -50,11 +50,11 @@ namespace Flight.Product
                     return hand <= 0 ? "1" : hand.ToString();
                 }
 
-                // With no PositionInfo passed in, the account's positions are filtered by the main
-                // code's instrument id, not by code_F. The all-position default applies only when
+                // With no PositionInfo passed in, the account's positions are filtered by
+                // code_F's instrument id. The all-position default applies only when
                 // exactly one row matches; with none, or with both a long and a short row, it
                 // falls through to the configured default volume.
-                var positionInfoList=((IEnumerable<PositionInfo>)AppService.TradeDataCenter.GetPositionInfos(account)).Where(x=>x.Symbol.Equals(UserManager.Current.MainCode.InstrumentId))?.ToList();
+                var positionInfoList=((IEnumerable<PositionInfo>)AppService.TradeDataCenter.GetPositionInfos(account)).Where(x=>x.Symbol.Equals(code_F.InstrumentId))?.ToList();
                 if (positionInfoList!=null&&positionInfoList.Count==1)
                 {
                     // Position minus Frozen is the lots that can still be closed; zero or negative

@@ -199,7 +199,7 @@ namespace Flight.Product
 
             Dispatcher.InvokeAsync(() =>
             {
-                KeyBoardControlPublicMethod.RefreshPositionProfit(tbProfitAndLoss, positionInfos);
+                KeyBoardControlPublicMethod.RefreshPositionProfit(tbProfitAndLoss, sss);
             });
 
         }

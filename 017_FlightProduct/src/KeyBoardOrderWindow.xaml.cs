@@ -663,8 +663,9 @@ namespace Flight.Product
             {
                 //更新数据
                 _quote = quoteInfo;
-                bool isLastPricechange = _lastPrice != quoteInfo.LastPrice.ToDecimal();
-                _lastPrice = quoteInfo.LastPrice.ToDecimal();
+                decimal newLastPrice = double.IsNaN(quoteInfo.LastPrice) ? quoteInfo.AskPrice1.ToDecimal() : quoteInfo.LastPrice.ToDecimal();
+                bool isLastPricechange = _lastPrice != newLastPrice;
+                _lastPrice = newLastPrice;
                 // In follow-last-price mode, any change in the last price recenters and rebuilds
                 // the ladder. In the other mode, the rows are updated in place below.
                 if (KeyBoardTradeManager.KeyBoardOrderKeys.IsSetNewPriceCenter & isLastPricechange)

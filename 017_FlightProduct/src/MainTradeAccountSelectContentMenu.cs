@@ -150,6 +150,10 @@ namespace Flight.Product
         {
             CbasCenter.SendCbas(12290, FKeyInput.SecondMouseLeft, FMouseInput.PressKey, new string[] { "期货交易", _mainTradeOriSourceType.GetEnumDescription(), "删除账号" });
             BrokerAccount brokerAccount = new BrokerAccount { AccountID = settingAccount.Account, CompanyID = settingAccount.CompanyID, CounterID = settingAccount.CounterID };
+            if (TradeHelper.IsXJYXone(settingAccount.CompanyID, settingAccount.CounterID))
+            {
+                brokerAccount.AccountID = brokerAccount.AccountID.PadLeft(12, '0');
+            }
             foreach (var info in AppService.GetService<IGridStrategyManageService>().GetStrategyInfos())
             {
                 if (info != null && info.BrokerAccount == brokerAccount)
@@ -224,7 +228,7 @@ namespace Flight.Product
                 //当前是租赁者的话，可以直接切换
                 if (AppService.GetService<ITradeCallerManagerService>().ExistTradeCallers(brokerAccount, UseTraderMember.Aggregation))
                 {
-                    var result = await AppService.GetService<ITradeLoginService>().BeginLoginWithRetry(brokerAccount, UseTraderMember.Future, true, false);
+                    var result = await AppService.GetService<ITradeLoginService>().BeginLoginWithRetry(brokerAccount, ContolTradeType == ContolTradeType.StockOption ? UseTraderMember.StockOption : UseTraderMember.Future, true, false);
                     if (result.IsError)
                     {
                         MessageTipWindowShow.GlobalTipShow(result.ErrorMsg, TipIconKeys.Fail, null, 3);

@@ -225,14 +225,15 @@ namespace Flight.Product
         {
             // An instance takes the new account only if its type fits: Both takes any account,
             // StockOption takes only stock-option accounts, and Future takes every other account.
-            // The button is touched directly, so a handler on an instance that is not loaded yet
-            // throws.
+            // The button is updated only once it exists; an instance that is not loaded yet reads
+            // the account again in InitControl.
             if (this.ContolTradeType == ContolTradeType.Both
                 || (CompanyCollection.IsStockOptionAccount(brokerAccount) && ContolTradeType == ContolTradeType.StockOption)
                 || (!CompanyCollection.IsStockOptionAccount(brokerAccount) && ContolTradeType == ContolTradeType.Future))
             {
                 this.SelectedAccount = brokerAccount;
-                _btnAccount.Content = _btnAccount.ToolTip = AppService.GetService<ITradeAccountService>().GetAccountName(this.SelectedAccount);
+                if (_btnAccount != null)
+                    _btnAccount.Content = _btnAccount.ToolTip = AppService.GetService<ITradeAccountService>().GetAccountName(this.SelectedAccount);
             }
         }
 
@@ -334,9 +335,9 @@ namespace Flight.Product
         public void Dispose()
         {
             ChangeAccount -= MainTradeAccountSelectControl_ChangeAccount;
-            // _accountMenu exists only after Loaded, so disposing a control that was never loaded
-            // throws here.
-            this._accountMenu.Dispose();
+            // _accountMenu exists only after Loaded, so a control that was never loaded has no
+            // menu to dispose.
+            this._accountMenu?.Dispose();
         }
     }
 }

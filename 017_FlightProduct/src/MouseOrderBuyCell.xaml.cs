@@ -152,6 +152,7 @@ namespace Flight.Product
             if (d is MouseOrderBuyCell cell)
             {
                 cell.SetBuyOrSellBackColor();
+                cell.SetIsShow();
             }
         }
 
@@ -236,7 +237,7 @@ namespace Flight.Product
         public void SetBuyOrSellBackColor()
         {
             // Changing IsBuyRightNow to true hides the number here. Changing it back to false does
-            // not make the number visible again; that only happens on the next SetIsShow call.
+            // not make the number visible again here; the property callback then calls SetIsShow.
             if (IsBuyRightNow)
             {
                 _tbNumber.Visibility = Visibility.Hidden;

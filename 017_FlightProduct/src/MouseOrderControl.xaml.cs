@@ -580,6 +580,8 @@ namespace Flight.Product
             AppService.ConfigAccessor.Unsubscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnDefaultLotsChanged);
 
             AppService.TradeDataCenter.OnAssetInfoChanged -= AssestCenterOnAssetInfoChanged;
+            AppService.GetService<ITradeDataCenterService>().OnAssetInfoChanged -= AssestCenterOnAssetInfoChanged;
+            AppService.ConfigAccessor.Unsubscribe<StockOptionConfig, StockOptionDefalutLotsSettingConfig>(s => s.StockOptionDefaultLotsSettingConfig, OnDefaultLotsChanged);
             // The grid's data feed is started and stopped together with these subscriptions.
             mouseDataGrid.StopDataFeed();
             if (!_isDiy)
@@ -628,7 +630,9 @@ namespace Flight.Product
 
             AppService.ConfigAccessor.Subscribe<TradeSettings, List<VarietyPointRecord>>(s => s.Common.DefaultLotsPointSet, OnDefaultLotsChanged);
             //股指的手数切换
+            AppService.GetService<ITradeDataCenterService>().OnAssetInfoChanged -= AssestCenterOnAssetInfoChanged;
             AppService.GetService<ITradeDataCenterService>().OnAssetInfoChanged += AssestCenterOnAssetInfoChanged;
+            AppService.ConfigAccessor.Unsubscribe<StockOptionConfig, StockOptionDefalutLotsSettingConfig>(s => s.StockOptionDefaultLotsSettingConfig, OnDefaultLotsChanged);
             AppService.ConfigAccessor.Subscribe<StockOptionConfig, StockOptionDefalutLotsSettingConfig>(s => s.StockOptionDefaultLotsSettingConfig, OnDefaultLotsChanged);
 
             mouseDataGrid.StartDataFeed();
@@ -1422,7 +1426,7 @@ namespace Flight.Product
             var code = new Code_F(mainCodeArgs.Symbol);
             if (_code != code)
             {
-                if (_code.IsStockOption() || _code.IsStockOptionSubject())
+                if (code.IsStockOption() || code.IsStockOptionSubject())
                 {
                     return;
                 }

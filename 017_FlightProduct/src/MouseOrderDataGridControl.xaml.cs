@@ -203,13 +203,13 @@ namespace Flight.Product
             {
                 lock (lockhelper)
                 {
-                    // Like the other row updates, this assumes MouseOrderDatas holds a row at
-                    // every index of _prices.
+                    // Like the other row updates, this stops at the shorter of _prices and
+                    // MouseOrderDatas.
                     if (dghLastDeal.Visibility != Visibility.Visible)
                     {
                         return;
                     }
-                    for (int i = 0; i < _prices.Count; i++)
+                    for (int i = 0; i < _prices.Count && i < _mouseOrderViewModel.MouseOrderDatas.Count; i++)
                     {
 
                         UpdateDealNumber(_mouseOrderViewModel.MouseOrderDatas[i], _prices[i], tradeHistoryRowData);
@@ -238,7 +238,7 @@ namespace Flight.Product
                     // The maximum is taken over every price in the feed, not only the visible
                     // rows, and the same value is given to every row.
                     var max = dic.Values.Max(o => o.MoreSideTransactionVolumeCount + o.LessSideTransactionVolumeCount);
-                    for (int i = 0; i < _prices.Count; i++)
+                    for (int i = 0; i < _prices.Count && i < _mouseOrderViewModel.MouseOrderDatas.Count; i++)
                     {
 
                         UpdateVolumnPrice(_mouseOrderViewModel.MouseOrderDatas[i], _prices[i], dic, max);
@@ -975,7 +975,7 @@ namespace Flight.Product
             lock (lockhelper)
             {
                 _prices.Clear();
-                if (price + lowerCount * _priceStep > _upperLimitPx)
+                if (price + upperCount * _priceStep >= _upperLimitPx)
                 {
                     // This branch is used near the upper limit. With upper 110, price 108 and step
                     // 1, lCount is 1, so the rows read 110, 109, 108, and so on down, with 90 as
@@ -990,7 +990,7 @@ namespace Flight.Product
 
                     _prices.Add(_lowerLimitPx);
                 }
-                else if (price - upperCount * _priceStep < _lowerLimitPx)
+                else if (price - upperCount * _priceStep <= _lowerLimitPx)
                 {
                     // This branch is used near the lower limit. With lower 90, price 92 and step
                     // 1, upCount is 1, so the bottom middle row is 91, followed by the 90
@@ -1077,7 +1077,7 @@ namespace Flight.Product
                 UpdateEntrust();
                 lock (lockhelper)
                 {
-                    for (int i = 0; i < _prices.Count; i++)
+                    for (int i = 0; i < _prices.Count && i < _mouseOrderViewModel.MouseOrderDatas.Count; i++)
                     {
 
                         UpdateHangNumber(_mouseOrderViewModel.MouseOrderDatas[i], _prices[i]);
@@ -1241,9 +1241,10 @@ namespace Flight.Product
             else
             {
                 _quote = quoteInfo;
-                bool isLastPricechange = _lastPrice != quoteInfo.LastPrice.ToDecimal();
+                var newLastPrice = double.IsNaN(quoteInfo.LastPrice) ? quoteInfo.AskPrice1.ToDecimal() : quoteInfo.LastPrice.ToDecimal();
+                bool isLastPricechange = _lastPrice != newLastPrice;
                 isSetMax = isLastPricechange;
-                _lastPrice = quoteInfo.LastPrice.ToDecimal();
+                _lastPrice = newLastPrice;
                 // The ladder recenters only when all three conditions hold. Otherwise the rows
                 // keep their prices and only their flags and depth are refreshed.
                 if (IsSetNewPriceCenter && isLastPricechange && _isPriceChange)
@@ -1263,7 +1264,7 @@ namespace Flight.Product
                     {
                         lock (lockhelper)
                         {
-                            for (int i = 0; i < _prices.Count; i++)
+                            for (int i = 0; i < _prices.Count && i < _mouseOrderViewModel.MouseOrderDatas.Count; i++)
                             {
                                 if (isLastPricechange)
                                 {

@@ -144,6 +144,7 @@ namespace Flight.Product
             };
             // The text is docked right, and as the only child it also fills the rest of the panel.
             this.AddChild(_tbLastDeal, Dock.Right);
+            SetIsShow();
         }
 
         /// <summary>

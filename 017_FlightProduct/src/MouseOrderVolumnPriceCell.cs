@@ -34,12 +34,12 @@ namespace Flight.Product
                         new PropertyMetadata(false, MouseOrderVolumnPriceCellIsShowChangedCallback));
 
         /// <summary>
-        /// Only changes visibility; bar widths are not recomputed here, so they keep whatever
-        /// values they had before the cell was shown.
+        /// Changes visibility and recomputes bar widths from the current numbers.
         /// </summary>
         public static void MouseOrderVolumnPriceCellIsShowChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ((d as MouseOrderVolumnPriceCell))?.SetIsShow();
+            ((d as MouseOrderVolumnPriceCell))?.SetRect();
         }
 
         public int MaxNumber
@@ -172,8 +172,8 @@ namespace Flight.Product
             if (!MouseOrderVolumnPriceCellIsShow) return;
 
             int allNumber = this.ShortNumber + this.LongNumber;
-            // With a zero total or zero MaxNumber, the widths stay as they were, which also avoids
-            // dividing by zero.
+            // A zero total clears both bars; with a zero MaxNumber the widths stay as they were,
+            // which also avoids dividing by zero.
             if (allNumber > 0 && this.MaxNumber > 0)
             {
                 // Example: MaxNumber 200, LongNumber 30, ShortNumber 20 gives a total of 50, so 60
@@ -181,6 +181,11 @@ namespace Flight.Product
                 var tempWith = _rectwidth * (allNumber / (double)this.MaxNumber);
                 _longRect.Width = tempWith * (this.LongNumber / (double)allNumber);
                 _shortRect.Width = tempWith * (this.ShortNumber / (double)allNumber);
+            }
+            else if (allNumber == 0)
+            {
+                _longRect.Width = 0;
+                _shortRect.Width = 0;
             }
         }
 

@@ -14,6 +14,7 @@ using Privotec.Util;
 using Jalsavan.Sdk;
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -260,9 +261,9 @@ namespace Flight.Product
             var bs = tradePersonConfig.Accounts.Where(r => r.Id == "0").FirstOrDefault();
             if (bs != null)
             {
-                bs.MouseWindowSize = this.RenderSize.ToString();
+                bs.MouseWindowSize = this.RenderSize.ToString(CultureInfo.InvariantCulture);
                 // Written as "Left,Top", e.g. "100,200", which Point.Parse reads back.
-                bs.MouseWindowPoint = this.Left.ToString() + "," + this.Top.ToString();
+                bs.MouseWindowPoint = this.Left.ToString(CultureInfo.InvariantCulture) + "," + this.Top.ToString(CultureInfo.InvariantCulture);
                 AppService.ConfigAccessor.Set<TradePersonConfig>(tradePersonConfig);
             }
             AppService.TradeDataCenter.OnAssetInfoChanged -= AssestCenter_OnAssetInfoChanged;

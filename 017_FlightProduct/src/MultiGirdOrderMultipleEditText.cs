@@ -171,9 +171,9 @@ namespace Flight.Product
             }
 
             // Checks the text as it would look after inserting the typed characters at the caret.
-            // Any selection is not removed first, so replacing a selection is checked against the
-            // longer string.
-            var data = textBox.Text.Insert(textBox.SelectionStart, e.Text);
+            // Any selection is removed first, so replacing a selection is checked against the
+            // resulting string.
+            var data = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
             if (!double.TryParse(data, out var result))
             {
                 e.Handled = true;

@@ -18,9 +18,9 @@ namespace Flight.Product
     {
         #region
         /// <summary>
-        /// The default metadata value is null for an int property.
+        /// The default metadata value is 0 for an int property.
         /// </summary>
-        public static readonly DependencyProperty OrderShareProperty = DependencyProperty.Register("OrderShare", typeof(int), typeof(MultiGirdOrderSharEditText), new PropertyMetadata(null));
+        public static readonly DependencyProperty OrderShareProperty = DependencyProperty.Register("OrderShare", typeof(int), typeof(MultiGirdOrderSharEditText), new PropertyMetadata(0));
         /// <summary>
         /// OrderShare
         /// </summary>
@@ -154,7 +154,7 @@ namespace Flight.Product
                 return;
             }
 
-            var data = textBox.Text.Insert(textBox.SelectionStart, e.Text);
+            var data = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
             if (!double.TryParse(data, out var result))
             {
                 e.Handled = true;

@@ -52,6 +52,23 @@ namespace Tests.Product017Strat
         }
 
         /// <summary>
+        /// LoginAccounts returns once its logins have finished: by then LoginComplete has given the
+        /// refused account.
+        /// </summary>
+        [Fact]
+        public async Task LoginAccountsReturnsOnceItsLoginsHaveFinished()
+        {
+            using (new WebStandIn())
+            using (var manager = new TradeLoginManager())
+            {
+                Dictionary<BrokerAccount, string> failed = null;
+                manager.LoginComplete += f => failed = f;
+                Assert.True(await manager.LoginAccounts(new List<BrokerAccount> { new BrokerAccount("C1", 1, "8801") { Password = "222222" } }, needVerification: false));
+                Assert.NotNull(failed);
+            }
+        }
+
+        /// <summary>
         /// The grid page's least profit step for rb2610 at 3500, from the account's fee rates at the
         /// CTP front: opening and closing one lot today cost 3.5 each, 0.7 price steps of 1 at 10
         /// tons a lot. (Its most lots divide the funds the data centre holds, which it requests under

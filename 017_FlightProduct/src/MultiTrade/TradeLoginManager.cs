@@ -69,7 +69,7 @@ namespace Flight.Product.MultiTrade
 
         /// <summary>
         /// Returns false if verification fails or every given account already has a trade caller.
-        /// Returns true once the logins are started, not when they finish.
+        /// Returns true once every login attempt has finished.
         /// </summary>
         public async Task<bool> LoginAccounts(List<BrokerAccount> accounts, bool addAccount = false, bool needVerification = true)
         {
@@ -126,11 +126,7 @@ namespace Flight.Product.MultiTrade
 
             int count = 0;
             IsComplete = false;
-            ParallelOptions p = new()
-            {
-                MaxDegreeOfParallelism = 3,
-            };
-            Parallel.ForEach(loginTradeAccounts, p, async (account) =>
+            Func<BrokerAccount, Task> login = async (account) =>
             {
                 LoggingIn?.Invoke(account);
                 var result = await AppService.GetService<ITradeLoginService>()!.BeginLoginWithRetry(account, UseTraderMember.Quote, addAccount);
@@ -156,7 +152,15 @@ namespace Flight.Product.MultiTrade
                     IsComplete = true;
                     LoginComplete?.Invoke(_failedLoginAccounts);
                 }
-            });
+            };
+            // At most three logins run at once; the call returns when all of them have finished.
+            using var gate = new SemaphoreSlim(3);
+            await Task.WhenAll(loginTradeAccounts.Select(async account =>
+            {
+                await gate.WaitAsync();
+                try { await login(account); }
+                finally { gate.Release(); }
+            }));
             return true;
         }
 

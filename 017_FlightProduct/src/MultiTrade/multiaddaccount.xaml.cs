@@ -194,7 +194,7 @@ namespace Flight.Product.MultiTrade
             }
         }
         /// <summary>
-        /// Saves the account with the dialog's _groupID, not the row's group choice, then removes
+        /// Saves the account with the row's chosen group, then removes
         /// the row on the dispatcher. Removing the last row closes the window. With no matching row
         /// nothing is saved, and Contains(null) is false.
         /// </summary>
@@ -209,7 +209,7 @@ namespace Flight.Product.MultiTrade
                     TradeAccount tradeAccount = new TradeAccount()
                     {
                         BrokerAccount = account,
-                        GroupID = _groupID
+                        GroupID = item.GroupID
                     };
 
                     AppService.GetService<ITradeAccountService>().AddAccount(tradeAccount);

@@ -100,12 +100,12 @@ namespace Flight.Product
         {
             this.MouseEnter -= this_MouseEnter;
             this.MouseLeave -= this_MouseLeave;
-            // The tooltip lines below read TradeGroup without a null check, so ParentGroupID must
-            // name an existing group by the time CurrentGroupID changes.
+            // The tooltip lines below show an empty group name when ParentGroupID names no
+            // existing group at the time CurrentGroupID changes.
             var TradeGroup = AppService.GetService<ITradeGroupService>().GetGroups()?.Find(x => x.GroupID == this.ParentGroupID);
-            _lbAdd.ToolTip = "添加到\"" + TradeGroup.GroupName + "\"";
-            _lbRemove.ToolTip = "移出\"" + TradeGroup.GroupName + "\"";
-            _lbChange.ToolTip = "更换到\"" + TradeGroup.GroupName + "\"";
+            _lbAdd.ToolTip = "添加到\"" + TradeGroup?.GroupName + "\"";
+            _lbRemove.ToolTip = "移出\"" + TradeGroup?.GroupName + "\"";
+            _lbChange.ToolTip = "更换到\"" + TradeGroup?.GroupName + "\"";
 
             // Both null and empty mean the account has no group; the remove handler sets
             // string.Empty.

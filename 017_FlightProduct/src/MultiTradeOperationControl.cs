@@ -398,7 +398,11 @@ namespace Flight.Product
                 BrokerAccount.ApiID = counter.ApiInfos[0].ApiID;
                 // After a successful switch the line sub-menu is rebuilt so it lists the new
                 // counter's lines.
-                GetNetWorkMenuItems(FindMenuItem(MultiTradeOperation.SwitchingGateWay));
+                var menuSwitchingGateWay = FindMenuItem(MultiTradeOperation.SwitchingGateWay);
+                if (menuSwitchingGateWay != null)
+                {
+                    GetNetWorkMenuItems(menuSwitchingGateWay);
+                }
             }
         }
 

@@ -61,6 +61,10 @@ namespace Flight.Product
             txtBottomOne.SetForegroundKey(BrushKeys.DataUnchanged);
             txtBottomTwo.SetForegroundKey(BrushKeys.DataUnchanged);
             txtBottomThree.SetForegroundKey(BrushKeys.DataUnchanged);
+            MainPanel.AddChildFLight(checkBottom);
+            MainPanel.AddChildFLight(txtBottomOne);
+            MainPanel.AddChildFLight(txtBottomTwo);
+            MainPanel.AddChildFLight(txtBottomThree);
         }
     }
 }

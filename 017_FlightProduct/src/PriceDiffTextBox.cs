@@ -60,6 +60,11 @@ namespace Flight.Product
         /// </summary>
         private Popup layoutPopup = new Popup() { AllowsTransparency = true, StaysOpen = true };
 
+        /// <summary>
+        /// Window whose handlers were added on Loaded
+        /// </summary>
+        private Window _hostWindow;
+
         public double Offset { get; set; } = 1;
 
         public Func<OrderType, OrderSide, double> GetOrderTypePrice;
@@ -171,6 +176,7 @@ namespace Flight.Product
             var window = Window.GetWindow(this);
             if (window != null)
             {
+                _hostWindow = window;
                 window.PreviewMouseDown += OnHostWindowPreviewMouseDown;
                 window.Deactivated += OnHostWindowDeactivated;
             }
@@ -178,7 +184,8 @@ namespace Flight.Product
 
         private void DoubleTextBoxSpin_UnLoaded(object sender, RoutedEventArgs e)
         {
-            var window = Window.GetWindow(this);
+            var window = _hostWindow;
+            _hostWindow = null;
             if (window != null)
             {
                 window.PreviewMouseDown -= OnHostWindowPreviewMouseDown;

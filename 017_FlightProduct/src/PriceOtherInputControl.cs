@@ -261,13 +261,17 @@ public class PriceOtherInputControl : StackPanel
         }
 
         _rdAmount.Visibility = Visibility.Visible;
-        // Amount is checked only when spread was checked and the code is OnlyAmount; otherwise the
-        // checked mode is left as it is.
+        // When spread was checked, amount is checked for an OnlyAmount code and proportion
+        // otherwise; any other checked mode is left as it is.
         if (_rdSpread != null)
         {
             if (_rdSpread.IsChecked.Value && CurrentCode.ProductClass is ProductClass.OnlyAmount)
             {
                 _rdAmount.IsChecked = true;
+            }
+            else if (_rdSpread.IsChecked.Value)
+            {
+                _rdProportion.IsChecked = true;
             }
         }
     }

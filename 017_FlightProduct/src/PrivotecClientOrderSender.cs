@@ -77,13 +77,16 @@ namespace Flight.Product
             if (!instrumentIdList.Contains(order.Symbol))
                 return;
 
-            var brokerAccount = AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount(order.BrokerAccount);
-            var restingOrders = AppService.GetService<ITradeDataCenterService>().GetOpenOrderInfos(brokerAccount);
+            var restingOrders = new List<OrderInfo>();
+            restingOrders.AddRange(AppService.GetService<ITradeDataCenterService>().GetOpenOrderInfos(
+                AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()));
+            restingOrders.AddRange(AppService.GetService<ITradeDataCenterService>().GetOpenOrderInfos(
+                AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount()));
 
             if (restingOrders != null)
             {
-                // Only the order's own broker account is reloaded, so this replaces the whole sent
-                // list with that account's open orders.
+                // Both main broker accounts are reloaded, so this replaces the whole sent list with
+                // their open orders.
                 this.restingOrdersSended = restingOrders.Where(x => instrumentIdList.Contains(x.Symbol)).ToList();
             }
             SendRestingOrderMessage();

@@ -476,8 +476,8 @@ namespace Flight.Product
         }
 
         /// <summary>
-        /// Unlike the other handlers, this one updates the view models directly without going
-        /// through the dispatcher.
+        /// Like the other handlers, this one updates the view models only through the
+        /// dispatcher.
         /// </summary>
         private void Instance_StrategyRunning(DiyArbiStrategy strategy)
         {
@@ -486,6 +486,8 @@ namespace Flight.Product
                 return;
             }
 
+            this.Dispatcher.InvokeAsync(() =>
+            {
             var vm = _arbitrageStrategyVMs.FirstOrDefault(r => r.BrokerAccount == strategy.BrokerAccount
                 && r.ID == strategy.ID && !r.IsDetail);
 
@@ -515,6 +517,7 @@ namespace Flight.Product
             }
             int filled = Flight.BusinessModule.DiyArbitrageTrade.DiyArbiTradeHelper.GetCompleteParts(tempDict, strategy.GetOrderedList());
             vm.Filled = filled;
+            });
         }
         private void _qryArbitrageDataGrid_Sorting(object sender, DataGridSortingEventArgs e)
         {

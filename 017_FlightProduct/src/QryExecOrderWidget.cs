@@ -241,9 +241,8 @@ namespace Flight.Product
             if (account != AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount())
                 return;
 
-            // A change to Fresh status does not trigger a refetch, and a refetch happens only
-            // while visible.
-            if (this.IsVisible && obj.Status != ExecOrderStatus.Fresh)
+            // Any status change triggers a refetch, but only while visible.
+            if (this.IsVisible)
             {
                 ReqExecOrder();
             }
@@ -265,6 +264,10 @@ namespace Flight.Product
                     // The DataTable is bound to the grid, so it is updated on the UI thread.
                     await Dispatcher.InvokeAsync(() => { UpdateDataTable(infos); });
                 }
+                else
+                {
+                    await Dispatcher.InvokeAsync(() => { UpdateDataTable(null); });
+                }
             }
         }
         private async Task<ResultInfo> CancelExecOrder(ExecOrderInfo info)
@@ -284,6 +287,7 @@ namespace Flight.Product
             if (infos == null || infos.Count == 0)
             {
                 _dataTable.Rows.Clear();
+                this._execOrders = new List<ExecOrderInfo>();
                 return;
             }
 

@@ -127,7 +127,7 @@ namespace Flight.Product
             // order with the same parent is cancelled, and the group order itself is not sent.
             if (!string.IsNullOrEmpty(order.ParentOrderID) && string.IsNullOrEmpty(order.BrokerAccount.AccountID))
             {
-                var subOrders = this._orderInfos.FindAll(x => x.ParentOrderID == order.ParentOrderID);
+                var subOrders = this._orderInfos.FindAll(x => x.ParentOrderID == order.ParentOrderID && !string.IsNullOrEmpty(x.BrokerAccount?.AccountID));
                 foreach (var subOrder in subOrders)
                 {
                     // This call is not awaited, so the sub-cancels run concurrently and the method

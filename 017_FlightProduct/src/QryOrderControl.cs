@@ -218,17 +218,22 @@ namespace Flight.Product
             if (int.TryParse(sortedColumnID, out int ID))
             {
                 DataGridColumn col = dataGrid.Columns.FirstOrDefault(x => ((x.Header as DataGridColumnHeader).Tag as ColumnConfig).ID == ID);
-                if (sortDirectionAscending)
-                    col.SortDirection = ListSortDirection.Ascending;
-                else
-                    col.SortDirection = ListSortDirection.Descending;
-                QueryStyle.SortDataTable(dataTable, col, ref sortedColumn, columnConfigs, false);
+                if (col != null)
+                {
+                    if (sortDirectionAscending)
+                        col.SortDirection = ListSortDirection.Ascending;
+                    else
+                        col.SortDirection = ListSortDirection.Descending;
+                    QueryStyle.SortDataTable(dataTable, col, ref sortedColumn, columnConfigs, false);
+                }
             }
             QueryConfigsManager.Instance.AddDataGridInDictionary(widgetConfigKey, dataGrid.Columns);
         }
 
         private async void DataGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            try
+            {
             // Double-click cancel works only under the open-orders filter. Any other filter
             // ignores the double-click.
             if (dataGrid.SelectedIndex < 0 || _filter != FilterType.IsOpen)
@@ -260,6 +265,11 @@ namespace Flight.Product
             CbasCenter.SendCbas(769, FKeyInput.DoubleMouseRightBtn, FMouseInput.HandUp, "委托列表", "双击撤单", "确认");
             await _orderOperate.OpenOrderHandle(orderInfo, OpenOrderRightType.CancelOrder, _orderInfos)
                 .ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                APMLogger.AddTradeExceptionAndLocal(ex, "QryOrderControl.DataGrid_MouseDoubleClick");
+            }
         }
 
         private void GridData_Sorting(object sender, DataGridSortingEventArgs e)
@@ -332,6 +342,7 @@ namespace Flight.Product
                     if (!TradeViewContext.Current.IsMergedMode)
                     {
                         LoadOperateButton(_productClass);
+                        ResetOperationStatus(_productClass);
                     }
                     Request("ChangeAccount");
                 }

@@ -347,18 +347,21 @@ namespace Flight.Product
             // the restore.
             if (int.TryParse(sortedColumnID, out int ID))
             {
-                // Assumes every header is a DataGridColumnHeader tagged with its ColumnConfig, and
-                // that the saved ID still exists. Otherwise this dereferences null.
+                // Assumes every header is a DataGridColumnHeader tagged with its ColumnConfig. A
+                // saved ID that no longer exists skips the restore.
                 var sortedColumn = dataGrid.Columns.FirstOrDefault(x => (((x.Header as DataGridColumnHeader).Tag as ColumnConfig).ID == ID));
-                if (sortDirectionAscending)
+                if (sortedColumn != null)
                 {
-                    sortedColumn.SortDirection = ListSortDirection.Ascending;
+                    if (sortDirectionAscending)
+                    {
+                        sortedColumn.SortDirection = ListSortDirection.Ascending;
+                    }
+                    else
+                    {
+                        sortedColumn.SortDirection = ListSortDirection.Descending;
+                    }
+                    QueryStyle.SortDataTable(dataTable, sortedColumn, ref this.sortedColumn, columnConfigs);
                 }
-                else
-                {
-                    sortedColumn.SortDirection = ListSortDirection.Descending;
-                }
-                QueryStyle.SortDataTable(dataTable, sortedColumn, ref this.sortedColumn, columnConfigs);
             }
             QueryConfigsManager.Instance.AddDataGridInDictionary(widgetConfigKey, dataGrid.Columns);
         }
@@ -1479,6 +1482,12 @@ namespace Flight.Product
                 orderInfo.TriggerPx = price;
                 if (FindRow(orderInfo, out DataRow row) >= 0)
                 {
+                    // A collapsed row stands for several children, so the table is rebuilt from the cache.
+                    if (row != null && row["编号"].ToString() != orderInfo.StopID)
+                    {
+                        UpdateTable(_stopOrders);
+                        return;
+                    }
                     // The row is rebuilt with lastPx left at its default of 0, so the estimate
                     // cell is blanked until the next quote arrives.
                     BuildRow(orderInfo, row);

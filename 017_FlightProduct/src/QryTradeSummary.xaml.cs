@@ -32,6 +32,15 @@ namespace Flight.Product
          }
          return false;
       }
+
+      /// <summary>
+      /// Numeric value of a close profit cell; an empty cell stands for zero.
+      /// </summary>
+      private static double ProfitValue(string profit)
+      {
+         double value;
+         return double.TryParse(profit, out value) ? value : 0;
+      }
       public void UpdateTradeSummaryData(List<TransactionInfo> tradeInfos)
       {
          if(tradeInfos==null || tradeInfos.Count == 0)
@@ -101,7 +110,7 @@ namespace Flight.Product
             if ("Code" == dgc.SortMemberPath)
                TradeSummaryDatas = TradeSummaryDatas.OrderBy(o=>o.Code == "汇总"?1:0).ThenBy(p=>p.Code).ToList();
             if ("CloseProfit" == dgc.SortMemberPath)
-               TradeSummaryDatas = TradeSummaryDatas.OrderBy(o => o.Code == "汇总" ? 1 : 0).ThenBy(p => p.CloseProfit).ToList();
+               TradeSummaryDatas = TradeSummaryDatas.OrderBy(o => o.Code == "汇总" ? 1 : 0).ThenBy(p => ProfitValue(p.CloseProfit)).ToList();
                 dgc.Header = dgc.Header.ToString().TrimEnd('↓', '↑')  +"↑" ;
          }
          else if (direction == ListSortDirection.Descending)
@@ -109,7 +118,7 @@ namespace Flight.Product
             if ("Code" == dgc.SortMemberPath)
                TradeSummaryDatas = TradeSummaryDatas.OrderByDescending(o => o.Code == "汇总" ? 0 : 1).ThenByDescending(p => p.Code).ToList();
             if ("CloseProfit" == dgc.SortMemberPath)
-               TradeSummaryDatas = TradeSummaryDatas.OrderByDescending(o => o.Code == "汇总" ? 0 : 1).ThenByDescending(p => p.CloseProfit).ToList();
+               TradeSummaryDatas = TradeSummaryDatas.OrderByDescending(o => o.Code == "汇总" ? 0 : 1).ThenByDescending(p => ProfitValue(p.CloseProfit)).ToList();
                 dgc.Header = dgc.Header.ToString().TrimEnd('↓', '↑') + "↓";
          }
          // Reassigning ItemsSource is what shows the new order, because the list is replaced

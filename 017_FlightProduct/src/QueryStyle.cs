@@ -472,6 +472,8 @@ namespace Flight.Product
 
             // Rows are rebuilt inside BeginLoadData/EndLoadData so the grid is not notified row by
             // row while the table is refilled.
+            if (list1 == null || list1.Count == 0)
+                return;
             dataTable.BeginLoadData();
             dataTable.Rows.Clear();
             // list1 is null if Sort received an empty array; the Rows.Count guard above means at
@@ -485,11 +487,11 @@ namespace Flight.Product
                 {
                     for (int i = 0; i < list2.Count; i++)
                     {
-                        // A detail row belongs under a summary row when 合约号, 多空 and 投保 all match;
+                        // A detail row belongs under a summary row when 合约号 and 多空 match, and 投保 too where that column exists;
                         // a detail row that matches no summary row is not added back, and one that
                         // matches several is added under each.
                         if (("0" == list2[i]["是否汇总"].ToString() && row["合约号"].ToString() == list2[i]["合约号"].ToString()
-                            && row["多空"].ToString() == list2[i]["多空"].ToString() && row["投保"].ToString() == list2[i]["投保"].ToString()))
+                            && row["多空"].ToString() == list2[i]["多空"].ToString() && (!dataTable.Columns.Contains("投保") || row["投保"].ToString() == list2[i]["投保"].ToString())))
                         {
                             dataTable.Rows.Add(list2[i]);
                         }

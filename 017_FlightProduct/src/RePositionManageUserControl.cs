@@ -67,6 +67,7 @@ namespace Flight.Product
         public RepositionViewModel _strategyViewModel = new RepositionViewModel() { StrategyModelDatas = new ObservableCollection<RepositionModel>() };//策略数据
         public RepositionViewModel _fliterstrategyViewModel = new RepositionViewModel() { StrategyModelDatas = new ObservableCollection<RepositionModel>() };//查询策略数据
         private BrokerAccount _brokerAccount;
+        private int _loadVersion;
 
         /// <summary>
         /// The last user-chosen sort column and direction are kept so SortData can reapply them
@@ -171,6 +172,7 @@ namespace Flight.Product
         private async Task InitDataGrid()
         {
             _strategyViewModel.StrategyModelDatas.Clear();
+            var version = ++_loadVersion;
 
             if(_brokerAccount == null || !AppService.GetService<IConditionSwitchService>().SupportReposition(_brokerAccount))
             {
@@ -178,6 +180,10 @@ namespace Flight.Product
             }
 
             var exeRepositionResult = await AppService.GetService<IRepositionOrderOpService>().QueryRepositionOrderAsync(_brokerAccount,"","","",1);
+            if (version != _loadVersion)
+            {
+                return;
+            }
             if (exeRepositionResult.ErrorNo == TradeErrorNo.Success)
             {
                 var repositionList = exeRepositionResult.Data?.OrderByDescending(o => o.InsertTime).ToList();
@@ -193,6 +199,10 @@ namespace Flight.Product
             // Both bounds use the "yyyy-MM-dd HH:mm:ss" text format and come from server time, not
             // local time.
             var unRepositionResult = await AppService.GetService<IRepositionOrderOpService>().QueryRepositionOrderAsync(_brokerAccount, "", DateTimeService.ServerTime.AddDays(-30).ToString("yyyy-MM-dd HH:mm:ss"), DateTimeService.ServerTime.ToString("yyyy-MM-dd HH:mm:ss"), 2);
+            if (version != _loadVersion)
+            {
+                return;
+            }
             if (unRepositionResult.ErrorNo == TradeErrorNo.Success)
             {
                 var repositionList = unRepositionResult.Data?.OrderByDescending(o => o.InsertTime).ToList();
@@ -348,7 +358,7 @@ namespace Flight.Product
                     // each other.
                     foreach(var model in _strategyViewModel.StrategyModelDatas)
                     {
-                        if (selected < 0 || model == null || model.Oprate == SmartTradeStrategyStatusType.Done)
+                        if (model == null || model.Oprate == SmartTradeStrategyStatusType.Done)
                         {
                             continue;
                         }
@@ -503,7 +513,7 @@ namespace Flight.Product
             {
                 column.SortDirection = ListSortDirection.Descending;
             }
-            sortDirectionAscending = column.SortDirection == ListSortDirection.Ascending;
+            sortDirectionAscending = column.SortDirection != ListSortDirection.Ascending;
             if (sortedColumn != null && sortedColumn != column)
             {
                 sortedColumn.SortDirection = null;

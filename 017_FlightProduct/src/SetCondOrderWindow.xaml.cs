@@ -907,7 +907,7 @@ namespace Flight.Product
                 _chkTradeOpen.IsChecked = false;
                 return;
             }
-            var account = AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount();
+            var account = SelectedAccount ?? AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount();
             if (_accountControl != null)
             {
                 // For a trading group the box is simply enabled. The per-account restrictions are
@@ -1104,7 +1104,10 @@ namespace Flight.Product
             string symbol = CurrentSymbol;
             // Margin is fetched asynchronously for the current volume and price, so this method
             // awaits and must run on the UI thread that called it.
-            MarginInfo margin = await SelectedAccount.GetMargin(symbol, openOrderPrice, vol);
+            var marginAccount = SelectedAccount ?? _accountControl?.GetSelectedAccounts().FirstOrDefault();
+            if (marginAccount == null)
+                return;
+            MarginInfo margin = await marginAccount.GetMargin(symbol, openOrderPrice, vol);
             OrderSide orderSide = CondiOrderData.GetOrderSide(_cboDirect.SelectedItem.ToString());
             double marginPer = orderSide == OrderSide.Buy ? margin.MarginLong : margin.MarginShort;
 
@@ -2679,10 +2682,13 @@ namespace Flight.Product
                             CondiOrderInfo copyOrder = order.DeepCopy();
                             copyOrder.Volume = AppService.GetService<ITradeGroupService>().GetOrderQuantity(parentOrder.GroupID, copyOrder.Volume, childOrder.BrokerAccount);
                             copyOrder.ConditionID = childOrderID;
-                            // resultInfo holds only the last child's result. An error on an
-                            // earlier account is overwritten by a later success before the check
-                            // at the end of Submit.
-                            resultInfo = await CreateOrModify(childOrder.BrokerAccount, copyOrder, parentOrder);
+                            // resultInfo keeps the first child's error, so a later success does
+                            // not hide a failure on an earlier account at the end of Submit.
+                            var childResult = await CreateOrModify(childOrder.BrokerAccount, copyOrder, parentOrder);
+                            if (!resultInfo.IsError)
+                            {
+                                resultInfo = childResult;
+                            }
                         }
                     }
                 }

@@ -115,11 +115,14 @@ namespace Flight.Product
                 HorizontalAlignment = HorizontalAlignment.Left,
                 VerticalAlignment = VerticalAlignment.Center,
             };
+            (_imageIcon.Parent as Panel)?.Children.Remove(_imageIcon);
             spTitle.Children.Add(_imageIcon);
             spTitle.Children.Add(_tbkTitle);
             spTitle.Children.Add(icoQuestion);
             gridTitle.Children.Add(spTitle);
+            (_btnClose.Parent as Panel)?.Children.Remove(_btnClose);
             _btnClose.HorizontalAlignment = HorizontalAlignment.Right;
+            _btnClose.Click -= BtnCancel_Click;
             _btnClose.Click += BtnCancel_Click;
             gridTitle.Children.Add(_btnClose);
             var tips = "在同一个本地客户端内，所有交易设置内容对所有实盘和模\n拟交易账号均生效，不会随着交易账户的切换而改变（部分\n期货公司交易账号未支持的除外）。\n\n星河交易端本着对用户负责的态度，会持续解决产品可能\n存在的缺陷并提升用户体验。如有任何有关产品的疑问和建\n议，欢迎拨打官方000000热线或者联系在线客服向我们反馈。";

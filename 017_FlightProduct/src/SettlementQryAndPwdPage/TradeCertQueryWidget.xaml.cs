@@ -164,7 +164,7 @@ namespace Flight.Product.SettlementQryAndPwdPage
         this.Refresh();
 
         // 注销成功之后清楚本地配置证书，避免程序无法跳出登录界面！
-        if (this._certInfos.Find(x => x.CertID == certID) != null)
+        if (this._certInfos.Find(x => x.CertID == certID && x.IsCurrent) != null)
         {
           Jalsavan.Sdk.AppService.ConfigAccessor.SetProperty<TradeSettings, string>(s => s.Common.SMCert, string.Empty);
         }

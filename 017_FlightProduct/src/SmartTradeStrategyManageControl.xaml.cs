@@ -375,7 +375,7 @@ namespace Flight.Product
                     }
                     // A row that no longer passes the status/symbol filter is removed. The search
                     // is not rechecked, because a job's symbol does not change.
-                    if (!(SelectSmartTrade(smartTradeConfig)))
+                    if (_symbolSelectControl != null && !(SelectSmartTrade(smartTradeConfig)))
                     {
                         _strategyViewModel.StrategyModelDatas.Remove(args);
 

@@ -242,14 +242,22 @@ namespace Flight.Product
         private void ComboBottom_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ComboBox combobox = sender as ComboBox;
-            // SelectedItem is null when Refresh sets a value that is not in the list, which makes
-            // ToString throw here. The stored value is always the display text, e.g. "3".
+            // SelectedItem is null when Refresh sets a value that is not in the list, and then
+            // nothing is stored. The stored value is always the display text, e.g. "3".
+            if (combobox?.SelectedItem == null)
+            {
+                return;
+            }
             ConfigAccessor.SetProperty<StockOptionConfig, string> (s => s.StockOptionFollowPriceSetting.StopFollowPriceStep, combobox.SelectedItem.ToString());
         }
 
         private void ComboMiddle_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ComboBox combobox = sender as ComboBox;
+            if (combobox?.SelectedItem == null)
+            {
+                return;
+            }
             ConfigAccessor.SetProperty<StockOptionConfig, string>(s => s.StockOptionFollowPriceSetting.FollowingPrice, combobox.SelectedItem.ToString());
         }
 

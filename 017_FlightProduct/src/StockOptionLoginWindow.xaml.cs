@@ -176,9 +176,8 @@ namespace Flight.Product
             var counterId = settingAccount.CounterID.ToString();
 
             TradeAccountSelectManager.DeleteHistoryConfig(companyId, counterId, account);
-            // This removes the first history entry with the same company and counter, not
-            // necessarily the entry for the same account.
-            var historyAccount = HistoryUsers.FirstOrDefault(r => r.CompanyID == companyId && r.CounterID == settingAccount.CounterID);
+            // This removes the history entry with the same company, counter and account.
+            var historyAccount = HistoryUsers.FirstOrDefault(r => r.CompanyID == companyId && r.CounterID == settingAccount.CounterID && r.Account == account);
             if (historyAccount != null)
             {
                 HistoryUsers.Remove(historyAccount);

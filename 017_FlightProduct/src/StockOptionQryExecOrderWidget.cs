@@ -258,9 +258,8 @@ namespace Flight.Product
             {
                 return;
             }
-            // An order still waiting to execute does not trigger a requery; only changes to other
-            // statuses refresh the grid, and only while the panel is visible.
-            if (IsVisible && obj.Status != ExecOrderStatus.等待执行)
+            // Any status change refreshes the grid, but only while the panel is visible.
+            if (IsVisible)
             {
                 ReqExecOrder();
             }
@@ -277,11 +276,11 @@ namespace Flight.Product
                 LogHelper.Trade.LogError(result.ErrorMsg);
                 return;
             }
-            // An empty or missing result returns before touching the grid, so rows from the
-            // previous query stay on screen; the clearing branch in UpdateDataTable is never
-            // reached from here.
+            // An empty or missing result clears the grid, so rows from the previous query do not
+            // stay on screen.
             if (result.Data is null || result.Data.Count == 0)
             {
+                await Dispatcher.InvokeAsync(() => { UpdateDataTable(null); });
                 return;
             }
 
@@ -317,6 +316,7 @@ namespace Flight.Product
             if (infos == null || infos.Count == 0)
             {
                 _dataTable.Rows.Clear();
+                _execOrders = new List<ExecOrderInfo>();
                 return;
             }
             lock (updateLock)

@@ -195,12 +195,17 @@ namespace Flight.Product
             if (int.TryParse(sortedColumnID, out int ID))
             {
                 var column = _qryTradeControl.Columns
-                    .FirstOrDefault(x => ((x.Header as System.Windows.Controls.Primitives.DataGridColumnHeader).Tag as ColumnConfig).ID == ID);
-                if (sortDirectionAscending)
-                    column.SortDirection = ListSortDirection.Ascending;
-                else
-                    column.SortDirection = ListSortDirection.Descending;
-                QueryStyle.SortDataTable(_dtData, column, ref sortedColumn, columnConfigs);
+                    .Where(x => ((x.Header as System.Windows.Controls.Primitives.DataGridColumnHeader).Tag as ColumnConfig).ID == ID)
+                    .OrderBy(x => x.Visibility != Visibility.Visible)
+                    .FirstOrDefault();
+                if (column != null)
+                {
+                    if (sortDirectionAscending)
+                        column.SortDirection = ListSortDirection.Ascending;
+                    else
+                        column.SortDirection = ListSortDirection.Descending;
+                    QueryStyle.SortDataTable(_dtData, column, ref sortedColumn, columnConfigs);
+                }
             }
             Flight.BusinessModule.QueryConfigsManager.Instance.AddDataGridInDictionary(this.widgetConfigKey, _qryTradeControl.Columns);
         }

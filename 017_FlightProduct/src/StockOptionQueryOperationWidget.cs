@@ -168,8 +168,8 @@ namespace Flight.Product
                     new SelectModel(){ Text="明细",Tag=ShowType.Detail}});
                 qscPosition.IsAutoSize = false;
                 qscPosition.SelectChanged += QscPosition_SelectChanged;
-                // Visibility is decided only on first creation; a later change to or from 期权组合
-                // does not update an existing filter.
+                // Visibility is set here on first creation and updated on each later product-class
+                // change.
                 if (this._currentProductClass==ProductClass.Combination)
                 {
                     qscPosition.Visibility = Visibility.Hidden;
@@ -300,6 +300,11 @@ namespace Flight.Product
             {
                 tabAsset.Visibility = Visibility.Visible;
                 tabContract.Visibility = Visibility.Visible;
+            }
+
+            if (qscPosition != null)
+            {
+                qscPosition.Visibility = _currentProductClass == ProductClass.Combination ? Visibility.Hidden : Visibility.Visible;
             }
          
 

@@ -73,8 +73,9 @@ public class StockOptionTraderOperationBoardWidget : Widget, IDisposable
 
     private void StockOptionTradeCallerManager_StockOptionTraderChanged(BrokerAccount brokerAccount, bool islogin)
     {
-        // Only the main account's events matter; other accounts are ignored.
-        if (brokerAccount != AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount())
+        // Only the main account's events and those of its linked stock account matter; other accounts are ignored.
+        if (brokerAccount != AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount() &&
+            brokerAccount != AppService.GetService<IStockOptionTradeCallerManagerService>().GetStockBrokerAccount(AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount()))
         {
             return;
         }
@@ -251,6 +252,13 @@ public class StockOptionTraderOperationBoardWidget : Widget, IDisposable
             // main account, so after a login that produced none the board stays on options.
             button.IsChecked = true;
             SetProductClass(productClass);
+            if (StockOptionUserManager.Current.ProductClass != productClass)
+            {
+                e.Handled = true;
+                btnStock.IsChecked = false;
+                btnStockOption.IsChecked = true;
+                return;
+            }
 
             if (productClass == ProductClass.Stock)
             {

@@ -125,7 +125,7 @@ namespace Flight.Product
 
         private string GetButtonContent()
         {
-            // Any type other than sell, cancel included, is labelled "buy"; sell is "卖出".
+            // Any type other than sell or cancel is labelled "buy"; sell is "卖出", cancel is "撤单".
             string content = "买入";
             if (ButtonType == TradeButtonType.Buy)
             {
@@ -134,6 +134,10 @@ namespace Flight.Product
             else if (ButtonType == TradeButtonType.Sell)
             {
                 return "卖出";
+            }
+            else if (ButtonType == TradeButtonType.Cancel)
+            {
+                return "撤单";
             }
             return content;
         }

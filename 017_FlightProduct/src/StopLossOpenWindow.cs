@@ -158,6 +158,7 @@ namespace Flight.Product
         /// 期权合约合法性校验依赖行情数据, 为了保证在初始化和切换合约时，校验规则能得到正确的结果, 在最新价到断时判断是否需要更新灰字行情以及价格框数据
         /// </summary>
         private bool _isNeedRefreshPriceInputs;
+        private int _expectedVersion;
         List<UIElement> _listLossProfit = new List<UIElement>();
         Code_F _currentCode;
         /// <summary>
@@ -1389,7 +1390,7 @@ namespace Flight.Product
 
             _txtPrice.Visibility = Visibility.Visible;
             var priceNum = GetRealOpenOrderPrice();
-            _txtPrice.Text = priceNum.ToString();
+            _txtPrice.Text = double.IsNaN(priceNum) ? "--" : priceNum.ToString();
 
             Double riseValue;
             if (RiseType.ShowRiseType == RiseType.RiseFallModeType.RiseFallModeType_PreSettlement)
@@ -1503,7 +1504,7 @@ namespace Flight.Product
         private void InitPriceInputs()
         {
             StopLossOpenOperate.TryGetVarietyStopPoint(this.CurrentCode, out int lossPoint, out int profitPoint);
-            if (lossPoint > 0)
+            if (lossPoint > 0 && !double.IsNaN(GetRealOpenOrderPrice()))
             {
                 var currentPrice = GetRealOpenOrderPrice();
                 // Example: open 3500, step 1, 10 loss ticks: a long gives 3490, a short 3510.
@@ -1517,7 +1518,7 @@ namespace Flight.Product
             }
 
 
-            if (profitPoint > 0)
+            if (profitPoint > 0 && !double.IsNaN(GetRealOpenOrderPrice()))
             {
                 var currentPrice = GetRealOpenOrderPrice();
                 _txtStopProfitTriggerPrice.Text = CurrentOrderSide == OrderSide.Buy
@@ -1598,6 +1599,7 @@ namespace Flight.Product
         /// </summary>
         private async Task UpdateExpected()
         {
+            var expectedVersion = ++_expectedVersion;
             // Handlers fire during construction before Loaded; margin queries and text updates
             // wait until the window is shown.
             if (!this.IsLoaded)
@@ -1623,9 +1625,11 @@ namespace Flight.Product
 
             //获取保证金
             var code = CurrentCode.InstrumentId;
-            // Margin is asked for the whole volume, yet marginPre is later treated as per-lot when
-            // the popup gets marginPre * vol. Percentages below divide by this figure as returned.
+            // Margin is asked for the whole volume, and the popup gets marginPre as that
+            // whole-volume figure. Percentages below divide by this figure as returned.
             var margin = await Account.GetMargin(code, openOrderPrice, vol, HedgeFlag.Speculation);
+            if (expectedVersion != _expectedVersion)
+                return;
             var marginPre = CurrentOrderSide == OrderSide.Buy ? margin.MarginLong : margin.MarginShort;
 
             var condType = Flight.Base.CondiOrderData.GetStopType(_comboLossProfitType.SelectedItem.ToString());
@@ -1647,7 +1651,7 @@ namespace Flight.Product
                 {
                     this._stopPriceOtherInputControl.OpenOrderSide = CurrentOrderSide;
                     this._stopPriceOtherInputControl.OpenPrice = Convert.ToDouble(openOrderPrice);
-                    this._stopPriceOtherInputControl.CurrentMargin = marginPre * vol;
+                    this._stopPriceOtherInputControl.CurrentMargin = marginPre;
                     this._stopPriceOtherInputControl.Volume = vol;
                 }
                 var orderType = TradeHelper.GetOrderType(_txtOrderPrice.Text);
@@ -1742,7 +1746,7 @@ namespace Flight.Product
                 {
                     this._stopPointOtherInputControl.OpenOrderSide = CurrentOrderSide;
                     this._stopPointOtherInputControl.OpenPrice = Convert.ToDouble(openOrderPrice);
-                    this._stopPointOtherInputControl.CurrentMargin = marginPre * vol;
+                    this._stopPointOtherInputControl.CurrentMargin = marginPre;
                     this._stopPointOtherInputControl.Volume = vol;
                 }
 
@@ -1809,9 +1813,8 @@ namespace Flight.Product
         #region BusinessLogic
         /// <summary>
         /// Resolves the order price box to a number. A numeric text is returned as is, an empty box
-        /// gives 0, and a price-type label is resolved from quotes. NaN is returned only when the
-        /// text cannot be parsed and is not empty, yet the label lookup yields nothing; a quote
-        /// lookup that gives NaN becomes 0. Callers treat NaN as "cannot price" and skip work.
+        /// gives NaN, and a price-type label is resolved from quotes. NaN is also returned when the
+        /// label lookup yields nothing. Callers treat NaN as "cannot price" and skip work.
         /// </summary>
         private double GetRealOpenOrderPrice()
         {
@@ -1824,9 +1827,8 @@ namespace Flight.Product
 
             if (string.IsNullOrEmpty(_txtOrderPrice.Text))
             {
-                // An empty box returns 0, not NaN, so callers that only test IsNaN go on and
-                // compute with an open price of 0.
-                return price;
+                // An empty box returns NaN, so callers that test IsNaN skip pricing.
+                return double.NaN;
             }
 
             if (_txtOrderPrice.Text.Equals("超价"))
@@ -1842,9 +1844,10 @@ namespace Flight.Product
                 QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, this.CurrentOrderSide, out price);
             }
 
-            // A missing quote is folded into 0 so the label path never hands NaN back to callers.
-            if (double.IsNaN(price))
-                price = 0;
+            // A missing quote (NaN, or 0 when none is cached) is handed back as NaN so callers
+            // can skip pricing.
+            if (double.IsNaN(price) || price == 0)
+                return double.NaN;
 
             return price;
         }
@@ -1892,7 +1895,7 @@ namespace Flight.Product
                     }
                     break;
                 case StopOrderType.DynamicStop:
-                    if (!double.TryParse(_txtTrackUnit.Text, out _))
+                    if (_cbDynamicTrack.IsChecked != true || !double.TryParse(_txtTrackUnit.Text, out _))
                     {
                         condType = StopOrderType.Unknown;
                     }

@@ -869,7 +869,9 @@ namespace Flight.Product
         private void UpdatePoint()
         {
             string market = GetSelectedMarketName();
-            _dicMarketVarietyPoint.TryGetValue(market, out Dictionary<string, string> dicVarietyPoint);
+            Dictionary<string, string> dicVarietyPoint = null;
+            if (market != null)
+                _dicMarketVarietyPoint.TryGetValue(market, out dicVarietyPoint);
             // Only rows that are currently listed are updated. Each row takes its override when
             // one exists and otherwise takes both global values.
             foreach (var keyInfo in listShowRight)

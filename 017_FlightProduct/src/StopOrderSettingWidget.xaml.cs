@@ -542,8 +542,9 @@ internal class StopOrderSettingWidget : Controls.Widget, ISettingPage, IDisposab
     /// <param name="e"></param>
     private void ComboPriceTypeOnProfit_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-      // Reports the selected profit price type as a usage event; this reads SelectedItem directly,
-      // so it expects the combo to always have a selection when the event fires.
+      // Reports the selected profit price type as a usage event; a cleared selection is not
+      // reported.
+      if (comboPriceTypeOnProfit.SelectedItem == null) return;
       CbasCenter.SendCbas(4096, FKeyInput.None, FMouseInput.MouseUp, "止盈单", "委托价格", comboPriceTypeOnProfit.SelectedItem.ToString(), "设置");
     }
 
@@ -555,6 +556,7 @@ internal class StopOrderSettingWidget : Controls.Widget, ISettingPage, IDisposab
     private void ComboPriceTypeOnLoss_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
       // Same usage report as the profit combo, for the stop-loss/breakeven price type.
+      if (comboPriceTypeOnLoss.SelectedItem == null) return;
       CbasCenter.SendCbas(4096, FKeyInput.None, FMouseInput.MouseUp, "止损保本单", "委托价格", comboPriceTypeOnLoss.SelectedItem.ToString(), "设置");
     }
 

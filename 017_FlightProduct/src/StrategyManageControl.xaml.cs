@@ -56,15 +56,15 @@ namespace Flight.Product
         }
 
         /// <summary>
-        /// Called directly from UpdateData, so it needs SetSymbolSelectControl to have run first;
-        /// _symbolSelectControl is dereferenced without a null check.
+        /// Called directly from UpdateData; before SetSymbolSelectControl has run every strategy
+        /// passes, matching the unfiltered list InitData shows then.
         /// </summary>
         public bool SelectSmartTrade(SmartTradeConfig config)
         {
             // With the filter switched off every strategy is shown; with it on, a config must
             // match both a chosen status and a chosen symbol, so an empty status or symbol list
             // hides everything.
-            if (!_symbolSelectControl.IsOpenSelect)
+            if (_symbolSelectControl == null || !_symbolSelectControl.IsOpenSelect)
             {
                 return true;
             }

@@ -177,12 +177,12 @@ namespace Flight.Product
             var orderShortCut = Privotec.Sdk.HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable)?.
                 SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.KeyBoardOrder)?.GlobalHotKeyValue;
             if (orderShortCut == "无") orderShortCut = string.Empty;
-            _keyBoradOrderMenuItem.InputGestureText = orderShortCut;
+            if (_keyBoradOrderMenuItem != null) _keyBoradOrderMenuItem.InputGestureText = orderShortCut;
 
             var mouseOrderShortCut = Privotec.Sdk.HotKeyManager.HotKeyGlobalValueList.Where(a => a.GlobalEnable)?.
                 SingleOrDefault(a => a.GlobalHotkeyEnum == Flight.Base.HotkeyEnum.MouseOrder)?.GlobalHotKeyValue;
             if (mouseOrderShortCut == "无") mouseOrderShortCut = string.Empty;
-            _mousOrderMenuItem.InputGestureText = mouseOrderShortCut;
+            if (_mousOrderMenuItem != null) _mousOrderMenuItem.InputGestureText = mouseOrderShortCut;
         }
 
         private void CloseButton_Click(object sender, RoutedEventArgs e)

@@ -310,7 +310,11 @@ namespace Flight.Product.TradeLogic
                 APMTradeLogin.MarkLoginStep(TradeLoginStep.ContractInfo);
                 // Not awaited: login returns as soon as Init succeeds, and contract loading
                 // finishes later through Adapter_HasInited, which fires the Inited event.
-                InitVarietyAndContract(trade).ConfigureAwait(false);
+                InitVarietyAndContract(trade).ContinueWith(t =>
+                {
+                    LogHelper.Trade.LogError($"{trade.BrokerAccount} init contract error:{t.Exception}");
+                    Adapter_HasInited(trade.BrokerAccount, false);
+                }, TaskContinuationOptions.OnlyOnFaulted);
                 ActivityManager.GetSmartTradeActivityBenefits();
             }
 

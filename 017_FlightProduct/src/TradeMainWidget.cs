@@ -249,12 +249,10 @@ namespace Flight.Product
 
 
                 //处理软交易商公告
-                if (CompanyCollection.Companies.Find(x => x.CompanyID == AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()?.CompanyID) == null)
-                    return;
-                // Reached only when the main account's company is in CompanyCollection. Otherwise
-                // the method has already returned, and neither the start-mode action nor account
-                // analysis runs.
-                await QuerySupport.HandleCompanyNotice(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount(), NewProtocol.CurrentToken.Info.Account);
+                // The company notice is shown only when the main account's company is in
+                // CompanyCollection. The start-mode action and account analysis run either way.
+                if (CompanyCollection.Companies.Find(x => x.CompanyID == AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()?.CompanyID) != null)
+                    await QuerySupport.HandleCompanyNotice(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount(), NewProtocol.CurrentToken.Info.Account);
 
                 // The action is chosen once from the start type the client was launched with.
                 switch (UserManager.Current.CurrentStartType)

@@ -548,6 +548,7 @@ namespace Flight.Product.TradeToolBar
                 if (orderInfo != null)
                 {
                     var index = this.ListOrderMsg.IndexOf(orderInfo);
+                    this.ListOrderMsg[index] = order;
                     var row = this.tableDataOpenOrder.Rows[index];
                     var po = this.BuildOpenOrder(order);
                     BuildDataRow(row, po, _columnConfigsOpenOrder);
@@ -605,7 +606,7 @@ namespace Flight.Product.TradeToolBar
             {
                 MessageTipWindowShow.GlobalTipShow(result.ErrorMsg, TipIconKeys.Fail);
             }
-            else if (result.ErrorNo == 100)
+            if (result.ErrorNo == 100)
             {
                 RefreshOpenOrder();
             }

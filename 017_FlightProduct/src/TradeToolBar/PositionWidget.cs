@@ -611,19 +611,15 @@ namespace Flight.Product.TradeToolBar {
         /// </summary>
         public void FillPosition(List<PositionInfo> listPosition, bool isUpdate = false) {
             LogHelper.Trade.LogInfo($"PositionWidget.FillPosition listPosition={listPosition?.Count} ListPositionInfo={ListPositionInfo?.Count} isUpdate={isUpdate}");
-            // An update takes the in-place path only when it has no more items than the current
-            // list and shares at least one symbol with it. For example, 2 incoming positions
-            // against 3 shown ones with a symbol in common refresh matching rows, and nothing is
-            // removed. A null incoming list makes the comparison false and falls through to the
-            // full rebuild, which shows an empty table.
-            if (listPosition?.Count <= ListPositionInfo?.Count && isUpdate) {
+            // An update takes the in-place path only when it has as many items as the current
+            // list and every incoming position matches a shown one by symbol and side. Any
+            // added or removed position falls through to the full rebuild. A null incoming list
+            // also falls through to the full rebuild, which shows an empty table.
+            if (listPosition != null && listPosition.Count == ListPositionInfo?.Count && isUpdate) {
                 // 按照数量手数更新
-                var newPosition = listPosition.Select(r => r.Symbol);
-                var intersect = ListPositionInfo.Select(r => r.Symbol).Intersect(newPosition);
-                if (intersect != null && intersect.Any()) {
-                    // Positions with no existing symbol and side match are skipped by
-                    // UpdatePosition, so a new side on a known symbol only appears after a full
-                    // rebuild.
+                if (listPosition.All(p => ListPositionInfo.Any(r => r.Symbol == p.Symbol && r.PosSide == p.PosSide))) {
+                    // Every incoming position has an existing symbol and side match, so
+                    // UpdatePosition refreshes each row in place.
                     foreach (var pos in listPosition) {
                         this.UpdatePosition(pos);
                     }

@@ -1343,14 +1343,15 @@ namespace Flight.Product.TradeToolBar
             }
             else if (btntype == TradeButtonType.CloseShort)
             {
-                orderarg.Offset = Offset.Close;
+                // CloseShort is the same value as Sell: this is the 卖空 (open short) button.
+                orderarg.Offset = Offset.Open;
                 orderarg.Quantity = volume;
                 orderarg.OrderSide = OrderSide.Sell;
                 orderArgs.Add(orderarg);
             }
             else if (btntype == TradeButtonType.Open)
             {
-                orderarg.Offset = Offset.Close;
+                orderarg.Offset = Offset.Open;
                 orderarg.Quantity = volume;
                 orderarg.OrderSide = OrderSide.Buy;
                 orderArgs.Add(orderarg);
@@ -1545,6 +1546,11 @@ namespace Flight.Product.TradeToolBar
                     this._orderPositionWindow.Close();
                     this._orderPositionWindow = null;
                 };
+            }
+
+            if (VisualTreeHelper.GetParent(openOrderPositionWidget) is ContentPresenter oldHost)
+            {
+                oldHost.Content = null;
             }
 
             _orderPositionWindow = new TradeWindow(false)

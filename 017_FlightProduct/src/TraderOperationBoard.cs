@@ -433,7 +433,7 @@ namespace Flight.Product
             var productClass = TradeHelper.GetDefaultProductClass(account.GetCounterType());
             if (productClass == ProductClass.Options)
             {
-                DefaultFutureCode = new Code_F(contract.Symbol);
+                DefaultFutureCode = contract == null ? null : new Code_F(contract.Symbol);
 
                 DefaultOptionCode = UserManager.Current.MainCode;
 
@@ -441,7 +441,7 @@ namespace Flight.Product
             }
             else if (productClass == ProductClass.DiyArbitrage)
             {
-                DefaultFutureCode = new Code_F(contract.Symbol);
+                DefaultFutureCode = contract == null ? null : new Code_F(contract.Symbol);
 
                 DefaultOptionCode = option == null ? null : new Code_F(option.Symbol);
                 DefaultArbitrageode = UserManager.Current.MainCode;

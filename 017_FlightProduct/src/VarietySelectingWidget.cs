@@ -183,9 +183,9 @@ namespace Flight.Product
         /// <param name="e"></param>
         private void ButtonOk_Click(object sender, RoutedEventArgs e)
         {
-            // The dialog result is false only when SelectedContract has been set to null. It
-            // starts as an empty item.
-            baseWindow.DialogResult = SelectedContract == null ? false : true;
+            // The dialog result is false when SelectedContract is null or still the empty item it
+            // starts as.
+            baseWindow.DialogResult = SelectedContract == null || string.IsNullOrEmpty(SelectedContract.Symbol) ? false : true;
             baseWindow.Close();
             return;
         }
@@ -245,6 +245,7 @@ namespace Flight.Product
                 // means only variety nodes stay selected and reach the handlers as kindName.
                 tvfather.Selected += (sender, e) =>
                 {
+                    if (e.OriginalSource != tvfather) return;
                     tvfather.IsSelected = false;
                     tvfather.IsExpanded = !tvfather.IsExpanded;
                     e.Handled = true;
@@ -440,7 +441,7 @@ namespace Flight.Product
         /// <param name="e"></param>
         private void ContractGridSelectionChanged(object ob, EventArgs e)
         {
-            int selIndex = gridContract.SelectedIndex;
+            int selIndex = gridContract.SelectedItem is DataRowView selRow ? tableContract.Rows.IndexOf(selRow.Row) : -1;
             if (treeMarket.SelectedItem != null)
             {
                 kindName = (treeMarket.SelectedItem as TreeViewItem)?.Header.ToString();

@@ -176,7 +176,7 @@ namespace Flight.Product.Windows
                 {
                     StandardDialogResult result = DialogWindowShow.Show("已申请证书PIN码，是否重新申请并覆盖原有证书PIN码？", "覆盖证书", "重新申请", "取消", this, null, true, false);
 
-                    if (result != StandardDialogResult.Cancel)
+                    if (result != StandardDialogResult.OK)
                     {
                         return;
                     }

@@ -17,7 +17,7 @@ namespace Flight.Product.Windows
         static readonly string _windowTitle = "期货通模拟交易说明";
 
         /// <summary>
-        /// Each rule ends with a newline, so with NoWrap the text block shows one rule per line at
+        /// Each rule ends with a newline, so the text block starts each rule on its own line at
         /// the 25px line height.
         /// </summary>
         private static readonly string _message = "1，使用期货通模拟交易前需登陆星河账户；\n" +
@@ -52,8 +52,8 @@ namespace Flight.Product.Windows
             this.HideCaptionBar();
             // 设置父窗口
             Owner = parentWindow;
-            // Fixed 500x330 size; the text block does not wrap, so longer message lines are
-            // clipped rather than reflowed, since horizontal scrolling is disabled.
+            // Fixed 500x330 size; the text block wraps, so longer message lines are reflowed
+            // rather than clipped, since horizontal scrolling is disabled.
             Height = 330;
             Width = 500;
             SetShowInTaskbar(false);
@@ -86,7 +86,7 @@ namespace Flight.Product.Windows
                 Margin = new Thickness(4, 4, 4, 4),
                 Text = _message,
                 FontSize = 14,
-                TextWrapping = TextWrapping.NoWrap,
+                TextWrapping = TextWrapping.Wrap,
                 LineHeight = 25,
             };
             // A brush key is used rather than a fixed colour, so the text follows theme changes.

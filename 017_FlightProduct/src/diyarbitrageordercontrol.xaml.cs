@@ -353,7 +353,14 @@ namespace Flight.Product
             }
             else
             {
-                CreateStartStrategy(DiyArbitrageOffset.Auto, OrderSide.Buy);
+                try
+                {
+                    await CreateStartStrategy(DiyArbitrageOffset.Auto, OrderSide.Buy);
+                }
+                catch (Exception ex)
+                {
+                    MessageTipWindowShow.GlobalTipShow(ex.Message, "GeometryGroup.Warning");
+                }
                 DiyArbiTradeHelper.SendCbasWithCompanySuffix(SelectedAccount, CbasBurying.FunctionClick, documentations: new[] { "下单板", "双键买多", "下单" });
             }
         }
@@ -368,7 +375,14 @@ namespace Flight.Product
             }
             else
             {
-                CreateStartStrategy(DiyArbitrageOffset.Auto, OrderSide.Sell);
+                try
+                {
+                    await CreateStartStrategy(DiyArbitrageOffset.Auto, OrderSide.Sell);
+                }
+                catch (Exception ex)
+                {
+                    MessageTipWindowShow.GlobalTipShow(ex.Message, "GeometryGroup.Warning");
+                }
                 DiyArbiTradeHelper.SendCbasWithCompanySuffix(SelectedAccount, CbasBurying.FunctionClick, documentations: new[] { "下单板", "双键卖空", "下单" });
             }
         }
@@ -385,7 +399,14 @@ namespace Flight.Product
             else
             {
                 var offset = _cbOffsetTraditional.SelectedIndex == 0 ? DiyArbitrageOffset.Open : DiyArbitrageOffset.Close;
-                CreateStartStrategy(offset, orderSide);
+                try
+                {
+                    await CreateStartStrategy(offset, orderSide);
+                }
+                catch (Exception ex)
+                {
+                    MessageTipWindowShow.GlobalTipShow(ex.Message, "GeometryGroup.Warning");
+                }
                 DiyArbiTradeHelper.SendCbasWithCompanySuffix(SelectedAccount, CbasBurying.FunctionClick, documentations: new[] { "下单板", "传统", "下单" });
             }
         }

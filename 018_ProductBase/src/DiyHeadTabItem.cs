@@ -1312,6 +1312,8 @@ namespace Product.Base
                 if (LockStatus)
                 {
                     ShowLockTip();
+                    _mainGrid.Height = Double.NaN;
+                    _mainGrid.Width = Double.NaN;
                     clickSource = ClickSource.None;
                     return;
                 }

@@ -265,8 +265,8 @@ namespace Product.Base
                 // Each comma-separated entry is read as "key" or "key:value". A bare key gets the
                 // value "1", so "A:0,B" gives A to "0" and B to "1" after the ids are replaced.
                 // Entries with more than one colon are dropped. When the same raw key appears
-                // twice, only its first entry is kept.
-                if (keyValueStrings.Length >= 1 && keyValueStrings.Length <= 2 && !dic.ContainsKey(keyValueStrings[0]))
+                // twice or two keys map to the same id, only the first entry is kept.
+                if (keyValueStrings.Length >= 1 && keyValueStrings.Length <= 2 && !dic.ContainsKey(IndicatorConfig.GetReplaceIndicatorId(keyValueStrings[0], true)))
                 {
                     if (keyValueStrings.Length == 1)
                         dic.Add(IndicatorConfig.GetReplaceIndicatorId(keyValueStrings[0], true), "1");

@@ -353,8 +353,8 @@ namespace Product.Base {
             mainChartGroup.CandleFuncList = candleComponents;
             mainChartGroup.TickFuncList = tickComponents;
 
-            // The group type is set to Indicator before InitView runs.
-            mainChartGroup.ChartGroupType = ChartGroupBusType.Indicator;
+            // The group type is set to the requested type before InitView runs.
+            mainChartGroup.ChartGroupType = type;
             (mainChartGroup as IMainChartGroupPageInteractive).InitView(pageName, true);
             (mainChartGroup as IMainChartGroupPageInteractive).SetZoomIndexMemoryType(ZoomIndexMemoryTypes.TrendAndCandle);
             return mainChartGroup;

@@ -445,14 +445,15 @@ namespace Product.Base
             {
                 ComboBox trendPeriodCmb = null;
                 int k = 0;
-                // k counts only visible widgets in _allWidgetList order, and that count is used as
-                // the index into _periodCmbList.
+                // k counts only visible widgets in _allWidgetList order. The combo is found by the
+                // widget's cell index in _trendList.
                 for (int i = 0; i < _allWidgetList.Count; i++)
                 {
                     if (_allWidgetList[i].IsVisible)
                     {
-                        if (_trendList.Contains(_allWidgetList[i]))
-                            trendPeriodCmb = _periodCmbList[k];
+                        int cell = _trendList.IndexOf(_allWidgetList[i]);
+                        if (cell >= 0)
+                            trendPeriodCmb = _periodCmbList[cell];
                         k++;
                     }
                 }

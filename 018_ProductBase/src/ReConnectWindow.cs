@@ -205,6 +205,7 @@ public class ReConnectWindow : HotKeyWindow, IDisposable
         // update.
         if (!IsVisible)
         {
+            _storyboardHide.Stop();
             Show();
             _storyboardShow.Begin();
         }
@@ -214,6 +215,11 @@ public class ReConnectWindow : HotKeyWindow, IDisposable
         if (FutureQuoteConnected == true && FutureTradeConnected != false)
         {
             _timerHide.Start();
+        }
+        else
+        {
+            _timerHide.Stop();
+            _storyboardHide.Stop();
         }
     }
 

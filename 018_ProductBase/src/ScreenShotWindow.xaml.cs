@@ -344,7 +344,11 @@ namespace Product.Base
             using (MemoryStream stream = new MemoryStream())
             {
                 CreateImage(bitpBitmapSource, ImageFormat.PNG, stream);
-                return System.Drawing.Image.FromStream(stream);
+                stream.Position = 0;
+                using (System.Drawing.Image image = System.Drawing.Image.FromStream(stream))
+                {
+                    return new System.Drawing.Bitmap(image);
+                }
             }
         }
 
@@ -821,6 +825,7 @@ namespace Product.Base
             using (MemoryStream ms = new MemoryStream())
             {
                 CreateImage(composeImage, ImageFormat.PNG, ms);
+                ms.Position = 0;
                 bitmapImage.BeginInit();
                 bitmapImage.StreamSource = ms;
                 bitmapImage.CacheOption = BitmapCacheOption.OnLoad;

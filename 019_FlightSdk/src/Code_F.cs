@@ -68,8 +68,9 @@ namespace Flight.Sdk
             _varietyCode = GetVarietyCode();
             if (!QuerySupport.VarietyInfos.TryGetValue(_varietyCode, out VarietyInfo varietyInfo))
             {
-                // Returning here leaves InstrumentId as string.Empty. Equals and GetHashCode then
-                // treat every unresolved code as the same value.
+                // Returning here keeps the raw code as InstrumentId, so unresolved codes still
+                // compare and hash by their own text.
+                InstrumentId = code ?? string.Empty;
                 return; //商品期权都有对应的期货，根据远期代码获取真实交易所
             }
             _exchange = varietyInfo.Market;

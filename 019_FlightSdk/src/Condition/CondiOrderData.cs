@@ -153,10 +153,11 @@ namespace Flight.Sdk.Condition
                 case StopOrderType.LimitStopLoss: return "限价止损";
                 case StopOrderType.LimitStopProfit: return "限价止盈";
                 case StopOrderType.PriceStopOrder: return "指定价格止损止盈";
+                case StopOrderType.PriceStopLoss: return "指定价格止损";
+                case StopOrderType.PriceStopProfit: return "指定价格止盈";
                 case StopOrderType.DynamicTrack: return "动态追踪";
                 default:
-                    // PriceStopLoss and PriceStopProfit have no cases here, so they display as
-                    // "不设置" even though the string overload can produce them.
+                    // Any other type displays as "不设置".
                     return "不设置";
             }
         }

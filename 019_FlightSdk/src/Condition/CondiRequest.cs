@@ -110,7 +110,7 @@ namespace Flight.Sdk.Condition
             // run inside this method or block its return.
             Task.Run(() =>
             {
-                Inited?.Invoke(account, true);
+                Inited?.Invoke(account, string.IsNullOrEmpty(rsp));
             });
 
             return rsp;
@@ -786,7 +786,7 @@ namespace Flight.Sdk.Condition
         /// Responsed events. Each event is raised on the thread pool and awaited, so capture
         /// handlers finish before the request is sent and before the result is returned.
         /// </summary>
-        private static async Task<TResult> CommonCallSerivce<TResult, TArg>(BusinessType type, Func<TArg, Task<TResult>> callFunc, TArg tArg)
+        private static async Task<TResult> CommonCallSerivce<TResult, TArg>(BusinessType type, Func<TArg, Task<TResult>> callFunc, TArg tArg) where TResult : ResultInfo, new()
         {
             try
             {
@@ -807,7 +807,7 @@ namespace Flight.Sdk.Condition
             catch (Exception e)
             {
                 APMLogger.AddTradeExceptionAndLocal(e, "CondiRequest.CommonCallSerivce", $"{e}");
-                return default;
+                return new TResult { ErrorNo = -1, ErrorMsg = e.Message };
             }
         }
 
@@ -818,7 +818,7 @@ namespace Flight.Sdk.Condition
         /// Three-argument form of the wrapper above. All three arguments are captured in one Args
         /// list, in call order.
         /// </summary>
-        private static async Task<TResult> CommonCallSerivce<TResult, TArg1, TArg2, TArg3>(BusinessType type, Func<TArg1, TArg2, TArg3, Task<TResult>> callFunc, TArg1 tArg1, TArg2 tArg2, TArg3 tArg3)
+        private static async Task<TResult> CommonCallSerivce<TResult, TArg1, TArg2, TArg3>(BusinessType type, Func<TArg1, TArg2, TArg3, Task<TResult>> callFunc, TArg1 tArg1, TArg2 tArg2, TArg3 tArg3) where TResult : ResultInfo, new()
         {
             try
             {
@@ -837,7 +837,7 @@ namespace Flight.Sdk.Condition
             catch (Exception e)
             {
                 APMLogger.AddTradeExceptionAndLocal(e, "CondiRequest.CommonCallSerivce", $"{e}");
-                return default;
+                return new TResult { ErrorNo = -1, ErrorMsg = e.Message };
             }
 
         }

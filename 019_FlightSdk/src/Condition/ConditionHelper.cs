@@ -123,9 +123,8 @@ namespace Flight.Sdk.Condition
                             _supportCondiOrders.Add(account);
                     }
 
-                    // When condition_type is empty the account's entry is left untouched. Callers
-                    // of the Support* checks then see either no entry or the one from an earlier
-                    // call.
+                    // When condition_type is empty the account's entry is set to ConditionEntry.All,
+                    // meaning every kind is allowed.
                     if(!string.IsNullOrWhiteSpace(targetItem.condition_type))
                     {
                         var entries=targetItem.condition_type.Trim().Split(',');
@@ -144,6 +143,11 @@ namespace Flight.Sdk.Condition
                         // Replaces any earlier list for the account, so the last successful call
                         // decides the allowed kinds.
                         CondiOrderEntryList.AddOrUpdate(account,entryList,(x,y)=> entryList);
+                    }
+                    else
+                    {
+                        var allList = new List<ConditionEntry> { ConditionEntry.All };
+                        CondiOrderEntryList.AddOrUpdate(account, allList, (x, y) => allList);
                     }
 
                     return new ResultInfo<ConditionServerInfo>((int)ErrorGroup.Success, "OK", connInfo);

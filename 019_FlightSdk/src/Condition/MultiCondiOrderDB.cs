@@ -290,7 +290,7 @@ namespace Flight.Sdk.Condition
                     // All updates go into one multi-statement string and run in a single Execute
                     // call. An empty orders list leaves sql empty, and a null list throws and
                     // returns -1.
-                    sql += $"update CondiOrder set GroupID='{EscapeSql(orderModel.GroupID)}',ConditionOrder='{EscapeSql(orderModel.ConditionOrder)}',ChildOrderIDs='{EscapeSql(orderModel.ChildOrderIDs)}',ModifyTime='{orderModel.ModifyTime}' where ParentOrderID='{EscapeSql(orderModel.ParentOrderID)}';";
+                    sql += $"update CondiOrder set GroupID='{EscapeSql(orderModel.GroupID)}',ConditionOrder='{EscapeSql(orderModel.ConditionOrder)}',ChildOrderIDs='{EscapeSql(orderModel.ChildOrderIDs)}',ModifyTime='{orderModel.ModifyTime:yyyy-MM-dd HH:mm:ss}' where ParentOrderID='{EscapeSql(orderModel.ParentOrderID)}';";
                 }
 
                 using SQLiteConnection dbConnect = new SQLiteConnection(_connectString);

@@ -78,5 +78,30 @@ namespace Tests.Product017Cond
             Assert.True(sent.IsError);
             Assert.Equal(-101, sent.ErrorNo);
         }
+
+        [Fact]
+        public async Task AGatewayListedAfterAMalformedOneIsStillTried()
+        {
+            // The list is tried in a random order: each round, the good gateway must be reached
+            // (and refused behind the licence) whichever side of the malformed entry it lands on.
+            NewProtocol.CurrentToken = new AuthTokenV1 { Info = new AuthSessionInfo("userid=u017&account=880018", 0, "", "880018", "") };
+            var account = new BrokerAccount { AccountID = "880018" };
+            var gateway = new TcpListener(IPAddress.Loopback, 0);
+            gateway.Start();
+            try
+            {
+                string address = "127.0.0.1:" + ((IPEndPoint)gateway.LocalEndpoint).Port;
+                for (int round = 0; round < 10; round++)
+                {
+                    var login = new CondiLoginReq { client_id = "880018", trade_password = "111111", qsid = "8080", wtid = "6675", Account = account };
+                    string refused = await CondiRequest.Init(login, new List<string> { "127.0.0.1:port", address }, account);
+                    Assert.Contains("软件许可", refused);
+                }
+            }
+            finally
+            {
+                gateway.Stop();
+            }
+        }
     }
 }

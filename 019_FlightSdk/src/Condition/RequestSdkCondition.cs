@@ -183,6 +183,7 @@ namespace Flight.Sdk.Condition
                     if (!IPAddress.TryParse(arr[0], out var ipAddr) || !int.TryParse(arr[1], out var port))
                     {
                         _gatewayAddressList.Remove(address);
+                        i--;
                         continue;
                     }
                     var point = new IPEndPoint(ipAddr, port);
@@ -216,6 +217,7 @@ namespace Flight.Sdk.Condition
                 {
                     APMLogger.AddTradeExceptionAndLocal(ex, $"RequestSdkCondition.TestAndConnect", ex.ToString() ?? "");
                     _gatewayAddressList.Remove(address);
+                    i--;
                     continue;
                 }
             }

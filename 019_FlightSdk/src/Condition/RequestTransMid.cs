@@ -325,9 +325,11 @@ namespace Flight.Sdk.Condition
                 catch (Exception ex)
                 {
                     LogHelper.Trade.LogError(ex.ToString());
-                    // Add throws if the ID is already present. That exception is raised inside the
-                    // catch, while the lock is still held.
-                    _messageDict.Add(requestID, new ResultInfo(-1, "条件单解析失败"));
+                    // Only the first reply for a request ID is kept, as in the try block.
+                    if (!_messageDict.ContainsKey(requestID))
+                    {
+                        _messageDict.Add(requestID, new ResultInfo(-1, "条件单解析失败"));
+                    }
                 }
             }
         }
@@ -363,8 +365,11 @@ namespace Flight.Sdk.Condition
                 return new ResultInfo(result.ErrorNo, result.ErrorMsg);
             }
 
-            // This assumes Data is non-null whenever there is no transport error. A response that
-            // deserialises to null would throw here.
+            // A response that deserialises to null is reported as -1.
+            if (result.Data == null)
+            {
+                return new ResultInfo(-1, "响应为空");
+            }
             if (result.Data.code != 0)
             {
                 if (InnerUser.IsInner())

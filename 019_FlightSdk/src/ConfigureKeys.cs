@@ -533,11 +533,11 @@ namespace Flight.Sdk
         }
 
 
-        public static string DragCostStop = $"Stop-{CurrentProduct}-DragCostStop";
+        public static string DragCostStop => $"Stop-{CurrentProduct}-DragCostStop";
 
-        public static string ShowCreateStopWin = $"Stop-{CurrentProduct}-ShowCreateStopWin";
+        public static string ShowCreateStopWin => $"Stop-{CurrentProduct}-ShowCreateStopWin";
 
-        public static string ShowMotifyStopWin = $"Stop-{CurrentProduct}-ShowMotifyStopWin";
+        public static string ShowMotifyStopWin => $"Stop-{CurrentProduct}-ShowMotifyStopWin";
 
 
         #endregion

@@ -125,7 +125,7 @@ public static class FlightHelpers
         // method.
         var copyobj = Activator.CreateInstance(source.GetType());
         var fields = source.GetType()
-            .GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            .GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         foreach (var field in fields)
         {
             // A field that fails to copy is logged and left at its default, and the loop goes on

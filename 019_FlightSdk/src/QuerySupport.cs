@@ -138,7 +138,10 @@ namespace Flight.Sdk
 
                 if (isNeedArbitrageVariety)
                 {
-                    InitArbitrageVariety();
+                    if (!await InitArbitrageVariety().ConfigureAwait(false))
+                    {
+                        NotifyCommands.Instance.InvokePrintLogMessage("初始化套利品种失败。");
+                    }
                 }
 
                 return resultFutures && resultOption;

@@ -62,6 +62,7 @@ namespace Flight.Sdk
             if (HistroyLoginConfig.SettingAccounts == null)
             {
                 HistroyLoginConfig.SettingAccounts = new List<StockOptionBindAccount>();
+                settingAccount.Password = Encrypt(settingAccount.Password);
                 HistroyLoginConfig.SettingAccounts.Add(settingAccount);
             }
             else if (HistroyLoginConfig.SettingAccounts?.Find(o => o.StockOptionAccount == settingAccount.StockOptionAccount) != null)

@@ -139,8 +139,11 @@ namespace Flight.Sdk
 
         public static async Task<MarketStatus> IsTradeTime(Code_F code, DateTime time)
         {
-            // Throws KeyNotFoundException when Exchange has no entry in MarketFutDic, for example
-            // when it is Empty.
+            // A missing or bad code is treated as Closed before the MarketFutDic lookup.
+            if (code == null || code.IsBad)
+            {
+                return MarketStatus.Closed; //未开盘
+            }
             return await IsTradeTime(new Security(QuerySupport.MarketFutDic[code.Exchange], code.DisplayCode), time).ConfigureAwait(false);
         }
 

@@ -24,6 +24,7 @@ namespace Privotec.Core.Protocols
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

@@ -58,7 +58,7 @@ namespace Privotec.WelnoLio
 
         /// <summary>
         /// The config lives in "workspace" beside the entry executable. InitServerConfig writes to
-        /// this path, so a missing folder makes that write throw.
+        /// this path and creates the folder when it is missing.
         /// </summary>
         private string _gmsConfigFilePath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "workspace", "GMSConfig.json");
 
@@ -140,6 +140,7 @@ namespace Privotec.WelnoLio
                 ServerNames = new List<string>() { "drawline_client_sync" },
                 ServerSites = new List<IPConfig>() { new IPConfig() { IPAddress = "gms-push.example", Port = 9000 } }
             });
+            Directory.CreateDirectory(Path.GetDirectoryName(_gmsConfigFilePath));
             File.WriteAllText(_gmsConfigFilePath, configJson);
         }
         #endregion

@@ -79,6 +79,8 @@ namespace Privotec.WelnoLio
 
                     msg.Body = body;
                 }
+                // Each report gets its own client, since one client cannot run two sends at once.
+                var smtp_client = new SmtpClient(HealthReport.smtp_client.Host);
                 smtp_client.Timeout = 5 * 1000;
                 smtp_client.EnableSsl = true;
                 smtp_client.Port = 25;

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using Flight.Base;
 using Privotec.Core;
 using ProtoBuf;
@@ -24,6 +25,7 @@ namespace Privotec.Interface
         /// with both ends.
         /// </summary>
         [ProtoMember(3)]
+        [DefaultValue(true)]
         public bool IsNeedSendParent { get; set; }= true;
 
         [ProtoMember(4)]

@@ -159,6 +159,7 @@ namespace Privotec.Interface
         {
             this.BoldTextBlock = textBlock;
             this.CellModel = cellModel;
+            this.BackgroundBrush = backgroundBrush;
         }
     }
 

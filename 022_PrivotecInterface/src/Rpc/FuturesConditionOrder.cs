@@ -130,9 +130,9 @@ namespace Privotec.Interface.Rpc
                     // -1, so the type becomes empty and the price gets the whole text.
                     var index = condition.IndexOf('=');
                     ConditionType = condition.Substring(0, index+1);
-                    SourceConditionType = ConditionType;
+                    SourceConditionType = SourceConditionType ?? ConditionType;
                     ConditionPrice = condition.Substring(index+1);
-                    SourceConditionPrice = ConditionPrice;
+                    SourceConditionPrice = SourceConditionPrice ?? ConditionPrice;
                 }
                 // Convert throws on non-numeric text; the fields parsed before that point keep
                 // their new values and the rest keep their old ones.

@@ -245,7 +245,7 @@ public partial class SmartTradeControl : Widget, ISmartTradeOpen, IDisposable
             else
             {
                 var wPlwidth = (int)(width - 22) / 2 -16;
-                var selectWidth = wPlwidth - 100;
+                var selectWidth = Math.Max(wPlwidth - 100, 0);
                 plSmartTradeSelectControl.Width = wPlwidth;
                 smartTradeSelectControl.Width = selectWidth;
             }

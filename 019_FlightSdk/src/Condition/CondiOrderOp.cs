@@ -713,9 +713,11 @@ namespace Flight.Sdk.Condition
             }
             else if (order.ConditionType == ConditionType.TimeOpenTrade)
             {
+                // The display form "开盘触发(09:00)" that Get and pushes store is unwrapped first.
                 // An eight-character time such as "09:00:00" is cut to "09:00"; any other length
                 // is sent unchanged.
-                var conditionTime = (order.Condition.Length == 8) ? order.Condition.Substring(0, 5) : order.Condition;
+                var conditionTime = order.Condition.StartsWith("开盘触发(") ? order.Condition.Substring("开盘触发(".Length).Replace(")", "") : order.Condition;
+                conditionTime = (conditionTime.Length == 8) ? conditionTime.Substring(0, 5) : conditionTime;
                 condition = "f64(" + conditionTime + ")";
             }
 

@@ -930,6 +930,7 @@ namespace Product.Base
                 using (MemoryStream ms = new MemoryStream())
                 {
                     pngEncoder.Save(ms);
+                    ms.Position = 0;
                     System.Drawing.Bitmap img = ScreenCutHelper.ZoomBitMap(new System.Drawing.Bitmap(System.Drawing.Image.FromStream(ms)), 222, 116);
                     img.Save(imageUrl);
                     img.Dispose();

@@ -335,7 +335,11 @@ namespace Product.Data
                 APMTradeLogin.MarkLoginStep(TradeLoginStep.Relogin);
                 // Not awaited, so contract loading runs in the background. Its outcome reaches
                 // subscribers through Inited, not through this result.
-                InitVarietyAndContract(trade).ConfigureAwait(false);
+                InitVarietyAndContract(trade).ContinueWith(t =>
+                {
+                    LogHelper.Trade.LogError($"{trade.BrokerAccount} init contract error:{t.Exception}");
+                    Adapter_HasInited(trade.BrokerAccount, false);
+                }, TaskContinuationOptions.OnlyOnFaulted);
                 ActivityManager.GetSmartTradeActivityBenefits();
             }
             return result;

@@ -188,7 +188,7 @@ namespace Flight.Product.CustomControls
             // The cover update resolves the code; a bad code leaves the previous code in the
             // ordering control.
             var code = await UpdateUnSupportCover(security);
-            if (code.IsBad)
+            if (code.IsBad || security != _security)
             {
                 return;
             }            

@@ -398,7 +398,7 @@ namespace Flight.Product.CustomControls
             {
                 return null;
             }
-            // The format is "key,xml", which SetOtherConfig reads back by splitting on commas.
+            // The format is "key,xml", which SetOtherConfig reads back by splitting at the first comma.
             return _widgetConfigKey + "," + xmlNodeStr;
         }
 
@@ -408,9 +408,9 @@ namespace Flight.Product.CustomControls
             {
                 return;
             }
-            string[] configs = config.Split(',');
-            // Split on every comma, so any comma inside the XML makes the length differ from 2 and
-            // the saved config is ignored.
+            string[] configs = config.Split(new[] { ',' }, 2);
+            // Split at the first comma only, so commas inside the XML stay part of the second
+            // part.
             if (configs.Length == 2)
             {
                 //因为旧版本这里没有使用唯一的Key，所以要判断是否diy组件老的保存，如果是则使用唯一的Key

@@ -365,8 +365,8 @@ namespace Flight.Product.CustomControls
         }
 
         /// <summary>
-        /// Expects exactly "key,xml". Any other comma count is ignored, so XML containing a comma
-        /// is not restored.
+        /// Expects "key,xml", split at the first comma only, so commas inside the XML stay part of
+        /// the second part.
         /// </summary>
         public override void SetOtherConfig(string config)
         {
@@ -374,7 +374,7 @@ namespace Flight.Product.CustomControls
             {
                 return;
             }
-            var ss = config.Split(',');
+            var ss = config.Split(new[] { ',' }, 2);
             if (ss.Length == 2)
             {
                 // If the key is already in use, for example when a workspace is duplicated, a new

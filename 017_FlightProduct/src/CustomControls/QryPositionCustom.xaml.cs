@@ -404,8 +404,7 @@ namespace Flight.Product.CustomControls
         }
 
         /// <summary>
-        /// Needs exactly one comma. XML that itself contains a comma gives more parts and is
-        /// ignored.
+        /// Split at the first comma only; commas inside the XML stay part of the second part.
         /// </summary>
         public override void SetOtherConfig(string config)
         {
@@ -413,7 +412,7 @@ namespace Flight.Product.CustomControls
             {
                 return;
             }
-            var ss = config.Split(',');
+            var ss = config.Split(new[] { ',' }, 2);
             if (ss.Length == 2)
             {
                 // A key already used by another widget gets a new key, so two widgets never edit

@@ -305,9 +305,9 @@ namespace Flight.Product.CustomControls
                 return;
             }
 
-            // The format is read back as exactly two comma-separated parts; XML holding a comma
-            // splits into more parts, and then nothing is restored.
-            var nodes = config.Split(',');
+            // The format is read back as two parts split at the first comma; commas inside the
+            // XML stay part of the second part.
+            var nodes = config.Split(new[] { ',' }, 2);
             if (nodes.Length == 2)
             {
                 // A key already used by another widget is replaced with a fresh one, so the two

@@ -222,17 +222,20 @@ namespace Flight.Product
             if (int.TryParse(sortedColumnID, out int ID))
             {
                 var column = dataGrid.Columns.FirstOrDefault(x => (x.Header as DataGridColumnHeader).Tag is ColumnConfig columnConfig && columnConfig.ID == ID);
-                if (sortDirectionAscending)
+                if (column != null)
                 {
-                    column.SortDirection = ListSortDirection.Ascending;
+                    if (sortDirectionAscending)
+                    {
+                        column.SortDirection = ListSortDirection.Ascending;
+                    }
+                    else
+                    {
+                        column.SortDirection = ListSortDirection.Descending;
+                    }
+                    // This also records the column in sortedColumn, so UpdateTable re-sorts with it
+                    // after each data refresh.
+                    QueryStyle.SortDataTable(dataTable, column, ref sortedColumn, columnConfigs);
                 }
-                else
-                {
-                    column.SortDirection = ListSortDirection.Descending;
-                }
-                // This also records the column in sortedColumn, so UpdateTable re-sorts with it
-                // after each data refresh.
-                QueryStyle.SortDataTable(dataTable, column, ref sortedColumn, columnConfigs);
             }
             //设置列顺序
             QueryConfigsManager.Instance.AddDataGridInDictionary(widgetConfigKey, dataGrid.Columns);

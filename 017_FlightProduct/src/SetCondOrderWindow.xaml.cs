@@ -1077,7 +1077,7 @@ namespace Flight.Product
         /// <summary>
         /// Rebuilds the expected loss and profit lines and feeds the stop popups. It runs only
         /// after load and with a whole-number volume, and it returns quietly when no stop mode is
-        /// chosen. The margin ratio is the P&amp;L divided by the per-lot margin for the open side,
+        /// chosen. The margin ratio is the P&amp;L divided by the whole volume's margin for the open side,
         /// with 0 when the divisor is zero.
         /// </summary>
         private async Task UpdateExpected()
@@ -1132,7 +1132,7 @@ namespace Flight.Product
                 {
                     _stopPriceOtherInputControl.OpenOrderSide = orderSide;
                     _stopPriceOtherInputControl.OpenPrice = Convert.ToDouble(openOrderPrice);
-                    _stopPriceOtherInputControl.CurrentMargin = marginPer * vol;
+                    _stopPriceOtherInputControl.CurrentMargin = marginPer;
                     _stopPriceOtherInputControl.Volume = vol;
                     _stopPriceOtherInputControl.SetConditionStyle(StopOrderType.LimitPriceStopProfitAndLoss);
                 }
@@ -1246,7 +1246,7 @@ namespace Flight.Product
                 {
                     _stopPointOtherInputControl.OpenOrderSide = orderSide;
                     _stopPointOtherInputControl.OpenPrice = Convert.ToDouble(openOrderPrice);
-                    _stopPointOtherInputControl.CurrentMargin = marginPer * vol;
+                    _stopPointOtherInputControl.CurrentMargin = marginPer;
                     _stopPointOtherInputControl.Volume = vol;
                 }
                 int stopLossUnit;

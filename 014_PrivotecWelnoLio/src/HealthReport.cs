@@ -87,7 +87,8 @@ namespace Privotec.WelnoLio
                     }
                     objMail.Body = mailBody;
                 }
-                // The client is static and shared, so these settings apply to every later send.
+                // Each report gets its own client, since one client cannot run two sends at once.
+                var smtp_client = new SmtpClient(HealthReport.smtp_client.Host);
                 smtp_client.Timeout = 5000;
                 smtp_client.EnableSsl = true;
                 smtp_client.Port = 25;

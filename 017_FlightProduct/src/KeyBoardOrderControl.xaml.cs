@@ -213,9 +213,10 @@ namespace Flight.Product
             if (_code.InstrumentId != symbol)
                 return;
             _quote = quoteInfo;
-            if (_lastPrice != quoteInfo.LastPrice.ToDecimal())
+            var newLastPrice = double.IsNaN(quoteInfo.LastPrice) ? quoteInfo.AskPrice1.ToDecimal() : quoteInfo.LastPrice.ToDecimal();
+            if (_lastPrice != newLastPrice)
             {
-                _lastPrice = quoteInfo.LastPrice.ToDecimal();
+                _lastPrice = newLastPrice;
                 Dispatcher.InvokeAsync(() =>
                    {
                        SetMaxHand();
@@ -326,7 +327,7 @@ namespace Flight.Product
                    // Without a quote, _lastPrice keeps its previous value.
                    if (QuoteManager.Instance.GetQuoteInfo(_code.InstrumentId, out _quote))
                    {
-                       _lastPrice = _quote.LastPrice.ToDecimal();
+                       _lastPrice = double.IsNaN(_quote.LastPrice) ? _quote.AskPrice1.ToDecimal() : _quote.LastPrice.ToDecimal();
                    }
                    // With no account, the order and position lists stay as they were. They may be
                    // null, which the null-conditional lookups below allow for.

@@ -348,7 +348,7 @@ namespace Flight.Product
             if (accountConfig is not null)
             {
                 // Saved as "Left,Top". The constructor parses this text back with Point.Parse.
-                accountConfig.ConditionLineSetWindowPoint = Left.ToString() + "," + Top.ToString();
+                accountConfig.ConditionLineSetWindowPoint = Left.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Top.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 AppService.ConfigAccessor.Set<TradePersonConfig>(tradePersonConfig);
             }
         }

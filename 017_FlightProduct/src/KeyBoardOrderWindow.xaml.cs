@@ -1136,7 +1136,7 @@ namespace Flight.Product
             var account = config.Accounts.Where(r => r.Id == "0").FirstOrDefault();
             if (account != null)
             {
-                account.KeyBoardWindowPoint = this.Left.ToString() + "," + this.Top.ToString();
+                account.KeyBoardWindowPoint = this.Left.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + this.Top.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 account.KeyBoardExpand = _isExpand;
                 AppService.ConfigAccessor.Set(config);
             }

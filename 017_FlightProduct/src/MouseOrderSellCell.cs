@@ -20,7 +20,7 @@ namespace Flight.Product
             typeof(bool), typeof(MouseOrderSellCell), new PropertyMetadata(false, (d, e) => ((MouseOrderSellCell)d).SetIsShow()));
 
         public static readonly DependencyProperty IsSellRightNowProperty = DependencyProperty.Register(nameof(IsSellRightNow),
-            typeof(bool), typeof(MouseOrderSellCell), new PropertyMetadata(false, (d, e) => ((MouseOrderSellCell)d).SetSellBackColor()));
+            typeof(bool), typeof(MouseOrderSellCell), new PropertyMetadata(false, (d, e) => { ((MouseOrderSellCell)d).SetSellBackColor(); ((MouseOrderSellCell)d).SetIsShow(); }));
 
         public static readonly DependencyProperty MouseOrderSellPriceProperty = DependencyProperty.Register(nameof(MouseOrderSellPrice),
             typeof(string), typeof(MouseOrderSellCell), new PropertyMetadata(string.Empty));

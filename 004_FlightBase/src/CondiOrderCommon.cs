@@ -202,6 +202,10 @@ namespace Flight.Base
                     return "限价止盈";
                 case StopOrderType.PriceStopOrder:
                     return "指定价格止损止盈";
+                case StopOrderType.PriceStopLoss:
+                    return "指定价格止损";
+                case StopOrderType.PriceStopProfit:
+                    return "指定价格止盈";
                 case StopOrderType.DynamicTrack:
                     return "动态追踪";
                 default:
@@ -216,8 +220,6 @@ namespace Flight.Base
         /// <returns></returns>
         public static StopOrderType GetStopType(string msg)
         {
-            // The price-stop single-side texts parse here, but GetStopType(StopOrderType) has no
-            // case for those values and shows them as not set, so they do not round-trip.
             switch (msg)
             {
                 case "不设置":

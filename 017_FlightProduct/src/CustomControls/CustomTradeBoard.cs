@@ -147,20 +147,20 @@ namespace Flight.Product.CustomControls
                     return;
                 _security = value;
                 // Not awaited. CurrentCode is updated later, once the lookup completes, and only
-                // if it returned a usable code.
+                // if it returned a usable code and the security has not changed since.
                 SetCurrentCodeAsync(_security);
 
             }
         }
 
         /// <summary>
-        /// Resolves the security to a Code_F. A bad result leaves CurrentCode unchanged, so the
-        /// last good contract stays selected.
+        /// Resolves the security to a Code_F. A bad result, or one for a security replaced
+        /// meanwhile, leaves CurrentCode unchanged, so the last good contract stays selected.
         /// </summary>
         private async Task SetCurrentCodeAsync(Security security)
         {
             Jalsavan.Sdk.Code_F resultCode = await UpdateUnSupportCover(security);
-            if (resultCode.IsBad)
+            if (resultCode.IsBad || security != _security)
                 return;
             CurrentCode = resultCode;
         }

@@ -663,8 +663,9 @@ namespace Flight.Product
             {
                 //更新数据
                 _quote = quoteInfo;
-                bool isLastPricechange = _lastPrice != quoteInfo.LastPrice.ToDecimal();
-                _lastPrice = quoteInfo.LastPrice.ToDecimal();
+                decimal newLastPrice = double.IsNaN(quoteInfo.LastPrice) ? quoteInfo.AskPrice1.ToDecimal() : quoteInfo.LastPrice.ToDecimal();
+                bool isLastPricechange = _lastPrice != newLastPrice;
+                _lastPrice = newLastPrice;
                 // In follow-last-price mode, any change in the last price recenters and rebuilds
                 // the ladder. In the other mode, the rows are updated in place below.
                 if (KeyBoardTradeManager.KeyBoardOrderKeys.IsSetNewPriceCenter & isLastPricechange)
@@ -1135,7 +1136,7 @@ namespace Flight.Product
             var account = config.Accounts.Where(r => r.Id == "0").FirstOrDefault();
             if (account != null)
             {
-                account.KeyBoardWindowPoint = this.Left.ToString() + "," + this.Top.ToString();
+                account.KeyBoardWindowPoint = this.Left.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + this.Top.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 account.KeyBoardExpand = _isExpand;
                 AppService.ConfigAccessor.Set(config);
             }

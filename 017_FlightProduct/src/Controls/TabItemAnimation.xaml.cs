@@ -110,15 +110,7 @@ namespace Flight.Product.Controls
                     this.SetBackgroundKey(BrushKeys.F4);
                 }
             };
-            container.SelectionChanged += onSelectionChanged;
-            this.Loaded += (sender, e) =>
-            {
-                container.SelectionChanged -= onSelectionChanged;
-                container.SelectionChanged += onSelectionChanged;
-                // Catches up on selection changes missed while unloaded.
-                onSelectionChanged(container, null);
-            };
-            this.Unloaded += (sender, e) => container.SelectionChanged -= onSelectionChanged;
+            HearSelectionWhileLoaded(container, onSelectionChanged);
 
             this.MouseEnter += (sender, e) =>
             {
@@ -212,15 +204,7 @@ namespace Flight.Product.Controls
                     this.SetBackgroundKey(BrushKeys.F4);
                 }
             };
-            container.SelectionChanged += onSelectionChanged;
-            this.Loaded += (sender, e) =>
-            {
-                container.SelectionChanged -= onSelectionChanged;
-                container.SelectionChanged += onSelectionChanged;
-                // Catches up on selection changes missed while unloaded.
-                onSelectionChanged(container, null);
-            };
-            this.Unloaded += (sender, e) => container.SelectionChanged -= onSelectionChanged;
+            HearSelectionWhileLoaded(container, onSelectionChanged);
 
             this.MouseEnter += (sender, e) =>
             {
@@ -254,6 +238,22 @@ namespace Flight.Product.Controls
         /// <summary>
         /// Only reapplies the background and the fade colours; text colours stay as they are.
         /// </summary>
+        /// <summary>
+        /// The container holds the handler only while this tab is loaded, so a closed tab is not
+        /// kept alive; a tab that comes back catches up on selection changes it missed.
+        /// </summary>
+        private void HearSelectionWhileLoaded(WidgetContainer container, SelectionChangedEventHandler onSelectionChanged)
+        {
+            container.SelectionChanged += onSelectionChanged;
+            this.Loaded += (sender, e) =>
+            {
+                container.SelectionChanged -= onSelectionChanged;
+                container.SelectionChanged += onSelectionChanged;
+                onSelectionChanged(container, null);
+            };
+            this.Unloaded += (sender, e) => container.SelectionChanged -= onSelectionChanged;
+        }
+
         private void ThemeChanged()
         {
             //根据是否选中标签头显示不一样的背景效果

@@ -20,26 +20,26 @@ namespace Flight.API
         /// 智能交易版
         /// </summary>
         IntelligenceTrade,
-        // products that 010 and 019 tell apart
+        // products that Flight.Quote and Flight.Sdk tell apart
         BossClient, CloudBossClient, TradeClient, Stk, QQH, Stock, MarketSdk, PLUS,
         /// <summary>
         /// 模拟版 (contracts come from the quote service, not the counter)
         /// </summary>
         pnet模拟,
         pnet法米特模拟,
-        // the data process's name for the platform product (013), which bridges as Privotec
+        // the data process's name for the platform product (Product.Data), which bridges as Privotec
         期权 = Privotec,
-        // no product connected (017's senders then stay silent)
+        // no product connected (Flight.Product's senders then stay silent)
         None = -1,
         FutureDS,
         Invalid = None, Pad = 100, ProductQrqs = 101, Embeded = 102, Garvitia = 103,
         // editions the stock-option, multi-account and search windows tell apart
         Admin = 102, Api, FE, ManagerProduct, Normal, PrivotecOtc, SpecialPersonal, Trade, WJZSE,
-        // editions 018's chart group and layout page tell apart; the commit holds no value for them
+        // editions Product.Base's chart group and layout page tell apart
         IntelliTrade = IntelligenceTrade, I = 111, MultWinIntelliTradeFutureForec, Flight_Option, Flight_Future, FlightLine, DVMP,
-        // 017's names: the platform product the data process sets (期权), the in-process build whose futures widget shares the host's resources as the stock-option one does under Trade
+        // Flight.Product's names: the platform product the data process sets (期权), the in-process build whose futures widget shares the host's resources as the stock-option one does under Trade
         FuturesPro = Privotec, Pc = Privotec, HC = Trade,
-        // editions 017's boards and main window tell apart; the commit holds no value for them
+        // editions Flight.Product's boards and main window tell apart
         Common = 117, Exchange = 118, Guara = 119, HeYing = 120, Juhai = 121, Seat = 122, Standalone = 123,
     }
 

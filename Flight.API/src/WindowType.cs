@@ -75,11 +75,11 @@ namespace Flight.API
         /// </summary>
         StockOptionCFMMC,
         FuncPageGroup,
-        // 017's spelling
+        // Flight.Product's spelling
         Multiaccount = MultiAccount,
-        // 018's quick entries
+        // Product.Base's quick entries
         StockOrder = StockOptionMainTrade, AccountSearch = SettleQryAndMfyPwd, MarginMonitoring = CFMMC, Transfer = TranferAccount,
-        // 017's main widgets' names (TradeMainWidget, StockOptionTradeMainWidget)
+        // Flight.Product's main widgets' names (TradeMainWidget, StockOptionTradeMainWidget)
         TrdMainWindow = MainTrade, OrderShortcutWidget = OrderBox, ChangePwdWindow = SettleQryAndMfyPwd, TransferWindow = TranferAccount, CFMMCWindow = CFMMC, TrendBSMark = AccountAnalyze,
         ProfitAndLossWindow = StockOptionMainTrade, ModifyPasswordWindow = StockOptionSettleQryAndMfyPwd, TransferAccountWindow = StockOptionTranferAccount, ModifyCFMMC = StockOptionCFMMC, AccountAnalyzeWindowForOption = AccountAnalyze,
     }

@@ -142,8 +142,8 @@ namespace Flight.Sdk.Business.AccountAnalyze
                     isSign = auth.agreement == 1;
                 }
 
-                var sml = AccountAnalyzeConfig.Instance.GetValue("Agreement");
-                if (!isSign || sml != "true")
+                var agreementSetting = AccountAnalyzeConfig.Instance.GetValue("Agreement");
+                if (!isSign || agreementSetting != "true")
                 {
                     return true;
                 }
@@ -177,12 +177,12 @@ namespace Flight.Sdk.Business.AccountAnalyze
                             return null;
                         }
 
-                        var aa = JsonHelper.DeserializeObjectByString<AccountAuth>(jObj["data"]?.ToString(), false);
+                        var auth = JsonHelper.DeserializeObjectByString<AccountAuth>(jObj["data"]?.ToString(), false);
                         if (account != null)
                         {
-                            _dicAccountSignStatus[account] = aa.agreement == 1;
+                            _dicAccountSignStatus[account] = auth.agreement == 1;
                         }
-                        return aa;
+                        return auth;
                     }
                 }
 
@@ -332,12 +332,12 @@ namespace Flight.Sdk.Business.AccountAnalyze
                 result = await HttpHelper.PostStringAsync(HttpManager.GetReplaceUrl(UrlType.UploadToCapital), dic);
                 if (!string.IsNullOrEmpty(result))
                 {
-                    var jObj1 = JsonHelper.GetJObjectByString(result);
-                    if (jObj1 != null)
+                    var responseObj = JsonHelper.GetJObjectByString(result);
+                    if (responseObj != null)
                     {
-                        if (jObj1["ret_code"].ToString() != "0")
+                        if (responseObj["ret_code"].ToString() != "0")
                         {
-                            LogHelper.Trade.LogError($"UploadToCapital error:{jObj1["ret_msg"]?.ToString()}");
+                            LogHelper.Trade.LogError($"UploadToCapital error:{responseObj["ret_msg"]?.ToString()}");
                             return false;
                         }
 
@@ -480,9 +480,9 @@ namespace Flight.Sdk.Business.AccountAnalyze
                         }
 
                         
-                        if (Int32.TryParse(jObj["data"].ToString(), out int result1))
+                        if (Int32.TryParse(jObj["data"].ToString(), out int version))
                         {
-                            return result1;
+                            return version;
                         }
                     }
                 }
@@ -575,8 +575,8 @@ namespace Flight.Sdk.Business.AccountAnalyze
                             LogHelper.Trade.LogError($"GetMoniAnalysisStatus request error:{jObj["msg"]?.ToString()}");
                         }
 
-                        var jobj2 = jObj["data"].ToString();
-                        switch (jobj2)
+                        var statusCode = jObj["data"].ToString();
+                        switch (statusCode)
                         {
                             case "0":
                                 status = CalculateStatus.GetFail;

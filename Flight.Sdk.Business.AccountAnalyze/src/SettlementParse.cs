@@ -292,7 +292,7 @@ namespace Flight.Sdk.Business.AccountAnalyze
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        private JArray ConvertToCapitalFormat(List<Object> list, SettlementAccount ctpAccount)
+        private JArray ConvertToCapitalFormat(List<Object> list, SettlementAccount account)
         {
             // Output keys are the CapitalCode values; attributed fields without a code are left
             // out.
@@ -319,11 +319,11 @@ namespace Flight.Sdk.Business.AccountAnalyze
                             // row, so every row of one statement carries the same values.
                             if (attr.SettleFieldName == "统计日期")
                             {
-                                obj[attr.CapitalCode ?? ""] = ctpAccount?.Date;
+                                obj[attr.CapitalCode ?? ""] = account?.Date;
                             }
                             else if (attr.SettleFieldName == "币种")
                             {
-                                obj[attr.CapitalCode ?? ""] = ctpAccount?.Currency;
+                                obj[attr.CapitalCode ?? ""] = account?.Currency;
                             }
                             else
                             {

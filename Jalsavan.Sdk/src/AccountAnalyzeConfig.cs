@@ -102,11 +102,11 @@ namespace Jalsavan.Sdk
             }
         }
 
-        public void SetValue(string key, string version)
+        public void SetValue(string key, string value)
         {
             try
             {
-                this._xmlDocument.DocumentElement.SelectSingleNode(key).InnerText = version;
+                this._xmlDocument.DocumentElement.SelectSingleNode(key).InnerText = value;
                 this._xmlDocument.Save(_configPath);
             }
             catch (Exception ex)

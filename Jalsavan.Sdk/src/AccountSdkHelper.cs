@@ -99,12 +99,12 @@ namespace Jalsavan.Sdk
             }
             // The server date must match yyyy-MM-dd exactly; an empty or malformed value falls
             // back to the default.
-            Tuple<string, string> p;
+            Tuple<string, string> startDateAndFundKey;
             lock (_dicFirstUploadDate)
             {
-                _dicFirstUploadDate.TryGetValue(key, out p);
+                _dicFirstUploadDate.TryGetValue(key, out startDateAndFundKey);
             }
-            if (p != null && !string.IsNullOrEmpty(p.Item1) && DateTime.TryParseExact(p.Item1, DATEFORMATSPLIT, CultureInfo.CurrentCulture, DateTimeStyles.None, out var result))
+            if (startDateAndFundKey != null && !string.IsNullOrEmpty(startDateAndFundKey.Item1) && DateTime.TryParseExact(startDateAndFundKey.Item1, DATEFORMATSPLIT, CultureInfo.CurrentCulture, DateTimeStyles.None, out var result))
             {
                 return result;
             }
@@ -232,14 +232,14 @@ namespace Jalsavan.Sdk
                             LogHelper.Trade.LogError("GetFirstUploadDate request error:" + jObj["msg"]?.ToString());
                             return null;
                         }
-                        Tuple<string, string> p = new Tuple<string, string>(jObj["data"]["start_date"].ToString(), jObj["data"]["fund_key"].ToString());
+                        Tuple<string, string> startDateAndFundKey = new Tuple<string, string>(jObj["data"]["start_date"].ToString(), jObj["data"]["fund_key"].ToString());
                         // The cache key uses the plain account, so it matches the one built in
                         // GetFirstUploadDate.
                         lock (_dicFirstUploadDate)
                         {
-                            _dicFirstUploadDate[$"{account}-{qsid}-{wtid}"] = p;
+                            _dicFirstUploadDate[$"{account}-{qsid}-{wtid}"] = startDateAndFundKey;
                         }
-                        return p;
+                        return startDateAndFundKey;
                     }
                 }
                 return null;

@@ -92,8 +92,8 @@ namespace Jalsavan.Sdk
                 // Only the last _errorCount errors are checked. With the defaults, errors at 0,
                 // 400 and 900 ms span 900 ms, which is under 1000, so the breaker fuses; errors at
                 // 0, 600 and 1200 ms do not.
-                IEnumerable<DateTime> lastSixTowQuotePushTime = _errorDateTimes.Skip(Math.Max(0, _errorDateTimes.Count() - _errorCount));
-                return (lastSixTowQuotePushTime.Last() - lastSixTowQuotePushTime.First()).TotalMilliseconds < _errorTime;
+                IEnumerable<DateTime> lastErrorTimes = _errorDateTimes.Skip(Math.Max(0, _errorDateTimes.Count() - _errorCount));
+                return (lastErrorTimes.Last() - lastErrorTimes.First()).TotalMilliseconds < _errorTime;
             }
 
             return false;

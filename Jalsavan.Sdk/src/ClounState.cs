@@ -19,6 +19,6 @@ namespace Jalsavan.Sdk
         /// 发生错误停止服务状态
         /// </summary>
         Stopped,
-        NotDownload = Initial, Download = Running, Abort = Stopped, // 013's BlockStock
+        NotDownload = Initial, Download = Running, Abort = Stopped, // Product.Data's BlockStock
     }
 }

@@ -91,23 +91,23 @@ namespace Jalsavan.Sdk
 
                         // The request times out after 4000, and a null result returns empty while
                         // keeping the previous cookies.
-                        var syncAccount = await HttpHelper.HttpGetWithCookiesAsync(url, 4000);
+                        var cookieResponse = await HttpHelper.HttpGetWithCookiesAsync(url, 4000);
 
-                        if (syncAccount is null)
+                        if (cookieResponse is null)
                         {
                             return string.Empty;
                         }
 
                         // Each cookie is scoped to the request host with path "/" so SetIECookie
                         // can copy it to the browser store.
-                        _listCookie = syncAccount.Value.Item2.Select(kvp => new Cookie(kvp.Key, kvp.Value)
+                        _listCookie = cookieResponse.Value.Item2.Select(kvp => new Cookie(kvp.Key, kvp.Value)
                         {
                             Domain = uri.Host,
                             Path = "/"
                         }).ToList();
 
 
-                        foreach (var cookie in syncAccount.Value.Item2)
+                        foreach (var cookie in cookieResponse.Value.Item2)
                         {
 
                             curCookie.Append(cookie.Key);

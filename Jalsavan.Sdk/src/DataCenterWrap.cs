@@ -778,9 +778,9 @@ public static class DataCenterWrap
       var response = await RequestWencaiSortedSecuritiesV2(securities, sort_args);
       return response;
     }
-    var response3 = await RequestSortedSecuritiesV2(securities, sort_args.begin, sort_args.count, (sort_args.sort_by as QuoteField)!, sort_args.order);
+    var sortedResponse = await RequestSortedSecuritiesV2(securities, sort_args.begin, sort_args.count, (sort_args.sort_by as QuoteField)!, sort_args.order);
 
-    return new List<DataResponseV2>() { response3 };
+    return new List<DataResponseV2>() { sortedResponse };
   }
 
   public static async Task<DataResponseV2> RequestSortedSecuritiesV2(IEnumerable<Security> securities,

@@ -90,16 +90,16 @@ namespace Jalsavan.Sdk
 					var response = await mcc.DoRequest(market, time_index_map[market]);
 					if (string.IsNullOrEmpty(response))
 					{
-						int i = 0;
+						int retryTimes = 0;
 						if (market_retry_times.ContainsKey(market))
 						{
-							i = market_retry_times[market];
+							retryTimes = market_retry_times[market];
 						}
 						// Empty replies are retried up to five times: counts 1 to 5 requeue, and
 						// the sixth is treated as accepted so the event still fires.
-						if (i++ < 5)
+						if (retryTimes++ < 5)
 						{
-							market_retry_times[market] = i;
+							market_retry_times[market] = retryTimes;
 							MarketChecked(market, false);
 						}
 						else
@@ -114,17 +114,17 @@ namespace Jalsavan.Sdk
 					else
 					{
 						string[] temp = response.Split('=');
-						var b = true;
+						var isRight = true;
 						if (temp.Length > 1)
 						{
 							// Only an exact "timeindexinit=fail" counts as rejected. Any other
 							// non-empty reply is accepted.
 							if (temp[0] == "timeindexinit" && temp[1] == "fail")
 							{
-								b = false;
+								isRight = false;
 							}
 						}
-						MarketChecked(market, b);
+						MarketChecked(market, isRight);
 						if (MarketChangedList.Count > 0)
 						{
 							timer.Change(3000, -1);
@@ -148,8 +148,7 @@ namespace Jalsavan.Sdk
 		private static int GetRandomTime()
 		{
 			Random random = new Random();
-			int rint = random.Next(4, 6) * 1000;
-			return rint;
+			return random.Next(4, 6) * 1000;
 		}
 
 		public static void RetryTest()

@@ -58,8 +58,8 @@ namespace Jalsavan.Sdk
                     {
                         if (File.Exists(FilePath))
                         {
-                            bool flag = false;
-                            this._config = JsonHelper.ReadJsonFileData<DiyArbiWinConfigModel>(FilePath, out flag);
+                            bool isInvalid = false;
+                            this._config = JsonHelper.ReadJsonFileData<DiyArbiWinConfigModel>(FilePath, out isInvalid);
                         }
                         else
                         {
@@ -110,12 +110,12 @@ namespace Jalsavan.Sdk
                     break;
             }
             //  更新配置后立即保存到文件
-            SaveChartConfigFile();
+            SaveConfigFile();
 
         }
 
 
-        private void SaveChartConfigFile()
+        private void SaveConfigFile()
         {
             JsonHelper.SaveJsonFile(_config, FilePath);
         }

@@ -27,7 +27,7 @@ namespace Jalsavan.Sdk
         TickOffsetForClean,
         TickOffsetList,
         Default,
-        // 017's settings control: the follow order type, the passive legs' risk-release type, the initiative leg's wait before its cancel,
+        // Flight.Product's settings control: the follow order type, the passive legs' risk-release type, the initiative leg's wait before its cancel,
         // and the release's unfilled seconds and tick offset
         TriggerOrderType = DefaultTriggerOrderType, UnitiativeRiskAttachType = UnInitiativeRiskAttachType, WaitForCancelSeconds = InitiativeWaitSeconds,
         ToUnitiativeRiskAttachSeconds = WaitSecondsForClean, UninitiativeRiskAttachTickOffset = TickOffsetForClean,

@@ -8,6 +8,6 @@ namespace Jalsavan.Sdk
         Width,
         Height,
         ColumnWidthStar,
-        WindowWidth = Width, WindowHeight = Height, // 017's trade control
+        WindowWidth = Width, WindowHeight = Height, // Flight.Product's trade control
     }
 }

@@ -85,7 +85,7 @@ namespace Jalsavan.Sdk
         /// </summary>
         static HashSet<string> GetDealedNoticeID(string userAccount)
         {
-            HashSet<string> HashSet = new HashSet<string>();
+            HashSet<string> noticeIds = new HashSet<string>();
             if(noticeInfo == null || noticeInfoUser != userAccount)
             {
                 noticeInfoUser = userAccount;
@@ -108,11 +108,11 @@ namespace Jalsavan.Sdk
                 }
                 else
                 {
-                    HashSet.Add(noticeInfo.BrokerTradeNoticeList[i].NoticeId);
+                    noticeIds.Add(noticeInfo.BrokerTradeNoticeList[i].NoticeId);
                 }
             }
 
-            return HashSet;
+            return noticeIds;
         }
 
         static void SaveNoticeXml(string userAccount)

@@ -74,18 +74,18 @@ namespace Jalsavan.Sdk
                         {
                             PropertyInfo pi = result.GetType().GetProperty("HotKeyConfig");
                             if (pi == null) continue;
-                            object obj = pi.GetValue(result);
-                            if (obj == null) continue;
-                            PropertyInfo pii = obj.GetType().GetProperty(item.ToString());
-                            if (pii == null) continue;
-                            object val = pii.GetValue(obj);
-                            HotKeyDescriptorAttribute[] cs = item.GetType().GetField(item.ToString()).GetCustomAttributes(typeof(HotKeyDescriptorAttribute), true) as HotKeyDescriptorAttribute[];
+                            object hotKeyConfig = pi.GetValue(result);
+                            if (hotKeyConfig == null) continue;
+                            PropertyInfo keyProperty = hotKeyConfig.GetType().GetProperty(item.ToString());
+                            if (keyProperty == null) continue;
+                            object val = keyProperty.GetValue(hotKeyConfig);
+                            HotKeyDescriptorAttribute[] descriptors = item.GetType().GetField(item.ToString()).GetCustomAttributes(typeof(HotKeyDescriptorAttribute), true) as HotKeyDescriptorAttribute[];
                             // This assumes every enum member carries the descriptor attribute; one
-                            // without it makes cs[0] throw, and Load then returns the full default
+                            // without it makes descriptors[0] throw, and Load then returns the full default
                             // config.
-                            if (cs[0].IsGlobal && val == null)
+                            if (descriptors[0].IsGlobal && val == null)
                             {
-                                pii.SetValue(obj, new StringXmlElement() { Value = cs[0].DefaultKey });
+                                keyProperty.SetValue(hotKeyConfig, new StringXmlElement() { Value = descriptors[0].DefaultKey });
                             }
                         }
                         return result;

@@ -793,7 +793,7 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("条件单风险协议绑定")]
         RiskEvaluatBind,
 
-        // The notification centre's link for a feedback reply; the commit holds no address for it.
+        // The notification centre's link for a feedback reply.
         [System.ComponentModel.Description("用户中心")]
         UserCenterShowPath,
 
@@ -823,14 +823,14 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("CME市场F10简介地址")] sinaCMERealtimeMarket = CMRIndustryChainUrl,
         [System.ComponentModel.Description("模拟交易大赛地址")] SimulateMatchList = SimulateMatchAccountUrl, [System.ComponentModel.Description("获取模拟交易账户")] SimulateAccount = GetMoNiAccountUrl,
         [System.ComponentModel.Description("登录失败")] LoginErrorTipUrl_LookSolution = Main2Url, [System.ComponentModel.Description("联系我们")] LoginErrorTipUrl_ContactWithUs = Main1Url,
-        // The advertisement-monitor upload: the commit holds no address for it (ReplaceUrls has none).
+        // The advertisement-monitor upload (ReplaceUrls has no address for it).
         [System.ComponentModel.Description("广告数据统计上传")] QuoteAdsMonitor = 100000,
         [System.ComponentModel.Description("算法拆单领取页面")] SmartTradeUrl = UrlSmartTrade,
-        // 017's help pages and the condition addresses it asks for
+        // Flight.Product's help pages and the condition addresses it asks for
         [System.ComponentModel.Description("键盘下单使用说明")] KeyboardOrder = KeyBoardInsterction, [System.ComponentModel.Description("网格策略使用说明")] GridStrategy = GridStrategyInsterction,
         [System.ComponentModel.Description("多账户使用说明")] MultAccountHelp = MultiAccountInsterction, [System.ComponentModel.Description("旋风下单使用说明")] MouseorderManual = MouseOrderInsterction,
         [System.ComponentModel.Description("使用说明")] SmartTradeIntroduction = UrlSmartTradeInsterction, [System.ComponentModel.Description("hevofuture新版SDK条件单")] SupportCondition = UrlGetConditionSDKSupport,
-        // the reposition helper's help and purchase pages: the commit holds no value (nor address) for them
+        // the reposition helper's help and purchase pages
         [System.ComponentModel.Description("移仓助手使用说明")] RepositHelp = 100001, [System.ComponentModel.Description("移仓助手购买页")] Reposition = 100002,
     }
 
@@ -897,22 +897,22 @@ namespace Jalsavan.Sdk
         {
             // The built-in default for this feature. Every UrlType passed here needs an entry in
             // ReplaceUrls.
-            var srcstr = PrivotecHttpReplaceUrl.ReplaceUrls[urlType];
+            var url = PrivotecHttpReplaceUrl.ReplaceUrls[urlType];
             // A matching override wins regardless of its value. An empty or null NewUrlString in
             // the file replaces the default with that empty or null value.
-            var rc = GetReplaceConfig(urlType);
-            if (rc != null)
+            var replaceConfig = GetReplaceConfig(urlType);
+            if (replaceConfig != null)
             {
-                var destr = rc.NewUrlString;
+                var newUrl = replaceConfig.NewUrlString;
                 // Logged on every call that hits an override, not once per feature, so frequent
                 // lookups of an overridden address repeat this line.
-                LogHelper.Quote.LogInfo("ReapeatUrl Success PreUrl : " + srcstr +
-                    " RepeatUrl : " + destr);
-                srcstr = destr;
+                LogHelper.Quote.LogInfo("ReapeatUrl Success PreUrl : " + url +
+                    " RepeatUrl : " + newUrl);
+                url = newUrl;
             }
             // Either the default or the override, with no check that the result is a well-formed
             // address.
-            return srcstr;
+            return url;
         }
         /// <summary>
         /// 获取匹配到的Config

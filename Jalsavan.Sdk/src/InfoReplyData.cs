@@ -26,9 +26,9 @@ namespace Jalsavan.Sdk {
             try {
                 if(data_response.IsBad) return;
 
-                string qxstr = data_response.AsString();
+                string responseText = data_response.AsString();
                 if(data_response.IsBad) return;
-                string xml = qxstr.Replace("\x01", "");
+                string xml = responseText.Replace("\x01", "");
                 if(xml.Contains("sto[…]")) {
                     xml = xml.Replace("sto[…]", "stock></data></dataset></infodata>");
                 }
@@ -170,11 +170,11 @@ namespace Jalsavan.Sdk {
                                     }
 
                                     DateTime nodeDataTime;
-                                    long ck = Convert.ToInt64(nodeTime);
+                                    long timeStamp = Convert.ToInt64(nodeTime);
                                     if(isCMEMarket == true)
-                                        nodeDataTime = PrivotecHelper.UnixMilliTimeStampToDateTime(ck);
+                                        nodeDataTime = PrivotecHelper.UnixMilliTimeStampToDateTime(timeStamp);
                                     else
-                                        nodeDataTime = PrivotecHelper.UnixTimeStampToDateTime(ck);
+                                        nodeDataTime = PrivotecHelper.UnixTimeStampToDateTime(timeStamp);
 
                                     string title = PrivotecHelper.GetPlainHtmlValue(nodeTitle);
 

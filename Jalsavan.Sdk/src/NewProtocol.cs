@@ -19,13 +19,13 @@ namespace Jalsavan.Sdk
         public static string Password { get; set; }
         public static AuthTokenV1 CurrentToken { get; set; }
 
-        /// <summary>The user's watch list, as 012's start sets it (013's FuturesWatchList) and its contract grid queries it.</summary>
+        /// <summary>The user's watch list, as Product.IntelligenceTrade's start sets it (Product.Data's FuturesWatchList) and its contract grid queries it.</summary>
         public static ISelfStockFun SelfStock { get; set; }
 
-        /// <summary>The user's block stocks, as 012's start sets them (013's BlockStock).</summary>
+        /// <summary>The user's block stocks, as Product.IntelligenceTrade's start sets them (Product.Data's BlockStock).</summary>
         public static IBlockStockFun BlockStock { get; set; }
 
-        /// <summary>True when the quote config's Debug/InternalLan is enabled (012's start reads it at login).</summary>
+        /// <summary>True when the quote config's Debug/InternalLan is enabled (Product.IntelligenceTrade's start reads it at login).</summary>
         public static bool IsInternalLan { get; set; }
         /// <summary>
         /// Test-auth builds keep their files in a separate AppData folder from normal builds.

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 namespace Jalsavan.Sdk
 {
     /// <summary>
-    /// The tables the trading-side quote client (010 PrivotecClientQuote) looks codes up in, joined
-    /// here from 019's older QuerySupport: the data centre's futures and option market of each
+    /// The tables the trading-side quote client (Flight.Quote's PrivotecClientQuote) looks codes up in:
+    /// the data centre's futures and option market of each
     /// exchange, and the option codes known in both the data centre's and the exchange's form.
     /// </summary>
     public static partial class QuerySupport

@@ -32,7 +32,7 @@ namespace Jalsavan.Sdk
             Company,		//期货公司
             InactiveContractInfos,  //不活跃的合约
             TradeContractInfos,      //交易合约
-            OptionsStock = StockOptionContractInfos, // 017's stock board
+            OptionsStock = StockOptionContractInfos, // Flight.Product's stock board
 
         }
 
@@ -67,10 +67,10 @@ namespace Jalsavan.Sdk
             }
 
             string market = GetMarketString(code);
-            var csscode = code.DisplayCode;
+            var securityCode = code.DisplayCode;
             if (code.CodeModel != null)
             {
-                csscode = code.CodeModel.Code;
+                securityCode = code.CodeModel.Code;
             }
             else if (code.ProductClass == ProductClass.Combination)
             {
@@ -81,10 +81,10 @@ namespace Jalsavan.Sdk
                 }
                 else
                 {
-                    csscode = quoteCode;
+                    securityCode = quoteCode;
                 }
             }
-            var security = new Security(market, csscode);
+            var security = new Security(market, securityCode);
             // A Security that comes out bad is reported as null.
             if (Security.IsNullOrBad(security))
             {
@@ -621,7 +621,7 @@ namespace Jalsavan.Sdk
                 return _dicOptionExpireDay;
             }
 
-            Dictionary<Security, Code_F> dicSc = new Dictionary<Security, Code_F>();
+            Dictionary<Security, Code_F> dicSecurityCode = new Dictionary<Security, Code_F>();
             List<Security> securities = new List<Security>();
             symbols?.ForEach(o =>
             {
@@ -632,9 +632,9 @@ namespace Jalsavan.Sdk
                     securities.Add(security);
                     // The first Code_F seen for a security is the one whose InstrumentId becomes
                     // the key.
-                    if (!dicSc.ContainsKey(security))
+                    if (!dicSecurityCode.ContainsKey(security))
                     {
-                        dicSc.Add(security, o);
+                        dicSecurityCode.Add(security, o);
                     }
                 }
             });
@@ -657,13 +657,13 @@ namespace Jalsavan.Sdk
                         // expire day is empty. Both are parsed as yyyyMMdd. A parse failure leaves
                         // dayValue at DateTime.MinValue, and that value is still stored.
                         DateTime.TryParseExact(!string.IsNullOrEmpty(soures[QuoteFields.option_expire_day]?.ToString()) ? soures[QuoteFields.option_expire_day].ValueAsString() : soures[QuoteFields.option_exercise_day].ValueAsString(), "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out DateTime dayValue);
-                        if (_dicOptionExpireDay.Keys.Contains(dicSc[security].InstrumentId))
+                        if (_dicOptionExpireDay.Keys.Contains(dicSecurityCode[security].InstrumentId))
                         {
-                            _dicOptionExpireDay[dicSc[security].InstrumentId] = dayValue;
+                            _dicOptionExpireDay[dicSecurityCode[security].InstrumentId] = dayValue;
                         }
                         else
                         {
-                            _dicOptionExpireDay.Add(dicSc[security].InstrumentId, dayValue);
+                            _dicOptionExpireDay.Add(dicSecurityCode[security].InstrumentId, dayValue);
                         }
 
                     }

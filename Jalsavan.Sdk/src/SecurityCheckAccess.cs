@@ -21,9 +21,9 @@ namespace Jalsavan.Sdk {
         public static async Task<bool> SensitiveWordCheckAsync(SecurityCheckAccessEnum appID, string content) {
             var sensitiveDataModel = new { appid = (int)appID, text = content };
             string sensitiveDataString = JsonHelper.SerializeObjectByModel(sensitiveDataModel);
-            string conversionActiveUrl = await HttpHelper.HttpPostStringAsync(HttpManager.GetReplaceUrl(UrlType.SensitiveNewsDetection),sensitiveDataString,"application/json",1000);
-            if(!string.IsNullOrEmpty(conversionActiveUrl)) {
-                SecurityCheckAccessResult result = JsonHelper.DeserializeObjectByString<SecurityCheckAccessResult>(conversionActiveUrl);
+            string responseText = await HttpHelper.HttpPostStringAsync(HttpManager.GetReplaceUrl(UrlType.SensitiveNewsDetection),sensitiveDataString,"application/json",1000);
+            if(!string.IsNullOrEmpty(responseText)) {
+                SecurityCheckAccessResult result = JsonHelper.DeserializeObjectByString<SecurityCheckAccessResult>(responseText);
                 if(result != null && result.Data != null && result.Data.Result == false) {
                     return false;
                 } 

@@ -81,13 +81,13 @@ namespace Jalsavan.Sdk
         [Description("指标汇总")]
         PointerAggregation = 550,
 
-        // named by 018 FuturesTemplateCtrl; the commit holds no value for it
+        // named by Product.Base's FuturesTemplateCtrl
         UI_FORECAST_PRICE_INPUT = 551,
 
-        // named by 017 MultGirdUserNameEditText (an account's remark); the commit holds no value for it
+        // named by Flight.Product's MultGirdUserNameEditText (an account's remark)
         用户备注 = 552,
 
-        // named by 017 CreateTradeGroupWindow (a trade group's name); the commit holds no value for it
+        // named by Flight.Product's CreateTradeGroupWindow (a trade group's name)
         TRADE_HOLDINGSINTERCEPT_SETTING = 553
 
     }

@@ -60,7 +60,7 @@ public static class SecurityHelper
 	//是否禁止增量期货下单 配置方式
 	public static bool IsForbidFutOrder(Security security, bool allowOption = true, bool allowArbitrage = true, bool allowStockOption = true, bool allowStock = true)
 	{
-		bool b = (!security.Market.IsOnlyChinaFutures()) || security.Code.ToString().Contains("7777") ||
+		bool forbidden = (!security.Market.IsOnlyChinaFutures()) || security.Code.ToString().Contains("7777") ||
 		         security.Code.ToString().Contains("8888") ||
 		         security.Code.ToString().EndsWith("LX0") ||
 		         security.Code.ToString().EndsWith("LX1") ||
@@ -69,11 +69,11 @@ public static class SecurityHelper
 
 		// Each allow flag lifts the block for its market type, so with all flags true, option,
 		// arbitrage, stock option and stock markets are never forbidden.
-		b = allowOption ? b && !security.Market.IsProOrderOption() : b;
-		b = allowArbitrage ? b && !security.Market.IsArbitrageMarket() : b;
-		b = allowStockOption ? b && !security.Market.IsStockOption() : b;
-		b = allowStock ? b && !security.Market.IsStock() : b;
-		return b;
+		forbidden = allowOption ? forbidden && !security.Market.IsProOrderOption() : forbidden;
+		forbidden = allowArbitrage ? forbidden && !security.Market.IsArbitrageMarket() : forbidden;
+		forbidden = allowStockOption ? forbidden && !security.Market.IsStockOption() : forbidden;
+		forbidden = allowStock ? forbidden && !security.Market.IsStock() : forbidden;
+		return forbidden;
 	}
 
 	/// <summary>

@@ -210,9 +210,9 @@ namespace Jalsavan.Sdk
 
             var resultType = methodCacheEntry.AsyncResultType;
             var tcsType = typeof(TaskCompletionSource<>).MakeGenericType(resultType);
-            var tcs2 = Activator.CreateInstance(tcsType);
+            var completionSource = Activator.CreateInstance(tcsType);
             var taskProperty = tcsType.GetProperty("Task");
-            object task = taskProperty.GetValue(tcs2);
+            object task = taskProperty.GetValue(completionSource);
 
             var bytesForPass = ModelConverters.SerializeToBytes(rpcRequest);
 
@@ -232,19 +232,19 @@ namespace Jalsavan.Sdk
                     if (ipcTask.IsFaulted)
                     {
                         var setExceptionMethod = tcsType.GetMethod("SetException", new[] { typeof(Exception) });
-                        setExceptionMethod.Invoke(tcs2, new object[] { ipcTask.Exception.InnerException });
+                        setExceptionMethod.Invoke(completionSource, new object[] { ipcTask.Exception.InnerException });
                     }
                     else if (ipcTask.IsCanceled)
                     {
                         var setCanceledMethod = tcsType.GetMethod("SetCanceled");
-                        setCanceledMethod.Invoke(tcs2, null);
+                        setCanceledMethod.Invoke(completionSource, null);
                     }
                     else
                     {
                         var returnInfo = ipcTask.Result;
                         if (returnInfo.IsTimeOutResponse)
                         {
-                            tcsType.GetMethod("SetResult").Invoke(tcs2, new object[] { HandleAsyncTimeout(methodCacheEntry.ReturnType) });
+                            tcsType.GetMethod("SetResult").Invoke(completionSource, new object[] { HandleAsyncTimeout(methodCacheEntry.ReturnType) });
                             return;
                         }
                         var returnInfoBody = returnInfo.Body == null ? new byte[0] : returnInfo.Body.ToArray();
@@ -257,13 +257,13 @@ namespace Jalsavan.Sdk
                         }
 
                         var setResultMethod = tcsType.GetMethod("SetResult");
-                        setResultMethod.Invoke(tcs2, new object[] { resultValue });
+                        setResultMethod.Invoke(completionSource, new object[] { resultValue });
                     }
                 }
                 catch (Exception ex)
                 {
                     var setExceptionMethod = tcsType.GetMethod("TrySetException", new[] { typeof(Exception) });
-                    setExceptionMethod.Invoke(tcs2, new object[] { ex });
+                    setExceptionMethod.Invoke(completionSource, new object[] { ex });
                 }
             }, TaskScheduler.Default);
 

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace Jalsavan.Sdk
 {
     /// <summary>
-    /// The security-name tables 012's start requests for its markets: each market's real-time,
+    /// The security-name tables Product.IntelligenceTrade's start requests for its markets: each market's real-time,
     /// history and base tables from the quote server (DataCenterWrap.RequestMarketStockNames), kept
     /// by market.
     /// </summary>

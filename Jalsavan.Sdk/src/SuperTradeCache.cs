@@ -1,9 +1,8 @@
 namespace Jalsavan.Sdk
 {
     /// <summary>
-    /// The conditional-order page's cache, which 012 clears when the quote session comes back and
-    /// on power changes. No line of the commit fills it, so this is its plainest working form:
-    /// clearing it has nothing to drop.
+    /// The conditional-order page's cache, which Product.IntelligenceTrade clears when the quote session comes back and
+    /// on power changes. Nothing fills it, so clearing it has nothing to drop.
     /// </summary>
     public class SuperTradeCache
     {

@@ -266,8 +266,8 @@ namespace Jalsavan.Sdk
         {
             lock (_sync)
             {
-                var index2 = _combinecodeToDaylight.IndexOf(code);
-                if (index2 >= 0)
+                var index = _combinecodeToDaylight.IndexOf(code);
+                if (index >= 0)
                 {
                     return true;
                 }

@@ -80,7 +80,7 @@ namespace Jalsavan.Sdk
             Open,
             NoTrading,
             Closed,
-            // 018's names: 开市, 休市, 闭市
+            // Product.Base's names: 开市, 休市, 闭市
             OpenMarket = Open, CloseMarket = NoTrading, SuspendMarket = Closed,
         }
 
@@ -186,8 +186,8 @@ namespace Jalsavan.Sdk
                 {
                     if (isReplay == false)
                     {
-                        var xml1 = await DataCenterWrap.RequestTodayTimeInfoV2(security).ConfigureAwait(false);
-                        TimeZoneMarketInfoService.instance.SaveData(security, xml1.AsString());
+                        var timeInfoResponse = await DataCenterWrap.RequestTodayTimeInfoV2(security).ConfigureAwait(false);
+                        TimeZoneMarketInfoService.instance.SaveData(security, timeInfoResponse.AsString());
                     }
                     xml = TimeZoneMarketInfoService.instance.GetSession(security, isReplay, 0);
                 }
@@ -207,10 +207,10 @@ namespace Jalsavan.Sdk
                 // minute. Example: 13:31 becomes 13:30, and 10:01 becomes 10:00.
                 for (int i = 0; i < info.Count; i++)
                 {
-                    var tmp = info[i].start;
+                    var spanStart = info[i].start;
                     if (i > 0)
                     {
-                        var trailNum = tmp.Minute.ToString();
+                        var trailNum = spanStart.Minute.ToString();
                         if (trailNum.EndsWith("1"))
                         {
                             info[i].start = info[i].start.AddMinutes(-1);

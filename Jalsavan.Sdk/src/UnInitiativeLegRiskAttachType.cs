@@ -14,9 +14,9 @@ namespace Jalsavan.Sdk
         Offset = 1,
         TimeOrOffset = 2,
         TimeAndOffset = 3,
-        // the names the DIY-arbitrage state machine (015) uses
+        // the names the DIY-arbitrage state machine (Flight.BusinessModule) uses
         TIME = Time, TICK_OFFSET = Offset, TIME_OR_TICK_OFFSET = TimeOrOffset, TIME_AND_TICK_OFFSET = TimeAndOffset,
-        // 017's settings control (its combo items in this order)
+        // Flight.Product's settings control (its combo items in this order)
         OrderNotFilledSeconds = Time, TickOffset = Offset, Or = TimeOrOffset, And = TimeAndOffset,
     }
 }

@@ -3,7 +3,7 @@ using Privotec.Api.Quotes;
 namespace Jalsavan.Sdk
 {
     /// <summary>
-    /// The candles' reference price, as 012's start names it: "pre_settle" measures rise and fall
+    /// The candles' reference price, as Product.IntelligenceTrade's start names it: "pre_settle" measures rise and fall
     /// against the previous settlement, "pre_close" against the previous close. Setting it sets the
     /// mode the quote screens read (Privotec.Api.Quotes.RiseType), as the data process does from
     /// the same setting.

@@ -98,9 +98,9 @@ namespace Jalsavan.Sdk.DiyArbitrage
         /// a tick-offset list); a wrong type throws InvalidCastException, and a setting with no
         /// case is ignored.
         /// </summary>
-        public static void UpdateConfig(DiyArbitrageSettingType chartConfigEnum, object value)
+        public static void UpdateConfig(DiyArbitrageSettingType settingType, object value)
         {
-            switch (chartConfigEnum)
+            switch (settingType)
             {
                 case DiyArbitrageSettingType.OrderConfirm:
                     AppService.ConfigAccessor.SetProperty<DiyArbitrageSettingConfig, bool>(s => s.OrderConfirm, (bool)value);

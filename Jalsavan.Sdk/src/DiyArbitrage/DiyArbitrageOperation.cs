@@ -15,6 +15,6 @@ namespace Jalsavan.Sdk.DiyArbitrage
         Query,
         [Description("删除自定义套利")]
         Delete,
-        [Description("编辑自定义套利")] Edit = Modify, // 017's order control
+        [Description("编辑自定义套利")] Edit = Modify, // Flight.Product's order control
     }
 }

@@ -333,14 +333,14 @@ namespace Jalsavan.Sdk.DiyArbitrage
                     {
                         return;
                     }
-                    Market security = Market.Parse(securityInfos[0]);
+                    Market market = Market.Parse(securityInfos[0]);
                     string code = securityInfos[1];
-                    if (security.IsZhengZhouFutures())
+                    if (market.IsZhengZhouFutures())
                     {
                         // Zhengzhou codes are turned into their display form, using server time.
                         code = CodeConvert.GetDisplayCode(code, DateTimeService.ServerTime);
                     }
-                    Security itemSecurity = new Security(security, code);
+                    Security itemSecurity = new Security(market, code);
                     ExpItemInfo itemInfo = new ExpItemInfo{ItemType = ExpItemType.SecurityType, Security = itemSecurity, Content = code};
                     AddItem(itemInfo);
                     // The server's ratio is kept as given, and the first one wins for a repeated

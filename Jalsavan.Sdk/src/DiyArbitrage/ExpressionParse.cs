@@ -164,25 +164,25 @@ namespace Jalsavan.Sdk.DiyArbitrage
             var stack = new Stack<string>();
             for (int i = prefixArr.Count - 1; i >= 0; i--)
             {
-                string c = prefixArr[i];
-                if (!IsOperator(c))
+                string token = prefixArr[i];
+                if (!IsOperator(token))
                 {
-                    stack.Push(c);
+                    stack.Push(token);
                     continue;
                 }
 
                 string operand1 = stack.Pop();
                 string operand2 = stack.Pop();
-                if (IsNeedBracket(operand1, c == "/" ? "*" : c))
+                if (IsNeedBracket(operand1, token == "/" ? "*" : token))
                 {
                     operand1 = $"({_whiteSpace}{operand1}{_whiteSpace})";
                 }
-                if (IsNeedBracket(operand2, c))
+                if (IsNeedBracket(operand2, token))
                 {
                     operand2 = $"({_whiteSpace}{operand2}{_whiteSpace})";
                 }
 
-                string infix = $@"{operand1}{_whiteSpace}{c}{_whiteSpace}{operand2}";
+                string infix = $@"{operand1}{_whiteSpace}{token}{_whiteSpace}{operand2}";
                 stack.Push(infix);
             }
             string exp = stack.Pop();
@@ -196,9 +196,9 @@ namespace Jalsavan.Sdk.DiyArbitrage
         /// under a / (PrefixToInfix passes the left side of a / as under a *). Only operators
         /// outside existing brackets count.
         /// </summary>
-        private static bool IsNeedBracket(string operand1, string oprator)
+        private static bool IsNeedBracket(string operand, string oprator)
         {
-            string[] subInfixs = operand1.Split(_whiteSpace);
+            string[] subInfixs = operand.Split(_whiteSpace);
             bool isNeed = false;
 
             if (((oprator == "*" || oprator == "/")

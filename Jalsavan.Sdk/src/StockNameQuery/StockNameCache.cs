@@ -596,12 +596,12 @@ namespace Jalsavan.Sdk.StockNameQuery
         /// </summary>
         public void ExecListSqlManageTransaction(List<string> listSql,bool ifIndependentTransaction) 
         {
-            SQLiteTransaction transaction2 = null;
+            SQLiteTransaction transaction = null;
             try
             {
                 if(ifIndependentTransaction)
                 {
-                    transaction2 = _connection.BeginTransaction();
+                    transaction = _connection.BeginTransaction();
                 }    
             
                 foreach(var item in listSql)
@@ -611,8 +611,8 @@ namespace Jalsavan.Sdk.StockNameQuery
 
                 if (ifIndependentTransaction)
                 {
-                    transaction2.Commit();
-                    transaction2.Dispose();
+                    transaction.Commit();
+                    transaction.Dispose();
                 }
 
             }
@@ -620,11 +620,11 @@ namespace Jalsavan.Sdk.StockNameQuery
             {
                 if (ifIndependentTransaction)
                 {
-                    if (transaction2 != null)
+                    if (transaction != null)
                     {
-                        transaction2.Rollback();
+                        transaction.Rollback();
                     }
-                    transaction2.Dispose();
+                    transaction.Dispose();
                 }
                 throw ex;
             }
@@ -633,12 +633,12 @@ namespace Jalsavan.Sdk.StockNameQuery
         public void ExecSqlManageTransaction(string sql,bool ifIndependentTransaction)
         {
             SQLiteCommand sqlite_cmd = new SQLiteCommand();
-            SQLiteTransaction transaction2 = null;
+            SQLiteTransaction transaction = null;
             try
             {
                 if (ifIndependentTransaction)
                 {
-                    transaction2 = _connection.BeginTransaction();
+                    transaction = _connection.BeginTransaction();
                 }
                 if (!string.IsNullOrEmpty(sql))
                 {
@@ -649,8 +649,8 @@ namespace Jalsavan.Sdk.StockNameQuery
 
                 if (ifIndependentTransaction)
                 {
-                    transaction2.Commit();
-                    transaction2.Dispose();
+                    transaction.Commit();
+                    transaction.Dispose();
                 }
 
                 sqlite_cmd.Dispose();
@@ -659,11 +659,11 @@ namespace Jalsavan.Sdk.StockNameQuery
             {
                 if (ifIndependentTransaction)
                 {
-                    if (transaction2 != null)
+                    if (transaction != null)
                     {
-                        transaction2.Rollback();
+                        transaction.Rollback();
                     }
-                    transaction2.Dispose();
+                    transaction.Dispose();
                 }
 
                 sqlite_cmd.Dispose();

@@ -42,16 +42,16 @@ namespace Flight.Base
             {
                 return;
             }
-            string[] tempstrs = uniqueAccountID.Split(new char[] { '|' });
-            if (tempstrs.Length == 3)
+            string[] parts = uniqueAccountID.Split(new char[] { '|' });
+            if (parts.Length == 3)
             {
-                this.AccountID = tempstrs[0];
-                this.CompanyID = tempstrs[1];
-                int temp;
+                this.AccountID = parts[0];
+                this.CompanyID = parts[1];
+                int counterID;
                 // A non-numeric third part leaves CounterID at 0 but keeps the account and company
                 // already set.
-                if (int.TryParse(tempstrs[2], out temp))
-                    this.CounterID = temp;
+                if (int.TryParse(parts[2], out counterID))
+                    this.CounterID = counterID;
             }
         }
 

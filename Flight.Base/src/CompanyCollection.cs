@@ -14,12 +14,12 @@ namespace Flight.Base
         public const string SimNowId = "SNqh";
         public const string XJYId = "XJYqh";
 
-        private static List<ICompany> cs;
+        private static List<ICompany> companies;
 
         public static List<ICompany> Companies
         {
-            get { return cs; }
-            set { cs = value; }
+            get { return companies; }
+            set { companies = value; }
         }
 
         /// <summary>

@@ -53,8 +53,8 @@ namespace Flight.Base
         /// </summary>
         public object Clone()
         {
-            MultiScreenProjectModel temp = null;
-            temp = new MultiScreenProjectModel
+            MultiScreenProjectModel clone = null;
+            clone = new MultiScreenProjectModel
             {
                 ID = ID,
                 Name = Name,
@@ -70,7 +70,7 @@ namespace Flight.Base
             // clone must handle null.
             if (WindowsData != null && WindowsData.Any())
             {
-                temp.WindowsData = new List<MultiScreenWindowModel>();
+                clone.WindowsData = new List<MultiScreenWindowModel>();
                 foreach (var winData in WindowsData)
                 {
                     // Any new MultiScreenWindowModel property must be added here too, or Clone
@@ -86,11 +86,11 @@ namespace Flight.Base
                         Height = winData.Height,
                         WindowState = winData.WindowState,
                     };
-                    temp.WindowsData.Add(winDataTemp);
+                    clone.WindowsData.Add(winDataTemp);
                 }
             }
 
-            return temp;
+            return clone;
         }
     }
 

@@ -78,10 +78,10 @@ namespace Flight.Base
             if (model == null) return;
             // The HotKeyConfig property is looked up by this string, so renaming that property
             // makes every call return early and do nothing.
-            var propertyName1 = "HotKeyConfig";
+            var configPropertyName = "HotKeyConfig";
             if (string.IsNullOrEmpty(propertyName)) return;
 
-            var hotKeyConfigPro = model.GetType().GetProperty(propertyName1);
+            var hotKeyConfigPro = model.GetType().GetProperty(configPropertyName);
             if (hotKeyConfigPro == null) return;
 
             var hotKeyConfigOjb = hotKeyConfigPro.GetValue(model);

@@ -153,8 +153,8 @@ namespace Flight.TradeCore
                 if (match.Success)
                 {
                     string sourceCodeStr = match.Groups[1].Value;
-                    string str3 = match.Groups[2].Value;
-                    return (ConvertToFuturesFourSymbol(sourceCodeStr, tradeTime) + str3);
+                    string suffix = match.Groups[2].Value;
+                    return (ConvertToFuturesFourSymbol(sourceCodeStr, tradeTime) + suffix);
                 }
             }
             return ConvertToFuturesFourSymbol(symbol, tradeTime);
@@ -166,20 +166,20 @@ namespace Flight.TradeCore
         /// </summary>
         public static string ProcessArbitrageToFour(string sourceCodeStr, Exchange_F exchange, DateTime exchangeTime)
         {
-            string[] strArray = sourceCodeStr.Split(new char[] { ' ' });
-            if (strArray.Length < 2)
+            string[] parts = sourceCodeStr.Split(new char[] { ' ' });
+            if (parts.Length < 2)
             {
                 return sourceCodeStr;
             }
-            string[] strArray2 = strArray[1].Split(new char[] { '&' });
-            if (strArray2.Length < 2)
+            string[] legs = parts[1].Split(new char[] { '&' });
+            if (legs.Length < 2)
             {
                 return sourceCodeStr;
             }
             // This recursion ends because a single leg contains no space.
-            string str = ConvertToFourSymbol(strArray2[0], exchange, exchangeTime);
-            string str2 = ConvertToFourSymbol(strArray2[1], exchange, exchangeTime);
-            return $"{strArray[0]} {str}&{str2}";
+            string firstLeg = ConvertToFourSymbol(legs[0], exchange, exchangeTime);
+            string secondLeg = ConvertToFourSymbol(legs[1], exchange, exchangeTime);
+            return $"{parts[0]} {firstLeg}&{secondLeg}";
         }
 
         /// <summary>
@@ -188,22 +188,22 @@ namespace Flight.TradeCore
         /// </summary>
         public static string ConvertToFuturesFourSymbol(string symbol, DateTime tradeTime)
         {
-            string input = Regex.Replace(symbol, "[0-9]", "", RegexOptions.IgnoreCase);
-            string str2 = Regex.Replace(symbol, "[a-z]", "", RegexOptions.IgnoreCase);
+            string product = Regex.Replace(symbol, "[0-9]", "", RegexOptions.IgnoreCase);
+            string monthDigits = Regex.Replace(symbol, "[a-z]", "", RegexOptions.IgnoreCase);
             int result = 0;
-            if (int.TryParse(str2, out result) && (result < 0x3e8))
+            if (int.TryParse(monthDigits, out result) && (result < 0x3e8))
             {
-                int num2 = 0;
-                int.TryParse(tradeTime.ToString("yyMM"), out num2);
+                int tradeYearMonth = 0;
+                int.TryParse(tradeTime.ToString("yyMM"), out tradeYearMonth);
                 // The month takes the thousand of the trade date's yyMM, e.g. 505 at 2411 gives
                 // 2505. If that is earlier than the trade date it moves a decade on: 305 gives
                 // 3305, not 2305.
-                result += (num2 / 0x3e8) * 0x3e8;
-                if (result < num2)
+                result += (tradeYearMonth / 0x3e8) * 0x3e8;
+                if (result < tradeYearMonth)
                 {
                     result += 0x3e8;
                 }
-                return (input + result);
+                return (product + result);
             }
             return symbol;
         }

@@ -474,8 +474,8 @@ namespace Flight.TradeCore
             int need = requestID.ToString().Length < 10 ? 10 - requestID.ToString().Length : 0;
             string strReqIdFormat = new string('0', need);
 
-            int need1 = orderRef.Length < 9 ? 9 - orderRef.Length : 0;
-            string strOrderRefFormat = new string('0', need1);
+            int orderRefZeroCount = orderRef.Length < 9 ? 9 - orderRef.Length : 0;
+            string strOrderRefFormat = new string('0', orderRefZeroCount);
 
             return $"{strReqIdFormat}{requestID.ToString()}-{strOrderRefFormat}{orderRef}";
         }

@@ -18,12 +18,12 @@ namespace Flight.TradeCore
         /// </summary>
         public static string BuildOrderID(string orderSysID, string tradeCode, Exchange_F exchange)
         {
-            string str = "";
+            string orderID = "";
             if (!string.IsNullOrWhiteSpace(orderSysID))
             {
-                str = orderSysID + "-" + tradeCode + "-" + exchange.ToString();
+                orderID = orderSysID + "-" + tradeCode + "-" + exchange.ToString();
             }
-            return str;
+            return orderID;
         }
 
         public static Exchange_F GetExchange(string exchangeID)
@@ -420,20 +420,20 @@ namespace Flight.TradeCore
         /// </summary>
         public static string ConvertToExchangeSymbol(string symbol, Exchange_F exchange)
         {
-            string[] strArray = symbol.Split(new char[] { ' ' })[1].Split(new char[] { ',' });
-            string str = strArray[0].Replace(",", "").Replace("-", "");
-            string str2 = strArray[1].Replace(",", "").Replace("-", "");
+            string[] legs = symbol.Split(new char[] { ' ' })[1].Split(new char[] { ',' });
+            string leftLeg = legs[0].Replace(",", "").Replace("-", "");
+            string rightLeg = legs[1].Replace(",", "").Replace("-", "");
             // The legs are compared by product code with the digits removed. The same product
             // gives a calendar spread (SPD on CZCE, SP elsewhere); different products give IPS or
             // SPC.
-            string str4 = Regex.Replace(str, "[0-9]", "");
-            string str3;
-            string input = Regex.Replace(str2, "[0-9]", "");
+            string leftProduct = Regex.Replace(leftLeg, "[0-9]", "");
+            string prefix;
+            string rightProduct = Regex.Replace(rightLeg, "[0-9]", "");
             if (exchange == Exchange_F.CZCE)
-                str3 = (str4 == input) ? "SPD" : "IPS";
+                prefix = (leftProduct == rightProduct) ? "SPD" : "IPS";
             else
-                str3 = (str4 == input) ? "SP" : "SPC";
-            return (str3 + " " + str + "&" + str2);
+                prefix = (leftProduct == rightProduct) ? "SP" : "SPC";
+            return (prefix + " " + leftLeg + "&" + rightLeg);
         }
     }
 

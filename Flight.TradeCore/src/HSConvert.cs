@@ -435,18 +435,18 @@ namespace Flight.TradeCore
         public static string ConvertToUFXSymbol(string exchangeSymbol, Flight.Base.Exchange_F exchange, out bool isArbitrage)
         {
             isArbitrage = false;
-            string str = exchangeSymbol;
-            if ((!string.IsNullOrEmpty(str) && str.Contains(" ")) && str.Contains("&"))
+            string symbol = exchangeSymbol;
+            if ((!string.IsNullOrEmpty(symbol) && symbol.Contains(" ")) && symbol.Contains("&"))
             {
                 isArbitrage = true;
                 if (exchange == Flight.Base.Exchange_F.SHFE)
                 {
                     // Takes only the part after the first space; any later spaced parts are
                     // dropped.
-                    str = str.Split(new char[] { ' ' })[1];
+                    symbol = symbol.Split(new char[] { ' ' })[1];
                 }
             }
-            return str;
+            return symbol;
         }
 
         /// <summary>
@@ -455,15 +455,15 @@ namespace Flight.TradeCore
         /// </summary>
         public static string ConvertToExchangeSymbol(string ufxSymbol, Flight.Base.Exchange_F exchange)
         {
-            string str = ufxSymbol;
+            string exchangeSymbol = ufxSymbol;
             if ((!string.IsNullOrEmpty(ufxSymbol) && ufxSymbol.Contains("&")) && (exchange == Flight.Base.Exchange_F.SHFE))
             {
-                string[] strArray = ufxSymbol.Split(new char[] { '&' });
+                string[] legs = ufxSymbol.Split(new char[] { '&' });
                 // Assumes the symbol splits into at least two parts on '&'; with nothing after the
                 // '&', the second part is an empty string.
-                str = (Regex.Replace(strArray[0], @"[0-9]", "") == Regex.Replace(strArray[1], @"[0-9]", "")) ? ("SPD " + ufxSymbol) : ("IPS " + ufxSymbol);
+                exchangeSymbol = (Regex.Replace(legs[0], @"[0-9]", "") == Regex.Replace(legs[1], @"[0-9]", "")) ? ("SPD " + ufxSymbol) : ("IPS " + ufxSymbol);
             }
-            return str;
+            return exchangeSymbol;
         }
 
         /// <summary>
@@ -472,10 +472,10 @@ namespace Flight.TradeCore
         /// </summary>
         public static string ConvertToExchangeSymbol(string leftSymbol, string rightSymbol, Flight.Base.Exchange_F exchange)
         {
-            string str = Regex.Replace(leftSymbol, @"[0-9]", "");
-            string str2 = Regex.Replace(rightSymbol, @"[0-9]", "");
-            string str3 = (exchange == Flight.Base.Exchange_F.SHFE) ? ((str == str2) ? "SPD" : "IPS") : ((str == str2) ? "SP" : "SPC");
-            return (str3 + " " + leftSymbol + "&" + rightSymbol);
+            string leftProduct = Regex.Replace(leftSymbol, @"[0-9]", "");
+            string rightProduct = Regex.Replace(rightSymbol, @"[0-9]", "");
+            string prefix = (exchange == Flight.Base.Exchange_F.SHFE) ? ((leftProduct == rightProduct) ? "SPD" : "IPS") : ((leftProduct == rightProduct) ? "SP" : "SPC");
+            return (prefix + " " + leftSymbol + "&" + rightSymbol);
         }
 
         /// <summary>
@@ -490,17 +490,17 @@ namespace Flight.TradeCore
             }
             ExecOrderInfo info = new ExecOrderInfo();
             info.OrderID = item.GetValueOrDefault<string, object>("exercise_no", string.Empty).SafeToString();
-            string str = item.GetValueOrDefault<string, object>("futu_code", string.Empty).SafeToString();
+            string futuCode = item.GetValueOrDefault<string, object>("futu_code", string.Empty).SafeToString();
             // info.Exchange is still at its default here, because it is only set on the next line.
-            info.Symbol = ConvertToExchangeSymbol(str, info.Exchange);
+            info.Symbol = ConvertToExchangeSymbol(futuCode, info.Exchange);
             info.Exchange = GetExchange(item.GetValueOrDefault<string, object>("futu_exch_type", string.Empty).SafeToString());
             // The quantity is parsed as a double and truncated to int, e.g. "3.0" gives 3.
             info.Quantity = (int) item.GetValueOrDefault<string, object>("apply_amount", string.Empty).SafeToString().ToDouble(0.0);
-            string str2 = item.GetValueOrDefault<string, object>("exercise_time", string.Empty).SafeToString();
+            string exerciseTime = item.GetValueOrDefault<string, object>("exercise_time", string.Empty).SafeToString();
             string date = item.GetValueOrDefault<string, object>("init_date", string.Empty).SafeToString();
             // When init_date is present, it is combined with exercise_time; otherwise only the
             // time is parsed, dated today.
-            info.OrderTime = item.ContainsKey("init_date") ? GetDateTime(date, str2) : GetDateTime(str2);
+            info.OrderTime = item.ContainsKey("init_date") ? GetDateTime(date, exerciseTime) : GetDateTime(exerciseTime);
             info.Status = GetExecOrderStatus(item.GetValueOrDefault<string, object>("entrust_status", string.Empty).SafeToString());
             info.Note = item.GetValueOrDefault<string, object>("error_message", string.Empty).SafeToString();
             info.ActionType = GetActionType(item.GetValueOrDefault<string, object>("entrust_prop", string.Empty).SafeToString());
@@ -557,12 +557,12 @@ namespace Flight.TradeCore
                 return null;
             }
             ForQuoteInfo info = new ForQuoteInfo();
-            string str = item.GetValueOrDefault<string, object>("futu_code", string.Empty).SafeToString();
+            string futuCode = item.GetValueOrDefault<string, object>("futu_code", string.Empty).SafeToString();
             // As in BuildExecOrder, Exchange has not been read yet when the symbol is converted.
-            info.Symbol = ConvertToExchangeSymbol(str, info.Exchange);
+            info.Symbol = ConvertToExchangeSymbol(futuCode, info.Exchange);
             info.Exchange = GetExchange(item.GetValueOrDefault<string, object>("futu_exch_type", string.Empty).SafeToString());
-            string str2 = item.GetValueOrDefault<string, object>("entrust_time", string.Empty).SafeToString();
-            info.InsertTime = GetDateTime(str2);
+            string entrustTime = item.GetValueOrDefault<string, object>("entrust_time", string.Empty).SafeToString();
+            info.InsertTime = GetDateTime(entrustTime);
             info.ForQuoteStatus = GetForQuoteStatus(item.GetValueOrDefault<string, object>("entrust_status", string.Empty).SafeToString());
             return info;
         }

@@ -108,7 +108,7 @@ namespace Flight.TradeCore
 
         public event Action OnRegistered;
 
-        private void SubscriberCallback_OnDisConnected(CT2Connection obj)
+        private void SubscriberCallback_OnDisConnected(CT2Connection connection)
         {
             // Once set, GetConnect returns null and every call fails with a connection error until
             // the subscriber callback reports OnConnected again.
@@ -116,13 +116,13 @@ namespace Flight.TradeCore
             OnDisConnected?.Invoke();
         }
 
-        private void SubscriberCallback_OnConnected(CT2Connection obj)
+        private void SubscriberCallback_OnConnected(CT2Connection connection)
         {
             IsClosed = false;
             OnConnected?.Invoke();
         }
 
-        private void SubscriberCallback_OnRegistered(CT2Connection obj)
+        private void SubscriberCallback_OnRegistered(CT2Connection connection)
         {
             OnRegistered?.Invoke();
         }
@@ -414,7 +414,7 @@ namespace Flight.TradeCore
 
         #region 推送消息处理
 
-        private void SubscriberCallback_OnReceivedMsg(CT2Connection arg1, CT2BizMessage lpMsg)
+        private void SubscriberCallback_OnReceivedMsg(CT2Connection connection, CT2BizMessage lpMsg)
         {
             if (lpMsg == null)
             {
@@ -447,7 +447,7 @@ namespace Flight.TradeCore
             if (nFunc == FuncHeartbeat)
             {
                 lpMsg.ChangeReq2AnsMessage();
-                arg1.SendBizMsg(lpMsg, 1);
+                connection.SendBizMsg(lpMsg, 1);
                 return;
             }
 

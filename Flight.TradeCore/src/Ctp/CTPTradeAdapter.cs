@@ -191,12 +191,12 @@ namespace Flight.TradeCore.Ctp
             for (int i = 0; i < 8; i++)
             {
                 // Elapsed time since the last send, in milliseconds.
-                double seconds = (DateTime.Now - ReqQryTime).TotalMilliseconds;
-                if (seconds > _qryInterval)
+                double elapsed = (DateTime.Now - ReqQryTime).TotalMilliseconds;
+                if (elapsed > _qryInterval)
                 {
                     return;
                 }
-                Thread.Sleep(Math.Max(_qryInterval - (int)seconds, 1));
+                Thread.Sleep(Math.Max(_qryInterval - (int)elapsed, 1));
             }
         }
 
@@ -2255,7 +2255,7 @@ namespace Flight.TradeCore.Ctp
             {
                 return 0;
             }
-            int todayClose2 = 0;//平今178号文
+            int todayClose = 0;//平今178号文
             int tradeVolume = item.Volume;
             do
             {
@@ -2272,9 +2272,9 @@ namespace Flight.TradeCore.Ctp
                 pos.CloseVolume -= limitClose;
                 pos.Volume -= closeVolume - limitClose;
                 tradeVolume -= closeVolume;
-                todayClose2 += closeVolume;
+                todayClose += closeVolume;
             } while (tradeVolume > 0);
-            return todayClose2;
+            return todayClose;
         }
 
         private void CalFee(List<TransactionInfo> tradeInfos, Dictionary<string, int> dicVol)

@@ -1092,10 +1092,10 @@ namespace Flight.TradeCore.Fix
                     return new ResultInfo<List<ContractCommision>>(0, "OK", this.commisionDict.Values.ToList());
                 }
 
-                var item1 = ReqQryInstrumentCommissionRate(arg);
-                if (!item1.IsError && item1.Data != null)
+                var commissions = ReqQryInstrumentCommissionRate(arg);
+                if (!commissions.IsError && commissions.Data != null)
                 {
-                    foreach (var item in item1.Data)
+                    foreach (var item in commissions.Data)
                     {
                         if (this.commisionDict.ContainsKey(item.Symbol))
                         {
@@ -1106,10 +1106,10 @@ namespace Flight.TradeCore.Fix
                             this.commisionDict.Add(item.Symbol, item);
                         }
                     }
-                    return new ResultInfo<List<ContractCommision>>(0, "OK", item1.Data);
+                    return new ResultInfo<List<ContractCommision>>(0, "OK", commissions.Data);
                 }
 
-                return new ResultInfo<List<ContractCommision>>(item1.ErrorNo, item1.ErrorMsg, null);
+                return new ResultInfo<List<ContractCommision>>(commissions.ErrorNo, commissions.ErrorMsg, null);
             }
         }
 
@@ -1230,12 +1230,12 @@ namespace Flight.TradeCore.Fix
 
             // Unlike commissions, the check and the query are not locked here. Two concurrent
             // misses both query the counter, and the later write wins in marginDict.
-            var item1 = ReqQryContractMarginRate(arg);
+            var margins = ReqQryContractMarginRate(arg);
             // Checks ErrorNo == 0, so the ErrorNo 1 for an unknown symbol is returned unchanged
             // and nothing is cached.
-            if (item1.ErrorNo == 0 && item1.Data != null)
+            if (margins.ErrorNo == 0 && margins.Data != null)
             {
-                foreach (var item in item1.Data)
+                foreach (var item in margins.Data)
                 {
                     if (this.marginDict.ContainsKey(item.Symbol))
                     {
@@ -1248,7 +1248,7 @@ namespace Flight.TradeCore.Fix
                 }
             }
 
-            return item1;
+            return margins;
         }
 
         private ResultInfo<List<ContractMargin>> ReqQryContractMarginRate(GetContractMarginArg arg)
@@ -1377,18 +1377,18 @@ namespace Flight.TradeCore.Fix
                     return new ResultInfo<List<Flight.Base.ContractInfo>>(call.ErrorNo, call.ErrorMsg, null);
                 }
 
-                var item1 = ParseInstrument(sess);
+                var contracts = ParseInstrument(sess);
 
-                if (item1.IsError || item1.Data == null)
+                if (contracts.IsError || contracts.Data == null)
                 {
-                    return new ResultInfo<List<Flight.Base.ContractInfo>>(item1.ErrorNo, item1.ErrorMsg, null);
+                    return new ResultInfo<List<Flight.Base.ContractInfo>>(contracts.ErrorNo, contracts.ErrorMsg, null);
                 }
 
                 // ProductClass 0 means no filter. ParseInstrument marks every contract as F, so
                 // filtering on F keeps all rows and any other class leaves an empty list.
                 if(arg.ProductClass !=0)
                 {
-                    item1.Data = item1.Data.FindAll(a => a.ProductClass == arg.ProductClass);
+                    contracts.Data = contracts.Data.FindAll(a => a.ProductClass == arg.ProductClass);
                 }
 
                 // Existing entries are kept, so a reload never replaces a cached ContractInfo.
@@ -1396,7 +1396,7 @@ namespace Flight.TradeCore.Fix
                 // does.
                 lock (this.ContractDict)
                 {
-                    foreach (var item in item1.Data)
+                    foreach (var item in contracts.Data)
                     {
                         if (!this.ContractDict.ContainsKey(item.Symbol))
                         {
@@ -1404,7 +1404,7 @@ namespace Flight.TradeCore.Fix
                         }
                     }
                 }
-                return item1;
+                return contracts;
 
 
             }
@@ -1574,19 +1574,19 @@ namespace Flight.TradeCore.Fix
                 var orderSide = FixConvert.GetOrderSide(buffer.ToString());
 
                 FixDLLImport.Fix_GetItem(sess, 750, buffer, 512, i);
-                var orderTime1 = buffer.ToString();
+                var mainTime = buffer.ToString();
 
                 //7107	TRADTM	委托时间
                 FixDLLImport.Fix_GetItem(sess, 7107, buffer, 512, i);
-                var orderTime2 = buffer.ToString();
+                var orderDate = buffer.ToString();
 
                 FixDLLImport.Fix_GetItem(sess, 751, buffer, 512, i);
-                var orderTime3 = buffer.ToString();
+                var fallbackTime = buffer.ToString();
                 // The time falls back to field 751 when field 750 is blank. The date part always
                 // comes from field 7107.
-                var orderTime = string.IsNullOrWhiteSpace(orderTime1) ? orderTime3 : orderTime1;
+                var orderTime = string.IsNullOrWhiteSpace(mainTime) ? fallbackTime : mainTime;
 
-                var orderTimeResult = FixConvert.ConvertDateTime(orderTime2, orderTime);
+                var orderTimeResult = FixConvert.ConvertDateTime(orderDate, orderTime);
 
                 FixDLLImport.Fix_GetItem(sess, 1681, buffer, 512, i);
                 var priceType = FixConvert.GetOrderType(buffer.ToString());
@@ -1713,13 +1713,13 @@ namespace Flight.TradeCore.Fix
                 // fails.
                 if (investorPositions == null || investorPositions.Count == 0)
                 {
-                    var call2 = GetPositionAllDay();
-                    if (call2.IsError)
+                    var detailCall = GetPositionAllDay();
+                    if (detailCall.IsError)
                     {
-                        return new ResultInfo<List<PositionInfo>>(call2.ErrorNo, call2.ErrorMsg, null);
+                        return new ResultInfo<List<PositionInfo>>(detailCall.ErrorNo, detailCall.ErrorMsg, null);
                     }
 
-                    this.investorPositions = call2.Data;
+                    this.investorPositions = detailCall.Data;
                 }
 
                 GetTodayPosition(ret.Data);
@@ -1912,12 +1912,12 @@ namespace Flight.TradeCore.Fix
                         if (!r.IsTodayPosition)
                         {
 
-                            var call2 = GetPreSettlementPriceBySymbol(r.Symbol);
-                            if (call2.IsError)
+                            var priceCall = GetPreSettlementPriceBySymbol(r.Symbol);
+                            if (priceCall.IsError)
                             {
                                 return;
                             }
-                            r.HoldAvgPrice = call2.Data;
+                            r.HoldAvgPrice = priceCall.Data;
                         }
                     });
                 }
@@ -2163,7 +2163,7 @@ namespace Flight.TradeCore.Fix
                 var pSymbol = items.Find(r => r.Symbol == zhSymbol && FixConvert.GetLegPosSide(zhSymbol, symbol, posSide) == r.PosSide);
                 if (pSymbol != null)
                 {
-                    int c = BuyOrSell == 0 ? 1 : -1;
+                    int legSign = BuyOrSell == 0 ? 1 : -1;
                     var oldPosition = pSymbol.Position;
                     // Position grows only when this leg's raw side equals the stored side. A leg
                     // on the other side still adds to PriceDiff, Margin and DropIncomeFloat.
@@ -2175,7 +2175,7 @@ namespace Flight.TradeCore.Fix
                     // otherwise. Example: leg 0 is stored with Position 2 and PriceDiff 3480. A
                     // second leg at 3400 for 2 lots, whose raw side differs from the stored side,
                     // leaves Position at 2 and gives (3480 * 2 - 3400 * 2) / 2 = 80.
-                    pSymbol.PriceDiff = ((pSymbol.PriceDiff * oldPosition) + (c * floatDropincome * closeVloume)) / (pSymbol.Position);
+                    pSymbol.PriceDiff = ((pSymbol.PriceDiff * oldPosition) + (legSign * floatDropincome * closeVloume)) / (pSymbol.Position);
                     pSymbol.Margin = pSymbol.Margin + margin;
                     pSymbol.DropIncomeFloat = pSymbol.DropIncomeFloat + dropIncome;
                 }
@@ -2655,10 +2655,10 @@ namespace Flight.TradeCore.Fix
             args.Add(new FixRequestField { FunctionCode = 605, Value = leftFillZeroAccount, FieldType = FixReqFieldType.String });
             args.Add(new FixRequestField { FunctionCode = 681, Value = orderIDs[0], FieldType = FixReqFieldType.String });
             args.Add(new FixRequestField { FunctionCode = 1716, Value = orderIDs[1], FieldType = FixReqFieldType.String });
-            Exchange_F exchange1;
-            if (Enum.TryParse(orderIDs[2], out exchange1))
+            Exchange_F exchange;
+            if (Enum.TryParse(orderIDs[2], out exchange))
             {
-                args.Add(new FixRequestField { FunctionCode = 599, Value = FixConvert.ToExchange(exchange1), FieldType = FixReqFieldType.String });
+                args.Add(new FixRequestField { FunctionCode = 599, Value = FixConvert.ToExchange(exchange), FieldType = FixReqFieldType.String });
             }
             args.Add(new FixRequestField { FunctionCode = 598, Value = AdapterCfg.Password, FieldType = FixReqFieldType.String });
 

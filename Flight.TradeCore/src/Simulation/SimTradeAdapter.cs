@@ -865,8 +865,8 @@ namespace Flight.TradeCore.Simulation
                 }
                 if (funcID == FuncID.FID_QRYBANKBALANCE)
                 {
-                    var num = MNConvert.GetBankBalance(value);                 
-                    _waitFor.AddWhole(requestID.ToString(), 0, "OK", num);
+                    var balance = MNConvert.GetBankBalance(value);                 
+                    _waitFor.AddWhole(requestID.ToString(), 0, "OK", balance);
                     return;
                 }
             }

@@ -956,10 +956,10 @@ namespace Flight.TradeCore.Simulation
             // Bank names are fetched once per adapter instance and kept across reconnects.
             if (bankDict.Count == 0) //没有银行字典时，查询一次
             {
-                var res2 = ReqQryContractBank();
-                if (res2.IsError)
+                var bankResult = ReqQryContractBank();
+                if (bankResult.IsError)
                 {
-                    return new ResultInfo<List<ContractBank>>(res2.ErrorNo, res2.ErrorMsg, null);
+                    return new ResultInfo<List<ContractBank>>(bankResult.ErrorNo, bankResult.ErrorMsg, null);
                 }
             }
             var list = new List<ContractBank>();

@@ -192,34 +192,34 @@ namespace Flight.TradeCore.UFX
         {
         }
 
-        private void ServiceCaller_OnTradeChanged(TransactionInfo obj)
+        private void ServiceCaller_OnTradeChanged(TransactionInfo trade)
         {
-            if (obj == null)
+            if (trade == null)
             {
                 return;
             }
-            OnTransactionChanged?.Invoke(obj);
+            OnTransactionChanged?.Invoke(trade);
         }
 
-        private void ServiceCaller_OnOrderChanged(OrderInfo obj)
+        private void ServiceCaller_OnOrderChanged(OrderInfo order)
         {
-            if (obj == null)
+            if (order == null)
             {
                 return;
             }
 
             // Orders from any session this instance has logged into are Local; all others are
             // Traded.
-            obj.OrderSource = _historySessions.Contains(obj.SessionID) ? OrderSource.Local : OrderSource.Traded;
-            OnOrderChanged?.Invoke(obj);
+            order.OrderSource = _historySessions.Contains(order.SessionID) ? OrderSource.Local : OrderSource.Traded;
+            OnOrderChanged?.Invoke(order);
         }
 
         /// <summary>
         /// Contract status reports are passed on through Notify as TradeMsg of type TradeStatus.
         /// </summary>
-        private void _serviceCaller_OnStatusChanged(ContractStatusClass obj)
+        private void _serviceCaller_OnStatusChanged(ContractStatusClass status)
         {
-            if (obj == null)
+            if (status == null)
             {
                 return;
             }
@@ -227,18 +227,18 @@ namespace Flight.TradeCore.UFX
             TradeMsg tradeMsg = new TradeMsg
             {
                 MsgType = TradeMsgType.TradeStatus,
-                Data = obj
+                Data = status
             };
             Notify?.Invoke(tradeMsg);
         }
 
-        private void _serviceCaller_OnExecOrderChanged(ExecOrderInfo obj)
+        private void _serviceCaller_OnExecOrderChanged(ExecOrderInfo execOrder)
         {
-            if (obj == null)
+            if (execOrder == null)
             {
                 return;
             }
-            OnExecOrderChanged?.Invoke(obj);
+            OnExecOrderChanged?.Invoke(execOrder);
         }
 
         #endregion 回调
@@ -994,12 +994,12 @@ namespace Flight.TradeCore.UFX
             List<PositionDetail> positionDetails = new List<PositionDetail>();
             rs.Data?.ForEach(o =>
             {
-                var drop = (int)o.GetValueOrDefault("current_amount", string.Empty).SafeToString().ToDouble(0);
-                var pre = (int)o.GetValueOrDefault("drop_amount", string.Empty).SafeToString().ToDouble(0);
-                // The local named drop holds current_amount and pre holds drop_amount; what stays
+                var currentAmount = (int)o.GetValueOrDefault("current_amount", string.Empty).SafeToString().ToDouble(0);
+                var dropAmount = (int)o.GetValueOrDefault("drop_amount", string.Empty).SafeToString().ToDouble(0);
+                // Both amounts are read as whole lots; what stays
                 // open is their difference. Rows with nothing left open are skipped. Example:
                 // current_amount 5 and drop_amount 2 give Volume 3 and CloseVolume 2.
-                var position = drop - pre;
+                var position = currentAmount - dropAmount;
                 if (position > 0)
                 {
                     PositionDetail detail = new PositionDetail();
@@ -1639,14 +1639,14 @@ namespace Flight.TradeCore.UFX
                     continue;
                 }
 
-                var tmv = rst.Data.FirstOrDefault();
-                if (tmv.EntrustStatus == EntrustStatus.Fail)
+                var transfer = rst.Data.FirstOrDefault();
+                if (transfer.EntrustStatus == EntrustStatus.Fail)
                 {
-                    return new ResultInfo<double>(-1, tmv.ErrorMsg, 0);
+                    return new ResultInfo<double>(-1, transfer.ErrorMsg, 0);
                 }
-                else if (tmv.EntrustStatus == EntrustStatus.Success)
+                else if (transfer.EntrustStatus == EntrustStatus.Success)
                 {
-                    return new ResultInfo<double>(0, "OK", tmv.TradeAmount);
+                    return new ResultInfo<double>(0, "OK", transfer.TradeAmount);
                 }
 
                 Thread.Sleep(500);
@@ -1746,12 +1746,12 @@ namespace Flight.TradeCore.UFX
                         continue;
                     }
 
-                    var tmv = rst.Data.FirstOrDefault();
-                    if (tmv.EntrustStatus == EntrustStatus.Fail)
+                    var transfer = rst.Data.FirstOrDefault();
+                    if (transfer.EntrustStatus == EntrustStatus.Fail)
                     {
-                        return new ResultInfo(-1, tmv.ErrorMsg);
+                        return new ResultInfo(-1, transfer.ErrorMsg);
                     }
-                    else if (tmv.EntrustStatus == EntrustStatus.Success)
+                    else if (transfer.EntrustStatus == EntrustStatus.Success)
                     {
                         return new ResultInfo(0, "OK");
                     }

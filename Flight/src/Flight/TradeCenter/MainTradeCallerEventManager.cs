@@ -98,24 +98,24 @@ namespace Flight.TradeCenter
             {
                 case TraderCallerEventType.OnBankBrokerChanged:
                     // The 'as' cast gives null when T does not match the event's argument type.
-                    var o = action as Action<BrokerAccount>;
+                    var onBankBrokerChangedHandler = action as Action<BrokerAccount>;
                     // Removing before adding keeps this delegate attached to the event at most
                     // once.
-                    CurrentTradeCaller.OnBankBrokerChanged -= o;
-                    CurrentTradeCaller.OnBankBrokerChanged += o;
-                    if (!_listOnBankBrokerChanged.Contains(o)) { _listOnBankBrokerChanged.Add(o); }
+                    CurrentTradeCaller.OnBankBrokerChanged -= onBankBrokerChangedHandler;
+                    CurrentTradeCaller.OnBankBrokerChanged += onBankBrokerChangedHandler;
+                    if (!_listOnBankBrokerChanged.Contains(onBankBrokerChangedHandler)) { _listOnBankBrokerChanged.Add(onBankBrokerChangedHandler); }
                     break;
                 case TraderCallerEventType.Requested:
-                    var o1 = action as Action<RequestArg>;
-                    CurrentTradeCaller.Requested -= o1;
-                    CurrentTradeCaller.Requested += o1;
-                    if (!_listRequested.Contains(o1)) { _listRequested.Add(o1); }
+                    var requestedHandler = action as Action<RequestArg>;
+                    CurrentTradeCaller.Requested -= requestedHandler;
+                    CurrentTradeCaller.Requested += requestedHandler;
+                    if (!_listRequested.Contains(requestedHandler)) { _listRequested.Add(requestedHandler); }
                     break;
                 case TraderCallerEventType.Responsed:
-                    var o2 = action as Action<ResponseArg>;
-                    CurrentTradeCaller.Responsed -= o2;
-                    CurrentTradeCaller.Responsed += o2;
-                    if (!_listResponsed.Contains(o2)) { _listResponsed.Add(o2); }
+                    var responsedHandler = action as Action<ResponseArg>;
+                    CurrentTradeCaller.Responsed -= responsedHandler;
+                    CurrentTradeCaller.Responsed += responsedHandler;
+                    if (!_listResponsed.Contains(responsedHandler)) { _listResponsed.Add(responsedHandler); }
                     break;
             }
 
@@ -132,47 +132,47 @@ namespace Flight.TradeCenter
             switch (eventType)
             {
                 case TraderCallerEventType.OnOrderChanged:
-                    var o = action as Action<BrokerAccount, OrderInfo>;
+                    var onOrderChangedHandler = action as Action<BrokerAccount, OrderInfo>;
                     // Detaching before attaching keeps the delegate on the event at most once.
-                    CurrentTradeCaller.OnOrderChanged -= o;
-                    CurrentTradeCaller.OnOrderChanged += o;
-                    if (!_listOnOrderChanged.Contains(o)) { _listOnOrderChanged.Add(o); }
+                    CurrentTradeCaller.OnOrderChanged -= onOrderChangedHandler;
+                    CurrentTradeCaller.OnOrderChanged += onOrderChangedHandler;
+                    if (!_listOnOrderChanged.Contains(onOrderChangedHandler)) { _listOnOrderChanged.Add(onOrderChangedHandler); }
                     break;
                 case TraderCallerEventType.OnTransactionChanged:
-                    var o1 = action as Action<BrokerAccount, TransactionInfo>;
-                    CurrentTradeCaller.OnTransactionChanged -= o1;
-                    CurrentTradeCaller.OnTransactionChanged += o1;
-                    if (!_listOnTransactionChanged.Contains(o1)) { _listOnTransactionChanged.Add(o1); }
+                    var onTransactionChangedHandler = action as Action<BrokerAccount, TransactionInfo>;
+                    CurrentTradeCaller.OnTransactionChanged -= onTransactionChangedHandler;
+                    CurrentTradeCaller.OnTransactionChanged += onTransactionChangedHandler;
+                    if (!_listOnTransactionChanged.Contains(onTransactionChangedHandler)) { _listOnTransactionChanged.Add(onTransactionChangedHandler); }
                     break;
                 case TraderCallerEventType.HasInited:
-                    var o2 = action as Action<BrokerAccount, bool>;
-                    CurrentTradeCaller.HasInited -= o2;
-                    CurrentTradeCaller.HasInited += o2;
-                    if (!_listHasInited.Contains(o2)) { _listHasInited.Add(o2); }
+                    var hasInitedHandler = action as Action<BrokerAccount, bool>;
+                    CurrentTradeCaller.HasInited -= hasInitedHandler;
+                    CurrentTradeCaller.HasInited += hasInitedHandler;
+                    if (!_listHasInited.Contains(hasInitedHandler)) { _listHasInited.Add(hasInitedHandler); }
                     break;
                 case TraderCallerEventType.OnConnected:
-                    var o3 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnConnected -= o3;
-                    CurrentTradeCaller.OnConnected += o3;
-                    if (!_listOnConnected.Contains(o3)) { _listOnConnected.Add(o3); }
+                    var onConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnConnected -= onConnectedHandler;
+                    CurrentTradeCaller.OnConnected += onConnectedHandler;
+                    if (!_listOnConnected.Contains(onConnectedHandler)) { _listOnConnected.Add(onConnectedHandler); }
                     break;
                 case TraderCallerEventType.OnDisConnected:
-                    var o4 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnDisConnected -= o4;
-                    CurrentTradeCaller.OnDisConnected += o4;
-                    if (!_listOnDisConnected.Contains(o4)) { _listOnDisConnected.Add(o4); }
+                    var onDisConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnDisConnected -= onDisConnectedHandler;
+                    CurrentTradeCaller.OnDisConnected += onDisConnectedHandler;
+                    if (!_listOnDisConnected.Contains(onDisConnectedHandler)) { _listOnDisConnected.Add(onDisConnectedHandler); }
                     break;
                 case TraderCallerEventType.OnExecOrderChanged:
-                    var o5 = action as Action<BrokerAccount, ExecOrderInfo>;
-                    CurrentTradeCaller.OnExecOrderChanged -= o5;
-                    CurrentTradeCaller.OnExecOrderChanged += o5;
-                    if (!_listOnExecOrderChanged.Contains(o5)) { _listOnExecOrderChanged.Add(o5); }
+                    var onExecOrderChangedHandler = action as Action<BrokerAccount, ExecOrderInfo>;
+                    CurrentTradeCaller.OnExecOrderChanged -= onExecOrderChangedHandler;
+                    CurrentTradeCaller.OnExecOrderChanged += onExecOrderChangedHandler;
+                    if (!_listOnExecOrderChanged.Contains(onExecOrderChangedHandler)) { _listOnExecOrderChanged.Add(onExecOrderChangedHandler); }
                     break;
                 case TraderCallerEventType.Notify:
-                    var o6 = action as Action<BrokerAccount, TradeMsg>;
-                    CurrentTradeCaller.Notify -= o6;
-                    CurrentTradeCaller.Notify += o6;
-                    if (!_listNotify.Contains(o6)) { _listNotify.Add(o6); }
+                    var notifyHandler = action as Action<BrokerAccount, TradeMsg>;
+                    CurrentTradeCaller.Notify -= notifyHandler;
+                    CurrentTradeCaller.Notify += notifyHandler;
+                    if (!_listNotify.Contains(notifyHandler)) { _listNotify.Add(notifyHandler); }
                     break;
             }
         }
@@ -186,10 +186,10 @@ namespace Flight.TradeCenter
             switch (eventType)
             {
                 case TraderCallerEventType.OnError:
-                    var o = action as Action<BrokerAccount, TradeErrorType, string>;
-                    CurrentTradeCaller.OnError -= o;
-                    CurrentTradeCaller.OnError += o;
-                    if (!_listOnError.Contains(o)) { _listOnError.Add(o); }
+                    var onErrorHandler = action as Action<BrokerAccount, TradeErrorType, string>;
+                    CurrentTradeCaller.OnError -= onErrorHandler;
+                    CurrentTradeCaller.OnError += onErrorHandler;
+                    if (!_listOnError.Contains(onErrorHandler)) { _listOnError.Add(onErrorHandler); }
                     break;
             }
         }
@@ -207,19 +207,19 @@ namespace Flight.TradeCenter
             switch (eventType)
             {
                 case TraderCallerEventType.OnBankBrokerChanged:
-                    var o = action as Action<BrokerAccount>;
-                    CurrentTradeCaller.OnBankBrokerChanged -= o;
-                    Remove(_listOnBankBrokerChanged, o);
+                    var onBankBrokerChangedHandler = action as Action<BrokerAccount>;
+                    CurrentTradeCaller.OnBankBrokerChanged -= onBankBrokerChangedHandler;
+                    Remove(_listOnBankBrokerChanged, onBankBrokerChangedHandler);
                     break;
                 case TraderCallerEventType.Requested:
-                    var o1 = action as Action<RequestArg>;
-                    CurrentTradeCaller.Requested -= o1;
-                    Remove(_listRequested, o1);
+                    var requestedHandler = action as Action<RequestArg>;
+                    CurrentTradeCaller.Requested -= requestedHandler;
+                    Remove(_listRequested, requestedHandler);
                     break;
                 case TraderCallerEventType.Responsed:
-                    var o2 = action as Action<ResponseArg>;
-                    CurrentTradeCaller.Responsed -= o2;
-                    Remove(_listResponsed, o2);
+                    var responsedHandler = action as Action<ResponseArg>;
+                    CurrentTradeCaller.Responsed -= responsedHandler;
+                    Remove(_listResponsed, responsedHandler);
                     break;
             }
 
@@ -238,59 +238,59 @@ namespace Flight.TradeCenter
             switch (eventType)
             {
                 case TraderCallerEventType.OnOrderChanged:
-                    var o = action as Action<BrokerAccount, OrderInfo>;
-                    CurrentTradeCaller.OnOrderChanged -= o;
-                    Remove(_listOnOrderChanged, o);
+                    var onOrderChangedHandler = action as Action<BrokerAccount, OrderInfo>;
+                    CurrentTradeCaller.OnOrderChanged -= onOrderChangedHandler;
+                    Remove(_listOnOrderChanged, onOrderChangedHandler);
                     break;
                 case TraderCallerEventType.OnTransactionChanged:
-                    var o1 = action as Action<BrokerAccount, TransactionInfo>;
-                    CurrentTradeCaller.OnTransactionChanged -= o1;
-                    Remove(_listOnTransactionChanged, o1);
+                    var onTransactionChangedHandler = action as Action<BrokerAccount, TransactionInfo>;
+                    CurrentTradeCaller.OnTransactionChanged -= onTransactionChangedHandler;
+                    Remove(_listOnTransactionChanged, onTransactionChangedHandler);
                     break;
                 case TraderCallerEventType.OnError:
-                    var o2 = action as Action<BrokerAccount, TradeErrorType, string>;
-                    CurrentTradeCaller.OnError -= o2;
-                    Remove(_listOnError, o2);
+                    var onErrorHandler = action as Action<BrokerAccount, TradeErrorType, string>;
+                    CurrentTradeCaller.OnError -= onErrorHandler;
+                    Remove(_listOnError, onErrorHandler);
                     break;
                 case TraderCallerEventType.HasInited:
-                    var o3 = action as Action<BrokerAccount, bool>;
-                    CurrentTradeCaller.HasInited -= o3;
-                    Remove(_listHasInited, o3);
+                    var hasInitedHandler = action as Action<BrokerAccount, bool>;
+                    CurrentTradeCaller.HasInited -= hasInitedHandler;
+                    Remove(_listHasInited, hasInitedHandler);
                     break;
                 case TraderCallerEventType.OnBankBrokerChanged:
-                    var o4 = action as Action<BrokerAccount>;
-                    CurrentTradeCaller.OnBankBrokerChanged -= o4;
-                    Remove(_listOnBankBrokerChanged, o4);
+                    var onBankBrokerChangedHandler = action as Action<BrokerAccount>;
+                    CurrentTradeCaller.OnBankBrokerChanged -= onBankBrokerChangedHandler;
+                    Remove(_listOnBankBrokerChanged, onBankBrokerChangedHandler);
                     break;
                 case TraderCallerEventType.OnConnected:
-                    var o5 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnConnected -= o5;
-                    Remove(_listOnConnected, o5);
+                    var onConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnConnected -= onConnectedHandler;
+                    Remove(_listOnConnected, onConnectedHandler);
                     break;
                 case TraderCallerEventType.OnDisConnected:
-                    var o6 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnDisConnected -= o6;
-                    Remove(_listOnDisConnected, o6);
+                    var onDisConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnDisConnected -= onDisConnectedHandler;
+                    Remove(_listOnDisConnected, onDisConnectedHandler);
                     break;
                 case TraderCallerEventType.OnExecOrderChanged:
-                    var o7 = action as Action<BrokerAccount, ExecOrderInfo>;
-                    CurrentTradeCaller.OnExecOrderChanged -= o7;
-                    Remove(_listOnExecOrderChanged, o7);
+                    var onExecOrderChangedHandler = action as Action<BrokerAccount, ExecOrderInfo>;
+                    CurrentTradeCaller.OnExecOrderChanged -= onExecOrderChangedHandler;
+                    Remove(_listOnExecOrderChanged, onExecOrderChangedHandler);
                     break;
                 case TraderCallerEventType.Notify:
-                    var o8 = action as Action<BrokerAccount, TradeMsg>;
-                    CurrentTradeCaller.Notify -= o8;
-                    Remove(_listNotify, o8);
+                    var notifyHandler = action as Action<BrokerAccount, TradeMsg>;
+                    CurrentTradeCaller.Notify -= notifyHandler;
+                    Remove(_listNotify, notifyHandler);
                     break;
                 case TraderCallerEventType.Requested:
-                    var o9 = action as Action<RequestArg>;
-                    CurrentTradeCaller.Requested -= o9;
-                    Remove(_listRequested, o9);
+                    var requestedHandler = action as Action<RequestArg>;
+                    CurrentTradeCaller.Requested -= requestedHandler;
+                    Remove(_listRequested, requestedHandler);
                     break;
                 case TraderCallerEventType.Responsed:
-                    var o10 = action as Action<ResponseArg>;
-                    CurrentTradeCaller.Responsed -= o10;
-                    Remove(_listResponsed, o10);
+                    var responsedHandler = action as Action<ResponseArg>;
+                    CurrentTradeCaller.Responsed -= responsedHandler;
+                    Remove(_listResponsed, responsedHandler);
                     break;
 
             }
@@ -306,59 +306,59 @@ namespace Flight.TradeCenter
             switch (eventType)
             {
                 case TraderCallerEventType.OnOrderChanged:
-                    var o = action as Action<BrokerAccount, OrderInfo>;
-                    CurrentTradeCaller.OnOrderChanged -= o;
-                    Remove(_listOnOrderChanged, o);
+                    var onOrderChangedHandler = action as Action<BrokerAccount, OrderInfo>;
+                    CurrentTradeCaller.OnOrderChanged -= onOrderChangedHandler;
+                    Remove(_listOnOrderChanged, onOrderChangedHandler);
                     break;
                 case TraderCallerEventType.OnTransactionChanged:
-                    var o1 = action as Action<BrokerAccount, TransactionInfo>;
-                    CurrentTradeCaller.OnTransactionChanged -= o1;
-                    Remove(_listOnTransactionChanged, o1);
+                    var onTransactionChangedHandler = action as Action<BrokerAccount, TransactionInfo>;
+                    CurrentTradeCaller.OnTransactionChanged -= onTransactionChangedHandler;
+                    Remove(_listOnTransactionChanged, onTransactionChangedHandler);
                     break;
                 case TraderCallerEventType.OnError:
-                    var o2 = action as Action<BrokerAccount, TradeErrorType, string>;
-                    CurrentTradeCaller.OnError -= o2;
-                    Remove(_listOnError, o2);
+                    var onErrorHandler = action as Action<BrokerAccount, TradeErrorType, string>;
+                    CurrentTradeCaller.OnError -= onErrorHandler;
+                    Remove(_listOnError, onErrorHandler);
                     break;
                 case TraderCallerEventType.HasInited:
-                    var o3 = action as Action<BrokerAccount, bool>;
-                    CurrentTradeCaller.HasInited -= o3;
-                    Remove(_listHasInited, o3);
+                    var hasInitedHandler = action as Action<BrokerAccount, bool>;
+                    CurrentTradeCaller.HasInited -= hasInitedHandler;
+                    Remove(_listHasInited, hasInitedHandler);
                     break;
                 case TraderCallerEventType.OnBankBrokerChanged:
-                    var o4 = action as Action<BrokerAccount>;
-                    CurrentTradeCaller.OnBankBrokerChanged -= o4;
-                    Remove(_listOnBankBrokerChanged, o4);
+                    var onBankBrokerChangedHandler = action as Action<BrokerAccount>;
+                    CurrentTradeCaller.OnBankBrokerChanged -= onBankBrokerChangedHandler;
+                    Remove(_listOnBankBrokerChanged, onBankBrokerChangedHandler);
                     break;
                 case TraderCallerEventType.OnConnected:
-                    var o5 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnConnected -= o5;
-                    Remove(_listOnConnected, o5);
+                    var onConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnConnected -= onConnectedHandler;
+                    Remove(_listOnConnected, onConnectedHandler);
                     break;
                 case TraderCallerEventType.OnDisConnected:
-                    var o6 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnDisConnected -= o6;
-                    Remove(_listOnDisConnected, o6);
+                    var onDisConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnDisConnected -= onDisConnectedHandler;
+                    Remove(_listOnDisConnected, onDisConnectedHandler);
                     break;
                 case TraderCallerEventType.OnExecOrderChanged:
-                    var o7 = action as Action<BrokerAccount, ExecOrderInfo>;
-                    CurrentTradeCaller.OnExecOrderChanged -= o7;
-                    Remove(_listOnExecOrderChanged, o7);
+                    var onExecOrderChangedHandler = action as Action<BrokerAccount, ExecOrderInfo>;
+                    CurrentTradeCaller.OnExecOrderChanged -= onExecOrderChangedHandler;
+                    Remove(_listOnExecOrderChanged, onExecOrderChangedHandler);
                     break;
                 case TraderCallerEventType.Notify:
-                    var o8 = action as Action<BrokerAccount, TradeMsg>;
-                    CurrentTradeCaller.Notify -= o8;
-                    Remove(_listNotify, o8);
+                    var notifyHandler = action as Action<BrokerAccount, TradeMsg>;
+                    CurrentTradeCaller.Notify -= notifyHandler;
+                    Remove(_listNotify, notifyHandler);
                     break;
                 case TraderCallerEventType.Requested:
-                    var o9 = action as Action<RequestArg>;
-                    CurrentTradeCaller.Requested -= o9;
-                    Remove(_listRequested, o9);
+                    var requestedHandler = action as Action<RequestArg>;
+                    CurrentTradeCaller.Requested -= requestedHandler;
+                    Remove(_listRequested, requestedHandler);
                     break;
                 case TraderCallerEventType.Responsed:
-                    var o10 = action as Action<ResponseArg>;
-                    CurrentTradeCaller.Responsed -= o10;
-                    Remove(_listResponsed, o10);
+                    var responsedHandler = action as Action<ResponseArg>;
+                    CurrentTradeCaller.Responsed -= responsedHandler;
+                    Remove(_listResponsed, responsedHandler);
                     break;
 
             }

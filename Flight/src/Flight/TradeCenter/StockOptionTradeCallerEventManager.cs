@@ -108,25 +108,25 @@ namespace Flight.TradeCenter
                 case TraderCallerEventType.OnBankBrokerChanged:
                     // `as` yields null when T does not match the event's delegate type. Adding or
                     // removing a null delegate on an event does nothing.
-                    var action1 = action as Action<BrokerAccount>;
+                    var onBankBrokerChangedHandler = action as Action<BrokerAccount>;
                     // Removing before adding keeps this delegate attached at most once to the
                     // event, even if it is subscribed repeatedly.
-                    CurrentTradeCaller.OnBankBrokerChanged -= action1;
-                    CurrentTradeCaller.OnBankBrokerChanged += action1;
-                    _listOnBankBrokerChanged.Add(action1);
+                    CurrentTradeCaller.OnBankBrokerChanged -= onBankBrokerChangedHandler;
+                    CurrentTradeCaller.OnBankBrokerChanged += onBankBrokerChangedHandler;
+                    _listOnBankBrokerChanged.Add(onBankBrokerChangedHandler);
                     break;
                 case TraderCallerEventType.Requested:
-                    var t2 = action as Action<RequestArg>;
-                    CurrentTradeCaller.Requested -= t2;
-                    CurrentTradeCaller.Requested += t2;
-                    _listRequested.Add(t2);
+                    var requestedHandler = action as Action<RequestArg>;
+                    CurrentTradeCaller.Requested -= requestedHandler;
+                    CurrentTradeCaller.Requested += requestedHandler;
+                    _listRequested.Add(requestedHandler);
                     break;
                 case TraderCallerEventType.Responsed:
-                    var t3 = action as Action<ResponseArg>;
+                    var responsedHandler = action as Action<ResponseArg>;
                     // Unlike the other cases, this adds without removing first, so subscribing the
                     // same delegate twice attaches it twice.
-                    CurrentTradeCaller.Responsed += t3;
-                    _listResponsed.Add(t3);
+                    CurrentTradeCaller.Responsed += responsedHandler;
+                    _listResponsed.Add(responsedHandler);
                     break;
                 default:
                     break;
@@ -149,54 +149,54 @@ namespace Flight.TradeCenter
                 case TraderCallerEventType.OnOrderChanged:
                     // The event type decides the expected delegate type. A mismatched action casts
                     // to null and attaches nothing.
-                    var action1 = action as Action<BrokerAccount, OrderInfo>;
-                    CurrentTradeCaller.OnOrderChanged -= action1;
-                    CurrentTradeCaller.OnOrderChanged += action1;
-                    _listOnOrderChanged.Add(action1);
+                    var onOrderChangedHandler = action as Action<BrokerAccount, OrderInfo>;
+                    CurrentTradeCaller.OnOrderChanged -= onOrderChangedHandler;
+                    CurrentTradeCaller.OnOrderChanged += onOrderChangedHandler;
+                    _listOnOrderChanged.Add(onOrderChangedHandler);
                     break;
                 case TraderCallerEventType.OnTransactionChanged:
-                    var t2 = action as Action<BrokerAccount, TransactionInfo>;
-                    CurrentTradeCaller.OnTransactionChanged -= t2;
-                    CurrentTradeCaller.OnTransactionChanged += t2;
-                    _listOnTransactionChanged.Add(t2);
+                    var onTransactionChangedHandler = action as Action<BrokerAccount, TransactionInfo>;
+                    CurrentTradeCaller.OnTransactionChanged -= onTransactionChangedHandler;
+                    CurrentTradeCaller.OnTransactionChanged += onTransactionChangedHandler;
+                    _listOnTransactionChanged.Add(onTransactionChangedHandler);
                     break;
                 case TraderCallerEventType.HasInited:
-                    var t5 = action as Action<BrokerAccount, bool>;
-                    CurrentTradeCaller.HasInited -= t5;
-                    CurrentTradeCaller.HasInited += t5;
-                    _listHasInited.Add(t5);
+                    var hasInitedHandler = action as Action<BrokerAccount, bool>;
+                    CurrentTradeCaller.HasInited -= hasInitedHandler;
+                    CurrentTradeCaller.HasInited += hasInitedHandler;
+                    _listHasInited.Add(hasInitedHandler);
                     break;
                 case TraderCallerEventType.OnConnected:
                     // OnConnected and OnDisConnected share the same delegate type, so only
                     // eventType decides which event receives the handler.
-                    var t6 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnConnected -= t6;
-                    CurrentTradeCaller.OnConnected += t6;
-                    _listOnConnected.Add(t6);
+                    var onConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnConnected -= onConnectedHandler;
+                    CurrentTradeCaller.OnConnected += onConnectedHandler;
+                    _listOnConnected.Add(onConnectedHandler);
                     break;
                 case TraderCallerEventType.OnDisConnected:
-                    var t7 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnDisConnected -= t7;
-                    CurrentTradeCaller.OnDisConnected += t7;
-                    _listOnDisConnected.Add(t7);
+                    var onDisConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnDisConnected -= onDisConnectedHandler;
+                    CurrentTradeCaller.OnDisConnected += onDisConnectedHandler;
+                    _listOnDisConnected.Add(onDisConnectedHandler);
                     break;
                 case TraderCallerEventType.OnExecOrderChanged:
-                    var t8 = action as Action<BrokerAccount, ExecOrderInfo>;
-                    CurrentTradeCaller.OnExecOrderChanged -= t8;
-                    CurrentTradeCaller.OnExecOrderChanged += t8;
-                    _listOnExecOrderChanged.Add(t8);
+                    var onExecOrderChangedHandler = action as Action<BrokerAccount, ExecOrderInfo>;
+                    CurrentTradeCaller.OnExecOrderChanged -= onExecOrderChangedHandler;
+                    CurrentTradeCaller.OnExecOrderChanged += onExecOrderChangedHandler;
+                    _listOnExecOrderChanged.Add(onExecOrderChangedHandler);
                     break;
                 case TraderCallerEventType.Notify:
-                    var t9 = action as Action<BrokerAccount, TradeMsg>;
-                    CurrentTradeCaller.Notify -= t9;
-                    CurrentTradeCaller.Notify += t9;
-                    _listNotify.Add(t9);
+                    var notifyHandler = action as Action<BrokerAccount, TradeMsg>;
+                    CurrentTradeCaller.Notify -= notifyHandler;
+                    CurrentTradeCaller.Notify += notifyHandler;
+                    _listNotify.Add(notifyHandler);
                     break;
                 case TraderCallerEventType.CoverLock:
-                    var t11 = action as Action<BrokerAccount, CoverLockInfo>;
-                    CurrentTradeCaller.CoverLockOrderChanged -= t11;
-                    CurrentTradeCaller.CoverLockOrderChanged += t11;
-                    _listCoverLockChanged.Add(t11);
+                    var coverLockOrderChangedHandler = action as Action<BrokerAccount, CoverLockInfo>;
+                    CurrentTradeCaller.CoverLockOrderChanged -= coverLockOrderChangedHandler;
+                    CurrentTradeCaller.CoverLockOrderChanged += coverLockOrderChangedHandler;
+                    _listCoverLockChanged.Add(coverLockOrderChangedHandler);
                     break;
                 default:
                     break;
@@ -219,10 +219,10 @@ namespace Flight.TradeCenter
             // here.
             if (eventType == TraderCallerEventType.OnError)
             {
-                var action1 = action as Action<BrokerAccount, TradeErrorType, string>;
-                CurrentTradeCaller.OnError -= action1;
-                CurrentTradeCaller.OnError += action1;
-                _listOnError.Add(action1);
+                var onErrorHandler = action as Action<BrokerAccount, TradeErrorType, string>;
+                CurrentTradeCaller.OnError -= onErrorHandler;
+                CurrentTradeCaller.OnError += onErrorHandler;
+                _listOnError.Add(onErrorHandler);
             }
         }
         #endregion
@@ -245,19 +245,19 @@ namespace Flight.TradeCenter
                 // lambda written in the same way is a different delegate and is neither detached
                 // nor removed.
                 case TraderCallerEventType.OnBankBrokerChanged:
-                    var action1 = action as Action<BrokerAccount>;
-                    CurrentTradeCaller.OnBankBrokerChanged -= action1;
-                    Remove(_listOnBankBrokerChanged, action1);
+                    var onErrorHandler = action as Action<BrokerAccount>;
+                    CurrentTradeCaller.OnBankBrokerChanged -= onErrorHandler;
+                    Remove(_listOnBankBrokerChanged, onErrorHandler);
                     break;
                 case TraderCallerEventType.Requested:
-                    var t2 = action as Action<RequestArg>;
-                    CurrentTradeCaller.Requested -= t2;
-                    Remove(_listRequested, t2);
+                    var requestedHandler = action as Action<RequestArg>;
+                    CurrentTradeCaller.Requested -= requestedHandler;
+                    Remove(_listRequested, requestedHandler);
                     break;
                 case TraderCallerEventType.Responsed:
-                    var t3 = action as Action<ResponseArg>;
-                    CurrentTradeCaller.Responsed -= t3;
-                    Remove(_listResponsed, t3);
+                    var responsedHandler = action as Action<ResponseArg>;
+                    CurrentTradeCaller.Responsed -= responsedHandler;
+                    Remove(_listResponsed, responsedHandler);
                     break;
                 default:
                     break;
@@ -280,70 +280,70 @@ namespace Flight.TradeCenter
                 // Detaching from the event and removing from the list happen together. This keeps
                 // the list matching what AddAllTraderCallerEvent would re-attach.
                 case TraderCallerEventType.OnOrderChanged:
-                    var action1 = action as Action<BrokerAccount, OrderInfo>;
-                    CurrentTradeCaller.OnOrderChanged -= action1;
-                    Remove(_listOnOrderChanged, action1);
+                    var onOrderChangedHandler = action as Action<BrokerAccount, OrderInfo>;
+                    CurrentTradeCaller.OnOrderChanged -= onOrderChangedHandler;
+                    Remove(_listOnOrderChanged, onOrderChangedHandler);
                     break;
                 case TraderCallerEventType.OnTransactionChanged:
-                    var t2 = action as Action<BrokerAccount, TransactionInfo>;
-                    CurrentTradeCaller.OnTransactionChanged -= t2;
-                    Remove(_listOnTransactionChanged, t2);
+                    var onTransactionChangedHandler = action as Action<BrokerAccount, TransactionInfo>;
+                    CurrentTradeCaller.OnTransactionChanged -= onTransactionChangedHandler;
+                    Remove(_listOnTransactionChanged, onTransactionChangedHandler);
                     break;
                 // Here the cast targets a three-argument delegate, which an Action<T1, T2> never
                 // is, so this case detaches and removes nothing.
                 case TraderCallerEventType.OnError:
-                    var t4 = action as Action<BrokerAccount, TradeErrorType, string>;
-                    CurrentTradeCaller.OnError -= t4;
-                    Remove(_listOnError, t4);
+                    var onErrorHandler = action as Action<BrokerAccount, TradeErrorType, string>;
+                    CurrentTradeCaller.OnError -= onErrorHandler;
+                    Remove(_listOnError, onErrorHandler);
                     break;
                 case TraderCallerEventType.HasInited:
-                    var t5 = action as Action<BrokerAccount, bool>;
-                    CurrentTradeCaller.HasInited -= t5;
-                    Remove(_listHasInited, t5);
+                    var hasInitedHandler = action as Action<BrokerAccount, bool>;
+                    CurrentTradeCaller.HasInited -= hasInitedHandler;
+                    Remove(_listHasInited, hasInitedHandler);
                     break;
                 // Same handling as the single-argument overload: a two-argument action never casts
                 // to Action<BrokerAccount>, so nothing is removed.
                 case TraderCallerEventType.OnBankBrokerChanged:
-                    var t6 = action as Action<BrokerAccount>;
-                    CurrentTradeCaller.OnBankBrokerChanged -= t6;
-                    Remove(_listOnBankBrokerChanged, t6);
+                    var onBankBrokerChangedHandler = action as Action<BrokerAccount>;
+                    CurrentTradeCaller.OnBankBrokerChanged -= onBankBrokerChangedHandler;
+                    Remove(_listOnBankBrokerChanged, onBankBrokerChangedHandler);
                     break;
                 case TraderCallerEventType.OnConnected:
-                    var t7 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnConnected -= t7;
-                    Remove(_listOnConnected, t7);
+                    var onConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnConnected -= onConnectedHandler;
+                    Remove(_listOnConnected, onConnectedHandler);
                     break;
                 case TraderCallerEventType.OnDisConnected:
-                    var t8 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnDisConnected -= t8;
-                    Remove(_listOnDisConnected, t8);
+                    var onDisConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnDisConnected -= onDisConnectedHandler;
+                    Remove(_listOnDisConnected, onDisConnectedHandler);
                     break;
                 case TraderCallerEventType.OnExecOrderChanged:
-                    var t9 = action as Action<BrokerAccount, ExecOrderInfo>;
-                    CurrentTradeCaller.OnExecOrderChanged -= t9;
-                    Remove(_listOnExecOrderChanged, t9);
+                    var onExecOrderChangedHandler = action as Action<BrokerAccount, ExecOrderInfo>;
+                    CurrentTradeCaller.OnExecOrderChanged -= onExecOrderChangedHandler;
+                    Remove(_listOnExecOrderChanged, onExecOrderChangedHandler);
                     break;
                 case TraderCallerEventType.Notify:
-                    var t10 = action as Action<BrokerAccount, TradeMsg>;
-                    CurrentTradeCaller.Notify -= t10;
-                    Remove(_listNotify, t10);
+                    var notifyHandler = action as Action<BrokerAccount, TradeMsg>;
+                    CurrentTradeCaller.Notify -= notifyHandler;
+                    Remove(_listNotify, notifyHandler);
                     break;
                 // A two-argument action never casts to the single-argument Requested or Responsed
                 // types, so these cases change nothing.
                 case TraderCallerEventType.Requested:
-                    var t11 = action as Action<RequestArg>;
-                    CurrentTradeCaller.Requested -= t11;
-                    Remove(_listRequested, t11);
+                    var requestedHandler = action as Action<RequestArg>;
+                    CurrentTradeCaller.Requested -= requestedHandler;
+                    Remove(_listRequested, requestedHandler);
                     break;
                 case TraderCallerEventType.Responsed:
-                    var t12 = action as Action<ResponseArg>;
-                    CurrentTradeCaller.Responsed -= t12;
-                    Remove(_listResponsed, t12);
+                    var responsedHandler = action as Action<ResponseArg>;
+                    CurrentTradeCaller.Responsed -= responsedHandler;
+                    Remove(_listResponsed, responsedHandler);
                     break;
                 case TraderCallerEventType.CoverLock:
-                    var t13 = action as Action<BrokerAccount, CoverLockInfo>;
-                    CurrentTradeCaller.CoverLockOrderChanged -= t13;
-                    Remove(_listCoverLockChanged, t13);
+                    var coverLockOrderChangedHandler = action as Action<BrokerAccount, CoverLockInfo>;
+                    CurrentTradeCaller.CoverLockOrderChanged -= coverLockOrderChangedHandler;
+                    Remove(_listCoverLockChanged, coverLockOrderChangedHandler);
                     break;
                 default:
                     break;
@@ -366,59 +366,59 @@ namespace Flight.TradeCenter
             switch (eventType)
             {
                 case TraderCallerEventType.OnOrderChanged:
-                    var action1 = action as Action<BrokerAccount, OrderInfo>;
-                    CurrentTradeCaller.OnOrderChanged -= action1;
-                    Remove(_listOnOrderChanged, action1);
+                    var onOrderChangedHandler = action as Action<BrokerAccount, OrderInfo>;
+                    CurrentTradeCaller.OnOrderChanged -= onOrderChangedHandler;
+                    Remove(_listOnOrderChanged, onOrderChangedHandler);
                     break;
                 case TraderCallerEventType.OnTransactionChanged:
-                    var t2 = action as Action<BrokerAccount, TransactionInfo>;
-                    CurrentTradeCaller.OnTransactionChanged -= t2;
-                    Remove(_listOnTransactionChanged, t2);
+                    var onTransactionChangedHandler = action as Action<BrokerAccount, TransactionInfo>;
+                    CurrentTradeCaller.OnTransactionChanged -= onTransactionChangedHandler;
+                    Remove(_listOnTransactionChanged, onTransactionChangedHandler);
                     break;
                 case TraderCallerEventType.OnError:
-                    var t4 = action as Action<BrokerAccount, TradeErrorType, string>;
-                    CurrentTradeCaller.OnError -= t4;
-                    Remove(_listOnError, t4);
+                    var onErrorHandler = action as Action<BrokerAccount, TradeErrorType, string>;
+                    CurrentTradeCaller.OnError -= onErrorHandler;
+                    Remove(_listOnError, onErrorHandler);
                     break;
                 case TraderCallerEventType.HasInited:
-                    var t5 = action as Action<BrokerAccount, bool>;
-                    CurrentTradeCaller.HasInited -= t5;
-                    Remove(_listHasInited, t5);
+                    var hasInitedHandler = action as Action<BrokerAccount, bool>;
+                    CurrentTradeCaller.HasInited -= hasInitedHandler;
+                    Remove(_listHasInited, hasInitedHandler);
                     break;
                 case TraderCallerEventType.OnBankBrokerChanged:
-                    var t6 = action as Action<BrokerAccount>;
-                    CurrentTradeCaller.OnBankBrokerChanged -= t6;
-                    Remove(_listOnBankBrokerChanged, t6);
+                    var onBankBrokerChangedHandler = action as Action<BrokerAccount>;
+                    CurrentTradeCaller.OnBankBrokerChanged -= onBankBrokerChangedHandler;
+                    Remove(_listOnBankBrokerChanged, onBankBrokerChangedHandler);
                     break;
                 case TraderCallerEventType.OnConnected:
-                    var t7 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnConnected -= t7;
-                    Remove(_listOnConnected, t7);
+                    var onConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnConnected -= onConnectedHandler;
+                    Remove(_listOnConnected, onConnectedHandler);
                     break;
                 case TraderCallerEventType.OnDisConnected:
-                    var t8 = action as Action<BrokerAccount, string>;
-                    CurrentTradeCaller.OnDisConnected -= t8;
-                    Remove(_listOnDisConnected, t8);
+                    var onDisConnectedHandler = action as Action<BrokerAccount, string>;
+                    CurrentTradeCaller.OnDisConnected -= onDisConnectedHandler;
+                    Remove(_listOnDisConnected, onDisConnectedHandler);
                     break;
                 case TraderCallerEventType.OnExecOrderChanged:
-                    var t9 = action as Action<BrokerAccount, ExecOrderInfo>;
-                    CurrentTradeCaller.OnExecOrderChanged -= t9;
-                    Remove(_listOnExecOrderChanged, t9);
+                    var onExecOrderChangedHandler = action as Action<BrokerAccount, ExecOrderInfo>;
+                    CurrentTradeCaller.OnExecOrderChanged -= onExecOrderChangedHandler;
+                    Remove(_listOnExecOrderChanged, onExecOrderChangedHandler);
                     break;
                 case TraderCallerEventType.Notify:
-                    var t10 = action as Action<BrokerAccount, TradeMsg>;
-                    CurrentTradeCaller.Notify -= t10;
-                    Remove(_listNotify, t10);
+                    var notifyHandler = action as Action<BrokerAccount, TradeMsg>;
+                    CurrentTradeCaller.Notify -= notifyHandler;
+                    Remove(_listNotify, notifyHandler);
                     break;
                 case TraderCallerEventType.Requested:
-                    var t11 = action as Action<RequestArg>;
-                    CurrentTradeCaller.Requested -= t11;
-                    Remove(_listRequested, t11);
+                    var requestedHandler = action as Action<RequestArg>;
+                    CurrentTradeCaller.Requested -= requestedHandler;
+                    Remove(_listRequested, requestedHandler);
                     break;
                 case TraderCallerEventType.Responsed:
-                    var t12 = action as Action<ResponseArg>;
-                    CurrentTradeCaller.Responsed -= t12;
-                    Remove(_listResponsed, t12);
+                    var responsedHandler = action as Action<ResponseArg>;
+                    CurrentTradeCaller.Responsed -= responsedHandler;
+                    Remove(_listResponsed, responsedHandler);
                     break;
                 default:
                     break;

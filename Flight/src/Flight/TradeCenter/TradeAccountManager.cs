@@ -518,8 +518,8 @@ namespace Flight.TradeCenter
                     tas.Add(ac);
                 }
 
-                var str = JsonHelper.SerializeObjectByModel(tas);
-                var strbase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(str));
+                var json = JsonHelper.SerializeObjectByModel(tas);
+                var strbase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
                 File.WriteAllText(FileName, strbase64);
             }
             catch (Exception ex)

@@ -266,48 +266,48 @@ namespace Flight.TradeCenter
             OnBankBrokerChanged?.Invoke(BrokerAccount);
         }
 
-        private void Adapter_HasInited(bool obj)
+        private void Adapter_HasInited(bool inited)
         {
-            HasInited?.Invoke(BrokerAccount, obj);
+            HasInited?.Invoke(BrokerAccount, inited);
         }
 
-        private void Adapter_OnTradeChanged(TransactionInfo obj)
+        private void Adapter_OnTradeChanged(TransactionInfo trade)
         {
             // ProductClass is filled in from the symbol before subscribers see the transaction.
-            var code = new Code_F(obj.Symbol);
-            obj.ProductClass = code.ProductClass;
+            var code = new Code_F(trade.Symbol);
+            trade.ProductClass = code.ProductClass;
 
-            OnTransactionChanged?.Invoke(BrokerAccount, obj);
-            TransactionNotify?.Invoke(BrokerAccount, new TransactionTradeMsg { MsgType = TradeMsgType.TransactionInfo, Data = new List<TransactionInfo> { obj }, IsLast = true });
+            OnTransactionChanged?.Invoke(BrokerAccount, trade);
+            TransactionNotify?.Invoke(BrokerAccount, new TransactionTradeMsg { MsgType = TradeMsgType.TransactionInfo, Data = new List<TransactionInfo> { trade }, IsLast = true });
 
-            var str = $"成交 {obj.Symbol} {obj.OrderSide.GetEnumDescription()} {obj.Offset.GetEnumDescription()} {obj.Price} {obj.Volume}手";
-            NotifyCommands.Instance.InvokePrintLogMessage(str, BrokerAccount);
+            var message = $"成交 {trade.Symbol} {trade.OrderSide.GetEnumDescription()} {trade.Offset.GetEnumDescription()} {trade.Price} {trade.Volume}手";
+            NotifyCommands.Instance.InvokePrintLogMessage(message, BrokerAccount);
         }
 
-        private void Adapter_OnOrderChanged(OrderInfo obj)
+        private void Adapter_OnOrderChanged(OrderInfo order)
         {
-            var code = new Code_F(obj.Symbol);
-            obj.ProductClass = code.ProductClass;
+            var code = new Code_F(order.Symbol);
+            order.ProductClass = code.ProductClass;
 
             // The order is linked to its parent before subscribers are told, so handlers can
             // already look the order up by parent.
-            OrderParentManager.AddOrder(obj.ParentOrderID, BrokerAccount, obj.OrderID);
-            OnOrderChanged?.Invoke(BrokerAccount, obj);
+            OrderParentManager.AddOrder(order.ParentOrderID, BrokerAccount, order.OrderID);
+            OnOrderChanged?.Invoke(BrokerAccount, order);
         }
 
-        private void OptAdapter_OnExecOrderChanged(ExecOrderInfo obj)
+        private void OptAdapter_OnExecOrderChanged(ExecOrderInfo execOrder)
         {
-            OnExecOrderChanged?.Invoke(BrokerAccount, obj);
+            OnExecOrderChanged?.Invoke(BrokerAccount, execOrder);
 
-            string str = $"行权 {obj.Status.GetEnumDescription()} {obj.Symbol} {obj.Quantity}手";
-            NotifyCommands.Instance.InvokePrintLogMessage(str, BrokerAccount);
+            string message = $"行权 {execOrder.Status.GetEnumDescription()} {execOrder.Symbol} {execOrder.Quantity}手";
+            NotifyCommands.Instance.InvokePrintLogMessage(message, BrokerAccount);
         }
 
-        private void Adapter_OnError(TradeErrorType tradeError, string obj)
+        private void Adapter_OnError(TradeErrorType tradeError, string message)
         {
-            NotifyCommands.Instance.InvokePrintLogMessage(obj, BrokerAccount);
+            NotifyCommands.Instance.InvokePrintLogMessage(message, BrokerAccount);
 
-            OnError?.Invoke(BrokerAccount, tradeError, obj);
+            OnError?.Invoke(BrokerAccount, tradeError, message);
 
             // 交易连接错误 移除该账户 后续通知界面账户已退出
             if (tradeError == TradeErrorType.AccountNotLogin)
@@ -521,15 +521,15 @@ namespace Flight.TradeCenter
                 return;
             }
             Dictionary<string, ContractInfo> dic = new Dictionary<string, ContractInfo>();
-            foreach (var info1 in infos)
+            foreach (var info in infos)
             {
-                if (!dic.ContainsKey(info1.Symbol))
+                if (!dic.ContainsKey(info.Symbol))
                 {
-                    dic.Add(info1.Symbol, info1);
+                    dic.Add(info.Symbol, info);
                 }
                 else
                 {
-                    dic[info1.Symbol] = info1;
+                    dic[info.Symbol] = info;
                 }
             }
             cache.ContractDict = dic;
@@ -1507,10 +1507,10 @@ namespace Flight.TradeCenter
         /// <summary>
         /// 响应结果为连接断开时，通知断开交易，移除该交易对象
         /// </summary>
-        /// <param name="obj"></param>
-        private void CheckResult(object obj)
+        /// <param name="result"></param>
+        private void CheckResult(object result)
         {
-            var rt = obj as ResultInfo;
+            var rt = result as ResultInfo;
 
             // An ErrorNo of 1 is treated as a dropped connection, whatever the business type. The
             // caller is removed from the manager first. OnError is then raised on a pool thread,

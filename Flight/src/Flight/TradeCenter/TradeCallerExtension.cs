@@ -342,16 +342,16 @@ namespace Flight.TradeCenter
         /// <summary>
         /// 获取手续费
         /// </summary>
-        public static async Task<double> GetCommision(this TradeCaller tradeCaller, OrderInfo obj)
+        public static async Task<double> GetCommision(this TradeCaller tradeCaller, OrderInfo order)
         {
             ResultInfo<List<ContractCommision>> res = await tradeCaller.GetContractCommision(new GetContractCommisionArg
             {
-                Symbol = obj.Symbol
+                Symbol = order.Symbol
             }).ConfigureAwait(false);
             // When the fee lookup fails or returns no rows, the fee is 0.
             if (res.Data != null && res.Data.Count > 0)
             {
-                return CalCommision(obj.Symbol, res.Data.First(), obj.Price, obj.Quantity, obj.Offset, null);
+                return CalCommision(order.Symbol, res.Data.First(), order.Price, order.Quantity, order.Offset, null);
             }
 
             return 0;

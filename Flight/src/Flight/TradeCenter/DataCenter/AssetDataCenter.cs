@@ -82,7 +82,7 @@ namespace Flight.TradeCenter.DataCenter
             _assetInfos.TryRemove(trader.BrokerAccount, out info);
         }
 
-        private async void TradeAdapter_OnConnected(BrokerAccount account, string obj)
+        private async void TradeAdapter_OnConnected(BrokerAccount account, string address)
         {
             // Waits 3 s after a connect before querying, presumably so the counter session is
             // ready.
@@ -275,11 +275,11 @@ namespace Flight.TradeCenter.DataCenter
             return available;
         }
 
-        private void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo obj)
+        private void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo trade)
         {
-            if (!_overedOrderID.Contains(obj.OrderID))
+            if (!_overedOrderID.Contains(trade.OrderID))
             {
-                _overedOrderID.Add(obj.OrderID);
+                _overedOrderID.Add(trade.OrderID);
             }
         }
 
@@ -344,8 +344,8 @@ namespace Flight.TradeCenter.DataCenter
         /// 订单委托
         /// </summary>
         /// <param name="account"></param>
-        /// <param name="obj"></param>
-        private async Task UpdateAssetWhenAccepted(BrokerAccount account, OrderInfo obj)
+        /// <param name="order"></param>
+        private async Task UpdateAssetWhenAccepted(BrokerAccount account, OrderInfo order)
         {
             AssetInfo asset;
             if (!_assetInfos.TryGetValue(account, out asset))
@@ -357,11 +357,11 @@ namespace Flight.TradeCenter.DataCenter
             {
                 return;
             }
-            var commission = await trader.GetCommision(obj).ConfigureAwait(false);
-            var margin = await trader.GetMargin(obj.Symbol, obj.Price, obj.Quantity).ConfigureAwait(false);
+            var commission = await trader.GetCommision(order).ConfigureAwait(false);
+            var margin = await trader.GetMargin(order.Symbol, order.Price, order.Quantity).ConfigureAwait(false);
             // Buy freezes long margin and sell freezes short margin. Margin is frozen only for
             // opening orders, while commission is frozen for every order.
-            var useMargin = obj.OrderSide == OrderSide.Buy ? margin.MarginLong : margin.MarginShort;
+            var useMargin = order.OrderSide == OrderSide.Buy ? margin.MarginLong : margin.MarginShort;
             AssetOfChange assetChange = new AssetOfChange();
             lock (_objLock)
             {
@@ -374,7 +374,7 @@ namespace Flight.TradeCenter.DataCenter
 
                 assetChange.CommissionAdd += commission;
                 assetChange.AvailableLess += commission;
-                if (obj.Offset == Offset.Open)
+                if (order.Offset == Offset.Open)
                 {
                     asset.FrozenMargin += useMargin;
                     asset.Available -= useMargin;
@@ -384,10 +384,10 @@ namespace Flight.TradeCenter.DataCenter
                 }
                 // TryAdd keeps the first record, so a repeated Accepted event changes the asset
                 // again but its amount is not recorded for undo.
-                _assetChangedDic.TryAdd(obj.OrderID, assetChange);
+                _assetChangedDic.TryAdd(order.OrderID, assetChange);
                 // If the order was filled or cancelled while commission or margin was being
                 // fetched, the change is kept but not published.
-                if (_overedOrderID.Contains(obj.OrderID))
+                if (_overedOrderID.Contains(order.OrderID))
                 {
                     return;
                 }
@@ -400,8 +400,8 @@ namespace Flight.TradeCenter.DataCenter
         /// 订单撤单
         /// </summary>
         /// <param name="account"></param>
-        /// <param name="obj"></param>
-        private void UpdateAssetWhenCanceled(BrokerAccount account, OrderInfo obj)
+        /// <param name="order"></param>
+        private void UpdateAssetWhenCanceled(BrokerAccount account, OrderInfo order)
         {
             lock (_objLock)
             {
@@ -411,7 +411,7 @@ namespace Flight.TradeCenter.DataCenter
                     return;
                 }
                 AssetOfChange assetChange;
-                if (!_assetChangedDic.TryGetValue(obj.OrderID, out assetChange))
+                if (!_assetChangedDic.TryGetValue(order.OrderID, out assetChange))
                 {
                     return;
                 }

@@ -232,26 +232,26 @@ namespace Flight.TradeCenter.DataCenter
         /// <summary>
         /// Waits 2 seconds after a (re)connect before reloading orders.
         /// </summary>
-        private async void TradeAdapter_OnConnected(BrokerAccount account, string obj)
+        private async void TradeAdapter_OnConnected(BrokerAccount account, string address)
         {
             await Task.Delay(2000);
             Request(account, "OnConnected");
         }
 
-        private void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo obj)
+        private void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo trade)
         {
-            if (obj == null || string.IsNullOrEmpty(obj.OrderID))
+            if (trade == null || string.IsNullOrEmpty(trade.OrderID))
             {
                 return;
             }
-            LogHelper.Trade.LogWhenInnerUser($"OnTradeChanged: {account.AccountID} {obj.OrderID} {obj.Symbol} {obj.OrderSide} {obj.Offset} {obj.Price} {obj.Volume} TradeID:{obj.ExecutionID} {obj.ExecutionTime}");
+            LogHelper.Trade.LogWhenInnerUser($"OnTradeChanged: {account.AccountID} {trade.OrderID} {trade.Symbol} {trade.OrderSide} {trade.Offset} {trade.Price} {trade.Volume} TradeID:{trade.ExecutionID} {trade.ExecutionTime}");
             // The short delay lets the order event for the same order, usually raised just before
             // the fill, be processed first. Both then run on pool threads, so the order is not
             // guaranteed.
             Task.Run((() =>
             {
                 Thread.Sleep(50);
-                OrderFilledOperate(account, obj);
+                OrderFilledOperate(account, trade);
             }));
         }
 

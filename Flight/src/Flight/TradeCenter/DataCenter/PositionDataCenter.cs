@@ -192,7 +192,7 @@ namespace Flight.TradeCenter.DataCenter
         #region Event
 
         //每次登录/登出都以之前重连时的请求为依据，所以这里不用把相应账户虚拟持仓暂时剔除。
-        async void TradeAdapter_OnConnected(BrokerAccount account, string obj)
+        async void TradeAdapter_OnConnected(BrokerAccount account, string address)
         {
             // The delay gives the counter time to settle after reconnecting before positions are
             // requested again.
@@ -200,16 +200,16 @@ namespace Flight.TradeCenter.DataCenter
             Request(account, "OnConnected");
         }
 
-        void TradeAdapter_OnExecOrderChanged(BrokerAccount account, ExecOrderInfo obj)
+        void TradeAdapter_OnExecOrderChanged(BrokerAccount account, ExecOrderInfo execOrder)
         {
             // Only finished exercise orders, successful or failed, change positions and assets.
-            if (obj.Status == ExecOrderStatus.Done || obj.Status == ExecOrderStatus.Done_Fail)
+            if (execOrder.Status == ExecOrderStatus.Done || execOrder.Status == ExecOrderStatus.Done_Fail)
             {
                 Request(account, "OnExecOrderChanged", true, false);
             }
         }
 
-        void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo obj)
+        void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo trade)
         {
             Request(account, "OnTradeChanged", true, false);
 
@@ -218,84 +218,84 @@ namespace Flight.TradeCenter.DataCenter
             // A trade on a tracked combination order refreshes combination positions and lowers
             // the remaining quantity; the entry is dropped once it reaches zero or less.
             if (_arbitrageOrderIdsAccounts.TryGetValue(account, out dicArbitrageOrder)
-                && dicArbitrageOrder.TryGetValue(obj.OrderID, out arbitrageQuantity))
+                && dicArbitrageOrder.TryGetValue(trade.OrderID, out arbitrageQuantity))
             {
                 Request(account, "OnTradeChanged Arbitrage", false, true);
-                dicArbitrageOrder[obj.OrderID] = arbitrageQuantity - obj.Volume;
-                if (dicArbitrageOrder[obj.OrderID] <= 0)
+                dicArbitrageOrder[trade.OrderID] = arbitrageQuantity - trade.Volume;
+                if (dicArbitrageOrder[trade.OrderID] <= 0)
                 {
-                    dicArbitrageOrder.Remove(obj.OrderID);
+                    dicArbitrageOrder.Remove(trade.OrderID);
                 }
             }
-            else if (obj.Offset != Offset.Open && obj.Offset != Offset.OpenByCombine)
+            else if (trade.Offset != Offset.Open && trade.Offset != Offset.OpenByCombine)
             {
-                RefreshArbitragePosition(account, obj);
+                RefreshArbitragePosition(account, trade);
             }
 
-            Code_F code = new Code_F(obj.Symbol);
+            Code_F code = new Code_F(trade.Symbol);
             if (code.ProductClass == ProductClass.Options)
             {
-                CbasCenter.SendCbas(114, Sdk.FKeyInput.TradeCenter, Sdk.FMouseInput.TradeList, new string[] { obj.Offset.GetEnumDescription(), "期权成交" });
+                CbasCenter.SendCbas(114, Sdk.FKeyInput.TradeCenter, Sdk.FMouseInput.TradeList, new string[] { trade.Offset.GetEnumDescription(), "期权成交" });
             }
         }
 
-        void TradeAdapter_OnOrderChanged(BrokerAccount account, OrderInfo obj)
+        void TradeAdapter_OnOrderChanged(BrokerAccount account, OrderInfo order)
         {
             // A pending cancel on any product triggers a full refresh; all other handling below is
             // for combination orders only.
-            if (obj.Status == OrderStatus.PendingCancel)
+            if (order.Status == OrderStatus.PendingCancel)
             {
                 Request(account, "OnOrderChangedPendingCancel");
                 return;
             }
-            if (obj.ProductClass != ProductClass.Combination)
+            if (order.ProductClass != ProductClass.Combination)
             {
                 return;
             }
             // The first Normal event records the order quantity; later repeats do not reset the
             // remaining count.
-            if (obj.Status == OrderStatus.Inserted)
+            if (order.Status == OrderStatus.Inserted)
             {
                 Dictionary<string, int> dicArbitrageOrder;
                 if (!_arbitrageOrderIdsAccounts.TryGetValue(account, out dicArbitrageOrder))
                 {
                     _arbitrageOrderIdsAccounts[account] = new Dictionary<string, int>();
-                    _arbitrageOrderIdsAccounts[account][obj.OrderID] = obj.Quantity;
+                    _arbitrageOrderIdsAccounts[account][order.OrderID] = order.Quantity;
                 }
-                else if (!dicArbitrageOrder.ContainsKey(obj.OrderID))
+                else if (!dicArbitrageOrder.ContainsKey(order.OrderID))
                 {
-                    dicArbitrageOrder[obj.OrderID] = obj.Quantity;
+                    dicArbitrageOrder[order.OrderID] = order.Quantity;
                 }
             }
-            else if (obj.Status == OrderStatus.AllCancelled)
+            else if (order.Status == OrderStatus.AllCancelled)
             {
                 Dictionary<string, int> dicArbitrageOrder;
                 if (_arbitrageOrderIdsAccounts.TryGetValue(account, out dicArbitrageOrder)
-                    && dicArbitrageOrder.ContainsKey(obj.OrderID))
+                    && dicArbitrageOrder.ContainsKey(order.OrderID))
                 {
-                    dicArbitrageOrder.Remove(obj.OrderID);
+                    dicArbitrageOrder.Remove(order.OrderID);
                 }
             }
         }
 
-        public void OnEffectOrderChanged(BrokerAccount account, OrderInfo obj)
+        public void OnEffectOrderChanged(BrokerAccount account, OrderInfo order)
         {
             // Opening orders never affect frozen or closable quantities of existing positions.
-            if (obj.Offset == Offset.Open || obj.Offset == Offset.OpenByCombine)
+            if (order.Offset == Offset.Open || order.Offset == Offset.OpenByCombine)
             {
                 return;
             }
             //第一阶段兼容UFX要求
             if (TradeCallerManager.Get(account).CounterType == CounterType.UFX)
             {
-                Request(account, "OnEffectOrderChanged UFX", false, obj.ProductClass == ProductClass.Combination);
+                Request(account, "OnEffectOrderChanged UFX", false, order.ProductClass == ProductClass.Combination);
                 return;
             }
             // Only acceptance and cancellation move frozen quantities; fills are handled by the
             // re-fetch on trade events.
-            if (obj.Status == OrderStatus.Inserted || obj.Status == OrderStatus.AllCancelled)
+            if (order.Status == OrderStatus.Inserted || order.Status == OrderStatus.AllCancelled)
             {
-                if (!UpdatePositionInfo(account, obj))
+                if (!UpdatePositionInfo(account, order))
                 {
                     return;
                 }
@@ -491,19 +491,19 @@ namespace Flight.TradeCenter.DataCenter
 
         void SubQuote(List<PositionInfo> positions)
         {
-            List<Code_F> list = new List<Code_F>();
-            List<Code_F> list2 = new List<Code_F>();
+            List<Code_F> codes = new List<Code_F>();
+            List<Code_F> underlyingCodes = new List<Code_F>();
             foreach (PositionInfo pos in positions)
             {
                 Code_F code = new Code_F(pos.Symbol);
-                list.Add(code);
+                codes.Add(code);
                 if (code.ProductClass == ProductClass.Options && !code.TargetContract.IsBad)
                 {
-                    list2.Add(code.TargetContract);
+                    underlyingCodes.Add(code.TargetContract);
                 }
             }
-            QuoteManager.Instance.QuoteRequestSub(_subQuoteID, list, OnDepthMarketEventHandler);
-            QuoteManager.Instance.QuoteRequestSub(_subQuoteID, list2, OnDepthMarketEventHandler);
+            QuoteManager.Instance.QuoteRequestSub(_subQuoteID, codes, OnDepthMarketEventHandler);
+            QuoteManager.Instance.QuoteRequestSub(_subQuoteID, underlyingCodes, OnDepthMarketEventHandler);
         }
 
         /// <summary>
@@ -896,7 +896,7 @@ namespace Flight.TradeCenter.DataCenter
             LogHelper.Trade.LogInfo(ret);
         }
 
-        void RefreshArbitragePosition(BrokerAccount account, TransactionInfo obj)
+        void RefreshArbitragePosition(BrokerAccount account, TransactionInfo trade)
         {
             try
             {
@@ -914,9 +914,9 @@ namespace Flight.TradeCenter.DataCenter
                     // closing trade on leg 0 opposite the position side, or on leg 1 on the same
                     // side, triggers a combination refresh.
                     List<string> legSymbols = ePos.Symbol.Split(' ')[1].Split('&').ToList();
-                    int index = legSymbols.IndexOf(obj.Symbol);
-                    if (index == 0 && obj.OrderSide == thisLeg
-                        || index == 1 && obj.OrderSide == anotherLeg)
+                    int index = legSymbols.IndexOf(trade.Symbol);
+                    if (index == 0 && trade.OrderSide == thisLeg
+                        || index == 1 && trade.OrderSide == anotherLeg)
                     {
                         Request(account, "SingleLeg OnOrderChanged", true);
                         break;

@@ -94,7 +94,7 @@ namespace Flight.TradeCenter.DataCenter
         /// async void: runs unobserved on the event thread, and exceptions here are not returned to
         /// the caller.
         /// </summary>
-        private async void TradeAdapter_OnConnected(BrokerAccount account, string obj)
+        private async void TradeAdapter_OnConnected(BrokerAccount account, string address)
         {
             //1000会被夜盘切换干扰到
             await Task.Delay(3500);
@@ -148,13 +148,13 @@ namespace Flight.TradeCenter.DataCenter
         /// Handles one pushed trade; a push with the same ExecutionID and OrderSide as a cached
         /// trade is ignored.
         /// </summary>
-        private void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo obj)
+        private void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo trade)
         {
             lock (_objLock)
             {
                 if (_transactionInfos.TryGetValue(account, out var values))
                 {
-                    var orderInfo = values.Find(x => x.ExecutionID == obj.ExecutionID && x.OrderSide == obj.OrderSide);
+                    var orderInfo = values.Find(x => x.ExecutionID == trade.ExecutionID && x.OrderSide == trade.OrderSide);
                     if (orderInfo != null)
                         return;
                 }
@@ -163,14 +163,14 @@ namespace Flight.TradeCenter.DataCenter
                     // First trade for this account creates the list; this is safe inside the lock.
                     _transactionInfos.TryAdd(account, new List<TransactionInfo>());
                 }
-                obj.BrokerAccount = account;
+                trade.BrokerAccount = account;
 
                 //在数据源处添加
-                _transactionInfos[account].Insert(0, obj);
+                _transactionInfos[account].Insert(0, trade);
             }
 
             //通知
-            TransactionDataChanged?.Invoke(account, obj);
+            TransactionDataChanged?.Invoke(account, trade);
 
             //有成交信息推送过来后且是回报驱动的，主动再请求一次 防止这里面有成交信息没有显示
             if (TradeCallerManager.Get(account) != null)

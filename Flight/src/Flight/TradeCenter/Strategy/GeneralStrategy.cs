@@ -285,7 +285,7 @@ namespace Flight.TradeCenter.Strategy
             return profit;
         }
 
-        private void Trader_OnConnected(BrokerAccount account, string obj)
+        private void Trader_OnConnected(BrokerAccount account, string address)
         {
             // Every handler filters on the broker account because the event sources are shared by
             // all accounts.
@@ -296,7 +296,7 @@ namespace Flight.TradeCenter.Strategy
             _isConnected = true;
         }
 
-        private void Trade_OnDisConnected(BrokerAccount account, string obj)
+        private void Trade_OnDisConnected(BrokerAccount account, string address)
         {
             if (account != Trader.BrokerAccount)
             {
@@ -329,22 +329,22 @@ namespace Flight.TradeCenter.Strategy
             });
         }
 
-        private void CondiOrderOp_CondiOrderChanged(BrokerAccount account, CondiOrderInfo obj)
+        private void CondiOrderOp_CondiOrderChanged(BrokerAccount account, CondiOrderInfo condiOrder)
         {
             if (account != Trader.BrokerAccount)
             {
                 return;
             }
-            ConditionOrderChanged(obj.Symbol, obj.CondiOrderStatus, "条件单");
+            ConditionOrderChanged(condiOrder.Symbol, condiOrder.CondiOrderStatus, "条件单");
         }
 
-        private void StopOrderOp_StopOrderChanged(BrokerAccount account, StopOrderInfo obj)
+        private void StopOrderOp_StopOrderChanged(BrokerAccount account, StopOrderInfo stopOrder)
         {
             if (account != Trader.BrokerAccount)
             {
                 return;
             }
-            ConditionOrderChanged(obj.Symbol, obj.StopOrderStatus, "损盈单");
+            ConditionOrderChanged(stopOrder.Symbol, stopOrder.StopOrderStatus, "损盈单");
         }
 
         private void ConditionOrderChanged(string symbol, ConditionStatus status, string source)

@@ -81,9 +81,9 @@ namespace Privotec.Interface
     {
         public Security SelectedSecurity { get; set; }
 
-        public QuotationPageSecurityArgs(Security securities)
+        public QuotationPageSecurityArgs(Security security)
         {
-            this.SelectedSecurity = securities;
+            this.SelectedSecurity = security;
         }
     }
 

@@ -8,7 +8,7 @@ namespace Privotec.Interface
     {
         string DisplayText
         {
-            // Per the existing note, emptiness of the text is what sorting uses to tell rows with
+            // Emptiness of the text is what sorting uses to tell rows with
             // data from rows without.
             get;set;//用于排序有无数据的基础数据
         }

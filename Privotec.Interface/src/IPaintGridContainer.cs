@@ -9,7 +9,7 @@ namespace Privotec.Interface
     public interface IPaintGridContainer
     {
         /// <summary>
-        /// Per the existing note, this is Rect.Empty when no space is left to draw in, so check it
+        /// This is Rect.Empty when no space is left to draw in, so check it
         /// before painting.
         /// </summary>
         Rect DrawingArea//必须为一个数据区域矩形，否则为Emply（原因：没有剩余空间绘图了）

@@ -5,6 +5,6 @@ namespace Privotec.Interface
         /// <summary>
         /// Called with the result that the keyboard helper casts out.
         /// </summary>
-        void OnkeyboardHandle(object obj, KeyboardElfResultCastArgs e);
+        void OnkeyboardHandle(object sender, KeyboardElfResultCastArgs e);
     }
 }

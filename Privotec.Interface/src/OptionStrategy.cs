@@ -50,15 +50,15 @@ namespace Privotec.Interface
                 }
                 if (this.OptionLegsFormDic.ContainsKey(OptionLegsFormType.OptionKind))
                 {
-                    var isCallStatus = false;
+                    var hasPutLeg = false;
                     foreach (var item in this.OptionLegsFormDic[OptionLegsFormType.OptionKind])
                     {
                         if (item is bool && (bool)item == false)
                         {
-                            isCallStatus = true;
+                            hasPutLeg = true;
                         }
                     }
-                    return !isCallStatus;
+                    return !hasPutLeg;
                 }
                 return false;
 
@@ -111,12 +111,10 @@ namespace Privotec.Interface
                 List<object> buyOrSellData;
                 if (this.OptionLegsFormDic.TryGetValue(OptionLegsFormType.TradeDirection, out buyOrSellData) && buyOrSellData.Any())
                 {
-                    bool isBuyValue;
-                    var obj = buyOrSellData.FirstOrDefault();
-                    if (obj is bool)
+                    var firstDirection = buyOrSellData.FirstOrDefault();
+                    if (firstDirection is bool)
                     {
-                        isBuyValue = (bool)obj;
-                        isBuy = isBuyValue;
+                        isBuy = (bool)firstDirection;
                     }
                 }
                 return isBuy;
@@ -198,10 +196,10 @@ namespace Privotec.Interface
                 if (i < dirArr.Count)
                 {
                     bool isBuy;
-                    var obj = dirArr[i];
-                    if (obj is bool)
+                    var direction = dirArr[i];
+                    if (direction is bool)
                     {
-                        isBuy = (bool)obj;
+                        isBuy = (bool)direction;
                         if (!isBuy)
                         {
                             value = -value;

@@ -28,9 +28,9 @@ namespace Privotec.Interface
                     List<List<int>> combinedIndex = new List<List<int>>();
                     foreach (var legForm in optionLegsFormDic)
                     {
-                        OptionLegsFormType lit = legForm.Key;
+                        OptionLegsFormType formType = legForm.Key;
                         List<int>? indexs;
-                        switch (lit)
+                        switch (formType)
                         {
                             case OptionLegsFormType.OptionKind:
                                 // Non-bool entries are dropped before indexing, so slot numbers
@@ -162,8 +162,8 @@ namespace Privotec.Interface
                 index = models.IndexOf(model);
                 if (index == 0)
                 {
-                    var firstModel = models[index + 1];
-                    if (tempModel.ExecutePrice < firstModel.ExecutePrice && tempModel.ExecutePrice != model.ExecutePrice)
+                    var nextModel = models[index + 1];
+                    if (tempModel.ExecutePrice < nextModel.ExecutePrice && tempModel.ExecutePrice != model.ExecutePrice)
                     {
                         res.IsSuccess = true;
                         res.ReplaceModel = model;
@@ -172,8 +172,8 @@ namespace Privotec.Interface
                 }
                 else if (index == models.Count - 1)
                 {
-                    var nextModel = models[index - 1];
-                    if (tempModel.ExecutePrice > nextModel.ExecutePrice && tempModel.ExecutePrice != model.ExecutePrice)
+                    var previousModel = models[index - 1];
+                    if (tempModel.ExecutePrice > previousModel.ExecutePrice && tempModel.ExecutePrice != model.ExecutePrice)
                     {
                         res.IsSuccess = true;
                         res.ReplaceModel = model;
@@ -215,13 +215,13 @@ namespace Privotec.Interface
             }
 
             List<List<int>> combinations = new List<List<int>>();
-            foreach (var num in lists[index])
+            foreach (var slot in lists[index])
             {
-                if (currentCombination.Add(num))
+                if (currentCombination.Add(slot))
                 {
                     List<List<int>> subCombinations = GetCombinations(lists, index + 1, currentCombination);
                     combinations.AddRange(subCombinations);
-                    currentCombination.Remove(num);
+                    currentCombination.Remove(slot);
                 }
             }
             return combinations;

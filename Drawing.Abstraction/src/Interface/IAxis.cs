@@ -313,7 +313,7 @@ namespace Drawing.Abstraction.Interface
 
 
                     // Only the first segment is used here, unlike ConvertRatioToValue.
-                    double minus = 0;
+                    double totalScale = 0;
                     double lastScale = 0;
                     int index = 0;
                     if (this.ranges.Count > 0)
@@ -321,18 +321,18 @@ namespace Drawing.Abstraction.Interface
                         var range = this.ranges[0];
                         double begin = range.min;
                         double end = range.max;
-                        lastScale = value - begin + minus;
-                        minus += end - begin;
+                        lastScale = value - begin + totalScale;
+                        totalScale += end - begin;
                         index++;
                     }
 
                     // An empty axis or a zero-width range returns 0 instead of dividing by zero.
-                    if (minus == 0)
+                    if (totalScale == 0)
                     {
-                        return minus;
+                        return totalScale;
                     }
 
-                    double ratio = lastScale / minus;
+                    double ratio = lastScale / totalScale;
                     if (this.NeedOverTurn)
                     {
                         return 1 - ratio;

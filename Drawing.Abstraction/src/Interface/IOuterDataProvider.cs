@@ -72,13 +72,13 @@ namespace Drawing.Abstraction.Interface
                     return double.NaN;
                 }
                 
-                double temp = points.Max(
+                double max = points.Max(
                     (CandlePoint cp) => 
                 {
                     return (double.IsNaN(cp.high)) ? double.MinValue : cp.high;
                 });
 
-                return (temp == double.MinValue) ? double.NaN : temp;
+                return (max == double.MinValue) ? double.NaN : max;
             }
         }
 
@@ -94,12 +94,12 @@ namespace Drawing.Abstraction.Interface
                     return double.NaN;
                 }
 
-                double temp = points.Min(
+                double min = points.Min(
                     (CandlePoint cp) =>
                     {
                         return (double.IsNaN(cp.low)) ? double.MaxValue : cp.low;
                     });
-                return (temp == double.MaxValue) ? double.NaN : temp; 
+                return (min == double.MaxValue) ? double.NaN : min; 
             }
         }
     }

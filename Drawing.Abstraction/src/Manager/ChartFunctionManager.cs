@@ -16,7 +16,7 @@ namespace Drawing.Abstraction.Manager
         public static event Action<ChartFunctionName> InvokeCancelStateNotifyHost;
 
         private static object _objLock = new object();
-        private static ChartFunctionManager _mouseState;
+        private static ChartFunctionManager _instance;
 
         private ChartFunctionManager()
         {
@@ -28,18 +28,18 @@ namespace Drawing.Abstraction.Manager
         /// </summary>
         public static ChartFunctionManager GetInstance()
         {
-            if (_mouseState == null)
+            if (_instance == null)
             {
                 lock (_objLock)
                 {
-                    if (_mouseState == null)
+                    if (_instance == null)
                     {
-                        _mouseState = new ChartFunctionManager();
+                        _instance = new ChartFunctionManager();
                     }
                 }
             }
 
-            return _mouseState;
+            return _instance;
         }
 
         private ChartFunctionName _currentChartFunction = ChartFunctionName.None;

@@ -54,10 +54,10 @@ namespace Privotec.Interface.Axis
             if (ranges.Count == 1)
             {
                 var range = ranges.First();
-                double h = range.max;
-                double l = range.min;
-                double addValue = (h - l) * ratio;
-                return l + addValue;
+                double high = range.max;
+                double low = range.min;
+                double addValue = (high - low) * ratio;
+                return low + addValue;
             }
             else if (ranges.Count > 1)
             {
@@ -94,8 +94,7 @@ namespace Privotec.Interface.Axis
                             adjustRatio -= distances[colCount - 1];
                             colCount--;
                         }
-                        double addValue = (adjustRatio);
-                        return ranges[rangeIndex].min + addValue;
+                        return ranges[rangeIndex].min + adjustRatio;
                     }
                     else
                     {

@@ -59,17 +59,17 @@ namespace Privotec.Interface.PaintGridInterface
 		public Security? Security { get; set; }
 		public string? SecurityName { get; set; }
 		public System.Windows.Rect TargetRect { get; set; }
-		public SecurityToolTipArgs(Security? securities)
+		public SecurityToolTipArgs(Security? security)
 		{
-			this.Security = securities;
+			this.Security = security;
 		}
 	}
 	public class QuotationPageSecurityArgs : DataGridBaseEventArgs
 	{
 		public Security? SelectedSecurity { get; set; }
-		public QuotationPageSecurityArgs(Security? securities)
+		public QuotationPageSecurityArgs(Security? security)
 		{
-			this.SelectedSecurity = securities;
+			this.SelectedSecurity = security;
 		}
 	}
 	/// <summary>

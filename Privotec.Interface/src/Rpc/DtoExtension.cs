@@ -92,8 +92,7 @@ namespace Privotec.Interface.Rpc
             if (dto == null)
                 return null;
 
-            Block block = new Block(dto.Id, dto.Name);
-            return block;
+            return new Block(dto.Id, dto.Name);
         }
     }
 }

@@ -84,12 +84,12 @@ namespace Privotec.Interface.Rpc
             try
             {
                 // An unparsable trigger price becomes 0 rather than failing.
-                double.TryParse(parts[4], out var tri);
+                double.TryParse(parts[4], out var triggerPrice);
                 StopID = parts[0];
                 Code = parts[1];
                 StopType = parts[2];
                 OrderSide = parts[3];
-                TriggerPx = tri;
+                TriggerPx = triggerPrice;
                 Volumn = parts[5];
                 OrderType = parts[6];
                 // Case-sensitive: only exactly "True" sets the flag.

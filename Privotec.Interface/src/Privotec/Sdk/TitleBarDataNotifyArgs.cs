@@ -19,5 +19,5 @@ namespace Privotec.Sdk
         public List<KeyValuePair<string, Privotec.Core.FieldValue>> NoIndexListDataDic = new List<KeyValuePair<string, Privotec.Core.FieldValue>>();
     }
 
-    public delegate void TitleBarDataNotifyHandler(object o, TitleBarDataNotifyEventArgs e);
+    public delegate void TitleBarDataNotifyHandler(object sender, TitleBarDataNotifyEventArgs e);
 }

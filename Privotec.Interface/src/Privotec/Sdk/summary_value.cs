@@ -31,9 +31,9 @@ namespace Privotec.Sdk
             show_mark = mark;
         }
 
-        public void set_date(DateTime? d)
+        public void set_date(DateTime? date)
         {
-            date_time = d;
+            date_time = date;
         }
     }
 }

@@ -626,7 +626,7 @@ namespace Privotec.DrawLineTool
         private List<Point> GetKeyPoints(List<Point> baseKeyPoints, double offsetX, double offsetY, int i)
         {
             List<Point> result = new List<Point>();
-            var flag = true;
+            var allPointsPlaced = true;
             foreach (var pt in baseKeyPoints)
             {
                 // If shifting left by offsetX would cross the plot's left edge, the direction
@@ -638,7 +638,7 @@ namespace Privotec.DrawLineTool
                     // change the offset and keep going, because nothing has been placed yet.
                     if (i > 0)
                     {
-                        flag = false;
+                        allPointsPlaced = false;
                         break;
                     }
                 }
@@ -647,7 +647,7 @@ namespace Privotec.DrawLineTool
                     offsetY = -offsetY;
                     if (i > 0)
                     {
-                        flag = false;
+                        allPointsPlaced = false;
                         break;
                     }
                 }
@@ -662,7 +662,7 @@ namespace Privotec.DrawLineTool
                         offsetX = pt.X - this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Left - 2;
                         if (i > 0)
                         {
-                            flag = false;
+                            allPointsPlaced = false;
                             break;
                         }
                     }
@@ -677,7 +677,7 @@ namespace Privotec.DrawLineTool
                         offsetX = pt.X - this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Right + 2;
                         if (i > 0)
                         {
-                            flag = false;
+                            allPointsPlaced = false;
                             var min = baseKeyPoints.Min(t => t.X);
                             var newMin = min - offsetX;
                             // If the reduced shift would push the leftmost point past the left
@@ -700,7 +700,7 @@ namespace Privotec.DrawLineTool
                         offsetY = pt.Y - this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Top - 2;
                         if (i > 0)
                         {
-                            flag = false;
+                            allPointsPlaced = false;
                             break;
                         }
                     }
@@ -713,7 +713,7 @@ namespace Privotec.DrawLineTool
                         offsetY = pt.Y - this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Bottom + 2;
                         if (i > 0)
                         {
-                            flag = false;
+                            allPointsPlaced = false;
                             var min = baseKeyPoints.Min(t => t.Y);
                             var newMin = min - offsetY;
                             if (newMin >= this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Top + 2)
@@ -730,7 +730,7 @@ namespace Privotec.DrawLineTool
                 // and the restart passes 0 in again.
                 i++;
             }
-            if (!flag)
+            if (!allPointsPlaced)
             {
                 return GetKeyPoints(baseKeyPoints, offsetX, offsetY, 0);
             }
@@ -948,7 +948,7 @@ namespace Privotec.DrawLineTool
                     return 0;
                 }
             }
-            else if (realId >= 16384 && realId < 20480)
+            else if (realId >= 16384 && realId < DrawlineConfigSetting.WEEKPERIODID)
             {
                 int diff = realId - 16384;
                 if (diff == 0)
@@ -960,9 +960,9 @@ namespace Privotec.DrawLineTool
                     return 0;
                 }
             }
-            else if (realId >= 20480 && realId < 24576)
+            else if (realId >= DrawlineConfigSetting.WEEKPERIODID && realId < DrawlineConfigSetting.MONTHPERIODID)
             {
-                int diff = realId - 20480;
+                int diff = realId - DrawlineConfigSetting.WEEKPERIODID;
                 if (diff == 0)
                 {
                     diff = 1;
@@ -972,9 +972,9 @@ namespace Privotec.DrawLineTool
                     return 0;
                 }
             }
-            else if (realId >= 24576 && realId < 28672)
+            else if (realId >= DrawlineConfigSetting.MONTHPERIODID && realId < DrawlineConfigSetting.YEARPERIODID)
             {
-                int diff = realId - 24576;
+                int diff = realId - DrawlineConfigSetting.MONTHPERIODID;
                 if (diff == 0)
                 {
                     diff = 1;
@@ -986,9 +986,9 @@ namespace Privotec.DrawLineTool
                     return 0;
                 }
             }
-            else if (realId >= 28672)
+            else if (realId >= DrawlineConfigSetting.YEARPERIODID)
             {
-                int diff = realId - 28672;
+                int diff = realId - DrawlineConfigSetting.YEARPERIODID;
                 if (diff == 0)
                 {
                     diff = 1;
@@ -1837,7 +1837,7 @@ namespace Privotec.DrawLineTool
             {
                 return;
             }
-            bool flag = false;
+            bool anyToggled = false;
             foreach (GraphicsBase temp in GraphicsList)
             {
                 if (temp.IsSelected)
@@ -1846,10 +1846,10 @@ namespace Privotec.DrawLineTool
                     // states rather than all locking.
                     temp.Locked = !temp.Locked;
                     temp.Modified = true;
-                    flag = true;
+                    anyToggled = true;
                 }
             }
-            if (flag)
+            if (anyToggled)
             {
                 this.RefreshDrawing();
                 /*浮动工具栏收拢*/
@@ -2701,7 +2701,7 @@ namespace Privotec.DrawLineTool
         {
             // Non-candle charts use the fixed id 8192.
             int realId = this.IsCandle() ? this.DataProvider.CandleDataCollection.KlinePeriod.GetRealId() :
-                                8192;
+                                DrawlineConfigSetting.TRENDPERIODID;
             if (needCompat)
             {
                 //兼容处理
@@ -2710,9 +2710,9 @@ namespace Privotec.DrawLineTool
                     // When needCompat is set, the base ids of these three ranges are bumped by
                     // one. This gives 20481 for the week range, since IsFirstIndexContained treats
                     // an offset of 0 as 1 unit.
-                    case 20480:
-                    case 24576:
-                    case 28672:
+                    case DrawlineConfigSetting.WEEKPERIODID:
+                    case DrawlineConfigSetting.MONTHPERIODID:
+                    case DrawlineConfigSetting.YEARPERIODID:
                         realId++;
                         break;
                 }
@@ -2895,7 +2895,7 @@ namespace Privotec.DrawLineTool
             {
                 // The shared plan ID -1 means the local plan. Editing, hotkeys and deletes depend
                 // on this.
-                return AppliedPlanShareID == -1;
+                return AppliedPlanShareID == DrawlinePlanShareManager.LOCALPLANID;
             }
         }
 
@@ -2904,7 +2904,7 @@ namespace Privotec.DrawLineTool
         /// </summary>
         public long AppliedPlanShareID { get => _appliedPlanShareID; set => _appliedPlanShareID = value; }
 
-        private long _appliedPlanShareID = -1;
+        private long _appliedPlanShareID = DrawlinePlanShareManager.LOCALPLANID;
         #endregion
 
         #region 主副图

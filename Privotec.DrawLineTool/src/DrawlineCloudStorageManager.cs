@@ -570,13 +570,13 @@ namespace Privotec.DrawLineTool
             if (_allLinesMateDataDic.ContainsKey(key) && _allLinesMateDataDic[key] != null)
             {
                 var page_List = _allLinesMateDataDic[key];
-                foreach (var item1 in page_List)
+                foreach (var pageData in page_List)
                 {
-                    foreach (var item2 in item1.LineList)
+                    foreach (var line in pageData.LineList)
                     {
-                        if (lineVerisonDic.ContainsKey(item2.ID))
+                        if (lineVerisonDic.ContainsKey(line.ID))
                         {
-                            item2.Version = lineVerisonDic[item2.ID];
+                            line.Version = lineVerisonDic[line.ID];
                         }
                     }
                 }

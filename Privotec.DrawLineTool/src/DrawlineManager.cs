@@ -380,16 +380,16 @@ namespace Privotec.DrawLineTool
                     // redrawn only if at least one of its lines was actually deselected.
                     if(item.Containers != null && item.Containers.MasterChart.GetElementMask().AsCanvas().IsVisible)
                     {
-                        bool flag = false;
+                        bool anyDeselected = false;
                         foreach (var gb in item.GraphicsList)
                         {
                             if (gb.IsSelected)
                             {
                                 gb.IsSelected = false;
-                                flag = true;
+                                anyDeselected = true;
                             }
                         }
-                        if(flag)
+                        if(anyDeselected)
                         {
                             item.RefreshDrawing();
                         }
@@ -497,7 +497,7 @@ namespace Privotec.DrawLineTool
 
                 Security security = CurrentFunc.CurrentSecurity;
                 Period period = CurrentFunc.GetPeriod();
-                var graphicsList2 = new Dictionary<DrawLineChartFunction, List<GraphicsBase>>();
+                var unlockedGraphicsByChart = new Dictionary<DrawLineChartFunction, List<GraphicsBase>>();
                 var hasCrossPeriodLine = false; //是否有跨周期画线
                 var hasLocked = false; //是否有被锁定的画线
 
@@ -508,7 +508,7 @@ namespace Privotec.DrawLineTool
                     // be told about them.
                     if (drawLineChartFunction.CurrentSecurity == security && drawLineChartFunction.GetPeriod() == period)
                     {
-                        var graphicsListEx = new List<GraphicsBase>();
+                        var unlockedGraphics = new List<GraphicsBase>();
                         foreach (GraphicsBase graphicsBase in drawLineChartFunction.GraphicsList)
                         {
                             if (!graphicsBase.Locked)
@@ -518,23 +518,23 @@ namespace Privotec.DrawLineTool
                                     //如果是跨周期画线
                                     hasCrossPeriodLine = true;
                                 }
-                                graphicsListEx.Add(graphicsBase);
+                                unlockedGraphics.Add(graphicsBase);
                             }
                             else
                             {
                                 hasLocked = true;
                             }
                         }
-                        if (graphicsListEx.Count > 0)
+                        if (unlockedGraphics.Count > 0)
                         {
-                            graphicsList2.Add(drawLineChartFunction, graphicsListEx);
+                            unlockedGraphicsByChart.Add(drawLineChartFunction, unlockedGraphics);
                         }
                     }
                 }
                 // If nothing is unlocked there is nothing to delete. The unlock hint is shown only
                 // when at least one line was locked. When every chart is empty, the method returns
                 // silently.
-                if (graphicsList2.Count == 0)
+                if (unlockedGraphicsByChart.Count == 0)
                 {
                     if (hasLocked)
                     {
@@ -542,24 +542,24 @@ namespace Privotec.DrawLineTool
                     }
                     return;
                 }
-                var flag = true;
+                var confirmed = true;
                 if (hasCrossPeriodLine)
                 {
-                    flag = ShowDeleteLineNotify("是否删除包括跨周期画线内的所有画线？跨周期画线删除后其他周期中不再显示。", ownerWindow);
+                    confirmed = ShowDeleteLineNotify("是否删除包括跨周期画线内的所有画线？跨周期画线删除后其他周期中不再显示。", ownerWindow);
                 }
                 else
                 {
-                    flag = ShowDeleteLineNotify("是否删除当前走势图所有未锁定画线？", ownerWindow);
+                    confirmed = ShowDeleteLineNotify("是否删除当前走势图所有未锁定画线？", ownerWindow);
                 }
 
-                if (flag)
+                if (confirmed)
                 {
                     if (hasLocked)
                     {
                         DrawLineToolInit.Instance.ShowTipOnMainWindow("请先解锁画线");
                     }
 
-                    if (graphicsList2.Count > 0)
+                    if (unlockedGraphicsByChart.Count > 0)
                     {
                         string marketCode = CurrentFunc.CurrentSecurity.Market.ToString();
                         string code = CurrentFunc.CurrentSecurity.Code.ToString();
@@ -573,7 +573,7 @@ namespace Privotec.DrawLineTool
                             // 50 lines, the first request carries the 200-line chart. At the
                             // 150-line chart the total would reach 350, so the first request is
                             // sent, and 150 and 50 then go together in the final request.
-                            foreach (var pair in graphicsList2)
+                            foreach (var pair in unlockedGraphicsByChart)
                             {
                                 // The undo records and the history for each affected chart are
                                 // cleared before its lines are deleted. Deleted lines therefore
@@ -626,7 +626,7 @@ namespace Privotec.DrawLineTool
                         // show up to date.
                         DrawLineChartFunctions.ForEach(fun =>
                         {
-                            if (!graphicsList2.ContainsKey(fun))
+                            if (!unlockedGraphicsByChart.ContainsKey(fun))
                             {
                                 if(fun.Containers.MasterChart.GetElementMask().AsCanvas().IsVisible)
                                 {
@@ -656,13 +656,13 @@ namespace Privotec.DrawLineTool
         }
         public void UpdateOtherChartLines(DrawLineChartFunction drawLineChartFunction)
         {
-            foreach (DrawLineChartFunction drawLineChartFunction2 in DrawLineChartFunctions)
+            foreach (DrawLineChartFunction otherChartFunction in DrawLineChartFunctions)
             {
                 // Only other charts that have containers and a visible canvas are reloaded from
                 // storage.
-                if (drawLineChartFunction2 != drawLineChartFunction && drawLineChartFunction2.Containers != null && drawLineChartFunction2.CurrentCanvas.IsVisible)
+                if (otherChartFunction != drawLineChartFunction && otherChartFunction.Containers != null && otherChartFunction.CurrentCanvas.IsVisible)
                 {
-                    DrawlineCloudStorageManager.GetInstance().LoadGraphicsFromFile(drawLineChartFunction2, false);
+                    DrawlineCloudStorageManager.GetInstance().LoadGraphicsFromFile(otherChartFunction, false);
                 }
             }
         }

@@ -338,14 +338,14 @@ namespace PrivotecInstall
             string systemPath = Environment.ExpandEnvironmentVariables("%systemdrive%") + "\\Program Files";
             if (showSelectBlock.Text.Contains(systemPath))
             {
-                var hevohouse = new PrivotecMessageBox();
-                hevohouse.InitQuestionLayout("安装向导", "系统目录下无法正常使用程序，为您推系统盘下的默认安装路径 " + ProductInfo.Current.DefaultInstallPath + "\r\n\n选择 ”是“ 按钮将继续下一步安装；\r\n\n选择 ”否“ 请重新选择路径！");
-                if (!((bool)hevohouse.ShowDialog()))
+                var questionBox = new PrivotecMessageBox();
+                questionBox.InitQuestionLayout("安装向导", "系统目录下无法正常使用程序，为您推系统盘下的默认安装路径 " + ProductInfo.Current.DefaultInstallPath + "\r\n\n选择 ”是“ 按钮将继续下一步安装；\r\n\n选择 ”否“ 请重新选择路径！");
+                if (!((bool)questionBox.ShowDialog()))
                 {
                     showSelectBlock.Text = ProductInfo.Current.DefaultInstallPath;
-                    System.Windows.Input.MouseButtonEventArgs e2 = new System.Windows.Input.MouseButtonEventArgs(System.Windows.Input.Mouse.PrimaryDevice, 0, System.Windows.Input.MouseButton.Left)
+                    System.Windows.Input.MouseButtonEventArgs clickArgs = new System.Windows.Input.MouseButtonEventArgs(System.Windows.Input.Mouse.PrimaryDevice, 0, System.Windows.Input.MouseButton.Left)
                     { RoutedEvent = Button.ClickEvent };
-                    SelectBtn.RaiseEvent(e2);
+                    SelectBtn.RaiseEvent(clickArgs);
                     return;
                 }
             }
@@ -407,8 +407,7 @@ namespace PrivotecInstall
                     }
                 });
 
-                const string ProductName = PRODUCT_NAME;
-                if (!File.Exists(Path.Combine(binPath, ProductName)))
+                if (!File.Exists(Path.Combine(binPath, PRODUCT_NAME)))
                 {
                     Helps.OutPut($"have no Product.xml file");
                     var box = new PrivotecMessageBox("安装向导", "安装失败，请重新尝试!");
@@ -610,9 +609,8 @@ namespace PrivotecInstall
         /// <param name="e"></param>
         private void StartBtn_Click(object sender, RoutedEventArgs e)
         {
-            const string appname = LAUNCHER_NAME;
             var bindir = showSelectBlock.Text + "\\bin\\";
-            var spath = bindir + appname;
+            var spath = bindir + LAUNCHER_NAME;
             if (spath.Length > 0 && File.Exists(spath))
             {
                 Helps.OutPut("StartBtn_Click=" + spath);
@@ -831,7 +829,7 @@ namespace PrivotecInstall
                 var _7zdllResult = File.Exists(_7zdll);
                 var filePathResult = File.Exists(_7zpath);
                 var uns7zResult = false;
-                var uns7zResult2 = false;
+                var runtimeUns7zResult = false;
                 Helps.OutPut($"7z.exe filePath={_7zexe},isExists={_7zexeResult}");
                 if (_7zexeResult)
                 {
@@ -839,22 +837,22 @@ namespace PrivotecInstall
                     Helps.OutPut($"installUn7zResult={uns7zResult}");
                     if (uns7zResult)
                     {
-                        uns7zResult2 = Helps.SevenZipExecuteCommand(_7zexe, parentDir, new List<string> { "x", "-y", $"{_7zruntimepath}", "-o" + binDir });
-                        Helps.OutPut($"install unzip runtime {_7zruntimepath}  to  {binDir}  result is {uns7zResult2}");
+                        runtimeUns7zResult = Helps.SevenZipExecuteCommand(_7zexe, parentDir, new List<string> { "x", "-y", $"{_7zruntimepath}", "-o" + binDir });
+                        Helps.OutPut($"install unzip runtime {_7zruntimepath}  to  {binDir}  result is {runtimeUns7zResult}");
                     }
                 }
-                if (!_7zexeResult || !_7zdllResult || !uns7zResult2)
+                if (!_7zexeResult || !_7zdllResult || !runtimeUns7zResult)
                 {
                     uns7zResult = Unzip7zFile(_7zpath, InstallPath);
                     Helps.OutPut($"sharpcompress unzip installUn7zResult={uns7zResult}");
                     if (uns7zResult)
                     {
-                        uns7zResult2 = Unzip7zFile(_7zruntimepath, binDir);
-                        Helps.OutPut($"sharpcompress unzip installUnRuntime7zResult={uns7zResult2}");
+                        runtimeUns7zResult = Unzip7zFile(_7zruntimepath, binDir);
+                        Helps.OutPut($"sharpcompress unzip installUnRuntime7zResult={runtimeUns7zResult}");
                     }
                 }
 
-                result = uns7zResult2;
+                result = runtimeUns7zResult;
             }
             catch (Exception ex)
             {
@@ -875,8 +873,7 @@ namespace PrivotecInstall
         private void HasInstalled(string productpath)
         {
             string bindir = productpath + "\\" + BIN_NAME;
-            const string ProductName = PRODUCT_NAME;
-            if (File.Exists(Path.Combine(bindir, ProductName)))
+            if (File.Exists(Path.Combine(bindir, PRODUCT_NAME)))
             {
                 Helps.OutPut("check that this directory have installed,begin backup users data");
                 string userdatadir = bindir + "\\" + USERS_NAME;
@@ -920,8 +917,7 @@ namespace PrivotecInstall
         private void MoveData(string productpath)
         {
             string bindir = productpath + "\\" + BIN_NAME;
-            const string ProductName = PRODUCT_NAME;
-            if (File.Exists(Path.Combine(bindir, ProductName)))
+            if (File.Exists(Path.Combine(bindir, PRODUCT_NAME)))
             {
                 Helps.OutPut("begin move users data to install path");
                 string userdatadir = AppDomain.CurrentDomain.BaseDirectory + USERS_NAME;

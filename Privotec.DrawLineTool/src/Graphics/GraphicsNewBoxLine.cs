@@ -497,9 +497,9 @@ namespace Privotec.DrawLineTool.Graphics
             // firstPtX and x. The count truncates toward zero, and a point right of firstPtX gives
             // a negative count, which raises the index. For example, with firstPtX 100, x 160 and
             // a step of 20, the count is -3, so the result is the reference index + 3.
-            int tmp = allDateTimes.BinarySearch(firstTime);
+            int referenceIndex = allDateTimes.BinarySearch(firstTime);
             int count = (int)((firstPtX - x) / kLineSpace);
-            return tmp - count;//由Right向左推得，滚动杆在Right时，更新leftpt的索引值
+            return referenceIndex - count;//由Right向左推得，滚动杆在Right时，更新leftpt的索引值
         }
 
         #region stock hq
@@ -564,9 +564,9 @@ namespace Privotec.DrawLineTool.Graphics
                 }
             }
 
-            FieldValue object1;
+            FieldValue volumeField;
             double tempVolume;
-            FieldValue object2;
+            FieldValue amountField;
             double tempTurnOver;
 
             for (int i = startIndex; i <= endIndex; i++)
@@ -590,10 +590,10 @@ namespace Privotec.DrawLineTool.Graphics
 
             //平均价：股票是区段成交额/区段成交量 [到最后一根要用成交均价（10仓)
             TrendReplyDataItem endTendrendInfo = cachedData[endIndex];
-            endTendrendInfo.field_values.TryGetValue(QuoteFields.TransactionVolume, out object1);//成交量
-            tempVolume = object1.ValueAsDouble();
-            endTendrendInfo.field_values.TryGetValue(QuoteFields.TransactionAmount, out object2);//成交额
-            tempTurnOver = object2.ValueAsDouble();
+            endTendrendInfo.field_values.TryGetValue(QuoteFields.TransactionVolume, out volumeField);//成交量
+            tempVolume = volumeField.ValueAsDouble();
+            endTendrendInfo.field_values.TryGetValue(QuoteFields.TransactionAmount, out amountField);//成交额
+            tempTurnOver = amountField.ValueAsDouble();
 
             // The average price is computed only for domestic futures and the Shanghai and
             // Shenzhen A and B markets. All other markets show "--".
@@ -619,10 +619,10 @@ namespace Privotec.DrawLineTool.Graphics
                 else
                 {
                     TrendReplyDataItem startTendrendInfo = cachedData[startIndex];
-                    startTendrendInfo.field_values.TryGetValue(QuoteFields.TransactionVolume, out object1);//成交量
-                    double tempStartVolume = object1.ValueAsDouble();
-                    startTendrendInfo.field_values.TryGetValue(QuoteFields.TransactionAmount, out object2);//成交额
-                    double tempStartTurnOver = object2.ValueAsDouble();
+                    startTendrendInfo.field_values.TryGetValue(QuoteFields.TransactionVolume, out volumeField);//成交量
+                    double tempStartVolume = volumeField.ValueAsDouble();
+                    startTendrendInfo.field_values.TryGetValue(QuoteFields.TransactionAmount, out amountField);//成交额
+                    double tempStartTurnOver = amountField.ValueAsDouble();
 
                     if (MarketHelper.IsHomeFutures(ChartFunction.CurrentSecurity.Market))
                     {

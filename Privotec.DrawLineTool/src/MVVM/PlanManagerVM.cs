@@ -34,7 +34,7 @@ namespace Privotec.DrawLineTool.MVVM
         private string _currentMarket = string.Empty;
         private string _currentCode = string.Empty;
         private string _currentPeriodID = string.Empty;
-        private long _currentAppliedID = -1;
+        private long _currentAppliedID = DrawlinePlanShareManager.LOCALPLANID;
         private readonly string _backUpAvatarAddress = AppDomain.CurrentDomain.BaseDirectory + "res/user_avatar.png";
         public string FireImageAddress { get; set; } = AppDomain.CurrentDomain.BaseDirectory + "res/FireImage.png";
 
@@ -794,13 +794,13 @@ namespace Privotec.DrawLineTool.MVVM
             DrawLinePlanInfoModel plan = new DrawLinePlanInfoModel();
             // -1 as PlanID and ShareID marks the user's own local plan. UseDrawLinePlan and
             // SetPlanSelected match it by that share ID.
-            plan.PlanID = -1;
+            plan.PlanID = DrawlinePlanShareManager.LOCALPLANID;
             plan.LocalPicture = localPlanPic;
             plan.Title = "我的画线";
-            plan.ShareID = -1;
+            plan.ShareID = DrawlinePlanShareManager.LOCALPLANID;
             // The local plan counts as applied exactly when no shared plan is applied, which the
             // field marks with -1.
-            plan.PlanApplied = this._currentAppliedID == -1;
+            plan.PlanApplied = this._currentAppliedID == DrawlinePlanShareManager.LOCALPLANID;
             plan.HadUpdate = false;
             plan.NoLongerSubscribeVisible = false;
             plan.BottomInfoVisibility = Visibility.Collapsed;
@@ -1022,10 +1022,10 @@ namespace Privotec.DrawLineTool.MVVM
                 this.DeletePlanFile(shareID);
                 if (plan.PlanApplied)
                 {
-                    this._currentAppliedID = -1;
+                    this._currentAppliedID = DrawlinePlanShareManager.LOCALPLANID;
                     // Saving -1 as the applied share ID makes this security and period fall back
                     // to the local plan.
-                    DrawlinePlanShareManager.GetInstance().SaveAppliedPlanSharedID(this._currentMarket, this._currentCode, this._currentPeriodID, (-1).ToString());
+                    DrawlinePlanShareManager.GetInstance().SaveAppliedPlanSharedID(this._currentMarket, this._currentCode, this._currentPeriodID, DrawlinePlanShareManager.LOCALPLANID.ToString());
                     // 清除放大窗口中的方案
                     foreach (var chart in DrawlineManager.GetInstance().DrawLineChartFunctions)
                     {
@@ -1037,7 +1037,7 @@ namespace Privotec.DrawLineTool.MVVM
                         if (market == this._currentMarket && code == this._currentCode && periodID == this._currentPeriodID)
                         {
                             var cycleID = IndicatorKeyHelper.GetInditorID(chart.IsCandle(), chart.IndicatorKey);
-                            chart.AppliedPlanShareID = -1;
+                            chart.AppliedPlanShareID = DrawlinePlanShareManager.LOCALPLANID;
                             chart.StartLoadDrawlineDataAsync();
                         }
                     }
@@ -1200,7 +1200,7 @@ namespace Privotec.DrawLineTool.MVVM
                     this._currentCode, this._currentPeriodID, string.Empty, "Local", "png");
                 // A screenshot of the chart is taken only while no shared plan is applied, so the
                 // "my drawing" thumbnail shows the user's own lines.
-                if (this._currentAppliedID == -1)
+                if (this._currentAppliedID == DrawlinePlanShareManager.LOCALPLANID)
                 {
                     // 截图只在服务器拉去代码为空的情况下(客户端以前的版本老缓存数据删除，兼容服务器不存在问题)
                     string folderPath = DrawlinePlanShareManager.GetInstance().GetSecurityFolderPath(_currentMarket, _currentCode);

@@ -113,8 +113,7 @@ namespace Privotec.DrawLineTool.MeasurementTool
         {
             double range = Math.Abs(FirstPoint.X - SecondPoint.X);
             double realSpace = ChartFunction.DataProvider.CandleDataCollection.GetCandleSeriesData().stickInterval + ChartFunction.DataProvider.CandleDataCollection.GetCandleSeriesData().stickWidth;
-            int num = (int)((range / realSpace) + 0.5) + 1;
-            return num;
+            return (int)((range / realSpace) + 0.5) + 1;
         }
 
         /// <summary>

@@ -95,8 +95,8 @@ namespace Privotec.DrawLineTool.Model
         public static bool GetPropertyApplyNewLineValue(int id)
         {
             var entry = GetEntry(NewDrawlineDefaultProperty, id);
-            var flag = entry?.GetType().GetProperty("PropertyApplyNewLine");
-            return flag == null || (bool)flag.GetValue(entry);
+            var property = entry?.GetType().GetProperty("PropertyApplyNewLine");
+            return property == null || (bool)property.GetValue(entry);
         }
 
         /// <summary>
@@ -111,11 +111,11 @@ namespace Privotec.DrawLineTool.Model
                 return;
             }
 
-            foreach (var flag in entry.GetType().GetProperties())
+            foreach (var property in entry.GetType().GetProperties())
             {
-                if (flag.Name == "PropertyApplyNewLine" && flag.CanWrite)
+                if (property.Name == "PropertyApplyNewLine" && property.CanWrite)
                 {
-                    flag.SetValue(entry, propertyApplyNewLine);
+                    property.SetValue(entry, propertyApplyNewLine);
                 }
             }
 

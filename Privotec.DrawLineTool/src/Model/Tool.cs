@@ -47,16 +47,16 @@ namespace Privotec.DrawLineTool.Model
         public GraphicsBase AddNewVisual(Point point)
         {
             DrawlineHoverToolBarWindow.GetInstance()?.HideToolBar();
-            var newGraphics1 = CreateGraphics(point);
+            var newGraphics = CreateGraphics(point);
 
-            newGraphics1.ChartFunction = CurChartFunction;
-            if (newGraphics1 is GraphicsProfitLossbase profitLossBase)
+            newGraphics.ChartFunction = CurChartFunction;
+            if (newGraphics is GraphicsProfitLossbase profitLossBase)
             {
                 // Profit/loss shapes adjust their mouse Y once ChartFunction is set and before
                 // they are stored.
                 profitLossBase.CorrectMouseY();
             }
-            newGraphics1.IsSelected = true;
+            newGraphics.IsSelected = true;
             // 添加跨周期画线以后，任何图形都可能为跨周期画线，需要设置
             // 对于classic来说，周期关于画线对象不关联，不需要单独处理
             if (DrawlineManager.GetInstance().EnableCrossPeriodDrawline &&
@@ -64,24 +64,24 @@ namespace Privotec.DrawLineTool.Model
             {
                 // The cross-period flag must be set before key points are converted, because it
                 // chooses which conversion runs.
-                newGraphics1.IsCrossPeriodLine = true;
-                newGraphics1.KeyPointToXmlPointCrossPeriod(0);
+                newGraphics.IsCrossPeriodLine = true;
+                newGraphics.KeyPointToXmlPointCrossPeriod(0);
 
                 // Records which period the line was drawn on, so it can be mapped onto other
                 // periods later.
-                newGraphics1.SourcePeriodID = CurChartFunction.GetPeriod().GetRealId().ToString();
+                newGraphics.SourcePeriodID = CurChartFunction.GetPeriod().GetRealId().ToString();
             }
             else
             {
-                newGraphics1.IsCrossPeriodLine = false;
-                newGraphics1.KeyPointToXmlPoint(0);
+                newGraphics.IsCrossPeriodLine = false;
+                newGraphics.KeyPointToXmlPoint(0);
 
             }
             // The shape goes into the list already selected. Later mouse handlers find the shape
             // being drawn by IsSelected.
-            CurChartFunction.GraphicsList.Add(newGraphics1); // 将创建好的图形保存到图形区域	
+            CurChartFunction.GraphicsList.Add(newGraphics); // 将创建好的图形保存到图形区域	
             CurChartFunction.RefreshDrawing();
-            return newGraphics1;
+            return newGraphics;
         }
 
         /// <summary>
@@ -178,17 +178,17 @@ namespace Privotec.DrawLineTool.Model
                 {
                     // Handle numbers are 1-based, so the second, third and fourth clicks move
                     // handles 2, 3 and 4.
-                    int num = 2;
+                    int handleNumber = 2;
                     switch (CurChartFunction.CurrentState)
                     {
                         case DrawLineState.DrawingThirdPoint:
-                            num = 3;
+                            handleNumber = 3;
                             break;
                         case DrawLineState.DrawingFourthPoint:
-                            num = 4;
+                            handleNumber = 4;
                             break;
                     }
-                    selectGraphcis.MoveHandleTo((Point)point, num);
+                    selectGraphcis.MoveHandleTo((Point)point, handleNumber);
                     CurChartFunction.RefreshDrawing();
                 }
             }

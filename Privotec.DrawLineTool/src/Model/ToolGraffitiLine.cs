@@ -89,10 +89,10 @@ namespace Privotec.DrawLineTool.Model
                 CurChartFunction.CurrentState = DrawLineState.ButtonClickNotStart;
                 // The stroke just drawn is the selected graphic. If nothing is selected, this is
                 // null and the next call throws.
-                var cmdline = CurChartFunction.GraphicsList.Find(item => item.IsSelected);
-                //{issueid:180 由于刚画完自由画线已经是在一化的坐标系下了所以不需要再*100  不先为-1了 按照方正线的逻辑，这个键应该加上}
-                cmdline.KeyPointToXmlPoint(-1);
-                cmdline.ReloadKeyPointsList();
+                var selectedGraphic = CurChartFunction.GraphicsList.Find(item => item.IsSelected);
+                //由于刚画完自由画线已经是在一化的坐标系下了所以不需要再*100  不先为-1了 按照方正线的逻辑，这个键应该加上
+                selectedGraphic.KeyPointToXmlPoint(-1);
+                selectedGraphic.ReloadKeyPointsList();
                 // 如果自由画线控件上的图标属于选中状态，则取消之
                 DrawlineAllToolPopup popup = DrawlineAllToolPopup.GetInstance();
                 if (popup.PupopCurrentVisible)

@@ -49,7 +49,7 @@ namespace Privotec.DrawLineTool.UI
             _popup.PlacementTarget = border;
             _popup.Child = new Border { Background = Brushes.White, Child = _list };
             Content = border;
-            LineType = 0;
+            LineType = DrawLineType.SolidLine;
         }
 
         /// <summary>The dash type shown; out-of-range values show a solid line.</summary>
@@ -58,7 +58,7 @@ namespace Privotec.DrawLineTool.UI
             get { return _lineType; }
             set
             {
-                _lineType = value >= 0 && value < LineTypeCount ? value : 0;
+                _lineType = value >= 0 && value < LineTypeCount ? value : DrawLineType.SolidLine;
                 _mainLine.StrokeDashArray = DrawlineUtil.GetDashStyle(_lineType)?.Dashes;
                 _list.SelectedIndex = _lineType;
             }

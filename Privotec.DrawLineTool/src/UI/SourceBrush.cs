@@ -41,14 +41,14 @@ namespace Privotec.DrawLineTool.UI
 
                 // The stored resource itself gets frozen, so later edits through any reference to
                 // it throw.
-                var b = TargetRd[brushkey] as Brush;
-                if (b is null) {
+                var brush = TargetRd[brushkey] as Brush;
+                if (brush is null) {
                     return null;
                 }
 
                 // freeze 冻结 之后不能修改，如果需要修改请调SourceSolidColorBrush.OpacitySolidColorBrush
-                b.Freeze();
-                return b;
+                brush.Freeze();
+                return brush;
             }
         }
     }

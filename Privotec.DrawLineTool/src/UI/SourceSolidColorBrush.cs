@@ -79,9 +79,9 @@ namespace Privotec.DrawLineTool.UI
         public string MakeOpacityBrushKey(string brushkey, double opacity)
         {
             // Matches by exact double equality, so 0.5 and 0.50000001 make two entries.
-            var b = OpacityList.Find(o => o.BrushKey == brushkey && o.OpacityValue == opacity); //判断列表里有没有对应key
-            if (b != null) { //存在直接返回
-                return b.ResourceKey;
+            var entry = OpacityList.Find(o => o.BrushKey == brushkey && o.OpacityValue == opacity); //判断列表里有没有对应key
+            if (entry != null) { //存在直接返回
+                return entry.ResourceKey;
             }
 
             var key = brushkey;
@@ -126,11 +126,11 @@ namespace Privotec.DrawLineTool.UI
         /// <returns></returns>
         public SolidColorBrush MakeOpacityBrush(string brushkey, double opacity)
         {
-            var b = OpacityList.Find(o => o.BrushKey == brushkey && o.OpacityValue == opacity); //判断列表里有没有对应key
-            if (b != null) { //存在直接返回
+            var entry = OpacityList.Find(o => o.BrushKey == brushkey && o.OpacityValue == opacity); //判断列表里有没有对应key
+            if (entry != null) { //存在直接返回
 
                 // Goes through the indexer, which freezes the stored brush.
-                return this[b.ResourceKey];
+                return this[entry.ResourceKey];
             }
 
             var key = brushkey;

@@ -109,11 +109,11 @@ namespace Privotec.DrawLineTool.UIControl
 			{
 				return;
 			}
-			bool flag = false;
+			bool anyChanged = false;
 			foreach (var current in _curGraphics)
 			{
 				current.LineBrushKey = brushKey;
-				flag = true;
+				anyChanged = true;
 				// Drawings flagged to apply to new lines also push their style as the default for
 				// newly drawn lines.
 				bool propertyApplyNewLineValue = NewLinePropertyManger.GetPropertyApplyNewLineValue(current.ID);
@@ -125,7 +125,7 @@ namespace Privotec.DrawLineTool.UIControl
 			// Refreshes even when nothing changed. The save flag is set only if at least one
 			// drawing was updated.
 			_chartFunction.RefreshDrawing();
-			if (flag)
+			if (anyChanged)
 			{
 				this._needSaveToFile = true;
 				DrawlineCbasControl.SendActionInPage(new[] { "画线", "线条颜色", "修改" });
@@ -138,11 +138,11 @@ namespace Privotec.DrawLineTool.UIControl
 			{
 				return;
 			}
-			bool flag = false;
+			bool anyChanged = false;
 			foreach (var current in _curGraphics)
 			{
 				current.LineOpacity = opacity;
-				flag = true;
+				anyChanged = true;
 				bool propertyApplyNewLineValue = NewLinePropertyManger.GetPropertyApplyNewLineValue(current.ID);
 				if (propertyApplyNewLineValue)
 				{
@@ -150,7 +150,7 @@ namespace Privotec.DrawLineTool.UIControl
 				}
 			}
 			_chartFunction.RefreshDrawing();
-			if (flag)
+			if (anyChanged)
 			{
 				this._needSaveToFile = true;
 				DrawlineCbasControl.SendActionInPage(new[] { "画线", "线条透明度", "修改" });
@@ -163,7 +163,7 @@ namespace Privotec.DrawLineTool.UIControl
 			{
 				return;
 			}
-			bool flag = false;
+			bool anyChanged = false;
 			foreach (var current in _curGraphics)
 			{
 				current.BackgroundBrushKey = brushKey;
@@ -173,7 +173,7 @@ namespace Privotec.DrawLineTool.UIControl
 				{
 					current.LineBrushKey = brushKey;
 				}
-				flag = true;
+				anyChanged = true;
 				bool propertyApplyNewLineValue = NewLinePropertyManger.GetPropertyApplyNewLineValue(current.ID);
 				if (propertyApplyNewLineValue)
 				{
@@ -181,7 +181,7 @@ namespace Privotec.DrawLineTool.UIControl
 				}
 			}
 			_chartFunction.RefreshDrawing();
-			if (flag)
+			if (anyChanged)
 			{
 				this._needSaveToFile = true;
 				DrawlineCbasControl.SendActionInPage(new[] { "画线", "背景颜色", "修改" });
@@ -194,11 +194,11 @@ namespace Privotec.DrawLineTool.UIControl
 			{
 				return;
 			}
-			bool flag = false;
+			bool anyChanged = false;
 			foreach (var current in _curGraphics)
 			{
 				current.BackgroundOpacity = opacity;
-				flag = true;
+				anyChanged = true;
 				bool propertyApplyNewLineValue = NewLinePropertyManger.GetPropertyApplyNewLineValue(current.ID);
 				if (propertyApplyNewLineValue)
 				{
@@ -206,7 +206,7 @@ namespace Privotec.DrawLineTool.UIControl
 				}
 			}
 			_chartFunction.RefreshDrawing();
-			if (flag)
+			if (anyChanged)
 			{
 				this._needSaveToFile = true;
 				DrawlineCbasControl.SendActionInPage(new[] { "画线", "背景透明度", "修改" });
@@ -219,11 +219,11 @@ namespace Privotec.DrawLineTool.UIControl
 			{
 				return;
 			}
-			bool flag = false;
+			bool anyChanged = false;
 			foreach (var current in _curGraphics)
 			{
 				current.LineThickness = (double)thickness;
-				flag = true;
+				anyChanged = true;
 				bool propertyApplyNewLineValue = NewLinePropertyManger.GetPropertyApplyNewLineValue(current.ID);
 				if (propertyApplyNewLineValue)
 				{
@@ -231,7 +231,7 @@ namespace Privotec.DrawLineTool.UIControl
 				}
 			}
 			_chartFunction.RefreshDrawing();
-			if (flag)
+			if (anyChanged)
 			{
 				this._needSaveToFile = true;
 				DrawlineCbasControl.SendActionInPage(new[] { "画线", "线条粗细", "修改" });
@@ -244,11 +244,11 @@ namespace Privotec.DrawLineTool.UIControl
 			{
 				return;
 			}
-			bool flag = false;
+			bool anyChanged = false;
 			foreach (var current in _curGraphics)
 			{
 				current.DashLineType = lineType;
-				flag = true;
+				anyChanged = true;
 				bool propertyApplyNewLineValue = NewLinePropertyManger.GetPropertyApplyNewLineValue(current.ID);
 				if (propertyApplyNewLineValue)
 				{
@@ -256,7 +256,7 @@ namespace Privotec.DrawLineTool.UIControl
 				}
 			}
 			_chartFunction.RefreshDrawing();
-			if (flag)
+			if (anyChanged)
 			{
 				this._needSaveToFile = true;
 				DrawlineCbasControl.SendActionInPage(new[] { "画线", "虚线类型", "修改" });
@@ -269,11 +269,11 @@ namespace Privotec.DrawLineTool.UIControl
 			{
 				return;
 			}
-			bool flag = false;
+			bool anyChanged = false;
 			foreach (var current in _curGraphics)
 			{
 				(current as GraphicsTextBase).TextFontBrushKey = brushKey;
-				flag = true;
+				anyChanged = true;
 				bool propertyApplyNewLineValue = NewLinePropertyManger.GetPropertyApplyNewLineValue(current.ID);
 				if (propertyApplyNewLineValue)
 				{
@@ -281,7 +281,7 @@ namespace Privotec.DrawLineTool.UIControl
 				}
 			}
 			_chartFunction.RefreshDrawing();
-			if (flag)
+			if (anyChanged)
 			{
 				this._needSaveToFile = true;
 				DrawlineCbasControl.SendActionInPage(new[] { "画线", "文本颜色", "修改" });
@@ -294,21 +294,21 @@ namespace Privotec.DrawLineTool.UIControl
 			{
 				return;
 			}
-			bool flag = false;
+			bool anyChanged = false;
 			foreach (var current in _curGraphics)
 			{
 				(current as GraphicsTextBase).TextFontSize = fontSize;
 				// Each drawing's own chart is refreshed, because font size can change text layout.
 				// There is no single refresh afterwards as in the other handlers.
 				current.ChartFunction.RefreshDrawing();
-				flag = true;
+				anyChanged = true;
 				bool propertyApplyNewLineValue = NewLinePropertyManger.GetPropertyApplyNewLineValue(current.ID);
 				if (propertyApplyNewLineValue)
 				{
 					NewLinePropertyManger.SetNewLineProperty(current, propertyApplyNewLineValue);
 				}
 			}
-			if (flag)
+			if (anyChanged)
 			{
 				this._needSaveToFile = true;
 				DrawlineCbasControl.SendActionInPage(new[] { "画线", "字体大小", "修改" });
@@ -420,15 +420,15 @@ namespace Privotec.DrawLineTool.UIControl
 		/// </summary>
 		private void SetIconsVisibility(List<GraphicsBase> graphicsBases)
 		{
-			uint num = 0u;
-			bool flag = false;
+			uint styleMask = 0u;
+			bool anyUnlocked = false;
 			// Any single unlocked drawing makes the lock button show, so a mixed selection offers
 			// Lock and not Unlock.
 			foreach (GraphicsBase current in graphicsBases)
 			{
 				if (!current.Locked)
 				{
-					flag = true;
+					anyUnlocked = true;
 				}
 
 				switch (current.ID)
@@ -454,7 +454,7 @@ namespace Privotec.DrawLineTool.UIControl
 					case 105:
 					case 106:
 					case 107:
-						num |= 2u;
+						styleMask |= 2u;
 						continue;
 					case 18:
 					case 20:
@@ -464,14 +464,14 @@ namespace Privotec.DrawLineTool.UIControl
 					case 88:
 					case 97:
 					case 108:
-						num |= 4u;
+						styleMask |= 4u;
 						continue;
 					case 21:
 					case 40:
 					case 67:
 					case 68:
 					case 103:
-						num |= 8u;
+						styleMask |= 8u;
 						continue;
 					case 23:
 					case 39:
@@ -479,7 +479,7 @@ namespace Privotec.DrawLineTool.UIControl
 					case 81:
 					case 87:
 					case 93:
-						num |= 16u;
+						styleMask |= 16u;
 						continue;
 				}
 			}
@@ -487,7 +487,7 @@ namespace Privotec.DrawLineTool.UIControl
 			// give 2|16 = 18, which shows only line colour and thickness, with no settings button.
 			// A mask of 0, where every ID is unlisted, falls to the default: the styling controls
 			// are hidden, but lock and delete stay visible.
-			switch (num)
+			switch (styleMask)
 			{
 				case 2u:
 					ColorAndOpacityCtl.Visibility = System.Windows.Visibility.Visible;
@@ -603,7 +603,7 @@ namespace Privotec.DrawLineTool.UIControl
 					FontSizeCtl.Visibility = System.Windows.Visibility.Hidden;
 					// The settings button is offered only for a single drawing of the 16 family;
 					// any mixed mask hides it.
-					if (num == 16u && graphicsBases.Count == 1)
+					if (styleMask == 16u && graphicsBases.Count == 1)
 					{
 						SettingBorder.Visibility = System.Windows.Visibility.Visible;
 					}
@@ -733,7 +733,7 @@ namespace Privotec.DrawLineTool.UIControl
 					SettingBorder.Visibility = System.Windows.Visibility.Hidden;
 					break;
 			}
-			if (flag)
+			if (anyUnlocked)
 			{
 				this.LockBorder.Visibility = System.Windows.Visibility.Visible;
 				this.UnlockBorder.Visibility = System.Windows.Visibility.Hidden;
@@ -838,8 +838,8 @@ namespace Privotec.DrawLineTool.UIControl
 			}
 			else
 			{
-				base.Left = (int)workingArea.Left + (workingArea.Width / 2);
-				base.Top = (int)workingArea.Top + (workingArea.Height / 2);
+				base.Left = workingArea.Left + (workingArea.Width / 2);
+				base.Top = workingArea.Top + (workingArea.Height / 2);
 			}
 			if (owner != null && owner != this.Owner)
 			{

@@ -621,8 +621,8 @@ namespace Privotec.DrawLineTool.UIControl
                     // shows 1.40.
                     if (tempPriceOffect % priceStep != 0)
                     {
-                        int temp = (int)(tempPriceOffect / priceStep);
-                        tempPriceOffect = priceStep * temp;
+                        int stepCount = (int)(tempPriceOffect / priceStep);
+                        tempPriceOffect = priceStep * stepCount;
                     } 
 
                     if (index == 1)

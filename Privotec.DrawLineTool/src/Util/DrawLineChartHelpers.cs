@@ -49,18 +49,18 @@ namespace Privotec.DrawLineTool.Util
         /// </summary>
         public static Point[] FixStraightLinePoints(Point p1, Point p2, double width)
         {
-            bool cond1 = p1.X == p2.X;
-            bool cond2 = p1.Y == p2.Y;
+            bool isVertical = p1.X == p2.X;
+            bool isHorizontal = p1.Y == p2.Y;
             // True for any width that is not a whole even number, fractional widths included.
             bool needfix = (width % 2) != 0;
-            if (!cond1 && !cond2)
+            if (!isVertical && !isHorizontal)
                 return new Point[] { p1, p2 };
             p1.X = fix_position_value(p1.X);
             p1.Y = fix_position_value(p1.Y);
             p2.X = fix_position_value(p2.X);
             p2.Y = fix_position_value(p2.Y);
             // A zero-length segment meets both tests but only takes the X branch.
-            if (cond1)
+            if (isVertical)
             {
                 if (needfix)
                 {
@@ -68,7 +68,7 @@ namespace Privotec.DrawLineTool.Util
                     p2.X = fix_delta_value(p2.X);
                 }
             }
-            else if (cond2)
+            else if (isHorizontal)
             {
                 if (needfix)
                 {

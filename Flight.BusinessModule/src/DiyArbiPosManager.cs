@@ -526,8 +526,7 @@ namespace Flight.BusinessModule
 
             // 持仓的平仓
             PosSide posSide = info.OrderSide == OrderSide.Buy ? PosSide.Short : PosSide.Long;
-            bool contains = Contains(account, info.Symbol, posSide);
-            if (contains)
+            if (Contains(account, info.Symbol, posSide))
             {
                 RequestInOrder(account);
             }
@@ -580,8 +579,7 @@ namespace Flight.BusinessModule
                             continue;
                         }
 
-                        bool result = UpdateProfitByQuote(pos, quote, varietyInfo);
-                        if (result)
+                        if (UpdateProfitByQuote(pos, quote, varietyInfo))
                         {
                             updatePositions.Add(pos);
                         }

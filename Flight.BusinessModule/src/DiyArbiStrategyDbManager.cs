@@ -132,8 +132,7 @@ namespace Flight.BusinessModule
                     lock (_objLock)
                     {
                         var sql = "delete from " + _tableName + " where ID=@ID";
-                        int result = deleteConn.Execute(sql, new { ID = id });
-                        return result;
+                        return deleteConn.Execute(sql, new { ID = id });
                     }
                 }
             }

@@ -87,8 +87,7 @@ namespace Flight.BusinessModule
             {
                 // OrderByDescending on a bool puts true first, and the sort is stable, so the legs
                 // otherwise keep their order.
-                List<DiyArbitrageLegOrderArg> orderList = OrderList.FindAll(r => !r.IsCalculate).OrderByDescending(r => r.IsInitiative).ToList();
-                return orderList;
+                return OrderList.FindAll(r => !r.IsCalculate).OrderByDescending(r => r.IsInitiative).ToList();
             }
             return new List<DiyArbitrageLegOrderArg>();
         }

@@ -383,18 +383,18 @@ namespace Flight.BusinessModule
 
         private bool _isStoped;
 
-        private void CondiOrderOp_CondiOrderChanged(BrokerAccount account, CondiOrderInfo obj)
+        private void CondiOrderOp_CondiOrderChanged(BrokerAccount account, CondiOrderInfo condiOrder)
         {
             if (account != BrokerAccount)
                 return;
-            ConditionOrderChanged(obj.Symbol, obj.CondiOrderStatus, "条件单");
+            ConditionOrderChanged(condiOrder.Symbol, condiOrder.CondiOrderStatus, "条件单");
         }
 
-        private void StopOrderOp_StopOrderChanged(BrokerAccount account, StopOrderInfo obj)
+        private void StopOrderOp_StopOrderChanged(BrokerAccount account, StopOrderInfo stopOrder)
         {
             if (account != BrokerAccount)
                 return;
-            ConditionOrderChanged(obj.Symbol, obj.StopOrderStatus, "损盈单");
+            ConditionOrderChanged(stopOrder.Symbol, stopOrder.StopOrderStatus, "损盈单");
         }
 
         private void ConditionOrderChanged(string symbol, ConditionStatus status, string source)

@@ -14,7 +14,7 @@ namespace Flight.BusinessModule
         TabSwitch = UserClick,
         MenuForce = UserSelection,
         ContractSearch = UserSelection,
-        User = UserSelection, // 017's query operation widget
+        User = UserSelection, // Flight.Product's query operation widget
     }
 
 }

@@ -26,7 +26,7 @@ namespace Flight.BusinessModule
         // names the smart-trade panel and its algorithm controls spell
         [System.ComponentModel.Description("主界面")] Main = MainTrade, [System.ComponentModel.Description("旋风下单")] Content = MouseOrder,
         [System.ComponentModel.Description("自定义页面")] Popup = Diy, [System.ComponentModel.Description("自定义页面")] DiyQuote = Diy, [System.ComponentModel.Description("自定义页面")] MouseDiyOrder = Diy, [System.ComponentModel.Description("自定义页面")] MouseTrading = Diy, [System.ComponentModel.Description("自定义页面")] QuoteOrder = Diy,
-        // 017's trade widget (the main screen's position area) and custom trade board
+        // Flight.Product's trade widget (the main screen's position area) and custom trade board
         [System.ComponentModel.Description("主界面")] PositionControl = MainTrade, [System.ComponentModel.Description("自定义页面")] TradeCustom = Diy,
     }
 }

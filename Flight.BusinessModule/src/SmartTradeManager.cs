@@ -333,8 +333,7 @@ namespace Flight.BusinessModule
 
         public bool ShowConfigErrorWindow(SmartTradeType smartTradeType, string errMessage = null)
         {
-            bool result = DialogWindowShow.Show(string.IsNullOrEmpty(errMessage) ? "智能交易参数缺失，是否继续下单并转化为普通下单" : $"{errMessage}，是否继续下单并转化为普通下单", $"{smartTradeType.GetEnumDescription()}算法参数不合理", "继续下单", "取消") == StandardDialogResult.Ok;
-            return result;
+            return DialogWindowShow.Show(string.IsNullOrEmpty(errMessage) ? "智能交易参数缺失，是否继续下单并转化为普通下单" : $"{errMessage}，是否继续下单并转化为普通下单", $"{smartTradeType.GetEnumDescription()}算法参数不合理", "继续下单", "取消") == StandardDialogResult.Ok;
         }
         #endregion
 

@@ -44,6 +44,6 @@ namespace Flight.BusinessModule
         [Description("定时拆单")] Timing = TimeSlicing, [Description("经典冰山")] Hide = ClassicIceberg, [Description("随机冰山")] ImplementationShortfall = RandomIceberg, [Description("随机冰山")] RandomIceBerg = RandomIceberg,
         [Description("高效冰山")] VolumnWeighted = EffcientIceberg, [Description("幽灵拆单")] Pegged = GhostOrderSplitting, [Description("TWAP")] Implementation = TWAP, [Description("VWAP")] Average = VWAP,
         [Description("普通交易")] Spread = NormalTrade,
-        [Description("普通交易")] VarietyPoint = NormalTrade, // 017's mouse order board closes plainly (no algorithm config)
+        [Description("普通交易")] VarietyPoint = NormalTrade, // Flight.Product's mouse order board closes plainly (no algorithm config)
     }
 }

@@ -660,8 +660,7 @@ namespace Flight.BusinessModule
             // 有可能报再多次报单回报的时候，第一个报单回报还没有赋值到订单结果变量中去，导致出现订单找不到的情况
             // 导致手数计算有问题，这里用etf期权来解决。
             // 后面如果期权和股票出现同样问题，则需要进一步解决该问题
-            var result = await DiyArbiOrderManager.Instance.Contains(account, strategyId, order.OrderID);
-            if (!result)
+            if (!await DiyArbiOrderManager.Instance.Contains(account, strategyId, order.OrderID))
             {
                 return;
             }

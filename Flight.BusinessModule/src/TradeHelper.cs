@@ -59,12 +59,12 @@ namespace Flight.BusinessModule
 
         public static double GetPriceValue(string symbol, double price)
         {
-            var t = new Code_F(symbol);
+            var code = new Code_F(symbol);
             // This rounds to the variety's price step when it is known, and otherwise to 4
             // decimals.
-            if (VarietyManager.VarietyInfos.TryGetValue(t.GetVarietyCode(), out var temp))
+            if (VarietyManager.VarietyInfos.TryGetValue(code.GetVarietyCode(), out var variety))
             {
-                return price.CustomRound(temp.PriceStep);
+                return price.CustomRound(variety.PriceStep);
             }
             return Math.Round(price, 4);
         }

@@ -34,19 +34,19 @@ public static class TwoKeyTradeOperate
     /// Reacts only to cancelled orders that were recorded by this class and takes each one off the
     /// pending list.
     /// </summary>
-    private static void OnEffectOrderChanged(BrokerAccount arg1, OrderInfo arg2)
+    private static void OnEffectOrderChanged(BrokerAccount account, OrderInfo order)
     {
-        if (arg2 == null)
+        if (order == null)
             return;
-        if (arg2.Status != OrderStatus.AllCancelled)
+        if (order.Status != OrderStatus.AllCancelled)
             return;
         try
         {
-            if (_cancelOrderDic.TryGetValue(arg1, out var orderList))
+            if (_cancelOrderDic.TryGetValue(account, out var orderList))
             {
-                if (orderList.Contains(arg2.OrderID))
+                if (orderList.Contains(order.OrderID))
                 {
-                    orderList.Remove(arg2.OrderID);
+                    orderList.Remove(order.OrderID);
                     // Release is only called when the count is 0, because the semaphore's maximum
                     // is 1 and releasing past it throws.
                     if (_semaphoreSlim.CurrentCount == 0)
@@ -54,7 +54,7 @@ public static class TwoKeyTradeOperate
                         LogHelper.Trade.LogInfo("Twokey _semaphoreSlim Release");
 
                         _semaphoreSlim.Release();
-                        LogHelper.Trade.LogInfo("Twokey remove cancel orderid " + arg2.OrderID);
+                        LogHelper.Trade.LogInfo("Twokey remove cancel orderid " + order.OrderID);
                     }
                 }
             }

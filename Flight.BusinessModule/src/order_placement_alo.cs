@@ -172,8 +172,8 @@ public class TradeViewContext
         else
         {
             // 非merge模式：根据主账户柜台类型确定默认产品类型
-            var ddh = AppService.GetService<IStockOptionTradeCallerManagerService>();
-            var account = ddh.GetMainBrokerAccount();
+            var stockOptionTradeCallerManager = AppService.GetService<IStockOptionTradeCallerManagerService>();
+            var account = stockOptionTradeCallerManager.GetMainBrokerAccount();
             // Without a main broker account no mode is set. ViewMode keeps its default,
             // ProductClassFilter stays PassThroughFilter and ActiveProductClass stays stock.
             if (account is null)

@@ -135,14 +135,14 @@ namespace Flight.Quote
                     return false;
                 }
 
-                if (FixDLLImport.Fix_IsConnect((int)callbackConn) != 1)
+                if (FixDLLImport.Fix_IsConnect(callbackConn) != 1)
                 {
                     return false;
                 }
 
                 // The symbols passed in are not used; the whole stored subscription is cancelled
                 // whatever list is given.
-                return FixDLLImport.Fix_Unsubscibe((int)callbackConn, quotesSubs) == 1;
+                return FixDLLImport.Fix_Unsubscibe(callbackConn, quotesSubs) == 1;
             }
         }
 
@@ -219,7 +219,7 @@ namespace Flight.Quote
             // replacing quotesSubs.
             lock (objLock)
             {
-                if (FixDLLImport.Fix_IsConnect((int)callbackConn) != 1)
+                if (FixDLLImport.Fix_IsConnect(callbackConn) != 1)
                 {
                     return false;
                 }
@@ -237,9 +237,9 @@ namespace Flight.Quote
 
         private void EnsureUnsubBeforeSub()
         {
-            if (FixDLLImport.Fix_IsConnect((int)callbackConn) == 1)
+            if (FixDLLImport.Fix_IsConnect(callbackConn) == 1)
             {
-                FixDLLImport.Fix_Unsubscibe((int)callbackConn, quotesSubs);
+                FixDLLImport.Fix_Unsubscibe(callbackConn, quotesSubs);
             }
         }
 
@@ -258,7 +258,7 @@ namespace Flight.Quote
             int i = retCount - 1;
             StringBuilder objSymbol = new StringBuilder(512);
             // Symbol is read into a 512-character buffer; a longer value is limited by that size.
-            FixDLLImport.Fix_GetItem(sess, 719, objSymbol, (Int32)512, i);
+            FixDLLImport.Fix_GetItem(sess, 719, objSymbol, 512, i);
 
             double uplimitPrice = FixDLLImport.Fix_GetDouble(sess, 706, i);//涨停价
             double downlimitPrice = FixDLLImport.Fix_GetDouble(sess, 703, i);//跌停价

@@ -318,7 +318,7 @@ namespace Flight.Quote
             }
         }
 
-        private void SubscriberCallback_OnReceivedMsg(CT2Connection arg1, CT2BizMessage lpMsg)
+        private void SubscriberCallback_OnReceivedMsg(CT2Connection connection, CT2BizMessage lpMsg)
         {
             // Pushes are dropped without a trace when they are null, carry an error, or have a
             // non-zero return code.
@@ -333,7 +333,7 @@ namespace Flight.Quote
             if (funcid == 620000)
             {
                 lpMsg.ChangeReq2AnsMessage();
-                arg1.SendBizMsg(lpMsg, 1);
+                connection.SendBizMsg(lpMsg, 1);
                 return;
             }
             // Only function 620003 with issue type 33100 is treated as a futures quote push.

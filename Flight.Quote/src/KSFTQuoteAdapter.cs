@@ -50,12 +50,12 @@ namespace Flight.Quote
         private void OnFrontConnected()
         {
             isConnect = true;
-            var obj = new ThostFtdcReqUserLoginField
+            var loginField = new ThostFtdcReqUserLoginField
             {
                 UserID = AdapterCfg.BrokerAccount,
                 Password = AdapterCfg.Password
             };
-            this.quoter.ReqUserLogin(obj, ++this.RequestID);
+            this.quoter.ReqUserLogin(loginField, ++this.RequestID);
         }
 
         private void OnRspUserLogin(ThostFtdcRspUserLoginField pRspUserLogin, ThostFtdcRspInfoField pRspInfo, int nRequestID, bool bIsLast)

@@ -200,9 +200,9 @@ namespace Flight.Quote
             // Missing fields and NaN both come back as 0, so a zero Greek can mean no data.
             double result = 0;
 
-            if (dic.TryGetValue(field, out var dettaObj))
+            if (dic.TryGetValue(field, out var rawValue))
             {
-                double value = dettaObj.ValueAsDouble();
+                double value = rawValue.ValueAsDouble();
 
                 if (!double.IsNaN(value))
                 {

@@ -53,11 +53,11 @@ namespace Flight.Quote
             return isConnected;
         }
 
-        void _serviceCaller_OnQuoteReceived(QuoteInfo obj)
+        void _serviceCaller_OnQuoteReceived(QuoteInfo quote)
         {
             if (this.OnQuoteReceived != null)
             {
-                OnQuoteReceived(obj.Symbol, obj);
+                OnQuoteReceived(quote.Symbol, quote);
             }
         }
 

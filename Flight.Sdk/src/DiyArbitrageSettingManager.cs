@@ -229,8 +229,7 @@ namespace Flight.Sdk
         /// </summary>
         private DiyArbitrageSettingConfig GetDefaultSettingConfig()
         {
-            DiyArbitrageSettingConfig settingConfig = new Flight.Sdk.DiyArbitrageSettingConfig();
-            return settingConfig;
+            return new Flight.Sdk.DiyArbitrageSettingConfig();
         }
     }
 }

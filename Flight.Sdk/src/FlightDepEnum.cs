@@ -33,7 +33,7 @@ namespace Flight.Sdk
         Unknown = none,
         LeftButtonDown = click,
         OtherFunction = none,
-        // names 017's boards spell
+        // names Flight.Product's boards spell
         ButtonClick = click, M = click, Menu = click, Mouse_None = none, Others = none, 默认 = none,
         主窗口 = 20, // the three-key condition order opened from the main window; the commit holds no value
     }
@@ -58,7 +58,7 @@ namespace Flight.Sdk
         KeyBoardFunction = Keyboard,
         NoKey = none,
         组合框 = 63, // the conditional-order settings' combo box; the commit holds no value
-        // names 017's boards spell: the keyboard and the mouse
+        // names Flight.Product's boards spell: the keyboard and the mouse
         KeyBoard = Keyboard, Shortcut = Keyboard, key_shortcuts = Keyboard, MouseInput = Mouse,
         // the three-key (number) orders, the order box's price buttons, the stock-option trade summary; the commit holds no value
         ThreeKey = 60, 数字 = ThreeKey, K_Price = 61, Q = 62,

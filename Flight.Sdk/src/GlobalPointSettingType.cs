@@ -24,7 +24,7 @@ namespace Flight.Sdk
         BuyOver=3,
         [System.ComponentModel.Description("卖出超价跳点数")]
         SellOver= 4,
-        // 017's stop settings: one tick count for both sides, the stop-loss's, the take-profit's
+        // Flight.Product's stop settings: one tick count for both sides, the stop-loss's, the take-profit's
         [System.ComponentModel.Description("全部跳点数")] UnitePoint = Both, [System.ComponentModel.Description("止损跳点数")] LossPoint = Loss, [System.ComponentModel.Description("止盈跳点数")] ProfitPoint = Profit,
     }
 }

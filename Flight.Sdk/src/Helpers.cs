@@ -89,8 +89,7 @@ public static class FlightHelpers
         if (parent == null)
             return default;
         if (parent is parent_type) return parent as parent_type;
-        var flag = get_nearest_parent_with_type<parent_type>(parent);
-        return flag ?? parent_dep_obj;
+        return get_nearest_parent_with_type<parent_type>(parent) ?? parent_dep_obj;
     }
 
     public static IEnumerable<T> Find_logic_children<T>(DependencyObject? root_object) where T : class

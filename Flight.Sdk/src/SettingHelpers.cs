@@ -78,8 +78,7 @@ namespace Flight.Sdk
             var value = SettingManager.Instance.GetValue(configureKey, productClass);
             // Only a case-insensitive "true" checks the box; any other stored text leaves it
             // unchecked.
-            bool flag = value.Equals("true", StringComparison.OrdinalIgnoreCase);
-            checkBox.IsChecked = flag;
+            checkBox.IsChecked = value.Equals("true", StringComparison.OrdinalIgnoreCase);
             // Setting IsChecked before attaching the handlers avoids writing the value back and
             // sending an event during setup.
             checkBox.Checked += (sender, e) =>

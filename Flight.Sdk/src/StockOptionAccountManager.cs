@@ -91,9 +91,7 @@ namespace Flight.Sdk
         private static string Encrypt(string message)
         {
             string encodedMsgBase64 = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(message));
-            string v = Privotec.Util.CryptoUtil.Cryptography.AESEncrypt("YOUR_AES_KEY", encodedMsgBase64, "0000000000000000", true);
-
-            return v;
+            return Privotec.Util.CryptoUtil.Cryptography.AESEncrypt("YOUR_AES_KEY", encodedMsgBase64, "0000000000000000", true);
         }
 
         private static string Decrypt(string msgEncrypt)

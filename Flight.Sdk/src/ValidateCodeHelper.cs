@@ -45,22 +45,22 @@ namespace Flight.Sdk
 
             // Allows 12 pixels per digit and a height of 22 pixels at 96 DPI.
             Bitmap image = new Bitmap((int)(Math.Ceiling(captchaCode.Length * 12.0f) * ratio), (int)(22 * ratio));
-            Graphics g2 = Graphics.FromImage(image);
+            Graphics graphics = Graphics.FromImage(image);
 
             try
             {
                 Random random = new System.Random();
-                g2.Clear(Color.White);
+                graphics.Clear(Color.White);
                 for (int i = 0; i < 25; i++)
                 {
                     int x1 = random.Next(image.Width);
                     int x2 = random.Next(image.Width);
                     int y1 = random.Next(image.Height);
                     int y2 = random.Next(image.Height);
-                    g2.DrawLine(new Pen(Color.Silver), x1, y1, x2, y2);
+                    graphics.DrawLine(new Pen(Color.Silver), x1, y1, x2, y2);
                 }
                 Font font = new Font("Arial", 12, (FontStyle.Bold | FontStyle.Italic));
-                g2.DrawString(captchaCode, font, new SolidBrush(Color.Black), 0, 1);
+                graphics.DrawString(captchaCode, font, new SolidBrush(Color.Black), 0, 1);
                 for (int i = 0; i < 100; i++)
                 {
                     int x = random.Next(image.Width);
@@ -69,7 +69,7 @@ namespace Flight.Sdk
                     // between 0 and 127.
                     image.SetPixel(x, y, Color.FromArgb((random.Next())));
                 }
-                g2.DrawRectangle(new Pen(Color.Silver), 0, 0, image.Width - 1, image.Height - 1);
+                graphics.DrawRectangle(new Pen(Color.Silver), 0, 0, image.Width - 1, image.Height - 1);
                 using (MemoryStream ms = new MemoryStream())
                 {
                     image.Save(ms, ImageFormat.Jpeg);
@@ -81,7 +81,7 @@ namespace Flight.Sdk
             finally
             {
                 g.Dispose();
-                g2.Dispose();
+                graphics.Dispose();
                 image.Dispose();
             }
         }

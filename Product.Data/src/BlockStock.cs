@@ -663,8 +663,8 @@ namespace Product.Data
                         // Context is "code|code|...,market|market|...", with codes and markets in
                         // the same position order. Newer markets are written by name, older ones
                         // by their old numeric id, and a bad market by an empty string.
-                        string strSecMarket = string.Join("|", block.securities.Select(s => Privotec.Core.Market.IsNullOrBad(s.Market) ? string.Empty : Privotec.Core.MarketTypeExtension.IsNewMarket(s.Market) ? ((object)s.Market).ToString() : s.Market.Info.OldID.ToString()));
-                        string strSecCode = string.Join("|", block.securities.Select(s => ((object)s.Code).ToString()));
+                        string strSecMarket = string.Join("|", block.securities.Select(s => Privotec.Core.Market.IsNullOrBad(s.Market) ? string.Empty : Privotec.Core.MarketTypeExtension.IsNewMarket(s.Market) ? s.Market.ToString() : s.Market.Info.OldID.ToString()));
+                        string strSecCode = string.Join("|", block.securities.Select(s => s.Code.ToString()));
                         string context = strSecCode + "," + strSecMarket;
 
 
@@ -1009,7 +1009,7 @@ namespace Product.Data
                         }
 
 
-                        block.Version = (int)file.Version;
+                        block.Version = file.Version;
                         this.BlockDictionary[idEntity.Sn] = block;
 
                         this.BlockSecuritiesChanged?.Invoke(block.id);
@@ -1051,7 +1051,7 @@ namespace Product.Data
                                 for (int i = 0; i < code.Length; i++)
                                 {
                                     if (!string.IsNullOrEmpty(code[i]))
-                                        secList.Add(new Privotec.Core.Security(((object)market[i]).ToString(), code[i]));
+                                        secList.Add(new Privotec.Core.Security(market[i].ToString(), code[i]));
                                 }
                             }
                             // With a pending local edit, cloud securities are merged in without
@@ -1537,11 +1537,11 @@ namespace Product.Data
                         {
                             XmlElement ChildNode = xml_doc.CreateElement("security");
                             XmlAttribute AttrMarket = xml_doc.CreateAttribute("market");
-                            AttrMarket.Value = ((object)sec.Market).ToString();
+                            AttrMarket.Value = sec.Market.ToString();
                             ChildNode.Attributes.Append(AttrMarket);
 
                             XmlAttribute AttrCode = xml_doc.CreateAttribute("code");
-                            AttrCode.Value = ((object)sec.Code).ToString();
+                            AttrCode.Value = sec.Code.ToString();
                             ChildNode.Attributes.Append(AttrCode);
                             node.AppendChild(ChildNode);
                         }

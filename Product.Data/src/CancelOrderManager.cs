@@ -161,8 +161,7 @@ public class CancelOrderManager : ICancelOrderManagerService
             Symbol = orderInfo.Symbol,
             BrokerAccount = orderInfo.BrokerAccount,
         };
-        var rcv = await AppService.GetService<ITradeCallerService>().CancelOrder(arg).ConfigureAwait(false);
-        return rcv;
+        return await AppService.GetService<ITradeCallerService>().CancelOrder(arg).ConfigureAwait(false);
     }
 
     public async Task<ResultInfo> CancelAsync(BrokerAccount account, CancelOrderArg arg)
@@ -175,8 +174,7 @@ public class CancelOrderManager : ICancelOrderManagerService
         }
 
         LogHelper.Trade.LogInfo($"{account} cancel order , orderid:{arg.OrderID}");
-        var rcv = await AppService.GetService<ITradeCallerService>().CancelOrder(arg).ConfigureAwait(false);
-        return rcv;
+        return await AppService.GetService<ITradeCallerService>().CancelOrder(arg).ConfigureAwait(false);
     }
 
     public async Task<bool> WaitCancelOrdersCallBack(BrokerAccount account, List<string> orderIdList)

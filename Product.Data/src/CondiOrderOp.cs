@@ -23,19 +23,19 @@ namespace Product.Data
         }
 
         #region 事件
-        private void CondiRequest_ConditionOrderChanged(BrokerAccount account, CondiRespOrder obj)
+        private void CondiRequest_ConditionOrderChanged(BrokerAccount account, CondiRespOrder respOrder)
         {
-            if (obj != null)
+            if (respOrder != null)
             {
-                var isManualStopLossOrder = BelongToManualStopLossCondiOrder(obj.condition_type, obj.condition_status);
+                var isManualStopLossOrder = BelongToManualStopLossCondiOrder(respOrder.condition_type, respOrder.condition_status);
 
                 // Reverse condition orders count only when the account's switch supports them.
                 // Exchange condition orders pass only in their CanceledBySysOrUser status.
-                if (BelongToCondiOrder(obj.condition_type, account)
+                if (BelongToCondiOrder(respOrder.condition_type, account)
                     || isManualStopLossOrder
                     )
                 {
-                    var order = ConvertCondiOrder(obj, account);
+                    var order = ConvertCondiOrder(respOrder, account);
                     if (order == null)
                     {
                         return;
@@ -94,19 +94,19 @@ namespace Product.Data
         /// 输出日志
         /// </summary>
         /// <param name="account"></param>
-        /// <param name="obj"></param>
-        private void LogMessage(BrokerAccount account, CondiOrderInfo obj)
+        /// <param name="condiOrder"></param>
+        private void LogMessage(BrokerAccount account, CondiOrderInfo condiOrder)
         {
-            if (obj.CondiOrderStatus != ConditionStatus.Triggered)
+            if (condiOrder.CondiOrderStatus != ConditionStatus.Triggered)
             {
                 //仅打印触发日志
                 return;
             }
 
-            var type = $"云条件单已触发，{obj.Symbol} {obj.OrderSide.GetEnumDescription()} {(obj.IsReverse == true ? "反手" : (obj.Offset == Offset.Open ? "开仓" : "平仓"))} {obj.Volume}手";
+            var type = $"云条件单已触发，{condiOrder.Symbol} {condiOrder.OrderSide.GetEnumDescription()} {(condiOrder.IsReverse == true ? "反手" : (condiOrder.Offset == Offset.Open ? "开仓" : "平仓"))} {condiOrder.Volume}手";
             // In ConvertCondiOrder, OrderNo is -1 only for CanceledBySysOrUser, so a triggered
             // order with a non-zero OrderNo here means the follow-up order failed.
-            if (obj.OrderNo != 0)
+            if (condiOrder.OrderNo != 0)
             {
                 // Failure lines are written only for the simulation accounts named here. Other
                 // accounts get no log for a failed trigger.
@@ -115,7 +115,7 @@ namespace Product.Data
                     //非模拟赛委托失败不打印云条件日志
                     return;
                 }
-                type += " 委托失败：" + obj.ErrorMsg;
+                type += " 委托失败：" + condiOrder.ErrorMsg;
             }
             AppService.ConsoleEvent.InvokePrintLogMessage(type, account);
         }
@@ -132,8 +132,7 @@ namespace Product.Data
             }
             var req = CondiConvert.BuildCondiCreateReq(order, conditionType);
 
-            var resRet = await AppService.GetService<IConditionRequestService>().CreateAsync(account, req, parentOrder).ConfigureAwait(false);
-            return resRet;
+            return await AppService.GetService<IConditionRequestService>().CreateAsync(account, req, parentOrder).ConfigureAwait(false);
         }
 
         public async Task<ResultInfo> CreateReversingTrade(BrokerAccount account, CondiOrderInfo order, ParentOrder parentOrder = null)
@@ -170,8 +169,7 @@ namespace Product.Data
                 reqList.Add(stopReq);
             }
 
-            var resRet = await AppService.GetService<IConditionRequestService>().CreateNestAsync(account, reqList, parentOrder).ConfigureAwait(false);
-            return resRet;
+            return await AppService.GetService<IConditionRequestService>().CreateNestAsync(account, reqList, parentOrder).ConfigureAwait(false);
         }
 
         //modify不处理止损单
@@ -210,8 +208,7 @@ namespace Product.Data
             {
                 req.condition_type = 1;
             }
-            var resRet = await AppService.GetService<IConditionRequestService>().ModifyAsync(account, req, parentOrder).ConfigureAwait(false);
-            return resRet;
+            return await AppService.GetService<IConditionRequestService>().ModifyAsync(account, req, parentOrder).ConfigureAwait(false);
         }
 
         public async Task<ResultInfo> ModifyPlus(BrokerAccount account, CondiOrderInfo condiOrder, List<StopOrderInfo> stopOrders, ParentOrder parentOrder = null)
@@ -243,30 +240,25 @@ namespace Product.Data
                     reqList.Add(stopReq);
                 }
             }
-            var resRet = await AppService.GetService<IConditionRequestService>().ModifyNestAsync(account, reqList, condiOrder.ConditionID, condiOrder.PreConditionID, parentOrder).ConfigureAwait(false);
-            return resRet;
+            return await AppService.GetService<IConditionRequestService>().ModifyNestAsync(account, reqList, condiOrder.ConditionID, condiOrder.PreConditionID, parentOrder).ConfigureAwait(false);
 
         }
 
         public async Task<ResultInfo> Cancel(BrokerAccount account, string condID, ParentOrder parentOrder = null)
         {
-            var resRet = await AppService.GetService<IConditionRequestService>().CancelAsync(account, condID, parentOrder).ConfigureAwait(false);
-            return resRet;
+            return await AppService.GetService<IConditionRequestService>().CancelAsync(account, condID, parentOrder).ConfigureAwait(false);
         }
         public async Task<ResultInfo> Remove(BrokerAccount account, string condID, ParentOrder parentOrder = null)
         {
-            var resRet = await AppService.GetService<IConditionRequestService>().DeleteAsync(account, condID, parentOrder).ConfigureAwait(false);
-            return resRet;
+            return await AppService.GetService<IConditionRequestService>().DeleteAsync(account, condID, parentOrder).ConfigureAwait(false);
         }
         public async Task<ResultInfo> Start(BrokerAccount account, string condID, ParentOrder parentOrder = null)
         {
-            var resRet = await AppService.GetService<IConditionRequestService>().StartAsync(account, condID, parentOrder).ConfigureAwait(false);
-            return resRet;
+            return await AppService.GetService<IConditionRequestService>().StartAsync(account, condID, parentOrder).ConfigureAwait(false);
         }
         public async Task<ResultInfo> Pause(BrokerAccount account, string condID, ParentOrder parentOrder = null)
         {
-            var resRet = await AppService.GetService<IConditionRequestService>().PauseAsync(account, condID, parentOrder).ConfigureAwait(false);
-            return resRet;
+            return await AppService.GetService<IConditionRequestService>().PauseAsync(account, condID, parentOrder).ConfigureAwait(false);
         }
 
         public async Task<ResultInfo<List<CondiOrderInfo>>> Get(BrokerAccount account, ConditionStatus status, int days, string conditionID = "", ProductClass productClass = ProductClass.Futures)
@@ -646,8 +638,7 @@ namespace Product.Data
 
         private bool BelongToManualStopLossCondiOrder(int serverConditionType, int serverConditionStatus)
         {
-            var result = serverConditionType == (int)CondiRespOrderType.ExchangeConditionOrder && serverConditionStatus == (int)CondiOrderStatus.CanceledBySysOrUser;
-            return result;
+            return serverConditionType == (int)CondiRespOrderType.ExchangeConditionOrder && serverConditionStatus == (int)CondiOrderStatus.CanceledBySysOrUser;
         }
 
         private bool ParseCondition(string symbol, string condition, out ConditionType type, out int priceLimit, out string value, out string value2)

@@ -501,40 +501,40 @@ namespace Product.Data
         /// <summary>
         /// Runs on whatever thread the connection raises its event from.
         /// </summary>
-        private void CondiRequest_ConditionChanged(BrokerAccount account, CondiRespOrder obj)
+        private void CondiRequest_ConditionChanged(BrokerAccount account, CondiRespOrder respOrder)
         {
             // Status 10, or status 0 with at least one nested condition, binds the order to its
             // parent order. The binding is done before the event is re-raised, so subscribers see
             // the order already bound.
-            if (obj.condition_status == 10 || (obj.condition_status == 0 && obj.NestConditionInfos != null && obj.NestConditionInfos.Count > 0))
+            if (respOrder.condition_status == 10 || (respOrder.condition_status == 0 && respOrder.NestConditionInfos != null && respOrder.NestConditionInfos.Count > 0))
             {
                 // 通知触发
-                AppService.GetService<IMultiCondiOrderManagerService>().BindOrder(obj.ParentOrderID, account, obj.order_no, obj);
+                AppService.GetService<IMultiCondiOrderManagerService>().BindOrder(respOrder.ParentOrderID, account, respOrder.order_no, respOrder);
             }
 
             // Raised for every status change, whether or not the order was bound above.
-            ConditionOrderChanged?.Invoke(account, obj);
+            ConditionOrderChanged?.Invoke(account, respOrder);
         }
 
         /// <summary>
         /// 改单触发事件通知
         /// </summary>
         /// <param name="account"></param>
-        /// <param name="arg1"></param>
-        /// <param name="arg2"></param>
-        private void CondiRequest_TriggerPriceChanged(BrokerAccount account, string arg1, double arg2)
+        /// <param name="orderNo"></param>
+        /// <param name="triggerPrice"></param>
+        private void CondiRequest_TriggerPriceChanged(BrokerAccount account, string orderNo, double triggerPrice)
         {
-            TriggerPriceChanged?.Invoke(account, arg1, arg2);
+            TriggerPriceChanged?.Invoke(account, orderNo, triggerPrice);
         }
 
         /// <summary>
         /// 嵌套条件单改单通知
         /// </summary>
-        /// <param name="arg1"></param>
-        /// <param name="arg2"></param>
-        private void CondiRequest_OrderRelativeConditionCreated(BrokerAccount arg1, CondiQryNestOrdersResult arg2)
+        /// <param name="account"></param>
+        /// <param name="nestResult"></param>
+        private void CondiRequest_OrderRelativeConditionCreated(BrokerAccount account, CondiQryNestOrdersResult nestResult)
         {
-            OrderRelativeConditionCreated?.Invoke(arg1, arg2);
+            OrderRelativeConditionCreated?.Invoke(account, nestResult);
         }
 
         /// <summary>

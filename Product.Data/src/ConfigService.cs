@@ -66,7 +66,7 @@ namespace Product.Data
             this.RegisterPersister(new HotKeyPersister($"users/{NewProtocol.CurrentToken.Info.Account}/PrivotecHotKeyConfig/MyHotKey.xml"));
             // The folder name includes the trade date as yyyyMMdd, so each trading day reads and
             // writes a separate location.
-            this.RegisterPersister(new OrderParentManagerPersister($"users/{NewProtocol.CurrentToken.Info.Account}/multi/TD/" + TradeDate.GetTradeDate().ToString("yyyyMMdd"), new Base64ContentCrypto() as IContentCrypto));
+            this.RegisterPersister(new OrderParentManagerPersister($"users/{NewProtocol.CurrentToken.Info.Account}/multi/TD/" + TradeDate.GetTradeDate().ToString("yyyyMMdd"), new Base64ContentCrypto()));
             this.RegisterPersister(new DiyArbitrageSettingManager($"users/{NewProtocol.CurrentToken.Info.Account}/DiyArbitrage/TradeSetting.json"));
             this.RegisterPersister(new XmlConfigPersister<TradePersonConfig>("users/TradePersonConfig.xml"));
             this.RegisterPersister(new XmlConfigPersister<BigTransactionConfig>($"users/{NewProtocol.CurrentToken.Info.Account}/BigTransactionConfig/config.xml"));

@@ -64,8 +64,7 @@ namespace Product.Data
         /// </summary>
         public static async Task<ResultInfo<int>> TryLaunchBuAppAsync(LaunchAppArg arg) => await Task.Run(() =>
         {
-            var result = TryLaunchBuApp(arg, out int buProcessId);
-            if (!result)
+            if (!TryLaunchBuApp(arg, out int buProcessId))
             {
                 return new ResultInfo<int>(-1, "LaunchBuApp failed", 0);
             }

@@ -84,17 +84,17 @@ namespace Product.Data
             tradeCaller.CoverLockOrderChanged -= TradeCaller_CoverLockOrderChanged;
         }
 
-        private void TradeCaller_OnConnected(BrokerAccount arg1, string arg2)
+        private void TradeCaller_OnConnected(BrokerAccount account, string addr)
         {
             // The null-conditional invoke reads the delegate once, so a listener unsubscribing at
             // the same moment cannot cause a null call. With no listeners the event is simply
             // dropped. Every relay handler below follows the same rule.
-            OnConnected?.Invoke(arg1, arg2);
+            OnConnected?.Invoke(account, addr);
         }
 
-        private void TradeCaller_OnDisConnected(BrokerAccount account, string arg2)
+        private void TradeCaller_OnDisConnected(BrokerAccount account, string addr)
         {
-            OnDisConnected?.Invoke(account, arg2);
+            OnDisConnected?.Invoke(account, addr);
         }
 
         private void TradeCaller_OnOrderChanged(BrokerAccount account, OrderInfo info)
@@ -107,14 +107,14 @@ namespace Product.Data
             OnTransactionChanged?.Invoke(account, info);
         }
 
-        private void TradeCaller_OnExecOrderChanged(BrokerAccount arg1, ExecOrderInfo arg2)
+        private void TradeCaller_OnExecOrderChanged(BrokerAccount account, ExecOrderInfo execOrder)
         {
-            OnExecOrderChanged?.Invoke(arg1, arg2);
+            OnExecOrderChanged?.Invoke(account, execOrder);
         }
 
-        private void TradeCaller_Notify(BrokerAccount arg1, TradeMsg arg2)
+        private void TradeCaller_Notify(BrokerAccount account, TradeMsg msg)
         {
-            Notify?.Invoke(arg1, arg2);
+            Notify?.Invoke(account, msg);
         }
 
         private void TradeCaller_TransactionNotify(BrokerAccount account, TransactionTradeMsg msg)
@@ -122,9 +122,9 @@ namespace Product.Data
             TransactionNotify?.Invoke(account, msg);
         }
 
-        private void TradeCaller_OnError(BrokerAccount arg1, TradeErrorType arg2, string arg3)
+        private void TradeCaller_OnError(BrokerAccount account, TradeErrorType errorType, string message)
         {
-            OnError?.Invoke(arg1, arg2, arg3);
+            OnError?.Invoke(account, errorType, message);
         }
 
         private void TradeCaller_OnTradeRequested(RequestArg arg)

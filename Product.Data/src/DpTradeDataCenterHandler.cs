@@ -48,16 +48,16 @@ internal class DpTradeDataCenterHandler : ITradeDataCenterService
     public event Action<BrokerAccount, TransactionInfo> TransactionDataChanged;
     public event Action<List<PositionInfo>> PositionDollarGreekUpdated;
 
-    private void TradeCenter_TransactionDataChanged(BrokerAccount arg1, TransactionInfo arg2)
+    private void TradeCenter_TransactionDataChanged(BrokerAccount account, TransactionInfo transaction)
     {
         // The null-conditional invoke makes a notification with no subscribers a no-op instead of
         // a NullReferenceException.
-        TransactionDataChanged?.Invoke(arg1,arg2);
+        TransactionDataChanged?.Invoke(account,transaction);
     }
 
-    private void PositionCenter_PositionDetailUpdatedNotify(BrokerAccount arg1, List<PositionDetail> arg2)
+    private void PositionCenter_PositionDetailUpdatedNotify(BrokerAccount account, List<PositionDetail> details)
     {
-        PositionDetailUpdatedNotify?.Invoke(arg1,arg2);
+        PositionDetailUpdatedNotify?.Invoke(account,details);
     }
 
     private void PositionCenter_PositionDollarGreekUpdated(List<PositionInfo> list)
@@ -70,30 +70,30 @@ internal class DpTradeDataCenterHandler : ITradeDataCenterService
         PositionProfitUpdated?.Invoke(arg1,arg2);
     }
 
-    private void PositionCenter_PositionUpdatedNotify(BrokerAccount arg1, List<PositionInfo> arg2)
+    private void PositionCenter_PositionUpdatedNotify(BrokerAccount account, List<PositionInfo> positions)
     {
-        PositionUpdatedNotify?.Invoke(arg1, arg2);
+        PositionUpdatedNotify?.Invoke(account, positions);
     }
 
-    private void OrderCenter_TransactionOrderDataChanged(BrokerAccount arg1, OrderInfo arg2, TransactionInfo arg3)
+    private void OrderCenter_TransactionOrderDataChanged(BrokerAccount account, OrderInfo order, TransactionInfo transaction)
     {
-        TransactionOrderDataChanged?.Invoke(arg1, arg2, arg3);
+        TransactionOrderDataChanged?.Invoke(account, order, transaction);
     }
 
 
-    private void OrderCenter_OnEffectOrderChanged(BrokerAccount arg1, OrderInfo arg2)
+    private void OrderCenter_OnEffectOrderChanged(BrokerAccount account, OrderInfo order)
     {
-        OnEffectOrderChanged?.Invoke(arg1, arg2);
+        OnEffectOrderChanged?.Invoke(account, order);
     }
 
-    private void OrderCenter_OrderDataChanged(BrokerAccount arg1, OrderInfo arg2)
+    private void OrderCenter_OrderDataChanged(BrokerAccount account, OrderInfo order)
     {
-        OrderDataChanged?.Invoke(arg1, arg2);
+        OrderDataChanged?.Invoke(account, order);
     }
 
-    private void AssestCenter_OnAssetInfoChanged(BrokerAccount arg1, AssetInfo arg2)
+    private void AssestCenter_OnAssetInfoChanged(BrokerAccount account, AssetInfo asset)
     {
-        OnAssetInfoChanged?.Invoke(arg1, arg2);
+        OnAssetInfoChanged?.Invoke(account, asset);
     }
 
     /// <summary>

@@ -197,10 +197,10 @@ namespace Product.Data
             System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
             {
                 this.SendFutureProcessStrMessage(security);
-                Jalsavan.Sdk.Code_F _f = new Jalsavan.Sdk.Code_F(security.Code.ToString());
+                Jalsavan.Sdk.Code_F code = new Jalsavan.Sdk.Code_F(security.Code.ToString());
                 // Stock options and their underlying contracts go through the stock-option login.
                 // Everything else uses the futures login, which has its own warning message types.
-                if (_f.IsStockOption() || _f.IsStockOptionSubject())
+                if (code.IsStockOption() || code.IsStockOptionSubject())
                 {
                     if (Jalsavan.Sdk.FlightCacheHelper.StockOptionLoginState == FlightState.NoLogin)
                     {

@@ -150,13 +150,13 @@ namespace Product.Data {
         private void BossComeHandle(object sender, BossKeyComeArgs e) {
             // The state is saved on every hide so BossLeaveHandle can restore it, including
             // Maximized.
-            OldState = ((Privotec.Sdk.LayoutWindow)(LayoutWindowManager.PrimaryWindow)).WindowState;
+            OldState = LayoutWindowManager.PrimaryWindow.WindowState;
 
             // When the saved setting is "true", the window hides without asking. Otherwise the
             // user must confirm.
             if (personal_center.instance.GetValue("basic_set/boss/atl_z_hide") == "true") {
-                ((Privotec.Sdk.LayoutWindow)(LayoutWindowManager.PrimaryWindow)).WindowState = WindowState.Minimized;
-                ((Privotec.UI.Controls.PrivotecWindow)(LayoutWindowManager.PrimaryWindow)).SetShowInTaskbar(false);
+                LayoutWindowManager.PrimaryWindow.WindowState = WindowState.Minimized;
+                LayoutWindowManager.PrimaryWindow.SetShowInTaskbar(false);
                 if (SystemButtonGroup.notifyicon != null) {
                     SystemButtonGroup.notifyicon.Visible = false;
                 }
@@ -169,9 +169,9 @@ namespace Product.Data {
                 // dialog.
                 var val = DialogWindowShow.NoTipShow("确认要隐藏【同花顺期货通】？重复操作将恢复显示。", out bool isSaveConfig, "隐藏客户端", "隐藏", "取消");
                 if (val == StandardDialogResult.OK) {
-                    ((Privotec.Sdk.LayoutWindow)(LayoutWindowManager.PrimaryWindow)).WindowState = WindowState.Minimized;
+                    LayoutWindowManager.PrimaryWindow.WindowState = WindowState.Minimized;
 
-                    ((Privotec.UI.Controls.PrivotecWindow)(LayoutWindowManager.PrimaryWindow)).SetShowInTaskbar(false);
+                    LayoutWindowManager.PrimaryWindow.SetShowInTaskbar(false);
                     if (SystemButtonGroup.notifyicon != null) {
                         SystemButtonGroup.notifyicon.Visible = false;
                     }
@@ -186,13 +186,13 @@ namespace Product.Data {
         /// tray icon.
         /// </summary>
         private void BossLeaveHandle(object sender, BossKeyLeaveArgs e) {
-            ((Privotec.Sdk.LayoutWindow)(LayoutWindowManager.PrimaryWindow)).WindowState = OldState;
+            LayoutWindowManager.PrimaryWindow.WindowState = OldState;
 
-            ((Privotec.UI.Controls.PrivotecWindow)(LayoutWindowManager.PrimaryWindow)).SetShowInTaskbar(true);
+            LayoutWindowManager.PrimaryWindow.SetShowInTaskbar(true);
             if (SystemButtonGroup.notifyicon != null) {
                 SystemButtonGroup.notifyicon.Visible = true;
             }
-            ((Privotec.Sdk.LayoutWindow)(LayoutWindowManager.PrimaryWindow)).Activate();
+            LayoutWindowManager.PrimaryWindow.Activate();
         }
         private void InitMainContract() {
             Task.Run(() => {
@@ -276,9 +276,9 @@ namespace Product.Data {
             // This starts only after the quote connection is confirmed. All three tasks are then
             // awaited together, so the main window never opens before market ini, hotkeys, codes
             // and indicators are loaded.
-            var initPreean = InitPreviousSetting();
+            var taskPreviousSetting = InitPreviousSetting();
 
-            await Task.WhenAll(taskBaseSetting, taskInitIndicator, initPreean);
+            await Task.WhenAll(taskBaseSetting, taskInitIndicator, taskPreviousSetting);
             WarnInitHandler.Initialize();
 
             #region 账户完成，展示主窗口

@@ -8,7 +8,7 @@ using Jalsavan.Sdk;
 namespace Product.Data
 {
     /// <summary>
-    /// 持仓自选股票: the contracts the logged-in trade accounts hold, kept from 003's position centre,
+    /// 持仓自选股票: the contracts the logged-in trade accounts hold, kept from Flight's position centre,
     /// as the data process hands it on through NewProtocol.PositionStock.
     /// </summary>
     public class PositionStock : IPositionStock

@@ -33,11 +33,11 @@ namespace Product.Data
 
         private void CondiRequest_RePostionOrderChanged(BrokerAccount account, RepositionRspInfo repositionRspInfo)
         {
-            var repogravity = ConvertRepositionOrder(repositionRspInfo, account);
-            LogHelper.Trade.LogInfo($"RePostionOrderChanged: {repogravity.RepositionOrderNo} {repogravity.InstrumentIdOpen} {repogravity.InstrumentIdClose}");
+            var repositionOrder = ConvertRepositionOrder(repositionRspInfo, account);
+            LogHelper.Trade.LogInfo($"RePostionOrderChanged: {repositionOrder.RepositionOrderNo} {repositionOrder.InstrumentIdOpen} {repositionOrder.InstrumentIdClose}");
             lock (_objLock)
             {
-                UpdateValidCondOrders(account, repogravity);
+                UpdateValidCondOrders(account, repositionOrder);
             }
         }
         /// <summary>
@@ -46,8 +46,7 @@ namespace Product.Data
         /// </summary>
         private void UpdateValidCondOrders(BrokerAccount account, RepositionOrderInfo repositionRspInfo)
         {
-            var isSucc = _validrePositionOrders.TryGetValue(account, out var orderLists);
-            if (!isSucc)
+            if (!_validrePositionOrders.TryGetValue(account, out var orderLists))
             {
                 orderLists = new List<RepositionOrderInfo>();
                 _validrePositionOrders.Add(account, orderLists);
@@ -126,14 +125,13 @@ namespace Product.Data
             var repositionOrder = ConvertRepositionOrder(data, account);
             lock (_objLock)
             {
-                var isSucc = _validrePositionOrders.TryGetValue(account, out List<RepositionOrderInfo> orderLists);
-                if (isSucc)
+                if (_validrePositionOrders.TryGetValue(account, out List<RepositionOrderInfo> orderLists))
                 {
-                    var repgravities = orderLists;
-                    var temap = repgravities?.Find(o => o.RepositionOrderNo == repositionOrder.RepositionOrderNo);
-                    if (temap == null)
+                    var accountOrders = orderLists;
+                    var existing = accountOrders?.Find(o => o.RepositionOrderNo == repositionOrder.RepositionOrderNo);
+                    if (existing == null)
                     {
-                        repgravities?.Add(repositionOrder);
+                        accountOrders?.Add(repositionOrder);
                     }
                 }
             }
@@ -144,8 +142,7 @@ namespace Product.Data
             var oneresOrder = new CancelRepositionOrderReq();
             oneresOrder.reposition_order_no = repositionOrderNo;
             oneresOrder.BrokerAccount = account;
-            var repProxyResinfo = await AppService.GetService<IConditionRequestService>().CancelRepositionAsync(oneresOrder).ConfigureAwait(false);
-            return repProxyResinfo;
+            return await AppService.GetService<IConditionRequestService>().CancelRepositionAsync(oneresOrder).ConfigureAwait(false);
         }
         /// <summary>
         /// Replaces the whole cached list for the account with the query result, keeping the same
@@ -181,8 +178,7 @@ namespace Product.Data
             }
             lock (_objLock)
             {
-                var isSucc = _validrePositionOrders.TryGetValue(account, out List<RepositionOrderInfo> orderLists);
-                if (isSucc)
+                if (_validrePositionOrders.TryGetValue(account, out List<RepositionOrderInfo> orderLists))
                 {
                     orderLists.Clear();
                     orderLists.AddRange(allRepositOrder);
@@ -217,16 +213,16 @@ namespace Product.Data
             info.SpecifyStarttime      = item.specify_start_time;
             info.OrderSide             = CondiConvert.GetOrderSide(item.direction);
             info.InstrumentIdClose     = item.instrument_id_close;
-            if (Enum.TryParse<Exchange_F>(item.exchange_id_close, out var temp1))
-                info.ExchangeClose = temp1;
+            if (Enum.TryParse<Exchange_F>(item.exchange_id_close, out var exchangeClose))
+                info.ExchangeClose = exchangeClose;
             Code_F close_code = new Code_F(item.instrument_id_close);
             // For OTC instruments, only the instrument part of the code is kept.
             if (info.ExchangeClose == Exchange_F.OTCM)
                 info.InstrumentIdClose = close_code.InstrumentId;
             info.BrokerAccount         = account;
             info.InstrumentIdOpen      = item.instrument_id_open;
-            if (Enum.TryParse<Exchange_F>(item.exchange_id_open, out var temp2))
-                info.ExchangeOpen = temp2;
+            if (Enum.TryParse<Exchange_F>(item.exchange_id_open, out var exchangeOpen))
+                info.ExchangeOpen = exchangeOpen;
             Code_F open_code = new Code_F(item.instrument_id_open);
             if (info.ExchangeOpen == Exchange_F.OTCM)
                 info.InstrumentIdOpen = open_code.InstrumentId;
@@ -247,12 +243,12 @@ namespace Product.Data
             info.RepositionStatus      = CondiConvert.GetRepositionStatus(item.reposition_status);
             info.VolumeRepositionOpen  = item.volume_reposition_open;
             info.Message               = item.message;
-            if (DateTime.TryParse(item.insert_time, out var temp3))
-                info.InsertTime = temp3;
-            if (DateTime.TryParse(item.start_time, out var temp4))
-                info.StartTime = temp4;
-            if (DateTime.TryParse(item.end_time, out var temp5))
-                info.EndTime = temp5;
+            if (DateTime.TryParse(item.insert_time, out var insertTime))
+                info.InsertTime = insertTime;
+            if (DateTime.TryParse(item.start_time, out var startTime))
+                info.StartTime = startTime;
+            if (DateTime.TryParse(item.end_time, out var endTime))
+                info.EndTime = endTime;
             return info;
         }
         /// <summary>

@@ -48,14 +48,14 @@ namespace Product.Data
             TriggerPriceChanged?.Invoke(account, orderNo, triggerPrice);
         }
 
-        void CondiRequest_ConditionOrderChanged(BrokerAccount account, CondiRespOrder obj)
+        void CondiRequest_ConditionOrderChanged(BrokerAccount account, CondiRespOrder respOrder)
         {
             // Only condition types that count as stop orders are handled; other condition orders
             // on the same service are ignored.
-            if (obj == null || !CondiConvert.BelongToStopOrder(obj.condition_type))
+            if (respOrder == null || !CondiConvert.BelongToStopOrder(respOrder.condition_type))
                 return;
 
-            StopOrderInfo info = CondiConvert.ConvertStopOrder(obj, account);
+            StopOrderInfo info = CondiConvert.ConvertStopOrder(respOrder, account);
             if (info == null)
                 return;
 
@@ -68,17 +68,17 @@ namespace Product.Data
             LogMessage(account, info);
         }
 
-        private void LogMessage(BrokerAccount account, StopOrderInfo obj)
+        private void LogMessage(BrokerAccount account, StopOrderInfo stopOrder)
         {
-            if (obj.StopOrderStatus != ConditionStatus.Triggered)
+            if (stopOrder.StopOrderStatus != ConditionStatus.Triggered)
                 return;
 
-            string msg = $"{account.AccountID} 止盈止损已触发，{obj.Symbol} {obj.OrderSide.GetEnumDescription()} {obj.Offset.GetEnumDescription()} {obj.Volume}手";
+            string msg = $"{account.AccountID} 止盈止损已触发，{stopOrder.Symbol} {stopOrder.OrderSide.GetEnumDescription()} {stopOrder.Offset.GetEnumDescription()} {stopOrder.Volume}手";
 
             // The failure reason is added whenever the order number is not the default value of
             // its type.
-            if (obj.OrderNo != default)
-                msg += " 委托失败：" + obj.ErrorMsg;
+            if (stopOrder.OrderNo != default)
+                msg += " 委托失败：" + stopOrder.ErrorMsg;
 
             AppService.ConsoleEvent.InvokePrintLogMessage(msg, account);
         }

@@ -35,16 +35,16 @@ namespace Flight.Sdk.Condition
             CondiRequest.OrderRelativeConditionCreated += CondiRequest_OrderRelativeConditionCreated;
         }
 
-        private static void CondiRequest_ConditionOrderChanged(BrokerAccount account, CondiRespOrder obj)
+        private static void CondiRequest_ConditionOrderChanged(BrokerAccount account, CondiRespOrder respOrder)
         {
-            if (obj == null) { return; }
+            if (respOrder == null) { return; }
 
             // A type 4 push with status 6 is handled even when type 4 is not in the accepted type
             // list.
-            var mannualSLCondition = BelongToManualStopLossCondiOrder(obj.condition_type, obj.condition_status);
-            if (BelongToCondiOrder(obj.condition_type, account) || mannualSLCondition)
+            var mannualSLCondition = BelongToManualStopLossCondiOrder(respOrder.condition_type, respOrder.condition_status);
+            if (BelongToCondiOrder(respOrder.condition_type, account) || mannualSLCondition)
             {
-                var orderInfo = ConvertCondiOrder(obj, account);
+                var orderInfo = ConvertCondiOrder(respOrder, account);
                 if (orderInfo == null) { return; }
 
                 lock (_objLock)
@@ -98,24 +98,24 @@ namespace Flight.Sdk.Condition
             OrderRelativeConditionCreated?.Invoke(account, relativeOrderInfo);
         }
 
-        private static void LogMessage(BrokerAccount account, CondiOrderInfo obj)
+        private static void LogMessage(BrokerAccount account, CondiOrderInfo condiOrder)
         {
             // Only triggered orders are logged.
-            if (obj.CondiOrderStatus != ConditionStatus.Triggered) { return; }
+            if (condiOrder.CondiOrderStatus != ConditionStatus.Triggered) { return; }
 
-            string msg = $"云条件单已触发，{obj.Symbol} {obj.OrderSide.GetEnumDescription()} " +
-                $"{(obj.IsReverse ? "反手" : obj.Offset == Offset.Open ? "开仓" : "平仓")} {obj.Volume}手";
+            string msg = $"云条件单已触发，{condiOrder.Symbol} {condiOrder.OrderSide.GetEnumDescription()} " +
+                $"{(condiOrder.IsReverse ? "反手" : condiOrder.Offset == Offset.Open ? "开仓" : "平仓")} {condiOrder.Volume}手";
 
             // OrderNo is -1 only when the server status is 6. In that case, only the MoNiSDK and
             // MoNiContest companies get a log line, and it carries the error text.
-            if (obj.OrderNo != 0)
+            if (condiOrder.OrderNo != 0)
             {
                 if (account.CompanyID != "MoNiSDK" && account.CompanyID != "MoNiContest")
                 {
                     return;
                 }
 
-                msg += " 委托失败：" + obj.ErrorMsg;
+                msg += " 委托失败：" + condiOrder.ErrorMsg;
             }
 
             NotifyCommands.Instance.InvokePrintLogMessage(msg, account);

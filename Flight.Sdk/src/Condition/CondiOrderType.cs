@@ -1,8 +1,8 @@
 namespace Flight.Sdk.Condition
 {
     /// <summary>
-    /// The gateway's condition-order codes (bit flags; AllType is their union, the 225 013's query sends;
-    /// ManualStopLoss is the open order with stops that 013 creates nested as 32).
+    /// The gateway's condition-order codes (bit flags; AllType is their union, the 225 Product.Data's query sends;
+    /// ManualStopLoss is the open order with stops that Product.Data creates nested as 32).
     /// </summary>
     public enum CondiOrderType
     {

@@ -671,8 +671,7 @@ namespace Flight.Sdk.Condition
             }
             // This call and NestRelativeOrderAlterPriceAsync record no APM count, time or failure.
             // They are still reported through Requested and Responsed.
-            var rsp = await CommonCallSerivce<ResultInfo<List<CondiQryNestOrdersResult>>, CondiNestOrdersQueryReq>(BusinessType.QueryNestOrders, request.QueryNestRelativeOrderAsync, req).ConfigureAwait(false);
-            return rsp;
+            return await CommonCallSerivce<ResultInfo<List<CondiQryNestOrdersResult>>, CondiNestOrdersQueryReq>(BusinessType.QueryNestOrders, request.QueryNestRelativeOrderAsync, req).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -696,31 +695,30 @@ namespace Flight.Sdk.Condition
                 req.ParentOrderID = parentOrder?.ParentOrderID;
             }
 
-            var rsp = await CommonCallSerivce<ResultInfo<string>, string, List<CondiCreateReq>, OrderCancelReq>(BusinessType.NestOrderAlterPrice, request.NestOrderAlterPriceAsync, preOrderNo, listReq, orderCancelReq).ConfigureAwait(false);
-            return rsp;
+            return await CommonCallSerivce<ResultInfo<string>, string, List<CondiCreateReq>, OrderCancelReq>(BusinessType.NestOrderAlterPrice, request.NestOrderAlterPriceAsync, preOrderNo, listReq, orderCancelReq).ConfigureAwait(false);
         }
 
-        private static void CondiRequest_ConditionChanged(BrokerAccount account, CondiRespOrder obj)
+        private static void CondiRequest_ConditionChanged(BrokerAccount account, CondiRespOrder respOrder)
         {
             // Triggering-failed orders and INIT orders that carry nested conditions are rebound to
             // their parent before subscribers are notified. Subscribers therefore see the binding
             // already updated.
-            if (obj.condition_status == EnumConditionOrderStatus.CONDITION_TRIGGERING_FAILED
-                || (obj.condition_status == EnumConditionOrderStatus.INIT && obj.NestConditionInfos != null && obj.NestConditionInfos.Count > 0))//条件触发失败的时候状态不会变 单独处理
+            if (respOrder.condition_status == EnumConditionOrderStatus.CONDITION_TRIGGERING_FAILED
+                || (respOrder.condition_status == EnumConditionOrderStatus.INIT && respOrder.NestConditionInfos != null && respOrder.NestConditionInfos.Count > 0))//条件触发失败的时候状态不会变 单独处理
             {
-                MultiCondiOrderManager.BindOrder(obj.ParentOrderID, account, obj.order_no, obj);
+                MultiCondiOrderManager.BindOrder(respOrder.ParentOrderID, account, respOrder.order_no, respOrder);
             }
-            ConditionOrderChanged?.Invoke(account, obj);
+            ConditionOrderChanged?.Invoke(account, respOrder);
         }
 
-        private static void CondiRequest_TriggerPriceChanged(BrokerAccount account, string arg1, double arg2)
+        private static void CondiRequest_TriggerPriceChanged(BrokerAccount account, string orderNo, double triggerPrice)
         {
-            TriggerPriceChanged?.Invoke(account, arg1, arg2);
+            TriggerPriceChanged?.Invoke(account, orderNo, triggerPrice);
         }
 
-        private static void CondiRequest_OrderRelativeConditionCreated(BrokerAccount arg1, CondiQryNestOrdersResult arg2)
+        private static void CondiRequest_OrderRelativeConditionCreated(BrokerAccount account, CondiQryNestOrdersResult nestResult)
         {
-            OrderRelativeConditionCreated?.Invoke(arg1, arg2);
+            OrderRelativeConditionCreated?.Invoke(account, nestResult);
         }
 
         /// <summary>

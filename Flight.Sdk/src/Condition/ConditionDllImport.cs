@@ -17,7 +17,7 @@ internal class ConditionDllImport
     private const string DllName = "ConditionCppWrap.dll";
 
     /// <summary>
-    /// Which callback SubRspMethod registers (the values of 003's DllCallBackType).
+    /// Which callback SubRspMethod registers (the values of Flight's DllCallBackType).
     /// </summary>
     public enum CallBackMethodType
     {

@@ -1,7 +1,7 @@
 namespace Flight.Sdk.Condition
 {
     /// <summary>
-    /// The gateway's condition_status codes CondiRequest compares (013's copy of the check writes 0 and 10).
+    /// The gateway's condition_status codes CondiRequest compares (Product.Data's copy of the check writes 0 and 10).
     /// </summary>
     public static class EnumConditionOrderStatus
     {

@@ -135,8 +135,7 @@ namespace Flight.Sdk.Condition
         public static async Task<ResultInfo> CancelRepositionAsync(BrokerAccount account, string repositionOrderNo)
         {
             CancelRepositionOrderReq cancelReq = new CancelRepositionOrderReq { reposition_order_no = repositionOrderNo };
-            var result = await CondiRequest.CancelRepositionAsync(account, cancelReq).ConfigureAwait(false);
-            return result;
+            return await CondiRequest.CancelRepositionAsync(account, cancelReq).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -253,19 +252,19 @@ namespace Flight.Sdk.Condition
             rhInfo.Message = item.message;
 
             // Time strings that do not parse leave the DateTime fields at their default values.
-            if (DateTime.TryParse(item.insert_time, out DateTime dt))
+            if (DateTime.TryParse(item.insert_time, out DateTime insertTime))
             {
-                rhInfo.InsertTime = dt;
+                rhInfo.InsertTime = insertTime;
             }
 
-            if (DateTime.TryParse(item.start_time, out DateTime dt2))
+            if (DateTime.TryParse(item.start_time, out DateTime startTime))
             {
-                rhInfo.StartTime = dt2;
+                rhInfo.StartTime = startTime;
             }
 
-            if (DateTime.TryParse(item.end_time, out DateTime dt3))
+            if (DateTime.TryParse(item.end_time, out DateTime endTime))
             {
-                rhInfo.EndTime = dt3;
+                rhInfo.EndTime = endTime;
             }
 
             return rhInfo;

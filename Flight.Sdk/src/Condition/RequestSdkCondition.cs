@@ -856,7 +856,7 @@ namespace Flight.Sdk.Condition
                                             req.condition_status,
                                             (uint)req.condition_type,
                                             req.order_no,
-                                            (uint)req.instrument_type);
+                                            req.instrument_type);
             if (ret != 0)
             {
                 return new ResultInfo<List<CondiRespOrder>>(-1, "调用查询条件单接口错误");

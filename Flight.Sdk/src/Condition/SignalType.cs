@@ -2,7 +2,7 @@ namespace Flight.Sdk.Condition
 {
     /// <summary>
     /// The gateway's stop-order condition codes, bit flags that a query ORs together
-    /// (2 | 8 | 16 = 26, the set 013's stop-order query sends; 003's CondiConvert writes the same codes).
+    /// (2 | 8 | 16 = 26, the set Product.Data's stop-order query sends; Flight's CondiConvert writes the same codes).
     /// </summary>
     public enum SignalType
     {

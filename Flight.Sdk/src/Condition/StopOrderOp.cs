@@ -44,14 +44,14 @@ namespace Flight.Sdk.Condition
             TriggerPriceChanged?.Invoke(account, orderNo, triggerPrice);
         }
 
-        private static void CondiRequest_ConditionOrderChanged(BrokerAccount account, CondiRespOrder obj)
+        private static void CondiRequest_ConditionOrderChanged(BrokerAccount account, CondiRespOrder respOrder)
         {
             // Condition pushes of any other signal type belong to other condition-order kinds and
             // are ignored here.
-            if (obj == null || !BelongToStopOrder(obj.condition_type))
+            if (respOrder == null || !BelongToStopOrder(respOrder.condition_type))
                 return;
 
-            var stopOrder = ConvertStopOrder(obj, account);
+            var stopOrder = ConvertStopOrder(respOrder, account);
             // A push whose condition expression cannot be parsed yields null and is neither cached
             // nor raised.
             if (stopOrder == null)
@@ -66,16 +66,16 @@ namespace Flight.Sdk.Condition
             LogMessage(account, stopOrder);
         }
 
-        static void LogMessage(BrokerAccount account, StopOrderInfo obj)
+        static void LogMessage(BrokerAccount account, StopOrderInfo stopOrder)
         {
             // Only triggered orders are logged; every other status change passes silently.
-            if (obj.StopOrderStatus != ConditionStatus.Triggered) return;
+            if (stopOrder.StopOrderStatus != ConditionStatus.Triggered) return;
 
-            string msg = $"{account.AccountID} 止盈止损已触发，{obj.Symbol} {obj.OrderSide.GetEnumDescription()} {obj.Offset.GetEnumDescription()} {obj.Volume}手";
+            string msg = $"{account.AccountID} 止盈止损已触发，{stopOrder.Symbol} {stopOrder.OrderSide.GetEnumDescription()} {stopOrder.Offset.GetEnumDescription()} {stopOrder.Volume}手";
             // A nonzero OrderNo marks a failed placement after triggering, so the server message
             // is appended.
-            if (obj.OrderNo != 0)
-                msg += $" 委托失败：{obj.ErrorMsg}";
+            if (stopOrder.OrderNo != 0)
+                msg += $" 委托失败：{stopOrder.ErrorMsg}";
            
             NotifyCommands.Instance.InvokePrintLogMessage(msg, account);
         }
@@ -465,8 +465,8 @@ namespace Flight.Sdk.Condition
                     int upDown = stopOrder.OrderSide == OrderSide.Buy ? 0 : 1;
                     // A sell stop starts one unit above the trigger and a buy stop one unit below.
                     // Example: sell, trigger 10, unit 0.5 gives a first price of 10.5.
-                    double flag = stopOrder.OrderSide == OrderSide.Sell ? 1 : -1;
-                    double firstPrice = stopOrder.TriggerPx + flag * stopOrder.DynamicTrackUnit;
+                    double sign = stopOrder.OrderSide == OrderSide.Sell ? 1 : -1;
+                    double firstPrice = stopOrder.TriggerPx + sign * stopOrder.DynamicTrackUnit;
                     // The current local time goes into the expression, so building twice yields
                     // different strings.
                     conditon = $"f1241({firstPrice},{stopOrder.DynamicTrackUnit},{DateTime.Now.ToString("yyyyMMddHHmmss")},{upDown})";
@@ -485,8 +485,8 @@ namespace Flight.Sdk.Condition
                 int upDown = stopOrder.OrderSide == OrderSide.Buy ? 0 : 1;
                 // BreakEvent offsets the reverse way to a stop loss. Example: sell, trigger 10,
                 // unit 0.5 gives a first price of 9.5.
-                double flag = stopOrder.OrderSide == OrderSide.Sell ? -1 : 1;
-                double firstPrice = stopOrder.TriggerPx + flag * stopOrder.DynamicTrackUnit;
+                double sign = stopOrder.OrderSide == OrderSide.Sell ? -1 : 1;
+                double firstPrice = stopOrder.TriggerPx + sign * stopOrder.DynamicTrackUnit;
                 conditon = $"f1242({firstPrice},{stopOrder.DynamicTrackUnit},{DateTime.Now.ToString("yyyyMMddHHmmss")},{upDown})";
             }
             else if (stopOrder.StopType == StopType.StopProfit)
@@ -530,9 +530,9 @@ namespace Flight.Sdk.Condition
                 // upDown 1 adds the unit back, so a BreakEvent sell with first price 9.5 and unit
                 // 0.5 recovers trigger 10.
                 int upDown = Convert.ToInt32(arrParams[3]);
-                double flag = (upDown == 1) ? 1 : -1;
+                double sign = (upDown == 1) ? 1 : -1;
 
-                triggerPx = firstPrice + flag * dynamicTrack;
+                triggerPx = firstPrice + sign * dynamicTrack;
 
                 return true;
             }

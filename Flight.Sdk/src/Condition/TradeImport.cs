@@ -7,7 +7,7 @@ namespace Flight.Sdk.Condition
     /// P/Invoke declarations of the condition-order middle station for RequestTransMid: Initialize
     /// connects an account, SubTradePush and SubCondiPush register the reply callbacks, and
     /// ReqCondiOrder sends a JSON request; each returns a negative value when it cannot be sent.
-    /// The library is the one 002's simulation TradeImport names.
+    /// The library is the one Flight.TradeCore's simulation TradeImport names.
     /// </summary>
     public static class TradeImport
     {

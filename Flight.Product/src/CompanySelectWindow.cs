@@ -725,31 +725,31 @@ namespace Flight.Product
                     case Key.Left:
                         // Left and Right step through the flat button list in display order and
                         // cross row and group boundaries. At either end they do nothing.
-                        int l = _compBtnCollection.SelectedIndex - 1;
-                        if (l >= 0 && l < _compBtnCollection.CompanyBtns.Count)
+                        int previousIndex = _compBtnCollection.SelectedIndex - 1;
+                        if (previousIndex >= 0 && previousIndex < _compBtnCollection.CompanyBtns.Count)
                         {
                             _compBtnCollection.Current.IsSelected = false;
-                            _compBtnCollection.CompanyBtns[l].IsSelected = true;
-                            _compBtnCollection.SelectedIndex = l;
+                            _compBtnCollection.CompanyBtns[previousIndex].IsSelected = true;
+                            _compBtnCollection.SelectedIndex = previousIndex;
                             _counterBtnCollection.Current?.Focus();
 
                         }
                         // Reaching the first company moves focus to its button. Otherwise focus
                         // goes to the current counter.
-                        if (l == 0)
+                        if (previousIndex == 0)
                             _compBtnCollection.Current?.Focus();
                         break;
                     case Key.Down:
                         this.UpOrDown(Key.Down);
                         break;
                     case Key.Right:
-                        int r = _compBtnCollection.SelectedIndex + 1;
-                        if (r >= 0 && r < _compBtnCollection.CompanyBtns.Count)
+                        int nextIndex = _compBtnCollection.SelectedIndex + 1;
+                        if (nextIndex >= 0 && nextIndex < _compBtnCollection.CompanyBtns.Count)
                         {
 
                             _compBtnCollection.Current.IsSelected = false;
-                            _compBtnCollection.CompanyBtns[r].IsSelected = true;
-                            _compBtnCollection.SelectedIndex = r;
+                            _compBtnCollection.CompanyBtns[nextIndex].IsSelected = true;
+                            _compBtnCollection.SelectedIndex = nextIndex;
                         }
                         _counterBtnCollection.Current?.Focus();
                         break;

@@ -507,10 +507,9 @@ namespace Flight.Product
         {
             if (String.IsNullOrEmpty(_str))
                 return false;
-            var _s = _str;
-            for (int i = 0; i < _s.Length; i++)
+            for (int i = 0; i < _str.Length; i++)
             {
-                if (!(Char.IsDigit(_s[i])))
+                if (!(Char.IsDigit(_str[i])))
                     return false;
             }
             return true;

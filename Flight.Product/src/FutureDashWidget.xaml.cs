@@ -472,10 +472,10 @@ namespace Flight.Product
 
             // The config string holds comma-separated field IDs. Non-numeric or unknown IDs are
             // skipped.
-            string str = MouseOrderTradeManager.GetKeyDataString();
-            if (!string.IsNullOrEmpty(str))
+            string keyData = MouseOrderTradeManager.GetKeyDataString();
+            if (!string.IsNullOrEmpty(keyData))
             {
-                foreach (string s in str.Split(','))
+                foreach (string s in keyData.Split(','))
                 {
                     if (uint.TryParse(s, out uint v))
                     {

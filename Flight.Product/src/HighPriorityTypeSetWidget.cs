@@ -147,10 +147,10 @@ namespace Flight.Product
                 AllCheckArray[i] = new CheckBox() { Content = listDataSource[i].Name.TrimEnd('期', '权').ToString(), ToolTip = listDataSource[i].Name.ToString(), Tag = listDataSource[i].Type, Margin = new Thickness(30, 10, 0, 0) };
                 // The setting is read once per variety inside the loop; the value is the same on
                 // every pass.
-                string str = Jalsavan.Sdk.AppService.ConfigAccessor.GetTradeSettingProperty(s => s.FirstTypeList, _product);
+                string firstTypeList = Jalsavan.Sdk.AppService.ConfigAccessor.GetTradeSettingProperty(s => s.FirstTypeList, _product);
                 // Contains is a substring test on the joined "|" string, so a type whose code
                 // appears inside another stored code also loads unchecked.
-                if (str.Contains(listDataSource[i].Type.ToString()))
+                if (firstTypeList.Contains(listDataSource[i].Type.ToString()))
                 {
                     AllCheckArray[i].IsChecked = false;
                 }

@@ -227,11 +227,11 @@ namespace Flight.Product
         /// The application code is set only when the searched code differs from the main code. This
         /// stops the MainCodeChanged round trip from looping back into the search box.
         /// </summary>
-        private void SearchBox_CodeChanged(Code_F obj)
+        private void SearchBox_CodeChanged(Code_F code)
         {
-            if (obj != Flight.Sdk.UserManager.Current.MainCode)
+            if (code != Flight.Sdk.UserManager.Current.MainCode)
             {
-                var args = new Flight.Sdk.MainCodeArgs() { newCode = obj};
+                var args = new Flight.Sdk.MainCodeArgs() { newCode = code};
                 Flight.Sdk.UserManager.Current.SetApplicationCode(args);
             }
         }

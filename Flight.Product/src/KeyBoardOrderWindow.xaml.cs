@@ -1043,11 +1043,11 @@ namespace Flight.Product
         /// The main code is set only when it differs, which avoids a loop with MainCodeChanged
         /// updating the search box text.
         /// </summary>
-        private void SearchBox_CodeChanged(Code_F obj)
+        private void SearchBox_CodeChanged(Code_F code)
         {
-            if (obj != UserManager.Current.MainCode)
+            if (code != UserManager.Current.MainCode)
             {
-                MainCodeArgs _newCode = new MainCodeArgs { newCode = obj };
+                MainCodeArgs _newCode = new MainCodeArgs { newCode = code };
                 UserManager.Current.SetApplicationCode(_newCode);
             }
         }

@@ -194,17 +194,17 @@ namespace Flight.Product
             txtLoginMessage.Text = "正在初始化合约...";
         }
 
-        private void Login_Inited(ResultInfo<BrokerAccount> obj)
+        private void Login_Inited(ResultInfo<BrokerAccount> result)
         {
-            if (obj.Data != null && obj.Data != _account)
+            if (result.Data != null && result.Data != _account)
             {
                 return;
             }
             Dispatcher.InvokeAsync(() =>
             {
-                if (obj.ErrorNo < 0)
+                if (result.ErrorNo < 0)
                 {
-                    txtLoginMessage.Text = "初始化合约失败：" + obj.ErrorMsg;
+                    txtLoginMessage.Text = "初始化合约失败：" + result.ErrorMsg;
                     btnLogin.IsEnabled = true;
                     return;
                 }

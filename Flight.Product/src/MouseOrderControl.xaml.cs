@@ -356,7 +356,7 @@ namespace Flight.Product
             });
         }
 
-        private void _accountControl_SelectorChanged(MultiAccountsControl obj)
+        private void _accountControl_SelectorChanged(MultiAccountsControl accountControl)
         {
             // This runs first because every call below reads _brokerAccounts.
             RefreshBrokerAccountsFromControl();

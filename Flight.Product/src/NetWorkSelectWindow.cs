@@ -63,10 +63,10 @@ namespace Flight.Product
         {
             this.DialogResult = false;
         }
-        private void ApiListWidget_Close(ApiInfo obj)
+        private void ApiListWidget_Close(ApiInfo apiInfo)
         {
            this.DialogResult = true;
-           Complete?.Invoke(obj);
+           Complete?.Invoke(apiInfo);
         }
 
         #endregion

@@ -446,8 +446,8 @@ public class PriceOtherInputControl : StackPanel
     /// </summary>
     private void StopLossChanged(StopLossButtonType stopLossButtonType)
     {
-        var x = GetLastValue(RidioType, stopLossButtonType);
-        if (x == null)
+        var lastValue = GetLastValue(RidioType, stopLossButtonType);
+        if (lastValue == null)
         {
             StopLossAndProfit(1);
         }
@@ -455,24 +455,24 @@ public class PriceOtherInputControl : StackPanel
         {
             if (RidioType == RidioType.Spread)
             {
-                if (_tbSpread.Text == x.ToString())
-                    Spread_ValueChanged((double)x);
+                if (_tbSpread.Text == lastValue.ToString())
+                    Spread_ValueChanged((double)lastValue);
                 else
-                    _tbSpread.Text = x.ToString();
+                    _tbSpread.Text = lastValue.ToString();
             }
             else if (RidioType == RidioType.Proportion)
             {
-                if (_tbProportion.Text == x.ToString())
-                    Proportion_ValueChanged((double)x);
+                if (_tbProportion.Text == lastValue.ToString())
+                    Proportion_ValueChanged((double)lastValue);
                 else
-                    _tbProportion.Text = x.ToString();
+                    _tbProportion.Text = lastValue.ToString();
             }
             else
             {
-                if (_tbAmount.Text == x.ToString())
-                    Amount_ValueChanged((double)x);
+                if (_tbAmount.Text == lastValue.ToString())
+                    Amount_ValueChanged((double)lastValue);
                 else
-                    _tbAmount.Text = x.ToString();
+                    _tbAmount.Text = lastValue.ToString();
             }
         }
 

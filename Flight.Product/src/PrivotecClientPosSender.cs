@@ -118,11 +118,11 @@ namespace Flight.Product
                 }
 
                 var code = new Code_F(position.Symbol);
-                var v = code.GetVarietyCode();
+                var varietyCode = code.GetVarietyCode();
                 Flight.Base.VarietyInfo vInfo;
                 // When the variety is unknown, vInfo stays null and is still passed to the
                 // settlement price check.
-                VarietyManager.VarietyInfos.TryGetValue(v, out vInfo);
+                VarietyManager.VarietyInfos.TryGetValue(varietyCode, out vInfo);
 
                 // 合约代码|持仓量|多空标识|建仓均价|逐笔浮盈|模拟实盘标识|是否结算价|市场|保证金
                 string single = string.Format("{0}|{1}|{2}|{3}|{4}|{5}|{6}|{7}|{8}",

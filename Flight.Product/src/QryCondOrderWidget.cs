@@ -73,9 +73,9 @@ namespace Flight.Product
             AppService.GetService<IConditionInteractHelperService>().ConditionOrderChanged(condiOrderInfos);
         }
 
-        private void Instance_ProductClassChanged(ProductClass obj)
+        private void Instance_ProductClassChanged(ProductClass productClass)
         {
-            _qryControl.UpdateProductClass(obj);
+            _qryControl.UpdateProductClass(productClass);
         }
 
         private async void QryCondOrderWidget_Loaded(object sender, RoutedEventArgs e)
@@ -96,7 +96,7 @@ namespace Flight.Product
         /// Changes for other accounts are ignored; the comparison is by reference, so a different
         /// BrokerAccount instance for the same account is also ignored.
         /// </summary>
-        private void CondiOrderOp_CondiOrderChanged(BrokerAccount account, CondiOrderInfo obj)
+        private void CondiOrderOp_CondiOrderChanged(BrokerAccount account, CondiOrderInfo condiOrder)
         {
             if (account != _account)
             {

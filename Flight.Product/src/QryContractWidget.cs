@@ -210,9 +210,9 @@ namespace Flight.Product
 
 		#endregion
 		#region 业务
-		private async void Instance_ProductClassChanged(ProductClass obj)
+		private async void Instance_ProductClassChanged(ProductClass productClass)
 		{
-			ChangeColumn(obj);
+			ChangeColumn(productClass);
 			//强制刷新
 			dataGrid.ItemsSource = null;
 			dataGrid.ItemsSource = dataTable.DefaultView;
@@ -493,15 +493,15 @@ namespace Flight.Product
 					var row = dataTable.Rows[index];
 					// A money ratio of zero means the margin is charged per lot, so the per-volume
 					// value is shown instead; otherwise the ratio is shown as a whole percentage.
-					var l = (item.LongMarginRatioByMoney == 0)
+					var longMarginRatio = (item.LongMarginRatioByMoney == 0)
 						? item.LongMarginRatioByVolume.ToString()
 						: item.LongMarginRatioByMoney.FormatPercent("f0");
 
-					var s = (item.ShortMarginRatioByMoney == 0)
+					var shortMarginRatio = (item.ShortMarginRatioByMoney == 0)
 						? item.ShortMarginRatioByVolume.ToString()
 						: item.ShortMarginRatioByMoney.FormatPercent("f0");
-					row["多头保证金率(费)"] = new RowValue(l, fontb);
-					row["空头保证金率(费)"] = new RowValue(s, fontb);
+					row["多头保证金率(费)"] = new RowValue(longMarginRatio, fontb);
+					row["空头保证金率(费)"] = new RowValue(shortMarginRatio, fontb);
 				}
 			}
 		}

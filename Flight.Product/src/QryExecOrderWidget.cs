@@ -235,7 +235,7 @@ namespace Flight.Product
             }
         }
 
-        private void TradeAdapter_OnExecOrderChanged(BrokerAccount account, ExecOrderInfo obj)
+        private void TradeAdapter_OnExecOrderChanged(BrokerAccount account, ExecOrderInfo execOrder)
         {
             // Changes for accounts other than the main broker account are ignored.
             if (account != AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount())

@@ -200,14 +200,14 @@ namespace Flight.Product
         public async System.Threading.Tasks.Task SuperFollowHandle(OrderInfo order)
         {
             // The over-limit price is resolved before the order is re-placed as a limit order at
-            // price p. If no price can be obtained, nothing is sent.
-            ResultInfo rt = TradeHelper.TryGetOverPrice(new Code_F(order.Symbol), order.OrderSide, out double p);
+            // overPrice. If no price can be obtained, nothing is sent.
+            ResultInfo rt = TradeHelper.TryGetOverPrice(new Code_F(order.Symbol), order.OrderSide, out double overPrice);
             if (rt.IsError)
             {
                 MessageTipWindowShow.GlobalTipShow(rt.ErrorMsg, TipIconKeys.Fail, null, 3);
                 return;
             }
-            await this.OrderFollowHandle(order, OrderType.LMT, "超价跟", p).ConfigureAwait(false);
+            await this.OrderFollowHandle(order, OrderType.LMT, "超价跟", overPrice).ConfigureAwait(false);
         }
 
         public async System.Threading.Tasks.Task KeepFollowHandle(OrderInfo order)

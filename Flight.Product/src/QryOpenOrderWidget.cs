@@ -310,7 +310,7 @@ namespace Flight.Product
             UpdateOrders();
         }
 
-        private void Instance_ProductClassChanged(ProductClass obj)
+        private void Instance_ProductClassChanged(ProductClass productClass)
         {
             // In merged mode the console's product class does not drive the view. TradeViewContext
             // events refresh it instead.
@@ -319,7 +319,7 @@ namespace Flight.Product
                 return;
             }
             //更新操作按钮是否可见
-            ResetOperationStatus(obj);
+            ResetOperationStatus(productClass);
             UpdateOrders();
         }
 
@@ -703,10 +703,10 @@ namespace Flight.Product
             return sb.ToString();
         }
 
-        private void OnOrderRelativeConditionsChanged(BrokerAccount obj)
+        private void OnOrderRelativeConditionsChanged(BrokerAccount account)
         {
             // Stop-condition changes for other accounts do not affect this table.
-            if (AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount() != obj)
+            if (AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount() != account)
             {
                 return;
             }

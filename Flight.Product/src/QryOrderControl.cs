@@ -445,11 +445,11 @@ namespace Flight.Product
             }
         }
 
-        public async void UpdateProductClass(ProductClass obj)
+        public async void UpdateProductClass(ProductClass productClass)
         {
             try
             {
-                _productClass = obj;
+                _productClass = productClass;
                 if (IsVisible)
                 {
                     // 持仓方式切换时首先立即刷新窗口
@@ -458,7 +458,7 @@ namespace Flight.Product
                 // 当合并模式开启的时候，表格显示包含全部持仓，持仓类型切换失效，只更改操盘类型
                 if (!TradeViewContext.Current.IsMergedMode)
                 {
-                    ResetOperationStatus(obj);
+                    ResetOperationStatus(productClass);
                 }
             }
             catch (Exception ex)

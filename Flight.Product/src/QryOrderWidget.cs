@@ -69,9 +69,9 @@ namespace Flight.Product
             this.SetSelectText?.Invoke(filterType,count);
         }
 
-        private void Instance_ProductClassChanged(ProductClass obj)
+        private void Instance_ProductClassChanged(ProductClass productClass)
         {
-            this._qryControl.UpdateProductClass(obj);
+            this._qryControl.UpdateProductClass(productClass);
         }
 
         private QryOrderControl _qryControl;

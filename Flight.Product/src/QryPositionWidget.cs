@@ -133,7 +133,7 @@ namespace Flight.Product
             }
         }
 
-        private void Instance_ProductClassChanged(ProductClass obj)
+        private void Instance_ProductClassChanged(ProductClass productClass)
         {
             // In merged mode only the filter is reapplied and the product class is left alone.
             if (TradeViewContext.Current.IsMergedMode)
@@ -143,7 +143,7 @@ namespace Flight.Product
             }
             else
             {
-                _qryControl.UpdateProductClass(obj);
+                _qryControl.UpdateProductClass(productClass);
                 _qryControl.SetPositionFilter(TradeViewContext.Current.ProductClassFilter);
             }
         }
@@ -175,7 +175,7 @@ namespace Flight.Product
             _posSender.SinglePositionChanged(symbol, positions, true);
         }
 
-        private void Instance_PositionUpdatedNotify(BrokerAccount account, List<PositionInfo> obj)
+        private void Instance_PositionUpdatedNotify(BrokerAccount account, List<PositionInfo> positions)
         {
             // Position refreshes are forwarded only for the account this panel currently shows.
             if (account != this._account)
@@ -240,9 +240,9 @@ namespace Flight.Product
             _qryControl.SetShowType(showType);
         }
 
-        public void UpdateProductClass(ProductClass obj)
+        public void UpdateProductClass(ProductClass productClass)
         {
-            _qryControl.UpdateProductClass(obj);
+            _qryControl.UpdateProductClass(productClass);
         }
 
         /// <summary>

@@ -87,9 +87,9 @@ namespace Flight.Product
 
         ProductClass _productClass = ProductClass.Futures;
 
-        public void UpdateProductClass(ProductClass obj)
+        public void UpdateProductClass(ProductClass productClass)
         {
-            _productClass = obj;
+            _productClass = productClass;
             if (this.IsVisible)
             {
                 this.Request("QryStopOrderControl ProductClassChanged");
@@ -200,7 +200,7 @@ namespace Flight.Product
             }
         }
 
-        private void StopOrderOp_StopOrderChanged(BrokerAccount account, StopOrderInfo obj)
+        private void StopOrderOp_StopOrderChanged(BrokerAccount account, StopOrderInfo stopOrder)
         {
             // Events for accounts that are not shown here are ignored. The cache and table are
             // then updated on the UI thread.
@@ -210,12 +210,12 @@ namespace Flight.Product
             }
             Dispatcher.InvokeAsync(() =>
             {
-                UpdateDataTable(obj);
+                UpdateDataTable(stopOrder);
                 UpdateStopOrderByUI(_stopOrders);
             });
         }
 
-        private void StopOrderOp_TriggerPriceChanged(BrokerAccount account, string arg1, double arg2)
+        private void StopOrderOp_TriggerPriceChanged(BrokerAccount account, string stopID, double triggerPrice)
         {
             if (!this.GetAccounts(ProductClass.Futures).Contains(account))
             {
@@ -223,7 +223,7 @@ namespace Flight.Product
             }
             Dispatcher.InvokeAsync(() =>
             {
-                UpdateTriggerPrice(arg1, arg2);
+                UpdateTriggerPrice(stopID, triggerPrice);
             });
             // 只要有损盈单改变了就更新
             QryStopOrderWidget.AllStopOrderChanged(AppService.GetService<IStopOrderOpService>().GetValidOrder(account));
@@ -265,15 +265,15 @@ namespace Flight.Product
         }
 
         /// <summary>侦听行情变化，更新预计权益增幅</summary>
-        private void QuoteManger_ReadyDataed(string arg1, QuoteInfo arg2)
+        private void QuoteManger_ReadyDataed(string symbol, QuoteInfo quoteInfo)
         {
             // 不是这个页面关心的数据或者当前不是运行中的损盈单
-            if (_stopOrders.Find(x => x.Symbol == arg1) == null || _currentStatus != ConditionStatus.Running)
+            if (_stopOrders.Find(x => x.Symbol == symbol) == null || _currentStatus != ConditionStatus.Running)
             {
                 return;
             }
 
-            UpdateRow(arg1, arg2.LastPrice);
+            UpdateRow(symbol, quoteInfo.LastPrice);
         }
 
         public void SetFilter(ConditionStatus conditionStatus)

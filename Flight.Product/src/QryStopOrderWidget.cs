@@ -89,12 +89,12 @@ namespace Flight.Product
             AllStopOrderChanged(AppService.GetService<IStopOrderOpService>().GetValidOrder(_account));
         }
 
-        private void Instance_ProductClassChanged(ProductClass obj)
+        private void Instance_ProductClassChanged(ProductClass productClass)
         {
-            _qryControl.UpdateProductClass(obj);
+            _qryControl.UpdateProductClass(productClass);
         }
 
-        private void StopOrderOp_StopOrderChanged(BrokerAccount account, StopOrderInfo obj)
+        private void StopOrderOp_StopOrderChanged(BrokerAccount account, StopOrderInfo stopOrder)
         {
             if (account != _account)
             {

@@ -836,21 +836,21 @@ namespace Flight.Product
             qscStopOrder.SetText(listModel);
         }
 
-        private void Instance_ProductClassChanged(ProductClass obj)
+        private void Instance_ProductClassChanged(ProductClass productClass)
         {
-            _currentProductClass = obj;
+            _currentProductClass = productClass;
             // 合并视图下产品类型切换不影响标签栏
             if (TradeViewContext.Current.IsMergedMode)
             {
                 return;
             }
-            var visibility = obj == ProductClass.Options
+            var visibility = productClass == ProductClass.Options
                 ? Visibility.Visible
                 : Visibility.Collapsed;
             _tabExecOrder.Visibility = visibility;
 
-            var visibilityProductClass = obj == ProductClass.Spot && AppService.GetService<IConditionSwitchService>().SupportCondiOrder(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount())
-                                    || (obj == ProductClass.Options && AppService.GetService<IConditionSwitchService>().SupportOption(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()))
+            var visibilityProductClass = productClass == ProductClass.Spot && AppService.GetService<IConditionSwitchService>().SupportCondiOrder(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount())
+                                    || (productClass == ProductClass.Options && AppService.GetService<IConditionSwitchService>().SupportOption(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()))
                 ? Visibility.Visible : Visibility.Collapsed;
             if (tabStopOrder != null)
             {
@@ -899,7 +899,7 @@ namespace Flight.Product
             {
                 tabAsset.Visibility = Visibility.Visible;
             }
-            var contractVisibility = obj == ProductClass.Combination ? Visibility.Collapsed : Visibility.Visible;
+            var contractVisibility = productClass == ProductClass.Combination ? Visibility.Collapsed : Visibility.Visible;
             tabContract.Visibility = contractVisibility;
 
             // 改变tab选择

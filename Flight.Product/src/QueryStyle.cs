@@ -323,12 +323,12 @@ namespace Flight.Product
             }
             // Existing rows are overwritten in place, and new ones appended only past the current
             // row count, so the grid keeps its row objects and selection when data refreshes.
-            int num = 0;
+            int rowIndex = 0;
             foreach (T item in list)
             {
-                if (dataTable.Rows != null && num < dataTable.Rows.Count)
+                if (dataTable.Rows != null && rowIndex < dataTable.Rows.Count)
                 {
-                    DataRow dataRow = dataTable.Rows[num];
+                    DataRow dataRow = dataTable.Rows[rowIndex];
                     dataRow.BeginEdit();
                     if (BuildRow != null)
                     {
@@ -338,26 +338,26 @@ namespace Flight.Product
                 }
                 else
                 {
-                    DataRow dataRow2 = dataTable.NewRow();
+                    DataRow newRow = dataTable.NewRow();
                     if (BuildRow != null)
                     {
-                        BuildRow(dataRow2, item);
+                        BuildRow(newRow, item);
                     }
 
-                    dataTable.Rows.Add(dataRow2);
+                    dataTable.Rows.Add(newRow);
                 }
-                num++;
+                rowIndex++;
             }
             // AcceptChanges runs before the trim, so the surplus-row removals below are the only
             // changes left pending.
             dataTable.AcceptChanges();
             // Rows beyond the new list length are removed from the end backwards, so indexes stay
             // valid; for example, 10 rows and a list of 7 remove indexes 9, 8 and 7.
-            if (dataTable.Rows != null && dataTable.Rows.Count > num && num > 0)
+            if (dataTable.Rows != null && dataTable.Rows.Count > rowIndex && rowIndex > 0)
             {
-                for (int num2 = dataTable.Rows.Count - 1; num2 >= num; num2--)
+                for (int i = dataTable.Rows.Count - 1; i >= rowIndex; i--)
                 {
-                    dataTable.Rows.RemoveAt(num2);
+                    dataTable.Rows.RemoveAt(i);
                 }
             }
         }
@@ -448,52 +448,52 @@ namespace Flight.Product
             // for example, 6 summary rows with ignoreLastRow give count 5, so index 5 is not
             // moved.
             int count = ignoreLastRow ? (array.Length - 1) : array.Length;
-            var list1 = new List<DataRow>();
+            var sortedRows = new List<DataRow>();
             // Sorting trades by 成交时间 with details keeps the summary rows in their current order,
             // so only the detail rows get reordered.
             if ("成交时间".Equals(colName) && isContainsDetail == true)
             {
-                list1 = array.ToList<DataRow>();
+                sortedRows = array.ToList<DataRow>();
             }
             else
             {
-                list1 = Sort(colName, columnType, sortDirection, array, count);
+                sortedRows = Sort(colName, columnType, sortDirection, array, count);
             }
-            var list2 = new List<DataRow>();
+            var sortedDetailRows = new List<DataRow>();
             if (isContainsDetail)
             {
                 detailArray = Array.FindAll(detailArray, (DataRow o) => o != null);
                 if (detailArray != null && detailArray.Length != 0)
                 {
-                    list2 = Sort(colName, columnType, sortDirection, detailArray, detailArray.Length);
+                    sortedDetailRows = Sort(colName, columnType, sortDirection, detailArray, detailArray.Length);
                 }
             }
 
 
             // Rows are rebuilt inside BeginLoadData/EndLoadData so the grid is not notified row by
             // row while the table is refilled.
-            if (list1 == null || list1.Count == 0)
+            if (sortedRows == null || sortedRows.Count == 0)
                 return;
             dataTable.BeginLoadData();
             dataTable.Rows.Clear();
-            // list1 is null if Sort received an empty array; the Rows.Count guard above means at
+            // sortedRows is null if Sort received an empty array; the Rows.Count guard above means at
             // least one summary row is normally present.
-            foreach (DataRow row in list1)
+            foreach (DataRow row in sortedRows)
             {
                 dataTable.Rows.Add(row);
                 // Detail rows are re-inserted directly after their summary row; without the 合约号
                 // and 多空 columns nothing is matched and the detail rows are dropped.
-                if (isContainsDetail && list2 != null && dataTable.Columns.Contains("合约号") && dataTable.Columns.Contains("多空"))
+                if (isContainsDetail && sortedDetailRows != null && dataTable.Columns.Contains("合约号") && dataTable.Columns.Contains("多空"))
                 {
-                    for (int i = 0; i < list2.Count; i++)
+                    for (int i = 0; i < sortedDetailRows.Count; i++)
                     {
                         // A detail row belongs under a summary row when 合约号 and 多空 match, and 投保 too where that column exists;
                         // a detail row that matches no summary row is not added back, and one that
                         // matches several is added under each.
-                        if (("0" == list2[i]["是否汇总"].ToString() && row["合约号"].ToString() == list2[i]["合约号"].ToString()
-                            && row["多空"].ToString() == list2[i]["多空"].ToString() && (!dataTable.Columns.Contains("投保") || row["投保"].ToString() == list2[i]["投保"].ToString())))
+                        if (("0" == sortedDetailRows[i]["是否汇总"].ToString() && row["合约号"].ToString() == sortedDetailRows[i]["合约号"].ToString()
+                            && row["多空"].ToString() == sortedDetailRows[i]["多空"].ToString() && (!dataTable.Columns.Contains("投保") || row["投保"].ToString() == sortedDetailRows[i]["投保"].ToString())))
                         {
-                            dataTable.Rows.Add(list2[i]);
+                            dataTable.Rows.Add(sortedDetailRows[i]);
                         }
                     }
                 }

@@ -1890,7 +1890,7 @@ namespace Flight.Product
         /// <summary>
         /// The arrows on an empty pullback box start from one price step.
         /// </summary>
-        private void TbTrackUnit_UpDownClick(FlightTextBoxWithUpDown tb, bool arg2)
+        private void TbTrackUnit_UpDownClick(FlightTextBoxWithUpDown tb, bool isUp)
         {
             if (string.IsNullOrEmpty(tb.Text))
             {
@@ -1969,14 +1969,14 @@ namespace Flight.Product
             }
             else if (stopType == StopOrderType.LimitPointStopProfitAndLoss)
             {
-                int uint32;
-                if (int.TryParse(_tbStopLossUnit.Text, out uint32) && uint32 <= 0)
+                int lossTicks;
+                if (int.TryParse(_tbStopLossUnit.Text, out lossTicks) && lossTicks <= 0)
                 {
                     _txtErrorMsg.Text = "止损跳点设置不合理";
                     _btnSubimt.IsEnabled = false;
                 }
-                int profitUint32;
-                if (int.TryParse(_tbStopProfitUnit.Text, out profitUint32) && profitUint32 <= 0)
+                int profitTicks;
+                if (int.TryParse(_tbStopProfitUnit.Text, out profitTicks) && profitTicks <= 0)
                 {
                     _txtErrorMsg.Text = "止盈跳点设置不合理";
                     _btnSubimt.IsEnabled = false;
@@ -3029,20 +3029,20 @@ namespace Flight.Product
         /// Dispatcher. The trigger price is filled only once, from the first quote, so later ticks
         /// do not overwrite what the user typed.
         /// </summary>
-        private void QuoteManger_ReadyDataed(string arg1, QuoteInfo arg2)
+        private void QuoteManger_ReadyDataed(string symbol, QuoteInfo quoteInfo)
         {
-            if (string.IsNullOrEmpty(CurrentSymbol) || arg1 != CurrentSymbol)
+            if (string.IsNullOrEmpty(CurrentSymbol) || symbol != CurrentSymbol)
                 return;
             Dispatcher.InvokeAsync(new System.Action(() =>
             {
                 if (!_triggerPriceInited)
                 {
-                    _tbTriggerPrice.Text = arg2.LastPrice.ToString();
+                    _tbTriggerPrice.Text = quoteInfo.LastPrice.ToString();
                     SetStopOrderUI();
                     _triggerPriceInited = true;
                     _tbAddPriceValue.Text = _tbTriggerPrice.Text;
                 }
-                UpdateQuoteUI(arg2);
+                UpdateQuoteUI(quoteInfo);
             }));
         }
 

@@ -224,13 +224,13 @@ namespace Flight.Product
             setStopOrderWidget.CloseAllPopup();
         }
 
-        private void AccountControl_SelectorChanged(MultiAccountsControl obj)
+        private void AccountControl_SelectorChanged(MultiAccountsControl accountControl)
         {
 
             // Only the widget's fields are updated here. The window's own SelectedAccount and
             // SelectedGroup keep the constructor values.
-            setStopOrderWidget.SelectedAccount = obj.SelectedAccount;
-            setStopOrderWidget.SelectedGroup = obj.SelectedGroup;
+            setStopOrderWidget.SelectedAccount = accountControl.SelectedAccount;
+            setStopOrderWidget.SelectedGroup = accountControl.SelectedGroup;
         }
 
         private void QuestionButton_Click(object sender, RoutedEventArgs e)

@@ -258,31 +258,31 @@ namespace Flight.Product
             }
         }
 
-        private void ItemSelected(UserControlMenuItem menuItem, string arg1, string arg2)
+        private void ItemSelected(UserControlMenuItem menuItem, string item, string subItem)
         {
             // Collapse or deselect the previous item only when switching to a different one.
             if (currentMenuItem != null && !Equals(currentMenuItem, menuItem))
                 currentMenuItem?.Reset();
 
-            // Only futures and options have sub-pages that need reloading; arg1 is the top-level
-            // caption and arg2 the sub-item caption, empty for items without sub-items.
-            if (arg1 == SettingType.eFuturesAndStockOptions.GetEnumDescription() ||
-                arg1 == SettingType.eOption.GetEnumDescription())
+            // Only futures and options have sub-pages that need reloading; item is the top-level
+            // caption and subItem the sub-item caption, empty for items without sub-items.
+            if (item == SettingType.eFuturesAndStockOptions.GetEnumDescription() ||
+                item == SettingType.eOption.GetEnumDescription())
             {
-                RefreshSubItemBody(arg1, arg2);
+                RefreshSubItemBody(item, subItem);
             }
 
             currentMenuItem = menuItem;
             // Viewing the stop-order page clears its red dot for later openings; the dot on the
             // open menu is left as is.
-            if (arg2 == SettingType.eStopOrderSetting.GetEnumDescription() &&
+            if (subItem == SettingType.eStopOrderSetting.GetEnumDescription() &&
                 AppService.GetService<IConditionSwitchService>().SupportAutoStop(_account))
             {
                 AppService.ConfigAccessor.SetProperty<TradeSettings, bool>(s => s.Common.FuturesStopOrderRedPointShow, false);
             }
             // Reports the page shown, using the sub-item caption when present, else the top
             // caption.
-            CbasCenter.SendCbas(22, keyInput: FKeyInput.eKeyPosition, content: new[] { string.IsNullOrEmpty(arg2) ? arg1 : arg2, "设置" });
+            CbasCenter.SendCbas(22, keyInput: FKeyInput.eKeyPosition, content: new[] { string.IsNullOrEmpty(subItem) ? item : subItem, "设置" });
         }
 
         private void OnFuturesMenuExpanded(UserControlMenuItem arg1, string arg2)

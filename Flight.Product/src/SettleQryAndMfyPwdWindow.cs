@@ -134,7 +134,7 @@ public class SettleQryAndMfyPwdWindow : TradeWindow
     }
     #region 事件处理函数
 
-    private void AssestCenter_OnAssetInfoChanged(BrokerAccount arg1, AssetInfo arg2)
+    private void AssestCenter_OnAssetInfoChanged(BrokerAccount account, AssetInfo assetInfo)
     {
         AssetInfo asset = Jalsavan.Sdk.AppService.GetService<Privotec.Interface.ITradeDataCenterService>().GetAssetInfo(Account);
         if (asset == null)

@@ -156,7 +156,7 @@ namespace Flight.Product
         private void InitControl()
         {
             // 规避期权登录多账户在证券下之前交易要重复输入密码问题
-            var z = StockOptionAccountManager.GetStockOptionBindAccount(AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount()?.AccountID);
+            var bindAccount = StockOptionAccountManager.GetStockOptionBindAccount(AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount()?.AccountID);
             #region stackpanels
             StackPanel mainpanel = new StackPanel() { Orientation = Orientation.Vertical };
 
@@ -171,9 +171,9 @@ namespace Flight.Product
                 VerticalAlignment=VerticalAlignment.Center
             }.SetForegroundKey(BrushKeys.C2));
             // Without a history record, the selector starts with an empty company and counter 0.
-            if (z != null)
+            if (bindAccount != null)
             {
-                _companySelect = new CompanySelectControl(z.CompanyID, z.CounterID) {Width = 208,Height=30 };
+                _companySelect = new CompanySelectControl(bindAccount.CompanyID, bindAccount.CounterID) {Width = 208,Height=30 };
             }
             else
             {
@@ -199,7 +199,7 @@ namespace Flight.Product
             _waterMarkPassword.tb_main.SetBackgroundKey(BrushKeys.Transparent);
             // Password comes from history and is non-empty only if it was saved with auto-login
             // on.
-            _waterMarkPassword.Password = z?.Password;
+            _waterMarkPassword.Password = bindAccount?.Password;
             _waterMarkPassword.MouseEnter += _waterMarkPassword_MouseEnter;
             _waterMarkPassword.MouseLeave += _waterMarkPassword_MouseLeave;
             StackPanel panelAccout = new StackPanel() { Orientation = Orientation.Horizontal };
@@ -212,7 +212,7 @@ namespace Flight.Product
                 VerticalAlignment = VerticalAlignment.Center
             }.SetForegroundKey(BrushKeys.C2));
             panelAccout.Children.Add(_waterMarkTextBoxAccout);
-            _waterMarkTextBoxAccout.Text = z?.StockAccount;
+            _waterMarkTextBoxAccout.Text = bindAccount?.StockAccount;
 
 
             StackPanel panelPassword = new StackPanel() { Orientation = Orientation.Horizontal };

@@ -425,16 +425,16 @@ namespace Flight.Product
         /// <summary>
         /// 设置交易网络
         /// </summary>
-        /// <param name="obj"></param>
-        private void NetWorkSelectWindow_Complete(ApiInfo obj)
+        /// <param name="apiInfo"></param>
+        private void NetWorkSelectWindow_Complete(ApiInfo apiInfo)
         {
             // Closing the network window without a choice keeps the previous server.
-            if (obj == null)
+            if (apiInfo == null)
             {
                 return;
             }
 
-            this.CurrentApiInfo = obj;
+            this.CurrentApiInfo = apiInfo;
         }
 
 

@@ -177,9 +177,9 @@ public partial class StockOptionQryContractWidget : Flight.Product.Controls.Widg
         #endregion
         foreach (var item in dataGrid.Columns) {
             var header = item.Header as DataGridColumnHeader;
-            var str = header.Content.ToString();
+            var headerText = header.Content.ToString();
             // The code column is widened to 100 for the option class and reset to 65 otherwise.
-            if (str == "交易代码") {
+            if (headerText == "交易代码") {
                 if (productClass == ProductClass.Options) {
                     header.Width = 100;
                     item.Width = 100;
@@ -191,10 +191,10 @@ public partial class StockOptionQryContractWidget : Flight.Product.Controls.Widg
             }
 
             // A header listed in both lists ends up visible, because the second check runs last.
-            if (optionColumn.Contains(str)) {
+            if (optionColumn.Contains(headerText)) {
                 item.Visibility = Visibility.Collapsed;
             }
-            if (futureColumn.Contains(str)) {
+            if (futureColumn.Contains(headerText)) {
                 item.Visibility = Visibility.Visible;
             }
         }

@@ -251,7 +251,7 @@ namespace Flight.Product
             #endregion
         }
 
-        private void TradeAdapter_OnExecOrderChanged(BrokerAccount account, ExecOrderInfo obj)
+        private void TradeAdapter_OnExecOrderChanged(BrokerAccount account, ExecOrderInfo execOrder)
         {
             var manager = AppService.GetService<IStockOptionTradeCallerManagerService>();
             if (account != manager.GetMainBrokerAccount())

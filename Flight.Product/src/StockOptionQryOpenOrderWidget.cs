@@ -745,9 +745,9 @@ namespace Flight.Product
         /// <summary>
         /// 接受到止盈止损开通关闭消息
         /// </summary>
-        private void OnOrderRelativeConditionsChanged(BrokerAccount obj)
+        private void OnOrderRelativeConditionsChanged(BrokerAccount account)
         {
-            if (GetCurrentBrokerAccount() != obj)
+            if (GetCurrentBrokerAccount() != account)
             {
                 return;
             }
@@ -875,30 +875,28 @@ namespace Flight.Product
                 MessageTipWindowShow.GlobalTipShow("价格超出范围：" + order.Symbol, Privotec.UI.TipIconKeys.Fail);
                 return;
             }
-            string str4 = (order.Offset == Flight.Base.Offset.Open) ? "开仓" : "平仓";
-            List<string> list2;
+            string offsetText = (order.Offset == Flight.Base.Offset.Open) ? "开仓" : "平仓";
+            List<string> cbasSubmitInfo;
             // Option orders show open/close and a lot unit in the confirmation. Underlying-stock
             // orders show a share unit and no open/close.
             if (!new Code_F(order.Symbol).IsStockOptionSubject())
             {
-                list2 = new List<string>();
-                list2.Add(order.Symbol);
-                list2.Add(price.ToString());
-                list2.Add((order.OrderSide == Flight.Base.OrderSide.Buy) ? "买入" : "卖出");
-                list2.Add(str4);
-                list2.Add(order.Quantity.ToString() + "手");
+                cbasSubmitInfo = new List<string>();
+                cbasSubmitInfo.Add(order.Symbol);
+                cbasSubmitInfo.Add(price.ToString());
+                cbasSubmitInfo.Add((order.OrderSide == Flight.Base.OrderSide.Buy) ? "买入" : "卖出");
+                cbasSubmitInfo.Add(offsetText);
+                cbasSubmitInfo.Add(order.Quantity.ToString() + "手");
             }
             else
             {
-                list2 = new List<string>();
-                list2.Add(order.Symbol);
-                list2.Add(price.ToString());
-                list2.Add((order.OrderSide == Flight.Base.OrderSide.Buy) ? "买入" : "卖出");
-                list2.Add(order.Quantity.ToString() + "份");
+                cbasSubmitInfo = new List<string>();
+                cbasSubmitInfo.Add(order.Symbol);
+                cbasSubmitInfo.Add(price.ToString());
+                cbasSubmitInfo.Add((order.OrderSide == Flight.Base.OrderSide.Buy) ? "买入" : "卖出");
+                cbasSubmitInfo.Add(order.Quantity.ToString() + "份");
             }
-            var cbasSubmitInfo = list2;
-            bool flag = DialogWindowShow.QuestionAction(order.ProductClass, "改价后的委托", cbasSubmitInfo, null, TradeType.改价);
-            if (!flag)
+            if (!DialogWindowShow.QuestionAction(order.ProductClass, "改价后的委托", cbasSubmitInfo, null, TradeType.改价))
             {
                 return;
             }

@@ -808,8 +808,7 @@ namespace Flight.Product
 
         private void UpdateSelectText(FilterType status)
         {
-            int num = dataTable.Rows.Count;
-            SetSelectText?.Invoke(status, num);
+            SetSelectText?.Invoke(status, dataTable.Rows.Count);
         }
 
         /// <summary>

@@ -107,7 +107,7 @@ namespace Flight.Product
             });
         }
 
-        private void Instance_PositionUpdatedNotify(BrokerAccount account, List<PositionInfo> obj)
+        private void Instance_PositionUpdatedNotify(BrokerAccount account, List<PositionInfo> positions)
         {
             if (account != AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount())
             {

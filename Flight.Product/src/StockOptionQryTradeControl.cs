@@ -101,10 +101,10 @@ namespace Flight.Product
 
         private List<Flight.Base.TransactionInfo> _tradeInfos = null;
         private Flight.Base.ProductClass _productClass;
-        public void UpdateProductClass(Flight.Base.ProductClass obj)
+        public void UpdateProductClass(Flight.Base.ProductClass productClass)
         {
-            _productClass = obj;
-            ChangeColumn(obj);
+            _productClass = productClass;
+            ChangeColumn(productClass);
             if (IsVisible)
             {
                 var dataService = AppService.GetService<ITradeDataCenterService>();

@@ -277,16 +277,16 @@ namespace Flight.Product
         /// <summary>
         /// 产品类型改变事件
         /// </summary>
-        /// <param name="obj"></param>
-        private void Instance_ProductClassChanged(ProductClass obj)
+        /// <param name="productClass"></param>
+        private void Instance_ProductClassChanged(ProductClass productClass)
         {
-            this._currentProductClass = obj;
+            this._currentProductClass = productClass;
             // Index 1 is the exercise tab only because of the order tabs are added in the
             // constructor; inserting a tab before it makes this hide the wrong one.
             TabItemAnimation exec = this.mainContainer.Items[1] as TabItemAnimation;
             // The exercise tab is shown only for the 沪 product class and collapsed for every other
             // class.
-            exec.Visibility = obj == ProductClass.StockOption ? Visibility.Visible : Visibility.Collapsed;
+            exec.Visibility = productClass == ProductClass.StockOption ? Visibility.Visible : Visibility.Collapsed;
 
 
             // For 期权套利 the funds and contracts tabs are Hidden rather than Collapsed, so they keep

@@ -127,10 +127,10 @@ namespace Flight.Product
         }
 
         /// <summary>
-        /// arg1 is the top-level menu text and arg2 the sub-item text, which is empty for menus
+        /// item is the top-level menu text and subItem the sub-item text, which is empty for menus
         /// without sub-items.
         /// </summary>
-        private void ItemSelected(UserControlMenuItem menuItem, string arg1, string arg2)
+        private void ItemSelected(UserControlMenuItem menuItem, string item, string subItem)
         {
             // Collapses the previous item only when a different one is chosen; re-selecting the
             // current item leaves it as is.
@@ -140,15 +140,15 @@ namespace Flight.Product
             }
 
             // Only the stock-option group has sub-pages that need reloading on selection.
-            if (arg1 == SettingType.股票期权交易.GetEnumDescription())
+            if (item == SettingType.股票期权交易.GetEnumDescription())
             {
-                RefreshSubItemBody(arg1, arg2);
+                RefreshSubItemBody(item, subItem);
             }
 
             currentMenuItem = menuItem;
 
             // Reports the sub-item name when there is one, otherwise the top-level name.
-            CbasCenter.SendCbas(22, FKeyInput.切换页面, FMouseInput.无, string.IsNullOrEmpty(arg2) ? arg1 : arg2, "设置");
+            CbasCenter.SendCbas(22, FKeyInput.切换页面, FMouseInput.无, string.IsNullOrEmpty(subItem) ? item : subItem, "设置");
         }
 
         /// <summary>

@@ -281,10 +281,10 @@ namespace Flight.Product
                 case HotkeyEnum.EscExtension:
                     // A preview-down and then a click are raised on the close button so that its
                     // own handlers run exactly as for a real mouse click.
-                    MouseButtonEventArgs ee = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left) { RoutedEvent = PreviewMouseDownEvent };
-                    MouseButtonEventArgs ee1 = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left) { RoutedEvent = Button.ClickEvent };
-                    _gp.CloseButton?.RaiseEvent(ee);
-                    _gp.CloseButton?.RaiseEvent(ee1);
+                    MouseButtonEventArgs previewDownArgs = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left) { RoutedEvent = PreviewMouseDownEvent };
+                    MouseButtonEventArgs clickArgs = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left) { RoutedEvent = Button.ClickEvent };
+                    _gp.CloseButton?.RaiseEvent(previewDownArgs);
+                    _gp.CloseButton?.RaiseEvent(clickArgs);
                     CbasControl.SendActionAnywhere(85, "Product.FutureTrade", new CbasKeyInput() { Key_value = 32 }, CbasMouseInput.LeftButtonDown, CbasBurying.None, null, "关闭交易界面", "标题栏");
 
                     break;

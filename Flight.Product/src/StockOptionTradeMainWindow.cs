@@ -94,8 +94,8 @@ namespace Flight.Product
                 this.Left = screen.X;
                 // Example: with bottom 1040 and height 600, the top is 340. If the result would be
                 // above the area top, it is clamped to screen.Y.
-                var t = bottom - size.Height - 100;
-                this.Top = t < screen.Y ? screen.Y : t;
+                var top = bottom - size.Height - 100;
+                this.Top = top < screen.Y ? screen.Y : top;
             }
         }
         #endregion

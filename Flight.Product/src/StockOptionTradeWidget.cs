@@ -146,13 +146,13 @@ internal class StockOptionTradeWidget : Widget, IDisposable
 
 
     #region 交易查询,委托通道
-    private void TradeAdapter_OnOrderChanged(BrokerAccount account, OrderInfo obj)
+    private void TradeAdapter_OnOrderChanged(BrokerAccount account, OrderInfo order)
     {
         if (account != AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount())
         {
             return;
         }
-        OrderChangeHandle(account, obj);
+        OrderChangeHandle(account, order);
     }
     private void TradeAdapter_CoverLockInfoChanged(BrokerAccount account, CoverLockInfo coverLockInfo)
     {
@@ -184,13 +184,13 @@ internal class StockOptionTradeWidget : Widget, IDisposable
     }
 
 
-    private void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo obj)
+    private void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo trade)
     {
         if (account != AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount())
         {
             return;
         }
-        TradeChangeHandle(account, obj);
+        TradeChangeHandle(account, trade);
     }
 
     void OrderChangeHandle(BrokerAccount account, OrderInfo data)

@@ -96,9 +96,9 @@ public class StockOptionTraderOperationBoardWidget : Widget, IDisposable
         }
     }
 
-    private void StockOptionTradeCallerManager_StockOptionMainTraderChanged(BrokerAccount obj)
+    private void StockOptionTradeCallerManager_StockOptionMainTraderChanged(BrokerAccount account)
     {
-        if (obj != AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount())
+        if (account != AppService.GetService<IStockOptionTradeCallerManagerService>().GetMainBrokerAccount())
         {
             return;
         }

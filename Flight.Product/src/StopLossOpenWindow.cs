@@ -994,9 +994,9 @@ namespace Flight.Product
         /// Quote pushes arrive off the UI thread, so UI work is marshalled. Pushes for other
         /// contracts are ignored.
         /// </summary>
-        private void QuoteManger_ReadyDataed(string arg1, QuoteInfo arg2)
+        private void QuoteManger_ReadyDataed(string symbol, QuoteInfo quoteInfo)
         {
-            if (CurrentCode == null || CurrentCode.IsBad || arg1 != CurrentCode.InstrumentId) return;
+            if (CurrentCode == null || CurrentCode.IsBad || symbol != CurrentCode.InstrumentId) return;
 
             Dispatcher.InvokeAsync(() =>
             {
@@ -1011,8 +1011,8 @@ namespace Flight.Product
                 }
 
                 // 刷新行情页面
-                this.UpdateQuoteUI(arg2);
-                this.UpdatePosDetail(arg2);
+                this.UpdateQuoteUI(quoteInfo);
+                this.UpdatePosDetail(quoteInfo);
                 this.UpdateActualOpenPrice();
                 this.UpdateLimit();
 
@@ -1055,20 +1055,20 @@ namespace Flight.Product
         /// Ignores bad codes. Pushes the new contract into every price-aware control, then either
         /// uses the cached quote or subscribes to one. The main code needs no subscription here.
         /// </summary>
-        private void SearchBox_CodeChanged(Code_F obj)
+        private void SearchBox_CodeChanged(Code_F code)
         {
-            if (obj == null || obj.IsBad)
+            if (code == null || code.IsBad)
                 return;
 
-            CurrentCode = obj;
+            CurrentCode = code;
             if (_stopPriceOtherInputControl != null)
                 _stopPriceOtherInputControl.CurrentCode = CurrentCode;
             if (_stopPointOtherInputControl != null)
                 _stopPointOtherInputControl.CurrentCode = CurrentCode;
             _txtOrderPrice.CurrentCode = CurrentCode;
-            _txtStopLossTriggerPrice.VarietyCode = obj.GetVarietyCode();
-            _txtStopProfitTriggerPrice.VarietyCode = obj.GetVarietyCode();
-            _txtTrackUnit.VarietyCode = obj.GetVarietyCode();
+            _txtStopLossTriggerPrice.VarietyCode = code.GetVarietyCode();
+            _txtStopProfitTriggerPrice.VarietyCode = code.GetVarietyCode();
+            _txtTrackUnit.VarietyCode = code.GetVarietyCode();
             if (QuoteManager.Instance.GetQuoteInfo(CurrentCode.InstrumentId, out var quote))
             {
                 this.UpdateOrderPriceTextBox();
@@ -1082,10 +1082,10 @@ namespace Flight.Product
                 // 切换合约时主动订阅报价
                 QuoteManager.Instance.QuoteRequestUnSub(_quoteSubRequestID);
                 // Reference comparison: only the very MainCode instance skips subscribing.
-                if (obj != UserManager.Current.MainCode)
+                if (code != UserManager.Current.MainCode)
                 {
                     _quoteSubRequestID = QuoteManager.Instance.InstanceID;
-                    QuoteManager.Instance.QuoteRequestSub(_quoteSubRequestID, new List<Code_F> { obj }, QuoteManger_ReadyDataed);
+                    QuoteManager.Instance.QuoteRequestSub(_quoteSubRequestID, new List<Code_F> { code }, QuoteManger_ReadyDataed);
                 }
             }
 
@@ -1124,7 +1124,7 @@ namespace Flight.Product
         private void OnPriceInputsUpDownClick(FlightTextBoxWithUpDown txt, bool isUp)
         {
             // When the box is empty, the spin starts from the current open price instead of 0.
-            if (double.TryParse(txt.Text, out var a))
+            if (double.TryParse(txt.Text, out _))
                 return;
             var openPrice = GetRealOpenOrderPrice();
             if (double.IsNaN(openPrice))

@@ -41,7 +41,7 @@ namespace Flight.Product
         /// <summary>
         /// Switching the main broker account reloads the whole list for the new account.
         /// </summary>
-        private void TradeCallerManager_MainTraderChanged(BrokerAccount obj)
+        private void TradeCallerManager_MainTraderChanged(BrokerAccount account)
         {
             this.InitData();
         }

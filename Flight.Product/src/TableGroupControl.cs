@@ -106,7 +106,7 @@ namespace Flight.Product
             }
         }
 
-        private void TradeAccountManager_AccountChanged(TradeAccount arg1, MutliTradeAccountOperate arg2)
+        private void TradeAccountManager_AccountChanged(TradeAccount tradeAccount, MutliTradeAccountOperate operate)
         {
             // Account events may arrive off the UI thread; the combo items are only touched on the
             // dispatcher.
@@ -114,22 +114,22 @@ namespace Flight.Product
             {
                 // Only edits to accounts of the group being shown matter; other groups and
                 // add/remove operations are ignored.
-                if (arg1.GroupID != _currentGroupID || arg2 != MutliTradeAccountOperate.Edit)
+                if (tradeAccount.GroupID != _currentGroupID || operate != MutliTradeAccountOperate.Edit)
                 {
                     return;
                 }
                 for (int i= 0; i < cboAccountGroup.Items.Count; i++)
                 {
                     var account = cboAccountGroup.Items[i] as AccountsGroupItem;
-                    if (account != null && account.BrokerAccount == arg1.BrokerAccount)
+                    if (account != null && account.BrokerAccount == tradeAccount.BrokerAccount)
                     {
                         int selectIndex = cboAccountGroup.SelectedIndex;
                         //更新账户列表
                         var item = new AccountsGroupItem()
                         {
-                            Name = AppService.GetService<ITradeAccountService>().GetAccountName(arg1.BrokerAccount),
+                            Name = AppService.GetService<ITradeAccountService>().GetAccountName(tradeAccount.BrokerAccount),
                             GroupType = MultiDataGroupType.Specified,
-                            BrokerAccount = arg1.BrokerAccount
+                            BrokerAccount = tradeAccount.BrokerAccount
                         };
                         // Replacing the item at i can clear the selection, so the selected index
                         // is read first and put back afterwards.

@@ -175,25 +175,25 @@ namespace Flight.Product
         /// <summary>
         /// 当委托发生改变
         /// </summary>
-        /// <param name="obj"></param>
-        private void TradeAdapter_OnOrderChanged(BrokerAccount account, OrderInfo obj)
+        /// <param name="order"></param>
+        private void TradeAdapter_OnOrderChanged(BrokerAccount account, OrderInfo order)
         {
             // Order notices appear only for the main account; events from other logged-in accounts
             // are dropped.
             if (account != AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount())
                 return;
-            OrderChangeHandle(account, obj);
+            OrderChangeHandle(account, order);
         }
 
         /// <summary>
         /// 成交发生改变
         /// </summary>
-        /// <param name="obj"></param>
-        private void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo obj)
+        /// <param name="trade"></param>
+        private void TradeAdapter_OnTradeChanged(BrokerAccount account, TransactionInfo trade)
         {
             if (account != AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount())
                 return;
-            TradeChangeHandle(account, obj);
+            TradeChangeHandle(account, trade);
         }
 
         private void OrderChangeHandle(BrokerAccount account, OrderInfo data)
@@ -258,19 +258,19 @@ namespace Flight.Product
         /// Only the Error status raises a notice; other stop-order status changes are ignored.
         /// These two handlers do not filter by main account.
         /// </summary>
-        private void StopOrderOp_StopOrderChanged(BrokerAccount account, StopOrderInfo obj)
+        private void StopOrderOp_StopOrderChanged(BrokerAccount account, StopOrderInfo stopOrder)
         {
-            if (obj.StopOrderStatus == ConditionStatus.Error)
+            if (stopOrder.StopOrderStatus == ConditionStatus.Error)
             {
-                MessageTip.SetError("止损止盈设置错误", $"{obj.Symbol} {obj.ErrorMsg}", account);
+                MessageTip.SetError("止损止盈设置错误", $"{stopOrder.Symbol} {stopOrder.ErrorMsg}", account);
             }
         }
 
-        private void CondiOrderOp_CondiOrderChanged(BrokerAccount account, CondiOrderInfo obj)
+        private void CondiOrderOp_CondiOrderChanged(BrokerAccount account, CondiOrderInfo condiOrder)
         {
-            if (obj.CondiOrderStatus == ConditionStatus.Error)
+            if (condiOrder.CondiOrderStatus == ConditionStatus.Error)
             {
-                MessageTip.SetError("云条件单设置错误", $"{obj.Symbol} {obj.ErrorMsg}", account);
+                MessageTip.SetError("云条件单设置错误", $"{condiOrder.Symbol} {condiOrder.ErrorMsg}", account);
             }
         }
 

@@ -381,15 +381,15 @@ namespace Flight.Product
             border.Child = tbLimit;
             return border;
         }
-        private void SearchBox_CodeChanged(Code_F obj)
+        private void SearchBox_CodeChanged(Code_F code)
         {
-            if (obj != UserManager.Current.MainCode)
+            if (code != UserManager.Current.MainCode)
             {
                 MainCodeArgs e = new MainCodeArgs();
-                e.newCode = obj;
+                e.newCode = code;
                 UserManager.Current.SetApplicationCode(e);
             }
-            UpdateConditionEntryVisibility(obj.ProductClass);
+            UpdateConditionEntryVisibility(code.ProductClass);
         }
 
         private void UpdateHotKeytoText(HotkeyEnum hotkeyEnum)
@@ -467,9 +467,9 @@ namespace Flight.Product
         /// hides the limit labels and contract text, and allows negative prices because spread
         /// prices can be below zero.
         /// </summary>
-        private void OnProductClassChangedUpdateInputs(ProductClass obj)
+        private void OnProductClassChangedUpdateInputs(ProductClass productClass)
         {
-            if (obj == ProductClass.Options)
+            if (productClass == ProductClass.Options)
             {
                 this.stackVariety.Width = inputControlWidth + 20;
                 this.stackVolume.Width = inputControlWidth - 20;
@@ -477,7 +477,7 @@ namespace Flight.Product
                 stackVolume.Margin = new Thickness(16, 0, 0, 0);
                 stackPrice.Margin = new Thickness(16, 0, 0, 0);
             }
-            else if (obj == ProductClass.DiyArbitrage)
+            else if (productClass == ProductClass.DiyArbitrage)
             {
                 this.stackVariety.Width = inputControlWidth + 60;
                 this.stackVolume.Width = inputControlWidth - 20;
@@ -494,15 +494,15 @@ namespace Flight.Product
                 stackPrice.Margin = new Thickness(16, 0, 0, 0);
             }
 
-            var diyVisible = obj == ProductClass.DiyArbitrage ? Visibility.Collapsed : Visibility.Visible;
+            var diyVisible = productClass == ProductClass.DiyArbitrage ? Visibility.Collapsed : Visibility.Visible;
             this.txtLongLimit.Visibility = diyVisible;
             this.txtShortLimit.Visibility = diyVisible;
             this.txtCloseLimit.Visibility = diyVisible;
             this.stackContract.Visibility = diyVisible;
 
-            inputPrice.SupportNegative = obj == ProductClass.DiyArbitrage;
-            searchBox.CatchSpaceHotKey = obj != ProductClass.DiyArbitrage;
-            UpdateConditionEntryVisibility(obj);
+            inputPrice.SupportNegative = productClass == ProductClass.DiyArbitrage;
+            searchBox.CatchSpaceHotKey = productClass != ProductClass.DiyArbitrage;
+            UpdateConditionEntryVisibility(productClass);
         }
 
         /// <summary>
@@ -744,9 +744,9 @@ namespace Flight.Product
                 {
                     var seleted = ssc.SelectedContract;
                     inputVolume.Text = seleted.DefaultLots;
-                    MainCodeArgs e1 = new MainCodeArgs();
-                    e1.newCode = new Code_F(seleted.Symbol);
-                    UserManager.Current.SetApplicationCode(e1);
+                    MainCodeArgs mainCodeArgs = new MainCodeArgs();
+                    mainCodeArgs.newCode = new Code_F(seleted.Symbol);
+                    UserManager.Current.SetApplicationCode(mainCodeArgs);
                 }
                 CbasCenter.SendCbas(9, FKeyInput.Program, FMouseInput.None, "选择品种", "三键下单");
             }
@@ -961,8 +961,8 @@ namespace Flight.Product
             double volume = 1;
             if (!string.IsNullOrEmpty(this.inputVolume.Text))
             {
-                if (double.TryParse(this.inputVolume.Text, out double r))
-                    volume = r;
+                if (double.TryParse(this.inputVolume.Text, out double parsedVolume))
+                    volume = parsedVolume;
             }
 
             // 3. 查询当前市场代码
@@ -1268,13 +1268,13 @@ namespace Flight.Product
             #endregion
         }
 
-        private void Trader_Notify(BrokerAccount account, TradeMsg obj)
+        private void Trader_Notify(BrokerAccount account, TradeMsg tradeMsg)
         {
             if (account != AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount())
             {
                 return;
             }
-            if (obj.MsgType != TradeMsgType.TradeStatusQuery)
+            if (tradeMsg.MsgType != TradeMsgType.TradeStatusQuery)
             {
                 return;
             }
@@ -1283,7 +1283,7 @@ namespace Flight.Product
             {
                 return;
             }
-            var tradeStatus = obj.Data as ContractStatusClass;
+            var tradeStatus = tradeMsg.Data as ContractStatusClass;
             if (tradeStatus == null)
             {
                 return;
@@ -1394,7 +1394,7 @@ namespace Flight.Product
             RefreshVolume();
         }
 
-        private void OnAssetInfoChanged(BrokerAccount account, AssetInfo arg2)
+        private void OnAssetInfoChanged(BrokerAccount account, AssetInfo assetInfo)
         {
             if (account != AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount())
             {

@@ -105,8 +105,8 @@ namespace Flight.Product
             // GetFirstPositionCode can return null when the matching default code and
             // DefaultFutureCode are both unset.
             Code_F newCode = GetFirstPositionCode(args.ProductClass);
-            MainCodeArgs args2 = new MainCodeArgs { newCode = newCode };
-            UserManager.Current.SetApplicationCode(args2);
+            MainCodeArgs mainCodeArgs = new MainCodeArgs { newCode = newCode };
+            UserManager.Current.SetApplicationCode(mainCodeArgs);
 
         }
 
@@ -207,8 +207,8 @@ namespace Flight.Product
         /// <summary>
         /// 主交易账户变化
         /// </summary>
-        /// <param name="obj"></param>
-        void TradeCallerManager_MainTraderChanged(BrokerAccount obj)
+        /// <param name="account"></param>
+        void TradeCallerManager_MainTraderChanged(BrokerAccount account)
         {
             RefreshRadioButtonBar();
         }

@@ -119,8 +119,8 @@ namespace Flight.Product
                         var visibility = Visibility.Collapsed;
                         foreach(DiyArbitragePositionVM child in existVM.Children)
                         {
-                            var v = this._arbitragePosVMs.IndexOf(child);
-                            index = v > index ? v : index;
+                            var childIndex = this._arbitragePosVMs.IndexOf(child);
+                            index = childIndex > index ? childIndex : index;
                             visibility = child.RowVisibility;
                         }
                         var detailVM = this.ConvertToPosVMDetail(pos);

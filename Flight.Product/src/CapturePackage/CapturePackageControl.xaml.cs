@@ -815,13 +815,13 @@ namespace Flight.Product.CapturePackage
 
         #region 交易推送请求
 
-        private void OnNotify(BrokerAccount account, TradeMsg obj)
+        private void OnNotify(BrokerAccount account, TradeMsg tradeMsg)
         {
-            AddPushPackage(BusinessType.Notify, obj);
+            AddPushPackage(BusinessType.Notify, tradeMsg);
         }
-        private void OnExecOrderChanged(BrokerAccount account, ExecOrderInfo obj)
+        private void OnExecOrderChanged(BrokerAccount account, ExecOrderInfo execOrder)
         {
-            AddPushPackage(BusinessType.ExecOrderChanged, obj);
+            AddPushPackage(BusinessType.ExecOrderChanged, execOrder);
         }
         private void OnConnected(BrokerAccount account, string obj)
         {
@@ -835,44 +835,44 @@ namespace Flight.Product.CapturePackage
         {
             AddPushPackage(BusinessType.BankBrokerChanged);
         }
-        private void OnTradeError(BrokerAccount account, TradeErrorType arg1, string arg2)
+        private void OnTradeError(BrokerAccount account, TradeErrorType errorType, string errorDesc)
         {
             // Error pushes carry two values, so they are wrapped in an anonymous object to
             // serialize as one JSON result.
-            AddPushPackage(BusinessType.OnError, new { ErrorType = arg1, ErrorDesc = arg2 });
+            AddPushPackage(BusinessType.OnError, new { ErrorType = errorType, ErrorDesc = errorDesc });
         }
-        private void OnTradeTradeChanged(BrokerAccount account, TransactionInfo obj)
+        private void OnTradeTradeChanged(BrokerAccount account, TransactionInfo trade)
         {
-            AddPushPackage(BusinessType.TradeChanged, obj);
+            AddPushPackage(BusinessType.TradeChanged, trade);
         }
-        private void OnTradeOrderChanged(BrokerAccount account, OrderInfo obj)
+        private void OnTradeOrderChanged(BrokerAccount account, OrderInfo order)
         {
-            AddPushPackage(BusinessType.OrderChanged, obj);
-        }
-
-        private void OnStopOrderChanged(BrokerAccount account, StopOrderInfo obj)
-        {
-            AddPushPackage(BusinessType.StopOrderChanged, obj, PackageType.CondiPush);
+            AddPushPackage(BusinessType.OrderChanged, order);
         }
 
-        private void RepositionOrderOp_RepositionOrderInfoChanged(BrokerAccount account, RepositionOrderInfo obj)
+        private void OnStopOrderChanged(BrokerAccount account, StopOrderInfo stopOrder)
         {
-            AddPushPackage(BusinessType.RepositionOrderChanged, obj, PackageType.CondiPush);
+            AddPushPackage(BusinessType.StopOrderChanged, stopOrder, PackageType.CondiPush);
         }
 
-        private void OnTriggerPriceChanged(BrokerAccount account, string arg1, double arg2)
+        private void RepositionOrderOp_RepositionOrderInfoChanged(BrokerAccount account, RepositionOrderInfo repositionOrder)
         {
-            AddPushPackage(BusinessType.TriggerPriceChanged, new { code = arg1, price = arg2 }, PackageType.CondiPush);
+            AddPushPackage(BusinessType.RepositionOrderChanged, repositionOrder, PackageType.CondiPush);
         }
 
-        private void OnCondiOrderChanged(BrokerAccount account, CondiOrderInfo obj)
+        private void OnTriggerPriceChanged(BrokerAccount account, string orderNo, double triggerPrice)
         {
-            AddPushPackage(BusinessType.CondiOrderChanged, obj, PackageType.CondiPush);
+            AddPushPackage(BusinessType.TriggerPriceChanged, new { code = orderNo, price = triggerPrice }, PackageType.CondiPush);
         }
 
-        private void OnOrderRelativeConditionCreated(BrokerAccount arg1, CondiRelativeOrderInfo arg2)
+        private void OnCondiOrderChanged(BrokerAccount account, CondiOrderInfo condiOrder)
         {
-            AddPushPackage(BusinessType.OnOrderRelativeConditionCreated, arg2, PackageType.CondiPush);
+            AddPushPackage(BusinessType.CondiOrderChanged, condiOrder, PackageType.CondiPush);
+        }
+
+        private void OnOrderRelativeConditionCreated(BrokerAccount account, CondiRelativeOrderInfo relativeOrderInfo)
+        {
+            AddPushPackage(BusinessType.OnOrderRelativeConditionCreated, relativeOrderInfo, PackageType.CondiPush);
         }
 
         private void OnCondiRequestInited(BrokerAccount account, bool obj)

@@ -355,21 +355,21 @@ namespace Flight.Product.Controls
         /// marks the last result. The result is applied on the UI thread, since it touches the
         /// bound rows and the buttons.
         /// </summary>
-        private void _apiTest_ConnectResult(int arg1, int arg2, bool arg3)
+        private void _apiTest_ConnectResult(int apiId, int delay, bool isLast)
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 foreach (DataRow dr in dataTable.Rows)
                 {
-                    if (dr["ApiID"].ToString() == arg1.ToString())
+                    if (dr["ApiID"].ToString() == apiId.ToString())
                     {
                         // Keep this format in step with the parsing in ApiListWidget_TestCompleted: 45
                         // shows "45ms" and -1 shows ">999ms".
-                        dr["Ping"] = arg2 < 0 ? ">999ms" : arg2.ToString() + "ms";
-                        dr["Note"] = GetSpeedNote(arg2);
+                        dr["Ping"] = delay < 0 ? ">999ms" : delay.ToString() + "ms";
+                        dr["Note"] = GetSpeedNote(delay);
                     }
                 }
-                if (arg3)
+                if (isLast)
                 {
                     // 测速完成
                     WaitEnd();

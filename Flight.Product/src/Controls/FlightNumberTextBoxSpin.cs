@@ -388,12 +388,11 @@ namespace Flight.Product.Controls
             if (string.IsNullOrEmpty(_str))
                 return false;
 
-            var s = _str;
-            for (int i = 0; i < s.Length; i++)
+            for (int i = 0; i < _str.Length; i++)
             {
                 // Char.IsDigit also accepts non-Latin decimal digits, which int.TryParse may then
                 // reject.
-                if (!Char.IsDigit(s[i]))
+                if (!Char.IsDigit(_str[i]))
                 {
                     return false;
                 }

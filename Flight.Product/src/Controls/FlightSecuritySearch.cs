@@ -210,14 +210,14 @@ namespace Flight.Product.Controls
             }
         }
 
-        private void SearchResult_CodeSelected(Jalsavan.Sdk.Code_F obj)
+        private void SearchResult_CodeSelected(Jalsavan.Sdk.Code_F code)
         {
-            if (obj.IsTAS())
+            if (code.IsTAS())
             {
                 Flight.Sdk.CbasCenter.SendCbas(137, Flight.Sdk.FKeyInput.Mouse, Flight.Sdk.FMouseInput.LeftDown, "选择TAS合约", "合约搜索框");
             }
-            TradeViewContext.Current.UpdateActiveProductClass(obj.ProductClass, ProductClassChangeSource.ContractSearch);
-            SetText(obj);
+            TradeViewContext.Current.UpdateActiveProductClass(code.ProductClass, ProductClassChangeSource.ContractSearch);
+            SetText(code);
         }
 
         private void Current_MainCodeChanged(MainCodeChangedArg mainCodeArgs)

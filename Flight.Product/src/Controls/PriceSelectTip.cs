@@ -127,22 +127,22 @@ namespace Flight.Product.Controls
 
         }
 
-        private void Instance_ProductClassChanged(ProductClass obj)
+        private void Instance_ProductClassChanged(ProductClass productClass)
         {
             if (lblMidPrice == null) return;
             // Only the Mid button depends on the product class. The other buttons are not
             // affected.
-            lblMidPrice.Visibility = obj == ProductClass.Futures || obj == ProductClass.Index ? Visibility.Visible : Visibility.Collapsed;
+            lblMidPrice.Visibility = productClass == ProductClass.Futures || productClass == ProductClass.Index ? Visibility.Visible : Visibility.Collapsed;
 
         }
 
         /// <summary>
         /// 根据产品类型更新价格类型
         /// </summary>
-        /// <param name="obj"></param>
-        public void UpdateOrderTypeByProductClass(ProductClass obj)
+        /// <param name="productClass"></param>
+        public void UpdateOrderTypeByProductClass(ProductClass productClass)
         {
-            Instance_ProductClassChanged(obj);
+            Instance_ProductClassChanged(productClass);
         }
 
         /// <summary>

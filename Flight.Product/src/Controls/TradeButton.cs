@@ -181,11 +181,11 @@ namespace Flight.Product.Controls
         /// <summary>
         /// 点击平今平昨按钮事件
         /// </summary>
-        /// <param name="obj"></param>
-        private void CloseBtnSelectTip_CloseClick(PosSide obj)
+        /// <param name="posSide"></param>
+        private void CloseBtnSelectTip_CloseClick(PosSide posSide)
         {
             //如果触发，则通知订阅者进行相应处理
-            OperateClick?.Invoke(obj);
+            OperateClick?.Invoke(posSide);
         }
 
         private void Popup_Opened(object sender, EventArgs e)

@@ -30,9 +30,9 @@ namespace Flight.Product.Controls
             AppService.ConsoleEvent.PrintLogMessage += Instance_PrintLogMessage;
         }
 
-        private static void Instance_PrintLogMessage(BrokerAccount account, string arg1)
+        private static void Instance_PrintLogMessage(BrokerAccount account, string message)
         {
-            AddLogToList(arg1);
+            AddLogToList(message);
         }
 
         public static void AddLogToList(string msg)
@@ -99,9 +99,9 @@ namespace Flight.Product.Controls
             return txtLogger;
         }
 
-        private void Instance_PrintLogMessage(BrokerAccount account, string arg1)
+        private void Instance_PrintLogMessage(BrokerAccount account, string message)
         {
-            PrintLog(account, arg1);
+            PrintLog(account, message);
         }
 
         public void PrintLog(BrokerAccount account, string msg)

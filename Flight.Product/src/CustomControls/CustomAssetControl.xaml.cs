@@ -395,9 +395,9 @@ namespace Flight.Product.CustomControls
         #endregion
 
         #region Event
-        private void UpdateAssetInfo(MultiAccountsControl obj)
+        private void UpdateAssetInfo(MultiAccountsControl accountControl)
         {
-            var accounts = obj.GetSelectedAccounts();
+            var accounts = accountControl.GetSelectedAccounts();
             foreach (var asset in AppService.TradeDataCenter.GetAssetInfos(accounts))
             {
                 if (asset.BrokerAccount != null)
@@ -448,9 +448,9 @@ namespace Flight.Product.CustomControls
             }
             AnalysisAssetInfo(assetInfo);
         }
-        private void ControlAccount_SelectorChanged(MultiAccountsControl obj)
+        private void ControlAccount_SelectorChanged(MultiAccountsControl accountControl)
         {
-            UpdateAssetInfo(obj);
+            UpdateAssetInfo(accountControl);
             // Fresh data is requested from the server only while the panel is visible; hidden
             // panels just redraw from the cache.
             if (IsVisible)

@@ -207,15 +207,15 @@ namespace Flight.Product.CustomControls
             _qryCondOrderControl?.SetVariety(obj);
         }
 
-        private void GroupControl_AccountsGroupChanged(MultiDataGroupType arg1, BrokerAccount arg2)
+        private void GroupControl_AccountsGroupChanged(MultiDataGroupType groupType, BrokerAccount account)
         {
-            _qryCondOrderControl?.SetGroupType(arg1, arg2);
+            _qryCondOrderControl?.SetGroupType(groupType, account);
         }
 
-        private void AccountControl_SelectorChanged(MultiAccountsControl obj)
+        private void AccountControl_SelectorChanged(MultiAccountsControl accountControl)
         {
-            _groupControl.UpdateItems(obj.SelectedGroup, null);
-            _qryCondOrderControl?.ChangeAccount(obj.SelectedGroup, obj.SelectedAccount);
+            _groupControl.UpdateItems(accountControl.SelectedGroup, null);
+            _qryCondOrderControl?.ChangeAccount(accountControl.SelectedGroup, accountControl.SelectedAccount);
         }
 
         private void OnProductClassChanged(object sender, SelectionChangedEventArgs e)

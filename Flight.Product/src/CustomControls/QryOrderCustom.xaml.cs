@@ -164,19 +164,19 @@ namespace Flight.Product.CustomControls
             _qryControl?.SetVariety(obj);
         }
 
-        private void GroupControl_AccountsGroupChanged(MultiDataGroupType arg1, BrokerAccount arg2)
+        private void GroupControl_AccountsGroupChanged(MultiDataGroupType groupType, BrokerAccount account)
         {
-            _qryControl?.SetGroupType(arg1, arg2);
+            _qryControl?.SetGroupType(groupType, account);
         }
         
         /// <summary>
         /// The group list must follow the new account group before the table changes account. The
         /// product list is rebuilt last because arbitrage support depends on the account.
         /// </summary>
-        private void AccountControl_SelectorChanged(MultiAccountsControl obj)
+        private void AccountControl_SelectorChanged(MultiAccountsControl accountControl)
         {
-            _groupControl.UpdateItems(obj.SelectedGroup, null);
-            _qryControl?.ChangeAccount(obj.SelectedGroup, obj.SelectedAccount);
+            _groupControl.UpdateItems(accountControl.SelectedGroup, null);
+            _qryControl?.ChangeAccount(accountControl.SelectedGroup, accountControl.SelectedAccount);
             UpdateProductCombItems();
         }
 
@@ -263,7 +263,7 @@ namespace Flight.Product.CustomControls
                     ProductLinkageParam.ProductClass = productClass;
                     LinkageManager.GetInstance().NotifyProductClassLinkage(ProductLinkageParam);
                 }
-                // fix #2979 修改品种链接颜色未跟随组件位置改变
+                // 修改品种链接颜色未跟随组件位置改变
                 SetContainerProductClass(productClass);
             }
         }
@@ -342,7 +342,7 @@ namespace Flight.Product.CustomControls
                 DiyMenuItem tradeSet = new DiyMenuItem("交易设置", false, CustomHelper.DoTradeSetting(this._accountControl.SelectedAccount), null);
                 _menuItems.Add(tradeSet);
             }
-            _menuItems.Add(CustomHelper.CreateMultiAccountMenuItem()); // fix #3340 【智能Diy 查询窗口】：补充"自动/手动加载"及"刷新查询"菜单。
+            _menuItems.Add(CustomHelper.CreateMultiAccountMenuItem()); // 【智能Diy 查询窗口】：补充"自动/手动加载"及"刷新查询"菜单。
         }
 
         /// <summary>

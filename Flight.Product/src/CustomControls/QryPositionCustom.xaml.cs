@@ -132,10 +132,10 @@ namespace Flight.Product.CustomControls
         /// The group list is updated before the table changes account. Products are rebuilt last
         /// because arbitrage support depends on the new account.
         /// </summary>
-        private void AccountControl_SelectorChanged(MultiAccountsControl obj)
+        private void AccountControl_SelectorChanged(MultiAccountsControl accountControl)
         {
-            _groupControl.UpdateItems(obj.SelectedGroup, null);
-            _qryControl?.ChangeAccount(obj.SelectedGroup, obj.SelectedAccount);
+            _groupControl.UpdateItems(accountControl.SelectedGroup, null);
+            _qryControl?.ChangeAccount(accountControl.SelectedGroup, accountControl.SelectedAccount);
             UpdateProductCombItems();
         }
 
@@ -178,9 +178,9 @@ namespace Flight.Product.CustomControls
             }
         }
 
-        private void GroupControl_AccountsGroupChanged(MultiDataGroupType arg1, BrokerAccount arg2)
+        private void GroupControl_AccountsGroupChanged(MultiDataGroupType groupType, BrokerAccount account)
         {
-            _qryControl?.SetGroupType(arg1, arg2);
+            _qryControl?.SetGroupType(groupType, account);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Flight.Product.CustomControls
                     ProductLinkageParam.ProductClass = productClass;
                     LinkageManager.GetInstance().NotifyProductClassLinkage(ProductLinkageParam);
                 }
-                // fix #2979 修改品种链接颜色未跟随组件位置改变
+                // 修改品种链接颜色未跟随组件位置改变
                 SetContainerProductClass(productClass);
                 // Runs last, so the table and linked widgets already use the new class before a
                 // first position is chosen.
@@ -318,9 +318,9 @@ namespace Flight.Product.CustomControls
             UpdateControlProductClass(_productComb);
         }
 
-        private void PositionSelectionChanged(PositionInfo obj)
+        private void PositionSelectionChanged(PositionInfo position)
         {
-            Code_F code = new Code_F(obj.Symbol);
+            Code_F code = new Code_F(position.Symbol);
             UpdateParentSecurity(code);
         }
 
@@ -378,7 +378,7 @@ namespace Flight.Product.CustomControls
                 DiyMenuItem tradeSet = new DiyMenuItem("交易设置", false, CustomHelper.DoTradeSetting(this._accountControl.SelectedAccount), null);
                 _menuItems.Add(tradeSet);
             }
-            _menuItems.Add(CustomHelper.CreateMultiAccountMenuItem()); // fix #3340 【智能Diy 查询窗口】：补充"自动/手动加载"及"刷新查询"菜单。
+            _menuItems.Add(CustomHelper.CreateMultiAccountMenuItem()); // 【智能Diy 查询窗口】：补充"自动/手动加载"及"刷新查询"菜单。
         }
         private void HiddenBottomBtn()
         {

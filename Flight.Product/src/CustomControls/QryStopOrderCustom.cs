@@ -196,19 +196,19 @@ namespace Flight.Product.CustomControls
         /// <summary>
         /// 账户组变化事件
         /// </summary>
-        /// <param name="arg1"></param>
-        /// <param name="arg2"></param>
-        private void GroupControl_AccountsGroupChanged(MultiDataGroupType arg1, BrokerAccount arg2)
+        /// <param name="groupType"></param>
+        /// <param name="account"></param>
+        private void GroupControl_AccountsGroupChanged(MultiDataGroupType groupType, BrokerAccount account)
         {
-            _qryStopOrderControl?.SetGroupType(arg1, arg2);
+            _qryStopOrderControl?.SetGroupType(groupType, account);
         }
 
-        private void AccountControl_SelectorChanged(MultiAccountsControl obj)
+        private void AccountControl_SelectorChanged(MultiAccountsControl accountControl)
         {
             // The group control is refreshed before the table, so the table sees the new group's
             // items.
-            _groupControl.UpdateItems(obj.SelectedGroup);
-            _qryStopOrderControl?.ChangeAccount(obj.SelectedGroup, obj.SelectedAccount);
+            _groupControl.UpdateItems(accountControl.SelectedGroup);
+            _qryStopOrderControl?.ChangeAccount(accountControl.SelectedGroup, accountControl.SelectedAccount);
         }
 
         private void QryStopOrderCustom_Loaded(object sender, RoutedEventArgs e)

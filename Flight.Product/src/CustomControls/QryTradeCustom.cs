@@ -114,10 +114,10 @@ namespace Flight.Product.CustomControls
             _qryControl?.SetVariety(obj);
         }
 
-        private void AccountControl_SelectorChanged(MultiAccountsControl obj)
+        private void AccountControl_SelectorChanged(MultiAccountsControl accountControl)
         {
-            _groupControl.UpdateItems(obj.SelectedGroup);
-            _qryControl?.ChangeAccount(obj.SelectedGroup, obj.SelectedAccount);
+            _groupControl.UpdateItems(accountControl.SelectedGroup);
+            _qryControl?.ChangeAccount(accountControl.SelectedGroup, accountControl.SelectedAccount);
             // Supported products depend on the account's counter type, so the list is rebuilt
             // whenever the account changes.
             UpdateProductCombItems();
@@ -158,9 +158,9 @@ namespace Flight.Product.CustomControls
             }
         }
 
-        private void GroupControl_AccountsGroupChanged(MultiDataGroupType arg1, BrokerAccount arg2)
+        private void GroupControl_AccountsGroupChanged(MultiDataGroupType groupType, BrokerAccount account)
         {
-            _qryControl?.SetGroupType(arg1, arg2);
+            _qryControl?.SetGroupType(groupType, account);
         }
 
         private void QryTradeCustom_Loaded(object sender, System.Windows.RoutedEventArgs e)

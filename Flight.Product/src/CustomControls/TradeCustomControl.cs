@@ -192,21 +192,21 @@ namespace Flight.Product.CustomControls
             return null;
         }
 
-        private void AccountControl_SelectorChanged(MultiAccountsControl obj)
+        private void AccountControl_SelectorChanged(MultiAccountsControl accountControl)
         {
             if (IsMultiAccountLink)
             {
                 // "No group" is sent as an empty string, never null, both to linkage and to the
                 // container.
-                AccountLinkageParam.TradeGroupID = obj.SelectedGroup == null ? string.Empty : obj.SelectedGroup.GroupID;
-                AccountLinkageParam.BrokerAccount = obj.SelectedAccount;
+                AccountLinkageParam.TradeGroupID = accountControl.SelectedGroup == null ? string.Empty : accountControl.SelectedGroup.GroupID;
+                AccountLinkageParam.BrokerAccount = accountControl.SelectedAccount;
                 LinkageManager.GetInstance().NotifyAccountLinkage(AccountLinkageParam);
             }
             DiyWidgetContainer container = GetParentContainer();
             if (container != null)
             {
-                container.SelectedTradeGroup = obj.SelectedGroup == null ? string.Empty : obj.SelectedGroup.GroupID;
-                container.SelectedTradeAccount = obj.SelectedAccount;
+                container.SelectedTradeGroup = accountControl.SelectedGroup == null ? string.Empty : accountControl.SelectedGroup.GroupID;
+                container.SelectedTradeAccount = accountControl.SelectedAccount;
             }
         }
 
@@ -547,8 +547,7 @@ namespace Flight.Product.CustomControls
             Visibility visibility = hasLogin ? Visibility.Collapsed : Visibility.Visible;
             // If the mask already has the target visibility, nothing is dispatched and the last
             // selection is not re-applied.
-            bool flag = visibility == borderUnLogined.Visibility;
-            if (flag)
+            if (visibility == borderUnLogined.Visibility)
             {
                 return;
             }
@@ -638,8 +637,7 @@ namespace Flight.Product.CustomControls
             DiyWidgetContainer container = GetParentContainer();
             // The linked security is built from the market and product code mapped from the order
             // code. If the mapping fails, the container and linkage are left unchanged.
-            bool flag = QuerySupport.GetJALSAVANMarketCode(code, out string marketCode, out string productCode);
-            if (flag && container != null)
+            if (QuerySupport.GetJALSAVANMarketCode(code, out string marketCode, out string productCode) && container != null)
             {
                 var security = new Security(marketCode, productCode);
 

@@ -53,11 +53,11 @@ namespace Flight.Product.CustomControls
             Child = SetLockAndUnloginMantle(mainGrid);
         }
 
-        private void AccountControl_SelectorChanged(MultiAccountsControl obj)
+        private void AccountControl_SelectorChanged(MultiAccountsControl accountControl)
         {
             // Null while logged out; account changes made then are picked up from the selector
             // when the control is created.
-            _qryControl?.ChangeAccount(obj.GetSelectedAccounts());
+            _qryControl?.ChangeAccount(accountControl.GetSelectedAccounts());
         }        
         private void AddQryControl()
         {

@@ -403,13 +403,13 @@ namespace Flight.Product.MultiTrade
         /// <summary>
         /// Rows are matched by AccountID only, so every row with that ID gets the new asset data.
         /// </summary>
-        private void AssestCenter_OnAssetInfoChanged(BrokerAccount arg1, AssetInfo arg2)
+        private void AssestCenter_OnAssetInfoChanged(BrokerAccount account, AssetInfo assetInfo)
         {
             foreach (var item in this._tradeGroupView)
             {
-                if (item.AccountID.Equals(arg1.AccountID))
+                if (item.AccountID.Equals(account.AccountID))
                 {
-                    UpdateAssetInfo(item, arg2);
+                    UpdateAssetInfo(item, assetInfo);
                 }
             }
         }
@@ -417,9 +417,9 @@ namespace Flight.Product.MultiTrade
         /// <summary>
         /// A connect or disconnect sets the row status to 2 or 0 and reloads the asset data.
         /// </summary>
-        private void Trader_TradeCallerChanged(BrokerAccount arg1, bool arg2)
+        private void Trader_TradeCallerChanged(BrokerAccount account, bool connected)
         {
-            Login_LoginSucceed(arg1, arg2);
+            Login_LoginSucceed(account, connected);
         }
 
         /// <summary>

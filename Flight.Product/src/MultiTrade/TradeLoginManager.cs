@@ -168,13 +168,13 @@ namespace Flight.Product.MultiTrade
         /// Removes the account from the waiting list. LoginSuccess is raised outside the lock,
         /// after any completion event.
         /// </summary>
-        private void Login_LoginSucceed(BrokerAccount obj)
+        private void Login_LoginSucceed(BrokerAccount account)
         {
             lock (_objLock)
             {
-                if (_waitingAccounts.Contains(obj))
+                if (_waitingAccounts.Contains(account))
                 {
-                    _waitingAccounts.Remove(obj);
+                    _waitingAccounts.Remove(account);
                 }
 
                 if (_waitingAccounts.Count == 0 && !IsComplete)
@@ -183,27 +183,27 @@ namespace Flight.Product.MultiTrade
                     LoginComplete?.Invoke(_failedLoginAccounts);
                 }
             }
-            LoginSuccess?.Invoke(obj);
+            LoginSuccess?.Invoke(account);
         }
 
         /// <summary>
         /// Only an error for an account that is still waiting counts as a failure. A waiting
         /// account leaves the list whether or not it failed.
         /// </summary>
-        private void Login_Inited(ResultInfo<BrokerAccount> obj)
+        private void Login_Inited(ResultInfo<BrokerAccount> result)
         {
             lock (_objLock)
             {
-                if (obj.IsError && _waitingAccounts.Contains(obj.Data))
+                if (result.IsError && _waitingAccounts.Contains(result.Data))
                 {
-                    _failedLoginAccounts[obj.Data] = obj.ErrorMsg;
+                    _failedLoginAccounts[result.Data] = result.ErrorMsg;
 
-                    AccountLoginFailed?.Invoke(obj.Data, obj.ErrorMsg);
+                    AccountLoginFailed?.Invoke(result.Data, result.ErrorMsg);
                 }
 
-                if (_waitingAccounts.Contains(obj.Data))
+                if (_waitingAccounts.Contains(result.Data))
                 {
-                    _waitingAccounts.Remove(obj.Data);
+                    _waitingAccounts.Remove(result.Data);
                 }
 
                 if (_waitingAccounts.Count == 0 && !IsComplete)

@@ -159,8 +159,7 @@ namespace Flight.Product.MultiTrade
             _loginTradeHelper.AccountLoginFailed += LoginTradeHelper_AccountLoginFailed;
             _loginTradeHelper.LoginComplete += LoginTradeHelper_LoginComplete;
             // On false the overlay is hidden here. Otherwise LoginComplete hides it.
-            var flag = await _loginTradeHelper.LoginAccounts(needLoginBrokerAccounts, true, true);
-            if (!flag)
+            if (!await _loginTradeHelper.LoginAccounts(needLoginBrokerAccounts, true, true))
             {
                 _borderLogining.Visibility = Visibility.Hidden;
             }

@@ -739,8 +739,8 @@ namespace Flight.Product.TradeToolBar
             // The volume box is pointed at the current contract before the default volume is
             // fetched, so the default applies to that contract.
             _inputVolume.CurrentCode = UserManager.Current.MainCode;
-            var v = await TradeHelper.GetDefaultVolume(UserManager.Current.MainCode,AppService.GetService<Privotec.Interface.ITradeCallerManagerService>().GetMainBrokerAccount());
-            _inputVolume.Text = v.ToString();
+            var defaultVolume = await TradeHelper.GetDefaultVolume(UserManager.Current.MainCode,AppService.GetService<Privotec.Interface.ITradeCallerManagerService>().GetMainBrokerAccount());
+            _inputVolume.Text = defaultVolume.ToString();
         }
         /// <summary>
         /// 更新快捷交易 主联动合约

@@ -906,7 +906,7 @@ namespace Flight.Product.CustomControls.Strategy
             });
         }
 
-        private void Strategy_OnStrategyClosed(StopStrategyMode obj)
+        private void Strategy_OnStrategyClosed(StopStrategyMode stopMode)
         {
             // Handlers are detached before the UI work is queued so a late profit or stop callback
             // from this strategy instance cannot touch the page after it has closed.
@@ -915,15 +915,15 @@ namespace Flight.Product.CustomControls.Strategy
             {
                 RefreshUI(StrategyState.Stop);
 
-                if (obj == StopStrategyMode.StopLoss || obj == StopStrategyMode.PriceStop || obj == StopStrategyMode.StopProfit)
+                if (stopMode == StopStrategyMode.StopLoss || stopMode == StopStrategyMode.PriceStop || stopMode == StopStrategyMode.StopProfit)
                 {
-                    var msg = string.Format($"{_strategy.Symbol}" + obj.GetDescription() + "，网格策略已结束");
-                    new StrategyStopedWindow(msg, obj.GetDescription(), _strategy.RunningInfo, null, false).ShowDialog();
+                    var msg = string.Format($"{_strategy.Symbol}" + stopMode.GetDescription() + "，网格策略已结束");
+                    new StrategyStopedWindow(msg, stopMode.GetDescription(), _strategy.RunningInfo, null, false).ShowDialog();
                 }
 
-                if (obj == StopStrategyMode.ManualStop)
+                if (stopMode == StopStrategyMode.ManualStop)
                 {
-                    new StrategyStopedWindow($"{_strategy.Symbol}网格策略已结束", obj.GetDescription(), _strategy.RunningInfo, null, false).ShowDialog();
+                    new StrategyStopedWindow($"{_strategy.Symbol}网格策略已结束", stopMode.GetDescription(), _strategy.RunningInfo, null, false).ShowDialog();
                 }
             });
         }

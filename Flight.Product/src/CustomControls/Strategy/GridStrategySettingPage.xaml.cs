@@ -113,8 +113,7 @@ namespace Flight.Product.CustomControls.Strategy
         /// </summary>
         private void UpdatePositionLine()
         {
-            var obj = new PrivotecClientPosSender { UpdateTradeToolBar = false };
-            obj.AllPositionChanged();
+            new PrivotecClientPosSender { UpdateTradeToolBar = false }.AllPositionChanged();
         }
 
         /// <summary>
@@ -122,8 +121,7 @@ namespace Flight.Product.CustomControls.Strategy
         /// </summary>
         private void UpdateOrderLine()
         {
-            var obj = new PrivotecClientOrderSender { UpdateTradeToolBar = false };
-            obj.AllRestingOrderChanged();
+            new PrivotecClientOrderSender { UpdateTradeToolBar = false }.AllRestingOrderChanged();
         }
     }
 }

@@ -53,8 +53,7 @@ namespace Product.Base
             Debugger.Log(0, "", ("接收消息:" + msgType.ToString() + "@@@" + msg + "\r\n"));
             // Any int is cast without a check, so a message ID the enum does not define still
             // reaches the handler as an unnamed MsgType value.
-            MsgType t = (MsgType)msgType;
-            ReciveFlightMsgAction.Invoke(t, msg);
+            ReciveFlightMsgAction.Invoke((MsgType)msgType, msg);
         }
 
         /// <summary>
@@ -670,31 +669,31 @@ namespace Product.Base
                 {
                     if (!string.IsNullOrWhiteSpace(p))
                     {
-                        var temp = p.Split('|');
+                        var fields = p.Split('|');
                         // A record with any other field count is dropped silently, which keeps the
                         // fixed indexes below valid.
-                        if (temp.Length == 9)
+                        if (fields.Length == 9)
                         {
                             FuturePosition posi = new FuturePosition();
-                            posi.Code = temp[0];
+                            posi.Code = fields[0];
                             double vol;
                             // A failed TryParse leaves the value at 0, so a bad number shows as
                             // zero volume, cost or profit rather than an error.
-                            double.TryParse(temp[1], out vol);
+                            double.TryParse(fields[1], out vol);
                             posi.Volumn = vol;
-                            posi.PosSide = temp[2];
+                            posi.PosSide = fields[2];
                             double ave;
-                            double.TryParse(temp[3], out ave);
+                            double.TryParse(fields[3], out ave);
                             posi.Cost = ave;
                             double pro;
-                            double.TryParse(temp[4], out pro);
+                            double.TryParse(fields[4], out pro);
                             posi.ProfitFloat = pro;
                             // The flags match only the exact text "True". "true" or any other
                             // value reads as false.
-                            posi.IsMoNi = temp[5].Equals("True");
-                            posi.UseSettlementPrice = temp[6].Equals("True");
-                            posi.Market = temp[7];
-                            posi.Margin = Convert.ToDouble(temp[8]);
+                            posi.IsMoNi = fields[5].Equals("True");
+                            posi.UseSettlementPrice = fields[6].Equals("True");
+                            posi.Market = fields[7];
+                            posi.Margin = Convert.ToDouble(fields[8]);
                             pList.Add(posi);
                         }
                     }
@@ -739,20 +738,20 @@ namespace Product.Base
                 {
                     if (!string.IsNullOrWhiteSpace(p))
                     {
-                        var temp = p.Split('|');
+                        var fields = p.Split('|');
                         // A resting order has six fields: code, volume, direction, side, price and
                         // simulated flag. Volume is kept as text, unparsed.
-                        if (temp.Length == 6)
+                        if (fields.Length == 6)
                         {
                             FutureRestingOrder posi = new FutureRestingOrder();
-                            posi.Code = temp[0];
-                            posi.Volumn = temp[1];
-                            posi.Direction = temp[2];
-                            posi.PosSide = temp[3];
+                            posi.Code = fields[0];
+                            posi.Volumn = fields[1];
+                            posi.Direction = fields[2];
+                            posi.PosSide = fields[3];
                             double ave;
-                            double.TryParse(temp[4], out ave);
+                            double.TryParse(fields[4], out ave);
                             posi.Price = ave;
-                            posi.IsMoNi = temp[5].Equals("True");
+                            posi.IsMoNi = fields[5].Equals("True");
                             pList.Add(posi);
                         }
                     }
@@ -847,10 +846,10 @@ namespace Product.Base
             // malformed record.
             if (!conditionOrders.Equals("CLEAR"))
             {
-                var temp = conditionOrders.Split('|');
+                var fields = conditionOrders.Split('|');
                 // A single condition order must have exactly twelve pipe fields. Anything else is
                 // dropped without an event.
-                if (temp.Length != 12)
+                if (fields.Length != 12)
                 {
                     return;
                 }
@@ -877,16 +876,16 @@ namespace Product.Base
             {
                 // Empty items between commas are removed. Records without twelve fields are
                 // skipped rather than stopping the batch.
-                string[] array = conditionOrders.Split(new char[] { Convert.ToChar(",") }, StringSplitOptions.RemoveEmptyEntries);
-                foreach (string arr in array)
+                string[] records = conditionOrders.Split(new char[] { Convert.ToChar(",") }, StringSplitOptions.RemoveEmptyEntries);
+                foreach (string record in records)
                 {
-                    var temp = arr.Split('|');
-                    if (temp.Length != 12)
+                    var fields = record.Split('|');
+                    if (fields.Length != 12)
                     {
                         continue;
                     }
                     FuturesConditionOrder fut = new FuturesConditionOrder();
-                    fut.Init(arr);
+                    fut.Init(record);
                     list.Add(fut);
                 }
             }

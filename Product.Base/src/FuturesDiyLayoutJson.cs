@@ -38,7 +38,7 @@ namespace Product.Base
                 }
             }
             // Containers are written lowest Z-index first, so list order keeps the stacking order.
-            foreach (var container in containers.OrderBy(dr => Panel.GetZIndex((UIElement)dr)))
+            foreach (var container in containers.OrderBy(dr => Panel.GetZIndex(dr)))
             {
                 FuturesDiyContainerJsonData jsonDataContainer = new FuturesDiyContainerJsonData();
                 jsonDataContainer.NeedSearch = container.NeedSearch.ToString();

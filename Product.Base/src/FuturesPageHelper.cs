@@ -64,21 +64,21 @@ namespace Product.Base
 
             // All setup below runs only when the widget implements IRefactoryChartGroup; otherwise
             // an unconfigured widget is returned with no menu or double-click handler.
-            IRefactoryChartGroup ss = widget as IRefactoryChartGroup;
-            if (ss != null)
+            IRefactoryChartGroup refactoryGroup = widget as IRefactoryChartGroup;
+            if (refactoryGroup != null)
             {
-                ss.is_have_cross_line = true;
+                refactoryGroup.is_have_cross_line = true;
                 // The cross line flag is set before InitializeLayout so that the layout is built
                 // with it; the remaining options are applied after layout.
-                ss.InitializeLayout();
-                ss.IsShowMainChartBtn = false;
-                ss.OuterSetIndicatorPanelVisible(false, false);
-                ss.IsEnableIndicatorTitlePanel = false;
+                refactoryGroup.InitializeLayout();
+                refactoryGroup.IsShowMainChartBtn = false;
+                refactoryGroup.OuterSetIndicatorPanelVisible(false, false);
+                refactoryGroup.IsEnableIndicatorTitlePanel = false;
                 // Only the volume indicator is offered, but both volume and average are opened, so
                 // the average line shows without being selectable.
-                ss.AllIndicatorKeys = new HashSet<string>() { IndicatorIds.TrendVolumeIndicatorId };
-                ss.OpenedIndicatorKeys = new HashSet<string>() { IndicatorIds.TrendVolumeIndicatorId, IndicatorIds.TrendAverageIndicatorId };
-                ss.IsLoadIndicatorsBySecurity = true;
+                refactoryGroup.AllIndicatorKeys = new HashSet<string>() { IndicatorIds.TrendVolumeIndicatorId };
+                refactoryGroup.OpenedIndicatorKeys = new HashSet<string>() { IndicatorIds.TrendVolumeIndicatorId, IndicatorIds.TrendAverageIndicatorId };
+                refactoryGroup.IsLoadIndicatorsBySecurity = true;
                 (widget as ITrendChartGroupSettable).IsSupportMultipleTrend = false;
 
                 IComponentAgent component_agent = ModuleHost.CreateObject(WidgetKeys.RefactoryComponent) as IComponentAgent;

@@ -462,16 +462,16 @@ namespace Product.Base
             _btnList.Add(_candleTag);
             foreach (var obj in _midPanel.Children)
             {
-                if (obj is PrivotecTag hb && hb.Tag is QuotationBarCommandInfo)
+                if (obj is PrivotecTag commandTag && commandTag.Tag is QuotationBarCommandInfo)
                 {
-                    _btnList.Add(hb);
+                    _btnList.Add(commandTag);
                 }
             }
             foreach (var obj in _periodPanel.Children)
             {
-                if (obj is PrivotecTag hb && hb.Tag is QuotationBarCommandInfo)
+                if (obj is PrivotecTag commandTag && commandTag.Tag is QuotationBarCommandInfo)
                 {
-                    _btnList.Add(hb);
+                    _btnList.Add(commandTag);
                 }
             }
             // The layout is recomputed once the buttons change, since the panel width decides what
@@ -500,9 +500,8 @@ namespace Product.Base
                     Content = period.name.ToString(),
                     Tag = period
                 };
-                var temp_chech_box = checkBox;
-                MultiPageSettingInstance.instance.list_check_box.Add(temp_chech_box);
-                temp_chech_box.Margin = new Thickness(10, 0, 0, 0);
+                MultiPageSettingInstance.instance.list_check_box.Add(checkBox);
+                checkBox.Margin = new Thickness(10, 0, 0, 0);
             }
 
             List<Privotec.Core.Period> my_checked_period = Privotec.Sdk.Helpers.GetShowPeriods(false);

@@ -132,11 +132,11 @@ namespace Product.Base
 
             _morePeriodSelector.SetValue(PanelExtension.BackgroundKeyProperty, BrushKeys.F1);
 
-            var b2 = new Border { BorderThickness = new Thickness(1) };
-            b2.SetResourceReference(System.Windows.Controls.Border.BorderBrushProperty, BrushKeys.T1);
-            b2.Child = _morePeriodSelector;
+            var popupBorder = new Border { BorderThickness = new Thickness(1) };
+            popupBorder.SetResourceReference(System.Windows.Controls.Border.BorderBrushProperty, BrushKeys.T1);
+            popupBorder.Child = _morePeriodSelector;
 
-            _morePeriodDropDownPopup.Child           = b2;
+            _morePeriodDropDownPopup.Child           = popupBorder;
             _morePeriodDropDownPopup.Placement       = PlacementMode.Bottom;
             _morePeriodTag                           = new PrivotecTag
             {

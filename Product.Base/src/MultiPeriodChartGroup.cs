@@ -640,50 +640,50 @@ namespace Product.Base
         {
             IChartGroupAgent trendAgent = ModuleHost.CreateObject(WidgetKeys.RefactoryChartGroup, this.GetOwnerWindow()) as IChartGroupAgent;
             IComponentAgent trendComponent = ModuleHost.CreateObject(WidgetKeys.RefactoryComponent, null) as IComponentAgent;
-            Widget w1 = trendAgent.MakeChartGroup(ChartFamily.Trend) as Widget;
+            Widget trendWidget = trendAgent.MakeChartGroup(ChartFamily.Trend) as Widget;
           
-            w1.CastGroup = WidgetGroups.InLayout;
-            IRefactoryChartGroup rChartGroup1 = w1 as IRefactoryChartGroup;
-            if (rChartGroup1 != null)
+            trendWidget.CastGroup = WidgetGroups.InLayout;
+            IRefactoryChartGroup refactoryGroup = trendWidget as IRefactoryChartGroup;
+            if (refactoryGroup != null)
             {
-                rChartGroup1.IsAllowDeputyDrag = true;
+                refactoryGroup.IsAllowDeputyDrag = true;
 
-                rChartGroup1.ChartGroupType = ChartGroupBusType.Quote_Trend_MultiPeriod;
-                rChartGroup1.SubPageName = _pageName;
-                rChartGroup1.IsShowMainChartBtn = false;
+                refactoryGroup.ChartGroupType = ChartGroupBusType.Quote_Trend_MultiPeriod;
+                refactoryGroup.SubPageName = _pageName;
+                refactoryGroup.IsShowMainChartBtn = false;
                 //分时显示指标折叠板
-                (rChartGroup1 as IIndictorKeysSettable).OuterSetIndicatorPanelVisible(AppService.ConfigAccessor.Get<ChartShowConfig>(null).IsShowIndicatorPanel, true);
+                (refactoryGroup as IIndictorKeysSettable).OuterSetIndicatorPanelVisible(AppService.ConfigAccessor.Get<ChartShowConfig>(null).IsShowIndicatorPanel, true);
                 // The indicator set comes from TrendIndicatorKeys when it has been assigned,
                 // otherwise only the intraday volume indicator.
                 if (_trendIndicatorKeys != null)
-                    (rChartGroup1 as IIndictorKeysSettable).AllIndicatorKeys = _trendIndicatorKeys;
+                    (refactoryGroup as IIndictorKeysSettable).AllIndicatorKeys = _trendIndicatorKeys;
                 else
-                    (rChartGroup1 as IIndictorKeysSettable).AllIndicatorKeys = new HashSet<string> { IndicatorIds.TrendVolumeIndicatorId };
-                rChartGroup1.is_have_cross_line = true;
+                    (refactoryGroup as IIndictorKeysSettable).AllIndicatorKeys = new HashSet<string> { IndicatorIds.TrendVolumeIndicatorId };
+                refactoryGroup.is_have_cross_line = true;
                 // InitializeLayout runs after AllIndicatorKeys is set and before
                 // OpenedIndicatorKeys is assigned.
-                rChartGroup1.InitializeLayout();
+                refactoryGroup.InitializeLayout();
 
-                (rChartGroup1 as IIndictorKeysSettable).OpenedIndicatorKeys = new HashSet<string> { IndicatorIds.TrendVolumeIndicatorId, IndicatorIds.TrendAverageIndicatorId };
+                (refactoryGroup as IIndictorKeysSettable).OpenedIndicatorKeys = new HashSet<string> { IndicatorIds.TrendVolumeIndicatorId, IndicatorIds.TrendAverageIndicatorId };
 
-                (w1 as IChartGroupForMultiChart).SetTitleEmptyWidth(_periodCmbWidth, true);
-                (w1 as IChartGroupForMultiChart).ShowSimpleTrendTitle = true;
-                w1.IsVisibleChanged += ChartGroup_IsVisibleChanged;
-                (w1 as IChartChangePeriodEvent).ChartChangePeriodEventHandler += MultiPeriodChartGroup_ChartChangePeriodEventHandler;
+                (trendWidget as IChartGroupForMultiChart).SetTitleEmptyWidth(_periodCmbWidth, true);
+                (trendWidget as IChartGroupForMultiChart).ShowSimpleTrendTitle = true;
+                trendWidget.IsVisibleChanged += ChartGroup_IsVisibleChanged;
+                (trendWidget as IChartChangePeriodEvent).ChartChangePeriodEventHandler += MultiPeriodChartGroup_ChartChangePeriodEventHandler;
 
                 var functionids = new List<IChartFunction>();
-                trendComponent.BindChartGroupContextMenu(w1 as IRefactoryChartGroup, FuturesPageHelper.BaseMenuList, ref functionids);
+                trendComponent.BindChartGroupContextMenu(trendWidget as IRefactoryChartGroup, FuturesPageHelper.BaseMenuList, ref functionids);
                 trendComponent.InitFunctionByComponentType(ChartFamily.Trend, this._trendTypeList, ref functionids, true, false);
-                trendComponent.RegisterFunctionByComponentType(w1 as IChartRegisterable, functionids);
+                trendComponent.RegisterFunctionByComponentType(trendWidget as IChartRegisterable, functionids);
 
-                (w1 as ISecuritySettable).security = (_parentWidget as ISecuritySettable).security;
-                w1.PreviewMouseLeftButtonDown += ChartGroup_PreviewMouseLeftButtonDown;
+                (trendWidget as ISecuritySettable).security = (_parentWidget as ISecuritySettable).security;
+                trendWidget.PreviewMouseLeftButtonDown += ChartGroup_PreviewMouseLeftButtonDown;
                 // The widget is stored by cell index and added to _allWidgetList, so save,
                 // crosshair sync and focus lookup include it.
-                _trendList[index] = w1;
-                this._allWidgetList.Add(w1);
+                _trendList[index] = trendWidget;
+                this._allWidgetList.Add(trendWidget);
             }
-            return w1;
+            return trendWidget;
         }
         /// <summary>
         /// 生成K线组
@@ -693,25 +693,25 @@ namespace Product.Base
         {
             IChartGroupAgent candleAgent = ModuleHost.CreateObject(WidgetKeys.RefactoryChartGroup, this.GetOwnerWindow()) as IChartGroupAgent;
             IComponentAgent candleComponent = ModuleHost.CreateObject(WidgetKeys.RefactoryComponent, null) as IComponentAgent;
-            Widget w2 = candleAgent.MakeChartGroup(ChartFamily.Candle) as Widget;
+            Widget candleWidget = candleAgent.MakeChartGroup(ChartFamily.Candle) as Widget;
 
-            (w2 as IRefactoryChartGroup).IsAllowDeputyDrag = true;
-            (w2 as IRefactoryChartGroup).is_have_cross_line = true;
-            (w2 as IRefactoryChartGroup).ChartGroupType = ChartGroupBusType.Quote_Trend_MultiPeriod;
-            (w2 as IRefactoryChartGroup).InitializeLayout();
-            w2.CastGroup = WidgetGroups.InLayout;
-            (w2 as IRefactoryChartGroup).SubPageName = _pageName;
-            (w2 as IRefactoryChartGroup).IsShowMainChartBtn = false;
-            (w2 as IRefactoryChartGroup).OuterSetIndicatorPanelVisible(AppService.ConfigAccessor.Get<ChartShowConfig>(null).IsShowIndicatorPanel, true);
+            (candleWidget as IRefactoryChartGroup).IsAllowDeputyDrag = true;
+            (candleWidget as IRefactoryChartGroup).is_have_cross_line = true;
+            (candleWidget as IRefactoryChartGroup).ChartGroupType = ChartGroupBusType.Quote_Trend_MultiPeriod;
+            (candleWidget as IRefactoryChartGroup).InitializeLayout();
+            candleWidget.CastGroup = WidgetGroups.InLayout;
+            (candleWidget as IRefactoryChartGroup).SubPageName = _pageName;
+            (candleWidget as IRefactoryChartGroup).IsShowMainChartBtn = false;
+            (candleWidget as IRefactoryChartGroup).OuterSetIndicatorPanelVisible(AppService.ConfigAccessor.Get<ChartShowConfig>(null).IsShowIndicatorPanel, true);
 
             if (Privotec.Sdk.IndicatorConfig.Instance.PageNameToCandleIndicatorIdsDic.TryGetValue(this._pageName, out var indicatorIds))
             {
-                (w2 as IRefactoryChartGroup).AllIndicatorKeys = indicatorIds;
+                (candleWidget as IRefactoryChartGroup).AllIndicatorKeys = indicatorIds;
             }
             else
             {
 
-                (w2 as IRefactoryChartGroup).AllIndicatorKeys = new HashSet<string>
+                (candleWidget as IRefactoryChartGroup).AllIndicatorKeys = new HashSet<string>
                     {
                         IndicatorIds.CandleIndicatorId,
                         IndicatorIds.CandleVolumeIndicatorId,
@@ -720,25 +720,25 @@ namespace Product.Base
 
 
 
-            (w2 as IRefactoryChartGroup).OpenedIndicatorKeys =
+            (candleWidget as IRefactoryChartGroup).OpenedIndicatorKeys =
               new HashSet<string> { IndicatorIds.CandleVolumeIndicatorId, IndicatorIds.CandleMaIndicatorId };
-            (w2 as IRefactoryChartGroup).IsShowIndicatorManage = false;
-            (w2 as IChartGroupForMultiChart).SetTitleEmptyWidth(_periodCmbWidth, true);
-            (w2 as IChartGroupForMultiChart).ShowSimpleCandleTitle = true;
-            (w2 as ICandleChartGroupSettable).ZoomIndexMemoryType = ZoomIndexMemoryTypes.ForMultiPeriod;
+            (candleWidget as IRefactoryChartGroup).IsShowIndicatorManage = false;
+            (candleWidget as IChartGroupForMultiChart).SetTitleEmptyWidth(_periodCmbWidth, true);
+            (candleWidget as IChartGroupForMultiChart).ShowSimpleCandleTitle = true;
+            (candleWidget as ICandleChartGroupSettable).ZoomIndexMemoryType = ZoomIndexMemoryTypes.ForMultiPeriod;
 
             var cfids = new List<IChartFunction>();
-            candleComponent.BindChartGroupContextMenu(w2 as IRefactoryChartGroup, FuturesPageHelper.MultiPeriodMenuList, ref cfids);
+            candleComponent.BindChartGroupContextMenu(candleWidget as IRefactoryChartGroup, FuturesPageHelper.MultiPeriodMenuList, ref cfids);
             candleComponent.InitFunctionByComponentType(ChartFamily.Candle, this._candleTypeList, ref cfids, true, false);
-            candleComponent.RegisterFunctionByComponentType(w2 as IChartRegisterable, cfids);
-            w2.IsVisibleChanged += ChartGroup_IsVisibleChanged;
+            candleComponent.RegisterFunctionByComponentType(candleWidget as IChartRegisterable, cfids);
+            candleWidget.IsVisibleChanged += ChartGroup_IsVisibleChanged;
 
-            (w2 as IChartChangePeriodEvent).ChartChangePeriodEventHandler += MultiPeriodChartGroup_ChartChangePeriodEventHandler;
-            (w2 as ISecuritySettable).security = (_parentWidget as ISecuritySettable).security;
-            w2.PreviewMouseLeftButtonDown += ChartGroup_PreviewMouseLeftButtonDown;
-            _candleList[index] = w2;
-            this._allWidgetList.Add(w2);
-            return w2;
+            (candleWidget as IChartChangePeriodEvent).ChartChangePeriodEventHandler += MultiPeriodChartGroup_ChartChangePeriodEventHandler;
+            (candleWidget as ISecuritySettable).security = (_parentWidget as ISecuritySettable).security;
+            candleWidget.PreviewMouseLeftButtonDown += ChartGroup_PreviewMouseLeftButtonDown;
+            _candleList[index] = candleWidget;
+            this._allWidgetList.Add(candleWidget);
+            return candleWidget;
         }
 
         /// <summary>
@@ -1018,14 +1018,14 @@ namespace Product.Base
                 // Selecting intraday fires SelectionChanged, which builds the intraday chart. That
                 // is why _trendList[index] is read only after this call.
                 SetComboBoxPeriod(_periodCmbList[index], Periods.trend);
-                Widget w1 = _trendList[index];
-                if (w1 == null)
+                Widget trendWidget = _trendList[index];
+                if (trendWidget == null)
                     return;
-                string temp3 = IniHelpers.GetPrivateProfileString(fileParamDic, section, "TrendSelectIndex", DefaultSectionVal);
-                if (!temp3.Equals(DefaultSectionVal))
+                string iniValue = IniHelpers.GetPrivateProfileString(fileParamDic, section, "TrendSelectIndex", DefaultSectionVal);
+                if (!iniValue.Equals(DefaultSectionVal))
                 {
-                    ComptibleTrendAverage(ref temp3);
-                    (w1 as IIndictorKeysSettable).SelectIndicatorName = temp3;
+                    ComptibleTrendAverage(ref iniValue);
+                    (trendWidget as IIndictorKeysSettable).SelectIndicatorName = iniValue;
                 }
                 else
                 {
@@ -1036,17 +1036,17 @@ namespace Product.Base
                 var trendOpenedIndicatorSize = IniHelpers.GetPrivateProfileString(fileParamDic, section, "TrendSelectSize", "");
                 if (!string.IsNullOrEmpty(trendOpenedIndicatorSize))
                 {
-                    (w1 as IIndictorKeysSettable).SelectIndicatorSize = trendOpenedIndicatorSize.ToString();
+                    (trendWidget as IIndictorKeysSettable).SelectIndicatorSize = trendOpenedIndicatorSize.ToString();
                 }
                 var trend_main_indicator_last_visible = IniHelpers.GetPrivateProfileString(fileParamDic, section, "trend_main_indicator_last_visible", "");
                 if (!string.IsNullOrEmpty(trend_main_indicator_last_visible))
                 {
-                    (w1 as IChartGroupForMultiChart).TrendMainShortCutKeyIndicators = trend_main_indicator_last_visible;
+                    (trendWidget as IChartGroupForMultiChart).TrendMainShortCutKeyIndicators = trend_main_indicator_last_visible;
                 }
                 var trend_vice_indicator_last_visible = IniHelpers.GetPrivateProfileString(fileParamDic, section, "trend_vice_indicator_last_visible", "");
                 if (!string.IsNullOrEmpty(trend_vice_indicator_last_visible))
                 {
-                    (w1 as IChartGroupForMultiChart).TrendViceShortCutKeyIndicators = trend_vice_indicator_last_visible;
+                    (trendWidget as IChartGroupForMultiChart).TrendViceShortCutKeyIndicators = trend_vice_indicator_last_visible;
                 }
             }
             else
@@ -1085,22 +1085,22 @@ namespace Product.Base
                 // _candleList[index] is read.
                 SetComboBoxPeriod(_periodCmbList[index], curPeriod);
 
-                Widget w1 = _candleList[index];
-                if (w1 == null)
+                Widget candleWidget = _candleList[index];
+                if (candleWidget == null)
                     return;
 
-                string temp3 = IniHelpers.GetPrivateProfileString(fileParamDic, section, "CandleSelectIndex", DefaultSectionVal);
-                if (!temp3.Equals(DefaultSectionVal))
+                string iniValue = IniHelpers.GetPrivateProfileString(fileParamDic, section, "CandleSelectIndex", DefaultSectionVal);
+                if (!iniValue.Equals(DefaultSectionVal))
                 {
-                    (w1 as IIndictorKeysSettable).SelectIndicatorName = temp3.ToString();
+                    (candleWidget as IIndictorKeysSettable).SelectIndicatorName = iniValue.ToString();
                 }
                 else
                 {
                     // With no saved selection, the selection is built from the chart's opened
                     // indicators as "name1,name2," with a trailing comma. Keys without a name are
                     // skipped.
-                    var openedIndicatorKeys = (w1 as IIndictorKeysSettable).OpenedIndicatorKeys;
-                    temp3 = string.Empty;
+                    var openedIndicatorKeys = (candleWidget as IIndictorKeysSettable).OpenedIndicatorKeys;
+                    iniValue = string.Empty;
                     if (openedIndicatorKeys.Count > 0)
                     {
                         foreach (var openedIndicatorKey in openedIndicatorKeys)
@@ -1108,27 +1108,27 @@ namespace Product.Base
                             var indicatorName = Privotec.Sdk.IndicatorConfig.GetIndicatorName(openedIndicatorKey);
                             if (!string.IsNullOrEmpty(indicatorName))
                             {
-                                temp3 += indicatorName + ",";
+                                iniValue += indicatorName + ",";
                             }
                         }
                         // 开启指标为空时不进行设置指标
-                        (w1 as IIndictorKeysSettable).SelectIndicatorName = temp3.ToString();
+                        (candleWidget as IIndictorKeysSettable).SelectIndicatorName = iniValue.ToString();
                     }
                 }
-                temp3 = IniHelpers.GetPrivateProfileString(fileParamDic, section, "CandleSelectSize", "");
-                if (!string.IsNullOrEmpty(temp3))
+                iniValue = IniHelpers.GetPrivateProfileString(fileParamDic, section, "CandleSelectSize", "");
+                if (!string.IsNullOrEmpty(iniValue))
                 {
-                    (w1 as IIndictorKeysSettable).SelectIndicatorSize = temp3.ToString();
+                    (candleWidget as IIndictorKeysSettable).SelectIndicatorSize = iniValue.ToString();
                 }
                 var candle_main_indicator_last_visible = IniHelpers.GetPrivateProfileString(fileParamDic, section, "candle_main_indicator_last_visible", "");
                 if (!string.IsNullOrEmpty(candle_main_indicator_last_visible))
                 {
-                    (w1 as IChartGroupForMultiChart).CandleMainShortCutKeyIndicators = candle_main_indicator_last_visible;
+                    (candleWidget as IChartGroupForMultiChart).CandleMainShortCutKeyIndicators = candle_main_indicator_last_visible;
                 }
                 var candle_vice_indicator_last_visible = IniHelpers.GetPrivateProfileString(fileParamDic, section, "candle_vice_indicator_last_visible", "");
                 if (!string.IsNullOrEmpty(candle_vice_indicator_last_visible))
                 {
-                    (w1 as IChartGroupForMultiChart).CandleViceShortCutKeyIndicators = candle_vice_indicator_last_visible;
+                    (candleWidget as IChartGroupForMultiChart).CandleViceShortCutKeyIndicators = candle_vice_indicator_last_visible;
                 }
             }
         }

@@ -101,10 +101,10 @@ namespace Product.IntelligenceTrade
 
 		private async Task SetDefaultSecurity()
 		{
-			var s = await NewProtocol.SelfStock.Query();
+			var selfStocks = await NewProtocol.SelfStock.Query();
 			// Futures entries are skipped, so the first non-futures watch-list entry becomes the
 			// default; an empty or null list falls back to the fixed security below.
-			var firstSelected = s?.Where(f => !(f.Market.IsFuturesSelf())).ToList()?.FirstOrDefault();
+			var firstSelected = selfStocks?.Where(f => !(f.Market.IsFuturesSelf())).ToList()?.FirstOrDefault();
 			var securityDefault = firstSelected == null ? new Security("USZA", "300033") : firstSelected;
 			SetSecurity(securityDefault);
 		}

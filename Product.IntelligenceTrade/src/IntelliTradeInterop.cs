@@ -72,12 +72,12 @@ namespace Product.IntelligenceTrade
                 await QuerySupport.InitCompany();
             }
 
-            var r1 = CompanyCollection.Companies.Find(r => r.CompanyID == arg.CompanyId);
-            if (r1 == null)
+            var company = CompanyCollection.Companies.Find(r => r.CompanyID == arg.CompanyId);
+            if (company == null)
                 return new ResultInfo(-1, "can not find company");
 
-            var r2 = r1.CounterList.Find(r => r.CounterID == arg.CounterId);
-            if (r2 == null)
+            var counter = company.CounterList.Find(r => r.CounterID == arg.CounterId);
+            if (counter == null)
                 return new ResultInfo(-1, "can not find counter");
 
             var acc = new BrokerAccount()
@@ -111,9 +111,9 @@ namespace Product.IntelligenceTrade
                 {
                     // Real brokers get a random API endpoint, which spreads load; the simulated
                     // company always uses the first. Throws when ApiInfos is empty.
-                    index = new Random().Next(r2.ApiInfos.Count);
+                    index = new Random().Next(counter.ApiInfos.Count);
                 }
-                acc.ApiID = r2.ApiInfos[index].ApiID;
+                acc.ApiID = counter.ApiInfos[index].ApiID;
             }
 
             // 登录账号
@@ -185,11 +185,11 @@ namespace Product.IntelligenceTrade
             Window win = null;
             for (int i = 0; i < Application.Current.Windows.Count; i++)
             {
-                var temp = Application.Current.Windows[i];
+                var window = Application.Current.Windows[i];
                 // Windows are matched by native handle, since the host only knows HWNDs.
-                if (new WindowInteropHelper(temp).Handle.ToInt64() == arg.WinHwnd)
+                if (new WindowInteropHelper(window).Handle.ToInt64() == arg.WinHwnd)
                 {
-                    win = temp;
+                    win = window;
                     break;
                 }
             }
@@ -269,15 +269,15 @@ namespace Product.IntelligenceTrade
         }
 
 
-        private void OnTraderChanged(BrokerAccount arg1, bool arg2)
+        private void OnTraderChanged(BrokerAccount account, bool isAdd)
         {
-            // arg2 true is not forwarded; neither are changes caused by the host's own delete
+            // isAdd true is not forwarded; neither are changes caused by the host's own delete
             // request.
-            if (arg2 || _isExitByIntelliTrade)
+            if (isAdd || _isExitByIntelliTrade)
             {
                 return;
             }
-            IntelliTradeIPC.Instance.NotifyAccount(arg1);
+            IntelliTradeIPC.Instance.NotifyAccount(account);
         }
     }
 }

@@ -201,8 +201,8 @@ namespace Privotec.BusinessModule
                         {
                             // Next's upper bound is exclusive, so the index is always within the
                             // list.
-                            var t = new Random(Guid.NewGuid().GetHashCode()).Next(0, Urls.Count);
-                            var baseuri = Urls[t];
+                            var urlIndex = new Random(Guid.NewGuid().GetHashCode()).Next(0, Urls.Count);
+                            var baseuri = Urls[urlIndex];
                             if (!baseuri.StartsWith("http://") && !baseuri.StartsWith("https://"))
                             {
                                 baseuri = "http://" + baseuri;

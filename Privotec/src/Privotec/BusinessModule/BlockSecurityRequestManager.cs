@@ -114,15 +114,15 @@ namespace Privotec.BusinessModule
                 {
                     sortArgs.count = securities.Count;
                 }
-                var rsp_2 = await DataCenterWrap.RequestSortedSecuritiesV2(securities, sortArgs);
+                var sortedRsp = await DataCenterWrap.RequestSortedSecuritiesV2(securities, sortArgs);
                 // On timeout the reply keeps the unsorted list and its count, and isTimeOut is
                 // set.
-                if (rsp_2.IsTimeOutResponse())
+                if (sortedRsp.IsTimeOutResponse())
                 {
                     reply.isTimeOut = true;
                     return reply;
                 }
-                var mdata = new SortedCollectionReplyData(rsp_2, sortArgs);
+                var mdata = new SortedCollectionReplyData(sortedRsp, sortArgs);
                 reply.securities = mdata.securities;
                 reply.total = mdata.total;
             }
@@ -151,13 +151,13 @@ namespace Privotec.BusinessModule
                 }
                 else
                 {
-                    var rsp_2 = await DataCenterWrap.RequestSortedSecuritiesV2(securities, gridSortArgs);
-                    if (rsp_2.IsTimeOutResponse())
+                    var sortedRsp = await DataCenterWrap.RequestSortedSecuritiesV2(securities, gridSortArgs);
+                    if (sortedRsp.IsTimeOutResponse())
                     {
                         reply.isTimeOut = true;
                         return reply;
                     }
-                    var data = new SortedCollectionReplyData(rsp_2, gridSortArgs);
+                    var data = new SortedCollectionReplyData(sortedRsp, gridSortArgs);
                     reply.securities = data.securities;
                     reply.total = data.total;
                     return reply;
@@ -178,11 +178,11 @@ namespace Privotec.BusinessModule
                 {
                     return await HandleLocalSort(securities, sortArgs);
                 }
-                var rsp_2 = await DataCenterWrap.RequestSortedSecuritiesV2(securities, sortArgs);
+                var sortedRsp = await DataCenterWrap.RequestSortedSecuritiesV2(securities, sortArgs);
                 // The reply data is built and used even when the request timed out; isTimeOut is
                 // set alongside it.
-                var mdata = new SortedCollectionReplyData(rsp_2, sortArgs);
-                reply.isTimeOut = rsp_2.IsTimeOutResponse();
+                var mdata = new SortedCollectionReplyData(sortedRsp, sortArgs);
+                reply.isTimeOut = sortedRsp.IsTimeOutResponse();
                 reply.securities = mdata.securities;
                 reply.total = mdata.total;
             }
@@ -209,9 +209,9 @@ namespace Privotec.BusinessModule
                 {
                     return await HandleLocalSort(securities, sortArgs);
                 }
-                var rsp_2 = await DataCenterWrap.RequestSortedSecuritiesV2(securities, sortArgs);
-                var mdata = new SortedCollectionReplyData(rsp_2, sortArgs);
-                reply.isTimeOut = rsp_2.IsTimeOutResponse();
+                var sortedRsp = await DataCenterWrap.RequestSortedSecuritiesV2(securities, sortArgs);
+                var mdata = new SortedCollectionReplyData(sortedRsp, sortArgs);
+                reply.isTimeOut = sortedRsp.IsTimeOutResponse();
                 reply.securities = mdata.securities;
                 reply.total = mdata.total;
             }
@@ -254,12 +254,12 @@ namespace Privotec.BusinessModule
                 {
                     sortArgs.count = securities.Count;
                 }
-                var rsp_2 = await DataCenterWrap.RequestSortedSecuritiesV2(securities, sortArgs);
+                var sortedRsp = await DataCenterWrap.RequestSortedSecuritiesV2(securities, sortArgs);
                 // On timeout the unsorted pool and its full count are kept and isTimeOut is set.
-                reply.isTimeOut = rsp_2.IsTimeOutResponse();
+                reply.isTimeOut = sortedRsp.IsTimeOutResponse();
                 if (!reply.isTimeOut)
                 {
-                    var mdata = new SortedCollectionReplyData(rsp_2, sortArgs);
+                    var mdata = new SortedCollectionReplyData(sortedRsp, sortArgs);
                     reply.securities = mdata.securities;
                     reply.total = mdata.total;
                 }
@@ -379,15 +379,15 @@ namespace Privotec.BusinessModule
             {
                 // Count 0 with begin 0 fetches the whole market so that the local sort can order
                 // every row before any paging.
-                var Rsp2 = await DataCenterWrap.RequestMarketSecurityListV2(market, 0, 0, sortArgs.sort_by, sortArgs.order);
-                AddRequestBlockLog("GetSortSecuritiesByBlockid", block, Rsp2);
-                if (Rsp2.IsTimeOutResponse)
+                var fullRsp = await DataCenterWrap.RequestMarketSecurityListV2(market, 0, 0, sortArgs.sort_by, sortArgs.order);
+                AddRequestBlockLog("GetSortSecuritiesByBlockid", block, fullRsp);
+                if (fullRsp.IsTimeOutResponse)
                 {
                     reply.isTimeOut = true;
                     return reply;
                 }
-                var data_rsp2 = new MarketListReplyData(Rsp2);
-                return await HandleLocalSort(data_rsp2.securities, sortArgs);
+                var fullData = new MarketListReplyData(fullRsp);
+                return await HandleLocalSort(fullData.securities, sortArgs);
             }
             // count is narrowed to short for this request; a count above 32767 would not be
             // preserved.
@@ -460,15 +460,15 @@ namespace Privotec.BusinessModule
                 // with begin 0 and count 0 and then ordered and paged in HandleLocalSort. The
                 // caller's begin and count stay on sortArgs for that later paging.
                 var sortArgs_zero = new SortArgs(0, 0, sortArgs.order, sortArgs.sort_by);
-                var Rsp2 = await DataCenterWrap.RequestSortedCollectionV2(block.id, sortArgs_zero);
-                AddRequestBlockLog("GetSortSecuritiesByBlockid", block, Rsp2);
-                if (Rsp2.IsTimeOutResponse)
+                var fullRsp = await DataCenterWrap.RequestSortedCollectionV2(block.id, sortArgs_zero);
+                AddRequestBlockLog("GetSortSecuritiesByBlockid", block, fullRsp);
+                if (fullRsp.IsTimeOutResponse)
                 {
                     reply.isTimeOut = true;
                     return reply;
                 }
-                var data_rsp2 = new SortedCollectionReplyData(Rsp2, sortArgs);
-                return await HandleLocalSort(data_rsp2.securities, sortArgs);
+                var fullData = new SortedCollectionReplyData(fullRsp, sortArgs);
+                return await HandleLocalSort(fullData.securities, sortArgs);
             }
             var rsp = await DataCenterWrap.RequestSortedCollectionV2(block.id, sortArgs);
             AddRequestBlockLog("GetSortSecuritiesByBlockid", block, rsp);

@@ -98,12 +98,12 @@ namespace Privotec.BusinessModule
                 }
                 // The reverse map is rebuilt from the deduplicated stock map, so each stock links
                 // to exactly one bond.
-                foreach (KeyValuePair<Security, LinkData> gp in StockToBondMap)
+                foreach (KeyValuePair<Security, LinkData> pair in StockToBondMap)
                 {
-                    LinkData sd = new LinkData(gp.Key, gp.Value.ZGJG, gp.Value.SSRTime);
-                    BondToStockMap[gp.Value.security] = sd;
-                    BondSecurites.Add(gp.Value.security);
-                    StockSecurites.Add(gp.Key);
+                    LinkData bondLink = new LinkData(pair.Key, pair.Value.ZGJG, pair.Value.SSRTime);
+                    BondToStockMap[pair.Value.security] = bondLink;
+                    BondSecurites.Add(pair.Value.security);
+                    StockSecurites.Add(pair.Key);
                 }
             }
             catch (Exception ex)
@@ -116,16 +116,16 @@ namespace Privotec.BusinessModule
         {
             lock (_async)
             {
-                LinkData ss;
+                LinkData linkData;
                 // Only bond and Shanghai/Shenzhen A-share markets are looked up; any other market
                 // is reported as unlinked.
                 if (security.Market.IsOneofBonds())
                 {
-                    return BondToStockMap.TryGetValue(security, out ss);
+                    return BondToStockMap.TryGetValue(security, out linkData);
                 }
                 else if (security.Market.IsOneOfShanghaiShenzhenStockA())
                 {
-                    return StockToBondMap.TryGetValue(security, out ss);
+                    return StockToBondMap.TryGetValue(security, out linkData);
                 }
 
             }
@@ -134,22 +134,22 @@ namespace Privotec.BusinessModule
 
         public LinkData GetLinkedSecurity(Security security)
         {
-            LinkData ss = new LinkData();
+            LinkData linkData = new LinkData();
             lock (_async)
             {
                 if (security.Market.IsOneofBonds())
                 {
-                    // When no link exists, TryGetValue sets ss to null, so callers can get null
+                    // When no link exists, TryGetValue sets linkData to null, so callers can get null
                     // back instead of an empty LinkData.
-                    BondToStockMap.TryGetValue(security, out ss);
+                    BondToStockMap.TryGetValue(security, out linkData);
                 }
                 else if (security.Market.IsOneOfShanghaiShenzhenStockA())
                 {
-                    StockToBondMap.TryGetValue(security, out ss);
+                    StockToBondMap.TryGetValue(security, out linkData);
                 }
 
             }
-            return ss;
+            return linkData;
         }
         public void Clear()
         {

@@ -17,28 +17,26 @@ namespace Privotec.BusinessModule
 	{
 		public CalcBrushControl()
 		{
-			var dock1 = new DockPanel { LastChildFill = false };
-			dock1.HorizontalAlignment = HorizontalAlignment.Center;
-			var dock2 = dock1;
+			var rootPanel = new DockPanel { LastChildFill = false };
+			rootPanel.HorizontalAlignment = HorizontalAlignment.Center;
 			var stackPanel = new StackPanel { Orientation = Orientation.Horizontal };
 			stackPanel.Children.Add(ColorSlider);
 			stackPanel.Children.Add(BrushBox);
 			stackPanel.Children.Add(ColorValueBox);
-			dock2.AddChild(TitleBlock, Dock.Top);
-			dock2.AddChild(stackPanel, Dock.Top);
+			rootPanel.AddChild(TitleBlock, Dock.Top);
+			rootPanel.AddChild(stackPanel, Dock.Top);
 
 			var radioSPanel = new StackPanel { Orientation = Orientation.Vertical };
 			radioSPanel.HorizontalAlignment = HorizontalAlignment.Right;
-			var dock3 = radioSPanel;
-			dock3.Children.Add(Radio1);
-			dock3.Children.Add(Radio2);
-			dock3.Children.Add(ApplyNowCheck);
+			radioSPanel.Children.Add(Radio1);
+			radioSPanel.Children.Add(Radio2);
+			radioSPanel.Children.Add(ApplyNowCheck);
 			var dock = new DockPanel { LastChildFill = false };
-			dock.AddChild(dock3, Dock.Right);
-			dock2.AddChild(dock, Dock.Top);
+			dock.AddChild(radioSPanel, Dock.Right);
+			rootPanel.AddChild(dock, Dock.Top);
 
-			dock2.AddChild(Panel, Dock.Top);
-			dock2.AddChild(ApplyBtn, Dock.Top);
+			rootPanel.AddChild(Panel, Dock.Top);
+			rootPanel.AddChild(ApplyBtn, Dock.Top);
 
 			BorderThickness = new Thickness(0, 1, 0, 1);
 			this.SetBorderBrushKey(BrushKeys.L4);
@@ -50,7 +48,7 @@ namespace Privotec.BusinessModule
 			Radio1.Checked += new RoutedEventHandler(Radio_Checked);
 			Radio2.Checked += new RoutedEventHandler(Radio_Checked);
 
-			Content = dock2;
+			Content = rootPanel;
 		}
 
 		/// <summary>

@@ -140,16 +140,16 @@ namespace Privotec.BusinessModule
             {
                 // Wide candles are centred on the slot; the left edge and Y edges go through
                 // fix_delta_value and the right edge through fix_delta_x_value.
-                var temp = index * (columnParameter.stickWidth + columnParameter.stickInterval) + columnParameter.leftDefaultMargin + tl.X;
-                var center = temp + columnParameter.stickWidth / 2;
-                temp = center - width / 2;
-                var temp2 = center + width / 2;
-                temp = ChartHelpers.fix_delta_value(temp);
-                temp2 = ChartHelpers.fix_delta_x_value(temp2);
+                var left = index * (columnParameter.stickWidth + columnParameter.stickInterval) + columnParameter.leftDefaultMargin + tl.X;
+                var center = left + columnParameter.stickWidth / 2;
+                left = center - width / 2;
+                var right = center + width / 2;
+                left = ChartHelpers.fix_delta_value(left);
+                right = ChartHelpers.fix_delta_x_value(right);
                 yTopData = ChartHelpers.fix_delta_value(yTopData);
                 yLowData = ChartHelpers.fix_delta_value(yLowData);
-                var top = new Point(temp, yTopData);
-                var low = new Point(temp2, yLowData);
+                var top = new Point(left, yTopData);
+                var low = new Point(right, yLowData);
                 if (series.isFill)
                 {
                     dc.DrawRectangle(series.pen.Brush, series.pen, new Rect(top, low));

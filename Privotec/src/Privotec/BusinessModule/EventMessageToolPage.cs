@@ -641,13 +641,13 @@ namespace Privotec.BusinessModule
                     var topRow = topData.NewRow();
                     // Net change for one member is added minus removed. For example, 3 added and 1
                     // removed gives an increase of 2.
-                    var reus = reduce.ContainsKey(increaseItem.Key) && reduce[increaseItem.Key].ContainsKey(secItem.Key) ? reduce[increaseItem.Key][secItem.Key].Count : 0;
-                    int chunac = secItem.Value.Count - reus;
+                    var reduceCount = reduce.ContainsKey(increaseItem.Key) && reduce[increaseItem.Key].ContainsKey(secItem.Key) ? reduce[increaseItem.Key][secItem.Key].Count : 0;
+                    int netIncrease = secItem.Value.Count - reduceCount;
                     topRow[$"类型名称"] = increaseItem.Key;
                     topRow[$"委托名称"] = secItem.Key;
                     topRow[$"注册新增量"] = secItem.Value.Count;
-                    topRow[$"注册减少量"] = reus;
-                    topRow[$"增量"] = chunac;
+                    topRow[$"注册减少量"] = reduceCount;
+                    topRow[$"增量"] = netIncrease;
 
                     topData.Rows.Add(topRow);
 
@@ -769,22 +769,22 @@ namespace Privotec.BusinessModule
                         if (firstDic[item.Key].ContainsKey(subItem.Key))
                         {
                             List<string> puneed = new List<string>();
-                            foreach (DelegateInfo delegate1 in subItem.Value)
+                            foreach (DelegateInfo delegateInfo in subItem.Value)
                             {
                                 // Each distinct method/hash pair is counted only once, even when
                                 // it appears several times in the list. Without this guard, a pair
                                 // that appears three times would add its surplus three times.
-                                if (!puneed.Contains(delegate1.MethodName + "-" + delegate1.DeclyHash))
+                                if (!puneed.Contains(delegateInfo.MethodName + "-" + delegateInfo.DeclyHash))
                                 {
-                                    puneed.Add(delegate1.MethodName + "-" + delegate1.DeclyHash);
-                                    var firLi = subItem.Value.FindAll(x => x.MethodName == delegate1.MethodName && x.DeclyHash == delegate1.DeclyHash);
-                                    var secLi = firstDic[item.Key][subItem.Key].FindAll(x => x.MethodName == delegate1.MethodName && x.DeclyHash == delegate1.DeclyHash);
+                                    puneed.Add(delegateInfo.MethodName + "-" + delegateInfo.DeclyHash);
+                                    var firLi = subItem.Value.FindAll(x => x.MethodName == delegateInfo.MethodName && x.DeclyHash == delegateInfo.DeclyHash);
+                                    var secLi = firstDic[item.Key][subItem.Key].FindAll(x => x.MethodName == delegateInfo.MethodName && x.DeclyHash == delegateInfo.DeclyHash);
                                     int count = firLi.Count - secLi.Count;
                                     if (count > 0)
                                     {
                                         for (int i = 0; i < count; i++)
                                         {
-                                            increase[item.Key][subItem.Key].Add(delegate1);
+                                            increase[item.Key][subItem.Key].Add(delegateInfo);
                                         }
                                     }
                                 }
@@ -909,13 +909,13 @@ namespace Privotec.BusinessModule
                 return delegateMethods;
             }
 
-            var delegateInfo = methodInfo.Invoke(instance, null);
-            if (delegateInfo == null)
+            var invocationList = methodInfo.Invoke(instance, null);
+            if (invocationList == null)
             {
                 return delegateMethods;
             }
 
-            foreach (Delegate m in (Delegate[])delegateInfo)
+            foreach (Delegate m in (Delegate[])invocationList)
             {
                 string methodName = "";
                 if (m.Method != null)
@@ -923,11 +923,11 @@ namespace Privotec.BusinessModule
                     methodName = m.Method.DeclaringType == null ? m.Method.Name : $"{m.Method.DeclaringType.FullName}.{m.Method.Name}";
                 }
 
-                DelegateInfo delegateInfo1 = new DelegateInfo();
+                DelegateInfo delegateInfo = new DelegateInfo();
                 // An empty string marks a static method with no target.
-                delegateInfo1.DeclyHash = m.Target == null ? "" : m.Target.GetHashCode().ToString();
-                delegateInfo1.MethodName = methodName;
-                delegateMethods.Add(delegateInfo1);
+                delegateInfo.DeclyHash = m.Target == null ? "" : m.Target.GetHashCode().ToString();
+                delegateInfo.MethodName = methodName;
+                delegateMethods.Add(delegateInfo);
             }
 
             return delegateMethods;

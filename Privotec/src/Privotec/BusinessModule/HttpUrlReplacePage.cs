@@ -230,10 +230,10 @@ namespace Privotec.BusinessModule
                 var replaceConfig = item.RepeatConfig;
                 // The old entry for this key is removed before any rule runs, so a key that
                 // matches no rule below ends up with its redirect dropped, not kept.
-                var u = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
-                if (u != null)
+                var oldEntry = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
+                if (oldEntry != null)
                 {
-                    HttpManager.HttpReplaceConfig.Remove(u);
+                    HttpManager.HttpReplaceConfig.Remove(oldEntry);
                 }
                 // Rules are checked in order and are not exclusive; if an address matches more
                 // than one, the shared config is added once per match and the last rule's
@@ -288,10 +288,10 @@ namespace Privotec.BusinessModule
                 }
 
                 var replaceConfig = item.RepeatConfig;
-                var u = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
-                if (u != null)
+                var oldEntry = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
+                if (oldEntry != null)
                 {
-                    HttpManager.HttpReplaceConfig.Remove(u);
+                    HttpManager.HttpReplaceConfig.Remove(oldEntry);
                 }
                 // Only these four endpoint names on ftapi or apigate are redirected for the
                 // reposition feature; other addresses on those hosts keep no redirect.
@@ -346,10 +346,10 @@ namespace Privotec.BusinessModule
                 }
 
                 var replaceConfig = item.RepeatConfig;
-                var u = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
-                if (u != null)
+                var oldEntry = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
+                if (oldEntry != null)
                 {
-                    HttpManager.HttpReplaceConfig.Remove(u);
+                    HttpManager.HttpReplaceConfig.Remove(oldEntry);
                 }
                 // This matches the indicator-square rule except that the middle case tests for the
                 // full indicator host instead of "square".
@@ -410,10 +410,10 @@ namespace Privotec.BusinessModule
                 }
 
                 var replaceConfig = item.RepeatConfig;
-                var u = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
-                if (u != null)
+                var oldEntry = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
+                if (oldEntry != null)
                 {
-                    HttpManager.HttpReplaceConfig.Remove(u);
+                    HttpManager.HttpReplaceConfig.Remove(oldEntry);
                 }
                 if (matchOldUrl.Contains("drawline"))
                 {
@@ -474,10 +474,10 @@ namespace Privotec.BusinessModule
                 // so redirects for non-matching keys are kept.
                 if (matchOldUrl.Contains("hevofuture"))
                 {
-                    var u = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
-                    if (u != null)
+                    var oldEntry = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
+                    if (oldEntry != null)
                     {
-                        HttpManager.HttpReplaceConfig.Remove(u);
+                        HttpManager.HttpReplaceConfig.Remove(oldEntry);
                     }
 
                     var replaceConfig = item.RepeatConfig;
@@ -490,10 +490,10 @@ namespace Privotec.BusinessModule
                 // this feature.
                 if (matchOldUrl.Contains("ftapi.provider.example/futgwapi/api/trade/pc_config") || matchOldUrl.Contains("ftapi.provider.example/futgwapi/api/data/"))
                 {
-                    var u = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
-                    if (u != null)
+                    var oldEntry = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
+                    if (oldEntry != null)
                     {
-                        HttpManager.HttpReplaceConfig.Remove(u);
+                        HttpManager.HttpReplaceConfig.Remove(oldEntry);
                     }
 
                     var replaceConfig = item.RepeatConfig;
@@ -520,10 +520,10 @@ namespace Privotec.BusinessModule
 
                 if (matchOldUrl.Contains("account_analysis") || matchOldUrl.Contains("pc-account-analysis") || matchOldUrl.Contains("config/v1/lua_version") || matchOldUrl.Contains("account/script/download"))
                 {
-                    var u = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
-                    if (u != null)
+                    var oldEntry = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
+                    if (oldEntry != null)
                     {
-                        HttpManager.HttpReplaceConfig.Remove(u);
+                        HttpManager.HttpReplaceConfig.Remove(oldEntry);
                     }
 
                     var replaceConfig = item.RepeatConfig;
@@ -537,10 +537,10 @@ namespace Privotec.BusinessModule
                 // test host.
                 if (matchOldUrl.Contains("futures/snaupload"))
                 {
-                    var u = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
-                    if (u != null)
+                    var oldEntry = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
+                    if (oldEntry != null)
                     {
-                        HttpManager.HttpReplaceConfig.Remove(u);
+                        HttpManager.HttpReplaceConfig.Remove(oldEntry);
                     }
 
                     var replaceConfig = item.RepeatConfig;
@@ -567,10 +567,10 @@ namespace Privotec.BusinessModule
 
                 if (matchOldUrl.Contains("contract-brief") || matchOldUrl.Contains("datapro-option") || matchOldUrl.Contains("time_news"))
                 {
-                    var u = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
-                    if (u != null)
+                    var oldEntry = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
+                    if (oldEntry != null)
                     {
-                        HttpManager.HttpReplaceConfig.Remove(u);
+                        HttpManager.HttpReplaceConfig.Remove(oldEntry);
                     }
 
                     var replaceConfig = item.RepeatConfig;
@@ -582,10 +582,10 @@ namespace Privotec.BusinessModule
                 // that key the same target.
                 if (matchOldUrl.Contains("futures/snaupload"))
                 {
-                    var u = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
-                    if (u != null)
+                    var oldEntry = HttpManager.HttpReplaceConfig.Find(ro => ro.MatchKeyString == item.RepeatConfig.MatchKeyString);
+                    if (oldEntry != null)
                     {
-                        HttpManager.HttpReplaceConfig.Remove(u);
+                        HttpManager.HttpReplaceConfig.Remove(oldEntry);
                     }
 
                     var replaceConfig = item.RepeatConfig;

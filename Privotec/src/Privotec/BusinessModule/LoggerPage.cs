@@ -53,18 +53,18 @@ namespace Privotec.BusinessModule
 				Foreground = Brushes.Cyan
 			};
 			_logBox.SetValue(MarginProperty, ThickNessHelper.zero);
-			Style element = new Style(typeof(Paragraph));
-			element.Setters.Add(new Setter(Paragraph.MarginProperty, ThickNessHelper.zero));
-			_logBox.Resources.Add(typeof(Paragraph), (object)element);
+			Style paragraphStyle = new Style(typeof(Paragraph));
+			paragraphStyle.Setters.Add(new Setter(Paragraph.MarginProperty, ThickNessHelper.zero));
+			_logBox.Resources.Add(typeof(Paragraph), paragraphStyle);
 
 			// The handler is never removed here, so the event keeps this page alive.
 			LogHelper.Quote.LogOutput += new LogHelper.Quote.LogOutputEventHandler(this.Quote_LogOutput);
 
 			
-			var stackPanel = new DockPanel();
-			stackPanel.AddChild(_autoScrollCheckBox, Dock.Top);
-			stackPanel.AddChild(_logBox, Dock.Top);
-			this.Content = (UIElement)stackPanel;
+			var dockPanel = new DockPanel();
+			dockPanel.AddChild(_autoScrollCheckBox, Dock.Top);
+			dockPanel.AddChild(_logBox, Dock.Top);
+			this.Content = dockPanel;
 		}
 
 		private void Quote_LogOutput(string content,Serilog.Events.LogEventLevel logLevel)
@@ -81,15 +81,14 @@ namespace Privotec.BusinessModule
 				string logLevelText = this.LogLevelSortNameDic[LogEventLevel.Information];
 				if (this.LogLevelSortNameDic.ContainsKey(logLevel))
 					logLevelText = this.LogLevelSortNameDic[logLevel];
-				textRange.Text = string.Format("{0} {1} {2}", (object)DateTime.Now.ToString("HH:mm:ss.fff"), (object)logLevelText, (object)content);
+				textRange.Text = string.Format("{0} {1} {2}", DateTime.Now.ToString("HH:mm:ss.fff"), logLevelText, content);
 				if (!this.LogBrushDictionary.TryGetValue(logLevel, out Brush logBrush))
 					logBrush = this.LogBrushDictionary[LogEventLevel.Information];
-				textRange.ApplyPropertyValue(TextElement.ForegroundProperty, (object)logBrush);
+				textRange.ApplyPropertyValue(TextElement.ForegroundProperty, logBrush);
 
 				bool? isChecked = _autoScrollCheckBox.IsChecked;
-				bool flag = true;
 				// Scrolls only when the box is explicitly checked; null counts as unchecked.
-				if (isChecked.GetValueOrDefault() == flag & isChecked.HasValue)
+				if (isChecked.GetValueOrDefault() == true & isChecked.HasValue)
 					this._logBox.ScrollToEnd();
 			}));
 		}

@@ -245,16 +245,16 @@ namespace Privotec.BusinessModule
                 popWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 popWindow.Owner = this.GetOwnerWindow();
                 popWindow.FontWeight = FontWeights.ExtraBold;
-                ScrollViewer ac = new ScrollViewer();
-                ac.Content = new TextBlock()
+                ScrollViewer scrollViewer = new ScrollViewer();
+                scrollViewer.Content = new TextBlock()
                 {
                     Padding = new Thickness(10, 0, 10, 0),
                     TextWrapping = TextWrapping.Wrap,
                     FontWeight = FontWeights.Normal,
                     VerticalAlignment = VerticalAlignment.Stretch
                 };
-                ac.SetForegroundKey(BrushKeys.C2);
-                popWindow.Content = ac;
+                scrollViewer.SetForegroundKey(BrushKeys.C2);
+                popWindow.Content = scrollViewer;
                 // The title is set on Loaded for a new window because the title content area may
                 // not exist until the window has loaded; an existing window is updated directly.
                 popWindow.Loaded += (sender2, e2) =>

@@ -72,7 +72,7 @@ namespace Privotec.BusinessModule
 
             MiddleContainer = new WidgetContainer(false) { HeaderDefualtVisibility = Visibility.Visible };
 
-            this.Child = (UIElement)this.CreateDefaultLayout();
+            this.Child = this.CreateDefaultLayout();
 
             UiTextExtension.SetUIText(TipLab, "NotificationCenterWidget.NoMessage");
             UiTextExtension.SetUIText(LinkBlock, "NotificationCenterWidget.Link");
@@ -244,15 +244,15 @@ namespace Privotec.BusinessModule
                 grid.RowDefinitions.Add(row);
             }
 
-            var i2 = 0;
+            var rowIndex = 0;
             foreach (var item in NotificationManager.Current.ListDataList)
             {
                 NotificationGroup group = new NotificationGroup(item.GropuType);
 
                 group.DataList = item.DataList;
-                Grid.SetRow(group, i2);
+                Grid.SetRow(group, rowIndex);
                 grid.Children.Add(group);
-                i2++;
+                rowIndex++;
             }
             // The empty-state tip is driven by the manager's data, not by the grid's child count.
             if (NotificationManager.Current.HasMessage())
@@ -338,11 +338,11 @@ namespace Privotec.BusinessModule
             }
             // Rows are renumbered from zero in the new order, so the matched group takes row 0 and
             // the others shift down by one.
-            int i2 = 0;
+            int rowIndex = 0;
             foreach (var item in list)
             {
-                Grid.SetRow(item, i2);
-                i2++;
+                Grid.SetRow(item, rowIndex);
+                rowIndex++;
             }
 
             // The children are cleared and re-added so that child order matches the new row order;

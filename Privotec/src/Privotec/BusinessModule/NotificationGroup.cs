@@ -265,18 +265,17 @@ namespace Privotec.BusinessModule
         /// </summary>
         private void SetItemTextWrapping(NotificationBlockItem item, bool IsneedWrap)
         {
-            var child = item;
-            if (child==null)
+            if (item==null)
                         {
                 return;
                         }
             if (IsneedWrap)
             {
-                child.MessageBlock.TextWrapping = TextWrapping.Wrap;
+                item.MessageBlock.TextWrapping = TextWrapping.Wrap;
             }
             else
             {
-                child.MessageBlock.TextWrapping = TextWrapping.NoWrap;
+                item.MessageBlock.TextWrapping = TextWrapping.NoWrap;
             }
         }
 
@@ -338,9 +337,9 @@ namespace Privotec.BusinessModule
                 }
                 // Scroll the enclosing viewer to the top so the newest message, which is inserted
                 // first, is in view.
-                var p = this.GetNearestParentWithType<ScrollViewer>();
-                if(p!=null)
-                p.ScrollToTop();
+                var scrollViewer = this.GetNearestParentWithType<ScrollViewer>();
+                if(scrollViewer!=null)
+                scrollViewer.ScrollToTop();
 
 
                 TitleBlock.Text = GetCountStr();

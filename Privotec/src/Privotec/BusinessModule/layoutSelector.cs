@@ -40,18 +40,17 @@ namespace Privotec.BusinessModule
             for (int i = 0; i < total_row_count * total_row_count; i++)
             {
                 var label = new Label() { Width = 20, Height = 20, Margin = new System.Windows.Thickness(3d, 3d, 3d, 3d) };
-                Label l1 = label as Label;
                 // Tag holds the flat index; row and column come from it, e.g. with 4 per side
                 // index 6 is row 1, column 2.
-                l1.Tag = i;
+                label.Tag = i;
                 var row = i / total_row_count;
                 var col = i % total_row_count;
-                Grid.SetColumn(l1, col);
-                Grid.SetRow(l1, row);
-                grid.Children.Add(l1);
+                Grid.SetColumn(label, col);
+                Grid.SetRow(label, row);
+                grid.Children.Add(label);
 
                 //悬停
-                l1.MouseEnter += (sender, e) =>
+                label.MouseEnter += (sender, e) =>
                 {
                     Label s = sender as Label;
                     int _col = Grid.GetColumn(s) + 1;
@@ -103,7 +102,7 @@ namespace Privotec.BusinessModule
 
                 // The click passes the cell as sender; the chosen size was already stored by the
                 // hover before it.
-                l1.MouseDown += (sender, e) =>
+                label.MouseDown += (sender, e) =>
                 {
                     layoutchanged?.Invoke(sender, e);
                 };
@@ -175,9 +174,9 @@ namespace Privotec.BusinessModule
         #region 舍弃
         void hl(object sender, MouseEventArgs e)
         {
-            Label l1 = sender as Label;
-            int _col = Grid.GetColumn(l1) + 1;
-            int _row = Grid.GetRow(l1) + 1;
+            Label label = sender as Label;
+            int _col = Grid.GetColumn(label) + 1;
+            int _row = Grid.GetRow(label) + 1;
             if(_col==1 && _row == 1)
             {
                 return;

@@ -625,12 +625,12 @@ namespace Privotec.BusinessModule.FuturePro
         {
             // Items are matched on the Period stored in Tag. If none matches, the selection is
             // left as it is, and the handler runs only if that changes it.
-            foreach (var e in _periodMenu.Items)
+            foreach (var item in _periodMenu.Items)
             {
-                var x = e as ComboBoxItem;
-                if (x?.Tag as Period == period)
+                var comboBoxItem = item as ComboBoxItem;
+                if (comboBoxItem?.Tag as Period == period)
                 {
-                    _periodMenu.SelectedItem = e;
+                    _periodMenu.SelectedItem = item;
                 }
             }
         }

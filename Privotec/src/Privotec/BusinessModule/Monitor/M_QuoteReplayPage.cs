@@ -159,9 +159,9 @@ namespace Privotec.BusinessModule.Monitor
                 Margin = new Thickness(2, 0, 5, 0)
             };
 
-            TabItem t1 = new TabItem() { Header = "以Xml展示", Content = _responseXmlTextBox };
-            TabItem t2 = new TabItem() { Header = "以表格展示", Content = _responseTableDataGrid };
-            TabItem t3 = new TabItem() { Header = "以表格展示（时间戳转换为时间显示）", Content = _responseTimeTableDataGrid };
+            TabItem xmlTab = new TabItem() { Header = "以Xml展示", Content = _responseXmlTextBox };
+            TabItem tableTab = new TabItem() { Header = "以表格展示", Content = _responseTableDataGrid };
+            TabItem timeTableTab = new TabItem() { Header = "以表格展示（时间戳转换为时间显示）", Content = _responseTimeTableDataGrid };
 
             //兼容lean
             _responseTimeTableDataGrid.IsVisibleChanged += this.TimerTagVisibleChanged;
@@ -169,9 +169,9 @@ namespace Privotec.BusinessModule.Monitor
 
             // The plain table tab is added first so it sits at index 0, which UpdateDetailView
             // selects. The timestamp table is built only when its tab becomes visible.
-            _responseTab.Items.Add(t2);
-            _responseTab.Items.Add(t1);
-            _responseTab.Items.Add(t3);
+            _responseTab.Items.Add(tableTab);
+            _responseTab.Items.Add(xmlTab);
+            _responseTab.Items.Add(timeTableTab);
 
             // 主体
             DockPanel mainDP = new DockPanel() { LastChildFill = true };
@@ -782,13 +782,13 @@ namespace Privotec.BusinessModule.Monitor
                 // screen.
                 if (i + CacheIndex < count)
                 {
-                    QuoteReplayDataModel t = packs[i + CacheIndex];
+                    QuoteReplayDataModel pack = packs[i + CacheIndex];
                     row["Index"] = (i + CacheIndex).ToString();
-                    row["回放句柄"] = t.ReplayHandlerId.ToString();
-                    row["交易日"] = t.ReplayTradeDate.ToString();
-                    row["周期"] = t.period.ToString();
-                    row["代码"] = t.ReplaySecurity?.Code;
-                    row["市场"] = t.ReplaySecurity?.Market;
+                    row["回放句柄"] = pack.ReplayHandlerId.ToString();
+                    row["交易日"] = pack.ReplayTradeDate.ToString();
+                    row["周期"] = pack.period.ToString();
+                    row["代码"] = pack.ReplaySecurity?.Code;
+                    row["市场"] = pack.ReplaySecurity?.Market;
                 }
                 else
                 {

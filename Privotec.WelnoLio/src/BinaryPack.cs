@@ -56,7 +56,7 @@ namespace Privotec.Core.Protocols
             // example a 300-byte body gives "0000012c" and a 313-byte buffer.
             Array.Resize(ref _full_bytes, BodyStartIndex + newBodySize);
 
-            System.Text.Encoding.ASCII.GetBytes(newBodySize.ToString("x8")).CopyTo(_full_bytes, 4);
+            System.Text.Encoding.ASCII.GetBytes(newBodySize.ToString("x8")).CopyTo(_full_bytes, BodyLengthStartIndex);
         }
 
         public int HeadStartIndex => 0;

@@ -133,9 +133,9 @@ namespace Privotec.WelnoLio
                 }
 
                 double sum = 0;
-                foreach (var tmp in _cpuValueList)
+                foreach (var cpuValue in _cpuValueList)
                 {
-                    sum += tmp;
+                    sum += cpuValue;
                 }
 
                 // Averages the samples taken since the last upload, about ten two-minute samples

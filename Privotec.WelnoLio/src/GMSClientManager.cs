@@ -107,14 +107,14 @@ namespace Privotec.WelnoLio
                         // defaults are added and the file is overwritten with them.
                         if (gmsConfig != null && gmsConfig.ServerNames != null && gmsConfig.ServerSites != null && gmsConfig.ServerNames.Count > 0 && gmsConfig.ServerSites.Count > 0)
                         {
-                            foreach (var tmp in gmsConfig.ServerNames)
+                            foreach (var serverName in gmsConfig.ServerNames)
                             {
-                                ServerInfo.ServerList.Add(new Server { Name = tmp });
+                                ServerInfo.ServerList.Add(new Server { Name = serverName });
                             }
 
-                            foreach (var tmp in gmsConfig.ServerSites)
+                            foreach (var serverSite in gmsConfig.ServerSites)
                             {
-                                ServerInfo.Sites.Add(new Site { Host = tmp.IPAddress, Port = tmp.Port });
+                                ServerInfo.Sites.Add(new Site { Host = serverSite.IPAddress, Port = serverSite.Port });
                             }
                             Logger.LogInfo("GMS Config load Success!");
                             return;

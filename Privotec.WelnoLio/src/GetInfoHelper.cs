@@ -67,7 +67,7 @@ namespace Privotec.WelnoLio
                 // Takes whichever interface the OS lists first, which may be loopback or a tunnel
                 // with an empty address.
                 var networkInterface = networkInterfaces[0];
-                var iulties = networkInterface.GetIPProperties();
+                var ipProperties = networkInterface.GetIPProperties();
                 macAddress = networkInterface.GetPhysicalAddress().ToString();
             }
             List<string> mactooutput = new List<string>();
@@ -101,20 +101,20 @@ namespace Privotec.WelnoLio
                 // Encodes one UTF-16 unit at a time, so each half of a surrogate pair becomes a
                 // replacement character's bytes, not the real code point.
                 string Value = str.Substring(i, 1);
-                byte[] Stream = Encode.GetBytes(Value);
+                byte[] bytes = Encode.GetBytes(Value);
 
 
-                if (Stream.Length == 1)
+                if (bytes.Length == 1)
                 {
                     Result.Append(Value);
                     continue;
                 }
                 else
                 {
-                    for (int j = 0; j < Stream.Length; j++)
+                    for (int j = 0; j < bytes.Length; j++)
                     {
                         // For example 'é' gives UTF-8 bytes C3 A9, written as "%C3%A9".
-                        Result.Append("%" + hex[(Stream[j] >> 4)] + hex[(Stream[j] & 15)]);
+                        Result.Append("%" + hex[(bytes[j] >> 4)] + hex[(bytes[j] & 15)]);
                     }
                 }
             }

@@ -25,9 +25,9 @@ namespace Privotec.WelnoLio
             }
             else
             {
-                // The key is message plus stack trace, not a hash despite the set's name; it is
-                // recorded before sending, so a failed send is still never retried.
-                HasBeenSentStackTracesMd5s.Add(e.Message + e.StackTrace);
+                // The key is message plus stack trace; it is recorded before sending, so a failed
+                // send is still never retried.
+                HasBeenSentStackTraces.Add(e.Message + e.StackTrace);
                 SendReport(new BugReportData(false, e.Message, e.StackTrace, e.HResult.ToString(), e.GetType().ToString(), ""));
             }
         }
@@ -87,10 +87,10 @@ namespace Privotec.WelnoLio
                 smtp_client.UseDefaultCredentials = false;
                 smtp_client.DeliveryMethod = SmtpDeliveryMethod.Network;
                 smtp_client.Credentials = new NetworkCredential("<SMTP_USER>", "<SMTP_PASSWORD>");
-                var t1 = smtp_client.SendMailAsync(msg);
+                var sendTask = smtp_client.SendMailAsync(msg);
                 // Waits at most the 5 s timeout; if the delay wins, the send keeps running
                 // unobserved and any later failure is not logged here.
-                await Task.WhenAny(t1, Task.Delay(smtp_client.Timeout));
+                await Task.WhenAny(sendTask, Task.Delay(smtp_client.Timeout));
             }
             catch (Exception)
             {
@@ -106,7 +106,7 @@ namespace Privotec.WelnoLio
         /// <summary>
         /// Grows for the life of the process, one entry per distinct message plus stack trace.
         /// </summary>
-        static HashSet<string> HasBeenSentStackTracesMd5s { get; } = new HashSet<string>();
+        static HashSet<string> HasBeenSentStackTraces { get; } = new HashSet<string>();
         
         /// <summary>
         /// 判断某异常是否曾经进入了FinalHandler，或者调用Logger.LogErrorAsBugReport
@@ -118,7 +118,7 @@ namespace Privotec.WelnoLio
         public static bool IsRepeatException(Exception exception)
         {
             var exceptionMessage = exception.Message + exception.StackTrace;
-            if (HasBeenSentStackTracesMd5s.Contains(exceptionMessage))
+            if (HasBeenSentStackTraces.Contains(exceptionMessage))
             {
                 return true;
             }
@@ -144,8 +144,8 @@ namespace Privotec.WelnoLio
             {
                 // On failure the id comes from the MAC instead, so it is no longer unique per
                 // report.
-                string md5str = SystemInfoHelper.GetMacAddress();
-                return string.Join("", md5str.Split('-')) + "AABBCCDDEEFFGGHHIIGG";
+                string macAddress = SystemInfoHelper.GetMacAddress();
+                return string.Join("", macAddress.Split('-')) + "AABBCCDDEEFFGGHHIIGG";
             }
         }
 

@@ -112,7 +112,7 @@ namespace Privotec.WelnoLio
                 {
                     // Spaces separate pairs, so a cookie value containing a space is split apart.
                     var cookies = cookie.Split(new char[] { ';', ' ', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                    CookieCollection cc = new CookieCollection();
+                    CookieCollection cookieCollection = new CookieCollection();
                     foreach (var item in cookies)
                     {
                         // An item without '=' gets an empty value; a value containing '=' is kept
@@ -130,11 +130,11 @@ namespace Privotec.WelnoLio
                         {
                             Domain = new Uri(url).Host
                         };
-                        cc.Add(ck);
+                        cookieCollection.Add(ck);
                     }
 
                     request.CookieContainer = new CookieContainer();
-                    request.CookieContainer.Add(cc);
+                    request.CookieContainer.Add(cookieCollection);
                 }
 
                 if (methodType == Method.POST)

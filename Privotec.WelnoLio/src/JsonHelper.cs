@@ -26,17 +26,17 @@ namespace Privotec.WelnoLio
             }
         }
         
-        public static string SerializeObjectByModel(object t)
+        public static string SerializeObjectByModel(object model)
         {
             try
             {
-                return JsonConvert.SerializeObject(t);
+                return JsonConvert.SerializeObject(model);
             }
             catch
             {
-                // t.GetType() throws if t is null, but JsonConvert serializes null without error,
+                // model.GetType() throws if model is null, but JsonConvert serializes null without error,
                 // so this line is not reached then.
-                Logger.LogError("对象转json字符串转换失败 类名：" + t.GetType().Name);
+                Logger.LogError("对象转json字符串转换失败 类名：" + model.GetType().Name);
                 return null;
             }
         }

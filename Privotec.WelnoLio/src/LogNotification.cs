@@ -78,11 +78,11 @@ namespace Privotec.WelnoLio
 
                 using (HttpClient client = new HttpClient(myHttpClientHandler))//创建一个http客户端
                 {
-                    string bString = "---Boundary" + DateTime.Now.Ticks.ToString("x");
-                    using (MultipartFormDataContent content = new MultipartFormDataContent(bString))
+                    string boundary = "---Boundary" + DateTime.Now.Ticks.ToString("x");
+                    using (MultipartFormDataContent content = new MultipartFormDataContent(boundary))
                     {
                         content.Headers.Remove("Content-Type");
-                        content.Headers.TryAddWithoutValidation("Content-Type", "multipart/form-data;boundary=" + bString);
+                        content.Headers.TryAddWithoutValidation("Content-Type", "multipart/form-data;boundary=" + boundary);
                         content.Headers.TryAddWithoutValidation("Cookie", "secretKey=" + model.Password);
 
                         CompressFile(model, password, filePathName);

@@ -75,16 +75,16 @@ namespace Privotec.WelnoLio
             {
                 return;
             }
-            byte[] scope = new byte[]
+            byte[] packetFlag = new byte[]
                 {
-                    253,
-                    253,
-                    253,
-                    253
+                    PacketFlag,
+                    PacketFlag,
+                    PacketFlag,
+                    PacketFlag
                 };
             string length = Convert.ToString(data.Length, 16).PadLeft(8, '0');
             byte[] lengtharr = StringToBytes(length);
-            var list = scope.ToList();
+            var list = packetFlag.ToList();
             list.AddRange(lengtharr);
             list.Add(0);
             list.AddRange(data);
@@ -114,25 +114,25 @@ namespace Privotec.WelnoLio
                         string ipIpPattern = "\\d*.\\.\\d*.\\.\\d*.\\.\\d*-\\d*";
 
 
-                        var infoCollection = Regex.Matches(item, ipPortPattern);//ip:port格式
-                        var infoCollection2 = Regex.Matches(item, ipIpPattern);//ip-ip格式
+                        var ipPortCollection = Regex.Matches(item, ipPortPattern);//ip:port格式
+                        var ipIpCollection = Regex.Matches(item, ipIpPattern);//ip-ip格式
 
-                        foreach (var info in infoCollection)
+                        foreach (var info in ipPortCollection)
                         {
-                            var infos1 = info.ToString().Split(':');
-                            if (infos1.Length==2)
+                            var ipPort = info.ToString().Split(':');
+                            if (ipPort.Length==2)
                             {
-                                var model = new ServerInfo() { Ip = infos1[0], Port = infos1[1] };
+                                var model = new ServerInfo() { Ip = ipPort[0], Port = ipPort[1] };
                                 infolist.Add(model);
                             }
                         }
 
-                        foreach (var info in infoCollection2)
+                        foreach (var info in ipIpCollection)
                         {
-                            var infos2 = info.ToString().Split('-');
-                            if (infos2.Length == 2)
+                            var ipIp = info.ToString().Split('-');
+                            if (ipIp.Length == 2)
                             {
-                                var model = new ServerInfo() { Ip = infos2[0], Port = infos2[1] };
+                                var model = new ServerInfo() { Ip = ipIp[0], Port = ipIp[1] };
                                 infolist.Add(model);
                             }
                         }

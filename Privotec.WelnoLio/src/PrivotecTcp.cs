@@ -80,16 +80,16 @@ namespace Privotec.WelnoLio
         /// <returns></returns>
         private static async Task ClientConnectWithTimeout(TcpClient tcp_client, string host, int port, int connectTimeout)
         {
-            Task t1 = tcp_client.ConnectAsync(host, port);
+            Task connectTask = tcp_client.ConnectAsync(host, port);
             // The timeout only stops the wait; the connect keeps going and any fault is left
             // unobserved.
-            await Task.WhenAny(t1, Task.Delay(connectTimeout));
+            await Task.WhenAny(connectTask, Task.Delay(connectTimeout));
         }
 
         private static async Task ClientConnectWithTimeout(TcpClient tcp_client, IPAddress[] ips, int port, int connectTimeout)
         {
-            Task t1 = tcp_client.ConnectAsync(ips, port);
-            await Task.WhenAny(t1, Task.Delay(connectTimeout));
+            Task connectTask = tcp_client.ConnectAsync(ips, port);
+            await Task.WhenAny(connectTask, Task.Delay(connectTimeout));
         }
     }
 }

@@ -164,9 +164,9 @@ namespace Privotec.WelnoLio
                     }
                 }
             }
-            catch (Exception exp1)
+            catch (Exception ex)
             {
-                Logger.LogError("MessageCenter Error:" + exp1.ToString());
+                Logger.LogError("MessageCenter Error:" + ex.ToString());
                 DisconnectClient(client);
             }
             finally
@@ -191,9 +191,9 @@ namespace Privotec.WelnoLio
             int readLength = 0;//返回的实际长度
             while (readLength != count) //当未满
             {
-                int startIndex2 = startIndex + readLength;
+                int writeIndex = startIndex + readLength;
                 int unReadCount = count - readLength;
-                int actualReadCount = networkStream.Read(buffer, startIndex2, unReadCount);
+                int actualReadCount = networkStream.Read(buffer, writeIndex, unReadCount);
                 if (actualReadCount == 0) return 0;
 
                 readLength += actualReadCount;
@@ -211,17 +211,17 @@ namespace Privotec.WelnoLio
         private void ReceiveVerify(byte[] data)
         {
             int startIndex = 0;
-            var dataA = new byte[] { data[++startIndex], data[++startIndex] };
-            UInt16 key = BitConverter.ToUInt16(dataA, 0);
-            var keyByte = new byte[key];
-            System.Array.Copy(data, startIndex + 1, keyByte, 0, key);
+            var keyLengthBytes = new byte[] { data[++startIndex], data[++startIndex] };
+            UInt16 keyLength = BitConverter.ToUInt16(keyLengthBytes, 0);
+            var keyByte = new byte[keyLength];
+            System.Array.Copy(data, startIndex + 1, keyByte, 0, keyLength);
             string keyStr = _utf8Encod.GetString(keyByte);
-            startIndex += key;
+            startIndex += keyLength;
 
-            var dataB = new byte[] { data[++startIndex], data[++startIndex] };
-            UInt16 val = BitConverter.ToUInt16(dataB, 0);
-            var valByte = new byte[val];
-            System.Array.Copy(data, startIndex + 1, valByte, 0, val);
+            var valLengthBytes = new byte[] { data[++startIndex], data[++startIndex] };
+            UInt16 valLength = BitConverter.ToUInt16(valLengthBytes, 0);
+            var valByte = new byte[valLength];
+            System.Array.Copy(data, startIndex + 1, valByte, 0, valLength);
             string valStr = _utf8Encod.GetString(valByte);
             string[] strArr = valStr.Split('\n');
 
@@ -231,16 +231,16 @@ namespace Privotec.WelnoLio
                 string[] itemStr = item.Split('=');
                 if (itemStr.Length == 2)
                 {
-                    string key1 = itemStr.First();
-                    string val1 = itemStr.Last();
+                    string itemKey = itemStr.First();
+                    string itemValue = itemStr.Last();
 
-                    if (key1 == LoginReply.verify_code && val1.Length > 0)
+                    if (itemKey == LoginReply.verify_code && itemValue.Length > 0)
                     {
-                        if (val1.Substring(val1.Length - 1, 1) == "\r")
+                        if (itemValue.Substring(itemValue.Length - 1, 1) == "\r")
                         {
-                            val1 = val1.Substring(0, val1.Length - 1);
+                            itemValue = itemValue.Substring(0, itemValue.Length - 1);
                         }
-                        reply = Int32.Parse(val1);
+                        reply = Int32.Parse(itemValue);
                     }
                 }
             }

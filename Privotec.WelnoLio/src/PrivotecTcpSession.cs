@@ -138,9 +138,9 @@ namespace Privotec.WelnoLio
 
         public void SendData(string Str)
         {
-            byte[] bb = Packet.StringToBytes(Str);
-            Packet.AddPacketHeader(ref bb);
-            SendData(bb);
+            byte[] bytes = Packet.StringToBytes(Str);
+            Packet.AddPacketHeader(ref bytes);
+            SendData(bytes);
         }
 
         public void SendData(byte[] data)
@@ -431,8 +431,7 @@ namespace Privotec.WelnoLio
             }
 
             //心跳
-            var current = Environment.TickCount;
-            byte[] tickBytes = BitConverter.GetBytes(current);
+            byte[] tickBytes = BitConverter.GetBytes(Environment.TickCount);
             BinaryPack targetPacket = new BinaryPack();
             targetPacket.FillBody(tickBytes);
             _privotecTcpClient.SendData(targetPacket.FullBytes);

@@ -57,14 +57,14 @@ namespace Privotec.WelnoLio
                 nic.GetIPProperties();
                 mac = nic.GetPhysicalAddress().ToString();
             }
-            List<string> s = new List<string>();
+            List<string> macParts = new List<string>();
             // Pairs up hex digits, for example "001A2B" becomes "00-1A-2B". An odd length would
             // index past the end.
             for (int i = 0; i < mac.Length; i += 2)
             {
-                s.Add($"{mac[i]}{mac[i + 1]}");
+                macParts.Add($"{mac[i]}{mac[i + 1]}");
             }
-            return string.Join("-", s);
+            return string.Join("-", macParts);
         }
         /// <summary>
         /// Percent-encodes every non-ASCII character as its UTF-8 bytes, leaving ASCII unchanged.
@@ -82,18 +82,18 @@ namespace Privotec.WelnoLio
             for (int i = 0; i < str.Length; i++)
             {
                 // 取出字符
-                var s = str.Substring(i, 1);
+                var character = str.Substring(i, 1);
                 // UTF8 编码
-                var bts = encoding.GetBytes(s);
-                if (bts.Length == 1) // 没有转换
-                    sb.Append(s);
+                var bytes = encoding.GetBytes(character);
+                if (bytes.Length == 1) // 没有转换
+                    sb.Append(character);
                 else
                 {
                     // 字符自检
-                    for (int j = 0; j < bts.Length; j++)
+                    for (int j = 0; j < bytes.Length; j++)
                     {
                         // 转换为 HEX
-                        sb.Append("%" + digit[(bts[j] >> 4)] + digit[bts[j] & 0xf]);
+                        sb.Append("%" + digit[(bytes[j] >> 4)] + digit[bytes[j] & 0xf]);
                     }
                 }
             }

@@ -31,13 +31,13 @@ namespace Privotec.WelnoLio
                 Logger.LogError("FinalHandler Occurs Repeat Exception ,Message:" + e.ToString());
                 return;
             }
-            // The key is the raw message plus stack text, not a hash, despite the set's name. It
-            // is recorded before sending, so a failed send is never retried.
-            HasBeenSentStackTracesMd5s.Add(e.Message + e.StackTrace);
+            // The key is the raw message plus stack text. It is recorded before sending, so a
+            // failed send is never retried.
+            HasBeenSentStackTraces.Add(e.Message + e.StackTrace);
 
             SendReport(new BugReportData(false, e.Message, e.StackTrace, e.HResult.ToString(), e.GetType().ToString(), ""));
         }
-        private static HashSet<string> HasBeenSentStackTracesMd5s { get; }= new HashSet<string>();
+        private static HashSet<string> HasBeenSentStackTraces { get; }= new HashSet<string>();
 
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace Privotec.WelnoLio
         public static bool IsRepeatException(Exception exception)
         {
             var stackAndMessage = exception.Message + exception.StackTrace;
-            if (HasBeenSentStackTracesMd5s.Contains(stackAndMessage))
+            if (HasBeenSentStackTraces.Contains(stackAndMessage))
             {
                 return true;
             }

@@ -175,17 +175,17 @@ namespace Privotec.WelnoLio
                     e.Response?.Close();
                     throw e;
                 }
-                Stream stream2;
+                Stream responseStream;
                 if (webResponse.ContentEncoding != null && webResponse.ContentEncoding.Equals("gzip", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    stream2 = new GZipStream(webResponse.GetResponseStream(), CompressionMode.Decompress);
+                    responseStream = new GZipStream(webResponse.GetResponseStream(), CompressionMode.Decompress);
                 }
                 else
                 {
-                    stream2 = webResponse.GetResponseStream();
+                    responseStream = webResponse.GetResponseStream();
                 }
 
-                BinaryReader binaryReader = new BinaryReader(stream2);
+                BinaryReader binaryReader = new BinaryReader(responseStream);
                 byte[] responseData = new byte[0];
                 byte[] temp;
                 // The loop ends on the first short read. BinaryReader.ReadBytes fills the whole
@@ -204,7 +204,7 @@ namespace Privotec.WelnoLio
                     temp.CopyTo(responseData, len);
                 } while (temp.Length >= 4096);
                 binaryReader.Close();
-                stream2.Close();
+                responseStream.Close();
                 return new HttpResponse(webResponse, responseData);
             }
             catch (Exception e)

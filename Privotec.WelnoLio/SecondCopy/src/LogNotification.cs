@@ -168,18 +168,18 @@ namespace Privotec.WelnoLio
         {
             DirectoryInfo dir = new DirectoryInfo(_logFilePath);
             //默认包含两个日志文件
-            List<string> logFiles1 = new List<string>();
-            List<string> logFiles2 = new List<string>();
+            List<string> futureLogFiles = new List<string>();
+            List<string> helperLogFiles = new List<string>();
 
             foreach (FileInfo file in dir.GetFiles())
             {
                 if (file.Name.Contains(FutureLogFileName))
                 {
-                    logFiles1.Add(file.Name);
+                    futureLogFiles.Add(file.Name);
                 }
                 else if (file.Name.Contains(HelperLogFileName))
                 {
-                    logFiles2.Add(file.Name);
+                    helperLogFiles.Add(file.Name);
                 }
                 else
                 {
@@ -187,34 +187,34 @@ namespace Privotec.WelnoLio
                 }
             }
 
-            logFiles1 = GetLastThreeFiles(logFiles1);
-            logFiles2 = GetLastThreeFiles(logFiles2);
-            zipEntries.AddFiles(logFiles1);
-            zipEntries.AddFiles(logFiles2);
+            futureLogFiles = GetLastThreeFiles(futureLogFiles);
+            helperLogFiles = GetLastThreeFiles(helperLogFiles);
+            zipEntries.AddFiles(futureLogFiles);
+            zipEntries.AddFiles(helperLogFiles);
         }
 
         private static void AddKingStarlog(ZipFile zipEntries)
         {
             DirectoryInfo dir = new DirectoryInfo(_ksTradePath);
-            List<string> logFiles1 = new List<string>();
+            List<string> ksLogFiles = new List<string>();
             foreach (FileInfo file in dir.GetFiles())
             {
                 if (file.Name.Contains(_ksTradeLogName))
                 {
-                    logFiles1.Add(file.Name);
+                    ksLogFiles.Add(file.Name);
                 }
             }
-            logFiles1 = GetLastThreeFiles(logFiles1);
+            ksLogFiles = GetLastThreeFiles(ksLogFiles);
 
             //从金仕达目录COPY到当前目录用于压缩
-            foreach (var item in logFiles1)
+            foreach (var item in ksLogFiles)
             {
-                var fileInfo = Path.Combine(_ksTradePath, item);
+                var ksFilePath = Path.Combine(_ksTradePath, item);
                 string distFile = Path.Combine(_logFilePath, item);
-                File.Copy(fileInfo, distFile, true);
+                File.Copy(ksFilePath, distFile, true);
             }
 
-            zipEntries.AddFiles(logFiles1);
+            zipEntries.AddFiles(ksLogFiles);
         }
 
         /// <summary>
@@ -239,13 +239,13 @@ namespace Privotec.WelnoLio
                 return files;
 
             files = files.OrderByDescending(x => x).ToList();
-            var files2 = new List<string>
+            var lastThreeFiles = new List<string>
             {
                 files[0],
                 files[1],
                 files[2]
             };
-            return files2;
+            return lastThreeFiles;
         }
 
 

@@ -134,13 +134,13 @@ namespace Privotec.WelnoLio
             var notifyLength = new byte[0];
             if (data.Length == 0) return;
             notifyLength = StringToBytes(Convert.ToString(data.Length, 16).PadLeft(8, '0'));
-            var tmp = packetFlag.ToList();
-            tmp.AddRange(notifyLength);
+            var packet = packetFlag.ToList();
+            packet.AddRange(notifyLength);
 
-            tmp.Add(new byte());
-            tmp.AddRange(data);
+            packet.Add(new byte());
+            packet.AddRange(data);
 
-            data = tmp.ToArray();
+            data = packet.ToArray();
         }
         /// <summary>
         /// 根据返回来的消息中心地址，分析出消息中心IP列表
@@ -177,8 +177,8 @@ namespace Privotec.WelnoLio
                             string[] ranges = ranges_strinfo.ToString().Split('-');
                             if (ranges.Length == 2)
                             {
-                                ServerInfo info2 = new ServerInfo() { Ip = ranges[0], Port = ranges[1] };
-                                servers.Add(info2);
+                                ServerInfo info = new ServerInfo() { Ip = ranges[0], Port = ranges[1] };
+                                servers.Add(info);
                             }
                         }
                     }

@@ -178,7 +178,7 @@ namespace Privotec.WelnoLio
                         DisconnectClient(client);
                         break;
                     }
-                    if (targetBodySize == 4) continue;
+                    if (targetBodySize == Packet.HeartBeatLength) continue;
                     var bodyBytes = SubByteArr(binaryPack.FullBytes, binaryPack.BodyStartIndex, targetBodySize);
                     if (binaryPack.FullBytes[binaryPack.BodyStartIndex] == VERIFY_FLAG)
                     {

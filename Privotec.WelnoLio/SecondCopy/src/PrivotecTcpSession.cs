@@ -64,10 +64,9 @@ namespace Privotec.WelnoLio
         {
             get
             {
-                var lockTarget = _lock;
                 if (_current == null)
                 {
-                    lock (lockTarget)
+                    lock (_lock)
                     {
                         if (_current == null)
                         {
@@ -92,8 +91,8 @@ namespace Privotec.WelnoLio
         public void InitServers(List<ServerInfo> infolist)
         {
             _server = new ServerInfoCollection(infolist);
-            int ram = new Random().Next() % _server.Count();//第一选项从列表乱序
-            _server.SetCurrent(ram);
+            int index = new Random().Next() % _server.Count();//第一选项从列表乱序
+            _server.SetCurrent(index);
             if(_server.Current().IsTestServer)
             {
                 _server.Next();
@@ -231,7 +230,7 @@ namespace Privotec.WelnoLio
 
         private async Task HandleMessage(byte[] replyData, int zeroindex, int totalLength)
         {
-            var jsonbyte = replyData.Where((xx, index) => index > zeroindex).Take(totalLength - zeroindex - 1).ToArray();
+            var jsonbyte = replyData.Where((item, index) => index > zeroindex).Take(totalLength - zeroindex - 1).ToArray();
             string jsonstr = string.Empty;
             List<string> pushids = new List<string>();
             JsonObject jObj;
@@ -409,8 +408,8 @@ namespace Privotec.WelnoLio
                 _privotecTcpClient.Disconnect();
             }
             _isAuthSuccess = false;
-            var _client = new PrivotecTcpClient();
-            _privotecTcpClient = _client;
+            var client = new PrivotecTcpClient();
+            _privotecTcpClient = client;
             await _privotecTcpClient.ConnectAsync(_server.Current().Ip, Convert.ToInt32(_server.Current().Port));
             _privotecTcpClient.Verify += Client_Verify;
             _privotecTcpClient.BodyReplay += Client_BodyReplay;
@@ -427,14 +426,14 @@ namespace Privotec.WelnoLio
                 return;
             }
             await _authLock.WaitAsync(RESPONSE_TIMEOUT);
-            if (_privotecTcpClient != _client)//连接超时，并已经重连，这里需要做关闭处理
+            if (_privotecTcpClient != client)//连接超时，并已经重连，这里需要做关闭处理
             {
-                _client.Disconnect();
+                client.Disconnect();
                 return;
             }
             if (!_isAuthSuccess)//在超时时间内没有收到认证响应或认证不成功
             {
-                _client.Disconnect();
+                client.Disconnect();
             }
         }
         /// <summary>

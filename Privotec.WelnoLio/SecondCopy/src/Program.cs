@@ -159,10 +159,10 @@ namespace Privotec.WelnoLio
 
                 return;
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
 
-                Logger.LogFatal("FutureHelper-TaskExceptionHandler Exception:" + ex1.ToString());
+                Logger.LogFatal("FutureHelper-TaskExceptionHandler Exception:" + ex.ToString());
                 return;
             }
             finally

@@ -32,12 +32,12 @@ namespace Privotec.WelnoLio
             {
                 mac = interfaceList[0].GetPhysicalAddress().ToString();
             }
-            List<string> s = new List<string>();
+            List<string> macParts = new List<string>();
             for (int i = 0; i < mac.Length; i += 2)
             {
-                s.Add($"{mac[i]}{mac[i + 1]}");
+                macParts.Add($"{mac[i]}{mac[i + 1]}");
             }
-            return string.Join("-", s);
+            return string.Join("-", macParts);
         }
     }
 }

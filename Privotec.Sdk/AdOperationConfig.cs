@@ -28,9 +28,9 @@ namespace Privotec.Sdk
             {
                 return false;
             }
-            var c = Get(model.id);
-            return Reached(c.Shows, limit.show) || Reached(c.Clicks, limit.click)
-                || Reached(c.TodayShows(), limit.everyDayShow) || Reached(c.TodayClicks(), limit.everyDayClick);
+            var counts = Get(model.id);
+            return Reached(counts.Shows, limit.show) || Reached(counts.Clicks, limit.click)
+                || Reached(counts.TodayShows(), limit.everyDayShow) || Reached(counts.TodayClicks(), limit.everyDayClick);
         }
 
         /// <summary>
@@ -40,17 +40,17 @@ namespace Privotec.Sdk
         {
             lock (_lock)
             {
-                var c = Get(id);
-                c.Roll();
+                var counts = Get(id);
+                counts.Roll();
                 if (fatigueType == AdFatigueType.click || fatigueType == AdFatigueType.everyDayClick)
                 {
-                    c.Clicks++;
-                    c.DayClicks++;
+                    counts.Clicks++;
+                    counts.DayClicks++;
                 }
                 else
                 {
-                    c.Shows++;
-                    c.DayShows++;
+                    counts.Shows++;
+                    counts.DayShows++;
                 }
                 var path = FilePath;
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -70,12 +70,12 @@ namespace Privotec.Sdk
                     _counts = File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<int, AdCounts>>(File.ReadAllText(path)) : null;
                     _counts = _counts ?? new Dictionary<int, AdCounts>();
                 }
-                if (!_counts.TryGetValue(id, out var c))
+                if (!_counts.TryGetValue(id, out var counts))
                 {
-                    c = new AdCounts();
-                    _counts[id] = c;
+                    counts = new AdCounts();
+                    _counts[id] = counts;
                 }
-                return c;
+                return counts;
             }
         }
 

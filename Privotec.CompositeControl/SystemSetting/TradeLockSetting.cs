@@ -15,8 +15,8 @@ namespace Privotec.CompositeControl.SystemSetting
         public static bool IsOn => personal_center.instance.GetValue(LockTrade) == "true";
 
         /// <summary>
-        /// The saved idle minutes, or 5 before the user sets them (the first commit names no
-        /// default), so a lock switched on is saved with its time (TradeLockManager reads none as 0).
+        /// The saved idle minutes, or 5 before the user sets them, so a lock switched on is saved
+        /// with its time (TradeLockManager reads none as 0).
         /// </summary>
         public static string Minutes => personal_center.instance.GetValue(LockTradeTime) ?? "5";
 

@@ -35,9 +35,9 @@ namespace Ctp.Core
             double closeProfit = trades.Sum(t => Value(investor.CloseProfits, t.TradeID));
             double mtm = Float(day) - Float(previous);
             double margin = held.Sum(broker.Margin);
-            var a = broker.Account(investor);
-            double flow = day == broker.TradingDay ? a.Deposit - a.Withdraw : 0;
-            double balance = a.Balance - (a.Deposit - a.Withdraw - flow) - (a.PositionProfit - Float(day))
+            var account = broker.Account(investor);
+            double flow = day == broker.TradingDay ? account.Deposit - account.Withdraw : 0;
+            double balance = account.Balance - (account.Deposit - account.Withdraw - flow) - (account.PositionProfit - Float(day))
                 - investor.Trades.Where(t => string.CompareOrdinal(t.TradingDay, day) > 0).Sum(t => Value(investor.CloseProfits, t.TradeID) - Value(investor.Fees, t.TradeID));
             double before = balance - flow - closeProfit - mtm + fee;
 

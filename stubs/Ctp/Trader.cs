@@ -66,10 +66,10 @@ namespace Ctp.Core
         /// </summary>
         public void Dispose()
         {
-            var b = broker;
+            var oldBroker = broker;
             broker = null;
             Investor = null;
-            b?.Leave(this);
+            oldBroker?.Leave(this);
             Post(() => FrontDisconnected?.Invoke(new FrontDisconnectedEventArgs { ReasonCode = 0x1001 }));
         }
 

@@ -531,14 +531,14 @@ namespace Ctp.Core
         private void Transfer(string tradeCode, double amount, int requestID, int requestSession, Action<RtnBankFutureTransferResponseData> raise)
         {
             bool inward = tradeCode == "202001";
-            var a = broker.Account(Investor);
+            var account = broker.Account(Investor);
             int errorID = 0;
             string errorMsg = "正确";
             if (amount <= 0)
             {
                 errorID = 133; errorMsg = "CTP:转账金额错误";
             }
-            else if (inward ? Investor.BankBalance < amount : a.WithdrawQuota < amount)
+            else if (inward ? Investor.BankBalance < amount : account.WithdrawQuota < amount)
             {
                 errorID = 134; errorMsg = inward ? "CTP:银行余额不足" : "CTP:可取资金不足";
             }

@@ -18,7 +18,7 @@ namespace Privotec.DrawLineTool.Graphics
         /// <summary>
         /// Chart-wide tool id for the amplitude ruler.
         /// </summary>
-        public override int ID { get; } = 88;
+        public override int ID { get; } = (int)ToolType.AmplitudeRuler;
         public override string Name { get; } = "幅度尺";
 
         public GraphicsAmplitudeRuler(Point start, Point end) : base(start, end)

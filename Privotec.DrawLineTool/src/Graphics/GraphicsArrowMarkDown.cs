@@ -29,7 +29,7 @@ namespace Privotec.DrawLineTool.Graphics
         public override int ID
         {
             get;
-        } = 40;
+        } = (int)ToolType.ArrowMarkDown;
 
         public override string Name
         {

@@ -22,7 +22,7 @@ namespace Privotec.DrawLineTool.Graphics
         /// <summary>
         ///     This is unique for each graphic
         /// </summary>
-        public override int ID { get; } = 21;
+        public override int ID { get; } = (int)ToolType.ArrowMarkUp;
 
         public override string Name { get; } = "上涨箭头";
 

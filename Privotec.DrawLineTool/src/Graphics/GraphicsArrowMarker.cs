@@ -30,7 +30,7 @@ namespace Privotec.DrawLineTool.Graphics
         /// </summary>
         private double _radius = 2.0;
 
-        public override int ID { get; } = 103;
+        public override int ID { get; } = (int)ToolType.ArrowMarker;
 
         public override string Name { get; } = "趋势箭头";
 

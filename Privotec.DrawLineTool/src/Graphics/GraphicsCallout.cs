@@ -22,7 +22,7 @@ namespace Privotec.DrawLineTool.Graphics
         {
             get
             {
-                return 68;
+                return (int)ToolType.Callout;
             }
         }
 

@@ -72,7 +72,7 @@ namespace Privotec.DrawLineTool.Graphics
 
         #region Properties
 
-        public override int ID { get; } = 97;
+        public override int ID { get; } = (int)ToolType.NewBoxLine;
 
         public override string Name { get; } = "箱体线";
 

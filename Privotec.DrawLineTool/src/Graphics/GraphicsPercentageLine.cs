@@ -17,7 +17,7 @@ namespace Privotec.DrawLineTool.Graphics
         /// <summary>
         /// Type ID reported to the drawing-tool framework for this tool.
         /// </summary>
-        public override int ID { get; } = 39;
+        public override int ID { get; } = (int)ToolType.PercentageLine;
         public override string Name { get; } = "百分比回撤线";
         private double _basePrice;
         private double _endPrice;

@@ -15,7 +15,7 @@ namespace Privotec.DrawLineTool.Graphics
         /// <summary>
         /// Type ID reported to the drawing-tool framework for this tool.
         /// </summary>
-        public override int ID { get; } = 26;
+        public override int ID { get; } = (int)ToolType.PeriodLine;
         public override string Name { get; } = "等周期线";
 
         public GraphicsPeriodLine() : this(new Point(), new Point())

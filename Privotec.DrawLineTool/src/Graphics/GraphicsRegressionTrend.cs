@@ -19,7 +19,7 @@ namespace Privotec.DrawLineTool.Graphics
         /// <summary>
         /// Chart-wide tool id for the regression band; each drawing tool keeps a distinct number.
         /// </summary>
-        public override int ID => 66;
+        public override int ID => (int)ToolType.RegressionTrend;
         public override string Name => "线性回归带";
 
         /// <summary>

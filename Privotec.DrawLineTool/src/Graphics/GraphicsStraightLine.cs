@@ -13,7 +13,7 @@ namespace Privotec.DrawLineTool.Graphics
         /// <summary>
         /// Chart-wide tool id for the straight line.
         /// </summary>
-        public override int ID { get; } = 49;
+        public override int ID { get; } = (int)ToolType.StraightLine;
         public override string Name { get; } = "直线";
         public GraphicsStraightLine() : this(new Point(), new Point())
         {

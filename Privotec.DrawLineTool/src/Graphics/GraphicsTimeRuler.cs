@@ -26,7 +26,7 @@ namespace Privotec.DrawLineTool.Graphics
         public override int ID
         {
             get;
-        } = 79;
+        } = (int)ToolType.TimeRuler;
 
         public override string Name
         {

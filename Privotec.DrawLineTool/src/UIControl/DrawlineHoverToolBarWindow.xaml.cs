@@ -433,52 +433,52 @@ namespace Privotec.DrawLineTool.UIControl
 
 				switch (current.ID)
 				{
-					case 16:
-					case 26:
-					case 27:
-					case 36:
-					case 47:
-					case 48:
-					case 49:
-					case 54:
-					case 55:
-					case 56:
-					case 57:
-					case 58:
-					case 61:
-					case 62:
-					case 72:
-					case 82:
-					case 89:
-					case 92:
-					case 105:
-					case 106:
-					case 107:
+					case (int)ToolType.Line:
+					case (int)ToolType.PeriodLine:
+					case (int)ToolType.FibPeriodLine:
+					case (int)ToolType.ParallelLine:
+					case (int)ToolType.ChannelLine:
+					case (int)ToolType.HalfLine:
+					case (int)ToolType.StraightLine:
+					case (int)ToolType.HorizonLine:
+					case (int)ToolType.VerticalLine:
+					case (int)ToolType.Lang8Line:
+					case (int)ToolType.Lang5Line:
+					case (int)ToolType.Lang3Line:
+					case (int)ToolType.PathLine:
+					case (int)ToolType.ArrowLine:
+					case (int)ToolType.ResistanceArchLine:
+					case (int)ToolType.JiangEnAngleLine:
+					case (int)ToolType.WaveRuler:
+					case (int)ToolType.FenceLine:
+					case (int)ToolType.Graffiti:
+					case (int)ToolType.BullProfitLine:
+					case (int)ToolType.BearProfitLine:
 						styleMask |= 2u;
 						continue;
-					case 18:
-					case 20:
-					case 70:
-					case 79:
-					case 83:
-					case 88:
-					case 97:
-					case 108:
+					case (int)ToolType.Ellipse:
+					case (int)ToolType.Rectangle:
+					case (int)ToolType.TrueCircle:
+					case (int)ToolType.TimeRuler:
+					case (int)ToolType.Triangle:
+					case (int)ToolType.AmplitudeRuler:
+					case (int)ToolType.NewBoxLine:
+					case (int)ToolType.FlagChannelLine:
 						styleMask |= 4u;
 						continue;
-					case 21:
-					case 40:
-					case 67:
-					case 68:
-					case 103:
+					case (int)ToolType.ArrowMarkUp:
+					case (int)ToolType.ArrowMarkDown:
+					case (int)ToolType.Text:
+					case (int)ToolType.Callout:
+					case (int)ToolType.ArrowMarker:
 						styleMask |= 8u;
 						continue;
-					case 23:
-					case 39:
-					case 66:
-					case 81:
-					case 87:
-					case 93:
+					case (int)ToolType.GoldenSectionLine:
+					case (int)ToolType.PercentageLine:
+					case (int)ToolType.RegressionTrend:
+					case (int)ToolType.SpeedResistance:
+					case (int)ToolType.TargetMeasureLine:
+					case (int)ToolType.AndrewPichforkLine:
 						styleMask |= 16u;
 						continue;
 				}

@@ -431,22 +431,22 @@ namespace Privotec.DrawLineTool.UIControl
             // will restore. IDs in no group show none of the five controls.
             switch (graphic.ID)
             {
-                case 16:
-                case 26:
-                case 27:
-                case 36:
-                case 47:
-                case 48:
-                case 49:
-                case 54:
-                case 55:
-                case 56:
-                case 57:
-                case 58:
-                case 61:
-                case 62:
-                case 92:
-                case 105:
+                case (int)ToolType.Line:
+                case (int)ToolType.PeriodLine:
+                case (int)ToolType.FibPeriodLine:
+                case (int)ToolType.ParallelLine:
+                case (int)ToolType.ChannelLine:
+                case (int)ToolType.HalfLine:
+                case (int)ToolType.StraightLine:
+                case (int)ToolType.HorizonLine:
+                case (int)ToolType.VerticalLine:
+                case (int)ToolType.Lang8Line:
+                case (int)ToolType.Lang5Line:
+                case (int)ToolType.Lang3Line:
+                case (int)ToolType.PathLine:
+                case (int)ToolType.ArrowLine:
+                case (int)ToolType.FenceLine:
+                case (int)ToolType.Graffiti:
                     LineSettingCtl.Visibility = Visibility.Visible;
                     GraphSettingCtl.Visibility = Visibility.Collapsed;
                     TextSettingCtl.Visibility = Visibility.Collapsed;
@@ -458,14 +458,14 @@ namespace Privotec.DrawLineTool.UIControl
                     _lineDashType = graphic.DashLineType;
                     LineSettingCtl.SetProperties(graphic);
                     break;
-                case 18:
-                case 20:
-                case 70:
-                case 79:
-                case 83:
-                case 88:
-                case 97:
-                case 108:
+                case (int)ToolType.Ellipse:
+                case (int)ToolType.Rectangle:
+                case (int)ToolType.TrueCircle:
+                case (int)ToolType.TimeRuler:
+                case (int)ToolType.Triangle:
+                case (int)ToolType.AmplitudeRuler:
+                case (int)ToolType.NewBoxLine:
+                case (int)ToolType.FlagChannelLine:
                     LineSettingCtl.Visibility = Visibility.Collapsed;
                     GraphSettingCtl.Visibility = Visibility.Visible;
                     TextSettingCtl.Visibility = Visibility.Collapsed;
@@ -480,11 +480,11 @@ namespace Privotec.DrawLineTool.UIControl
                     _backgroundOpacity = graphic.BackgroundOpacity;
                     GraphSettingCtl.SetProperties(graphic);
                     break;
-                case 21:
-                case 40:
-                case 67:
-                case 68:
-                case 103:
+                case (int)ToolType.ArrowMarkUp:
+                case (int)ToolType.ArrowMarkDown:
+                case (int)ToolType.Text:
+                case (int)ToolType.Callout:
+                case (int)ToolType.ArrowMarker:
                     LineSettingCtl.Visibility = Visibility.Collapsed;
                     GraphSettingCtl.Visibility = Visibility.Collapsed;
                     TextSettingCtl.Visibility = Visibility.Visible;
@@ -506,14 +506,14 @@ namespace Privotec.DrawLineTool.UIControl
                     _backgroundOpacity = graphic.BackgroundOpacity;
                     TextSettingCtl.SetProperties(graphicsText);
                     break;
-                case 23:
-                case 39:
-                case 72:
-                case 81:
-                case 82:
-                case 87:
-                case 89:
-                case 93:
+                case (int)ToolType.GoldenSectionLine:
+                case (int)ToolType.PercentageLine:
+                case (int)ToolType.ResistanceArchLine:
+                case (int)ToolType.SpeedResistance:
+                case (int)ToolType.JiangEnAngleLine:
+                case (int)ToolType.TargetMeasureLine:
+                case (int)ToolType.WaveRuler:
+                case (int)ToolType.AndrewPichforkLine:
                     LineSettingCtl.Visibility = Visibility.Collapsed;
                     GraphSettingCtl.Visibility = Visibility.Collapsed;
                     TextSettingCtl.Visibility = Visibility.Collapsed;
@@ -526,9 +526,9 @@ namespace Privotec.DrawLineTool.UIControl
                     SaveTempPropertyValue(graphic as GraphicsMultiScaleLinesBase);
                     MultiLinesSettingCtl.SetProperties(graphic as GraphicsMultiScaleLinesBase);
                     break;
-                case 66:
-                case 106:
-                case 107:
+                case (int)ToolType.RegressionTrend:
+                case (int)ToolType.BullProfitLine:
+                case (int)ToolType.BearProfitLine:
                     LineSettingCtl.Visibility = Visibility.Collapsed;
                     GraphSettingCtl.Visibility = Visibility.Collapsed;
                     TextSettingCtl.Visibility = Visibility.Collapsed;
@@ -898,54 +898,54 @@ namespace Privotec.DrawLineTool.UIControl
         {
             switch (_currentGraph.ID)
             {
-                case 16:
-                case 26:
-                case 27:
-                case 36:
-                case 47:
-                case 48:
-                case 49:
-                case 54:
-                case 55:
-                case 56:
-                case 57:
-                case 58:
-                case 61:
-                case 62:
-                case 92:
-                case 105:
+                case (int)ToolType.Line:
+                case (int)ToolType.PeriodLine:
+                case (int)ToolType.FibPeriodLine:
+                case (int)ToolType.ParallelLine:
+                case (int)ToolType.ChannelLine:
+                case (int)ToolType.HalfLine:
+                case (int)ToolType.StraightLine:
+                case (int)ToolType.HorizonLine:
+                case (int)ToolType.VerticalLine:
+                case (int)ToolType.Lang8Line:
+                case (int)ToolType.Lang5Line:
+                case (int)ToolType.Lang3Line:
+                case (int)ToolType.PathLine:
+                case (int)ToolType.ArrowLine:
+                case (int)ToolType.FenceLine:
+                case (int)ToolType.Graffiti:
                     LineSettingCtl.SetProperties(_currentGraph);
                     break;
-                case 18:
-                case 20:
-                case 70:
-                case 79:
-                case 83:
-                case 88:
-                case 97:
-                case 108:
+                case (int)ToolType.Ellipse:
+                case (int)ToolType.Rectangle:
+                case (int)ToolType.TrueCircle:
+                case (int)ToolType.TimeRuler:
+                case (int)ToolType.Triangle:
+                case (int)ToolType.AmplitudeRuler:
+                case (int)ToolType.NewBoxLine:
+                case (int)ToolType.FlagChannelLine:
                     GraphSettingCtl.SetProperties(_currentGraph);
                     break;
-                case 21:
-                case 40:
-                case 67:
-                case 68:
-                case 103:
+                case (int)ToolType.ArrowMarkUp:
+                case (int)ToolType.ArrowMarkDown:
+                case (int)ToolType.Text:
+                case (int)ToolType.Callout:
+                case (int)ToolType.ArrowMarker:
                     TextSettingCtl.SetProperties(_currentGraph as GraphicsTextBase);
                     break;
-                case 23:
-                case 39:
-                case 72:
-                case 81:
-                case 82:
-                case 87:
-                case 89:
-                case 93:
+                case (int)ToolType.GoldenSectionLine:
+                case (int)ToolType.PercentageLine:
+                case (int)ToolType.ResistanceArchLine:
+                case (int)ToolType.SpeedResistance:
+                case (int)ToolType.JiangEnAngleLine:
+                case (int)ToolType.TargetMeasureLine:
+                case (int)ToolType.WaveRuler:
+                case (int)ToolType.AndrewPichforkLine:
                     MultiLinesSettingCtl.SetProperties(_currentGraph as GraphicsMultiScaleLinesBase);
                     break;
-                case 66:
-                case 106:
-                case 107:
+                case (int)ToolType.RegressionTrend:
+                case (int)ToolType.BullProfitLine:
+                case (int)ToolType.BearProfitLine:
                     TwoConfigLineSettingCtl.SetProperties(_currentGraph as GraphicsMultiScaleLinesBase);
                     break;
             }
@@ -960,12 +960,12 @@ namespace Privotec.DrawLineTool.UIControl
         {
             switch (graphic.ID)
             {
-                case 23:
-                case 39:
-                case 87:
-                case 89:
-                case 106:
-                case 107:
+                case (int)ToolType.GoldenSectionLine:
+                case (int)ToolType.PercentageLine:
+                case (int)ToolType.TargetMeasureLine:
+                case (int)ToolType.WaveRuler:
+                case (int)ToolType.BullProfitLine:
+                case (int)ToolType.BearProfitLine:
                     ExtendDock.Visibility = Visibility.Visible;
                     ShowMarkCb.Visibility = Visibility.Visible;
                     // A null IsShowTextMark is shown as unchecked.
@@ -978,25 +978,25 @@ namespace Privotec.DrawLineTool.UIControl
                     ExtendDownLineCb.Visibility = Visibility.Collapsed;
                     ExtendLineCb.Visibility = Visibility.Collapsed;
                     break;
-                case 26:
-                case 27:
-                case 56:
-                case 57:
-                case 58:
-                case 61:
-                case 72:
-                case 81:
-                case 82:
-                case 83:
-                case 108:
+                case (int)ToolType.PeriodLine:
+                case (int)ToolType.FibPeriodLine:
+                case (int)ToolType.Lang8Line:
+                case (int)ToolType.Lang5Line:
+                case (int)ToolType.Lang3Line:
+                case (int)ToolType.PathLine:
+                case (int)ToolType.ResistanceArchLine:
+                case (int)ToolType.SpeedResistance:
+                case (int)ToolType.JiangEnAngleLine:
+                case (int)ToolType.Triangle:
+                case (int)ToolType.FlagChannelLine:
                     ShowMarkCb.Visibility = Visibility.Visible;
                     ShowMarkCb.IsChecked = graphic.IsShowTextMark.HasValue && graphic.IsShowTextMark.Value;
                     ExtendDock.Visibility = Visibility.Collapsed;
                     break;
-                case 16:
-                case 62:
-                case 66:
-                case 88:
+                case (int)ToolType.Line:
+                case (int)ToolType.ArrowLine:
+                case (int)ToolType.RegressionTrend:
+                case (int)ToolType.AmplitudeRuler:
                     ExtendDock.Visibility = Visibility.Visible;
                     ShowMarkCb.Visibility = Visibility.Collapsed;
                     ExtendLeftLineCb.Visibility = Visibility.Visible;
@@ -1007,7 +1007,7 @@ namespace Privotec.DrawLineTool.UIControl
                     ExtendDownLineCb.Visibility = Visibility.Collapsed;
                     ExtendLineCb.Visibility = Visibility.Collapsed;
                     break;
-                case 79:
+                case (int)ToolType.TimeRuler:
                     ShowMarkCb.Visibility = Visibility.Collapsed;
                     ExtendDock.Visibility = Visibility.Visible;
                     ExtendLeftLineCb.Visibility = Visibility.Collapsed;
@@ -1018,8 +1018,8 @@ namespace Privotec.DrawLineTool.UIControl
                     ExtendDownLineCb.IsChecked = graphic.IsExtendDownLine;
                     ExtendLineCb.Visibility = Visibility.Collapsed;
                     break;
-                case 48:
-                case 93:
+                case (int)ToolType.HalfLine:
+                case (int)ToolType.AndrewPichforkLine:
                     ShowMarkCb.Visibility = Visibility.Collapsed;
                     ExtendDock.Visibility = Visibility.Visible;
                     ExtendLeftLineCb.Visibility = Visibility.Collapsed;

@@ -11,7 +11,7 @@ namespace IntelligenceTradeFutures
         {
             // The application is its own data process: it signs in to the quote servers and keeps
             // the watch list itself, so AppService registers the data process's services here (as
-            // 013's start does) and its broker logins run in this process.
+            // Product.Data's start does) and its broker logins run in this process.
             Privotec.Util.IPC.IPCMessageDispatcher.DataAppPID = System.Diagnostics.Process.GetCurrentProcess().Id;
             Product.IntelligenceTrade.IntelligenceApplication.RunInstance(args);
         }

@@ -1,7 +1,7 @@
 namespace Privotec.Cbas
 {
     /// <summary>
-    /// Telemetry action ids sent by name. The commit holds no value for them; each has a distinct
+    /// Telemetry action ids sent by name. No known values for them (values chosen here); each has a distinct
     /// value of its own.
     /// </summary>
     public enum CbasId

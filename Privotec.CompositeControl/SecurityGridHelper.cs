@@ -5,7 +5,7 @@ namespace Privotec.CompositeControl
 {
     /// <summary>
     /// Makes quote grids. The grid is the platform's futures security list, made through ModuleHost
-    /// as 017's DIY-arbitrage trade window makes its list; the model goes to the grid interfaces it has.
+    /// as Flight.Product's DIY-arbitrage trade window makes its list; the model goes to the grid interfaces it has.
     /// </summary>
     public static class SecurityGridHelper
     {

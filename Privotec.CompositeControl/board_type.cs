@@ -1,7 +1,7 @@
 namespace Privotec.CompositeControl
 {
     /// <summary>
-    /// The kinds of quote grid SecurityGridHelper makes; the commit names the DIY-arbitrage one only.
+    /// The kinds of quote grid SecurityGridHelper makes; the DIY-arbitrage one is the only one known.
     /// </summary>
     public enum board_type
     {

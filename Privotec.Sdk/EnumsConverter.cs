@@ -6,7 +6,7 @@ namespace Privotec.Sdk
     /// <summary>
     /// Binds a value to one of two results by the parameter "value:whenEqual|otherwise" (the value's
     /// text compared without case), e.g. "true:解锁组件|锁定组件" or "1:Visible|Collapsed"; the result is
-    /// parsed into the target type when that is an enum. 017's grids and 018's layout page use it.
+    /// parsed into the target type when that is an enum. Flight.Product's grids and Product.Base's layout page use it.
     /// </summary>
     public class EnumsConverter : IValueConverter
     {

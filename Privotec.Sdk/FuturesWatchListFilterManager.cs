@@ -4,8 +4,8 @@ namespace Privotec.Sdk
 {
     /// <summary>
     /// The futures watch list's filter of a window (its widget, layout hash and small-window
-    /// state name it): the markets it shows and the single codes it shows besides. No line of the
-    /// commit sets a window's filter, so every window shows the futures markets and no extra code.
+    /// state name it): the markets it shows and the single codes it shows besides. Nothing
+    /// sets a window's filter, so every window shows the futures markets and no extra code.
     /// </summary>
     public class FuturesWatchListFilterManager
     {

@@ -16,14 +16,14 @@ namespace Privotec.Sdk
         public string SchemeFolder { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", "GridHeaderScheme");
 
         /// <summary>
-        /// Whether the schemes are kept in step with the cloud (012's start sets it; nothing reads
-        /// it: the cloud side, 006's FavoriteTableHeadCloud, keeps its own TableScheme lists, and
-        /// no file of the commit creates one or hands it these schemes).
+        /// Whether the schemes are kept in step with the cloud (Product.IntelligenceTrade's start sets it; nothing reads
+        /// it: the cloud side, Jalsavan.Sdk's FavoriteTableHeadCloud, keeps its own TableScheme lists, and
+        /// nothing creates one or hands it these schemes).
         /// </summary>
         public bool isStartClound { get; set; }
 
         /// <summary>
-        /// 012's start: reads the schemes in the background, as 013's start does with
+        /// Product.IntelligenceTrade's start: reads the schemes in the background, as Product.Data's start does with
         /// InitConfigAsync.
         /// </summary>
         public void RunTimer() => _ = InitConfigAsync();

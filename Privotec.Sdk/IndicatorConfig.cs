@@ -8,7 +8,7 @@ namespace Privotec.Sdk
     /// indicators each page offers, and the mapping of indicator names and keys saved by older
     /// settings to today's indicator ids.
     /// The user's own indicators (users\Indicator\*.json, by file name) are read at login; the
-    /// cloud copy has no service in the commit, so the cloud step keeps the local list.
+    /// cloud copy has no known service, so the cloud step keeps the local list.
     /// </summary>
     public class IndicatorConfig
     {

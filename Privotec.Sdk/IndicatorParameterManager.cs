@@ -5,7 +5,7 @@ namespace Privotec.Sdk
     /// <summary>
     /// The indicators' parameters the user changed, by indicator id, cached at login from
     /// users\IndicatorParameter.ini beside the program (<c>id=parameters</c> lines; the cloud copy
-    /// has no service in the commit).
+    /// has no known service).
     /// </summary>
     public class IndicatorParameterManager
     {

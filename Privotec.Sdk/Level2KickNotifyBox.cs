@@ -4,7 +4,7 @@ using System.Windows;
 namespace Privotec.Sdk
 {
     /// <summary>
-    /// The notice 012 shows when the quote server signs this user out ("ACTION=KICK": the account
+    /// The notice Product.IntelligenceTrade shows when the quote server signs this user out ("ACTION=KICK": the account
     /// signed in elsewhere); its one button closes it.
     /// </summary>
     public class Level2KickNotifyBox : NotifyBox

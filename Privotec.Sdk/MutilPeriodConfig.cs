@@ -7,7 +7,7 @@ namespace Privotec.Sdk
     /// <summary>
     /// Where a layout window keeps its settings: its folder in the current multi-screen project,
     /// users\&lt;account&gt;\MultiScreen\DefaultConfig\&lt;id&gt;\ (ConfigDirectoryName is the part after
-    /// MultiScreen, the folder 013's MultiScreenProjectConfig deletes and copies as the window's);
+    /// MultiScreen, the folder Product.Data's MultiScreenProjectConfig deletes and copies as the window's);
     /// its multi-period page keeps its charts' settings in MutilPeriod\ there.
     /// </summary>
     public class MutilPeriodConfig

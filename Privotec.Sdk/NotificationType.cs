@@ -3,7 +3,7 @@ namespace Privotec.Sdk
     /// <summary>
     /// The server's notification type codes: the "type" field of a GMS push's protocol, and the
     /// group a notice is kept and set under. The warn trigger's is the type of the sample alert
-    /// push on 005's OtherTestPage (12); the commit holds no value for the others, each has a
+    /// push on Privotec's OtherTestPage (12); no known value for the others (values chosen here), each has a
     /// distinct value after the group codes already held (NoticeType.CompanyNotice = 1000).
     /// </summary>
     public enum NotificationType

@@ -4,7 +4,7 @@ namespace Privotec.Sdk
 {
     /// <summary>
     /// The user's quote settings of this session: securities are the recently browsed ones (the
-    /// block Blocks.my_recent). No line of the commit records a visit, so the list stays empty.
+    /// block Blocks.my_recent). Nothing records a visit, so the list stays empty.
     /// </summary>
     public class UserConfig
     {

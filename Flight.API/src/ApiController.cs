@@ -35,11 +35,11 @@ namespace Flight.API
         Invalid = None, Pad = 100, ProductQrqs = 101, Embeded = 102, Garvitia = 103,
         // editions the stock-option, multi-account and search windows tell apart
         Admin = 102, Api, FE, ManagerProduct, Normal, PrivotecOtc, SpecialPersonal, Trade, WJZSE,
-        // editions Product.Base's chart group and layout page tell apart
+        // editions Product.Base's chart group and layout page tell apart; no known values for them (values chosen here)
         IntelliTrade = IntelligenceTrade, I = 111, MultWinIntelliTradeFutureForec, Flight_Option, Flight_Future, FlightLine, DVMP,
         // Flight.Product's names: the platform product the data process sets (期权), the in-process build whose futures widget shares the host's resources as the stock-option one does under Trade
         FuturesPro = Privotec, Pc = Privotec, HC = Trade,
-        // editions Flight.Product's boards and main window tell apart
+        // editions Flight.Product's boards and main window tell apart; no known values for them (values chosen here)
         Common = 117, Exchange = 118, Guara = 119, HeYing = 120, Juhai = 121, Seat = 122, Standalone = 123,
     }
 

@@ -370,7 +370,7 @@ public enum ChartGroupBusType
     /// </summary>
     Statistics,
 
-    // the chart groups 018's main chart group and its hosts name
+    // the chart groups Product.Base's main chart group and its hosts name
     Futures, Trend, MainChart, WarningCenter, BOTH, InBiGuan,
     Indicator = Statistics, Diy = DiyPageGroup, DIY = DiyPageGroup, DiyGroup = DiyPageGroup, UserDefine = DiyPageGroup,
     Quotation = QuotationChartGroup, Quote = QuotationChartGroup, MutilPeriodGroup = MultiPeriod, Quote_Trend_MultiPeriod = MultiPeriod, 自定义 = DiyPageGroup,
@@ -441,7 +441,7 @@ public enum ConditionEntry
     /// the member name.
     /// </summary>
     MaFuture,
-    // the cloud list's condition_type codes (013's DpConditionSwitchHandler)
+    // the cloud list's condition_type codes (Product.Data's DpConditionSwitchHandler)
     Type_0 = All, Type_1 = Price, Type_2 = Time, Type_3 = DynamicTrack, Type_4 = BreakEvent, Type_5 = StopOpen, Type_6 = ConditionAddStopOrder,
     Type_7 = AutoStop, Type_8 = Reverse, Type_9 = Option, Type_10 = Reposition, Type_11 = SerialOption, Type_12 = MaFuture,
 }
@@ -514,8 +514,8 @@ public enum ConditionStatus
     [ProtoEnum(Name = "Unverified")]
     Unverified,
     // No second names: the stop and condition grids show a status by its description, or its
-    // name where it has none, and compare the row text with it. The commit holds no value for
-    // these (the condition server's trade states; the filters' all-states entry):
+    // name where it has none, and compare the row text with it. No known values for
+    // these (values chosen here; the condition server's trade states; the filters' all-states entry):
     PartTraded = 17, AllTraded = 18, NotTraded = 19, PartCanceled = 20,
     [Description("全部")] 全部 = 21,
 }
@@ -531,15 +531,15 @@ public enum ConditionType
     TimePrice,
     [Description("时间条件单"), ProtoEnum(Name = "TimeOpenTrade")]
     TimeOpenTrade,
-    // 015's risk check: a price order keeps its price in Condition, a time-price one in ConditionAdded
+    // Flight.BusinessModule's risk check: a price order keeps its price in Condition, a time-price one in ConditionAdded
     [Description("价格条件单")] PriceLowerThanEqual = Price, [Description("时间价格条件单")] PriceHigherThanEqual = TimePrice,
     [Description("价格条件单")] PriceCondition = Price,
-    [Description("时间价格条件单")] PriceAndTime = TimePrice, DelayTime = 4, // 003's CondiConvert
-    // 013's condition orders: a price (f108/f109), a time (f181), a time-and-price (f1812) and an opening (f64) trigger
+    [Description("时间价格条件单")] PriceAndTime = TimePrice, DelayTime = 4, // Flight's CondiConvert
+    // Product.Data's condition orders: a price (f108/f109), a time (f181), a time-and-price (f1812) and an opening (f64) trigger
     [Description("价格条件单")] Direct = Price, [Description("时间条件单")] Hang = Time, [Description("时间价格条件单")] HangAndDirect = TimePrice, Open = DelayTime,
-    // 017's condition window: a time trigger with an added price, an opening-time trigger
+    // Flight.Product's condition window: a time trigger with an added price, an opening-time trigger
     [Description("时间价格条件单")] TimeAdded = TimePrice, [Description("时间条件单")] OpenTradeTime = TimeOpenTrade,
-    LimitStop = 5, // the stop settings' order-price list; the commit holds no value
+    LimitStop = 5, // the stop settings' order-price list; no known value (value chosen here)
 }
 
 public enum DataGridName
@@ -549,7 +549,7 @@ public enum DataGridName
     /// </summary>
     Reposition,
     SmartTrade,
-    // the grid names 017's strategy and reposition grids save their columns under
+    // the grid names Flight.Product's strategy and reposition grids save their columns under
     StrategyManageControl, RePositionManageControlDataGrid,
 }
 
@@ -645,12 +645,12 @@ public enum FlightState
     [ProtoEnum(Name = "Logined")]
     Logined,
     Login = Logined,
-    // the state 017 gives when every trade window is closed
+    // the state Flight.Product gives when every trade window is closed
     Unkown = NotStart,
     Start = NotStart, Balance = Logined,
-    // 013's FutureOrderHelper: not logged in, logged in with the trade main window open, logged in with it closed
+    // Product.Data's FutureOrderHelper: not logged in, logged in with the trade main window open, logged in with it closed
     NoLogin = NotStart, LoginAndTradeMain = Logined, LoginNoTradeMain = 3,
-    Logining = 4, // 018's chart group: a login under way; the commit holds no value for it
+    Logining = 4, // Product.Base's chart group: a login under way; no known value for it (value chosen here)
 }
 
 /// <summary>

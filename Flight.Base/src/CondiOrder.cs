@@ -437,7 +437,7 @@ namespace Flight.Base
         public string reposition_order_no { get; set; }
 
         /// <summary>
-        /// BrokerAccount under the name 013's condition service reads it by.
+        /// BrokerAccount under the name Product.Data's condition service reads it by.
         /// </summary>
         public BrokerAccount account => BrokerAccount;
 

@@ -1,9 +1,9 @@
 namespace Flight.Base
 {
     /// <summary>
-    /// The condition server's order kinds (condition_type), as 013's CondiOrderOp sends and reads
+    /// The condition server's order kinds (condition_type), as Product.Data's CondiOrderOp sends and reads
     /// them: plain, with stop orders, at the opening and reversing; a query for 225 asks for the
-    /// four together. The commit gives no code for ExchangeConditionOrder: its value matches none of
+    /// four together. No code for ExchangeConditionOrder is known: its value, chosen here, matches none of
     /// those the server is sent here.
     /// </summary>
     public enum CondiRespOrderType

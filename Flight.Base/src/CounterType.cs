@@ -62,7 +62,7 @@ namespace Flight.Base
         OrderRelativeCondition,
 
         // One counter under the names its callers use (the quote and trade sides, and the copies
-        // of a class in 003, 013, 015 and 019, spell it differently).
+        // of a class in Flight, Product.Data, Flight.BusinessModule and Flight.Sdk, spell it differently).
         HSSGIT = UFX,
         KSFT = KSYS,
         HONEST = KSYS,

@@ -3,7 +3,7 @@ using System;
 namespace Flight.Base
 {
     /// <summary>
-    /// Rounds a price to the nearest whole number of price steps (015's TradeHelper.GetPriceValue).
+    /// Rounds a price to the nearest whole number of price steps (Flight.BusinessModule's TradeHelper.GetPriceValue).
     /// </summary>
     public static class CustomRoundExtension
     {

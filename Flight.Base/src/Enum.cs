@@ -21,7 +21,7 @@ public enum TradeLayoutControlType
     /// 行情面板
     /// </summary>
     QuoteBoard,
-    // the areas a layout lists by name (019 UserManager.ChangeLayoutType); a layout is stored as
+    // the areas a layout lists by name (Flight.Sdk's UserManager.ChangeLayoutType); a layout is stored as
     // names, so each value has one name only
     ChartArea = 3, QuoteArea = 4, TradeArea = 5,
 }
@@ -67,11 +67,11 @@ public enum SlidePriceType
     /// </summary>
     [ProtoEnum(Name = "Slippage")]
     [Description("滑点浮动")] Slippage = 1,
-    [Description("滑点浮动")] TickPrice = Slippage, Percent = 2, [Description("非超价类型")] INVALID = None, // 019's condition orders
-    [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // 017's and 015's stops: the over-price points of the trade settings
+    [Description("滑点浮动")] TickPrice = Slippage, Percent = 2, [Description("非超价类型")] INVALID = None, // Flight.Sdk's condition orders
+    [Description("滑点浮动")] Order = Slippage, [Description("滑点浮动")] OptimalPlusTick = Slippage, // Flight.Product's and Flight.BusinessModule's stops: the over-price points of the trade settings
     [Description("滑点浮动")] Ticks = Slippage,
-    [Description("非超价类型")] NoSlide = None, [Description("直接值浮动")] LimitPrice = Direct, [Description("滑点浮动")] CommitPrice = Slippage, // the condition server's slide codes (003's CondiConvert)
-    [Description("滑点浮动")] OverPrivce = Slippage, [Description("非超价类型")] 无滑价 = None, // 017's condition window and stop grid
+    [Description("非超价类型")] NoSlide = None, [Description("直接值浮动")] LimitPrice = Direct, [Description("滑点浮动")] CommitPrice = Slippage, // the condition server's slide codes (Flight's CondiConvert)
+    [Description("滑点浮动")] OverPrivce = Slippage, [Description("非超价类型")] 无滑价 = None, // Flight.Product's condition window and stop grid
 }
 
 /// <summary>
@@ -121,15 +121,15 @@ public enum StopOrderType
     /// </summary>
     [ProtoEnum(Name = "DynamicTrack")]
     [Description("动态追踪")] DynamicTrack = 7,
-    // 015's stop-loss-open names
+    // Flight.BusinessModule's stop-loss-open names
     [Description("限价止损止盈")] LossAndProfit = LimitStopOrder, [Description("限价止损")] Loss = LimitStopLoss, [Description("限价止盈")] Profit = LimitStopProfit,
     [Description("指定价格止损止盈")] LossProfitTrigger = PriceStopOrder, [Description("指定价格止损")] StopLossTrigger = PriceStopLoss, [Description("指定价格止盈")] ProfitStopTrigger = PriceStopProfit, [Description("动态追踪")] Tracking = DynamicTrack, [Description("不设置")] NoChange = None,
-    // 017's stop-loss, condition and auto-stop names
+    // Flight.Product's stop-loss, condition and auto-stop names
     [Description("限价止损止盈")] StopPoint = LimitStopOrder, [Description("限价止损止盈")] LimitPointStopProfitAndLoss = LimitStopOrder, [Description("限价止损止盈")] Both = LimitStopOrder, [Description("限价止损止盈")] MoveStopProfit = LimitStopOrder,
     [Description("限价止损")] StopPointLossOnly = LimitStopLoss, [Description("限价止盈")] StopPointProfitOnly = LimitStopProfit, [Description("指定价格止损止盈")] ProfitStop = PriceStopOrder, [Description("指定价格止损止盈")] LimitPriceStopProfitAndLoss = PriceStopOrder,
     [Description("指定价格止损")] LossOnly = PriceStopLoss, [Description("指定价格止盈")] ProfitOnly = PriceStopProfit, [Description("动态追踪")] DynamicStop = DynamicTrack, [Description("动态追踪")] DynamicTracing = DynamicTrack,
     [Description("动态追踪")] MoveStop = DynamicTrack, [Description("动态追踪")] V3Track = DynamicTrack, [Description("不设置")] Unknown = None,
-    [Description("一键止盈止损")] OneKey = 8, // 017's price input's one-key take-profit/stop-loss style; the commit holds no value
+    [Description("一键止盈止损")] OneKey = 8, // Flight.Product's price input's one-key take-profit/stop-loss style; no known value (value chosen here)
 }
 
 /// <summary>
@@ -150,10 +150,10 @@ public enum TriggerPriceType
     /// 动态追踪
     /// </summary>
     [ProtoEnum(Name = "DynamicTrack")] DynamicTrack = 2,
-    PriceDifference = LimitPrice, Dynamic = DynamicTrack, // 015's stop-loss-open names
+    PriceDifference = LimitPrice, Dynamic = DynamicTrack, // Flight.BusinessModule's stop-loss-open names
     Price = LimitPrice,
-    PriceSelf_Define = 3, // the latest-price trigger of the condition server's stops (003's CondiConvert)
-    PriceDiff = LimitPrice, PriceMovingRatio = DynamicTrack, // 017's condition window: stops by ticks, stops by dynamic tracking
+    PriceSelf_Define = 3, // the latest-price trigger of the condition server's stops (Flight's CondiConvert)
+    PriceDiff = LimitPrice, PriceMovingRatio = DynamicTrack, // Flight.Product's condition window: stops by ticks, stops by dynamic tracking
 }
 
 /// <summary>
@@ -173,7 +173,7 @@ public enum SetCondOrderType
     /// 激活
     /// </summary>
     [Description("激活")] ReActive = 2,
-    [Description("创建")] Add = Create, [Description("激活")] Active = ReActive, // 017's condition window
+    [Description("创建")] Add = Create, [Description("激活")] Active = ReActive, // Flight.Product's condition window
 }
 
 
@@ -310,7 +310,7 @@ public enum TradeButtonType
     // names the stock board and side toolbar spell (their close buttons sell or buy); a stock board's cancel button is its own kind
     Openning = Buy, Open = Buy, CLOSE_LONG = Sell, CloseShort = Sell, Cancel = 3,
     Long = Buy, Short = Sell,
-    // 017's order boxes and mouse-order board: open long (KD), open short (KK), close (PJ, the order box's close and the close button without a stop mark)
+    // Flight.Product's order boxes and mouse-order board: open long (KD), open short (KK), close (PJ, the order box's close and the close button without a stop mark)
     KD = Buy, OpenBuy = Buy, KK = Sell, OpenSell = Sell, PJ = Close, CloseTrade = Close, Clear = Close, Flat = Close,
 }
 
@@ -353,12 +353,12 @@ public enum StopStrategyMode
     TradeError = 7,
     [Description("断线")]
     DisConnected = 8,
-    // the names 015's grid strategy reads
+    // the names Flight.BusinessModule's grid strategy reads
     [Description("达到循环次数")] ReachRunTimes = ReachTimes, [Description("触发止损")] LossMoney = StopLoss,
     [Description("触发止盈")] StopAllProfit = StopProfit, [Description("触发止盈")] ProfitMoney = StopProfit,
     [Description("超过价格区间")] ProfitPrice = OverPrice, [Description("闭市结束")] Completed = MarketClose,
     [Description("异常交易")] MeiTraderHand = TradeError, [Description("异常交易")] Other = TradeError,
-    // the names 017's grid strategy page spells
+    // the names Flight.Product's grid strategy page spells
     [Description("手动结束")] ManualStop = Manual, [Description("手动结束")] Normal = Manual, [Description("闭市结束")] ActivateStop = MarketClose, [Description("超过价格区间")] PriceStop = OverPrice,
     [Description("断线")] ExceptionStop = DisConnected, [Description("异常交易")] RuntimeError = TradeError,
 }
@@ -389,12 +389,12 @@ public enum StrategyState
     [Description("结束中")]
     [ProtoEnum(Name = "Stopping")]
     Stopping = 4,
-    // the names 013's strategy manager reads
+    // the names Product.Data's strategy manager reads
     [Description("运行中")] RUNNING = Running, [Description("暂停")] Pause = Paused,
-    // the names 015's grid strategy reads
+    // the names Flight.BusinessModule's grid strategy reads
     [Description("终止")] Stopped = Stoped, [Description("终止")] Closed = Stoped,
     [Description("结束中")] Closing = Stopping, [Description("结束中")] WaitingForClosed = Stopping,
-    // the names 017's grid strategy page reads (no strategy yet, and stopped)
+    // the names Flight.Product's grid strategy page reads (no strategy yet, and stopped)
     [Description("未启动")] None = NoStart, [Description("终止")] Stop = Stoped,
 }
 
@@ -423,7 +423,7 @@ public enum StrategyStopType
     /// </summary>
     [Description("固定损盈价格")]
     LimitPrice = 3,
-    // the names 015's grid strategy reads
+    // the names Flight.BusinessModule's grid strategy reads
     [Description("累计盈亏点数")] Unit = TotalUnit, [Description("累计盈亏点数")] Point = TotalUnit,
     [Description("累计盈亏金额")] Amount = TotalAmount, [Description("累计盈亏金额")] Money = TotalAmount,
     [Description("固定损盈价格")] Price = LimitPrice, [Description("固定损盈价格")] MarginChange = LimitPrice,
@@ -472,7 +472,7 @@ public enum MsgType
     /// </summary>
     [ProtoMember(5)]
     ChangeStartType = 13,
-    // the start type the host sends, as 019's session managers name it
+    // the start type the host sends, as Flight.Sdk's session managers name it
     LoginType = ChangeStartType,
 
     /// <summary>
@@ -741,19 +741,19 @@ public enum MsgType
     /// 当前柜台编号
     /// </summary>
     CounterID,
-    // names 017's message handler registers
+    // names Flight.Product's message handler registers
     SetOrder = OpenOederSend, QueryPosition = PositionSend, LanInfo = SmallWindowPosition,
     WindowsVisible = ShowOrHideWindow, TradeLockStatusChange = TradeLock, StockOptionWindowsVisible = ShowOrHideStockOptionWindow, StockOptionCloseWindow = CloseStockOptionWindow,
 
     /// <summary>A broker's notices to the account holder (JSON), shown by the host after login.</summary>
     BrokerAccountArchNotice = 700,
-    // names 018's message hub handles: the trading module's pushes and notices
+    // names Product.Base's message hub handles: the trading module's pushes and notices
     MsgTypeSetPosition = PositionSend, MsgTypeOpenOrders = OpenOederSend, CHANGE_ACCOUNT = ChangeAccout, MsgConnectNetwork = TradeConnected, MsgDisConnectNetwork = TradeDisConnected,
     MsgTypeConditionOrder = ConditionLineSend, MsgTypeConditionSetted = ConditionLineSet, MsgTypeConditionEraser = ConditionLineEraser, MsgTypeFutureWarning = ConditionLineStatusCancel, MsgTypeStopLoss = StopLineSend, MsgShortCutTradeEntry = ShortCut,
     MsgTypeFlightLogout = 701, MsgStockOptionFlightLogout = 702, MsgTradeAccountConnectStatus = 703, MsgTypeCompanyReply = 704,
 
     // ------------------------NormeVik 宿主 (CopyDataAPI sends only values of 5000 and above)----
-    // what 013's FutureOrderHelper sends the trading module: the contract it asks about (positions,
+    // what Product.Data's FutureOrderHelper sends the trading module: the contract it asks about (positions,
     // open orders, stops, condition orders, the linked contract) and the trade lock; and its own
     // notices (a login notice with a LoginNotifyType, the limit-price order view closed)
     FutrueQueryPosition = PositionRequest, FutureQueryOpenOrder = OpenOrderRequest, FutureQueryStopOrder = StopOrderRequest,
@@ -768,12 +768,12 @@ public enum MsgType
 
     WindowControl = EmbedShow, CONDITIONORDER = ConditionLineSend, OpenTradeMainWindow = ShowWindow,
     PrivotecCmd = ShowExitWindow, PrivotecQuery = 650,
-    Ok = 5006, // 018's chart group opening the option order window; the commit holds no value for it
+    Ok = 5006, // Product.Base's chart group opening the option order window; no known value for it (value chosen here)
     SEND_IB_CODE = 651, SET_PLUGIN = 652,
     OrderLine = 653, // the price line of the order being written, drawn on the host chart ("market|code|price"; empty: none)
     // a guest's request that the host show the platform's user login (the smart-trade panel and the trade-group check send it)
     UserLogin = 730, OpenLoginWindow = UserLogin,
-    // names 017's trading module handles and sends: the host's window, query, condition-line, order-box and hot-key messages,
+    // names Flight.Product's trading module handles and sends: the host's window, query, condition-line, order-box and hot-key messages,
     // the module's own notices back (connection, exit, linked code, the keyboard-order bar, a guest's login request)
     FTIReq = ShowWindow, ActionCenter = CloseWindow, TradeMgrReq = ShowOrHideWindow, ChangeCode = LinkCode, ApiReportCloseMessage = ShowExitWindow,
     HotKeyReq = ShortCut, NotifyHotKey = ShortCut, TradeCallerHotKey = ShortCut, TMsg_Hotkey_LogoStateChange = ShortCut,
@@ -787,7 +787,7 @@ public enum MsgType
     KeyboardOrder = ShowKeyBoardOrder, MouseOrder = ShowMouseOrder, FTDBSMarkerOpen = TrendBSMark, CreateRepositionReq = RePosition, PlanForOrder = ShowDiyArbitrageTrade,
     ShowHideWindow = ShowOrHideStockOptionWindow, ShowCloseWindow = ShowStockOptionWindow, CloseMask4TradeFromKingTraderWin = CloseStockOptionWindow,
     RepairReq = PrivotecQuery, ReqSwitchAccountWin = UserLogin,
-    // the commit holds no value for these: the host's request for the account analysis, the start-with-login notice,
+    // no known values for these (values chosen here): the host's request for the account analysis, the start-with-login notice,
     // and the notices that empty the futures and the stock-option main windows
     StartAccountAnalyze = 740, WithLogin = 741, TradeModuleMsgId = 742, StockOptionModuleMsgId = 743,
 }
@@ -974,27 +974,27 @@ public enum StartType
     NormalMode = 0,
     TraderStation = 30,
     StockOption = StockOptionTradeMainWindow,
-    // 013's FutureOrderHelper: the trade main window, the multi-account start, the stock-option main window
+    // Product.Data's FutureOrderHelper: the trade main window, the multi-account start, the stock-option main window
     TradeMain = TradeMainWindow, TradeMultiAccout = MultiAccountControl, StockOptionWindow = StockOptionTradeMainWindow,
-    // 017's start routes: the stock-option and multi-account starts, and a start on a contract series
+    // Flight.Product's start routes: the stock-option and multi-account starts, and a start on a contract series
     Trade_StockOption = StockOptionTradeMainWindow, Trade_MultiAccount = MultiAccountControl, Trade_Contract_Series = 31, AccountSwitch = ChangeAccount,
     StockOptionStart = StockOptionTradeMainWindow,
     ProgramStart = NormalMode, AccountLogin = 32, AccountSwitchFromSwitcher = 33,
-    // 018's quick entries from the quote side
+    // Product.Base's quick entries from the quote side
     WithPositionOrder = TradeMainWindow, StockOptionTradeNot = StockOptionTradeMainWindow, FutureAccountPasswordChg = SettleQryAndMfyPwd, FutureAccountQuery = SettleQryAndMfyPwd,
     FutureMarginMonitoring = CFMMC, FutureTransfer = TranferAccount, StockOptionAccountQuery = StockOptionSettleQryAndMfyPwd, StockOptionMarginMonitoring = StockOptionCFMMC,
     StockOptionTransfer = StockOptionTranferAccount, QuoteTradeConditionOrder = ConditionLine,
     StartViewWindow = 34,
-    optionFloatMain = 35, // 018's chart group: the option order window; the commit holds no value for it
+    optionFloatMain = 35, // Product.Base's chart group: the option order window; no known value for it (value chosen here)
     // the strategy panel's login button opens the futures main window, through its login
     LoginDialog = TradeMainWindow,
-    // 017's main windows: the plain start, the start routes that open a window over the order box (at a price, the password, transfer and CFMMC pages, the two-side order),
-    // and a login again from the account menu, a start that asks the host's login first; the commit holds no values for these two
+    // Flight.Product's main windows: the plain start, the start routes that open a window over the order box (at a price, the password, transfer and CFMMC pages, the two-side order),
+    // and a login again from the account menu, a start that asks the host's login first; no known values for these two (values chosen here)
     Default = None, OrderBoxWithPriceType = HitPriceOrder, OpenPriceBoxWithPriceType = HitPriceOrder, PasswordChnageWithOrderBox = SettleQryAndMfyPwd, TranferWithOrderBox = TranferAccount,
     CFMMCWithOrderBox = CFMMC, TradeWithTwoOpen = TwoOpenOrder, ChangePassword = StockOptionSettleQryAndMfyPwd, TransferAccount = StockOptionTranferAccount, MfyCFMMCPassword = StockOptionCFMMC,
     CreateRepositionWithOrderBox = RePosition, KeyboardOrder = KeyBoardOrder, Trade = TradeMainWindow, ConditionLineSet = ConditionLine, StartAccountAnalyze = AccountAnalyze, ShowAccountAnalyze = AccountAnalyze, PlanForOrder = DiyArbitrageTrade,
     Renew = 36, Again = Renew, WithLogin = 37,
-    // 017's boards: the custom board's login button (like the strategy panel's), the BS-mark guide's start before it asks for the marks
+    // Flight.Product's boards: the custom board's login button (like the strategy panel's), the BS-mark guide's start before it asks for the marks
     InitUserinfo = LoginDialog, SAConsumerRishBtn = TrendBSMark,
 }
 
@@ -1046,9 +1046,9 @@ public enum RepositionStatus
     [Description("执行结束")]
     [ProtoEnum(Name = "End")]
     End = 6,
-    // the condition server's trigger-order states (003's CondiConvert)
+    // the condition server's trigger-order states (Flight's CondiConvert)
     [Description("信号触发,等待开始")] Touch = Triggered, [Description("初始化")] Untouch = Init, PartTraded = 7, AllTraded = 8, NotTraded = 9, Expired = 10,
-    // 017's reposition list names the seven states in the same order (its switch lists them so): waiting ones, running ones (a paused one is mid-run), ended ones
+    // Flight.Product's reposition list names the seven states in the same order (its switch lists them so): waiting ones, running ones (a paused one is mid-run), ended ones
     [Description("初始化")] Initialized = Init, [Description("计算中")] Appending = Calculating, [Description("信号触发,等待开始")] Waiting = Triggered, [Description("暂停中")] CancelCloseOrder = Paused,
     [Description("执行中")] Running = Execution, [Description("已取消")] Canceling = Cancel, [Description("执行结束")] Finished = End,
 }
@@ -1083,9 +1083,9 @@ public enum RepositionConditionType
     [Description("固定价差移仓")]
     [ProtoEnum(Name = "FixedPriceSpread")]
     FixedPriceSpread = 3,
-    // the condition server's reposition condition codes (003's CondiConvert)
+    // the condition server's reposition condition codes (Flight's CondiConvert)
     PriceOnly = 4, TimeOnly = 5, TimeFirst = 6, PriceFirst = 7,
-    None = -1, TriggerRepositionLastPrice = 8, // 013's reposition orders
+    None = -1, TriggerRepositionLastPrice = 8, // Product.Data's reposition orders
     // names the reposition windows spell
     [Description("到期自动移仓")] FixedTime = SetStartDate, [Description("直接移仓")] StartUpDelay = StartStraight, [Description("跟随主力移仓")] FollowMainContract = FollwMainForce, [Description("跟随主力移仓")] ByMain = FollwMainForce, [Description("固定价差移仓")] FollowMainOther = FixedPriceSpread,
 }
@@ -1108,9 +1108,9 @@ public enum RepositionType
     [Description("固定价差")]
     [ProtoEnum(Name = "FixedSpread")]
     FixedSpread = 1,
-    Chase = 2, NotChase = 3, // the condition server's chase codes (003's CondiConvert)
-    Privotec310 = 4, // 013's reposition orders
-    // 017's reposition window: a fixed-time reposition reissues at an interval, the spread modes restrict to a fixed spread
+    Chase = 2, NotChase = 3, // the condition server's chase codes (Flight's CondiConvert)
+    Privotec310 = 4, // Product.Data's reposition orders
+    // Flight.Product's reposition window: a fixed-time reposition reissues at an interval, the spread modes restrict to a fixed spread
     [Description("时间间隔")] Reissue = TimeInterval, [Description("固定价差")] Restrict = FixedSpread,
 }
 
@@ -1141,14 +1141,14 @@ public enum StopType
     [Description("保本")]
     [ProtoEnum(Name = "BreakEvent")]
     BreakEvent = 3,
-    [Description("止盈")] StopWin = StopProfit, // 015's stop-loss-open name
-    [Description("止盈")] TakeProfit = StopProfit, // 017's confirm-window name
-    [Description("保本")] Breakeven = BreakEvent, // 017's modify-window name
-    DynamicStopLoss = 4, // the condition server's trailing stop-loss (003's CondiConvert)
+    [Description("止盈")] StopWin = StopProfit, // Flight.BusinessModule's stop-loss-open name
+    [Description("止盈")] TakeProfit = StopProfit, // Flight.Product's confirm-window name
+    [Description("保本")] Breakeven = BreakEvent, // Flight.Product's modify-window name
+    DynamicStopLoss = 4, // the condition server's trailing stop-loss (Flight's CondiConvert)
     NaActive = 5, // the tool bar's position tags count stop orders of this type apart from take-profit and stop-loss
-    // 017's stop grid: break-even, and the stop-loss that carries a tracking unit (the condition window attaches it only to the stop-loss)
+    // Flight.Product's stop grid: break-even, and the stop-loss that carries a tracking unit (the condition window attaches it only to the stop-loss)
     [Description("保本")] BreakEven = BreakEvent, [Description("止损")] LPRT = StopLoss,
-    // 017's stop windows: the break-even tab, and the price input's take-profit (its fixed "profit" label when the position gains) and stop-loss (its fixed "loss" label when the position loses)
+    // Flight.Product's stop windows: the break-even tab, and the price input's take-profit (its fixed "profit" label when the position gains) and stop-loss (its fixed "loss" label when the position loses)
     [Description("保本")] StopProtection = BreakEvent, [Description("止盈")] WholePart = StopProfit, [Description("止损")] MarginPart = StopLoss,
 }
 
@@ -1188,9 +1188,9 @@ public enum MutliTradeAccountOperate
     /// </summary>
     [ProtoEnum(Name = "SetAccountUserOrderShare")]
     SetAccountUserOrderShare = 5,
-    // the names 013's account manager raises
+    // the names Product.Data's account manager raises
     ADD = AddAccount, DELETE = RemoveAccount, NAMECHANGED = ModifyAccountUserName, GROUPCHANGED = ChangeAccountGroup, RANDEM = UpAccountToTop, ORDERSHARECHANGED = SetAccountUserOrderShare,
-    // the names 017's account lists read (a renamed account is redrawn)
+    // the names Flight.Product's account lists read (a renamed account is redrawn)
     DeleteAccount = RemoveAccount, Edit = ModifyAccountUserName, Invalidate = ModifyAccountUserName, MovedGroup = ChangeAccountGroup,
 }
 
@@ -1217,9 +1217,9 @@ public enum TabPage
     RePosition = 2,
 
     SmartOrder = SmartTrade,
-    // the strategy-management page 018's F12 entry opens
+    // the strategy-management page Product.Base's F12 entry opens
     StrategyManageMe = 3,
-    // 017's reposition window opens the strategy-management page; its DIY-arbitrage board opens the arbitrage page
+    // Flight.Product's reposition window opens the strategy-management page; its DIY-arbitrage board opens the arbitrage page
     StrategyManagement = StrategyManageMe, EArbitrageStrategy = DiyArbitrage,
 }
 
@@ -1257,7 +1257,7 @@ public enum SourceType
     /// HttpGateway端
     /// </summary>
     HttpGateway = 5,
-    // the names the condition server sends (003's CondiConvert)
+    // the names the condition server sends (Flight's CondiConvert)
     SourceType_PC = PC, SourceType_APP = APP, SourceType_SDK = SDK, SourceType_Trader = Trader, SourceType_Condition = Condition, SourceType_HttpGateway = HttpGateway,
 }
 
@@ -1322,7 +1322,7 @@ public enum ProjectType
     [Description("我的方案")]
     [ProtoEnum(Name = "Mine")]
     Mine = 3,
-    // the folder names 013's multi-screen projects are kept under (an unset type is the default one)
+    // the folder names Product.Data's multi-screen projects are kept under (an unset type is the default one)
     DefaultConfig = 0, Talisman = 4,
 }
 
@@ -1342,11 +1342,11 @@ public enum UnInitiativeFollowType
     [Description("不追单")]
     NoFollow = 2,
     [Description("立即追单")] UseCounterPrice = Follow, [Description("条件追单")] HangSheetAgainstPrice = FollowConditionally,
-    // the DIY-arbitrage state machine's (015) names: a follow at once, a follow on the contract's tick offset, no follow (only the leg risk attach)
+    // the DIY-arbitrage state machine's (Flight.BusinessModule) names: a follow at once, a follow on the contract's tick offset, no follow (only the leg risk attach)
     [Description("立即追单")] PRICE_FOLLOW = Follow, [Description("条件追单")] CONDITIONALLY_ADVANCED_FOLLOW = FollowConditionally, [Description("不追单")] LEG_RISK_ATTACH = NoFollow,
-    // the DIY-arbitrage contract's (006) names: chase at once, wait passively until the book moves, no follow
+    // the DIY-arbitrage contract's (Jalsavan.Sdk) names: chase at once, wait passively until the book moves, no follow
     [Description("立即追单")] Chase = Follow, [Description("条件追单")] Passive = FollowConditionally, [Description("不追单")] None = NoFollow,
-    // 017's arbitrage windows: a follow at the market at once; the leg whose risk-attach box the order control shows (the state machine reads that box only for it)
+    // Flight.Product's arbitrage windows: a follow at the market at once; the leg whose risk-attach box the order control shows (the state machine reads that box only for it)
     [Description("立即追单")] FollowMarket = Follow, [Description("不追单")] StrictFollow = NoFollow,
 }
 
@@ -1390,10 +1390,10 @@ public enum UseTraderMember
     ALL = All, Condi, Trade, StockOption, Future, Show, DealCenter, MultiTrade, ProUI, TradeAndStockOption, Aggregation, Quote,
     TopScriptTrader, UseTraderUI, AccountInfo, FullBroker, FutOrder, GridStrategy, Login, Member, MultitTradeContr, OnlyStockFuture,
     Operation, TradeCall, TradePrefund, TradeTerminal,
-    // 012 logs its accounts in through 017's TradeLoginManager (as Quote) and out as Window: one use, or the logout
-    // would leave the connection held (the commit holds no value for either)
+    // Product.IntelligenceTrade logs its accounts in through Flight.Product's TradeLoginManager (as Quote) and out as Window: one use, or the logout
+    // would leave the connection held (no known value for either; values chosen here)
     Window = Quote,
-    获取连接延时 = Test, // 017's speed test: the callers it connects only to measure each address's latency
+    获取连接延时 = Test, // Flight.Product's speed test: the callers it connects only to measure each address's latency
 }
 
 
@@ -1419,7 +1419,7 @@ public enum OptionMoneyType
     InTheMoney = 2,
     // the money type the margin formulas test against (not in the money)
     [Description("虚值")] NearestMoney = OutofTheMoney,
-    // 015's TradeHelper names (None: not in the money, as it returns for out-of-money options)
+    // Flight.BusinessModule's TradeHelper names (None: not in the money, as it returns for out-of-money options)
     [Description("虚值")] None = OutofTheMoney, [Description("平值")] Flat = AtTheMoney, [Description("实值")] InMoney = InTheMoney,
 }
 

@@ -859,13 +859,13 @@ namespace Flight.Base
         [HotKeyDescriptor("无", KeyTypeEnum.Trade, "快速打开策略管理", true, false, true, false)]
         F12 = 127,
         #endregion
-        // keys the stock-option, transfer, settlement and condition windows name; the commit holds no value for them
+        // keys the stock-option, transfer, settlement and condition windows name; no known values for them (values chosen here)
         [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "AccountDetailQuery", true, false, true, false)] AccountDetailQuery = 200, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "StockOptionAccountBalanceQuery", true, false, true, false)] StockOptionAccountBalanceQuery, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "TransferHistory", true, false, true, false)] TransferHistory, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "NextTransferPage", true, false, true, false)] NextTransferPage, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "PrevTransferPage", true, false, true, false)] PrevTransferPage, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "Restart", true, false, true, false)] Restart, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "MainContractLock", true, false, true, false)] MainContractLock, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "OpenOrder", true, false, true, false)] OpenOrder, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "EnableConditionLineHotkey", true, false, true, false)] EnableConditionLineHotkey, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "EnableConditionWindowHotkey", true, false, true, false)] EnableConditionWindowHotkey, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "EnableStopLossHotkey", true, false, true, false)] EnableStopLossHotkey,
         [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "切换盘口", true, false, true, false)] ChangeSimpleAndDetailMarket = 128, // 切换盘口 (the quote board's five/ten levels)
-        // chart commands the chart group sends with no hotkey of their own (Esc and Backspace of GroupReturnBackList, the price-adjust toggle); the commit holds no value for them
+        // chart commands the chart group sends with no hotkey of their own (Esc and Backspace of GroupReturnBackList, the price-adjust toggle); no known values for them (values chosen here)
         [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "BACK_CANCEL_LIST", true, false, true, false)] BACK_CANCEL_LIST = 211, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "BACK_MAIN", true, false, true, false)] BACK_MAIN, [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "DFQ_TOGGLE", true, false, true, false)] DFQ_TOGGLE,
         [HotKeyDescriptor("无", KeyTypeEnum.UnGlobalKey, "SetMainDefaultLots", true, false, true, false)] SetMainDefaultLots = 129, // the order board's default lots of the main contract
-        // keys the trade main window and the quote side send by name; the commit holds no value for them
+        // keys the trade main window and the quote side send by name; no known values for them (values chosen here)
         [HotKeyDescriptor("无", KeyTypeEnum.Trade, "下一个标签页", true, false, true, false)] Next_Tab = 130,
         [HotKeyDescriptor("无", KeyTypeEnum.Trade, "上一个标签页", true, false, true, false)] Previous_Tab = 131,
         [HotKeyDescriptor("无", KeyTypeEnum.Trade, "手数减一", true, false, true, false)] Quantity_Reduce_By_One = 132,

@@ -24,7 +24,7 @@ namespace Flight.Base
         CPTWhenOpen,
 
         [Description("第一批成交价")] LastPrice = FirstTradePrice,
-        // 017's stop settings: the opposite price when the open order is sent, the first fill's price
+        // Flight.Product's stop settings: the opposite price when the open order is sent, the first fill's price
         [Description("开仓委托发出时对价")] AskOrBid = CPTWhenOpen, [Description("第一批成交价")] ProductPrice = FirstTradePrice,
     }
 }

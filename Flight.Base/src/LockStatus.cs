@@ -25,7 +25,7 @@ namespace Flight.Base
         [Description("已拒绝")]
         Rejected,
 
-        // 017's stock-option board: a lock still being submitted, a lock accepted
+        // Flight.Product's stock-option board: a lock still being submitted, a lock accepted
         [Description("已提交")] Submitting = Submitted, [Description("已接受")] Success = Accepted,
     }
 }

@@ -9,6 +9,6 @@ namespace Flight.Base
         //撤销平仓
         Unlock = 1,
 
-        CoverLock = Lock, // 017's stock-option board (备兑锁定, else 备兑解锁)
+        CoverLock = Lock, // Flight.Product's stock-option board (备兑锁定, else 备兑解锁)
     }
 }

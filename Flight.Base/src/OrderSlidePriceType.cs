@@ -1,7 +1,7 @@
 namespace Flight.Base
 {
     /// <summary>
-    /// The slide type 013's CondiOrderOp compares a condition order's SlidePriceType with.
+    /// The slide type Product.Data's CondiOrderOp compares a condition order's SlidePriceType with.
     /// </summary>
     public static class OrderSlidePriceType
     {

@@ -65,15 +65,15 @@ namespace  Flight.Base
         [Description("GFD")] GFD = Default, [Description("GFD")] Submit = Default, [Description("FAK")] Fak = FAK, [Description("FOK")] Fok = FOK,
         Combine = 3, Cancel = 4, Modify = 5,
         [Description("开仓")] OPEN_INNER, [Description("先平后开")] CLOSE_THEN_OPEN, [Description("先开后平")] OPEN_THEN_CLOSE,
-        // the open/close commands of 019's condition orders
+        // the open/close commands of Flight.Sdk's condition orders
         // (their own values: following OPEN they took 7 and 8, CLOSE_THEN_OPEN's and OPEN_THEN_CLOSE's, so a close-today order read as 先平后开)
         [Description("开仓")] OPEN = OPEN_INNER, CLOSE_TODAY = 12, CLOSE_YESTERDAY = 13,
-        [Description("开仓")] Open = OPEN_INNER, Close = 9, // 003's CondiConvert
-        // the plain (GFD) command as the DIY-arbitrage state machine (015) names it
-        [Description("GFD")] Order = Default, [Description("GFD")] None = Default, [Description("GFD")] OpenMarket = Default, // and 015's mouse orders
+        [Description("开仓")] Open = OPEN_INNER, Close = 9, // Flight's CondiConvert
+        // the plain (GFD) command as the DIY-arbitrage state machine (Flight.BusinessModule) names it
+        [Description("GFD")] Order = Default, [Description("GFD")] None = Default, [Description("GFD")] OpenMarket = Default, // and Flight.BusinessModule's mouse orders
         // the smart-trade panel's automatic open/close, and the DIY-arbitrage combined order
         [Description("自动开平")] Auto = 10, Arbitrage = Combine,
-        // the mouse order board's GIS instruction; the commit holds no value
+        // the mouse order board's GIS instruction; no known value (value chosen here)
         [Description("GIS")] GIS = 11,
     }
 
@@ -141,9 +141,9 @@ namespace  Flight.Base
         Appointment,
         [OrderStrategy("按时间等待出场", "按时间序列，需要前一个账户出场完成之后，下一个账户出场")]
         AppointmentWaiting,
-        // the names 013's group manager sizes orders by
+        // the names Product.Data's group manager sizes orders by
         ByMultiple = CustomMultiple, ByConvertRatio = CurrentBalance, ByAmount = AvailableFund, Average = EqualShare, ByOrderShare = CustomShare, ByAmountRatio = BalanceShare,
-        // 017's multi-account names: the window's six strategies (Share shows the order-multiple column, Clone the share columns),
+        // Flight.Product's multi-account names: the window's six strategies (Share shows the order-multiple column, Clone the share columns),
         // the order board's total-lot strategies, and the strategy of the add-account window's "none" group (the window's "none" group takes Clone)
         [OrderStrategy("按自定义倍数跟单", @"下单时设定主账户的交易手数，其余账户自动跟单，以主账户手数为基准，乘以自定义的“下单倍数”得到相应下单手数。")]
         Share = CustomMultiple,

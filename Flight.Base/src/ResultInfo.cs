@@ -107,7 +107,7 @@ namespace Flight.Base
         }
 
         /// <summary>
-        /// ErrorNo and ErrorMsg under the names 013's condition service reads them by.
+        /// ErrorNo and ErrorMsg under the names Product.Data's condition service reads them by.
         /// </summary>
         public int Code => ErrorNo;
 

@@ -2,7 +2,7 @@ namespace Flight.Base
 {
     /// <summary>
     /// Stand-in for the runtime that the compiled code calls in place of its hidden literal
-    /// strings. The hidden strings are not in the commit and are not recovered here: each method
+    /// strings. The hidden strings are unknown and are not recovered here: each method
     /// returns no string (null). Guid.ToString(null) then takes the default format; a
     /// string.Format over C() throws ArgumentNullException.
     /// </summary>

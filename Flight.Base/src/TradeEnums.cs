@@ -18,9 +18,9 @@ namespace Flight.Base
         Spot = 5,
         FX = 6,
         // No second names: a class's name goes out as text (settings keys, group keys, the filters'
-        // items, the analytics path), and an enum value with two names gives either. The commit
-        // holds no value for these: no class; the quote node; spreads; ETFs and the option kinds;
-        // stocks, indexes and funds; the gold exchange's metals; DIY arbitrage; 017's board classes
+        // items, the analytics path), and an enum value with two names gives either. No known
+        // values for these (values chosen here): no class; the quote node; spreads; ETFs and the option kinds;
+        // stocks, indexes and funds; the gold exchange's metals; DIY arbitrage; Flight.Product's board classes
         All = 0, 行情 = 17,
         Combination = 7,
         Etf = 8, EtfOption = 9, StockOption = 10, IndexOption = 11, BondOption = 12,
@@ -43,8 +43,8 @@ namespace Flight.Base
         AllCancelled,
         PartialDealed,
         AllDealed,
-        // No second names: the order messages show a status by its name. The commit holds no
-        // value for these:
+        // No second names: the order messages show a status by its name. No known values
+        // for these (values chosen here):
         None = 0,
         Rejected = 6, PendingCancel = 7, New = 8,
         Expired = 9, CancelFailed = 10, Submit = 11, Wait = 12,
@@ -61,10 +61,10 @@ namespace Flight.Base
         Speculation,
         Hedge,
         // No second names: the order confirmations show a flag by its name and the mouse-order
-        // settings save it by name. The commit holds no value for these:
+        // settings save it by name. No known values for these (values chosen here):
         Arbitrage = 2, MarketMaker = 3, Covered = 4,
         Option = 5, Combine = 6, Unknow = 7,
-        SELFOPEN_HEDGE = 8, // 019's condition codes
+        SELFOPEN_HEDGE = 8, // Flight.Sdk's condition codes
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ namespace Flight.Base
         // names the adapters spell differently
         [System.ComponentModel.Description("多")] Buy = Long, [System.ComponentModel.Description("多")] LONG = Long, [System.ComponentModel.Description("空")] Sell = Short, [System.ComponentModel.Description("空")] SHORT = Short,
         Net = 2, NetPos = Net, Unknow = 3,
-        // 002's FIX adapter names the long side Flat (the opposite of Short in FixConvert.GetLegPosSide)
+        // Flight.TradeCore's FIX adapter names the long side Flat (the opposite of Short in FixConvert.GetLegPosSide)
         [System.ComponentModel.Description("多")] Flat = Long,
         // names the grid strategy, toolbar and stop grids spell (a buy-to-close position is short); the grids show the side by its description
         [System.ComponentModel.Description("多")] 多 = Long, [System.ComponentModel.Description("多")] long_pos = Long, [System.ComponentModel.Description("空")] Shortage = Short, [System.ComponentModel.Description("空")] short_pos = Short, [System.ComponentModel.Description("空")] BuyClose = Short,
@@ -116,8 +116,8 @@ namespace Flight.Base
         CloseYesterday,
         Execute,
         Abandon,
-        // No second names: the trade and order messages show an offset by its name. The commit
-        // holds no value for these:
+        // No second names: the trade and order messages show an offset by its name. No known
+        // values for these (values chosen here):
         None = 0,
         ForceClose = 7,
         ForceOff = 8, LocalForceClose = 9, ForceClose_LocalClose = 10,
@@ -280,7 +280,7 @@ namespace Flight.Base
         OTCM,
         // No second names: the adapters send a venue's name (ToString) to the counters, and an
         // enum value with two names gives either. Callers spell each venue by its one name.
-        // The commit holds no value for these (a code without a venue; the energy and Guangzhou
+        // No known values for these (values chosen here; a code without a venue; the energy and Guangzhou
         // exchanges and non-standard contracts):
         NONE = 0, INE = 130, GFEX = 131, NONSTD = 132,
     }

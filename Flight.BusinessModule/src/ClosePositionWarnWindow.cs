@@ -10,7 +10,7 @@ using System.Windows.Controls;
 namespace Flight.BusinessModule
 {
     /// <summary>
-    /// The view of the over-close warning (its .xaml is not in the commit): one row an account of
+    /// The view of the over-close warning (built in code; it has no .xaml): one row an account of
     /// the trade group (its name, the lots to close, the lots it can close), the do-not-ask box and
     /// the continue/cancel buttons; continuing closes it with OK.
     /// </summary>

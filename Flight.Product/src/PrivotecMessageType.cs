@@ -6,7 +6,7 @@ namespace Flight.Product
     /// </summary>
     public enum PrivotecMessageType
     {
-        EmptyMainWindow = 1, // the commit holds no value
-        EmptyStockOptionMainTradeMainWindow = 2, // the commit holds no value
+        EmptyMainWindow = 1, // no known value (value chosen here)
+        EmptyStockOptionMainTradeMainWindow = 2, // no known value (value chosen here)
     }
 }

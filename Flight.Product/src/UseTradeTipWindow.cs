@@ -8,7 +8,7 @@ using System.Windows.Media.Animation;
 namespace Flight.Product
 {
     /// <summary>
-    /// The view of the first-use tip (its .xaml is not in the commit): the title, the text in
+    /// The view of the first-use tip (built in code; it has no .xaml): the title, the text in
     /// three parts (the second one red), a "do not show again" button, and the fade-out
     /// storyboard. It counts down five clock ticks, pausing while the pointer is over it.
     /// </summary>

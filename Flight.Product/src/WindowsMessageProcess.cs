@@ -46,7 +46,7 @@ namespace Flight.Product
         }
 
         /// <summary>
-        /// A window 017 keeps one of: opened or brought forward (true), closed (false) or either (null).
+        /// A window Flight.Product keeps one of: opened or brought forward (true), closed (false) or either (null).
         /// </summary>
         void OneWindow(bool? showOrClose, Func<TradeWindow> create, Func<TradeWindow, bool> isIt)
         {

@@ -2,7 +2,7 @@ namespace Flight.Sdk
 {
     /// <summary>
     /// Usage-event ids of the account menus (CbasCenter.SendCbas takes them as the event id);
-    /// distinct values, as the commit holds none.
+    /// distinct values chosen here, as none are known.
     /// </summary>
     public enum Cbas
     {

@@ -1,8 +1,8 @@
 namespace Flight.Sdk
 {
     /// <summary>
-    /// The key inputs the settings pages name for their usage events, cast to FKeyInput. The
-    /// commit holds no value for them: a settings change is reported without a key.
+    /// The key inputs the settings pages name for their usage events, cast to FKeyInput. No
+    /// known values for them (values chosen here): a settings change is reported without a key.
     /// </summary>
     public enum FKeys
     {

@@ -35,7 +35,7 @@ namespace Flight.Sdk
         OtherFunction = none,
         // names Flight.Product's boards spell
         ButtonClick = click, M = click, Menu = click, Mouse_None = none, Others = none, 默认 = none,
-        主窗口 = 20, // the three-key condition order opened from the main window; the commit holds no value
+        主窗口 = 20, // the three-key condition order opened from the main window; no known value (value chosen here)
     }
     /// <summary>
     /// 键盘按键动作
@@ -57,10 +57,10 @@ namespace Flight.Sdk
         Program = none,
         KeyBoardFunction = Keyboard,
         NoKey = none,
-        组合框 = 63, // the conditional-order settings' combo box; the commit holds no value
+        组合框 = 63, // the conditional-order settings' combo box; no known value (value chosen here)
         // names Flight.Product's boards spell: the keyboard and the mouse
         KeyBoard = Keyboard, Shortcut = Keyboard, key_shortcuts = Keyboard, MouseInput = Mouse,
-        // the three-key (number) orders, the order box's price buttons, the stock-option trade summary; the commit holds no value
+        // the three-key (number) orders, the order box's price buttons, the stock-option trade summary; no known values (values chosen here)
         ThreeKey = 60, 数字 = ThreeKey, K_Price = 61, Q = 62,
     }
 }

@@ -2,7 +2,7 @@ namespace Flight.Sdk
 {
     /// <summary>
     /// Page codes of the usage events the stock-option windows send (CbasCenter.SendCbas takes them
-    /// as the event id); distinct values, as the commit holds none.
+    /// as the event id); distinct values chosen here, as none are known.
     /// </summary>
     public enum PageId
     {

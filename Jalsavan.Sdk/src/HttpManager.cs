@@ -793,7 +793,7 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("条件单风险协议绑定")]
         RiskEvaluatBind,
 
-        // The notification centre's link for a feedback reply.
+        // The notification centre's link for a feedback reply; no known address for it.
         [System.ComponentModel.Description("用户中心")]
         UserCenterShowPath,
 
@@ -823,14 +823,14 @@ namespace Jalsavan.Sdk
         [System.ComponentModel.Description("CME市场F10简介地址")] sinaCMERealtimeMarket = CMRIndustryChainUrl,
         [System.ComponentModel.Description("模拟交易大赛地址")] SimulateMatchList = SimulateMatchAccountUrl, [System.ComponentModel.Description("获取模拟交易账户")] SimulateAccount = GetMoNiAccountUrl,
         [System.ComponentModel.Description("登录失败")] LoginErrorTipUrl_LookSolution = Main2Url, [System.ComponentModel.Description("联系我们")] LoginErrorTipUrl_ContactWithUs = Main1Url,
-        // The advertisement-monitor upload (ReplaceUrls has no address for it).
+        // The advertisement-monitor upload: no known address for it (ReplaceUrls has none).
         [System.ComponentModel.Description("广告数据统计上传")] QuoteAdsMonitor = 100000,
         [System.ComponentModel.Description("算法拆单领取页面")] SmartTradeUrl = UrlSmartTrade,
         // Flight.Product's help pages and the condition addresses it asks for
         [System.ComponentModel.Description("键盘下单使用说明")] KeyboardOrder = KeyBoardInsterction, [System.ComponentModel.Description("网格策略使用说明")] GridStrategy = GridStrategyInsterction,
         [System.ComponentModel.Description("多账户使用说明")] MultAccountHelp = MultiAccountInsterction, [System.ComponentModel.Description("旋风下单使用说明")] MouseorderManual = MouseOrderInsterction,
         [System.ComponentModel.Description("使用说明")] SmartTradeIntroduction = UrlSmartTradeInsterction, [System.ComponentModel.Description("hevofuture新版SDK条件单")] SupportCondition = UrlGetConditionSDKSupport,
-        // the reposition helper's help and purchase pages
+        // the reposition helper's help and purchase pages: no known values (nor addresses) for them (values chosen here)
         [System.ComponentModel.Description("移仓助手使用说明")] RepositHelp = 100001, [System.ComponentModel.Description("移仓助手购买页")] Reposition = 100002,
     }
 

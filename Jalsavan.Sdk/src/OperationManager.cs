@@ -52,7 +52,7 @@ namespace Jalsavan.Sdk
         FutureLevel2,
         [System.ComponentModel.Description("表格星号列可超出可用宽度")]
         LimitWidthCalExceedAvailableSpace,
-        ExcludeAbandon, // the Femas adapter's switch: an SHFE abandon request goes with volume 0
+        ExcludeAbandon, // the Femas adapter's switch: an SHFE abandon request goes with volume 0; no known value (value chosen here)
     }
 
     /// <summary>

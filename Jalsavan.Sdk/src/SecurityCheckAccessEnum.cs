@@ -81,13 +81,13 @@ namespace Jalsavan.Sdk
         [Description("指标汇总")]
         PointerAggregation = 550,
 
-        // named by Product.Base's FuturesTemplateCtrl
+        // named by Product.Base's FuturesTemplateCtrl; no known value for it (value chosen here)
         UI_FORECAST_PRICE_INPUT = 551,
 
-        // named by Flight.Product's MultGirdUserNameEditText (an account's remark)
+        // named by Flight.Product's MultGirdUserNameEditText (an account's remark); no known value for it (value chosen here)
         用户备注 = 552,
 
-        // named by Flight.Product's CreateTradeGroupWindow (a trade group's name)
+        // named by Flight.Product's CreateTradeGroupWindow (a trade group's name); no known value for it (value chosen here)
         TRADE_HOLDINGSINTERCEPT_SETTING = 553
 
     }

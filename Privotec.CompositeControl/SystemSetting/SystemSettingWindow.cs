@@ -7,7 +7,7 @@ using Privotec.UI.Controls;
 namespace Privotec.CompositeControl.SystemSetting
 {
     /// <summary>
-    /// The system settings window, one at a time. It holds the settings the commit's callers open
+    /// The system settings window, one at a time. It holds the settings its callers open
     /// it for: the trade lock (switched through ITradeLockManagerService), its switch and idle
     /// minutes saved as TradeLockSetting.
     /// </summary>

@@ -1,7 +1,7 @@
 namespace Privotec.CompositeControl.WatchAssist
 {
     /// <summary>
-    /// The watch assistant's settings (watch_setting.xml). No caller in the commit reads a member.
+    /// The watch assistant's settings (watch_setting.xml). No caller reads a member.
     /// </summary>
     public class WatchAssistSettingXmlModel
     {

@@ -6,7 +6,7 @@ namespace Privotec.CompositeControl.WebIntegration
     /// <summary>
     /// The auth server's extra check of a risky login (its error -10510), as a web page in a dialog
     /// over the login window: the page's call "success" ends the dialog with true, closing it ends
-    /// the login. The commit holds no address of the page, so the dialog opens blank.
+    /// the login. No address of the page is known, so the dialog opens blank.
     /// </summary>
     public class LoginRiskCefWindow : PrivotecWindow
     {

@@ -11,7 +11,7 @@ namespace Privotec.Interface
     {
         public Security NewSecurity { get; set; }
 
-        /// <summary>The chosen security, as 012's contract grid reads it.</summary>
+        /// <summary>The chosen security, as Product.IntelligenceTrade's contract grid reads it.</summary>
         public Security new_security => NewSecurity;
 
         public List<Security> ListSecurity { get; set; }

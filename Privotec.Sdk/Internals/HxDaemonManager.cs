@@ -3,8 +3,8 @@ using Privotec.Util;
 namespace Privotec.Sdk.Internals
 {
     /// <summary>
-    /// Plain stand-in for the daemon host program the client hands its passport to (not in the
-    /// commit): it only logs the hand-over.
+    /// Plain stand-in for the daemon host program the client hands its passport to (which is
+    /// absent): it only logs the hand-over.
     /// </summary>
     public static class HxDaemonManager
     {

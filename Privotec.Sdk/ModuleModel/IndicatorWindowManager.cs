@@ -10,8 +10,8 @@ using Privotec.UI.Controls;
 namespace Privotec.Sdk.ModuleModel
 {
     /// <summary>
-    /// The indicator manager window of the data process (the commit holds none; written from
-    /// DpWindowManageServiceHandler.ShowIndicatorWinAsync in its plainest form): one window, opened or
+    /// The indicator manager window of the data process (no known one; a plain form of what
+    /// DpWindowManageServiceHandler.ShowIndicatorWinAsync asks for): one window, opened or
     /// brought forward for the chart page that asks, listing the page's main and deputy indicators
     /// with the asked one selected.
     /// </summary>

@@ -4,7 +4,7 @@ using System.IO;
 namespace Privotec.Sdk.StockDataCorrelation
 {
     /// <summary>
-    /// Where the program keeps the data files it downloads for its own use (013's stock-link
+    /// Where the program keeps the data files it downloads for its own use (Product.Data's stock-link
     /// service caches StockLink.ini there).
     /// </summary>
     public static class StockCommonClass

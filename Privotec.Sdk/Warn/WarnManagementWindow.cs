@@ -8,8 +8,8 @@ using Privotec.UI.Controls;
 namespace Privotec.Sdk.Warn
 {
     /// <summary>
-    /// The alert centre's window (the commit holds none; written from DpWarnManagerServiceHandler.ShowWarnWindow
-    /// in its plainest form): one window per process, with the alerts (local and cloud pages) and the
+    /// The alert centre's window (no known one; a plain form of what DpWarnManagerServiceHandler.ShowWarnWindow
+    /// asks for): one window per process, with the alerts (local and cloud pages) and the
     /// results of those that fired. Showing the results marks them read. The lists follow WarnManager's
     /// changes while the window is open.
     /// </summary>

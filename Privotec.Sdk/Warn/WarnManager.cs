@@ -22,7 +22,7 @@ namespace Privotec.Sdk.Warn
     public static class WarnManager
     {
         /// <summary>
-        /// How many alerts a user may keep. The commit holds no limit: a plain default.
+        /// How many alerts a user may keep. No known limit: a plain default chosen here.
         /// </summary>
         public const int MaxWarnCount = 100;
 

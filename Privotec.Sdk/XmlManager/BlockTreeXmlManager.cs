@@ -1,8 +1,8 @@
 namespace Privotec.Sdk.XmlManager
 {
     /// <summary>
-    /// The quote lists' block tree, which 012's start loads after the market ini. The commit holds
-    /// no block tree file and no line reads one, so this is its plainest working form: there is
+    /// The quote lists' block tree, which Product.IntelligenceTrade's start loads after the market ini. No block
+    /// tree file is known and nothing reads one, so this is its plainest working form: there is
     /// nothing to load.
     /// </summary>
     public static class BlockTreeXmlManager

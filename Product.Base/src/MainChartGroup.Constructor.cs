@@ -17,7 +17,7 @@ using Privotec.UI.Controls;
 namespace Product.Base
 {
     /// <summary>
-    /// The main chart group's construction, which the commit does not hold: the parts its other
+    /// The main chart group's construction (no known one; this one is chosen here): the parts its other
     /// files use from the start (bar, panels, icons, menus, period boxes), built empty; InitView
     /// assembles them.
     /// </summary>

@@ -4,7 +4,7 @@ using Privotec.Util.IPC;
 namespace Product.FuturePro
 {
     /// <summary>
-    /// The data process's service of an interface, reached through 006's ServiceProxy under the
+    /// The data process's service of an interface, reached through Jalsavan.Sdk's ServiceProxy under the
     /// interface's assembly-qualified name, as AppService addresses its proxies.
     /// </summary>
     internal static class DataProcessService

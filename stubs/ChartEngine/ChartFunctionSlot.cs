@@ -1,5 +1,5 @@
 // Stand-in part of the chart engine: the component agent's lists hold Privotec.Interface functions,
-// while 016's draw-line function is a Drawing.Abstraction one. A slot carries that function through
+// while Privotec.DrawLineTool's draw-line function is a Drawing.Abstraction one. A slot carries that function through
 // the lists to the chart group, which hands it its chart and its events; an event handed to the slot
 // goes on to the function under the same name.
 using Privotec.Core;

@@ -1,8 +1,8 @@
-// Stand-in for the chart engine's chart group (the engine and its renderer are not in the commit):
+// Stand-in for the chart engine's chart group (the engine and its renderer are absent):
 // the widget the program's chart callers cast to IRefactoryChartGroup, IChartRegisterable,
 // ISecuritySettable, IChartChangePeriodEvent, ITrendChartGroupSettable, ICandleChartGroupSettable,
 // IChartGroupForMultiChart and IChartGroupShortCut. It holds the security and period it is given and
-// their bars from the quote service (CandleData), and is the chart 016's draw-line functions draw
+// their bars from the quote service (CandleData), and is the chart Privotec.DrawLineTool's draw-line functions draw
 // on: their visuals on a layer under a transparent mask canvas whose mouse input (and the delete
 // and escape keys) goes to them. It draws no bar, axis, indicator, title, cross line or menu of its
 // own; its indicator, title, zoom and period-key settings are only kept.

@@ -1,4 +1,4 @@
-// Stand-in for the chart engine's chart-group module (the engine is not in the commit): ModuleHost
+// Stand-in for the chart engine's chart-group module (the engine is absent): ModuleHost
 // registers it under WidgetKeys.RefactoryChartGroup; its object is the agent that makes the charts.
 using Privotec.Sdk.ModuleModel;
 

@@ -1,5 +1,5 @@
 // Stand-in for the chart engine's component agent. Of the components a caller lists it makes only the
-// draw-line ones (016's DrawLineChartFunction: editing for DrawLineEditor, display only for
+// draw-line ones (Privotec.DrawLineTool's DrawLineChartFunction: editing for DrawLineEditor, display only for
 // DrawLineDisplay) and registers them on the chart group; it makes no menu and no other component.
 // As the engine attaches its drawing tool itself, a K-line or trend chart whose list names no
 // draw-line component gets the editor.

@@ -1,4 +1,4 @@
-// Stand-in for the chart engine's component module (the engine is not in the commit): ModuleHost
+// Stand-in for the chart engine's component module (the engine is absent): ModuleHost
 // registers it under WidgetKeys.RefactoryComponent; its object is the agent that makes a chart's
 // functions.
 using Privotec.Sdk.ModuleModel;

@@ -1,4 +1,4 @@
-// Stand-in for the Snappy.Standard API that 006's DataCenterWrap calls (Snappy.Snappy.Compress);
+// Stand-in for the Snappy.Standard API that Jalsavan.Sdk's DataCenterWrap calls (Snappy.Snappy.Compress);
 // the compression itself is done by the served Snappier package.
 namespace Snappy
 {

@@ -1,5 +1,5 @@
 // Stand-in for the account-analysis service (the real one can't be had), served by WebServer:
-// - /account_analysis/upload: the form 011's AccountAnalyzeWebHelper.UploadToCapital posts; its
+// - /account_analysis/upload: the form Flight.Sdk.Business.AccountAnalyze's AccountAnalyzeWebHelper.UploadToCapital posts; its
 //   wtdata is URL-encoded hex of AES-CBC (the client's capital key, zero IV) over base64 of Snappy
 //   over the URL-encoded JSON. The account's JSON is kept; a field that does not decode is refused.
 // - /account_analysis/calculate_status: an account's calculation is done (1) once an upload of it
@@ -21,7 +21,7 @@ namespace WebServer
 {
     public class AccountAnalysisService
     {
-        /// <summary>The key 011's client encrypts its uploads under.</summary>
+        /// <summary>The key Flight.Sdk.Business.AccountAnalyze's client encrypts its uploads under.</summary>
         private const string CapitalKey = "CAPITAL_KEY_HERE";
 
         private readonly ConcurrentDictionary<string, JObject> _uploads = new ConcurrentDictionary<string, JObject>();

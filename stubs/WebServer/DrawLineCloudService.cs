@@ -1,5 +1,5 @@
 // Stand-in for the draw-line cloud (the real one can't be had), served by WebServer on the paths the
-// shipped HttpReplaceConfig.json gives the URL keys 016's DrawlineCloudStorageManager asks for. Each
+// shipped HttpReplaceConfig.json gives the URL keys Privotec.DrawLineTool's DrawlineCloudStorageManager asks for. Each
 // signed-in user (the userid cookie) keeps its lines in memory, per market and code:
 // - /drawline/metadata/lines/v1/id?count=n: n new line ids;
 // - /drawline/metadata/lines/v1/add_line: keeps the new lines at version 1;

@@ -1,5 +1,5 @@
 // Stand-in for the conditional/stop-order risk-agreement service (the real one can't be had), served
-// by WebServer on the paths 017's StopOrderSignApi calls:
+// by WebServer on the paths Flight.Product's StopOrderSignApi calls:
 // - /ljapi/futures/riskevaluat/status: whether a trade account (userid, tradeaccount, qsid, wtid) has
 //   signed the agreement and bound its device; unsigned and unbound until the calls below;
 // - /ljapi/futures/riskevaluat/sign: records the signature with its questionnaire answer; an empty

@@ -7,7 +7,7 @@ using Tests.Jalsavan;
 using Xunit;
 
 /// <summary>
-/// The trade activities as the login runs them (015's ActivityManager): the products the user
+/// The trade activities as the login runs them (Flight.BusinessModule's ActivityManager): the products the user
 /// holds unlock the smart split orders and the reposition helper, and a user who joined an
 /// activity reports progress, against the web stand-in (through the shipped URL override).
 /// </summary>

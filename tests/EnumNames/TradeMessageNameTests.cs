@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.EnumNames
 {
     /// <summary>
-    /// 003's TradeCaller and OrderDataCenter tell the user of an order and its fill in lines that
+    /// Flight's TradeCaller and OrderDataCenter tell the user of an order and its fill in lines that
     /// name the status, side and offset (GetEnumDescription, which for these enums is the value's
     /// name), so each must have one name: with second names they read "Reported ... buy OPEN".
     /// </summary>

@@ -3,7 +3,7 @@ using Flight.TradeCenter;
 using Xunit;
 
 /// <summary>
-/// Condition orders as 003's NewConditionConverter and CondiConvert turn them into the gateway's
+/// Condition orders as Flight's NewConditionConverter and CondiConvert turn them into the gateway's
 /// codes and the condition server's trigger expressions, and its replies back into statuses.
 /// </summary>
 public class ConditionConversionTests
@@ -15,7 +15,7 @@ public class ConditionConversionTests
         Assert.Equal(2, NewConditionConverter.ConvertStatusEnumToInt("ConditionStatusType_TRIGGER"));
         Assert.Equal(11, NewConditionConverter.ConvertStatusEnumToInt("ConditionStatusType_END"));
         Assert.Equal(3, NewConditionConverter.ConvertConditionTypeEnumToInt("ConditionType_ConditionSignal"));
-        // The counter kinds that 019 names otherwise reach the same gateway codes.
+        // The counter kinds that Flight.Sdk names otherwise reach the same gateway codes.
         Assert.Equal(12, NewConditionConverter.ConverterCounterTypeToInterfaceType(CounterType.CounterTypeNSHK));
         Assert.Equal(6, NewConditionConverter.ConverterCounterTypeToInterfaceType(CounterType.ComplexCondition));
     }

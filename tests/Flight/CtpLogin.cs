@@ -9,7 +9,7 @@ using Xunit;
 namespace FlightTests
 {
     /// <summary>
-    /// 003's TradeCaller for an investor of the in-memory CTP front of stubs/Ctp, set up as the
+    /// Flight's TradeCaller for an investor of the in-memory CTP front of stubs/Ctp, set up as the
     /// program creates it: Load(CounterType.CTP, account), then the login's TradeAdapterCfg.
     /// Static, so that jobs in a domain of their own (DataProcessDomain) call it there.
     /// </summary>

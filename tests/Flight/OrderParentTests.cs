@@ -3,7 +3,7 @@ using Flight.TradeCenter;
 using Xunit;
 
 /// <summary>
-/// A trade group's order as 003's OrderParentManager groups it: one parent, one child order an
+/// A trade group's order as Flight's OrderParentManager groups it: one parent, one child order an
 /// account, found from any child.
 /// </summary>
 public class OrderParentTests

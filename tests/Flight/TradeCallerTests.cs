@@ -11,7 +11,7 @@ using Flight.TradeCenter;
 using Xunit;
 
 /// <summary>
-/// 003's TradeCaller as the program creates it (Load(CounterType.CTP, account), then the login's
+/// Flight's TradeCaller as the program creates it (Load(CounterType.CTP, account), then the login's
 /// TradeAdapterCfg and Init), against the in-memory CTP front of stubs/Ctp, and for Femas, KSYS
 /// (Kingstar), XONE_TRADE, UFX, FIX and SIM_TRADE against the counters of stubs/Femas, Kingstar, XOne,
 /// Hundsun, Fix and TradeNative.
@@ -94,7 +94,7 @@ public class TradeCallerTests
         WaitForOrder(caller, resting.Data, OrderStatus.AllCancelled);
 
         // A limit buy above the last price (3500, or the 3520 a quote test feeds Kingstar) fills at
-        // the last price. Positions are read once the fill's push has been handled, as 003's data
+        // the last price. Positions are read once the fill's push has been handled, as Flight's data
         // centres read them on the caller's OnTransactionChanged.
         var pushed = new BlockingCollection<TransactionInfo>();
         caller.OnTransactionChanged += (_, t) => pushed.Add(t);

@@ -21,7 +21,7 @@ namespace Flight17Tests
     /// <summary>
     /// A two-leg DIY-arbitrage strategy in the data process, as DiyArbiStrategyManager creates
     /// and starts it: the trigger state reads the spread's quote (served by the quote stand-in
-    /// like any other code), the initiative leg goes to the logged-in 003 TradeCaller, and its
+    /// like any other code), the initiative leg goes to the logged-in Flight TradeCaller, and its
     /// fill at the in-memory CTP front sends the passive leg, which fills too.
     /// </summary>
     public class DiyArbitrageRunTests : IClassFixture<DataProcessDomain>

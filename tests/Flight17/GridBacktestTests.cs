@@ -19,11 +19,11 @@ using Xunit;
 namespace Flight17Tests
 {
     /// <summary>
-    /// The grid strategy's backtest (015's GridStrategyTest.Start over a tick list), in the data
+    /// The grid strategy's backtest (Flight.BusinessModule's GridStrategyTest.Start over a tick list), in the data
     /// process where the strategy service runs: the contract's limits come from the quote hub
     /// loaded on the in-memory CTP quote front of stubs/Ctp, the fees through the data process's
     /// trade-caller service (none for an account that is not logged in); and the live strategy
-    /// (015's GridStrategy, as the grid page starts it) at a typed open price, which the page hands
+    /// (Flight.BusinessModule's GridStrategy, as the grid page starts it) at a typed open price, which the page hands
     /// on as OrderType.None, against the in-memory CTP front of stubs/Ctp.
     /// </summary>
     public class GridBacktestTests : IClassFixture<DataProcessDomain>

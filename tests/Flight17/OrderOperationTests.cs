@@ -13,9 +13,9 @@ using Xunit;
 namespace Flight17Tests
 {
     /// <summary>
-    /// An order board's buy as 015 runs it in the data process: TradeHelper builds the order and
+    /// An order board's buy as Flight.BusinessModule runs it in the data process: TradeHelper builds the order and
     /// checks its price against the contract's tick, the data process's trade-caller service sends
-    /// it through the logged-in 003 TradeCaller, and OrderOperation cancels it, against the
+    /// it through the logged-in Flight TradeCaller, and OrderOperation cancels it, against the
     /// in-memory CTP front of stubs/Ctp. (TradeHelper.CheckRiskRate takes a WPF owner window and
     /// asks through a WPF dialog: it cannot load under Mono.)
     /// </summary>

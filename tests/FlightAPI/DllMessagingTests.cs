@@ -10,14 +10,14 @@ public class DllMessagingTests
     [Fact]
     public void HostStartMessageReachesModuleAndModuleReplyReachesHostCallback()
     {
-        // As 013 FutureOrderHelper.StartTradeMain: Init, set the callback, post 601 to the module.
+        // As Product.Data's FutureOrderHelper.StartTradeMain: Init, set the callback, post 601 to the module.
         var api = ApiController.Instance;
         var replied = new ManualResetEventSlim();
         int replyType = 0; string replyMsg = null;
         MsgType seenType = MsgType.None; string seenMsg = null;
         api.Init(new[] { "Code=IF2406", "LoginType=1" });
         api.ReceiveDllMsgAction = (t, m) => { replyType = t; replyMsg = m; replied.Set(); };
-        // The trading module listens like 017's widgets and answers through SendAsync.
+        // The trading module listens like Flight.Product's widgets and answers through SendAsync.
         DelegateReceiveGolbal module = (t, m) => { seenType = t; seenMsg = m; api.SendAsync(MsgType.TradeConnected, "ok"); };
         api.OnApiControllerReceiveMsg += module;
         try

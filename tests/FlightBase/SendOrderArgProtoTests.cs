@@ -30,7 +30,7 @@ public class SendOrderArgProtoTests
     [Fact]
     public void PersonConfigReadsBackItsSavedAccountZero()
     {
-        // As 006's XmlConfigPersister saves and loads users/TradePersonConfig.xml.
+        // As Jalsavan.Sdk's XmlConfigPersister saves and loads users/TradePersonConfig.xml.
         var serializer = new XmlSerializer(typeof(TradePersonConfig));
         var xml = new StringWriter();
         serializer.Serialize(xml, new TradePersonConfig { Accounts = new List<AccountConfig> { new AccountConfig { Id = "0", WindowSize = "800,600" } } });

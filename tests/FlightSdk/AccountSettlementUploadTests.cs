@@ -21,7 +21,7 @@ using Xunit;
 namespace FlightSdkTests
 {
     /// <summary>
-    /// The real-account analysis as 017's back-office panel runs it (statements from a folder through
+    /// The real-account analysis as Flight.Product's back-office panel runs it (statements from a folder through
     /// DebugArg): the statements are parsed by the installed script, uploaded compressed and
     /// encrypted to the analysis stand-in, then its calculation status is polled (one 8 s wait).
     /// </summary>

@@ -14,7 +14,7 @@ using TradeDataAssist = Flight.Quote.TradeDataAssist;
 namespace FlightSdk16Tests
 {
     /// <summary>
-    /// 010's margin and commission (TradeCallerExtension, TradeDataAssist) as the trade board and
+    /// Flight.Quote's margin and commission (TradeCallerExtension, TradeDataAssist) as the trade board and
     /// the keyboard order call them, in the data process: the rates come from the CTP stand-in
     /// through a logged-in caller that the trade-caller service finds, the contract multipliers
     /// from the web services' varieties.

@@ -9,7 +9,7 @@ namespace Tests.FuturePro
 {
     /// <summary>
     /// The HTTP access the window process hands the draw-line tool, reaching the web stand-in
-    /// through the program's URL override; J8: the cloud sync's requests (016's request and reply
+    /// through the program's URL override; J8: the cloud sync's requests (Privotec.DrawLineTool's request and reply
     /// models) through the shipped URL keys. The session cookie CookieManager fetches goes through
     /// wininet, which Mono lacks, so the user's cookie is sent as a header here.
     /// </summary>

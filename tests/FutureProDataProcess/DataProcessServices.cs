@@ -4,8 +4,8 @@ namespace FutureProDataProcess
 {
     /// <summary>
     /// The services this data process serves: its own registrations first, then the program's
-    /// data-process registry (AppService's, as 013's DataProcessMessageHub serves it), so trade
-    /// login, trade callers and the trade data centre are 013's own classes.
+    /// data-process registry (AppService's, as Product.Data's DataProcessMessageHub serves it), so trade
+    /// login, trade callers and the trade data centre are Product.Data's own classes.
     /// </summary>
     public class DataProcessServices : IServiceProvider
     {

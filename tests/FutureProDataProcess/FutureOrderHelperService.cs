@@ -5,7 +5,7 @@ using Privotec.Interface.Rpc;
 namespace FutureProDataProcess
 {
     /// <summary>
-    /// 013's FutureOrderHelper as the window process reaches it, but for the start of a
+    /// Product.Data's FutureOrderHelper as the window process reaches it, but for the start of a
     /// stock-option login: under Mono LoginStockOption stops at the WPF dispatcher before it starts
     /// the trading module, so the start it would send it (StartStockOptionTradeMain, with the login's
     /// start type as LoginType) comes back through the helper's own message callback.

@@ -18,11 +18,11 @@ namespace FutureProDataProcess
 {
     /// <summary>
     /// Plays the data process for one window process (the pid in args[0]), routing what arrives as
-    /// 013's DataProcessMessageHub does: RPC calls to RpcServiceRequestDispatcher, event
+    /// Product.Data's DataProcessMessageHub does: RPC calls to RpcServiceRequestDispatcher, event
     /// subscriptions to RpcServiceEventManager, V2 quote requests and subscriptions to the data
     /// centre, logged in (demo) at the quote stand-in whose port is args[1], pushes sent back
     /// behind their 36-byte job id. Prints "ready"; ends when its standard input closes.
-    /// Its trade services are 013's own (DataProcessServices); their company list comes from a web
+    /// Its trade services are Product.Data's own (DataProcessServices); their company list comes from a web
     /// stand-in of its own, and the list's CTP front is served here with its investors (TradeInvestors).
     /// </summary>
     public static class Program

@@ -6,7 +6,7 @@ using Privotec.Interface.Rpc;
 namespace FutureProDataProcess
 {
     /// <summary>
-    /// 013's trade login service as the window process reaches it. Under Mono a login's last step
+    /// Product.Data's trade login service as the window process reaches it. Under Mono a login's last step
     /// stops in LoginTrader.InitCondition, which reads the WPF condition-address window, before the
     /// caller reaches its manager: an initialised caller is handed on there as that step does (a
     /// stock-option or stock account's to the stock-option manager) before Inited is passed on, once

@@ -13,8 +13,8 @@ using Privotec.Util.IPC;
 namespace IntelliTradeProcess
 {
     /// <summary>
-    /// 012's end of the host channel without its WPF application: its own data process, as
-    /// IntelligenceTradeFutures.exe sets it, with 012's IntelliTradeInterop registered on
+    /// Product.IntelligenceTrade's end of the host channel without its WPF application: its own data process, as
+    /// IntelligenceTradeFutures.exe sets it, with Product.IntelligenceTrade's IntelliTradeInterop registered on
     /// IntelliTradeIPC.Instance towards the process that started it (as IntelligenceApplication's
     /// constructor does). Its company list comes from a web stand-in of its own; the list's CTP front
     /// is served here with one investor (8001, password 111111). Prints "ready"; ends when its

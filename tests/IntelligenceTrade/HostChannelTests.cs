@@ -10,9 +10,9 @@ using Xunit;
 namespace Tests.IntelligenceTrade
 {
     /// <summary>
-    /// The intelligent-trade host's channel to 012 (IntelliTradeIPC over the IPC channel): this
-    /// test is the host, the parent of IntelliTradeProcess, which registers 012's IntelliTradeInterop
-    /// as 012 does at start (012's WPF application cannot load under Mono).
+    /// The intelligent-trade host's channel to Product.IntelligenceTrade (IntelliTradeIPC over the IPC channel): this
+    /// test is the host, the parent of IntelliTradeProcess, which registers Product.IntelligenceTrade's IntelliTradeInterop
+    /// as Product.IntelligenceTrade does at start (Product.IntelligenceTrade's WPF application cannot load under Mono).
     /// </summary>
     public class HostChannelTests
     {
@@ -25,7 +25,7 @@ namespace Tests.IntelligenceTrade
         }
 
         /// <summary>
-        /// A broker account logged in at the host's request (through 017's TradeLoginManager to the
+        /// A broker account logged in at the host's request (through Flight.Product's TradeLoginManager to the
         /// CTP front of the company list) and logged out again: its caller is gone, so a second
         /// login with a wrong password is no longer answered as "already logged in" but refused. The
         /// account's drop is told to the host (NotifyAccount).

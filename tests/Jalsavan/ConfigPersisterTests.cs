@@ -7,7 +7,7 @@ namespace Tests.Jalsavan
 {
     /// <summary>
     /// The data process's config service saves and loads each setting through the persister
-    /// registered for its type, as 013's ConfigService registers them.
+    /// registered for its type, as Product.Data's ConfigService registers them.
     /// </summary>
     public class ConfigPersisterTests : IDisposable
     {

@@ -61,7 +61,7 @@ namespace Tests.Jalsavan
         }
 
         /// <summary>
-        /// Usage records (019's CbasCenter, batched by Privotec.Cbas) are uploaded by DataCenterWrap twenty batches at a
+        /// Usage records (Flight.Sdk's CbasCenter, batched by Privotec.Cbas) are uploaded by DataCenterWrap twenty batches at a
         /// time: the twenty-first sends all of them (GBK, Snappy, Base64) to the quote server.
         /// </summary>
         [Fact]

@@ -8,7 +8,7 @@ namespace JalsavanDataProcess
 {
     /// <summary>
     /// Plays the data process for one window process (the pid in args[0]): its services are
-    /// registered by interface, and what arrives over the IPC channel is handled as 013's
+    /// registered by interface, and what arrives over the IPC channel is handled as Product.Data's
     /// DataProcessMessageHub does: an RPC call goes to RpcServiceRequestDispatcher and the reply
     /// keeps the request's DataType and RequestID; an event subscription goes to
     /// RpcServiceEventManager. Prints "ready" once it listens; ends when its standard input closes.

@@ -12,10 +12,10 @@ using Xunit;
 namespace Tests.Privotec
 {
     /// <summary>
-    /// A GMS push in the data process, where 013's start subscribes NotificationClient's handler to
+    /// A GMS push in the data process, where Product.Data's start subscribes NotificationClient's handler to
     /// the console events' GMS push (the raise itself, DpConsoleEventServiceHandler.Dispatch, names
     /// the WPF Application, as do the auth-update, feedback and community handlers): a cloud alert's
-    /// push (the sample on 005's OtherTestPage) reaches the alert centre through the warn service.
+    /// push (the sample on Privotec's OtherTestPage) reaches the alert centre through the warn service.
     /// </summary>
     public class GmsPushTests : IClassFixture<DataProcessDomain>
     {

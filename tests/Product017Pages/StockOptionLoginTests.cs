@@ -11,7 +11,7 @@ namespace Tests.Product017Pages
 {
     /// <summary>
     /// The stock-option login (StockOptionLoginWindow.ReqLoginHandle): the account logged in through
-    /// 013's trade login service with the window's arguments, on the stock-option counter (3) of the
+    /// Product.Data's trade login service with the window's arguments, on the stock-option counter (3) of the
     /// web stand-in's company list, whose front is the data process's CTP stand-in; once its caller
     /// is initialised, the window's login handler makes it the stock-option caller manager's main
     /// account. A wrong password is refused on the same login path as tests/Product017Strat shows.

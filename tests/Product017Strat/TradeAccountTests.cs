@@ -16,7 +16,7 @@ namespace Tests.Product017Strat
 {
     /// <summary>
     /// The jobs of a trade account logged in through the data process: multi-account login as
-    /// MultiAccountsControl starts it (TradeLoginManager.LoginAccounts, to 013's trade login service
+    /// MultiAccountsControl starts it (TradeLoginManager.LoginAccounts, to Product.Data's trade login service
     /// and the CTP front of the company list), the grid strategy's volume and profit bounds
     /// (StrategyHelper) and smart-trade orders' slices, all against that account.
     /// </summary>

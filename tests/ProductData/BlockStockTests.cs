@@ -13,7 +13,7 @@ using Xunit;
 namespace ProductDataTests
 {
     /// <summary>
-    /// The user's blocks (013's BlockStock, as AppService resolves IBlockStockFun in the data
+    /// The user's blocks (Product.Data's BlockStock, as AppService resolves IBlockStockFun in the data
     /// process): a block added, securities added, moved and put on top, each change saved to the
     /// user's file, and read back, still pending upload, by a store built again (as after a restart);
     /// an upload the cloud does not take leaves the edits pending.

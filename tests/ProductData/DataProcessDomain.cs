@@ -8,8 +8,8 @@ namespace ProductDataTests
 {
     /// <summary>
     /// A domain of its own that plays the data process: its process ids are set as
-    /// FutureProDataApplication.RunInstance sets them (the data process id is its own), so 006's
-    /// AppService registers 013's Dp handlers there, and the jobs reach them through
+    /// FutureProDataApplication.RunInstance sets them (the data process id is its own), so Jalsavan.Sdk's
+    /// AppService registers Product.Data's Dp handlers there, and the jobs reach them through
     /// AppService.GetService as the data process does. The test process itself stays a window
     /// process (AppServiceStart).
     /// </summary>

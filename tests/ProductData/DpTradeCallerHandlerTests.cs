@@ -12,7 +12,7 @@ namespace ProductDataTests
 {
     /// <summary>
     /// The data process's trade-caller service, as AppService resolves it in the data process,
-    /// relaying what a registered 003 TradeCaller hears from the CTP stand-in (its connection) to
+    /// relaying what a registered Flight TradeCaller hears from the CTP stand-in (its connection) to
     /// the service's listeners. Orders and their reports through the service are in
     /// TradeLoginServiceTests.
     /// </summary>

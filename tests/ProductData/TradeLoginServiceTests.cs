@@ -17,7 +17,7 @@ namespace ProductDataTests
 {
     /// <summary>
     /// A broker login as the data process runs it (DpTradeLoginServiceHandler, as AppService
-    /// resolves it, through LoginTrader into 003's TradeCaller), against the CTP stand-in at the
+    /// resolves it, through LoginTrader into Flight's TradeCaller), against the CTP stand-in at the
     /// address of the web stand-in's company list (C1, CTP counter 1): logged in, contracts
     /// loaded, the caller kept by the login service; a wrong password is refused. LoginTrader's
     /// last step (the condition gateway, then the caller handed to TradeCallerManager) reads

@@ -9,7 +9,7 @@ using Flight.TradeCore.Ctp;
 using Xunit;
 
 /// <summary>
-/// The CTP adapter as 003's TradeCaller creates it for CounterType.CTP, configured as the login
+/// The CTP adapter as Flight's TradeCaller creates it for CounterType.CTP, configured as the login
 /// fills TradeAdapterCfg, against the in-memory CTP front of stubs/Ctp.
 /// </summary>
 public class CtpAdapterTests

@@ -157,14 +157,14 @@ namespace Privotec.Interface.Rpc
 
         // Names callers use that match no member above.
         预下单设置,
-        // the page names 017's settings windows spell (017 declared its own copy of this enum)
+        // the page names Flight.Product's settings windows spell (Flight.Product declared its own copy of this enum)
         [Description("通用")] eGeneral = General, [Description("通用")] 玩法设置 = General, [Description("基本设置")] eBasic = Basic, [Description("基本设置")] 首页 = Basic,
         [Description("基本设置")] Favorite = Basic, [Description("默认手数")] eDefaultLots = DefaultLots, [Description("默认手数")] 默认开仓 = DefaultLots, [Description("超价")] eOverPrice = OverPrice,
         [Description("超价")] 超价设置 = OverPrice, [Description("追价")] eFollowPrice = FollowPrice, [Description("交易安全")] eSafe = Security, [Description("交易安全")] 委托提示 = Security,
         [Description("条件单")] eConditionSetting = Condition, [Description("条件单")] ConditionOperateTradeSettingPage = Condition, [Description("止损止盈")] eStopOrderSetting = StopOrder, [Description("键盘下单")] eHotKeyOrder = KeyBoardOrder,
         [Description("旋风下单")] eMouseOrder = MouseOrder, [Description("期货交易")] eFuturesAndStockOptions = Future, [Description("期权交易")] eOption = Option, [Description("股票期权交易")] 股票期权交易 = StockOption,
         [Description("证券现货")] 股票交易 = Stock,
-        // the pages 017's boards open: the trade settings, the stop and condition pages, the keyboard and mouse ("accelerated") order pages
+        // the pages Flight.Product's boards open: the trade settings, the stop and condition pages, the keyboard and mouse ("accelerated") order pages
         [Description("通用")] TradeSetting = General, [Description("止损止盈")] StopOrderSetting = StopOrder, [Description("条件单")] ConditionOrderSetting = Condition,
         [Description("键盘下单")] KeyBoardParaSetting = KeyBoardOrder, [Description("键盘下单")] KeyboardOrdering = KeyBoardOrder, [Description("旋风下单")] AcceleratedOrder = MouseOrder,
     }

@@ -5,7 +5,7 @@ using Privotec.Util;
 namespace Product.FuturePro.Chart
 {
     /// <summary>
-    /// The host's HTTP access that the draw-line tool (016) is handed: a url key is the name of a
+    /// The host's HTTP access that the draw-line tool (Privotec.DrawLineTool) is handed: a url key is the name of a
     /// Jalsavan.Sdk UrlType, looked up through HttpManager.GetReplaceUrl (so
     /// workspace\HttpReplaceConfig.json redirects it); the query of the configured address is
     /// replaced by the tool's parameters. The signed-in session's cookie goes with each request.

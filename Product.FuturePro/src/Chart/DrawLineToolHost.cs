@@ -10,7 +10,7 @@ using Privotec.Util.PinYin;
 namespace Product.FuturePro.Chart
 {
     /// <summary>
-    /// What the window process hands the draw-line tool (016) where it makes its chart: the user,
+    /// What the window process hands the draw-line tool (Privotec.DrawLineTool) where it makes its chart: the user,
     /// the theme, its log, HTTP access, time, pinyin, tips and the notify box. Tracking points,
     /// trade data and plan sharing are not handed on; the tool falls back where they are missing.
     /// </summary>

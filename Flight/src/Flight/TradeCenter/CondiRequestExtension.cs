@@ -5,7 +5,7 @@ using Flight.Base;
 namespace Flight.TradeCenter
 {
     /// <summary>
-    /// The forms in which 013's condition service (Product.Data.CondiRequest) calls a connection:
+    /// The forms in which the condition service (Product.Data.CondiRequest) calls a connection:
     /// each takes the account first (and the capture wrapper's repeated argument), and the
     /// status changes take the order number, sent as a CondiSetStatusReq with the connection's
     /// login.

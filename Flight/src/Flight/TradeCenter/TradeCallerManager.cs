@@ -27,7 +27,7 @@ namespace Flight.TradeCenter
         public static event Action<string> MainTraderChanged;
 
         private static Action<BrokerAccount, bool> _traderChanged;
-        // A listener also hears the data process's trade caller manager (013's), where Get finds its
+        // A listener also hears the data process's trade caller manager (Product.Data's), where Get finds its
         // callers and RemoveTradeCaller releases them: the accounts it adds and drops are told there.
         public static event Action<BrokerAccount, bool> TraderChanged
         {
@@ -77,7 +77,7 @@ namespace Flight.TradeCenter
                 if (caller != null)
                     return caller;
             }
-            // A caller the data process's trade caller manager (013's) holds is found there, outside
+            // A caller the data process's trade caller manager (Product.Data's) holds is found there, outside
             // this lock: it registers its callers with these data centres.
             return Jalsavan.Sdk.AppService.GetService<Privotec.Interface.ITradeCallerManagerService>()?.Get(account) as TradeCaller;
         }
@@ -110,7 +110,7 @@ namespace Flight.TradeCenter
         {
             var broker = account;
             TradeCaller trader = null;
-            // A caller the data process's trade caller manager (013's) holds, where Get finds it, is
+            // A caller the data process's trade caller manager (Product.Data's) holds, where Get finds it, is
             // released there, outside this lock.
             lock (_objLock)
                 trader = TradeCallers.Find(x => x.BrokerAccount == broker);

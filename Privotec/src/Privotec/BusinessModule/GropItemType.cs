@@ -2,7 +2,7 @@ namespace Privotec.BusinessModule
 {
     /// <summary>
     /// The notification centre's own groups, keyed in the same code space as the notice groups
-    /// (NotificationType, NoticeType.CompanyNotice). The commit holds no value for any of them;
+    /// (NotificationType, NoticeType.CompanyNotice). No known value for any of them (values chosen here);
     /// each has a distinct value after those codes.
     /// </summary>
     public enum GropItemType

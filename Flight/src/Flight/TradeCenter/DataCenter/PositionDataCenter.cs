@@ -24,7 +24,7 @@ namespace Flight.TradeCenter.DataCenter
         /// </summary>
         public event Action<BrokerAccount, List<PositionDetail>> PositionDetailUpdatedNotify;
         /// <summary>
-        /// Option positions whose dollar greeks changed. The commit computes no dollar greeks
+        /// Option positions whose dollar greeks changed. No code computes dollar greeks
         /// (nothing writes PositionInfo.OptionInfo's greeks), so nothing raises it yet.
         /// </summary>
         public event Action<List<PositionInfo>> PositionDollarGreekUpdated;

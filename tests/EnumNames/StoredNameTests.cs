@@ -7,7 +7,7 @@ using Jalsavan.Sdk.FuturePro;
 using Tests.Jalsavan;
 using Xunit;
 
-namespace Tests.EnumNames2
+namespace Tests.EnumNames
 {
     /// <summary>
     /// Databases the client keeps on disk name their tables and columns by an enum value's name

@@ -6,7 +6,7 @@ using Flight.Base;
 using Flight.TradeCenter;
 using Xunit;
 
-namespace Tests.Product017Pages
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The certificate page (TradeCertQueryWidget): the account's SM certificates queried, delayed

@@ -3,7 +3,7 @@ using Flight.Product;
 using Tests.Jalsavan;
 using Xunit;
 
-namespace Tests.Product017b
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The conditional/stop-order risk agreement as StopOrderSign reads it: the sign status of a trade

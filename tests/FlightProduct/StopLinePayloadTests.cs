@@ -6,7 +6,7 @@ using Jalsavan.Sdk;
 using Tests.Jalsavan;
 using Xunit;
 
-namespace Product017Start
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The stop line the host chart hands to StopInteractHelper.OperateStopOrder ("operate|stop ID|

@@ -1,4 +1,3 @@
-using FlightTests;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -10,7 +9,7 @@ using Privotec.Interface;
 using ProductDataTests;
 using Xunit;
 
-namespace Flight17Tests
+namespace FlightTests
 {
     /// <summary>
     /// An order board's buy as Flight.BusinessModule runs it in the data process: TradeHelper builds the order and

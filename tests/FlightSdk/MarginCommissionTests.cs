@@ -11,7 +11,7 @@ using Xunit;
 using TradeCallerExtension = Flight.Quote.TradeCallerExtension;
 using TradeDataAssist = Flight.Quote.TradeDataAssist;
 
-namespace FlightSdk16Tests
+namespace FlightSdkTests
 {
     /// <summary>
     /// Flight.Quote's margin and commission (TradeCallerExtension, TradeDataAssist) as the trade board and

@@ -6,7 +6,7 @@ using Privotec.DrawLineTool.Manager;
 using Privotec.Util;
 using Xunit;
 
-namespace Tests.Product017Pages
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The account-analysis back panel (AccountAnalyzeBackControl): its settlement package is

@@ -7,14 +7,14 @@ using Privotec.Interface.Rpc;
 using Tests.Jalsavan;
 using Xunit;
 
-namespace Tests.Product017Pages
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The stock-option login (StockOptionLoginWindow.ReqLoginHandle): the account logged in through
     /// Product.Data's trade login service with the window's arguments, on the stock-option counter (3) of the
     /// web stand-in's company list, whose front is the data process's CTP stand-in; once its caller
     /// is initialised, the window's login handler makes it the stock-option caller manager's main
-    /// account. A wrong password is refused on the same login path as tests/Product017Strat shows.
+    /// account. A wrong password is refused on the same login path as TradeAccountTests shows.
     /// (Under Mono the data process hands the caller on before it passes Inited on: see its TradeLoginService.)
     /// </summary>
     [Collection(AppServiceStart.Name)]

@@ -5,7 +5,7 @@ using Flight.BusinessModule;
 using Flight.Product;
 using Xunit;
 
-namespace Tests.Product017b
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// A query grid's rows ordered by a column as QueryStyle sorts them (TableColumnCompare): numbers

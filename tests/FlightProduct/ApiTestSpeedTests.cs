@@ -4,7 +4,7 @@ using Flight.Base;
 using Flight.BusinessModule;
 using Xunit;
 
-namespace Product017a
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The front choice of the login windows (LoginWindow, StockOptionLoginWindow, ApiListWidget):

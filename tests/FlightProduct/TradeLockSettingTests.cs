@@ -11,7 +11,7 @@ using Privotec.Util;
 using ProductDataTests;
 using Xunit;
 
-namespace Tests.Product017Settings
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The trade lock's switch as the system settings window saves it (its check box's handler,

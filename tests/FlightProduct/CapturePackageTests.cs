@@ -11,7 +11,7 @@ using Privotec.Interface;
 using Privotec.Util;
 using Xunit;
 
-namespace Tests.Product017Pages
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The packet capture page (CapturePackageControl): a trade caller's request and its response

@@ -6,7 +6,7 @@ using Privotec.Interface.Rpc;
 using Product.Data;
 using Xunit;
 
-namespace Tests.Product017c
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// A trade setting saved through ConfigAccessor as the settings pages save it, and read back:

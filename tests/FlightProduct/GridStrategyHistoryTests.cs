@@ -5,7 +5,7 @@ using Privotec.Core;
 using Privotec.Core.Protocols;
 using Xunit;
 
-namespace Tests.Product017b
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The grid strategy's back-test ticks (HistoryQuote): a quote server's trade history is kept

@@ -8,7 +8,7 @@ using Flight.TradeCenter;
 using Tests.Jalsavan;
 using Xunit;
 
-namespace Product017Start
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The contract query's trade subscription (QryContractWidget.ChangeCode: the searched code's

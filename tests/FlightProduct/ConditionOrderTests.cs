@@ -12,7 +12,7 @@ using Tests.Jalsavan;
 using Xunit;
 using CondiLoginReq = Flight.Sdk.Condition.CondiLoginReq;
 
-namespace Tests.Product017Cond
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// A cloud conditional order as the chart's condition line hands it to ConditionInteractHelper,

@@ -12,7 +12,7 @@ using Privotec.Interface;
 using Tests.Jalsavan;
 using Xunit;
 
-namespace Tests.Product017Strat
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The jobs of a trade account logged in through the data process: multi-account login as

@@ -5,7 +5,7 @@ using Jalsavan.Sdk;
 using Tests.Jalsavan;
 using Xunit;
 
-namespace Tests.Product017Settings
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The default-lots settings page's save (DefaultOrderLotsSettingWidget.OnBtnSaveClick): the

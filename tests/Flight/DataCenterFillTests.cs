@@ -1,4 +1,3 @@
-using FlightTests;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -9,7 +8,7 @@ using Flight.TradeCenter;
 using Flight.TradeCenter.DataCenter;
 using Xunit;
 
-namespace Flight17Tests
+namespace FlightTests
 {
     /// <summary>
     /// The per-account data centres as TradeCallerManager registers them for a logged-in caller,

@@ -7,7 +7,6 @@ using Flight.Base;
 using Flight.BusinessModule;
 using Flight.Quote;
 using Flight.TradeCenter;
-using FlightTests;
 using Jalsavan.Sdk;
 using Privotec.Core;
 using Privotec.Core.Auth.V1;
@@ -16,7 +15,7 @@ using Privotec.Interface.Rpc;
 using ProductDataTests;
 using Xunit;
 
-namespace Flight17Tests
+namespace FlightTests
 {
     /// <summary>
     /// The grid strategy's backtest (Flight.BusinessModule's GridStrategyTest.Start over a tick list), in the data

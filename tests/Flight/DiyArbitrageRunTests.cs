@@ -1,4 +1,3 @@
-using FlightTests;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +15,7 @@ using Privotec.Util;
 using ProductDataTests;
 using Xunit;
 
-namespace Flight17Tests
+namespace FlightTests
 {
     /// <summary>
     /// A two-leg DIY-arbitrage strategy in the data process, as DiyArbiStrategyManager creates

@@ -7,7 +7,7 @@ using Flight.Product;
 using Jalsavan.Sdk;
 using Xunit;
 
-namespace Product017a
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The simulated account of the login's simulated company (SimulateTrade), against a loopback

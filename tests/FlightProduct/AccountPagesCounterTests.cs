@@ -7,7 +7,7 @@ using Flight.Base;
 using Flight.TradeCenter;
 using Xunit;
 
-namespace Tests.Product017b
+namespace Tests.FlightProduct
 {
     /// <summary>
     /// The counter calls of the settlement, password and bank-transfer pages (HisSettlementWidget,

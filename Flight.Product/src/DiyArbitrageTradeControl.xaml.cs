@@ -477,7 +477,7 @@ namespace Flight.Product
         /// <summary>
         /// 处理登录列表发生变化导致的状态变化
         /// </summary>
-        private void Trader_TraderChanged(BrokerAccount account, bool arg2)
+        private void Trader_TraderChanged(BrokerAccount account, bool isAdd)
         {
             var hasLogin = AppService.GetService<ITradeCallerManagerService>().GetTradeCallersCount() > 0;
 

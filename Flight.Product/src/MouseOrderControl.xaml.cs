@@ -1402,14 +1402,14 @@ namespace Flight.Product
         /// <summary>
         /// 执行代码的改变
         /// </summary>
-        /// <param name="obj"></param>
-        private void SearchBox_CodeChanged(Code_F obj)
+        /// <param name="code"></param>
+        private void SearchBox_CodeChanged(Code_F code)
         {
             // The application code is set only when it differs, so choosing the current code sends
             // nothing.
-            if (obj != UserManager.Current.MainCode)//如果这个代码不是控制面板的代码， 那就得重新赋值
+            if (code != UserManager.Current.MainCode)//如果这个代码不是控制面板的代码， 那就得重新赋值
             {
-                var mainCodeArgs = new MainCodeArgs { newCode = obj };
+                var mainCodeArgs = new MainCodeArgs { newCode = code };
                 UserManager.Current.SetApplicationCode(mainCodeArgs);
             }
         }

@@ -453,7 +453,7 @@ namespace Flight.Product
             }
         }
 
-        public void Trader_TradeCallerChanged(BrokerAccount account, bool connected)
+        public void Trader_TradeCallerChanged(BrokerAccount account, bool isAdd)
         {
             Dispatcher.InvokeAsync(() =>
             {
@@ -466,11 +466,11 @@ namespace Flight.Product
                 }
                 // A lost connection inside the current selection changes which accounts are
                 // usable, so listeners are told even though the selection itself is unchanged.
-                if (!connected && GetSelectedAccounts().Contains(account))
+                if (!isAdd && GetSelectedAccounts().Contains(account))
                 {
                     SelectorChanged?.Invoke(this);
                 }
-                Login_LoginSucceed(account, connected);
+                Login_LoginSucceed(account, isAdd);
             });
         }
 

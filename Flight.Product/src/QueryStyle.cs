@@ -448,16 +448,16 @@ namespace Flight.Product
             // for example, 6 summary rows with ignoreLastRow give count 5, so index 5 is not
             // moved.
             int count = ignoreLastRow ? (array.Length - 1) : array.Length;
-            var sortedRows = new List<DataRow>();
+            var rows = new List<DataRow>();
             // Sorting trades by 成交时间 with details keeps the summary rows in their current order,
             // so only the detail rows get reordered.
             if ("成交时间".Equals(colName) && isContainsDetail == true)
             {
-                sortedRows = array.ToList<DataRow>();
+                rows = array.ToList<DataRow>();
             }
             else
             {
-                sortedRows = Sort(colName, columnType, sortDirection, array, count);
+                rows = Sort(colName, columnType, sortDirection, array, count);
             }
             var sortedDetailRows = new List<DataRow>();
             if (isContainsDetail)
@@ -472,13 +472,13 @@ namespace Flight.Product
 
             // Rows are rebuilt inside BeginLoadData/EndLoadData so the grid is not notified row by
             // row while the table is refilled.
-            if (sortedRows == null || sortedRows.Count == 0)
+            if (rows == null || rows.Count == 0)
                 return;
             dataTable.BeginLoadData();
             dataTable.Rows.Clear();
-            // sortedRows is null if Sort received an empty array; the Rows.Count guard above means at
+            // rows is null if Sort received an empty array; the Rows.Count guard above means at
             // least one summary row is normally present.
-            foreach (DataRow row in sortedRows)
+            foreach (DataRow row in rows)
             {
                 dataTable.Rows.Add(row);
                 // Detail rows are re-inserted directly after their summary row; without the 合约号

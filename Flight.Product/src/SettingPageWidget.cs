@@ -285,7 +285,7 @@ namespace Flight.Product
             CbasCenter.SendCbas(22, keyInput: FKeyInput.eKeyPosition, content: new[] { string.IsNullOrEmpty(subItem) ? item : subItem, "设置" });
         }
 
-        private void OnFuturesMenuExpanded(UserControlMenuItem arg1, string arg2)
+        private void OnFuturesMenuExpanded(UserControlMenuItem menuItem, string item)
         {
             if (AppService.GetService<IConditionSwitchService>().SupportAutoStop(_account))
             {

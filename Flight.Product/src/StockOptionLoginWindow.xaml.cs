@@ -1218,18 +1218,18 @@ namespace Flight.Product
             this.Visibility = Visibility.Visible;
         }
 
-        private void Login_Inited(ResultInfo<BrokerAccount> obj)
+        private void Login_Inited(ResultInfo<BrokerAccount> result)
         {
             // Events that carry no account still pass through. Only results tagged with a
             // different account than this window's _account are ignored, because the login service
             // is shared.
-            if (obj.Data != null && obj.Data != _account)
+            if (result.Data != null && result.Data != _account)
             {
                 return;
             }
 
             // A negative error number from init means the contract load failed.
-            if (obj.ErrorNo < 0)
+            if (result.ErrorNo < 0)
             {
                 InitContractInfosFaild();
                 return;

@@ -264,7 +264,7 @@ namespace Flight.Product
         /// <summary>
         /// 用户下单后刷新
         /// </summary>
-        /// <param name="order"></param>
+        /// <param name="orderInfo"></param>
         private void OrderDataCenter_OrderDataChanged(BrokerAccount account, OrderInfo orderInfo)
         {
             // Events for other accounts are ignored, and so is every event while there is no

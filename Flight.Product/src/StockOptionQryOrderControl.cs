@@ -455,10 +455,9 @@ namespace Flight.Product
         /// <summary>
         /// 改变产品类型
         /// </summary>
-        /// <param name="obj"></param>
-        public void UpdateProductClass(ProductClass obj)
+        /// <param name="productClass"></param>
+        public void UpdateProductClass(ProductClass productClass)
         {
-            var productClass = obj;
             _productClass = productClass;
             if (IsVisible)
                 UpdateItems(AppService.GetService<ITradeDataCenterService>().GetOrderInfos(GetAccounts(_productClass)));

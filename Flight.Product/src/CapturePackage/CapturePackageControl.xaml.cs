@@ -823,13 +823,13 @@ namespace Flight.Product.CapturePackage
         {
             AddPushPackage(BusinessType.ExecOrderChanged, execOrder);
         }
-        private void OnConnected(BrokerAccount account, string obj)
+        private void OnConnected(BrokerAccount account, string address)
         {
-            AddPushPackage(BusinessType.OnConnected, obj);
+            AddPushPackage(BusinessType.OnConnected, address);
         }
-        private void OnDisConnected(BrokerAccount account, string obj)
+        private void OnDisConnected(BrokerAccount account, string address)
         {
-            AddPushPackage(BusinessType.OnDisConnected, obj);
+            AddPushPackage(BusinessType.OnDisConnected, address);
         }
         private void OnBankBrokerChanged(BrokerAccount account)
         {
@@ -860,9 +860,9 @@ namespace Flight.Product.CapturePackage
             AddPushPackage(BusinessType.RepositionOrderChanged, repositionOrder, PackageType.CondiPush);
         }
 
-        private void OnTriggerPriceChanged(BrokerAccount account, string orderNo, double triggerPrice)
+        private void OnTriggerPriceChanged(BrokerAccount account, string stopID, double triggerPrice)
         {
-            AddPushPackage(BusinessType.TriggerPriceChanged, new { code = orderNo, price = triggerPrice }, PackageType.CondiPush);
+            AddPushPackage(BusinessType.TriggerPriceChanged, new { code = stopID, price = triggerPrice }, PackageType.CondiPush);
         }
 
         private void OnCondiOrderChanged(BrokerAccount account, CondiOrderInfo condiOrder)
@@ -875,9 +875,9 @@ namespace Flight.Product.CapturePackage
             AddPushPackage(BusinessType.OnOrderRelativeConditionCreated, relativeOrderInfo, PackageType.CondiPush);
         }
 
-        private void OnCondiRequestInited(BrokerAccount account, bool obj)
+        private void OnCondiRequestInited(BrokerAccount account, bool success)
         {
-            AddPushPackage(BusinessType.CondiInited, obj, PackageType.CondiPush);
+            AddPushPackage(BusinessType.CondiInited, success, PackageType.CondiPush);
         }
 
         #endregion

@@ -351,7 +351,7 @@ namespace Flight.Product.Controls
         }
 
         /// <summary>
-        /// arg1 is the ApiID, arg2 the time in ms with a negative value for a timeout, and arg3
+        /// apiId is the ApiID, delay the time in ms with a negative value for a timeout, and isLast
         /// marks the last result. The result is applied on the UI thread, since it touches the
         /// bound rows and the buttons.
         /// </summary>

@@ -202,9 +202,9 @@ namespace Flight.Product.CustomControls
             _qscSupportCondiOrder.SetText(selectList);
         }
 
-        private void GroupControl_VarietySelectionChanged(string obj)
+        private void GroupControl_VarietySelectionChanged(string varietyCode)
         {
-            _qryCondOrderControl?.SetVariety(obj);
+            _qryCondOrderControl?.SetVariety(varietyCode);
         }
 
         private void GroupControl_AccountsGroupChanged(MultiDataGroupType groupType, BrokerAccount account)

@@ -159,9 +159,9 @@ namespace Flight.Product.CustomControls
             _qryControl.SetFilter((FilterType)obj);
         }
 
-        private void GroupControl_VarietySelectionChanged(string obj)
+        private void GroupControl_VarietySelectionChanged(string varietyCode)
         {
-            _qryControl?.SetVariety(obj);
+            _qryControl?.SetVariety(varietyCode);
         }
 
         private void GroupControl_AccountsGroupChanged(MultiDataGroupType groupType, BrokerAccount account)

@@ -123,9 +123,9 @@ namespace Flight.Product.CustomControls
             this.Loaded += QryPositionCustom_Loaded;
         }
 
-        private void GroupControl_VarietySelectionChanged(string obj)
+        private void GroupControl_VarietySelectionChanged(string varietyCode)
         {
-            _qryControl?.SetVariety(obj);
+            _qryControl?.SetVariety(varietyCode);
         }
 
         /// <summary>

@@ -187,10 +187,10 @@ namespace Flight.Product.CustomControls
         /// <summary>
         /// 品种变更
         /// </summary>
-        /// <param name="obj"></param>
-        private void GroupControl_VarietySelectionChanged(string obj)
+        /// <param name="varietyCode"></param>
+        private void GroupControl_VarietySelectionChanged(string varietyCode)
         {
-            _qryStopOrderControl?.SetVariety(obj);
+            _qryStopOrderControl?.SetVariety(varietyCode);
         }
 
         /// <summary>

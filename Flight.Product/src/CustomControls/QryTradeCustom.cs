@@ -108,10 +108,10 @@ namespace Flight.Product.CustomControls
         /// <summary>
         /// 品种变更
         /// </summary>
-        /// <param name="obj"></param>
-        private void GroupControl_VarietySelectionChanged(string obj)
+        /// <param name="varietyCode"></param>
+        private void GroupControl_VarietySelectionChanged(string varietyCode)
         {
-            _qryControl?.SetVariety(obj);
+            _qryControl?.SetVariety(varietyCode);
         }
 
         private void AccountControl_SelectorChanged(MultiAccountsControl accountControl)

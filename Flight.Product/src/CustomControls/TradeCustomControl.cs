@@ -540,7 +540,7 @@ namespace Flight.Product.CustomControls
             }
         }
 
-        private void Trader_TraderChanged(BrokerAccount account, bool connected)
+        private void Trader_TraderChanged(BrokerAccount account, bool isAdd)
         {
             //可能会在业务逻辑后台线程触发该事件，触发后展示登录状态控件并加载账户实体
             bool hasLogin = AppService.GetService<ITradeCallerManagerService>().GetTradeCallersCount() > 0;

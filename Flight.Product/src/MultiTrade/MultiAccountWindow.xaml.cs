@@ -417,9 +417,9 @@ namespace Flight.Product.MultiTrade
         /// <summary>
         /// A connect or disconnect sets the row status to 2 or 0 and reloads the asset data.
         /// </summary>
-        private void Trader_TradeCallerChanged(BrokerAccount account, bool connected)
+        private void Trader_TradeCallerChanged(BrokerAccount account, bool isAdd)
         {
-            Login_LoginSucceed(account, connected);
+            Login_LoginSucceed(account, isAdd);
         }
 
         /// <summary>

@@ -121,9 +121,9 @@ namespace Flight.Product.MultiTrade
         /// This is raised for any account known to the service, not only the listed ones.
         /// Login_LoginSucceed picks out the matching row.
         /// </summary>
-        private void Trader_TradeCallerChanged(BrokerAccount arg1, bool arg2)
+        private void Trader_TradeCallerChanged(BrokerAccount account, bool isAdd)
         {
-            Login_LoginSucceed(arg1, arg2);
+            Login_LoginSucceed(account, isAdd);
         }
         private void MultiLoginFailedWindow_Closed(object sender, EventArgs e)
         {

@@ -343,14 +343,14 @@ namespace Flight.BusinessModule
 
         private bool _isConnected = true;
 
-        private void Trader_OnConnected(BrokerAccount account, string obj)
+        private void Trader_OnConnected(BrokerAccount account, string address)
         {
             if (account != BrokerAccount)
                 return;
             _isConnected = true;
         }
 
-        private void Trade_OnDisConnected(BrokerAccount account, string obj)
+        private void Trade_OnDisConnected(BrokerAccount account, string address)
         {
             if (account != BrokerAccount)
                 return;
@@ -595,15 +595,15 @@ namespace Flight.BusinessModule
         /// <summary>
         /// 添加/更新报单
         /// </summary>
-        /// <param name="obj"></param>
-        protected void AddOrUpdateOrderInfo(OrderInfo obj, bool onlyAdd = false)
+        /// <param name="orderInfo"></param>
+        protected void AddOrUpdateOrderInfo(OrderInfo orderInfo, bool onlyAdd = false)
         {
             lock (_updateOrderLock)
             {
                 // Local orders and pushed updates are matched by OrderID. onlyAdd never overwrites
                 // an entry that already exists. An order that is no longer open is never changed
                 // again, so a late push cannot reopen it.
-                OrderInfo info = OrderInfos.FirstOrDefault(x => x.OrderID == obj.OrderID);
+                OrderInfo info = OrderInfos.FirstOrDefault(x => x.OrderID == orderInfo.OrderID);
                 if (info is not null)
                 {
                     if (onlyAdd)
@@ -612,15 +612,15 @@ namespace Flight.BusinessModule
                     if (!info.IsOpen())
                         return;
 
-                    info.Status = obj.Status;
-                    info.Filled = obj.Filled;
-                    info.Note = obj.Note;
+                    info.Status = orderInfo.Status;
+                    info.Filled = orderInfo.Filled;
+                    info.Note = orderInfo.Note;
                 }
                 else
                 {
                     // A copy is stored so later changes to the caller's object do not reach the
                     // stored order.
-                    OrderInfo newInfo = obj.DeepCopy();
+                    OrderInfo newInfo = orderInfo.DeepCopy();
                     OrderInfos.Add(newInfo);
                 }
             }

@@ -458,20 +458,20 @@ namespace Flight.Quote
         /// 获取当前报单的手续费 如果没有查询到费率信息 将返回0
         /// </summary>
         /// <param name="account"></param>
-        /// <param name="obj"></param>
+        /// <param name="order"></param>
         /// <returns></returns>
-        public static async Task<double> GetCommision(this BrokerAccount account, OrderInfo obj)
+        public static async Task<double> GetCommision(this BrokerAccount account, OrderInfo order)
         {
             var ret = await AppService.GetService<ITradeCallerService>().GetContractCommision(new GetContractCommisionArg()
             {
-                Symbol = obj.Symbol,
-                Exchange = obj.Exchange,
+                Symbol = order.Symbol,
+                Exchange = order.Exchange,
                 BrokerAccount = account,
             }).ConfigureAwait(false);
             // A null response object is not checked; only empty data maps to zero.
             if (ret.Data != null && ret.Data.Count > 0)
             {
-                return CalCommision(obj.Symbol, ret.Data.First(), obj.Price, obj.Quantity, obj.Offset, null);
+                return CalCommision(order.Symbol, ret.Data.First(), order.Price, order.Quantity, order.Offset, null);
             }
             return 0;
         }
@@ -481,20 +481,20 @@ namespace Flight.Quote
         /// 获取当前成交的手续费 如果没有查询到费率信息 将返回0
         /// </summary>
         /// <param name="account"></param>
-        /// <param name="obj"></param>
+        /// <param name="trade"></param>
         /// <param name="isCloseToday"></param>
         /// <returns></returns>
-        public static async Task<double> GetCommision(this BrokerAccount account, TransactionInfo obj, bool? isCloseToday)
+        public static async Task<double> GetCommision(this BrokerAccount account, TransactionInfo trade, bool? isCloseToday)
         {
             var ret = await AppService.GetService<ITradeCallerService>().GetContractCommision(new GetContractCommisionArg()
             {
-                Symbol = obj.Symbol,
-                Exchange = obj.Exchange,
+                Symbol = trade.Symbol,
+                Exchange = trade.Exchange,
                 BrokerAccount = account,
             }).ConfigureAwait(false);
             if (ret.Data != null && ret.Data.Count > 0)
             {
-                return CalCommision(obj.Symbol, ret.Data.First(), obj.Price, obj.Volume, obj.Offset, isCloseToday);
+                return CalCommision(trade.Symbol, ret.Data.First(), trade.Price, trade.Volume, trade.Offset, isCloseToday);
             }
             return 0;
         }

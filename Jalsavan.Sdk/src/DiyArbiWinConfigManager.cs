@@ -58,8 +58,8 @@ namespace Jalsavan.Sdk
                     {
                         if (File.Exists(FilePath))
                         {
-                            bool isInvalid = false;
-                            this._config = JsonHelper.ReadJsonFileData<DiyArbiWinConfigModel>(FilePath, out isInvalid);
+                            bool success = false;
+                            this._config = JsonHelper.ReadJsonFileData<DiyArbiWinConfigModel>(FilePath, out success);
                         }
                         else
                         {

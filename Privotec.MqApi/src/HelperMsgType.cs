@@ -28,7 +28,7 @@ namespace Privotec.MqApi
         CloseHelperProcess = 16,
         SystemInfo = 17,
         HelperMsgNotiAccountUpdate = 18,
-        // The helper process's names for the kinds above (Privotec.WelnoLio, then its older copy where it differs).
+        // The helper process's names for the kinds above (Privotec.WelnoLio, then its second copy in Privotec.WelnoLio/SecondCopy where it differs).
         HelperMsgUserInfo = UserIDName, HelperMsgInnerUser = IsInnerUser, HelperMsgUserTocken = UserTock, AddTraceID = Trace, UPLOAD_DATA_ID = Trace, HelperMsgBugReport = BugReport,
         HelperMsgDrawlineCount = QuoteWindowCount, HelperMsgSpaceTip = DriveSpaceTip, HelperMsgUpdateTcpServers = StartConnectMessage, JY_HELPER_MESSAGE_CENTER_VERIFY = NotificationVerify, Verify = NotificationVerify,
         HELPER_MESSAGE_CENTER_NOTIFICATION_RECEVIED = MessageBodyReplay, Message = MessageBodyReplay, HelperMsgSwitchServer = SwitchMessageServer, JY_HELPER_MESSAGE_CENTER_STATUS_SWITCH = CurrentMessageServer,

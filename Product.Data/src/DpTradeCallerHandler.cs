@@ -84,17 +84,17 @@ namespace Product.Data
             tradeCaller.CoverLockOrderChanged -= TradeCaller_CoverLockOrderChanged;
         }
 
-        private void TradeCaller_OnConnected(BrokerAccount account, string addr)
+        private void TradeCaller_OnConnected(BrokerAccount account, string address)
         {
             // The null-conditional invoke reads the delegate once, so a listener unsubscribing at
             // the same moment cannot cause a null call. With no listeners the event is simply
             // dropped. Every relay handler below follows the same rule.
-            OnConnected?.Invoke(account, addr);
+            OnConnected?.Invoke(account, address);
         }
 
-        private void TradeCaller_OnDisConnected(BrokerAccount account, string addr)
+        private void TradeCaller_OnDisConnected(BrokerAccount account, string address)
         {
-            OnDisConnected?.Invoke(account, addr);
+            OnDisConnected?.Invoke(account, address);
         }
 
         private void TradeCaller_OnOrderChanged(BrokerAccount account, OrderInfo info)

@@ -65,9 +65,9 @@ internal class DpTradeDataCenterHandler : ITradeDataCenterService
         PositionDollarGreekUpdated?.Invoke(list);
     }
 
-    private void PositionCenter_PositionProfitUpdated(string arg1, List<PositionInfo> arg2)
+    private void PositionCenter_PositionProfitUpdated(string symbol, List<PositionInfo> positions)
     {
-        PositionProfitUpdated?.Invoke(arg1,arg2);
+        PositionProfitUpdated?.Invoke(symbol,positions);
     }
 
     private void PositionCenter_PositionUpdatedNotify(BrokerAccount account, List<PositionInfo> positions)

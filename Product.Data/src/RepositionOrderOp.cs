@@ -127,11 +127,10 @@ namespace Product.Data
             {
                 if (_validrePositionOrders.TryGetValue(account, out List<RepositionOrderInfo> orderLists))
                 {
-                    var accountOrders = orderLists;
-                    var existing = accountOrders?.Find(o => o.RepositionOrderNo == repositionOrder.RepositionOrderNo);
+                    var existing = orderLists?.Find(o => o.RepositionOrderNo == repositionOrder.RepositionOrderNo);
                     if (existing == null)
                     {
-                        accountOrders?.Add(repositionOrder);
+                        orderLists?.Add(repositionOrder);
                     }
                 }
             }

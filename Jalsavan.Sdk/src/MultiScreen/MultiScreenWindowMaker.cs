@@ -108,7 +108,7 @@ namespace Privotec.Sdk.MultiScreen
 
         /// <summary>
         /// After the project's windows open: the update notice of this version, when the launcher
-        /// found an update, over the main window. Here none is found, so the main
+        /// found an update, over the main window. The launcher's stand-in finds none, so the main
         /// window is only brought to the front.
         /// </summary>
         public static void ShowCurrentUpdateWindow(Window owner)

@@ -847,7 +847,7 @@ namespace Privotec.DrawLineTool.MVVM
                 // Three period IDs are shifted down by one before they go to the chart: the one
                 // just above 0x5000, 0x6000 and 0x7000. For example, 0x5001 becomes 0x5000 and
                 // 0x6000 becomes 0x5FFF.
-                if (periodID -1 == 0x5000 || periodID == 0x6000 || periodID == 0x7000)
+                if (periodID -1 == DrawlineConfigSetting.WEEKPERIODID || periodID == DrawlineConfigSetting.MONTHPERIODID || periodID == DrawlineConfigSetting.YEARPERIODID)
                 {
                     periodID--;
                 }
@@ -1257,7 +1257,7 @@ namespace Privotec.DrawLineTool.MVVM
                 this._currentPeriodID, string.Empty, "Local", "png");
             // A new screenshot is taken only when no shared plan is applied and a grid has been
             // supplied. Otherwise the cached Local png is loaded.
-            if (this._currentAppliedID == -1 && this._cutGrid != null)
+            if (this._currentAppliedID == DrawlinePlanShareManager.LOCALPLANID && this._cutGrid != null)
             {
                 BitmapImage localBitmap = DrawlineUtil.ScreenShot(DrawlinePlanShareManager.GetInstance().GetSecurityFolderPath(this._currentMarket, this._currentCode),
                     localFilePath, this._cutGrid);

@@ -245,9 +245,9 @@ namespace Flight.TradeCenter
                 // lambda written in the same way is a different delegate and is neither detached
                 // nor removed.
                 case TraderCallerEventType.OnBankBrokerChanged:
-                    var onErrorHandler = action as Action<BrokerAccount>;
-                    CurrentTradeCaller.OnBankBrokerChanged -= onErrorHandler;
-                    Remove(_listOnBankBrokerChanged, onErrorHandler);
+                    var onBankBrokerChangedHandler = action as Action<BrokerAccount>;
+                    CurrentTradeCaller.OnBankBrokerChanged -= onBankBrokerChangedHandler;
+                    Remove(_listOnBankBrokerChanged, onBankBrokerChangedHandler);
                     break;
                 case TraderCallerEventType.Requested:
                     var requestedHandler = action as Action<RequestArg>;

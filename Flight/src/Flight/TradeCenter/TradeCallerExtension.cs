@@ -360,15 +360,15 @@ namespace Flight.TradeCenter
         /// <summary>
         /// 获取手续费
         /// </summary>
-        public static async Task<double> GetCommision(this TradeCaller tradeCaller, TransactionInfo obj, bool? isCloseToday)
+        public static async Task<double> GetCommision(this TradeCaller tradeCaller, TransactionInfo trade, bool? isCloseToday)
         {
             ResultInfo<List<ContractCommision>> res = await tradeCaller.GetContractCommision(new GetContractCommisionArg
             {
-                Symbol = obj.Symbol
+                Symbol = trade.Symbol
             }).ConfigureAwait(false);
             if (res.Data != null && res.Data.Count > 0)
             {
-                return CalCommision(obj.Symbol, res.Data.First(), obj.Price, obj.Volume, obj.Offset, isCloseToday);
+                return CalCommision(trade.Symbol, res.Data.First(), trade.Price, trade.Volume, trade.Offset, isCloseToday);
             }
 
             return 0;

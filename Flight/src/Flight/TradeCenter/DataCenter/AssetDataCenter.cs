@@ -283,14 +283,14 @@ namespace Flight.TradeCenter.DataCenter
             }
         }
 
-        private async void OnEffectOrderChanged(BrokerAccount account, OrderInfo obj)
+        private async void OnEffectOrderChanged(BrokerAccount account, OrderInfo order)
         {
             // These states do not change funds, so no query is made.
-            if (obj.Status == OrderStatus.Rejected || obj.Status == OrderStatus.Wait || obj.Status == OrderStatus.New || obj.Status == OrderStatus.Expired)
+            if (order.Status == OrderStatus.Rejected || order.Status == OrderStatus.Wait || order.Status == OrderStatus.New || order.Status == OrderStatus.Expired)
             {
                 return;
             }
-            if (_overedOrderID.Contains(obj.OrderID))
+            if (_overedOrderID.Contains(order.OrderID))
             {
                 return;
             }
@@ -305,8 +305,8 @@ namespace Flight.TradeCenter.DataCenter
                 await Request(account, nameof(OnEffectOrderChanged));
                 return;
             }
-            var aid = new Code_F(obj.Symbol);
-            if (obj.ProductClass == ProductClass.Options || obj.ProductClass == ProductClass.SpecialOption)
+            var aid = new Code_F(order.Symbol);
+            if (order.ProductClass == ProductClass.Options || order.ProductClass == ProductClass.SpecialOption)
             {
                 await Request(account, aid.InstrumentId + " " + nameof(OnEffectOrderChanged));
                 return;
@@ -317,23 +317,23 @@ namespace Flight.TradeCenter.DataCenter
                 await Request(account, aid.InstrumentId + " " + nameof(OnEffectOrderChanged));
                 return;
             }
-            if (obj.Status == OrderStatus.Inserted)
+            if (order.Status == OrderStatus.Inserted)
             {
-                await UpdateAssetWhenAccepted(account, obj).ConfigureAwait(false);
+                await UpdateAssetWhenAccepted(account, order).ConfigureAwait(false);
                 return;
             }
-            if (obj.Status == OrderStatus.AllCancelled)
+            if (order.Status == OrderStatus.AllCancelled)
             {
                 // Records the cancel so any later events for this order skip local adjustment.
-                if (!_overedOrderID.Contains(obj.OrderID))
+                if (!_overedOrderID.Contains(order.OrderID))
                 {
-                    _overedOrderID.Add(obj.OrderID);
+                    _overedOrderID.Add(order.OrderID);
                 }
                 // A local rollback happens only when nothing filled and acceptance recorded a
                 // change. A partial fill needs a full query.
-                if (obj.Filled == 0 && _assetChangedDic.ContainsKey(obj.OrderID))
+                if (order.Filled == 0 && _assetChangedDic.ContainsKey(order.OrderID))
                 {
-                    UpdateAssetWhenCanceled(account, obj);
+                    UpdateAssetWhenCanceled(account, order);
                     return;
                 }
             }

@@ -255,28 +255,28 @@ namespace Flight.TradeCenter.DataCenter
             }));
         }
 
-        private void TradeAdapter_OnOrderChanged(BrokerAccount account, OrderInfo obj)
+        private void TradeAdapter_OnOrderChanged(BrokerAccount account, OrderInfo order)
         {
             // A place failure is shown to the user even when the event has no order ID and is
             // dropped below.
-            if (obj?.Status==OrderStatus.Rejected)
+            if (order?.Status==OrderStatus.Rejected)
             {
-                LogMessage(account, obj);
+                LogMessage(account, order);
             }
-            if (obj == null||string.IsNullOrEmpty(obj.OrderID))
+            if (order == null||string.IsNullOrEmpty(order.OrderID))
             {
                 return;
             }
-            LogHelper.Trade.LogInfo($"OnOrderChanged: {account.AccountID} {obj.OrderID} {obj.Symbol} {obj.OrderSide} {obj.Offset} {obj.Price} {obj.Quantity} {obj.Filled} {obj.Status} {obj.SessionID},{obj.OrderSource}");
+            LogHelper.Trade.LogInfo($"OnOrderChanged: {account.AccountID} {order.OrderID} {order.Symbol} {order.OrderSide} {order.Offset} {order.Price} {order.Quantity} {order.Filled} {order.Status} {order.SessionID},{order.OrderSource}");
             // Submit updates are logged but never stored. Stored state starts from the next
             // status.
-            if (obj.Status == OrderStatus.Submit)
+            if (order.Status == OrderStatus.Submit)
             {
                 return;
             }
             Task.Run((() =>
             {
-                OrderChangedOperate(account, obj);
+                OrderChangedOperate(account, order);
             }));
         }
 

@@ -533,14 +533,14 @@ namespace Flight.TradeCenter.Strategy
             AddOrUpdateOrderInfo(orderInfo, true);
         }
 
-        protected void AddOrUpdateOrderInfo(OrderInfo obj, bool onlyAdd = false)
+        protected void AddOrUpdateOrderInfo(OrderInfo orderInfo, bool onlyAdd = false)
         {
             lock (_updateOrderLock)
             {
                 // An order seen again is only updated while it is still open, so a late or
                 // repeated update cannot reopen a finished order. onlyAdd keeps the local
                 // placeholder from overwriting a broker update that arrived first.
-                OrderInfo order = OrderInfos.FirstOrDefault(x => x.OrderID == obj.OrderID);
+                OrderInfo order = OrderInfos.FirstOrDefault(x => x.OrderID == orderInfo.OrderID);
                 if (order != null)
                 {
                     if (onlyAdd)
@@ -551,16 +551,16 @@ namespace Flight.TradeCenter.Strategy
                     {
                         return;
                     }
-                    order.Status = obj.Status;
-                    order.Filled = obj.Filled;
-                    order.Note = obj.Note;
+                    order.Status = orderInfo.Status;
+                    order.Filled = orderInfo.Filled;
+                    order.Note = orderInfo.Note;
                     return;
                 }
                 else
                 {
                     // A copy is stored so later changes the caller makes to its own object do not
                     // alter the record here.
-                    OrderInfo o = obj.DeepCopy();
+                    OrderInfo o = orderInfo.DeepCopy();
                     OrderInfos.Add(o);
                 }
             }

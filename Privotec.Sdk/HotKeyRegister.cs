@@ -103,11 +103,11 @@ namespace Privotec.Sdk
         {
             if (key >= Key.D0 && key <= Key.D9)
             {
-                return ((int)(key - Key.D0)).ToString();
+                return (key - Key.D0).ToString();
             }
             if (key >= Key.NumPad0 && key <= Key.NumPad9)
             {
-                return ((int)(key - Key.NumPad0)).ToString();
+                return (key - Key.NumPad0).ToString();
             }
             return key.ToString();
         }

@@ -50,7 +50,7 @@ namespace Privotec.Sdk
                 case Key.OemPlus: return "=";
                 case Key.Oem3: return "`";
             }
-            if (key >= Key.D0 && key <= Key.D9) return ((int)(key - Key.D0)).ToString();
+            if (key >= Key.D0 && key <= Key.D9) return (key - Key.D0).ToString();
             return key.ToString();
         }
     }

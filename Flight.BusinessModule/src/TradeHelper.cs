@@ -825,7 +825,7 @@ namespace Flight.BusinessModule
                 decimal ratio = 0;
                 if (code_F.IsStockOption())
                 {
-                    ratio = (decimal)StockOptionSettingManager.StockOptionConfig.StockOptionDefaultLotsSettingConfig.MoneyPercent;
+                    ratio = StockOptionSettingManager.StockOptionConfig.StockOptionDefaultLotsSettingConfig.MoneyPercent;
                 }
                 else
                 {

@@ -162,7 +162,7 @@ namespace Flight.Product
                 return;
             if (Enum.TryParse(checkbox.Tag.ToString(), out DiyArbitrageSettingType type))
             {
-                DiyArbitrageHelper.UpdateConfig(type, (object)checkbox.IsChecked);
+                DiyArbitrageHelper.UpdateConfig(type, checkbox.IsChecked);
             }
         }
 

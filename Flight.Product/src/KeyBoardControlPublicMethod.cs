@@ -54,7 +54,7 @@ namespace Flight.Product
                 // code_F's instrument id. The all-position default applies only when
                 // exactly one row matches; with none, or with both a long and a short row, it
                 // falls through to the configured default volume.
-                var positionInfoList=((IEnumerable<PositionInfo>)AppService.TradeDataCenter.GetPositionInfos(account)).Where(x=>x.Symbol.Equals(code_F.InstrumentId))?.ToList();
+                var positionInfoList=AppService.TradeDataCenter.GetPositionInfos(account).Where(x=>x.Symbol.Equals(code_F.InstrumentId))?.ToList();
                 if (positionInfoList!=null&&positionInfoList.Count==1)
                 {
                     // Position minus Frozen is the lots that can still be closed; zero or negative

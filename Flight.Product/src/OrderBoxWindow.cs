@@ -698,7 +698,7 @@ namespace Flight.Product
 
                     // Code, price and previous settlement are all replaced, then the lot count,
                     // buttons and stop marks are rebuilt for the new contract.
-                    _code = new Code_F(((result[2] as string)));
+                    _code = new Code_F(result[2]);
                     _price = _code.IsTAS() ? "" : result[3];
                     _preSettle = result[4];
                     lblCode.Content = _code.DisplayCode + " " + _code.GetVarietyChineseName();

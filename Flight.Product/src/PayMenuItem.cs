@@ -60,9 +60,9 @@ namespace Flight.Product
             _textBlockGuest.SetForegroundKey(Theme.SolidColorBrushes.MakeOpacityBrushKey(BrushKeys.C2,0.8));
 
             
-            (panel.Children as UIElementCollection).Add(_textBlockHeader);
-            (panel.Children as UIElementCollection).Add(_textBlockGuest);
-            (panel.Children as UIElementCollection).Add(_lockImage);
+            panel.Children.Add(_textBlockHeader);
+            panel.Children.Add(_textBlockGuest);
+            panel.Children.Add(_lockImage);
             return panel;
         }
     }

@@ -120,7 +120,7 @@ namespace Flight.Product
         public void SetShowType(ShowType showType)
         {
             ShowType = showType;
-            _borderContent.Child = ShowType == ShowType.Detail ? _dataGrid : (UIElement)_qryTradeSummary;
+            _borderContent.Child = ShowType == ShowType.Detail ? _dataGrid : _qryTradeSummary;
             UpdateView();
         }
 

@@ -705,7 +705,7 @@ namespace Flight.Product
                     if (list.Any())
                     {
                         // Only the position of the first matching strategy entry is shown.
-                        border.ToolTip = $"套利持仓{((PositionInfo)list.First()).Position}手";
+                        border.ToolTip = $"套利持仓{list.First().Position}手";
                     }
                 }
                 border.SetResourceReference(Border.BackgroundProperty, mouseEnterBackgroundkey);

@@ -164,7 +164,7 @@ namespace Flight.Product
                 HandsDownLimit = RandomIcebergStrategyViewModel.HandsDownLimit,
                 TransactionType = RandomIcebergStrategyViewModel.TransactionType
             };
-            ((BaseSmartTradeConfig)config).OrderCommand = SmartTradeControlHelper.GetOrderCommand(RandomIcebergStrategyViewModel.OrderCommand);
+            config.OrderCommand = SmartTradeControlHelper.GetOrderCommand(RandomIcebergStrategyViewModel.OrderCommand);
             return config;
         }
 

@@ -145,17 +145,17 @@ namespace Flight.Product
         private DataRow BuildRow(TradeDeatilInfo data)
         {
             DataRow dr = dataTable.NewRow();
-            dr["时间"] = new RowValue((data as TransactionInfo).ExecutionTime.ToString("HH:mm:ss"), brushkey);
+            dr["时间"] = new RowValue(data.ExecutionTime.ToString("HH:mm:ss"), brushkey);
             // Side description plus the first character of the offset description, e.g. "买" with
             // "开仓" gives "买开"; an empty offset description would throw here.
-            string orderSide = (data as TransactionInfo).OrderSide.GetEnumDescription() + (data as TransactionInfo).Offset.GetEnumDescription().First().ToString();  //买卖+开平
-            dr["方向"] = new RowValue(orderSide, QueryStyle.GetBrushKey("买卖", (data as TransactionInfo).OrderSide.GetEnumDescription()));
-            dr["成交价"] = new RowValue(Math.Round((data as TransactionInfo).Price, 3).ToString(), brushkey);
-            dr["成交量"] = new RowValue((data as TransactionInfo).Volume.ToString(), brushkey);
+            string orderSide = data.OrderSide.GetEnumDescription() + data.Offset.GetEnumDescription().First().ToString();  //买卖+开平
+            dr["方向"] = new RowValue(orderSide, QueryStyle.GetBrushKey("买卖", data.OrderSide.GetEnumDescription()));
+            dr["成交价"] = new RowValue(Math.Round(data.Price, 3).ToString(), brushkey);
+            dr["成交量"] = new RowValue(data.Volume.ToString(), brushkey);
             // Opening fills have no closing profit, so the cell is left blank rather than showing
             // zero.
-            dr["平仓盈亏"] = new RowValue((data as TransactionInfo).Offset == Offset.Open ? "" : Math.Round((data as TransactionInfo).CloseProfit, 2).ToString(), QueryStyle.GetBrushKeyForProfit((data as TransactionInfo).CloseProfit));
-            dr["手续费"] = new RowValue(Math.Round((data as TransactionInfo).Fee, 2).ToString(), brushkey);
+            dr["平仓盈亏"] = new RowValue(data.Offset == Offset.Open ? "" : Math.Round(data.CloseProfit, 2).ToString(), QueryStyle.GetBrushKeyForProfit(data.CloseProfit));
+            dr["手续费"] = new RowValue(Math.Round(data.Fee, 2).ToString(), brushkey);
             return dr;
         }
 

@@ -384,7 +384,7 @@ namespace Flight.Product
                     Content = e.PropertyName
                 };
                 column.Header = header;
-                column.Width = (double)config.Width;
+                column.Width = config.Width;
                 e.Column = column;
             };
             // The view is bound before the columns exist. The grid generates its columns as they

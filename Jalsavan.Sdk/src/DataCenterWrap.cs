@@ -1071,7 +1071,7 @@ public static class DataCenterWrap
     string reqtype = $"reqtype=4";
     // For new markets, the first three characters of the market name are sent. Other markets send
     // their old numeric id.
-    string marketString = $"market={(market.IsNewMarket() ? ((Market)market).ToString().Substring(0, 3) : market.Info.OldID.ToString())}";
+    string marketString = $"market={(market.IsNewMarket() ? market.ToString().Substring(0, 3) : market.Info.OldID.ToString())}";
     string maxCount = $"maxcount=200";
     string requestStr = DataCenterExtension.JoinKeyValuesV3(method, reqtype, marketString, maxCount);
     
@@ -1096,11 +1096,11 @@ public static class DataCenterWrap
     string reqtype = $"reqtype=4";
     // For markets that are not new, the parent market's old id is used here, but codelist below
     // uses the market's own old id.
-    string marketString = $"market={(market.IsNewMarket() ? ((Market)market).ToString().Substring(0, 3) : market.ParentMarket.Info.OldID.ToString())}";
+    string marketString = $"market={(market.IsNewMarket() ? market.ToString().Substring(0, 3) : market.ParentMarket.Info.OldID.ToString())}";
     string datatype=$"datatype=723903{{19[10~-]}},723904{{19[-~-10]}},723901{{19[50~-]|17[5~-]}},723902{{19[50~-]|17[5~-]}}";
     // A maxCount of zero or less falls back to 200.
     string countString = maxCount > 0 ? $"maxcount={maxCount}" : $"maxcount=200";
-    string codelist = "codelist=" + (market.IsNewMarket() ? ((Market)market).ToString() : market.Info.OldID.ToString())+"()";
+    string codelist = "codelist=" + (market.IsNewMarket() ? market.ToString() : market.Info.OldID.ToString())+"()";
     string requestStr = DataCenterExtension.JoinKeyValuesV3(method, reqtype, marketString, countString, datatype, codelist);
     
     if (!string.IsNullOrEmpty(startTime))
@@ -1291,7 +1291,7 @@ public static class DataCenterWrap
   public static async Task<DataPushJob?> SubscribeFuturesWatchAssistEventsV3(Market market, bool isSub)
   {
     string method = "method=subrealorder";
-    string market_string = $"market={(market.IsNewMarket() ? ((Market)market).ToString().Substring(0, 3) : market.Info.OldID.ToString())}";
+    string market_string = $"market={(market.IsNewMarket() ? market.ToString().Substring(0, 3) : market.Info.OldID.ToString())}";
     // isSub chooses between adding and deleting the subscription.
     string actionString = $"action=" +( isSub ? $"add" : $"delete");
     string rettypeString = $"rettype=hqfile";

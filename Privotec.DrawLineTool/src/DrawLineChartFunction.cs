@@ -94,7 +94,7 @@ namespace Privotec.DrawLineTool
                 {
                     // Without a cached canvas this dereferences Containers, so reading
                     // CurrentCanvas before Containers is set throws.
-                    return Containers.MasterChart.GetElementMask().AsCanvas() as Canvas;
+                    return Containers.MasterChart.GetElementMask().AsCanvas();
                 }
             }
         }

@@ -492,7 +492,7 @@ namespace Privotec.DrawLineTool
                 int take = DrawlineManager.GetInstance().DrawlineDownloadBatchSize;
                 // This is the number of request batches. For example, 250 IDs with a batch size of
                 // 100 give ceil(2.5) = 3 requests of 100, 100 and 50 IDs.
-                int count = (int)Math.Ceiling((double)downloadIDs.Count / (double)take);
+                int count = (int)Math.Ceiling((double)downloadIDs.Count / take);
                 for (int i = 0; i < count; i++)
                 {
                     var needItems = downloadIDs.Skip(skip).Take(take).ToList();
@@ -1124,7 +1124,7 @@ namespace Privotec.DrawLineTool
             {
                 int skip = 0;
                 int take = DrawlineManager.GetInstance().DrawlineRequestBatchSize;
-                int count = (int)Math.Ceiling((double)uploadLines.Count / (double)take);
+                int count = (int)Math.Ceiling((double)uploadLines.Count / take);
                 for (int i = 0; i < count; i++)
                 {
                     var groups = uploadLines.Skip(skip).Take(take).ToDictionary(x => x.Key, x => x.Value);

@@ -407,7 +407,7 @@ namespace Product.Base
                     continue;
                 }
 
-                PrivotecTag target = btn as PrivotecTag;
+                PrivotecTag target = btn;
                 // Tags are matched by their displayed text, so a name that differs from the tag
                 // text checks nothing.
                 if (target.Content.ToString() == name)

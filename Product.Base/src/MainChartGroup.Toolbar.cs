@@ -517,7 +517,7 @@ namespace Product.Base
 			{
 				if (item.IsVisible)
 				{
-					var comanndInfo =item as PrivotecTag;
+					var comanndInfo =item;
 					string itemStr = "";
 					// A tab's content can be a Label or plain content, so the label's own content
 					// is read when present.

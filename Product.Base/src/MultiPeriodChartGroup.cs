@@ -652,19 +652,19 @@ namespace Product.Base
                 refactoryGroup.SubPageName = _pageName;
                 refactoryGroup.IsShowMainChartBtn = false;
                 //分时显示指标折叠板
-                (refactoryGroup as IIndictorKeysSettable).OuterSetIndicatorPanelVisible(AppService.ConfigAccessor.Get<ChartShowConfig>(null).IsShowIndicatorPanel, true);
+                refactoryGroup.OuterSetIndicatorPanelVisible(AppService.ConfigAccessor.Get<ChartShowConfig>(null).IsShowIndicatorPanel, true);
                 // The indicator set comes from TrendIndicatorKeys when it has been assigned,
                 // otherwise only the intraday volume indicator.
                 if (_trendIndicatorKeys != null)
-                    (refactoryGroup as IIndictorKeysSettable).AllIndicatorKeys = _trendIndicatorKeys;
+                    refactoryGroup.AllIndicatorKeys = _trendIndicatorKeys;
                 else
-                    (refactoryGroup as IIndictorKeysSettable).AllIndicatorKeys = new HashSet<string> { IndicatorIds.TrendVolumeIndicatorId };
+                    refactoryGroup.AllIndicatorKeys = new HashSet<string> { IndicatorIds.TrendVolumeIndicatorId };
                 refactoryGroup.is_have_cross_line = true;
                 // InitializeLayout runs after AllIndicatorKeys is set and before
                 // OpenedIndicatorKeys is assigned.
                 refactoryGroup.InitializeLayout();
 
-                (refactoryGroup as IIndictorKeysSettable).OpenedIndicatorKeys = new HashSet<string> { IndicatorIds.TrendVolumeIndicatorId, IndicatorIds.TrendAverageIndicatorId };
+                refactoryGroup.OpenedIndicatorKeys = new HashSet<string> { IndicatorIds.TrendVolumeIndicatorId, IndicatorIds.TrendAverageIndicatorId };
 
                 (trendWidget as IChartGroupForMultiChart).SetTitleEmptyWidth(_periodCmbWidth, true);
                 (trendWidget as IChartGroupForMultiChart).ShowSimpleTrendTitle = true;

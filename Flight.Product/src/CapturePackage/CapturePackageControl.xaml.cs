@@ -803,8 +803,7 @@ namespace Flight.Product.CapturePackage
                 newPack.Time = DateTime.Now;
                 newPack.Type = PackageType.TradeRequest;
                 newPack.BUName = businessType.GetDescription();
-                // The cast throws if Args is not a List<object>.
-                newPack.RequestArg = (List<object>)requestArg.Args;
+                newPack.RequestArg = requestArg.Args;
                 newPack.CompanyName = requestArg.BrokerName;
                 newPack.Address = requestArg.Address;
                 newPack.Account = requestArg.BrokerAccount;
@@ -908,7 +907,7 @@ namespace Flight.Product.CapturePackage
                 newPack.Time = DateTime.Now;
                 newPack.Type = PackageType.CondiRequest;
                 newPack.BUName = requestArg.Type.GetDescription();
-                newPack.RequestArg = (List<object>)requestArg.Args;
+                newPack.RequestArg = requestArg.Args;
                 newPack.CompanyName = _currentTradeCaller?.AdapterCfg?.BrokerName;
                 newPack.Address = _currentTradeCaller?.AdapterCfg?.Address;
                 newPack.Account = _currentTradeCaller?.AdapterCfg?.BrokerAccount;

@@ -277,8 +277,8 @@ namespace Privotec.DrawLineTool.Graphics
             // gives 10 px per unit. A flat range with max equal to min divides by zero.
             if (cf.IsDeputyChart)
             {
-                var YaxisMax = ((ContinousAxis<double>)cf.DataProvider.IndicatorCollection.GetYAxis()).ranges[0].max;
-                var YaxisMin = ((ContinousAxis<double>)cf.DataProvider.IndicatorCollection.GetYAxis()).ranges[0].min;
+                var YaxisMax = cf.DataProvider.IndicatorCollection.GetYAxis().ranges[0].max;
+                var YaxisMin = cf.DataProvider.IndicatorCollection.GetYAxis().ranges[0].min;
                 double allHeight = cf.PlotAreaData().GetPlotArea().Height;
                 return allHeight / (YaxisMax - YaxisMin);
             }
@@ -286,16 +286,16 @@ namespace Privotec.DrawLineTool.Graphics
             {
                 if (cf.IsCandle())
                 {
-                    var YaxisMax = ((ContinousAxis<double>)cf.DataProvider.CandleDataCollection.GetYAxis()).ranges[0].max;
-                    var YaxisMin = ((ContinousAxis<double>)cf.DataProvider.CandleDataCollection.GetYAxis()).ranges[0].min;
+                    var YaxisMax = cf.DataProvider.CandleDataCollection.GetYAxis().ranges[0].max;
+                    var YaxisMin = cf.DataProvider.CandleDataCollection.GetYAxis().ranges[0].min;
                     double allHeight = cf.PlotAreaData().GetPlotArea().Height;
 
                     return allHeight / (YaxisMax - YaxisMin);
                 }
                 else
                 {
-                    var YaxisMax = ((ContinousAxis<double>)cf.DataProvider.TrendDataCollection.GetYAxis()).ranges[0].max;
-                    var YaxisMin = ((ContinousAxis<double>)cf.DataProvider.TrendDataCollection.GetYAxis()).ranges[0].min;
+                    var YaxisMax = cf.DataProvider.TrendDataCollection.GetYAxis().ranges[0].max;
+                    var YaxisMin = cf.DataProvider.TrendDataCollection.GetYAxis().ranges[0].min;
                     double allHeight = cf.PlotAreaData().PlotAreaHeight;
 
                     return allHeight / (YaxisMax - YaxisMin);

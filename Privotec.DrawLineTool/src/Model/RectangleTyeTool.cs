@@ -88,7 +88,7 @@ namespace Privotec.DrawLineTool.Model
                 //一次画图结束时，根据条件判断画出刺猬紫线
                 if (CurChartFunction.CurrentState == DrawLineState.ButtonClickNotStart && DrawlineManager.GetInstance().IsCixiState)
                 {
-                    CurChartFunction.DrawCiXiLine((Point)point, false);
+                    CurChartFunction.DrawCiXiLine(point, false);
                 }
             }
 

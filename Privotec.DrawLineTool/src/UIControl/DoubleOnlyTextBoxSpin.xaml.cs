@@ -32,7 +32,7 @@ namespace Privotec.DrawLineTool.UIControl
         public DoubleOnlyTextBoxSpin()
         {
             Style style = Application.Current.Resources["DoubleOnlyUpDownTextBoxStyle"] as Style;
-            Resources.Add(typeof(TextBox), (Style)style);
+            Resources.Add(typeof(TextBox), style);
             this.SetResourceReference(Control.StyleProperty, typeof(TextBox));
             // Disabling IME keeps composed input from bypassing the PreviewTextInput filter below.
             MaxLength = 15;

@@ -222,7 +222,7 @@ namespace Privotec.DrawLineTool.UIControl
 			bool anyChanged = false;
 			foreach (var current in _curGraphics)
 			{
-				current.LineThickness = (double)thickness;
+				current.LineThickness = thickness;
 				anyChanged = true;
 				bool propertyApplyNewLineValue = NewLinePropertyManger.GetPropertyApplyNewLineValue(current.ID);
 				if (propertyApplyNewLineValue)

@@ -418,7 +418,7 @@ namespace Privotec.DrawLineTool.Util
                 //点信息
                 foreach (XmlNode node in lineNodes)
                 {
-                    XmlNode lineChild = node as XmlNode;
+                    XmlNode lineChild = node;
                     string nodeName = lineChild.Name;
                     if (nodeName == DrawlineConfigNames.BasePoint)
                     {
@@ -426,7 +426,7 @@ namespace Privotec.DrawLineTool.Util
                         KeyPointData xmlPt = new KeyPointData();
                         foreach (XmlNode attr in attrs)
                         {
-                            XmlNode attrNode = attr as XmlNode;
+                            XmlNode attrNode = attr;
                             string attrName = attrNode.Name;
                             string attrValue = attrNode.Value;
                             if (attrName == DrawlineConfigNames.XTime)
@@ -462,7 +462,7 @@ namespace Privotec.DrawLineTool.Util
                         KeyPointData xmlPt = new KeyPointData();
                         foreach (XmlNode attr in attrs)
                         {
-                            XmlNode attrNode = attr as XmlNode;
+                            XmlNode attrNode = attr;
                             string attrName = attrNode.Name;
                             string attrValue = attrNode.Value;
                             if (attrName == DrawlineConfigNames.IsBasePoint)
@@ -541,7 +541,7 @@ namespace Privotec.DrawLineTool.Util
                     bool isCloseOpacity = false;
                     foreach (XmlNode subNode in scaleLineAttributes)
                     {
-                        XmlNode lineChild = subNode as XmlNode;
+                        XmlNode lineChild = subNode;
                         string nodeName = lineChild.Name;
                         string nodeValue = lineChild.Value;
 

@@ -406,7 +406,7 @@ namespace Flight.TradeCenter
             }
             data.instrument_id = symbol;
             data.exchange_id = order.Exchange.ToString();
-            data.order_price_type = (int)ToOrderPriceType(order.OrderType,  order.OrderSide, order.Symbol);
+            data.order_price_type = ToOrderPriceType(order.OrderType,  order.OrderSide, order.Symbol);
             data.limit_price = order.OrderPrice;
             data.direction = ToOrderSide(order.OrderSide);
             data.comb_offset_flag = ToOffset(order.Offset);
@@ -506,7 +506,7 @@ namespace Flight.TradeCenter
             }
             data.instrument_id = symbol;
             data.exchange_id = stopOrder.Exchange.ToString();
-            data.order_price_type = (int)ToOrderPriceType(stopOrder.OrderType, stopOrder.OrderSide, stopOrder.Symbol);
+            data.order_price_type = ToOrderPriceType(stopOrder.OrderType, stopOrder.OrderSide, stopOrder.Symbol);
             data.direction = ToOrderSide(stopOrder.OrderSide);
             data.slideprice_type = (int)stopOrder.SlidePriceType;
             data.slide_value = stopOrder.SlideValue;

@@ -177,7 +177,7 @@ namespace Privotec.BusinessModule
             gs2.Offset = 1;
             gs2.Color = fillBrush;
             lgbrush.GradientStops.Add(gs2);
-            drawCtx.DrawGeometry((System.Windows.Media.Brush)lgbrush, null, this.streamGeoBackground);
+            drawCtx.DrawGeometry(lgbrush, null, this.streamGeoBackground);
             #endregion
             list_point.Clear();
             list_background_point.Clear();

@@ -39,9 +39,9 @@ public static class BlurryExtension
             var container = new BlurryUserControl();
             container.SetBackgroundKey(Theme.SolidColorBrushes.MakeOpacityBrushKey(BrushKeys.F3, OpacityKeys.Opacity7));
             // Here the fallback is the main window's content rather than the window itself, and
-            // the cast throws if MainWindow is null.
+            // this throws if MainWindow is null.
             if (groundContainer == null)
-                groundContainer = ((ContentControl)Application.Current.MainWindow).Content as UIElement;
+                groundContainer = Application.Current.MainWindow.Content as UIElement;
             container.BlurContainer = groundContainer;
             container.Magnification = 0.25;
             container.BlurRadius = 5;

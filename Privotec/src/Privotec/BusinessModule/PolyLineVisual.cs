@@ -48,7 +48,7 @@ namespace Privotec.BusinessModule
 
             // Ratio 0 maps to the bottom of the plot area and ratio 1 to the top, because screen Y
             // grows downward.
-            double y = height * (1 - ((ContinousAxis<double>)paramter.axis_y).ConvertValueToRatio(ppt.YValue)) + offset_point.Y;
+            double y = height * (1 - paramter.axis_y.ConvertValueToRatio(ppt.YValue)) + offset_point.Y;
 
             return new Point(x, y);
         }
@@ -57,7 +57,7 @@ namespace Privotec.BusinessModule
         {
             // An axis with a count of one makes the divisor zero, giving NaN or infinity rather
             // than an exception.
-            return ((DiscreteAxis<DateTime>)paramter.axis_x).value_to_index(ppt.XDateTime) / (double)(paramter.axis_x.count - 1);
+            return paramter.axis_x.value_to_index(ppt.XDateTime) / (double)(paramter.axis_x.count - 1);
         }
 
         public DrawingVisual AsDrawingVisual()

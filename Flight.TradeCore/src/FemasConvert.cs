@@ -289,10 +289,9 @@ namespace Flight.TradeCore
                     status = OrderStatus.AllCancelled;//部分成交，不在队列中
                     break;
                 case EnumOrderStatusType.NOTRADEQUEUEING:
-                    // Only a whitespace-only or empty orderID counts as missing here. An
-                    // OrderSysID of "0" therefore maps to Inserted in this method, but it is still
-                    // promoted differently by GetOrderInfo.
-                    if (string.IsNullOrWhiteSpace(orderID))
+                    // A blank orderID or the placeholder "0" counts as missing here, as in
+                    // GetOrderInfo.
+                    if (string.IsNullOrWhiteSpace(orderID) || orderID == "0")
                         status = OrderStatus.New;//没有orderid返回是Pending的状态，标记下，转换一下ConfirmID
                     else
                         status = OrderStatus.Inserted;//有orderid返回是Active的状态

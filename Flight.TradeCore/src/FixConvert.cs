@@ -225,11 +225,10 @@ namespace Flight.TradeCore
                     return Flight.Base.OrderStatus.New;
 
                 case "1":
-                    // "1" and "2" both map to PartialFilled.
                     return Flight.Base.OrderStatus.PartialDealed;
 
                 case "2":
-                    return Flight.Base.OrderStatus.PartialDealed;
+                    return Flight.Base.OrderStatus.AllDealed;
 
                 case "3":
                     return Flight.Base.OrderStatus.Rejected;

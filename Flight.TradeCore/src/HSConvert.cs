@@ -491,9 +491,8 @@ namespace Flight.TradeCore
             ExecOrderInfo info = new ExecOrderInfo();
             info.OrderID = item.GetValueOrDefault<string, object>("exercise_no", string.Empty).SafeToString();
             string futuCode = item.GetValueOrDefault<string, object>("futu_code", string.Empty).SafeToString();
-            // info.Exchange is still at its default here, because it is only set on the next line.
-            info.Symbol = ConvertToExchangeSymbol(futuCode, info.Exchange);
             info.Exchange = GetExchange(item.GetValueOrDefault<string, object>("futu_exch_type", string.Empty).SafeToString());
+            info.Symbol = ConvertToExchangeSymbol(futuCode, info.Exchange);
             // The quantity is parsed as a double and truncated to int, e.g. "3.0" gives 3.
             info.Quantity = (int) item.GetValueOrDefault<string, object>("apply_amount", string.Empty).SafeToString().ToDouble(0.0);
             string exerciseTime = item.GetValueOrDefault<string, object>("exercise_time", string.Empty).SafeToString();
@@ -558,9 +557,8 @@ namespace Flight.TradeCore
             }
             ForQuoteInfo info = new ForQuoteInfo();
             string futuCode = item.GetValueOrDefault<string, object>("futu_code", string.Empty).SafeToString();
-            // As in BuildExecOrder, Exchange has not been read yet when the symbol is converted.
-            info.Symbol = ConvertToExchangeSymbol(futuCode, info.Exchange);
             info.Exchange = GetExchange(item.GetValueOrDefault<string, object>("futu_exch_type", string.Empty).SafeToString());
+            info.Symbol = ConvertToExchangeSymbol(futuCode, info.Exchange);
             string entrustTime = item.GetValueOrDefault<string, object>("entrust_time", string.Empty).SafeToString();
             info.InsertTime = GetDateTime(entrustTime);
             info.ForQuoteStatus = GetForQuoteStatus(item.GetValueOrDefault<string, object>("entrust_status", string.Empty).SafeToString());

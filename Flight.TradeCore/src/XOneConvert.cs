@@ -198,7 +198,7 @@ namespace Flight.TradeCore
         }
 
         /// <summary>
-        /// Any order status without a case stays Create. Only '3' reads orderID, and only '3' and
+        /// Any order status without a case stays Inserted. Only '3' reads orderID, and only '3' and
         /// '5' read submit.
         /// </summary>
         public static OrderStatus ConvertOrderStatus(EnumOrderStatusType arg, EnumOrderSubmitStatusType submit, string orderID)
@@ -231,8 +231,8 @@ namespace Flight.TradeCore
                     status = OrderStatus.New;
                     break;
 
-                // For '3', an empty or blank orderID gives Started. Any other orderID gives
-                // Rejected when submit is '4', '5' or '6', and Create otherwise.
+                // For '3', an empty or blank orderID gives New. Any other orderID gives
+                // Rejected when submit is '4', '5' or '6', and Inserted otherwise.
                 case ((EnumOrderStatusType)'3'):
                     if (!string.IsNullOrWhiteSpace(orderID))
                     {
@@ -314,7 +314,7 @@ namespace Flight.TradeCore
             info.OrderTime = ConvertHelper.ConvertDateTime(xOrder.InsertDate, xOrder.InsertTime);
             info.OrderType = GetOrderType(xOrder.OrderPriceType);
             // This must run after OrderID is set above, because the '3' branch of
-            // ConvertOrderStatus reads that OrderID to choose between Started, Create and
+            // ConvertOrderStatus reads that OrderID to choose between New, Inserted and
             // Rejected.
             info.Status = ConvertOrderStatus(xOrder.OrderStatus, xOrder.OrderSubmitStatus, info.OrderID);
             info.Note = xOrder.StatusMsg;

@@ -92,6 +92,16 @@ public class FixTradeAdapterTests : IDisposable
         Assert.False(asset.IsError, asset.ErrorMsg);
     }
 
+    [Fact]
+    public void AFilledOrderReadsAllDealed()
+    {
+        Login(NewAccount(), "111111");
+        var sent = _adapter.SendOrder(Order(OrderType.MKT));
+        Assert.False(sent.IsError, sent.ErrorMsg);
+
+        Assert.Equal(OrderStatus.AllDealed, _adapter.GetOrderInfo().Data.Single(o => o.OrderID == sent.Data).Status);
+    }
+
     public void Dispose()
     {
         _adapter?.Dispose();

@@ -168,10 +168,9 @@ namespace Flight.API
 
             if (this.SelfIntPtr != IntPtr.Zero)
             {
-                int result = 0;
-                // 0x2 is SMTO_ABORTIFHUNG; the return value and result are not checked, and
-                // handles are truncated to 32 bits.
-                int returnvalue = SendMessageTimeoutA(this.ParentIntPtr.ToInt32(), WM_COPYDATA, this.SelfIntPtr.ToInt32(), (int)ptrCopyData, 0x2, CopyDataAPI.TIMEOUT, ref result);
+                IntPtr result = IntPtr.Zero;
+                // 0x2 is SMTO_ABORTIFHUNG; the return value and result are not checked.
+                int returnvalue = SendMessageTimeoutA(this.ParentIntPtr, WM_COPYDATA, this.SelfIntPtr, ptrCopyData, 0x2, CopyDataAPI.TIMEOUT, ref result);
             }
             else
             {
@@ -188,7 +187,7 @@ namespace Flight.API
         static extern int SendMessage(IntPtr hwnd, uint Msg, IntPtr wParam, IntPtr lParam);
 
         [DllImport("user32", EntryPoint = "SendMessageTimeout")]
-        private static extern int SendMessageTimeoutA(int hwnd, int MSG, int wParam, int lParam, int fuFlags, int uTimeout, ref int lpdwResult);
+        private static extern int SendMessageTimeoutA(IntPtr hwnd, int MSG, IntPtr wParam, IntPtr lParam, int fuFlags, int uTimeout, ref IntPtr lpdwResult);
 
         #endregion
     }

@@ -6,6 +6,7 @@ namespace Flight.Base
     /// One executed fill; ParentOrderID and ConfirmID are carried alongside OrderID and
     /// ExecutionID.
     /// </summary>
+    [ProtoBuf.ProtoContract(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class TransactionInfo
     {
         public BrokerAccount BrokerAccount { get; set; }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Ctp.Core;
 using Flight.Base;
@@ -59,6 +60,21 @@ namespace FlightTests
                 Assert.True(TradeCallerManager.RemoveTradeCaller(account, UseTraderMember.All, true));
             }
             Assert.Empty(DataCenterManger.OrderCenter.Get(account));
+        }
+
+        [Fact]
+        public void AFillDeliveredTwiceAdvancesItsOrderOnce()
+        {
+            var account = new BrokerAccount("C1", 1, "8820");
+            var center = new OrderDataCenter();
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(OrderDataCenter).GetMethod("SetOrderInfos", flags).Invoke(center, new object[] { account, new List<OrderInfo> { new OrderInfo { OrderID = "O1", Quantity = 3, Status = OrderStatus.Inserted } } });
+            var fill = typeof(OrderDataCenter).GetMethod("OrderFilledOperate", flags);
+            fill.Invoke(center, new object[] { account, new TransactionInfo { OrderID = "O1", ExecutionID = "T1", Volume = 1 } });
+            fill.Invoke(center, new object[] { account, new TransactionInfo { OrderID = "O1", ExecutionID = "T1", Volume = 1 } });
+
+            var order = center.Get(account).Single();
+            Assert.Equal((1, OrderStatus.PartialDealed), (order.Filled, order.Status));
         }
     }
 }

@@ -351,12 +351,16 @@ namespace Flight.TradeCenter.DataCenter
                     trades = new List<TransactionInfo>();
                     _transactionInfos.TryAdd(account, trades);
                 }
-                // Fills are deduplicated by ExecutionID, so a repeated fill event is stored once.
-                // The order below is still advanced by its volume each time.
+                // Fills are deduplicated by ExecutionID, so a repeated fill event is stored once
+                // and does not advance the order again.
                 if (trades.Find(x => x.ExecutionID == trade.ExecutionID) == null)
                 {
                     trade.BrokerAccount = account;
                     trades.Add(trade);
+                }
+                else
+                {
+                    return;
                 }
                 if (!_orderInfos.TryGetValue(account, out var orders))
                 {

@@ -25,12 +25,12 @@ namespace Flight.BusinessModule
         public int Volume { get; set; }
 
         /// <summary>
-        /// 下跌间距
+        /// 上涨间距
         /// </summary>
         public int LongPoint { get; set; }
 
         /// <summary>
-        /// 上涨间距
+        /// 下跌间距
         /// </summary>
         public int ShortPoint { get; set; }
 

@@ -367,14 +367,14 @@ namespace Flight.BusinessModule
                         {
                             if (order.Command == OrderCommand.None || order.Command == OrderCommand.FAK)
                             {
-                                // If no LINE price is found the follow order is still sent, with
-                                // whatever price the lookup returned.
+                                // If no LINE price is found no follow order is sent.
                                 if (!QuoteManager.Instance.GetOrderQuote(order.Symbol, OrderType.LINE, order.OrderSide,
                                         out var followPrice))
                                 {
                                     //对侧价格不可用
                                     LogHelper.Trade.LogError(Strategy.Contract.Name + " " + order.Symbol +
                                                              " can not get LINE price");
+                                    return;
                                 }
 
                                 var ret = await Context.FollowOrder(Strategy.ID, order, followPrice);

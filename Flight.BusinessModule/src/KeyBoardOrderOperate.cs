@@ -121,9 +121,10 @@ namespace Flight.BusinessModule
                     {
                         // The entry stays in _orders until the loop ends, because it was added
                         // before the cancel call; OrderCenter_OrderDataChanged swaps in each newer
-                        // OrderInfo under the same key.
+                        // OrderInfo under the same key. A second call on the same order stops
+                        // waiting once the first has removed the entry.
                         _orders.TryGetValue(order.OrderID, out OrderInfo odinfo);
-                        if (odinfo.Status == OrderStatus.AllCancelled)
+                        if (odinfo == null || odinfo.Status == OrderStatus.AllCancelled)
                         {
                             break;
                         }

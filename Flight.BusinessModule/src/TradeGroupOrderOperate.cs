@@ -94,11 +94,11 @@ public class TradeGroupOrderOperate
 					{
 						orderQuantityDic.Add(new Tuple<BrokerAccount, int, PositionInfo>(accountSelect.BrokerAccount, orderQuantity, null));
 					}
-					if (orderQuantityDic is null || orderQuantityDic.Count() <= 0)
-					{
-						MessageTip.SetError("交易无效", "平仓手数不足！");
-						return;
-					}
+				}
+				if (orderQuantityDic is null || orderQuantityDic.Count() <= 0)
+				{
+					MessageTip.SetError("交易无效", "平仓手数不足！");
+					return;
 				}
 				//需要有平仓警告提示弹窗,打开弹窗阻塞是否继续下单
 				if (needCloseWarn && closeOrderWarnList.Count > 0)

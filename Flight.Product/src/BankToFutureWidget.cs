@@ -102,7 +102,8 @@ namespace Flight.Product
             }
             MainPanel.Children.Add(buttonP);
             // Subscribes to a static event, so this widget stays referenced by the event until the
-            // handler is removed; every open instance receives each bank list.
+            // handler is removed; every open instance receives each bank list and keeps only its
+            // own account's.
             CapitalWidget.BankInited += this.CapitalWidget_BankInited;
             this.Content = MainPanel;
         }
@@ -111,8 +112,12 @@ namespace Flight.Product
         /// Replaces the card list with whatever the parent fetched and rebuilds the dropdown from
         /// it.
         /// </summary>
-        void CapitalWidget_BankInited(List<ContractBank> banks)
+        void CapitalWidget_BankInited(BrokerAccount brokerAccount, List<ContractBank> banks)
         {
+            if (brokerAccount != this.Account)
+            {
+                return;
+            }
             this.BankCardInfos = banks;
             this.DoFillAcountBox();
         }

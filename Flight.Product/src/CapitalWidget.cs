@@ -85,10 +85,10 @@ namespace Flight.Product
                 return;
             }
             this.BankCardInfos = result.Data;
-            // Broadcasts through the static event, so every open transfer widget is refilled,
-            // including those of other accounts.
+            // Broadcasts through the static event with the account, so only the transfer widgets
+            // of this account are refilled.
             if (CapitalWidget.BankInited != null)
-                CapitalWidget.BankInited(result.Data);
+                CapitalWidget.BankInited(this.Account, result.Data);
         }
         /// <summary>
         /// 切换转账
@@ -99,7 +99,7 @@ namespace Flight.Product
             // brokerage-to-bank tab's bank.
             detail.BankID = Operation_Container.SelectedIndex <= 0 ? bank.BankID : futureToBank.BankID;
         }
-        public static event Action<List<ContractBank>> BankInited;
+        public static event Action<BrokerAccount, List<ContractBank>> BankInited;
 
         private void NotifyBankID(string bankID)
         {

@@ -108,8 +108,12 @@ namespace Flight.Product
             CapitalWidget.BankInited += this.CapitalWidget_BankInited;
             this.Content = MainPanel;
         }
-        void CapitalWidget_BankInited(List<ContractBank> banks)
+        void CapitalWidget_BankInited(BrokerAccount brokerAccount, List<ContractBank> banks)
         {
+            if (brokerAccount != this.Account)
+            {
+                return;
+            }
             this.BankCardInfos = banks;
             this.DoFillAcountBox();
         }

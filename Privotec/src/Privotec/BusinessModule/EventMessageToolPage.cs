@@ -342,9 +342,9 @@ namespace Privotec.BusinessModule
                 {
                     if (_dllList.Contains(name))
                     {
-                        Type[] types = item.GetTypes();
                         try
                         {
+                            Type[] types = item.GetTypes();
                             foreach (Type t in types)
                             {
                                 if (!t.IsEnum && t.FullName != null)

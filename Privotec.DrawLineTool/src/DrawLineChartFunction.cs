@@ -256,7 +256,7 @@ namespace Privotec.DrawLineTool
         /// <param name="operation"></param>
         public void AddDrawlineOperation(HashSet<long> IDs, OperationType operation)
         {
-            // The IDs set is stored by reference. The Delete undo path later removes entries from
+            // The IDs set is stored by reference. The New undo path later removes entries from
             // it as lines are matched.
             OperationUnit unit = new OperationUnit();
             unit.DrawLineIDs = IDs;
@@ -1608,16 +1608,16 @@ namespace Privotec.DrawLineTool
                 {
                     return;
                 }
-                // Undo runs the inverse of the recorded step. Undoing a Delete removes the lines
-                // again. A New or Modify restores earlier snapshots from the per-line history.
+                // Undo runs the inverse of the recorded step. Undoing a New removes the lines
+                // again. A Delete or Modify restores earlier snapshots from the per-line history.
                 switch (unit.OperationType)
                 {
-                    case OperationType.Delete:
+                    case OperationType.New:
                         foreach (GraphicsBase gb in GraphicsList)
                         {
                             gb.IsSelected = false;
                             // Matched IDs are removed from the unit and their history is dropped,
-                            // so a later undo cannot restore a line this step deleted.
+                            // so a later undo cannot restore a line this step removed.
                             if (unit.DrawLineIDs.Contains(gb.CloudID))
                             {
                                 gb.IsSelected = true;
@@ -1631,7 +1631,7 @@ namespace Privotec.DrawLineTool
                         DrawlineManager.GetInstance().UnCheckZiZhuButton();
                         RefreshDrawing();
                         break;
-                    case OperationType.New:
+                    case OperationType.Delete:
                     case OperationType.Modify:
                         //用于绘画出当前被撤销之前的画线
                         double firstScreenPointMouseX;
@@ -1649,8 +1649,8 @@ namespace Privotec.DrawLineTool
                                 && DrawLineHistoryXml[item].TryPop(out xml)
                                 && !string.IsNullOrEmpty(xml))
                             {
-                                // This branch is never true: the enclosing case handles only New
-                                // and Modify.
+                                // A deleted line is restored from the snapshot on top, which is
+                                // its state when it was deleted.
                                 if (unit.OperationType == OperationType.Delete)
                                 {
                                     UndoDrawlineOperation(xmlDoc, xml, item, allDateTimes,

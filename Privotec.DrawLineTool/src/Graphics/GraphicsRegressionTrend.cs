@@ -328,9 +328,6 @@ namespace Privotec.DrawLineTool.Graphics
                 // X comes from the chart's own index-to-pixel mapping, not from the anchor
                 // position.
                 double x = ChartFunction.GetMouseXByIndex(i);
-                // sumX is added before the Y check, so skipped points still count toward sumX,
-                // while sumY, sumXY and sumXX exclude them.
-                sumX += x;
                 dataItem.field_values.TryGetValue(QuoteFields.Latest, out FieldValue value);
                 double yValue = value.ValueAsDouble();
 
@@ -342,6 +339,7 @@ namespace Privotec.DrawLineTool.Graphics
                     n++;
                     continue;
                 }
+                sumX += x;
                 sumY += y;
                 sumXY += x * y;
                 sumXX += x * x;
@@ -393,7 +391,7 @@ namespace Privotec.DrawLineTool.Graphics
                 double yValue = allData[time][QuoteFields.Close].ValueAsDouble();
 
                 ChartFunction.GetMouseYbyYValue(yValue, out double y);
-                // Unlike the intraday fit, a skipped candle here adds nothing to any sum.
+                // As in the intraday fit, a skipped candle adds nothing to any sum.
                 if (double.IsNaN(y) || double.IsInfinity(y) || double.IsNaN(yValue))
                 {
                     n++;

@@ -45,18 +45,9 @@ namespace Privotec.WelnoLio
         {
             lock (locker)
             {
-                // At the cap every cached client is disposed, including ones callers may still be
-                // using.
+                // At the cap the cache is emptied; the clients callers still hold stay usable.
                 if (Clients.Count >= 5)
                 {
-                    foreach (var item in Clients)
-                    {
-                        try
-                        {
-                            item.Value.Dispose();
-                        }
-                        catch { }
-                    }
                     Clients.Clear();
                 }
             }

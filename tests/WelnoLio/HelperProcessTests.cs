@@ -242,6 +242,18 @@ namespace Tests.WelnoLio
             Terminal.Until(() => Terminal.HelperLog().Contains("trace " + marker), "the error was not logged");
         }
 
+        [Fact]
+        public void Traces_AClientHandedOutStaysUsableWhenASixthAddressFillsTheCache()
+        {
+            var manager = new HttpClientManager();
+            var first = manager.MakeClient(new Uri("http://127.0.0.1/trace"));
+            for (var i = 1; i <= 5; i++)
+            {
+                manager.MakeClient(new Uri("http://127.0.0.1/trace" + i));
+            }
+            first.CancelPendingRequests();
+        }
+
         private static int Count(string text, string part)
         {
             return text.Split(new[] { part }, StringSplitOptions.None).Length - 1;

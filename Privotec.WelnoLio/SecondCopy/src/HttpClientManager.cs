@@ -6,7 +6,8 @@ using System.Collections.Concurrent;
 namespace Privotec.WelnoLio
 {
     /// <summary>
-    /// Caches up to 5 HttpClients keyed by base Uri. Reaching 5 disposes and clears all of them.
+    /// Caches up to 5 HttpClients keyed by base Uri. Reaching 5 clears the cache; clients already
+    /// handed out stay usable.
     /// </summary>
     public class HttpClientManager
     {
@@ -39,18 +40,10 @@ namespace Privotec.WelnoLio
         {
             lock (locker)
             {
-                // The GetOrAdd call below runs outside this lock, so a client handed out may be
-                // disposed by another thread's purge.
+                // The GetOrAdd call below runs outside this lock, so a client just added may be
+                // dropped from the cache by another thread's purge.
                 if (Clients.Count >= 5)
                 {
-                    foreach (var it in Clients)
-                    {
-                        try
-                        {
-                            it.Value.Dispose();
-                        }
-                        catch { }
-                    }
                     Clients.Clear();
                 }
             }

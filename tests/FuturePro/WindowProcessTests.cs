@@ -76,7 +76,12 @@ namespace Tests.FuturePro
             store.SetConfigJson(nameof(TradeSettings), "{\"Futures\":{\"LotsType\":3}}");
             var config = new ConfigCacheManager();
             var changed = new ManualResetEventSlim();
-            config.Subscribe<TradeSettings, int>(s => s.Futures.LotsType, changed.Set);
+            // The notice of the write above may still be on its way: only the one that brings 5 counts.
+            config.Subscribe<TradeSettings, int>(s => s.Futures.LotsType, () =>
+            {
+                if (config.GetProperty<TradeSettings, int>(s => s.Futures.LotsType) == 5)
+                    changed.Set();
+            });
             Thread.Sleep(300);
 
             Assert.Equal(3, config.GetProperty<TradeSettings, int>(s => s.Futures.LotsType));

@@ -102,6 +102,21 @@ public class FixTradeAdapterTests : IDisposable
         Assert.Equal(OrderStatus.AllDealed, _adapter.GetOrderInfo().Data.Single(o => o.OrderID == sent.Data).Status);
     }
 
+    [Fact]
+    public void AnotherAccountLoggingOutLeavesTheGatewayToALoginUnderWay()
+    {
+        var first = new ServiceCall { AdapterCfg = new TradeAdapterCfg { Address = "127.0.0.1@9102/tcp", BrokerAccount = NewAccount(), Password = "111111" } };
+        var second = new ServiceCall { AdapterCfg = new TradeAdapterCfg { Address = "127.0.0.1@9102/tcp", BrokerAccount = NewAccount(), Password = "111111" } };
+        Assert.False(first.InitConnect().IsError);
+        Assert.False(second.InitConnect().IsError);
+
+        second.Dispose();
+        var subscribed = first.SubCallback();
+        first.Dispose();
+
+        Assert.False(subscribed.IsError, subscribed.ErrorMsg);
+    }
+
     public void Dispose()
     {
         _adapter?.Dispose();

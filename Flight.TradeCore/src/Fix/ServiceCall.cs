@@ -87,6 +87,12 @@ namespace Flight.TradeCore.Fix
         /// </summary>
         private static object objLockStatic = new object();
         private readonly object objLock = new object();
+        /// <summary>
+        /// The instances that initialised the gateway and are not yet disposed; the gateway is
+        /// shared by the whole process, so only the last of them uninitialises it.
+        /// </summary>
+        private static int initializedCount;
+        private bool isInitialized;
 
         /// <summary>
         /// 异步连接顶点
@@ -102,6 +108,11 @@ namespace Flight.TradeCore.Fix
                 {
                     if (FixDLLImport.Fix_Initialize() != 1)
                         return new ResultInfo(-1, "顶点初始化失败");
+                    if (!isInitialized)
+                    {
+                        isInitialized = true;
+                        initializedCount++;
+                    }
                     if (FixDLLImport.Fix_SetAppInfo(AppName, AppVersion) != 1)
                         return new ResultInfo(-1, "顶点设置产品信息失败");
                     if (FixDLLImport.Fix_SetDefaultInfo(PszUser, PszWTFS, SourceFBDM, DestFBDM) != 1)
@@ -140,6 +151,11 @@ namespace Flight.TradeCore.Fix
             {
                 if (FixDLLImport.Fix_Initialize() != 1)
                     return new ResultInfo<int>(-1, "顶点初始化失败", 0);
+                if (!isInitialized)
+                {
+                    isInitialized = true;
+                    initializedCount++;
+                }
                 if (FixDLLImport.Fix_SetAppInfo(AppName, AppVersion) != 1)
                     return new ResultInfo<int>(-1, "顶点设置产品信息失败", 0);
                 if (FixDLLImport.Fix_SetDefaultInfo(PszUser, PszWTFS, SourceFBDM, DestFBDM) != 1)
@@ -435,8 +451,9 @@ namespace Flight.TradeCore.Fix
 
         public void Dispose()
         {
-            // Both connections are closed and the gateway library is uninitialised under the
-            // static lock; isDisposed is set first so later calls return "账号已退出".
+            // Both connections are closed under the static lock, and the gateway library is
+            // uninitialised when no other instance still uses it; isDisposed is set first so
+            // later calls return "账号已退出".
             if (isDisposed) return;
 
             lock (objLockStatic)
@@ -450,9 +467,8 @@ namespace Flight.TradeCore.Fix
                 }
 
                 FixDLLImport.Fix_Close(callbackConn);
-                // This uninitialises the gateway library for the whole process, including any
-                // other ServiceCall still in use.
-                FixDLLImport.Fix_Uninitialize();
+                if (isInitialized && --initializedCount == 0)
+                    FixDLLImport.Fix_Uninitialize();
             }
         }
         #endregion

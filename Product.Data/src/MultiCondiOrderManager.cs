@@ -124,11 +124,11 @@ namespace Product.Data
 
                 findParentOrder.ConditionOrder = order;
                 modifyModel = findParentOrder;
-            }
 
-            // The store write happens outside the lock. modifyModel is the live list object, so
-            // later changes can show up in what is written.
-            MultiCondiOrderDB.Update(modifyModel);
+                // The store write stays under the lock, as it reads the child map that other
+                // callers change.
+                MultiCondiOrderDB.Update(modifyModel);
+            }
         }
 
         /// <summary>
@@ -167,9 +167,9 @@ namespace Product.Data
                 ParentDetailOrders[index].ConditionOrder = order;
 
                 modifyModel = ParentDetailOrders[index];
-            }
 
-            MultiCondiOrderDB.Update(modifyModel);
+                MultiCondiOrderDB.Update(modifyModel);
+            }
         }
 
         public void ModifyOrder(ParentOrder parentOrder, BrokerAccount account, string orderID)
@@ -195,9 +195,9 @@ namespace Product.Data
                 ParentDetailOrders[index].ConditionOrder = null;
 
                 modifyModel = ParentDetailOrders[index];
-            }
 
-            MultiCondiOrderDB.Update(modifyModel);
+                MultiCondiOrderDB.Update(modifyModel);
+            }
         }
 
         /// <summary>
@@ -266,9 +266,9 @@ namespace Product.Data
 
                     return;
                 }
-            }
 
-            MultiCondiOrderDB.Update(modifyModel);
+                MultiCondiOrderDB.Update(modifyModel);
+            }
         }
 
         public void UpdateOrAddOrder(BrokerAccount account, CondiRespOrder order)
@@ -338,10 +338,10 @@ namespace Product.Data
                         modifyList.Add(order);
                     }
                 }
-            }
 
-            // This is called even when modifyList is empty.
-            MultiCondiOrderDB.Update(modifyList);
+                // This is called even when modifyList is empty.
+                MultiCondiOrderDB.Update(modifyList);
+            }
         }
 
         public void Remove(string groupID)

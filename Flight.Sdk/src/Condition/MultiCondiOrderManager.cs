@@ -136,11 +136,11 @@ namespace Flight.Sdk.Condition
                     parentOrder.ChildOrderIDs.Add(account.AccountID, orderID);
                 }
                 parentOrder.ConditionOrder = order;
-            }
 
-            // The database write happens outside the lock so that slow I/O does not block other
-            // callers.
-            MultiCondiOrderDB.Update(parentOrder);
+                // The database write stays under the lock, as it reads the child map that other
+                // callers change.
+                MultiCondiOrderDB.Update(parentOrder);
+            }
         }
 
         /// <summary>
@@ -170,9 +170,9 @@ namespace Flight.Sdk.Condition
 
                 ParentDetailOrders[index].ConditionOrder = order;
                 item = ParentDetailOrders[index];
-            }
 
-            MultiCondiOrderDB.Update(item);
+                MultiCondiOrderDB.Update(item);
+            }
         }
 
         /// <summary>
@@ -196,9 +196,9 @@ namespace Flight.Sdk.Condition
 
                 ParentDetailOrders[index].ConditionOrder = null;
                 item = ParentDetailOrders[index];
-            }
 
-            MultiCondiOrderDB.Update(item);
+                MultiCondiOrderDB.Update(item);
+            }
         }
 
         /// <summary>
@@ -264,9 +264,9 @@ namespace Flight.Sdk.Condition
 
                     return;
                 }
-            }
 
-            MultiCondiOrderDB.Update(condiOrder);
+                MultiCondiOrderDB.Update(condiOrder);
+            }
         }
 
         /// <summary>
@@ -337,9 +337,9 @@ namespace Flight.Sdk.Condition
                         modifyParentOrders.Add(item);
                     }
                 }
-            }
 
-            MultiCondiOrderDB.Update(modifyParentOrders);
+                MultiCondiOrderDB.Update(modifyParentOrders);
+            }
         }
 
         /// <summary>

@@ -150,11 +150,11 @@ namespace Flight.BusinessModule
                 {
                     price = TradeHelper.GetOverPrice(code, PosSide.Short);
                 }
-                else
+                else if (!QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Buy, out price))
                 {
-                    // The return value is ignored, so a failed quote lookup sends the order with
-                    // whatever price it left.
-                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Buy, out price);
+                    // Without a quote nothing is sent; the tip names the instrument.
+                    SetErrorTips(type, "锁仓无效", $"{code.InstrumentId}{orderType.GetDescription()}行情获取失败！", brokerAccount);
+                    return;
                 }
                 arg.Offset = Offset.Open;
                 // posVol is negative here; negating it gives a positive quantity, for example net
@@ -171,9 +171,10 @@ namespace Flight.BusinessModule
                 {
                     price = TradeHelper.GetOverPrice(code, PosSide.Long);
                 }
-                else
+                else if (!QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Sell, out price))
                 {
-                    QuoteManager.Instance.GetOrderQuote(code.InstrumentId, orderType, OrderSide.Sell, out price);
+                    SetErrorTips(type, "锁仓无效", $"{code.InstrumentId}{orderType.GetDescription()}行情获取失败！", brokerAccount);
+                    return;
                 }
                 arg.Offset = Offset.Open;
                 arg.Quantity = posVol;

@@ -346,7 +346,7 @@ namespace Flight.BusinessModule
                             StartInitiativeRiskControl(order);
                         }
                     }
-                    if (order.Status == OrderStatus.AllDealed)
+                    if (order.Status == OrderStatus.PartialDealed)
                     {
                         //有成交
                         if (!_followOrderIdList.Contains(order.OrderID))

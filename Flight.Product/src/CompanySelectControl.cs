@@ -110,14 +110,13 @@ namespace Flight.Product
         }
         private void ShowCompanySelectWindow()
         {
-            // ShowDialog blocks until the dialog closes, so Show with the stored ids runs only
-            // afterwards.
+            // The stored ids are selected before ShowDialog, which blocks until the dialog closes.
             CompanySelectWindow window = new CompanySelectWindow(false, CompanyType.Stock);
             window.Owner = Window.GetWindow(this);
             window.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
             window.Confirm += CompanySelectWindow_Confirm;
-            window.ShowDialog();
             window.Show(_companyId, _counterId);
+            window.ShowDialog();
         }
     }
 }

@@ -482,11 +482,11 @@ namespace Flight.Product
             var hasLogin = AppService.GetService<ITradeCallerManagerService>().GetTradeCallersCount() > 0;
 
             var visibility = hasLogin ? Visibility.Hidden : Visibility.Visible;
-            // Nothing is dispatched when the overlay already has the target visibility.
-            if (visibility == _borderUnLogin.Visibility)
-                return;
             Dispatcher.InvokeAsync(() =>
             {
+                // Nothing changes when the overlay already has the target visibility.
+                if (visibility == _borderUnLogin.Visibility)
+                    return;
                 _borderUnLogin.Visibility = visibility;
                 _multiAccountsControl.IsEnabled = hasLogin;
             });
@@ -599,8 +599,8 @@ namespace Flight.Product
         #region IDisposable Support
 
         /// <summary>
-        /// Detaches the service and config subscriptions that would otherwise keep this control
-        /// reachable after its window closes.
+        /// Detaches the service and config subscriptions, and the log control's manager ones, that
+        /// would otherwise keep this control reachable after its window closes.
         /// </summary>
         public void Dispose()
         {
@@ -608,6 +608,7 @@ namespace Flight.Product
             AppService.GetService<ITradeCallerManagerService>().MainTraderChanged -= TradeCallerManager_MainTraderChanged;
             AppService.GetService<ITradeCallerManagerService>().TraderChanged -= Trader_TraderChanged;
             AppService.ConsoleEvent.QuoteSecurityChanged -= QuoteSecurityChanged;
+            _logControl.Dispose();
         }
 
         #endregion

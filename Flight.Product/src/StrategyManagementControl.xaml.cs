@@ -54,13 +54,13 @@ namespace Flight.Product
         {
             var hasLogin = AppService.GetService<ITradeCallerManagerService>().GetTradeCallersCount() > 0;
             var visibility = hasLogin ? Visibility.Collapsed : Visibility.Visible;
-            // Comparing with the current overlay state first means add or remove events that leave
-            // the login state unchanged cause no UI work.
-            if (visibility == _borderUnLogin.Visibility) return;
-            // The updates go through the Dispatcher so they run on the UI thread, whichever thread
-            // raises the event.
+            // The overlay is read and updated through the Dispatcher so both run on the UI thread,
+            // whichever thread raises the event.
             Dispatcher.InvokeAsync(() =>
             {
+                // Comparing with the current overlay state first means add or remove events that
+                // leave the login state unchanged change nothing.
+                if (visibility == _borderUnLogin.Visibility) return;
                 _multiAccountsControl.IsEnabled = hasLogin;
                 _borderUnLogin.Visibility = visibility;
             });

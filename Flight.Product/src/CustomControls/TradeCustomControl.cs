@@ -545,22 +545,22 @@ namespace Flight.Product.CustomControls
             //可能会在业务逻辑后台线程触发该事件，触发后展示登录状态控件并加载账户实体
             bool hasLogin = AppService.GetService<ITradeCallerManagerService>().GetTradeCallersCount() > 0;
             Visibility visibility = hasLogin ? Visibility.Collapsed : Visibility.Visible;
-            // If the mask already has the target visibility, nothing is dispatched and the last
-            // selection is not re-applied.
-            if (visibility == borderUnLogined.Visibility)
-            {
-                return;
-            }
 
-            // This handler can run on a background thread, so the mask is changed on the UI
-            // dispatcher. The count check above is read on the calling thread.
+            // This handler can run on a background thread, so the mask is read and changed on the
+            // UI dispatcher. The count check above is read on the calling thread.
             Dispatcher.InvokeAsync(() =>
             {
+                // If the mask already has the target visibility, nothing changes and the last
+                // selection is not re-applied.
+                if (visibility == borderUnLogined.Visibility)
+                {
+                    return;
+                }
                 borderUnLogined.Visibility = visibility;
-            });
 
-            //登录成功，加载账户实体信息
-            SetLastSelectControl(hasLogin);
+                //登录成功，加载账户实体信息
+                SetLastSelectControl(hasLogin);
+            });
         }
 
         //登录多交易面板，设置多控件（特色控件单独重写）最后选择的账户或组合

@@ -419,7 +419,7 @@ namespace Flight.Product.MultiTrade
         /// </summary>
         private void Trader_TradeCallerChanged(BrokerAccount account, bool isAdd)
         {
-            Login_LoginSucceed(account, isAdd);
+            Dispatcher.InvokeAsync(() => Login_LoginSucceed(account, isAdd));
         }
 
         /// <summary>

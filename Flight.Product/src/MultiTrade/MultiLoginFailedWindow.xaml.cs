@@ -123,7 +123,7 @@ namespace Flight.Product.MultiTrade
         /// </summary>
         private void Trader_TradeCallerChanged(BrokerAccount account, bool isAdd)
         {
-            Login_LoginSucceed(account, isAdd);
+            Dispatcher.InvokeAsync(() => Login_LoginSucceed(account, isAdd));
         }
         private void MultiLoginFailedWindow_Closed(object sender, EventArgs e)
         {
@@ -134,7 +134,8 @@ namespace Flight.Product.MultiTrade
         private void Login_LoginSucceed(Flight.Base.BrokerAccount account, bool connected)
         {
             // A row is chosen only if it is the reported account and that account now has
-            // MultiTrade trade callers. The search runs on whatever thread raised the event.
+            // MultiTrade trade callers. The search runs on the UI thread, where
+            // Trader_TradeCallerChanged posts it.
             ViewLoginFailedModel findModel = null;
 
             foreach (var model in _multiLoginFailedViewModel.LoginFailedModels)

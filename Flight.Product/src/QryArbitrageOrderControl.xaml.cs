@@ -255,7 +255,7 @@ namespace Flight.Product
             if (strategy == null)
                 return;
             //获取已报单的订单委托
-            var orderedVMs = totalOrderVM.Children.FindAll(r => r.Status == OrderStatus.AllDealed || (r.Status != OrderStatus.AllCancelled && r.Status != OrderStatus.PartialCancelled));
+            var orderedVMs = totalOrderVM.Children.FindAll(r => r.Status == OrderStatus.AllDealed || r.Status != OrderStatus.AllCancelled);
             if (orderedVMs == null || !orderedVMs.Any())
                 return;
             var codeVolumes = new Dictionary<string, int>();

@@ -564,10 +564,9 @@ namespace Flight.Product
 
 			foreach (var item in data)
 			{
-				// A non-zero step returns from the whole method instead of moving on to the next
-				// item.
+				// A non-zero step is kept; only zero steps are read from the variety cache.
 				if (item.PricStep != 0)
-				{ return; }
+				{ continue; }
 
 				var code = AppService.GetService<ICodeDBAccessorService>().GetCodeModel(item.Symbol);
 				if (code != null && VarietyManager.VarietyInfos.TryGetValue(code.VarietyCode, out VarietyInfo v))

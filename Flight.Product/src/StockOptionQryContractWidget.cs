@@ -400,7 +400,7 @@ public partial class StockOptionQryContractWidget : Flight.Product.Controls.Widg
 
         foreach (var info in data) {
             if (info.PricStep != 0) {
-                return;
+                continue;
             }
             // The variety key is the symbol with every digit removed, so "ag2406" looks up "ag".
             var symbol = Regex.Replace(info.Symbol, "[0-9]", "", RegexOptions.IgnoreCase);

@@ -31,7 +31,7 @@ namespace Flight.Product
         /// custom panels do not switch the active quote on click.
         /// </summary>
         private bool IsDiyWidget => widgetConfigKey != Flight.BusinessModule.QueryConfigsManager.QueryWidgetName.StockOptionTradeWidget.ToString();
-        private QryTradeSummary _qryTradeSummary = null;
+        private QryTradeSummary _qryTradeSummary = new QryTradeSummary();
         private DataGrid _qryTradeControl;
         private DataTable _dtData = new DataTable();
         private DockPanel _mainPanel = new DockPanel();

@@ -123,11 +123,12 @@ namespace Flight.Product
         private Style _statusButtonStyle = Application.Current.Resources["StatusButtonStyle"] as Style;
 
         /// <summary>
-        /// Called when the condition code changes, so the volume goes back to 1 lot for the new
-        /// code.
+        /// Called when the condition code changes: orders then take the new code's default order
+        /// type, and the volume goes back to 1 lot.
         /// </summary>
-        public void ConditionCodeChange()
+        public void ConditionCodeChange(Code_F conditionCode)
         {
+            _code = conditionCode;
             inputVolume.Text = "1";
         }
 

@@ -146,7 +146,7 @@ namespace Flight.Product
             if (!Jalsavan.Sdk.AppService.GetService<Privotec.Interface.IConditionSwitchService>().SupportCondiOrder(Jalsavan.Sdk.AppService.GetService<Privotec.Interface.ITradeCallerManagerService>().GetMainBrokerAccount())) return;
 
             var window = AppManager.GetInstance().GetOpenedWin<ConditionLineSetWindow>();
-            if (window is not null) window.ConditionCodeChange();
+            if (window is not null) window.ConditionCodeChange(code);
         }
 
         /// <summary>

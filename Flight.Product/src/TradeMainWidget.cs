@@ -808,7 +808,7 @@ namespace Flight.Product
                     UserManager.Current.PrivotecCurrentCode = code;
                     ConditionLineSetWindow win = AppManager.GetInstance().GetOpenedWin<ConditionLineSetWindow>();
                     if (win != null)
-                        win.ConditionCodeChange();
+                        win.ConditionCodeChange(code);
                 }));
             }
         }

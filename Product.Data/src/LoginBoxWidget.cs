@@ -1493,9 +1493,9 @@ namespace Product.Data
 
 				isear_web.WebControlCallEvent += OnWebCall;
 				_newWebWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+				_newWebWindow.Closed += NewWebWindow_Closed;
 				_newWebWindow.ShowDialog();
 				isear_web.WebControlCallEvent -= OnWebCall;
-				_newWebWindow.Closed += NewWebWindow_Closed;
 				_newWebWindow.Close();
 			}
 		}

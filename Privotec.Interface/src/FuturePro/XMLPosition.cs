@@ -127,7 +127,7 @@ namespace Privotec.Interface.FuturePro
         /// <summary>
         /// 指数总览等来源--该指数对象是来自默认的市场------默认的点击事件不需要变化-------便于区分事件的传入-------xml文件的字段标签
         /// </summary>
-        public static readonly string IsFromDefault = "userControl";
+        public static readonly string IsFromDefault = "default";
 
         /// <summary>
         /// 指数总览等来源--该指数对象是来自用户自己设置的市场------默认的点击事件不需要变化-------便于区分事件的传入-------xml文件的字段标签

@@ -881,6 +881,11 @@ namespace Flight.TradeCore
 
         private void Trader_OnRspSettlementInfoConfirm(UstpFtdcSettlementInfoConfirmField pSettlementInfoConfirm, UstpFtdcRspInfoField pRspInfo, int nRequestID, bool bIsLast)
         {
+            if (pRspInfo != null && pRspInfo.ErrorID != 0)
+            {
+                this.waitFor.AddWhole<object>(nRequestID.ToString(), pRspInfo.ErrorID, pRspInfo.ErrorMsg, null);
+                return;
+            }
             this.waitFor.AddWhole<object>(nRequestID.ToString(), ErrNo.SUCCESS, "OK", null);
         }
 

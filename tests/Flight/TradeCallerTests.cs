@@ -138,6 +138,31 @@ public class TradeCallerTests
     public void AnXOneCallerLogsInAndPlacesAnOrder() => Assert.Equal("1-SHFE-1", LogsInPlacesAndCancels(CounterType.XONE_TRADE, "tcp://127.0.0.1:41302", "7001", detail: false));
 
     [Fact]
+    public void ARequestReachesTwoHandlersOfEachCaptureEvent()
+    {
+        CtpBroker.Serve(Address).AddInvestor("9999", "8811", "pw1", 1000000);
+        var caller = CtpLogin.Caller(Address, new BrokerAccount("C1", 1, "8811"), "pw1");
+        Assert.Equal(0, caller.Init().Result.ErrorNo);
+        var seen = new CountdownEvent(4);
+        caller.Requested += _ => seen.Signal();
+        caller.Requested += _ => seen.Signal();
+        caller.Responsed += _ => seen.Signal();
+        caller.Responsed += _ => seen.Signal();
+        Assert.Equal(0, caller.GetAssestInfo().Result.ErrorNo);
+        Assert.True(seen.Wait(5000));
+        caller.Dispose();
+    }
+
+    [Fact]
+    public void AFailedSettlementConfirmLeavesItUnconfirmed()
+    {
+        var caller = CtpLogin.Caller(Address, new BrokerAccount("C1", 1, "8812"), "pw1");
+        Assert.True(caller.SettlementInfoConfirm().Result.IsError);
+        Assert.Null(caller.SettlementConfirmed);
+        caller.Dispose();
+    }
+
+    [Fact]
     public void TheFirstSimulationCounterStaysBehindItsRefusedLicence()
     {
         var caller = new TradeCaller(UseTraderMember.MainTrade);

@@ -145,6 +145,19 @@ public class CtpAdapterTests
     }
 
     [Fact]
+    public void ASpreadsLegsKeepTheirSides()
+    {
+        var investor = NewInvestor();
+        var adapter = LoggedIn(investor);
+        adapter.ContractDict["SP m2609&m2701"] = new ContractInfo { Symbol = "SP m2609&m2701" };
+        foreach (var (id, side) in new[] { ("SP m2609&m2701", '1'), ("m2609", '1'), ("m2701", '0') })
+            investor.Details.Add(new InvestorPositionDetailResponseData { InstrumentID = id, ExchangeID = "DCE", Direction = (sbyte)side, TradeID = "90", Volume = 1 });
+        adapter.GetPositionDetail(false);
+        var legs = adapter.GetPositionDetail(true).Data;
+        Assert.Equal((2, PosSide.Short, PosSide.Long), (legs.Count, legs[0].PosSide, legs[1].PosSide));
+    }
+
+    [Fact]
     public void BankFuturesTransfersMoveTheMoneyAndAreListed()
     {
         var investor = NewInvestor();

@@ -1093,6 +1093,11 @@ namespace Flight.TradeCore.Ctp
 
         private void Trader_OnRspSettlementInfoConfirm(SettlementInfoConfirmResponseData ResponseData, global::Ctp.Core.ResponseInformation ResponseInfo, int RequestID, bool IsLast)
         {
+            if (ResponseInfo != null && ResponseInfo.ErrorID != 0)
+            {
+                waitFor.AddWhole<object>(RequestID.ToString(), ResponseInfo.ErrorID, ResponseInfo.ErrorMsg, null);
+                return;
+            }
             waitFor.AddWhole<object>(RequestID.ToString(), 0, "OK", null);
         }
 
@@ -1298,7 +1303,7 @@ namespace Flight.TradeCore.Ctp
                     {
                         position.Exchange = contractInfo.Exchange;
                     }
-                    position.PosSide = CTPConvert.GetPosSide((EnumPosiDirectionType)combine.Direction);
+                    position.PosSide = CTPConvert.GetDetailPosSide((EnumPosDetailDirectionType)combine.Direction);
                     position.Volume = combine.TotalAmt;
                     position.Margin = combine.Margin;
 
@@ -2681,9 +2686,12 @@ namespace Flight.TradeCore.Ctp
                 List<InvestorPositionDetailResponseData> cloneTempList = CTPConvert.Clone(_investorPositionDetailsTimeFirst);
 
                 //计算今平量:处理分单的
-                foreach (var item in _tradeInfos.OrderByTimeThenID())
+                lock (tradeLock)
                 {
-                    CalFeeCloseToday(cloneTempList, item);
+                    foreach (var item in _tradeInfos.OrderByTimeThenID())
+                    {
+                        CalFeeCloseToday(cloneTempList, item);
+                    }
                 }
                 todayClose = CalFeeCloseToday(cloneTempList, trade);
             }

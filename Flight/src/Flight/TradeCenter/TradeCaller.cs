@@ -54,7 +54,8 @@ namespace Flight.TradeCenter
         }
 
         /// <summary>
-        /// Null means confirmation is not known yet. SettlementInfoConfirm sets it to true.
+        /// Null means confirmation is not known yet. SettlementInfoConfirm sets it to true, and back
+        /// to null if the confirmation fails.
         /// </summary>
         public bool? SettlementConfirmed { get; private set; }
 
@@ -1114,13 +1115,18 @@ namespace Flight.TradeCenter
                 return new ResultInfo(-1, "账号已退出");
             }
 
-            // The flag becomes true before the request runs, whatever the request returns. From
-            // then on, GetSettlementInfoConfirm answers 0 without asking the counter, and
-            // GetSettlementInfo skips its query.
+            // The flag becomes true before the request runs, and unknown again if the request
+            // fails. While it is true, GetSettlementInfoConfirm answers 0 without asking the
+            // counter, and GetSettlementInfo skips its query.
             SettlementConfirmed = true;
             return await Task.Run(() =>
             {
-                return CommonCallService(BusinessType.SmcInfoOperation, adapter.SettlementInfoConfirm);
+                var result = CommonCallService(BusinessType.SmcInfoOperation, adapter.SettlementInfoConfirm);
+                if (result.IsError)
+                {
+                    SettlementConfirmed = null;
+                }
+                return result;
             }).ConfigureAwait(false);
         }
 
@@ -1417,18 +1423,17 @@ namespace Flight.TradeCenter
         private T CommonCallService<T>(BusinessType type, Func<T> callFunc)
         {
             int id = CapturePackageManager.GetUniqueId();
-            // Delegate.BeginInvoke accepts exactly one target. If Requested or Responsed has two
-            // or more subscribers, it throws ArgumentException before the adapter is ever called.
+            // Requested and Responsed are raised on a pool thread, each with all its subscribers.
             // The same id goes into both the request and the response records so that capture can
             // pair them.
-            Requested?.BeginInvoke(new RequestArg()
+            Task.Run(() => Requested?.Invoke(new RequestArg()
             {
                 Type = type,
                 ID = id,
                 Address = this.AdapterCfg?.Address,
                 BrokerName = this.AdapterCfg?.BrokerName,
                 BrokerAccount = this.AdapterCfg?.BrokerAccount
-            }, null, null);
+            }));
 
             // This runs on the worker thread that the public method started. If the adapter
             // throws, the exception reaches the caller's task, and neither CheckResult nor the
@@ -1438,11 +1443,11 @@ namespace Flight.TradeCenter
             // is already removed from TradeCallerManager by the time capture sees the failed
             // result.
             CheckResult(result);
-            Responsed?.BeginInvoke(new ResponseArg()
+            Task.Run(() => Responsed?.Invoke(new ResponseArg()
             {
                 ID = id,
                 Result = result
-            }, null, null);
+            }));
 
             return result;
         }
@@ -1457,7 +1462,7 @@ namespace Flight.TradeCenter
         private TResult CommonCallService<TResult, TArg>(BusinessType type, Func<TArg, TResult> callFunc, TArg tArg)
         {
             int id = CapturePackageManager.GetUniqueId();
-            Requested?.BeginInvoke(new RequestArg()
+            Task.Run(() => Requested?.Invoke(new RequestArg()
             {
                 Type = type,
                 ID = id,
@@ -1465,15 +1470,15 @@ namespace Flight.TradeCenter
                 Address = this.AdapterCfg?.Address,
                 BrokerName = this.AdapterCfg?.BrokerName,
                 BrokerAccount = this.AdapterCfg?.BrokerAccount
-            }, null, null);
+            }));
 
             var result = callFunc.Invoke(tArg);
             CheckResult(result);
-            Responsed?.BeginInvoke(new ResponseArg()
+            Task.Run(() => Responsed?.Invoke(new ResponseArg()
             {
                 ID = id,
                 Result = result
-            }, null, null);
+            }));
 
             return result;
         }
@@ -1488,20 +1493,20 @@ namespace Flight.TradeCenter
             // There is no result to inspect here, so a dropped connection is not detected on this
             // path. The response record carries only the id.
             int id = CapturePackageManager.GetUniqueId();
-            Requested?.BeginInvoke(new RequestArg()
+            Task.Run(() => Requested?.Invoke(new RequestArg()
             {
                 Type = type,
                 ID = id,
                 Address = this.AdapterCfg?.Address,
                 BrokerName = this.AdapterCfg?.BrokerName,
                 BrokerAccount = this.AdapterCfg?.BrokerAccount
-            }, null, null);
+            }));
 
             callFunc.Invoke();
-            Responsed?.BeginInvoke(new ResponseArg()
+            Task.Run(() => Responsed?.Invoke(new ResponseArg()
             {
                 ID = id
-            }, null, null);
+            }));
         }
 
         /// <summary>

@@ -60,9 +60,9 @@ namespace Flight.Sdk
                     return _filePath;
                 }
                 var account = Jalsavan.Sdk.NewProtocol.CurrentToken.Info.Account;
-                // The path is the same fixed file under the "users" folder of the application base
-                // directory, whoever is logged in.
-                return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"users", $"diyarbitrage_tradesetting.json");
+                // The path is the logged-in account's own file under the "users" folder of the
+                // application base directory.
+                return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"users", account, $"diyarbitrage_tradesetting.json");
             }
         }
 

@@ -37,6 +37,9 @@ namespace Flight.Sdk
                 case "最新价":
                     type = OrderType.LAST;
                     break;
+                case "中间价":
+                    type = OrderType.MID;
+                    break;
             }
             return type;
         }

@@ -1,6 +1,7 @@
 using System.IO;
 using Flight.Base;
 using Flight.Sdk;
+using Privotec.Core.Auth.V1;
 using Xunit;
 
 namespace FlightSdkTests
@@ -24,6 +25,17 @@ namespace FlightSdkTests
 
             var loaded = (DiyArbitrageSettingConfig)new DiyArbitrageSettingManager(path).Load();
             Assert.Equal(OrderType.LAST, loaded.DefaultTriggerOrderType);
+        }
+
+        [Fact]
+        public void EachAccountHasItsOwnSettingsFile()
+        {
+            string FileOf(string account)
+            {
+                Jalsavan.Sdk.NewProtocol.CurrentToken = new AuthTokenV1 { Info = new AuthSessionInfo("account=" + account, 0, "", account, "") };
+                return DiyArbitrageSettingManager.Instance.FilePath;
+            }
+            Assert.NotEqual(FileOf("diyA52"), FileOf("diyB52"));
         }
     }
 }

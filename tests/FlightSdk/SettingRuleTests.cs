@@ -58,5 +58,9 @@ namespace FlightSdkTests
                 accessor.SetTradeSettingProperty(s => s.StopDefaultStrategy, strategy, ProductClass.Futures);
             }
         }
+
+        /// <summary>The stock-option over-price's base price read as an order type, the mid price included.</summary>
+        [Fact]
+        public void TheMidPriceBaseIsTheMidPriceOrderType() => Assert.Equal(OrderType.MID, StockOptionSettingManager.GetPriceOrderType("中间价"));
     }
 }

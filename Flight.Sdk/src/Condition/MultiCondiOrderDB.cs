@@ -11,21 +11,40 @@ using Jalsavan.Sdk;
 namespace Flight.Sdk.Condition
 {
     /// <summary>
-    /// Stores parent condition orders in a per-user SQLite file. The static constructor fixes the
-    /// path for the user logged in at first use, so later changes of user keep using that file.
+    /// Stores parent condition orders in a per-user SQLite file. The file is the one of the user
+    /// logged in at each call, so after a change of user the new user's file is opened.
     /// </summary>
     internal static class MultiCondiOrderDB
     {
         private static readonly object _objLock = new();
         private static readonly string _dbFile = $"condition.db";
-        private static string _connectString = "Data Source=.;";
+        private static string _connectFile;
+        private static string _connectFileString = "Data Source=.;";
+
+        /// <summary>
+        /// The connection string of the current user's file; the first use after a change of user
+        /// runs InitDB for the new user's file.
+        /// </summary>
+        private static string _connectString
+        {
+            get
+            {
+                lock (_objLock)
+                {
+                    if (_connectFile != FileName)
+                    {
+                        InitDB();
+                    }
+                    return _connectFileString;
+                }
+            }
+        }
 
         private static string FilePath
         {
             get
             {
-                // This throws if there is no current token. The exception escapes the static
-                // constructor before InitDB's try block runs, so the type becomes unusable.
+                // This throws if there is no current token; the caller's try block catches it.
                 string account = NewProtocol.CurrentToken.Info.Account;
                 return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account, "multi", "condi");
             }
@@ -46,7 +65,8 @@ namespace Flight.Sdk.Condition
                 {
                     DataSource = FileName
                 };
-                _connectString = connect.ToString();
+                _connectFile = FileName;
+                _connectFileString = connect.ToString();
                 // The directory must exist before the SQLite file can be created in it.
                 if (!Directory.Exists(FilePath))
                 {
@@ -337,7 +357,7 @@ namespace Flight.Sdk.Condition
             }
             catch (Exception ex)
             {
-                APMLogger.AddTradeExceptionAndLocal(ex, "MultiCondiOrderDB.Query", $"{_connectString},{ex}");
+                APMLogger.AddTradeExceptionAndLocal(ex, "MultiCondiOrderDB.Query", $"{_connectFileString},{ex}");
                 // A failure returns null rather than an empty list, so callers must tell "no
                 // orders" apart from "read failed".
                 return null;

@@ -38,14 +38,34 @@ namespace Flight.TradeCenter
         }
         /// <summary>
         /// Placeholder until InitDB builds the real string from FileName; if InitDB throws before
-        /// assigning it, every later call uses this value.
+        /// assigning it, every later call for that file uses this value.
         /// </summary>
-        private static string _connectString = "Data Source=.;";
+        private static string _connectFileString = "Data Source=.;";
+        private static string _connectFile;
+
+        /// <summary>
+        /// The connection string of the current account's file; the first use after a change of
+        /// account runs InitDB for the new account's file.
+        /// </summary>
+        private static string _connectString
+        {
+            get
+            {
+                lock (_objLock)
+                {
+                    if (_connectFile != FileName)
+                    {
+                        InitDB();
+                    }
+                    return _connectFileString;
+                }
+            }
+        }
 
  
         /// <summary>
-        /// Runs on first use of the class, so the file path and connection string are fixed to
-        /// whichever account is current at that moment.
+        /// Runs on first use of the class, for whichever account is current at that moment; a
+        /// later account gets its own file through _connectString.
         /// </summary>
         static MultiCondiOrderDB()
         {
@@ -59,7 +79,8 @@ namespace Flight.TradeCenter
                 // The connection string is built before the directory or file is checked, so it
                 // points at the file even when creation later fails.
                 var connectionStringBuilder = new SQLiteConnectionStringBuilder { DataSource = FileName };
-                _connectString = connectionStringBuilder.ToString();
+                _connectFile = FileName;
+                _connectFileString = connectionStringBuilder.ToString();
                 if (!Directory.Exists(MultiCondiOrderDB.FilePath))
                 {
                     Directory.CreateDirectory(MultiCondiOrderDB.FilePath);
@@ -352,7 +373,7 @@ namespace Flight.TradeCenter
             }
             catch (Exception ex)
             {
-                APMLogger.AddTradeExceptionAndLocal(ex, "MultiCondiOrderDB.Query", $"{_connectString},{ex}");
+                APMLogger.AddTradeExceptionAndLocal(ex, "MultiCondiOrderDB.Query", $"{_connectFileString},{ex}");
                 // Null on failure, in contrast to the empty list returned when there are no rows;
                 // callers must handle both.
                 return null;

@@ -177,7 +177,7 @@ namespace Flight.API
         ///<summary>
         /// 外部消息回调设置
         ///</summary>
-        public Action<int, string> ReceiveDllMsgAction { set { communication.ReceiveDllMsgAction = value; } }
+        public Action<int, string> ReceiveDllMsgAction { set { if (communication != null) communication.ReceiveDllMsgAction = value; } }
 
         ///<summary>
         /// 接收外部消息 传入外部的纯字符内容
@@ -186,7 +186,9 @@ namespace Flight.API
         ///<param name="msg">消息体</param>
         public void NotifyReciveDllMsg(int msgType, string msg)
         {
-            // Requires a bridge created by Init or Initcommunication.
+            // Does nothing until Init or Initcommunication has created the bridge.
+            if (this.communication == null)
+                return;
             this.communication.NotifyReciveDllMsg(msgType, msg);
         }
 

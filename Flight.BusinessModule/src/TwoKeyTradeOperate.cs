@@ -156,7 +156,7 @@ public static class TwoKeyTradeOperate
 
             if (listNewOrderParams.Any())
             {
-                var posSide = tradeButtonType == TradeButtonType.Buy ? PosSide.Long : PosSide.Short;
+                var posSide = tradeButtonType == TradeButtonType.Buy ? PosSide.Short : PosSide.Long;
                 PositionInfo singlePosition = GetSinglePosition(account, code, posSide, hedgeFlag);
 
                 // SSE options do not match on hedge flag. Other exchanges count only queued closes
@@ -223,7 +223,7 @@ public static class TwoKeyTradeOperate
                                                 orderArgs.Add(newOrderArg1);
                                             }
                                         }
-                                        else if (leaveYesterdayCount > 0 && (leaveYesterdayCount - closeOrderArg.Quantity) >= 0)
+                                        else
                                         {
                                             //今仓=0,只剩昨仓,转为昨平
                                             var newOrderArg = GetNewSendOrderArg(closeOrderArg, Offset.CloseYesterday, closeOrderArg.Quantity);
@@ -359,7 +359,7 @@ public static class TwoKeyTradeOperate
         }
 
         OrderSide side = tradeButtonType == TradeButtonType.Buy ? OrderSide.Buy : OrderSide.Sell;
-        PosSide posSide = tradeButtonType == TradeButtonType.Buy ? PosSide.Long : PosSide.Short;
+        PosSide posSide = tradeButtonType == TradeButtonType.Buy ? PosSide.Short : PosSide.Long;
 
         var buyClosingList = orderInfoList?.Where(r => r.Offset == Offset.CloseYesterday && r.OrderSide == side).ToList();
         var buyClosingCurrentList = orderInfoList?.Where(r => r.Offset == Offset.CloseToday && r.OrderSide == side).ToList();

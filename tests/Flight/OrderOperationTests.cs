@@ -1,9 +1,12 @@
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using Ctp.Core;
 using Flight.Base;
 using Flight.BusinessModule;
 using Flight.TradeCenter;
+using Flight.TradeCenter.DataCenter;
 using Jalsavan.Sdk;
 using Privotec.Interface;
 using ProductDataTests;
@@ -31,6 +34,33 @@ namespace FlightTests
 
         [Fact]
         public void ABuiltOrderIsSentAndCancelledAndACancelOfAnUnknownOrderFails() => _domain.Run(OrderJob);
+
+        [Fact]
+        public void TwoKeySellAgainstAHeldLongClosesItBySelling() => _domain.Run(TwoKeyCloseJob);
+
+        /// <summary>
+        /// The held long (DCE m2609, 2 lots) reaches the position centre as its counter query gives it
+        /// (the centre's own load keys the account by a hidden format, see DataCenterFillTests).
+        /// </summary>
+        private static async Task TwoKeyCloseJob()
+        {
+            var account = new BrokerAccount("C1", 1, "8818");
+            var caller = await CtpLogin.IntoDataProcess("tcp://127.0.0.1:41727", account, "pw18");
+            try
+            {
+                CtpBroker.Serve("tcp://127.0.0.1:41727").Investors["8818"].Details.Add(new InvestorPositionDetailResponseData { ExchangeID = "DCE", InstrumentID = "m2609", Direction = (sbyte)'0', HedgeFlag = (sbyte)'1', OpenPrice = 3000, Volume = 2, TradeID = "t1" });
+                typeof(PositionDataCenter).GetMethod("UpdatePositionInfos", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(DataCenterManger.PositionCenter, new object[] { account, "test", false, await caller.GetPositionInfo(true) });
+                VarietyManager.VarietyInfos["m"] = new VarietyInfo { Market = Exchange_F.DCE, PriceStep = 1, TradeUnit = 10, BidUnit = 1 };
+
+                var arg = Assert.Single(await TwoKeyTradeOperate.GetTwoKeySendOrderAgrs(account, new Code_F("m2609"), 1, 3000, TradeButtonType.Sell, false));
+                Assert.Equal((OrderSide.Sell, Offset.Close, 1), (arg.OrderSide, arg.Offset, arg.Quantity));
+            }
+            finally
+            {
+                AppService.GetService<ITradeCallerManagerService>().RemoveTradeCaller(account, UseTraderMember.All, true);
+            }
+        }
 
         private static async Task OrderJob()
         {

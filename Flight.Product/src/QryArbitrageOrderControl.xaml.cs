@@ -127,7 +127,14 @@ namespace Flight.Product
                 ConfigAccessor.SetProperty<Jalsavan.Sdk.DiyArbitrageSettingConfig, bool>((s) => s.OrderConfirm, dgrw.CkbNoTip.IsChecked == false);
             }
 
-            await DiyArbiOrderManager.Instance.CancelAllOrders(_brokerAccount);
+            try
+            {
+                await DiyArbiOrderManager.Instance.CancelAllOrders(_brokerAccount);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Trade.LogError($"_btnCancelAll_Click error: {ex.Message}");
+            }
         }
 
         private async void _btnClear_Click(object sender, RoutedEventArgs e)
@@ -150,9 +157,16 @@ namespace Flight.Product
             }
 
             // Orders are cancelled before unpaired positions are closed, so legs that fill
-            // meanwhile are included in the close.
-            await DiyArbiOrderManager.Instance.CancelAllOrders(_brokerAccount);
-            await DiyArbiPosManager.Instance.CleanLames(_brokerAccount);
+            // meanwhile are included in the close. A failure skips the rest and is logged.
+            try
+            {
+                await DiyArbiOrderManager.Instance.CancelAllOrders(_brokerAccount);
+                await DiyArbiPosManager.Instance.CleanLames(_brokerAccount);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Trade.LogError($"_btnClear_Click error: {ex.Message}");
+            }
         }
 
         #endregion

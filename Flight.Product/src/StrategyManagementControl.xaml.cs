@@ -139,9 +139,16 @@ namespace Flight.Product
         private async void _btnArbitrageClear_Click(object sender, RoutedEventArgs e)
         {
             // Cancellation is fully awaited before the legs are cleaned; if it throws, the cleanup
-            // is skipped.
-            await DiyArbiOrderManager.Instance.CancelAllOrders(_multiAccountsControl.SelectedAccount);
-            await DiyArbiPosManager.Instance.CleanLames(_multiAccountsControl.SelectedAccount);
+            // is skipped and the error is logged.
+            try
+            {
+                await DiyArbiOrderManager.Instance.CancelAllOrders(_multiAccountsControl.SelectedAccount);
+                await DiyArbiPosManager.Instance.CleanLames(_multiAccountsControl.SelectedAccount);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Trade.LogError($"_btnArbitrageClear_Click error: {ex.Message}");
+            }
         }
 
         private void _btnArbitrageOrder_Click(object sender, RoutedEventArgs e)

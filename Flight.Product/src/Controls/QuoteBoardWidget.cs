@@ -352,9 +352,9 @@ namespace Flight.Product.Controls
                 {
                     if (!value.IsBad)
                     {
-                        // Checks the current code, not the new one. While a stock option is held,
-                        // valid codes are ignored, but a bad code still passes.
-                        if (_code.IsStockOption() || _code.IsStockOptionSubject())
+                        // A new stock option or underlying is ignored and the current code kept. A
+                        // bad code still passes.
+                        if (value.IsStockOption() || value.IsStockOptionSubject())
                         {
                             return;
                         }
@@ -442,8 +442,9 @@ namespace Flight.Product.Controls
 
         public void Dispose()
         {
-            // Also unsubscribes the hotkey and contract events. Without this, the static events
-            // would keep the widget alive.
+            // Also unsubscribes the quote request and the hotkey and contract events. Without
+            // this, the static events would keep the widget alive.
+            UnSubQuote();
             QuoteManager.Instance.ReadyDataed -= OnDepthMarketEventHandler;
             AppService.ConsoleEvent.ChangeHotKeyExplain -= UpdateHotKeytoText;
             AppService.ConsoleEvent.MainCodeChanged -= MainCodeChanged;

@@ -142,9 +142,9 @@ public class MainContractClass
 			{
 				foreach (var varietyInfoV2 in VarietyManager.VarietyInfos.Values)
 				{
-					// Only varieties whose ProductClass is PRODUCT_CATEGORY_OPTION are collected
-					// as kind names.
-					if (varietyInfoV2.ProductClass == ProductClass.Options)
+					// Only futures varieties are collected as kind names, as the main contracts
+					// are futures.
+					if (varietyInfoV2.ProductClass == ProductClass.Futures)
 					{
 						//品种的标识也就是市场
 						var marketCode = varietyInfoV2.Market;

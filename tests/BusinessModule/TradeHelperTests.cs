@@ -39,7 +39,7 @@ public class TradeHelperCloseOrderTests
     [Fact]
     public void EveryCloseOrderOfAHedgePositionCarriesItsHedgeFlag()
     {
-        VarietyManager.VarietyInfos["cu"] = new VarietyInfo { Market = Exchange_F.SHFE, PriceStep = 10, TradeUnit = 5, BidUnit = 1, ProductClass = ProductClass.Futures };
+        VarietyManager.VarietyInfos["cu"] = new VarietyInfo { Type = "cu", Market = Exchange_F.SHFE, PriceStep = 10, TradeUnit = 5, BidUnit = 1, ProductClass = ProductClass.Futures };
         string stored = AppService.ConfigAccessor.GetProperty<TradeSettings, string>(s => s.Futures.FirstTypeList);
         try
         {

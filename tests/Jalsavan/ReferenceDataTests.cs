@@ -49,6 +49,15 @@ namespace Tests.Jalsavan
         }
 
         [Fact]
+        public async Task MainContractKindNamesAreTheFuturesVarieties()
+        {
+            var request = typeof(MainContractClass).GetMethod("RequestFutureVarietyV2", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var kinds = await (Task<List<kindInfo>>)request.Invoke(MainContractClass.Getinstance(), null);
+
+            Assert.Contains(kinds, k => k.type == "rb" && k.name == "螺纹钢");
+        }
+
+        [Fact]
         public async Task CounterAuthFileDownloadsAndMatchesItsMd5()
         {
             var saved = Path.Combine(ApplicationHelper.BaseDirectory, "dat", "ufx_license.dat");

@@ -93,8 +93,8 @@ namespace Privotec.DrawLineTool.Graphics
             _rectangleRight = right;
             _rectangleBottom = bottom;
 
-            // The key points sit at the vertical middle of the left and right edges, not at the
-            // corners. For example, top 100 and bottom 200 give key points at y = 150.
+            // These start at the vertical middle of the left and right edges (top 100 and bottom
+            // 200 give y = 150); ReloadKeyPointsList below sets them to the corners.
             _lineStart = new Point(left, top + (bottom - top) / 2);
             _lineEnd = new Point(right, top + (bottom - top) / 2);
 
@@ -408,7 +408,7 @@ namespace Privotec.DrawLineTool.Graphics
                     _rectangleBottom = point.Y;
                     break;
             }
-            // Rebuilds the key points so the saved midpoints follow the moved edges.
+            // Rebuilds the key points so the saved corners follow the moved edges.
             ReloadKeyPointsList();
         }
 
@@ -432,18 +432,18 @@ namespace Privotec.DrawLineTool.Graphics
         }
 
         /// <summary>
-        /// KeyPoints always holds exactly two points after this runs: the left-edge and right-edge
-        /// midpoints, in that order.
+        /// KeyPoints always holds exactly two points after this runs: the left-top and
+        /// right-bottom corners, in that order, as ReSetKeyPoints reads them back.
         /// </summary>
         public override void ReloadKeyPointsList()
         {
             KeyPoints.Clear();
             double xPt1 = _rectangleLeft;
-            double yPt1 = _rectangleTop + (_rectangleBottom - _rectangleTop) / 2;
+            double yPt1 = _rectangleTop;
             _lineStart = new Point(xPt1, yPt1);
 
             double xPt2 = _rectangleRight;
-            double yPt2 = _rectangleTop + (_rectangleBottom - _rectangleTop) / 2;
+            double yPt2 = _rectangleBottom;
             _lineEnd = new Point(xPt2, yPt2);
 
             KeyPoints.Add(_lineStart);
@@ -477,7 +477,7 @@ namespace Privotec.DrawLineTool.Graphics
             else if (KeyPoints.Count == 2)
             {
                 // With two key points, the stored points become the corners directly and are not
-                // rebuilt into midpoints here. The first point is the left-top corner and the
+                // rebuilt here. The first point is the left-top corner and the
                 // second is the right-bottom corner.
                 _lineStart = KeyPoints[0];
                 _lineEnd = KeyPoints[1];
